@@ -1,0 +1,28 @@
+namespace LORVIVIO.Model.Bugstar
+{
+    using System;
+    using LORVIVIO.Base.Extensions;
+    using LORVIVIO.Model.Bugstar.Attributes;
+
+    /// <summary>
+    /// Bug priority utility class.
+    /// </summary>
+    public static class BugPriorityUtils
+    {
+        /// <summary>
+        /// Convert from Bugstar string to BugPriority enumeration.
+        /// </summary>
+        public static BugPriority FromBugstarString(String data)
+        {
+            // Unrecognised text maps to P3, which is also the builder's default priority.
+            BugPriority priority = data.GetBugstarEnumFromString<BugPriority>(BugPriority.P3);
+            return (priority);
+        }
+
+        public static String ToBugstarString(this BugPriority priority)
+        {
+            String data = priority.GetBugstarData();
+            return (data);
+        }
+    } // BugPriority
+}

@@ -1,0 +1,117 @@
+using System;
+using System.Reflection;
+using FluentMigrator;
+using FluentMigrator.Runner;
+using FluentMigrator.Runner.Announcers;
+using FluentMigrator.Runner.Initialization;
+using FluentMigrator.Runner.Processors;
+using LORVIVIO.Base.Logging;
+
+namespace LORVIVIO.Services.Persistence.Migrations
+{
+    /// <summary>
+    /// Migration runner that migrates the schema to the version specified by the
+    /// caller (or the latest if not version number is specified).
+    /// </summary>
+    public class DatabaseMigrator<Migrator> where Migrator : IMigrationProcessorFactory, new()
+    {
+        #region Constatnts
+        /// <summary>
+        /// Context string used for the profile entry around each migration run.
+        /// </summary>
+        private const string LogCtx = "Database Migrator";
+        #endregion // Constants
+
+        #region Member Data
+        /// <summary>
+        /// The database connection string we are going to build
+        /// </summary>
+        private readonly string _connectionString;
+
+        private readonly ILog _log;
+
+        /// <summary>
+        /// The assembly that contains the migrations we want to run.
+        /// </summary>
+        private readonly Assembly _migrationAssembly;
+
+        /// <summary>
+        /// The namespace we will extract the migrations from.
+        /// </summary>
+        private readonly string _migrationNamespace;
+        #endregion // Member Data
+
+        #region Controller
+        /// <summary>
+        /// Initialises a new instance of the <see cref="DatabaseMigrator{Migrator}"/> class.
+        /// </summary>
+        /// <param name="connectionString">The connection string to use for the migration.</param>
+        /// <param name="migrationAssembly">The assembly that contains the migrations.</param>
+        /// <param name="migrationNamespace">The namespace that the migrations are located under.</param>
+        /// <param name="log">The log to send messages to.</param>
+        public DatabaseMigrator(string connectionString, Assembly migrationAssembly, string migrationNamespace, ILog log)
+        {
+            this._connectionString = connectionString;
+            this._log = log;
+            this._migrationAssembly = migrationAssembly;
+            this._migrationNamespace = migrationNamespace;
+        }
+        #endregion // Controller
+
+        /// <summary>
+        /// Creates an instance of the fluent migration runner and calls the action passed
+        /// to it with the instance.  This allows the caller to specify the exact behaviour
+        /// the migration runner should perform.
+        /// </summary>
+        /// <param name="runnerAction">The runner action to use for the migration runner.</param>
+        /// <param name="previewOnly">Whether the migration should only be previewed.</param>
+        public void Migrate(Action<IMigrationRunner> runnerAction, bool previewOnly = false)
+        {
+            // ProviderSwitches is left unset. previewOnly is passed straight through to the
+            // processor.
+            MigrationOptions options = new MigrationOptions()
+            {
+                PreviewOnly = previewOnly,
+                Timeout = 0
+            };
+
+            // A new processor factory, and below a new processor and runner, for each Migrate
+            // call; nothing is reused between calls.
+            Migrator migratorFactory = new Migrator();
+            // Migration output is written to the supplied log as plain messages.
+            TextWriterAnnouncer announcer = new TextWriterAnnouncer((message) => this._log.Message(message));
+            // NestedNamespaces is true, so migrations in sub-namespaces of _migrationNamespace are
+            // included. Migrations elsewhere in the assembly are ignored.
+            IRunnerContext migrationContext = new RunnerContext(announcer)
+            {
+                Namespace = this._migrationNamespace,
+                NestedNamespaces = true,
+            };
+
+            IMigrationProcessor processor = migratorFactory.Create(this._connectionString, announcer, options);
+            IMigrationRunner runner = new MigrationRunner(this._migrationAssembly, migrationContext, processor);
+
+            using (new ProfileContext(this._log, LogCtx, "Running migration action."))
+            {
+                // The caller's action decides what runs, such as up, down or a target version.
+                // This method only supplies the runner.
+                runnerAction.Invoke(runner);
+            }
+        }
+
+        #region Private Classes
+        /// <summary>
+        ///  Migrations options class.
+        /// </summary>
+        private class MigrationOptions : IMigrationProcessorOptions
+        {
+            public bool PreviewOnly { get; set; }
+
+            public int Timeout { get; set; }
+
+            public string ProviderSwitches { get; set; }
+        }
+        #endregion // Private Classes
+    }
+
+} // LORVIVIO.Services.Persistence.Migrations namespace

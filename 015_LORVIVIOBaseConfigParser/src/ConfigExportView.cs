@@ -1,0 +1,71 @@
+using System;
+using configParser;
+
+namespace LORVIVIO.Base.ConfigParser
+{
+    /// <summary>
+    /// Always owns its native view. Unlike ConfigCoreView, it has no constructor that wraps an
+    /// external pointer.
+    /// </summary>
+    public class ConfigExportView : global::System.IDisposable
+    {
+        protected unsafe configParser.ConfigExportView* m_pView;
+
+        public unsafe ConfigExportView()
+        {
+            m_pView = (configParser.ConfigExportView*)null;
+
+            configParser.ConfigExportView* configExportViewPointer = (configParser.ConfigExportView*)Module1.AllocateMemory(7368ul);
+            // Set only after construction returns, so a throw frees the raw block in finally
+            // instead of leaking it.
+            bool constructed = false;
+            configParser.ConfigExportView* view;
+            try
+            {
+              if (configExportViewPointer != null)
+              {
+                view = Module1.CreateExportView(configExportViewPointer);
+              }
+              else
+              {
+                view = (configParser.ConfigExportView*)null;
+              }
+              constructed = true;
+            }
+            finally
+            {
+              if (!constructed)
+              {
+                Module1.FreeMemory((void*)configExportViewPointer);
+              }
+            }
+            m_pView = view;
+        }
+
+
+        /// <summary>
+        /// Tears down and then frees the view. The pointer is not nulled, so Dispose should be
+        /// called only once.
+        /// </summary>
+        protected virtual unsafe void Dispose(bool disposing)
+        {
+          if (disposing)
+          {
+            configParser.ConfigExportView* ptr = m_pView;
+            if (ptr != null)
+            {
+              configParser.ConfigExportView* native_pView = ptr;
+              Module1.DisposeExportView(native_pView);
+              Module1.FreeMemory((void*)native_pView);
+            }
+          }
+        }
+
+
+        public void Dispose()
+        {
+          Dispose(true);
+          System.GC.SuppressFinalize((object)this);
+        }
+    }
+}

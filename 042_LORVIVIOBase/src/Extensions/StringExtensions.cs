@@ -1,0 +1,114 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+
+namespace LORVIVIO.Base.Extensions
+{
+    /// <summary>
+    /// System.String extension methods.
+    /// </summary>
+    public static class StringExtensions
+    {
+        #region Extensions
+
+        /// <summary>
+        /// Count the number of occurences of the probe character within the string.
+        /// </summary>
+        /// <param name="str"></param>
+        /// <param name="probe"></param>
+        /// <returns></returns>
+        public static int CountCharacterOccurences(this String str, char probe)
+        {
+            // Ordinal char comparison, so case and culture do not matter; a null string throws.
+            return str.Count<char>(tc => (tc == probe));
+        }
+
+        /// <summary>
+        /// Normalizes a pathname by using '/' as directory separator.
+        /// </summary>
+        /// <param name="path">A pathname</param>
+        /// <returns></returns>
+        public static String Normalize(this String path)
+        {
+            // Only the platform separator is swapped, so on Windows "a\b" becomes "a/b"; where
+            // both separators are '/', the string comes back unchanged.
+            return (path.Replace(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar));
+        }
+
+        /// <summary>
+        /// Replaces parts of the current specified string with another specified string.
+        /// </summary>
+        /// <remarks>A simpler way of replacing portions of a string</remarks>
+        /// <param name="current">A string to search and replace characters in</param>
+        /// <param name="replace">The replacement string</param>
+        /// <param name="start">The starting position of where to replace characters</param>
+        /// <param name="end">The ending position of where to stop replacing characters</param>
+        /// <returns>The manipulated string</returns>
+        public static String ReplaceAtIndicies(this String current, String replace, int start, int end)
+        {
+            // The end index is inclusive, e.g. start 2, end 4 removes three characters before
+            // inserting.
+            end += 1;
+            // A null input gives an empty string, but out-of-range indices still throw from
+            // Remove.
+            return current == null ? String.Empty : current.Remove(start, end - start).Insert(start, replace);
+        }
+
+        /// <summary>
+        /// Changes string to a better to look upon state.
+        /// </summary>
+        /// <param name="rawString">
+        /// Raw string value to be changed
+        /// </param>
+        /// <returns>
+        /// Changed string value
+        /// </returns>
+        public static string ConvertRawStringIntoStringUsableForDisplay(string rawString)
+        {
+            // Characters before the first capital are dropped unless they are digits, e.g.
+            // "myMovieProp" gives "Movie Prop" and "Ped1" stays "Ped1".
+            StringBuilder stringBuilder = new StringBuilder();
+
+            bool hasReachedFirstCapital = false;
+
+            foreach (char character in rawString)
+            {
+                if (!hasReachedFirstCapital)
+                {
+                    hasReachedFirstCapital = char.IsUpper(character);
+                }
+
+                // If there is a value with a number eg. Ped1
+                if (hasReachedFirstCapital || char.IsNumber(character))
+                {
+                    // If the capitalized value is a number eg. Ped1
+                    if (char.IsNumber(character))
+                    {
+                        stringBuilder.Append(character);
+                    }
+                    else if (char.IsUpper(character))
+                    {
+                        // eg. Model Type - MyMovieProp
+                        if (stringBuilder.Length > 0)
+                        {
+                            // A space goes before each capital except at the very start, so
+                            // "MyMovieProp" becomes "My Movie Prop".
+                            stringBuilder.Append(" ");
+                        }
+
+                        stringBuilder.Append(character);
+                    }
+                    else
+                    {
+                        stringBuilder.Append(character);
+                    }
+                }
+            }
+
+            return stringBuilder.ToString();
+        }
+
+        #endregion Extensions
+    } // StringExtensions
+} // LORVIVIO.Base.Extensions

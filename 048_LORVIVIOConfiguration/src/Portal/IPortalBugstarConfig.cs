@@ -1,0 +1,14 @@
+namespace LORVIVIO.Configuration.Portal
+{
+
+    /// <summary>
+    /// 
+    /// </summary>
+    public interface IPortalBugstarConfig
+    {
+        /// <summary>
+        /// 
+        /// </summary>
+        string BugstarID { get; }
+    } // IPortalBugstarConfig 
+} // LORVIVIO.Configuration

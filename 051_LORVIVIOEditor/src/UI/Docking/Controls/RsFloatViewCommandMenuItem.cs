@@ -1,0 +1,67 @@
+using System.Windows.Input;
+using LORVIVIO.Editor.UI.Controls;
+using LORVIVIO.Editor.UI.Controls.Primitives;
+using LORVIVIO.Editor.UI.Docking.Input;
+
+namespace LORVIVIO.Editor.UI.Docking.Controls
+{
+    /// <summary>
+    /// Represents a <see cref="RsMenuItemData"/> object that can be used to execute the
+    /// <see cref="DockingCommands.FloatViewCmd"/> command.
+    /// </summary>
+    public class RsFloatViewCommandMenuItem : RsMenuCommandItemData
+    {
+        #region Constructors
+        /// <summary>
+        /// Initialises a new instance of the <see cref="RsFloatViewCommandMenuItem"/> class.
+        /// </summary>
+        public RsFloatViewCommandMenuItem()
+        {
+        }
+        #endregion
+
+        #region Properties
+        /// <summary>
+        /// Gets the command that this menu item invokes when clicked.
+        /// </summary>
+        public override ICommand Command
+        {
+            // Shared static command instance; the handler decides which view is floated.
+            get { return DockingCommands.FloatViewCmd; }
+        }
+
+        /// <summary>
+        /// Gets the icon that is displayed on the menu item.
+        /// </summary>
+        public override IconSource Icon
+        {
+            get { return null; }
+        }
+
+        /// <summary>
+        /// Gets the label used to describe the menu item.
+        /// </summary>
+        public override string Label
+        {
+            // This fixed label is the only text shown, because the icon is always null.
+            get { return "Float"; }
+        }
+        #endregion
+
+        #region Methods
+        /// <summary>
+        /// When implemented in a derived class, creates a new instance of the
+        /// <see cref="RsFloatViewCommandMenuItem"/> class.
+        /// </summary>
+        /// <returns>
+        /// The new instance.
+        /// </returns>
+        protected override System.Windows.Freezable CreateInstanceCore()
+        {
+            // Freezable cloning calls this, so it must return this exact type to keep clones typed
+            // correctly.
+            return new RsFloatViewCommandMenuItem();
+        }
+        #endregion
+    }
+}

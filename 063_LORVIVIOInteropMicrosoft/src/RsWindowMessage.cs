@@ -1,0 +1,14 @@
+namespace LORVIVIO.Interop.Microsoft
+{
+    /// <summary>
+    /// Editor custom window messages
+    /// </summary>
+    public enum RsWindowMessage
+    {
+        /// <summary>
+        /// Sits above 0x8000, the start of the application-private window message range, so it
+        /// cannot collide with system messages.
+        /// </summary>
+        Shutdown = 0x8001
+    } // RsWindowMessage
+} // LORVIVIO.Interop.Microsoft namespace

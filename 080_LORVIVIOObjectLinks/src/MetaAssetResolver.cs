@@ -1,0 +1,98 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+using LORVIVIO.Base.Configuration;
+using LORVIVIO.Metadata.Data;
+using LORVIVIO.Metadata.Model;
+using LORVIVIO.Metadata.Parser;
+using LORVIVIO.Pipeline.Content;
+
+namespace LORVIVIO.ObjectLinks
+{
+    public static class MetaAssetResolver
+    {
+        #region Constants
+        private static readonly string[] META_TYPE_EXTENSIONS = { ".rlnk" };
+        private static readonly string[] META_TYPE_SUB_PATHS = { "objectLinks" };
+        private static readonly int FolderDepth = 2;
+        #endregion
+
+        #region Private Members
+        private static Dictionary<string, StructureDictionary> StructDictCache = new Dictionary<string, StructureDictionary>();
+        #endregion
+
+        #region Static Controller Methods
+        /// <summary>
+        /// Builds the meta file path from the GUID's text form, using its leading characters as
+        /// nested folders. For GUID "3f2a...", FolderDepth 2 and the links type this gives
+        /// Metadata/objectLinks/3/f/3f2a....rlnk.
+        /// </summary>
+        public static String GetMetaFilePath(IBranch branch,Guid guid, MetaTypes metaType)
+        {
+            string metaFileName = guid.ToString();
+            // The meta type's integer value indexes both arrays, so every MetaTypes value in use
+            // needs an entry in each.
+            string result = Path.Combine(branch.Metadata, META_TYPE_SUB_PATHS[(int)metaType]);
+            for (int i = 0; i < FolderDepth && i < metaFileName.Length; i++)
+            {
+                result = Path.Combine(result, metaFileName[i].ToString());
+            }
+            result = Path.Combine(result, String.Join(String.Empty, metaFileName, META_TYPE_EXTENSIONS[(int)metaType]));
+            return result;
+        }
+
+        ///<summary>
+        ///Deletes the specified directory if it is empty. Checks higher order ancestor folders for emptiness as well.
+        ///</summary>
+        public static void CleanDirsIfEmpty(IBranch branch, string path)
+        {
+            DirectoryInfo checkDir = new DirectoryInfo(path);
+            DirectoryInfo rootDir = new DirectoryInfo(branch.Metadata);
+            // Only directories strictly below the branch metadata root are considered, so the root
+            // itself is never deleted. The match relies on DirectoryInfo equality.
+            if (!rootDir.EnumerateDirectories("*", SearchOption.AllDirectories).Contains(checkDir))
+            {
+                return;
+            }
+            if (Directory.Exists(path) && !checkDir.EnumerateFiles().Any())
+            {
+                // Ancestors are visited before this folder is deleted. Each parent still contains
+                // this folder at that point, and the check counts only files, not subfolders.
+                CleanDirsIfEmpty(branch, checkDir.Parent.ToString());
+                Directory.Delete(path);
+            }
+        }
+        /// <summary>
+        /// Loads a definition structure once per resolved path and caches it in a static dictionary
+        /// shared by all branches.
+        /// </summary>
+        public static StructureDictionary GetPscRootStruct(IBranch branch, string subpath)
+        {
+            StructureDictionary psc = new StructureDictionary();
+
+            string definitionPath = Path.Combine( branch.Metadata, "definitions", "tools", subpath);
+            // The cache is keyed by the branch path, but an entry is added under the core project
+            // path when falling back. A fallback load is therefore never found by this lookup, and
+            // a second call reaches Add with a key that already exists.
+            if (MetaAssetResolver.StructDictCache.ContainsKey(definitionPath))
+            {
+                return MetaAssetResolver.StructDictCache[definitionPath];
+            }
+
+            if (!File.Exists(definitionPath))
+            {
+                // Falls back to the core project's branch of the same name when this branch has no
+                // definition file.
+                IBranch project_branch = branch.Project.Config.CoreProject.Branches[branch.Name];
+                definitionPath = Path.Combine(project_branch.Metadata, "definitions", "tools", subpath);
+            }
+            psc.Load(branch, definitionPath);
+            MetaAssetResolver.StructDictCache.Add(definitionPath, psc);
+            return psc;
+        }
+
+        #endregion
+    }
+}

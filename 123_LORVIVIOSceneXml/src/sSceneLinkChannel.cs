@@ -1,0 +1,22 @@
+namespace LORVIVIO.SceneXml
+{
+    /// <summary>
+    /// Stores a Scene Xml object link.
+    /// </summary>
+    public struct sSceneLinkChannel
+    {
+        /// <summary>
+        /// Name of the link channel.
+        /// </summary>
+        public string Name;
+        /// <summary>
+        /// The parent object for this channel. As a struct field it defaults to null.
+        /// </summary>
+        public ObjectDef Parent;
+        /// <summary>
+        /// The child list defaults to null in a default-constructed struct and must be created
+        /// before it is used.
+        /// </summary>
+        public System.Collections.Generic.List<ObjectDef> Children;
+    }
+} 

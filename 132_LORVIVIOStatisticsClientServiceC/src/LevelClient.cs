@@ -1,0 +1,78 @@
+using System;
+using System.ServiceModel;
+using System.ServiceModel.Channels;
+using LORVIVIO.Statistics.Common.Dto.GameAssets;
+using LORVIVIO.Statistics.Common.ServiceContract;
+
+namespace LORVIVIO.Statistics.Client.ServiceClients
+{
+    /// <summary>
+    /// Forwards level asset operations to the channel through the shared error handling.
+    /// </summary>
+    public class LevelClient : ClientBaseEx<ILevelService>, ILevelService
+    {
+        #region Constructor(s)
+        public LevelClient()
+            : base()
+        {
+        }
+
+        public LevelClient(Boolean displayMessageBox)
+            : base(displayMessageBox)
+        {
+        }
+        #endregion // Constructor(s)
+
+        #region IGameAssetServiceBase<LevelDto, LevelDtos> Implementation
+        public LevelDtos GetAll()
+        {
+            return ExecuteCommand(() =>
+            {
+                return Channel.GetAll();
+            });
+        }
+
+        public LevelDto GetByIdentifier(String identifier)
+        {
+            return ExecuteCommand(() =>
+            {
+                return Channel.GetByIdentifier(identifier);
+            });
+        }
+
+        /// <summary>
+        /// Sends the whole collection in one call, rather than one call per asset.
+        /// </summary>
+        public void PutAssets(LevelDtos dtos)
+        {
+            ExecuteCommand(() =>
+            {
+                Channel.PutAssets(dtos);
+            });
+        }
+
+        /// <summary>
+        /// The identifier is passed separately from the DTO, and the server's stored copy is
+        /// returned.
+        /// </summary>
+        public LevelDto PutAsset(String identifier, LevelDto dto)
+        {
+            return ExecuteCommand(() =>
+            {
+                return Channel.PutAsset(identifier, dto);
+            });
+        }
+
+        /// <summary>
+        /// Removes the asset with this identifier on the server and returns nothing.
+        /// </summary>
+        public void DeleteAsset(String identifier)
+        {
+            ExecuteCommand(() =>
+            {
+                Channel.DeleteAsset(identifier);
+            });
+        }
+        #endregion // IGameAssetServiceBase<LevelDto, LevelDtos> Implementation
+    } // LevelClient
+}

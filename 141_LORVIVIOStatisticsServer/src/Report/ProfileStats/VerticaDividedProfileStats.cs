@@ -1,0 +1,104 @@
+ using System;
+ using System.Collections.Generic;
+ using System.ComponentModel.Composition;
+ using LORVIVIO.Base.Logging;
+ using LORVIVIO.Statistics.Common.Config;
+ using LORVIVIO.Statistics.Common.Query;
+ using LORVIVIO.Statistics.Common.Report;
+ using LORVIVIO.Statistics.Common.Vertica.Dto.CommonParams;
+ using LORVIVIO.Statistics.Common.Vertica.Dto.ReportParams;
+ using LORVIVIO.Statistics.Common.Vertica.Report;
+ using LORVIVIO.Statistics.Client.Vertica.Client;
+ using LORVIVIO.Statistics.Common.Dto.GameAsset;
+ using LORVIVIO.Statistics.Common.Dto.ProfileStats;
+ using LORVIVIO.Statistics.Domain.Entities;
+ using LORVIVIO.Statistics.Domain.Entities.Profile;
+ using LORVIVIO.Statistics.Server.Repository;
+ using LORVIVIO.Statistics.Server.Repository.Filter;
+ using Nhc = NHibernate.Criterion;
+ using LORVIVIO.Model.Common.Extensions;
+ using NHibernate;
+ using Nh = NHibernate.Mapping;
+ using LORVIVIO.Statistics.Server.DataPipeline.Aggregation;
+
+ namespace LORVIVIO.Statistics.Server.Report.ProfileStats
+ {
+
+     /// <summary>
+     /// Exported through MEF as an IStatsReport and looked up by the name passed to the base
+     /// constructor.
+     /// </summary>
+     [Export(typeof(IStatsReport))]
+     internal class VerticaDividedProfileStats : VerticaProfileStatReportBase<List<ProfileStatDto>>
+     {
+         #region Constants
+
+         /// <summary>
+         /// The name of this report.
+         /// </summary>
+         private const String c_name = "VerticaDividedProfileStats";
+
+         #endregion // Constants
+
+         #region Properties
+
+         /// <summary>
+         /// The names of the stats we use as the numerators
+         /// of our division.
+         /// </summary>
+         [ReportParameter(Required = true)]
+         public List<String> NumeratorStatNames { get; set; }
+
+         /// <summary>
+         /// The names of the stats we use as the denominators
+         /// of our division.
+         /// </summary>
+         [ReportParameter(Required = true)]
+         public List<String> DenominatorStatNames { get; set; }
+
+         #endregion // Properties
+
+         #region Constructor(s)
+
+         /// <summary>
+         /// The name given here is the key callers use to request this report.
+         /// </summary>
+         public VerticaDividedProfileStats()
+             : base(c_name)
+         {
+         }
+
+         #endregion // Constructor(s)
+
+         #region StatsReportBase Implementation
+
+         /// <summary>
+         /// This is the same as the divided diff report but without a start date, so the query
+         /// covers whatever range the base parameters set.
+         /// </summary>
+         protected override List<ProfileStatDto> Generate(IRepositoryLocator locator, ILog log, IServer server)
+         {
+             // Build param list
+             DividedProfileStatParams parameters = new DividedProfileStatParams()
+             {
+                 NumeratorStatNames = GetDefaultStatValues(locator, NumeratorStatNames),
+                 DenominatorStatNames = GetDefaultStatValues(locator, DenominatorStatNames)
+             };
+
+             // Populate the base query object with base params.
+             SetDefaultParams(locator, parameters);
+
+             // Query Vertica
+             using (ReportClient client = new ReportClient(server.VerticaServer))
+             {
+                 // The report name and parameter type must agree with the Vertica-side report.
+                 object result = client.RunReport(ReportNames.DividedProfileStatReport, parameters);
+                 // The cast throws if the remote result is not a list of ProfileStatDto.
+                 return (List<ProfileStatDto>)result;
+             }
+         }
+
+         #endregion // StatsReportBase Implementation
+     }
+
+ } // LORVIVIO.Statistics.Server.Report.ProfileStats

@@ -1,0 +1,45 @@
+using System;
+using System.Linq;
+using System.ServiceModel;
+using System.ServiceModel.Description;
+using System.ServiceModel.Dispatcher;
+using System.ServiceModel.Web;
+using AutoMapper;
+using LORVIVIO.Model.Common;
+using LORVIVIO.Model.Statistics;
+using LORVIVIO.Statistics.Common.Dto;
+using LORVIVIO.Statistics.Common.Dto.GameAssets;
+using LORVIVIO.Statistics.Common.Config;
+using LORVIVIO.Statistics.Common.Enum;
+using LORVIVIO.Statistics.Common.ServiceContract;
+using LORVIVIO.Statistics.Domain;
+using LORVIVIO.Statistics.Domain.Entities.GameAssets;
+using LORVIVIO.Statistics.Domain.Entities.GameAssets.Vehicles;
+using LORVIVIO.Statistics.Domain.Entities.Maps;
+using LORVIVIO.Statistics.Domain.Entities.Weapons;
+using LORVIVIO.Statistics.Domain.Filters;
+using LORVIVIO.Statistics.Domain.Filters.Carousel.Stage1;
+using LORVIVIO.Statistics.Server.Execution;
+using LORVIVIO.Statistics.Server.Repository;
+using NHibernate.Criterion;
+using NHibernate.Linq;
+
+namespace LORVIVIO.Statistics.Server.Services
+{
+    /// <summary>
+    /// Single instance with concurrent calls, so everything here must stay stateless between
+    /// requests.
+    /// </summary>
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Multiple)]
+    public class VehicleService : GameAssetServiceBase<LORVIVIO.Statistics.Domain.Entities.GameAssets.Vehicle, VehicleDto, VehicleDtos>, IVehicleService, IGameAssetServiceBase<VehicleDto, VehicleDtos>
+    {
+        /// <summary>
+        /// All listing and lookup behaviour comes from the game-asset base, typed on the Vehicle
+        /// entity and its DTOs.
+        /// </summary>
+        public VehicleService(LORVIVIO.Statistics.Common.Config.IServer server)
+            : base(server)
+        {            
+        }
+    }
+}

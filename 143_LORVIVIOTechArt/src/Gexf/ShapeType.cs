@@ -1,0 +1,13 @@
+namespace LORVIVIO.TechArt.Gexf
+{
+    /// <summary>
+    /// Node shapes for graph output.
+    /// </summary>
+    public enum ShapeType
+    {
+        Disc,
+        Square,
+        Triangle,
+        Diamond
+    }
+}

@@ -1,0 +1,11 @@
+namespace LORVIVIO.TechArt.Data
+{
+    /// <summary>
+    /// Selects the storage format for a data file.
+    /// </summary>
+    public enum FileFormat
+    {
+        Metadata,
+        Binary
+    }
+}

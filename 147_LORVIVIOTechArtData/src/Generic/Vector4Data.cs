@@ -1,0 +1,275 @@
+using System;
+using System.Xml.Linq;
+using LORVIVIO.Math;
+using LORVIVIO.TechArt.Exceptions;
+using LORVIVIO.TechArt.Extensions;
+using LORVIVIO.TechArt.Interfaces;
+
+namespace LORVIVIO.TechArt.Data.Generic
+{
+    /// <summary>
+    /// Editable 4-component vector value. The setter checks the lock and raises a change event only
+    /// when the value really differs.
+    /// </summary>
+    public class Vector4Data :
+        Data,
+        IVector4Data
+    {
+        #region Fields
+        private static readonly DataControllerVector4 ValueController
+            = new DataControllerVector4();
+
+        private Vector4 _value;
+
+        #endregion // Fields
+        
+        #region Properties
+
+        public Vector4 Value
+        {
+            get { return _value; }
+            set
+            {
+                if (IsLocked)
+                    throw new ObjectLockedException();
+
+                // Equal values are ignored, so assigning the same vector raises no change event.
+                if (_value != value)
+                {
+                    _value = value;
+
+                    if (RaisingPropertyChangedEvent)
+                        RaisePropertyChanged(nameof(Value));
+                }
+            }
+        }
+
+        Vector4 IVector4Data.Value
+        {
+            get { return _value; }
+        }
+        
+        #endregion // Properties
+
+        #region Constructors
+
+        /// <summary>
+        /// Initialises a new instance of the <see cref="Vector4Data"/> class.
+        /// </summary>
+        public Vector4Data()
+        {
+            // Reset sets Value from the controller default.
+            Reset();
+        }
+
+        /// <summary>
+        /// Initialises a new instance of the <see cref="Vector4Data"/> class.
+        /// </summary>
+        public Vector4Data(Vector4Data other)
+            : this()
+        {
+            // This runs after this(), so the base is initialised before the copy overwrites it.
+            DeepCopyFromInternal(other);
+        }
+
+        #endregion // Constructors
+
+        #region FromFile (Static method for constructing this from a file)
+        /// <summary>
+        /// fileFormat is not read. The file is always parsed as XML.
+        /// </summary>
+        public static Vector4Data Create(String filePath, FileFormat fileFormat)
+        {
+            var controller = new DataControllerObject<Vector4Data, Vector4Data>();
+
+            XDocument document = XDocument.Load(filePath);
+            // The root name is copied into the type attribute before deserialising.
+            document.Root.SetAttributeValue("type", document.Root.Name);
+
+            return controller.MetaDeserialize(document.Root);
+        }
+        #endregion // FromFile (Static method for constructing this from a file)
+
+        #region Copy Methods
+        #region ShallowCopy
+
+        protected override void ShallowCopyFromInternal(DataObject other)
+        {
+            base.ShallowCopyFromInternal(other);
+            var c = other as Vector4Data;
+            if (c != null)
+            {
+                // Primitives and immutable objects are just referenced. Mutable objects are shallow cloned.
+                Value = c.Value;
+            }
+        }
+
+        public void ShallowCopyFrom(Vector4Data other)
+        {
+            ShallowCopyFromInternal(other);
+        }
+
+        protected override DataObject ShallowCopyInternal()
+        {
+            var c = new Vector4Data();
+            c.ShallowCopyFrom(this);
+            return c;
+        }
+        
+        public Vector4Data ShallowCopy()
+        {
+            return ShallowCopyInternal() as Vector4Data;
+        }
+        #endregion // ShallowCopy
+
+        #region DeepCopy
+
+        protected override void DeepCopyFromInternal(DataObject other)
+        {
+            base.DeepCopyFromInternal(other);
+            var c = other as Vector4Data;
+            if (c != null)
+            {
+                // The copy goes through the controller so it stays uniform with the other value
+                // types.
+                Value = ValueController.DeepCopy(c.Value);
+            }
+        }
+
+        public void DeepCopyFrom(Vector4Data other)
+        {
+            DeepCopyFromInternal(other);
+        }
+
+        protected override DataObject DeepCopyInternal()
+        {
+            var c = new Vector4Data();
+            c.DeepCopyFrom(this);
+            return c;
+        }
+
+        public Vector4Data DeepCopy()
+        {
+            return DeepCopyInternal() as Vector4Data;
+        }
+        #endregion // DeepCopy
+        #endregion // Copy Methods
+
+        #region Methods
+
+        #region Reset
+
+        public override void Reset()
+        {
+            base.Reset();
+            ValueReset();
+        }
+
+        public void ValueReset()
+        {
+            Value = ValueController.GetDefaultValue();
+        }
+
+        #endregion // Reset
+
+        #region InDefaultState
+
+        public override bool InDefaultState()
+        {
+            return base.InDefaultState()
+                && ValueInDefaultState();
+        }
+
+        public bool ValueInDefaultState()
+        {
+            return ValueController.InDefaultState(Value);
+        }
+        #endregion // InDefaultState
+
+        #region Serialization
+
+        public override void MetaDeserialize(XElement unparsed)
+        {
+            base.MetaDeserialize(unparsed);
+
+            var valueElement = unparsed.Element("Value");
+            // If the Value element is missing, the current vector is kept.
+            if (valueElement != null)
+                Value = ValueController.MetaDeserialize(valueElement);
+        }
+
+        public override XElement MetaSerialize(bool serializeDefaultValues = false, uint indentation = 0)
+        {
+            XElement element = base.MetaSerialize(serializeDefaultValues, indentation);
+
+            // The fixed name is what Create later reads back as the type.
+            element.Name = @"LORVIVIO__TechArt__Data__Generic__Vector4Data";
+            element.SetAttributeValue("type", @"LORVIVIO__TechArt__Data__Generic__Vector4Data");
+
+            // A default vector is omitted unless serializeDefaultValues is set.
+            if (!ValueInDefaultState() || serializeDefaultValues)
+            {
+                var valueElement = ValueController.MetaSerialize(Value, serializeDefaultValues, indentation + 1);
+                // The controller may return null, and then no Value element is written.
+                if (valueElement != null)
+                {
+                    valueElement.Name = @"Value";
+                    element.Add(valueElement);
+                }
+            }
+            return element;
+        }
+
+        #endregion // Serialization
+
+        #region Locking
+
+        public override void Lock()
+        {
+            base.Lock();
+            ValueController.Lock(Value);
+        }
+        #endregion // Locking
+
+        #region Converting to Read Only
+        protected override ReadOnlyDataObject ToReadOnlyInternal()
+        {
+            // Locks this instance rather than a copy.
+            return new ReadOnlyVector4Data(this);
+        }
+
+        public ReadOnlyVector4Data ToReadOnly()
+        {
+            return ToReadOnlyInternal() as ReadOnlyVector4Data;
+        }
+        #endregion
+
+        #region Hashing
+        public override void Hash(HashStream hashStream)
+        {
+            base.Hash(hashStream);
+            // The base is hashed first, then the vector, and this order determines the hash
+            // result.
+            ValueController.Hash(Value, hashStream);
+        }
+        #endregion
+
+        #region ToString
+        public override string ToString()
+        {
+            return Value.ToString();
+        }
+        #endregion // ToString
+        #endregion // Methods
+
+        #region Convenience Constructors
+        /// <summary>
+        /// Initialises a new instance of the <see cref="Vector4Data"/> class.
+        /// </summary>
+        public Vector4Data(float x, float y, float z, float w)
+        {
+            Value = new Vector4(x, y, z, w);
+        }
+        #endregion // Convenience Constructors
+    }
+} // LORVIVIO.TechArt.Data.Generic

@@ -1,0 +1,10 @@
+namespace LORVIVIO.TechArt.Data
+{
+    /// <summary>
+    /// Gives the byte size of a primitive value.
+    /// </summary>
+    internal interface IDataControllerPrimitive
+    {
+        byte GetPrimitiveByteSize();
+    }
+}

@@ -1,0 +1,23 @@
+using MongoDB.Driver;
+
+namespace LORVIVIO.TechArt.Interop.MongoDB.Utilities
+{
+    public static class ConnectionStringUtilities
+    {
+
+        /// <summary>
+        /// The server name may carry a port as "host:port". The credentials are escaped into the
+        /// URL by the builder.
+        /// </summary>
+        public static string CreateConnectionString(string serverName, string userName, string password)
+        {
+            MongoUrlBuilder str = new MongoUrlBuilder()
+            {
+                Username = userName,
+                Password = password,
+                Server = new MongoServerAddress(serverName)
+            };
+            return str.ToMongoUrl().ToString();
+        }
+    }
+}

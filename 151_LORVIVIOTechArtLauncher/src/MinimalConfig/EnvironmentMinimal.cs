@@ -1,0 +1,140 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using LORVIVIO.Base;
+using LORVIVIO.Configuration;
+
+namespace LORVIVIO.TechArt.Launcher.MinimalConfig
+{
+    /// <summary>
+    /// Environment actually backed by a config object.
+    /// </summary>
+    internal class EnvironmentMinimal : IEnvironment
+    {
+        #region Properties
+        /// <summary>
+        /// Access environment variables by name.
+        /// </summary>
+        public String this[String key]
+        {
+            get
+            {
+                // The key is lowercased; a missing key throws KeyNotFoundException.
+                return ( _variables.Peek()[key.ToLower()] );
+            }
+        }
+        #endregion // Properties
+
+        #region Control Methods
+        public EnvironmentMinimal()
+        {
+            // Runs before Import so the config object can Add into a ready mapping.
+            Reset();
+        }
+
+        public EnvironmentMinimal(ICanImportEnvironment configObject)
+            : this()
+        {
+            configObject.Import(this);
+        }
+        #endregion // Control Methods
+
+        #region IEnvironment Interface Methods
+        public void Add(String variable, String value)
+        {
+            Add(variable, value, EnvironmentBracketType.kBracketNone);
+        }
+
+        public void Add(String variable, String value, EnvironmentBracketType bracket)
+        {
+            if (String.IsNullOrEmpty(variable))
+                throw new ArgumentNullException("variable");
+
+            Dictionary<String, String> envVariables = _variables.Peek();
+
+            // Stored under the full "$(name)" marker so Subst can replace it literally; an
+            // existing entry is overwritten.
+            String name = String.Format("$({0})", variable);
+            if (envVariables.ContainsKey(name))
+            {
+                envVariables[name] = value;
+            }
+            else
+            {
+                envVariables.Add(name, value);
+            }
+        }
+
+        public void Clear()
+        {
+            _variables.Peek().Clear();
+        }
+
+        public IEnumerator<KeyValuePair<String, String>> GetEnumerator()
+        {
+            foreach (KeyValuePair<String, String> kvp in _variables.Peek())
+                yield return (kvp);
+        }
+
+        public String Lookup(String variable)
+        {
+            return (this[variable]);
+        }
+
+        public bool RequiresSubst(String value)
+        {
+            if (String.IsNullOrEmpty(value))
+                return (false);
+
+            return (value.Contains("$("));
+        }
+
+        public void Reset()
+        {
+            // Every member reads the top of this stack, so it must always hold one mapping or Peek
+            // throws.
+            _variables = new Stack<Dictionary<string, string>>();
+            _variables.Push(new Dictionary<String, String>());
+        }
+
+        public String Subst(String value)
+        {
+            if (String.IsNullOrEmpty(value))
+                return (String.Empty);
+
+            String result = value;
+            while (RequiresSubst(result))
+            {
+                String previous = result;
+                Dictionary<String, String> data = _variables.Peek();
+                // Values may themselves contain markers, so passes repeat until no "$(" remains or
+                // a pass changes nothing. With a = "$(b)\bin" and b = "C:", "$(a)" becomes
+                // "C:\bin" within two passes; unknown markers stay as they are.
+                foreach (KeyValuePair<String, String> kvp in data)
+                    result = result.Replace(kvp.Key, kvp.Value);
+
+                // No change?
+                if (result == previous)
+                    break;
+            }
+            return (result);
+        }
+        #endregion // IEnvironment Interface Methods
+
+        #region IEnumerable Interface Methods
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return (GetEnumerator());
+        }
+        #endregion // IEnumerable Interface Methods
+
+        #region Private Data
+        /// <summary>
+        /// Stack of variable mappings.
+        /// </summary>
+        private Stack<Dictionary<String, String>> _variables;
+        #endregion // Private Data
+    }
+
+} // LORVIVIO.TechArt.Launcher.MinimalConfig namespace
