@@ -2,7 +2,7 @@ using System;
 
 namespace LORVIVIO.Base.ConfigParser
 {
-    public class ConfigCoreView : IDisposable
+    public partial class ConfigCoreView : IDisposable
     {
         /// <summary>
         /// The settings level to retrieve.

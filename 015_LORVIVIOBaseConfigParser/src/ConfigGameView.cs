@@ -10,7 +10,7 @@ namespace LORVIVIO.Base.ConfigParser
     /// Owns one native game view; the native object is freed only when Dispose is called, because
     /// there is no finalizer.
     /// </summary>
-    public class ConfigGameView : IDisposable
+    public partial class ConfigGameView : IDisposable
     {
         public unsafe ConfigGameView()
         {
@@ -41,7 +41,7 @@ namespace LORVIVIO.Base.ConfigParser
 
             m_pView = pView;
             // Dereferences m_pView, so a failed allocation ends here with a null access.
-            m_Model = new ContentModel((configParser.ContentNodeTree*)m_pView->GetContentTree());
+            m_Model = new ContentModel((configParser.ContentModel*)m_pView->GetContentTree());
             m_CoreView = new ConfigCoreView((configParser.ConfigCoreView*)m_pView->GetCoreView());
         }
 

@@ -8,6 +8,13 @@ namespace LORVIVIO.Base.ConfigParser
 {
     public class ContentNodeMapRpf : ContentNodeRpf
     {
+        /// <summary>Wraps a native file node under the given parent and model.</summary>
+        public unsafe ContentNodeMapRpf(configParser.ContentNodeFile* pNode, ContentNode parent, ContentModel model)
+            : base(pNode, parent, model)
+        {
+            m_aChildren = CreateChildNodes();
+        }
+
         protected List<ContentNode> m_aChildren;
 
         #region Managed data management

@@ -114,6 +114,12 @@ namespace LORVIVIO.Base.ConfigParser
     /// </summary>
     public class ContentNodeTarget : ContentNodeFile
     {
+        /// <summary>Wraps a native file node under the given parent and model.</summary>
+        public unsafe ContentNodeTarget(configParser.ContentNodeFile* pNode, ContentNode parent, ContentModel model)
+            : base(pNode, parent, model)
+        {
+        }
+
         /// <summary>
         /// Adds no state of its own, so disposal only forwards to ContentNodeFile.
         /// </summary>
@@ -146,6 +152,12 @@ namespace LORVIVIO.Base.ConfigParser
     /// 
     public class ContentNodeRpf : ContentNodeTarget
     {
+        /// <summary>Wraps a native file node under the given parent and model.</summary>
+        public unsafe ContentNodeRpf(configParser.ContentNodeFile* pNode, ContentNode parent, ContentModel model)
+            : base(pNode, parent, model)
+        {
+        }
+
         /// <summary>
         /// Distinct type only so callers can tell archive nodes apart; disposal just forwards.
         /// </summary>
@@ -178,6 +190,12 @@ namespace LORVIVIO.Base.ConfigParser
     /// 
     public class ContentNodeZip : ContentNodeTarget
     {
+        /// <summary>Wraps a native file node under the given parent and model.</summary>
+        public unsafe ContentNodeZip(configParser.ContentNodeFile* pNode, ContentNode parent, ContentModel model)
+            : base(pNode, parent, model)
+        {
+        }
+
         /// <summary>
         /// Distinct type only so callers can tell zip nodes apart; disposal just forwards.
         /// </summary>
@@ -305,6 +323,14 @@ namespace LORVIVIO.Base.ConfigParser
         {
         }
         #endregion // Constructor
+
+        /// <summary>
+        /// Return the native map node pointer.
+        /// </summary>
+        protected unsafe configParser.ContentNodeMap* CastPtr()
+        {
+            return ((configParser.ContentNodeMap*)m_pNode);
+        }
 
         [HandleProcessCorruptedStateExceptions]
         protected override void Dispose(bool disposing)
@@ -523,6 +549,13 @@ namespace LORVIVIO.Base.ConfigParser
     /// </summary>
     public class ContentNodeMapZip : ContentNodeZip
     {
+        /// <summary>Wraps a native file node under the given parent and model.</summary>
+        public unsafe ContentNodeMapZip(configParser.ContentNodeFile* pNode, ContentNode parent, ContentModel model)
+            : base(pNode, parent, model)
+        {
+            m_aChildren = CreateChildNodes();
+        }
+
         [HandleProcessCorruptedStateExceptions]
         protected override void Dispose(bool disposing)
         {
@@ -572,6 +605,13 @@ namespace LORVIVIO.Base.ConfigParser
     /// </summary>
     public class ContentNodeMapProcessedZip : ContentNodeZip
     {
+        /// <summary>Wraps a native file node under the given parent and model.</summary>
+        public unsafe ContentNodeMapProcessedZip(configParser.ContentNodeFile* pNode, ContentNode parent, ContentModel model)
+            : base(pNode, parent, model)
+        {
+            m_aChildren = CreateChildNodes();
+        }
+
         [HandleProcessCorruptedStateExceptions]
         protected override void Dispose(bool disposing)
         {
@@ -621,6 +661,12 @@ namespace LORVIVIO.Base.ConfigParser
     /// </summary>
     public class ContentNodeMapCombineZip : ContentNodeZip
     {
+        /// <summary>Wraps a native file node under the given parent and model.</summary>
+        public unsafe ContentNodeMapCombineZip(configParser.ContentNodeFile* pNode, ContentNode parent, ContentModel model)
+            : base(pNode, parent, model)
+        {
+        }
+
         [HandleProcessCorruptedStateExceptions]
         protected override void Dispose(bool disposing)
         {
@@ -650,6 +696,12 @@ namespace LORVIVIO.Base.ConfigParser
     /// 
     public class ContentNodeVehiclesRpf : ContentNodeRpf
     {
+        /// <summary>Wraps a native file node under the given parent and model.</summary>
+        public unsafe ContentNodeVehiclesRpf(configParser.ContentNodeFile* pNode, ContentNode parent, ContentModel model)
+            : base(pNode, parent, model)
+        {
+        }
+
         [HandleProcessCorruptedStateExceptions]
         protected override void Dispose(bool disposing)
         {
@@ -679,6 +731,12 @@ namespace LORVIVIO.Base.ConfigParser
     /// 
     public class ContentNodeVehiclesZip : ContentNodeZip
     {
+        /// <summary>Wraps a native file node under the given parent and model.</summary>
+        public unsafe ContentNodeVehiclesZip(configParser.ContentNodeFile* pNode, ContentNode parent, ContentModel model)
+            : base(pNode, parent, model)
+        {
+        }
+
         [HandleProcessCorruptedStateExceptions]
         protected override void Dispose(bool disposing)
         {

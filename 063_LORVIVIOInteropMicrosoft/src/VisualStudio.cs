@@ -4,7 +4,7 @@ using System.Runtime.Serialization;
 
 namespace LORVIVIO.Interop.Microsoft
 {
-    public static class VisualStudio
+    public static class VisualStudioInstallation
     {
         /// <summary>
         /// Returns true if any known release other than Unknown has its key under LocalMachine.
@@ -19,7 +19,7 @@ namespace LORVIVIO.Interop.Microsoft
                 // Unknown has no key and would hit the default case and throw.
                 if (VisualStudioVersion.Unknown == version)
                     continue;
-                installed |= VisualStudio.IsVersionInstalled(version);
+                installed |= VisualStudioInstallation.IsVersionInstalled(version);
             }
             return (installed);
         }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using P4API;
-using LORVIVIO.Base.Configuration;
 using LORVIVIO.Base.Extensions;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Base.Logging.Universal;
@@ -35,7 +34,7 @@ namespace LORVIVIO.SourceControl.Perforce.Extensions
             ICollection<P4RecordSet> listOfMergeableChanges = new List<P4RecordSet>();
             // Each 'changes' call gets at most chunkSize paths; seven paths with chunkSize 3 give
             // three calls of 3, 3 and 1 paths.
-            IEnumerable<IEnumerable<string>> chunkedChangelistQuery = paths.Chunk(chunkSize);
+            IEnumerable<IEnumerable<string>> chunkedChangelistQuery = paths.ToArray().AsChunks(chunkSize);
             foreach (IEnumerable<string> chunk in chunkedChangelistQuery)
             {
                 P4RecordSet chunkRecordSet = p4.Run("changes", chunk.ToArray());

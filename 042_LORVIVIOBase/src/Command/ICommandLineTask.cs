@@ -37,6 +37,14 @@ namespace LORVIVIO.Base.Command
             set;
         }
 
+        /// <summary>
+        /// Tasks that must run before this one.
+        /// </summary>
+        System.Collections.Generic.ICollection<ICommandLineTask> Dependencies
+        {
+            get;
+        }
+
         #endregion
     } // ICommandLineTask
 } // LORVIVIO.Base.Command

@@ -257,7 +257,7 @@ namespace LORVIVIO.Base.Extensions
         {
             bitArray.SetAll(false);
             // The copy stops at the shorter length, and bits beyond it stay cleared.
-            int min = Math.Min(bitArray.Length, otherBitArray.Length);
+            int min = System.Math.Min(bitArray.Length, otherBitArray.Length);
             for (int i = 0; i < min; i++)
             {
                 bitArray[i] = otherBitArray[i];

@@ -4,7 +4,7 @@ using System.Linq;
 
 namespace LORVIVIO.Base.Extensions
 {
-    public static class DictionaryExtensions
+    public static partial class DictionaryExtensions
     {
         #region Public Functions
         /// <summary>

@@ -5,7 +5,7 @@ namespace LORVIVIO.Base.Extensions
     /// <summary>
     /// System.Collections.Generic.IDictionary extension methods.
     /// </summary>
-    public static class DictionaryExtensions
+    public static partial class DictionaryExtensions
     {
         #region Extensions
 

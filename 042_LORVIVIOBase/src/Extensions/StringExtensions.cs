@@ -13,6 +13,76 @@ namespace LORVIVIO.Base.Extensions
         #region Extensions
 
         /// <summary>
+        /// Whether the string holds value, compared as the comparison type says.
+        /// </summary>
+        public static bool Contains(this String str, String value, StringComparison comparisonType)
+        {
+            return str.IndexOf(value, comparisonType) >= 0;
+        }
+
+        /// <summary>
+        /// Replaces every occurrence of oldValue, found as the comparison type says, with newValue.
+        /// </summary>
+        public static String Replace(this String str, String oldValue, String newValue, StringComparison comparisonType)
+        {
+            if (String.IsNullOrEmpty(oldValue))
+                throw new ArgumentException("The string to replace is empty.", "oldValue");
+
+            StringBuilder result = new StringBuilder();
+            int start = 0;
+            int index;
+            while ((index = str.IndexOf(oldValue, start, comparisonType)) >= 0)
+            {
+                result.Append(str, start, index - start).Append(newValue);
+                start = index + oldValue.Length;
+            }
+            return result.Append(str, start, str.Length - start).ToString();
+        }
+
+        /// <summary>
+        /// String.Format with the invariant culture.
+        /// </summary>
+        public static String FormatInvariant(this String format, params object[] args)
+        {
+            return String.Format(System.Globalization.CultureInfo.InvariantCulture, format, args);
+        }
+
+        /// <summary>
+        /// String.Format with the current culture.
+        /// </summary>
+        public static String FormatCurrent(this String format, params object[] args)
+        {
+            return String.Format(System.Globalization.CultureInfo.CurrentCulture, format, args);
+        }
+
+        /// <summary>
+        /// Splits at the separator, trimming each part; a null string gives no parts.
+        /// </summary>
+        /// <param name="removeEmptyEntries">True to drop parts that are empty after trimming.</param>
+        public static String[] SafeSplit(this String str, char separator, bool removeEmptyEntries)
+        {
+            if (str == null)
+                return new String[0];
+
+            var parts = str.Split(separator).Select(part => part.Trim());
+            if (removeEmptyEntries)
+                parts = parts.Where(part => part.Length > 0);
+            return parts.ToArray();
+        }
+
+        /// <summary>
+        /// Whether the string holds value at the index (ordinal comparison); false when value runs
+        /// past the end of the string.
+        /// </summary>
+        public static bool StartsWithAtIndex(this String str, String value, int index)
+        {
+            if (index < 0 || index + value.Length > str.Length)
+                return false;
+
+            return String.CompareOrdinal(str, index, value, 0, value.Length) == 0;
+        }
+
+        /// <summary>
         /// Count the number of occurences of the probe character within the string.
         /// </summary>
         /// <param name="str"></param>

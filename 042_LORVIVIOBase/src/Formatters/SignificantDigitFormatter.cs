@@ -74,12 +74,12 @@ namespace LORVIVIO.Base.Formatters
                 // When the integer part already has at least as many characters as requested
                 // digits, only the fraction is dropped: 1234.56 with S2 gives "1235", not "1200".
                 // A leading minus sign counts as one of those characters.
-                return Math.Round(number, 0).ToString(NumberFormatInfo.CurrentInfo);
+                return System.Math.Round(number, 0).ToString(NumberFormatInfo.CurrentInfo);
             }
             
             // We can round the number appropriately for the position and return it
             int positionOfDecimal = significantDigits - numbersDueToPosition[0].Length;
-            return Math.Round(number, positionOfDecimal).ToString(NumberFormatInfo.CurrentInfo);
+            return System.Math.Round(number, positionOfDecimal).ToString(NumberFormatInfo.CurrentInfo);
         }
 
         /// <summary>

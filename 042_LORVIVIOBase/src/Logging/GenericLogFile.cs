@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using LORVIVIO.Base.Logging.Model;
 
 namespace LORVIVIO.Base.Logging
 {
@@ -329,6 +330,34 @@ namespace LORVIVIO.Base.Logging
 			}
         }
         #endregion Logging Methods
+
+        #region ILogTarget
+        /// <summary>
+        /// Level override used by the logs this target is attached to.
+        /// </summary>
+        public LogLevel? LogLevelOverride { get; set; }
+
+        /// <summary>
+        /// Not used by this target.
+        /// </summary>
+        public bool ShowContext { get; set; }
+
+        /// <summary>
+        /// Hands messages from a log to the handler of their level.
+        /// </summary>
+        public void ProcessMessages(params LogMessage[] messages)
+        {
+            LogTargetRouting.Route(this, messages, LogMessage, LogError, LogWarning, LogDebug);
+        }
+
+        /// <summary>
+        /// Closes the file.
+        /// </summary>
+        public void Shutdown()
+        {
+            this.Close();
+        }
+        #endregion // ILogTarget
 
         private delegate void LogText(object sender, LogMessageEventArgs e);
     }

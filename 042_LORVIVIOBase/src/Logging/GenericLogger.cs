@@ -11,7 +11,7 @@ namespace LORVIVIO.Base.Logging
     /// Unlike the static Log class this is an instantiable object.
     /// </remarks>
     /// <seealso cref="ILog"/>
-    public class GenericLogger : ILog
+    public class GenericLogger : Log
     {
         #region Events
         public event EventHandler<LogMessageEventArgs> LogMessage;

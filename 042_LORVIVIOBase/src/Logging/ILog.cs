@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Runtime.CompilerServices;
+using LORVIVIO.Base.Logging.Model;
 
 namespace LORVIVIO.Base.Logging
 {
@@ -85,6 +87,31 @@ namespace LORVIVIO.Base.Logging
         void Profile(String message, params object[] args );
         void ProfileCtx(String Context, String message, params object[] args );
         void ProfileEnd( );
+
+        /// <summary>
+        /// Profile Begin End API: a profile started with an id is ended by ProfileEnd with the
+        /// same id.
+        /// </summary>
+        void ProfileWithIdCtx(String context, Guid profileId, String message, params object[] args);
+        void ProfileEnd(Guid profileId);
+
+        /// <summary>
+        /// Logs the message a <see cref="LoggableMessageCode"/> defines, at its level.
+        /// </summary>
+        void MessageCode(LoggableMessageCode code, params object[] args);
+        void MessageCodeCtx(String context, LoggableMessageCode code, params object[] args);
+        void MessageCodeCtx(String context, LoggableMessageCode code, Exception ex, params object[] args);
+
+        /// <summary>
+        /// Logs a debug message marked with the calling member and source position.
+        /// </summary>
+        void Trace(String message, [CallerMemberName] String memberName = "", [CallerFilePath] String sourceFilePath = "", [CallerLineNumber] Int32 sourceLineNumber = -1);
+        void TraceCtx(String context, String message, [CallerMemberName] String memberName = "", [CallerFilePath] String sourceFilePath = "", [CallerLineNumber] Int32 sourceLineNumber = -1);
+
+        /// <summary>
+        /// Passes already stored messages on to the targets, keeping their timestamps.
+        /// </summary>
+        void MergeMessages(IEnumerable<LogMessage> messages);
         #endregion // Message Handling
 
         #region Target Management

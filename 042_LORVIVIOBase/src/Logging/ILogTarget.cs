@@ -1,3 +1,5 @@
+using LORVIVIO.Base.Logging.Model;
+
 namespace LORVIVIO.Base.Logging
 {
     public interface ILogTarget
@@ -12,7 +14,7 @@ namespace LORVIVIO.Base.Logging
         bool ShowContext { get; set; }
 
         void Flush();
-        void ProcessMessage(LogMessageEventArgs args);        
+        void ProcessMessages(params LogMessage[] messages);        
 
         void Shutdown();
 

@@ -185,7 +185,7 @@ namespace LORVIVIO.Base.Logging
             // This right-aligns labels of up to five characters. With a padding of 6, "info" gives
             // " [" and "error" gives "[". Longer labels such as "tool exception" clamp to 0 and
             // get no padding.
-            String leftPadding = "[".PadLeft(Math.Max(this._maxPadding - prefix.Length, 0));
+            String leftPadding = "[".PadLeft(System.Math.Max(this._maxPadding - prefix.Length, 0));
 
             writer.Write(leftPadding);
             // ForegroundColor changes the console itself, not the writer, so it is only set while

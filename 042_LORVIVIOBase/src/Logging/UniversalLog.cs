@@ -1,4 +1,3 @@
-using LORVIVIO.Base.Configuration;
 using LORVIVIO.Base.Logging.Universal;
 
 namespace LORVIVIO.Base.Logging

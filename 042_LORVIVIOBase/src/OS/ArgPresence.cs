@@ -10,6 +10,16 @@ namespace LORVIVIO.Base.OS
         /// </summary>
         Optional,
         Mandatory,
+
+        /// <summary>
+        /// The option is still accepted; GetoptsValidator logs a warning when it is given.
+        /// </summary>
+        DeprecatedWarning,
+
+        /// <summary>
+        /// The option is no longer accepted; GetoptsValidator logs an error and fails when it is given.
+        /// </summary>
+        DeprecatedError,
     }
 
 } // LORVIVIO.Base.OS namespace

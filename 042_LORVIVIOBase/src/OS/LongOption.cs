@@ -16,7 +16,17 @@ namespace LORVIVIO.Base.OS
         {
             None = 0,
             Optional = 1,
-            Required = 2
+            Required = 2,
+
+            /// <summary>
+            /// Same as None (the getopt name).
+            /// </summary>
+            NoArgument = None,
+
+            /// <summary>
+            /// Same as Optional (the getopt name).
+            /// </summary>
+            OptionalArgument = Optional
         };
         #endregion
 

@@ -4,7 +4,6 @@ using System.Configuration;
 using System.Diagnostics;
 using System.Linq;
 using System.Runtime.Serialization;
-using System.Windows.Forms;
 using System.Reflection;
 using System.IO;
 using LORVIVIO.Base.Logging;

@@ -111,6 +111,10 @@ namespace LORVIVIO.Base.Text
                             charNumber += IdentifierMultilineCommentEnd.Length;
                             continue;
                         }
+
+                        // Everything else inside a block comment is skipped.
+                        charNumber++;
+                        continue;
                     }
                     else if(line.StartsWithAtIndex(IdentifierMultilineCommentStart, charNumber))
                     {
@@ -119,8 +123,7 @@ namespace LORVIVIO.Base.Text
                         continue;
                     }
 
-                    // Checked even inside a block comment, so "//" there drops the rest of that
-                    // line.
+                    // Outside block comments, "//" drops the rest of the line.
                     if(line.StartsWithAtIndex(IdentifierCommentStart, charNumber))
                     {
                         // skip the rest of the line
@@ -192,7 +195,7 @@ namespace LORVIVIO.Base.Text
         {
             // The escape skip can leave charNumber past the line length; clamping it keeps
             // Substring in range.
-            endColumn = Math.Min(endColumn, line.Length);
+            endColumn = System.Math.Min(endColumn, line.Length);
             int wordLen = endColumn - startColumn;
 
             string word = line.Substring(startColumn, wordLen).ToUpper();

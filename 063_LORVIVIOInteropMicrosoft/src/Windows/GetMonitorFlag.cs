@@ -7,6 +7,7 @@ namespace LORVIVIO.Interop.Microsoft.Windows
     public enum GetMonitorFlag : uint
     {
         DEFAULTTONULL = 0,
+        None = DEFAULTTONULL,
         DEFAULTTOPRIMARY = 1,
         DEFAULTTONEAREST = 2
     }

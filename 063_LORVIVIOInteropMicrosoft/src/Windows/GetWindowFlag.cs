@@ -11,6 +11,8 @@ namespace LORVIVIO.Interop.Microsoft.Windows
         HWNDLAST = 1,
         HWNDNEXT = 2,
         HWNDPREV = 3,
-        OWNER = 4
+        OWNER = 4,
+        GW_HWNDPREV = HWNDPREV,
+        GW_OWNER = OWNER
     }
 }

@@ -5,7 +5,7 @@ namespace LORVIVIO.Platform.Attributes
 {
     public class RagebuilderTextureTemplateAttribute : Attribute
     {
-        public RagebuilderTextureTemplateAttribute(String extension, TextureTemplateModifiers modifiers)
+        public RagebuilderTextureTemplateAttribute(String extension, TextureTemplateModifiers modifiers = TextureTemplateModifiers.None)
         {
             TextureTemplateExtension = extension;
             TextureTemplateModifiers = modifiers;

@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using LORVIVIO.Base.Logging.Model;
 
 namespace LORVIVIO.Base.Logging.EventLog
 {
@@ -154,6 +155,41 @@ namespace LORVIVIO.Base.Logging.EventLog
         {
         }
         #endregion // Logging Methods
+
+        #region ILogTarget
+        /// <summary>
+        /// Level override used by the logs this target is attached to.
+        /// </summary>
+        public LogLevel? LogLevelOverride { get; set; }
+
+        /// <summary>
+        /// Not used by this target.
+        /// </summary>
+        public bool ShowContext { get; set; }
+
+        /// <summary>
+        /// Hands messages from a log to the handler of their level.
+        /// </summary>
+        public void ProcessMessages(params LogMessage[] messages)
+        {
+            LogTargetRouting.Route(this, messages, LogMessage, LogError, LogWarning, LogDebug);
+        }
+
+        /// <summary>
+        /// Entries are written at once, so there is nothing to flush.
+        /// </summary>
+        public void Flush()
+        {
+        }
+
+        /// <summary>
+        /// Releases the event log.
+        /// </summary>
+        public void Shutdown()
+        {
+            m_EventLog.Dispose();
+        }
+        #endregion // ILogTarget
 
     }
 }

@@ -9,9 +9,10 @@ using LORVIVIO.Base.Extensions;
 namespace LORVIVIO.Base.Logging.Model
 {
     /// <summary>
-    /// Simple log file that can be loaded and saved.
+    /// Simple log file that can be loaded and saved; the Xml, Text and Zip formats read into
+    /// classes derived from it.
     /// </summary>
-    public sealed class LogFile
+    public class LogFile
     {
         /// <summary>
         /// Context name used for messages without a system context.
@@ -33,12 +34,12 @@ namespace LORVIVIO.Base.Logging.Model
         /// <summary>
         /// Log file machine name.
         /// </summary>
-        private readonly String _machineName;
+        private String _machineName;
 
         /// <summary>
         /// Log file username.
         /// </summary>
-        private readonly String _userName;
+        private String _userName;
 
         /// <summary>
         /// List of log file messages.
@@ -135,6 +136,10 @@ namespace LORVIVIO.Base.Logging.Model
             {
                 return (_machineName);
             }
+            protected set
+            {
+                _machineName = value;
+            }
         }
 
         /// <summary>
@@ -156,6 +161,10 @@ namespace LORVIVIO.Base.Logging.Model
             get
             {
                 return (_userName);
+            }
+            protected set
+            {
+                _userName = value;
             }
         }
         #endregion // Properties
@@ -245,6 +254,13 @@ namespace LORVIVIO.Base.Logging.Model
         /// <returns>Log file.</returns>
         public static LogFile Load(String filepath, LogFileLoadOptions loadOptions)
         {
+            // Without a format the file is read by its extension.
+            if (!loadOptions.Format.HasValue)
+            {
+                loadOptions = loadOptions.DeepClone();
+                loadOptions.Format = LogFileExtensions.GetFileFormatForExtension(filepath);
+            }
+
             // The stream is disposed after loading. This is safe because loading reads every
             // message eagerly in the constructor.
             using (FileStream fs = File.OpenRead(filepath))
@@ -272,7 +288,16 @@ namespace LORVIVIO.Base.Logging.Model
         /// <returns>Log file.</returns>
         public static LogFile Load(Stream stream, LogFileLoadOptions loadOptions)
         {
-            return (new LogFile(stream, loadOptions));
+            // Without a format the stream is read as XML.
+            switch (loadOptions.Format ?? LogFileFormat.Xml)
+            {
+                case LogFileFormat.Text:
+                    return (new TextLogFile(stream, loadOptions));
+                case LogFileFormat.Zip:
+                    return (new ZipLogFile(stream, loadOptions));
+                default:
+                    return (new XmlLogFile(stream, loadOptions));
+            }
         }
         #endregion // Static Member Functions
 
@@ -356,6 +381,43 @@ namespace LORVIVIO.Base.Logging.Model
 
                 logFileWriter.WriteEndElement();
                 logFileWriter.WriteEndDocument();
+            }
+        }
+
+        /// <summary>
+        ///     Save log file to a stream in the given format.
+        /// </summary>
+        /// <param name="stream">Stream to save to.</param>
+        /// <param name="format">File format.</param>
+        public void Save(Stream stream, LogFileFormat format)
+        {
+            this.Save(stream, format, new LogFileSaveOptions());
+        }
+
+        /// <summary>
+        ///     Save log file to a stream in the given format; the stream is left open.
+        /// </summary>
+        /// <param name="stream">Stream to save to.</param>
+        /// <param name="format">File format.</param>
+        /// <param name="saveOptions">Save options; no level restriction saves every level.</param>
+        public void Save(Stream stream, LogFileFormat format, LogFileSaveOptions saveOptions)
+        {
+            LogFileSaveOptions options = new LogFileSaveOptions();
+            options.RestrictToLevels = saveOptions.RestrictToLevels ?? (LogLevel[])Enum.GetValues(typeof(LogLevel));
+            switch (format)
+            {
+                case LogFileFormat.Text:
+                    using (TextLogFileWriter writer = new TextLogFileWriter(stream))
+                        writer.Write(this, options);
+                    break;
+                case LogFileFormat.Zip:
+                    using (ZipLogFileWriter writer = new ZipLogFileWriter(stream, true))
+                        writer.Write(this, options);
+                    break;
+                default:
+                    using (XmlLogFileWriter writer = new XmlLogFileWriter(stream))
+                        writer.Write(this, options);
+                    break;
             }
         }
         #endregion // Public Functions

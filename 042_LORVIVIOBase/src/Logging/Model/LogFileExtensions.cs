@@ -42,7 +42,7 @@ namespace LORVIVIO.Base.Logging.Model
         /// <summary>
         /// Maps a format to its extension; any other format value throws.
         /// </summary>
-        public static String GetExtensionForFileFormat(LogFileFormat format)
+        public static String GetExtensionForFileFormat(this LogFileFormat format)
         {
             switch (format)
             {

@@ -30,9 +30,32 @@ namespace LORVIVIO.Base.Logging.Model
             get { return _restrictToLevels; }
             set { _restrictToLevels = value; }
         }
+
+        /// <summary>
+        /// Format to read; null reads a file by its extension and a stream as XML.
+        /// </summary>
+        public LogFileFormat? Format
+        {
+            get { return _format; }
+            set { _format = value; }
+        }
         #endregion // Properties
 
+        #region Methods
+        /// <summary>
+        /// Copy of these options, with its own level list.
+        /// </summary>
+        public LogFileLoadOptions DeepClone()
+        {
+            LogFileLoadOptions clone = (LogFileLoadOptions)this.MemberwiseClone();
+            if (_restrictToLevels != null)
+                clone._restrictToLevels = (LogLevel[])_restrictToLevels.Clone();
+            return clone;
+        }
+        #endregion // Methods
+
         #region Member Data
+        private LogFileFormat? _format;
         private LogLevel[] _restrictToLevels;
         /// <summary>
         /// Defaults to UInt32.MaxValue, which in practice means no limit.

@@ -4,7 +4,6 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml;
-using LORVIVIO.Base.Diagnostics;
 
 namespace LORVIVIO.Base.Logging.Model
 {

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.IO.Compression;
-using LORVIVIO.Base.Diagnostics;
 
 namespace LORVIVIO.Base.Logging.Model
 {

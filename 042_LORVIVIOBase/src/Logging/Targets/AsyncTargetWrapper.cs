@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Threading.Tasks;
+using LORVIVIO.Base.Logging.Model;
 
 namespace LORVIVIO.Base.Logging.Targets
 {
@@ -73,7 +74,7 @@ namespace LORVIVIO.Base.Logging.Targets
             // called and the queue has been drained.
             foreach (LogMessageEventArgs eventArgs in this._messageQueue.GetConsumingEnumerable())
             {
-                this._wrappedTarget.ProcessMessage(eventArgs);
+                this._wrappedTarget.ProcessMessages(new LogMessage(eventArgs, null));
             }
         }
 

@@ -184,8 +184,7 @@ namespace LORVIVIO.Base.Logging.Targets
             // start a new flush.
             this._flushTimer.Elapsed -= OnFlushTimerElapsed;
 
-            // Messages still in the buffer are not flushed here before the wrapped target shuts
-            // down.
+            // The base shutdown flushes the buffer before the wrapped target shuts down.
             base.Shutdown();
 
             this._flushTimer.Dispose();

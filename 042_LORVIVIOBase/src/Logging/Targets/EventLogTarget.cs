@@ -14,7 +14,7 @@ namespace LORVIVIO.Base.Logging.Targets
         /// <summary>
         /// Writes messages to the Windows operating system event log.
         /// </summary>
-        private EventLog _eventLog;
+        private System.Diagnostics.EventLog _eventLog;
         #endregion
 
         #region Constructor
@@ -37,7 +37,7 @@ namespace LORVIVIO.Base.Logging.Targets
         /// logging context.
         /// </param>
         public EventLogTarget(
-            EventLog eventLog, bool enabled, bool outputTimestamps, bool outputContext)
+            System.Diagnostics.EventLog eventLog, bool enabled, bool outputTimestamps, bool outputContext)
             : base(enabled, outputTimestamps, outputContext)
         {
             // The EventLog is stored without a null check and never disposed here; the caller owns

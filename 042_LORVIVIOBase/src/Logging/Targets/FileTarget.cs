@@ -199,13 +199,13 @@ namespace LORVIVIO.Base.Logging.Targets
                 // needs administrative rights, and the SecurityException that follows without them
                 // is swallowed below.
                 String sourceName = AppDomain.CurrentDomain.FriendlyName;
-                if (!EventLog.SourceExists(sourceName))
+                if (!System.Diagnostics.EventLog.SourceExists(sourceName))
                 {
-                    EventLog.CreateEventSource(sourceName, "Application");
+                    System.Diagnostics.EventLog.CreateEventSource(sourceName, "Application");
                 }
 
                 String fullMessage = String.Format("{0}\n\n{1}", message, e);
-                EventLog.WriteEntry(sourceName, fullMessage, EventLogEntryType.Warning);
+                System.Diagnostics.EventLog.WriteEntry(sourceName, fullMessage, EventLogEntryType.Warning);
             }
             catch (SecurityException)
             {

@@ -3,6 +3,8 @@ using LORVIVIO.Base.Logging.Model;
 
 namespace LORVIVIO.Base.Logging.Targets
 {
+    using LogFile = LORVIVIO.Base.Logging.Model.LogFile;
+
     /// <summary>
     /// In-memory log target, useful for when a viewer needs to be used.
     /// </summary>

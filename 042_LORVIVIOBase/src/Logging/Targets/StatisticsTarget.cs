@@ -38,8 +38,8 @@ namespace LORVIVIO.Base.Logging.Targets
             {
                 // Each count is read separately, so this is a snapshot that may mix values from
                 // before and after a concurrent update.
-                return this._messageCounts[(Int32)LogLevel.Exception] +
-                    this._messageCounts[(Int32)LogLevel.Fatal] +
+                return this._messageCounts[(Int32)LogLevel.ToolException] +
+                    this._messageCounts[(Int32)LogLevel.ToolError] +
                     this._messageCounts[(Int32)LogLevel.Error] > 0;
             }
         }
@@ -49,7 +49,7 @@ namespace LORVIVIO.Base.Logging.Targets
         /// </summary>
         public Boolean HasWarnings
         {
-            get { return this._messageCounts[(Int32)LogLevel.Warn] > 0; }
+            get { return this._messageCounts[(Int32)LogLevel.Warning] > 0; }
         }
 
         /// <summary>

@@ -5,6 +5,8 @@ using LORVIVIO.Base.Logging.Model;
 
 namespace LORVIVIO.Base.Logging.Targets
 {
+    using LogFile = LORVIVIO.Base.Logging.Model.LogFile;
+
     /// <summary>
     /// Keeps the whole log as one XML document, rewriting it each batch; archives once it passes 2
     /// MB by default.

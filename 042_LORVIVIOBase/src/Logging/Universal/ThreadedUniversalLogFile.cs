@@ -6,7 +6,6 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
-using LORVIVIO.Base.Configuration;
 using LORVIVIO.Base.Extensions;
 
 namespace LORVIVIO.Base.Logging.Universal
@@ -17,7 +16,7 @@ namespace LORVIVIO.Base.Logging.Universal
     /// </summary>
     public sealed class ThreadedUniversalLogFile :
         ThreadedLogTargetBase,
-        IUniversalLogTarget
+        IUniversalLogFile
     {
         #region Constants
         /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using SC = System.Collections.Generic;
-using System.Windows.Forms;
 
 namespace LORVIVIO.Base.Logging.Universal
 {

@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.Collections.Generic;
 using SC = System.Collections.Generic;
 using System.Data;	// for new style collection of log messages.
+using LORVIVIO.Base.Logging.Model;
 
 namespace LORVIVIO.Base.Logging.Universal
 {
@@ -232,5 +233,39 @@ namespace LORVIVIO.Base.Logging.Universal
             // string with no date, so rows from different days cannot be told apart.
             Data.Rows.Add(new object[] { CurrentContext, elemName, DateTime.Now.ToLongTimeString(), e.Message, e.Context });
         }
+
+        #region ILogTarget
+        /// <summary>
+        /// Level override used by the logs this target is attached to.
+        /// </summary>
+        public LogLevel? LogLevelOverride { get; set; }
+
+        /// <summary>
+        /// Not used by this target.
+        /// </summary>
+        public bool ShowContext { get; set; }
+
+        /// <summary>
+        /// Hands messages from a log to the handler of their level.
+        /// </summary>
+        public void ProcessMessages(params LogMessage[] messages)
+        {
+            LogTargetRouting.Route(this, messages, LogMessage, LogError, LogWarning, LogDebug);
+        }
+
+        /// <summary>
+        /// Rows are added at once, so there is nothing to flush.
+        /// </summary>
+        public void Flush()
+        {
+        }
+
+        /// <summary>
+        /// The table stays readable after shutdown.
+        /// </summary>
+        public void Shutdown()
+        {
+        }
+        #endregion // ILogTarget
     }
 }

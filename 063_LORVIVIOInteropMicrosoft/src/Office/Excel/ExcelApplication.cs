@@ -14,6 +14,11 @@ namespace LORVIVIO.Interop.Microsoft.Office.Excel
     public class ExcelApplication
     {
         /// <summary>
+        /// The ProgId Excel registers its application object under.
+        /// </summary>
+        private const String PROG_ID = "Excel.Application";
+
+        /// <summary>
         /// Gets the <see cref="Microsoft.Office.Interop.Excel.Application"/> that this instance of
         /// this class is wrapping underneath.
         /// </summary>
@@ -27,6 +32,17 @@ namespace LORVIVIO.Interop.Microsoft.Office.Excel
             // The application object is held, not owned. Quit must be called explicitly to close
             // Excel.
             _application = application;
+        }
+
+        /// <summary>
+        /// Starts Microsoft Excel and wraps its application object.
+        /// </summary>
+        /// <exception cref="System.Runtime.InteropServices.COMException">
+        /// Excel is not installed.
+        /// </exception>
+        public static ExcelApplication Create()
+        {
+            return new ExcelApplication((IApplication)COMWrapper.CreateInstance(PROG_ID, typeof(IApplication)));
         }
 
         /// <summary>

@@ -4,7 +4,33 @@ using System.Runtime.InteropServices;
 
 namespace LORVIVIO.Interop.Microsoft.Office.Excel
 {
+    #region Enumerations
+    /// <summary>
+    /// How the two criteria of an AutoFilter combine; values mirror the native constants.
+    /// </summary>
+    public enum AutoFilterOperator
+    {
+        xlAnd = 1,
+        xlOr = 2,
+    } // AutoFilterOperator
+    #endregion // Enumerations
+
     #region Interface Declarations
+    /// <summary>
+    /// IApplication
+    /// </summary>
+    /// References:
+    /// http://msdn.microsoft.com/en-us/library/microsoft.office.interop.excel.application.aspx
+    [SuppressMessage("Microsoft.Interoperability", "CA1403:AutoDualInterfaceMustBeMarkedComVisible")]
+    internal interface IApplication
+    {
+        string Name { get; }
+        string Version { get; }
+        bool Visible { get; set; }
+        IWorkbooks Workbooks { get; }
+        void Quit();
+    } // IApplication
+
     /// <summary>
     /// IWorkbooks
     /// </summary>

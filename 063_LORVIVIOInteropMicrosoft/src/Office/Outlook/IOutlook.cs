@@ -152,6 +152,23 @@ namespace LORVIVIO.Interop.Microsoft.Office.Outlook
         olView = 80,
         olViews = 79
     } // OlObjectClass
+    /// <summary>
+    /// The item types Application.CreateItem makes; values mirror the native constants.
+    /// </summary>
+    public enum OlItemType
+    {
+        olMailItem = 0,
+    } // OlItemType
+
+    /// <summary>
+    /// The kind of a mail recipient; values mirror the native constants.
+    /// </summary>
+    public enum OlMailRecipientType
+    {
+        olTo = 1,
+        olCC = 2,
+        olBCC = 3,
+    } // OlMailRecipientType
     #endregion // Enums
 
     #region Interfaces
@@ -170,6 +187,70 @@ namespace LORVIVIO.Interop.Microsoft.Office.Outlook
         #endregion // Properties
     } // ICommon
     #endregion // ICommon Interface
+
+    #region IApplication Interface
+    /// <summary>
+    /// Outlook's application object.
+    /// </summary>
+    [SuppressMessage("Microsoft.Interoperability", "CA1403:AutoDualInterfaceMustBeMarkedComVisible")]
+    public interface IApplication : ICommon, IDisposable
+    {
+        #region Methods
+        /// <summary>
+        /// Returns the new native item unwrapped; wrap it in the interface of its type (IMailItem
+        /// for olMailItem) with COMWrapper.Wrap.
+        /// </summary>
+        object CreateItem(OlItemType itemType);
+        #endregion // Methods
+    } // IApplication
+    #endregion // IApplication Interface
+
+    #region IItem Interface
+    /// <summary>
+    /// Members shared by Outlook items.
+    /// </summary>
+    [SuppressMessage("Microsoft.Interoperability", "CA1403:AutoDualInterfaceMustBeMarkedComVisible")]
+    public interface IItem : ICommon, IDisposable
+    {
+        #region Properties
+        IAttachments Attachments { get; }
+        /// <summary>
+        /// Plain text of the body; setting HTMLBody changes it too.
+        /// </summary>
+        string Body { get; set; }
+        string HTMLBody { get; set; }
+        string Subject { get; set; }
+        #endregion // Properties
+
+        #region Methods
+        /// <summary>
+        /// Modal is passed as object so that it can be omitted.
+        /// </summary>
+        void Display(object modal);
+        void Save();
+        #endregion // Methods
+    } // IItem
+    #endregion // IItem Interface
+
+    #region IAttachment Interface
+    [SuppressMessage("Microsoft.Interoperability", "CA1403:AutoDualInterfaceMustBeMarkedComVisible")]
+    public interface IAttachment : ICommon, IDisposable
+    {
+    } // IAttachment
+    #endregion // IAttachment Interface
+
+    #region IRecipient Interface
+    [SuppressMessage("Microsoft.Interoperability", "CA1403:AutoDualInterfaceMustBeMarkedComVisible")]
+    public interface IRecipient : ICommon, IDisposable
+    {
+        #region Properties
+        /// <summary>
+        /// An OlMailRecipientType value (To, CC or BCC) as an integer.
+        /// </summary>
+        int Type { get; set; }
+        #endregion // Properties
+    } // IRecipient
+    #endregion // IRecipient Interface
 
     #region ICollection Interface
     [SuppressMessage("Microsoft.Interoperability", "CA1403:AutoDualInterfaceMustBeMarkedComVisible")]

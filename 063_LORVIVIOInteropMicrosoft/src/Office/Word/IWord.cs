@@ -80,8 +80,38 @@ namespace LORVIVIO.Interop.Microsoft.Office.Word
         wdLineSpaceMultiple = 5,
     } // WdLineSpacing
 
+    /// <summary>
+    /// Paragraph alignment; values mirror the native paragraph alignment constants.
+    /// </summary>
+    public enum Alignment
+    {
+        Left = 0,
+        Center = 1,
+        Right = 2,
+        Justify = 3,
+    } // Alignment
+
+    /// <summary>
+    /// Built-in styles; values mirror the native built-in style constants, which are negative.
+    /// </summary>
+    public enum BuiltInStyle
+    {
+        Normal = -1,
+    } // BuiltInStyle
+
     ////////////////////////////////////////////////////////////////////////////
     // INTERFACES (ordered)
+
+    [SuppressMessage("Microsoft.Interoperability", "CA1403:AutoDualInterfaceMustBeMarkedComVisible")]
+    internal interface IApplication
+    {
+        IDocuments Documents { get; }
+        /// <summary>
+        /// The arguments (save changes, original format, route document) are passed as object so
+        /// that they can be omitted.
+        /// </summary>
+        void Quit(Object saveChanges, Object originalFormat, Object routeDocument);
+    } // IApplication
 
     [SuppressMessage("Microsoft.Interoperability", "CA1403:AutoDualInterfaceMustBeMarkedComVisible")]
     internal interface IBookmark
@@ -93,6 +123,16 @@ namespace LORVIVIO.Interop.Microsoft.Office.Word
         string Name { get; }
         int Start { get; set; }
     } // IBookmark
+
+    [SuppressMessage("Microsoft.Interoperability", "CA1403:AutoDualInterfaceMustBeMarkedComVisible")]
+    internal interface IBookmarks
+    {
+        /// <summary>
+        /// The index is passed as object so either a one-based number or a bookmark name can be
+        /// supplied.
+        /// </summary>
+        IBookmark Item(Object index);
+    } // IBookmarks
 
     /// <summary>
     /// Range takes object positions so that either end may be omitted.
@@ -125,6 +165,57 @@ namespace LORVIVIO.Interop.Microsoft.Office.Word
         string NameAscii { get; set; }
         float Size { get; set; }
     } // IFont
+
+    [SuppressMessage("Microsoft.Interoperability", "CA1403:AutoDualInterfaceMustBeMarkedComVisible")]
+    internal interface IDocuments
+    {
+        int Count { get; }
+        IDocument Add();
+        /// <summary>
+        /// Template, new template, document type and visible are passed as object so that each
+        /// may be omitted.
+        /// </summary>
+        IDocument Add(Object template, Object newTemplate, Object documentType, Object visible);
+        IDocument Item(Object index);
+        IDocument Open(Object fileName);
+    } // IDocuments
+
+    [SuppressMessage("Microsoft.Interoperability", "CA1403:AutoDualInterfaceMustBeMarkedComVisible")]
+    internal interface IParagraphFormat
+    {
+        float LineSpacing { get; set; }
+        WdLineSpacing LineSpacingRule { get; set; }
+        float SpaceAfter { get; set; }
+        float SpaceBefore { get; set; }
+    } // IParagraphFormat
+
+    [SuppressMessage("Microsoft.Interoperability", "CA1403:AutoDualInterfaceMustBeMarkedComVisible")]
+    internal interface IParagraphs
+    {
+        Alignment Alignment { get; set; }
+    } // IParagraphs
+
+    /// <summary>
+    /// Start and End are character positions; setting Text replaces the text of the range, which
+    /// then covers the new text.
+    /// </summary>
+    [SuppressMessage("Microsoft.Interoperability", "CA1403:AutoDualInterfaceMustBeMarkedComVisible")]
+    internal interface IRange
+    {
+        int Bold { get; set; }
+        int End { get; set; }
+        IFont Font { get; set; }
+        int Italic { get; set; }
+        IParagraphs Paragraphs { get; }
+        int Start { get; set; }
+        /// <summary>
+        /// A style name, a BuiltInStyle value or a style object.
+        /// </summary>
+        object Style { get; set; }
+        string Text { get; set; }
+        void Copy();
+        void Select();
+    } // IRange
 
     [SuppressMessage("Microsoft.Interoperability", "CA1403:AutoDualInterfaceMustBeMarkedComVisible")]
     internal interface IStyle

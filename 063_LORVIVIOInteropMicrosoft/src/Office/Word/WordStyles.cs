@@ -33,9 +33,9 @@ namespace LORVIVIO.Interop.Microsoft.Office.Word
         {
             get
             {
-                // The enum is boxed so that Word resolves it as a built-in style constant and not
-                // as a name.
-                IStyle style = this._styles.Item((object)builtInStyle);
+                // The built-in overload passes the enum, so that Word resolves it as a built-in
+                // style constant and not as a name.
+                IStyle style = this._styles.Item(builtInStyle);
                 // Only a null result is mapped to null here. Errors thrown by Item for an unknown
                 // style are not caught.
                 if (style == null)

@@ -1,0 +1,11 @@
+namespace LORVIVIO.Math
+{
+	/// <summary>
+	/// How one shape relates to another.
+	/// </summary>
+	public enum ContainmentType
+	{
+		Disjoint,
+		Intersects
+	}
+}

@@ -1,0 +1,123 @@
+using System;
+using System.IO;
+using System.Linq;
+using LORVIVIO.Base.Logging;
+using LORVIVIO.Base.Logging.Model;
+using LORVIVIO.Base.Logging.Targets;
+using Xunit;
+using LogFile = LORVIVIO.Base.Logging.Model.LogFile;
+
+namespace LORVIVIO.Tests.Base.Logging
+{
+    /// <summary>
+    /// The rules the logs and log files rest on: level filtering, error and warning flags,
+    /// message formatting and codes, and the log file formats.
+    /// </summary>
+    [Collection("LogFactory")]
+    public class LogRulesTests
+    {
+        private sealed class TestCode : LoggableMessageCode
+        {
+            public TestCode(UInt16 number, LogLevel level, String format)
+                : base("TST", number, level, format)
+            {
+            }
+        }
+
+        [Fact]
+        public void TargetsFollowCurrentLevelUnlessOverridden()
+        {
+            Log log = new Log("filter");
+            MemoryTarget followsLog = new MemoryTarget();
+            MemoryTarget debugTarget = new MemoryTarget { LogLevelOverride = LogLevel.Debug };
+            log.AttachTarget(followsLog);
+            log.AttachTarget(debugTarget);
+            LogLevel saved = LogFactory.CurrentLogLevel;
+            LogFactory.CurrentLogLevel = LogLevel.Profile;
+            try
+            {
+                log.Debug("Detail.");
+                log.Profile("Step.");
+                log.ProfileEnd();
+                log.Warning("Careful.");
+            }
+            finally
+            {
+                LogFactory.CurrentLogLevel = saved;
+            }
+
+            Assert.Equal(new[] { LogLevel.Profile, LogLevel.ProfileEnd, LogLevel.Warning }, followsLog.Messages.Select(m => m.Level).ToArray());
+            Assert.Equal(4, debugTarget.Messages.Count);
+        }
+
+        [Fact]
+        public void FlagsFollowLevelsAndEnabled()
+        {
+            Log log = new Log("flags");
+            MemoryTarget target = new MemoryTarget();
+            log.AttachTarget(target);
+
+            log.Enabled = false;
+            log.Error("Ignored.");
+            Assert.False(log.HasErrors);
+            Assert.Empty(target.Messages);
+
+            log.Enabled = true;
+            log.ToolExceptionAsWarning(new InvalidOperationException("oops"), "Recovered from {0}.", "x");
+            Assert.True(log.HasWarnings);
+            Assert.False(log.HasErrors);
+            Assert.Contains("System.InvalidOperationException: oops", target.Messages.Single().Message);
+
+            log.ToolError("Failed.");
+            Assert.True(log.HasErrors);
+        }
+
+        [Fact]
+        public void MessagesAreFormattedAndCodesApplied()
+        {
+            Log log = new Log("format");
+            MemoryTarget target = new MemoryTarget();
+            log.AttachTarget(target);
+
+            log.Message(Log.EscapeMessage("{not a format}"));
+            Assert.Throws<FormatException>(() => log.Message("{not a format}"));
+            log.MessageCode(new TestCode(7, LogLevel.Warning, "Missing '{0}'."), "a.xml");
+
+            Assert.Equal("{not a format}", target.Messages[0].Message);
+            LogMessage coded = target.Messages[1];
+            Assert.Equal(LogLevel.Warning, coded.Level);
+            Assert.Equal("Missing 'a.xml'.", coded.Message);
+            Assert.Equal("TST0007", coded.MessageCode.ToString());
+            Assert.True(log.HasWarnings);
+        }
+
+        [Theory]
+        [InlineData(LogFileFormat.Xml)]
+        [InlineData(LogFileFormat.Text)]
+        [InlineData(LogFileFormat.Zip)]
+        public void LogFileSavesAndLoadsEachFormat(LogFileFormat format)
+        {
+            DateTime time = new DateTime(2020, 1, 2, 3, 4, 5);
+            LogFile file = new LogFile();
+            file.Messages.Add(new LogMessage(LogLevel.Warning, "ctx", "Check it.", new MessageCode("CFG", 1), time, "Build", "worker", null, null));
+            file.Messages.Add(new LogMessage(LogLevel.Info, null, "Done.", null, time, null, null, 12, null));
+
+            LogFile read;
+            using (MemoryStream stream = new MemoryStream())
+            {
+                file.Save(stream, format);
+                stream.Position = 0;
+                read = LogFile.Load(stream, new LogFileLoadOptions { Format = format });
+            }
+
+            Assert.Equal(2, read.Messages.Count);
+            LogMessage first = read.Messages.Single(m => m.Level == LogLevel.Warning);
+            Assert.Equal("Check it.", first.Message);
+            Assert.Equal("ctx", first.Context);
+            Assert.Equal("Build", first.SystemContext);
+            Assert.Equal("CFG0001", first.MessageCode.ToString());
+            Assert.Equal(time, first.Timestamp);
+            Assert.Equal(12, read.Messages.Single(m => m.Level == LogLevel.Info).TaskId);
+        }
+    }
+}
