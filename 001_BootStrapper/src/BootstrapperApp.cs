@@ -6,7 +6,6 @@ using System.IO;
 using System.Windows.Forms;
 using System.Diagnostics;
 using LORVIVIO.Base.OS;
-using LORVIVIO.Base.CommandLine;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Configuration;
 
@@ -53,10 +52,8 @@ namespace BootStrapper
                 // parent folder.
                 String bootstrapperDir = Path.Combine(appDataDir, "Contoso Studio", "Boot Strapper", appname);
 
-                // Drops only the first raw argument. When the app path is not args[0] (e.g.
-                // "-toolsconfig app.exe"), the app path itself is forwarded to the child and the
-                // option is not.
-                String[] processedArgs = args.Skip(1).ToArray();
+                // The child gets the arguments that follow the app path; our own options stay here.
+                String[] processedArgs = args.Skip(Array.IndexOf(args, appLocation) + 1).ToArray();
 
                 do
                 {

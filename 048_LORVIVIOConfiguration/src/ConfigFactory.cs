@@ -50,6 +50,15 @@ namespace LORVIVIO.Configuration
         #region Configuration Loading Methods
 
         /// <summary>
+        /// Create global Configuration object, logging to the application log.
+        /// </summary>
+        /// <exception cref="LORVIVIO.Configuration.ConfigurationException">Configuration error.</exception>
+        public static IConfig CreateConfig()
+        {
+            return (CreateConfig(LogFactory.ApplicationLog));
+        }
+
+        /// <summary>
         /// Create global Configuration object.
         /// </summary>
         /// <param name="log">Log.</param>

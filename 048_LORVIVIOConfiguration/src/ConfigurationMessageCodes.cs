@@ -51,7 +51,7 @@ namespace LORVIVIO.Configuration
         /// "There was a fatal exception loading the local.xml configuration file."
         /// </summary>
         public static readonly LoggableMessageCode CFG0006 =
-            new ConfigurationMessageCode(6, LogLevel.Fatal, "There was a fatal exception loading the local.xml configuration file.");
+            new ConfigurationMessageCode(6, LogLevel.Error, "There was a fatal exception loading the local.xml configuration file.");
 
         /// <summary>
         /// "There are newer configuration settings missing in the local settings XML file. Please reinstall tools."
@@ -151,7 +151,7 @@ new ConfigurationMessageCode(20, LogLevel.Warning, "Content Pack '{0}' ({1}) did
             /// The number is a UInt16, so codes are limited to 0 to 65535.
             /// </summary>
             public ConfigurationMessageCode(UInt16 number, LogLevel level, String messageFormat)
-                : base(Prefix, number, level, messageFormat)
+                : base(ConfigurationMessageCodes.Prefix, number, level, messageFormat)
             {
             }
         }

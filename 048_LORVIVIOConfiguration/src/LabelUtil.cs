@@ -25,7 +25,7 @@ namespace LORVIVIO.Configuration
                 if (attributes.Length == 0)
                     continue;
 
-                String c = (attributes.Length > 0 ? attributes[0].Constant : String.Empty);
+                String c = (attributes.Length > 0 ? attributes[0].Name : String.Empty);
                 // The comparison is ordinal-culture and case-sensitive. With no match the result
                 // is Label.None, also for a null label.
                 if (0 == String.Compare(c, label))

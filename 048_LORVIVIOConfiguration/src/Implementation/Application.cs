@@ -12,6 +12,7 @@ using System.Xml.XPath;
 using LORVIVIO.Base;
 using LORVIVIO.Base.Extensions;
 using LORVIVIO.Base.Logging;
+using LORVIVIO.Configuration.Sources;
 using LORVIVIO.Interop.Microsoft.Windows;
 
 namespace LORVIVIO.Configuration.Implementation
@@ -94,6 +95,11 @@ namespace LORVIVIO.Configuration.Implementation
 			StartMenuFolderPath = applicationElem.GetSubElementValue<string>("StartMenuFolderPath", null);
 
 			PackageName = applicationElem.GetSubElementValue<string>("PackageName", null);
+
+			// An application with a package name is installed through Chocolatey; any other runs
+			// from the tools bin.
+			Sources = new IApplicationSource[] { String.IsNullOrEmpty(PackageName) ?
+				(IApplicationSource)new ToolsBinSource(_executablePath) : new ChocolateySource(_executablePath, PackageName) };
 		}
 		#endregion // Constructor
 
@@ -238,6 +244,11 @@ namespace LORVIVIO.Configuration.Implementation
 		{
 			get;
 		}
+
+		/// <summary>
+		/// Where the application is installed from.
+		/// </summary>
+		public IEnumerable<IApplicationSource> Sources { get; }
 
 		/// <summary>
 		/// Determines whether an instance of this application is already running on the system. Regardless of project.
@@ -424,7 +435,7 @@ namespace LORVIVIO.Configuration.Implementation
 					const UInt32 WM_APP_CLOSE = 0x8001;
 					// SendMessage waits for each window to process the message. A true result
 					// means the messages were sent, not that the processes have exited.
-					User32.SendMessage(handle, WM_APP_CLOSE, IntPtr.Zero, IntPtr.Zero);
+					User32.SendMessage(handle, (WindowMessage)WM_APP_CLOSE, IntPtr.Zero, IntPtr.Zero);
 				}
 			}
 			catch (Exception ex)

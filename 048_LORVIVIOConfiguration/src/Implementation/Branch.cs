@@ -106,9 +106,9 @@ namespace LORVIVIO.Configuration.Implementation
             // The project must implement ICanImportEnvironment, because this cast throws
             // otherwise. The branch environment is built on top of the project's, so branch
             // variables can refer to project variables.
-            this.Environment = new LORVIVIO.Base.Environment((ICanImportEnvironment)this.Project);
-            this.Targets = new Dictionary<Platform, ITarget>();
-            this.PlatformConversionTools = new Dictionary<Platform, IPlatformConversionTool>();
+            this.Environment = new Implementation.Environment((ICanImportEnvironment)this.Project);
+            this.Targets = new Dictionary<Platform.Platform, ITarget>();
+            this.PlatformConversionTools = new Dictionary<Platform.Platform, IPlatformConversionTool>();
 
             // Parsing must finish before the import below, since Import reads the directory fields
             // that parsing fills. The variables ParseBranch pushes are popped again before it
@@ -378,9 +378,9 @@ namespace LORVIVIO.Configuration.Implementation
             private set { _vaultAssetsPath = value; }
         }
 
-        public IDictionary<Platform, ITarget> Targets { get; private set; }
+        public IDictionary<Platform.Platform, ITarget> Targets { get; private set; }
 
-        public IDictionary<Platform, IPlatformConversionTool> PlatformConversionTools { get; private set; }
+        public IDictionary<Platform.Platform, IPlatformConversionTool> PlatformConversionTools { get; private set; }
 
         /// <summary>
         /// Label used by latest build.
@@ -812,10 +812,10 @@ namespace LORVIVIO.Configuration.Implementation
 
                 if (String.IsNullOrEmpty(platformStr))
                 {
-                    log.Warning(xmlElem, "Local target has no platform attribute.");
+                    LogXmlInfo.Warning(log, xmlElem, "Local target has no platform attribute.");
                     return;
                 }
-                Platform platform = LORVIVIO.Platform.PlatformUtils.PlatformFromString(platformStr);
+                Platform.Platform platform = LORVIVIO.Platform.PlatformUtils.PlatformFromString(platformStr);
                 if (this.Targets.ContainsKey(platform))
                 {
                     // Enabled
@@ -876,7 +876,7 @@ namespace LORVIVIO.Configuration.Implementation
             Debug.Assert(!local, "Platform conversion tools are not supported in local XML data.");
             if (local)
             {
-                log.Warning(xmlElem, "Platform conversion tools are not supported in local XML data.");
+                LogXmlInfo.Warning(log, xmlElem, "Platform conversion tools are not supported in local XML data.");
                 return;
             }
 

@@ -290,7 +290,7 @@ namespace LORVIVIO.Configuration.Implementation
             // Must exist before Reload, which ends by calling Version.Reload and
             // Import(Environment).
             this.WriteableVersion = new ToolsVersion(log, this);
-            this.Environment = new LORVIVIO.Base.Environment(this as ICanImportEnvironment);
+            this.Environment = new Implementation.Environment(this as ICanImportEnvironment);
 
             // Default for machines without local.xml. ParseConfig changes it only when the stored
             // value parses as a bool.

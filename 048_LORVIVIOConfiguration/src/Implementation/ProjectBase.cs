@@ -7,7 +7,6 @@ using System.Net.Mail;
 using System.Xml.Linq;
 using System.Xml.XPath;
 using LORVIVIO.Base;
-using LORVIVIO.Base.Configuration;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Platform;
 
@@ -62,7 +61,7 @@ namespace LORVIVIO.Configuration.Implementation
         protected ProjectBase(ILog log, IConfig config)
         {
             this.Config = config;
-            this.Environment = new LORVIVIO.Base.Environment();
+            this.Environment = new Implementation.Environment();
             this.Branches = new Dictionary<String, IBranch>();
             this.Labels = new Dictionary<Label, String>();
             this.DefaultPlatforms = new Dictionary<Platform.Platform, bool>();

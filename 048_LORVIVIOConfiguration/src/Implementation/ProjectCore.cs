@@ -4,10 +4,8 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
-using LORVIVIO.Base.Configuration;
 using LORVIVIO.Base.Extensions;
 using LORVIVIO.Base.Logging;
-using LORVIVIO.Configuration.Exceptions;
 using LORVIVIO.Platform;
 using System.Xml.XPath;
 

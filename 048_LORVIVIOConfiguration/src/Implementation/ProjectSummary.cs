@@ -3,7 +3,6 @@ using System.Xml.Linq;
 using LORVIVIO.Base;
 using LORVIVIO.Platform;
 using LORVIVIO.Base.Logging;
-using LORVIVIO.Base.Configuration;
 using System.Xml;
 using System.Xml.XPath;
 
@@ -54,7 +53,7 @@ namespace LORVIVIO.Configuration.Implementation
 
             // A copy of the parent environment, so "name" and "root" added here do not change the
             // caller's environment.
-            this._environment = new LORVIVIO.Base.Environment(environment);
+            this._environment = new Implementation.Environment(environment);
             // RootDirectory is already substituted here, so "root" holds the expanded path.
             this._environment.Add("name", this.Key);
             this._environment.Add("root", this.RootDirectory);

@@ -1,6 +1,5 @@
 using System;
 using System.Xml.Linq;
-using LORVIVIO.Base.Configuration;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Base;
 using LORVIVIO.Base.Extensions;

@@ -1,5 +1,4 @@
 using System.Xml.Linq;
-using LORVIVIO.Base.Configuration;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Base.Tasks;
 using LORVIVIO.Platform;

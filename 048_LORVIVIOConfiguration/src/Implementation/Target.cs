@@ -178,7 +178,7 @@ namespace LORVIVIO.Configuration.Implementation
             this.Branch = branch;
             // The environment must exist before parsing, because the path getters substitute
             // through it.
-            this.Environment = new Configuration.Environment(branch);
+            this.Environment = new Implementation.Environment(branch);
             // Parsing must run before Import, which reads Platform and the raw paths set here.
             ParseTarget(log, xmlElem);
 

@@ -44,7 +44,7 @@ namespace LORVIVIO.Configuration.Export.Implementation
             _parameters = new Dictionary<string, object>();
             // A null element is allowed, and the result is a config with no parameters.
             if (null != xmlParamsElem)
-                Parameters.Load(log, xmlParamsElem, ref _parameters);
+                Parameters.Load(xmlParamsElem, ref _parameters);
         }
         #region Parameter Methods
 
@@ -61,6 +61,15 @@ namespace LORVIVIO.Configuration.Export.Implementation
             if (!_parameters.ContainsKey(name))
                 return (defaultValue);
             return (_parameters[name]);
+        }
+
+        /// <summary>
+        /// Get a typed parameter value from collection (default of T if not found).
+        /// </summary>
+        /// <param name="name">Parameter name.</param>
+        protected T GetParameter<T>(string name)
+        {
+            return ((T)GetParameter(name, default(T)));
         }
         #endregion // Parameter  Methods
     }

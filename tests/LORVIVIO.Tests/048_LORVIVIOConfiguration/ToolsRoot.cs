@@ -1,0 +1,50 @@
+using System;
+using System.IO;
+using LORVIVIO.Base.Logging;
+using LORVIVIO.Configuration;
+
+namespace LORVIVIO.Tests.Configuration
+{
+    /// <summary>
+    /// The repository's toolsroot/, as RS_TOOLSROOT, and the configuration loaded from it. Tests that use
+    /// it are in the "RS_TOOLSROOT" collection, apart from tests that point RS_TOOLSROOT elsewhere.
+    /// </summary>
+    internal static class ToolsRoot
+    {
+        private static readonly Lazy<IConfig> _config = new Lazy<IConfig>(() =>
+        {
+            Environment.SetEnvironmentVariable("RS_TOOLSROOT", Directory);
+            return ConfigFactory.CreateConfig(NullLog.Default);
+        });
+
+        /// <summary>
+        /// toolsroot/ beside LORVIVIO.sln, found walking up from the test assembly.
+        /// </summary>
+        public static string Directory
+        {
+            get
+            {
+                DirectoryInfo dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+                while (!File.Exists(Path.Combine(dir.FullName, "LORVIVIO.sln")))
+                    dir = dir.Parent;
+                return Path.Combine(dir.FullName, "toolsroot");
+            }
+        }
+
+        public static IConfig Config
+        {
+            get { return _config.Value; }
+        }
+
+        /// <summary>
+        /// A path under toolsroot/, in this platform's full form.
+        /// </summary>
+        public static string FullPath(params string[] parts)
+        {
+            string path = Directory;
+            foreach (string part in parts)
+                path = Path.Combine(path, part);
+            return Path.GetFullPath(path);
+        }
+    }
+}
