@@ -447,6 +447,20 @@ namespace LORVIVIO.Configuration
         #endregion // Configuration Loading Methods
         #endregion // Studio Hub Methods
 
+        #region Online Services Methods
+        /// <summary>
+        /// Create the online services (TELLAVO) configuration object from the tools root's
+        /// globals/tellavo.meta and the user's tellavo.local.xml.
+        /// </summary>
+        public static TELLAVO.IROSConfig CreateTELLAVOConfig()
+        {
+            IToolsConfig toolsConfig = new ToolsConfig();
+            return new TELLAVO.ROSConfig(
+                Path.Combine(toolsConfig.ToolsConfigDirectory, "globals", TELLAVO.ROSConfig.GlobalFilename),
+                Path.Combine(toolsConfig.ToolsRootDirectory, TELLAVO.ROSConfig.LocalFilename));
+        }
+        #endregion // Online Services Methods
+
         #region Environment Methods
 
         /// <summary>

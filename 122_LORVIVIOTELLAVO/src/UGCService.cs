@@ -8,7 +8,7 @@ using System.Xml;
 using System.Xml.Linq;
 using System.Xml.XPath;
 using LitJson;
-using LORVIVIO.Base.Configuration.TELLAVO;
+using LORVIVIO.Configuration.TELLAVO;
 using LORVIVIO.TELLAVO.UGC;
 
 namespace LORVIVIO.TELLAVO
@@ -41,7 +41,7 @@ namespace LORVIVIO.TELLAVO
         /// Constructor; using ConfigFactory to obtain configuration
         /// </summary>
         public UGCService()
-            : this(Base.Configuration.ConfigFactory.CreateTELLAVOConfig())
+            : this(Configuration.ConfigFactory.CreateTELLAVOConfig())
         {
         }
 

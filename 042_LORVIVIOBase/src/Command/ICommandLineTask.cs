@@ -45,6 +45,62 @@ namespace LORVIVIO.Base.Command
             get;
         }
 
+        /// <summary>
+        /// Source file of the task (the file the task is about).
+        /// </summary>
+        string SourceFile
+        {
+            get;
+        }
+
+        /// <summary>
+        /// Friendly name (caption) of the task; may be empty.
+        /// </summary>
+        string FriendlyName
+        {
+            get;
+        }
+
+        /// <summary>
+        /// Files the task reads.
+        /// </summary>
+        System.Collections.Generic.IEnumerable<string> InputFiles
+        {
+            get;
+        }
+
+        /// <summary>
+        /// Files the task writes.
+        /// </summary>
+        System.Collections.Generic.IEnumerable<string> OutputFiles
+        {
+            get;
+        }
+
+        /// <summary>
+        /// The parameters passed to the tool after the tool's own parameters.
+        /// </summary>
+        string Parameters
+        {
+            get;
+        }
+
+        /// <summary>
+        /// Whether the task is skipped once another task of the project has failed.
+        /// </summary>
+        bool SkipIfProjectFailed
+        {
+            get;
+        }
+
+        /// <summary>
+        /// Whether an error in this task stops the build.
+        /// </summary>
+        bool StopOnErrors
+        {
+            get;
+        }
+
         #endregion
     } // ICommandLineTask
 } // LORVIVIO.Base.Command

@@ -40,6 +40,38 @@ namespace LORVIVIO.Base.Command
             set;
         }
 
+        /// <summary>
+        /// Whether the tool may be distributed to other hosts or must run locally.
+        /// </summary>
+        CommandLineToolExecutionMode ExecutionMode
+        {
+            get;
+        }
+
+        /// <summary>
+        /// Whether only a single instance of the tool may run per host.
+        /// </summary>
+        CommandLineToolSingleInstancePerHost SingleInstancePerHost
+        {
+            get;
+        }
+
+        /// <summary>
+        /// Maximum runtime in seconds (0 for no limit).
+        /// </summary>
+        System.UInt32 TimeLimit
+        {
+            get;
+        }
+
+        /// <summary>
+        /// Exit codes (comma separated, or a range using hyphen) for which a rerun is tried.
+        /// </summary>
+        string AutoRecover
+        {
+            get;
+        }
+
         #endregion
     } // ICommandLineTool
 } // LORVIVIO.Base.Command

@@ -4,7 +4,7 @@ using LORVIVIO.Base.Command;
 
 namespace LORVIVIO.Interop.Incredibuild.XGE
 {
-    public class Project
+    public class Project : IProject
     {
         #region Constructors
         /// <summary>
@@ -54,12 +54,22 @@ namespace LORVIVIO.Interop.Incredibuild.XGE
         /// <summary>
         /// Toplevel tasks.
         /// </summary>
-        public ICollection<ICommandLineTask> Tasks { get; private set; }
+        public List<ICommandLineTask> Tasks { get; private set; }
 
         /// <summary>
         /// Toplevel task groups.
         /// </summary>
         public ICollection<TaskGroup> TaskGroups { get; private set; }
         #endregion // Properties
+
+        #region Methods
+        /// <summary>
+        /// Write the project to an XGE XML interface file.
+        /// </summary>
+        public void Write(String filename)
+        {
+            new XmlInterfaceWriter().Save(this, filename);
+        }
+        #endregion // Methods
     }
 }

@@ -4,7 +4,7 @@ using LORVIVIO.Base.Command;
 
 namespace LORVIVIO.Interop.Incredibuild.XGE
 {
-    public class TaskGroup
+    public class TaskGroup : ITaskJobGroup
     {
         #region Constructor
         /// <summary>
@@ -79,5 +79,53 @@ namespace LORVIVIO.Interop.Incredibuild.XGE
         public String WorkingDirectory { get; set; }
 
         #endregion // Properties
+
+        #region ITaskJobGroup Interface
+        /// <summary>
+        /// The group's sub-tasks.
+        /// </summary>
+        ICollection<ICommandLineTask> ITaskJobGroup.Tasks
+        {
+            get { return (this.SubTasks); }
+        }
+
+        /// <summary>
+        /// A group depends on the tasks given in TaskDependencies.
+        /// </summary>
+        ICollection<ICommandLineTask> ICommandLineTask.Dependencies
+        {
+            get { return (this.TaskDependencies); }
+        }
+
+        String ICommandLineTask.SourceFile
+        {
+            get { return (String.Empty); }
+        }
+
+        String ICommandLineTask.FriendlyName
+        {
+            get { return (this.Name); }
+        }
+
+        IEnumerable<String> ICommandLineTask.InputFiles
+        {
+            get { return (new String[0]); }
+        }
+
+        IEnumerable<String> ICommandLineTask.OutputFiles
+        {
+            get { return (new String[0]); }
+        }
+
+        String ICommandLineTask.Parameters
+        {
+            get { return (String.Empty); }
+        }
+
+        bool ICommandLineTask.SkipIfProjectFailed
+        {
+            get { return (false); }
+        }
+        #endregion // ITaskJobGroup Interface
     }
 }

@@ -20,7 +20,7 @@ namespace LORVIVIO.Interop.Incredibuild.XGE
             // Masks is narrowed.
             this.Masks = "*.*";
             // Tools are distributable by default; set AllowRemote to false to force local runs,
-            // which ExecutionMode then reports as Local.
+            // which ExecutionMode then reports as LocalOnly.
             this.AllowRemote = true;
 
             this.Path = String.Empty;
@@ -141,8 +141,8 @@ namespace LORVIVIO.Interop.Incredibuild.XGE
                 // Derived on every read from AllowRemote; there is no separate stored mode to keep
                 // in sync.
                 return this.AllowRemote ?
-                    CommandLineToolExecutionMode.Distributable :
-                    CommandLineToolExecutionMode.Local;
+                    CommandLineToolExecutionMode.AllowDistributed :
+                    CommandLineToolExecutionMode.LocalOnly;
             }
         }
 
@@ -153,10 +153,10 @@ namespace LORVIVIO.Interop.Incredibuild.XGE
         {
             get
             {
-                // Derived from SingleInstancePerAgent; true gives Enabled, false gives Disabled.
+                // Derived from SingleInstancePerAgent; true gives Yes, false gives No.
                 return this.SingleInstancePerAgent ? 
-                    CommandLineToolSingleInstancePerHost.Enabled :
-                    CommandLineToolSingleInstancePerHost.Disabled;
+                    CommandLineToolSingleInstancePerHost.Yes :
+                    CommandLineToolSingleInstancePerHost.No;
             }
         }
         #endregion // Properties       

@@ -390,6 +390,9 @@ namespace LORVIVIO.Interop.Incredibuild.XGE
             {
                 throw new ArgumentNullException("task");
             }
+            // A task group added among the tasks is written as a group with its sub-tasks.
+            if (task is TaskGroup)
+                return (this.Serialise((TaskGroup)task));
 
             XElement xmlTask = new XElement("Task");
             xmlTask.SetAttributeValue("Name", task.Name);

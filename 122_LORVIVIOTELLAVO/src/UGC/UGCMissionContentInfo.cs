@@ -185,19 +185,19 @@ namespace LORVIVIO.TELLAVO.UGC
             {
                 throw new ArgumentNullException("Json data missing \'mission/gen/start/x\' element.");
             }
-            info.General.StartX = (float)start["x"];
+            info.General.StartX = (float)(double)start["x"];
 
             if (!start.ContainsKey("y"))
             {
                 throw new ArgumentNullException("Json data missing \'mission/gen/start/y\' element.");
             }
-            info.General.StartY = (float)start["y"];
+            info.General.StartY = (float)(double)start["y"];
 
             if (!start.ContainsKey("z"))
             {
                 throw new ArgumentNullException("Json data missing \'mission/gen/start/z\' element.");
             }
-            info.General.StartZ = (float)start["z"];
+            info.General.StartZ = (float)(double)start["z"];
         }
 
         /// <summary>

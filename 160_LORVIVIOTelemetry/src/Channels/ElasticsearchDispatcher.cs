@@ -35,7 +35,7 @@ namespace LORVIVIO.Telemetry.Channels
                 BulkRequest request = CreateBulkRequest(grouping);
                 // Groups are sent one after another; an exception thrown here stops the remaining
                 // groups from being sent.
-                IBulkResponse response = await elasticClient.BulkAsync(request).ConfigureAwait(false);
+                BulkResponse response = await elasticClient.BulkAsync(request).ConfigureAwait(false);
                 ProcessBulkResponse(response);
             }
         }
@@ -54,8 +54,8 @@ namespace LORVIVIO.Telemetry.Channels
         }
 
         /// <summary>
-        /// Maps each supported record type to its own document type; any other ITelemetry
-        /// implementation throws and aborts the whole batch.
+        /// Indexes each supported record type (Elasticsearch 7 keeps one document type per index,
+        /// so none is named); any other ITelemetry implementation throws and aborts the whole batch.
         /// </summary>
         private IBulkOperation CreateBulkOperation(ITelemetry telemetryMessage)
         {
@@ -64,17 +64,14 @@ namespace LORVIVIO.Telemetry.Channels
             if (telemetryMessage is EventTelemetry eventTelemetry)
             {
                 result = new BulkIndexOperation<EventTelemetry>(eventTelemetry);
-                result.Type = "events";
             }
             else if (telemetryMessage is ExceptionTelemetry exceptionTelemetry)
             {
                 result = new BulkIndexOperation<ExceptionTelemetry>(exceptionTelemetry);
-                result.Type = "exceptions";
             }
             else if (telemetryMessage is DependencyTelemetry dependencyTelemetry)
             {
                 result = new BulkIndexOperation<DependencyTelemetry>(dependencyTelemetry);
-                result.Type = "dependencies";
             }
             else
             {
@@ -92,7 +89,7 @@ namespace LORVIVIO.Telemetry.Channels
             BulkRequest request = new BulkRequest
             {
                 Refresh = Refresh.True,
-                Operations = CreateBulkOperations(telemetryMessages)
+                Operations = new BulkOperationsCollection<IBulkOperation>(CreateBulkOperations(telemetryMessages))
             };
 
             return request;
@@ -110,7 +107,7 @@ namespace LORVIVIO.Telemetry.Channels
         /// A transport-level failure is logged once and per-item errors are skipped, since the
         /// items were not processed.
         /// </summary>
-        private void ProcessBulkResponse(IBulkResponse response)
+        private void ProcessBulkResponse(BulkResponse response)
         {
             if (response.OriginalException != null)
             {

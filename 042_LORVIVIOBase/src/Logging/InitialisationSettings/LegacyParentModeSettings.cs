@@ -44,7 +44,7 @@ namespace LORVIVIO.Base.Logging.InitialisationSettings
             }
             else
             {
-                string parentProcessInstance = String.Format("{0}.{1}", topMostParent.ProcessName, topMostParent.Id);
+                string parentProcessInstance = String.Format("{0}.{1}", Path.GetFileName(topMostParent.ProcessName), topMostParent.Id);
                 _applicationLogDirectory = Path.Combine(toolsLogsDirectory, parentProcessInstance);
                 _applicationLogSubDirectory = Path.Combine(_applicationLogDirectory, processInstance);
             }
