@@ -6,7 +6,6 @@ using System.Xml.Linq;
 using LORVIVIO.Base.Editor;
 using LORVIVIO.Base.Editor.Collections;
 using LORVIVIO.Base.Editor.Command;
-using LORVIVIO.Base.Editor.Validation;
 using LORVIVIO.Metadata.Parser;
 using LORVIVIO.Metadata.Util;
 using System.Diagnostics;
@@ -272,6 +271,19 @@ namespace LORVIVIO.Metadata.Data
                         }           
                     }
                 }
+                else if (aMemberDef.ElementType is VectorMemberBase && reader.MoveToContent() == XmlNodeType.Text)
+                {
+                    // Vectors are written as one text of all their components (see Serialise), so
+                    // the values are taken Size at a time.
+                    int size = (aMemberDef.ElementType as VectorMemberBase).Size;
+                    string[] values = reader.ReadString().Split(
+                        new char[] { ' ', ',', '\t', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+                    for (int i = 0; i + size <= values.Length; i += size)
+                    {
+                        Add(TunableFactory.CreateScalarMember(this, aMemberDef.ElementType,
+                            string.Join(" ", values, i, size)));
+                    }
+                }
                 else
                 {
                     // factory.Create must leave the reader past the element it consumed. Otherwise
@@ -283,7 +295,8 @@ namespace LORVIVIO.Metadata.Data
                 }
 
                 // Any text left after the items is read and discarded so that the closing tag can
-                // be consumed.
+                // be consumed; whitespace-only content (an empty scalar array) is skipped first.
+                reader.MoveToContent();
                 if (reader.NodeType == XmlNodeType.Text)
                     reader.ReadString();
 
@@ -372,27 +385,27 @@ namespace LORVIVIO.Metadata.Data
                     }
 
                     // Add a content type attribute!
-                    if ((this.Definition as ArrayMember).ElementType is U8Member)
+                    if ((this.Definition as ArrayMember).ElementType is UInt8Member)
                     {
                         arrayElement.SetAttribute("content", "char_array");
                     }
-                    else if ((this.Definition as ArrayMember).ElementType is U16Member)
+                    else if ((this.Definition as ArrayMember).ElementType is UInt16Member)
                     {
                         arrayElement.SetAttribute("content", "short_array");
                     }
-                    else if ((this.Definition as ArrayMember).ElementType is U32Member)
+                    else if ((this.Definition as ArrayMember).ElementType is UInt32Member)
                     {
                         arrayElement.SetAttribute("content", "int_array");
                     }
-                    else if ((this.Definition as ArrayMember).ElementType is S8Member)
+                    else if ((this.Definition as ArrayMember).ElementType is Int8Member)
                     {
                         arrayElement.SetAttribute("content", "char_array");
                     }
-                    else if ((this.Definition as ArrayMember).ElementType is S16Member)
+                    else if ((this.Definition as ArrayMember).ElementType is Int16Member)
                     {
                         arrayElement.SetAttribute("content", "short_array");
                     }
-                    else if ((this.Definition as ArrayMember).ElementType is S32Member)
+                    else if ((this.Definition as ArrayMember).ElementType is Int32Member)
                     {
                         arrayElement.SetAttribute("content", "int_array");
                     }

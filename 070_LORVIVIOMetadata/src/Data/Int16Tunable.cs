@@ -10,7 +10,7 @@ namespace LORVIVIO.Metadata.Data
     /// <summary>
     /// Int16 Tunable.
     /// </summary>
-    public class Int16Tunable : TunableBase, ITunableRange<Int16>
+    public class Int16Tunable : TunableBase, ITunableRange<Int16>, ITunableSerialisable
     {
         #region Properties
 

@@ -10,7 +10,7 @@ namespace LORVIVIO.Metadata.Data
     /// <summary>
     /// Int8 Tunable.  Exposes smaller datatype of value.
     /// </summary>
-    public class Int8Tunable : TunableBase, ITunableRange<SByte>
+    public class Int8Tunable : TunableBase, ITunableRange<SByte>, ITunableSerialisable
     {
         #region Properties
 

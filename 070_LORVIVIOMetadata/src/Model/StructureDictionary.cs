@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
 using System.Xml;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Extensions;
 using LORVIVIO.Metadata.Parser;
 using LORVIVIO.Metadata.Util;
@@ -199,6 +199,10 @@ namespace LORVIVIO.Metadata.Model
                 {
                     Add("NULL", NullStructure);
                 }
+
+                // Links every structure to its base and its members to their types, now that all
+                // files are in.
+                Structure.PostprocessAll(this);
             }
             finally
             {

@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Xml;
 using System.Xml.XPath;
-using LORVIVIO.Base.Windows.Controls.TypeEditors;
+using NumericUpDownEditor = System.Activities.Presentation.PropertyEditing.PropertyValueEditor;
 
 namespace LORVIVIO.Metadata.Parser
 {
@@ -102,6 +102,46 @@ namespace LORVIVIO.Metadata.Parser
             this.Minimum = -32768;
             this.Step = 1;
         }
+
+        /// <summary>
+        /// Constructor, from XmlReader.
+        /// </summary>
+        /// <param name="definition"></param>
+        /// <param name="reader"></param>
+        public Int16Member(Structure definition, XmlTextReader reader)
+            : base(definition, reader)
+        {
+            Reset();
+            ParseMemberData(reader);
+            this.ParseMemberInitialValueData<Int16>(reader);
+            this.ParseMemberRangeData<Int16>(reader);
+            this.ParseMemberStepData<Int16>(reader);
+            MemberFactory.ReadToEndOfElement(reader);
+        }
+
+        #region IMember Parse Interface Methods
+
+        bool IMemberInitialValue<Int16>.Parse(String s, ref Int16 parseResult)
+        {
+            return Util.Parser.GetIntegralValue(s, this, out parseResult, (Int16)0);
+        }
+
+        bool IMemberRange<Int16>.ParseMin(String s, ref Int16 parseResult)
+        {
+            return Util.Parser.GetIntegralValue(s, this, out parseResult, this.Minimum);
+        }
+
+        bool IMemberRange<Int16>.ParseMax(String s, ref Int16 parseResult)
+        {
+            return Util.Parser.GetIntegralValue(s, this, out parseResult, this.Maximum);
+        }
+
+        bool IMemberStep<Int16>.Parse(String s, ref Int16 parseResult)
+        {
+            return Util.Parser.GetIntegralValue(s, this, out parseResult, (Int16)1);
+        }
+
+        #endregion // IMember Parse Interface Methods
 
         #region Helper Functions
 

@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Xml;
 using System.Xml.XPath;
-using LORVIVIO.Base.Windows.Controls.TypeEditors;
+using NumericUpDownEditor = System.Activities.Presentation.PropertyEditing.PropertyValueEditor;
 
 namespace LORVIVIO.Metadata.Parser
 {
@@ -103,6 +103,46 @@ namespace LORVIVIO.Metadata.Parser
             this.Minimum = -128;
             this.Step = 1;
         }
+
+        /// <summary>
+        /// Constructor, from XmlReader.
+        /// </summary>
+        /// <param name="definition"></param>
+        /// <param name="reader"></param>
+        public Int8Member(Structure definition, XmlTextReader reader)
+            : base(definition, reader)
+        {
+            Reset();
+            ParseMemberData(reader);
+            this.ParseMemberInitialValueData<sbyte>(reader);
+            this.ParseMemberRangeData<sbyte>(reader);
+            this.ParseMemberStepData<sbyte>(reader);
+            MemberFactory.ReadToEndOfElement(reader);
+        }
+
+        #region IMember Parse Interface Methods
+
+        bool IMemberInitialValue<sbyte>.Parse(String s, ref sbyte parseResult)
+        {
+            return Util.Parser.GetIntegralValue(s, this, out parseResult, (sbyte)0);
+        }
+
+        bool IMemberRange<sbyte>.ParseMin(String s, ref sbyte parseResult)
+        {
+            return Util.Parser.GetIntegralValue(s, this, out parseResult, this.Minimum);
+        }
+
+        bool IMemberRange<sbyte>.ParseMax(String s, ref sbyte parseResult)
+        {
+            return Util.Parser.GetIntegralValue(s, this, out parseResult, this.Maximum);
+        }
+
+        bool IMemberStep<sbyte>.Parse(String s, ref sbyte parseResult)
+        {
+            return Util.Parser.GetIntegralValue(s, this, out parseResult, (sbyte)1);
+        }
+
+        #endregion // IMember Parse Interface Methods
 
         #region Helper Functions
 

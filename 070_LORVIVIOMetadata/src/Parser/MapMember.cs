@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Linq.Expressions;
 using System.Xml;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Editor.Command;
 using LORVIVIO.Metadata.Model;
 using LORVIVIO.Metadata.Util;
@@ -77,7 +77,7 @@ namespace LORVIVIO.Metadata.Parser
         /// <summary>
         /// Constructor.
         /// </summary>
-        public MapMember(LORVIVIO.Base.Configuration.IBranch branch, Structure definition, XmlTextReader reader)
+        public MapMember(LORVIVIO.Configuration.IBranch branch, Structure definition, XmlTextReader reader)
         : base(definition, reader)
         {
             // Defaults are set first so that anything read by Parse overwrites them rather than
@@ -176,7 +176,7 @@ namespace LORVIVIO.Metadata.Parser
         /// </summary>
         /// <param name="branch"></param>
         /// <param name="reader"></param>
-        private void Parse(LORVIVIO.Base.Configuration.IBranch branch, XmlTextReader reader)
+        private void Parse(LORVIVIO.Configuration.IBranch branch, XmlTextReader reader)
         {
             // This must be read before ParseAttributes calls ReadStartElement, which moves the
             // reader off the start tag.
@@ -237,7 +237,7 @@ namespace LORVIVIO.Metadata.Parser
         /// <summary>
         /// Array Member Data.
         /// </summary>
-        private void ParseArrayMemberData(LORVIVIO.Base.Configuration.IBranch branch, XmlTextReader reader)
+        private void ParseArrayMemberData(LORVIVIO.Configuration.IBranch branch, XmlTextReader reader)
         {
             // Each child element is parsed in turn and overwrites ElementType, so the last one is
             // kept. If the factory returns null, ElementType is left null.

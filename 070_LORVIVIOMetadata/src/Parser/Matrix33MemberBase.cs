@@ -3,10 +3,9 @@ using System.ComponentModel;
 using System.Linq.Expressions;
 using System.Xml;
 using System.Xml.XPath;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Editor.Command;
 using LORVIVIO.Metadata.Data;
-using LORVIVIO.Metadata.Exceptions;
 using LORVIVIO.Metadata.Model;
 using LORVIVIO.Metadata.Resources;
 using LORVIVIO.Metadata.Util;
@@ -144,7 +143,7 @@ namespace LORVIVIO.Metadata.Parser
         bool IMemberInitialValue<float[]>.Parse(String s, ref float[] parseResult)
         {
             // Expects 9 values. The trailing 0f matches the all-zero default of Init.
-            return Parser.GetMulitpleFloatValuesFromString(s, this, out parseResult, 9, 0f);
+            return Util.Parser.GetMulitpleFloatValuesFromString(s, this, out parseResult, 9, 0f);
         }
 
         #endregion // IMemberInitialValue
@@ -154,12 +153,12 @@ namespace LORVIVIO.Metadata.Parser
         bool IMemberRange<float>.ParseMin(String s, ref float parseResult)
         {
             // The fallback equals the Reset default for Minimum.
-            return Parser.GetFloatValue(s, this, out parseResult, -3.4028234e+35f);
+            return Util.Parser.GetFloatValue(s, this, out parseResult, -3.4028234e+35f);
         }
 
         bool IMemberRange<float>.ParseMax(String s, ref float parseResult)
         {
-            return Parser.GetFloatValue(s, this, out parseResult, 3.4028234e+35f);
+            return Util.Parser.GetFloatValue(s, this, out parseResult, 3.4028234e+35f);
         }
 
         #endregion // IMemberRange
@@ -168,7 +167,7 @@ namespace LORVIVIO.Metadata.Parser
 
         bool IMemberStep<float>.Parse(String s, ref float parseResult)
         {
-            return Parser.GetFloatValue(s, this, out parseResult, 0.1f);
+            return Util.Parser.GetFloatValue(s, this, out parseResult, 0.1f);
         }
 
         #endregion // IMemberStep
@@ -177,7 +176,7 @@ namespace LORVIVIO.Metadata.Parser
 
         bool IMemberDecimalPlace.Parse(String s, ref int parseResult)
         {
-            return Parser.GetIntegerValue(s, this, out parseResult, -1);
+            return Util.Parser.GetIntegerValue(s, this, out parseResult, -1);
         }
 
         #endregion // IMemberDecimalPlace

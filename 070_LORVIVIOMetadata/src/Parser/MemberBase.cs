@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.Xml;
 using System.Xml.XPath;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Editor;
 using LORVIVIO.Base.Editor.Command;
 using LORVIVIO.Metadata.Model;
@@ -90,6 +90,14 @@ namespace LORVIVIO.Metadata.Parser
         #endregion // Member Data
 
         #region Properties
+        /// <summary>
+        /// Constructor; a member without a parent structure.
+        /// </summary>
+        public MemberBase()
+            : this((Structure)null)
+        {
+        }
+
         public MemberBase(Structure parentStructure)
         {
             // Members start live-editable; the XmlTextReader parse may later take the parent

@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Xml;
 using System.Xml.XPath;
-using LORVIVIO.Base.Windows.Controls.TypeEditors;
+using NumericUpDownEditor = System.Activities.Presentation.PropertyEditing.PropertyValueEditor;
 
 namespace LORVIVIO.Metadata.Parser
 {
@@ -102,6 +102,46 @@ namespace LORVIVIO.Metadata.Parser
             this.Minimum = 0;
             this.Step = 1;
         }
+
+        /// <summary>
+        /// Constructor, from XmlReader.
+        /// </summary>
+        /// <param name="definition"></param>
+        /// <param name="reader"></param>
+        public UInt32Member(Structure definition, XmlTextReader reader)
+            : base(definition, reader)
+        {
+            Reset();
+            ParseMemberData(reader);
+            this.ParseMemberInitialValueData<UInt32>(reader);
+            this.ParseMemberRangeData<UInt32>(reader);
+            this.ParseMemberStepData<UInt32>(reader);
+            MemberFactory.ReadToEndOfElement(reader);
+        }
+
+        #region IMember Parse Interface Methods
+
+        bool IMemberInitialValue<UInt32>.Parse(String s, ref UInt32 parseResult)
+        {
+            return Util.Parser.GetIntegralValue(s, this, out parseResult, (UInt32)0);
+        }
+
+        bool IMemberRange<UInt32>.ParseMin(String s, ref UInt32 parseResult)
+        {
+            return Util.Parser.GetIntegralValue(s, this, out parseResult, this.Minimum);
+        }
+
+        bool IMemberRange<UInt32>.ParseMax(String s, ref UInt32 parseResult)
+        {
+            return Util.Parser.GetIntegralValue(s, this, out parseResult, this.Maximum);
+        }
+
+        bool IMemberStep<UInt32>.Parse(String s, ref UInt32 parseResult)
+        {
+            return Util.Parser.GetIntegralValue(s, this, out parseResult, (UInt32)1);
+        }
+
+        #endregion // IMember Parse Interface Methods
 
         #region Helper Functions
 

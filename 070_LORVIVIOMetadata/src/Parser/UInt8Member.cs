@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Xml;
 using System.Xml.XPath;
-using LORVIVIO.Base.Windows.Controls.TypeEditors;
+using NumericUpDownEditor = System.Activities.Presentation.PropertyEditing.PropertyValueEditor;
 
 namespace LORVIVIO.Metadata.Parser
 {
@@ -102,6 +102,46 @@ namespace LORVIVIO.Metadata.Parser
             this.Minimum = 0;
             this.Step = 1;
         }
+
+        /// <summary>
+        /// Constructor, from XmlReader.
+        /// </summary>
+        /// <param name="definition"></param>
+        /// <param name="reader"></param>
+        public UInt8Member(Structure definition, XmlTextReader reader)
+            : base(definition, reader)
+        {
+            Reset();
+            ParseMemberData(reader);
+            this.ParseMemberInitialValueData<byte>(reader);
+            this.ParseMemberRangeData<byte>(reader);
+            this.ParseMemberStepData<byte>(reader);
+            MemberFactory.ReadToEndOfElement(reader);
+        }
+
+        #region IMember Parse Interface Methods
+
+        bool IMemberInitialValue<byte>.Parse(String s, ref byte parseResult)
+        {
+            return Util.Parser.GetIntegralValue(s, this, out parseResult, (byte)0);
+        }
+
+        bool IMemberRange<byte>.ParseMin(String s, ref byte parseResult)
+        {
+            return Util.Parser.GetIntegralValue(s, this, out parseResult, this.Minimum);
+        }
+
+        bool IMemberRange<byte>.ParseMax(String s, ref byte parseResult)
+        {
+            return Util.Parser.GetIntegralValue(s, this, out parseResult, this.Maximum);
+        }
+
+        bool IMemberStep<byte>.Parse(String s, ref byte parseResult)
+        {
+            return Util.Parser.GetIntegralValue(s, this, out parseResult, (byte)1);
+        }
+
+        #endregion // IMember Parse Interface Methods
 
         #region Helper Functions
 

@@ -74,7 +74,7 @@ namespace LORVIVIO.Metadata.ViewModel
         public void Load(String path, bool recurse)
         {
             // model performs the PARSEXML merge and post-DAG-creation.
-            this.Model.Load(path, recurse);
+            this.Model.Load(null, path, recurse);
 
             // Update UI if necessary.
             OnPropertyChanged("Model");
