@@ -1,5 +1,5 @@
 using System;
-using LORVIVIO.Base.Configuration.Bugstar;
+using LORVIVIO.Configuration.Bugstar;
 using LORVIVIO.Base.Net;
 
 namespace LORVIVIO.Interop.Bugstar

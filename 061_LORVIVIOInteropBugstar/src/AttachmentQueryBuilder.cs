@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using LORVIVIO.Base.Configuration.Bugstar;
+using LORVIVIO.Configuration.Bugstar;
 using LORVIVIO.Base.Net;
 
 namespace LORVIVIO.Interop.Bugstar
@@ -11,6 +11,9 @@ namespace LORVIVIO.Interop.Bugstar
     public sealed class AttachmentQueryBuilder
     {
         #region Properties
+        /// <summary>
+        /// Not known from a connection, which holds only the service addresses; null.
+        /// </summary>
         public IBugstarConfig Config { get; private set; }
 
         public Uri BaseQuery { get; set; }
@@ -35,8 +38,7 @@ namespace LORVIVIO.Interop.Bugstar
         /// </summary>
         public AttachmentQueryBuilder(BugstarConnection connection)
         {
-            this.Config = connection.BugstarConfig;
-            this.BaseQuery = connection.BugstarConfig.AttachmentService;
+            this.BaseQuery = connection.AttachmentService;
             this.Method = RequestMethod.GET;
             this.ContentType = "application/xml";
             this.Parameters = new Dictionary<String, String>();
@@ -47,7 +49,6 @@ namespace LORVIVIO.Interop.Bugstar
         /// </summary>
         public AttachmentQueryBuilder(BugstarConnection connection, IRestQuery baseQuery)
         {
-            this.Config = connection.BugstarConfig;
             this.BaseQuery = baseQuery.QueryUri;
             this.Method = RequestMethod.GET;
             this.ContentType = "application/xml";

@@ -603,6 +603,11 @@ namespace LORVIVIO.Interop.Bugstar
             this.Summary = summary;
             this.Description = description;
             this.Location = new Vector3f(0f, 0f, 0f);
+            // Serialise writes these too, so they start empty rather than null.
+            this.MapLocation = new Vector3f(0f, 0f, 0f);
+            this.DeadlineList = new List<UInt64>();
+            this.PlatformIds = new List<long>();
+            this.P4Changelists = new List<long>();
             this.Workflow = workflow;
             this._developerId = developer;
             this._testerId = tester;

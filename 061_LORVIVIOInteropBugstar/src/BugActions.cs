@@ -88,7 +88,7 @@ namespace LORVIVIO.Interop.Bugstar
 			// turned into null, so callers must check for null.
 			try
 			{
-				return new BugActions(project.QueryService.RunQueryWithXmlResult(query));
+				return new BugActions(project.Connection.RunQueryWithXmlResult(query));
 			}
 			catch (Exception ex)
 			{
@@ -113,7 +113,7 @@ namespace LORVIVIO.Interop.Bugstar
 			{
 				// The async and sync lookups share the same relative query and the same
 				// null-on-failure contract.
-				return new BugActions(await project.QueryService.RunQueryWithXmlResultAsync(query));
+				return new BugActions(await project.Connection.RunQueryWithXmlResultAsync(query));
 			}
 			catch (Exception ex)
 			{

@@ -8,7 +8,7 @@ using System.Net.NetworkInformation;
 using System.Text;
 using System.Threading.Tasks;
 using System.Xml.Linq;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Base.Logging.Universal;
 using LORVIVIO.Base.Net;
@@ -18,7 +18,7 @@ namespace LORVIVIO.Interop.Bugstar
     /// <summary>
     /// Bugstar System Connection
     /// </summary>
-    public class BugstarConnection
+    public class BugstarConnection : IBugstarQueryService
     {
         #region Contant
         /// <summary>
@@ -370,7 +370,7 @@ namespace LORVIVIO.Interop.Bugstar
                     request.CookieContainer = cookies;
 
                     // Add the POST data if there is any.
-                    if ((query.Method == RequestMethod.Post || query.Method == RequestMethod.Put) &&
+                    if ((query.Method == RequestMethod.POST || query.Method == RequestMethod.PUT) &&
                         query.Data != null)
                     {
                         // ContentLength must be the UTF-8 byte count, not the character count. For
@@ -469,7 +469,7 @@ namespace LORVIVIO.Interop.Bugstar
                 request.CookieContainer = cookies;
 
                 // Add the POST data if there is any.
-                if ((query.Method == RequestMethod.Post || query.Method == RequestMethod.Put) &&
+                if ((query.Method == RequestMethod.POST || query.Method == RequestMethod.PUT) &&
                     query.Data != null)
                 {
                     byte[] postData = Encoding.UTF8.GetBytes(query.Data);

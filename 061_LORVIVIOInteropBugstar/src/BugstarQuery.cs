@@ -57,7 +57,7 @@ namespace LORVIVIO.Interop.Bugstar
         /// Constructor.
         /// </summary>
         public BugstarQuery(Uri query)
-            : this(query, RequestMethod.Get)
+            : this(query, RequestMethod.GET)
         {
 
         }
@@ -91,7 +91,7 @@ namespace LORVIVIO.Interop.Bugstar
         /// Constructor.
         /// </summary>
         public BugstarQuery(IRestQuery baseQuery, String relativeQuery)
-            : this(new Uri(baseQuery.QueryUri, relativeQuery), RequestMethod.Get, String.Empty)
+            : this(new Uri(baseQuery.QueryUri, relativeQuery), RequestMethod.GET, String.Empty)
         {
 
         }

@@ -143,7 +143,7 @@ namespace LORVIVIO.Interop.Bugstar
                 // declaration still names utf-8.
                 string data = Encoding.UTF8.GetString(stream.ToArray());
                 query.Data = data;
-                query.Method = RequestMethod.Post;
+                query.Method = RequestMethod.POST;
 
                 BugstarQuery requestQuery = query.ToQuery();
                 savedConfig = null;

@@ -5,30 +5,9 @@ using LORVIVIO.Interop.Bugstar.Attributes;
 namespace LORVIVIO.Interop.Bugstar
 {
     /// <summary>
-    /// Each member carries the server code it maps to; the codes are not consecutive, so the
-    /// numeric enum value is never the server code.
+    /// Conversions of <see cref="TimeType"/> (declared in Defines.cs) to and from the service's
+    /// text.
     /// </summary>
-    public enum TimeType
-    {
-        [BugstarData("0")]
-        Unknown,
-
-        [BugstarData("1")]
-        White,
-
-        [BugstarData("5")]
-        Blue,
-
-        [BugstarData("15")]
-        Red,
-
-        [BugstarData("20")]
-        Yellow,
-
-        [BugstarData("30")]
-        Purple,
-    }
-
     public static class TimeTypeUtils
     {
         /// <summary>

@@ -76,7 +76,7 @@ namespace LORVIVIO.Interop.Bugstar.Attributes
         /// <param name="value"></param>
         /// <param name="result"></param>
         /// <returns></returns>
-        public static bool TryGetBugstarEnumFromString<T>(String value, out T result)
+        public static bool TryGetBugstarEnumFromString<T>(this String value, out T result)
         {
             Type type = typeof(T);
             T[] values = (T[])Enum.GetValues(type);

@@ -1,4 +1,4 @@
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using System.Net;
 
 namespace LORVIVIO.Interop.Bugstar.Authentication

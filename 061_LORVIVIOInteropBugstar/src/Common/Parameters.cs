@@ -1,4 +1,4 @@
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Net;
 using LORVIVIO.Interop.Bugstar.Authentication;
 

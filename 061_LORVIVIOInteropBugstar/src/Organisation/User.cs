@@ -603,7 +603,7 @@ namespace LORVIVIO.Interop.Bugstar.Organisation
                     // Every child of <user> is tried, and names that map to no permission type are
                     // skipped.
                     PermissionType type = PermissionTypeUtils.ConvertStringToPermissionType(xmlElement.Name.LocalName);
-                    if (PermissionType.Invalid != type)
+                    if (PermissionType.None != type)
                     {
                         // A repeated element name makes Add throw, and a value that is neither
                         // true nor false makes Boolean.Parse throw. Either way the loop stops and

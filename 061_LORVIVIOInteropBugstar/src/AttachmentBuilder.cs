@@ -4,9 +4,10 @@ using System.Text;
 using System.Xml.Linq;
 using System.IO;
 using LORVIVIO.Base.IO;
-using LORVIVIO.Model.Bugstar.Common;
+using LORVIVIO.Base.Net;
+using LORVIVIO.Interop.Bugstar.Common;
 
-namespace LORVIVIO.Model.Bugstar
+namespace LORVIVIO.Interop.Bugstar
 {
     public sealed class AttachmentBuilder
     {
@@ -74,10 +75,10 @@ namespace LORVIVIO.Model.Bugstar
                     new XElement("content", Base64EncodedFile))
             );
 
-            BugstarQueryBuilder queryBuilder = new BugstarQueryBuilder(this.Project.Connection.Config, this.Project.Query);
-            queryBuilder.RelativeQuery = Commands.BUGSTAR_CREATE_ATTACHMENT;
+            BugstarQueryBuilder queryBuilder = new BugstarQueryBuilder(this.Project.Query);
+            queryBuilder.RelativeQuery = Commands.BugstarCreateAttachment;
             // Creation is sent as a PUT with the XML as the request data.
-            queryBuilder.Method = RequestMethod.Put;
+            queryBuilder.Method = RequestMethod.PUT;
             using(MemoryStream memoryStream = new MemoryStream())
             {
                 xmlDoc.Save(memoryStream);
@@ -97,4 +98,4 @@ namespace LORVIVIO.Model.Bugstar
         #endregion // Controller Methods
     }
 
-} // LORVIVIO.Model.Bugstar namespace
+} // LORVIVIO.Interop.Bugstar namespace

@@ -1,8 +1,7 @@
-namespace LORVIVIO.Model.Bugstar
+namespace LORVIVIO.Interop.Bugstar
 {
     using System;
-    using LORVIVIO.Base.Extensions;
-    using LORVIVIO.Model.Bugstar.Attributes;
+    using LORVIVIO.Interop.Bugstar.Attributes;
 
     /// <summary>
     /// Bug category utility class.
@@ -15,7 +14,9 @@ namespace LORVIVIO.Model.Bugstar
         public static BugCategory FromBugstarString(String data)
         {
             // Unrecognised or empty text maps to BugCategory.C instead of throwing.
-            BugCategory category = data.GetBugstarEnumFromString<BugCategory>(BugCategory.C);
+            BugCategory category;
+            if (!data.TryGetBugstarEnumFromString(out category))
+                category = BugCategory.C;
             return (category);
         }
 

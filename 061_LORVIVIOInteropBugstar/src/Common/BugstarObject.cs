@@ -5,7 +5,7 @@ using System.Runtime.Serialization;
 using LORVIVIO.Base.Net;
 using LORVIVIO.Base.Editor;
 
-namespace LORVIVIO.Model.Bugstar.Common
+namespace LORVIVIO.Interop.Bugstar.Common
 {
     /// <summary>
     /// Base Bugstar object.
@@ -30,6 +30,16 @@ namespace LORVIVIO.Model.Bugstar.Common
             this.Connection = connection;
         }
         #endregion // Constructor(s)
+
+        #region IEquatable<IBugstarObject> Methods
+        /// <summary>
+        /// Two objects are equal when they are of the same type and carry the same id.
+        /// </summary>
+        public virtual bool Equals(IBugstarObject other)
+        {
+            return (null != other && other.GetType() == this.GetType() && other.Id == this.Id);
+        }
+        #endregion // IEquatable<IBugstarObject> Methods
 
         #region Deserialisation Methods
 		public virtual void Deserialise(XmlNode node)
@@ -65,4 +75,4 @@ namespace LORVIVIO.Model.Bugstar.Common
         #endregion // Serialisation Methods
     }
 
-} // LORVIVIO.Model.Bugstar.Common
+} // LORVIVIO.Interop.Bugstar.Common

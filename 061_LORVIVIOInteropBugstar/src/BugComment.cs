@@ -1,9 +1,9 @@
-namespace LORVIVIO.Model.Bugstar
+namespace LORVIVIO.Interop.Bugstar
 {
     using System;
     using System.Xml.Linq;
     using LORVIVIO.Base.Net;
-    using LORVIVIO.Model.Bugstar.Organisation;
+    using LORVIVIO.Interop.Bugstar.Organisation;
 
     /// <summary>
     /// Bug comment managed class.

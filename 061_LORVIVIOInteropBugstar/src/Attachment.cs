@@ -1,10 +1,11 @@
 using System;
 using System.Linq;
 using System.Xml.Linq;
-using LORVIVIO.Model.Bugstar.Common;
+using LORVIVIO.Base.Net;
+using LORVIVIO.Interop.Bugstar.Common;
 using System.IO;
 
-namespace LORVIVIO.Model.Bugstar
+namespace LORVIVIO.Interop.Bugstar
 {
 	public class Attachment : BugstarObject
 	{
@@ -132,9 +133,9 @@ namespace LORVIVIO.Model.Bugstar
             {
                 // Builds "<attachment service>/<download command>?id=<Id>", e.g. id 7 gives
                 // "...?id=7".
-                AttachmentQuery query = new AttachmentQueryBuilder(Connection.Config)
+                AttachmentQuery query = new AttachmentQueryBuilder(Connection)
                 {
-                    RelativeQuery = Common.Commands.BUGSTAR_DOWNLOAD_ATTACHMENT,
+                    RelativeQuery = Common.Commands.BugstarDownloadAttachment,
                     Parameters = 
                     {
                         { "id", Id.ToString() },
@@ -168,4 +169,4 @@ namespace LORVIVIO.Model.Bugstar
 		#endregion // Serialisation Methods
 	}
 
-} // LORVIVIO.Model.Bugstar namespace
+} // LORVIVIO.Interop.Bugstar namespace

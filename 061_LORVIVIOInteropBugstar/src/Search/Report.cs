@@ -2,10 +2,10 @@ using System;
 using System.Linq;
 using System.Xml;
 using LORVIVIO.Base.Net;
-using LORVIVIO.Model.Bugstar.Common;
-using LORVIVIO.Model.Bugstar.Organisation;
+using LORVIVIO.Interop.Bugstar.Common;
+using LORVIVIO.Interop.Bugstar.Organisation;
 
-namespace LORVIVIO.Model.Bugstar.Search
+namespace LORVIVIO.Interop.Bugstar.Search
 {
 	/// <summary>
 	/// This class represents a Report that we have access to on the Bugstar web service.
@@ -21,10 +21,10 @@ namespace LORVIVIO.Model.Bugstar.Search
             get
             {
                 // Gives "<user query>/Reports/<id>".
-                return new BugstarQueryBuilder(Connection.Config, User.Query)
+                return new BugstarQueryBuilder(User.Query)
                 {
                     RelativeQuery = String.Format("{0}/{1}",
-                        Commands.BUGSTAR_REPORTS,
+                        Commands.BugstarReports,
                         this.Id)
                 }.ToQuery();
             }
@@ -85,8 +85,8 @@ namespace LORVIVIO.Model.Bugstar.Search
             {
                 // Resolves to "<report query>/Stylesheet". As with DataStream, each read is a new
                 // request whose stream the caller disposes.
-                BugstarQueryBuilder bqb = new BugstarQueryBuilder(Connection.Config, Query);
-                bqb.RelativeQuery = Commands.BUGSTAR_STYLESHEET;
+                BugstarQueryBuilder bqb = new BugstarQueryBuilder(Query);
+                bqb.RelativeQuery = Commands.BugstarStylesheet;
                 return Connection.RunQuery(bqb.ToQuery()); 
             }
         }
@@ -101,6 +101,17 @@ namespace LORVIVIO.Model.Bugstar.Search
 			: base(user.Connection)
 		{
 			this.User = user;
+		}
+
+		/// <summary>
+		/// Constructor; from a report XML element.
+		/// </summary>
+		public Report(User user, System.Xml.Linq.XElement xmlElement)
+			: this(user)
+		{
+			XmlDocument xmlDoc = new XmlDocument();
+			xmlDoc.LoadXml(xmlElement.ToString());
+			this.Deserialise(xmlDoc.DocumentElement);
 		}
 		#endregion // Constructor(s)
 
@@ -161,7 +172,7 @@ namespace LORVIVIO.Model.Bugstar.Search
 		public static Report GetReportById(User user, uint id)
         {
             // Fetches the user's whole report list to find one id. Returns null when none matches.
-            System.Collections.Generic.List<Search.Report> matchingReports = user.Reports.ToList();
+            System.Collections.Generic.List<Report> matchingReports = user.Reports.ToList();
             return matchingReports.Find(item => item.Id == id);
         }
 	#endregion // Static methods

@@ -1,13 +1,14 @@
 using System;
 using System.Xml;
+using System.Xml.Linq;
 using LORVIVIO.Base.Net;
 using LORVIVIO.Base.Logging;
-using LORVIVIO.Model.Bugstar.Common;
+using LORVIVIO.Interop.Bugstar.Common;
 
 ///
 /// REST API implementation for Bugstar.
 /// 
-namespace LORVIVIO.Model.Bugstar.Organisation
+namespace LORVIVIO.Interop.Bugstar.Organisation
 {
     /// <summary>
     /// Project component. Components can nest through parentId.
@@ -29,10 +30,10 @@ namespace LORVIVIO.Model.Bugstar.Organisation
             get
             {
                 // Gives "<project query>/Components/<id>".
-                return new BugstarQueryBuilder(Connection.Config, this.Project.Query)
+                return new BugstarQueryBuilder(this.Project.Query)
                 {
                     RelativeQuery = String.Format("{0}/{1}", 
-                    Common.Commands.BUGSTAR_COMPONENTS,
+                    Common.Commands.BugstarComponents,
                     Id.ToString())
                 }.ToQuery();
             }
@@ -87,6 +88,19 @@ namespace LORVIVIO.Model.Bugstar.Organisation
                 }
                 return m_parent;
             }
+            internal set
+            {
+                // Lets the project link components it has already read, without a lookup.
+                m_parent = value;
+            }
+        }
+
+        /// <summary>
+        /// Id of the parent component; 0 when the component has none.
+        /// </summary>
+        public uint ParentId
+        {
+            get { return m_parentId; }
         }
         #endregion // Properties
 
@@ -99,9 +113,38 @@ namespace LORVIVIO.Model.Bugstar.Organisation
         {
             this.Project = project;
         }
+
+        /// <summary>
+        /// Constructor; from a component XML element.
+        /// </summary>
+        public Component(Project project, XElement xmlElement)
+            : this(project)
+        {
+            this.Deserialise(xmlElement);
+        }
         #endregion // Constructor(s)
 
         #region Methods
+        /// <summary>
+        /// Like the XmlNode overload, but a parentId that is not a number leaves no parent.
+        /// </summary>
+        protected override void Deserialise(XElement xmlElement)
+        {
+            base.Deserialise(xmlElement);
+
+            XElement nameElem = xmlElement.Element("name");
+            if (null != nameElem)
+                this.Name = nameElem.Value;
+
+            XElement descriptionElem = xmlElement.Element("description");
+            if (null != descriptionElem)
+                this.Description = descriptionElem.Value;
+
+            XElement parentIdElem = xmlElement.Element("parentId");
+            if (null != parentIdElem)
+                uint.TryParse(parentIdElem.Value, out m_parentId);
+        }
+
         public override void Deserialise(XmlNode node)
         {
             base.Deserialise(node);
@@ -143,9 +186,9 @@ namespace LORVIVIO.Model.Bugstar.Organisation
             try
             {
                 // Build the query
-                BugstarQueryBuilder bqb = new BugstarQueryBuilder(project.Connection.Config, project.Query);
+                BugstarQueryBuilder bqb = new BugstarQueryBuilder(project.Query);
                 // Gives "<project query>/Components/<id>".
-                bqb.RelativeQuery = String.Format("{0}/{1}", LORVIVIO.Model.Bugstar.Common.Commands.BUGSTAR_COMPONENTS, id.ToString());
+                bqb.RelativeQuery = String.Format("{0}/{1}", Common.Commands.BugstarComponents, id.ToString());
                 BugstarQuery bq = bqb.ToQuery();
 
                 // Run the query
@@ -175,4 +218,4 @@ namespace LORVIVIO.Model.Bugstar.Organisation
 		#endregion // Static methods
     }
 
-} // LORVIVIO.Model.Bugstar.Organisation namespace
+} // LORVIVIO.Interop.Bugstar.Organisation namespace

@@ -1,12 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using LORVIVIO.Model.Bugstar.Attributes;
-using LORVIVIO.Model.Bugstar.Common;
-using LORVIVIO.Model.Bugstar.Organisation;
-using LORVIVIO.Model.Bugstar.Util;
+using LORVIVIO.Interop.Bugstar.Attributes;
+using LORVIVIO.Interop.Bugstar.Common;
+using LORVIVIO.Interop.Bugstar.Organisation;
 
-namespace LORVIVIO.Model.Bugstar
+namespace LORVIVIO.Interop.Bugstar
 {
     /// <summary>
     /// A central factory creator for actor objects.
@@ -58,9 +57,9 @@ namespace LORVIVIO.Model.Bugstar
         {
             // The relative path is the users command joined to the id, e.g. id 42 gives "<users
             // command>/42" under the project's base query.
-            BugstarQuery query = new BugstarQueryBuilder(project.Connection.Config, project.Query)
+            BugstarQuery query = new BugstarQueryBuilder(project.Query)
             {
-                RelativeQuery = String.Format("{0}/{1}", Commands.BUGSTAR_USERS, id),
+                RelativeQuery = String.Format("{0}/{1}", Commands.BugstarUsers, id),
             }.ToQuery();
             
             // Any failure, whether network, parse or constructor, is swallowed and reported as a
@@ -86,9 +85,9 @@ namespace LORVIVIO.Model.Bugstar
         public static Actor CreateTeamById(Project project, uint id)
         {
             // Same shape as the user lookup, but under the teams command.
-            BugstarQuery query = new BugstarQueryBuilder(project.Connection.Config, project.Query)
+            BugstarQuery query = new BugstarQueryBuilder(project.Query)
             {
-                RelativeQuery = String.Format("{0}/{1}", Commands.BUGSTAR_TEAMS, id),
+                RelativeQuery = String.Format("{0}/{1}", Commands.BugstarTeams, id),
             }.ToQuery();
             
             // As with users, every exception becomes a null return rather than propagating.
@@ -116,4 +115,4 @@ namespace LORVIVIO.Model.Bugstar
         #endregion // Static Controller Methods
     }
 
-} // LORVIVIO.Model.Bugstar namespace
+} // LORVIVIO.Interop.Bugstar namespace

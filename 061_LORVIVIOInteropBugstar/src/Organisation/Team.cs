@@ -5,9 +5,9 @@ using System.Xml;
 using System.IO;
 using LORVIVIO.Base.Net;
 using LORVIVIO.Base.Logging;
-using LORVIVIO.Model.Bugstar.Common;
+using LORVIVIO.Interop.Bugstar.Common;
 
-namespace LORVIVIO.Model.Bugstar.Organisation
+namespace LORVIVIO.Interop.Bugstar.Organisation
 {
     /// <summary>
     /// Bugstar team.
@@ -35,8 +35,8 @@ namespace LORVIVIO.Model.Bugstar.Organisation
 			get
 			{
 				// Resolves the relative path against the project's query URI.
-				return (new BugstarQuery(Connection.Config, this.Project.Query,
-					Commands.BUGSTAR_TEAMS + "/" + Id.ToString()));
+				return (new BugstarQueryBuilder(this.Project.Query) {
+					RelativeQuery = Commands.BugstarTeams + "/" + Id.ToString() }.ToQuery());
 			}
 		}
 
@@ -72,6 +72,15 @@ namespace LORVIVIO.Model.Bugstar.Organisation
         {
             XElement teamNode = xmlTeamDocument.Element("team");
             this.Deserialise(teamNode);
+        }
+
+        /// <summary>
+        /// Constructor; from a team XML element.
+        /// </summary>
+        public Team(Project project, XElement xmlTeamElem)
+            : base(project)
+        {
+            this.Deserialise(xmlTeamElem);
         }
         #endregion // Constructors
 
@@ -135,9 +144,9 @@ namespace LORVIVIO.Model.Bugstar.Organisation
             try
             {
                 // Build the query
-                BugstarQueryBuilder bqb = new BugstarQueryBuilder(project.Connection.Config, project.Query);
+                BugstarQueryBuilder bqb = new BugstarQueryBuilder(project.Query);
                 // Gives "<project query>/Teams/<id>".
-                bqb.RelativeQuery = String.Join("/", new string[] { Commands.BUGSTAR_TEAMS, id.ToString() });
+                bqb.RelativeQuery = String.Join("/", new string[] { Commands.BugstarTeams, id.ToString() });
                 BugstarQuery bq = bqb.ToQuery();
 
                 // Run the query
@@ -168,4 +177,4 @@ namespace LORVIVIO.Model.Bugstar.Organisation
         #endregion // Methods
     }
 
-} // LORVIVIO.Model.Bugstar.Organisation namespace
+} // LORVIVIO.Interop.Bugstar.Organisation namespace

@@ -1,15 +1,13 @@
-namespace LORVIVIO.Model.Bugstar
+namespace LORVIVIO.Interop.Bugstar
 {
     using System;
     using System.Collections.Generic;
     using System.IO;
     using System.Text;
-    using LORVIVIO.Base.Configuration;
-    using LORVIVIO.Base.Configuration.Bugstar;
     using LORVIVIO.Base.Math;
     using LORVIVIO.Base.Net;
-    using LORVIVIO.Model.Bugstar.Common;
-    using LORVIVIO.Model.Bugstar.Organisation;
+    using LORVIVIO.Interop.Bugstar.Common;
+    using LORVIVIO.Interop.Bugstar.Organisation;
 
     /// <summary>
     /// Collects fields for a new bug with editable defaults, then posts it to the service through
@@ -69,12 +67,11 @@ namespace LORVIVIO.Model.Bugstar
                     DeveloperId, TesterId, ReviewerId,
                     ComponentId, MissionId, Priority, this.Tags, this.CCList, this.Attachments, this.Comments);
 
-                // The connection config comes from the factory rather than the connection
-                // argument; the connection is only used to run the query.
-                IBugstarConfig config = ConfigFactory.CreateBugstarConfig();
-                BugstarQueryBuilder queryBuild = new BugstarQueryBuilder(config, Project.Query);
+                // The query is built from the project's own query; the connection argument only
+                // runs it.
+                BugstarQueryBuilder queryBuild = new BugstarQueryBuilder(Project.Query);
                 queryBuild.Method = RequestMethod.POST;
-                queryBuild.RelativeQuery = Commands.BUGSTAR_BUGS;
+                queryBuild.RelativeQuery = Commands.BugstarBugs;
 
                 // We setup a copy of the Bug as it was we sent to the server, as we
                 // are however missing the ID.  We no longer the store the test result
@@ -131,9 +128,9 @@ namespace LORVIVIO.Model.Bugstar
                 }
                 return (bug);
             }
-            catch (RestException ex)
+            catch (BugstarException ex)
             {
-                // Only RestException is wrapped; XML or argument failures from parsing the reply
+                // Only BugstarException is wrapped; XML or argument failures from parsing the reply
                 // pass through unchanged.
                 throw new BugBuilderException("Failed to create Bug, see InnerException.", ex);
             }

@@ -5,10 +5,10 @@ using System.Linq;
 using System.Xml;
 using LORVIVIO.Base.Net;
 using LORVIVIO.Base.Logging;
-using LORVIVIO.Model.Bugstar.Common;
-using LORVIVIO.Model.Bugstar.Organisation;
+using LORVIVIO.Interop.Bugstar.Common;
+using LORVIVIO.Interop.Bugstar.Organisation;
 
-namespace LORVIVIO.Model.Bugstar.Search
+namespace LORVIVIO.Interop.Bugstar.Search
 {
     /// <summary>
     /// This class represents a Graph that we have access to on the Bugstar web service.
@@ -28,9 +28,9 @@ namespace LORVIVIO.Model.Bugstar.Search
             get
             {
                 // Gives "<user query>/Graphs/<id>".
-                return new BugstarQueryBuilder(Connection.Config, User.Query)
+                return new BugstarQueryBuilder(User.Query)
                 {
-                    RelativeQuery = String.Format("{0}/{1}", Commands.BUGSTAR_GRAPHS, this.Id)
+                    RelativeQuery = String.Format("{0}/{1}", Commands.BugstarGraphs, this.Id)
                 }.ToQuery();
             }
         }
@@ -209,8 +209,8 @@ namespace LORVIVIO.Model.Bugstar.Search
             try
             {
                 // Build the query
-                BugstarQueryBuilder bqb = new BugstarQueryBuilder(user.Connection.Config, user.Query);
-                bqb.RelativeQuery = String.Format("{0}/{1}", LORVIVIO.Model.Bugstar.Common.Commands.BUGSTAR_GRAPHS, id);
+                BugstarQueryBuilder bqb = new BugstarQueryBuilder(user.Query);
+                bqb.RelativeQuery = String.Format("{0}/{1}", Common.Commands.BugstarGraphs, id);
                 BugstarQuery bq = bqb.ToQuery();
 
                 // Run the query
@@ -253,9 +253,9 @@ namespace LORVIVIO.Model.Bugstar.Search
             try
             {
                 // Build the query
-                BugstarQueryBuilder bqb = new BugstarQueryBuilder(Connection.Config, Query);
+                BugstarQueryBuilder bqb = new BugstarQueryBuilder(Query);
                 // Relative to this graph's own query: "<user query>/Graphs/<id>/DataPoints".
-                bqb.RelativeQuery = String.Format("{0}", LORVIVIO.Model.Bugstar.Common.Commands.BUGSTAR_DATAPOINTS);
+                bqb.RelativeQuery = String.Format("{0}", Common.Commands.BugstarDatapoints);
                 BugstarQuery bq = bqb.ToQuery();
 
                 // Run the query

@@ -1,0 +1,188 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using LORVIVIO.Base.Logging;
+using LORVIVIO.Configuration;
+using LORVIVIO.Configuration.Bugstar;
+using LORVIVIO.Interop.Bugstar;
+using LORVIVIO.Interop.Bugstar.Organisation;
+using LORVIVIO.Interop.Bugstar.Search;
+using LORVIVIO.Tests.Configuration;
+using Xunit;
+
+namespace LORVIVIO.Tests.Bugstar
+{
+    /// <summary>
+    /// The bug tracker stand-in on a free port, holding one project, and the toolsroot bugstar
+    /// configuration pointed at that port.
+    /// </summary>
+    public sealed class BugstarServerFixture : IDisposable
+    {
+        private readonly BugstarServer.Server _server;
+
+        public IBugstarConfig Config { get; private set; }
+        public Uri RestService { get; private set; }
+        public Uri AttachmentService { get; private set; }
+        public Uri AuthenticationService { get; private set; }
+
+        public BugstarServerFixture()
+        {
+            IProject project = ToolsRoot.Config.Projects.Single();
+            Config = ConfigFactory.CreateBugstarConfig(NullLog.Default, project);
+            int port = BugstarServer.Server.FreePort();
+            RestService = new UriBuilder(Config.RESTService) { Port = port }.Uri;
+            AttachmentService = new UriBuilder(Config.AttachmentService) { Port = port }.Uri;
+            AuthenticationService = new UriBuilder(Config.AuthenticationService) { Port = port }.Uri;
+
+            BugstarServer.BugstarStore store = new BugstarServer.BugstarStore();
+            store.Load(XElement.Parse(
+                "<bugstar><studio id='1' name='North'/><project id='1' name='Testbed'>" +
+                "<user><id>10</id><username>builder</username><password>builder</password><friendlyName>Build Account</friendlyName><studio>1</studio><developer>true</developer></user>" +
+                "<user><id>11</id><username>tester</username><password>pw</password><friendlyName>Tess Ter</friendlyName><studio>1</studio><tester>true</tester></user>" +
+                "<component><id>40</id><name>Audio</name></component>" +
+                "<component><id>41</id><name>Music</name><parentId>40</parentId></component>" +
+                "<search><id>50</id><name>Crashes</name><owner>10</owner><query>crash</query></search>" +
+                "</project></bugstar>"));
+            _server = new BugstarServer.Server(RestService, AttachmentService, AuthenticationService, store);
+            _server.Start();
+        }
+
+        public BugstarConnection Connect()
+        {
+            BugstarConnection connection = new BugstarConnection(RestService, AttachmentService, AuthenticationService, Config.CookieTimeout);
+            connection.Login(Config.ReadOnlyUsername, Config.ReadOnlyPassword, Config.UserDomain);
+            return connection;
+        }
+
+        public void Dispose()
+        {
+            _server.Dispose();
+        }
+    }
+
+    [Collection("RS_TOOLSROOT")]
+    public class BugstarTests : IClassFixture<BugstarServerFixture>
+    {
+        private readonly BugstarServerFixture _fixture;
+
+        public BugstarTests(BugstarServerFixture fixture)
+        {
+            _fixture = fixture;
+        }
+
+        private Bug CreateBug(BugstarConnection connection, Project project, string summary)
+        {
+            BugBuilder builder = new BugBuilder(project)
+            {
+                Summary = summary,
+                Description = "Seen in the testbed level.",
+                Category = BugCategory.A,
+                Priority = BugPriority.High,
+                ComponentId = 41,
+                DeveloperId = 10,
+                TesterId = 11,
+            };
+            builder.Tags.Add("tools");
+            return builder.ToBug(connection);
+        }
+
+        [Fact]
+        public void LoginReadsTheProjectAndItsUsers()
+        {
+            BugstarConnection connection = _fixture.Connect();
+            Project project = Project.GetProjectById(connection, _fixture.Config.ProjectId);
+
+            Assert.Equal("Testbed", project.Name);
+            User[] users = project.Users;
+            Assert.Equal(new[] { "builder", "tester" }, users.Select(u => u.UserName));
+            Assert.Equal("North", users[1].Studio.Name);
+            Assert.Equal(10u, project.CurrentUser.Id);
+        }
+
+        [Fact]
+        public void CreatedBugReadsBack()
+        {
+            BugstarConnection connection = _fixture.Connect();
+            Project project = Project.GetProjectById(connection, _fixture.Config.ProjectId);
+
+            Bug created = CreateBug(connection, project, "Crash when loading the testbed");
+            Bug read = project.GetBugById(created.Id);
+
+            Assert.NotEqual(0u, created.Id);
+            Assert.Equal("Crash when loading the testbed", read.Summary);
+            Assert.Equal(BugCategory.A, read.Category);
+            Assert.Equal(BugPriority.High, read.Priority);
+            Assert.Equal(BugState.Dev, read.State);
+            Assert.Equal(new[] { "tools" }, read.Tags);
+            Assert.Equal("Audio : Music", read.Component.FullName);
+            Assert.Equal("Build Account", read.Developer.Name);
+            Assert.Equal("Tess Ter", read.Tester.Name);
+        }
+
+        [Fact]
+        public void CommentAndAttachmentAreAddedToABug()
+        {
+            BugstarConnection connection = _fixture.Connect();
+            Project project = Project.GetProjectById(connection, _fixture.Config.ProjectId);
+            Bug bug = CreateBug(connection, project, "Texture missing on the bridge");
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "bridge.txt");
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            File.WriteAllText(file, "bridge_01 has no diffuse map");
+
+            Assert.True(BugstarHelper.AddComment(connection, project, bug.Id, "Still there in the latest build"));
+            Attachment uploaded = new AttachmentBuilder(project).ToAttachment(connection, file);
+            Assert.True(Bug.Attach(bug, uploaded));
+
+            Bug read = project.GetBugById(bug.Id);
+            BugComment comment = read.Comments.Single();
+            Assert.Equal("Still there in the latest build", comment.Text);
+            Assert.Equal("builder", ((User)comment.Creator).UserName);
+            Attachment attachment = read.AttachmentList.Single();
+            Assert.Equal(uploaded.Id, attachment.Id);
+            using (StreamReader reader = new StreamReader(attachment.Download()))
+                Assert.Equal("bridge_01 has no diffuse map", reader.ReadToEnd());
+            Assert.Equal("bridge.txt", read.GetAttachmentInfoAsync().Result.Single().Name);
+        }
+
+        [Fact]
+        public void SavedSearchAndFullTextSearchFindBugs()
+        {
+            BugstarConnection connection = _fixture.Connect();
+            Project project = Project.GetProjectById(connection, _fixture.Config.ProjectId);
+            Bug crash = CreateBug(connection, project, "Crash in the pause menu");
+            Bug typo = CreateBug(connection, project, "Typo in the pause menu");
+
+            LORVIVIO.Interop.Bugstar.Search.Search search = project.CurrentUser.PerformSearch(SearchType.PublicSearch).Single();
+            IList<Bug> found = search.GetBugs("Id,Summary");
+
+            Assert.Equal("Crashes", search.Name);
+            Assert.Contains(found, b => b.Id == crash.Id && b.Summary == "Crash in the pause menu");
+            Assert.DoesNotContain(found, b => b.Id == typo.Id);
+            Assert.Equal(new[] { typo.Id }, BugstarHelper.FindBugIdsWithText(connection, project, "typo"));
+        }
+
+        [Fact]
+        public void LoginIsRequiredAndWrongPasswordsAreRefused()
+        {
+            BugstarConnection connection = new BugstarConnection(_fixture.RestService, _fixture.AttachmentService, _fixture.AuthenticationService);
+            BugstarQuery query = new BugstarQueryBuilder(_fixture.RestService) { RelativeQuery = "Projects" }.ToQuery();
+
+            BugstarException notLoggedIn = Assert.Throws<BugstarException>(() => connection.RunQuery(query));
+            Assert.IsType<InvalidLoginException>(notLoggedIn.InnerException);
+            Assert.Throws<InvalidLoginException>(() => connection.Login("builder", "wrong", _fixture.Config.UserDomain));
+            Assert.False(connection.IsValidConnection());
+        }
+
+        [Fact]
+        public void MissingResourceGivesNotFound()
+        {
+            BugstarConnection connection = _fixture.Connect();
+            BugstarQuery query = new BugstarQueryBuilder(_fixture.RestService) { RelativeQuery = "Projects/1/Bugs/999999" }.ToQuery();
+
+            BugstarException ex = Assert.Throws<BugstarException>(() => connection.RunQuery(query));
+            Assert.IsType<NotFoundException>(ex.InnerException);
+        }
+    }
+}
