@@ -5,7 +5,7 @@ namespace LORVIVIO.Base.Extensions
 {
     /// <summary>
     /// </summary>
-    public static class IPAddressExtensions
+    public static partial class IPAddressExtensions
     {
         #region Extensions
 

@@ -1,0 +1,29 @@
+using System.Diagnostics;
+using System.Threading;
+using LORVIVIO.Rocky;
+using LORVIVIO.Tests.Part118;
+using Xunit;
+
+namespace LORVIVIO.Tests.Part121
+{
+    [Collection("RagProxy")]
+    public class UtilsTests
+    {
+        [Fact]
+        public void CameraRotationSetIsReadBackFromTheGame()
+        {
+            Utils.GameSetCameraRotation(RagProxyFixture.Address, new Utils.CamRotation() { Heading = 90.5, Pitch = -12.25 });
+
+            // The setter does not wait for the game, so the rotation is read until it arrives.
+            Utils.CamRotation rotation = null;
+            Stopwatch watch = Stopwatch.StartNew();
+            while ((rotation == null || rotation.Heading != 90.5) && watch.ElapsedMilliseconds < 5000)
+            {
+                Thread.Sleep(50);
+                rotation = Utils.GameGetCameraRotation(RagProxyFixture.Address).Result;
+            }
+
+            Assert.Equal("(90.5, -12.25)", rotation.ToString());
+        }
+    }
+}
