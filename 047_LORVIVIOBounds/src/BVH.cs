@@ -180,10 +180,9 @@ namespace LORVIVIO.Bounds
             // Shrunk Verts
             if (this.ShrunkVerts.Length > 0)
             {
+                streamWriter.WriteLine("shrunk:");
                 foreach (Vector3f vector in ShrunkVerts)
                 {
-                    // These lines carry no "shrunk:" header, while Parse reads shrunk verts only
-                    // after a "shrunk:" token.
                     streamWriter.WriteLine("v {0}", DataConversion.VectorToString(vector));
                 }
                 streamWriter.WriteLine();
@@ -325,6 +324,7 @@ namespace LORVIVIO.Bounds
             // per vertex.
             if (tokenCollection.PeekTokenName() == "shrunk:")
             {
+                tokenCollection.SkipToken();
                 shrunkVerts = new Vector3f[numVerts];
                 for (uint vert = 0; vert < numVerts; ++vert)
                 {

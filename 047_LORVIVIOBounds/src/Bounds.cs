@@ -195,6 +195,7 @@ namespace LORVIVIO.Bounds
             {
                 // Parse looks for a "shrunk:" token before this block and then reads one "v" per
                 // vertex, so this array must be empty or exactly as long as Verts.
+                streamWriter.WriteLine("shrunk:");
                 foreach (Vector3f shrunkVert in this.ShrunkVerts)
                 {
                     streamWriter.WriteLine("v {0}", DataConversion.VectorToString(shrunkVert));
@@ -333,10 +334,10 @@ namespace LORVIVIO.Bounds
 
             // Parse the optional shrunk vertices block
             Vector3f[] shrunkVerts = null;
-            // The shrunk: token is only peeked and never consumed here, so the first "v" read
-            // below meets it; it must be followed by exactly numVerts "v" lines.
+            // The shrunk: header is skipped; it must be followed by exactly numVerts "v" lines.
             if (tokenCollection.PeekTokenName() == "shrunk:")
             {
+                tokenCollection.SkipToken();
                 shrunkVerts = new Vector3f[numVerts];
                 for (uint i = 0; i < numVerts; i++)
                 {
@@ -630,6 +631,7 @@ namespace LORVIVIO.Bounds
             Vector3f[] shrunkVerts = null;
             if (tokenCollection.PeekTokenName() == "shrunk:")
             {
+                tokenCollection.SkipToken();
                 shrunkVerts = new Vector3f[numVerts];
                 for (uint i = 0; i < numVerts; i++)
                 {

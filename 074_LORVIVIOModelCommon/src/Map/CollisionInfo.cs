@@ -1,4 +1,4 @@
-using LORVIVIO.Bounds.BNDFile;
+using LORVIVIO.Bounds;
 
 namespace LORVIVIO.Model.Common.Map
 {
@@ -10,7 +10,7 @@ namespace LORVIVIO.Model.Common.Map
         /// <summary>
         /// Gets or sets the collision flags associated with this collision primitive.
         /// </summary>
-        public CollisionType CollisionFlags { get; set; }
+        public BNDFile.CollisionType CollisionFlags { get; set; }
 
         /// <summary>
         /// Gets or sets the type of collision primitive.
@@ -27,7 +27,7 @@ namespace LORVIVIO.Model.Common.Map
         /// </summary>
         /// <param name="colFlags">Collision flags associated with this collision primitive.</param>
         /// <param name="primType">Type of collision primitive.</param>
-        public CollisionInfo(CollisionType colFlags, CollisionPrimitiveType? primType)
+        public CollisionInfo(BNDFile.CollisionType colFlags, CollisionPrimitiveType? primType)
         {
             // Count is not set here, so it starts at zero until assigned.
             CollisionFlags = colFlags;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using LORVIVIO.Base.Extensions;
-using LORVIVIO.Bounds.BNDFile;
 
 namespace LORVIVIO.Model.Common.Map
 {
@@ -36,7 +35,7 @@ namespace LORVIVIO.Model.Common.Map
 
         public static bool IsSetByDefault(this CollisionType value)
         {
-            return (value.GetDefaultValue<bool>());
+            return ((bool)value.GetDefaultValue());
         }
 
         /// <summary>
