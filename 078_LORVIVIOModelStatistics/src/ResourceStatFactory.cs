@@ -63,8 +63,11 @@ static public class ResourceStatFactory
             using (XmlReader reader = XmlReader.Create(filename))
             {
                 // Only elements named exactly "Bucket" (case-sensitive here, unlike the
-                // constructor check) are collected; everything else is skipped.
-                while (reader.Read())
+                // constructor check) are collected; everything else is skipped. ReadFrom leaves
+                // the reader on the node after the bucket, so Read only moves on from other nodes
+                // (else a bucket straight after another would be skipped).
+                reader.Read();
+                while (!reader.EOF)
                 {
                     if ((reader.NodeType == XmlNodeType.Element) &&
                         (reader.Name == "Bucket"))
@@ -80,6 +83,10 @@ static public class ResourceStatFactory
                         // stopping the file.
                         if (null != resourceStat)
                             resBucketStats.Add(resourceStat);
+                    }
+                    else
+                    {
+                        reader.Read();
                     }
                 }
             }

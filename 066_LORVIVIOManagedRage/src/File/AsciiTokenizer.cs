@@ -7,7 +7,7 @@ namespace LORVIVIO.ManagedRage.File
     /// Text tokenizer over a file: reads its tokens, or, when created, builds the file and writes it on Save.
     /// Create one through TokenUtility.
     /// </summary>
-    public class AsciiTokenizer : BaseTokenizer
+    public partial class AsciiTokenizer : BaseTokenizer
     {
         private String m_Filename;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using LORVIVIO.Base.Configuration;
 using LORVIVIO.Platform;
 
 namespace LORVIVIO.Rage.Data
@@ -58,11 +57,11 @@ namespace LORVIVIO.Rage.Data
             new Dictionary<Platform.Platform, ResourceLeafSize>()
         {
             {LORVIVIO.Platform.Platform.Win32, new ResourceLeafSize(RscVirtualLeafSize_Default, RscPhysicalLeafSize_Default)},
-            {LORVIVIO.Platform.Platform.Ps3, new ResourceLeafSize(RscVirtualLeafSize_PS3, RscPhysicalLeafSize_PS3)},
+            {LORVIVIO.Platform.Platform.PS3, new ResourceLeafSize(RscVirtualLeafSize_PS3, RscPhysicalLeafSize_PS3)},
             {LORVIVIO.Platform.Platform.Win64, new ResourceLeafSize(RscVirtualLeafSize_Default, RscPhysicalLeafSize_Default)},
-            {LORVIVIO.Platform.Platform.Xenon, new ResourceLeafSize(RscVirtualLeafSize_Default, RscPhysicalLeafSize_Default)},
-            {LORVIVIO.Platform.Platform.Durango, new ResourceLeafSize(RscVirtualLeafSize_Default, RscPhysicalLeafSize_Default)},
-            {LORVIVIO.Platform.Platform.Orbis, new ResourceLeafSize(RscVirtualLeafSize_Default, RscPhysicalLeafSize_Default)}
+            {LORVIVIO.Platform.Platform.Xbox360, new ResourceLeafSize(RscVirtualLeafSize_Default, RscPhysicalLeafSize_Default)},
+            {LORVIVIO.Platform.Platform.XboxOne, new ResourceLeafSize(RscVirtualLeafSize_Default, RscPhysicalLeafSize_Default)},
+            {LORVIVIO.Platform.Platform.PS4, new ResourceLeafSize(RscVirtualLeafSize_Default, RscPhysicalLeafSize_Default)}
         };
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using LORVIVIO.Base.Configuration;
 
 namespace LORVIVIO.Rage.Data
 {
@@ -16,18 +15,15 @@ namespace LORVIVIO.Rage.Data
         public Resource7InfoSizes(UInt32 size)
             : this()
         {
-            // The top four bits are shifted by 24, not 28, so LeafShift keeps them in its high
-            // nibble; for example 0x30000000 gives 0x30, not 3.
-            this.LeafShift = (byte)((size & 0xF0000000) >> 0x18);
+            // The top four bits give the leaf shift; for example 0x30000000 gives 3.
+            this.LeafShift = (byte)((size & 0xF0000000) >> 0x1C);
 
-            // Bit 27 shifted by 22 lands on bit 5, so a set bit gives a count of 32, not 1.
-            this.Head16Count = (ushort)((size & 0x08000000) >> 0x16);
-            // This compares with 0x15 instead of shifting, so any set bit in 25..26 gives a count
-            // of 1 and both clear give 0.
-            this.Head8Count = (ushort)(((size & 0x06000000) > 0x15) ? 1 : 0);
-            // Bits 21..24 shifted by 19 keep two low zero bits, so the count is always a multiple
-            // of 4, from 0 to 60.
-            this.Head4Count = (ushort)((size & 0x01E00000) >> 0x13);
+            // Bit 27 gives a count of 0 or 1.
+            this.Head16Count = (ushort)((size & 0x08000000) >> 0x1B);
+            // Bits 25..26 give a count from 0 to 3.
+            this.Head8Count = (ushort)((size & 0x06000000) >> 0x19);
+            // Bits 21..24 give a count from 0 to 15.
+            this.Head4Count = (ushort)((size & 0x01E00000) >> 0x15);
             // Bits 15..20 shifted by 15 give a plain count from 0 to 63.
             this.Head2Count = (ushort)((size & 0x001F8000) >> 0x0F);
             // Bits 8..14 give a plain count from 0 to 127.
@@ -116,9 +112,8 @@ namespace LORVIVIO.Rage.Data
         /// <returns></returns>
         public Int64 GetSize(uint leafSize)
         {
-            // The shift is done in 32-bit unsigned arithmetic before widening, so a large
-            // LeafShift can overflow; for example a leaf of 0x2000 shifted by 0x30 is reduced to a
-            // shift of 16 by the C# shift rules.
+            // The shift is done in 32-bit unsigned arithmetic before widening; the largest leaf
+            // shift (15) keeps a leaf of 0x2000 within 32 bits.
             long unit = leafSize << this.LeafShift;
             long extent = 0;
 

@@ -9,11 +9,10 @@ namespace LORVIVIO.Rage.Data
     {
         #region Member Data
         /// <summary>
-        /// Both sizes are private with no getter, so a value can only be set through the
-        /// constructor.
+        /// Both sizes are read-only, so a value can only be set through the constructor.
         /// </summary>
-        private Int64 Virtual;
-        private Int64 Physical;
+        public readonly Int64 Virtual;
+        public readonly Int64 Physical;
         #endregion Member Data
 
         #region Constructor(s)

@@ -1,9 +1,7 @@
 using System;
 using System.Linq;
 using System.IO;
-using LORVIVIO.Base;
 using LORVIVIO.ManagedRage;
-using LORVIVIO.Base.Configuration;
 using LORVIVIO.Platform;
 
 namespace LORVIVIO.Rage.Data
@@ -34,6 +32,24 @@ namespace LORVIVIO.Rage.Data
         /// 
         /// </summary>
         public Int32 Version { get; private set; }
+
+        /// <summary>
+        /// Size in bytes of the virtual data, from the header's virtual size word and the
+        /// platform's virtual leaf size.
+        /// </summary>
+        public Int64 VirtualSize
+        {
+            get { return _virtual.GetSize((uint)RSC7.RscLeafSizes[this.Platform].Virtual); }
+        }
+
+        /// <summary>
+        /// Size in bytes of the physical data, from the header's physical size word and the
+        /// platform's physical leaf size.
+        /// </summary>
+        public Int64 PhysicalSize
+        {
+            get { return _physical.GetSize((uint)RSC7.RscLeafSizes[this.Platform].Physical); }
+        }
         #endregion Properties
 
         #region Constructor(s)
@@ -126,10 +142,31 @@ namespace LORVIVIO.Rage.Data
                 (Endianness.LittleEndian != platformEndian))
                 throw new ResourceReadException("Invalid platform specified; Little-Endian platform but Big-Endian resource.");
 
-            // Every path reaches this throw, so even a matching magic ends in an exception;
-            // byte[].ToString gives the type name, not the bytes.
-            throw (new ResourceReadException(String.Format("Invalid magic header bytes ({0}).  Not RSC7.",
-                        magicBytes.ToString())));
+            // Neither magic: not an RSC7 resource.
+            if (!Enumerable.SequenceEqual(LORVIVIO.Rage.Data.RSC7.MagicBigEndian, magicBytes) &&
+                !Enumerable.SequenceEqual(LORVIVIO.Rage.Data.RSC7.MagicLittleEndian, magicBytes))
+                throw (new ResourceReadException(String.Format("Invalid magic header bytes ({0}).  Not RSC7.",
+                        BitConverter.ToString(magicBytes))));
+            this.Magic = magicBytes;
+
+            // Version, then the virtual and physical size words; each 32 bits in the platform's
+            // byte order.
+            this.Version = (Int32)ReadUInt32(input, platformEndian);
+            _virtual = new Resource7InfoSizes(ReadUInt32(input, platformEndian));
+            _physical = new Resource7InfoSizes(ReadUInt32(input, platformEndian));
+        }
+
+        /// <summary>
+        /// Reads one 32-bit header word in the given byte order.
+        /// </summary>
+        private static UInt32 ReadUInt32(System.IO.Stream input, Endianness endian)
+        {
+            Byte[] bytes = new Byte[4];
+            if (bytes.Length != input.Read(bytes, 0, bytes.Length))
+                throw (new ResourceReadException("Failed to read resource header!"));
+            if ((Endianness.BigEndian == endian) == BitConverter.IsLittleEndian)
+                Array.Reverse(bytes);
+            return (BitConverter.ToUInt32(bytes, 0));
         }
 
         /// <summary>

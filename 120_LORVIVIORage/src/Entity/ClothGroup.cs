@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using LORVIVIO.Base.Configuration;
 using LORVIVIO.ManagedRage;
 using LORVIVIO.ManagedRage.File;
 using LORVIVIO.ManagedRage.Math;

@@ -1,4 +1,3 @@
-using LORVIVIO.Base.Configuration;
 using LORVIVIO.ManagedRage;
 using LORVIVIO.ManagedRage.File;
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using LORVIVIO.Base.Configuration;
 using LORVIVIO.ManagedRage;
 using LORVIVIO.ManagedRage.File;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using LORVIVIO.Base.Configuration;
 using LORVIVIO.ManagedRage;
 using LORVIVIO.ManagedRage.File;
 

@@ -1,7 +1,7 @@
 // Stand-in for the native rage tokenizers (fiStream, fiBaseTokenizer, fiAsciiTokenizer): an ASCII tokenizer that
 // reads tokens from a text file, or builds a text file and writes it out on Save. A token is a run of characters
-// up to white space or one of the punctuation characters { } ( ) [ ] < > , ; = : (each a token of its own), or a
-// double-quoted string.
+// up to white space or one of the punctuation characters { } ( ) [ ] < > , ; = (each a token of its own), or a
+// double-quoted string. A colon stays part of its word, as in the "Vers:" and "Version:" keys of entity type files.
 using System;
 using System.Globalization;
 using System.IO;
@@ -18,7 +18,7 @@ namespace rage
 
     internal sealed class AsciiTokenizerData
     {
-        private const string Punctuation = "{}()[]<>,;=:";
+        private const string Punctuation = "{}()[]<>,;=";
         private readonly string m_Text;
         private int m_Position;
         private readonly StringBuilder m_Output;
