@@ -1,4 +1,4 @@
-using LORVIVIO.Base.Configuration.Services;
+using LORVIVIO.Configuration.Services;
 using LORVIVIO.Deployment.Common.ServiceContract;
 using LORVIVIO.Deployment.Consumers.ServiceContracts;
 using LORVIVIO.Model.Deployment.Game;

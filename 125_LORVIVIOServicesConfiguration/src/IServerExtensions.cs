@@ -1,6 +1,11 @@
 using System;
 using System.Linq;
+using System.ServiceModel;
+using System.ServiceModel.Description;
+using LORVIVIO.Base.Logging;
 using LORVIVIO.Configuration;
+using LORVIVIO.Services.Configuration.Exceptions;
+using LORVIVIO.Services.Configuration.ServiceModel.Behaviors;
 
 namespace LORVIVIO.Services.Configuration
 {
@@ -40,6 +45,39 @@ namespace LORVIVIO.Services.Configuration
                 // Swallow - key is not required.
                 return (null);
             }
+        }
+
+        /// <summary>
+        /// Create a channel factory for the server's service of contract
+        /// <typeparamref name="TChannel"/> (or of the contract it derives from), through its
+        /// first endpoint of the given URI scheme, with the endpoint behaviours the service
+        /// hosts add (custom, logging, version validating) on the client side.
+        /// </summary>
+        public static ChannelFactory<TChannel> CreateChannelFactory<TChannel>(this IServer server, String uriScheme, ILog log)
+            where TChannel : class
+        {
+            IService service = server.GetService<TChannel>();
+            if (service == null)
+                throw new ServiceTypeNotFoundException("Missing service configuration.", typeof(TChannel).FullName);
+
+            ServiceEndpoint configuredEndpoint = service.GetEndpoint(uriScheme);
+            ContractDescription contract = ContractDescription.GetContract(typeof(TChannel));
+            ServiceEndpoint endpoint = new ServiceEndpoint(contract, configuredEndpoint.Binding, configuredEndpoint.Address);
+            // Behaviours the configuration gives the endpoint (and that a host in this process
+            // may have added to it) are kept; each of the three is added when missing.
+            foreach (IEndpointBehavior behaviour in configuredEndpoint.EndpointBehaviors)
+                endpoint.EndpointBehaviors.Add(behaviour);
+            if (!endpoint.EndpointBehaviors.Contains(typeof(CustomEndpointBehavior)))
+                endpoint.EndpointBehaviors.Add(new CustomEndpointBehavior());
+            if (!endpoint.EndpointBehaviors.Contains(typeof(LoggingEndpointBehavior)))
+                endpoint.EndpointBehaviors.Add(new LoggingEndpointBehavior(log));
+            if (!endpoint.EndpointBehaviors.Contains(typeof(VersionValidatingBehavior)))
+            {
+                ServiceModel.Contracts.Version version = new ServiceModel.Contracts.Version(typeof(TChannel).Assembly.GetName().Version);
+                endpoint.EndpointBehaviors.Add(new VersionValidatingBehavior(log, version));
+            }
+
+            return (new ChannelFactory<TChannel>(endpoint));
         }
     }
 }

@@ -54,7 +54,7 @@ namespace LORVIVIO.Services.Configuration
         /// Constructor; from <see cref="IAutomationConfig"/>.
         /// </summary>
         public JobDatabaseConfig(LORVIVIO.Base.Logging.ILog log, IProject project, string automationBranch = null)
-            : base(Path.Combine(AutomationConfig.CreateAutomationConfig(log, project, automationBranch).FullPathConfigDirectory(),
+            : base(Path.Combine(AutomationConfig.GetAutomationConfig(log, project, automationBranch).FullPathConfigDirectory(),
                 "services", ConfigFilename))
         {
         }

@@ -4,11 +4,13 @@ namespace LORVIVIO.Services.Configuration
     using System.Collections.Generic;
     using System.Configuration;
     using System.Linq;
+    using System.Reflection;
     using System.ServiceModel.Channels;
     using System.ServiceModel.Configuration;
     using System.ServiceModel.Description;
     using System.Web.Configuration;
     using System.Web.Hosting;
+    using System.Xml;
     using System.Xml.Linq;
 
     /// <summary>
@@ -146,6 +148,10 @@ namespace LORVIVIO.Services.Configuration
             // Replaces whatever the application file held with the given XML, so only bindings
             // from this element are built.
             section.SectionInformation.SetRawXml(elem.ToString());
+            if (!section.BindingCollections.Any(bce => bce.ConfiguredBindings.Count > 0))
+            {
+                DeserializeRawXml(section, elem);
+            }
 
             IDictionary<String, IList<Binding>> bindings =
                 new Dictionary<String, IList<Binding>>();
@@ -200,6 +206,10 @@ namespace LORVIVIO.Services.Configuration
             // Replaces the behaviour section with the supplied XML before the endpoint and service
             // behaviours are read from it.
             section.SectionInformation.SetRawXml(elem.ToString());
+            if (section.EndpointBehaviors.Count == 0 && section.ServiceBehaviors.Count == 0)
+            {
+                DeserializeRawXml(section, elem);
+            }
 
             endpointBehaviours = new Dictionary<String, IList<IEndpointBehavior>>();
             foreach (EndpointBehaviorElement ebe in section.EndpointBehaviors)
@@ -227,6 +237,21 @@ namespace LORVIVIO.Services.Configuration
                 }
                 // Dictionary.Add throws if two service behaviour configurations share a name.
                 serviceBehaviours.Add(sbe.Name, behaviours);
+            }
+        }
+
+        /// <summary>
+        /// Reads the XML into the section. Runtimes whose SetRawXml only stores the XML (Mono)
+        /// leave the section empty until it is read this way.
+        /// </summary>
+        private static void DeserializeRawXml(ConfigurationSection section, XElement elem)
+        {
+            MethodInfo deserializeMethod = typeof(ConfigurationSection).GetMethod(
+                "DeserializeSection", BindingFlags.NonPublic | BindingFlags.Instance);
+            using (XmlReader reader = elem.CreateReader())
+            {
+                reader.MoveToContent();
+                deserializeMethod.Invoke(section, new object[] { reader });
             }
         }
 

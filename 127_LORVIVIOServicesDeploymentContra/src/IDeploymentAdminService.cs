@@ -20,7 +20,7 @@ namespace LORVIVIO.Services.Deployment.Contracts.ServiceContracts
     /// Service contract defining the service methods for administrators to use
     /// to modify and update tools and game versions.
     /// </summary>
-    [ServiceContract(Namespace = "http://schemas.studio.example/2015/services/Deployment")]
+    [ServiceContract(Namespace = "http://schemas.deployment.example/2015/services/Deployment")]
     public interface IDeploymentAdminService : Server.IDeploymentAdminService
     {
         #region Tools Methods

@@ -20,7 +20,7 @@ namespace LORVIVIO.Services.Deployment.Contracts.ServiceContracts
     /// admin and minimal contracts, the operation names must stay unique across them for WSDL
     /// generation.
     /// </summary>
-    [ServiceContract(Namespace = "http://schemas.studio.example/2015/services/Deployment")]
+    [ServiceContract(Namespace = "http://schemas.deployment.example/2015/services/Deployment")]
     public interface IDeploymentCachedQueryService : Server.IDeploymentCachedQueryService
     {
         /// <summary>

@@ -15,7 +15,7 @@ namespace LORVIVIO.Services.Deployment.Contracts.ServiceContracts
     /// Service contract defining the service methods for the clients to use when
     /// querying the server for informations.
     /// </summary>
-    [ServiceContract(Namespace = "http://schemas.studio.example/2015/services/Deployment")]
+    [ServiceContract(Namespace = "http://schemas.deployment.example/2015/services/Deployment")]
     public interface IDeploymentMinimalQueryService : Server.IDeploymentMinimalQueryService
     {
         #region Tools Methods

@@ -22,7 +22,7 @@ namespace LORVIVIO.Services.Deployment.Contracts.ServiceContracts
     /// existing clients even if no operation changes. The interface has the same simple name as the
     /// server-side contract it extends, so references to either one need the full namespace.
     /// </summary>
-    [ServiceContract(Namespace = @"http://schemas.buildco.example/2015/services/Deployment")]
+    [ServiceContract(Namespace = @"http://schemas.gamestudio.example/2015/services/Deployment")]
     public interface IDeploymentQueryService : LORVIVIO.Services.Deployment.Contracts.ServiceContracts.Server.IDeploymentQueryService
     {
         #region Tools Operation Contracts

@@ -89,6 +89,34 @@ public class ConfigServiceHost : ServiceHost
         _server = server;
         _log = log;
     }
+
+    /// <summary>
+    /// Initialises a new instance of the <see cref="ConfigServiceHost"/> class that logs to the
+    /// application log.
+    /// </summary>
+    /// <param name="server">
+    /// A reference to the server that these configuration objects should use.
+    /// </param>
+    /// <param name="singletonInstance">The service instance.</param>
+    public ConfigServiceHost(IServer server, object singletonInstance)
+        : this(singletonInstance, server, LogFactory.ApplicationLog)
+    {
+    }
+
+    /// <summary>
+    /// Initialises a new instance of the <see cref="ConfigServiceHost"/> class that logs to the
+    /// application log.
+    /// </summary>
+    /// <param name="server">
+    /// A reference to the server that these configuration objects should use.
+    /// </param>
+    /// <param name="serviceType">
+    /// A System.Type interface representing the service type to be instantiated.
+    /// </param>
+    public ConfigServiceHost(IServer server, Type serviceType)
+        : this(serviceType, server, LogFactory.ApplicationLog)
+    {
+    }
     #endregion Constructor(s)
 
     #region Properties
