@@ -82,6 +82,11 @@ namespace LORVIVIO.Configuration
         IDictionary<string, IBranch> Branches { get; }
 
         /// <summary>
+        /// Gets the project's default branch (null when none is set).
+        /// </summary>
+        IBranch DefaultBranch { get; }
+
+        /// <summary>
         /// Gets a dictionary of Label objects associated with this project.
         /// </summary>
         IDictionary<Label, string> Labels { get; }

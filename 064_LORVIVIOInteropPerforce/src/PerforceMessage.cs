@@ -48,9 +48,9 @@ namespace LORVIVIO.Interop.Perforce
         {
             // Breaks the error into class and subsystem through extension methods on
             // P4ClientError.
-            SeverityLevel = clientError.SeverityLevel;
-            MessageClass = clientError.GetGenericError();
-            MessageSubsystem = clientError.GetErrorSubsystem();
+            SeverityLevel = (PerforceErrorSeverity)clientError.SeverityLevel;
+            MessageClass = (PerforceErrorClass)clientError.GetGenericError();
+            MessageSubsystem = (PerforceErrorSubsystem)clientError.GetErrorSubsystem();
             ErrorCode = clientError.ErrorCode;
             // Interning lets repeated server messages share one string instance.
             Message = String.Intern(clientError.ErrorMessage);
@@ -79,9 +79,9 @@ namespace LORVIVIO.Interop.Perforce
         /// <param name="ex"><see cref="P4Exception"/> containing the information output by perforce.</param>
         internal PerforceMessage(P4Exception ex)
         {
-            this.SeverityLevel = ex.ErrorLevel;
-            this.MessageClass = ex.ErrorCode.GetGenericError();
-            MessageSubsystem = ex.ErrorCode.GetErrorSubsystem();
+            this.SeverityLevel = (PerforceErrorSeverity)ex.ErrorLevel;
+            this.MessageClass = (PerforceErrorClass)P4ClientErrorExtensions.GetGenericError(ex.ErrorCode);
+            MessageSubsystem = (PerforceErrorSubsystem)P4ClientErrorExtensions.GetErrorSubsystem(ex.ErrorCode);
             ErrorCode = ex.ErrorCode;
             // This message is not interned, unlike the other two constructors.
             Message = ex.Message;

@@ -145,7 +145,7 @@ namespace LORVIVIO.Interop.Perforce
                         messages.Add(new PerforceMessage(p4Exception));
                         if (p4Exception.Details != null)
                         {
-                            messages.AddRange(p4Exception.Details.Select(d => new PerforceMessage(d, p4Exception.ErrorLevel)));
+                            messages.AddRange(p4Exception.Details.Select(d => new PerforceMessage(d, (PerforceErrorSeverity)p4Exception.ErrorLevel)));
                         }
                         p4Exception = p4Exception.NextError;
                     }

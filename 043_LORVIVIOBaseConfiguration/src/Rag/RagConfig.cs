@@ -7,6 +7,8 @@ using System.Net;
 using System.Xml.Linq;
 using System.Xml.XPath;
 using LORVIVIO.Base.Logging;
+using LORVIVIO.Configuration;
+using LORVIVIO.Configuration.IgnoredConnectionSources;
 
 namespace LORVIVIO.Base.Configuration.Rag
 {
@@ -15,7 +17,7 @@ namespace LORVIVIO.Base.Configuration.Rag
     /// Class representing the rag configuration files.
     /// </summary>
     internal class RagConfig :
-        IRagConfig
+        IIgnoredConnectionSourcesConfig
     {
         #region Member Data
         /// <summary>
@@ -38,7 +40,7 @@ namespace LORVIVIO.Base.Configuration.Rag
         /// </summary>
         public RagConfig(ILog log, IProject project)
         {
-            this._filename = Path.Combine(project.Config.ToolsConfig, "globals", "rag.meta");
+            this._filename = Path.Combine(project.Config.ToolsConfigDirectory, "globals", "rag.meta");
             this._ignoredConnectionSources = new Dictionary<String, IPAddress>();
             if (!File.Exists(this._filename))
             {
@@ -64,14 +66,14 @@ namespace LORVIVIO.Base.Configuration.Rag
         }
         #endregion // Properties
 
-        #region IRagConfig Interface Methods
+        #region IIgnoredConnectionSourcesConfig Interface Methods
         public bool ShouldIgnoreConnectionsFrom(IPAddress address)
         {
             // Linear scan over the values using IPAddress.Equals, so a separately parsed address
             // with the same value matches. The names are not consulted.
             return (this._ignoredConnectionSources.Values.Contains(address));
         }
-        #endregion // IRagConfig Interface Methods
+        #endregion // IIgnoredConnectionSourcesConfig Interface Methods
         #region Private Methods
         /// <summary>
         /// Parses the rag configuration file.

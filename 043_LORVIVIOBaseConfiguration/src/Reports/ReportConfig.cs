@@ -1,8 +1,8 @@
 using System;
 using System.Diagnostics;
 using System.Xml.Linq;
-using LORVIVIO.Base.Configuration;
-using LORVIVIO.Base.Configuration.Implementation;
+using LORVIVIO.Configuration;
+using LORVIVIO.Configuration.Implementation;
 
 namespace LORVIVIO.Base.Configuration.Reports
 {

@@ -9,6 +9,8 @@ using System.Xml.Linq;
 using System.Xml.XPath;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Base.Logging.Universal;
+using LORVIVIO.Configuration;
+using LORVIVIO.Configuration.Reports;
 
 namespace LORVIVIO.Base.Configuration.Reports
 {
@@ -76,6 +78,14 @@ namespace LORVIVIO.Base.Configuration.Reports
         }
         private IAutomatedReports m_AutomatedReports;
 
+        /// <summary>
+        /// The project's default branch; report paths are resolved against its environment.
+        /// </summary>
+        public IBranch Branch
+        {
+            get { return this.Config.Project.DefaultBranch; }
+        }
+
         public IReportGeneratorConfig ReportGeneratorConfig
         {
             get { return m_ReportGeneratorConfig; }
@@ -107,7 +117,7 @@ namespace LORVIVIO.Base.Configuration.Reports
             this.Project = project;
             this.Config = this.Project.Config;
 
-            this._filename = Path.Combine(this.Config.ToolsRoot, "etc", "reports.xml");
+            this._filename = Path.Combine(this.Config.ToolsRootDirectory, "etc", "reports.xml");
 
             // Reload throws if the file is missing or invalid, so construction fails rather than
             // producing an empty config.

@@ -170,6 +170,15 @@ namespace LORVIVIO.Configuration.Implementation
             get;
             set;
         }
+
+        public IBranch DefaultBranch
+        {
+            get
+            {
+                IBranch branch;
+                return (this.DefaultBranchName != null && this.Branches.TryGetValue(this.DefaultBranchName, out branch)) ? branch : null;
+            }
+        }
         #endregion // Public Methods
 
         #region Object Overrides
