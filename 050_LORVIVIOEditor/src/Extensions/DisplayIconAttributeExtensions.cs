@@ -2,7 +2,6 @@ using System;
 using System.Windows.Media.Imaging;
 
 using LORVIVIO.Base.Attributes;
-using LORVIVIO.Editor.Controls.Resources;
 
 namespace LORVIVIO.Editor.Extensions
 {

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Windows.Media.Imaging;
 using LORVIVIO.Base.Attributes;
 using LORVIVIO.Base.Extensions;
-using LORVIVIO.Editor.Controls.Resources;
 
 namespace LORVIVIO.Editor.Extensions
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Media.Imaging;
 using LORVIVIO.Configuration;
-using Res = LORVIVIO.Editor.Controls.Resources;
 
 namespace LORVIVIO.Editor.Extensions
 {

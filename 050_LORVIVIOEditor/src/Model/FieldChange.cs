@@ -56,7 +56,13 @@ namespace LORVIVIO.Editor.Model
 
         private void SetProperty(T value)
         {
-            throw new NotImplementedException("This doesn't work as you'd expect due to the way it tries to determine the fieldName.");
+            // The value goes back through the property's setter; the undo engine is performing the
+            // change, so the setter records no new step.
+            NotifyPropertyChangedBase model;
+            if (_model.TryGetTarget(out model))
+            {
+                model.GetType().GetProperty(_name)?.SetValue(model, value);
+            }
         }
     }
 

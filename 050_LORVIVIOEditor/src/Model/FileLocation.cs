@@ -6,7 +6,7 @@ namespace LORVIVIO.Editor.Model
     /// <summary>
     /// A source-file position given by line, column and full path.
     /// </summary>
-    public class FileLocation
+    public class FileLocation : ValidationLocation
     {
         /// <summary>
         /// Line and column of -1 with an empty path mark the "not applicable" location.

@@ -2,7 +2,6 @@ using System;
 using System.Globalization;
 using LORVIVIO.Base;
 using LORVIVIO.Base.Logging;
-using LORVIVIO.Editor.Controls;
 using LORVIVIO.Base.Extensions;
 using System.Resources;
 

@@ -2,7 +2,6 @@ using System;
 using System.Globalization;
 using LORVIVIO.Base;
 using LORVIVIO.Base.Logging;
-using LORVIVIO.Editor.Controls;
 using LORVIVIO.Base.Extensions;
 using System.Resources;
 
@@ -43,7 +42,7 @@ namespace LORVIVIO.Editor.Resources
         /// <param name="id">Resource identifier.</param>
         /// <param name="args">The format arguments.</param>
         /// <returns>Formatted string.</returns>
-        public static string GetString(string id, params string[] args)
+        public static string GetString(string id, params object[] args)
         {
             if (String.IsNullOrWhiteSpace(id))
             {

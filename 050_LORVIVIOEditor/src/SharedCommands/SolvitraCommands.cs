@@ -5,7 +5,6 @@ using System.Text;
 using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using LORVIVIO.Base.Extensions;
-using LORVIVIO.Editor.Controls;
 using LORVIVIO.Editor.Resources;
 using LORVIVIO.Editor.Imaging;
 using LORVIVIO.Editor.Images;
