@@ -220,8 +220,6 @@ namespace LORVIVIO.UniversalLog
 
             this.m_watchedDirectory = directory;
             this.m_watchedFilePattern = filePattern;
-            // The timer and the watcher are created here but are never started or subscribed to in
-            // the code shown.
             this.m_timer = new DispatcherTimer();
             this.m_fileWatcher = new FileSystemWatcher();
             this.m_watchedFiles = new Dictionary<string, DateTime>();
@@ -245,10 +243,27 @@ namespace LORVIVIO.UniversalLog
                 foreach (String filename in filenames)
                 {
                     this.m_logs.Merge(DeserialiseUniversalLog(filename));
+                    m_watchedFiles[filename] = new FileInfo(filename).LastWriteTime;
                 }
             }
             catch (Exception)
             {
+            }
+
+            // A refresh interval re-reads the files written since the last read on each tick;
+            // real-time updating re-reads a file whenever the watcher sees it change.
+            if (refreshTimeElapse.HasValue)
+            {
+                this.m_timer.Interval = refreshTimeElapse.Value;
+                this.m_timer.Tick += OnTimerTick;
+                this.m_timer.Start();
+            }
+            if (useRealTimeUpdating)
+            {
+                this.m_fileWatcher.Path = directory;
+                this.m_fileWatcher.Filter = filePattern;
+                this.m_fileWatcher.Changed += OnFileUpdated;
+                this.m_fileWatcher.EnableRaisingEvents = true;
             }
         }
 
@@ -485,6 +500,7 @@ namespace LORVIVIO.UniversalLog
 
                             bool isEmpty = reader.IsEmptyElement;
                             reader.ReadStartElement();
+                            DateTime latest = default(DateTime);
 
                             // then read the messages of this context
                             if (!isEmpty)
@@ -551,6 +567,7 @@ namespace LORVIVIO.UniversalLog
 
                                         logs.Rows.Add(new object[] { filename, context, messageType, timestamp, message, objectContext });
                                         diffLogs.Rows.Add(new object[] { filename, context, messageType, timestamp, message, objectContext });
+                                        latest = (timestamp > latest) ? timestamp : latest;
                                     }
                                     else
                                     {
@@ -574,6 +591,9 @@ namespace LORVIVIO.UniversalLog
                                 }
                                 reader.ReadEndElement();
                             }
+                            // Messages up to the newest one read are not taken again on the next read.
+                            if (latest > this.m_lastTimeStamp[filename][context])
+                                this.m_lastTimeStamp[filename][context] = latest;
                         }
                     }
                 }

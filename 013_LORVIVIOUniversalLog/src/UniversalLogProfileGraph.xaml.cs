@@ -5,7 +5,7 @@ using System.Windows.Threading;
 
 namespace LORVIVIO.UniversalLog
 {
-    using UniversalLogViewModel = LORVIVIO.UniversalLog.ViewModel.UniversalLogViewModel;
+    using UniversalLogViewModel = LORVIVIO.UniversalLog.UniversalLogViewModel;
 
     /// <summary>
     /// Profile graph panel showing log timing data as a bar or pie chart.

@@ -171,33 +171,52 @@ namespace LORVIVIO.Base.Windows.Controls
 
         #region Connection Methods
         /// <summary>
-        /// Subscribes the four level handlers to the log. Calling this twice on the same log
-        /// subscribes them twice, and each message is then shown twice.
+        /// Attaches this logger to the log as a target; its messages then arrive through
+        /// ProcessMessages. Attaching twice to the same log has no further effect.
         /// </summary>
         public void Connect(ILog log)
         {
-            log.LogMessage += new EventHandler<LogMessageEventArgs>(LogMessage);
-            log.LogError += new EventHandler<LogMessageEventArgs>(LogError);
-            log.LogWarning += new EventHandler<LogMessageEventArgs>(LogWarning);
-            log.LogDebug += new EventHandler<LogMessageEventArgs>(LogDebug);
+            log.AttachTarget(this);
         }
 
         /// <summary>
-        /// Removes delegates built from the same instance methods, which compare equal to the ones
-        /// Connect added. Each call removes one subscription per event.
+        /// Detaches this logger from the log.
         /// </summary>
         public void Disconnect(ILog log)
         {
-            log.LogMessage -= new EventHandler<LogMessageEventArgs>(LogMessage);
-            log.LogError -= new EventHandler<LogMessageEventArgs>(LogError);
-            log.LogWarning -= new EventHandler<LogMessageEventArgs>(LogWarning);
-            log.LogDebug -= new EventHandler<LogMessageEventArgs>(LogDebug);
+            log.DetachTarget(this);
         }
 
         public void DisconnectAll()
         {
         }
         #endregion // Connection Methods
+
+        #region ILogTarget Message Contract
+        public LogLevel? LogLevelOverride { get; set; }
+        public bool ShowContext { get; set; }
+        public void Flush() { }
+        public void Shutdown() { }
+
+        /// <summary>
+        /// Shows each message with the handler of its level, as the log events do.
+        /// </summary>
+        public void ProcessMessages(params LORVIVIO.Base.Logging.Model.LogMessage[] messages)
+        {
+            foreach (LORVIVIO.Base.Logging.Model.LogMessage message in messages)
+            {
+                LogMessageEventArgs e = new LogMessageEventArgs(message.Level, message.Context, message.Message);
+                if (message.Level <= LogLevel.Error)
+                    LogError(this, e);
+                else if (message.Level == LogLevel.Warning)
+                    LogWarning(this, e);
+                else if (message.Level == LogLevel.Debug)
+                    LogDebug(this, e);
+                else if (message.Level == LogLevel.Info || message.Level == LogLevel.Profile)
+                    LogMessage(this, e);
+            }
+        }
+        #endregion // ILogTarget Message Contract
 
         #region Logging Methods
         public virtual void LogClear(object sender, LogMessageEventArgs e)

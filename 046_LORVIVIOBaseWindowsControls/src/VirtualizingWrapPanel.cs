@@ -11,6 +11,8 @@ using System.Diagnostics;
 
 namespace LORVIVIO.Base.Windows.Controls
 {
+    using Math = System.Math;
+
     // NOTE: In order to allow WPF to scroll the VirtualizingWrapPanel, you should set the ScrollViewer.CanContentScroll property
     //       of the ListView to True
     public partial class VirtualizingWrapPanel : VirtualizingPanel, IScrollInfo

@@ -1,5 +1,5 @@
 using P4API;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.SourceControl.Perforce;
 using System;
 using System.Collections.Generic;
@@ -35,7 +35,7 @@ namespace LORVIVIO.TechArt.SourceControl
         {
             IConfig config = ConfigFactory.CreateConfig();
             _p4 = config.Project.SCMConnect();
-            _p4.CWD = config.Project.Root;
+            _p4.CWD = config.Project.RootDirectory;
         }
 
         #endregion

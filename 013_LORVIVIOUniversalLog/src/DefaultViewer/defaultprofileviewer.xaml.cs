@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
-using LORVIVIO.UniversalLog.Source;
 using LORVIVIO.Base.Logging.Universal;
 using LORVIVIO.UniversalLog.ViewModel;
-using LORVIVIO.UniversalLog.Util.Viewer;
 using System.ComponentModel;
 using LORVIVIO.UniversalLog.DefaultViewer;
 

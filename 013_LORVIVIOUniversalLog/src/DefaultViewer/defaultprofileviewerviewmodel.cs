@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
-using LORVIVIO.UniversalLog.Util.Viewer;
 using LORVIVIO.UniversalLog.ViewModel;
 
 namespace LORVIVIO.UniversalLog.DefaultViewer

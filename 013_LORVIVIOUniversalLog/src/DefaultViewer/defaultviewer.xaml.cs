@@ -1,6 +1,5 @@
 using System.Windows.Controls;
 using LORVIVIO.UniversalLog.DefaultViewer;
-using LORVIVIO.UniversalLog.Source;
 using LORVIVIO.Base.Logging.Universal;
 using System.Windows;
 using LORVIVIO.UniversalLog.ViewModel;

@@ -4,6 +4,7 @@ using System.Net.Mail;
 using LORVIVIO.Base;
 using LORVIVIO.Base.Windows;
 using LORVIVIO.Base.ConfigParser;
+using LORVIVIO.Configuration;
 
 namespace LORVIVIO.UniversalLog.Util
 {
@@ -22,6 +23,21 @@ namespace LORVIVIO.UniversalLog.Util
         /// <param name="body"></param>
         /// <param name="attachments"></param>
         public static void SendEmail(ConfigGameView gv, String[] recipients, String subject, String body, String[] attachments)
+        {
+            SendEmail(gv, gv.UserEmailAddress, recipients, subject, body, attachments);
+        }
+
+        /// <summary>
+        /// Send email from the user the tools configuration names, through the mail server the
+        /// game configuration names.
+        /// </summary>
+        public static void SendEmail(IConfig config, String[] recipients, String subject, String body, String[] attachments)
+        {
+            using (ConfigGameView gv = new ConfigGameView())
+                SendEmail(gv, config.EmailAddress, recipients, subject, body, attachments);
+        }
+
+        private static void SendEmail(ConfigGameView gv, String from, String[] recipients, String subject, String body, String[] attachments)
         {
             // Create the email message
             MailMessage message = new MailMessage();
@@ -62,7 +78,7 @@ namespace LORVIVIO.UniversalLog.Util
                 message.Subject = subject;
 
                 // Set the from address
-                message.From = new MailAddress(gv.UserEmailAddress);
+                message.From = new MailAddress(from);
 
                 // Get an SmtpClient object
                 String mailhost = gv.LogMailServerHost;
@@ -81,7 +97,7 @@ namespace LORVIVIO.UniversalLog.Util
             catch (Exception ex)
             {
                 // Handle generic exceptions
-                ExceptionStackTraceDlg mesg = new ExceptionStackTraceDlg(ex, "NORTALOR Tools", "*tools@studio.example");
+                ExceptionStackTraceDlg mesg = new ExceptionStackTraceDlg(ex, "*tools@studio.example", "NORTALOR Tools");
                 mesg.ShowDialog();
                 return;
             }
@@ -96,7 +112,7 @@ namespace LORVIVIO.UniversalLog.Util
         {
             using (ConfigGameView gv = new ConfigGameView())
             {
-                String[] logEmailAddresses = gv.ConfigCoreView.GetLogMailAddresses();
+                String[] logEmailAddresses = gv.ConfigCoreView.GetLogMailAddresses()?.ToArray();
                 // With no log mail addresses configured, nothing is sent and no message is shown.
                 if (logEmailAddresses == null || logEmailAddresses.Length == 0)
                 {

@@ -12,10 +12,10 @@ namespace LORVIVIO.Base.Controls
     public class uiPluginListView : ListView
     {
         #region Properties
-        private List<iPlugin> m_Plugins;
+        private List<IPlugin> m_Plugins;
 
         [Browsable(true), Description("List of plugins shown in view.")]
-        public List<iPlugin> Plugins
+        public List<IPlugin> Plugins
         {
             get { return m_Plugins; }
             set
@@ -56,7 +56,7 @@ namespace LORVIVIO.Base.Controls
             // No plugin rows are added in the designer, which avoids dereferencing plugins there.
             if (!this.DesignMode && (this.Plugins != null))
             {
-                foreach (iPlugin plugin in this.Plugins)
+                foreach (IPlugin plugin in this.Plugins)
                 {
                     this.Items.Add(new uiPluginListViewItem(plugin));
                 }

@@ -8,8 +8,8 @@ namespace LORVIVIO.Base.Controls
     class uiPluginListViewItem : ListViewItem
     {
         #region Properties
-        private iPlugin m_Plugin;
-        public iPlugin Plugin
+        private IPlugin m_Plugin;
+        public IPlugin Plugin
         {
             get { return m_Plugin; }
             private set { m_Plugin = value; }
@@ -18,7 +18,7 @@ namespace LORVIVIO.Base.Controls
 
         #region Constructor(s)
         /// <param name="plugin"></param>
-        public uiPluginListViewItem(iPlugin plugin)
+        public uiPluginListViewItem(IPlugin plugin)
             : base()
         {
             this.Plugin = plugin;
@@ -33,7 +33,7 @@ namespace LORVIVIO.Base.Controls
 
         /// <param name="text"></param>
         /// <param name="plugin"></param>
-        public uiPluginListViewItem(String text, iPlugin plugin)
+        public uiPluginListViewItem(String text, IPlugin plugin)
             : base(text)
         {
             // This constructor only sets the text, so the Version and Description columns stay

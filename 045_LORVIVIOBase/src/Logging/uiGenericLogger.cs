@@ -11,6 +11,17 @@ namespace LORVIVIO.Base.Logging
     [System.ComponentModel.Description("Generic log display control (Rich Text)")]
     public class uiGenericLogger : System.Windows.Forms.RichTextBox, ILogTarget
     {
+        #region ILogTarget Message Contract
+        public LORVIVIO.Base.Logging.LogLevel? LogLevelOverride { get; set; }
+        public bool ShowContext { get; set; }
+        public void Flush() { }
+        public void Shutdown() { }
+        public void ProcessMessages(params LORVIVIO.Base.Logging.Model.LogMessage[] messages)
+        {
+            LORVIVIO.Base.Forms.Logging.LogTargetMessages.Dispatch(this, messages, LogMessage, LogWarning, LogError, LogDebug);
+        }
+        #endregion // ILogTarget Message Contract
+
         #region Constants
         /// <summary>
         /// Every message starts in this colour; only the prefix is recoloured afterwards.

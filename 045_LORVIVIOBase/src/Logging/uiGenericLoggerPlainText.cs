@@ -12,6 +12,17 @@ namespace LORVIVIO.Base.Logging
     [Description("Generic log display control (Plain Text)")]
     public class uiGenericLoggerPlainText : TextBox, ILogTarget
     {
+        #region ILogTarget Message Contract
+        public LORVIVIO.Base.Logging.LogLevel? LogLevelOverride { get; set; }
+        public bool ShowContext { get; set; }
+        public void Flush() { }
+        public void Shutdown() { }
+        public void ProcessMessages(params LORVIVIO.Base.Logging.Model.LogMessage[] messages)
+        {
+            LORVIVIO.Base.Forms.Logging.LogTargetMessages.Dispatch(this, messages, LogMessage, LogWarning, LogError, LogDebug);
+        }
+        #endregion // ILogTarget Message Contract
+
         #region Constants
         /// <summary>
         /// These are the default prefixes; they can be overridden through the designer properties.

@@ -1,12 +1,13 @@
 using System;
 using System.Collections.Generic;
 using LORVIVIO.Base.Windows.Controls.WpfViewport2D.Geometry;
-using LORVIVIO.Base.Colours;
 using System.ComponentModel;
 using LORVIVIO.Base.Collections;
 
 namespace LORVIVIO.Base.Windows.Controls.WpfViewport2D
 {
+    using Math = System.Math;
+
     public class ViewportOverlay
     {
         #region Fields

@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using LORVIVIO.Base.Command;
+using LORVIVIO.Base.Actions;
 using LORVIVIO.Base.Collections;
 
 namespace LORVIVIO.Base.Forms.Actions

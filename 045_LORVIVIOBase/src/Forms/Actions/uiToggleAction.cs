@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Forms;
 using System.Drawing;
+using LORVIVIO.Base.Actions;
 
 namespace LORVIVIO.Base.Forms.Actions
 {

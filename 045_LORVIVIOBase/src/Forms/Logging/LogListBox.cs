@@ -19,6 +19,17 @@ namespace LORVIVIO.Base.Forms.Logging
     [Description("Generic log display control (Rich Text)")]
     public class uiGenericLogger : RichTextBox, ILogTarget
     {
+        #region ILogTarget Message Contract
+        public LORVIVIO.Base.Logging.LogLevel? LogLevelOverride { get; set; }
+        public bool ShowContext { get; set; }
+        public void Flush() { }
+        public void Shutdown() { }
+        public void ProcessMessages(params LORVIVIO.Base.Logging.Model.LogMessage[] messages)
+        {
+            LORVIVIO.Base.Forms.Logging.LogTargetMessages.Dispatch(this, messages, LogMessage, LogWarning, LogError, LogDebug);
+        }
+        #endregion // ILogTarget Message Contract
+
         #region Constants
         /// <summary>
         /// Default text for message prefixes; the Select call below measures these constants, not
@@ -398,6 +409,17 @@ namespace LORVIVIO.Base.Forms.Logging
     [Browsable(true)]
     public class LogListBox : MessageListBox, ILogTarget
     {
+        #region ILogTarget Message Contract
+        public LORVIVIO.Base.Logging.LogLevel? LogLevelOverride { get; set; }
+        public bool ShowContext { get; set; }
+        public void Flush() { }
+        public void Shutdown() { }
+        public void ProcessMessages(params LORVIVIO.Base.Logging.Model.LogMessage[] messages)
+        {
+            LORVIVIO.Base.Forms.Logging.LogTargetMessages.Dispatch(this, messages, LogMessage, LogWarning, LogError, LogDebug);
+        }
+        #endregion // ILogTarget Message Contract
+
         #region Member Data
         /// <summary>
         /// Separate from the form's Control.Enabled, which this Enabled property hides; only this

@@ -13,6 +13,17 @@ namespace LORVIVIO.Base.Forms.Logging
     [Browsable( true )]
     public class LogListBoxTimeout : MessageListBoxTimeout, ILogTarget
     {
+        #region ILogTarget Message Contract
+        public LORVIVIO.Base.Logging.LogLevel? LogLevelOverride { get; set; }
+        public bool ShowContext { get; set; }
+        public void Flush() { }
+        public void Shutdown() { }
+        public void ProcessMessages(params LORVIVIO.Base.Logging.Model.LogMessage[] messages)
+        {
+            LORVIVIO.Base.Forms.Logging.LogTargetMessages.Dispatch(this, messages, LogMessage, LogWarning, LogError, LogDebug);
+        }
+        #endregion // ILogTarget Message Contract
+
         #region Class Members
         /// <summary>
         /// Every log handler below checks this flag first, so while it is false nothing is added to

@@ -13,6 +13,17 @@ namespace LORVIVIO.Base.Forms.Logging
     [System.ComponentModel.Description( "Generic log display control (Plain Text)" )]
     public class uiGenericLoggerPlainText : System.Windows.Forms.TextBox, LORVIVIO.Base.Logging.ILogTarget
     {
+        #region ILogTarget Message Contract
+        public LORVIVIO.Base.Logging.LogLevel? LogLevelOverride { get; set; }
+        public bool ShowContext { get; set; }
+        public void Flush() { }
+        public void Shutdown() { }
+        public void ProcessMessages(params LORVIVIO.Base.Logging.Model.LogMessage[] messages)
+        {
+            LORVIVIO.Base.Forms.Logging.LogTargetMessages.Dispatch(this, messages, LogMessage, LogWarning, LogError, LogDebug);
+        }
+        #endregion // ILogTarget Message Contract
+
         #region Constants
         // Message level constants
         private const String sC_s_str_ErrorPrefix = "Error: ";
