@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 
 namespace LORVIVIO.TechArt.Cutscene
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Net.Mail;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 
 namespace LORVIVIO.TechArt
 {
@@ -15,17 +15,17 @@ namespace LORVIVIO.TechArt
         /// </summary>
         public static IProject GetProject(this IConfig TargetConfig, String ProjectName)
         {
-            if (String.Equals(TargetConfig.CoreProject.Name, ProjectName, StringComparison.InvariantCultureIgnoreCase))
+            if (String.Equals(TargetConfig.Project.Name, ProjectName, StringComparison.InvariantCultureIgnoreCase))
             {
-                return TargetConfig.CoreProject;
+                return TargetConfig.Project;
             }
             else
             {
-                foreach (KeyValuePair<String, IProject> DLCProject in TargetConfig.DLCProjects)
+                foreach (IProject DLCProject in TargetConfig.Project.DLCProjects)
                 {
-                    if (String.Equals(DLCProject.Key, ProjectName, StringComparison.InvariantCultureIgnoreCase))
+                    if (String.Equals(DLCProject.Name, ProjectName, StringComparison.InvariantCultureIgnoreCase))
                     {
-                        return DLCProject.Value;
+                        return DLCProject;
                     }
                 }
             }
@@ -47,7 +47,7 @@ namespace LORVIVIO.TechArt
 
             if (SyncDLCProjects)
             {
-                foreach (IProject DLCProject in TargetConfig.DLCProjects.Values)
+                foreach (IProject DLCProject in TargetConfig.Project.DLCProjects)
                 {
                     ManagedSyncProcessStartInfo.Arguments += DLCProject.DefaultBranch.Environment.Subst(@"$(assets)\cuts\... ");
                 }
@@ -69,9 +69,9 @@ namespace LORVIVIO.TechArt
         /// </summary>
         public static void SendMessageFromStudioBuilder(this IConfig TargetConfig, MailMessage Message)
         {
-            using (SmtpClient SMTPClient = new SmtpClient(TargetConfig.Studios.ThisStudio.ExchangeServer))
+            using (SmtpClient SMTPClient = new SmtpClient(TargetConfig.CurrentStudio.ExchangeServer))
             {
-                Message.From = new MailAddress(String.Format("{0}@{1}", TargetConfig.Studios.ThisStudio.BuilderUser, TargetConfig.Studios.ThisStudio.Domain));
+                Message.From = new MailAddress(String.Format("{0}@{1}", TargetConfig.CurrentStudio.BuilderUser, TargetConfig.CurrentStudio.Domain));
 
                 if (Message.To.Count > 0)
                 {

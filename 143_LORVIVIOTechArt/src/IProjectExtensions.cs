@@ -4,7 +4,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.ManagedRage.ClipAnimation;
 using LORVIVIO.TechArt.Cutscene;
 using LORVIVIO.TechArt.Metadata.Objects;
@@ -30,7 +30,7 @@ namespace LORVIVIO.TechArt
         {
             // Init must run before any MClip is constructed.
             MClip.Init();
-            _ClipFile = new MClip(MClip.ClipType.CLIP);
+            _ClipFile = new MClip(MClip.ClipType.Normal);
         }
 
         /// <summary>
@@ -70,7 +70,7 @@ namespace LORVIVIO.TechArt
 
             // Builds a regex from the project root: ".*" lets any folders sit between root and
             // animation, and backslashes are doubled so they match literally.
-            String ProjectCutscenePath = String.Format(@"{0}.*animation\cutscene\!!scenes\", TargetProject.Root).ToLower();
+            String ProjectCutscenePath = String.Format(@"{0}.*animation\cutscene\!!scenes\", TargetProject.RootDirectory).ToLower();
             ProjectCutscenePath = ProjectCutscenePath.Replace(@"\", @"\\");
 
             foreach (String MasterDataFilePath in Directory.GetFiles(CutsceneMasterDataDirectory, "data_master.cutxml", SearchOption.AllDirectories))

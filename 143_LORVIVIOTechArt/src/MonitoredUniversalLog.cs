@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using LORVIVIO.Base.Logging;
+using LORVIVIO.Base.Logging.Model;
 using LORVIVIO.Base.Logging.Universal;
 
 namespace LORVIVIO.TechArt
@@ -200,40 +201,147 @@ namespace LORVIVIO.TechArt
         public event EventHandler<LogMessageEventArgs> LogProfileEnd;
 
         public event EventHandler<LogMessageEventArgs> LogDebug;
-        /// <summary>
-        /// The explicit interface member can set the inner log's name, while the public Name is
-        /// read-only.
-        /// </summary>
         string ILog.Name
         {
             get
             {
                 return ((ILog)_UniversalLog).Name;
             }
-            set
-            {
-                ((ILog)_UniversalLog).Name = value;
-            }
         }
 
         public void Connect(ILog log)
         {
-            _UniversalLog.Connect(log);
+            if (!IsConnected(log))
+            {
+                LogRelayTarget relay = new LogRelayTarget(_UniversalLog);
+                _connectedLogs[log] = relay;
+                log.AttachTarget(relay);
+            }
         }
 
         public bool IsConnected(ILog log)
         {
-            return _UniversalLog.IsConnected(log);
+            return _connectedLogs.ContainsKey(log);
         }
 
         public void Disconnect(ILog log)
         {
-            _UniversalLog.Disconnect(log);
+            LogRelayTarget relay;
+            if (_connectedLogs.TryGetValue(log, out relay))
+            {
+                log.DetachTarget(relay);
+                _connectedLogs.Remove(log);
+            }
         }
 
         public void DisconnectAll()
         {
-            _UniversalLog.DisconnectAll();
+            foreach (ILog log in _connectedLogs.Keys.ToList())
+            {
+                Disconnect(log);
+            }
         }
+
+        /// <summary>
+        /// Logs connected through Connect, each with the target that passes its messages on to the
+        /// inner log.
+        /// </summary>
+        private readonly Dictionary<ILog, LogRelayTarget> _connectedLogs = new Dictionary<ILog, LogRelayTarget>();
+
+        /// <summary>
+        /// Attached to a connected log: hands each of its messages to the inner log.
+        /// </summary>
+        private sealed class LogRelayTarget : LogTargetBase
+        {
+            private readonly ILog _destination;
+
+            public LogRelayTarget(ILog destination)
+                : base(true, false, true)
+            {
+                _destination = destination;
+            }
+
+            protected override void ProcessMessageCore(LogMessageEventArgs args)
+            {
+                _destination.MergeMessages(new[] { new LogMessage(args, null) });
+            }
+        }
+
+        #region Members passed on to the inner log
+        public IEnumerable<ILogTarget> Targets
+        {
+            get { return _UniversalLog.Targets; }
+        }
+
+        public void ToolExceptionAsWarning(Exception ex, String message, params Object[] args)
+        {
+            _UniversalLog.ToolExceptionAsWarning(ex, message, args);
+        }
+
+        public void ToolExceptionAsWarningCtx(String context, Exception ex, String message, params Object[] args)
+        {
+            _UniversalLog.ToolExceptionAsWarningCtx(context, ex, message, args);
+        }
+
+        public void ProfileWithIdCtx(String context, Guid profileId, String message, params Object[] args)
+        {
+            _UniversalLog.ProfileWithIdCtx(context, profileId, message, args);
+        }
+
+        public void ProfileEnd(Guid profileId)
+        {
+            _UniversalLog.ProfileEnd(profileId);
+        }
+
+        public void MessageCode(LoggableMessageCode code, params Object[] args)
+        {
+            _UniversalLog.MessageCode(code, args);
+        }
+
+        public void MessageCodeCtx(String context, LoggableMessageCode code, params Object[] args)
+        {
+            _UniversalLog.MessageCodeCtx(context, code, args);
+        }
+
+        public void MessageCodeCtx(String context, LoggableMessageCode code, Exception ex, params Object[] args)
+        {
+            _UniversalLog.MessageCodeCtx(context, code, ex, args);
+        }
+
+        public void Trace(String message, String memberName = "", String sourceFilePath = "", Int32 sourceLineNumber = -1)
+        {
+            _UniversalLog.Trace(message, memberName, sourceFilePath, sourceLineNumber);
+        }
+
+        public void TraceCtx(String context, String message, String memberName = "", String sourceFilePath = "", Int32 sourceLineNumber = -1)
+        {
+            _UniversalLog.TraceCtx(context, message, memberName, sourceFilePath, sourceLineNumber);
+        }
+
+        public void MergeMessages(IEnumerable<LogMessage> messages)
+        {
+            _UniversalLog.MergeMessages(messages);
+        }
+
+        public void AttachTarget(ILogTarget logTarget)
+        {
+            _UniversalLog.AttachTarget(logTarget);
+        }
+
+        public bool IsAttached(ILogTarget logTarget)
+        {
+            return _UniversalLog.IsAttached(logTarget);
+        }
+
+        public void DetachTarget(ILogTarget logTarget)
+        {
+            _UniversalLog.DetachTarget(logTarget);
+        }
+
+        public void Shutdown()
+        {
+            _UniversalLog.Shutdown();
+        }
+        #endregion // Members passed on to the inner log
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
+using System.Text.RegularExpressions;
 
 namespace LORVIVIO.TechArt
 {
@@ -21,6 +22,18 @@ namespace LORVIVIO.TechArt
             }
 
             return ProcessedString.ToString();
+        }
+
+        /// <summary>
+        /// A regex matching the whole text against a wildcard pattern: "*" stands for any run of
+        /// characters and "?" for one; everything else is literal. With wrapWithWildCards the
+        /// pattern may match anywhere in the text.
+        /// </summary>
+        public static Regex WildCardToRegularExpression(this String Pattern, Boolean IgnoreCase, Boolean WrapWithWildCards)
+        {
+            String WildCardPattern = WrapWithWildCards ? "*" + Pattern + "*" : Pattern;
+            String RegexPattern = "^" + Regex.Escape(WildCardPattern).Replace(@"\*", ".*").Replace(@"\?", ".") + "$";
+            return new Regex(RegexPattern, IgnoreCase ? RegexOptions.IgnoreCase : RegexOptions.None);
         }
     }
 }

@@ -5,6 +5,7 @@ using System.Xml.Linq;
 using LORVIVIO.Base.Extensions;
 using LORVIVIO.TechArt.Data.Exceptions;
 using LORVIVIO.TechArt.Interfaces;
+using LORVIVIO.TechArt.Extensions;
 using LORVIVIO.TechArt.Utilities;
 using System.Linq.Expressions;
 using System.Reflection;

@@ -7,7 +7,7 @@ namespace LORVIVIO.TechArt.Data
 {
     public class DataControllerString : DataController<string, string>
     {
-        public DataControllerString(string defaultValue) : base(defaultValue) { }
+        public DataControllerString(string defaultValue = null) : base(defaultValue) { }
         /// <summary>
         /// Counts four bytes per UTF-16 char, matching the UTF-32 encoding used to hash. A null
         /// string throws here.

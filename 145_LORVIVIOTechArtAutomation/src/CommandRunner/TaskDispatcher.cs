@@ -1,8 +1,4 @@
 using System.Xml.Schema;
-using LORVIVIO.Base.Configuration;
-using LORVIVIO.Pipeline.Automation.Common;
-using LORVIVIO.Pipeline.Automation.Common.Jobs;
-using LORVIVIO.Pipeline.Automation.Consumers;
 using LORVIVIO.TechArt.Automation.Tasks;
 
 namespace LORVIVIO.TechArt.Automation.CommandRunner

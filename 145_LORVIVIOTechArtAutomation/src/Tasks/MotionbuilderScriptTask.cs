@@ -37,7 +37,7 @@ namespace LORVIVIO.TechArt.Automation.Tasks
             _CreateMetadataFile();
             _CreatePythonScriptFile();
             
-            _MotionbuilderLauncherProcess.FilePath = Path.Combine(_Config.ToolsBin, @"MotionbuilderLauncher\MotionbuilderLauncher.exe");
+            _MotionbuilderLauncherProcess.FilePath = Path.Combine(_Config.ToolsBinDirectory, @"MotionbuilderLauncher\MotionbuilderLauncher.exe");
             _MotionbuilderLauncherProcess.Arguments = _PythonScriptFilePath;
             _MotionbuilderLauncherProcess.ConsumeLog = true;
             // TimeoutInMinutes of zero gives a zero timeout.

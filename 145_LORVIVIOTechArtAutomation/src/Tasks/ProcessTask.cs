@@ -31,7 +31,7 @@ namespace LORVIVIO.TechArt.Automation.Tasks
         public String Arguments { get; set; }
         
         /// <summary>
-        /// Configures the managed process only; nothing in this method starts it.
+        /// Configures the managed process and runs it.
         /// </summary>
         protected override void _ExecuteInternal()
         {
@@ -40,6 +40,7 @@ namespace LORVIVIO.TechArt.Automation.Tasks
             Process.WorkingDirectory = WorkingDirectory;
             Process.ResponseTimeOut = TimeSpan.FromMinutes(ResponseTimeoutInMinutes);
             Process.Arguments = Arguments;
+            Process.Run();
         }
     }
 }

@@ -171,7 +171,7 @@ public class BooleanData :
         return (this.ToReadOnlyInternal() as ReadOnlyBooleanData);
     }
 
-    public override void Hash(LORVIVIO.TechArt.Data.HashStream hashStream)
+    public override void Hash(LORVIVIO.TechArt.HashStream hashStream)
     {
         // Base fields are fed to the stream before the value. Swapping the order changes every
         // hash.

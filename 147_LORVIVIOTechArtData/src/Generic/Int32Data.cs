@@ -168,7 +168,7 @@ public class Int32Data : LORVIVIO.TechArt.Data.Data,
         return (this.ToReadOnlyInternal() as ReadOnlyInt32Data);
     }
 
-    public override void Hash(LORVIVIO.TechArt.Data.HashStream hashStream)
+    public override void Hash(LORVIVIO.TechArt.HashStream hashStream)
     {
         // Base fields are hashed before the value. Swapping the order changes every hash.
         base.Hash(hashStream);

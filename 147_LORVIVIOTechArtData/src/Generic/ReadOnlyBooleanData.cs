@@ -1,4 +1,3 @@
-using LORVIVIO.TechArt.FileTypeUtils;
 using LORVIVIO.TechArt.Interfaces;
 using LORVIVIO.TechArt.Miscellaneous.Attributes;
 using LORVIVIO.TechArt.Miscellaneous.Constants;

@@ -1,5 +1,4 @@
 using System;
-using LORVIVIO.TechArt.FileTypeUtils;
 using LORVIVIO.TechArt.Interfaces;
 using LORVIVIO.TechArt.Miscellaneous.Attributes;
 using LORVIVIO.TechArt.Miscellaneous.Constants;

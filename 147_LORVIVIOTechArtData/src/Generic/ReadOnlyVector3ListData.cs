@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using LORVIVIO.Math;
 using LORVIVIO.TechArt.Extensions;
-using LORVIVIO.TechArt.FileTypeUtils;
 using LORVIVIO.TechArt.Interfaces;
 using LORVIVIO.TechArt.Miscellaneous.Attributes;
 using LORVIVIO.TechArt.Miscellaneous.Constants;

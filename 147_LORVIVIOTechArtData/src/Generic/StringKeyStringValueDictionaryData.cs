@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Xml.Linq;
 using LORVIVIO.TechArt.Collections;
 using LORVIVIO.TechArt.Exceptions;
-using LORVIVIO.TechArt.FileTypeUtils;
 using LORVIVIO.TechArt.Interfaces;
 using LORVIVIO.TechArt.Miscellaneous.Attributes;
 using LORVIVIO.TechArt.Miscellaneous.Constants;
@@ -15,7 +14,7 @@ namespace LORVIVIO.TechArt.Data.Generic
     [DataPreviewProvider(typeof(DataPreviewTextAttribute), "{Value}")]
     public class StringKeyStringValueDictionaryData :
         Data,
-        IStringKeyStringValueDictionaryData
+        IStringKeyStringValueDictionaryData, IDeepCopyable<StringKeyStringValueDictionaryData>
     {
         #region Fields
         /// <summary>

@@ -6,7 +6,6 @@ using System.Xml.Linq;
 using LORVIVIO.TechArt.Collections;
 using LORVIVIO.TechArt.Exceptions;
 using LORVIVIO.TechArt.Extensions;
-using LORVIVIO.TechArt.FileTypeUtils;
 using LORVIVIO.TechArt.Interfaces;
 using LORVIVIO.TechArt.Miscellaneous.Attributes;
 using LORVIVIO.TechArt.Miscellaneous.Constants;
@@ -18,7 +17,7 @@ namespace LORVIVIO.TechArt.Data.Generic
     [DataIconProvider(typeof(DataIconTextureAttribute), IconConstants.DataIconFolder, "UInt16List.png")]
     public class UInt16ListData :
         ListData,
-        IUInt16ListData
+        IUInt16ListData, IDeepCopyable<UInt16ListData>
     {
         #region Fields
         /// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.Xml.Linq;
 using LORVIVIO.TechArt.Exceptions;
 using LORVIVIO.TechArt.Interfaces;
-using LORVIVIO.TechArt.Data.Controllers;
 using LORVIVIO.Math;
 
 namespace LORVIVIO.TechArt.Data.Generic

@@ -15,7 +15,7 @@ namespace LORVIVIO.TechArt.Data.Generic
     /// </summary>
     public class UInt32ListData :
         ListData,
-        IUInt32ListData
+        IUInt32ListData, IDeepCopyable<UInt32ListData>
     {
         #region Fields
         

@@ -13,7 +13,7 @@ namespace LORVIVIO.TechArt.Data.Generic
     /// </summary>
     public class Vector2Data :
         Data,
-        IVector2Data
+        IVector2Data, IDeepCopyable<Vector2Data>
     {
         #region Fields
         private static readonly DataControllerVector2 ValueController

@@ -6,7 +6,6 @@ using LORVIVIO.Math;
 using LORVIVIO.TechArt.Collections;
 using LORVIVIO.TechArt.Exceptions;
 using LORVIVIO.TechArt.Extensions;
-using LORVIVIO.TechArt.FileTypeUtils;
 using LORVIVIO.TechArt.Interfaces;
 using LORVIVIO.TechArt.Miscellaneous.Attributes;
 using LORVIVIO.TechArt.Miscellaneous.Constants;
@@ -19,7 +18,7 @@ namespace LORVIVIO.TechArt.Data.Generic
     [DataIconProvider(typeof(DataIconTextureAttribute), IconConstants.DataIconFolder, "Vector2List.png")]
     public class Vector2ListData :
         ListData,
-        IVector2ListData
+        IVector2ListData, IDeepCopyable<Vector2ListData>
     {
         #region Fields
         /// <summary>

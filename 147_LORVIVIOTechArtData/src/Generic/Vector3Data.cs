@@ -13,7 +13,7 @@ namespace LORVIVIO.TechArt.Data.Generic
     /// </summary>
     public class Vector3Data :
         Data,
-        IVector3Data
+        IVector3Data, IDeepCopyable<Vector3Data>
     {
         #region Fields
         private static readonly DataControllerVector3 ValueController

@@ -6,7 +6,6 @@ using LORVIVIO.Math;
 using LORVIVIO.TechArt.Collections;
 using LORVIVIO.TechArt.Exceptions;
 using LORVIVIO.TechArt.Extensions;
-using LORVIVIO.TechArt.FileTypeUtils;
 using LORVIVIO.TechArt.Interfaces;
 using LORVIVIO.TechArt.Miscellaneous.Attributes;
 using LORVIVIO.TechArt.Miscellaneous.Constants;
@@ -18,7 +17,7 @@ namespace LORVIVIO.TechArt.Data.Generic
     [DataIconProvider(typeof(DataIconTextureAttribute), IconConstants.DataIconFolder, "Vector3List.png")]
     public class Vector3ListData :
         ListData,
-        IVector3ListData
+        IVector3ListData, IDeepCopyable<Vector3ListData>
     {
         #region Fields
         /// <summary>

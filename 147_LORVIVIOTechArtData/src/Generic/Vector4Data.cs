@@ -13,7 +13,7 @@ namespace LORVIVIO.TechArt.Data.Generic
     /// </summary>
     public class Vector4Data :
         Data,
-        IVector4Data
+        IVector4Data, IDeepCopyable<Vector4Data>
     {
         #region Fields
         private static readonly DataControllerVector4 ValueController

@@ -15,7 +15,7 @@ namespace LORVIVIO.TechArt.Data.Generic
     /// </summary>
     public class Vector4ListData :
         ListData,
-        IVector4ListData
+        IVector4ListData, IDeepCopyable<Vector4ListData>
     {
         #region Fields
         

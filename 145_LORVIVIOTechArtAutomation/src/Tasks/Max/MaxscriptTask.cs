@@ -96,7 +96,7 @@ namespace LORVIVIO.TechArt.Automation.Tasks.Max
             p.RequireCompletionToken = true;
 
             // Launch the task run script
-            p.Arguments = String.Format(@"-U MAXScript ""{0}\wildwest\script\3dsMax\Automation\AutomationTask.ms""", _Config.ToolsRoot);
+            p.Arguments = String.Format(@"-U MAXScript ""{0}\wildwest\script\3dsMax\Automation\AutomationTask.ms""", _Config.ToolsRootDirectory);
             p.ConsumeLog = true;
 
             // Setup the environment variables for the tasks script and arguments by iterating over the parameters collection.

@@ -168,7 +168,7 @@ namespace LORVIVIO.TechArt.Automation.Tasks.XNormal
         {
             _LogMessage("Launching xNormal and passing settings.");
             ManagedProcess XNormalProcess = _CreateManagedProcess("XNormal");
-            XNormalProcess.FilePath = String.Format("{0}\\techart\\bin\\xNormal\\x64\\xNormal.exe", _Config.ToolsRoot);
+            XNormalProcess.FilePath = String.Format("{0}\\techart\\bin\\xNormal\\x64\\xNormal.exe", _Config.ToolsRootDirectory);
             XNormalProcess.Arguments = _SettingsFilePath;
             XNormalProcess.ResponseTimeOut = TimeSpan.FromMinutes(TimeoutInMinutes);
             // Any non-zero exit code aborts the task before the output is compressed or copied.
