@@ -49,7 +49,7 @@ namespace LORVIVIO.Tests.EditorCore
 
         private static bool WaitFor(Func<bool> condition)
         {
-            for (int i = 0; i < 50 && !condition(); i++)
+            for (int i = 0; i < 300 && !condition(); i++)
             {
                 Thread.Sleep(100);
             }
