@@ -1,10 +1,13 @@
+using System;
+using System.Configuration;
 using System.Threading;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Base.OS;
+using LORVIVIO.Configuration;
 using LORVIVIO.Pipeline.Automation.Database.Common;
 using LORVIVIO.Pipeline.Automation.Database.Consumers;
 using LORVIVIO.Pipeline.Automation.Database.Domain.Entities.Jobs;
 using LORVIVIO.Pipeline.Automation.Database.Domain.Entities.Stats;
-using LORVIVIO.Base.Configuration.Services;
+using LORVIVIO.Configuration.Services;
 using LORVIVIO.SourceControl.Perforce;
 
 namespace LORVIVIO.Pipeline.Automation.Database.ClientConsole
@@ -21,16 +24,16 @@ namespace LORVIVIO.Pipeline.Automation.Database.ClientConsole
             // Blocks for 10000 ms, ten seconds, before any source control or database work begins.
             Thread.Sleep(10000);
 
-            CommandOptions options = new CommandOptions();
+            CommandOptions options = new CommandOptions(args, new LongOption[0]);
             // The using block disposes the Perforce connection once the statistics query returns
             // or throws.
-            using (Perforce p = options.Project.SCMConnect())
+            using (P4 p = options.Project.SCMConnect())
             {
 
                 JobDatabaseConsumer consumer = new JobDatabaseConsumer(server);
 
-                ServerSummary summaryStats = consumer.GetJobStats("buildhost5.example", typeof(AssetBuilderJobModel));
-                summaryStats.ToString();
+                ServerSummary summaryStats = consumer.GetJobStats(ConfigurationManager.AppSettings["JobStatsServer"], typeof(AssetBuilderJobModel));
+                Console.WriteLine(summaryStats.ToString());
             }
         }
     }

@@ -24,7 +24,7 @@ namespace LORVIVIO.Pipeline.Automation.Database.Consumers
         /// Constructor that takes the service to connect to into account.
         /// </summary>
         /// <param name="config"></param>
-        public JobDatabaseConsumer(LORVIVIO.Base.Configuration.Services.IServiceHostConfig config)
+        public JobDatabaseConsumer(LORVIVIO.Configuration.Services.IServiceHostConfig config)
             : base(config)
         {
         }

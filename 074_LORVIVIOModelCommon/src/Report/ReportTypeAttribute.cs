@@ -1,7 +1,7 @@
 namespace LORVIVIO.Model.Common.Report
 {
     /// <summary>
-    /// A marker attribute with no data.
+    /// Marks a type as the result of a report.
     /// </summary>
     public class ReportTypeAttribute : System.Attribute
     {
@@ -11,5 +11,17 @@ namespace LORVIVIO.Model.Common.Report
         {
         }
         #endregion // Constructor(s)
+
+        #region Properties
+        /// <summary>
+        /// Name of the report enum value that the type is the result of.
+        /// </summary>
+        public string Enum { get; set; }
+
+        /// <summary>
+        /// Namespace of the stats enum the report belongs to.
+        /// </summary>
+        public string StatsEnumNamespace { get; set; }
+        #endregion // Properties
     } // ReportTypeAttribute Class
 } // LORVIVIO.Model.Common.Report namespace

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.ServiceModel;
 using LORVIVIO.Services.Common;
-using LORVIVIO.Base.Configuration.Services;
+using LORVIVIO.Configuration.Services;
 using LORVIVIO.Pipeline.Automation.Database.Domain.Entities;
 using LORVIVIO.Pipeline.Automation.Database.Server.Repository;
 using LORVIVIO.Pipeline.Automation.Database.Common.ServiceContract;

@@ -1,7 +1,6 @@
 namespace LORVIVIO.Statistics.Domain.Entities.GameAssetStats
 {
     #region Namespace Imports
-    using CommonArchetype = LORVIVIO.Model.Common.Map.Archetype;
     #endregion // Namespace Imports
 
     /// <summary>

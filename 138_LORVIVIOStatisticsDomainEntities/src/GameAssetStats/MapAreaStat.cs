@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using LORVIVIO.Model.Common;
 using LORVIVIO.Statistics.Common.Dto.GameAssetStats.Bundles;
 using LORVIVIO.Statistics.Domain.Entities.GameAssets;
-using LORVIVIO.Statistics.Domain.Entities.Tools;
 
 namespace LORVIVIO.Statistics.Domain.Entities.GameAssetStats
 {

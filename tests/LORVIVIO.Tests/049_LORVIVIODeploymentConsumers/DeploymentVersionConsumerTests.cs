@@ -24,7 +24,7 @@ namespace LORVIVIO.Tests.DeploymentConsumers
 
         public DeploymentVersionConsumerTests()
         {
-            IServer server = new DeploymentServiceConfig(ToolsRoot.Config).DefaultServer;
+            LORVIVIO.Services.Configuration.IServer server = new DeploymentServiceConfig(ToolsRoot.Config).DefaultServer;
             _running = DeploymentServer.Program.Start(server, NullLog.Default);
             Uri address = server.GetService<LORVIVIO.Deployment.Common.ServiceContract.IDeploymentVersionService>().GetEndpoint(Uri.UriSchemeHttp).Address.Uri;
             HostConfig = new ServiceHostConfig { Address = address.Host, HttpPort = address.Port };

@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
 using LORVIVIO.Platform;
-using LORVIVIO.Model.Common.Statistics.Telemetry;
 using LORVIVIO.Statistics.Common.Dto.Telemetry.Raw;
 using LORVIVIO.Statistics.Common.Dto.Telemetry.Raw.Freemode;
-using LORVIVIO.Statistics.Common.Fragments;
 
 namespace LORVIVIO.Statistics.Common.Dto.Telemetry
 {

@@ -3,7 +3,6 @@ using System.Runtime.Serialization;
 using LORVIVIO.ManagedRage;
 using LORVIVIO.Model.Common.Map;
 using LORVIVIO.Model.Common.Report;
-using LORVIVIO.Statistics.Common.Extensions;
 using LORVIVIO.Statistics.Common.Attributes;
 
 namespace LORVIVIO.Statistics.Common.Dto.Telemetry.Raw

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 using LORVIVIO.Statistics.Common.Dto;
-using LORVIVIO.Statistics.Common.Reports.CutsceneStats;
 
 
 namespace LORVIVIO.Statistics.Common.Dto.Telemetry.Raw

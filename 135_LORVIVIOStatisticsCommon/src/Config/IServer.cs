@@ -1,0 +1,57 @@
+using System;
+
+namespace LORVIVIO.Statistics.Common.Config
+{
+    /// <summary>
+    /// A statistics server of the statistics configuration.
+    /// </summary>
+    public interface IServer
+    {
+        #region Properties
+        /// <summary>
+        /// Name of the server in the configuration.
+        /// </summary>
+        String Name { get; }
+
+        /// <summary>
+        /// Host name or address of the server.
+        /// </summary>
+        String Address { get; }
+
+        /// <summary>
+        /// Port that clients connect to.
+        /// </summary>
+        int Port { get; }
+
+        /// <summary>
+        /// Port of the HTTP endpoints.
+        /// </summary>
+        int HttpPort { get; }
+
+        /// <summary>
+        /// Port of the net.tcp endpoints.
+        /// </summary>
+        int TcpPort { get; }
+
+        /// <summary>
+        /// Whether a web server hosts the services (so the endpoints are not rewritten).
+        /// </summary>
+        bool UsingIIS { get; }
+
+        /// <summary>
+        /// Directory where the server caches the reports it generates.
+        /// </summary>
+        String ReportCacheDir { get; }
+
+        /// <summary>
+        /// The Vertica server that the server hands report requests on to (null when none).
+        /// </summary>
+        IVerticaServer VerticaServer { get; }
+
+        /// <summary>
+        /// The configuration that holds the server.
+        /// </summary>
+        IStatisticsConfig Config { get; }
+        #endregion // Properties
+    } // IServer
+} // LORVIVIO.Statistics.Common.Config namespace

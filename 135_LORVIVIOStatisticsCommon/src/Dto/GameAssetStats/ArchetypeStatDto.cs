@@ -1,0 +1,20 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace LORVIVIO.Statistics.Common.Dto.GameAssetStats
+{
+    /// <summary>
+    /// DTO base class for the stats of an archetype.
+    /// </summary>
+    [DataContract]
+    public abstract class ArchetypeStatDto : EntityDtoBase
+    {
+        #region Properties
+        /// <summary>
+        /// Identifier of the archetype the stats are for.
+        /// </summary>
+        [DataMember]
+        public String IdentifierString { get; set; }
+        #endregion // Properties
+    } // ArchetypeStatDto
+} // LORVIVIO.Statistics.Common.Dto.GameAssetStats

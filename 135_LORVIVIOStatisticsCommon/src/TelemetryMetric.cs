@@ -1,0 +1,10 @@
+namespace LORVIVIO.Statistics.Common
+{
+    /// <summary>
+    /// Kind of a telemetry sample.
+    /// </summary>
+    public enum TelemetryMetric
+    {
+        Unknown
+    } // TelemetryMetric
+} // LORVIVIO.Statistics.Common namespace

@@ -1,0 +1,54 @@
+namespace LORVIVIO.Statistics.Domain.Entities.GameAssetStats
+{
+    /// <summary>
+    /// Number of collision polygons with one set of collision flags, of the stat that owns it.
+    /// </summary>
+    public class CollisionPolyStat<T> : DomainEntityBase
+        where T : DomainEntityBase
+    {
+        #region Constructor(s)
+        /// <summary>
+        /// Default constructor
+        /// </summary>
+        public CollisionPolyStat()
+        {
+        }
+
+        /// <summary>
+        /// Constructor.
+        /// </summary>
+        public CollisionPolyStat(T owner, uint collisionFlags, uint polygonCount)
+        {
+            this.Owner = owner;
+            this.CollisionFlags = collisionFlags;
+            this.PolygonCount = polygonCount;
+        }
+        #endregion // Constructor(s)
+
+        #region Properties
+        /// <summary>
+        /// The stat the count belongs to.
+        /// </summary>
+        public virtual T Owner
+        {
+            get;
+            set;
+        }
+
+        /// <summary>
+        /// The collision type flags, as their numeric value.
+        /// </summary>
+        public virtual uint CollisionFlags
+        {
+            get;
+            set;
+        }
+
+        public virtual uint PolygonCount
+        {
+            get;
+            set;
+        }
+        #endregion // Properties
+    } // CollisionPolyStat<T>
+} // LORVIVIO.Statistics.Domain.Entities.GameAssetStats namespace
