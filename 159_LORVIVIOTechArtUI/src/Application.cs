@@ -23,6 +23,7 @@ using LORVIVIO.TechArt.Extensions;
 using LORVIVIO.TechArt.Interop.Microsoft.Utilities;
 using LORVIVIO.TechArt.Interop.Perforce;
 using LORVIVIO.TechArt.Telemetry;
+using TelemetryClientFactory = LORVIVIO.TechArt.Telemetry.TelemetryClientFactory;
 using LORVIVIO.TechArt.UI.Service;
 using LORVIVIO.TechArt.UI.Utilities;
 using LORVIVIO.TechArt.UI.Windows;

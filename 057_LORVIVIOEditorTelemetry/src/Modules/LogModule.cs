@@ -46,7 +46,7 @@ namespace LORVIVIO.Editor.Telemetry.Modules
             {
                 LogLevel.Error,
                 LogLevel.Warning,
-                LogLevel.Message
+                LogLevel.Info
             };
             // Uses the shared application log.
             _log = LogFactory.ApplicationLog;

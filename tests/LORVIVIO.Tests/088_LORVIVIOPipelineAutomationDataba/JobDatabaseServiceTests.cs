@@ -26,7 +26,7 @@ namespace LORVIVIO.Tests.AutomationDatabase
     /// </summary>
     public sealed class JobDatabaseServiceFixture : IDisposable
     {
-        private const String AdminConnection = "Server=127.0.0.1;Port=3306;Uid=lorvivio;Pwd=lorvivio;SslMode=None;OldGuids=true";
+        private const String AdminConnection = "Server=127.0.0.1;Port=3306;Uid=lorvivio;Pwd=lorvivio;SslMode=None;OldGuids=true;AutoEnlist=false";
 
         private readonly ServiceHost _host;
 
@@ -89,6 +89,7 @@ namespace LORVIVIO.Tests.AutomationDatabase
         }
     }
 
+    [Collection("RS_TOOLSROOT")]
     public class JobDatabaseServiceTests : IClassFixture<JobDatabaseServiceFixture>
     {
         private readonly JobDatabaseServiceFixture _fixture;

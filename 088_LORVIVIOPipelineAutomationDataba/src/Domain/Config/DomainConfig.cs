@@ -38,6 +38,9 @@ namespace LORVIVIO.Pipeline.Automation.Database.Domain.Config
                 db.ConnectionString = server.ConnectionString;
                 db.KeywordsAutoImport = Hbm2DDLKeyWords.AutoQuote;
             });
+            // Sessions use plain ADO.NET transactions and take no part in ambient System.Transactions.
+            cfg.SetProperty(NHibernate.Cfg.Environment.TransactionStrategy,
+                typeof(NHibernate.Transaction.AdoNetTransactionFactory).AssemblyQualifiedName);
 
             ModelMapper mapper = new ModelMapper();
             mapper.AddMappings(typeof(JobModelMap).Assembly.GetExportedTypes());
