@@ -11,7 +11,7 @@ namespace LORVIVIO.Services.Persistence
     /// to create the service host.
     /// </summary>
     public abstract class MySQLServiceHostFactory<ServerConfig> 
-        : TransactionalServiceHostFactory<ServerConfig, MySqlProcessorFactory, MySqlDataDriver, MySQL5Dialect>
+        : TransactionalServiceHostFactory<ServerConfig, MySql5Processor, MySqlDataDriver, MySQL5Dialect>
         where ServerConfig : IDatabaseServer
     {
 

@@ -9,7 +9,7 @@ namespace LORVIVIO.Services.Persistence
     /// Service host factory that creates the service host against a SQLite database.
     /// </summary>
     public abstract class SQLiteServiceHostFactory<ServerConfig>
-        : TransactionalServiceHostFactory<ServerConfig, SqliteProcessorFactory, SQLite20Driver, SQLiteDialect>
+        : TransactionalServiceHostFactory<ServerConfig, SQLiteProcessor, SQLite20Driver, SQLiteDialect>
         where ServerConfig : IDatabaseServer
     {
 

@@ -1,5 +1,6 @@
 using System;
 using System.ServiceModel;
+using System.Transactions;
 using NHibernate;
 using LORVIVIO.Services.Configuration;
 using LORVIVIO.Services.Persistence.Transactions;
@@ -26,14 +27,26 @@ namespace LORVIVIO.Services.Persistence
         /// Executes the specified action inside a transaction context.
         /// </summary>
         /// <param name="action">The action to execute.</param>
-        protected void ExecuteAsTransaction(Action<ISession> action, bool readOnly = false)
+        /// <param name="readOnly">Whether the session should be read-only.</param>
+        /// <param name="throwException">
+        /// Whether a failure is passed on to the caller; when false it is only logged (by the
+        /// transaction manager) and the transaction rolled back.
+        /// </param>
+        protected void ExecuteAsTransaction(Action<ISession> action, bool readOnly = false, bool throwException = true)
         {
-            // Each call gets a new manager, and with it a new session. Leaving the using block
-            // disposes it, which rolls back anything uncommitted and closes the session, even when
-            // the action throws.
-            using (ITransactionManager manager = this.GetTransactionManagerFactory().CreateTransactionManager(readOnly))
+            try
             {
-                manager.ExecuteAction(action);
+                // Each call gets a new manager, and with it a new session. Leaving the using block
+                // disposes it, which rolls back anything uncommitted and closes the session, even
+                // when the action throws.
+                using (SuppressAmbientTransaction())
+                using (ITransactionManager manager = this.GetTransactionManagerFactory().CreateTransactionManager(readOnly))
+                {
+                    manager.ExecuteAction(action);
+                }
+            }
+            catch (Exception) when (!throwException)
+            {
             }
         }
 
@@ -56,6 +69,7 @@ namespace LORVIVIO.Services.Persistence
         /// <returns>The result of the executed lambda.</returns>
         protected T ExecuteAsTransaction<T>(Func<ISession, T> action, bool readOnly = false)
         {
+            using (SuppressAmbientTransaction())
             using (ITransactionManager manager = this.GetTransactionManagerFactory().CreateTransactionManager(readOnly))
             {
                 // The result is returned only after the commit inside ExecuteAction succeeds. A
@@ -74,6 +88,16 @@ namespace LORVIVIO.Services.Persistence
         protected T ExecuteAsReadOnlyTransaction<T>(Func<ISession, T> action)
         {
             return ExecuteAsTransaction<T>(action, true);
+        }
+
+        /// <summary>
+        /// The session's own transaction is the only one a call runs in: any ambient system
+        /// transaction on the dispatching thread (under Mono, a net.tcp listener leaves its own on
+        /// the threads that opened it) is suppressed, so the connection does not enlist in it.
+        /// </summary>
+        private static TransactionScope SuppressAmbientTransaction()
+        {
+            return new TransactionScope(TransactionScopeOption.Suppress);
         }
 
         private ITransactionManagerFactory GetTransactionManagerFactory()

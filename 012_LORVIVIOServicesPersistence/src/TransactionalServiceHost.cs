@@ -1,5 +1,6 @@
 using System;
 using System.ServiceModel.Description;
+using System.ServiceModel.Dispatcher;
 using LORVIVIO.Services.Configuration;
 using LORVIVIO.Services.Configuration.ServiceModel;
 using LORVIVIO.Services.Persistence.Transactions;
@@ -42,6 +43,16 @@ namespace LORVIVIO.Services.Persistence
         {
             // Kept until OnOpening, when it is handed to the behaviour.
             this._factory = factory;
+        }
+
+        /// <summary>
+        /// Creates the instance provider; transactional services are built from the server alone.
+        /// </summary>
+        /// <param name="serviceDescription">The service description.</param>
+        /// <returns>The instance provider for the service.</returns>
+        protected override IInstanceProvider CreateInstanceProvider(ServiceDescription serviceDescription)
+        {
+            return new TransactionalServiceInstanceProvider(this.Description.ServiceType, this.ServerConfig, this.Log);
         }
 
         /// <summary>

@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.Reflection;
 using System.ServiceModel;
 using System.ServiceModel.Activation;
+using FluentMigrator;
 using FluentMigrator.Runner;
 using FluentMigrator.Runner.Processors;
 using NHibernate;
@@ -30,7 +31,7 @@ namespace LORVIVIO.Services.Persistence
     /// </summary>
     public abstract class TransactionalServiceHostFactory<ServerConfig, MigratorFactory, DbDriver, DbDialect> : ConfigServiceHostFactory<ServerConfig>
         where ServerConfig : IDatabaseServer
-        where MigratorFactory : IMigrationProcessorFactory, new()
+        where MigratorFactory : IMigrationProcessor
         where DbDriver : IDriver
         where DbDialect : Dialect
     {
@@ -123,7 +124,7 @@ namespace LORVIVIO.Services.Persistence
                 // is built.
                 if (this.Log.HasErrors)
                 {
-                    throw new SchemaValidationException("Schema validation generated errors.  Unable to continue.");
+                    throw new Exceptions.SchemaValidationException("Schema validation generated errors.  Unable to continue.");
                 }
             }
 
@@ -170,7 +171,8 @@ namespace LORVIVIO.Services.Persistence
                 db.Dialect<DbDialect>();
                 db.ConnectionString = server.ConnectionString;
                 db.ConnectionStringName = this.ConnectionStringName;
-                db.Timeout = server.CommandTimeout;
+                // NHibernate takes the timeout in whole seconds as a byte; longer ones are capped.
+                db.Timeout = (byte)Math.Min(server.CommandTimeout, Byte.MaxValue);
                 // Formatted SQL and SQL comments are produced only when the server runs in debug
                 // mode.
                 db.LogFormattedSql = server.DebugMode;
@@ -193,6 +195,22 @@ namespace LORVIVIO.Services.Persistence
         public System.ServiceModel.ServiceHost CreateServiceHost(Type serviceType)
         {
             return this.CreateServiceHost(serviceType, null);
+        }
+
+        /// <summary>
+        /// Creates a transactional service host, so that every call of the service gets its
+        /// transaction manager (and session) from this factory's session factory.
+        /// </summary>
+        /// <param name="serviceType">A Type object representing the service type to be instantiated.</param>
+        /// <param name="baseAddresses">Base addresses (unused: the endpoints come from the server configuration).</param>
+        /// <returns>A new TransactionalServiceHost created for the configuration.</returns>
+        protected override System.ServiceModel.ServiceHost CreateServiceHost(Type serviceType, Uri[] baseAddresses)
+        {
+            this.Log.Message("Creating new instance of the '{0}' service for the '{1}' server.", serviceType.Name, this.Server.Name);
+            TransactionalServiceHost serviceHost = new TransactionalServiceHost(this.Server, this._transactionManagerFactory, serviceType);
+            serviceHost.Opening += ServiceHost_Opening;
+            serviceHost.Closing += ServiceHost_Closing;
+            return serviceHost;
         }
 
         /// <summary>

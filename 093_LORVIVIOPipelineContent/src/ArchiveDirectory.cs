@@ -81,7 +81,7 @@ namespace LORVIVIO.Pipeline.Content
         {
             // We need to take the most recent timestamp of any file in our special
             // content directory!
-            if (!File.Exists(this.ArchiveAbsolutePath))
+            if (!System.IO.File.Exists(this.ArchiveAbsolutePath))
                 return DateTime.MinValue;
 
             if (!Ionic.Zip.ZipFile.IsZipFile(this.ArchiveAbsolutePath))
@@ -123,7 +123,7 @@ namespace LORVIVIO.Pipeline.Content
         {
             // We need to take the most recent timestamp of any file in our special
             // content directory!
-            if (!File.Exists(this.ArchiveAbsolutePath))
+            if (!System.IO.File.Exists(this.ArchiveAbsolutePath))
                 return DateTime.MinValue;
 
             if (!Ionic.Zip.ZipFile.IsZipFile(this.ArchiveAbsolutePath))
@@ -156,7 +156,7 @@ namespace LORVIVIO.Pipeline.Content
         {
             // The size is the sum of the uncompressed entry sizes. For example, entries of 10 and
             // 25 bytes give 35. A missing archive, or no matches, gives 0.
-            if (!File.Exists(this.ArchiveAbsolutePath))
+            if (!System.IO.File.Exists(this.ArchiveAbsolutePath))
                 return 0;
 
             if (!Ionic.Zip.ZipFile.IsZipFile(this.ArchiveAbsolutePath))
@@ -187,7 +187,7 @@ namespace LORVIVIO.Pipeline.Content
             // The directory is reported as existing only when at least one entry matches both the
             // path prefix and the wildcard. A directory that exists but holds no matching files
             // reports false.
-            if (!File.Exists(this.ArchiveAbsolutePath))
+            if (!System.IO.File.Exists(this.ArchiveAbsolutePath))
                 return false;
 
             if (!Ionic.Zip.ZipFile.IsZipFile(this.ArchiveAbsolutePath))

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Extensions;
 using LORVIVIO.Base.IO;
 using LORVIVIO.Base.Logging;
@@ -658,9 +658,9 @@ namespace LORVIVIO.Pipeline.Content
         {
             // Sanity checking given our Other ContentTree is what we expect, and we
             // can actually do the merge into this ContentTree.
-            System.Diagnostics.Debug.Assert(Branch.Project.IsDLC, "DLC specific method called on non-DLC Project.");
+            System.Diagnostics.Debug.Assert((Branch.Project is IProjectDLC), "DLC specific method called on non-DLC Project.");
             // The assert only fires in debug builds; the throw enforces the same rule in release.
-            if (!Branch.Project.IsDLC)
+            if (!(Branch.Project is IProjectDLC))
                 throw (new NotSupportedException("Merging into non-DLC project."));
 
             System.Diagnostics.Debug.Assert((other is ContentTree), "ContentTree is the only supported implementation.");

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using Ionic.Zlib;
 using Ionic.Zip;
 using LORVIVIO.Pipeline.Core;
@@ -13,7 +13,6 @@ using LORVIVIO.Base.Logging;
 using LORVIVIO.Platform;
 using LORVIVIO.Base.Extensions;
 using System.Xml.Schema;
-using LORVIVIO.Base.IO.FileWatcher;
 
 namespace LORVIVIO.Pipeline.Content
 {
@@ -74,7 +73,7 @@ namespace LORVIVIO.Pipeline.Content
             IEnumerable<IContentNode> outputNodes = this.GetAllOutputsFromNode(maxFileNode);
             // Only Asset outputs are considered, and the first one whose type is Zip is returned.
             // The result is null when there is none.
-            IContentNode zipNode = outputNodes.OfType<Asset>().FirstOrDefault(n => ((Asset)n).AssetType.Equals(FileType.Zip));
+            IContentNode zipNode = outputNodes.OfType<Asset>().FirstOrDefault(n => ((Asset)n).AssetType.Equals(FileType.ZipArchive));
             return zipNode;
         }
 
@@ -468,7 +467,7 @@ namespace LORVIVIO.Pipeline.Content
 
         private IEnumerable<IContentNode> GetCoreDependencies(IBranch branch, IContentNode maxFile)
         {
-            if (!branch.Project.IsDLC)
+            if (!(branch.Project is IProjectDLC))
             {
                 return new IContentNode[] { };
             }
@@ -569,7 +568,7 @@ namespace LORVIVIO.Pipeline.Content
 
         public IContentNode GetCoreBranchEquivalent(IBranch branch, IContentNode sourceNode)
         {
-            if (!branch.Project.IsDLC)
+            if (!(branch.Project is IProjectDLC))
             {
                 throw new ArgumentException("Branch is not owned by a DLC-project.  Internal error.");
             }
@@ -580,7 +579,7 @@ namespace LORVIVIO.Pipeline.Content
 
             // The core project must define a branch with exactly this branch's name, or the
             // indexer fails.
-            IBranch coreBranch = branch.Project.Config.CoreProject.Branches[branch.Name];
+            IBranch coreBranch = branch.Project.Config.Project.Branches[branch.Name];
             string sourceFilename = ((IFilesystemNode)sourceNode).AbsolutePath;
             // Maps a DLC path to core content. The DLC branch's environment turns the absolute
             // path back into its variable form, and the core branch of the same name expands it
@@ -599,9 +598,9 @@ namespace LORVIVIO.Pipeline.Content
             }
 
             IContentNode resultNode = sourceNode;
-            if (branch.Project.IsDLC)
+            if ((branch.Project is IProjectDLC))
             {
-                IBranch coreBranch = branch.Project.Config.CoreProject.Branches[branch.Name];
+                IBranch coreBranch = branch.Project.Config.Project.Branches[branch.Name];
                 string sourceFilename = ((IFilesystemNode)sourceNode).AbsolutePath;
                 // This runs the opposite way to GetCoreBranchEquivalent. The source is treated as
                 // a core path and expanded in the DLC branch.
@@ -697,7 +696,7 @@ namespace LORVIVIO.Pipeline.Content
                 {
                     // A matching export process must have a Zip asset output, or First throws
                     // InvalidOperationException.
-                    IContentNode exportNode = maxExportProcess.Outputs.OfType<Asset>().First(n => n.AssetType==FileType.Zip);
+                    IContentNode exportNode = maxExportProcess.Outputs.OfType<Asset>().First(n => n.AssetType==FileType.ZipArchive);
                     exportNodes.Add(exportNode);
                 }
             }

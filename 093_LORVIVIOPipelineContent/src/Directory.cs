@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using LORVIVIO.Base.Extensions;
+using LORVIVIO.Pipeline.Core;
 
 namespace LORVIVIO.Pipeline.Content
 {

@@ -6,7 +6,7 @@ using System.Xml;
 using System.Xml.Linq;
 using Mvp.Xml.XInclude;
 using Ionic.Zip;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.GraphML;
 using LORVIVIO.Pipeline.Core;
@@ -55,32 +55,32 @@ namespace LORVIVIO.Pipeline.Content
         {
             // This collection is only used to load the core project's graphs. The branch's own
             // graphs go into a separate collection, so the two sets never mix.
-            GraphCollection graphs = new GraphCollection(branch);
+            GraphCollection graphs = new GraphCollection();
             IContentTree coreTree = null;
 
             // For DLC projects, the core project's tree is built first and merged into the DLC
             // tree after it.
-            if (branch.Project.IsDLC)
+            if ((branch.Project is IProjectDLC))
             {
                 IConfig config = branch.Project.Config;
                 IBranch coreBranch = null;
 
                 // Falls back to the core project's default branch when it has no branch of the
                 // same name.
-                if (config.CoreProject.Branches.ContainsKey(branch.Name))
+                if (config.Project.Branches.ContainsKey(branch.Name))
                 {
-                    coreBranch = config.CoreProject.Branches[branch.Name];
+                    coreBranch = config.Project.Branches[branch.Name];
                 }
                 else
                 {
-                    coreBranch = config.CoreProject.DefaultBranch;
+                    coreBranch = config.Project.DefaultBranch;
                 }
 
                 string coreContentFilename = coreBranch.Content;
 
                 // A core content file that is missing is silently skipped, unlike the branch's own
                 // file below, which is an error.
-                if (!String.IsNullOrEmpty(coreContentFilename) && System.IO.File.Exists(coreContentFilename) && (false == graphs.LoadGraphs(coreContentFilename)))
+                if (!String.IsNullOrEmpty(coreContentFilename) && System.IO.File.Exists(coreContentFilename) && (false == LoadGraphs(graphs, coreContentFilename)))
                 {
                     throw new ContentException("GraphML load failed; see log for details.  Aborting Content-XML transform.");
                 }
@@ -88,14 +88,14 @@ namespace LORVIVIO.Pipeline.Content
                 coreTree = CreateTree(coreBranch, graphs);
             }
 
-            GraphCollection contentGraphs = new GraphCollection(branch);
+            GraphCollection contentGraphs = new GraphCollection();
             String contentFilename = branch.Content;
 
             // An empty content filename gives an empty tree. A named file that does not exist
             // throws, with the missing path wrapped as the inner exception.
             if (!String.IsNullOrEmpty(contentFilename) && System.IO.File.Exists(contentFilename))
             {
-                if (false == contentGraphs.LoadGraphs(contentFilename))
+                if (false == LoadGraphs(contentGraphs, contentFilename))
                 {
                     throw new ContentException("GraphML load failed; see log for details.  Aborting Content-XML transform.");
                 }
@@ -126,6 +126,19 @@ namespace LORVIVIO.Pipeline.Content
         /// <returns></returns>
         public static IContentTree CreateTree(IBranch branch, GraphCollection graphs)
         {
+            return (CreateTree(branch, graphs, null));
+        }
+
+        /// <summary>
+        /// Create a ContentTree from a collection of loaded GraphML graphs; processes are only
+        /// created for processors of the collection (others are logged as errors).
+        /// </summary>
+        /// <param name="branch">Branch the ContentTree will be operating on.</param>
+        /// <param name="graphs">GraphML graphs of the content-tree specification.</param>
+        /// <param name="processors">Processors available (null: any processor name).</param>
+        /// <returns></returns>
+        public static IContentTree CreateTree(IBranch branch, GraphCollection graphs, IProcessorCollection processors)
+        {
             ContentTree.Log.Profile("Processing GraphML into Content-Tree");
             IContentTree tree = CreateEmptyTree(branch);
             foreach (Graph graph in graphs)
@@ -145,7 +158,7 @@ namespace LORVIVIO.Pipeline.Content
                     continue;
                 }
 
-                Create(tree, graph.AllEdges());
+                Create(tree, graph.AllEdges(), processors);
             }
             ContentTree.Log.ProfileEnd();
 
@@ -217,6 +230,16 @@ namespace LORVIVIO.Pipeline.Content
 
         #region GraphML Internal Conversion Methods
         /// <summary>
+        /// Load a GraphML file into the collection; false when no graph was loaded (the
+        /// collection logs the failure).
+        /// </summary>
+        private static bool LoadGraphs(GraphCollection graphs, String filename)
+        {
+            graphs.LoadGraphs(filename);
+            return (graphs.Count > 0);
+        }
+
+        /// <summary>
         /// Create a node based on a GraphML node.
         /// </summary>
         /// <param name="owner"></param>
@@ -285,7 +308,7 @@ namespace LORVIVIO.Pipeline.Content
         /// </summary>
         /// <param name="owner"></param>
         /// <param name="edges"></param>
-        private static void Create(IContentTree owner, IEnumerable<LORVIVIO.GraphML.Edge> edges)
+        private static void Create(IContentTree owner, IEnumerable<LORVIVIO.GraphML.Edge> edges, IProcessorCollection processors)
         {
             if (!edges.Any())
                 throw (new ArgumentException("No edges specified.", "edges"));
@@ -350,10 +373,13 @@ namespace LORVIVIO.Pipeline.Content
                 // CreateProcess is outputs first, then inputs; it is kept exactly as written.
                 IEnumerable<IContentNode> inputs = sourceEdges.Select(e => nodeCache[e.Target]);
                 IEnumerable<IContentNode> outputs = targetEdges.Select(e => nodeCache[e.Source]);
-                IProcess process = owner.CreateProcess(processor, outputs, inputs, new IContentNode[0], allowRemoteType, rebuildType);
+                IProcess process = (null == processors) ?
+                    owner.CreateProcess(processor, outputs, inputs, new IContentNode[0], allowRemoteType, rebuildType) :
+                    owner.CreateProcess(processor, processors, outputs, inputs, new IContentNode[0], allowRemoteType, rebuildType);
 
                 // Read all parameter data for this node.
-                ReadAllAttributeData(edge, process.Parameters);
+                if (null != process)
+                    ReadAllAttributeData(edge, process.Parameters);
 
                 // Every edge merged into this process is marked, so each source/processor group
                 // becomes exactly one process.

@@ -1,4 +1,4 @@
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 namespace LORVIVIO.Pipeline.Core
 {
 

@@ -51,9 +51,9 @@ namespace LORVIVIO.Services.Statistics.Clients
         {
             foreach (LogMessage message in messages)
             {
-                // Only ProfileBegin and ProfileEnd messages are used; every other level is
+                // Only Profile (begin) and ProfileEnd messages are used; every other level is
                 // ignored.
-                if (message.Level == LogLevel.ProfileBegin)
+                if (message.Level == LogLevel.Profile)
                 {
                     ProfileSample sample = new ProfileSample();
                     sample.ChildSamples = new List<ProfileSample>();

@@ -5,7 +5,7 @@ using NHibernate.Criterion;
 using LORVIVIO.Services.Configuration;
 using LORVIVIO.Services.Persistence;
 using LORVIVIO.Services.Statistics.Contracts.DataContracts;
-using LORVIVIO.Services.Statistics.Contracts.ServiceContracts;
+using LORVIVIO.Services.Statistics.Contracts.ServiceContracts.Server;
 using LORVIVIO.Services.Statistics.Data.Entities;
 
 namespace LORVIVIO.Services.Statistics.Implementations

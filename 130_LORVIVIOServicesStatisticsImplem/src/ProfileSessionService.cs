@@ -5,7 +5,7 @@ using NHibernate;
 using LORVIVIO.Services.Configuration;
 using LORVIVIO.Services.Persistence;
 using LORVIVIO.Services.Statistics.Contracts.DataContracts;
-using LORVIVIO.Services.Statistics.Contracts.ServiceContracts;
+using LORVIVIO.Services.Statistics.Contracts.ServiceContracts.Server;
 using Entities = LORVIVIO.Services.Statistics.Data.Entities;
 
 namespace LORVIVIO.Services.Statistics.Implementations

@@ -1,4 +1,6 @@
 using System;
+using System.Threading;
+using System.Threading.Tasks;
 using NHibernate.Event;
 using NHibernate.Persister.Entity;
 using LORVIVIO.Services.Persistence.Data;
@@ -62,6 +64,28 @@ namespace LORVIVIO.Services.Persistence.Listeners
 
             // You can set this to true to veto the actions commit.
             return (false);
+        }
+
+        /// <summary>
+        /// Pre-update event action for asynchronous flushes; stamps the entity as OnPreUpdate does.
+        /// </summary>
+        /// <param name="event">Event arguments.</param>
+        /// <param name="cancellationToken">Cancellation token (unused).</param>
+        /// <returns>Whether to veto this action or not.</returns>
+        public Task<Boolean> OnPreUpdateAsync(PreUpdateEvent @event, CancellationToken cancellationToken)
+        {
+            return Task.FromResult(this.OnPreUpdate(@event));
+        }
+
+        /// <summary>
+        /// Pre-insert event action for asynchronous flushes; stamps the entity as OnPreInsert does.
+        /// </summary>
+        /// <param name="event">Event arguments.</param>
+        /// <param name="cancellationToken">Cancellation token (unused).</param>
+        /// <returns>Whether to veto this action or not.</returns>
+        public Task<Boolean> OnPreInsertAsync(PreInsertEvent @event, CancellationToken cancellationToken)
+        {
+            return Task.FromResult(this.OnPreInsert(@event));
         }
 
         /// <summary>

@@ -2,9 +2,10 @@ using System;
 using System.Reflection;
 using FluentMigrator;
 using FluentMigrator.Runner;
-using FluentMigrator.Runner.Announcers;
 using FluentMigrator.Runner.Initialization;
 using FluentMigrator.Runner.Processors;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging;
 using LORVIVIO.Base.Logging;
 
 namespace LORVIVIO.Services.Persistence.Migrations
@@ -13,13 +14,20 @@ namespace LORVIVIO.Services.Persistence.Migrations
     /// Migration runner that migrates the schema to the version specified by the
     /// caller (or the latest if not version number is specified).
     /// </summary>
-    public class DatabaseMigrator<Migrator> where Migrator : IMigrationProcessorFactory, new()
+    /// <typeparam name="Migrator">The FluentMigrator processor for the database type.</typeparam>
+    public class DatabaseMigrator<Migrator> where Migrator : IMigrationProcessor
     {
         #region Constatnts
         /// <summary>
         /// Context string used for the profile entry around each migration run.
         /// </summary>
         private const string LogCtx = "Database Migrator";
+
+        /// <summary>
+        /// FluentMigrator's id of the database type, which names its processor class
+        /// (MySql5Processor, SQLiteProcessor); it selects the processor and SQL generator.
+        /// </summary>
+        private static readonly string ProcessorId = typeof(Migrator).Name.Replace("Processor", String.Empty);
         #endregion // Constants
 
         #region Member Data
@@ -75,27 +83,39 @@ namespace LORVIVIO.Services.Persistence.Migrations
                 Timeout = 0
             };
 
-            // A new processor factory, and below a new processor and runner, for each Migrate
-            // call; nothing is reused between calls.
-            Migrator migratorFactory = new Migrator();
-            // Migration output is written to the supplied log as plain messages.
-            TextWriterAnnouncer announcer = new TextWriterAnnouncer((message) => this._log.Message(message));
-            // NestedNamespaces is true, so migrations in sub-namespaces of _migrationNamespace are
-            // included. Migrations elsewhere in the assembly are ignored.
-            IRunnerContext migrationContext = new RunnerContext(announcer)
+            // A new service provider, and with it a new processor and runner, for each Migrate
+            // call; nothing is reused between calls. ProcessorId picks the processor of type Migrator.
+            using (ServiceProvider services = new ServiceCollection()
+                .AddFluentMigratorCore()
+                .ConfigureRunner(builder => builder.AddMySql5().AddSQLite()
+                    .WithGlobalConnectionString(this._connectionString)
+                    .ScanIn(this._migrationAssembly).For.Migrations())
+                .Configure<SelectingProcessorAccessorOptions>(selection => selection.ProcessorId = ProcessorId)
+                .Configure<ProcessorOptions>(processorOptions =>
+                {
+                    processorOptions.PreviewOnly = options.PreviewOnly;
+                    processorOptions.Timeout = TimeSpan.FromSeconds(options.Timeout ?? 0);
+                })
+                // NestedNamespaces is true, so migrations in sub-namespaces of _migrationNamespace
+                // are included. Migrations elsewhere in the assembly are ignored.
+                .Configure<TypeFilterOptions>(filter =>
+                {
+                    filter.Namespace = this._migrationNamespace;
+                    filter.NestedNamespaces = true;
+                })
+                // Migration output is written to the supplied log as plain messages.
+                .AddLogging(logging => logging.AddProvider(new LogProvider(this._log)))
+                .BuildServiceProvider(false))
+            using (IServiceScope scope = services.CreateScope())
             {
-                Namespace = this._migrationNamespace,
-                NestedNamespaces = true,
-            };
+                IMigrationRunner runner = scope.ServiceProvider.GetRequiredService<IMigrationRunner>();
 
-            IMigrationProcessor processor = migratorFactory.Create(this._connectionString, announcer, options);
-            IMigrationRunner runner = new MigrationRunner(this._migrationAssembly, migrationContext, processor);
-
-            using (new ProfileContext(this._log, LogCtx, "Running migration action."))
-            {
-                // The caller's action decides what runs, such as up, down or a target version.
-                // This method only supplies the runner.
-                runnerAction.Invoke(runner);
+                using (new ProfileContext(this._log, LogCtx, "Running migration action."))
+                {
+                    // The caller's action decides what runs, such as up, down or a target version.
+                    // This method only supplies the runner.
+                    runnerAction.Invoke(runner);
+                }
             }
         }
 
@@ -107,9 +127,49 @@ namespace LORVIVIO.Services.Persistence.Migrations
         {
             public bool PreviewOnly { get; set; }
 
-            public int Timeout { get; set; }
+            public int? Timeout { get; set; }
 
             public string ProviderSwitches { get; set; }
+        }
+
+        /// <summary>
+        /// Logger that writes FluentMigrator's output to the migrator's log as plain messages.
+        /// </summary>
+        private class LogProvider : ILoggerProvider, ILogger
+        {
+            private readonly ILog _log;
+
+            public LogProvider(ILog log)
+            {
+                this._log = log;
+            }
+
+            public ILogger CreateLogger(string categoryName)
+            {
+                return this;
+            }
+
+            public IDisposable BeginScope<TState>(TState state)
+            {
+                return null;
+            }
+
+            public bool IsEnabled(Microsoft.Extensions.Logging.LogLevel logLevel)
+            {
+                return logLevel >= Microsoft.Extensions.Logging.LogLevel.Information;
+            }
+
+            public void Log<TState>(Microsoft.Extensions.Logging.LogLevel logLevel, EventId eventId, TState state, Exception exception, Func<TState, Exception, string> formatter)
+            {
+                if (this.IsEnabled(logLevel))
+                {
+                    this._log.Message(LORVIVIO.Base.Logging.Log.EscapeMessage(formatter(state, exception)));
+                }
+            }
+
+            public void Dispose()
+            {
+            }
         }
         #endregion // Private Classes
     }

@@ -41,6 +41,12 @@ namespace LORVIVIO.Pipeline.Content.Algorithm
             {
                 return (DependsOnImmediate(thisProcess));
             }
+            else if (DependencyTrackMode.OnlyBuildRequired == mode)
+            {
+                // The immediate dependencies that take part in the build; processes that were
+                // replaced by their prebuild, skipped or disabled never build, so they are left out.
+                return (DependsOnImmediate(thisProcess).Where(p => !NeverBuilds(p.State)).ToList());
+            }
             else if (DependencyTrackMode.Recursive == mode)
             {
                 // Recursive mode lists each process's own dependencies after it, so a process
@@ -63,7 +69,7 @@ namespace LORVIVIO.Pipeline.Content.Algorithm
             }
             else
             {
-                // Any mode other than Immediate or Recursive is rejected here.
+                // Any other mode is rejected here.
                 throw new InvalidOperationException(String.Format(
                         "Unexpected DependencyTrackMode '{0}'",
                         mode.ToString()));
@@ -182,6 +188,26 @@ namespace LORVIVIO.Pipeline.Content.Algorithm
         #endregion // Node Dependency Methods
 
         #region Private Methods
+        /// <summary>
+        /// Whether a process in this state never builds.
+        /// </summary>
+        private static bool NeverBuilds(ProcessState state)
+        {
+            switch (state)
+            {
+                case ProcessState.Complete:
+                case ProcessState.Synthesized:
+                case ProcessState.Discard:
+                case ProcessState.Skipped:
+                case ProcessState.Skippable:
+                case ProcessState.Disabled:
+                case ProcessState.Ignored:
+                    return (true);
+                default:
+                    return (false);
+            }
+        }
+
         /// <summary>
         /// Find the immediate dependent processes for this processor (that is
         /// processes in a different "stage" that this processor's output is

@@ -42,7 +42,7 @@ namespace LORVIVIO.Services.Configuration.Statistics
     ///   </item>
     /// </list>
     /// </example>
-    public class StatisticsConfig : ServicesConfig<IDatabaseServer>
+    public class StatisticsConfig : ServicesConfig<IStatisticsServer>
     {
         #region Constants
         /// <summary>
@@ -95,11 +95,11 @@ namespace LORVIVIO.Services.Configuration.Statistics
         /// <service name="DeleteKeywords" address="DeleteKeywords" secured="true" />
         /// </services>]]></param>
         /// <returns>A new server object that is populated from the provided elements.</returns>
-        protected override IDatabaseServer CreateServerInstance(XElement serverElement, XElement servicesElement)
+        protected override IStatisticsServer CreateServerInstance(XElement serverElement, XElement servicesElement)
         {
             // Statistics servers are database servers, so the element carries database attributes
             // as well as the host and port.
-            return new DatabaseServer(serverElement, servicesElement, this);
+            return new StatisticsServer(serverElement, servicesElement, this);
         }
         #endregion // Abstract Method Implementations
     }

@@ -89,7 +89,6 @@ namespace LORVIVIO.Tests.AutomationDatabase
         }
     }
 
-    [Collection("RS_TOOLSROOT")]
     public class JobDatabaseServiceTests : IClassFixture<JobDatabaseServiceFixture>
     {
         private readonly JobDatabaseServiceFixture _fixture;

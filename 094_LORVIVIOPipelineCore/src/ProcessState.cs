@@ -1,0 +1,65 @@
+namespace LORVIVIO.Pipeline.Core
+{
+
+    /// <summary>
+    /// State of a content-tree process as it goes through the engine.
+    /// </summary>
+    /// The engine prebuilds UnBuilt processes, builds BuildSelf processes and keeps
+    /// iterating while any process is in one of those states. Processors name the
+    /// same states under other names; those names share the value of the state
+    /// the engine acts on.
+    public enum ProcessState
+    {
+        /// <summary>No state set yet (dependency holder).</summary>
+        None,
+        /// <summary>Not yet prebuilt; the engine prebuilds it.</summary>
+        UnBuilt,
+        /// <summary>Newly created process; waits for its prebuild.</summary>
+        Initialised = UnBuilt,
+        /// <summary>Newly created process; waits for its prebuild.</summary>
+        Created = UnBuilt,
+        /// <summary>Process waiting for (another) prebuild by its processor.</summary>
+        Prebuild = UnBuilt,
+        /// <summary>Process waiting for (another) prebuild by its processor.</summary>
+        Prebuilding = UnBuilt,
+        /// <summary>Process that must be prebuilt before anything that depends on it.</summary>
+        RequiredPrebuild = UnBuilt,
+        /// <summary>Process whose inputs must be built again first.</summary>
+        Input = UnBuilt,
+        /// <summary>Prebuild done; the process builds itself in this iteration.</summary>
+        BuildSelf,
+        /// <summary>Prebuild done; the process builds itself in this iteration.</summary>
+        Prebuilt = BuildSelf,
+        /// <summary>Prepared; the process builds itself in this iteration.</summary>
+        Prepared = BuildSelf,
+        /// <summary>Ready; the process builds itself in this iteration.</summary>
+        Ready = BuildSelf,
+        /// <summary>Being processed; the process builds itself in this iteration.</summary>
+        Processing = BuildSelf,
+        /// <summary>Built.</summary>
+        Built,
+        /// <summary>Done; replaced by the processes its prebuild produced.</summary>
+        Complete,
+        /// <summary>Done; replaced by the processes its prebuild produced.</summary>
+        Completed = Complete,
+        /// <summary>Done; its work was put into other processes.</summary>
+        Synthesized,
+        /// <summary>Dropped; nothing to build.</summary>
+        Discard,
+        /// <summary>Skipped; nothing to build.</summary>
+        Skipped,
+        /// <summary>May be skipped; nothing to build.</summary>
+        Skippable,
+        /// <summary>Disabled by configuration.</summary>
+        Disabled,
+        /// <summary>Ignored.</summary>
+        Ignored,
+        /// <summary>Waiting on another process.</summary>
+        Waiting,
+        /// <summary>Invalid; never built.</summary>
+        BuildInvalid,
+        /// <summary>Not initialised.</summary>
+        Uninitialised = None,
+    }
+
+} // LORVIVIO.Pipeline.Core namespace
