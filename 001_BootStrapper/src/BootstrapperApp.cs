@@ -45,7 +45,7 @@ namespace BootStrapper
                     throw new FileNotFoundException("Specified application does not exist: " + appLocation);
 
                 // Setup the paths we'll need for the rest of setup.
-                String workingDir = Path.GetDirectoryName(appLocation);
+                String workingDir = Path.GetDirectoryName(Path.GetFullPath(appLocation));
                 String appname = Path.GetFileNameWithoutExtension(appLocation);
                 String appDataDir = System.Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
                 // Copies are grouped per tool name, so tools with the same file name share this

@@ -8,7 +8,7 @@ using XName = System.Xml.Linq.XName;
 using XAttribute = System.Xml.Linq.XAttribute;
 using XText = System.Xml.Linq.XText;
 using XComment = System.Xml.Linq.XComment;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Base.Logging.Universal;
 using LORVIVIO.Platform;
@@ -28,7 +28,7 @@ namespace LORVIVIO.Pipeline.IsPlatformEnabled
             IUniversalLog log = LogFactory.ApplicationLog;
             LogFactory.CreateApplicationConsoleLogTarget();
 
-            CommandOptions options = new CommandOptions( );
+            CommandOptions options = new CommandOptions(args, new LORVIVIO.Base.OS.LongOption[0]);
             // With no platforms given, fail rather than report success on an empty check.
             if (0 == options.TrailingArguments.Count())
             {

@@ -76,6 +76,8 @@ namespace LORVIVIO.Base.Logging
             ms_applicationLog = new UniversalLog(ApplicationLogName);
             Register(ms_applicationLog);
             Register(Log.StaticLog);
+            // Programs that end without ApplicationShutdown still get their queued output written.
+            AppDomain.CurrentDomain.ProcessExit += (sender, e) => FlushApplicationLog();
         }
         #endregion // Static Constructor
 

@@ -494,6 +494,28 @@ namespace LORVIVIO.Editor.SharedCommands
         }
 
         /// <summary>
+        /// Gets the static value for the <see cref="SolvitraCommands.ViewReleaseNotes"/> property.
+        /// </summary>
+        public static SolvitraRoutedCommand ViewReleaseNotes
+        {
+            get
+            {
+                return EnsureCommandExists(Id.ViewReleaseNotes);
+            }
+        }
+
+        /// <summary>
+        /// Gets the static value for the <see cref="SolvitraCommands.ViewTelemetry"/> property.
+        /// </summary>
+        public static SolvitraRoutedCommand ViewTelemetry
+        {
+            get
+            {
+                return EnsureCommandExists(Id.ViewTelemetry);
+            }
+        }
+
+        /// <summary>
         /// Gets the static value for the <see cref="SolvitraCommands.ViewSettings"/> property.
         /// </summary>
         public static SolvitraRoutedCommand ViewSettings
@@ -813,6 +835,8 @@ namespace LORVIVIO.Editor.SharedCommands
             ViewSettings,
             Refresh,
             OpenContainingFolder,
+            ViewReleaseNotes,
+            ViewTelemetry,
         }
         #endregion Id Enum
 

@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using LORVIVIO.Base.Logging;
+using LORVIVIO.Base.Reflection;
 using LORVIVIO.Editor.Controls.Helpers;
 
 namespace LORVIVIO.Editor.Controls
@@ -145,12 +146,12 @@ namespace LORVIVIO.Editor.Controls
         {
             try
             {
-                return AssemblyInfo.GetBuildTime(assembly, AssemblyBuildTimeZoneCode);
+                return assembly.GetBuildTime(AssemblyBuildTimeZoneCode);
             }
             catch (InvalidTimeZoneException)
             {
                 Debug.Assert(false, "Unable to retrieve the GMT version of the build time.");
-                return AssemblyInfo.GetUtcBuildTime(assembly);
+                return assembly.GetUtcBuildTime();
             }
         }
 

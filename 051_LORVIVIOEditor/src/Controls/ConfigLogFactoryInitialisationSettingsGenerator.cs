@@ -12,7 +12,7 @@ namespace LORVIVIO.Editor.Controls
     /// Log factory initialisation settings object that can be used to generate settings for use
     /// with the library using a configuration object for all settings.
     /// </summary>
-    public class ConfigLogFactoryInitialisationSettingsGenerator : LogFactoryInitialisationSettingsGenerator
+    public class ConfigLogFactoryInitialisationSettingsGenerator : LORVIVIO.Base.Logging.LogFactoryInitialisationSettingsGenerator
     {
         #region Fields
 
@@ -92,10 +92,10 @@ namespace LORVIVIO.Editor.Controls
         /// </returns>
         protected override IInitialisationSettings GenerateSettings(LogFileFormat logFormat, bool attachFileLogTarget)
         {
-            // LogsSubDirectory gives each run its own folder under the tools log directory, named
+            // LogDirectory gives each run its own folder under the tools log directory, named
             // after the process and then its start time and id, for example
             // "20240101-093000-1234", so concurrent or repeated runs never share log files.
-            if (this._intialisationMode == InitialisationMode.LogsSubDirectory)
+            if (this._intialisationMode == InitialisationMode.LogDirectory)
             {
                 Process process = Process.GetCurrentProcess();
                 string workingDirectory = string.Format("{0:yyyyMMdd-HHmmss}-{1}", process.StartTime, process.Id);
@@ -106,7 +106,7 @@ namespace LORVIVIO.Editor.Controls
                     attachFileLogTarget,
                     process.ProcessName);
             }
-            else if (this._intialisationMode == InitialisationMode.LegacyParentMode)
+            else if (this._intialisationMode == InitialisationMode.LegacyParentProcess)
             {
                 return new LegacyParentModeSettings(logFormat, this._toolsLogDirectory);
             }

@@ -25,5 +25,16 @@ namespace LORVIVIO.Editor.Controls
         /// Gets the version number for this application.
         /// </summary>
         string Version { get; }
+
+        /// <summary>
+        /// Gets the addresses copied on mails about the application, separated by semicolons.
+        /// </summary>
+        string CCMailRecipients { get; }
+
+        /// <summary>
+        /// Gets the parsed command line and the tools configuration it names; null for an
+        /// application that reads no tools configuration.
+        /// </summary>
+        LORVIVIO.Configuration.CommandOptions CommandOptions { get; }
     }
 } // LORVIVIO.Editor.Controls

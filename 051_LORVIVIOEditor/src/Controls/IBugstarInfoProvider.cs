@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace LORVIVIO.Editor.Controls
 {
     /// <summary>
@@ -27,5 +29,21 @@ namespace LORVIVIO.Editor.Controls
         /// implemented on.
         /// </summary>
         string ProductName { get; }
+
+        /// <summary>
+        /// Gets the id of the bugstar component that new bugs are raised against; zero for
+        /// none.
+        /// </summary>
+        long BugstarComponentId { get; }
+
+        /// <summary>
+        /// Gets the tags that new bugs are given.
+        /// </summary>
+        List<string> BugstarTags { get; }
+
+        /// <summary>
+        /// Gets the user names that new bugs are copied to.
+        /// </summary>
+        List<string> DefaultBugCCList { get; }
     }
 } // LORVIVIO.Editor.Controls

@@ -1,6 +1,4 @@
 using System.Windows.Controls;
-using LORVIVIO.Editor.Controls.Commands.Primitives;
-using LORVIVIO.Editor.Controls.Commands.Services;
 
 namespace LORVIVIO.Editor.Controls
 {

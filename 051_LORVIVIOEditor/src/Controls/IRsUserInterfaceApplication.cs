@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows;
-using LORVIVIO.Editor.Controls.Commands.Controls;
-using LORVIVIO.Editor.Controls.Commands.Primitives;
-using LORVIVIO.Editor.Controls.Commands.Services;
 
 namespace LORVIVIO.Editor.Controls
 {

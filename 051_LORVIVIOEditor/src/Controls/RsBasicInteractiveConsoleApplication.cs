@@ -193,7 +193,7 @@ namespace LORVIVIO.Editor.Controls
         {
             // Clearing happens under the console log lock so it does not cut across a log line
             // that is being written.
-            lock (ConsoleLog.Lock)
+            lock (ThreadedConsoleLog.Lock)
             {
                 Console.Clear();
             }
@@ -253,7 +253,7 @@ namespace LORVIVIO.Editor.Controls
         {
             // The whole table is written under the console log lock, so log output from other
             // threads cannot interleave with its rows or change the colours in the middle of it.
-            lock (ConsoleLog.Lock)
+            lock (ThreadedConsoleLog.Lock)
             {
                 ConsoleColor fg = Console.ForegroundColor;
                 ConsoleColor bg = Console.BackgroundColor;
@@ -364,7 +364,7 @@ namespace LORVIVIO.Editor.Controls
 
         private void PrettyPrintCaret()
         {
-            lock (ConsoleLog.Lock)
+            lock (ThreadedConsoleLog.Lock)
             {
                 Console.Write("{0} > ", CaretText);
             }
@@ -378,7 +378,7 @@ namespace LORVIVIO.Editor.Controls
         /// <returns></returns>
         private ConsoleCommandResult ProcessCommand(string command, string[] arguments)
         {
-            lock (ConsoleLog.Lock)
+            lock (ThreadedConsoleLog.Lock)
             {
                 Console.WriteLine();
             }
@@ -413,7 +413,7 @@ namespace LORVIVIO.Editor.Controls
                 }
             }
 
-            lock (ConsoleLog.Lock)
+            lock (ThreadedConsoleLog.Lock)
             {
                 Console.WriteLine();
             }

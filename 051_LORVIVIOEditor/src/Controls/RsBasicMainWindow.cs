@@ -875,7 +875,7 @@ namespace LORVIVIO.Editor.Controls
             SolvitraCommandManager.AddBinding(this, SolvitraCommands.ViewApplicationLogFolder, this.OnViewApplicationLogFolder);
             SolvitraCommandManager.AddBinding(this, SolvitraCommands.EmailApplicationLog, this.OnEmailApplicationLog);
             SolvitraCommandManager.AddBinding(this, SolvitraCommands.ViewSettings, this.OnViewSettings);
-            SolvitraCommandManager.AddBinding(this, SolvitraCommands.ToggleToolBarIconSize, this.OnToggleToolBarIconSize, this.CanToggleToolBarIconSize);
+            SolvitraCommandManager.AddBinding<bool>(this, SolvitraCommands.ToggleToolBarIconSize, this.OnToggleToolBarIconSize, this.CanToggleToolBarIconSize);
         }
 
         /// <summary>
@@ -1164,7 +1164,7 @@ namespace LORVIVIO.Editor.Controls
                 // one setting.
                 string[] toRecipients = infoProvider.AuthorEmailAddress.SafeSplit(';', true);
                 string[] ccRecipients = infoProvider.CCMailRecipients.SafeSplit(';', true);
-                using (IApplication outlook = OutlookApplication.Create())
+                using (OI.IApplication outlook = OutlookApplication.Create())
                 using (IMailItem mail = (IMailItem)Wrap(
                     outlook.CreateItem(OlItemType.olMailItem), typeof(IMailItem)))
                 {

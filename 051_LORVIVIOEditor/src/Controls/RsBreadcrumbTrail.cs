@@ -144,7 +144,7 @@ namespace LORVIVIO.Editor.Controls
         {
             // The metadata is read but not used; only the base value source decides the result.
             PropertyMetadata metadata = dp.GetMetadata(target);
-            DependencyPropertyValueSource propertyValueSource = DependencyPropertyHelper.GetValueSource(target, dp);
+            ValueSource propertyValueSource = DependencyPropertyHelper.GetValueSource(target, dp);
             // Only a Default source counts, so values coming from styles, templates or inheritance
             // all make this return false.
             if (propertyValueSource.BaseValueSource == BaseValueSource.Default)

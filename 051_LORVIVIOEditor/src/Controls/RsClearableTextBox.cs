@@ -21,7 +21,7 @@ namespace LORVIVIO.Editor.Controls
 
             // The command is created before the class binding so the binding never refers to a
             // null command.
-            ClearTextCommand = new SolvitraRoutedCommand("Clear Text", typeof(RsClearableTextBox), ClearTextImage);
+            ClearTextCommand = SolvitraRoutedCommand.Create(new CommandCreationArgs { Name = "Clear Text", Owner = typeof(RsClearableTextBox), Gestures = new System.Windows.Input.InputGestureCollection(), Moniker = ClearTextImage });
             // A class binding applies to every instance, so no per-control binding is needed.
             CommandManager.RegisterClassCommandBinding(
                 typeof(RsClearableTextBox), new CommandBinding(

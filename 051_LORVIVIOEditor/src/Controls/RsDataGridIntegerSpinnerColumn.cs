@@ -292,7 +292,7 @@ namespace LORVIVIO.Editor.Controls
             DependencyProperty spinnerProperty,
             DependencyProperty columnProperty)
         {
-            PropertyValue value =
+            ValueSource value =
                 DependencyPropertyHelper.GetValueSource(this, columnProperty);
             // A column value still at its default is cleared on the element so the element
             // inherits from the grid instead of pinning the default.

@@ -1238,7 +1238,7 @@ namespace LORVIVIO.Editor.Controls
                 ITypedServiceProvider provider = GetServiceProvider();
                 // A missing service provider or config throws here, and the catch below turns it
                 // into the failure message.
-                RsCommentWindow.RsCommentWindow commentWindow = RsCommentWindowFactory.GetEmailCommentWindow(provider.GetService<IConfigProvider>().HubConfig);
+                RsCommentWindow.RsCommentWindow commentWindow = RsCommentWindowFactory.GetEmailCommentWindow(provider.GetService<LORVIVIO.Configuration.IConfigProvider>().HubConfig);
                 // Cancelling the comment window sends nothing and shows no error.
                 if (commentWindow.ShowDialog() != true)
                 {

@@ -79,7 +79,7 @@ namespace LORVIVIO.Editor.Controls
             {
                 // Created on first access and shared by every instance.
                 if (CancelRenameCommand==null)
-                    CancelRenameCommand = new SolvitraRoutedCommand("CancelRename", typeof(RsRenameTextBox));
+                    CancelRenameCommand = new SolvitraRoutedCommand("CancelRename", typeof(RsRenameTextBox), new System.Windows.Input.InputGestureCollection(), null, null);
                 return CancelRenameCommand;
             }
         }
@@ -92,7 +92,7 @@ namespace LORVIVIO.Editor.Controls
             get
             {
                 if ( ConfirmRenameCommand == null )
-                    ConfirmRenameCommand = new SolvitraRoutedCommand("ConfirmRename", typeof(RsRenameTextBox));
+                    ConfirmRenameCommand = new SolvitraRoutedCommand("ConfirmRename", typeof(RsRenameTextBox), new System.Windows.Input.InputGestureCollection(), null, null);
                 return ConfirmRenameCommand;
             }
         }

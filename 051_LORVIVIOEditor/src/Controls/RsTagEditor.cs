@@ -52,7 +52,7 @@ namespace LORVIVIO.Editor.Controls
                 if (TagAddedRoutedCommand == null)
                 {
                     TagAddedRoutedCommand =
-                        new SolvitraRoutedCommand("TagAdded", typeof(RsTagEditor));
+                        new SolvitraRoutedCommand("TagAdded", typeof(RsTagEditor), new System.Windows.Input.InputGestureCollection(), null, null);
                 }
                 return TagAddedRoutedCommand;
             }
@@ -69,7 +69,7 @@ namespace LORVIVIO.Editor.Controls
                 if (TagCreatedRoutedCommand == null)
                 {
                     TagCreatedRoutedCommand =
-                        new SolvitraRoutedCommand("TagCreated", typeof(RsTagEditor));
+                        new SolvitraRoutedCommand("TagCreated", typeof(RsTagEditor), new System.Windows.Input.InputGestureCollection(), null, null);
                 }
                 return TagCreatedRoutedCommand;
             }

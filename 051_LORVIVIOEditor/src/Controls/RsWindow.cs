@@ -22,6 +22,16 @@ using LORVIVIO.Editor.UI.Native;
 using RsWindowNativeMethods = LORVIVIO.Editor.UI.Native.NativeMethods;
 using LORVIVIO.Editor.UI.Shell;
 using LORVIVIO.Interop.Microsoft.Windows;
+using POINT = LORVIVIO.Interop.Microsoft.Windows.POINT;
+using RECT = LORVIVIO.Interop.Microsoft.Windows.RECT;
+using WindowExStyles = LORVIVIO.Interop.Microsoft.Windows.WindowExStyles;
+using WindowShowState = LORVIVIO.Interop.Microsoft.Windows.WindowShowState;
+using WindowStyles = LORVIVIO.Interop.Microsoft.Windows.WindowStyles;
+using WINDOWPLACEMENT = LORVIVIO.Interop.Microsoft.Windows.WINDOWPLACEMENT;
+using MONITORINFO = LORVIVIO.Interop.Microsoft.Windows.MONITORINFO;
+using TrackPopupMenuFlags = LORVIVIO.Interop.Microsoft.Windows.TrackPopupMenuFlags;
+using DeviceCreationFlags = LORVIVIO.Editor.UI.Native.DeviceCreationFlags;
+using WindowPosFlags = LORVIVIO.Interop.Microsoft.Windows.WindowPosFlags;
 
 namespace LORVIVIO.Editor.Controls
 {
@@ -2080,7 +2090,7 @@ namespace LORVIVIO.Editor.Controls
                     return;
                 }
 
-                Int32Rect size = bounds.ToInt32Rect();
+                Int32Rect size = new Int32Rect(bounds.Left, bounds.Top, bounds.Width, bounds.Height);
                 IntPtr region = CreateRegion(size.Width, size.Height);
                 bool redraw = User32.IsWindowVisible(this.Handle);
                 User32.SetWindowRgn(this.Handle, region, redraw);
@@ -2233,7 +2243,7 @@ namespace LORVIVIO.Editor.Controls
                 DeviceCreationFlags.DCX_CLIPCHILDREN |
                 DeviceCreationFlags.DCX_CLIPSIBLINGS |
                 DeviceCreationFlags.DCX_INTERSECTRGN;
-            IntPtr windowDeviceContext = User32.GetDCEx(window, update, flags);
+            IntPtr windowDeviceContext = User32.GetDCEx(window, update, (LORVIVIO.Interop.Microsoft.Windows.DeviceCreationFlags)flags);
             if (windowDeviceContext == IntPtr.Zero)
             {
                 return;
@@ -2282,18 +2292,18 @@ namespace LORVIVIO.Editor.Controls
             WINDOWPOS pos = (WINDOWPOS)position;
             RegionChangeType reason = RegionChangeType.None;
             // A size change takes precedence over a move when both happen in the same message.
-            if ((pos.Flags & WindowPosFlags.SWP_NOSIZE) != WindowPosFlags.SWP_NOSIZE)
+            if ((pos.Flags & UI.Native.WindowPosFlags.SWP_NOSIZE) != UI.Native.WindowPosFlags.SWP_NOSIZE)
             {
                 reason = RegionChangeType.FromSize;
             }
-            else if ((pos.Flags & WindowPosFlags.SWP_NOMOVE) != WindowPosFlags.SWP_NOMOVE)
+            else if ((pos.Flags & UI.Native.WindowPosFlags.SWP_NOMOVE) != UI.Native.WindowPosFlags.SWP_NOMOVE)
             {
                 reason = RegionChangeType.FromPosition;
             }
 
             if (reason != RegionChangeType.None)
             {
-                RECT windowRect = new RECT(pos);
+                RECT windowRect = new RECT(pos.Left, pos.Top, pos.Left + pos.Width, pos.Top + pos.Height);
                 this.UpdateClipRegion(reason, windowRect);
             }
 
@@ -2319,12 +2329,12 @@ namespace LORVIVIO.Editor.Controls
             WINDOWPOS pos = (WINDOWPOS)position;
             // Only a change that both moves and resizes the window is placed onto a screen. Pure
             // moves and pure resizes pass through untouched.
-            if ((pos.Flags & WindowPosFlags.SWP_NOSIZE) != 0)
+            if ((pos.Flags & UI.Native.WindowPosFlags.SWP_NOSIZE) != 0)
             {
                 return;
             }
 
-            if ((pos.Flags & WindowPosFlags.SWP_NOMOVE) != 0)
+            if ((pos.Flags & UI.Native.WindowPosFlags.SWP_NOMOVE) != 0)
             {
                 return;
             }

@@ -83,7 +83,7 @@ namespace LORVIVIO.Editor.Controls
                 return;
             }
 
-            IConfigProvider provider = app.GetService<IConfigProvider>();
+            LORVIVIO.Configuration.IConfigProvider provider = app.GetService<LORVIVIO.Configuration.IConfigProvider>();
             if (provider == null)
             {
                 return;

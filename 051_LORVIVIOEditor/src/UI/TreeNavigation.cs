@@ -352,6 +352,56 @@ namespace LORVIVIO.Editor.UI
         }
 
         /// <summary>
+        /// Gets the descendents of the specified object that are of the given type, in
+        /// depth-first pre-order: the visual children of an object that has them, otherwise its
+        /// logical children (content that is not in the visual tree, such as closed popups).
+        /// </summary>
+        /// <typeparam name="T">The type of elements to search for.</typeparam>
+        /// <param name="root">The object to find all descendents in; it is not included.</param>
+        /// <returns>An IEnumerable containing the descendents of the given type.</returns>
+        public static IEnumerable<T> GetVisualOrLogicalDescendents<T>(this DependencyObject root)
+            where T : class
+        {
+            if (root == null)
+            {
+                yield break;
+            }
+
+            List<DependencyObject> children = new List<DependencyObject>();
+            int visualCount = root is Visual || root is System.Windows.Media.Media3D.Visual3D
+                ? VisualTreeHelper.GetChildrenCount(root)
+                : 0;
+            for (int i = 0; i < visualCount; i++)
+            {
+                children.Add(VisualTreeHelper.GetChild(root, i));
+            }
+
+            if (visualCount == 0)
+            {
+                foreach (object child in LogicalTreeHelper.GetChildren(root))
+                {
+                    if (child is DependencyObject dependencyChild)
+                    {
+                        children.Add(dependencyChild);
+                    }
+                }
+            }
+
+            foreach (DependencyObject child in children)
+            {
+                if (child is T match)
+                {
+                    yield return match;
+                }
+
+                foreach (T descendent in child.GetVisualOrLogicalDescendents<T>())
+                {
+                    yield return descendent;
+                }
+            }
+        }
+
+        /// <summary>
         /// Looks above this dependency object for another dependency object that
         /// is part of the visual or logical tree and is of the given type.
         /// </summary>

@@ -2,6 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
+using LORVIVIO.Editor.Controls;
 
 namespace LORVIVIO.Editor.Controls.AttachedDependencyProperties
 {

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using LORVIVIO.Editor.Controls.Commands.Primitives;
 using LORVIVIO.Editor.Controls.Helpers;
 
 namespace LORVIVIO.Editor.Controls.AttachedDependencyProperties

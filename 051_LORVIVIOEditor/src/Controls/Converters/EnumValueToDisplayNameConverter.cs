@@ -1,4 +1,5 @@
 using LORVIVIO.Base.Attributes;
+using LORVIVIO.Base.Extensions;
 using LORVIVIO.Editor.Extensions;
 using System;
 using System.Globalization;

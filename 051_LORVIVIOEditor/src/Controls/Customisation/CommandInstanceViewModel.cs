@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using LORVIVIO.Base.Extensions;
 
 namespace LORVIVIO.Editor.Controls.Customisation
 {
@@ -77,7 +78,7 @@ namespace LORVIVIO.Editor.Controls.Customisation
                 // culture.
                 String previous = this._instance.AreMultiItemsShown.ToString();
                 this._instance.AreMultiItemsShown = value;
-                this.RegisterModification(ModificationField.MultiItemsShown, previous);
+                this.RegisterModification(ModificationField.AreMultiItemsShown, previous);
             }
         }
 
@@ -197,7 +198,7 @@ namespace LORVIVIO.Editor.Controls.Customisation
 
                     String previous = instance.DisplayStyle.ToString();
                     instance.DisplayStyle = value.Style;
-                    this.RegisterModification(ModificationField.CommandStyle, previous);
+                    this.RegisterModification(ModificationField.DisplayStyle, previous);
                 }
             }
         }
@@ -218,7 +219,7 @@ namespace LORVIVIO.Editor.Controls.Customisation
 
                 String previous = this._instance.ShowFilterCount.ToString();
                 this._instance.ShowFilterCount = value;
-                this.RegisterModification(ModificationField.FilterCount, previous);
+                this.RegisterModification(ModificationField.ShowFilterCount, previous);
             }
         }
 

@@ -22,22 +22,24 @@ namespace LORVIVIO.Editor.Controls.Exceptions
 		/// <summary>
 		/// Enumerates the send email button.
 		/// </summary>
-		SendEmail = 1 << 2,
+		GenerateEmail = 1 << 2,
 
 		/// <summary>
 		/// Enumerates the log bug button. This cannot be specified without the sned email
 		/// button being specified.
 		/// </summary>
-		LogBug = 1 << 3,
+		GenerateBug = 1 << 3,
+
+		ShowApplicationLog = 1 << 4,
 
 		/// <summary>
 		/// Indicates that the default combinations of buttons should be shown.
 		/// </summary>
-		Default = Continue | Quit | SendEmail | LogBug,
+		Default = Continue | Quit | GenerateEmail | GenerateBug | ShowApplicationLog,
 
 		/// <summary>
 		/// Indicates that all buttons should be shown.
 		/// </summary>
-		All = Continue | Quit | SendEmail | LogBug
+		All = Continue | Quit | GenerateEmail | GenerateBug | ShowApplicationLog
 	} // LORVIVIO.Editor.Controls.Exceptions.ExceptionWindowButtons
 } // LORVIVIO.Editor.Controls.Exceptions

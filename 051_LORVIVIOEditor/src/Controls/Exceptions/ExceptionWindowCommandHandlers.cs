@@ -191,7 +191,7 @@ namespace LORVIVIO.Editor.Controls.Exceptions
 				pendingBug.Project = this._bugstarInfoProvider.BugstarProjectName;
 				pendingBug.Summary = string.Format("{0} - {1}", this._productName, formatter.FormatHeading());
 				pendingBug.Description = string.Join(Environment.NewLine, formatter.Format());
-				pendingBug.Category = BugCategory.Code;
+				pendingBug.Category = BugCategory.A;
 
 				// The provider's default CC list and tags are added after the fixed "Exception"
 				// tag, so every bug carries at least that one tag.

@@ -74,9 +74,9 @@ namespace LORVIVIO.Editor.Controls.Helpers
         {
             get
             {
-                // Every state other than Started counts as finished, including any state added to
-                // DragState later.
-                return _state != DragState.Started;
+                // Every state other than NotFinished counts as finished, including any state added
+                // to DragState later.
+                return _state != DragState.NotFinished;
             }
         }
 

@@ -22,5 +22,7 @@ namespace LORVIVIO.Editor.UI.Controls
         /// Uses a reduced drop shadow that has jagged shadowing on the bottom and bottom right.
         /// </summary>
         MenuBarItem,
+
+        None,
     } // LORVIVIO.Editor.UI.Controls.FlyoutDropShadowType {Enum}
 } // LORVIVIO.Editor.UI.Controls

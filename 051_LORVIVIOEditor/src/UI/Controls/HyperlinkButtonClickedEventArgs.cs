@@ -5,19 +5,19 @@ namespace LORVIVIO.Editor.UI.Controls
     /// <summary>
     /// Provides data for the click event.
     /// </summary>
-    public class HyperlinkButtonClickedEventArgs : RoutedEventArgs
+    public class HyperlinkButtonClickEventArgs : UIRoutedEventArgs
     {
         #region Constructor
         /// <summary>
-        /// Initializes a new instance of the <see cref="HyperlinkButtonClickedEventArgs"/> class.
+        /// Initializes a new instance of the <see cref="HyperlinkButtonClickEventArgs"/> class.
         /// </summary>
         /// <param name="source">
         /// The instance containing the event data.
         /// </param>
-        public HyperlinkButtonClickedEventArgs(RsHyperlinkButton source)
+        public HyperlinkButtonClickEventArgs(RsHyperlinkButton source)
             : base(RsHyperlinkButton.ClickEvent, source)
         {
         }
         #endregion
-    } // LORVIVIO.Editor.UI.Controls.HyperlinkButtonClickedEventArgs {Class}
+    } // LORVIVIO.Editor.UI.Controls.HyperlinkButtonClickEventArgs {Class}
 } // LORVIVIO.Editor.UI.Controls {Namespace}

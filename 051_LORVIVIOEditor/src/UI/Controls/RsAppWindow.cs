@@ -785,7 +785,7 @@ namespace LORVIVIO.Editor.UI.Controls
 					args.Owner =
 						(item.Command as System.Windows.Input.RoutedCommand)?.OwnerType ??
 						typeof(MenuContainer);
-					return new SolvitraRoutedCommand(args);
+					return SolvitraRoutedCommand.Create(args);
 				}
 			}
 
@@ -841,13 +841,13 @@ namespace LORVIVIO.Editor.UI.Controls
         /// <see cref="WindowCommands.ClearRequestedThemeCmd"/> event by clearing the requested
         /// them for the application.
         /// </summary>
-        private class RequestedThemeClearedAction : CommandAction<RsAppWindow>
+        private class RequestedThemeClearedAction : UI.Input.CommandAction<RsAppWindow>
         {
             /// <summary>
             /// Initialises a new instance of the <see cref="RequestedThemeClearedAction"/> class.
             /// </summary>
             public RequestedThemeClearedAction()
-                : base(WindowCommands.ClearRequestedThemeCmd)
+                : base(Input.WindowCommands.ClearRequestedThemeCmd)
             {
             }
 
@@ -881,13 +881,13 @@ namespace LORVIVIO.Editor.UI.Controls
         /// <see cref="WindowCommands.RequestThemeCmd"/> event by setting the requested theme
         /// for the application.
         /// </summary>
-        private class ThemeRequestedAction : CommandAction<RsAppWindow>
+        private class ThemeRequestedAction : UI.Input.CommandAction<RsAppWindow>
         {
             /// <summary>
             /// Initialises a new instance of the <see cref="ThemeRequestedAction"/> class.
             /// </summary>
             public ThemeRequestedAction()
-                : base(WindowCommands.RequestThemeCmd)
+                : base(Input.WindowCommands.RequestThemeCmd)
             {
             }
 
@@ -1027,7 +1027,7 @@ namespace LORVIVIO.Editor.UI.Controls
 					args.Owner =
 						(item.Command as System.Windows.Input.RoutedCommand)?.OwnerType ??
 						typeof(MenuContainer);
-					return new SolvitraRoutedCommand(args);
+					return SolvitraRoutedCommand.Create(args);
 				}
 			}
 

@@ -7,8 +7,6 @@ using LORVIVIO.Base.Logging;
 using LORVIVIO.Editor.UI.Controls.Primitives;
 using LORVIVIO.Editor.UI.Data;
 using LORVIVIO.Editor.UI.Input;
-using LORVIVIO.Editor.UI.Input.EventArgs;
-using LORVIVIO.Editor.UI.Services;
 
 namespace LORVIVIO.Editor.UI.Controls
 {

@@ -51,7 +51,7 @@ namespace LORVIVIO.Editor.UI.Controls
 
             // A change of parent flyout can change the root menu and so the command target, which
             // means the CanExecute state is worked out again.
-            AddParentFlyoutChangedCallback<RsMenuFlyoutCommandItem>(OnParentFlyoutChanged);
+            RsFlyoutBase.AddParentFlyoutChangedCallback<RsMenuFlyoutCommandItem>(OnParentFlyoutChanged);
         }
 
         /// <summary>

@@ -6,6 +6,7 @@ using LORVIVIO.Editor.UI.Controls.Primitives;
 using LORVIVIO.Editor.UI.Data;
 using LORVIVIO.Editor.UI.Media;
 using LORVIVIO.Editor.UI.Media.Imaging;
+using DependencyPropertyValueSource = System.Windows.ValueSource;
 
 namespace LORVIVIO.Editor.UI.Controls
 {

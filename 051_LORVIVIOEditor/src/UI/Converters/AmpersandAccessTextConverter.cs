@@ -1,4 +1,5 @@
 using System;
+using LORVIVIO.Editor.UI.Data;
 
 namespace LORVIVIO.Editor.UI.Converters
 {

@@ -1,4 +1,5 @@
 using System.Windows;
+using LORVIVIO.Editor.UI.Docking.Controls.Primitives;
 
 namespace LORVIVIO.Editor.UI.Docking
 {

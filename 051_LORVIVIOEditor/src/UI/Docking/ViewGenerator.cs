@@ -5,6 +5,7 @@ using System.Linq;
 using System.Windows;
 using LORVIVIO.Editor.UI.Controls;
 using LORVIVIO.Editor.UI.Docking.Controls;
+using LORVIVIO.Editor.UI.Docking.Controls.Primitives;
 
 namespace LORVIVIO.Editor.UI.Docking
 {

@@ -610,7 +610,7 @@ namespace LORVIVIO.Editor.UI.Input
         /// <see cref="CommandHelper"/> static class that has a associates frame work
         /// element.
         /// </summary>
-        private class IconRoutedUICommandImpl : RoutedUICommandImpl, ICommandWithIcon
+        private class IconRoutedUICommandImpl : RoutedUICommandImpl, Controls.ICommandWithIcon
         {
             /// <summary>
             /// Initializes a new instance of the <see cref="IconRoutedUICommandImpl"/> class.

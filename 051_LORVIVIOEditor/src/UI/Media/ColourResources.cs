@@ -75,6 +75,16 @@ namespace LORVIVIO.Editor.UI.Media
         {
             get { return _resources.Length; }
         }
+
+        /// <summary>
+        /// Gets the colour resource defined for the theme resource id with the specified value;
+        /// null when none is defined.
+        /// </summary>
+        /// <param name="index">The numeric value of the theme resource id.</param>
+        public ColourResource this[int index]
+        {
+            get { return _resources[index]; }
+        }
         #endregion
 
         #region Methods

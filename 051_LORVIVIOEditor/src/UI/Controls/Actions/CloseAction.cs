@@ -10,7 +10,7 @@ namespace LORVIVIO.Editor.UI.Controls.Actions
     /// Provides an action that is triggered when the command <see cref="SolvitraCommands.Close"/>
     /// is called from some source; will close the window the command was sent to.
     /// </summary>
-    public class CloseAction : CommandAction<Window>
+    public class CloseAction : UI.Input.CommandAction<Window>
     {
         #region Constructors
         /// <summary>
@@ -33,7 +33,7 @@ namespace LORVIVIO.Editor.UI.Controls.Actions
         /// </param>
         public static void Bind(Window window)
         {
-            CommandAction<Window>.Bind<CloseAction>(window);
+            UI.Input.CommandAction<Window>.Bind<CloseAction>(window);
         }
 
         /// <summary>

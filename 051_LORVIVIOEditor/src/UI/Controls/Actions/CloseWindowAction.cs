@@ -9,7 +9,7 @@ namespace LORVIVIO.Editor.UI.Controls.Actions
     /// Represents a command action that can be used to close the window for which this action
     /// has been attached.
     /// </summary>
-    public class CloseWindowAction : CommandAction<UIElement>
+    public class CloseWindowAction : UI.Input.CommandAction<UIElement>
     {
         #region Constructors
         /// <summary>
@@ -30,7 +30,7 @@ namespace LORVIVIO.Editor.UI.Controls.Actions
         /// </param>
         public static void Bind(UIElement element)
         {
-            CommandAction<UIElement>.Bind<CloseWindowAction>(element);
+            UI.Input.CommandAction<UIElement>.Bind<CloseWindowAction>(element);
         }
 
         /// <summary>

@@ -14,7 +14,7 @@ namespace LORVIVIO.Editor.UI.Controls.Actions
     /// <see cref="SolvitraCommands.Exit"/> is called from some source; will close the
     /// current application.
     /// </summary>
-    public class ExitAction : CommandAction<Window>
+    public class ExitAction : UI.Input.CommandAction<Window>
     {
         #region Constructors
         /// <summary>
@@ -36,7 +36,7 @@ namespace LORVIVIO.Editor.UI.Controls.Actions
         /// </param>
         public static void Bind(Window window)
         {
-            CommandAction<Window>.Bind<ExitAction>(window);
+            UI.Input.CommandAction<Window>.Bind<ExitAction>(window);
         }
 
         /// <summary>

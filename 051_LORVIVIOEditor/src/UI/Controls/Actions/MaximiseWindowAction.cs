@@ -12,7 +12,7 @@ namespace LORVIVIO.Editor.UI.Controls.Actions
     /// Defines a command action that will be used to link the maximise window standard editor
     /// command to the shell to enable it to be performed.
     /// </summary>
-    public class MaximiseWindowAction : CommandAction<UIElement>
+    public class MaximiseWindowAction : UI.Input.CommandAction<UIElement>
     {
         #region Constructors
 
@@ -38,7 +38,7 @@ namespace LORVIVIO.Editor.UI.Controls.Actions
         /// </param>
         public static void Bind(UIElement element)
         {
-            CommandAction<UIElement>.Bind<MaximiseWindowAction>(element);
+            UI.Input.CommandAction<UIElement>.Bind<MaximiseWindowAction>(element);
         }
 
         /// <summary>

@@ -9,7 +9,7 @@ namespace LORVIVIO.Editor.UI.Controls.Actions
     /// Represents a command action that can be used to maximize the window for which this
     /// action has been attached.
     /// </summary>
-    public class MaximizeWindowAction : CommandAction<UIElement>
+    public class MaximizeWindowAction : UI.Input.CommandAction<UIElement>
     {
         #region Constants
         /// <summary>
@@ -28,7 +28,7 @@ namespace LORVIVIO.Editor.UI.Controls.Actions
         /// Initializes a new instance of the <see cref="MaximizeWindowAction"/> class.
         /// </summary>
         public MaximizeWindowAction()
-            : base(WindowCommands.MaximizeWindowCmd)
+            : base(Input.WindowCommands.MaximizeWindowCmd)
         {
         }
         #endregion Constructors
@@ -42,7 +42,7 @@ namespace LORVIVIO.Editor.UI.Controls.Actions
         /// </param>
         public static void Bind(UIElement element)
         {
-            CommandAction<UIElement>.Bind<MaximizeWindowAction>(element);
+            UI.Input.CommandAction<UIElement>.Bind<MaximizeWindowAction>(element);
         }
 
         /// <summary>

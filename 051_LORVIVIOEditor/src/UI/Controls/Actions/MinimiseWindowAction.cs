@@ -9,14 +9,14 @@ namespace LORVIVIO.Editor.UI.Controls.Actions
     /// Defines a command action that will be used to link the minimise window standard editor
     /// command to the shell to enable it to be performed.
     /// </summary>
-    public class MinimiseWindowAction : CommandAction<UIElement>
+    public class MinimizeWindowAction : UI.Input.CommandAction<UIElement>
     {
         #region Constructors
 
         /// <summary>
-        /// Initializes a new instance of the <see cref="MinimiseWindowAction"/> class.
+        /// Initializes a new instance of the <see cref="MinimizeWindowAction"/> class.
         /// </summary>
-        public MinimiseWindowAction()
+        public MinimizeWindowAction()
             : base(WindowCommands.MinimiseWindowCmd)
         {
         }
@@ -35,7 +35,7 @@ namespace LORVIVIO.Editor.UI.Controls.Actions
         /// </param>
         public static void Bind(UIElement element)
         {
-            CommandAction<UIElement>.Bind<MinimiseWindowAction>(element);
+            UI.Input.CommandAction<UIElement>.Bind<MinimizeWindowAction>(element);
         }
 
         /// <summary>

@@ -16,6 +16,7 @@ using LORVIVIO.Editor.UI.Media.Imaging;
 using LORVIVIO.Editor.UI.Native;
 using LORVIVIO.Editor.UI.Shell;
 using LORVIVIO.Editor.UI.Shell.Theming;
+using DependencyPropertyValueSource = System.Windows.ValueSource;
 
 namespace LORVIVIO.Editor.UI.Controls.Primitives
 {

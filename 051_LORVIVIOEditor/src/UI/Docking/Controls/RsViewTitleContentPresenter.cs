@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
+using LORVIVIO.Editor.UI.Docking.Controls.Primitives;
 
 namespace LORVIVIO.Editor.UI.Docking.Controls
 {

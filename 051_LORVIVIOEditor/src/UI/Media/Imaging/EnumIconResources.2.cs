@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
-using LORVIVIO.Editor.UI.Theme;
 
 namespace LORVIVIO.Editor.UI.Media.Imaging
 {

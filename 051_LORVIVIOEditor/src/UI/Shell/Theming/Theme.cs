@@ -84,6 +84,20 @@ namespace LORVIVIO.Editor.UI.Shell.Theming
         }
 
         private ThemeStyleResources GetStyleResources() => _style.Resources;
+
+        /// <summary>
+        /// Gets the brush this theme gives the specified resource.
+        /// </summary>
+        /// <param name="id">The resource.</param>
+        /// <returns>The brush.</returns>
+        public System.Windows.Media.Brush GetBrush(Media.ThemeResourceId id) => Resources[(int)id].Brush;
+
+        /// <summary>
+        /// Gets the colour this theme gives the specified resource.
+        /// </summary>
+        /// <param name="id">The resource.</param>
+        /// <returns>The colour.</returns>
+        public System.Windows.Media.Color GetColour(Media.ThemeResourceId id) => Resources[(int)id].Colour;
         #endregion // Methods
     }
 }

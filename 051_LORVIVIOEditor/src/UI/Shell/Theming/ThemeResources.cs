@@ -36,5 +36,11 @@ namespace LORVIVIO.Editor.UI.Shell.Theming
         }
 
         public int Count => _resources.Length;
+
+        /// <summary>
+        /// Gets the resource at the specified index, which is its <see cref="ThemeResourceId"/>.
+        /// </summary>
+        /// <param name="index">The index of the resource.</param>
+        public ThemeResource this[int index] => _resources[index];
     }
 }

@@ -19,6 +19,12 @@ namespace LORVIVIO.Editor.UI.Shell.Theming
         }
 
         public int Count => _resources.Length;
+
+        /// <summary>
+        /// Gets the style resource at the specified index.
+        /// </summary>
+        /// <param name="index">The index of the resource.</param>
+        public ThemeStyleResource this[int index] => _resources[index];
         
         private static void CollectStyles(
             ResourceDictionary dictionary,

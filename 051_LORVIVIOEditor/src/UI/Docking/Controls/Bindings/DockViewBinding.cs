@@ -8,7 +8,7 @@ namespace LORVIVIO.Editor.UI.Docking.Controls.Bindings
     /// the content of the <see cref="Input.DockingCommands.DockViewCmd"/> command to be
     /// redirected to the visual tree defined by a docking manager and its visual child.
     /// </summary>
-    public class DockViewBinding : CommandAction<RsDockingManager>
+    public class DockViewBinding : UI.Input.CommandAction<RsDockingManager>
     {
         #region Constructors
 

@@ -8,7 +8,7 @@ namespace LORVIVIO.Editor.UI.Docking.Controls.Bindings
     /// the content of the <see cref="Input.DockingCommands.FloatViewCmd"/> command to be
     /// redirected to the visual tree defined by a docking manager and its visual child.
     /// </summary>
-    public class FloatViewBinding : CommandAction<RsDockingManager>
+    public class FloatViewBinding : UI.Input.CommandAction<RsDockingManager>
     {
         #region Constructors
 

@@ -27,7 +27,7 @@ namespace LORVIVIO.Editor.UI.Docking.Controls.Bindings
         {
             // Registers this binding against RsViewGroupItemControl, so the command is only routed
             // through that control type; call it once before the command is expected to work.
-            CommandAction<RsViewGroupItemControl>.Bind<HideViewBinding>();
+            UI.Input.CommandAction<RsViewGroupItemControl>.Bind<HideViewBinding>();
         }
 
         /// <summary>

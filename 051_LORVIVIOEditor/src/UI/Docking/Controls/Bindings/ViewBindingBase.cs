@@ -9,7 +9,7 @@ namespace LORVIVIO.Editor.UI.Docking.Controls.Bindings
     /// Represents an base class for the bindings specifically for docking views.  These classes
     /// the <see cref="Input.DockingCommands"/>.
     /// </summary>
-    public abstract class ViewBindingBase : CommandAction<RsViewGroupItemControl>
+    public abstract class ViewBindingBase : UI.Input.CommandAction<RsViewGroupItemControl>
     {
         #region Constructors
         /// <summary>

@@ -253,7 +253,7 @@ namespace LORVIVIO.Editor.UI.Docking.Controls.Primitives
             int hiword = (cursor.Y << 16);
 
             IntPtr lparam = new IntPtr(loword | hiword);
-            IntPtr wparam = new IntPtr((int)HitTest.Caption);
+            IntPtr wparam = new IntPtr((int)WindowHitTestValues.HTCAPTION);
 
             // Sending this message with a caption hit-test code starts the system's modal move
             // loop, which is what produces the moving and exit-size-move messages.

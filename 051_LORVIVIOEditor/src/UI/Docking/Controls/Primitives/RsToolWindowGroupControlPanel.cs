@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
+using LORVIVIO.Editor.UI.Data;
 
 #nullable enable
 

@@ -211,6 +211,26 @@ namespace LORVIVIO.Editor.UI.Docking.Controls.Primitives
         }
 
         /// <summary>
+        /// Makes the selected tab of this group the active view, when the group and the tab are
+        /// visible.
+        /// </summary>
+        /// <returns>
+        /// True when a tab was made active; otherwise, false.
+        /// </returns>
+        internal bool Activate()
+        {
+            if (this.Visibility != Visibility.Visible ||
+                !(this.SelectedItem is RsViewGroupItemControl item) ||
+                item.Visibility != Visibility.Visible)
+            {
+                return false;
+            }
+
+            item.IsActive = true;
+            return true;
+        }
+
+        /// <summary>
         /// Casts every item to FrameworkElement, so it throws if an item is not one.
         /// </summary>
         public int VisibleItemCount
