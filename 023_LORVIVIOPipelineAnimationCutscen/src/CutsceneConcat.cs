@@ -5,7 +5,6 @@ using System.IO;
 using System.Diagnostics;
 using System.Xml;
 using LORVIVIO.Base.Logging;
-using LORVIVIO.Base.IniParser;
 using LORVIVIO.Base.Xml;
 using LORVIVIO.Base.Logging.Universal;
 using System.ComponentModel;
@@ -396,7 +395,7 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.CutsceneConcatenation
 
                 // The padding value is passed straight as the lead-in length. For example, "3.5"
                 // gives -leadin=3.5.
-                if (RunProcess(strAnimConcatPath, String.Concat("-anims=", strAnim, " -leadin=", strOperation1, " -overlap=0 -out=", tempfilename, " –absolutemover -superset -output -nopopups"), out strOutput, true))
+                if (RunProcess(strAnimConcatPath, String.Concat("-anims=", strAnim, " -leadin=", strOperation1, " -overlap=0 -out=", tempfilename, " -absolutemover -superset -output -nopopups"), out strOutput, true))
                 {
                     // Input anims are deleted only when they live in the temp folder. Section
                     // source files are never removed.
@@ -416,7 +415,7 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.CutsceneConcatenation
 
                 string strOutput = string.Empty;
 
-                if (RunProcess(strAnimConcatPath, String.Concat("-anims=", strAnim, " -leadout=", strOperation2, " -overlap=0 -out=", tempfilename, " –absolutemover -superset -output -nopopups"), out strOutput, true))
+                if (RunProcess(strAnimConcatPath, String.Concat("-anims=", strAnim, " -leadout=", strOperation2, " -overlap=0 -out=", tempfilename, " -absolutemover -superset -output -nopopups"), out strOutput, true))
                 {
                     DeleteFileIfTemp(strAnim);
                     return tempfilename;
@@ -435,7 +434,7 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.CutsceneConcatenation
 
                 string strOutput = string.Empty;
 
-                if (RunProcess(strAnimConcatPath, String.Concat("-anims=", strAnim1, ",", strAnim2, " -overlap=0 -out=", tempfilename, " –absolutemover -superset -output -nopopups"), out strOutput, true))
+                if (RunProcess(strAnimConcatPath, String.Concat("-anims=", strAnim1, ",", strAnim2, " -overlap=0 -out=", tempfilename, " -absolutemover -superset -output -nopopups"), out strOutput, true))
                 {
                     DeleteFileIfTemp(strAnim1);
                     DeleteFileIfTemp(strAnim2);
@@ -469,7 +468,7 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.CutsceneConcatenation
 
                 // dPadding.ToString() uses the current culture, and GetDurationFromCutFile and
                 // CompressARun produce these strings the same way.
-                if (RunProcess(strAnimConcatPath, string.Concat("-anims=", strCurrentAnim, " -leadout=", dPadding.ToString(), " -overlap=0 -out=", tempfilename, " –absolutemover -superset -output -nopopups"), out strOutput, true))
+                if (RunProcess(strAnimConcatPath, string.Concat("-anims=", strCurrentAnim, " -leadout=", dPadding.ToString(), " -overlap=0 -out=", tempfilename, " -absolutemover -superset -output -nopopups"), out strOutput, true))
                 {
                     DeleteFileIfTemp(strCurrentAnim);
                     return tempfilename;
@@ -486,7 +485,7 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.CutsceneConcatenation
 
                 string strOutput = string.Empty;
 
-                if (RunProcess(strAnimConcatPath, String.Concat("-anims=", strCurrentAnim, ",", strAnim1, " -overlap=0 -out=", tempfilename, " –absolutemover -superset -output -nopopups"), out strOutput, true))
+                if (RunProcess(strAnimConcatPath, String.Concat("-anims=", strCurrentAnim, ",", strAnim1, " -overlap=0 -out=", tempfilename, " -absolutemover -superset -output -nopopups"), out strOutput, true))
                 {
                     DeleteFileIfTemp(strCurrentAnim);
                     DeleteFileIfTemp(strAnim1);

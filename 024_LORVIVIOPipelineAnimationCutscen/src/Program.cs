@@ -287,7 +287,7 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.CutsceneConcatenationLighting
                                          " -leadout=" + lstDuration[1] +
                                          " -overlap=0" +
                                          " -out=" + Path.Combine(strOutputFolder, lstLights[i]) +
-                                         " –absolutemover" +
+                                         " -absolutemover" +
                                          " -superset" +
                                          " -nopopups",
                                          out strOut, 
@@ -306,7 +306,7 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.CutsceneConcatenationLighting
                                         " -leadin=" + lstDuration[0] +
                                         " -overlap=0" +
                                         " -out=" + Path.Combine(strOutputFolder, lstLights[i]) +
-                                        " –absolutemover" +
+                                        " -absolutemover" +
                                         " -superset" +
                                         " -nopopups",
                                         out strOut, 
@@ -332,7 +332,7 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.CutsceneConcatenationLighting
                                      " -leadin=" + lstDuration[0] +
                                      " -overlap=0" +
                                      " -out=" + strTempOutputAnim +
-                                     " –absolutemover" +
+                                     " -absolutemover" +
                                      " -superset" +
                                      " -nopopups",
                                      out strOut, 
@@ -348,7 +348,7 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.CutsceneConcatenationLighting
                                      " -leadout=" + lstDuration[2] +
                                      " -overlap=0" +
                                      " -out=" + Path.Combine(strOutputFolder, lstLights[i]) +
-                                     " –absolutemover" +
+                                     " -absolutemover" +
                                      " -superset" +
                                      " -nopopups",
                                      out strOut, 

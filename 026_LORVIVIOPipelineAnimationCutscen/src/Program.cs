@@ -6,7 +6,7 @@ using System.Xml;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Base.OS;
 using LORVIVIO.Pipeline.Core;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Logging.Universal;
 
 namespace LORVIVIO.Pipeline.Animation.Cutscene.MergeExternal

@@ -4,7 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Xml;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Base.OS;
 using LORVIVIO.Pipeline.Core;

@@ -30,7 +30,7 @@ namespace LORVIVIO.Pipeline.Animation.Postprocess
         {
             LogFactory.Initialize(null, true);
             LogFactory.CreateApplicationConsoleLogTarget();
-            IUniversalLog log = LogFactory.CreateUniversalLog("MergeExternal");
+            IUniversalLog log = LogFactory.CreateUniversalLog("Postprocess");
 
             int result = Program.EXIT_SUCCESS;
             try

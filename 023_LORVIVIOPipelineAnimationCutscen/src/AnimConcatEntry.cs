@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 
-namespace LORVIVIO.Pipeline.Animation.Cutscene.CutsceneMerge
+namespace LORVIVIO.Pipeline.Animation.Cutscene.CutsceneConcatenation
 {
     /// <summary>
     /// Holds a cut file path together with the list of animation paths that belong to it; the list

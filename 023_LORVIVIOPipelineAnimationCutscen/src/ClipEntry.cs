@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 
-namespace LORVIVIO.Pipeline.Animation.Cutscene.CutsceneMerge
+namespace LORVIVIO.Pipeline.Animation.Cutscene.CutsceneConcatenation
 {
     /// <summary>
     /// Pairs a clip name with the paths of clip files; both start empty, so a fresh entry never

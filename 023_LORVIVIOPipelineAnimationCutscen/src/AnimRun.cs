@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 
-namespace LORVIVIO.Pipeline.Animation.Cutscene.CutsceneMerge
+namespace LORVIVIO.Pipeline.Animation.Cutscene.CutsceneConcatenation
 {
     /// <summary>
     /// Names one animation and keeps an untyped list of operations for it, starting empty.
