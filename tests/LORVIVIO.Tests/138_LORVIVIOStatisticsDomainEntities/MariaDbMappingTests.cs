@@ -43,6 +43,10 @@ namespace LORVIVIO.Tests.StatisticsDomainEntities
                 db.Driver<MySqlDataDriver>();
                 db.ConnectionString = AdminConnection + ";Database=" + _database;
             });
+            // Plain ADO.NET transactions: under Mono a net.tcp host or client elsewhere in the run can
+            // leave an ambient System.Transactions transaction on this thread.
+            configuration.SetProperty(global::NHibernate.Cfg.Environment.TransactionStrategy,
+                typeof(global::NHibernate.Transaction.AdoNetTransactionFactory).AssemblyQualifiedName);
             configuration.AddMapping(StatisticsMappings.Compile());
             new SchemaExport(configuration).Create(false, true);
 
