@@ -56,7 +56,7 @@ namespace LORVIVIO.Editor.Controls.MapViewport.Annotations
         {
             // Closes the popup that hosts this control; the control is expected to sit inside a
             // Popup in the logical tree.
-            Popup popup = this.GetLogicalAncestor<Popup>();
+            Popup popup = this.GetLogicalAncestor<Popup>(false);
             popup.IsOpen = false;
         }
 

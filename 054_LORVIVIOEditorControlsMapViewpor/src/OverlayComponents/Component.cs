@@ -36,6 +36,7 @@ namespace LORVIVIO.Editor.Controls.MapViewport.OverlayComponents
         /// Initialises a new instance of the <see cref="Component"/> class.
         /// </summary>
         protected Component()
+            : base(null)
         {
             // A factor of 1 means no scaling until one is set.
             _scaleFactor = 1.0;
