@@ -7,7 +7,7 @@ namespace LORVIVIO.Base.ConfigParser
     /// Always owns its native view. Unlike ConfigCoreView, it has no constructor that wraps an
     /// external pointer.
     /// </summary>
-    public class ConfigExportView : global::System.IDisposable
+    public partial class ConfigExportView : global::System.IDisposable
     {
         protected unsafe configParser.ConfigExportView* m_pView;
 

@@ -41,7 +41,7 @@ namespace LORVIVIO.ToolsService.GameConnection
             _gameConnectionService = new GameConnectionService(log, connectionConfig, server);
             // One service instance is shared by the host, so every WCF call reaches the same
             // object built here.
-            _host = new ConfigServiceHost(server, _gameConnectionService);
+            _host = new ConfigServiceHost(_gameConnectionService, server, log);
             
             // Open can fail when the endpoint cannot be bound; the failure is logged under the
             // service name and rethrown so the start is reported as failed.

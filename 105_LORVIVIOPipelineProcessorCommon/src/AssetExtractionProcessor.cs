@@ -51,7 +51,7 @@ namespace LORVIVIO.Pipeline.Processor.Common
             List<ITask> outTasks = new List<ITask>();
 
             // Extraction Tool.
-            ITool extractTool = XGEFactory.GetProcessorTool(param.Log, param.Branch.Project.Config, XGEFactory.CommonToolType.ExtractNativePackage, "Asset Extraction", true);
+            ITool extractTool = XGEFactory.GetProcessorTool(param.Log, param.Branch.Project.Config, XGEFactory.CommonToolType.AssetExtract, "Asset Extraction", true);
             // The tool path from config may hold environment tokens, which must be expanded before
             // the build system can run it.
             extractTool.Path = param.Branch.Environment.Subst(extractTool.Path);

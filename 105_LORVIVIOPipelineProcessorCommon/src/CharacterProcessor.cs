@@ -6,7 +6,7 @@ using System.Linq;
 using LORVIVIO.Pipeline.Core;
 using LORVIVIO.Pipeline.Core.Attributes;
 using LORVIVIO.Pipeline.Content;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Pipeline.Services;
 using LORVIVIO.Platform;

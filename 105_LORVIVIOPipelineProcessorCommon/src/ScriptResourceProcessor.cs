@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.IO;
 using System.Linq;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Extensions;
 using LORVIVIO.Pipeline.Content;
 using LORVIVIO.Pipeline.Core;
@@ -136,8 +136,8 @@ namespace LORVIVIO.Pipeline.Processor.Common
             bool result = true;
             bool xgeAllowRemote = GetXGEAllowRemote(param, true);
 
-            ITool scriptCompilerTool = XGEFactory.GetScriptTool(param.Branch, "Script Resource Compiler", XGEFactory.ScriptToolType.ResourceCompiler, xgeAllowRemote);
-            ITool scriptCompilerToolx64 = XGEFactory.GetScriptTool(param.Branch, "Script Resource Compiler (x64)", XGEFactory.ScriptToolType.ResourceCompilerx64, xgeAllowRemote);
+            ITool scriptCompilerTool = XGEFactory.GetScriptTool(param.Branch, "Script Resource Compiler", XGEFactory.ScriptToolType.ScriptResourceCompiler, xgeAllowRemote);
+            ITool scriptCompilerToolx64 = XGEFactory.GetScriptTool(param.Branch, "Script Resource Compiler (x64)", XGEFactory.ScriptToolType.ScriptResourceCompilerX64, xgeAllowRemote);
             // Running counter keeps task names unique across all processes in this batch.
             int i = 0;
             ITaskJobGroup scriptCompilerTaskJobGroup = new TaskGroup("Script Resourcing", null, null, null, null);
@@ -160,7 +160,7 @@ namespace LORVIVIO.Pipeline.Processor.Common
                 {
                     case LORVIVIO.Platform.Platform.Independent:
                     case LORVIVIO.Platform.Platform.PS3:
-                    case LORVIVIO.Platform.Platform.X360:
+                    case LORVIVIO.Platform.Platform.Xbox360:
                         scriptCompilerTask.Tool = scriptCompilerToolx64;
                         break;
                     default:

@@ -9,7 +9,6 @@ using LORVIVIO.Pipeline.Core.Build; // File/Asset statics
 
 using LORVIVIO.Pipeline.Content; // Asset/IProcess base types.
 using LORVIVIO.Pipeline.Content.Algorithm; // Search methods.
-using LORVIVIO.Pipeline.Services.Helpers;
 using LORVIVIO.Base.Extensions;
 using LORVIVIO.Base.Tasks;
 using LORVIVIO.Base.Windows.Dialogs;

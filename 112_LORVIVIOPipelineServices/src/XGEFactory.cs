@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using LORVIVIO.Interop.Incredibuild.XGE;
 using LORVIVIO.Base.Logging;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Logging.Universal;
 
 namespace LORVIVIO.Pipeline.Services
@@ -209,7 +209,7 @@ namespace LORVIVIO.Pipeline.Services
         /// Script compiler tool.
         /// </summary>
         private static readonly String TOOL_SCRIPT_COMPILER =
-            "$(script)/sc.exe.exe";
+            "$(script)/sc.exe";
         private static readonly String TOOL_SCRIPT_RESOURCE_COMPILER =
             "$(script)/scriptrc.exe";
         private static readonly String TOOL_SCRIPT_RESOURCE_COMPILER_x64 =
@@ -346,10 +346,10 @@ namespace LORVIVIO.Pipeline.Services
         /// <returns></returns>
         public static String GetTempDirectory(IBranch branch)
         {
-            LORVIVIO.Base.Configuration.IProject project = branch.Project;
+            LORVIVIO.Configuration.IProject project = branch.Project;
             // For example, cache "X:\cache" and branch "dev" give "X:\cache\dev\xge". Start writes
             // here and ClearTempDirectory deletes it.
-            String xgeDir = Path.Combine(project.Cache, branch.Name, "xge");
+            String xgeDir = Path.Combine(project.CacheDirectory, branch.Name, "xge");
             return (xgeDir);
         }
 

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Base.Logging.Universal;
 using LORVIVIO.Base.OS;
@@ -95,7 +95,9 @@ namespace LORVIVIO.Pipeline.VerifyContentTree
             {
                 try
                 {
-                    collection.GetProcessor(processor);
+                    // GetProcessor gives null for a processor that no loaded assembly exports.
+                    if (null == collection.GetProcessor(processor))
+                        throw new ArgumentException(String.Format("Processor '{0}' is not loaded.", processor));
                 }
                 catch (ArgumentException ex)
                 {

@@ -392,6 +392,14 @@ namespace LORVIVIO.Platform {
         /// </summary>
         [System.Runtime.Serialization.EnumMemberAttribute()]
         Unknown = 55,
+        /// <summary>
+        /// XML particle effect header; no extension maps to it yet.
+        /// </summary>
+        XMLPtxHeader = 56,
+        /// <summary>
+        /// Union container around another file type; no extension maps to it yet.
+        /// </summary>
+        FileContainer = 57,
     }
     
     /// <summary>

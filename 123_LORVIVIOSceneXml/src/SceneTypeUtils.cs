@@ -17,7 +17,7 @@ namespace LORVIVIO.SceneXml
             switch (sceneType)
             {
                 case SceneType.EnvironmentCombine:
-                    return ContentNodeMap.MapSubType.Combine;
+                    return ContentNodeMap.MapSubType.AssetCombine;
                 case SceneType.EnvironmentContainer:
                     return ContentNodeMap.MapSubType.Container;
                 case SceneType.EnvironmentContainerLod:
@@ -27,12 +27,11 @@ namespace LORVIVIO.SceneXml
                 case SceneType.EnvironmentInterior:
                     return ContentNodeMap.MapSubType.Interior;
                 case SceneType.EnvironmentProps:
-                    return ContentNodeMap.MapSubType.Prop;
+                    return ContentNodeMap.MapSubType.Props;
                 case SceneType.Unknown:
                 default:
-                    // Unknown and any unlisted scene type map to Texture, so this conversion does
-                    // not round-trip for them.
-                    return ContentNodeMap.MapSubType.Texture;
+                    // Unknown and any unlisted scene type map to Unknown.
+                    return ContentNodeMap.MapSubType.Unknown;
             }
         }
 
@@ -41,7 +40,7 @@ namespace LORVIVIO.SceneXml
         {
             switch (mapNode.MapType)
             {
-                case ContentNodeMap.MapSubType.Combine:
+                case ContentNodeMap.MapSubType.AssetCombine:
                     return SceneType.EnvironmentCombine;
                 case ContentNodeMap.MapSubType.Container:
                     return SceneType.EnvironmentContainer;
@@ -49,15 +48,14 @@ namespace LORVIVIO.SceneXml
                     return SceneType.EnvironmentContainerLod;
                 case ContentNodeMap.MapSubType.ContainerOccl:
                     return SceneType.EnvironmentContainerOcclusion;
-                case ContentNodeMap.MapSubType.ContainerSub:
-                    // ContainerSub collapses into EnvironmentContainer, so converting back gives
-                    // Container and not ContainerSub.
+                case ContentNodeMap.MapSubType.ContainerProps:
+                    // ContainerProps collapses into EnvironmentContainer, so converting back gives
+                    // Container and not ContainerProps.
                     return SceneType.EnvironmentContainer;
                 case ContentNodeMap.MapSubType.Interior:
                     return SceneType.EnvironmentInterior;
-                case ContentNodeMap.MapSubType.Prop:
+                case ContentNodeMap.MapSubType.Props:
                     return SceneType.EnvironmentProps;
-                case ContentNodeMap.MapSubType.Texture:
                 default:
                     return SceneType.Unknown;
             }

@@ -3,7 +3,8 @@ using System.IO;
 using System.Collections.Generic;
 using System.Xml.Linq;
 using System.Xml.XPath;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Base;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Base.Logging.Universal;
 using LORVIVIO.Pipeline.Content;
@@ -100,7 +101,7 @@ namespace LORVIVIO.Pipeline.Processor.Common.Data
                 IEnvironment env = this.Owner.Branch.Environment;
                 // The archive itself is platform independent; its path has environment variables
                 // substituted before the asset node is created.
-                IContentNode output = this.Owner.CreateAsset(env.Subst(zaPath.Value), Platform.Independent);
+                IContentNode output = this.Owner.CreateAsset(env.Subst(zaPath.Value), LORVIVIO.Platform.Platform.Independent);
                 if (null != zaCreateEmpty)
                 {
                     // Parameters.Add is used, so if CreateAsset hands back a node already carrying

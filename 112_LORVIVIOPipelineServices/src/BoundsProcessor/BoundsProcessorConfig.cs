@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using System.Xml.Linq;
 
 namespace LORVIVIO.Pipeline.Services.BoundsProcessor

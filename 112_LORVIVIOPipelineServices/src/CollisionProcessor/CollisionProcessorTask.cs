@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using System.Xml.Linq;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 
 namespace LORVIVIO.Pipeline.Services.CollisionProcessor
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using System.IO;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Extensions;
 using LORVIVIO.Platform;
 using LORVIVIO.Pipeline.Core;
@@ -49,7 +49,7 @@ namespace LORVIVIO.Pipeline.Services.Platform
                         // General path -- valid supported filetype.
                         String regexExtension;
                         String regexReplace;
-                        FileTypeExtensions.GetExtensions(filetype, out regexExtension, out regexReplace);
+                        FileTypeUtils.GetExtensions(filetype, out regexExtension, out regexReplace);
                         // Every '?' in the replacement pattern becomes the platform letter, so one
                         // pattern serves all platforms.
                         regexReplace = regexReplace.Replace("?",
@@ -100,11 +100,11 @@ namespace LORVIVIO.Pipeline.Services.Platform
             if (0 == exts.Length)
                 throw new ArgumentException(String.Format("Filename: '{0}' has no extension!", filename), "filename");
 
+            String dirname = Path.GetDirectoryName(filename);
+            String basename = LORVIVIO.Platform.Filename.GetBasename(filename);
             if (1 == exts.Length)
             {
                 // Simple converted filename.
-                String dirname = Path.GetDirectoryName(filename);
-                String basename = LORVIVIO.Platform.Filename.GetBasename(filename);
                 String fileext = ConvertExtensionToPlatform(target, exts[0]);
 
                 String converted = string.Empty;
@@ -137,8 +137,6 @@ namespace LORVIVIO.Pipeline.Services.Platform
             // e.g. 'x.wtd.meta.pso.meta' => 'x.wtd.meta.pso.meta' (global MetaFileParser won't overwrite).
             // 
             LORVIVIO.Platform.FileType[] filetypes = LORVIVIO.Platform.Filename.GetFileTypes(filename);
-            String dirname = Path.GetDirectoryName(filename);
-            String basename = LORVIVIO.Platform.Filename.GetBasename(filename);
             String converted_filename = String.Empty;
             // With more than one extension, the first file type decides how the name is built; the
             // examples above show which layouts keep the platform marker.
@@ -165,7 +163,7 @@ namespace LORVIVIO.Pipeline.Services.Platform
                     {
                         // At least two extensions are present here, so reading the second file
                         // type cannot go out of range.
-                        if (FileType.ParameterizedStructure != filetypes[1])
+                        if (FileType.PSO != filetypes[1])
                             throw new ArgumentException(String.Format("Only supported container for Metadata is PSO; got: {0}.", filetypes[1]));
 
                         // We always have the standard ".pso" extension, so we just call it statically here.

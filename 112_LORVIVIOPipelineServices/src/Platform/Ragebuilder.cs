@@ -8,7 +8,7 @@ using System.Text.RegularExpressions;
 using ragLog = LORVIVIO.Base.Logging.Log;
 using File = LORVIVIO.Pipeline.Content.File;
 using Directory = LORVIVIO.Pipeline.Content.Directory;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Extensions;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Base.Logging.Universal;
@@ -221,7 +221,7 @@ namespace LORVIVIO.Pipeline.Services.Platform
                                 Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
                             String dstFile = output.AbsolutePath.Replace(
                                 Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
-                            String platformSharedPath = target.Branch.Project.Config.ToolsConfig.Replace(
+                            String platformSharedPath = target.Branch.Project.Config.ToolsConfigDirectory.Replace(
                                 Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
 
                             // Only file inputs and outputs are registered with the task. Each
@@ -251,7 +251,7 @@ namespace LORVIVIO.Pipeline.Services.Platform
                         String wildcard = input.Wildcard;
                         String dstDir = output.AbsolutePath.Replace(
                             Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
-                        String platformSharedPath = target.Branch.Project.Config.ToolsConfig.Replace(
+                        String platformSharedPath = target.Branch.Project.Config.ToolsConfigDirectory.Replace(
                             Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
 
                         // Without a prefix parameter, an empty quoted string is written as the
@@ -341,7 +341,7 @@ namespace LORVIVIO.Pipeline.Services.Platform
             {
                 if (System.IO.File.Exists(logfile))
                 {
-                    string resourceStatsFile = Path.Combine(branch.Project.Config.ToolsLogs, ResourceStatsLogFile.RESOURCE_STATS_LOGFILE_FILENAME);
+                    string resourceStatsFile = Path.Combine(branch.Project.Config.ToolsLogsDirectory, ResourceStatsLogFile.RESOURCE_STATS_LOGFILE_FILENAME);
                     // Statistics go to a rolling log in the tools log folder. Its size limit comes
                     // from the caller, in megabytes.
                     ResourceStatsLogFile resourceLogFile = new ResourceStatsLogFile(resourceStatsFile, rollingStatsSize, 100);
@@ -396,7 +396,7 @@ namespace LORVIVIO.Pipeline.Services.Platform
             hasErrors = false;
             try
             {
-                string resourceStatsFile = Path.Combine(branch.Project.Config.ToolsLogs, ResourceStatsLogFile.RESOURCE_STATS_LOGFILE_FILENAME);
+                string resourceStatsFile = Path.Combine(branch.Project.Config.ToolsLogsDirectory, ResourceStatsLogFile.RESOURCE_STATS_LOGFILE_FILENAME);
                 ResourceStatsLogFile resourceLogFile = new ResourceStatsLogFile(resourceStatsFile, rollingStatsSize, 100);
                 // Read in the ragebuilder log line by line.
                 String contextSource = String.Empty;
@@ -548,7 +548,7 @@ namespace LORVIVIO.Pipeline.Services.Platform
                 uint capacity = 0;
                 uint.TryParse(physicalMatch.Groups["capacity"].Value, out capacity);
                 
-                ResourceBucketStat resourceBucketStat = new ResourceBucketStat(platform, fileType, resourceName, source, dest, index, ResourceBucketType.PHYSICAL, size, capacity);
+                ResourceBucketStat resourceBucketStat = new ResourceBucketStat(platform, fileType, resourceName, source, dest, index, ResourceBucketType.Physical, size, capacity);
                 resourceStats.Add(resourceBucketStat);
             }
 
@@ -567,7 +567,7 @@ namespace LORVIVIO.Pipeline.Services.Platform
                 uint capacity = 0;
                 uint.TryParse(virtualMatch.Groups["capacity"].Value, out capacity);
 
-                ResourceBucketStat resourceBucketStat = new ResourceBucketStat(platform, fileType, resourceName, source, dest, index, ResourceBucketType.VIRTUAL, size, capacity);
+                ResourceBucketStat resourceBucketStat = new ResourceBucketStat(platform, fileType, resourceName, source, dest, index, ResourceBucketType.Virtual, size, capacity);
                 resourceStats.Add(resourceBucketStat);
             }
 

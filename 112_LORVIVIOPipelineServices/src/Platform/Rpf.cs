@@ -5,7 +5,7 @@ using System.IO;
 using System.Text;
 using LORVIVIO.Base;
 using LORVIVIO.Base.Collections;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Extensions;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Base.Logging.Universal;
@@ -14,7 +14,8 @@ using LORVIVIO.Pipeline.Content;
 using LORVIVIO.Pipeline.Core;
 using LORVIVIO.Interop.Incredibuild.XGE;
 using LORVIVIO.Platform;
-using LORVIVIO.Pipeline.Services.Metadata;
+using File = System.IO.File;
+using Directory = System.IO.Directory;
 
 namespace LORVIVIO.Pipeline.Services.Platform
 {
@@ -225,7 +226,7 @@ namespace LORVIVIO.Pipeline.Services.Platform
             {
                 String manifestFilename = String.Empty;
                 IEnumerable<Asset> manifests = process.AdditionalDependentContent.OfType<Asset>().
-                    Where(asset => (asset.AssetType == FileType.RpfManifest && asset.Platform == global::LORVIVIO.Platform.Platform.Independent));
+                    Where(asset => (asset.AssetType == FileType.Manifest && asset.Platform == global::LORVIVIO.Platform.Platform.Independent));
                 if (manifests.Count() > 0)
                 {
                     Asset manifest = manifests.First();
@@ -504,7 +505,7 @@ namespace LORVIVIO.Pipeline.Services.Platform
             IBranch branch = target.Branch;
             IConfig config = branch.Project.Config;
 
-            return (Path.Combine(config.ToolsRoot, "ironlib\\lib", "LORVIVIO.Pipeline.RpfCreate.exe"));
+            return (Path.Combine(config.ToolsRootDirectory, "ironlib\\lib", "LORVIVIO.Pipeline.RpfCreate.exe"));
         }
 
         /// <summary>

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.IO;
 
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base;
 using LORVIVIO.Rage.TypeFile;
 using LORVIVIO.Rage.Entity;
@@ -70,20 +70,20 @@ namespace LORVIVIO.Pipeline.Services.Rage
 
 
             // High detail type & assets / textures
-            if (!CollectAndMergeData(LodLevel.HighDetail, this.Fragment, ref fileList, ref tcsList, ref animList))
+            if (!CollectAndMergeData(LodLevel.High, this.Fragment, ref fileList, ref tcsList, ref animList))
             {
                 Log.ErrorCtx(LOG_CTX, "No high detail LOD description for {0}.  Abandoning LOD fabrication process.", this.SourceDirectory);
                 return (false);
             }
 
             // Medium detail type & assets / textures
-            CollectAndMergeData(LodLevel.MediumDetail, hiFragType, ref fileList, ref tcsList, ref animList);
+            CollectAndMergeData(LodLevel.Medium, hiFragType, ref fileList, ref tcsList, ref animList);
 
             // Lo detail type & assets / textures
-            CollectAndMergeData(LodLevel.LowDetail, medFragType, ref fileList, ref tcsList, ref animList);
+            CollectAndMergeData(LodLevel.Low, medFragType, ref fileList, ref tcsList, ref animList);
             
             // Very Low detail type & assets / texture
-            CollectAndMergeData(LodLevel.VeryLowDetail, lowFragType, ref fileList, ref tcsList, ref animList);
+            CollectAndMergeData(LodLevel.VeryLow, lowFragType, ref fileList, ref tcsList, ref animList);
 
 
 

@@ -2,7 +2,7 @@ using System;
 using NUnit.Framework;
 using System.IO;
 
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Platform;
 using LORVIVIO.Pipeline.Services.Platform;
 

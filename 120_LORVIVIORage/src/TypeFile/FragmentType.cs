@@ -9,7 +9,7 @@ namespace LORVIVIO.Rage.TypeFile
     /// An entity type file (entity.type) of a drawable or fragment: its shading group, its LOD
     /// group (main and damaged meshes) and its environmental cloth.
     /// </summary>
-    public class FragmentType : BaseType
+    public partial class FragmentType : BaseType
     {
         #region Constants
         private static readonly String LOG_CTX = "FragmentType";

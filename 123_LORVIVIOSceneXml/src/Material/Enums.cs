@@ -114,6 +114,16 @@ namespace LORVIVIO.SceneXml.Material
         /// Last member; appending after it keeps the earlier values stable.
         /// </summary>
         SpecularAlpha,
+
+        /// <summary>
+        /// Diffuse map, under its shorter name.
+        /// </summary>
+        Diffuse = DiffuseMap,
+
+        /// <summary>
+        /// Alpha of the diffuse map, under its shorter name.
+        /// </summary>
+        Alpha = DiffuseAlpha,
     }
     #endregion // Material Types
 } // LORVIVIO.SceneXml.Material

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Xml;
 using System.Xml.XPath;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Logging;
 
 namespace LORVIVIO.SceneXml.Material

@@ -5,13 +5,12 @@ using System.Linq;
 using System.Web.UI;
 using System.Xml;
 using System.Xml.XPath;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.ConfigParser;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Base.Math;
 using LORVIVIO.ManagedRage;
 using LORVIVIO.Pipeline.Core;
-using LORVIVIO.Pipeline.Content;
 
 namespace LORVIVIO.SceneXml.Statistics
 {

@@ -26,10 +26,20 @@ namespace configParser
         }
     }
 
-    /// <summary>Export view; holds nothing the managed wrapper reads.</summary>
+    /// <summary>Export view: the "export" section of the tools configuration (unset limits read as 0).</summary>
     public struct ConfigExportView
     {
         internal IntPtr m_Object;
+
+        private ConfigDocument Data { get { return NativeHandle.Get<ConfigDocument>(m_Object); } }
+
+        public float GetBoundDrawableDistanceRatio()
+        {
+            string value = Data.GetString("export", "bounddrawabledistanceratio", false);
+            return String.IsNullOrEmpty(value) ? 0.0f : Single.Parse(value, CultureInfo.InvariantCulture);
+        }
+        public int GetDrawableCountLimit() { return (int)Data.GetUInt("export", "drawablecountlimit"); }
+        public int GetTxdCountLimit() { return (int)Data.GetUInt("export", "txdcountlimit"); }
     }
 
     /// <summary>Game view: the project's settings and its content tree.</summary>

@@ -39,7 +39,7 @@ public static unsafe class Module1
 
     public static ConfigExportView* CreateExportView(ConfigExportView* block)
     {
-        return (ConfigExportView*)NativeHandle.Bind(block, new object());
+        return (ConfigExportView*)NativeHandle.Bind(block, new ConfigDocument());
     }
 
     public static void DisposeExportView(ConfigExportView* view)
