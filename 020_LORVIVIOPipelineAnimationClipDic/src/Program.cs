@@ -3,14 +3,14 @@ using System.Collections.Generic;
 using System.IO;
 using System.Collections;
 using System.Diagnostics;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.IO;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Base.Logging.Universal;
 using LORVIVIO.Base.Math;
 using LORVIVIO.Base.OS;
 using LORVIVIO.Pipeline.Services;
-using LORVIVIO.Pipeline.Services.Animation;
+using LORVIVIO.Pipeline.Util.Animation;
 using System.Linq;
 using LORVIVIO.Base.Collections;
 

@@ -1,5 +1,5 @@
 using System;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Logging.Universal;
 using System.IO;
 using LORVIVIO.Pipeline.Services;
@@ -36,16 +36,16 @@ namespace LORVIVIO.Pipeline.ClearCache
             CommandOptions options = new CommandOptions(args, opts);
 
             // Check we have been given a cache directory to clear.
-            if ( !Directory.Exists(options.Project.Cache) )
+            if ( !Directory.Exists(options.Project.CacheDirectory) )
             {
                 iLog.Warning("Project cache directory: {0} does not exist.  Exiting.", 
-                    options.Project.Cache);
+                    options.Project.CacheDirectory);
                 // A missing cache folder means there is nothing to clear, so this counts as
                 // success rather than failure.
                 return (Constants.Exit_Success);
             }
             iLog.Message("Clearing out project cache directory: {0}.",
-                    options.Project.Cache);
+                    options.Project.CacheDirectory);
 
             bool result = true;
             string wildcard = null;
@@ -60,8 +60,8 @@ namespace LORVIVIO.Pipeline.ClearCache
             {
                 // This writes the cache path as a prefix with no line break before clearing
                 // starts.
-                Console.Write("[{0}] ", options.Project.Cache);
-                result = Cache.ClearDirectory(iLog, options.Project.Cache);
+                Console.Write("[{0}] ", options.Project.CacheDirectory);
+                result = Cache.ClearDirectory(iLog, options.Project.CacheDirectory);
             }
             catch (Exception ex)
             {

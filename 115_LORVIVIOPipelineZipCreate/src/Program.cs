@@ -6,7 +6,7 @@ using Ionic.Zip;
 
 using LORVIVIO.Base.OS;
 using LORVIVIO.Base.Collections;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Base.Logging.Universal;
 using LORVIVIO.Pipeline.Core;
