@@ -1,4 +1,4 @@
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Logging.Universal;
 using LORVIVIO.Base.Math;
 using LORVIVIO.ManagedRage.File;
@@ -7,6 +7,7 @@ using LORVIVIO.Metadata.Model;
 using LORVIVIO.Metadata.Parser;
 using LORVIVIO.Rage.Entity;
 using LORVIVIO.Rage.Shader;
+using IntTunable = LORVIVIO.Metadata.Data.Int32Tunable;
 using System;
 using System.Collections.Generic;
 using System.IO;

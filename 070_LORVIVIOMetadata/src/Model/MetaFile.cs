@@ -16,7 +16,7 @@ namespace LORVIVIO.Metadata.Model
     /// XML whose root element is named after the structure's data type. Members holds the root
     /// StructureTunable under the definition's data type name.
     /// </summary>
-    public class MetaFile : HierarchicalModelBase, IMetaFile
+    public partial class MetaFile : HierarchicalModelBase, IMetaFile
     {
         #region Constants
         public const String DEFAULT_XML_VERSION = "1.0";
