@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
+using System.Diagnostics;
 using Ionic.Zip;
 using LORVIVIO.Tests.Configuration;
 using Xunit;
@@ -27,19 +27,30 @@ namespace LORVIVIO.Tests.MaterialPresetConverter
             try { Directory.Delete(_folder, true); } catch (IOException) { } catch (UnauthorizedAccessException) { }
         }
 
+        /// <summary>
+        /// Runs the program in a process of its own, so that errors other tests logged in this
+        /// process do not count against it.
+        /// </summary>
         private static int Run(params String[] args)
         {
-            String saved = Environment.GetEnvironmentVariable("RS_TOOLSROOT");
-            Environment.SetEnvironmentVariable("RS_TOOLSROOT", ToolsRoot.Directory);
-            try
+            String exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "LORVIVIO.Pipeline.MaterialPresetConverter.exe");
+            bool mono = Type.GetType("Mono.Runtime") != null;
+            String arguments = String.Join(" ", args.Select(a => "\"" + a + "\""));
+            ProcessStartInfo info = new ProcessStartInfo(mono ? "mono" : exe, mono ? "\"" + exe + "\" " + arguments : arguments)
             {
-                MethodInfo main = Type.GetType("LORVIVIO.Pipeline.MaterialPresetConverter.Program, LORVIVIO.Pipeline.MaterialPresetConverter", true)
-                    .GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic);
-                return ((int)main.Invoke(null, new object[] { args }));
-            }
-            finally
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+            };
+            info.EnvironmentVariables["RS_TOOLSROOT"] = ToolsRoot.Directory;
+            info.EnvironmentVariables["MONO_IOMAP"] = "all";
+            using (Process process = Process.Start(info))
             {
-                Environment.SetEnvironmentVariable("RS_TOOLSROOT", saved);
+                System.Threading.Tasks.Task<String> errors = process.StandardError.ReadToEndAsync();
+                process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+                errors.Wait();
+                return (process.ExitCode);
             }
         }
 

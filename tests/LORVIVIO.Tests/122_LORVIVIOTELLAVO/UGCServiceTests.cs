@@ -54,7 +54,7 @@ namespace LORVIVIO.Tests.Part122
         {
             Environment.SetEnvironmentVariable("RS_TOOLSROOT", _previousToolsRoot);
             _server.Dispose();
-            Directory.Delete(_toolsRoot, true);
+            try { Directory.Delete(_toolsRoot, true); } catch (IOException) { }
         }
 
         private static Content Content(string id, string userId, string dataJson = Mission)
