@@ -106,11 +106,10 @@ namespace LORVIVIO.Pipeline.Animation.ClipDictionary
                 String[] files = Directory.GetFiles(inputZip, "*.*", System.IO.SearchOption.AllDirectories);
                 foreach (String f in files)
                 {
-                    // This checks the source file's own folder, which exists already, so the
-                    // destination folder is never created here and must already exist.
-                    if (!Directory.Exists(Path.GetDirectoryName(f)))
+                    // The destination folder is created when it does not exist yet.
+                    if (!Directory.Exists(outputDirectory))
                     {
-                        Directory.CreateDirectory(Path.GetDirectoryName(f));
+                        Directory.CreateDirectory(outputDirectory);
                     }
 
                     File.Copy(f, Path.Combine(outputDirectory, Path.GetFileName(f)));

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Logging.Universal;
 using LORVIVIO.Metadata.Data;
 using LORVIVIO.Metadata.Model;

@@ -4,6 +4,7 @@ using System.Linq;
 using System.IO;
 using LORVIVIO.ManagedRage.ClipAnimation;
 using Ionic.Zip;
+using LORVIVIO.Base.Logging.Universal;
 
 namespace LORVIVIO.Pipeline.Util.Animation
 {
@@ -72,7 +73,7 @@ namespace LORVIVIO.Pipeline.Util.Animation
         /// <summary>
         /// Checks whether the input is to a directory
         /// </summary>
-        private static bool IsDirectory(String input)
+        public static bool IsDirectory(String input)
         {
            // Throws if the path does not exist, so the input must be an existing file or folder.
            return (File.GetAttributes(input) & FileAttributes.Directory) == FileAttributes.Directory;
@@ -121,6 +122,99 @@ namespace LORVIVIO.Pipeline.Util.Animation
                     }
                 }
             }
+        }
+
+        /// <summary>
+        /// Extracts the input zip or folder into the output directory and, for binary clips,
+        /// injects the default skeleton, groups the clips by compression template, skeleton and
+        /// additive flag and serialises one cliplist per group there.
+        /// </summary>
+        /// <param name="log"> - Log</param>
+        /// <param name="input"> - Input zip file or folder</param>
+        /// <param name="outputDir"> - Output directory (created if missing)</param>
+        /// <param name="xml"> - True when the input holds .clipxml clips, which are only extracted</param>
+        /// <returns>true on success, false if any step failed (the error is logged)</returns>
+        public static bool ExtractAndCreateClipGroups(IUniversalLog log, string input, string outputDir, string modsDir,
+            string templateDir, string skelDir, string clipFixupFile, string defaultSkel, string dlcPrefix, bool xml)
+        {
+            try
+            {
+                List<Entry> clipFiles = new List<Entry>();
+                List<Entry> animFiles = new List<Entry>();
+                List<Entry> otherFiles = new List<Entry>();
+                Prepare(input, ref clipFiles, ref animFiles, ref otherFiles);
+
+                Directory.CreateDirectory(outputDir);
+                // The entries Prepare lists belong to an archive it has closed, so the zip is
+                // read again to extract them.
+                if (!IsDirectory(input))
+                {
+                    using (ZipFile zip = ZipFile.Read(input))
+                        zip.ExtractAll(outputDir, ExtractExistingFileAction.OverwriteSilently);
+                }
+                List<string> extractedClips = clipFiles.Select(entry => Extract(entry, outputDir)).ToList();
+                foreach (Entry entry in animFiles.Concat(otherFiles))
+                    Extract(entry, outputDir);
+
+                // XML clips cannot be loaded as binary clips; they are converted after extraction.
+                if (xml)
+                    return (true);
+
+                InjectDefaultSkeleton(extractedClips, defaultSkel);
+
+                GroupCollection clipGroups = new GroupCollection();
+                MClip.Init();
+                foreach (string clipFile in extractedClips)
+                {
+                    using (MClip aClip = new MClip())
+                    {
+                        if (!Convert.ToBoolean(aClip.Load(clipFile)))
+                        {
+                            log.Error("Unable to load clip file '{0}'.", clipFile);
+                            return (false);
+                        }
+                        Group group = new Group();
+                        group.CompressionTemplate = GetStringProperty(aClip, PROPERTY_COMPRESSION_TEMPLATE);
+                        group.SkeletonFile = GetStringProperty(aClip, PROPERTY_SKELETON_FILE);
+                        string additive = GetStringProperty(aClip, PROPERT_ADDITIVE);
+                        group.Additive = (additive == "1" || String.Equals(additive, "true", StringComparison.OrdinalIgnoreCase));
+                        group.ClipFiles.Add(clipFile);
+                        clipGroups.AddOrMerge(ref group);
+                    }
+                }
+                Serialise(clipGroups, outputDir);
+                return (true);
+            }
+            catch (Exception ex)
+            {
+                log.ToolException(ex, "Unable to extract and group clips from '{0}'.", input);
+                return (false);
+            }
+        }
+
+        /// <summary>
+        /// Returns an entry's path in the output directory, copying a folder entry there by file
+        /// name (zip entries are extracted with their whole archive)
+        /// </summary>
+        private static string Extract(Entry entry, string outputDir)
+        {
+            if (entry.zipEntry != null)
+                return Path.Combine(outputDir, entry.zipEntry.FileName);
+            string target = Path.Combine(outputDir, Path.GetFileName(entry.dirEntry));
+            File.Copy(entry.dirEntry, target, true);
+            return target;
+        }
+
+        /// <summary>
+        /// Returns the first string attribute of the named clip property (any case), or null
+        /// </summary>
+        private static string GetStringProperty(MClip clip, string propertyName)
+        {
+            MProperty property = clip.GetProperties().FirstOrDefault(item => item.GetName().ToLower() == propertyName.ToLower());
+            if (property == null)
+                return null;
+            MPropertyAttributeString attribute = property.GetPropertyAttributes().OfType<MPropertyAttributeString>().FirstOrDefault();
+            return (attribute == null ? null : attribute.GetString());
         }
 
         /// <summary>
