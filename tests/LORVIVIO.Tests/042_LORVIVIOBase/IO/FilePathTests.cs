@@ -47,11 +47,11 @@ namespace LORVIVIO.Tests.Base.IO
         [Fact]
         public void ExtensionRules()
         {
-            FilePath path = new FilePath("/work/a.tar.gz", new TestFileSystem('/'));
+            FilePath path = new FilePath("/data/a.tar.gz", new TestFileSystem('/'));
 
-            Assert.Equal("/work/a.tar.gz.bak", path.AppendExtension("bak").AbsolutePath);
-            Assert.Equal("/work/a.tar.gz.bak", path.AppendExtension(".bak").AbsolutePath);
-            Assert.Equal("/work/a.tar.zip", path.ChangeExtension("zip").AbsolutePath);
+            Assert.Equal("/data/a.tar.gz.bak", path.AppendExtension("bak").AbsolutePath);
+            Assert.Equal("/data/a.tar.gz.bak", path.AppendExtension(".bak").AbsolutePath);
+            Assert.Equal("/data/a.tar.zip", path.ChangeExtension("zip").AbsolutePath);
             Assert.Equal("a", path.GetBasename());
             Assert.Throws<ArgumentException>(() => path.AppendExtension(" "));
             Assert.Throws<ArgumentNullException>(() => path.ChangeExtension(null));
