@@ -1418,7 +1418,7 @@ namespace LORVIVIO.Editor.Controls.Perforce
 
             public PerforceFileAction Action
             {
-                get { return _metadata.Action; }
+                get { return (PerforceFileAction)_metadata.Action; }
             }
 
             public int Change
@@ -1443,7 +1443,7 @@ namespace LORVIVIO.Editor.Controls.Perforce
 
             public PerforceFileAction HeadAction
             {
-                get { return _metadata.HeadAction; }
+                get { return (PerforceFileAction)_metadata.HeadAction; }
             }
 
             public int HeadRevision

@@ -27,7 +27,7 @@ namespace LORVIVIO.Editor.Controls.Perforce
         #endregion
 
         #region Fields
-        private IConfigProvider _configProvider;
+        private LORVIVIO.Configuration.IConfigProvider _configProvider;
         private IPerforceService2 _perforceService;
         private IPerforceServiceSyncOptions _syncOptions;
         private IEnumerable<FileSpec> _fileSpecs;
@@ -43,7 +43,7 @@ namespace LORVIVIO.Editor.Controls.Perforce
         #region Constructors
 
         public RsSyncWindow(IProductInfoService appInfoProvider,
-            IConfigProvider configProvider,
+            LORVIVIO.Configuration.IConfigProvider configProvider,
             IPerforceService2 perforceService,
             SyncWindowButtons windowButtons,
             IPerforceServiceSyncOptions syncOptions,

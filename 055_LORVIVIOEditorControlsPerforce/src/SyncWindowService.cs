@@ -19,7 +19,7 @@ namespace LORVIVIO.Editor.Controls.Perforce
         #region Fields
         private readonly IPerforceService2 _perforceService2;
         private readonly IApplicationInfoProvider _applicationInfoProvider;
-        private readonly IConfigProvider _configProvider;
+        private readonly LORVIVIO.Configuration.IConfigProvider _configProvider;
         private readonly System.Windows.Window _windowOwner;
         #endregion // Fields
 
@@ -28,7 +28,7 @@ namespace LORVIVIO.Editor.Controls.Perforce
         /// <summary>
         /// Initialises a new instance of the <see cref="SyncWindowService"/> class.
         /// </summary>
-        public SyncWindowService(IPerforceService2 perforceService2, IApplicationInfoProvider appInfoProvider, IConfigProvider configProvider, System.Windows.Window owner = null)
+        public SyncWindowService(IPerforceService2 perforceService2, IApplicationInfoProvider appInfoProvider, LORVIVIO.Configuration.IConfigProvider configProvider, System.Windows.Window owner = null)
         {
             if (perforceService2 == null)
                 throw new ArgumentNullException(nameof(perforceService2));

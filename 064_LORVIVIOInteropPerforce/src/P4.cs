@@ -132,6 +132,15 @@ namespace LORVIVIO.Interop.Perforce
         }
 
         /// <summary>
+        /// Makes a new changelist this connection's: its owner is the user and its client the workspace.
+        /// </summary>
+        public void InitialiseChangeList(Changelist changelist)
+        {
+            changelist.OwnerName = this.Username;
+            changelist.ClientId = this.ClientName;
+        }
+
+        /// <summary>
         /// Logs in with the password; throws P4Exception when the password is refused.
         /// </summary>
         public bool Login(String password)

@@ -46,12 +46,17 @@ namespace LORVIVIO.Editor.Controls
         /// <summary>
         /// Gets a value indicating whether this attempt follows a failed one.
         /// </summary>
-        public bool Retry { get; }
+        public bool Retry { get; set; }
 
         /// <summary>
         /// Gets the number of attempts made so far, this one included.
         /// </summary>
         public int Attempts { get; }
+
+        /// <summary>
+        /// The message a login window shows when the attempt failed; set by the login handler.
+        /// </summary>
+        public string ErrorMessage { get; set; }
         #endregion // Properties
     } // LORVIVIO.Editor.Controls.LoginAttemptData {Class}
 } // LORVIVIO.Editor.Controls {Namespace}

@@ -89,6 +89,29 @@ namespace LORVIVIO.Editor.Controls
         }
 
         /// <summary>
+        /// Shows a message with a caption, the specified buttons and kind of message.
+        /// </summary>
+        /// <param name="text">
+        /// The message.
+        /// </param>
+        /// <param name="caption">
+        /// The caption.
+        /// </param>
+        /// <param name="buttons">
+        /// The buttons to show.
+        /// </param>
+        /// <param name="image">
+        /// The kind of message; it is named in the caption.
+        /// </param>
+        /// <returns>
+        /// The button the user pressed.
+        /// </returns>
+        public static MessageBoxResult Show(string text, string caption, MessageBoxButton buttons, MessageBoxImage image)
+        {
+            return Show(null, text, caption, buttons, image, MessageBoxResult.None, null);
+        }
+
+        /// <summary>
         /// Shows a message owned by a window, with a caption and an OK button.
         /// </summary>
         /// <param name="owner">

@@ -18,6 +18,8 @@ namespace P4API
                 case "delete": Open(Parse(args, "c"), "delete"); break;
                 case "add": Add(Parse(args, "ct")); break;
                 case "revert": Revert(Parse(args, "c")); break;
+                case "reopen": Reopen(Parse(args, "ct")); break;
+                case "resolve": Resolve(Parse(args, "")); break;
                 case "submit": Submit(Parse(args, "cd")); break;
                 case "opened": Opened(Parse(args, "cmu")); break;
                 case "fstat": Fstat(Parse(args, "cemFT")); break;
@@ -246,6 +248,41 @@ namespace P4API
                         "oldAction", opened.Action, "action", action);
                 }
             }
+        }
+
+        /// <summary>
+        /// Moves opened files to another change or file type.
+        /// </summary>
+        private void Reopen(Options options)
+        {
+            int change = options.Has("c") ? ChangeOption(options) : -2;
+            if (!NeedClient() || -1 == change)
+                return;
+            foreach (String arg in options.Files)
+            {
+                String spec;
+                List<String> depotFiles = Match(arg, out spec).Where(f => m_client.Opened.ContainsKey(f)).ToList();
+                if (!depotFiles.Any())
+                    m_out.Warnings.Add(String.Format("{0} - file(s) not opened on this client.", arg));
+                foreach (String depotFile in depotFiles)
+                {
+                    OpenedFile opened = m_client.Opened[depotFile];
+                    if (change > -2)
+                        opened.Change = change;
+                    opened.Type = options.Get("t") ?? opened.Type;
+                    m_out.Add(String.Format("{0}#{1} - reopened; change {2}", depotFile, opened.Rev, (0 == opened.Change) ? "default" : opened.Change.ToString()),
+                        "depotFile", depotFile, "clientFile", LocalOf(depotFile), "workRev", opened.Rev, "action", opened.Action, "type", opened.Type);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Integrations here take the source content when they are opened, so no file is left to resolve.
+        /// </summary>
+        private void Resolve(Options options)
+        {
+            if (NeedClient())
+                m_out.Warnings.Add(String.Format("{0} - no file(s) to resolve.", String.Join(" ", FilesOrAll(options))));
         }
 
         private bool Unchanged(String depotFile)

@@ -101,6 +101,11 @@ namespace Perforce.P4
         public TimeSpan CommandTimeout { get; set; }
         public ConnectionStatus Status { get; private set; }
 
+        /// <summary>
+        /// What the last command run on the connection gave back.
+        /// </summary>
+        public P4CommandResult LastResults { get; internal set; }
+
         public event P4Server.TaggedOutputDelegate TaggedOutputReceived;
         public event P4Server.ErrorDelegate ErrorReceived;
         public event P4Server.InfoResultsDelegate InfoResultsReceived;
@@ -147,7 +152,7 @@ namespace Perforce.P4
             this.Status = ConnectionStatus.Connected;
             this.UserName = engine.User;
             this.CurrentWorkingDirectory = engine.CWD;
-            this.Client = new Client { Name = engine.Client };
+            this.Client = new Client { Name = engine.Client, Connection = this };
             P4RecordSet spec = engine.Run("client", "-o", engine.Client);
             if (!spec.HasErrors() && spec.Records.Any())
                 this.Client.FromSpec(spec.Records[0]);
@@ -258,6 +263,11 @@ namespace Perforce.P4
             this.CommandId = (uint)Interlocked.Increment(ref s_lastId);
         }
 
+        public P4Command(Repository repository, String cmd, bool taggedOutput, params String[] args)
+            : this(repository.Connection, cmd, taggedOutput, args)
+        {
+        }
+
         public P4CommandResult Run()
         {
             return this.Run(null);
@@ -303,6 +313,7 @@ namespace Perforce.P4
             result.ErrorList.AddRange(warnings.Select(w => new P4ClientError(ErrorSeverity.E_WARN, w)));
             result.Success = !result.ErrorList.Any(e => e.SeverityLevel >= P4Exception.MinThrowLevel);
             m_connection.Report(this.CommandId, result);
+            m_connection.LastResults = result;
             if (!result.Success)
                 throw new P4Exception(result.ErrorList.Where(e => e.SeverityLevel >= P4Exception.MinThrowLevel).ToList());
             return result;

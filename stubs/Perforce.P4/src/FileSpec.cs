@@ -143,6 +143,22 @@ namespace Perforce.P4
 
         public override String ToString() { return "@" + this.ClientName; }
     }
+    /// <summary>
+    /// A range of versions ("@12,@40").
+    /// </summary>
+    public class VersionRange : VersionSpec
+    {
+        public VersionSpec Lower { get; private set; }
+        public VersionSpec Upper { get; private set; }
+
+        public VersionRange(VersionSpec lower, VersionSpec upper)
+        {
+            this.Lower = lower;
+            this.Upper = upper;
+        }
+
+        public override String ToString() { return this.Lower + "," + this.Upper; }
+    }
     #endregion // Versions
 
     /// <summary>
@@ -173,6 +189,32 @@ namespace Perforce.P4
             this.ClientPath = clientPath;
             this.LocalPath = localPath;
             this.Version = version;
+        }
+
+        /// <summary>
+        /// The same file with no version.
+        /// </summary>
+        public FileSpec StripVersion()
+        {
+            return new FileSpec(this.DepotPath, this.ClientPath, this.LocalPath, null);
+        }
+
+        /// <summary>
+        /// Specs of the depot paths, client paths or local paths, with no version.
+        /// </summary>
+        public static IList<FileSpec> DepotSpecList(IList<String> paths)
+        {
+            return paths.Select(p => new FileSpec(new DepotPath(p), null)).ToList();
+        }
+
+        public static IList<FileSpec> ClientSpecList(IList<String> paths)
+        {
+            return paths.Select(p => new FileSpec(new ClientPath(p), null)).ToList();
+        }
+
+        public static IList<FileSpec> LocalSpecList(IList<String> paths)
+        {
+            return paths.Select(p => new FileSpec(new LocalPath(p), null)).ToList();
         }
 
         /// <summary>

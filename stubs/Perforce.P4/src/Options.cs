@@ -17,6 +17,43 @@ namespace Perforce.P4
         {
         }
 
+        /// <summary>
+        /// sync switches; maxItems above 0 limits the files synced (-m).
+        /// </summary>
+        public Options(SyncFilesCmdFlags flags, int maxItems)
+        {
+            if (flags.HasFlag(SyncFilesCmdFlags.Force))
+                this["-f"] = null;
+            if (flags.HasFlag(SyncFilesCmdFlags.Preview))
+                this["-n"] = null;
+            if (flags.HasFlag(SyncFilesCmdFlags.ServerOnly))
+                this["-k"] = null;
+            if (maxItems > 0)
+                this["-m"] = maxItems.ToString();
+        }
+
+        /// <summary>
+        /// integrate switches: the change to open the targets in (above 0), the most files to integrate (above 0),
+        /// and the branch, stream and parent stream when named.
+        /// </summary>
+        public Options(IntegrateFilesCmdFlags flags, int changeList, int maxFiles, String branch, String stream, String parentStream)
+        {
+            if (flags.HasFlag(IntegrateFilesCmdFlags.Propagate))
+                this["-t"] = null;
+            if (flags.HasFlag(IntegrateFilesCmdFlags.Replicate))
+                this["-r"] = null;
+            if (changeList > 0)
+                this["-c"] = changeList.ToString();
+            if (maxFiles > 0)
+                this["-m"] = maxFiles.ToString();
+            if (null != branch)
+                this["-b"] = branch;
+            if (null != stream)
+                this["-S"] = stream;
+            if (null != parentStream)
+                this["-P"] = parentStream;
+        }
+
         public new String this[String key]
         {
             get { return base[key]; }
@@ -60,18 +97,28 @@ namespace Perforce.P4
         /// maxItems above 0 limits the files synced (-m).
         /// </summary>
         public SyncFilesCmdOptions(SyncFilesCmdFlags flags, int maxItems = 0)
+            : base(flags, maxItems)
         {
-            if (flags.HasFlag(SyncFilesCmdFlags.Force))
-                this["-f"] = null;
-            if (flags.HasFlag(SyncFilesCmdFlags.Preview))
-                this["-n"] = null;
-            if (flags.HasFlag(SyncFilesCmdFlags.ServerOnly))
-                this["-k"] = null;
-            if (maxItems > 0)
-                this["-m"] = maxItems.ToString();
         }
     }
     #endregion // sync
+
+    #region integrate and resolve
+    [Flags]
+    public enum IntegrateFilesCmdFlags
+    {
+        None = 0x00,
+        Propagate = 0x01,
+        Replicate = 0x02,
+    }
+
+    [Flags]
+    public enum ResolveFilesCmdFlags
+    {
+        None = 0x00,
+        ForceResolve = 0x01,
+    }
+    #endregion // integrate and resolve
 
     #region fstat
     [Flags]

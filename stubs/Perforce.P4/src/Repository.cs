@@ -69,9 +69,63 @@ namespace Perforce.P4
         public Changelist GetChangelist(int changelistId, Options options = null)
         {
             P4CommandResult result = new P4Command(this.Connection, "describe", true, "-s", changelistId.ToString()).Run(options);
-            Changelist changelist = new Changelist();
+            Changelist changelist = new Changelist { Connection = this.Connection };
             changelist.FromChangeCmdTaggedOutput(result.TaggedOutput.First());
             return changelist;
+        }
+
+        /// <summary>
+        /// The changelists the changes command lists, each with its files.
+        /// </summary>
+        public IList<Changelist> GetChangelists(Options options, params FileSpec[] files)
+        {
+            P4CommandResult result = new P4Command(this.Connection, "changes", true, FileSpec.ToStrings(files)).Run(options);
+            return result.TaggedOutput.Select(o => this.GetChangelist(int.Parse(o["change"]))).ToList();
+        }
+
+        /// <summary>
+        /// Saves a new pending changelist (change -i) and returns it as saved.
+        /// </summary>
+        public Changelist CreateChangelist(Changelist changelist, Options options = null)
+        {
+            P4Command command = new P4Command(this.Connection, "change", true, "-i");
+            command.DataSet = String.Format("Change: new\nClient: {0}\nUser: {1}\nStatus: new\nDescription:\n\t{2}\n",
+                changelist.ClientId ?? this.Connection.Client.Name, changelist.OwnerName ?? this.Connection.UserName,
+                (changelist.Description ?? "").Replace("\n", "\n\t"));
+            P4CommandResult result = command.Run(options);
+            String created = result.InfoOutput.Select(i => i.Message).First(m => m.StartsWith("Change "));
+            return this.GetChangelist(int.Parse(created.Split(' ')[1]));
+        }
+
+        /// <summary>
+        /// Deletes the pending changelist (change -d).
+        /// </summary>
+        public void DeleteChangelist(Changelist changelist, Options options = null)
+        {
+            new P4Command(this.Connection, "change", true, "-d", changelist.Id.ToString()).Run(options);
+        }
+
+        /// <summary>
+        /// fstat of the files.
+        /// </summary>
+        public IList<FileMetaData> GetFileMetaData(IList<FileSpec> files, Options options)
+        {
+            return this.GetFileMetaData(options, files.ToArray());
+        }
+
+        /// <summary>
+        /// Each file's spec followed by its content at the version given (print).
+        /// </summary>
+        public IList<object> GetFileContentsEx(IList<FileSpec> files, Options options)
+        {
+            List<object> contents = new List<object>();
+            foreach (FileSpec file in files)
+            {
+                P4CommandResult result = new P4Command(this.Connection, "print", true, FileSpec.ToEscapedStrings(new[] { file })).Run(options);
+                contents.Add(new FileSpec(new DepotPath(result.TaggedOutput[0]["depotFile"]), file.Version));
+                contents.Add(String.Join(Environment.NewLine, result.InfoOutput.Select(i => i.Message)));
+            }
+            return contents;
         }
 
         public void Dispose()

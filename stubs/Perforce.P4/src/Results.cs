@@ -32,6 +32,24 @@ namespace Perforce.P4
     }
 
     /// <summary>
+    /// The info messages of a result as lines of text.
+    /// </summary>
+    public class InfoList : List<InfoLine>
+    {
+        public static implicit operator InfoList(P4ClientInfoMessageList messages)
+        {
+            InfoList list = new InfoList();
+            list.AddRange(messages.Select(m => new InfoLine { Info = m.Message }));
+            return list;
+        }
+    }
+
+    public class InfoLine
+    {
+        public String Info { get; internal set; }
+    }
+
+    /// <summary>
     /// An error or warning the server reported.
     /// </summary>
     public class P4ClientError

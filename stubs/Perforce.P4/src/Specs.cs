@@ -64,6 +64,11 @@ namespace Perforce.P4
         public String Description { get; set; }
         public IList<String> ViewMap { get; set; }
 
+        /// <summary>
+        /// The connection the client's file commands run on; set when it connects.
+        /// </summary>
+        internal Connection Connection { get; set; }
+
         public Client()
         {
             this.ViewMap = new List<String>();
@@ -104,6 +109,51 @@ namespace Perforce.P4
             this.FromSpec(record);
         }
 
+        #region File commands
+        public IList<FileSpec> AddFiles(IList<FileSpec> files, Options options) { return this.Run("add", options, files); }
+        public IList<FileSpec> EditFiles(IList<FileSpec> files, Options options) { return this.Run("edit", options, files); }
+        public IList<FileSpec> DeleteFiles(IList<FileSpec> files, Options options) { return this.Run("delete", options, files); }
+        public IList<FileSpec> ReopenFiles(IList<FileSpec> files, Options options) { return this.Run("reopen", options, files); }
+        public IList<FileSpec> RevertFiles(IList<FileSpec> files, Options options) { return this.Run("revert", options, files); }
+        public IList<FileSpec> SyncFiles(IList<FileSpec> files, Options options) { return this.Run("sync", options, files); }
+        public IList<FileSpec> ResolveFiles(IList<FileSpec> files, Options options) { return this.Run("resolve", options, files); }
+
+        /// <summary>
+        /// Integrates the source files into the target.
+        /// </summary>
+        public IList<FileSpec> IntegrateFiles(IList<FileSpec> sources, FileSpec target, Options options)
+        {
+            return this.Run("integrate", options, sources.Concat(new[] { target }).ToList());
+        }
+
+        /// <summary>
+        /// The depot, client and local paths the client view gives the files (where).
+        /// </summary>
+        public IList<FileSpec> GetClientFileMappings(IList<FileSpec> files)
+        {
+            P4CommandResult result = new P4Command(this.Connection, "where", true, FileSpec.ToEscapedStrings(files)).Run();
+            return result.TaggedOutput.Select(o => new FileSpec(new DepotPath(o["depotFile"]), new ClientPath(o["clientFile"]),
+                new LocalPath(o["path"]), null)).ToList();
+        }
+
+        /// <summary>
+        /// Runs a file command; the files it reports, with their paths and revision, as metadata.
+        /// </summary>
+        private IList<FileSpec> Run(String command, Options options, IList<FileSpec> files)
+        {
+            P4CommandResult result = new P4Command(this.Connection, command, true, FileSpec.ToEscapedStrings(files)).Run(options);
+            return result.TaggedOutput.Select(o =>
+            {
+                FileMetaData data = new FileMetaData();
+                data.FromFstatCmdTaggedData(o);
+                String rev;
+                if (o.TryGetValue("rev", out rev) || o.TryGetValue("workRev", out rev))
+                    data.Version = new Revision(int.Parse(rev));
+                return (FileSpec)data;
+            }).ToList();
+        }
+        #endregion // File commands
+
         internal P4Form ToForm()
         {
             P4Form form = new P4Form("client");
@@ -120,12 +170,13 @@ namespace Perforce.P4
     /// <summary>
     /// Metadata of a depot file, as fstat gives it.
     /// </summary>
-    public class FileMetaData
+    public class FileMetaData : FileSpec
     {
-        public DepotPath DepotPath { get; set; }
-        public ClientPath ClientPath { get; set; }
-        public LocalPath LocalPath { get; set; }
         public bool IsMapped { get; set; }
+        public bool IsInClient { get; set; }
+        public bool IsInDepot { get; set; }
+        public bool OtherLock { get; set; }
+        public DateTime HeadTime { get; set; }
         public FileAction HeadAction { get; set; }
         public String HeadType { get; set; }
         public int HeadRev { get; set; }
@@ -151,7 +202,11 @@ namespace Perforce.P4
             int number;
             long size;
             if (obj.TryGetValue("depotFile", out value)) this.DepotPath = new DepotPath(PathSpec.UnescapePath(value));
-            if (obj.TryGetValue("clientFile", out value)) this.LocalPath = new LocalPath(PathSpec.UnescapePath(value));
+            if (obj.TryGetValue("clientFile", out value))
+            {
+                this.LocalPath = new LocalPath(PathSpec.UnescapePath(value));
+                this.ClientPath = new ClientPath(PathSpec.UnescapePath(value));
+            }
             this.IsMapped = obj.ContainsKey("isMapped");
             this.HeadAction = EnumText.Action(obj.TryGetValue("headAction", out value) ? value : null);
             this.HeadType = obj.TryGetValue("headType", out value) ? value : null;
@@ -162,6 +217,11 @@ namespace Perforce.P4
             this.Change = (obj.TryGetValue("change", out value) && int.TryParse(value, out number)) ? number : 0;
             this.FileSize = (obj.TryGetValue("fileSize", out value) && long.TryParse(value, out size)) ? size : -1;
             this.Digest = obj.TryGetValue("digest", out value) ? value : null;
+            if (obj.TryGetValue("headTime", out value) && long.TryParse(value, out size))
+                this.HeadTime = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddSeconds(size).ToLocalTime();
+            this.IsInClient = this.HaveRev > 0;
+            this.IsInDepot = this.HeadRev > 0;
+            this.OtherLock = obj.ContainsKey("otherLock");
             this.OtherActions = obj.Where(f => f.Key.StartsWith("otherAction")).OrderBy(f => f.Key, StringComparer.Ordinal)
                 .Select(f => EnumText.Action(f.Value)).ToList();
         }
@@ -177,8 +237,22 @@ namespace Perforce.P4
         public String OwnerName { get; set; }
         public String ClientId { get; set; }
         public bool Pending { get; set; }
+        public bool Shelved { get; set; }
         public DateTime ModifiedDate { get; set; }
         public IList<FileMetaData> Files { get; set; }
+
+        /// <summary>
+        /// The connection the changelist was read on.
+        /// </summary>
+        internal Connection Connection { get; set; }
+
+        /// <summary>
+        /// Submits the pending changelist.
+        /// </summary>
+        public void Submit(Options options)
+        {
+            new P4Command(this.Connection, "submit", true, "-c", this.Id.ToString()).Run(options);
+        }
 
         public Changelist()
         {
@@ -199,6 +273,7 @@ namespace Perforce.P4
             this.OwnerName = (obj.TryGetValue("user", out value) || obj.TryGetValue("User", out value)) ? value : null;
             this.ClientId = (obj.TryGetValue("client", out value) || obj.TryGetValue("Client", out value)) ? value : null;
             this.Pending = (obj.TryGetValue("status", out value) || obj.TryGetValue("Status", out value)) && "submitted" != value;
+            this.Shelved = obj.ContainsKey("shelved");
             if (obj.TryGetValue("time", out value) && long.TryParse(value, out time))
                 this.ModifiedDate = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddSeconds(time).ToLocalTime();
             this.Files = new List<FileMetaData>();

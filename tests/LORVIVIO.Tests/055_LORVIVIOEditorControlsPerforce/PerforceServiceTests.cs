@@ -1,0 +1,58 @@
+using System;
+using System.IO;
+using System.Linq;
+using LORVIVIO.Editor.Controls.Perforce;
+using LORVIVIO.Tests.SourceControlPerforce;
+using Xunit;
+
+namespace LORVIVIO.Tests.EditorControlsPerforce
+{
+    /// <summary>
+    /// 055's PerforceService against a stand-in depot, with P4PORT, P4USER and P4CLIENT pointing at it.
+    /// </summary>
+    [Collection("Perforce depot")]
+    public class PerforceServiceTests
+    {
+        [Fact]
+        public void EditFiles_IntoNewChangelist_SubmitsEditAndAdd()
+        {
+            using (StandInDepot depot = new StandInDepot())
+            {
+                depot.SetToolsEnvironment();
+                PerforceService service = new PerforceService();
+                String added = Path.Combine(depot.WorkspaceRoot, "levels.xml");
+                File.WriteAllText(added, "<levels />");
+
+                int changelistId = service.CreateChangelist("Tools data edit");
+                service.EditFiles(new[] { depot.ConfigFile, added }, changelistId, true);
+                Assert.Equal(new[] { depot.ConfigFile }, service.GetCheckedOutFiles(new[] { depot.ConfigFile, added }));
+
+                File.WriteAllText(depot.ConfigFile, "<config edited=\"true\" />");
+                service.SubmitChangelist(changelistId);
+                Assert.Equal(new[] { 2, 1 }, service.GetFileMetaData(new[] { depot.ConfigFile, added }).Select(m => m.HeadRev));
+            }
+        }
+
+        [Fact]
+        public void TryToDeleteChangelist_KeepsChangelistWithFiles()
+        {
+            using (StandInDepot depot = new StandInDepot())
+            {
+                depot.SetToolsEnvironment();
+                PerforceService service = new PerforceService();
+                int empty = service.CreateChangelist("Nothing yet");
+                int withFiles = service.CreateChangelist("Config edit");
+                service.EditFiles(new[] { depot.ConfigFile }, withFiles, false);
+
+                service.TryToDeleteChangelist(empty);
+                service.TryToDeleteChangelist(withFiles);
+
+                using (var p4 = depot.Connect(StandInDepot.Client))
+                {
+                    Assert.Equal(new[] { withFiles.ToString() },
+                        p4.Run("changes", "-s", "pending").Records.Select(r => r.Fields["change"]));
+                }
+            }
+        }
+    }
+}
