@@ -19,7 +19,8 @@ namespace Perforce.P4
             P4Form form = new P4Form(command);
             String field = null;
             List<String> lines = new List<String>();
-            foreach (String raw in text.Replace("\r", "").Split('\n').Concat(new[] { "" }))
+            // A line that is not indented ends the field before it; the closing ":" ends the last one.
+            foreach (String raw in text.Replace("\r", "").Split('\n').Concat(new[] { ":" }))
             {
                 if (raw.StartsWith("#"))
                     continue;

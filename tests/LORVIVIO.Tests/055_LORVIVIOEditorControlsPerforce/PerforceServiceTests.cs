@@ -29,7 +29,7 @@ namespace LORVIVIO.Tests.EditorControlsPerforce
 
                 File.WriteAllText(depot.ConfigFile, "<config edited=\"true\" />");
                 service.SubmitChangelist(changelistId);
-                Assert.Equal(new[] { 2, 1 }, service.GetFileMetaData(new[] { depot.ConfigFile, added }).Select(m => m.HeadRev));
+                Assert.Equal(new[] { 2, 1 }, service.GetFileMetaData(new[] { depot.ConfigFile, added }).Select(m => m.HeadRevision));
             }
         }
 
