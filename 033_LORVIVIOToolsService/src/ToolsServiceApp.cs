@@ -16,6 +16,7 @@ using LORVIVIO.Configuration;
 using LORVIVIO.Editor;
 using LORVIVIO.Editor.Controls;
 using LORVIVIO.Editor.Controls.Bugstar;
+using LORVIVIO.Interop.Bugstar;
 using LORVIVIO.Editor.Controls.Perforce;
 using LORVIVIO.ToolsService;
 using LORVIVIO.ToolsService.Contracts;
@@ -59,7 +60,7 @@ namespace LORVIVIO.ToolsService
             // The application has no main window, so explicit shutdown stops it from exiting when
             // no window is open. Only the menu Shutdown calls end the process.
             app.ShutdownMode = ShutdownMode.OnExplicitShutdown;
-            ToolsServiceApp.OnEntry(app, ApplicationMode.Full);
+            ToolsServiceApp.OnEntry(app, ApplicationMode.Single);
         }
         #endregion // Application Main Entry Point
 
@@ -176,7 +177,7 @@ namespace LORVIVIO.ToolsService
             this._log.Message("Stopping services.");
             foreach (IToolsService service in this._services)
             {
-                if (ServiceState.Stopped == service.Status)
+                if (ServiceState.Stopped != service.Status)
                 {
                     service.Stop(this._log);
                 }

@@ -27,6 +27,16 @@ namespace LORVIVIO.Base.Extensions
             }
             return topMost;
         }
+
+        /// <summary>
+        /// Whether the process was started by the tools bootstrapper (BootStrapper.exe), which
+        /// starts it again when it exits with the restart code.
+        /// </summary>
+        public static bool IsBootstrapped(this Process process)
+        {
+            Process parent = GetParent(process);
+            return parent != null && String.Equals(parent.ProcessName, "BootStrapper", StringComparison.OrdinalIgnoreCase);
+        }
         #endregion // Extensions
 
         #region Private Methods
