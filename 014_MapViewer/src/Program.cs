@@ -1,6 +1,7 @@
 using System.Linq;
 using LORVIVIO.Editor.Controls;
 using LORVIVIO.Editor.Controls.Bugstar;
+using LORVIVIO.Interop.Bugstar;
 using LORVIVIO.MapViewer.Overlays;
 using System;
 using System.Collections.Generic;

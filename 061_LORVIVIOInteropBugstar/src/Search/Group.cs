@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Xml.Linq;
 using LORVIVIO.Base.Net;
 using LORVIVIO.Interop.Bugstar.Common;
+using LORVIVIO.Interop.Bugstar.Attributes;
 using LORVIVIO.Interop.Bugstar.Organisation;
 
 namespace LORVIVIO.Interop.Bugstar.Search
@@ -65,6 +67,14 @@ namespace LORVIVIO.Interop.Bugstar.Search
         public IList<Bug> GetBugs(String fields)
         {
             return (this.User.Project.GetBugsByGroupId(this.Id, fields));
+        }
+
+        /// <summary>
+        /// Returns the bugs in the group, with the given fields filled in.
+        /// </summary>
+        public IList<Bug> GetBugs(IEnumerable<BugField> fields)
+        {
+            return GetBugs(String.Join(",", fields.Select(item => item.GetBugstarData())));
         }
 
         protected override void Deserialise(XElement xmlElement)

@@ -222,7 +222,7 @@ namespace LORVIVIO.MapViewer.Overlays.Bugstar.Overlays
             {
                 User currentUser = this.SelectedProject.CurrentUser;
                 // Searches come from the current user of the selected project.
-                searches = currentUser.PerformSearch(SearchType.Single);
+                searches = currentUser.PerformSearch(SearchType.PublicSearch);
             }
             else
             {
