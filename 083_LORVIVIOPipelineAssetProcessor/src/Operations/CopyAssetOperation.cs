@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using LORVIVIO.Pipeline.Services.AssetProcessor;
 using LORVIVIO.Pipeline.Services;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Logging.Universal;
 using System.IO.Compression;
 using System.Security.AccessControl;

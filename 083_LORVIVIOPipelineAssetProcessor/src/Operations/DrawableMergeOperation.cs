@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using LORVIVIO.Pipeline.Services.AssetProcessor;
 using LORVIVIO.Pipeline.Services;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Logging.Universal;
 using System.IO.Compression;
 using System.IO;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Logging.Universal;
 using LORVIVIO.Pipeline.Services.AssetProcessor;
 using LORVIVIO.Platform;
@@ -55,17 +55,16 @@ namespace LORVIVIO.Pipeline.AssetProcessor.Operations
                 FileType filetype = FileTypeUtils.ConvertExtensionToFileType(Path.GetExtension(pathSection));
                 switch (filetype)
                 {
-                    case FileType.ANIMATION:
+                    case FileType.AnimFile:
                         // If several animation inputs exist, only the last one is used.
                         animInput = input;
                         break;
-                    case FileType.ANIMATIONDICTIONARY:
-                    case FileType.CLIPANIMATIONDICTIONARY:
+                    case FileType.ClipDictionary:
                         // Add throws if the same path comes in twice; the dictionary is filled but
                         // never read afterwards.
                         cacheInput.Add(file, input);
                         break;
-                    case FileType.CUTSCENE:
+                    case FileType.CutsceneMetadata:
                     default:
                         // Skip any other inputs.
                         log.DebugCtx("Assetprocessor RenameAnimation", "Skipping input file: {0}", file);
