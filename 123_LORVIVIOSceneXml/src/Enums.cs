@@ -70,6 +70,12 @@ namespace LORVIVIO.SceneXml
         /// </summary>
         [XmlConstant("weapon")]
         Weapon = 9,
+
+        /// <summary>
+        /// Generic RPF Scene Type (objects packed into their own RPF, outside any map section)
+        /// </summary>
+        [XmlConstant("generic_rpf")]
+        GenericRpf = 10,
     }
     #endregion // SceneType
 
@@ -99,6 +105,16 @@ namespace LORVIVIO.SceneXml
         /// Load scene statistics?
         /// </summary>
         Statistics = (1 << 3),
+
+        /// <summary>
+        /// Load what map export reads: objects and materials.
+        /// </summary>
+        Export = Objects | Materials,
+
+        /// <summary>
+        /// Read the scene file as one stream, start to end.
+        /// </summary>
+        Stream = (1 << 4),
 
         /// <summary>
         /// Load everything possible?

@@ -11,7 +11,7 @@ namespace LORVIVIO.SceneXml
     /// SceneXml object definition: one exported scene node with its attributes,
     /// parameters, properties, LOD hierarchy and children.
     /// </summary>
-    public class ObjectDef
+    public partial class ObjectDef
     {
         #region Enumerations
         /// <summary>
@@ -29,6 +29,17 @@ namespace LORVIVIO.SceneXml
             SLOD4,
             MILO,
             DEFAULT = UNKNOWN,
+        }
+
+        /// <summary>
+        /// How an object is placed in the map: a plain instance, a reference to an object
+        /// defined elsewhere, or a streamed instance.
+        /// </summary>
+        public enum InstanceType
+        {
+            TYPE_INSTANCE,
+            TYPE_REF,
+            TYPE_STREAMED,
         }
         #endregion // Enumerations
 
@@ -109,7 +120,7 @@ namespace LORVIVIO.SceneXml
         public List<sRefdTexture> RefdTextures { get; private set; }
 
         /// <summary>Local-space bounding box.</summary>
-        public BoundingBox3f LocalBoundingBox { get; protected set; }
+        public BoundingBox3f LocalBoundingBox { get; set; }
 
         /// <summary>LOD hierarchy definition (null if the object has none).</summary>
         public LODHierarchyDef LOD { get; protected set; }
@@ -248,6 +259,7 @@ namespace LORVIVIO.SceneXml
                 this.LOD.ResolveLinks(scene);
             if (Guid.Empty != this.m_skeletonRootGuid)
                 this.SkeletonRoot = scene.FindObject(this.m_skeletonRootGuid, false);
+            ResolveSceneLinks(scene);
         }
 
         /// <summary>
@@ -421,6 +433,7 @@ namespace LORVIVIO.SceneXml
                 children.Add(new TargetObjectDef(childIt.Current, this.MyScene, this as TargetObjectDef));
             }
             this.Children = children.ToArray();
+            ParseExportData(navigator);
         }
         #endregion // Private Methods
 
@@ -435,7 +448,7 @@ namespace LORVIVIO.SceneXml
     /// <summary>
     /// Object definition within a scene that is exported for a target.
     /// </summary>
-    public class TargetObjectDef : ObjectDef
+    public partial class TargetObjectDef : ObjectDef
     {
         #region Properties
         /// <summary>

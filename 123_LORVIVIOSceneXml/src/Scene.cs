@@ -303,6 +303,8 @@ namespace LORVIVIO.SceneXml
         {
             BreadthFirst = 0,
             DepthFirst = 1,
+            /// <summary>Children before their parent (post-order), so a walk climbs up each hierarchy.</summary>
+            UpHierarchy = 2,
         }
         #endregion // Enumerations
 
@@ -545,6 +547,7 @@ namespace LORVIVIO.SceneXml
             switch (mode)
             {
                 case WalkMode.DepthFirst:
+                case WalkMode.UpHierarchy:
                     {
                         // The dead-end test applies only to root objects; a root that is cut off
                         // is skipped together with its whole subtree.
@@ -1325,6 +1328,7 @@ namespace LORVIVIO.SceneXml
                             break;
                         }
                     case WalkMode.DepthFirst:
+                    case WalkMode.UpHierarchy:
                         {
                             foreach (TargetObjectDef child in obj.Children)
                             {
@@ -1337,6 +1341,8 @@ namespace LORVIVIO.SceneXml
                         }
                 }
             }
+            if (WalkMode.UpHierarchy == mode)
+                yield return (obj);
         }
         #endregion // Private Object-Walking Functions
 

@@ -12,11 +12,11 @@ namespace LORVIVIO.SceneXml
         /// <summary>
         /// The parent object for this channel. As a struct field it defaults to null.
         /// </summary>
-        public ObjectDef Parent;
+        public TargetObjectDef Parent;
         /// <summary>
         /// The child list defaults to null in a default-constructed struct and must be created
         /// before it is used.
         /// </summary>
-        public System.Collections.Generic.List<ObjectDef> Children;
+        public System.Collections.Generic.List<TargetObjectDef> Children;
     }
 } 

@@ -1,4 +1,4 @@
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Collections;
 using LORVIVIO.SceneXml.MapExport.Util;
 using System;
@@ -358,7 +358,7 @@ namespace LORVIVIO.SceneXml.MapExport
             if (!objectDef.HasCollision())
                 return ("");
 
-            if (SceneType.Container == objectDef.MyScene.SceneType)
+            if (SceneType.EnvironmentContainer == objectDef.MyScene.SceneType)
             {
                 if (objectDef.IsDynObject() && !objectDef.IsFragment())
                 {
@@ -374,7 +374,7 @@ namespace LORVIVIO.SceneXml.MapExport
                     return sceneName;
                 }
             }
-            else if (SceneType.Interior == objectDef.MyScene.SceneType)
+            else if (SceneType.EnvironmentInterior == objectDef.MyScene.SceneType)
             {
                 // && binds tighter than ||, so entity-set members qualify even when they are not
                 // dynamic or are fragments.
@@ -430,7 +430,7 @@ namespace LORVIVIO.SceneXml.MapExport
                         StreamMode = StreamModeType.NotStreamed;
                         break;
                     }
-                case ObjectDef.LodLevel.Orphan:
+                case ObjectDef.LodLevel.ORPHANHD:
                 case ObjectDef.LodLevel.SLOD3:
                     {
                         // SLOD3 and orphan objects stream unless they are MILO TRI objects.

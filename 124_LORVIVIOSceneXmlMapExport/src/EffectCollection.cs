@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Logging;
 
 namespace LORVIVIO.SceneXml.MapExport
@@ -59,7 +59,7 @@ namespace LORVIVIO.SceneXml.MapExport
             }
 
             // Load in the ptfx list - first try the title update data, then fall back to the common data.
-            string titleUpdatePath = Path.Combine( branch.Project.Config.CoreProject.Branches[branch.Name].Project.Root, 
+            string titleUpdatePath = Path.Combine( branch.Project.Config.CoreProject.Branches[branch.Name].Project.RootDirectory, 
                 "titleupdate", branch.Name, "common", "data", "effects", "entityfx.dat" );
             // Falls back to the branch's common data only when the title-update file is missing
             // and the core project has this branch. The first Combine already indexes that branch,

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Base.Math;
 using LORVIVIO.SceneXml.MapExport.Framework;
@@ -61,14 +61,14 @@ namespace LORVIVIO.SceneXml.MapExport
                     // into the core root (matched with a trailing backslash) keeps its bare object
                     // name.
                     if (Branch.Project.IsDLC && Object.IsResolvedRefObject() &&
-                        Object.RefFile.StartsWith(Branch.Project.Root, System.StringComparison.OrdinalIgnoreCase))
+                        Object.RefFile.StartsWith(Branch.Project.RootDirectory, System.StringComparison.OrdinalIgnoreCase))
                     {
                         // This object is from the current DLC project.
                         string prefix = MapAsset.GetMapProjectPrefix(Branch.Project);
                         return (String.Format("{0}{1}", prefix, Object.GetObjectName()));
                     }
                     else if (Branch.Project.IsDLC && Object.IsResolvedRefObject() &&
-                        Object.RefFile.StartsWith((Branch.Project.Config.CoreProject.Root + "\\"), System.StringComparison.OrdinalIgnoreCase))
+                        Object.RefFile.StartsWith((Branch.Project.Config.CoreProject.RootDirectory + "\\"), System.StringComparison.OrdinalIgnoreCase))
                     {
                         // This object is from the core project.
                         return (Object.GetObjectName());
@@ -190,7 +190,7 @@ namespace LORVIVIO.SceneXml.MapExport
         /// <summary>
         /// Local map branch.
         /// </summary>
-        public static LORVIVIO.Base.Configuration.IBranch Branch { get; set; }
+        public static LORVIVIO.Configuration.IBranch Branch { get; set; }
 
         #endregion // Properties
 
@@ -389,7 +389,7 @@ namespace LORVIVIO.SceneXml.MapExport
                 case ObjectDef.LodLevel.ORPHANHD:
                     StreamMode = StreamModeType.NotStreamed;
                     break;
-                case ObjectDef.LodLevel.None:
+                case ObjectDef.LodLevel.UNKNOWN:
                 case ObjectDef.LodLevel.HD:
                     // Milo triangle objects are never streamed, whatever their LOD level.
                     if (!Object.IsMiloTri())

@@ -75,7 +75,7 @@ namespace LORVIVIO.SceneXml.MapExport
         /// <param name="iplstream">Streamed IPL folder override.</param>
         /// <param name="builddir">Build folder override.</param>
         /// <param name="single">Single IPL file output.</param>
-        public SceneSerialiserIPL6(LORVIVIO.Base.Configuration.IBranch branch,
+        public SceneSerialiserIPL6(LORVIVIO.Configuration.IBranch branch,
             Scene[] scenes, String iplstream, String builddir, bool single)
             : base(branch, scenes, iplstream, builddir, single)
         {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Xml.Linq;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Logging;
 
 namespace LORVIVIO.SceneXml.MapExport
@@ -201,7 +201,7 @@ namespace LORVIVIO.SceneXml.MapExport
                 {
                     num2dfx++;
                     
-                    if (SceneType.Container == Scenes[0].SceneType)
+                    if (SceneType.EnvironmentContainer == Scenes[0].SceneType)
                     {
                         // The first byte of the attribute GUID is used as the hash, so only 256
                         // values exist and collisions are expected. An error is logged only when

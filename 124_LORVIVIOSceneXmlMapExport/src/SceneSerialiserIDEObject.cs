@@ -67,7 +67,7 @@ namespace LORVIVIO.SceneXml.MapExport
                 // The duplicate check compares only the first byte of each light's attribute GUID
                 // and reports a clash only when the earlier light shares the same parent. It logs
                 // an error but never stops the file from being written.
-                if (SceneType.Map == this.scene_.SceneType)
+                if (SceneType.EnvironmentContainer == this.scene_.SceneType)
                 {
                     //check for duplicate hash which can only happen if the map section is the same and the guid starts with the same hash
                     Dictionary<byte, List<TargetObjectDef>> guids = new Dictionary<byte, List<TargetObjectDef>>();

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Collections.Generic;
 using System.Xml.Linq;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.SceneXml.MapExport.Util;
 
 namespace LORVIVIO.SceneXml.MapExport

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 
 namespace LORVIVIO.SceneXml.MapExport
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.TechArt.Metadata.Objects;
 using LORVIVIO.TechArt.Metadata.Serialization;
 using LORVIVIO.TechArt.SourceControl;

@@ -8,7 +8,7 @@ using LORVIVIO.TechArt.Metadata.Serialization;
 using LORVIVIO.TechArt.Metadata.Objects;
 using LORVIVIO.TechArt.Cutscene.Grading.Analysis;
 using LORVIVIO.TechArt.SourceControl;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 
 namespace LORVIVIO.TechArt.Cutscene.Grading
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.TechArt.Metadata.Objects;
 using LORVIVIO.TechArt.Metadata.Serialization;
 namespace LORVIVIO.TechArt.Cutscene.Grading

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Media.Imaging;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.TechArt.Math;
 using LORVIVIO.TechArt.Metadata.Objects;
 using LORVIVIO.TechArt.Metadata.Serialization;

@@ -1,5 +1,5 @@
 using System;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.TechArt.Metadata.Objects;
 using System.IO;
 using System.Security.Cryptography;

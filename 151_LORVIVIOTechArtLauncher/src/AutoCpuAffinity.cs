@@ -33,6 +33,7 @@ namespace LORVIVIO.TechArt.Launcher
                 return;
 
             this.LastUpdateTime = DateTime.UtcNow;
+            this.ApplyAdditionalPriority();
             
             string processName = TargetProcess.ProcessName;
             // The list includes the target itself, so instanceCount starts at least at one while
@@ -118,7 +119,7 @@ namespace LORVIVIO.TechArt.Launcher
             // Older copies each took cpusPerProcess cores, and the first cpureminder of them took
             // one extra. Continuing that example with core 0 kept free, the second copy (one
             // older) starts at 1 + 2 + 1 = 4 and spans cores 4 to 5.
-            int cpuIndexMin = keepFreeCpuIndexMin + cpusPerProcess * olderInstances + Math.Min(olderInstances, cpureminder);
+            int cpuIndexMin = keepFreeCpuIndexMin + cpusPerProcess * olderInstances + System.Math.Min(olderInstances, cpureminder);
             int cpuIndexMax = cpuIndexMin + cpuCount - 1;
 
             this.Log.MessageCtx(AutoCpuAffinity.LOG_CONTEXT, $"Setting {processName} processor affinity to CPU range: {cpuIndexMin} - {cpuIndexMax}.");
@@ -145,16 +146,46 @@ namespace LORVIVIO.TechArt.Launcher
             return IntPtr.Size == 8 ? new IntPtr(mask) : new IntPtr(unchecked((int)mask));
         }
 
+        /// <summary>
+        /// Raises the target's priority class as AdditionalPriority asks; None leaves it alone.
+        /// </summary>
+        private void ApplyAdditionalPriority()
+        {
+            ProcessPriorityClass priorityClass;
+            switch (this.AdditionalPriority)
+            {
+                case AdditionalPriorityType.AboveNormal:
+                    priorityClass = ProcessPriorityClass.AboveNormal;
+                    break;
+                case AdditionalPriorityType.High:
+                    priorityClass = ProcessPriorityClass.High;
+                    break;
+                default:
+                    return;
+            }
+
+            if (TargetProcess.PriorityClass != priorityClass)
+            {
+                this.Log.MessageCtx(AutoCpuAffinity.LOG_CONTEXT, $"Setting {TargetProcess.ProcessName} priority class to {priorityClass}.");
+                TargetProcess.PriorityClass = priorityClass;
+            }
+        }
+
         private const string LOG_CONTEXT = "Auto CPU Affinity";
 
         public bool KeepFirstProcessorFree { get; set; }
+
+        /// <summary>
+        /// The priority class the target runs at besides its cores; None by default.
+        /// </summary>
+        public AdditionalPriorityType AdditionalPriority { get; set; }
 
         public int MinimumProcessorsPerInstance
         {
             get { return _minimumProcessorsPerInstance; }
             // The value is clamped to at least 1. This also keeps the constraint check from
             // passing with a zero product.
-            set { _minimumProcessorsPerInstance = Math.Max(1, value); }
+            set { _minimumProcessorsPerInstance = System.Math.Max(1, value); }
         }
         private int _minimumProcessorsPerInstance = 2;
 

@@ -54,7 +54,7 @@ namespace LORVIVIO.TechArt.Launcher
 
         public static Configuration LoadAndProcess(String filePath)
         {
-            Configuration configuration = Configuration.Create(filePath, LORVIVIO.TechArt.Data.FileFormat.XML);
+            Configuration configuration = Configuration.Create(filePath, LORVIVIO.TechArt.Data.FileFormat.Metadata);
             // ParentProfile is not read from XML, so it has to be rebuilt after deserialization or
             // subprofiles have no parent. A configuration built any other way skips this step.
             configuration.ProfileList.ForEach(LinkChildProfiles);

@@ -5,7 +5,6 @@ namespace LORVIVIO.TechArt.Launcher
     using System.Security.Cryptography;
     using System.Xml.Serialization;
     using LORVIVIO.Base.IO;
-    using LORVIVIO.TechArt.Data.Configuration;
     using LORVIVIO.TechArt.Interfaces;
 
     /// <summary>

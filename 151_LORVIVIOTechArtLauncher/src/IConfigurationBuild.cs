@@ -4,7 +4,6 @@ namespace LORVIVIO.TechArt.Launcher
     using System.Security.Cryptography;
     using System.Xml.Serialization;
     using LORVIVIO.Base.IO;
-    using LORVIVIO.TechArt.Data.Configuration;
     using LORVIVIO.TechArt.Interfaces;
 
     /// <summary>

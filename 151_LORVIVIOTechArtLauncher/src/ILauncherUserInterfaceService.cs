@@ -13,17 +13,17 @@ namespace LORVIVIO.TechArt.Launcher
         void AddTrayIconMenuItem(String label, Action<Object> actionMethod);
 
         /// <summary>
-        /// Returns whether to continue; when the timeout elapses with no choice made,
-        /// continueOnTimeout becomes the result.
+        /// Returns whether to continue; when the timeout elapses with no choice made, the
+        /// preselected button is the result (cancel when preselectCancel).
         /// </summary>
-        bool ShowConfirmContinueDialogTimed(String message, String caption, TimeSpan timeoutDuration, bool continueOnTimeout = false, String continueButtonText = "Continue", String cancelButtonText = "Abort");
+        bool ShowConfirmContinueDialogTimed(String message, String title, TimeSpan timeout, bool preselectCancel = true, String okText = "Continue", String cancelText = "Abort");
 
-        IEmailReportInfo ShowEmailReportDialog(String heading, String title, String message, IEnumerable<String> filePaths);
+        IEmailReportInfo ShowEmailReportDialog(String title, String subtitle, String message, IEnumerable<String> filePaths);
 
         /// <summary>
         /// Receives the current parameters and returns the parameters to use from here on.
         /// </summary>
-        LauncherParameters ShowDevOptionsDialog(Config.Configuration launcherConfig, LauncherParameters launcherParameters);
+        LauncherParameters ShowDevOptionsDialog(Configuration launcherConfig, LauncherParameters launcherParameters);
 
         void ProcessCancellation();
 

@@ -31,6 +31,7 @@ using LORVIVIO.TechArt.Interop.Microsoft.Utilities;
 using LORVIVIO.TechArt.Launcher.Database;
 using LORVIVIO.TechArt.Launcher.Exceptions;
 using LORVIVIO.TechArt.SourceControl;
+using PerforceUtility = LORVIVIO.TechArt.SourceControl.PerforceUtility;
 using LORVIVIO.TechArt.Utilities;
 using P4API;
 using LORVIVIO.Base.Extensions;
@@ -631,8 +632,8 @@ public abstract class LauncherBase : ILauncher
 
         this.LogAndDisplayProgressMessage("Gathering system information.");
                 
-        Assembly launcherAssembly = Assembly.GetEntryAssembly();
-        DateTime launcherBuildTime = AssemblyInfo.GetBuildTime(launcherAssembly, TimeZoneInfo.Utc.Id);
+        Assembly launcherAssembly = Assembly.GetEntryAssembly() ?? this.GetType().Assembly;
+        DateTime launcherBuildTime = launcherAssembly.GetBuildTime(TimeZoneInfo.Utc.Id);
         this.DbSessionInfo = new DbSessionInfo
         {
             AppName = this.AppFriendlyName,
@@ -1099,7 +1100,7 @@ public abstract class LauncherBase : ILauncher
         // caller owns the returned P4 and must dispose it.
         string oldCWD = Directory.GetCurrentDirectory();
         Directory.SetCurrentDirectory(p4RootDir);
-        P4 p4 = new P4(log)
+        P4 p4 = new P4()
         {
             CWD = p4RootDir,
             CallingProgram = Environment.CommandLine + " [P4.Net API]"
@@ -1142,7 +1143,7 @@ public abstract class LauncherBase : ILauncher
         // This looks for error records for this executable and PID since AppStartTime and keeps
         // the last one returned. Only records from the "Application Error" provider are saved as a
         // crash file.
-        EventRecord eventLogRecord = SystemUtilities.GetEventLogErrors(
+        EventLogErrorRecord eventLogRecord = SystemUtilities.GetEventLogErrors(
                 executableName: Path.GetFileName(this.Process.StartInfo.FileName),
                 processId: this.Process.Id,
                 startTime: this.AppStartTime,
@@ -1234,7 +1235,7 @@ public abstract class LauncherBase : ILauncher
             catch (Exception ex)
             {
                 this.Log.Warning("Logging session info to MongoDB failed.");
-                this.Log.Warning($"{ex.GetType()}:\n {ex.Message}");
+                this.Log.Warning("{0}:\n {1}", ex.GetType(), ex.Message);
             }
 
             return;
@@ -1323,7 +1324,7 @@ public abstract class LauncherBase : ILauncher
             catch (Exception ex)
             {
                 this.Log.Warning("Logging session info to MongoDB failed.");
-                this.Log.Warning($"{ex.GetType()}:\n {ex.Message}");
+                this.Log.Warning("{0}:\n {1}", ex.GetType(), ex.Message);
             }
 
             return;
@@ -1376,7 +1377,7 @@ public abstract class LauncherBase : ILauncher
         catch (Exception ex)
         {
             this.Log.Warning("Logging session info to MongoDB failed.");
-            this.Log.Warning($"{ex.GetType()}:\n {ex.Message}");
+            this.Log.Warning("{0}:\n {1}", ex.GetType(), ex.Message);
         }
 
         #endregion // Email Report
@@ -1842,14 +1843,14 @@ public abstract class LauncherBase : ILauncher
                 // An invalid or missing sender address is skipped rather than thrown, and the
                 // message is sent with no From set. Invalid recipients are dropped in the same
                 // way.
-                if (EmailUtilities.IsValidAddress(this.ConfigProvider.Config.EmailAddress))
+                if (Email.IsValidAddress(this.ConfigProvider.Config.EmailAddress))
                 {
                     mailMessage.From = new MailAddress(this.ConfigProvider.Config.EmailAddress);
                 }
 
                 foreach (String email in this.LauncherConfig.CrashReportMailRecipentList)
                 {
-                    if (EmailUtilities.IsValidAddress(email))
+                    if (Email.IsValidAddress(email))
                     {
                         mailMessage.To.Add(email);
                     }
@@ -2341,7 +2342,7 @@ public abstract class LauncherBase : ILauncher
         
         // Error records for this executable and PID are forwarded to the launcher log while the
         // process runs. The forwarder is disabled and disposed at the end of Run.
-        EventLogQuery query = SystemUtilities.GetEventLogErrorQuery(Path.GetFileName(this.Process.StartInfo.FileName), this.Process.Id, null);
+        EventLogErrorQuery query = SystemUtilities.GetEventLogErrorQuery(Path.GetFileName(this.Process.StartInfo.FileName), this.Process.Id, null);
         this._eventLogForwarder = new EventLogForwarder(query, this.Log);
 
         // AppStartTime bounds the event log search in PostExit to this process run.

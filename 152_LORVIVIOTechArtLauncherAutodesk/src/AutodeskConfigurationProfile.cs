@@ -7,6 +7,7 @@ using LORVIVIO.TechArt.Collections;
 using LORVIVIO.TechArt.Data;
 using LORVIVIO.TechArt.Exceptions;
 using LORVIVIO.TechArt.Interfaces;
+using LORVIVIO.Configuration;
 using LORVIVIO.TechArt.Launcher.Exceptions;
 
 namespace LORVIVIO.TechArt.Launcher.Autodesk

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.IO;
 using Microsoft.Win32;
+using LORVIVIO.Configuration;
 using LORVIVIO.TechArt.Launcher.Exceptions;
 
 namespace LORVIVIO.TechArt.Launcher.Autodesk

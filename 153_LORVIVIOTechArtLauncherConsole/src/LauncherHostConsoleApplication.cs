@@ -331,7 +331,15 @@ namespace LORVIVIO.TechArt.Launcher.Console
             // The delegate is held in a static field so the garbage collector cannot collect it
             // while the native console still holds a pointer to it; passing a temporary delegate
             // would leave the handler dangling.
-            SetConsoleCtrlHandler(_onConsoleCtrlEvent, true);
+            try
+            {
+                SetConsoleCtrlHandler(_onConsoleCtrlEvent, true);
+            }
+            catch (Exception ex) when (ex is DllNotFoundException || ex is EntryPointNotFoundException)
+            {
+                // No Windows console here: Ctrl+C reaches the same handler through the runtime.
+                System.Console.CancelKeyPress += (sender, e) => OnConsoleOnCtrlEvent(CtrlType.CTRL_C_EVENT);
+            }
 
             this.Launcher.LaunchCompleted += OnLauncherLaunchComplete;
 
@@ -509,7 +517,7 @@ namespace LORVIVIO.TechArt.Launcher.Console
 
             // Produce minimal config from commandline arguments
             Getopt getopt = new Getopt(_commandArgs, Options.ToArray(), true);
-            ConfigProviderMinimal configProviderMinimal = MinimalConfigUtilities.GetMinimalConfigProvider(Log, toolsConfig, getopt);
+            IConfigProvider configProviderMinimal = MinimalConfigUtilities.GetMinimalConfigProvider(Log, toolsConfig, getopt);
             return configProviderMinimal;
         }
 

@@ -211,9 +211,9 @@ namespace LORVIVIO.TechArt.Launcher.UI
             });
         }
 
-        public bool ShowConfirmContinueDialogTimed(string message, string caption, TimeSpan timeoutDuration, bool continueOnTimeout = false, string continueButtonText = "Continue", string cancelButtonText = "Cancel")
+        public bool ShowConfirmContinueDialogTimed(string message, string title, TimeSpan timeout, bool preselectCancel = true, string okText = "Continue", string cancelText = "Cancel")
         {
-            return LauncherGuiCommon.ShowConfirmContinueDialogTimed(Dispatcher, message, caption, timeoutDuration, continueOnTimeout, continueButtonText, cancelButtonText);
+            return LauncherGuiCommon.ShowConfirmContinueDialogTimed(Dispatcher, message, title, timeout, !preselectCancel, okText, cancelText);
         }
 
         public virtual LauncherParameters CreateLauncherParameters()

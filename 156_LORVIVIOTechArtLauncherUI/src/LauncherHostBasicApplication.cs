@@ -212,10 +212,10 @@ namespace LORVIVIO.TechArt.Launcher.UI
                 });
         }
 
-        public bool ShowConfirmContinueDialogTimed(string message, string caption, TimeSpan timeoutDuration,
-            bool continueOnTimeout = false, string continueButtonText = "Continue", string cancelButtonText = "Cancel")
-            => LauncherGuiCommon.ShowConfirmContinueDialogTimed(Dispatcher, message, caption,
-                timeoutDuration, continueOnTimeout, continueButtonText, cancelButtonText);
+        public bool ShowConfirmContinueDialogTimed(string message, string title, TimeSpan timeout,
+            bool preselectCancel = true, string okText = "Continue", string cancelText = "Cancel")
+            => LauncherGuiCommon.ShowConfirmContinueDialogTimed(Dispatcher, message, title,
+                timeout, !preselectCancel, okText, cancelText);
 
         public virtual LauncherParameters CreateLauncherParameters()
         {

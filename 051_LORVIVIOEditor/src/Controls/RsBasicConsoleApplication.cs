@@ -82,6 +82,35 @@ namespace LORVIVIO.Editor.Controls
                 return assembly.GetName().Name;
             }
         }
+
+        /// <summary>
+        /// Gets the registered command line options, in registration order.
+        /// </summary>
+        protected IReadOnlyList<LongOption> Options
+        {
+            get { return this._options; }
+        }
+
+        /// <summary>
+        /// Gets the handle of this process's console window; zero when there is none.
+        /// </summary>
+        protected IntPtr ConsoleWindowHandle
+        {
+            get
+            {
+                try
+                {
+                    return GetConsoleWindow();
+                }
+                catch (Exception ex) when (ex is DllNotFoundException || ex is EntryPointNotFoundException)
+                {
+                    return IntPtr.Zero;
+                }
+            }
+        }
+
+        [System.Runtime.InteropServices.DllImport("kernel32.dll")]
+        private static extern IntPtr GetConsoleWindow();
         #endregion // Properties
 
         #region Methods

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Logging;
 
 namespace LORVIVIO.SceneXml.MapExport.AssetCombine
@@ -20,6 +20,10 @@ namespace LORVIVIO.SceneXml.MapExport.AssetCombine
         {
             Drawable,
             TextureDictionary,
+            /// <summary>
+            /// A drawable taken from a map section's export.
+            /// </summary>
+            Map,
         }
 
         #endregion // Public Enumerations

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using System.Xml;
 using LORVIVIO.Base.Logging;
 
@@ -24,6 +24,10 @@ namespace LORVIVIO.SceneXml.MapExport.AssetCombine
             SLOD2 = 3,
             SLOD3 = 4,
             SLOD4 = 5,
+            /// <summary>
+            /// No LOD level (a dictionary without children).
+            /// </summary>
+            Invalid = -1,
         }
         #endregion // Enumerations
 

@@ -1,7 +1,6 @@
 using System;
 using LORVIVIO.SceneXml.MapExport.Util;
 using LORVIVIO.SceneXml.MapExport.Framework;
-using XGE = LORVIVIO.SceneXml.MapExport.Framework.XGE;
 
 namespace LORVIVIO.SceneXml.MapExport.Framework
 {

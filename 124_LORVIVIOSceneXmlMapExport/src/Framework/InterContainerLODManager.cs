@@ -1,4 +1,5 @@
 using System;
+using LORVIVIO.Configuration;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -65,7 +66,7 @@ namespace LORVIVIO.SceneXml.MapExport.Framework
         /// may contain objects that reference objects within the specified sceneXml file).
         /// </summary>
         private IEnumerable<LORVIVIO.Pipeline.Core.IContentNode> GetDistrictMapContainerSceneXmlNodes(
-            LORVIVIO.Base.Configuration.IBranch branch, string sceneXmlFilename)
+            LORVIVIO.Configuration.IBranch branch, string sceneXmlFilename)
         {
             // The chain goes from the scene XML file to its export zip, then to the combine output
             // built from that zip. The combine's full input set gives the sibling map containers
@@ -84,7 +85,7 @@ namespace LORVIVIO.SceneXml.MapExport.Framework
             // (they might also be referencing this scene).
             if (branch.Project.IsDLC)
             {
-                LORVIVIO.Base.Configuration.IBranch parentBranch = branch.Project.Config.CoreProject.Branches[branch.Name];
+                LORVIVIO.Configuration.IBranch parentBranch = branch.Project.Config.CoreProject.Branches[branch.Name];
                 // The core path is made by swapping the branch export root in a lower-cased copy
                 // of the path, so the returned path is all lower case.
                 string parentSceneXmlFilename = sceneXmlFilename.ToLower().Replace(branch.Export.ToLower(), parentBranch.Export.ToLower());
@@ -113,7 +114,7 @@ namespace LORVIVIO.SceneXml.MapExport.Framework
         /// contain objects that reference objects within the specifie d sceneXml file).
         /// </summary>
         private IEnumerable<LORVIVIO.Pipeline.Core.IContentNode> GetDistrictLODMapContainerSceneXmlNodes(
-            LORVIVIO.Base.Configuration.IBranch branch, string sceneXmlFilename)
+            LORVIVIO.Configuration.IBranch branch, string sceneXmlFilename)
         {
             LORVIVIO.Pipeline.Core.IContentNode sceneXmlNode = this.contentTreeHelper_.CreateFile(sceneXmlFilename);
             LORVIVIO.Pipeline.Core.IContentNode exportZip = this.contentTreeHelper_.GetExportZipNodeFromSceneXmlNode(sceneXmlNode);

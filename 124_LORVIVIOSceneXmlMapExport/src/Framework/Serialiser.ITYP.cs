@@ -1,4 +1,5 @@
 using System;
+using LORVIVIO.Configuration;
 using System.Collections.Generic;
 using System.Linq;
 using LORVIVIO.Base.Logging;
@@ -87,7 +88,7 @@ namespace LORVIVIO.SceneXml.MapExport.Framework
         /// <param name="interiorNameMap"></param>
         /// <param name="audioCollisionFilename"></param>
         /// <param name="coreArchetypeObjects"></param>
-        public SceneSerialiserITYP(LORVIVIO.Base.Configuration.IBranch branch, Scene[] scenes, AssetFile af,
+        public SceneSerialiserITYP(LORVIVIO.Configuration.IBranch branch, Scene[] scenes, AssetFile af,
             InteriorContainerNameMap interiorNameMap, String audioCollisionFilename, IDictionary<string, IEnumerable<ArchetypeLite>> coreArchetypeObjects)
             : base(branch)
         {
@@ -200,7 +201,7 @@ namespace LORVIVIO.SceneXml.MapExport.Framework
                     // Without a core match, only interior and prop scenes fall back to local
                     // dictionaries. Other scene types get a warning and are written with no
                     // dictionary elements at all.
-                    if (sceneType == SceneType.Interior || sceneType == SceneType.Props)
+                    if (sceneType == SceneType.EnvironmentInterior || sceneType == SceneType.EnvironmentProps)
                     {
                         Xml.CreateElementWithText(xmlDef, "textureDictionary", archetype.TextureDictionary);
                         Xml.CreateElementWithText(xmlDef, "drawableDictionary", archetype.ModelDictionary);

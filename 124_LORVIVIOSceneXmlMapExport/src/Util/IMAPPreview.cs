@@ -3,11 +3,14 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.ManagedRage;
 using LORVIVIO.Pipeline.Content;
 using LORVIVIO.Pipeline.Core;
+using Directory = System.IO.Directory;
+using File = System.IO.File;
+using Process = System.Diagnostics.Process;
 
 namespace LORVIVIO.SceneXml.MapExport.Util
 {

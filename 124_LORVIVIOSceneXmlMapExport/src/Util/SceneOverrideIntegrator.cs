@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Pipeline.Content;
 using LORVIVIO.Model.Map.SceneOverride;
 using LORVIVIO.SceneXml.MapExport.Framework;

@@ -95,9 +95,47 @@ namespace LORVIVIO.TechArt.Extensions
             }
             process.KillAndWait();
         }
+
+        /// <summary>
+        /// Handles of the process's top-level windows that are visible; empty where windows
+        /// can't be listed.
+        /// </summary>
+        public static IReadOnlyList<IntPtr> GetVisibleWindowHandles(this Process process)
+        {
+            List<IntPtr> handles = new List<IntPtr>();
+            try
+            {
+                int processId = process.Id;
+                EnumWindows((windowHandle, lParam) =>
+                {
+                    uint windowProcessId;
+                    GetWindowThreadProcessId(windowHandle, out windowProcessId);
+                    if (windowProcessId == processId && IsWindowVisible(windowHandle))
+                    {
+                        handles.Add(windowHandle);
+                    }
+                    return true;
+                }, IntPtr.Zero);
+            }
+            catch (Exception ex) when (ex is DllNotFoundException || ex is EntryPointNotFoundException || ex is InvalidOperationException)
+            {
+            }
+            return handles;
+        }
         #endregion // Public Methods
 
         #region Private Methods
+        private delegate bool EnumWindowsProc(IntPtr windowHandle, IntPtr lParam);
+
+        [System.Runtime.InteropServices.DllImport("user32.dll")]
+        private static extern bool EnumWindows(EnumWindowsProc callback, IntPtr lParam);
+
+        [System.Runtime.InteropServices.DllImport("user32.dll")]
+        private static extern uint GetWindowThreadProcessId(IntPtr windowHandle, out uint processId);
+
+        [System.Runtime.InteropServices.DllImport("user32.dll")]
+        private static extern bool IsWindowVisible(IntPtr windowHandle);
+
         /// <summary>
         /// Processes whose parent is the given process id; empty where WMI can't be asked.
         /// </summary>

@@ -359,7 +359,7 @@ namespace LORVIVIO.TechArt.Launcher.IPC
                 {
                     // The cast to int is in range because the result is never above
                     // chunkBuffer.Length.
-                    var bytesToRead = (int)Math.Min(chunkBuffer.Length, messageSize - payloadStream.Length);
+                    var bytesToRead = (int)System.Math.Min(chunkBuffer.Length, messageSize - payloadStream.Length);
                     var chunkSize = await PipeStream.ReadAsync(chunkBuffer, 0, bytesToRead);
 
                     // A read of 0 bytes means the client has gone. Keep what was read so the

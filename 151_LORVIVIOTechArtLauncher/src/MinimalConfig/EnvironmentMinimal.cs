@@ -43,7 +43,7 @@ namespace LORVIVIO.TechArt.Launcher.MinimalConfig
         #region IEnvironment Interface Methods
         public void Add(String variable, String value)
         {
-            Add(variable, value, EnvironmentBracketType.kBracketNone);
+            Add(variable, value, EnvironmentBracketType.Normal);
         }
 
         public void Add(String variable, String value, EnvironmentBracketType bracket)
@@ -119,6 +119,41 @@ namespace LORVIVIO.TechArt.Launcher.MinimalConfig
                     break;
             }
             return (result);
+        }
+
+        /// <summary>
+        /// Replaces the longest variable value found at the start of the path with the variable's
+        /// marker; values are compared without regard to case or slash direction.
+        /// </summary>
+        public String ReverseSubst(String value)
+        {
+            if (String.IsNullOrEmpty(value))
+                return (String.Empty);
+
+            String normalised = value.Replace('/', '\\');
+            KeyValuePair<String, String> best = _variables.Peek()
+                .Where(kvp => !String.IsNullOrEmpty(kvp.Value) &&
+                    normalised.StartsWith(kvp.Value.Replace('/', '\\'), StringComparison.OrdinalIgnoreCase))
+                .OrderByDescending(kvp => kvp.Value.Length)
+                .FirstOrDefault();
+            if (best.Key == null)
+                return (value);
+
+            return (best.Key + value.Substring(best.Value.Length));
+        }
+
+        public void Push()
+        {
+            _variables.Push(new Dictionary<String, String>(_variables.Peek()));
+        }
+
+        public bool Pop()
+        {
+            if (_variables.Count <= 1)
+                return (false);
+
+            _variables.Pop();
+            return (true);
         }
         #endregion // IEnvironment Interface Methods
 

@@ -198,6 +198,18 @@ namespace LORVIVIO.TechArt.Launcher.MinimalConfig
         }
 
         public string DefaultBranchName { get; set; }
+
+        /// <summary>
+        /// The branch named by DefaultBranchName; null when there is none.
+        /// </summary>
+        public IBranch DefaultBranch
+        {
+            get
+            {
+                IBranch branch;
+                return (this.DefaultBranchName != null && this.Branches.TryGetValue(this.DefaultBranchName, out branch) ? branch : null);
+            }
+        }
         #endregion // Public Members
 
         #region Private Members

@@ -106,6 +106,11 @@ namespace LORVIVIO.TechArt.Launcher.MinimalConfig
             get { throw new NotImplementedException(); }
         }
 
+        public StudioIconCollection Icons
+        {
+            get { throw new NotImplementedException(); }
+        }
+
         /// <summary>
         /// Constructor; specifying XML element to load configuration data from.
         /// </summary>

@@ -1,4 +1,5 @@
 using System;
+using LORVIVIO.Configuration;
 using System.Xml.Linq;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.SceneXml;

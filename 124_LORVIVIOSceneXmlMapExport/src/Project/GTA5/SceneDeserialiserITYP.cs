@@ -1,4 +1,4 @@
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -7,7 +7,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Xml.Linq;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Extensions;
 using LORVIVIO.SceneXml.MapExport.Framework;
 using LORVIVIO.SceneXml.MapExport.Algorithm;
@@ -18,7 +18,6 @@ using LORVIVIO.SceneXml.MapExport.Util;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Base.Math;
 using LORVIVIO.ManagedRage;
-using LORVIVIO.ObjectLinks;
 using LORVIVIO.Pipeline.Content;
 using LORVIVIO.SceneXml.MapExport.Occlusion;
 using XmlUtil = LORVIVIO.Metadata.Util.Xml;
@@ -1143,7 +1142,7 @@ namespace LORVIVIO.SceneXml.MapExport.Project.GTA5
             string texPath = ParamHelpers.GetLightInstanceParameter<string>(
                 extension.Object, ParamNames.TWODFX_LIGHT_SHADOW_MAP,
                 ParamDefaults.TWODFX_LIGHT_SHADOW_MAP, instancePropKeys);
-            if (texPath != null && !File.Exists(texPath))
+            if (texPath != null && !System.IO.File.Exists(texPath))
             {
                 Log.Log__WarningCtx(extension.Object.Name, "The light's ({0}) projection texture {1} does not exist on your machine. Won't be considered.", extension.Object.Name, texPath);
             }
@@ -1632,10 +1631,10 @@ namespace LORVIVIO.SceneXml.MapExport.Project.GTA5
                         // CExtensionDefLightEffect item, which is created on first use with an
                         // "instances" child. First() relies on that child being the item's only
                         // element.
-                        XElement lightsXmlNode = extensionXmlNode.FindChildNodeWithAttr("type", "CExtensionDefLightEffect");
+                        XElement lightsXmlNode = XmlUtil.FindChildNodeWithAttr(extensionXmlNode, "type", "CExtensionDefLightEffect");
                         if (lightsXmlNode == null)
                         {
-                            lightsXmlNode = extensionXmlNode.CreateElementWithAttribute<String>("Item",
+                            lightsXmlNode = XmlUtil.CreateElementWithAttribute<String>(extensionXmlNode, "Item",
                                 "type", "CExtensionDefLightEffect");
                             lightsXmlNode.Add(new XElement("instances"));
 	                    }
@@ -1656,7 +1655,7 @@ namespace LORVIVIO.SceneXml.MapExport.Project.GTA5
             }
 
             // Cloth collision bounds are only exported when the branch has the Ligase target.
-            if (Entity.Branch.Targets.ContainsKey(LORVIVIO.Platform.Platform.Ligase))
+            if (Entity.Branch.Targets.ContainsKey(LORVIVIO.Platform.Platform.PS3))
             {
                 if (extension.Parent.IsCloth())
                 {
@@ -2015,7 +2014,7 @@ namespace LORVIVIO.SceneXml.MapExport.Project.GTA5
                     return;
                 }
             }
-            else if (o.IsMiloTri() || (o.IsMilo() && (SceneType.Interior == o.MyScene.SceneType)))
+            else if (o.IsMiloTri() || (o.IsMilo() && (SceneType.EnvironmentInterior == o.MyScene.SceneType)))
             {
                 string groupName = o.GetAttribute(AttrNames.OBJ_IPL_GROUP,
                     AttrDefaults.OBJ_IPL_GROUP).ToLower();

@@ -5,7 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Xml.Linq;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Extensions;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Base.Math;
@@ -2309,7 +2309,7 @@ namespace LORVIVIO.SceneXml.MapExport.Project.GTA5
             base.ProcessScene(scene);
 
             // Process our composite definitions now
-            CompositeEntityType[] compositeEntityTypes = LORVIVIO.SceneXml.MapExport.Project.GTA5.CompositeEntityType.CreateAll(scene, effectCollection);
+            CompositeEntityType[] compositeEntityTypes = CompositeEntityType.CreateAll(scene, effectCollection);
             Container.AddCompositeEntityTypeRange(compositeEntityTypes);
         }
 

@@ -1,6 +1,7 @@
 using LORVIVIO.Base.Logging;
 using LORVIVIO.SceneXml.MapExport.AssetCombine;
 using System;
+using LORVIVIO.Configuration;
 using System.Xml.Linq;
 
 namespace LORVIVIO.SceneXml.MapExport.Project.GTA5_NG
@@ -42,8 +43,8 @@ namespace LORVIVIO.SceneXml.MapExport.Project.GTA5_NG
                     SceneType sceneType = archetype.Object.MyScene.SceneType;
                     // Container scenes need no core archetype and are always packaged as a single
                     // drawable.
-                    if (sceneType == SceneType.Container || 
-                        sceneType == SceneType.ContainerLOD)
+                    if (sceneType == SceneType.EnvironmentContainer || 
+                        sceneType == SceneType.EnvironmentContainerLod)
                     {
                         return fwArchetypeDef_eAssetType.ASSET_TYPE_DRAWABLE;
                     }
@@ -60,20 +61,19 @@ namespace LORVIVIO.SceneXml.MapExport.Project.GTA5_NG
             {
                 // GTA5 - Assetless or drawable/drawabledictionary.
                 ObjectDef.LodLevel lodLevel = archetype.Object.LODLevel;
-                // HD, High and Orphan objects are always single drawables. Lower LODs become a
+                // HD and orphan HD objects are always single drawables. Lower LODs become a
                 // dictionary only when the asset file lists their raw name as an input drawable
                 // dictionary.
                 switch (lodLevel)
                 {
-                    case ObjectDef.LodLevel.Orphan:
+                    case ObjectDef.LodLevel.ORPHANHD:
                     case ObjectDef.LodLevel.HD:
-                    case ObjectDef.LodLevel.High:
                         return (fwArchetypeDef_eAssetType.ASSET_TYPE_DRAWABLE);
-                    case ObjectDef.LodLevel.Medium:
-                    case ObjectDef.LodLevel.Low:
-                    case ObjectDef.LodLevel.VeryLow:
-                    case ObjectDef.LodLevel.Lowest:
-                    case ObjectDef.LodLevel.Container:
+                    case ObjectDef.LodLevel.LOD:
+                    case ObjectDef.LodLevel.SLOD1:
+                    case ObjectDef.LodLevel.SLOD2:
+                    case ObjectDef.LodLevel.SLOD3:
+                    case ObjectDef.LodLevel.SLOD4:
                         // Any null step in this chain gives a plain drawable instead of an
                         // exception.
                         if (null != assetFile &&

@@ -1,6 +1,5 @@
 using System;
 using LORVIVIO.Base.Logging;
-using LORVIVIO.Base.Scripting;
 using LORVIVIO.Base.Extensions;
 using LORVIVIO.Base.Math;
 using LORVIVIO.SceneXml;

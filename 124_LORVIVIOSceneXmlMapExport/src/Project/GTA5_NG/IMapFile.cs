@@ -198,7 +198,7 @@ namespace LORVIVIO.SceneXml.MapExport.Project.GTA5_NG
             var scaleZElem = entityElement.XPathSelectElement("scaleZ");
             float scaleZ = Convert.ToSingle(scaleZElem.Attribute("value").Value);
 
-            Entity e = new Project.GTA5_NG.Entity(archetype.Second);
+            Entity e = new Entity(archetype.Second);
             // Rotation is set first and translation after it, because building the matrix from the
             // quaternion sets its whole transform.
             e.WorldTransformOverride = new Matrix34f(rotation);

@@ -6,7 +6,7 @@ using System.Security;
 using System.Text;
 using System.Xml.Linq;
 using System.Threading.Tasks;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.ConfigParser;
 using LORVIVIO.Base.Extensions;
 using LORVIVIO.Base.Logging;
@@ -25,8 +25,8 @@ using LORVIVIO.SceneXml.MapExport.Framework;
 using LORVIVIO.Model.Map.SceneOverride;
 using LORVIVIO.Model.Common;
 using System.Diagnostics;
-using LORVIVIO.ObjectLinks;
 using IMAPContainer = LORVIVIO.SceneXml.MapExport.Project.GTA5_NG.Collections.IMAPContainer;
+using ITYPContainer = LORVIVIO.SceneXml.MapExport.Project.GTA5_NG.Collections.ITYPContainer;
 
 namespace LORVIVIO.SceneXml.MapExport.Project.GTA5_NG
 {
@@ -1868,7 +1868,7 @@ namespace LORVIVIO.SceneXml.MapExport.Project.GTA5_NG
                 }
             }
             // Cloth collision data is written only when the branch has this platform target.
-            if (Entity.Branch.Targets.ContainsKey(LORVIVIO.Platform.Platform.Ligger))
+            if (Entity.Branch.Targets.ContainsKey(LORVIVIO.Platform.Platform.PS4))
             {
                 if (extension.Parent.IsCloth())
                 {
@@ -2282,7 +2282,7 @@ namespace LORVIVIO.SceneXml.MapExport.Project.GTA5_NG
                     return;
                 }
             }
-            else if (o.IsMiloTri() || (o.IsMilo() && SceneType.MILO == o.MyScene.SceneType))
+            else if (o.IsMiloTri() || (o.IsMilo() && SceneType.EnvironmentInterior == o.MyScene.SceneType))
             {
                 // Add object to an interior container (MiloTri) or group container (IPL Defined)
                 string group = o.GetAttribute<string>(AttrNames.OBJ_IPL_GROUP, AttrDefaults.OBJ_IPL_GROUP).ToLower();

@@ -7,7 +7,7 @@ using System.Text;
 using System.Xml;
 using System.Xml.Linq;
 using System.Xml.XPath;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Base.Math;
 using LORVIVIO.ManagedRage;
@@ -1217,7 +1217,7 @@ namespace LORVIVIO.SceneXml.MapExport.Project.GTA5_NG
             float exponentialFalloff = ParamHelpers.GetLightParam<float>(extension.Object, ParamNames.TWODFX_LIGHT_EXP_FALLOFF, ParamDefaults.TWODFX_LIGHT_EXP_FALLOFF);
 
             // Check that the path to the projection map actually exists.
-            if ((projectionMapPath != null) && (!File.Exists(projectionMapPath)))
+            if ((projectionMapPath != null) && (!System.IO.File.Exists(projectionMapPath)))
             {
                 Log.Log__WarningCtx(extension.Object.Name, "The light's ({0}) projection texture {1} does not exist on your machine. Won't be considered.",
                             extension.Object.Name, projectionMapPath);

@@ -6,7 +6,7 @@ using LORVIVIO.Base.Logging;
 using LORVIVIO.Base.Collections;
 using LORVIVIO.Base.Math;
 using LORVIVIO.SceneXml.MapExport.Algorithm;
-using LORVIVIO.SceneXml.MapExport.Algorithm.Linear;
+using LORVIVIO.SceneXml.MapExport.Project.GTA5_NG.Algorithm;
 using LORVIVIO.SceneXml.MapExport.Project.GTA5.Collections;
 
 namespace LORVIVIO.SceneXml.MapExport.Project.GTA5.Algorithm
@@ -122,7 +122,7 @@ namespace LORVIVIO.SceneXml.MapExport.Project.GTA5.Algorithm
                     case ObjectDef.LodLevel.HD:
                     case ObjectDef.LodLevel.LOD:
                     case ObjectDef.LodLevel.SLOD1:
-                    case ObjectDef.LodLevel.Orphan:
+                    case ObjectDef.LodLevel.ORPHANHD:
                         // Insert a new static entity node; this is our leaf node 
                         quadTree.Insert(new EntityNode(entity), 0);
                         break;
@@ -198,7 +198,7 @@ namespace LORVIVIO.SceneXml.MapExport.Project.GTA5.Algorithm
 
                         // HD entities placed in the tree are matched by no case here, so they add
                         // nothing.
-                        case ObjectDef.LodLevel.Orphan:
+                        case ObjectDef.LodLevel.ORPHANHD:
                             if (streamMode == node2.Entity.StreamMode)
                             {
                                 lodContainer.AddEntity(node2.Entity);

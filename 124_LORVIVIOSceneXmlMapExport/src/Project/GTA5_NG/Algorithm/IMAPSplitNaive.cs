@@ -3,15 +3,13 @@ using System.Collections.Generic;
 using System.Xml.XPath;
 using LORVIVIO.Base.Math;
 using LORVIVIO.Base.Collections;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Extensions;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Platform;
 using LORVIVIO.Model.Map;
-using LORVIVIO.Model.Map.PropInstance;
 using LORVIVIO.SceneXml;
 using LORVIVIO.SceneXml.MapExport.Algorithm;
-using LORVIVIO.SceneXml.MapExport.Framework.Util;
 using LORVIVIO.SceneXml.MapExport.Project.GTA5_NG.Collections;
 
 namespace LORVIVIO.SceneXml.MapExport.Project.GTA5_NG.Algorithm

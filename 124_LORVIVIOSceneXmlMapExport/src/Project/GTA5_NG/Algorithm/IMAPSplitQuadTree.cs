@@ -5,15 +5,13 @@ using System.IO;
 using System.Xml.XPath;
 using LORVIVIO.Base.Math;
 using LORVIVIO.Base.Collections;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Extensions;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Platform;
 using LORVIVIO.Model.Map;
-using LORVIVIO.Model.Map.PropInstance;
 using LORVIVIO.SceneXml;
 using LORVIVIO.SceneXml.MapExport.Algorithm;
-using LORVIVIO.SceneXml.MapExport.Framework.Util;
 using LORVIVIO.SceneXml.MapExport.Project.GTA5_NG.Collections;
 
 namespace LORVIVIO.SceneXml.MapExport.Project.GTA5_NG.Algorithm
@@ -43,7 +41,7 @@ namespace LORVIVIO.SceneXml.MapExport.Project.GTA5_NG.Algorithm
             // The tree's extent is the repacked entity bounds; every inserted entity is expected
             // to fall inside it.
             QuadTree<EntityNode> qt = new QuadTree<EntityNode>(new BoundingBox2f(repackContainer.EntityBoundingBox),
-                new QuadTree<EntityNode>.SplitNode(SplitCallback));
+                SplitCallback);
             foreach (Entity e in repackContainer.Entities)
             {
                 switch (e.Object.LODLevel)
@@ -51,7 +49,7 @@ namespace LORVIVIO.SceneXml.MapExport.Project.GTA5_NG.Algorithm
                     case ObjectDef.LodLevel.HD:
                     case ObjectDef.LodLevel.LOD:
                     case ObjectDef.LodLevel.SLOD1:
-                    case ObjectDef.LodLevel.Orphan:
+                    case ObjectDef.LodLevel.ORPHANHD:
                         qt.Insert(new EntityNode(e), 0);
                         break;
                     case ObjectDef.LodLevel.SLOD2:
@@ -117,7 +115,7 @@ namespace LORVIVIO.SceneXml.MapExport.Project.GTA5_NG.Algorithm
                                     }
                                 }
                                 break;
-                            case ObjectDef.LodLevel.Orphan:
+                            case ObjectDef.LodLevel.ORPHANHD:
                                 if (streamMode == en.Entity.StreamMode)
                                 {
                                     imap.AddEntity(en.Entity);
@@ -148,7 +146,7 @@ namespace LORVIVIO.SceneXml.MapExport.Project.GTA5_NG.Algorithm
                 {
                     // The first container whose streaming box holds the generator wins, so a
                     // generator in overlapping boxes goes to the earliest one only.
-                    if (imap.StreamingBoundingBox.Contains(cargen.Object.NodeTransform.Translation))
+                    if (imap.StreamingBoundingBox.Contains(cargen.Object.NodeTransform.Translation, true))
                     {
                         imap.AddCarGen(cargen);
                         cargen.HasContainer = true;
@@ -188,7 +186,7 @@ namespace LORVIVIO.SceneXml.MapExport.Project.GTA5_NG.Algorithm
             if (entityCount > targetImapEntityCountUpperLimit_)
                 return (QuadTree<EntityNode>.Operation.Split);
             else
-                return (QuadTree<EntityNode>.Operation.StopSplit);
+                return (QuadTree<EntityNode>.Operation.Children);
         }
         #endregion // QuadTree Callback methods
 

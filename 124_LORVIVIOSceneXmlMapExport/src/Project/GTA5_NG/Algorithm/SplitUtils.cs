@@ -4,12 +4,10 @@ using LORVIVIO.SceneXml.MapExport.Project.GTA5_NG.Collections;
 using LORVIVIO.SceneXml.MapExport.Framework;
 using LORVIVIO.SceneXml.MapExport.Project.GTA5_NG;
 using Ionic.Zip;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Platform;
 using LORVIVIO.Base.Math;
-using LORVIVIO.Model.Map.PropInstance;
-using LORVIVIO.SceneXml.MapExport.Framework.Util;
 
 namespace LORVIVIO.SceneXml.MapExport.Project.GTA5_NG.Algorithm
 {

@@ -9,7 +9,7 @@ using LORVIVIO.SceneXml.MapExport.Framework.Collections;
 using LORVIVIO.SceneXml.MapExport.Util;
 using LORVIVIO.Model.Common;
 using LORVIVIO.Model.Map;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 
 
 namespace LORVIVIO.SceneXml.MapExport.Project.GTA5_NG.Collections

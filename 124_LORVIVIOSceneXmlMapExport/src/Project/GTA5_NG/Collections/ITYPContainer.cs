@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using LORVIVIO.SceneXml.MapExport.Framework.Collections;
 using LORVIVIO.SceneXml.MapExport.Framework;
 using LORVIVIO.SceneXml.MapExport.Util;
-using LORVIVIO.SceneXml.MapExport.Project.GTA5_NG.Config;
 using LORVIVIO.Base.Logging;
 
 namespace LORVIVIO.SceneXml.MapExport.Project.GTA5_NG.Collections

@@ -219,44 +219,63 @@ namespace LORVIVIO.TechArt.Interop.Microsoft.Utilities
         /// executable, written since startTime (all of them without one). The process id is
         /// matched by GetEventLogErrors, as the entries write it in several forms.
         /// </summary>
-        public static EventLogQuery GetEventLogErrorQuery(String executableName, Int32 processId, DateTime? startTime)
+        public static EventLogErrorQuery GetEventLogErrorQuery(String executableName, Int32 processId, DateTime? startTime)
         {
-            String timeFilter = startTime.HasValue
-                ? String.Format(" and TimeCreated[@SystemTime>='{0:yyyy-MM-ddTHH:mm:ss.fffZ}']", startTime.Value.ToUniversalTime())
-                : String.Empty;
-            String xpath = String.Format("*[System[(Level=1 or Level=2){0}]] and *[EventData[Data='{1}']]", timeFilter, executableName.Replace("'", "&apos;"));
-            return new EventLogQuery(APPLICATION_LOG, PathType.LogName, xpath);
+            return new EventLogErrorQuery(executableName, processId, startTime);
         }
 
         /// <summary>
         /// The error entries for the executable's process, oldest first with directionForward and
-        /// newest first otherwise. Empty where the event log can't be read.
+        /// newest first otherwise. Empty where the event log can't be read (the event log reader
+        /// types exist on Windows only).
         /// </summary>
-        public static IEnumerable<EventRecord> GetEventLogErrors(String executableName, Int32 processId, DateTime? startTime, bool directionForward)
+        public static IEnumerable<EventLogErrorRecord> GetEventLogErrors(String executableName, Int32 processId, DateTime? startTime, bool directionForward)
         {
-            EventLogQuery query = GetEventLogErrorQuery(executableName, processId, startTime);
+            try
+            {
+                return ReadEventLogErrors(GetEventLogErrorQuery(executableName, processId, startTime), directionForward);
+            }
+            catch (Exception ex) when (ex is TypeLoadException || ex is PlatformNotSupportedException || ex is NotImplementedException || ex is DllNotFoundException || ex is UnauthorizedAccessException)
+            {
+                return new List<EventLogErrorRecord>();
+            }
+        }
+
+        /// <summary>
+        /// The XPath query over the Application log that the error query stands for.
+        /// </summary>
+        internal static EventLogQuery CreateEventLogQuery(EventLogErrorQuery errorQuery)
+        {
+            String timeFilter = errorQuery.StartTime.HasValue
+                ? String.Format(" and TimeCreated[@SystemTime>='{0:yyyy-MM-ddTHH:mm:ss.fffZ}']", errorQuery.StartTime.Value.ToUniversalTime())
+                : String.Empty;
+            String xpath = String.Format("*[System[(Level=1 or Level=2){0}]] and *[EventData[Data='{1}']]", timeFilter, errorQuery.ExecutableName.Replace("'", "&apos;"));
+            return new EventLogQuery(APPLICATION_LOG, PathType.LogName, xpath);
+        }
+
+        private static List<EventLogErrorRecord> ReadEventLogErrors(EventLogErrorQuery errorQuery, bool directionForward)
+        {
+            EventLogQuery query = CreateEventLogQuery(errorQuery);
             query.ReverseDirection = !directionForward;
 
-            List<EventRecord> records = new List<EventRecord>();
-            Regex processIdRegex = new Regex(String.Format(@"^(0x0*{0:x}|{1})$", processId, processId), RegexOptions.IgnoreCase);
+            List<EventLogErrorRecord> records = new List<EventLogErrorRecord>();
             try
             {
                 using (EventLogReader reader = new EventLogReader(query))
                 {
                     for (EventRecord record = reader.ReadEvent(); record != null; record = reader.ReadEvent())
                     {
-                        if (record.Properties.Any(p => p.Value != null && processIdRegex.IsMatch(p.Value.ToString())))
+                        using (record)
                         {
-                            records.Add(record);
-                        }
-                        else
-                        {
-                            record.Dispose();
+                            if (record.Properties.Any(p => p.Value != null && errorQuery.MatchesProcessId(p.Value.ToString())))
+                            {
+                                records.Add(new EventLogErrorRecord(record.ProviderName, record.FormatDescription()));
+                            }
                         }
                     }
                 }
             }
-            catch (Exception ex) when (ex is EventLogException || ex is PlatformNotSupportedException || ex is NotImplementedException || ex is DllNotFoundException || ex is UnauthorizedAccessException)
+            catch (EventLogException)
             {
             }
             return records;
