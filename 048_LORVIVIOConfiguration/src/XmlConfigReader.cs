@@ -61,6 +61,9 @@ namespace LORVIVIO.Configuration
             foreach (XElement logDirElem in logDirsElems)
                 logDirectories.Add((string)logDirElem);
             config.LogDirectories = logDirectories;
+            // Optional map ids of the levels: <Levels><Level name="..." id="..."/></Levels>.
+            foreach (XElement levelElem in root.Elements("Levels").Elements("Level"))
+                config.LevelIds[(string)levelElem.Attribute("name")] = (uint)levelElem.Attribute("id");
 
             return (config);
         }

@@ -21,6 +21,12 @@ namespace LORVIVIO.Configuration.Bugstar
         public string ReadOnlyPassword { get; internal set; }
         public Uri RESTService { get; internal set; }
         public string UserDomain { get; internal set; }
+        public IDictionary<string, UInt32> LevelIds { get; internal set; } = new Dictionary<string, UInt32>(StringComparer.OrdinalIgnoreCase);
+
+        public bool TryGetLevelId(string levelName, out UInt32 id)
+        {
+            return LevelIds.TryGetValue(levelName, out id);
+        }
         #endregion // Properties
     } // BugstarConfig
 } // LORVIVIO.Configuration.Bugstar

@@ -25,6 +25,12 @@ namespace LORVIVIO.Configuration.Bugstar
         string ReadOnlyUsername { get; }
         string ReadOnlyPassword { get; }
         Uri RESTService { get; }
+
+        /// <summary>
+        /// The bug tracker's map id for a level (bugstar.xml Levels/Level name and id); false when
+        /// the level has none.
+        /// </summary>
+        bool TryGetLevelId(string levelName, out UInt32 id);
         string UserDomain { get; }
     } // IBugstarConfig
 } // LORVIVIO.Configuration

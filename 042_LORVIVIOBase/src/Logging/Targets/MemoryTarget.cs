@@ -71,6 +71,17 @@ namespace LORVIVIO.Base.Logging.Targets
         }
         #endregion // Properties
 
+        #region Methods
+        /// <summary>
+        /// The buffered messages at an error level (tool exception, tool error or error).
+        /// </summary>
+        public System.Collections.Generic.IEnumerable<LogMessage> GetErrors()
+        {
+            return System.Linq.Enumerable.Where(this._messages, m => m.Level == LogLevel.ToolException ||
+                m.Level == LogLevel.ToolError || m.Level == LogLevel.Error);
+        }
+        #endregion // Methods
+
         #region Target Overrides
         /// <summary>
         /// Process a log message.
