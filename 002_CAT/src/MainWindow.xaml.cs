@@ -4,7 +4,9 @@ using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
+using LORVIVIO.Configuration;
 using LORVIVIO.Editor.Controls;
+using Label = System.Windows.Controls.Label;
 
 namespace CAT
 {
@@ -267,7 +269,7 @@ namespace CAT
 
         private void DLC_List_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            projectConfig.targetProject = (LORVIVIO.Base.Configuration.IProject)DLC_List.SelectedValue;   
+            projectConfig.targetProject = (LORVIVIO.Configuration.IProject)DLC_List.SelectedValue;   
             // branch must be updated before getCutsceneNames, which builds its paths from
             // projectConfig.branch.
             projectConfig.branch = projectConfig.targetProject.DefaultBranch;

@@ -66,7 +66,7 @@ namespace LORVIVIO.Base.ConfigParser
     /// <summary>
     /// File content node.
     /// </summary>
-    public class ContentNodeFile : ContentNode
+    public partial class ContentNodeFile : ContentNode
     {
         #region Constructor
         public ContentNodeFile(ContentNodeFile file)
@@ -528,7 +528,11 @@ namespace LORVIVIO.Base.ConfigParser
 
             ContainerOccl = 6,
 
-            AssetCombine = 7
+            AssetCombine = 7,
+
+            Imposter = 8,
+
+            ImposterProcessing = 9
         }
 
         [Category("Map"), Description("Map subtype.")]

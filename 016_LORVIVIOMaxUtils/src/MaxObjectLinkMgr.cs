@@ -2,7 +2,7 @@ using System;
 
 using LORVIVIO.Pipeline.Content;
 using LORVIVIO.Pipeline.Core;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.ObjectLinks;
 using LORVIVIO.Base.Logging.Universal;
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Ionic.Zip;
 using LORVIVIO.Base.Collections;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Pipeline.Services;
 using System.IO;

@@ -6,6 +6,7 @@ using LORVIVIO.Metadata.Data;
 using LORVIVIO.Model.Asset;
 using LORVIVIO.Model.Common;
 using LORVIVIO.Model.Common.Map;
+using LORVIVIO.Model.Common.Weapon;
 using LORVIVIO.Platform;
 using LORVIVIO.Statistics.Client.ServiceClients;
 using LORVIVIO.Statistics.Common.Dto.GameAssets;

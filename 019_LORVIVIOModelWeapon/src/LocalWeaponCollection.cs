@@ -3,7 +3,7 @@ namespace LORVIVIO.Model.Weapon
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using LORVIVIO.Base.Configuration;
+    using LORVIVIO.Configuration;
     using LORVIVIO.Model.Common;
 
     /// <summary>

@@ -5,7 +5,7 @@ namespace LORVIVIO.Model.Weapon
     using System.IO;
     using System.Xml.Linq;
     using System.Xml.XPath;
-    using LORVIVIO.Base.Configuration;
+    using LORVIVIO.Configuration;
     using LORVIVIO.Model.Common;
 
     /// <summary>

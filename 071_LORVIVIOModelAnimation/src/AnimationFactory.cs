@@ -5,7 +5,7 @@ using System.Linq;
 using System.Xml.Linq;
 using System.Xml.XPath;
 using Ionic.Zip;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Extensions;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Model.Common;
@@ -582,7 +582,7 @@ namespace LORVIVIO.Model.Animation
             List<IClipDictionaryCollection> collections = new List<IClipDictionaryCollection>();
 
             // Find the data that is required when creating the cutscene collection.
-            string animationRootDirectory = Branch.Project.Environment.Subst(c_animationDirectory);
+            string animationRootDirectory = Branch.Environment.Subst(c_animationDirectory);
             string exportDirectory = System.IO.Path.Combine(animationRootDirectory, topFolder);
 
             // For every map section.

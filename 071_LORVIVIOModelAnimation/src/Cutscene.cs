@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Runtime.Serialization;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Editor;
 using LORVIVIO.Model.Common;
 using LORVIVIO.Model.Common.Animation;
@@ -30,7 +30,7 @@ namespace LORVIVIO.Model.Animation
         [DataMember]
         public String MissionId { get; protected set; }
 
-        [StreamableStat(StreamableCutsceneStat.ExportZipFilepath)]
+        [StreamableStat(StreamableCutsceneStat.ExportZipFilepathString)]
         public String ExportZipFilepath
         {
             get { return m_exportZipFilepath; }
@@ -45,7 +45,7 @@ namespace LORVIVIO.Model.Animation
         [DataMember]
         private String m_exportZipFilepath;
 
-        [StreamableStat(StreamableCutsceneStat.IsConcat)]
+        [StreamableStat(StreamableCutsceneStat.IsConcatString)]
         public bool IsConcat
         {
             get { return m_isConcat; }
@@ -58,7 +58,7 @@ namespace LORVIVIO.Model.Animation
         [DataMember]
         private bool m_isConcat;
 
-        [StreamableStat(StreamableCutsceneStat.HasBranch)]
+        [StreamableStat(StreamableCutsceneStat.HasBranchString)]
         public bool HasBranch
         {
             get { return m_hasBranch; }
@@ -75,14 +75,14 @@ namespace LORVIVIO.Model.Animation
         [DataMember]
         public IList<ICutscenePart> Parts { get; protected set; }
         
-        [StreamableStat(StreamableCutsceneStat.TotalDuration)]
+        [StreamableStat(StreamableCutsceneStat.DurationString)]
         public float TotalDuration
         {
             // Computed on every get from the current parts; zero when there are no parts.
             get { return Parts.Sum(item => item.Duration); }
         }
 
-        [StreamableStat(StreamableCutsceneStat.PlatformStats)]
+        [StreamableStat(StreamableCutsceneStat.PlatformStatsString)]
         [Browsable(false)]
         public IDictionary<LORVIVIO.Platform.Platform, ICutscenePlatformStat> PlatformStats
         {

@@ -1,3 +1,5 @@
+using System.ComponentModel;
+
 namespace LORVIVIO.Model.Common
 {
     /// <summary>
@@ -6,10 +8,13 @@ namespace LORVIVIO.Model.Common
     public enum CharacterCategory
     {
         /// <summary>Peds built from components.</summary>
+        [Description("componentpeds")]
         ComponentPeds,
         /// <summary>Streamed peds.</summary>
+        [Description("streamedpeds")]
         StreamedPeds,
         /// <summary>Peds used in cutscenes.</summary>
+        [Description("cutspeds")]
         CutscenePeds,
     } // CharacterCategory
 } // LORVIVIO.Model.Common namespace

@@ -52,5 +52,7 @@ namespace LORVIVIO.Model.Common
         LORVIVIO.Platform.Platform Platform { get; set; }
         uint PhysicalSize { get; set; }
         uint VirtualSize { get; set; }
+        uint HiPhysicalSize { get; set; }
+        uint HiVirtualSize { get; set; }
     } // IVehiclePlatformStat
 } // LORVIVIO.Model.Common namespace

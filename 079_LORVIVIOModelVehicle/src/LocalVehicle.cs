@@ -6,7 +6,7 @@ namespace LORVIVIO.Model.Vehicle
     using System.Linq;
     using System.Xml.Linq;
     using LORVIVIO.Base.Collections;
-    using LORVIVIO.Base.Configuration;
+    using LORVIVIO.Configuration;
     using LORVIVIO.Base.ConfigParser;
     using LORVIVIO.Base.Extensions;
     using LORVIVIO.Base.Logging;
@@ -17,11 +17,11 @@ namespace LORVIVIO.Model.Vehicle
     using LORVIVIO.ManagedRage;
     using LORVIVIO.Platform;
     using LORVIVIO.SceneXml;
+    using Material = LORVIVIO.SceneXml.Material;
     using LORVIVIO.Statistics.Common.Dto.GameAssets.Bundles;
     using LORVIVIO.Statistics.Client.ServiceClients;
     using LORVIVIO.Statistics.Client;
     using LORVIVIO.Statistics.Common.Dto.GameAssets;
-    using LORVIVIO.ManagedRage.ClothSetupFile;
     using System.Text.RegularExpressions;
     using LORVIVIO.Base.Attributes;
 
@@ -257,7 +257,7 @@ namespace LORVIVIO.Model.Vehicle
             this.HandlebarCount = 0;
 
             // The scene is loaded with no content node map and every load option.
-            Scene scene = new Scene(sceneXmlFilename, (ContentNodeMap)null, LoadOptions.ALL, false);
+            Scene scene = new Scene(sceneXmlFilename, (ContentNodeMap)null, LORVIVIO.SceneXml.LoadOptions.All, false);
             TargetObjectDef vehicleMesh = this.ParseObjects(scene);
             this.ParseMaterials(scene, vehicleMesh);
         }

@@ -1,5 +1,5 @@
 using System;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Platform;
 using LORVIVIO.SceneXml.Statistics;
 

@@ -3,11 +3,13 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Metadata.Data;
 using LORVIVIO.Metadata.Model;
 using LORVIVIO.Metadata.Parser;
 using LORVIVIO.Pipeline.Content;
+using Directory = System.IO.Directory;
+using File = System.IO.File;
 
 namespace LORVIVIO.ObjectLinks
 {
@@ -51,17 +53,16 @@ namespace LORVIVIO.ObjectLinks
             DirectoryInfo checkDir = new DirectoryInfo(path);
             DirectoryInfo rootDir = new DirectoryInfo(branch.Metadata);
             // Only directories strictly below the branch metadata root are considered, so the root
-            // itself is never deleted. The match relies on DirectoryInfo equality.
-            if (!rootDir.EnumerateDirectories("*", SearchOption.AllDirectories).Contains(checkDir))
+            // itself is never deleted. The match compares full paths.
+            if (!rootDir.EnumerateDirectories("*", SearchOption.AllDirectories).Any(d => d.FullName.TrimEnd(Path.DirectorySeparatorChar) == checkDir.FullName.TrimEnd(Path.DirectorySeparatorChar)))
             {
                 return;
             }
-            if (Directory.Exists(path) && !checkDir.EnumerateFiles().Any())
+            if (Directory.Exists(path) && !checkDir.EnumerateFileSystemInfos().Any())
             {
-                // Ancestors are visited before this folder is deleted. Each parent still contains
-                // this folder at that point, and the check counts only files, not subfolders.
-                CleanDirsIfEmpty(branch, checkDir.Parent.ToString());
+                // This folder goes first, so its parent is checked once it no longer holds it.
                 Directory.Delete(path);
+                CleanDirsIfEmpty(branch, checkDir.Parent.ToString());
             }
         }
         /// <summary>

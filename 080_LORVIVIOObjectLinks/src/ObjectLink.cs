@@ -95,6 +95,9 @@ namespace LORVIVIO.ObjectLinks
             }
             else
             {
+                // An unresolved link keeps the stored name and GUID, so saving it keeps the link.
+                m_Name = name;
+                m_Guid = guid;
                 linkStatus = LinkStatusFlags.LinkStatusUnresolved;
             }
 
@@ -103,9 +106,9 @@ namespace LORVIVIO.ObjectLinks
 
         internal static IObjectLink FromTunable(ObjectLinkMgr linkMgr, ITunableStructure linkDef)
         {
-            // A stored link with a null GUID means an empty slot, for example a channel without a
+            // A stored link with an empty GUID means an empty slot, for example a channel without a
             // parent.
-            if ((linkDef[LINK_GUID] as StringTunable).Value == null)
+            if (String.IsNullOrEmpty((linkDef[LINK_GUID] as StringTunable).Value))
             {
                 // nothing to do here, this is not an error
                 return null;

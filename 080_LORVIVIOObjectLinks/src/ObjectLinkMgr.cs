@@ -1,11 +1,13 @@
 using System;
 using System.Collections.Generic;
 
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Logging.Universal;
 using LORVIVIO.Metadata.Model;
 using LORVIVIO.Metadata.Parser;
 using LORVIVIO.Pipeline.Content;
+using Directory = System.IO.Directory;
+using File = System.IO.File;
 using LORVIVIO.Pipeline.Core;
 using System.IO;
 

@@ -1,4 +1,4 @@
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Editor;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Base.Logging.Universal;
@@ -6,6 +6,8 @@ using LORVIVIO.Metadata.Data;
 using LORVIVIO.Metadata.Model;
 using LORVIVIO.Metadata.Parser;
 using LORVIVIO.Pipeline.Content;
+using Directory = System.IO.Directory;
+using File = System.IO.File;
 using LORVIVIO.Pipeline.Core;
 using System;
 using System.Collections.Generic;
@@ -152,14 +154,11 @@ namespace LORVIVIO.ObjectLinks
         }
         private void CleanChannels()
         {
-            foreach (IObjectLinkChannel channel in this.Channels)
+            foreach (IObjectLinkChannel channel in this.Channels.ToList())
             {
                 try
                 {
-                    // The Where result is a LINQ iterator, not a List, so this cast always yields
-                    // null. The ArgumentNullException from FirstOrDefault is then swallowed, which
-                    // means no duplicates are ever removed.
-                    List<IObjectLinkChannel> ch = this.Channels.Where(c => c.Channel == channel.Channel) as List<IObjectLinkChannel>;
+                    List<IObjectLinkChannel> ch = this.Channels.Where(c => c.Channel == channel.Channel).ToList();
                     IObjectLinkChannel oldestChannelEntry = ch.FirstOrDefault();
                     foreach (IObjectLinkChannel c in ch)
                     {

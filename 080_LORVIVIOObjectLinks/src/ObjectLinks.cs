@@ -57,6 +57,10 @@ namespace LORVIVIO.ObjectLinks
         LinkStatusResolved = 16,
         LinkStatusWasCached = 32,
         LinkStatusSrcUnresolved = 64,
+        /// <summary>
+        /// The requested operation has been carried out.
+        /// </summary>
+        Done = 128,
     }
 
     public enum MetaTypes : int

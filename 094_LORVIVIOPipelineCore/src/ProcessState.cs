@@ -4,8 +4,8 @@ namespace LORVIVIO.Pipeline.Core
     /// <summary>
     /// State of a content-tree process as it goes through the engine.
     /// </summary>
-    /// The engine prebuilds UnBuilt processes, builds BuildSelf processes and keeps
-    /// iterating while any process is in one of those states. Processors name the
+    /// The engine prebuilds UnBuilt and Prebuilding processes, builds BuildSelf processes
+    /// and keeps iterating while any process is in one of those states. Processors name the
     /// same states under other names; those names share the value of the state
     /// the engine acts on.
     public enum ProcessState
@@ -20,8 +20,6 @@ namespace LORVIVIO.Pipeline.Core
         Created = UnBuilt,
         /// <summary>Process waiting for (another) prebuild by its processor.</summary>
         Prebuild = UnBuilt,
-        /// <summary>Process waiting for (another) prebuild by its processor.</summary>
-        Prebuilding = UnBuilt,
         /// <summary>Process that must be prebuilt before anything that depends on it.</summary>
         RequiredPrebuild = UnBuilt,
         /// <summary>Process whose inputs must be built again first.</summary>
@@ -58,6 +56,8 @@ namespace LORVIVIO.Pipeline.Core
         Waiting,
         /// <summary>Invalid; never built.</summary>
         BuildInvalid,
+        /// <summary>First prebuild pass done (its dependencies synced); the processor's prebuild runs again.</summary>
+        Prebuilding,
         /// <summary>Not initialised.</summary>
         Uninitialised = None,
     }

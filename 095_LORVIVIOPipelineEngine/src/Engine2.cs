@@ -14,7 +14,7 @@ using System.Windows;
 using P4API;
 using P4API.Exceptions;
 using LORVIVIO.Base;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Extensions;
 using LORVIVIO.Base.Logging.Universal;
 using LORVIVIO.Base.Logging;
@@ -22,6 +22,7 @@ using LORVIVIO.Base.Tasks;
 using LORVIVIO.Base.Xml;
 using LORVIVIO.Interop.Incredibuild;
 using LORVIVIO.Interop.Incredibuild.XGE;
+using ITask = LORVIVIO.Interop.Incredibuild.XGE.ITask;
 using LORVIVIO.Pipeline.Core.Build;
 using LORVIVIO.Pipeline.Core.Extensions;
 using LORVIVIO.Pipeline.Content;
@@ -428,12 +429,12 @@ namespace LORVIVIO.Pipeline.Engine
                 param.Log.Error("No processes to consider for initial iteration.  Internal error.");
                 result = false;
             }
-            // The loop continues while any queued process is still UnBuilt, BuildSelf or Prebuilt.
+            // The loop continues while any queued process is still UnBuilt, BuildSelf or Prebuilding.
             // Processes that were built or became invalid no longer keep it running.
             while (result && (actualQueuedProcesses.Count > 0) &&
                 actualQueuedProcesses.Any(p =>
                     p.State == ProcessState.UnBuilt || p.State == ProcessState.BuildSelf ||
-                    p.State == ProcessState.Prebuilt))
+                    p.State == ProcessState.Prebuilding))
             {
                 // Each iteration will generate a new set of processes which will be kept
                 // and processed in the next iteration.  This loop runs until there are no
@@ -512,6 +513,11 @@ namespace LORVIVIO.Pipeline.Engine
                 param.Log.Message("No more processes to build.");
             }
 
+            // Processes the build step left to build (up to date, or without a processor) are
+            // skipped, so the iteration loop does not offer them again.
+            foreach (IProcess process in processBuildList.Where(p => ProcessState.BuildSelf == p.State))
+                process.State = ProcessState.Skipped;
+
             // The post-build callback also runs when the build list is empty, in which case it
             // receives no outputs.
             if (!InvokePostBuildCallback(param, processBuildList))
@@ -538,6 +544,14 @@ namespace LORVIVIO.Pipeline.Engine
             // Acquire Prebuilt Processes.
             IList<IProcess> designerProcessesToPrebuild =
                 this.GetProcessesToPrebuild(Processors, processes);
+
+            // A process whose processor is not loaded can never be prebuilt: it is invalid, and its
+            // logged error fails the build rather than the build waiting on it.
+            foreach (IProcess process in designerProcessesToPrebuild.Where(p => null == this.Processors.GetProcessor(p.ProcessorClassName)))
+            {
+                param.Log.ErrorCtx(LOG_CTX, "Processor '{0}' is not loaded; its process cannot be built.", process.ProcessorClassName);
+                process.State = ProcessState.BuildInvalid;
+            }
 
             // All Processes and their resultant prebuild processes that will be going through the 
             // build process.
@@ -692,16 +706,7 @@ namespace LORVIVIO.Pipeline.Engine
             // Check to see if a build is already running before proceeding.
             // For interactive builds, ask the user what they want to do if a build is already running.
             if (XGE.IsBuildRunning() && param.Flags.HasFlag(EngineFlags.Interactive))
-            {
-                param.Log.MessageCtx(LOG_CTX, "XGE build already running; prompting for force-stop.");
-                MessageBoxResult mbr = Services.MessageBox.Show("XGE build is already running, maybe from a previous asset conversion.\n\nWould you like to stop this build to continue?  Otherwise this conversion will wait.",
-                        MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.No, 20);
-                if (MessageBoxResult.Yes == mbr)
-                {
-                    param.Log.MessageCtx(LOG_CTX, "User requested to stop XGE build.");
-                    XGE.Stop();
-                }
-            }
+                this.PromptToStopXGEBuild(param);
 
             // Sleep for a while to wait for the other build to finish before trying for a while again-and-again.
             while (XGE.IsBuildRunning())
@@ -917,6 +922,23 @@ namespace LORVIVIO.Pipeline.Engine
         }
 
         /// <summary>
+        /// Ask the user whether to stop the XGE build that is already running (a method of its own, so
+        /// that the window toolkit is only loaded for interactive builds).
+        /// </summary>
+        /// <param name="param"></param>
+        private void PromptToStopXGEBuild(IEngineParameters param)
+        {
+            param.Log.MessageCtx(LOG_CTX, "XGE build already running; prompting for force-stop.");
+            MessageBoxResult mbr = Services.MessageBox.Show("XGE build is already running, maybe from a previous asset conversion.\n\nWould you like to stop this build to continue?  Otherwise this conversion will wait.",
+                    MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.No, 20);
+            if (MessageBoxResult.Yes == mbr)
+            {
+                param.Log.MessageCtx(LOG_CTX, "User requested to stop XGE build.");
+                XGE.Stop();
+            }
+        }
+
+        /// <summary>
         /// Get a collection of processes that need prebuilding from the list
         /// of candidate processes (in candidates).  Should called during
         /// each prebuild step.
@@ -933,7 +955,9 @@ namespace LORVIVIO.Pipeline.Engine
                 // build-required dependencies, a dependency is Built or BuildInvalid, all
                 // dependencies are PrebuildLocalOnly, or no dependency defers its children with
                 // PrebuildChildrenlater.
-                if (p.State == ProcessState.UnBuilt || ProcessState.Prebuilt == p.State)
+                // A process in mid-prebuild is Prebuilding (Prebuilt is the state processors give the
+                // processes they hand back for building, the same state as BuildSelf).
+                if (p.State == ProcessState.UnBuilt || ProcessState.Prebuilding == p.State)
                 {
                     // Inputs to this process; if none then we should immediately
                     // add it as we know it is buildable.
@@ -1362,6 +1386,18 @@ namespace LORVIVIO.Pipeline.Engine
             return (result);
         }
 
+        /// <summary>
+        /// Sync the files of the dependencies (a directory's files through its wildcard) on a connection.
+        /// </summary>
+        private bool SyncDependencies(IEngineParameters param, P4 p4, IDictionary<IProcess, IEnumerable<IContentNode>> syncDependencies)
+        {
+            IEnumerable<String> filenames = syncDependencies.Values.SelectMany(nodes => nodes).Select(node =>
+                node is Content.Directory ? Path.Combine((node as Content.Directory).AbsolutePath,
+                    ((node as Content.Directory).Recursive ? "..." : String.Empty) + (node as Content.Directory).Wildcard) :
+                (node as IFilesystemNode)?.AbsolutePath).Where(f => null != f).Distinct(StringComparer.OrdinalIgnoreCase).ToList();
+            return (TrySyncPerforceFiles(param, p4, filenames));
+        }
+
         private void SyncPerforceFiles(ITaskContext context, IProgress<TaskProgress> progress,
             P4 p4, IEnumerable<String> depotFilenames, out List<P4RecordSet> recordSets)
         {
@@ -1511,7 +1547,7 @@ namespace LORVIVIO.Pipeline.Engine
         /// <param name="branch"></param>
         private void LoadParameters(IUniversalLog log, IBranch branch)
         {
-            string filename = Path.Combine(branch.Project.Config.ToolsConfig,
+            string filename = Path.Combine(branch.Project.Config.ToolsConfigDirectory,
                 "processors", "LORVIVIO.Pipeline.Engine.meta");
             if (!System.IO.File.Exists(filename))
             {
@@ -1679,7 +1715,7 @@ namespace LORVIVIO.Pipeline.Engine
                 if (node is IFilesystemNode)
                     bytes += (node as IFilesystemNode).GetSize();
             }
-            FileSize fs = new FileSize(bytes);
+            DataSize fs = new DataSize(bytes);
             param.Log.MessageCtx(LOG_CTX, "{0} {1} [{2}]", message, fs.ToString(), nodes.Count);
         }
 

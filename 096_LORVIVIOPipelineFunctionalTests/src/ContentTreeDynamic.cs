@@ -6,7 +6,7 @@ using NUnit.Framework;
 
 namespace LORVIVIO.Pipeline.FunctionalTests
 {
-    using LORVIVIO.Base.Configuration;
+    using LORVIVIO.Configuration;
     
     [TestFixture]
     public class ContentTreeDynamic
@@ -19,7 +19,7 @@ namespace LORVIVIO.Pipeline.FunctionalTests
         {
             // The tree is built for the default branch of the project in the loaded tool
             // configuration.
-            IConfig config = LORVIVIO.Base.Configuration.ConfigFactory.CreateConfig();
+            IConfig config = LORVIVIO.Configuration.ConfigFactory.CreateConfig();
             IBranch branch = config.Project.DefaultBranch;
             IContentTree tree = Factory.CreateEmptyTree(branch);
             // A freshly created empty tree must hold no processes.

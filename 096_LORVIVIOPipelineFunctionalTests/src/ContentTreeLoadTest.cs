@@ -2,13 +2,13 @@ using System;
 using System.Diagnostics;
 using System.Linq;
 using NUnit.Framework;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Pipeline.Content;
 using LORVIVIO.Pipeline.Core;
 
 namespace LORVIVIO.Pipeline.FunctionalTests
 {
-    using LORVIVIO.Base.Configuration;
+    using LORVIVIO.Configuration;
 
     [TestFixture]
     public class ContentTreeLoadTest
@@ -20,7 +20,7 @@ namespace LORVIVIO.Pipeline.FunctionalTests
             // Removes existing debug listeners before each test, so debug output goes only where
             // the console log sends it.
             Debug.Listeners.Clear();
-            new LORVIVIO.Base.Logging.ConsoleLog();
+            new LORVIVIO.Base.Logging.ThreadedConsoleLog();
         }
         #endregion // Test Setup
 
@@ -30,7 +30,7 @@ namespace LORVIVIO.Pipeline.FunctionalTests
             IConfig config = ConfigFactory.CreateConfig();
             IBranch branch = config.Project.DefaultBranch;
             // The graph file is expected at ToolsConfig/content/content.xml.
-            String processListPath = System.IO.Path.Combine(config.ToolsConfig, "content", "content.xml");
+            String processListPath = System.IO.Path.Combine(config.ToolsConfigDirectory, "content", "content.xml");
             // Fail here if the file is missing, before any parsing is tried.
             Assert.That(System.IO.File.Exists(processListPath));
 

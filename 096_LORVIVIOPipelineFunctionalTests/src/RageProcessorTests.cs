@@ -1,11 +1,11 @@
 using NUnit;
 using NUnit.Framework;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Pipeline.Core;
 
 namespace LORVIVIO.Pipeline.FunctionalTests
 {
-    using LORVIVIO.Base.Configuration;
+    using LORVIVIO.Configuration;
 
     [TestFixture]
     public class RageProcessorTests

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.IO;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Base.Logging.Universal;
 using LORVIVIO.Base.OS;
@@ -10,6 +10,9 @@ using LORVIVIO.Pipeline.Services.Map.AssetCombine;
 using LORVIVIO.Pipeline.Core;
 using LORVIVIO.SceneXml;
 using LORVIVIO.SceneXml.MapExport.AssetCombine;
+using AssetCombineConfig = LORVIVIO.Pipeline.Services.AssetCombine.AssetCombineConfig;
+using AssetCombineConfigTask = LORVIVIO.Pipeline.Services.AssetCombine.AssetCombineTask;
+using AssetCombineConfigInput = LORVIVIO.Pipeline.Services.AssetCombine.AssetCombineInput;
 
 namespace LORVIVIO.Pipeline.MapAssetCombine
 {
@@ -124,14 +127,14 @@ namespace LORVIVIO.Pipeline.MapAssetCombine
 
                         // The output directory is created before processing so the save does not
                         // fail on a missing path.
-                        CheckOutputDirectory(task.Output.Filename);
+                        CheckOutputDirectory(task.Output.Pathname);
 
                         MapAssetCollection[] combinedMapAssets;
                         AssetCombineProcessor.Process(options.Branch, Log, assetCombineInputs.ToArray(),
                             task.Output.CacheDirectory, task.Name, out combinedMapAssets);
 
                         AssetFile file = new AssetFile(options.Branch, combinedMapAssets);
-                        file.Save(task.Output.Filename, options.Branch.Project.IsDLC);
+                        file.Save(task.Output.Pathname, options.Branch.Project.IsDLC);
                     }
 
                     // Errors logged by the processor or by the save do not throw, so the shared

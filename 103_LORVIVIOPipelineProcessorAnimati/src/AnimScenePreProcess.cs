@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.IO;
 using System.Linq;
+using LORVIVIO.Configuration;
 using LORVIVIO.Interop.Incredibuild.XGE;
 using LORVIVIO.Pipeline.Content;
 using LORVIVIO.Pipeline.Core;
@@ -103,7 +104,7 @@ namespace LORVIVIO.Pipeline.Processor.Animation.Basic
                 // builds whose sources are gone.
                 foreach (string inFile in System.IO.Directory.GetFiles(flattenDir))
                 {
-                    rageProcess.Inputs.Add(owner.CreateFile(inFile, false));
+                    rageProcess.Inputs.Add(owner.CreateFile(inFile));
                 }
             }
             // Only the first declared output is passed on; First throws when the process has no

@@ -6,6 +6,7 @@ using System.Linq;
 
 using LORVIVIO.Base.Command;
 using LORVIVIO.Base.Extensions;
+using LORVIVIO.Configuration;
 using LORVIVIO.Interop.Incredibuild.XGE;
 using LORVIVIO.Pipeline.Core;
 using LORVIVIO.Pipeline.Core.Attributes;
@@ -126,7 +127,7 @@ namespace LORVIVIO.Pipeline.Processor.Animation.Networks
                         System.IO.Directory.CreateDirectory(outputDir);
 
                     // Create our output .mrf file
-                    Content.File mrfFile = owner.CreateFile(outputMrfPath);
+                    Content.File mrfFile = (Content.File)owner.CreateFile(outputMrfPath);
                     Content.File[] outputs = { mrfFile };
                     Content.File[] inputs = { inputFile };
                     // Each .mrf is collected so that it becomes an input of the packing process

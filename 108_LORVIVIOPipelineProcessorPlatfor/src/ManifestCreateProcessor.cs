@@ -88,7 +88,7 @@ namespace LORVIVIO.Pipeline.Processor.Platform
             // One shared tool serves every task in the group, so the remote setting applies to all
             // manifest tasks alike.
             ITool xgeTool = XGEFactory.GetRpfTool(param.Log, param.Branch.Project.Config,
-                "RPF Manifest Create", XGEFactory.RpfToolType.Manifest, allowRemote);
+                "RPF Manifest Create", XGEFactory.RpfToolType.RpfManifest, allowRemote);
             toolsColl.Add(xgeTool);
 
             // All tasks go into a single group, which is added even when there are no processes

@@ -3,7 +3,7 @@ using System.IO;
 using System.Collections.Generic;
 using System.Linq;
 using System.ComponentModel.Composition;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Extensions;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Interop.Incredibuild.XGE;
@@ -150,7 +150,7 @@ namespace LORVIVIO.Pipeline.Processor.Platform
                 Asset asset = (Asset)outputNode as Asset;
                 switch (asset.AssetType)
                 {
-                    case FileType.Rpf:
+                    case FileType.RagePackFile:
                         // We support two approaches to linear RPF creation; the multi-platform
                         // mode and single-platform mode.
                         if (param.Flags.HasFlag(EngineFlags.Preview))
@@ -550,7 +550,7 @@ namespace LORVIVIO.Pipeline.Processor.Platform
 
                     switch (asset.AssetType)
                     {
-                        case FileType.Zip:
+                        case FileType.ZipArchive:
                             {
                                 // The cache directory is worked out before the existence check, so
                                 // a missing resource cache parameter throws even for a missing
@@ -583,7 +583,7 @@ namespace LORVIVIO.Pipeline.Processor.Platform
                                 }
                                 else
                                 {
-                                    extractSuccess = Services.Zip.ExtractNewer((asset as File).AbsolutePath, extractPath, ref extractedFilenames);
+                                    extractSuccess = Services.Zip.ExtractNewer((asset as File).AbsolutePath, extractPath, null, out extractedFilenames);
                                 }
 
                                 if (extractSuccess)

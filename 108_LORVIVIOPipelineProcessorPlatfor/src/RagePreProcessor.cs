@@ -9,7 +9,7 @@ namespace LORVIVIO.Pipeline.Processor.Platform
     using LORVIVIO.Pipeline.Content;
     using LORVIVIO.Pipeline.Core;
     using LORVIVIO.Interop.Incredibuild.XGE;
-    using LORVIVIO.Base.Configuration;
+    using LORVIVIO.Configuration;
     using LORVIVIO.Base.Extensions;
     using LORVIVIO.Pipeline.Core.Attributes;
     using LORVIVIO.Pipeline.Services.Platform;

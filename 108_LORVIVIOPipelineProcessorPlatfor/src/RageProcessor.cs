@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Linq;
 
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Extensions;
 using LORVIVIO.Pipeline.Core;
 using LORVIVIO.Pipeline.Core.Attributes;
@@ -12,7 +12,6 @@ using LORVIVIO.Interop.Incredibuild.XGE;
 using LORVIVIO.Platform;
 using LORVIVIO.Pipeline.Content;
 using LORVIVIO.Pipeline.Services;
-using LORVIVIO.Pipeline.Services.Metadata;
 using LORVIVIO.Pipeline.Services.Platform;
 
 namespace LORVIVIO.Pipeline.Processor.Platform

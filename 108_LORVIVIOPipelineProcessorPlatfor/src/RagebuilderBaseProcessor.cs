@@ -4,10 +4,11 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
+using LORVIVIO.Base;
 using LORVIVIO.Base.Extensions;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Pipeline.Core;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Pipeline.Services;
 using LORVIVIO.Pipeline.Services.Platform;
 using LORVIVIO.Pipeline.Content;
@@ -275,7 +276,7 @@ namespace LORVIVIO.Pipeline.Processor.Platform
             {
             case FileType.DrawableDictionary:
             case FileType.Drawable:
-            case FileType.FragmentDrawable:
+            case FileType.Fragment:
             case FileType.TextureDictionary:
             case FileType.WaterFile:          
                 try
@@ -355,7 +356,7 @@ namespace LORVIVIO.Pipeline.Processor.Platform
                                             case FileType.Drawable:
                                                 hdTxdOutputPathStr.AppendFormat("+hidd{0}", ext);
                                                 break;
-                                            case FileType.FragmentDrawable:
+                                            case FileType.Fragment:
                                                 hdTxdOutputPathStr.AppendFormat("+hifr{0}", ext);
                                                 break;
                                             case FileType.TextureDictionary:
@@ -411,8 +412,8 @@ namespace LORVIVIO.Pipeline.Processor.Platform
 
             // These types are explicitly skipped; any type not listed falls through the switch and
             // adds nothing.
-            case FileType.Zip:
-            case FileType.Cutfile:
+            case FileType.ZipArchive:
+            case FileType.CutsceneMetadata:
                 // No-op.
                 break;
             }
@@ -448,7 +449,7 @@ namespace LORVIVIO.Pipeline.Processor.Platform
             {
             case FileType.Drawable:
             case FileType.DrawableDictionary:
-            case FileType.FragmentDrawable:
+            case FileType.Fragment:
                 // No-op.
                 break;
             default:
@@ -457,8 +458,8 @@ namespace LORVIVIO.Pipeline.Processor.Platform
 
             // Add bound geometry/BVH output.
             string geomExt = (inputAsset.AssetType == FileType.Drawable) ? 
-                                FileTypeUtils.GetExportExtension(FileType.BoundGeometry) : 
-                                FileTypeUtils.GetExportExtension(FileType.BVH);
+                                FileTypeUtils.GetExportExtension(FileType.BoundsFile) : 
+                                FileTypeUtils.GetExportExtension(FileType.BoundsDictionary);
             string platformExt = PlatformPathConversion.ConvertExtensionToPlatform(outputTarget, geomExt);
             StringBuilder filenameStr = new StringBuilder();
             filenameStr.Append(Path.Combine(Path.GetDirectoryName((outputAsset as File).AbsolutePath),

@@ -5,7 +5,7 @@ using System.IO;
 using System.Linq;
 
 using LORVIVIO.Base.Collections;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Extensions;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Pipeline.Core;
@@ -268,7 +268,7 @@ namespace LORVIVIO.Pipeline.Processor.Platform
             // execution.
             bool xgeRemote = base.GetXGEAllowRemote(param, false);
             ITool xgeRpfTool = XGEFactory.GetRpfTool(param.Log, param.Branch.Project.Config,
-                "RPF Create", XGEFactory.RpfToolType.Create, xgeRemote);
+                "RPF Create", XGEFactory.RpfToolType.RpfCreate, xgeRemote);
 
             IEnumerable<ITarget> enabledTargets = PlatformProcessBuilder.GetEnabledTargets(param);
             IDictionary<ITarget, ITaskJobGroup> tasksByTarget = new Dictionary<ITarget, ITaskJobGroup>();

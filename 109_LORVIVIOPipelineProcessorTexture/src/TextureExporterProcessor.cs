@@ -4,7 +4,7 @@ using System.ComponentModel.Composition;
 using System.IO;
 using System.Linq;
 using System.Text;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Extensions;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Interop.Incredibuild.XGE;
@@ -105,7 +105,7 @@ namespace LORVIVIO.Pipeline.Processor.Texture
                 SceneType type = Scene.GetSceneType(input);
                 // Materials are loaded raw because Texture.Create works out the source and export
                 // paths from the shader presets itself.
-                Scene scene = new Scene(type, file.AbsolutePath, LoadOptions.RawMaterials, true);
+                Scene scene = new Scene(type, file.AbsolutePath, LoadOptions.Materials, true);
                 foreach (MaterialDef material in scene.Materials)
                 {
                     IEnumerable<Pipeline.Services.Materials.Texture> nodes = Pipeline.Services.Materials.Texture.Create(
@@ -212,7 +212,7 @@ namespace LORVIVIO.Pipeline.Processor.Texture
             // All processes share one texture tool instance, and it is the only tool returned.
             ITool mapExportTool = XGEFactory.GetTextureTool(param.Log, 
                 param.Branch.Project.Config, "Texture Export", 
-                XGEFactory.TextureToolType.Auto, true);
+                XGEFactory.TextureToolType.TextureExport, true);
             ICollection<ITool> toolsCollection = new List<ITool>();
             toolsCollection.Add(mapExportTool);
             int taskIndex = 0;
@@ -229,10 +229,9 @@ namespace LORVIVIO.Pipeline.Processor.Texture
                     // tri-pass material.
                     inputString = String.Join("+", inputs.Select(f => f.AbsolutePath).ToArray());
                 }
-                // Overwrites any joined string from the branch above, so the tool and the task's
-                // SourceFile only ever get the first input's path. This throws if a process has no
-                // File inputs.
-                inputString = inputs.First().AbsolutePath;
+                // A single input is passed as it is. This throws if a process has no File inputs.
+                else
+                    inputString = inputs.First().AbsolutePath;
                 String outputString = ((File)process.Outputs.First()).AbsolutePath;
 
                 // taskIndex makes captions and task names unique within this call. For example,

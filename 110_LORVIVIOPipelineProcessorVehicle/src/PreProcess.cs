@@ -4,14 +4,13 @@ using System.Collections.Generic;
 using System.Linq;
 using System.ComponentModel.Composition;
 using LORVIVIO.Base.Collections;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Pipeline.Content;
 using LORVIVIO.Pipeline.Core.Attributes;
 using LORVIVIO.Pipeline.Core;
 using LORVIVIO.Pipeline.Services;
 using LORVIVIO.Pipeline.Services.AssetPack;
-using LORVIVIO.Pipeline.Services.Metadata;
 using LORVIVIO.Pipeline.Services.Rage;
 using LORVIVIO.Platform;
 
@@ -236,7 +235,7 @@ namespace LORVIVIO.Pipeline.Processor.Vehicle
                     // A file with the metadata export extension inside the zip is what marks the
                     // vehicle as having animation input. Every one of its LODs then gets the clip
                     // grouping and compression steps.
-                    if (fileList.Where(f => (Path.GetExtension(f).Replace(".", "")) == FileTypeUtils.GetExportExtension(FileType.MetaData)).Any())
+                    if (fileList.Where(f => (Path.GetExtension(f).Replace(".", "")) == FileTypeUtils.GetExportExtension(FileType.Metadata)).Any())
                         hasAnimInput = true;
 
                     string dictionaryName = Filename.GetBasename(Path.GetFileName((input as LORVIVIO.Pipeline.Content.File).AbsolutePath));
@@ -447,8 +446,8 @@ namespace LORVIVIO.Pipeline.Processor.Vehicle
                     {
                         // A failure is logged per dictionary and does not change result, so the
                         // remaining dictionaries are still wired up.
-                        CreateRageProcesses(dictionary, processedNodes, Mode.SP, spVehicleZipDataProcess);
-                        CreateRageProcesses(dictionary, processedNodes, Mode.MP, mpVehicleZipDataProcess);
+                        CreateRageProcesses(dictionary, processedNodes, Mode.Default, spVehicleZipDataProcess);
+                        CreateRageProcesses(dictionary, processedNodes, Mode.Multiplayer, mpVehicleZipDataProcess);
                     }
                     catch (Exception ex)
                     {

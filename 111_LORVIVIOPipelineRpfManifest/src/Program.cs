@@ -4,7 +4,7 @@ using System.Linq;
 using System.IO;
 using System.Xml.Linq;
 using System.Xml.XPath;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Extensions;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Base.Logging.Universal;
@@ -12,9 +12,7 @@ using LORVIVIO.Base.OS;
 using LORVIVIO.Pipeline.Core;
 using LORVIVIO.Pipeline.Services;
 using LORVIVIO.Pipeline.Services.InstancePlacement;
-using LORVIVIO.Pipeline.Services.Platform.Asset;
 using LORVIVIO.Pipeline.Services.Platform.Manifest;
-using LORVIVIO.Pipeline.Services.Platform.Pack;
 
 namespace LORVIVIO.Pipeline.RpfManifest
 {

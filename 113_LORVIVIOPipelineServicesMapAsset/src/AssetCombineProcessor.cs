@@ -2,12 +2,14 @@ using System;
 using System.IO;
 using System.Collections.Generic;
 using System.Reflection;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Logging.Universal;
 using LORVIVIO.Pipeline.Services.Map.AssetCombine.Algorithms;
 using LORVIVIO.SceneXml;
 using LORVIVIO.SceneXml.MapExport.AssetCombine;
 using System.Linq;
+using AssetCombineConfigInput = LORVIVIO.Pipeline.Services.AssetCombine.AssetCombineInput;
+using AssetCombineDocument = LORVIVIO.SceneXml.MapExport.AssetCombine.AssetFile;
 
 namespace LORVIVIO.Pipeline.Services.Map.AssetCombine
 {

@@ -400,6 +400,31 @@ namespace LORVIVIO.Platform {
         /// Union container around another file type; no extension maps to it yet.
         /// </summary>
         FileContainer = 57,
+        /// <summary>
+        /// Water data file; its texture specifications are read like a drawable's.
+        /// </summary>
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        WaterFile = 58,
+        /// <summary>
+        /// Map asset bound to a high-detail texture dictionary (HTD binding).
+        /// </summary>
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        MapHTD = 59,
+        /// <summary>
+        /// Map asset bound to a high-detail texture dictionary (HTN binding).
+        /// </summary>
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        MapHTN = 60,
+        /// <summary>
+        /// Map asset paired with its high-detail texture dictionary.
+        /// </summary>
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        MapPTx = 61,
+        /// <summary>
+        /// Map drawable bound to a high-detail texture dictionary (dTxD binding).
+        /// </summary>
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        MapDNx = 62,
     }
     
     /// <summary>

@@ -146,6 +146,16 @@ namespace LORVIVIO.SceneXml
         Interiors = (1 << 1),
 
         /// <summary>
+        /// Load only the scenes asked for; no props or interior scenes up front
+        /// </summary>
+        TopLevelOnly = (1 << 2),
+
+        /// <summary>
+        /// Load the scenes that streamed map sections reference: props and interiors
+        /// </summary>
+        StreamedIn = Props | Interiors,
+
+        /// <summary>
         /// Load all types of scene
         /// </summary>
         All = ((uint) 0xFFFFFFFF),

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using LORVIVIO.Statistics.Common.Dto.GameAssets;
+using LORVIVIO.Statistics.Common.Config;
 using LORVIVIO.Statistics.Common.ServiceContract;
 
 namespace LORVIVIO.Statistics.Client.ServiceClients
@@ -27,6 +28,15 @@ namespace LORVIVIO.Statistics.Client.ServiceClients
         /// </param>
         public ArchetypeClient(bool displayMessageBox)
             : base(displayMessageBox)
+        {
+        }
+
+        /// <summary>
+        /// Initialises a new instance of the <see cref="ArchetypeClient"/> class that talks to the
+        /// given statistics server.
+        /// </summary>
+        public ArchetypeClient(IServer server)
+            : base(server)
         {
         }
         #endregion // Constructors

@@ -4,6 +4,7 @@ using LORVIVIO.Statistics.Common.Dto.GameAssets;
 using LORVIVIO.Statistics.Common.Dto.GameAssetStats;
 using LORVIVIO.Statistics.Common.Dto.GameAssetStats.Bundles;
 using LORVIVIO.Statistics.Common.Dto.GameAssets.Bundles;
+using LORVIVIO.Statistics.Common.Config;
 using LORVIVIO.Statistics.Common.ServiceContract;
 using LORVIVIO.Statistics.Common.Dto.Telemetry.Processed;
 
@@ -31,6 +32,15 @@ namespace LORVIVIO.Statistics.Client.ServiceClients
         /// </param>
         public BuildClient(bool displayMessageBox)
             : base(displayMessageBox)
+        {
+        }
+
+        /// <summary>
+        /// Initialises a new instance of the <see cref="BuildClient"/> class that talks to the
+        /// given statistics server.
+        /// </summary>
+        public BuildClient(IServer server)
+            : base(server)
         {
         }
         #endregion // Constructors

@@ -6,6 +6,7 @@ using LORVIVIO.Model.Statistics.Captures;
 using LORVIVIO.Model.Statistics.Captures.Historical;
 using LORVIVIO.Statistics.Common.Dto;
 using LORVIVIO.Statistics.Common.Dto.Telemetry.Processed;
+using LORVIVIO.Statistics.Common.Config;
 using LORVIVIO.Statistics.Common.ServiceContract;
 
 namespace LORVIVIO.Statistics.Client.ServiceClients
@@ -34,6 +35,15 @@ namespace LORVIVIO.Statistics.Client.ServiceClients
         /// </param>
         public CaptureClient(bool displayMessageBox)
             : base(displayMessageBox)
+        {
+        }
+
+        /// <summary>
+        /// Initialises a new instance of the <see cref="CaptureClient"/> class that talks to the
+        /// given statistics server.
+        /// </summary>
+        public CaptureClient(IServer server)
+            : base(server)
         {
         }
 

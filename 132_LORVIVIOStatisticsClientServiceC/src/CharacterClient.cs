@@ -1,5 +1,6 @@
 using System.ServiceModel;
 using LORVIVIO.Statistics.Common.Dto.GameAssets;
+using LORVIVIO.Statistics.Common.Config;
 using LORVIVIO.Statistics.Common.ServiceContract;
 
 namespace LORVIVIO.Statistics.Client.ServiceClients
@@ -23,6 +24,15 @@ namespace LORVIVIO.Statistics.Client.ServiceClients
         /// </summary>
         public CharacterClient(bool displayMessageBox)
             : base(displayMessageBox)
+        {
+        }
+
+        /// <summary>
+        /// Initialises a new instance of the <see cref="CharacterClient"/> class that talks to the
+        /// given statistics server.
+        /// </summary>
+        public CharacterClient(IServer server)
+            : base(server)
         {
         }
         #endregion

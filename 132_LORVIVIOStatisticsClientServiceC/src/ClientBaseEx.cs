@@ -81,6 +81,31 @@ namespace LORVIVIO.Statistics.Client.ServiceClients
         }
 
         /// <summary>
+        /// Initialises a new instance of the <see cref="ClientBaseEx{T}"/> class that talks to the
+        /// given statistics server instead of the configured default one.
+        /// </summary>
+        /// <param name="server">
+        /// The server whose address and port replace the placeholder host and port of the
+        /// configured endpoint.
+        /// </param>
+        public ClientBaseEx(IServer server)
+        {
+            string uri = this.Endpoint.Address.Uri.ToString();
+            uri = uri.Replace("127.0.0.1", server.Address);
+            uri = uri.Replace("8080", server.Port.ToString());
+            this.Endpoint.Address = new EndpointAddress(uri);
+            foreach (OperationDescription operation in this.Endpoint.Contract.Operations)
+            {
+                DataContractSerializerOperationBehavior contract =
+                    operation.Behaviors.Find<DataContractSerializerOperationBehavior>();
+                if (contract != null)
+                {
+                    contract.MaxItemsInObjectGraph = Int32.MaxValue;
+                }
+            }
+        }
+
+        /// <summary>
         /// Initializes a new instance of the <see cref="ClientBaseEx{TChannel}"/> class that connects to the specified
         /// service endpoint using specified endpoint configuration information the specified remote service endpoint,
         /// and the specified client binding.
@@ -136,12 +161,12 @@ namespace LORVIVIO.Statistics.Client.ServiceClients
                     "Please retry your request in a few minutes.";
                 // The warning is logged whether or not a message box is shown, so unattended tools
                 // still record the outage.
-                Log.Warning(message);
+                Log.Log__Warning(message);
                 if (m_displayMessageBox)
                 {
                     // MessageBox.Show blocks the calling thread until the user dismisses it, so a
                     // background caller stalls here.
-                    MessageBox.Show(message, "Statistics Server Down", MessageBoxButton.OK, MessageBoxImage.Hand);
+                    ShowServerDown(message);
                 }
                 // A bare throw keeps the original stack trace; callers still have to handle the
                 // exception after the user is notified.
@@ -171,15 +196,24 @@ namespace LORVIVIO.Statistics.Client.ServiceClients
             {
                 string message = "The statistics server is currently down for maintenance.  " +
                     "Please retry your request in a few minutes.";
-                Log.Warning(message);
+                Log.Log__Warning(message);
                 if (m_displayMessageBox)
                 {
-                    MessageBox.Show(message, "Statistics Server Down", MessageBoxButton.OK, MessageBoxImage.Hand);
+                    ShowServerDown(message);
                 }
                 // The exception is always rethrown, so no default value is ever returned in place
                 // of a result.
                 throw;
             }
+        }
+
+        /// <summary>
+        /// Shows the server-down message in a message box. The box is shown from this method only,
+        /// so the WPF assembly is loaded when a box is wanted, not whenever a command runs.
+        /// </summary>
+        private static void ShowServerDown(string message)
+        {
+            MessageBox.Show(message, "Statistics Server Down", MessageBoxButton.OK, MessageBoxImage.Hand);
         }
         #endregion // Methods
     } // ClientBaseEx

@@ -4,6 +4,7 @@ using System.ServiceModel;
 using LORVIVIO.Model.Common.Animation;
 using LORVIVIO.Model.Common.Mission;
 using LORVIVIO.Statistics.Common.Model.GameAssets;
+using LORVIVIO.Statistics.Common.Config;
 using LORVIVIO.Statistics.Common.ServiceContract;
 
 namespace LORVIVIO.Statistics.Client.ServiceClients
@@ -32,6 +33,15 @@ namespace LORVIVIO.Statistics.Client.ServiceClients
         /// </param>
         public GameAssetClient(bool displayMessageBox)
             : base(displayMessageBox)
+        {
+        }
+
+        /// <summary>
+        /// Initialises a new instance of the <see cref="GameAssetClient"/> class that talks to the
+        /// given statistics server.
+        /// </summary>
+        public GameAssetClient(IServer server)
+            : base(server)
         {
         }
         #endregion
@@ -108,14 +118,143 @@ namespace LORVIVIO.Statistics.Client.ServiceClients
 
         #region Shop Item Methods
         /// <summary>
-        /// Updates the shop items dictionary.
+        /// Creates or updates the given shop items.
         /// </summary>
-        public void UpdateShopItems(IDictionary<uint, string> shopItems)
+        public void UpdateShopItems(IList<ShopItem> shopItems)
         {
-            // Shop items are also sent as a dictionary from unsigned hash to name.
             this.ExecuteCommand(() => this.Channel.UpdateShopItems(shopItems));
         }
+
+        /// <summary>
+        /// Retrieves the shop items.
+        /// </summary>
+        public IList<ShopItem> GetShopItems()
+        {
+            return this.ExecuteCommand(() => this.Channel.GetShopItems());
+        }
         #endregion
+
+        #region Game Asset Methods
+        /// <summary>
+        /// Creates or updates the given cash packs; packs no longer listed are marked inactive.
+        /// </summary>
+        public void UpdateCashPacks(IList<CashPack> cashPacks)
+        {
+            this.ExecuteCommand(() => this.Channel.UpdateCashPacks(cashPacks));
+        }
+
+        /// <summary>
+        /// Creates or updates the given cutscenes.
+        /// </summary>
+        public void UpdateCutscenes(ICutsceneCollection cutscenes)
+        {
+            this.ExecuteCommand(() => this.Channel.UpdateCutscenes(cutscenes));
+        }
+
+        /// <summary>
+        /// Creates or updates the given draw lists.
+        /// </summary>
+        public void UpdateDrawLists(IList<GameAsset> drawLists)
+        {
+            this.ExecuteCommand(() => this.Channel.UpdateDrawLists(drawLists));
+        }
+
+        /// <summary>
+        /// Retrieves the draw lists.
+        /// </summary>
+        public IList<GameAsset> GetDrawLists()
+        {
+            return this.ExecuteCommand(() => this.Channel.GetDrawLists());
+        }
+
+        /// <summary>
+        /// Creates or updates the given mini-game variants.
+        /// </summary>
+        public void UpdateMiniGameVariants(IList<MiniGameVariant> miniGames)
+        {
+            this.ExecuteCommand(() => this.Channel.UpdateMiniGameVariants(miniGames));
+        }
+
+        /// <summary>
+        /// Creates or updates the given movies.
+        /// </summary>
+        public void UpdateMovies(IList<FriendlyGameAsset> movies)
+        {
+            this.ExecuteCommand(() => this.Channel.UpdateMovies(movies));
+        }
+
+        /// <summary>
+        /// Updates the properties dictionary (hash to name).
+        /// </summary>
+        public void UpdateProperties(IDictionary<uint, String> properties)
+        {
+            this.ExecuteCommand(() => this.Channel.UpdateProperties(properties));
+        }
+
+        /// <summary>
+        /// Creates or updates the given ranks.
+        /// </summary>
+        public void UpdateRanks(IList<Rank> ranks)
+        {
+            this.ExecuteCommand(() => this.Channel.UpdateRanks(ranks));
+        }
+
+        /// <summary>
+        /// Creates or updates the given radio stations.
+        /// </summary>
+        public void UpdateRadioStations(IList<FriendlyGameAsset> radioStations)
+        {
+            this.ExecuteCommand(() => this.Channel.UpdateRadioStations(radioStations));
+        }
+
+        /// <summary>
+        /// Creates or updates the given shops.
+        /// </summary>
+        public void UpdateShops(IList<Shop> shops)
+        {
+            this.ExecuteCommand(() => this.Channel.UpdateShops(shops));
+        }
+
+        /// <summary>
+        /// Creates or updates the given TV shows.
+        /// </summary>
+        public void UpdateTVShows(IList<FriendlyGameAsset> tvShows)
+        {
+            this.ExecuteCommand(() => this.Channel.UpdateTVShows(tvShows));
+        }
+
+        /// <summary>
+        /// Creates or updates the given unlocks.
+        /// </summary>
+        public void UpdateUnlocks(IList<Unlock> unlocks)
+        {
+            this.ExecuteCommand(() => this.Channel.UpdateUnlocks(unlocks));
+        }
+
+        /// <summary>
+        /// Updates the websites dictionary (hash to name).
+        /// </summary>
+        public void UpdateWebsites(IDictionary<uint, String> websites)
+        {
+            this.ExecuteCommand(() => this.Channel.UpdateWebsites(websites));
+        }
+
+        /// <summary>
+        /// Creates or updates the given XP categories.
+        /// </summary>
+        public void UpdateXPCategories(IList<FriendlyGameAsset> categories)
+        {
+            this.ExecuteCommand(() => this.Channel.UpdateXPCategories(categories));
+        }
+
+        /// <summary>
+        /// Creates or updates the given XP types.
+        /// </summary>
+        public void UpdateXPTypes(IList<FriendlyGameAsset> types)
+        {
+            this.ExecuteCommand(() => this.Channel.UpdateXPTypes(types));
+        }
+        #endregion // Game Asset Methods
 
         #region Vehicle Methods
         /// <summary>

@@ -2,6 +2,7 @@ using System;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using LORVIVIO.Statistics.Common.Dto.GameAssets;
+using LORVIVIO.Statistics.Common.Config;
 using LORVIVIO.Statistics.Common.ServiceContract;
 
 namespace LORVIVIO.Statistics.Client.ServiceClients
@@ -19,6 +20,15 @@ namespace LORVIVIO.Statistics.Client.ServiceClients
 
         public LevelClient(Boolean displayMessageBox)
             : base(displayMessageBox)
+        {
+        }
+
+        /// <summary>
+        /// Initialises a new instance of the <see cref="LevelClient"/> class that talks to the
+        /// given statistics server.
+        /// </summary>
+        public LevelClient(IServer server)
+            : base(server)
         {
         }
         #endregion // Constructor(s)

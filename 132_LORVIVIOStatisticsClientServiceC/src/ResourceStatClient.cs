@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
+using LORVIVIO.Statistics.Common.Config;
 using LORVIVIO.Statistics.Common.ServiceContract;
 using LORVIVIO.Model.Statistics.Platform;
 
@@ -26,6 +27,15 @@ namespace LORVIVIO.Statistics.Client.ServiceClients
             : base(displayMessageBox)
         {
 
+        }
+
+        /// <summary>
+        /// Initialises a new instance of the <see cref="ResourceStatClient"/> class that talks to the
+        /// given statistics server.
+        /// </summary>
+        public ResourceStatClient(IServer server)
+            : base(server)
+        {
         }
         /// <summary>
         /// Constructor.

@@ -1,5 +1,6 @@
 using System;
 using LORVIVIO.Statistics.Common.Dto.GameAssets;
+using LORVIVIO.Statistics.Common.Config;
 using LORVIVIO.Statistics.Common.ServiceContract;
 
 namespace LORVIVIO.Statistics.Client.ServiceClients
@@ -26,6 +27,15 @@ namespace LORVIVIO.Statistics.Client.ServiceClients
             : base(displayMessageBox)
         {
 
+        }
+
+        /// <summary>
+        /// Initialises a new instance of the <see cref="RoomClient"/> class that talks to the
+        /// given statistics server.
+        /// </summary>
+        public RoomClient(IServer server)
+            : base(server)
+        {
         }
         #endregion // Constructor
 

@@ -3,7 +3,6 @@ namespace Search_Engine
 	using LORVIVIO.Editor;
 	using LORVIVIO.Editor.Controls;
 	using LORVIVIO.Editor.Controls.Helpers;
-	using LORVIVIO.Editor.Controls.Theme;
 	using System;
 	using System.ComponentModel;
 	using System.Collections.Generic;
@@ -31,7 +30,7 @@ namespace Search_Engine
 		{
 			App app = new App();
 			app.ShutdownMode = ShutdownMode.OnMainWindowClose;
-			app.OnEntry(ApplicationMode.Windowed);
+			app.OnEntry(ApplicationMode.Multiple);
 		}
 
 		/// <summary>

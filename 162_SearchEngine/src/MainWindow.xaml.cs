@@ -2,15 +2,12 @@ namespace Search_Engine
 {
 	using LORVIVIO.Editor;
 	using LORVIVIO.Editor.Controls;
-	using LORVIVIO.Editor.Controls.Dialogs;
-	using LORVIVIO.Editor.Controls.Docking;
 	using LORVIVIO.Editor.SharedCommands;
 	using System;
 	using System.Windows;
 	using System.Windows.Controls;
 	using System.Windows.Input;
 	using LORVIVIO.Editor.Controls.Commands;
-	using LORVIVIO.Editor.Controls.Commands.Utils;
 	using LORVIVIO.Editor.Controls.Themes;
 
 	public partial class MainWindow : RsWindow

@@ -5,6 +5,7 @@ namespace Search_Engine
 	using System.IO;
 	using System.Linq;
 	using System.Collections.ObjectModel;
+	using LORVIVIO.Editor;
 	using System.Xml.Linq;
 	using Microsoft.Win32;
 

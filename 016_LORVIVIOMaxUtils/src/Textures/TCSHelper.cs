@@ -1,9 +1,8 @@
 using LORVIVIO.Base.Math;
 using LORVIVIO.Base.Logging;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.SceneXml;
 using LORVIVIO.SceneXml.Statistics;
-using LORVIVIO.SceneXml.Asset;
 using LORVIVIO.Base.ConfigParser;
 using System;
 using System.Collections.Generic;

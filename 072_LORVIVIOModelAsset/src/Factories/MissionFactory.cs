@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Model.Common;
 using LORVIVIO.Model.Common.Mission;
 using LORVIVIO.Base.Logging;

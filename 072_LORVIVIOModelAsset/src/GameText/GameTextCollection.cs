@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Model.Common.GameText;
 
@@ -290,10 +290,10 @@ namespace LORVIVIO.Model.Asset.GameText
                                     platform = LORVIVIO.Platform.Platform.Win32;
                                     break;
                                 case "ps4":
-                                    platform = LORVIVIO.Platform.Platform.ORBIS;
+                                    platform = LORVIVIO.Platform.Platform.PS4;
                                     break;
                                 case "xb1":
-                                    platform = LORVIVIO.Platform.Platform.Durango;
+                                    platform = LORVIVIO.Platform.Platform.XboxOne;
                                     break;
                                 default:
                                     platform = null;

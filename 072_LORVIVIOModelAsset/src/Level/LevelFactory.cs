@@ -1,10 +1,12 @@
 using System;
 using System.Linq;
 using LORVIVIO.Base.ConfigParser;
-using LORVIVIO.Base.Configuration;
-using LORVIVIO.Base.Configuration.Bugstar;
+using LORVIVIO.Configuration;
+using LORVIVIO.Configuration.Bugstar;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Model.Common;
+using ILevel = LORVIVIO.Model.Common.ILevel;
+using ILevelCollection = LORVIVIO.Model.Common.ILevelCollection;
 using LORVIVIO.Model.Common.Map;
 using LORVIVIO.Statistics.Client.ServiceClients;
 

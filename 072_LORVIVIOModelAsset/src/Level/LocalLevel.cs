@@ -7,8 +7,8 @@ using System.Windows.Media.Imaging;
 using System.Xml;
 using System.Xml.Linq;
 using System.Xml.XPath;
-using LORVIVIO.Base.Configuration;
-using LORVIVIO.Base.Configuration.Bugstar;
+using LORVIVIO.Configuration;
+using LORVIVIO.Configuration.Bugstar;
 using LORVIVIO.Base.ConfigParser;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Base.Math;
@@ -19,6 +19,7 @@ using LORVIVIO.Interop.Bugstar.Organisation;
 using LORVIVIO.Model.Common;
 using LORVIVIO.Model.Common.Extensions;
 using LORVIVIO.Model.Common.Map;
+using ILevelCollection = LORVIVIO.Model.Common.ILevelCollection;
 
 namespace LORVIVIO.Model.Asset.Level
 {

@@ -1,10 +1,11 @@
 using System.Collections.Generic;
-using LORVIVIO.Base.Configuration;
-using LORVIVIO.Base.Configuration.Bugstar;
+using LORVIVIO.Configuration;
+using LORVIVIO.Configuration.Bugstar;
 using LORVIVIO.Base.ConfigParser;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Model.Common;
 using LORVIVIO.Model.Common.Map;
+using ILevel = LORVIVIO.Model.Common.ILevel;
 
 namespace LORVIVIO.Model.Asset.Level
 {

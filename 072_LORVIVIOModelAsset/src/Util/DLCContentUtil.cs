@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.XPath;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using System.IO;
 using System.Xml.Linq;
 using LORVIVIO.Base.ConfigParser;

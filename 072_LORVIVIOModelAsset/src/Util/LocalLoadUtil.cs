@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using LORVIVIO.ManagedRage;
 using LORVIVIO.Base.ConfigParser;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using System.IO;
 
 namespace LORVIVIO.Model.Asset.Util
@@ -77,8 +77,8 @@ namespace LORVIVIO.Model.Asset.Util
                 if (node is ContentNodeGroup)
                 {
                     ContentNodeGroup group = node as ContentNodeGroup;
-                    if (!String.IsNullOrEmpty(group.RelativePath))
-                        zipName = Path.Combine(group.RelativePath, zipName);
+                    if (!String.IsNullOrEmpty(group.RawRelativePath))
+                        zipName = Path.Combine(group.RawRelativePath, zipName);
                 }
 
                 node = node.Parent;
@@ -107,8 +107,8 @@ namespace LORVIVIO.Model.Asset.Util
                     if (node is ContentNodeGroup)
                     {
                         ContentNodeGroup group = node as ContentNodeGroup;
-                        if (!String.IsNullOrEmpty(group.RelativePath))
-                            zipName = Path.Combine(group.RelativePath, zipName);
+                        if (!String.IsNullOrEmpty(group.RawRelativePath))
+                            zipName = Path.Combine(group.RawRelativePath, zipName);
                     }
 
                     node = node.Parent;

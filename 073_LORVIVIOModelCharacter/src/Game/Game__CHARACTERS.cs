@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.IO;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Metadata.Model;
 using LORVIVIO.Metadata.Data;
 using LORVIVIO.Metadata.Parser;

@@ -30,6 +30,10 @@ namespace LORVIVIO.Model.Common.Animation
     /// </summary>
     public interface ICutscenePart : IAsset
     {
+        /// <summary>
+        /// The part's length in seconds.
+        /// </summary>
+        float Duration { get; }
     } // ICutscenePart
 
     /// <summary>

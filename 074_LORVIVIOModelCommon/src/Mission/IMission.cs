@@ -12,44 +12,44 @@ namespace LORVIVIO.Model.Common.Mission
         /// <summary>
         /// Mission short description.
         /// </summary>
-        string Description { get; }
+        string Description { get; set; }
 
         /// <summary>
         /// Convenience property for getting the mission Id as a string.
         /// </summary>
-        string MissionId { get; }
+        string MissionId { get; set; }
 
         /// <summary>
         /// The name of the mission script for creating the name to
         /// locate the actual script.
         /// </summary>
-        string ScriptName { get; }
+        string ScriptName { get; set; }
 
         /// <summary>
         /// Mission projected attempts.
         /// </summary>
-        float ProjectedAttempts { get; }
+        float ProjectedAttempts { get; set; }
 
         /// <summary>
         /// Mission projected attempts minimum.
         /// </summary>
-        float ProjectedAttemptsMin { get; }
+        float ProjectedAttemptsMin { get; set; }
 
         /// <summary>
         /// Mission projected attempts maximum.
         /// </summary>
-        float ProjectedAttemptsMax { get; }
+        float ProjectedAttemptsMax { get; set; }
 
         /// <summary>
         /// Mission sets this to Other when it is built by name.
         /// </summary>
         MissionCategory Category { get; }
 
-        bool Singleplayer { get; }
+        bool Singleplayer { get; set; }
 
-        bool Active { get; }
+        bool Active { get; set; }
 
-        bool InBugstar { get; }
+        bool InBugstar { get; set; }
 
         /// <summary>
         /// Mission's named constructor gives this an empty list. The private constructor leaves it

@@ -9,14 +9,14 @@ namespace LORVIVIO.Model.Common.Mission
         : IAsset
     {
         #region Properties
-        float ProjectedAttempts { get; }
-        float ProjectedAttemptsMin { get; }
-        float ProjectedAttemptsMax { get; }
-        bool InBugstar { get; }
+        float ProjectedAttempts { get; set; }
+        float ProjectedAttemptsMin { get; set; }
+        float ProjectedAttemptsMax { get; set; }
+        bool InBugstar { get; set; }
         /// <summary>
         /// The index may be absent, so a null value has to be handled.
         /// </summary>
-        uint? Index { get; }
+        uint? Index { get; set; }
         #endregion // Properties
     } // IMissionCheckpoint Interface
     #endregion // IMissionCheckpoint Interface

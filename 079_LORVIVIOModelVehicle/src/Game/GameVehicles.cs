@@ -3,12 +3,13 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.ConfigParser;
 using LORVIVIO.Metadata.Data;
 using LORVIVIO.Metadata.Model;
 using LORVIVIO.Metadata.Parser;
 using LORVIVIO.Model.Common;
+using ILevel = LORVIVIO.Model.Common.ILevel;
 
 namespace LORVIVIO.Model.Vehicle.Game
 {

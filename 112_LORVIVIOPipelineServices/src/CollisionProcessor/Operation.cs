@@ -13,6 +13,7 @@ namespace LORVIVIO.Pipeline.Services.CollisionProcessor
         Png = 0,
         PngHeightmap = 1,
         PngHighRes = 2,
+        AmbientScan = 4,
         PngSea = 3
     }
 

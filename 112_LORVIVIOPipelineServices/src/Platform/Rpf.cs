@@ -42,7 +42,7 @@ namespace LORVIVIO.Pipeline.Services.Platform
         public static readonly float RPF_DISK_SIZE_WARNING_RATIO = 1.2f;
 
         private static readonly String LOG_CTX = "RPF";
-        private static readonly String PATH_RPF_CREATE_TMP = "$(toolstemp)\\rpf_create";
+        private static readonly String PATH_RPF_CREATE_TMP = "$(toolstemp)/rpf_create";
         #endregion // Constants
 
         #region Methods
@@ -524,7 +524,7 @@ namespace LORVIVIO.Pipeline.Services.Platform
             String manifestFilename, String metadataDirectory, 
             String logFilename, String taskname = "")
         {
-            String rpfCreateInputsDir = String.Format("{0}\\{1}", GetRpfCreateTempDir(target.Branch), target.Platform);
+            String rpfCreateInputsDir = Path.Combine(GetRpfCreateTempDir(target.Branch), target.Platform.ToString());
             if (!Directory.Exists(rpfCreateInputsDir))
             {
                 Directory.CreateDirectory(rpfCreateInputsDir);
@@ -535,8 +535,8 @@ namespace LORVIVIO.Pipeline.Services.Platform
             // folders would share one list file and overwrite each other's.
             String baseRpfFilename = rpfFilename.Replace("/", "\\").
                 Replace(config.Project.DefaultBranch.Build, "").Replace("\\", "_");
-            String filelist = String.Format("{0}\\{1}.txt", rpfCreateInputsDir, 
-                Path.GetFileNameWithoutExtension(baseRpfFilename));
+            String filelist = Path.Combine(rpfCreateInputsDir, 
+                Path.GetFileNameWithoutExtension(baseRpfFilename) + ".txt");
             using (FileStream fs = new FileStream(filelist, FileMode.Create, FileAccess.Write))
             {
                 ISet<String> inputDirectories = new HashSet<String>();

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Extensions;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Base.Logging.Universal;
@@ -11,6 +11,9 @@ using LORVIVIO.SceneXml.MapExport.AssetCombine;
 
 namespace LORVIVIO.Pipeline.Services.Map.AssetCombine.Algorithms
 {
+    using DrawableDictionary = LORVIVIO.SceneXml.MapExport.AssetCombine.DrawableDictionary;
+    using TextureDictionary = LORVIVIO.SceneXml.MapExport.AssetCombine.TextureDictionary;
+
     /// <summary>
     /// Asset combine algorithm that merges LOD children into shared dictionaries.
     /// </summary>

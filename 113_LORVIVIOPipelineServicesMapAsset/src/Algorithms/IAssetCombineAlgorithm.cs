@@ -1,8 +1,9 @@
 using System;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Logging.Universal;
 using System.Collections.Generic;
 using LORVIVIO.SceneXml.MapExport.AssetCombine;
+using AssetCombineDocument = LORVIVIO.SceneXml.MapExport.AssetCombine.AssetFile;
 
 namespace LORVIVIO.Pipeline.Services.Map.AssetCombine.Algorithms
 {

@@ -21,7 +21,7 @@ namespace LORVIVIO.Statistics.Common.Config
         /// <summary>
         /// Port that clients connect to.
         /// </summary>
-        int Port { get; }
+        uint Port { get; }
 
         /// <summary>
         /// Port of the HTTP endpoints.

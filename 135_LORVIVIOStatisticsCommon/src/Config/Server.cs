@@ -10,7 +10,7 @@ namespace LORVIVIO.Statistics.Common.Config
         #region Properties
         public String Name { get; private set; }
         public String Address { get; private set; }
-        public int Port { get; private set; }
+        public uint Port { get; private set; }
         public int HttpPort { get; private set; }
         public int TcpPort { get; private set; }
         public bool UsingIIS { get; private set; }
@@ -20,7 +20,7 @@ namespace LORVIVIO.Statistics.Common.Config
         #endregion // Properties
 
         #region Constructor(s)
-        internal Server(IStatisticsConfig config, String name, String address, int port, int httpPort,
+        internal Server(IStatisticsConfig config, String name, String address, uint port, int httpPort,
             int tcpPort, bool usingIIS, String reportCacheDir, IVerticaServer verticaServer)
         {
             this.Config = config;

@@ -93,13 +93,13 @@ namespace LORVIVIO.Statistics.Common.Config
             this.Servers = new Dictionary<String, IServer>(StringComparer.OrdinalIgnoreCase);
             foreach (XElement elem in Children(root, "servers"))
             {
-                int port = (int?)elem.Attribute("port") ?? 80;
+                uint port = (uint?)elem.Attribute("port") ?? 80;
                 String verticaName = (String)elem.Attribute("vertica");
                 Server server = new Server(this,
                     (String)elem.Attribute("name"),
                     subst((String)elem.Attribute("address")),
                     port,
-                    (int?)elem.Attribute("http_port") ?? port,
+                    (int?)elem.Attribute("http_port") ?? (int)port,
                     (int?)elem.Attribute("tcp_port") ?? 0,
                     (bool?)elem.Attribute("iis") ?? false,
                     subst((String)elem.Attribute("report_cache_dir")),

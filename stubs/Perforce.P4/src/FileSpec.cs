@@ -144,6 +144,21 @@ namespace Perforce.P4
         public override String ToString() { return "@" + this.ClientName; }
     }
     /// <summary>
+    /// The state of the files at a date and time ("@2024/01/31:12:00:00").
+    /// </summary>
+    public class DateTimeVersion : VersionSpec
+    {
+        public DateTime Version { get; private set; }
+
+        public DateTimeVersion(DateTime version)
+        {
+            this.Version = version;
+        }
+
+        public override String ToString() { return "@" + this.Version.ToString("yyyy/MM/dd:HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture); }
+    }
+
+    /// <summary>
     /// A range of versions ("@12,@40").
     /// </summary>
     public class VersionRange : VersionSpec
@@ -229,6 +244,14 @@ namespace Perforce.P4
         {
             PathSpec path = this.CommandPath;
             return ((null != path) ? path.Path : String.Empty) + ((null != this.Version) ? this.Version.ToString() : String.Empty);
+        }
+
+        /// <summary>
+        /// This spec as a command argument, with the reserved characters in the path escaped.
+        /// </summary>
+        public String ToEscapedString(ServerTimeInfo timeInfo = null)
+        {
+            return ToEscapedStrings(new[] { this }, timeInfo)[0];
         }
 
         /// <summary>

@@ -16,3 +16,32 @@ namespace System.Windows.Media.Imaging
     {
     }
 }
+
+namespace System.Windows.Media.Imaging
+{
+    /// <summary>
+    /// A frame of an encoded image, made from a bitmap source.
+    /// </summary>
+    public sealed class BitmapFrame : BitmapSource
+    {
+        public BitmapSource Source { get; private set; }
+
+        public static BitmapFrame Create(BitmapSource source)
+        {
+            return (new BitmapFrame() { Source = source });
+        }
+    }
+
+    /// <summary>
+    /// JPEG encoder: takes its frames; encoding them is WPF's, so Save throws NotSupportedException here.
+    /// </summary>
+    public sealed class JpegBitmapEncoder
+    {
+        public System.Collections.Generic.IList<BitmapFrame> Frames { get; } = new System.Collections.Generic.List<BitmapFrame>();
+
+        public void Save(System.IO.Stream stream)
+        {
+            throw new NotSupportedException("JPEG encoding needs WPF, which this platform does not have.");
+        }
+    }
+}

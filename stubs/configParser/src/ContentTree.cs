@@ -32,7 +32,9 @@ namespace configParser
             ContainerProps = 4,
             ContainerLod = 5,
             ContainerOccl = 6,
-            AssetCombine = 7
+            AssetCombine = 7,
+            Imposter = 8,
+            ImposterProcessing = 9
         }
 
         internal IntPtr m_Object;

@@ -178,6 +178,25 @@ public static unsafe class Module1
     {
         NodeData.Of(group).Children.Remove(NodeData.Of(child));
     }
+
+    /// <summary>A file node's file name: its "filename" attribute.</summary>
+    public static sbyte* ContentNodeFile_GetFilename(ContentNodeFile* file)
+    {
+        return NativeHandle.Str(NodeData.Of(file).Get("filename"));
+    }
+
+    /// <summary>The extension of a file node's file name, without its dot.</summary>
+    public static sbyte* ContentNodeFile_GetExtension(ContentNodeFile* file)
+    {
+        return NativeHandle.Str(System.IO.Path.GetExtension(NodeData.Of(file).Get("filename")).TrimStart('.'));
+    }
+
+    /// <summary>A file node's directory: its path under its ancestors' paths.</summary>
+    public static sbyte* ContentNodeFile_GetAbsoluteDirectory(ContentNodeFile* file)
+    {
+        NodeData node = NodeData.Of(file);
+        return NativeHandle.Str(node.Model.AbsoluteDirectory(node));
+    }
     #endregion
 
     #region Map nodes

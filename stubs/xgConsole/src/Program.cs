@@ -274,6 +274,10 @@ namespace XgConsole
             String path = Subst(tool.Path, env);
             String args = String.Join(" ", new String[] { Subst(tool.Params, env), Subst(task.Params, env) }
                 .Where(a => !String.IsNullOrWhiteSpace(a)));
+            // Task parameters are Windows command lines, where a backslash is an ordinary character;
+            // Mono reads the argument string the shell's way, where it escapes the next one.
+            if ('/' == Path.DirectorySeparatorChar)
+                args = args.Replace("\\", "\\\\");
             ProcessStartInfo info = new ProcessStartInfo(path, args);
             info.UseShellExecute = false;
             info.RedirectStandardOutput = true;

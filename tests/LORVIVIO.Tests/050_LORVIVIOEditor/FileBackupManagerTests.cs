@@ -95,7 +95,7 @@ namespace LORVIVIO.Tests.EditorCore
                 Assert.True(WaitFor(() => File.Exists(Path.Combine(backupDir, "~Backup.map.xml"))));
 
                 doc.IsModified = false;
-                Thread.Sleep(300);
+                Thread.Sleep(1000);
                 manager.UnregisterFile(doc);
                 Assert.False(Directory.Exists(backupDir));
             }

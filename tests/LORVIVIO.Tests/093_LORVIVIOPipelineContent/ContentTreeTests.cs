@@ -44,9 +44,8 @@ namespace LORVIVIO.Tests.PipelineContent
             Assert.Equal(Path.GetFullPath(Path.Combine(Branch.Processed, "levels", "testbed", "testbed_01.zip")).ToLower(), processed);
 
             IProcess pack = tree.FindProcessesOfType("LORVIVIO.Pipeline.Processor.Common.AssetPackProcessor").Single();
-            Directory data = (Directory)pack.Inputs.Single();
-            Assert.Equal("*.meta", data.Wildcard);
-            Assert.True(tree.IsDirectory(data.AbsolutePath));
+            IFilesystemNode schedule = (IFilesystemNode)pack.Inputs.Single();
+            Assert.Equal(Path.GetFullPath(Path.Combine(Branch.Export, "data", "data_pack.xml")).ToLower(), schedule.AbsolutePath);
         }
 
         [Fact]

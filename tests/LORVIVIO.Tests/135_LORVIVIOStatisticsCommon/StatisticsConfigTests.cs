@@ -17,7 +17,7 @@ namespace LORVIVIO.Tests.StatisticsCommon
             IStatisticsConfig config = new StatisticsConfig();
 
             Assert.Equal("127.0.0.1", config.DefaultServer.Address);
-            Assert.Equal(8090, config.DefaultServer.Port);
+            Assert.Equal(8090u, config.DefaultServer.Port);
             Assert.Same(config.DefaultServer, config.Servers["LOCAL"]);
             Assert.Same(config.VerticaServers["local"], config.DefaultServer.VerticaServer);
             Assert.Equal("VerticaService", config.DefaultServer.VerticaServer.Service);

@@ -50,5 +50,19 @@ namespace LORVIVIO.Statistics.Common.Dto.GameAssets.Bundles
             this.ShaderStats = new List<ShaderStatBundleDto>();
         }
         #endregion // Constructor(s)
+
+        #region Public Methods
+        /// <summary>
+        /// Links each shader stat to its shader and texture bundles, which travel in this bundle
+        /// by hash only.
+        /// </summary>
+        public void ResolveReferences()
+        {
+            foreach (ShaderStatBundleDto shaderStat in this.ShaderStats)
+            {
+                shaderStat.ResolveReferences(this.Shaders, this.Textures);
+            }
+        }
+        #endregion // Public Methods
     } // GameAssetStatBundleDtoBase
 } // LORVIVIO.Statistics.Common.Dto.GameAssets.Bundles
