@@ -187,7 +187,7 @@ namespace LORVIVIO.Pipeline.Services.Platform
                 // Forward slashes are used so the path needs no escaping inside the quoted string
                 // of the generated script.
                 String ragebuilderScriptWrapper = String.Format(@"require(""{0}"")", 
-                    ragebuilderExecutable.Replace(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar));
+                    ragebuilderExecutable.Replace('\\', '/'));
                 String ragebuilderArgs = target.GetRagebuilderConvertXGEArguments();
                 String platform = PlatformUtils.PlatformToRagebuilderPlatform(target.Platform);
 
@@ -218,11 +218,11 @@ namespace LORVIVIO.Pipeline.Services.Platform
                             IFilesystemNode input = (IFilesystemNode)process.Inputs.First();
                             IFilesystemNode output = (IFilesystemNode)process.Outputs.First();
                             String srcFile = input.AbsolutePath.Replace(
-                                Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
+                                '\\', '/');
                             String dstFile = output.AbsolutePath.Replace(
-                                Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
+                                '\\', '/');
                             String platformSharedPath = target.Branch.Project.Config.ToolsConfigDirectory.Replace(
-                                Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
+                                '\\', '/');
 
                             // Only file inputs and outputs are registered with the task. Each
                             // process must also be written to the script in this same loop, so the
@@ -246,13 +246,13 @@ namespace LORVIVIO.Pipeline.Services.Platform
                         Directory input = (Directory)process.Inputs.First();
                         Directory output = (Directory)process.Outputs.First();
                         String srcDir = input.AbsolutePath.Replace(
-                            Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
+                            '\\', '/');
                         // The wildcard is written to the script as it is, inside quotes.
                         String wildcard = input.Wildcard;
                         String dstDir = output.AbsolutePath.Replace(
-                            Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
+                            '\\', '/');
                         String platformSharedPath = target.Branch.Project.Config.ToolsConfigDirectory.Replace(
-                            Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
+                            '\\', '/');
 
                         // Without a prefix parameter, an empty quoted string is written as the
                         // last argument.
@@ -308,7 +308,7 @@ namespace LORVIVIO.Pipeline.Services.Platform
                 {
                     IFilesystemNode input = (n as IFilesystemNode);
                     task.InputFiles.Add(input.AbsolutePath.Replace(
-                        Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar));
+                        '\\', '/'));
                 }
             }
 
@@ -318,7 +318,7 @@ namespace LORVIVIO.Pipeline.Services.Platform
                 {
                     IFilesystemNode output = (n as IFilesystemNode);
                     task.OutputFiles.Add(output.AbsolutePath.Replace(
-                        Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar));
+                        '\\', '/'));
                 }
             }
         }

@@ -26,11 +26,11 @@ namespace LORVIVIO.Tests.PipelineAnimationProcessors
                 root.Write(Path.Combine(scenes, "club", "dance.pso.meta"), "<dance />");
                 IContentNode rpf = root.Tree.CreateFile(Path.Combine(root.Branch.Processed, "anim", "anim_scenes.rpf"));
                 IProcessor processor = root.Processor("LORVIVIO.Pipeline.Processor.Animation.Basic.AnimScenePreProcess");
-                IProcess process = root.Tree.CreateProcess(processor, new[] { root.Tree.CreateDirectory(scenes) }, new[] { rpf });
+                IProcess process = root.Tree.CreateProcess(processor, new[] { root.Tree.CreateDirectory(scenes, "*.pso.meta", true) }, new[] { rpf });
 
                 IEnumerable<IContentNode> sync;
                 IEnumerable<IProcess> resultant;
-                Assert.True(processor.Prebuild(root.Param, process, root.Processors, root.Tree, out sync, out resultant));
+                Assert.True(((ProcessorBase)processor).Prebuild(root.Param, process, root.Processors, root.Tree, out sync, out resultant));
 
                 IProcess pack = resultant.Single();
                 Assert.Equal("LORVIVIO.Pipeline.Processor.Platform.RagePreprocessor", pack.ProcessorClassName);

@@ -32,7 +32,7 @@ namespace LORVIVIO.Tests.PipelineAnimationProcessors
 
                 IEnumerable<IContentNode> sync;
                 IEnumerable<IProcess> resultant;
-                Assert.True(root.Processor(Ns + "NetworkPreProcess").Prebuild(root.Param, process, root.Processors, root.Tree, out sync, out resultant));
+                Assert.True(((ProcessorBase)root.Processor(Ns + "NetworkPreProcess")).Prebuild(root.Param, process, root.Processors, root.Tree, out sync, out resultant));
 
                 List<IProcess> compile = resultant.Where(p => p.ProcessorClassName == Ns + "MakeNetworkProccessor").ToList();
                 string[] mrfs = compile.Select(p => ((Content.File)p.Outputs.Single()).AbsolutePath).OrderBy(f => f).ToArray();
@@ -44,7 +44,7 @@ namespace LORVIVIO.Tests.PipelineAnimationProcessors
 
                 IProcessor makeNetwork = root.Processor(Ns + "MakeNetworkProccessor");
                 foreach (IProcess compileProcess in compile)
-                    Assert.True(makeNetwork.Prebuild(root.Param, compileProcess, root.Processors, root.Tree, out sync, out resultant));
+                    Assert.True(((ProcessorBase)makeNetwork).Prebuild(root.Param, compileProcess, root.Processors, root.Tree, out sync, out resultant));
                 IEnumerable<ITool> tools;
                 IEnumerable<ITask> tasks;
                 Assert.True(makeNetwork.Prepare(root.Param, compile, out tools, out tasks));
