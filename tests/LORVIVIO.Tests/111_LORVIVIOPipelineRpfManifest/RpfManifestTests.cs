@@ -12,6 +12,7 @@ namespace LORVIVIO.Tests.RpfManifest
     /// Runs the program as its own process (it sets up the application log) on additions, listing and asset
     /// binding files made here.
     /// </summary>
+    [Collection("RS_TOOLSROOT")]
     public class RpfManifestTests : IDisposable
     {
         private readonly string _dir;
