@@ -4,9 +4,9 @@ using System.Linq;
 
 using LORVIVIO.Bounds;
 using LORVIVIO.Pipeline.Content;
-using LORVIVIO.Bounds.BoundObjects;
 using System.IO;
-using LORVIVIO.Base.Configuration;
+using File = System.IO.File;
+using LORVIVIO.Configuration;
 using Ionic.Zip;
 
 namespace LORVIVIO.Pipeline.BoundsProcessor
@@ -23,7 +23,7 @@ namespace LORVIVIO.Pipeline.BoundsProcessor
         /// Must be set before LoadAndIndexRefBoundsData runs, because the map-prefix check
         /// dereferences it for every reference object that reaches that point.
         /// </summary>
-        internal static LORVIVIO.Base.Configuration.IBranch Branch
+        internal static LORVIVIO.Configuration.IBranch Branch
         {
             get;
             set;

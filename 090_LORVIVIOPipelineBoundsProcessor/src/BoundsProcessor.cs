@@ -1,15 +1,16 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using File = System.IO.File;
+using Directory = System.IO.Directory;
 using System.Linq;
 using Ionic.Zip;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Extensions;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Base.Math;
 using LORVIVIO.Base.Profiling;
 using LORVIVIO.Bounds;
-using LORVIVIO.Pipeline.BoundsProcessor.Collisions;
 using LORVIVIO.Pipeline.BoundsProcessor.Manifest;
 using LORVIVIO.Pipeline.BoundsProcessor.SceneXml;
 using LORVIVIO.Pipeline.Content;

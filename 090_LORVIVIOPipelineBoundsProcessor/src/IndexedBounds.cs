@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 using LORVIVIO.Bounds;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Math;
 using LORVIVIO.Pipeline.BoundsProcessor.OrphanedData;
 

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Bounds;
 using LORVIVIO.Base.Math;
 

@@ -2,8 +2,10 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
+using File = System.IO.File;
+using Directory = System.IO.Directory;
 using System.Linq;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Bounds;
 using LORVIVIO.Pipeline.BoundsProcessor.Manifest;
@@ -231,12 +233,12 @@ namespace LORVIVIO.Pipeline.BoundsProcessor
             collisionType = CollisionTypePatcher.PatchCollisionType(collisionType);
 
             // High detail, static boundsType for large bvh objects in boundsMap.
-            if (collisionType == BNDFile.CollisionType.GTA_MAP_TYPE_WEAPON)
+            if (collisionType == BNDFile.CollisionType.Weapons)
             {
                 highDetailBounds_.AddBVH(collisionType, bvh);
             }
             // Material boundsType for large bvh objects in boundsMap.
-            else if (collisionType == BNDFile.CollisionType.GTA_MATERIAL)
+            else if (collisionType == BNDFile.CollisionType.MaterialOnly)
             {
                 materialBounds_.AddBVH(collisionType, bvh);
             }
@@ -258,7 +260,7 @@ namespace LORVIVIO.Pipeline.BoundsProcessor
 
             // Determine which list we are to use.
             Dictionary<String, IndexedBounds> targetBoundsMap = 
-                (collisionType == BNDFile.CollisionType.GTA_MAP_TYPE_WEAPON ? imapHighDetailBoundsMap_ : imapStandardBoundsMap_);
+                (collisionType == BNDFile.CollisionType.Weapons ? imapHighDetailBoundsMap_ : imapStandardBoundsMap_);
 
             if (!targetBoundsMap.ContainsKey(imapGroupName))
             {

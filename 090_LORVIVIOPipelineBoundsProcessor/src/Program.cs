@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Extensions;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Base.OS;
@@ -12,7 +12,6 @@ using LORVIVIO.Pipeline.Content;
 using LORVIVIO.Pipeline.Core;
 using LORVIVIO.Pipeline.Services.BoundsProcessor;
 using LORVIVIO.SceneXml;
-using LORVIVIO.SceneXml.MapExport.Pipeline;
 using LORVIVIO.SceneXml.MapExport.Project.GTA5_NG;
 
 namespace LORVIVIO.Pipeline.BoundsProcessor

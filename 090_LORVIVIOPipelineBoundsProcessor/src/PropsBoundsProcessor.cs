@@ -3,13 +3,11 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Ionic.Zip;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Bounds;
-using LORVIVIO.Pipeline.BoundsProcessor.Collisions;
 using LORVIVIO.Pipeline.BoundsProcessor.SceneXml;
 using LORVIVIO.SceneXml.MapExport;
-using LORVIVIO.SceneXml.MapExport.Pipeline;
 
 namespace LORVIVIO.Pipeline.BoundsProcessor
 {

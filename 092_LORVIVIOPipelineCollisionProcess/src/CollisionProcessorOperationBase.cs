@@ -1,8 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Logging.Universal;
+using LORVIVIO.Base.Extensions;
 using LORVIVIO.Bounds;
 using LORVIVIO.Pipeline.Services.CollisionProcessor;
 

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Logging.Universal;
 using LORVIVIO.Bounds;
 using LORVIVIO.Pipeline.Services.CollisionProcessor;

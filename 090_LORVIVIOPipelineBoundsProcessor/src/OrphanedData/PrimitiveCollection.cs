@@ -59,7 +59,7 @@ namespace LORVIVIO.Pipeline.BoundsProcessor.OrphanedData
             {
                 // Only the first primitive is checked, so this assumes a leaf holds a single
                 // collision type. An empty leaf is never reported as high detail.
-                return (this.IsLeaf && this.primitives_.Count > 0 && this.primitives_[0].CollisionType == Bounds.BNDFile.CollisionType.HighDetail);
+                return (this.IsLeaf && this.primitives_.Count > 0 && this.primitives_[0].CollisionType == Bounds.BNDFile.CollisionType.Weapons);
             }
         }
 
@@ -461,7 +461,7 @@ namespace LORVIVIO.Pipeline.BoundsProcessor.OrphanedData
         {
             // The BVH path follows the same configuration switch that chose the splitting method,
             // so the packing matches how the sections were formed.
-            if (serialisationOptions == IndexedBounds.SerialisationOptions.AsBVHs)
+            if (serialisationOptions == IndexedBounds.SerialisationOptions.AsBVH)
             {
                 if (Config.TheConfig.Options.ComplexMapCollisionSplitting)
                 {

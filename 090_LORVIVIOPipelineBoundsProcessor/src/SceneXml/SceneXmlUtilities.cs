@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Base.Math;
 using LORVIVIO.Bounds;
@@ -289,41 +289,41 @@ namespace LORVIVIO.Pipeline.BoundsProcessor.SceneXml
         /// </summary>
         public static BNDFile.CollisionType GetObjectRefCollisionType(TargetObjectDef objectDef)
         {
-            BNDFile.CollisionType type = BNDFile.CollisionType.GTA_NO_COLLISION;
+            BNDFile.CollisionType type = (BNDFile.CollisionType)0;
             // A value that is not a string makes this cast throw.
-            if (!(objectDef.UserProperties.ContainsKey("weapons")) || (String)(objectDef.UserProperties["weapons"]) == "true")
-                type |= BNDFile.CollisionType.GTA_WEAPON_TEST;
-            if (!(objectDef.UserProperties.ContainsKey("mover")) || (String)(objectDef.UserProperties["mover"]) == "true")
-                type |= BNDFile.CollisionType.GTA_MAP_TYPE_MOVER;
-            if (objectDef.UserProperties.ContainsKey("river") && (String)(objectDef.UserProperties["river"]) == "true")
-                type |= BNDFile.CollisionType.GTA_RIVER_TYPE;
-            if (objectDef.UserProperties.ContainsKey("deep_material_surface") && (String)(objectDef.UserProperties["deep_material_surface"]) == "true")
-                type |= BNDFile.CollisionType.GTA_PLACEMENT_TYPE;
-            if (objectDef.UserProperties.ContainsKey("foliage") && (String)(objectDef.UserProperties["foliage"]) == "true")
-                type |= BNDFile.CollisionType.GTA_FOLIAGE_TYPE;
-            if (objectDef.UserProperties.ContainsKey("stair_slope") && (String)(objectDef.UserProperties["stair_slope"]) == "true")
-                type |= BNDFile.CollisionType.GTA_STAIR_SLOPE_TYPE;
-            if (objectDef.UserProperties.ContainsKey("material") && (String)(objectDef.UserProperties["material"]) == "true")
-                type |= BNDFile.CollisionType.GTA_MATERIAL_TYPE;
+            if (!(objectDef.Properties.ContainsKey("weapons")) || (String)(objectDef.Properties["weapons"]) == "true")
+                type |= BNDFile.CollisionType.Weapons;
+            if (!(objectDef.Properties.ContainsKey("mover")) || (String)(objectDef.Properties["mover"]) == "true")
+                type |= BNDFile.CollisionType.Mover;
+            if (objectDef.Properties.ContainsKey("river") && (String)(objectDef.Properties["river"]) == "true")
+                type |= BNDFile.CollisionType.River;
+            if (objectDef.Properties.ContainsKey("deep_material_surface") && (String)(objectDef.Properties["deep_material_surface"]) == "true")
+                type |= BNDFile.CollisionType.DeepMaterialSurface;
+            if (objectDef.Properties.ContainsKey("foliage") && (String)(objectDef.Properties["foliage"]) == "true")
+                type |= BNDFile.CollisionType.Foliage;
+            if (objectDef.Properties.ContainsKey("stair_slope") && (String)(objectDef.Properties["stair_slope"]) == "true")
+                type |= BNDFile.CollisionType.StairSlope;
+            if (objectDef.Properties.ContainsKey("material") && (String)(objectDef.Properties["material"]) == "true")
+                type |= BNDFile.CollisionType.MaterialOnly;
 
             // Extra types for MAP_TYPE_MOVER and MAP_TYPE_WEAPON
-            if (type.HasFlag(BNDFile.CollisionType.GTA_MAP_TYPE_MOVER))
+            if (type.HasFlag(BNDFile.CollisionType.Mover))
             {
-                if (!(objectDef.UserProperties.ContainsKey("horse")) || (String)(objectDef.UserProperties["horse"]) == "true")
-                    type |= BNDFile.CollisionType.GTA_MAP_TYPE_HORSE;
-                if (!(objectDef.UserProperties.ContainsKey("cover")) || (String)(objectDef.UserProperties["cover"]) == "true")
-                    type |= BNDFile.CollisionType.GTA_MAP_TYPE_COVER;
-                if (!(objectDef.UserProperties.ContainsKey("vehicle")) || (String)(objectDef.UserProperties["vehicle"]) == "true")
-                    type |= BNDFile.CollisionType.GTA_MAP_TYPE_VEHICLE;
+                if (!(objectDef.Properties.ContainsKey("horse")) || (String)(objectDef.Properties["horse"]) == "true")
+                    type |= BNDFile.CollisionType.Horse;
+                if (!(objectDef.Properties.ContainsKey("cover")) || (String)(objectDef.Properties["cover"]) == "true")
+                    type |= BNDFile.CollisionType.Cover;
+                if (!(objectDef.Properties.ContainsKey("vehicle")) || (String)(objectDef.Properties["vehicle"]) == "true")
+                    type |= BNDFile.CollisionType.Vehicle;
             }
             else
             {
-                if (objectDef.UserProperties.ContainsKey("horse") && (String)(objectDef.UserProperties["horse"]) == "true")
-                    type |= BNDFile.CollisionType.GTA_MAP_TYPE_HORSE;
-                if (objectDef.UserProperties.ContainsKey("cover") && (String)(objectDef.UserProperties["cover"]) == "true")
-                    type |= BNDFile.CollisionType.GTA_MAP_TYPE_COVER;
-                if (objectDef.UserProperties.ContainsKey("vehicle") && (String)(objectDef.UserProperties["vehicle"]) == "true")
-                    type |= BNDFile.CollisionType.GTA_MAP_TYPE_VEHICLE;
+                if (objectDef.Properties.ContainsKey("horse") && (String)(objectDef.Properties["horse"]) == "true")
+                    type |= BNDFile.CollisionType.Horse;
+                if (objectDef.Properties.ContainsKey("cover") && (String)(objectDef.Properties["cover"]) == "true")
+                    type |= BNDFile.CollisionType.Cover;
+                if (objectDef.Properties.ContainsKey("vehicle") && (String)(objectDef.Properties["vehicle"]) == "true")
+                    type |= BNDFile.CollisionType.Vehicle;
             }
             return type;
         }

@@ -1,4 +1,4 @@
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Extensions;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Base.Logging.Universal;
@@ -199,7 +199,7 @@ namespace LORVIVIO.Pipeline.CollisionProcessor.AmbientScanner
         private bool RunEventSearch(IUniversalLog log, StructureTunable eventSearch, ref Grid grid)
         {
             EnumTunable eventEnum = (eventSearch.Members[EVENT_EVENTNAME] as EnumTunable);
-            int eventValue = eventEnum.Value;
+            int eventValue = (int)eventEnum.Value;
             String eventName = eventEnum.ValueAsString;
             log.Message("Running Event Search : {0}", eventName);
             ArrayTunable searchCriteria = (eventSearch.Members[EVENT_SEARCHCRITERIA] as ArrayTunable);
