@@ -2,7 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Base.Logging;
+using LORVIVIO.Configuration;
 using LORVIVIO.SourceControl.Perforce;
 using System.Xml.Linq;
 using System.Xml.XPath;
@@ -25,10 +26,10 @@ namespace LORVIVIO.Pipeline.Automation.Common
 			{
 				allExtraPaths.Add(Path.GetFullPath(config.Environment.Subst(config.Filename)));
 
-				IEnumerable<IProjectSummary> summaries = ConfigFactory.CreateProjectSummary();
+				IEnumerable<IProjectSummary> summaries = ConfigFactory.LoadCoreProjectSummaries(LogFactory.ApplicationLog, config.Environment);
 				foreach (IProjectSummary summary in summaries)
 				{
-					allExtraPaths.Add(Path.GetFullPath(config.Environment.Subst(summary.Filename)));
+					allExtraPaths.Add(Path.GetFullPath(config.Environment.Subst(summary.ConfigurationFilename)));
 				}
 			}
 

@@ -514,8 +514,8 @@ namespace LORVIVIO.Pipeline.Automation.Consumers
             binding.MaxReceivedMessageSize = 100 * 1024 * 1024;
             binding.MaxBufferPoolSize = 100 * 1024 * 1024;
             binding.ReaderQuotas.MaxStringContentLength = 100 * 1024 * 1024;
-            binding.ReliableSession.Enabled = false;
-            binding.ReliableSession.InactivityTimeout = System.TimeSpan.MaxValue;
+            binding.ReliableSession?.Enabled = false;
+            binding.ReliableSession?.InactivityTimeout = System.TimeSpan.MaxValue;
 
             AutomationAdminServiceClient client = null;
             // Unlike the worker consumer, this connection makes a single attempt and never

@@ -6,7 +6,6 @@ using System.ServiceModel;
 using System.Threading;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Pipeline.Automation.Common;
-using LORVIVIO.Pipeline.Automation.Common.Capabilities;
 using LORVIVIO.Pipeline.Automation.Common.Jobs;
 using LORVIVIO.Pipeline.Automation.Consumers.Clients;
 using LORVIVIO.Base.Logging.Universal;
@@ -291,8 +290,8 @@ namespace LORVIVIO.Pipeline.Automation.Consumers
             binding.CloseTimeout = new System.TimeSpan(0, 0, 30);
             binding.OpenTimeout = new System.TimeSpan(0, 0, 30);
             binding.SendTimeout = new System.TimeSpan(0, 30, 0);
-            binding.ReliableSession.Enabled = false;
-            binding.ReliableSession.InactivityTimeout = System.TimeSpan.MaxValue;
+            binding.ReliableSession?.Enabled = false;
+            binding.ReliableSession?.InactivityTimeout = System.TimeSpan.MaxValue;
             // Increase buffers to support streaming data interactions.
             binding.MaxBufferPoolSize = 100 * 1024 * 1024;
             binding.MaxReceivedMessageSize = 100 * 1024 * 1024;

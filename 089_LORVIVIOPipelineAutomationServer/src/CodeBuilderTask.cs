@@ -4,7 +4,7 @@ using System.Linq;
 using System.Xml.Linq;
 using System.IO;
 using AG = LORVIVIO.Pipeline.Automation.Common;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Extensions;
 using LORVIVIO.Pipeline.Automation.Common.Jobs;
 using LORVIVIO.Pipeline.Automation.Common.Tasks;

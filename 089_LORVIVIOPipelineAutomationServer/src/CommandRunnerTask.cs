@@ -7,7 +7,7 @@ using System.Xml;
 using System.Xml.Linq;
 using System.Xml.XPath;
 using LORVIVIO.Base.Collections;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Extensions;
 using LORVIVIO.Base.IO;
 using LORVIVIO.Base.Logging;
@@ -79,6 +79,15 @@ namespace LORVIVIO.Pipeline.Automation.ServerHost.Tasks
         {
             return Path.Combine(this.Config.ToolsConfig, "automation", "tasks",
                 String.Format("{0}.xml", this.GetType().Name));
+        }
+
+        /// <summary>
+        /// Sync the command folder's files to their head revisions.
+        /// </summary>
+        private void SyncCommandFolder(String commandFolder)
+        {
+            Log.MessageCtx(LOG_CTX, "Syncing command folder {0}", commandFolder);
+            P4.Run("sync", Path.Combine(commandFolder, "..."));
         }
 
         /// <summary>

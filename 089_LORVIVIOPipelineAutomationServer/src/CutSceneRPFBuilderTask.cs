@@ -7,21 +7,16 @@ using System.Xml.Linq;
 using P4API;
 using LORVIVIO.Base;
 using LORVIVIO.Base.Collections;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Extensions;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Base.Logging.Universal;
-using LORVIVIO.Base.NotificationServiceArguments;
 using LORVIVIO.Base.Xml;
 using LORVIVIO.Pipeline.Automation.Common;
-using LORVIVIO.Pipeline.Automation.Common.Exceptions;
-using LORVIVIO.Pipeline.Automation.Common.Extensions;
 using LORVIVIO.Pipeline.Automation.Common.JobManagement;
 using LORVIVIO.Pipeline.Automation.Common.Jobs;
 using LORVIVIO.Pipeline.Automation.Common.Tasks;
 using LORVIVIO.Pipeline.Automation.Common.Triggers;
-using LORVIVIO.Pipeline.Automation.ServerHost.Jobs;
-using LORVIVIO.Pipeline.Automation.ServerHost.Notifications;
 using LORVIVIO.Pipeline.Automation.ServerHost.Services;
 using LORVIVIO.SourceControl.Perforce;
 
@@ -78,7 +73,7 @@ namespace LORVIVIO.Pipeline.Automation.ServerHost.Tasks
             IDictionary<String, Object> parameters = new Dictionary<String, Object>();
             // Parameters are read once at construction; edits to the settings file need a restart,
             // unlike the monitoring file, which is reloaded on each update.
-            Parameters.Load(filename, ref parameters, false, false);
+            LORVIVIO.Base.Xml.Parameters.Load(filename, ref parameters, false, false);
             this.Parameters = parameters;
 
             //monitoring file config

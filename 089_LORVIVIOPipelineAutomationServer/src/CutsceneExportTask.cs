@@ -12,7 +12,7 @@ using LORVIVIO.SourceControl.Perforce;
 using LORVIVIO.Base.Logging.Universal;
 using LORVIVIO.Pipeline.Automation.Common.Triggers;
 using LORVIVIO.Base.Extensions;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Base.Xml;
 using LORVIVIO.Pipeline.Automation.Consumers;

@@ -4,7 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using LORVIVIO.Base.Collections;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Extensions;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Base.Xml;
@@ -14,7 +14,6 @@ using LORVIVIO.Pipeline.Automation.Common.Jobs;
 using LORVIVIO.Pipeline.Automation.Common.Tasks;
 using LORVIVIO.Pipeline.Automation.Common.Triggers;
 using LORVIVIO.SourceControl.Perforce;
-using LORVIVIO.Statistics.Common.Services;
 using LORVIVIO.Pipeline.Automation.ServerHost.Services;
 
 namespace LORVIVIO.Pipeline.Automation.ServerHost.Tasks
@@ -62,7 +61,7 @@ namespace LORVIVIO.Pipeline.Automation.ServerHost.Tasks
 
             string settingsFilename = GetSettingsFilename();
             IDictionary<string, dynamic> paramsDict = new Dictionary<string, dynamic>();
-            Parameters.Load(settingsFilename, ref paramsDict, false, false);
+            LORVIVIO.Base.Xml.Parameters.Load(settingsFilename, ref paramsDict, false, false);
             this.Parameters = paramsDict;
 
             this.MonitoringFileLastModified = DateTime.MinValue;
@@ -86,7 +85,7 @@ namespace LORVIVIO.Pipeline.Automation.ServerHost.Tasks
             IDictionary<string, dynamic> paramsDict = new Dictionary<string, dynamic>();
             // A fresh dictionary is loaded and then swapped in, so Parameters is never seen half
             // filled.
-            Parameters.Load(settingsFilename, ref paramsDict, false, false);
+            LORVIVIO.Base.Xml.Parameters.Load(settingsFilename, ref paramsDict, false, false);
             this.Parameters = paramsDict;
         }
 
@@ -98,7 +97,7 @@ namespace LORVIVIO.Pipeline.Automation.ServerHost.Tasks
         {
             // Environment tokens in the configured notifications path are expanded before it is
             // returned.
-            return (Config.Environment.Subst(Parameters[PARAM_EMAIL_NOTIFICATIONS_FILE]));
+            return (Config.Environment.Subst((String)Parameters[PARAM_EMAIL_NOTIFICATIONS_FILE]));
         }
 
         public override IJob GetSuitableJob(String machinename)
@@ -210,7 +209,7 @@ namespace LORVIVIO.Pipeline.Automation.ServerHost.Tasks
 
             // The list is cleared first, so each load replaces the previous paths instead of
             // appending to them.
-            String monitoringFilename = Config.Environment.Subst(Parameters[PARAM_MONITOR_PATH_FILE]);
+            String monitoringFilename = Config.Environment.Subst((String)Parameters[PARAM_MONITOR_PATH_FILE]);
             if (!File.Exists(monitoringFilename) && MonitoredPaths.Count() == 0)
             {
                 // The method returns with an empty path list, so nothing is monitored until a

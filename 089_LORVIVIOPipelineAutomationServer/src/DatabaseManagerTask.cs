@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using LORVIVIO.Base.Configuration;
-using LORVIVIO.Base.Configuration.Services;
+using LORVIVIO.Configuration;
+using LORVIVIO.Configuration.Services;
 using LORVIVIO.Base.IO;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Base.Logging.Universal;

@@ -4,7 +4,7 @@ using System.Linq;
 using System.IO;
 using P4API;
 using LORVIVIO.Base;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Extensions;
 using LORVIVIO.Base.Collections;
 using LORVIVIO.Base.Logging;
@@ -19,8 +19,6 @@ using LORVIVIO.Pipeline.Automation.Common.Triggers;
 using LORVIVIO.Pipeline.Core;
 using LORVIVIO.Pipeline.Content;
 using System.Xml.Linq;
-using LORVIVIO.Pipeline.Processor;
-using LORVIVIO.Pipeline.Processor.Map;
 
 namespace LORVIVIO.Pipeline.Automation.ServerHost.Tasks
 {
@@ -192,7 +190,7 @@ namespace LORVIVIO.Pipeline.Automation.ServerHost.Tasks
         {
             (MonitoredPaths as List<String>).Clear();
             String filename = this.Config.Environment.Subst((String)Parameters[PARAM_MONITOR_PATH_FILE]);
-            if (!File.Exists(filename) && MonitoredPaths.Count() == 0)
+            if (!System.IO.File.Exists(filename) && MonitoredPaths.Count() == 0)
             {
                 // If the path doesnt exist and it isnt already monitoring any locations, send out a warning.
                 Log.ErrorCtx(LORVIVIO.Pipeline.Automation.Common.Tasks.TaskBase.LOG_CTX, "Monitoring file does not exist ({0}).  Texture Processor task will not be monitoring any locations.", filename);

@@ -5,7 +5,7 @@ using System.Linq;
 using System.Xml.Linq;
 using P4API;
 using LORVIVIO.Base;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Base.Xml;
 using LORVIVIO.Pipeline.Automation.Common;
@@ -79,7 +79,7 @@ namespace LORVIVIO.Pipeline.Automation.ServerHost.Tasks
             // Settings are loaded from an XML file named after the runtime type, so a subclass
             // reads its own file.
             IDictionary<string, Object> parameters = new Dictionary<string, Object>();
-            Parameters.Load(paramFilename, ref parameters);
+            LORVIVIO.Base.Xml.Parameters.Load(paramFilename, ref parameters);
             this.Parameters = parameters;
             this.MonitoringFileLastModified = DateTime.MinValue;
 

@@ -4,7 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using LORVIVIO.Base.Collections;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Extensions;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Base.Xml;
@@ -81,7 +81,7 @@ namespace LORVIVIO.Pipeline.Automation.ServerHost.Tasks
             IDictionary<String, Object> parameters = new Dictionary<String, Object>();
             // Parameters are read from the settings file and reloaded on every Update, so edits
             // apply without a restart.
-            Parameters.Load(filename, ref parameters);
+            LORVIVIO.Base.Xml.Parameters.Load(filename, ref parameters);
             this.Parameters = parameters;
 
             this.MonitoringFileLastModified = DateTime.MinValue;
@@ -104,7 +104,7 @@ namespace LORVIVIO.Pipeline.Automation.ServerHost.Tasks
 
             String filename = GetSettingsFilename();
             IDictionary<String, Object> parameters = new Dictionary<String, Object>();
-            Parameters.Load(filename, ref parameters);
+            LORVIVIO.Base.Xml.Parameters.Load(filename, ref parameters);
             this.Parameters = parameters;
 
             LoadMonitoringLocations();
@@ -513,7 +513,7 @@ namespace LORVIVIO.Pipeline.Automation.ServerHost.Tasks
                 IEnumerable<String> labels = firstJob.Labels;
                 // High-priority originals give an Idle item priority and all others Normal; this
                 // inverted mapping is kept as written.
-                Priority priority = (firstJob.Priority == JobPriority.High ? Priority.Idle : Priority.Normal);
+                Priority priority = (firstJob.Priority == JobPriority.High ? LORVIVIO.Pipeline.Automation.Common.JobManagement.Priority.Idle : LORVIVIO.Pipeline.Automation.Common.JobManagement.Priority.Normal);
                 // Every original trigger is carried over, so the consumer job records all
                 // changelists it covers.
                 IEnumerable<ITrigger> triggers = jobsToConsume.Select(j => j.Trigger);

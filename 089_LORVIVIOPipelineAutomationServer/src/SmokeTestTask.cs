@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
 using LORVIVIO.Base.Collections;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Extensions;
 using LORVIVIO.Pipeline.Automation.Common;
 using LORVIVIO.Pipeline.Automation.Common.Jobs;
@@ -14,14 +14,13 @@ using LORVIVIO.SourceControl.Perforce;
 using P4API;
 using LORVIVIO.Platform;
 using LORVIVIO.Statistics.Common;
-using LORVIVIO.Pipeline.Automation.Common.Smoketest;
-using LORVIVIO.Pipeline.Automation.Common.Jobs.Exceptions;
 using System.IO;
 using LORVIVIO.Pipeline.Automation.Common.Triggers;
 using LORVIVIO.UniversalLog.Util;
 
 namespace LORVIVIO.Pipeline.Automation.ServerHost.Tasks
 {
+    using Platform = LORVIVIO.Platform.Platform;
     /// <summary>
     /// Watches built executables, syncs them and works out the code changelist each was built from.
     /// It then queues smoke-test jobs for matching platforms, hands metrics jobs to the clients
@@ -98,7 +97,7 @@ namespace LORVIVIO.Pipeline.Automation.ServerHost.Tasks
                 // parameter does the same.
                 if (!Config.Project.Branches.ContainsKey(Branch))
                 {
-                    Log.WarningCtx(LOG_CTX, "Branch {0} not found.  Using DefaultBranch {1}", Branch, Config.Project.DefaultBranchName);
+                    Log.WarningCtx(LOG_CTX, "Branch {0} not found.  Using DefaultBranch {1}", Branch, Config.Project.DefaultBranch.Name);
                     Branch = "dev";
                 }
             }
@@ -340,7 +339,7 @@ namespace LORVIVIO.Pipeline.Automation.ServerHost.Tasks
             }
         }
 
-        private List<Platform> ParseRestrictedPlatforms(XElement xmlJobElement)
+        private List<LORVIVIO.Platform.Platform> ParseRestrictedPlatforms(XElement xmlJobElement)
         {
             List<Platform> restrictToPlatforms = new List<Platform>();
 
@@ -486,7 +485,7 @@ namespace LORVIVIO.Pipeline.Automation.ServerHost.Tasks
         }
 
 
-        private Platform DetectPlatform(string exePath)
+        private LORVIVIO.Platform.Platform DetectPlatform(string exePath)
         {
             foreach (Platform p in (Platform[])Enum.GetValues(typeof(Platform)))
             {

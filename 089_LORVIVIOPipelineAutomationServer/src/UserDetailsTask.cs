@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Base.Net;
 using LORVIVIO.Base.Xml;
@@ -15,9 +15,6 @@ using System.Xml.Linq;
 using LORVIVIO.Base.Extensions;
 using LORVIVIO.SourceControl.Perforce;
 using LORVIVIO.SourceControl.Perforce.Util;
-using LORVIVIO.Statistics.Common.Dto.GameAssetStats;
-using LORVIVIO.Statistics.Common.Reports.ResourceExport;
-using LORVIVIO.Pipeline.Content.Relationship;
 
 namespace LORVIVIO.Pipeline.Automation.ServerHost.Tasks
 {
@@ -73,7 +70,7 @@ namespace LORVIVIO.Pipeline.Automation.ServerHost.Tasks
 
                 Log.Message("{0}: Connecting to Bugstar service", NAME);
 
-                LORVIVIO.Base.Configuration.Bugstar.IBugstarConfig config = ConfigFactory.CreateBugstarConfig();
+                LORVIVIO.Configuration.Bugstar.IBugstarConfig config = ConfigFactory.CreateBugstarConfig(Log, Options.Project);
                 BugstarConnection conn = new BugstarConnection(config.RESTService, config.AttachmentService);
                 // Signs in with the read-only account; nothing in this task writes back to the
                 // service.

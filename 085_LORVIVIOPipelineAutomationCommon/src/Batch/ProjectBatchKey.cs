@@ -1,5 +1,5 @@
 using System;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 
 namespace LORVIVIO.Pipeline.Automation.Common.Batch
 {

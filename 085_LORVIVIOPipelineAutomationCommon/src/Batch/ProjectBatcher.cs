@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Extensions;
 using LORVIVIO.Base.Logging.Universal;
 using LORVIVIO.Pipeline.Automation.Common.Jobs;

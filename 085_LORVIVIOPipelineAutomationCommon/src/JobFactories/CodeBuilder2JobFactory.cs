@@ -4,7 +4,7 @@ using System.Linq;
 
 using System.Xml.Linq;
 
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Base.Logging.Universal;
 using LORVIVIO.Pipeline.Core;
@@ -108,7 +108,7 @@ namespace LORVIVIO.Pipeline.Automation.Common.JobFactories
         /// and configuration. Returns null, with jobsConsumed null, when the jobs cannot be merged
         /// or the activator fails.
         /// </summary>
-        public static CodeBuilder2Job CreateConsumingJob(LORVIVIO.Base.Configuration.CommandOptions options, 
+        public static CodeBuilder2Job CreateConsumingJob(LORVIVIO.Configuration.CommandOptions options, 
                                                             IEnumerable<CodeBuilder2Job> jobsToConsume, 
                                                             out IEnumerable<CodeBuilder2Job> jobsConsumed)
         {
@@ -137,7 +137,7 @@ namespace LORVIVIO.Pipeline.Automation.Common.JobFactories
                 var labels = not1st.Labels;
                 // The merged job's priority is flipped from the first job: Normal becomes High,
                 // and any other value becomes Normal.
-                Priority priority = (not1st.Priority == Priority.Normal) ? Priority.High : Priority.Normal;
+                Priority priority = (not1st.Priority == JobPriority.Normal) ? Priority.High : Priority.Normal;
                 // Every consumed job's trigger is carried into the merged job, so one job stands
                 // for all the triggers it replaces.
                 IEnumerable<ITrigger> triggers = jobsToConsume.Select(j => j.Trigger);

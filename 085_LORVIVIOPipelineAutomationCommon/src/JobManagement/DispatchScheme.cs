@@ -4,7 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using P4API;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Extensions;
 using LORVIVIO.Base.Logging.Universal;
 using LORVIVIO.Pipeline.Automation.Common.Utils;
@@ -135,6 +135,19 @@ namespace LORVIVIO.Pipeline.Automation.Common.JobManagement
         #endregion // Public Methods
 
         #region Private methods
+        /// <summary>
+        /// Sync the dispatch file to its head revision.
+        /// </summary>
+        private void SyncDispatchFile(String filename, CommandOptions options)
+        {
+            using (P4 p4 = options.Project.SCMConnect())
+            {
+                if (null != p4)
+                    p4.Run("sync", filename);
+            }
+            this.Log.MessageCtx(LOG_CTX, "Synced job manager file {0}.", filename);
+        }
+
         /// <summary>
         /// Converts string read from file to ItemType
         /// </summary>

@@ -10,7 +10,7 @@ namespace LORVIVIO.Pipeline.Automation.Common.JobManagement
 		public ScriptProjectItem(string scriptProjectFilename, Priority priority, 
 			string buildConfig, string tool, bool rebuild, 
 			IEnumerable<string> prebuildCommands, IEnumerable<string> postbuildCommands, IEnumerable<string> labels,
-			int skipConsume, bool requiresPostJobNotification, bool monitoringPaths, string alias
+			int skipConsume, bool requiresPostJobNotification, bool monitoringPaths, string alias = null
 			)
 			: base(priority, prebuildCommands, postbuildCommands, labels)
 		{

@@ -6,7 +6,7 @@ using System.Xml.XPath;
 using System.Runtime.Serialization;
 using System.ServiceModel;
 
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Extensions;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.SourceControl.Perforce;

@@ -1,11 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Pipeline.Core;
 using LORVIVIO.Pipeline.Content.Algorithm;
 using LORVIVIO.Pipeline.Content;
-using LORVIVIO.Pipeline.Content.Elements.Core;
 using LORVIVIO.SceneXml;
 using LORVIVIO.SourceControl.Perforce;
 using System.Xml.Linq;
@@ -120,10 +119,10 @@ namespace LORVIVIO.Pipeline.Automation.Common.Jobs
                                 outputProcessFiles.Add(sceneXMLPath);
                                 if (System.IO.File.Exists(sceneXMLPath))
                                 {
-                                    Scene scene = Scene.Load(sceneXMLPath, LORVIVIO.SceneXml.LoadOptions.Everything);
+                                    Scene scene = Scene.Load(sceneXMLPath, LORVIVIO.SceneXml.LoadOptions.All, false);
                                     if (null != scene)
                                     {
-                                        scene.GetSceneTextureFilenames(ref texturesRequired);
+                                        scene.GetSceneTextureFilenames(ref texturesRequired, true);
                                     }
                                     else
                                     {

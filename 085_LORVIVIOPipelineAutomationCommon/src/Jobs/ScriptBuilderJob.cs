@@ -5,7 +5,7 @@ using System.Runtime.Serialization;
 using System.Xml.Linq;
 using System.Xml.XPath;
 using LORVIVIO.Pipeline.Automation.Common.JobManagement;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Pipeline.Automation.Common.Monitoring;
 using LORVIVIO.Pipeline.Automation.Common.Triggers;

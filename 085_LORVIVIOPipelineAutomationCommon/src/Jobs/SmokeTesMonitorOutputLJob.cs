@@ -8,7 +8,7 @@ using LORVIVIO.Platform;
 using System.Runtime.Serialization;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Statistics.Common;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 
 namespace LORVIVIO.Pipeline.Automation.Common.Jobs
 {

@@ -8,7 +8,7 @@ using System.Runtime.Serialization;
 using LORVIVIO.Statistics.Common;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Pipeline.Automation.Common.Monitoring;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 
 namespace LORVIVIO.Pipeline.Automation.Common.Jobs
 {

@@ -7,7 +7,7 @@ using System.ServiceModel;
 using System.Text;
 using System.Xml.Linq;
 using System.Xml.XPath;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Collections;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Base.Logging.Universal;
@@ -16,9 +16,7 @@ using LORVIVIO.Pipeline.Automation.Common.Jobs;
 using LORVIVIO.Pipeline.Automation.Common.Labels;
 using LORVIVIO.Pipeline.Automation.Common.Notifications;
 using LORVIVIO.Pipeline.Automation.Common.Notifications.Alerts;
-using LORVIVIO.Pipeline.Automation.Common.Processors;
 using LORVIVIO.Pipeline.Automation.Common.Services.Messages;
-using LORVIVIO.Pipeline.Automation.Common.ThreadPools;
 using LORVIVIO.Pipeline.Automation.Common.Triggers;
 using LORVIVIO.Pipeline.Automation.Common.Utils;
 using LORVIVIO.SourceControl.Perforce;
@@ -1223,7 +1221,7 @@ namespace LORVIVIO.Pipeline.Automation.Common.Tasks
 
             try
             {
-                LORVIVIO.Base.Configuration.Bugstar.IBugstarConfig bugstarConfig = ConfigFactory.CreateBugstarConfig(Options.Branch.Project);
+                LORVIVIO.Configuration.Bugstar.IBugstarConfig bugstarConfig = ConfigFactory.CreateBugstarConfig(Log, Options.Branch.Project);
                 LORVIVIO.Interop.Bugstar.BugstarConnection bugClient = new LORVIVIO.Interop.Bugstar.BugstarConnection(bugstarConfig.RESTService, bugstarConfig.AttachmentService);
                 bugClient.Login(username, password, domain);
 

@@ -4,7 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Runtime.Serialization;
 using System.Xml.XPath;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Pipeline.Automation.Common.Jobs;
 using System.Xml.Linq;
 using LORVIVIO.Pipeline.Automation.Common.Triggers;

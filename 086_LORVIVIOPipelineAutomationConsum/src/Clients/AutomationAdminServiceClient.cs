@@ -27,6 +27,7 @@ namespace LORVIVIO.Pipeline.Automation.Consumers.Clients
         public AutomationAdminServiceClient(Binding binding, EndpointAddress remoteAddress)
             : base(binding, remoteAddress)
         {
+            ServiceKnownTypes.Apply(this.Endpoint);
         }
 
         #endregion // Constructor(s)

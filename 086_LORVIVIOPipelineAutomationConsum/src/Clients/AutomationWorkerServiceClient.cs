@@ -20,6 +20,7 @@ namespace LORVIVIO.Pipeline.Automation.Consumers.Clients
         public AutomationWorkerServiceClient(Binding binding, EndpointAddress remoteAddress)
             : base(binding, remoteAddress)
         {
+            ServiceKnownTypes.Apply(this.Endpoint);
         }
 
         #endregion // Constructor(s)

@@ -23,6 +23,7 @@ namespace LORVIVIO.Pipeline.Automation.Consumers.Clients
         public FileTransferServiceClient(Binding binding, EndpointAddress remoteAddress)
             : base(binding, remoteAddress)
         {
+            ServiceKnownTypes.Apply(this.Endpoint);
         }
 
         #endregion // Constructor(s)

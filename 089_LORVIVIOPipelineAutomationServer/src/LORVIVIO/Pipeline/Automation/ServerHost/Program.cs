@@ -8,7 +8,7 @@ using System.Threading;
 using System.Reflection;
 using System.Windows;
 
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Base.Net;
 using LORVIVIO.Base.OS;
@@ -226,7 +226,7 @@ namespace LORVIVIO.Pipeline.Automation.ServerHost
                 // Logging must be initialised before the universal log is created in
                 // InitialiseConsole; until then the log field is null.
                 LogFactory.Initialize();
-                IEnumerable<LongOption> longOptions = new LongOption[] 
+                LongOption[] longOptions = new LongOption[] 
                 {
                     new LongOption(OPT_ROLE, LongOption.ArgType.Required, "Automation role."),
                     new LongOption(OPT_WEB_ROOT, LongOption.ArgType.Required, "Automation Monitor web-service root directory."),
@@ -278,7 +278,7 @@ namespace LORVIVIO.Pipeline.Automation.ServerHost
                 m_HostAutomation = new CorsEnabledServiceHost(m_AutomationService);
                 foreach (Uri baseAddress in m_HostAutomation.BaseAddresses)
                     log.Message("Automation Service hosted at {0}", baseAddress.AbsoluteUri);
-                m_HostFileTransfer = new ServiceHost(typeof(FileTransferService));
+                m_HostFileTransfer = new CorsEnabledServiceHost(typeof(FileTransferService));
                 foreach (Uri baseAddress in m_HostFileTransfer.BaseAddresses)
                     log.Message("File Transfer Service hosted at {0}", baseAddress.AbsoluteUri);
         

@@ -1,0 +1,132 @@
+// Stand-in for the automation worker host program (not in the repository). "serve": host the worker's services on
+// 127.0.0.1:7001 (not its administration service), register with the server and hand back each job it is given until Enter (or the given number of
+// jobs). "submit": send an asset build job for the given files to the server through the automation service
+// consumer, wait for it to finish and fetch its results and log back through the administration and file transfer
+// consumers.
+using System;
+using System.IO;
+using System.Linq;
+using System.ServiceModel;
+using System.Threading;
+using LORVIVIO.Base.Logging;
+using LORVIVIO.Configuration;
+using LORVIVIO.Pipeline.Automation.Common;
+using LORVIVIO.Pipeline.Automation.Common.Jobs;
+using LORVIVIO.Pipeline.Automation.Common.Services;
+using LORVIVIO.Pipeline.Automation.Common.Tasks;
+using LORVIVIO.Pipeline.Automation.Common.Triggers;
+using LORVIVIO.Pipeline.Automation.Consumers;
+
+namespace AutomationWorkerHost
+{
+    public static class Program
+    {
+        private static readonly Uri ServerUri = new Uri("net.tcp://127.0.0.1:7000/automation.svc");
+        private static readonly Uri FileTransferUri = new Uri("net.tcp://127.0.0.1:7010/FileTransfer.svc");
+        private static readonly Uri WorkerUri = new Uri("net.tcp://127.0.0.1:7001/automation_worker.svc");
+
+        public static int Main(String[] args)
+        {
+            LogFactory.Initialize();
+            LogFactory.CreateApplicationConsoleLogTarget();
+            String mode = args.Length > 0 ? args[0] : "serve";
+            if (mode == "submit")
+                return (Submit(args.Skip(1).ToArray()));
+            int jobs = (args.Length > 1) ? int.Parse(args[1]) : 0;
+            return (Serve(jobs));
+        }
+
+        /// <summary>
+        /// Host the worker and register it as an asset builder; stop after the given number of jobs (0: Enter).
+        /// </summary>
+        public static int Serve(int jobs)
+        {
+            IConfig config = ConfigFactory.CreateConfig();
+            AutomationServiceConsumer server = new AutomationServiceConsumer(ServerUri);
+            WorkerService worker = new WorkerService(config, server, FileTransferUri);
+            int reported = 0;
+            ManualResetEvent done = new ManualResetEvent(false);
+            worker.JobReported += (sender, job) =>
+            {
+                Console.WriteLine("Reported job {0}: {1}", job.ID, job.State);
+                if (jobs > 0 && Interlocked.Increment(ref reported) >= jobs)
+                    done.Set();
+            };
+            ServiceHost host = new ServiceHost(worker);
+            NetTcpBinding binding = new NetTcpBinding() { MaxReceivedMessageSize = 100 * 1024 * 1024 };
+            ServiceKnownTypes.Apply(host.AddServiceEndpoint(typeof(IAutomationWorkerService), binding, WorkerUri));
+            host.Open();
+            try
+            {
+                Guid id = server.RegisterWorker(new Capability(CapabilityType.MapBuilder | CapabilityType.ProcessBuilder));
+                Console.WriteLine("Worker {0} registered with {1}", id, ServerUri);
+                if (Guid.Empty == id)
+                    return (1);
+                if (jobs > 0)
+                    done.WaitOne(TimeSpan.FromMinutes(5));
+                else
+                    Console.ReadLine();
+                server.UnregisterWorker();
+            }
+            finally
+            {
+                host.Close();
+            }
+            return ((jobs > 0 && reported < jobs) ? 1 : 0);
+        }
+
+        /// <summary>
+        /// Submit an asset build job for the files; print its state, results and the log fetched back.
+        /// </summary>
+        public static int Submit(String[] files)
+        {
+            IConfig config = ConfigFactory.CreateConfig();
+            AssetBuilderJob job = new AssetBuilderJob();
+            job.BranchName = config.Project.DefaultBranch.Name;
+            job.Trigger = new UserRequestTrigger(Environment.UserName, files, Guid.NewGuid(), DateTime.UtcNow, "Submitted by hand");
+            if (!new AutomationServiceConsumer(ServerUri).EnqueueJob(job))
+            {
+                Console.WriteLine("Job {0} was not accepted.", job.ID);
+                return (1);
+            }
+            Console.WriteLine("Submitted job {0}", job.ID);
+
+            AutomationAdminConsumer admin = new AutomationAdminConsumer(ServerUri);
+            IJob finished = null;
+            IJobResult[] results = new IJobResult[0];
+            for (int n = 0; n < 120 && null == finished; ++n)
+            {
+                Thread.Sleep(1000);
+                foreach (TaskStatus status in admin.Monitor())
+                {
+                    IJob current = status.Jobs.FirstOrDefault(j => j.ID == job.ID);
+                    if (null != current && (current.State == JobState.Completed || current.State == JobState.Errors))
+                    {
+                        finished = current;
+                        results = status.JobResults.Where(r => r.JobId == job.ID).ToArray();
+                    }
+                }
+            }
+            if (null == finished)
+            {
+                Console.WriteLine("Job {0} did not finish.", job.ID);
+                return (1);
+            }
+            Console.WriteLine("Job {0}: {1} on {2} in {3}", finished.ID, finished.State, finished.ProcessingHost, finished.ProcessingTime);
+            foreach (IJobResult result in results)
+                Console.WriteLine("Result: {0} {1}", result.GetType().Name, result.Succeeded ? "succeeded" : "failed");
+
+            FileTransferServiceConsumer files2 = new FileTransferServiceConsumer(config, FileTransferUri);
+            byte[] md5;
+            if (!files2.DownloadFile(finished, "job.ulog", "job.ulog", out md5))
+            {
+                Console.WriteLine("Log of job {0} not fetched.", job.ID);
+                return (1);
+            }
+            String logFile = Path.Combine(files2.GetClientFileDirectory(finished), "job.ulog");
+            Console.WriteLine("Log fetched to {0}:", logFile);
+            Console.WriteLine(File.ReadAllText(logFile));
+            return (results.Any() && results.All(r => r.Succeeded) ? 0 : 1);
+        }
+    } // Program
+} // AutomationWorkerHost namespace
