@@ -13,6 +13,11 @@ namespace LORVIVIO.TechArt
     public enum Severity
     {
         /// <summary>
+        /// No particular severity; the plain status.
+        /// </summary>
+        Default = 0,
+
+        /// <summary>
         /// Tag for success messages.
         /// </summary>
         Success = 1,
@@ -40,7 +45,12 @@ namespace LORVIVIO.TechArt
         /// <summary>
         /// Tag for exception messages.
         /// </summary>
-        Exception
+        Exception,
+
+        /// <summary>
+        /// Tag for failures that stop the work.
+        /// </summary>
+        Critical
     }
 
     #endregion

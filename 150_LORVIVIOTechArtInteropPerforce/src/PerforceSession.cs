@@ -628,7 +628,7 @@ namespace LORVIVIO.TechArt.Interop.Perforce
                 }
                 else if (versionSpec is ChangelistIdVersion changelistIdVersion)
                 {
-                    return $"@changelist({changelistIdVersion.ChanglistId})";
+                    return $"@changelist({changelistIdVersion.ChangelistId})";
                 }
                 else if (versionSpec is Revision revision)
                 {
@@ -636,7 +636,7 @@ namespace LORVIVIO.TechArt.Interop.Perforce
                 }
                 else if (versionSpec is ClientNameVersion clientNameVersion)
                 {
-                    return $"@client({clientNameVersion.Version})";
+                    return $"@client({clientNameVersion.ClientName})";
                 }
 
                 return String.Empty;
@@ -1149,13 +1149,13 @@ namespace LORVIVIO.TechArt.Interop.Perforce
                 // "not in client view" is an error while "no such file(s)" is a warning.
                 if (severity <= 2)
                 {
-                    if (this._op == LORVIVIO.Interop.Perforce.P4CommandOp.FileEdit && data.Contains("not on client"))
+                    if (this._op == LORVIVIO.Interop.Perforce.P4CommandOp.Edit && data.Contains("not on client"))
                     {
                         this.LogError(data);
                         return;
                     }
 
-                    if (this._op == LORVIVIO.Interop.Perforce.P4CommandOp.FileSync)
+                    if (this._op == LORVIVIO.Interop.Perforce.P4CommandOp.Sync)
                     {
                         if (data.Contains("file(s) not in client view"))
                         {
@@ -1184,7 +1184,7 @@ namespace LORVIVIO.TechArt.Interop.Perforce
                 // exclusive lock held by someone else becomes an error, so the command fails. Sync
                 // or resolve requests, type-change refusals and files opened by others become
                 // warnings.
-                if (this._op == LORVIVIO.Interop.Perforce.P4CommandOp.FileEdit || this._op == LORVIVIO.Interop.Perforce.P4CommandOp.FileAdd)
+                if (this._op == LORVIVIO.Interop.Perforce.P4CommandOp.Edit || this._op == LORVIVIO.Interop.Perforce.P4CommandOp.Add)
                 {
                     if (data.Contains("exclusive file already opened"))
                     {
@@ -1221,33 +1221,33 @@ namespace LORVIVIO.TechArt.Interop.Perforce
                         this.LogMessage("Server and client information received");
                         break;
                     }
-                    case LORVIVIO.Interop.Perforce.P4CommandOp.FileStat:
+                    case LORVIVIO.Interop.Perforce.P4CommandOp.Fstat:
                     {
                         String depotFile = taggedObject.GetValueOrDefault("depotFile");
                         this.LogMessage($"{depotFile} - detailed information recieved");
                         break;
                     }
-                    case LORVIVIO.Interop.Perforce.P4CommandOp.FileEdit:
-                    case LORVIVIO.Interop.Perforce.P4CommandOp.FileMerge:
-                    case LORVIVIO.Interop.Perforce.P4CommandOp.FileSync:
+                    case LORVIVIO.Interop.Perforce.P4CommandOp.Edit:
+                    case LORVIVIO.Interop.Perforce.P4CommandOp.Merge:
+                    case LORVIVIO.Interop.Perforce.P4CommandOp.Sync:
                     {
                         String action = taggedObject.GetValueOrDefault("action");
                         String depotFile = taggedObject.GetValueOrDefault("depotFile");
                         this.LogMessage($"{depotFile} - {action}");
                         break;
                     }
-                    case LORVIVIO.Interop.Perforce.P4CommandOp.FileCopy:
-                    case LORVIVIO.Interop.Perforce.P4CommandOp.FileResolve:
+                    case LORVIVIO.Interop.Perforce.P4CommandOp.Copy:
+                    case LORVIVIO.Interop.Perforce.P4CommandOp.Resolve:
                     {
                         String fromFile = taggedObject.GetValueOrDefault("fromFile");
                         String clientFile = taggedObject.GetValueOrDefault("clientFile");
 
-                        String action = this._op == LORVIVIO.Interop.Perforce.P4CommandOp.FileResolve ? "resolved" : "copied";
+                        String action = this._op == LORVIVIO.Interop.Perforce.P4CommandOp.Resolve ? "resolved" : "copied";
 
                         this.LogMessage($"{action} - {clientFile} - {fromFile}");
                         break;
                     }
-                    case LORVIVIO.Interop.Perforce.P4CommandOp.FileReopen:
+                    case LORVIVIO.Interop.Perforce.P4CommandOp.Reopen:
                     {
                         String depotFile = taggedObject.GetValueOrDefault("depotFile");
                         String change = taggedObject.GetValueOrDefault("change");
@@ -1516,7 +1516,7 @@ namespace LORVIVIO.TechArt.Interop.Perforce
 
             commandArgs.AddFileSpecs(fileSpecArgs);
 
-            this.ProcessCommand(LORVIVIO.Interop.Perforce.P4CommandOp.FileAdd, commandArgs, cancellationToken);
+            this.ProcessCommand(LORVIVIO.Interop.Perforce.P4CommandOp.Add, commandArgs, cancellationToken);
 
             if (reopen)
             {
@@ -1595,7 +1595,7 @@ namespace LORVIVIO.TechArt.Interop.Perforce
             // workspace path.
             commandArgs.AddFileSpecVersionStripped(targetFileSpecArg);
 
-            this.ProcessCommand(LORVIVIO.Interop.Perforce.P4CommandOp.FileCopy, commandArgs, cancellationToken);
+            this.ProcessCommand(LORVIVIO.Interop.Perforce.P4CommandOp.Copy, commandArgs, cancellationToken);
         }
 
         /// <summary>
@@ -1694,7 +1694,7 @@ namespace LORVIVIO.TechArt.Interop.Perforce
             // the implicit conversion before the versions are stripped.
             commandArgs.AddFileSpecsVersionStripped(this.ConvertToFileSpecs(fileSpecArgs));
 
-            this.ProcessCommand(LORVIVIO.Interop.Perforce.P4CommandOp.FileDelete, commandArgs, cancellationToken);
+            this.ProcessCommand(LORVIVIO.Interop.Perforce.P4CommandOp.Delete, commandArgs, cancellationToken);
         }
 
         /// <summary>Deletes an existing pending changelist from perforce.</summary>
@@ -1725,13 +1725,13 @@ namespace LORVIVIO.TechArt.Interop.Perforce
 
             commandArgs.AddFileSpecsVersionStripped(fileSpecArgs);
 
-            this.ProcessCommand(LORVIVIO.Interop.Perforce.P4CommandOp.FileEdit, commandArgs, cancellationToken);
+            this.ProcessCommand(LORVIVIO.Interop.Perforce.P4CommandOp.Edit, commandArgs, cancellationToken);
 
             if (obtainLock)
             {
                 // The lock uses the same arguments as the edit, including the changelist, so it
                 // covers exactly the files just opened.
-                this.ProcessCommand(LORVIVIO.Interop.Perforce.P4CommandOp.FileLock, commandArgs, cancellationToken);
+                this.ProcessCommand(LORVIVIO.Interop.Perforce.P4CommandOp.Lock, commandArgs, cancellationToken);
             }
 
             if (reopen)
@@ -1755,7 +1755,7 @@ namespace LORVIVIO.TechArt.Interop.Perforce
             }
 
             P4CommandResult p4CommandResult =
-                this.ProcessCommand(LORVIVIO.Interop.Perforce.P4CommandOp.FileStat, this.CreateCommandArgsFromFileSpecsVersionStripped(fileSpecArgs),
+                this.ProcessCommand(LORVIVIO.Interop.Perforce.P4CommandOp.Fstat, this.CreateCommandArgsFromFileSpecsVersionStripped(fileSpecArgs),
                     cancellationToken);
             // No fstat output means none of the files exist.
             if (p4CommandResult.TaggedOutput == null)
@@ -1988,7 +1988,7 @@ namespace LORVIVIO.TechArt.Interop.Perforce
                 }
             }
 
-            P4CommandResult result = this.ProcessCommand(LORVIVIO.Interop.Perforce.P4CommandOp.FileStat, args, cancellationToken);
+            P4CommandResult result = this.ProcessCommand(LORVIVIO.Interop.Perforce.P4CommandOp.Fstat, args, cancellationToken);
             return this.TaggedOutputToFileMetaData(result.TaggedOutput);
         }
 
@@ -2067,7 +2067,7 @@ namespace LORVIVIO.TechArt.Interop.Perforce
             commandArgs.AddFileSpec(sourceFileSpecArg);
             commandArgs.AddFileSpecVersionStripped(targetFileSpecArg);
 
-            P4CommandResult p4CommandResult = this.ProcessCommand(LORVIVIO.Interop.Perforce.P4CommandOp.FileMerge, commandArgs, cancellationToken);
+            P4CommandResult p4CommandResult = this.ProcessCommand(LORVIVIO.Interop.Perforce.P4CommandOp.Merge, commandArgs, cancellationToken);
             return this.TaggedOutputToFileSpecs(p4CommandResult.TaggedOutput);
         }
 
@@ -2077,7 +2077,7 @@ namespace LORVIVIO.TechArt.Interop.Perforce
         public bool OnLatest(FileSpecArgs fileSpecArgs, CancellationToken cancellationToken = new CancellationToken())
         {
             // Messages are capped at 50 because fstat can report on a large number of files.
-            P4CommandResult result = this.ProcessCommand(LORVIVIO.Interop.Perforce.P4CommandOp.FileStat,
+            P4CommandResult result = this.ProcessCommand(LORVIVIO.Interop.Perforce.P4CommandOp.Fstat,
                 this.CreateCommandArgsFromFileSpecs(fileSpecArgs), cancellationToken, commandMaximumNumberOfMessages: 50);
             if ((result.TaggedOutput == null) || result.TaggedOutput.None())
             {
@@ -2126,7 +2126,7 @@ namespace LORVIVIO.TechArt.Interop.Perforce
 
             var commandArgs = this.CreateCommandArgs();
             commandArgs.AddFileSpecsVersionStripped(fileSpecArgs);
-            P4CommandResult output2 = this.ProcessCommand(LORVIVIO.Interop.Perforce.P4CommandOp.OpenedProduct, commandArgs, cancellationToken);
+            P4CommandResult output2 = this.ProcessCommand(LORVIVIO.Interop.Perforce.P4CommandOp.Opened, commandArgs, cancellationToken);
             // The files opened for edit are compared with the opened files by count only. Fewer
             // opened records than edit-flagged files gives false.
             if ((output1.TaggedOutput?.Count ?? 0) > (output2.TaggedOutput?.Count ?? 0))
@@ -2152,7 +2152,7 @@ namespace LORVIVIO.TechArt.Interop.Perforce
 
             CommandArgs commandArgs = this.CreateCommandArgs();
             commandArgs.AddFileSpecsVersionStripped(fileSpecArgs);
-            P4CommandResult result = this.ProcessCommand(LORVIVIO.Interop.Perforce.P4CommandOp.OpenedProduct, commandArgs, cancellationToken);
+            P4CommandResult result = this.ProcessCommand(LORVIVIO.Interop.Perforce.P4CommandOp.Opened, commandArgs, cancellationToken);
             // True only when the opened output has exactly one record per file arg. A null output
             // always gives false.
             if ((result.TaggedOutput?.Count != fileSpecArgs.Count) || (result.TaggedOutput == null))
@@ -2181,7 +2181,7 @@ namespace LORVIVIO.TechArt.Interop.Perforce
         public Int32 PendingChangelistFileCount(int pendingChangelistNumber, CancellationToken cancellationToken = new CancellationToken())
         {
             CommandArgs args = this.CreateCommandArgs("-c", $"{pendingChangelistNumber}");
-            P4CommandResult p4CommandResult = this.ProcessCommand(LORVIVIO.Interop.Perforce.P4CommandOp.OpenedProduct, args, cancellationToken);
+            P4CommandResult p4CommandResult = this.ProcessCommand(LORVIVIO.Interop.Perforce.P4CommandOp.Opened, args, cancellationToken);
 
             if (p4CommandResult.TaggedOutput == null)
             {
@@ -2229,7 +2229,7 @@ namespace LORVIVIO.TechArt.Interop.Perforce
                 commandArgs.Add("-c", $"{pendingChangelistNumber.Value}");
             }
 
-            this.ProcessCommand(LORVIVIO.Interop.Perforce.P4CommandOp.FileReconcile, commandArgs, cancellationToken);
+            this.ProcessCommand(LORVIVIO.Interop.Perforce.P4CommandOp.Reconcile, commandArgs, cancellationToken);
 
             // The reopen runs only when a changelist is given. The file type is left unchanged.
             if (reopen && pendingChangelistNumber != null)
@@ -2245,7 +2245,7 @@ namespace LORVIVIO.TechArt.Interop.Perforce
         /// <param name="cancellationToken"></param>
         public void Remove(FileSpecArgs fileSpecArgs, CancellationToken cancellationToken = new CancellationToken())
         {
-            P4CommandResult result = this.ProcessCommand(LORVIVIO.Interop.Perforce.P4CommandOp.FileStat,
+            P4CommandResult result = this.ProcessCommand(LORVIVIO.Interop.Perforce.P4CommandOp.Fstat,
                 this.CreateCommandArgsFromFileSpecs(fileSpecArgs), cancellationToken);
             FileSpec[] fileSpecs = this.TaggedOutputToFileSpecs(result.TaggedOutput);
             foreach (FileSpec fileSpec in fileSpecs)
@@ -2313,7 +2313,7 @@ namespace LORVIVIO.TechArt.Interop.Perforce
 
             commandArgs.AddFileSpecsVersionStripped(fileSpecArgs);
 
-            this.ProcessCommand(LORVIVIO.Interop.Perforce.P4CommandOp.FileReopen, commandArgs, cancellationToken);
+            this.ProcessCommand(LORVIVIO.Interop.Perforce.P4CommandOp.Reopen, commandArgs, cancellationToken);
         }
 
         /// <summary>
@@ -2348,7 +2348,7 @@ namespace LORVIVIO.TechArt.Interop.Perforce
 
             commandArgs.AddFileSpecsVersionStripped(fileSpecArgs);
 
-            this.ProcessCommand(LORVIVIO.Interop.Perforce.P4CommandOp.FileResolve, commandArgs, cancellationToken);
+            this.ProcessCommand(LORVIVIO.Interop.Perforce.P4CommandOp.Resolve, commandArgs, cancellationToken);
         }
 
         /// <summary>Revert any changes associated with the specified file specs</summary>
@@ -2389,7 +2389,7 @@ namespace LORVIVIO.TechArt.Interop.Perforce
                 commandArgs.AddFileSpec("//...");
             }
 
-            this.ProcessCommand(LORVIVIO.Interop.Perforce.P4CommandOp.FileRevert, commandArgs, cancellationToken);
+            this.ProcessCommand(LORVIVIO.Interop.Perforce.P4CommandOp.Revert, commandArgs, cancellationToken);
         }
 
         /// <summary>
@@ -2485,7 +2485,7 @@ namespace LORVIVIO.TechArt.Interop.Perforce
                     CommandArgs syncPreviewCommandArgs = this.CreateCommandArgs("-n");
                     syncPreviewCommandArgs.AddFileSpecs(headRevNegFileSpecArgs);
                     P4CommandResult syncPreviewCommandResult =
-                        this.ProcessCommand(LORVIVIO.Interop.Perforce.P4CommandOp.FileSync, syncPreviewCommandArgs, cancellationToken,
+                        this.ProcessCommand(LORVIVIO.Interop.Perforce.P4CommandOp.Sync, syncPreviewCommandArgs, cancellationToken,
                             commandMaximumNumberOfMessages: 0);
                     if (syncPreviewCommandResult.TaggedOutput != null)
                     {
@@ -2533,7 +2533,7 @@ namespace LORVIVIO.TechArt.Interop.Perforce
             }
 
             commandArgs.AddFileSpecs(fileSpecArgs);
-            this.ProcessCommand(LORVIVIO.Interop.Perforce.P4CommandOp.FileSync, commandArgs, cancellationToken);
+            this.ProcessCommand(LORVIVIO.Interop.Perforce.P4CommandOp.Sync, commandArgs, cancellationToken);
         }
 
         /// <summary>
@@ -2575,7 +2575,7 @@ namespace LORVIVIO.TechArt.Interop.Perforce
             CommandArgs files_CL_SpecArgs = this.CreateCommandArgsFromFileSpecs(fileSpecArgs);
 
             P4CommandResult p4CommandResult =
-                this.ProcessCommand(LORVIVIO.Interop.Perforce.P4CommandOp.FileStat, files_CL_SpecArgs, cancellationToken);
+                this.ProcessCommand(LORVIVIO.Interop.Perforce.P4CommandOp.Fstat, files_CL_SpecArgs, cancellationToken);
 
             TaggedObjectList filesToSync = new TaggedObjectList();
             List<FileSpec> filesToAdd = new List<FileSpec>();
@@ -2666,7 +2666,7 @@ namespace LORVIVIO.TechArt.Interop.Perforce
                 commandArgs.Add("-c", $"{pendingChangelistNumber}");
             }
 
-            this.ProcessCommand(LORVIVIO.Interop.Perforce.P4CommandOp.FileMove, commandArgs, cancellationToken);
+            this.ProcessCommand(LORVIVIO.Interop.Perforce.P4CommandOp.Move, commandArgs, cancellationToken);
         }
         #endregion // Controller Method(s)
 
@@ -2753,10 +2753,10 @@ namespace LORVIVIO.TechArt.Interop.Perforce
 
                 // Setup some static path conversion stuff for performance.
                 P4ClientRoot[this.P4] = this.P4.Client.Root;
-                // A root given as a bare drive such as "T:" becomes "T:\". Without this, replacing
-                // the root in a depot path would produce "T:depot\...", which is relative to the
-                // current directory on that drive.
-                if (P4ClientRoot[this.P4].EndsWith(":"))
+                // A root without a trailing separator, such as "T:" or "T:\ws", gets one ("T:\").
+                // Without it, replacing the root in a depot path would produce "T:depot\...", and
+                // a local path under "T:\ws" would become "///depot/...".
+                if (!P4ClientRoot[this.P4].EndsWith("\\") && !P4ClientRoot[this.P4].EndsWith("/"))
                 {
                     P4ClientRoot[this.P4] += "\\";
                 }
@@ -3143,7 +3143,7 @@ namespace LORVIVIO.TechArt.Interop.Perforce
         {
             CommandArgs args = this.CreateCommandArgs("files", folderPath);
 
-            P4CommandResult result = this.ProcessCommand(LORVIVIO.Interop.Perforce.P4CommandOp.OpenedProduct, args, cancellationToken);
+            P4CommandResult result = this.ProcessCommand(LORVIVIO.Interop.Perforce.P4CommandOp.Opened, args, cancellationToken);
             if (result.TaggedOutput == null)
             {
                 return 0;

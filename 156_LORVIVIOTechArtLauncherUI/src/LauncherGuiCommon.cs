@@ -6,6 +6,7 @@ using System.Windows.Threading;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Base.OS;
 using LORVIVIO.Editor;
+using IConfigProvider = LORVIVIO.Configuration.IConfigProvider;
 using LORVIVIO.Editor.Controls.Settings;
 using LORVIVIO.Editor.Controls;
 using LORVIVIO.Configuration;

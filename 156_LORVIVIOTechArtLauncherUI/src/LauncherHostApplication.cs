@@ -320,7 +320,7 @@ namespace LORVIVIO.TechArt.Launcher.UI
             Launcher.LaunchCompleted += OnLauncherLaunchComplete;
             LauncherParameters launcherParameters = CreateLauncherParameters();
 
-            LaunchResult launchResult = LaunchResult.DoneError;
+            LaunchResult launchResult = LaunchResult.Failure;
             // Loops so that asking for launch options restarts Launcher.Run with the same
             // parameters, which the dialog then edits.
             while (true)
@@ -349,7 +349,7 @@ namespace LORVIVIO.TechArt.Launcher.UI
                 break;
             }
 
-            if (launchResult == LaunchResult.DoneError)
+            if (launchResult == LaunchResult.Failure)
             {
                 // A launch that ended in error leaves launchResult at DoneError, so the log is
                 // shown on shutdown.

@@ -15,6 +15,7 @@ using LORVIVIO.Editor.Controls.Settings;
 using LORVIVIO.TechArt.Interop.Microsoft.Utilities;
 using LORVIVIO.TechArt.Launcher.Exceptions;
 using LORVIVIO.TechArt.Launcher.MinimalConfig;
+using LORVIVIO.TechArt.UI;
 using LORVIVIO.TechArt.UI.Extensions;
 using LORVIVIO.TechArt.UI.ViewModels;
 using LORVIVIO.TechArt.Utilities;
@@ -78,7 +79,7 @@ namespace LORVIVIO.TechArt.Launcher.UI
         {
             get
             {
-                BuildValidationMode validationMode = BuildValidationMode.PROMPT;
+                BuildValidationMode validationMode = BuildValidationMode.Quick;
                 BuildValidationMode temp;
                 if (this.CommandLineArguments.HasOption("build_validation") &&
                     Enum.TryParse(CommandLineArguments["build_validation"].ToString(), true, out temp) &&
@@ -334,7 +335,7 @@ namespace LORVIVIO.TechArt.Launcher.UI
 
             // Starts as Failed so any exception before or inside Run leaves a failed result, which
             // opens the log and sets exit code 1.
-            LaunchResult exitCode = LaunchResult.Failed;
+            LaunchResult exitCode = LaunchResult.Failure;
             try
             {
                 // Create configuration - which can change based on the launcher
@@ -346,7 +347,7 @@ namespace LORVIVIO.TechArt.Launcher.UI
                 {
                     this.ConfigProvider = GetConfigProvider();
                     if (this.ConfigProvider == null)
-                        throw new LORVIVIO.TechArt.Launcher.Exceptions.ConfigurationException("Failed to load required tools configuration data.");
+                        throw new LORVIVIO.Configuration.ConfigurationException("Failed to load required tools configuration data.");
                 }
 
                 LauncherParameters launcherParameters = CreateLauncherParameters();
@@ -395,7 +396,7 @@ namespace LORVIVIO.TechArt.Launcher.UI
             // the log viewer is not opened, so nothing blocks on a window.
             Int32 result = 0;
             // If a log was produced task user to log file automatically if not in automation mode
-            if (exitCode == LaunchResult.Failed)
+            if (exitCode == LaunchResult.Failure)
             {
                 if (!CommandOptionAutomationMode)
                 {
@@ -482,8 +483,8 @@ namespace LORVIVIO.TechArt.Launcher.UI
                 {
                     IConfig config = ConfigFactory.CreateConfig(Log, toolsConfig);
 
-                    CommandOptions options = new CommandOptions(config, CommandLineArguments.Arguments,
-                        CommandLineArguments.AvailableOptions, true);
+                    CommandOptions options = new CommandOptions(config, this.GetStartArguments(),
+                        this.GetRegisteredOptions(), true);
                     IProject project = options.Project;
                     IBranch branch = options.Branch;
 

@@ -18,6 +18,7 @@ using LORVIVIO.Configuration;
 using LORVIVIO.Editor.Controls;
 using LORVIVIO.Editor.Telemetry;
 using LORVIVIO.TechArt.Applications;
+using LORVIVIO.TechArt.Data;
 using LORVIVIO.TechArt.Data.Generic;
 using LORVIVIO.TechArt.Extensions;
 using LORVIVIO.TechArt.Interop.Microsoft.Utilities;
@@ -295,6 +296,29 @@ namespace LORVIVIO.TechArt.UI
 
 			this.TrayIcon?.Dispose();
 			base.HandleOnExiting(persistentDirectory);
+		}
+
+		/// <summary>
+		/// Reads the command line through <see cref="InitialiseCommandOptions"/>, so a derived
+		/// application can take out arguments of its own before they are parsed.
+		/// </summary>
+		public override bool SetStartArguments(string[] arguments)
+		{
+			if (!base.SetStartArguments(arguments))
+			{
+				return false;
+			}
+
+			base.CommandOptions = this.InitialiseCommandOptions(this.GetStartArguments());
+			return true;
+		}
+
+		/// <summary>
+		/// Builds the command options from the start arguments and the registered options.
+		/// </summary>
+		protected virtual CommandOptions InitialiseCommandOptions(string[] arguments)
+		{
+			return new CommandOptions(arguments, this.GetRegisteredOptions(), false);
 		}
 
 		protected override void StartupCore(StartupEventArgs startupEventArgs)

@@ -27,10 +27,9 @@ namespace LORVIVIO.TechArt.UI
             { LogLevel.ToolError, "tool error" },
             { LogLevel.Error, "error" },
             { LogLevel.Warning, "warn" },
-            { LogLevel.Log, "debug" },
             { LogLevel.ProfileEnd, "prof" },
             { LogLevel.Profile, "prof" },
-            { LogLevel.Message, "info" },
+            { LogLevel.Info, "info" },
             { LogLevel.Debug, "trace" }
         };
 
@@ -96,7 +95,7 @@ namespace LORVIVIO.TechArt.UI
         private void WriteToDebug(LogMessage message)
         {
             // Reads the timestamp and prefix setting without producing output.
-            DateTime date = Timestamp;
+            bool timestamp = Timestamp;
             bool outputPrefix = ShowPrefix;
         }
         #endregion // Private Methods

@@ -89,22 +89,22 @@ namespace LORVIVIO.TechArt.UI
 
                 // Resources.Add throws when the key already exists, so existing entries are
                 // overwritten instead.
-                if (!Application.Current.Resources.Contains(errorColour))
+                if (!System.Windows.Application.Current.Resources.Contains(errorColour))
                 {
-                    Application.Current.Resources.Add(errorColour, Colors.Orange);
+                    System.Windows.Application.Current.Resources.Add(errorColour, Colors.Orange);
                 }
                 else
                 {
-                    Application.Current.Resources[errorColour] = Colors.Orange;
+                    System.Windows.Application.Current.Resources[errorColour] = Colors.Orange;
                 }
 
-                if (!Application.Current.Resources.Contains(statusTextDark))
+                if (!System.Windows.Application.Current.Resources.Contains(statusTextDark))
                 {
-                    Application.Current.Resources.Add(statusTextDark, Brushes.Black);
+                    System.Windows.Application.Current.Resources.Add(statusTextDark, Brushes.Black);
                 }
                 else
                 {
-                    Application.Current.Resources[statusTextDark] = Brushes.Black;
+                    System.Windows.Application.Current.Resources[statusTextDark] = Brushes.Black;
                 }
 
                 Log.Warning(message);
@@ -113,22 +113,22 @@ namespace LORVIVIO.TechArt.UI
             {
                 StatusBarColor = _brushRed;
 
-                if (!Application.Current.Resources.Contains(errorColour))
+                if (!System.Windows.Application.Current.Resources.Contains(errorColour))
                 {
-                    Application.Current.Resources.Add(errorColour, Colors.Red);
+                    System.Windows.Application.Current.Resources.Add(errorColour, Colors.Red);
                 }
                 else
                 {
-                    Application.Current.Resources[errorColour] = Colors.Red;
+                    System.Windows.Application.Current.Resources[errorColour] = Colors.Red;
                 }
 
-                if (!Application.Current.Resources.Contains(statusTextDark))
+                if (!System.Windows.Application.Current.Resources.Contains(statusTextDark))
                 {
-                    Application.Current.Resources.Add(statusTextDark, Brushes.Black);
+                    System.Windows.Application.Current.Resources.Add(statusTextDark, Brushes.Black);
                 }
                 else
                 {
-                    Application.Current.Resources[statusTextDark] = Brushes.Black;
+                    System.Windows.Application.Current.Resources[statusTextDark] = Brushes.Black;
                 }
 
                 Log.Error(message);
@@ -137,8 +137,8 @@ namespace LORVIVIO.TechArt.UI
             {
                 StatusBarColor = null;
                 // Removing the overrides lets the theme's defaults show again.
-                Application.Current.Resources.Remove(errorColour);
-                Application.Current.Resources.Remove(statusTextDark);
+                System.Windows.Application.Current.Resources.Remove(errorColour);
+                System.Windows.Application.Current.Resources.Remove(statusTextDark);
 
                 Log.Message(message);
             }

@@ -10,6 +10,7 @@ using Microsoft.WindowsAPICodePack.ApplicationServices;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Configuration;
 using LORVIVIO.Editor;
+using IConfigProvider = LORVIVIO.Configuration.IConfigProvider;
 using LORVIVIO.Editor.Controls;
 using LORVIVIO.TechArt.Interop.Perforce;
 using LORVIVIO.TechArt.UI.Utilities;

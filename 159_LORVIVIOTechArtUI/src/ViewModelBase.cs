@@ -5,6 +5,7 @@ using System.Runtime.CompilerServices;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Configuration;
 using LORVIVIO.Editor;
+using IConfigProvider = LORVIVIO.Configuration.IConfigProvider;
 using LORVIVIO.Editor.Controls;
 using LORVIVIO.Editor.Controls.Settings;
 using LORVIVIO.Editor.Model;
@@ -201,6 +202,39 @@ namespace LORVIVIO.TechArt.UI
         {
             this.Model = model;
         }
+
+        /// <summary>
+        /// Initialises a new instance of the <see cref="ViewModelBase{T}"/> class based off the specified model,
+        /// raising the model's property changes on this view-model when asked to.
+        /// </summary>
+        /// <param name="model">
+        /// The model this view-model wraps.
+        /// </param>
+        /// <param name="forwardPropertyChanges">
+        /// A value indicating whether property changes of the model are raised on this view-model.
+        /// </param>
+        public ViewModelBase(T model, bool forwardPropertyChanges)
+            : this(model)
+        {
+            if (forwardPropertyChanges && model is INotifyPropertyChanged notifier)
+            {
+                notifier.PropertyChanged += (sender, e) => this.NotifyPropertyChanged(e.PropertyName);
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the text shown for this view-model.
+        /// </summary>
+        public string Text
+        {
+            get { return this._text; }
+            set { this.SetProperty(ref this._text, value); }
+        }
+
+        /// <summary>
+        /// Backing field for <see cref="Text"/>.
+        /// </summary>
+        private string _text;
         
         /// <summary>
         /// Passes in the old value and new value to the undo engine to add an undo event when its not null otherwise just sets the value as normal

@@ -17,5 +17,13 @@ namespace LORVIVIO.TechArt.Extensions
         {
             return Path.Combine(config.ToolsRootDirectory, "techart");
         }
+
+        /// <summary>
+        /// The tech art scratch folder, "techart" under the tools temp folder.
+        /// </summary>
+        public static String TechArtTempDirectory(this IConfig config)
+        {
+            return Path.Combine(config.ToolsTempDirectory, "techart");
+        }
     }
 }

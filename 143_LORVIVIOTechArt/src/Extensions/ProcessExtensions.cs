@@ -14,6 +14,14 @@ namespace LORVIVIO.TechArt.Extensions
     {
         #region Public Methods
         /// <summary>
+        /// Waits for the process to exit, however long it takes.
+        /// </summary>
+        public static void Wait(this Process process)
+        {
+            process.WaitForExit();
+        }
+
+        /// <summary>
         /// Waits for the process to exit; true when it exited within the timeout.
         /// </summary>
         public static bool Wait(this Process process, TimeSpan timeout)

@@ -125,13 +125,13 @@ namespace LORVIVIO.TechArt.Launcher.UI.ViewModel
         {
             // These three values are applied before the selections are resolved, and they do not
             // depend on the configuration.
-            this.PerforceEnabled = settingsStore.GetSetting(SettingKeys.PerforceEnabled);
-            this.KeepLauncherVisible = settingsStore.GetSetting(SettingKeys.KeepLauncherVisible);
-            this.NativeArguments = settingsStore.GetSetting(SettingKeys.NativeArguments);
+            this.PerforceEnabled = settingsStore.GetSetting<bool>(SettingKeys.PerforceEnabled);
+            this.KeepLauncherVisible = settingsStore.GetSetting<bool>(SettingKeys.KeepLauncherVisible);
+            this.NativeArguments = settingsStore.GetSetting<string>(SettingKeys.NativeArguments);
 
-            string selectedProfileId = settingsStore.GetSetting(SettingKeys.SelectedProfileId);
-            string selectedBuildMajorId = settingsStore.GetSetting(SettingKeys.SelectedBuildMajorId);
-            string selectedBuildMinorId = settingsStore.GetSetting(SettingKeys.SelectedBuildMinorId);
+            string selectedProfileId = settingsStore.GetSetting<string>(SettingKeys.SelectedProfileId);
+            string selectedBuildMajorId = settingsStore.GetSetting<string>(SettingKeys.SelectedBuildMajorId);
+            string selectedBuildMinorId = settingsStore.GetSetting<string>(SettingKeys.SelectedBuildMinorId);
 
             if (!string.IsNullOrEmpty(selectedProfileId))
             {

@@ -15,7 +15,7 @@ namespace LORVIVIO.TechArt.UI.Utilities
         {
             // This uses the Manhattan distance over R, G and B, and alpha is ignored. For example,
             // (10,10,10) against (12,11,12) gives 2+1+2=5, which is equal with the default.
-            return Math.Abs(x.R - y.R) + Math.Abs(x.G - y.G) + Math.Abs(x.B - y.B) <= sumDifference;
+            return System.Math.Abs(x.R - y.R) + System.Math.Abs(x.G - y.G) + System.Math.Abs(x.B - y.B) <= sumDifference;
         }
 
         /// <summary>
@@ -26,7 +26,7 @@ namespace LORVIVIO.TechArt.UI.Utilities
             double r = 0, g = 0, b = 0;
             // The hue is expected in 0 to 1 and is split into six 60° sectors. For example, hue
             // 0.25 gives i=1 and hue*6=1.5, so f=0.5.
-            double i = Math.Floor(hue * 6);
+            double i = System.Math.Floor(hue * 6);
             double f = 1 - (hue * 6 - i);
             // q simplifies to the fractional part hue*6-i, and f is 1-q. q rises through a sector
             // and f falls.

@@ -149,7 +149,7 @@ namespace LORVIVIO.TechArt.UI.Utilities
             };
 
             // Create the menu item, setting the various required elements
-            RsMenuItem menuItem = new RsMenuItem { Header = header, IconBitmap = icon, ToolTip = toolTip };
+            RsMenuItem menuItem = new RsMenuItem { Header = header, Icon = (icon != null) ? new Image { Source = icon } : null, ToolTip = toolTip };
             if (command != null)
             {
                 // Only set when a command is given, so items from an action keep the default

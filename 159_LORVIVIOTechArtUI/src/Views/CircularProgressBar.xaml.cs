@@ -48,8 +48,8 @@ namespace LORVIVIO.TechArt.UI.Views
         {
             // With PointRadius 10, offset is π/2 and step ends at π/10 (18°), so dots C0 to C8
             // cover 144° of the circle. Both values scale with PointRadius.
-            double offset = Math.PI * PointRadius / 20;
-            double step = Math.PI * 2 / (PointRadius * 0.5) * 0.5;
+            double offset = System.Math.PI * PointRadius / 20;
+            double step = System.Math.PI * 2 / (PointRadius * 0.5) * 0.5;
             step *= 0.5;
 
             SetPosition(C0, offset, 0, step);
@@ -83,8 +83,8 @@ namespace LORVIVIO.TechArt.UI.Views
             // With Size 100 and PointRadius 10 this is 45: the centre and radius of the dot path,
             // which keep each dot inside the Size square.
             double dimension = (Size - PointRadius) * 0.5;
-            ellipse.SetValue(Canvas.LeftProperty, dimension + Math.Sin(offset + posOffSet * step) * dimension);
-            ellipse.SetValue(Canvas.TopProperty, dimension + Math.Cos(offset + posOffSet * step) * dimension);
+            ellipse.SetValue(Canvas.LeftProperty, dimension + System.Math.Sin(offset + posOffSet * step) * dimension);
+            ellipse.SetValue(Canvas.TopProperty, dimension + System.Math.Cos(offset + posOffSet * step) * dimension);
         }
 
         /// <summary>

@@ -168,14 +168,14 @@ namespace LORVIVIO.TechArt.UI.Views
 
             // Events without vertical movement, such as horizontal scrolls, leave AutoScroll as it
             // is.
-            if (Math.Abs(e.VerticalChange) < 0.1)
+            if (System.Math.Abs(e.VerticalChange) < 0.1)
                 return;
 
             // Offset 900 + viewport 100 against extent 1003 is within 5, so it counts as the
             // bottom and AutoScroll turns on. Otherwise a scroll that leaves the extent unchanged
             // and ends above the bottom turns it off. Extent changes from new or cleared messages
             // leave it alone.
-            if (Math.Abs(e.VerticalOffset + e.ViewportHeight - e.ExtentHeight) < 5)
+            if (System.Math.Abs(e.VerticalOffset + e.ViewportHeight - e.ExtentHeight) < 5)
             {
                 // Scrolled to bottom. Turn autoscroll ON
                 LogViewModel.AutoScroll = true;
@@ -184,11 +184,11 @@ namespace LORVIVIO.TechArt.UI.Views
             {
                 // viewport seems to vanish when scrolled beyond top
 
-                if (Math.Abs(e.ExtentHeightChange) < 1)
+                if (System.Math.Abs(e.ExtentHeightChange) < 1)
                 {
                     // not added new message or cleared the view.
                     // check whether this scrollview has scrolled to bottom.
-                    if (Math.Abs(ScrollViewer.VerticalOffset - ScrollViewer.ScrollableHeight) < 1)
+                    if (System.Math.Abs(ScrollViewer.VerticalOffset - ScrollViewer.ScrollableHeight) < 1)
                     {
                         // Scrolled to bottom.
                         return;

@@ -89,7 +89,7 @@ namespace LORVIVIO.TechArt.UI.Views
                 // Otherwise each row is only as tall as the taller child of its pair.
                 if (UseFullHeight == false)
                 {
-                    height = Math.Max(
+                    height = System.Math.Max(
                         column1?.DesiredSize.Height ?? 0,
                         column2?.DesiredSize.Height ?? 0);
                 }
@@ -127,8 +127,8 @@ namespace LORVIVIO.TechArt.UI.Views
                 column2?.Measure(new Size(width2, subconstraint.Height));
 
                 // Rows stack, so the desired height is the sum of each pair's taller child.
-                totalHeight += Math.Max(column1.DesiredSize.Height, column2?.DesiredSize.Height ?? 0);
-                calculatedWidth = Math.Max(calculatedWidth, column1.DesiredSize.Width + (column2?.DesiredSize.Width ?? 0));
+                totalHeight += System.Math.Max(column1.DesiredSize.Height, column2?.DesiredSize.Height ?? 0);
+                calculatedWidth = System.Math.Max(calculatedWidth, column1.DesiredSize.Width + (column2?.DesiredSize.Width ?? 0));
             }
 
             return new Size(unit, totalHeight);
@@ -146,7 +146,7 @@ namespace LORVIVIO.TechArt.UI.Views
             }
             else
             {
-                this._rows = (int)Math.Ceiling(InternalChildren.Count / 2f);
+                this._rows = (int)System.Math.Ceiling(InternalChildren.Count / 2f);
             }
         }
 

@@ -5,6 +5,7 @@ using System.Windows.Input;
 using LORVIVIO.Configuration;
 using LORVIVIO.Editor.Controls;
 using LORVIVIO.Editor;
+using IConfigProvider = LORVIVIO.Configuration.IConfigProvider;
 using LORVIVIO.TechArt.UI.ViewModels;
 
 namespace LORVIVIO.TechArt.UI.Windows

@@ -23,6 +23,18 @@ namespace LORVIVIO.TechArt.UI.Windows
         }
 
         /// <summary>
+        /// Passes the user's cancel on to the view model.
+        /// </summary>
+        private void CancelOnClick(object sender, RoutedEventArgs e)
+        {
+            if (DataContext is ProgressViewModel progressViewModel)
+            {
+                progressViewModel.CancelRequested = true;
+                progressViewModel.CanCancel = false;
+            }
+        }
+
+        /// <summary>
         /// Blocks the calling thread until the action finishes. The dialog is shown only if the
         /// action is still running once the delay has passed, so short work never flashes a window.
         /// </summary>

@@ -25,7 +25,7 @@ namespace P4API
                 case "fstat": Fstat(Parse(args, "cemFT")); break;
                 case "where": Where(Parse(args, "")); break;
                 case "have": Have(Parse(args, "")); break;
-                case "files": Files(Parse(args, "m")); break;
+                case "files": Files(Parse(args, "em")); break;
                 case "print": Print(Parse(args, "o")); break;
                 case "filelog": Filelog(Parse(args, "m")); break;
                 case "info": Info(); break;
@@ -507,6 +507,9 @@ namespace P4API
                 List<Revision> revs = Revisions(arg, out depotFiles).ToList();
                 for (int n = 0; n < revs.Count; n++)
                 {
+                    // -e leaves out files whose revision is a delete, move/delete, purge or archive.
+                    if (options.Has("e") && System.Text.RegularExpressions.Regex.IsMatch(revs[n].Action ?? "", "delete|purge|archive"))
+                        continue;
                     m_out.Add(String.Format("{0}#{1} - {2} change {3} ({4})", depotFiles[n], revs[n].Rev, revs[n].Action, revs[n].Change, revs[n].Type),
                         "depotFile", depotFiles[n], "rev", revs[n].Rev, "change", revs[n].Change, "action", revs[n].Action,
                         "type", revs[n].Type, "time", revs[n].Time);

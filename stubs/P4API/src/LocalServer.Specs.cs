@@ -14,7 +14,19 @@ namespace P4API
         {
             m_out.Add(String.Format("User name: {0}", m_conn.User), "userName", m_conn.User, "clientName", m_conn.Client,
                 "clientRoot", (null != m_client) ? m_client.Root : null, "clientHost", m_conn.Host, "clientCwd", m_conn.CWD,
-                "serverAddress", m_conn.Port, "serverRoot", m_root, "serverVersion", "P4D/LOCALFOLDER");
+                "serverAddress", m_conn.Port, "serverRoot", m_root, "serverVersion", "P4D/LOCALFOLDER",
+                "serverDate", ServerDate());
+        }
+
+        /// <summary>
+        /// The server's local time as p4 info gives it: "2024/01/31 12:00:00 -0800 PST".
+        /// </summary>
+        private static String ServerDate()
+        {
+            DateTimeOffset now = DateTimeOffset.Now;
+            TimeSpan offset = now.Offset;
+            return String.Format("{0:yyyy/MM/dd HH:mm:ss} {1}{2:00}{3:00} {4}", now, (offset < TimeSpan.Zero) ? "-" : "+",
+                Math.Abs(offset.Hours), Math.Abs(offset.Minutes), TimeZoneInfo.Local.StandardName);
         }
 
         /// <summary>

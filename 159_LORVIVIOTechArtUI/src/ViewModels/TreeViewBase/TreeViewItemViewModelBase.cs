@@ -52,7 +52,7 @@ namespace LORVIVIO.TechArt.UI.ViewModels.TreeViewBase
             // The dispatcher creates the observable collection so it belongs to the UI thread that
             // the view binds on. If there is no dispatcher, FilteredChildren stays null and the
             // filter methods below will throw.
-            Application.Current.Dispatcher?.Invoke(() => FilteredChildren = new ObservableCollection<ITreeViewItemViewModel>());
+            System.Windows.Application.Current.Dispatcher?.Invoke(() => FilteredChildren = new ObservableCollection<ITreeViewItemViewModel>());
 
             DestroyNodesOnCollapse = false;
             _isExpandable = true;

@@ -66,7 +66,7 @@ namespace LORVIVIO.TechArt.UI.ViewModels.TreeViewBase
             TreeViewItems = new List<ITreeViewItemViewModel>();
             // The collection is created on the UI dispatcher so the view can bind to it. If there
             // is no dispatcher it stays null, and the filter methods below will throw.
-            Application.Current.Dispatcher?.Invoke(() => FilteredTreeViewItems = new ObservableCollection<ITreeViewItemViewModel>());
+            System.Windows.Application.Current.Dispatcher?.Invoke(() => FilteredTreeViewItems = new ObservableCollection<ITreeViewItemViewModel>());
             Text = label;
         }
         #endregion Constructor
