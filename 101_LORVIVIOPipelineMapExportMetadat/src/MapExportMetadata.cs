@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Extensions;
 using LORVIVIO.Base.IO;
 using LORVIVIO.Base.Logging;
@@ -16,8 +16,6 @@ using LORVIVIO.SceneXml.MapExport.AssetCombine;
 using LORVIVIO.SceneXml.MapExport.Project.GTA5_NG;
 using System.IO;
 using LORVIVIO.SceneXml.MapExport.Util;
-using LORVIVIO.SceneXml.MapExport.Project.GTA5_NG.Util;
-using LORVIVIO.SceneXml.MapExport.Project.GTA5_NG.References;
 using Collections = LORVIVIO.SceneXml.MapExport.Project.GTA5_NG.Collections;
 
 namespace LORVIVIO.Pipeline.MapExportMetadata

@@ -10,6 +10,7 @@ using LORVIVIO.Base.Xml;
 using LORVIVIO.Interop.Incredibuild.XGE;
 using LORVIVIO.Pipeline.Content;
 using LORVIVIO.Pipeline.Core;
+using LORVIVIO.Configuration;
 using LORVIVIO.Pipeline.Core.Attributes;
 using LORVIVIO.Pipeline.Services;
 using LORVIVIO.Pipeline.Services.BoundsProcessor;
@@ -124,7 +125,7 @@ namespace LORVIVIO.Pipeline.Processor.Map
                 // The process ID is the name of the directory above the cache output; it keys the
                 // log file and task name, so two processes sharing that parent would collide.
                 String processID = System.IO.Directory.GetParent(cacheDir.AbsolutePath).Name;
-                String logFilename = Path.Combine(param.Branch.Project.Config.ToolsLogs, String.Format("bounds_processor_{0}.ulog", processID));
+                String logFilename = Path.Combine(param.Branch.Project.Config.ToolsLogsDirectory, String.Format("bounds_processor_{0}.ulog", processID));
 
                 // These are lazy queries; they are enumerated again at each AddRange and at
                 // First() below.

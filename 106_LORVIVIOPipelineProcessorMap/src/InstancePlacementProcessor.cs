@@ -10,7 +10,7 @@ using LORVIVIO.Pipeline.Core.Attributes;
 using LORVIVIO.Pipeline.Services;
 using LORVIVIO.Pipeline.Services.Metadata;
 using LORVIVIO.Pipeline.Content;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using XGE = LORVIVIO.Interop.Incredibuild.XGE;
 
 namespace LORVIVIO.Pipeline.Processor.Map
@@ -88,7 +88,7 @@ namespace LORVIVIO.Pipeline.Processor.Map
             ITaskJobGroup job = new TaskGroup(DESCRIPTION);
 
             ITool tool = XGEFactory.GetMapProcessorTool(param.Log, param.Branch.Project.Config, 
-                XGEFactory.MapToolType.InstancePlacementSerialiser, DESCRIPTION, allowRemote);
+                XGEFactory.MapToolType.InstancePlacementProcessor, DESCRIPTION, allowRemote);
 
             ICollection<ITool> outTools = new List<ITool>();
             outTools.Add(tool);

@@ -97,7 +97,7 @@ namespace LORVIVIO.Pipeline.Processor.Map
         /// <returns></returns>
         protected virtual String GetCommonMapParametersFilename(IEngineParameters param)
         {
-            return (Path.Combine(param.Branch.Project.Config.ToolsConfig,
+            return (Path.Combine(param.Branch.Project.Config.ToolsConfigDirectory,
                 "processors", "LORVIVIO.Pipeline.Processor.Map.xml"));
         }
         #endregion // Protected Virtual Methods

@@ -9,14 +9,7 @@ using LORVIVIO.Pipeline.Core.Attributes;
 using LORVIVIO.Pipeline.Content;
 using LORVIVIO.Pipeline.Services;
 using System.IO;
-using LORVIVIO.Pipeline.Services.XGEUtils;
 using LORVIVIO.Pipeline.Services.AssetProcessor;
-using LORVIVIO.Pipeline.Services.Filesystem;
-using LORVIVIO.Pipeline.Services.AssetProcessor.CoverGeneration;
-using LORVIVIO.Pipeline.Services.AssetProcessor.PedComponentStatsGeneration;
-using LORVIVIO.Pipeline.Services.AssetProcessor.WildlifeCollisionStatsGeneration;
-using LORVIVIO.Pipeline.Services.PlatformConvert;
-using ragConvertLib=LORVIVIO.Pipeline.Services.PlatformConvert.ConvertLib;
 using LORVIVIO.Pipeline.Processor.Common;
 using LORVIVIO.Pipeline.Services.Metadata;
 using LORVIVIO.Platform;
@@ -105,7 +98,7 @@ namespace LORVIVIO.Pipeline.Processor.Map
 			// parameters may override this.
 			bool allowRemote = GetXGEAllowRemote(param, false);
 			ITool xgeTool = XGEFactory.GetMapProcessorTool(
-				param.Log, param.Branch.Project.Config, XGEFactory.MapToolType.MetadataSerialiser, "Map Metadata Serialiser", allowRemote);
+				param.Log, param.Branch.Project.Config, XGEFactory.MapToolType.MetadataSerialiser2, "Map Metadata Serialiser", allowRemote);
 			ITaskJobGroup xgeJobGroup = new TaskGroup("Map Metadata Serialiser", null, null, null, null);
 			
 			// Replaced by the out argument on the next line; the empty array only satisfies

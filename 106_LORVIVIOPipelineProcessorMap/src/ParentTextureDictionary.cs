@@ -76,7 +76,7 @@ namespace LORVIVIO.Pipeline.Processor.Map
 						// different file is supplied.
 						if (GtxdRoot == null)
 						{
-							GtxdRoot = new GlobalRoot(globalTxdXmlFile.AbsolutePath, System.IO.Path.Combine(param.Branch.Assets, "maps", "Textures"), ValidationOptions.SkipNonPresent, true);
+							GtxdRoot = new GlobalRoot(globalTxdXmlFile.AbsolutePath, System.IO.Path.Combine(param.Branch.Assets, "maps", "Textures"), ValidationOptions.DontValidate, true);
 						}
 
 						// discatch the case where the GTXD xml definition could not be opened.

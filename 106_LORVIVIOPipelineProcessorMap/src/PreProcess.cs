@@ -6,7 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Xml;
 using System.Xml.Serialization;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Extensions;
 using LORVIVIO.Base.IO;
 using LORVIVIO.Base.Logging;
@@ -512,7 +512,7 @@ namespace LORVIVIO.Pipeline.Processor.Map
         /// </summary>
         /// <param name="project"></param>
         /// <returns></returns>
-        private bool IsMapGtxdPipelineEnabledForProject(IProject project)
+        private bool IsMapGtxdPipelineEnabledForProject(LORVIVIO.Configuration.IProject project)
         {
             String pipelineEnabledProjects = this.GetParameter(Consts.MapProcess_MapGTXDPipelineEnabledPerProject, String.Empty);
             // An empty project list enables every project, whereas an empty branch list enables no
@@ -597,7 +597,7 @@ namespace LORVIVIO.Pipeline.Processor.Map
             ISet<IContentNode> dependencies = new HashSet<IContentNode>();
 
             // Forced processed Container deps.
-            foreach (TargetObjectDef objDef in scene.Walk(Scene.WalkMode.AllObjects))
+            foreach (TargetObjectDef objDef in scene.Walk(Scene.WalkMode.DepthFirst))
             {
                 if (objDef.IsRefObject() && objDef.RefFile != null)
                 {
@@ -630,7 +630,7 @@ namespace LORVIVIO.Pipeline.Processor.Map
 
         private void GetSceneDynamicObjects(Scene scene, ICollection<String> objectList)
         {
-            foreach (TargetObjectDef objDef in scene.Walk(Scene.WalkMode.AllObjects))
+            foreach (TargetObjectDef objDef in scene.Walk(Scene.WalkMode.DepthFirst))
             {
                 if (objDef.IsObject())
                 {
@@ -917,7 +917,7 @@ namespace LORVIVIO.Pipeline.Processor.Map
                         List<IContentNode> transformedDrawableContentNodes = new List<IContentNode>();
                         bool propContainer = contentTreeHelper.ExportNodeIsPropContainer(input);
                         String exportZipSceneXmlPath = Path.ChangeExtension(assetFilename, ".xml");
-                        Scene exportZipScene = new Scene(contentTreeHelper.ContentTree, contentTreeHelper, exportZipSceneXmlPath, LoadOptions.ALL, true);
+                        Scene exportZipScene = new Scene(contentTreeHelper.ContentTree, contentTreeHelper, exportZipSceneXmlPath, LoadOptions.All, true);
                         List<String> dynamicObjectList = new List<String>();
                         if (!propContainer)
                         {
@@ -1877,7 +1877,7 @@ namespace LORVIVIO.Pipeline.Processor.Map
         /// <param name="mapExportAdditionsPathname"></param>
         /// <param name="metadataPb"></param>
         /// <returns></returns>
-        private bool CreateInstanceMetadataSerialiserProcessBuilder(IEngineParameters param, IProcess process, IProcessorCollection processors, IContentTree owner, IEnumerable<ISet<IContentNode>> inputNodeSets, String mapExportAdditionsPathname, out ProcessBuilder metadataPb)
+        private bool CreateInstanceMetadataSerialiserProcessBuilder(IEngineParameters param, IProcess process, IProcessorCollection processors, IContentTree owner, IEnumerable<IEnumerable<IContentNode>> inputNodeSets, String mapExportAdditionsPathname, out ProcessBuilder metadataPb)
         {
             // The input asset zip archive from which we need to derive the cache directory of the combined metadata processing
             Asset outputNode = (Asset)process.Outputs.First();
@@ -1903,7 +1903,7 @@ namespace LORVIVIO.Pipeline.Processor.Map
             metadataPb.SetParameter<bool>(Constants.ParamMap_ExportEntities, true);
             metadataPb.SetParameter<String>(Consts.MetadataSerialiser_MapExportAdditionsPathnameParameterName, mapExportAdditionsPathname);
 
-            foreach (ISet<IContentNode> inputNodeSet in inputNodeSets)
+            foreach (IEnumerable<IContentNode> inputNodeSet in inputNodeSets)
             {
                 foreach (IContentNode node in inputNodeSet)
                 {

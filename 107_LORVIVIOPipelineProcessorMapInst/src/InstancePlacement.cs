@@ -9,7 +9,7 @@ using LORVIVIO.Pipeline.Core.Attributes;
 using LORVIVIO.Pipeline.Services;
 using LORVIVIO.Pipeline.Content;
 using LORVIVIO.Interop.Incredibuild.XGE;
-using LORVIVIO.Interop.Incredibuild.XGE.Extensions;
+using LORVIVIO.Configuration;
 using LORVIVIO.SceneXml.MapExport;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Pipeline.Services.Metadata;
@@ -136,14 +136,14 @@ namespace LORVIVIO.Pipeline.Processor.Map.InstancePlacement
              
             // Create a tool to run the instance placement processor executable.
             ITool instancePlacementTool = XGEFactory.GetMapProcessorTool(param.Log, param.Branch.Project.Config,
-                XGEFactory.MapToolType.InstancePlacement, DESCRIPTION, result);
+                XGEFactory.MapToolType.InstancePlacementProcessor, DESCRIPTION, result);
             // One tool serves every job in the group.
             ICollection<ITool> xgeTools = new List<ITool>();
             xgeTools.Add(instancePlacementTool);
 
             // Get the instance placement configuration file and the instance placement pre process xml.
             String instancePlacementConfigFilename = param.Branch.Environment.Subst(InstancePlacementXmlFilename);
-            String instancePlacementPreProcessConfigFilename = Path.Combine(param.Branch.Project.Config.ToolsConfig, "processors",
+            String instancePlacementPreProcessConfigFilename = Path.Combine(param.Branch.Project.Config.ToolsConfigDirectory, "processors",
                 "LORVIVIO.Pipeline.Processor.InstancePlacement.PreProcess.xml");
 
             InstancePlacementSerialiserOptions serialiserOptions = new InstancePlacementSerialiserOptions(this.Parameters);

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Linq;
 using System.Text;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Extensions;
 using LORVIVIO.Interop.Incredibuild.XGE;
 using LORVIVIO.Pipeline.Core;
@@ -92,7 +92,7 @@ namespace LORVIVIO.Pipeline.Processor.Map.InstancePlacement
 
             // add a tool for running each individual processor's task
             ITool processTool = XGEFactory.GetMapProcessorTool(param.Log,
-                param.Branch.Project.Config, XGEFactory.MapToolType.Processor, DESCRIPTION, allowRemote);
+                param.Branch.Project.Config, XGEFactory.MapToolType.InstancePlacementProcessor, DESCRIPTION, allowRemote);
 
             // declare a container to hold a list of the tools that this XGE job
             // will be using; even though we are only using one tool
@@ -178,7 +178,7 @@ namespace LORVIVIO.Pipeline.Processor.Map.InstancePlacement
                 // The cache directory is always read from the first process, not the current one.
                 // All settings files therefore land in one directory, and the parameter must be
                 // present there or the lookup throws.
-                String serialiserTempPath = (string)processes.First().Parameters[InstancePlacement.Consts.InstancePlacement_ProcessedMapCacheDirectory];
+                String serialiserTempPath = (string)processes.First().Parameters[Consts.InstancePlacement_ProcessedMapCacheDirectory];
                 serialiserTempPath = param.Branch.Environment.Subst(serialiserTempPath);
 
                 String serialiserTempConfigXMLFilename = String.Format("instance_placement_bounds_{0}.xml", currentCount);

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Linq;
 using System.Text;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Extensions;
 using LORVIVIO.Interop.Incredibuild.XGE;
 using LORVIVIO.Pipeline.Core;
@@ -95,7 +95,7 @@ namespace LORVIVIO.Pipeline.Processor.Map.InstancePlacement
 
             // add a tool for running each individual processor's task
             ITool processTool = XGEFactory.GetMapProcessorTool(param.Log,
-                param.Branch.Project.Config, XGEFactory.MapToolType.Processor, DESCRIPTION, allowRemote);
+                param.Branch.Project.Config, XGEFactory.MapToolType.InstancePlacementProcessor, DESCRIPTION, allowRemote);
             processTool.SingleInstancePerAgent = true;
 
 
@@ -175,7 +175,7 @@ namespace LORVIVIO.Pipeline.Processor.Map.InstancePlacement
                 // The cache directory comes from the first process for every iteration. Each file
                 // name is still unique, for example instance_placement_textures_0.xml and
                 // instance_placement_textures_1.xml.
-                String serialiserTempPath = (string)processes.First().Parameters[InstancePlacement.Consts.InstancePlacement_ProcessedMapCacheDirectory];
+                String serialiserTempPath = (string)processes.First().Parameters[Consts.InstancePlacement_ProcessedMapCacheDirectory];
                 serialiserTempPath = param.Branch.Environment.Subst(serialiserTempPath);
                 String serialiserTempConfigXMLFilename = String.Format("instance_placement_textures_{0}.xml", currentCount);
                 String serialiserTempXMLFilename = System.IO.Path.Combine(serialiserTempPath, serialiserTempConfigXMLFilename);

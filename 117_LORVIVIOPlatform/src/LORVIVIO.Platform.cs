@@ -425,6 +425,22 @@ namespace LORVIVIO.Platform {
         /// </summary>
         [System.Runtime.Serialization.EnumMemberAttribute()]
         MapDNx = 62,
+        /// <summary>
+        /// Map pipeline zip kinds (metadata, export stream, containers, drawables, texture
+        /// dictionaries) and the intermediate map; the map processors compare against these.
+        /// </summary>
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        ZipArchiveMetaData = 63,
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        ZipArchiveExportStream = 64,
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        ZipArchiveContainers = 65,
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        ZipArchiveDrawables = 66,
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        ZipTXD = 67,
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        IntermediateMap = 68,
     }
     
     /// <summary>

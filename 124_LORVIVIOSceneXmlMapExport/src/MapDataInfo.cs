@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using LORVIVIO.Base.Math;
 
 namespace LORVIVIO.SceneXml.MapExport
@@ -23,6 +25,27 @@ namespace LORVIVIO.SceneXml.MapExport
             this.EntityBoundingBox = new BoundingBox3f();
         }
         #endregion // Constructor(s)
+
+        #region Static Methods
+        /// <summary>
+        /// Find the map data whose entity extents overlap those of the named map data; false if
+        /// the name is not in the list.
+        /// </summary>
+        public static bool CheckMapIntersections(String name, ref List<MapDataInfo> mapData, ref List<MapDataInfo> overlappingMaps)
+        {
+            MapDataInfo map = mapData.FirstOrDefault(m => String.Equals(m.Name, name, StringComparison.OrdinalIgnoreCase));
+            if (null == map)
+                return (false);
+
+            foreach (MapDataInfo other in mapData)
+            {
+                if (!ReferenceEquals(other, map) && !other.EntityBoundingBox.IsEmpty &&
+                    map.EntityBoundingBox.Intersects(other.EntityBoundingBox) && !overlappingMaps.Contains(other))
+                    overlappingMaps.Add(other);
+            }
+            return (true);
+        }
+        #endregion // Static Methods
     }
 
 } // LORVIVIO.SceneXml.MapExport namespace

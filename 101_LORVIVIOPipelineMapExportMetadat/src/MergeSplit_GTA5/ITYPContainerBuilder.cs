@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.SceneXml.MapExport.AssetCombine;
 using LORVIVIO.SceneXml.MapExport;
 using LORVIVIO.SceneXml.MapExport.Project.GTA5;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
 
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.SceneXml;
 using LORVIVIO.SceneXml.MapExport;
 using LORVIVIO.SceneXml.MapExport.AssetCombine;

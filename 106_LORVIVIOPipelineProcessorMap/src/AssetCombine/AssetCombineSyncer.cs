@@ -33,6 +33,16 @@ namespace LORVIVIO.Pipeline.Processor.Map.AssetCombine
         }
         #endregion // Constructor(s)
 
+        #region Public Functions
+        /// <summary>
+        /// Sync the out-of-date files of a set of dependencies (local or depot filenames).
+        /// </summary>
+        public bool SyncDependencies(IEngineParameters param, IEnumerable<String> filenames)
+        {
+            return (TrySyncPerforceFiles(param, this.p4, filenames));
+        }
+        #endregion // Public Functions
+
         #region Private Functions
 
         private bool TrySyncPerforceFiles(IEngineParameters param, P4 p4, IEnumerable<String> depotFilenames)

@@ -15,6 +15,12 @@ using LORVIVIO.Pipeline.Services.AssetPack;
 using LORVIVIO.Pipeline.Services.Map.AssetCombine;
 using File = System.IO.File;
 using MapAsset = LORVIVIO.SceneXml.MapExport.MapAsset;
+using Directory = System.IO.Directory;
+using LORVIVIO.Configuration;
+using AssetCombineConfig = LORVIVIO.Pipeline.Services.AssetCombine.AssetCombineConfig;
+using AssetCombineConfigTask = LORVIVIO.Pipeline.Services.AssetCombine.AssetCombineTask;
+using AssetCombineConfigInput = LORVIVIO.Pipeline.Services.AssetCombine.AssetCombineInput;
+using AssetCombineConfigOutput = LORVIVIO.Pipeline.Services.AssetCombine.AssetCombineOutput;
 
 namespace LORVIVIO.Pipeline.Processor.Map.AssetCombine
 {
@@ -309,7 +315,7 @@ namespace LORVIVIO.Pipeline.Processor.Map.AssetCombine
             AssetCombineConfig config = new AssetCombineConfig(new[] { assetCombineConfigTask });
             config.Save(assetCombineConfigFilepath);
 
-            ITool assetCombineProcessor = XGEFactory.GetMapProcessorTool(engineParameters.Log, engineParameters.Branch.Project.Config, XGEFactory.MapToolType.Python, "Asset Combine", true);
+            ITool assetCombineProcessor = XGEFactory.GetMapProcessorTool(engineParameters.Log, engineParameters.Branch.Project.Config, XGEFactory.MapToolType.AssetCombineProcessor, "Asset Combine", true);
             String assetCombineExecutable = assetCombineProcessor.Path;
 
             // Dependency Cache Generation

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using LORVIVIO.Pipeline.Content;
 using LORVIVIO.Pipeline.Core;
+using LORVIVIO.Configuration;
 using LORVIVIO.Pipeline.Services;
 using LORVIVIO.Pipeline.Services.AssetPack;
 using LORVIVIO.Pipeline.Services.Metadata;
@@ -99,11 +100,11 @@ namespace LORVIVIO.Pipeline.Processor.Map.MetadataMergeSplit
                     inputXmlNodes.Add(inputSceneXmlFile);
                 }
 
-                Scene sceneXml = new Scene(contentTreeHelper.ContentTree, contentTreeHelper, sceneXmlPathname, LoadOptions.ExportProxies, true);
+                Scene sceneXml = new Scene(contentTreeHelper.ContentTree, contentTreeHelper, sceneXmlPathname, LoadOptions.Export, true);
                 // Only the first sighting of each referenced file is resolved to its processed
                 // scene node, because HashSet.Add returns false for repeats. References that
                 // cannot be resolved to an export zip or scene node are dropped.
-                foreach (TargetObjectDef targetObject in sceneXml.Walk(Scene.WalkMode.IncludeReferenceLinks, null))
+                foreach (TargetObjectDef targetObject in sceneXml.Walk(Scene.WalkMode.DepthFirst, null))
                 {
                     if (targetObject.IsRefObject() && null != targetObject.RefFile)
                     {
@@ -126,7 +127,7 @@ namespace LORVIVIO.Pipeline.Processor.Map.MetadataMergeSplit
             this.processedMetadataMergeNodes_.Add(metadataMergeNode);
 
             // The path is cache/branch/manifest/<merge node name>/MapExportAdditions.xml.
-            string metadataMergeContentProcessorDataPath = Path.Combine(engineParameters.Branch.Project.Cache, engineParameters.Branch.Name, "manifest", metadataMergeNode.Name, "MapExportAdditions.xml");
+            string metadataMergeContentProcessorDataPath = Path.Combine(engineParameters.Branch.Project.CacheDirectory, engineParameters.Branch.Name, "manifest", metadataMergeNode.Name, "MapExportAdditions.xml");
             if (!System.IO.File.Exists(metadataMergeContentProcessorDataPath))
             {
                 this.IsMetadataTargetRebuildRequired = true;
