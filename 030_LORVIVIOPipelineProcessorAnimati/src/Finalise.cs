@@ -7,7 +7,6 @@ using LORVIVIO.Pipeline.Core.Attributes;
 using LORVIVIO.Pipeline.Processor.Animation.Common;
 using LORVIVIO.Pipeline.Services;
 using LORVIVIO.Pipeline.Services.AssetProcessor;
-using LORVIVIO.Pipeline.Services.Configuration;
 using LORVIVIO.Pipeline.Services.Metadata;
 using LORVIVIO.Platform;
 using LORVIVIO.Interop.Incredibuild.XGE;
@@ -71,7 +70,7 @@ namespace LORVIVIO.Pipeline.Processor.Animation.Cutscene
             // Create the tool for the processing
             ITool cutsceneFinaliseTool = 
                 XGEFactory.GetAnimationProcessorTool(param.Log, param.Branch.Project.Config,
-                XGEFactory.AnimationToolType.CutsceneFinalise, "Cutscene Finalise", true);
+                XGEFactory.AnimationToolType.CutsceneFinaliseCutfile, "Cutscene Finalise", true);
             newTools.Add(cutsceneFinaliseTool);
 
             // Every process gets its own task, and all of them share the single finalise tool

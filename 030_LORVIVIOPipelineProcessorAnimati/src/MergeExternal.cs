@@ -8,7 +8,6 @@ using LORVIVIO.Pipeline.Core.Attributes;
 using LORVIVIO.Pipeline.Processor.Animation.Common;
 using LORVIVIO.Pipeline.Services;
 using LORVIVIO.Pipeline.Services.AssetProcessor;
-using LORVIVIO.Pipeline.Services.Configuration;
 using LORVIVIO.Pipeline.Services.Metadata;
 using LORVIVIO.Pipeline.Services.Platform;
 using LORVIVIO.Platform;

@@ -7,7 +7,6 @@ using LORVIVIO.Pipeline.Core.Attributes;
 using LORVIVIO.Pipeline.Processor.Animation.Common;
 using LORVIVIO.Pipeline.Services;
 using LORVIVIO.Pipeline.Services.AssetProcessor;
-using LORVIVIO.Pipeline.Services.Configuration;
 using LORVIVIO.Pipeline.Services.Metadata;
 using LORVIVIO.Platform;
 using LORVIVIO.Interop.Incredibuild.XGE;
@@ -68,7 +67,7 @@ namespace LORVIVIO.Pipeline.Processor.Animation.Cutscene
 
             // Create the tool for the processing
             ITool cutsceneFacialMergeTool = XGEFactory.GetAnimationProcessorTool(param.Log, param.Branch.Project.Config,
-                XGEFactory.AnimationToolType.CutsceneFacialMerge, "Cutscene Merge Facial", true);
+                XGEFactory.AnimationToolType.CutsceneMergeFacial, "Cutscene Merge Facial", true);
             newTools.Add(cutsceneFacialMergeTool);
 
             foreach (IProcess process in processes)

@@ -5,10 +5,9 @@ using LORVIVIO.Pipeline.Core;
 using LORVIVIO.Pipeline.Core.Attributes;
 using LORVIVIO.Pipeline.Processor.Animation.Common;
 using LORVIVIO.Pipeline.Services;
-using LORVIVIO.Pipeline.Services.SceneXml;
 using LORVIVIO.Pipeline.Services.Metadata;
 using LORVIVIO.Base.Logging;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Interop.Incredibuild.XGE;
 
 namespace LORVIVIO.Pipeline.Processor.Animation.Cutscene

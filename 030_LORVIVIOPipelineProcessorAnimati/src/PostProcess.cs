@@ -50,7 +50,7 @@ namespace LORVIVIO.Pipeline.Processor.Animation.Cutscene
 
             // A single tool is shared by all tasks in this batch; an empty process list still
             // yields one tool and no tasks.
-            ITool tool = XGEFactory.GetAnimationProcessorTool(param.Log, param.Branch.Project.Config, XGEFactory.AnimationToolType.CutscenePostProcess, "Cutscene PostProcess", true);
+            ITool tool = XGEFactory.GetAnimationProcessorTool(param.Log, param.Branch.Project.Config, XGEFactory.AnimationToolType.CutscenePostprocess, "Cutscene PostProcess", true);
             toolsCollection.Add(tool);
 
             foreach (IProcess process in processes)

@@ -6,7 +6,7 @@ using System.Linq;
 using System.Xml.Linq;
 using System.Xml;
 using Ionic.Zip;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Extensions;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Pipeline.Content;
@@ -22,7 +22,7 @@ using System.Collections;
 using LORVIVIO.Pipeline.Processor.Animation.Common;
 using System.Security.Cryptography;
 using LORVIVIO.Pipeline.Services.AssetPack;
-using LORVIVIO.Pipeline.Services.Animation;
+using LORVIVIO.Pipeline.Util.Animation;
 
 namespace LORVIVIO.Pipeline.Processor.Animation.Cutscene
 {
@@ -722,7 +722,7 @@ namespace LORVIVIO.Pipeline.Processor.Animation.Cutscene
         private ICollection<IContentNode> PerformPlatformCompression(Dictionary<string, string> platformCompression, IContentTree owner, IEngineParameters param, IProcessorCollection processors, IContentNode groupDirNode, IContentNode dictionary, IContentNode finaliseDirNode, List<IProcess> processes, string cache, string dictionaryName, string processedDirectory, object defaultSkel)
         {
             List<IContentNode> compressionOutputs = new List<IContentNode>();
-            IEnumerable<LORVIVIO.Base.Configuration.ITarget> platformTargets = PlatformProcessBuilder.GetEnabledTargets(param);
+            IEnumerable<ITarget> platformTargets = PlatformProcessBuilder.GetEnabledTargets(param);
             Dictionary<string, IContentNode> compressionDirNodes = new Dictionary<string, IContentNode>();
 
             foreach (ITarget target in platformTargets)

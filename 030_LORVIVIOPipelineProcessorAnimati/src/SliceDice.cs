@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Extensions;
 using LORVIVIO.Pipeline.Core;
 using LORVIVIO.Pipeline.Core.Attributes;
@@ -61,7 +61,7 @@ namespace LORVIVIO.Pipeline.Processor.Animation.Cutscene
             
             // A single tool is shared by every task created below, and it is always added even
             // when there are no processes.
-            XGE.ITool xgTool = XGEFactory.GetAnimationProcessorTool(param.Log, param.Branch.Project.Config, XGEFactory.AnimationToolType.SliceDice, "Cutscene Slice Dice", true);
+            XGE.ITool xgTool = XGEFactory.GetAnimationProcessorTool(param.Log, param.Branch.Project.Config, XGEFactory.AnimationToolType.CutsceneSliceDice, "Cutscene Slice Dice", true);
             xgTools.Add(xgTool);
 
             foreach (IProcess p in processes)

@@ -8,15 +8,13 @@ using LORVIVIO.Interop.Incredibuild.XGE;
 using LORVIVIO.Pipeline.Services;
 using System.IO;
 using LORVIVIO.Pipeline.Content;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Platform;
 using LORVIVIO.Base.Logging;
-using LORVIVIO.Base.Configuration.Animation;
 using LORVIVIO.Base.Extensions;
-using LORVIVIO.Pipeline.Core.Metadata;
 using LORVIVIO.Pipeline.Services.Platform;
 using LORVIVIO.Base.IO;
-using LORVIVIO.Pipeline.Services.Animation;
+using LORVIVIO.Pipeline.Util.Animation;
 
 namespace LORVIVIO.Pipeline.Processor.Animation.InGame
 {

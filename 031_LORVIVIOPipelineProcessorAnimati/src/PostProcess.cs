@@ -8,15 +8,13 @@ using LORVIVIO.Interop.Incredibuild.XGE;
 using LORVIVIO.Pipeline.Services;
 using System.IO;
 using LORVIVIO.Pipeline.Content;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Platform;
 using LORVIVIO.Base.Logging;
-using LORVIVIO.Base.Configuration.Animation;
 using LORVIVIO.Base.Extensions;
-using LORVIVIO.Pipeline.Core.Metadata;
 using LORVIVIO.Pipeline.Services.Platform;
 using LORVIVIO.Base.IO;
-using LORVIVIO.Pipeline.Services.Animation;
+using LORVIVIO.Pipeline.Util.Animation;
 
 namespace LORVIVIO.Pipeline.Processor.Animation.InGame
 {
@@ -68,7 +66,7 @@ namespace LORVIVIO.Pipeline.Processor.Animation.InGame
             List<ITask> prepareTasks = new List<ITask>();
 
             // One post-process tool for the whole batch, with its path environment-substituted.
-            ITool tool = XGEFactory.GetAnimationProcessorTool(param.Log, param.Branch.Project.Config, XGEFactory.AnimationToolType.PostProcess, "Animation Postprocess", true);
+            ITool tool = XGEFactory.GetAnimationProcessorTool(param.Log, param.Branch.Project.Config, XGEFactory.AnimationToolType.IngamePostprocess, "Animation Postprocess", true);
             tool.Path = param.Branch.Environment.Subst(tool.Path);
             prepareTools.Add(tool);
 

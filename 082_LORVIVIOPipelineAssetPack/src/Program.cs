@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Windows;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Base.Logging.Universal;
 using LORVIVIO.Base.OS;
@@ -74,8 +74,7 @@ namespace LORVIVIO.Pipeline.AssetPack
             catch (Exception ex)
             {
                 exitCode = Constants.Exit_Failure;
-                ExceptionStackTraceDlg dlg = new ExceptionStackTraceDlg(ex, EMAIL, AUTHOR);
-                dlg.ShowDialog();
+                ShowExceptionDialog(ex);
             }
             finally
             {
@@ -86,6 +85,17 @@ namespace LORVIVIO.Pipeline.AssetPack
             return (exitCode);
         }
         
+        /// <summary>
+        /// The crash dialog, in a method of its own so that Main runs where the window library
+        /// cannot be loaded (it is loaded only when the dialog is shown).
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        static void ShowExceptionDialog(Exception ex)
+        {
+            ExceptionStackTraceDlg dlg = new ExceptionStackTraceDlg(ex, EMAIL, AUTHOR);
+            dlg.ShowDialog();
+        }
+
         static void ShowUsage(String program, CommandOptions options)
         {
             Console.WriteLine(program);
@@ -117,8 +127,7 @@ namespace LORVIVIO.Pipeline.AssetPack
             if (options.NoPopups)
                 flags &= ~Constants.EngineFlags_Popups;
 
-            Core.IEngine engine = new Pipeline.Engine.Engine(options, options.Config,
-                options.Project, options.Branch, flags);
+            Core.IEngine engine = new Pipeline.Engine.Engine2(options.Branch, flags);
             Core.IContentTree tree = Pipeline.Content.Factory.CreateEmptyTree(options.Branch);
 
             // Find Asset Pack Processor
@@ -132,7 +141,7 @@ namespace LORVIVIO.Pipeline.AssetPack
                 return (false);
             }
 
-            Core.Build.IInput buildInput = new Engine.BuildInput(options.Branch);
+            Core.Build.IInput buildInput = new Core.Build.BuildInput(options.Branch);
             Content.ProcessBuilder builder = new Content.ProcessBuilder(assetPackProcessor, tree);
             // Every trailing argument becomes one input of a single process; with no trailing
             // arguments the process is still built and submitted with zero inputs.

@@ -14,7 +14,7 @@ namespace LORVIVIO.Pipeline.Services
     /// Builds the XGE tasks of pipeline processes. Task names carry a running number so they
     /// stay unique within an XGE project.
     /// </summary>
-    public static class XGEUtil
+    public static partial class XGEUtil
     {
         #region Member Data
         private static int s_taskCounter = 0;

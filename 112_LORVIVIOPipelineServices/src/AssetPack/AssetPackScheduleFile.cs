@@ -211,7 +211,11 @@ namespace LORVIVIO.Pipeline.Services.AssetPack
                     IContentNode node = null;
                     // A wildcard attribute that is present but empty is still passed on to
                     // CreateDirectory.
-                    if (null != dWildcard)
+                    if (null != directory.Attribute("recursive"))
+                    {
+                        node = this.Owner.CreateDirectory(dPhysicalDirectory, (null != dWildcard) ? dWildcard.Value : "*.*", (bool)directory.Attribute("recursive"));
+                    }
+                    else if (null != dWildcard)
                     {
                         node = this.Owner.CreateDirectory(dPhysicalDirectory, dWildcard.Value);
                     }

@@ -43,13 +43,16 @@ namespace LORVIVIO.Pipeline.Services.AssetPack
         /// Add a Directory to this ZipArchive.
         /// </summary>
         /// <param name="pathname">Directory pathname.</param>
-        public void AddDirectory(string pathname, string destination = null, string wildcard = null)
+        /// <param name="recursive">Whether the subfolders' files are packed too.</param>
+        public void AddDirectory(string pathname, string destination = null, string wildcard = null, bool recursive = false)
         {
             XElement elem = new XElement("Directory", new XAttribute("path", pathname));
             if (null != destination)
                 elem.Add(new XAttribute("destination", destination));
             if (null != wildcard)
                 elem.Add(new XAttribute("wildcard", wildcard));
+            if (recursive)
+                elem.Add(new XAttribute("recursive", true));
             this.directories_.Add(elem);
         }
 
