@@ -86,7 +86,7 @@ namespace EngineTestProcessors
 }";
 
         private readonly string _root;
-        private readonly IBranch _branch;
+        private IBranch _branch;
         private readonly string _zip;
 
         public EngineTests()
@@ -260,7 +260,10 @@ namespace EngineTestProcessors
         [Fact]
         public void ProcessWhoseProcessorIsNotLoadedFailsTheBuild()
         {
-            // The testbed map's export zip is built by the map preprocessor, which is not loaded here.
+            // The testbed map's export zip names a processor that no assembly exports.
+            string levels = Path.Combine(_root, "etc", "content", "levels.xml");
+            File.WriteAllText(levels, File.ReadAllText(levels).Replace("LORVIVIO.Pipeline.Processor.Map.PreProcess", "TestProcessors.Missing"));
+            _branch = ConfigFactory.CreateWritableConfig(NullLog.Default, _root).Projects.Single().Branches["dev"];
             Assert.Equal(false, Build(_branch.Export, "levels", "testbed", "testbed_01.zip"));
         }
     }
