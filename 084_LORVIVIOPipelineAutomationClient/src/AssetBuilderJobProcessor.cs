@@ -2,11 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using Process = System.Diagnostics.Process;
 using System.Linq;
 using System.Text.RegularExpressions;
 using P4API;
 using P4API.Exceptions;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Base.Logging.Universal;
 using LORVIVIO.Pipeline.Automation.Common;
@@ -783,10 +784,10 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
         /// <summary>
         /// Copy monitor file and upload it to file transfer service.
         /// </summary>
-        private bool ProcessAndUploadMonitorLog(IJob job, LORVIVIO.Base.Configuration.IBranch branch, IUniversalLog log)
+        private bool ProcessAndUploadMonitorLog(IJob job, LORVIVIO.Configuration.IBranch branch, IUniversalLog log)
         {
-            LORVIVIO.Base.Configuration.IProject project = branch.Project;
-            LORVIVIO.Base.Configuration.IConfig config = project.Config;
+            LORVIVIO.Configuration.IProject project = branch.Project;
+            LORVIVIO.Configuration.IConfig config = project.Config;
             // The monitor file location depends only on project and branch, so jobs on the same
             // branch share it.
             String convertMonitor = Path.Combine(config.ToolsTemp, "xge", project.Name, branch.Name);

@@ -1,6 +1,6 @@
 using Ionic.Zip;
 using P4API;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Base.Logging.Universal;
 using LORVIVIO.Pipeline.Automation.Common;
@@ -15,6 +15,10 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using Directory = System.IO.Directory;
+using File = System.IO.File;
+using Process = System.Diagnostics.Process;
+using Label = LORVIVIO.SourceControl.Perforce.Label;
 using System.Linq;
 using System.Net;
 

@@ -5,7 +5,7 @@ using System.IO;
 using System.Threading;
 using Ionic.Zip;
 using P4API;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Pipeline.Automation.Common;
 using LORVIVIO.Pipeline.Automation.Common.Jobs;

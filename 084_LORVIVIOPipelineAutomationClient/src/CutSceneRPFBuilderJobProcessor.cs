@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using P4API;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Base.Logging.Universal;
 using LORVIVIO.Pipeline.Automation.Common.Batch;
@@ -35,6 +35,14 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
         private static readonly String PARAM_TARGET_FOLDER = "Target Folder";
         private static readonly String PARAM_PUBLISH_FOLDER = "Publish Folder";
         private static readonly String PARAM_PLATFORMS = "Platforms";
+
+        /// <summary>
+        /// Constructor.
+        /// </summary>
+        public CutSceneRPFBuilderJobProcessor(CommandOptions options, FileTransferServiceConsumer uploadConsumer)
+            : base(options, CapabilityType.CutSceneRPFBuilder, uploadConsumer, null, null, null, true)
+        {
+        }
    
 
 

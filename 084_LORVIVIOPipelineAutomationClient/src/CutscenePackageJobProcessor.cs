@@ -2,11 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Extensions;
 using LORVIVIO.Pipeline.Automation.Common;
-using LORVIVIO.Pipeline.Automation.Common.CapabilityTypes;
-using LORVIVIO.Pipeline.Automation.Common.WorkerJobs;
 using LORVIVIO.Pipeline.Automation.Common.Jobs;
 using LORVIVIO.Pipeline.Automation.Consumers;
 

@@ -7,7 +7,7 @@ using System.Threading;
 using System.Linq;
 using P4API;
 using LORVIVIO.Base;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Base.Logging.Universal;
 using LORVIVIO.Pipeline.Automation.Common;

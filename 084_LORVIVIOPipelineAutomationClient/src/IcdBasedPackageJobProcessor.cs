@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Extensions;
 using LORVIVIO.Pipeline.Automation.Common;
-using LORVIVIO.Pipeline.Automation.Common.CapabilityTypes;
 using LORVIVIO.Pipeline.Automation.Common.Jobs;
 using LORVIVIO.Pipeline.Automation.Consumers;
-using LORVIVIO.Pipeline.Automation.Common.WorkerJobs;
 
 namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
 {
@@ -41,7 +39,7 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
         /// <param name="AllZips"></param>
         protected override void GetZipFiles(ref Dictionary<string, List<string>> AllZips)
         {
-            Log.ErrorCtx(bb, "Calling GetZipFiles() directly in IcdBasedPackageJobProcessor.cs. This needs to be overwritten!");
+            Log.ErrorCtx(LOG_CTX, "Calling GetZipFiles() directly in IcdBasedPackageJobProcessor.cs. This needs to be overwritten!");
             // Always throws after logging, so a subclass that does not override this fails on the
             // first packaging run.
             throw new System.Exception();
@@ -106,7 +104,7 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
 
                 if (!success)
                 {
-                    Log.ErrorCtx(bb, string.Format("Unable to upload {0} to the server.", fileName));
+                    Log.ErrorCtx(LOG_CTX, string.Format("Unable to upload {0} to the server.", fileName));
                     return false;
                 }
             }

@@ -26,7 +26,7 @@ using LORVIVIO.SourceControl.Perforce;
 using LORVIVIO.Pipeline.Automation.Consumers;
 using LORVIVIO.Pipeline.Automation.Common;
 using LORVIVIO.Pipeline.Services;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Interop.Autodesk3dsmax;
 using LORVIVIO.Pipeline.Automation.Common.Export;

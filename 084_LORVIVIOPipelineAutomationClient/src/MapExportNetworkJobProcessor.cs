@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.IO;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Base.Logging.Universal;
@@ -21,6 +21,7 @@ using LORVIVIO.SceneXml;
 using LORVIVIO.SourceControl.Perforce;
 using Ionic.Zip;
 using File = System.IO.File;
+using Directory = System.IO.Directory;
 
 namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
 {

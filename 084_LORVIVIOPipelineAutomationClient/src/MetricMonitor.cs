@@ -3,16 +3,14 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Threading;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Platform;
 using LORVIVIO.Base.Logging.Universal;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Base.Net;
-using LORVIVIO.Pipeline.Automation.Common.Managers;
 using LORVIVIO.Pipeline.Core;
 using LORVIVIO.SourceControl.Perforce;
 using LORVIVIO.Pipeline.Automation.ClientWorker.Jobs;
-using LORVIVIO.Pipeline.Automation.Consumers.Build;
 using LORVIVIO.Pipeline.Automation.Common;
 
 using System.Xml;

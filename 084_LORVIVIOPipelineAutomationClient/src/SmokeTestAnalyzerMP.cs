@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using P4API;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Base.Logging.Universal;
 using LORVIVIO.Pipeline.Automation.Common;
@@ -12,7 +12,7 @@ using LORVIVIO.SourceControl.Perforce;
 using LORVIVIO.UniversalLog.Util;
 using System.Threading;
 using LORVIVIO.Base.Extensions;
-using LORVIVIO.Base.Configuration.Automation;
+using LORVIVIO.Configuration.Automation;
 using LORVIVIO.Pipeline.Automation.Common.SDK;
 namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
 {

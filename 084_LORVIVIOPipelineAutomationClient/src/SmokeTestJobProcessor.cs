@@ -1,7 +1,7 @@
 using System;
 using System.ComponentModel.Composition;
 using System.Diagnostics;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Extensions;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Base.Logging.Universal;
@@ -12,7 +12,7 @@ using LORVIVIO.SourceControl.Perforce;
 using LORVIVIO.Pipeline.Core;
 using LORVIVIO.Pipeline.Core.Platform;
 using System.Net.Mail;
-using LORVIVIO.Base.Configuration.Automation;
+using LORVIVIO.Configuration.Automation;
 using LORVIVIO.UniversalLog.Util;
 using LORVIVIO.Base.Configuration.Reports;
 using P4API;

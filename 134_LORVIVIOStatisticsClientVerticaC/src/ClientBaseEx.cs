@@ -47,6 +47,9 @@ namespace LORVIVIO.Statistics.Client.Vertica.Client
                     dataContractBehavior.MaxItemsInObjectGraph = int.MaxValue;
                 }
             }
+
+            // The untyped report parameters and results travel as the report service's known types.
+            LORVIVIO.Statistics.Common.Vertica.Report.VerticaKnownTypesBehavior.Apply(this.Endpoint);
         }
 
         #endregion // Constructor

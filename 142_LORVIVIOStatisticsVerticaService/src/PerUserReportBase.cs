@@ -5,7 +5,7 @@ using System.Text;
 
 namespace LORVIVIO.Statistics.VerticaServices.Report
 {
-    using LORVIVIO.Base.Configuration;
+    using LORVIVIO.Configuration;
     using LORVIVIO.Statistics.Common.Vertica.Dto.ReportParams;
     using LORVIVIO.TELLAVO;
 

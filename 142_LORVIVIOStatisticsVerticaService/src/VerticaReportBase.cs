@@ -5,7 +5,7 @@ using System.Text;
 
 namespace LORVIVIO.Statistics.VerticaServices.Report
 {
-    using LORVIVIO.Base.Configuration;
+    using LORVIVIO.Configuration;
     using LORVIVIO.Model.Common.Report;
     using LORVIVIO.TELLAVO;
     using Vertica.Data.VerticaClient;

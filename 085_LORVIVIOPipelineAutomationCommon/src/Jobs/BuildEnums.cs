@@ -35,4 +35,40 @@ namespace LORVIVIO.Pipeline.Automation.Common.Jobs
         Consumed = -3,
         Failed = -4,
     }
+    /// <summary>
+    /// Stages of a code build job; the values index the per-stage result arrays (0..4).
+    /// </summary>
+    public enum BuildStage
+    {
+        Invalid = -1,
+        PreBuild = 0,
+        MainBuild,
+        Publish,
+        PostBuild,
+        Finalise,
+    }
+
+    /// <summary>
+    /// Stages of a script build job; Count sizes the per-stage result arrays.
+    /// </summary>
+    public enum ScriptBuilderBuildStage
+    {
+        Invalid = -1,
+        PreBuild = 0,
+        MainBuild,
+        PostBuild,
+        Finalise,
+        Count,
+    }
+
+    /// <summary>
+    /// Stages of a command runner job; the values index the per-stage result arrays.
+    /// </summary>
+    public enum CommandStages
+    {
+        PreBuild = 0,
+        MainBuild,
+        Publish,
+        PostBuild,
+    }
 } // LORVIVIO.Pipeline.Automation.Common.Jobs namespace

@@ -22,6 +22,7 @@ namespace LORVIVIO.Pipeline.Automation.Common.Jobs
         String ProcessingHost { get; set; }
         Guid ConsumedByJobID { get; set; }
         String BranchName { get; set; }
+        String ProjectName { get; set; }
         IEnumerable<String> PrebuildCommands { get; set; }
         IEnumerable<String> PostbuildCommands { get; set; }
         Object UserData { get; set; }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Runtime.Serialization;
 using System.Xml.Linq;
 using LORVIVIO.Base.Logging;
@@ -18,7 +19,25 @@ namespace LORVIVIO.Pipeline.Automation.Common.Jobs
 
         [DataMember]
         public bool Succeeded { get; set; }
+
+        /// <summary>
+        /// Build tokens the job acted on ("token=value").
+        /// </summary>
+        [DataMember]
+        public List<String> ProcessedBuildTokens { get; set; }
         #endregion // Properties
+
+        #region Methods
+        /// <summary>
+        /// Record that the job acted on a build token's value.
+        /// </summary>
+        public void RegisterBuildTokenProcessed(LORVIVIO.Pipeline.Automation.Common.Triggers.BuildToken buildToken, String value)
+        {
+            if (null == this.ProcessedBuildTokens)
+                this.ProcessedBuildTokens = new List<String>();
+            this.ProcessedBuildTokens.Add(String.Format("{0}={1}", buildToken, value));
+        }
+        #endregion // Methods
 
         #region Constructor(s)
         public JobResult()

@@ -40,7 +40,7 @@ namespace LORVIVIO.Pipeline.Automation.Common.Notifications
         /// <summary>
         /// Send to the recipients, each redirected when its address matches a redirect's pattern.
         /// </summary>
-        public virtual void Send(IEnumerable<IEmailRecipient> recipients, IDictionary<String, EmailRedirect> redirects)
+        public virtual void Send(IEnumerable<IEmailRecipient> recipients, IDictionary<String, EmailRedirect> redirects = null)
         {
             ICollection<String> addresses = new List<String>();
             foreach (IEmailRecipient recipient in recipients)

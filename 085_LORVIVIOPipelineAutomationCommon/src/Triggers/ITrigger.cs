@@ -35,9 +35,17 @@ namespace LORVIVIO.Pipeline.Automation.Common.Triggers
     } // IChangelistTrigger
 
     /// <summary>
+    /// A trigger that carries a command line (named build options, "name=value" separated by spaces).
+    /// </summary>
+    public interface IHasCommand
+    {
+        String Command { get; }
+    } // IHasCommand
+
+    /// <summary>
     /// A trigger from a user's request.
     /// </summary>
-    public interface IUserRequestTrigger : IFilesTrigger
+    public interface IUserRequestTrigger : IFilesTrigger, IHasCommand
     {
         String Username { get; }
         String Description { get; }

@@ -154,6 +154,9 @@ namespace LORVIVIO.Pipeline.Automation.Common.Triggers
         [DataMember]
         public String Description { get; set; }
 
+        [DataMember]
+        public String Command { get; set; }
+
         public UserRequestTrigger()
             : base()
         {
@@ -170,7 +173,8 @@ namespace LORVIVIO.Pipeline.Automation.Common.Triggers
         public override XElement Serialise()
         {
             XElement xmlElem = base.Serialise();
-            xmlElem.Add(new XElement("Username", this.Username), new XElement("Description", this.Description));
+            xmlElem.Add(new XElement("Username", this.Username), new XElement("Description", this.Description),
+                new XElement("Command", this.Command));
             return (xmlElem);
         }
 
@@ -179,6 +183,7 @@ namespace LORVIVIO.Pipeline.Automation.Common.Triggers
             base.Deserialise(xmlTriggerElem);
             this.Username = (String)xmlTriggerElem.Element("Username");
             this.Description = (String)xmlTriggerElem.Element("Description");
+            this.Command = (String)xmlTriggerElem.Element("Command");
             return (true);
         }
     } // UserRequestTrigger
@@ -187,7 +192,7 @@ namespace LORVIVIO.Pipeline.Automation.Common.Triggers
     /// Trigger on a schedule: from Start to End every Interval.
     /// </summary>
     [DataContract]
-    public class TimedTrigger : FilesTrigger
+    public class TimedTrigger : FilesTrigger, IHasCommand
     {
         [DataMember]
         public String Name { get; set; }
@@ -318,6 +323,34 @@ namespace LORVIVIO.Pipeline.Automation.Common.Triggers
             if (trigger is IChangelistTrigger)
                 return (new uint[] { ((IChangelistTrigger)trigger).Changelist });
             return (Enumerable.Empty<uint>());
+        }
+
+        /// <summary>
+        /// The descriptions of a trigger's changes or requests (of all its triggers for a multi-trigger).
+        /// </summary>
+        public static IEnumerable<String> Descriptions(this ITrigger trigger)
+        {
+            if (trigger is IMultiTrigger)
+                return (((IMultiTrigger)trigger).Triggers.SelectMany(t => Descriptions(t)).ToList());
+            if (trigger is IChangelistTrigger)
+                return (new String[] { ((IChangelistTrigger)trigger).Description });
+            if (trigger is IUserRequestTrigger)
+                return (new String[] { ((IUserRequestTrigger)trigger).Description });
+            return (Enumerable.Empty<String>());
+        }
+
+        /// <summary>
+        /// The users behind a trigger's changes or requests (of all its triggers for a multi-trigger).
+        /// </summary>
+        public static IEnumerable<String> Usernames(this ITrigger trigger)
+        {
+            if (trigger is IMultiTrigger)
+                return (((IMultiTrigger)trigger).Triggers.SelectMany(t => Usernames(t)).Distinct().ToList());
+            if (trigger is IChangelistTrigger)
+                return (new String[] { ((IChangelistTrigger)trigger).Username });
+            if (trigger is IUserRequestTrigger)
+                return (new String[] { ((IUserRequestTrigger)trigger).Username });
+            return (Enumerable.Empty<String>());
         }
     } // TriggerHelper
 } // LORVIVIO.Pipeline.Automation.Common.Triggers namespace

@@ -34,6 +34,18 @@ namespace LORVIVIO.Statistics.Common.Vertica.Dto
         /// </summary>
         [DataMember]
         public bool HasNightTimeMapOnlyStats { get; set; }
+
+        /// <summary>
+        /// Whether the build has memory shortfall stats.
+        /// </summary>
+        [DataMember]
+        public bool HasMemShortfallStats { get; set; }
+
+        /// <summary>
+        /// Whether the build has physics shape cost heatmap stats.
+        /// </summary>
+        [DataMember]
+        public bool HasPhysicsShapeCostStats { get; set; }
         #endregion // Properties
     } // BuildFeatures
 } // LORVIVIO.Statistics.Common.Vertica.Dto namespace

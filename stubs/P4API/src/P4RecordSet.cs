@@ -9,7 +9,7 @@ namespace P4API
     /// <summary>
     /// Tagged output of a command: its records and the messages, warnings and errors it reported.
     /// </summary>
-    public class P4RecordSet : IEnumerable<P4Record>
+    public class P4RecordSet : IEnumerable<P4Record>, IDisposable
     {
         public P4Record[] Records { get; private set; }
         public String[] Messages { get; private set; }
@@ -32,6 +32,13 @@ namespace P4API
         public bool HasErrors()
         {
             return this.Errors.Length > 0;
+        }
+
+        /// <summary>
+        /// Nothing to release: the records are held in memory.
+        /// </summary>
+        public void Dispose()
+        {
         }
 
         public bool HasWarnings()
@@ -119,6 +126,22 @@ namespace P4API
         public P4UnParsedRecordSet Submit()
         {
             return m_connection.RunUnParsed("submit", "-c", this.Number.ToString());
+        }
+
+        /// <summary>
+        /// Reverts the files open in the changelist.
+        /// </summary>
+        public P4UnParsedRecordSet Revert()
+        {
+            return m_connection.RunUnParsed("revert", "-c", this.Number.ToString(), "//...");
+        }
+
+        /// <summary>
+        /// Deletes the (empty) changelist.
+        /// </summary>
+        public P4UnParsedRecordSet Delete()
+        {
+            return m_connection.RunUnParsed("change", "-d", this.Number.ToString());
         }
 
         public override String ToString()

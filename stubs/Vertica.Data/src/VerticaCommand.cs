@@ -84,7 +84,9 @@ namespace Vertica.Data.VerticaClient
         public VerticaDataReader ExecuteReader(CommandBehavior behavior)
         {
             NpgsqlCommand command = CreateInner();
-            return new VerticaDataReader(command, command.ExecuteReader(behavior));
+            VerticaDataReader reader = new VerticaDataReader(this.Connection, command, command.ExecuteReader(behavior));
+            this.Connection.OpenReader = reader;
+            return reader;
         }
 
         public void Dispose()
@@ -95,11 +97,24 @@ namespace Vertica.Data.VerticaClient
         {
             if (this.Connection == null)
                 throw new InvalidOperationException("The command has no connection.");
+            this.Connection.CloseOpenReader();
             NpgsqlCommand command = new NpgsqlCommand(this.CommandText, this.Connection.Inner);
             // A transaction open on the connection takes in the command without being named.
+            // Vertica has no unsigned types: an unsigned value goes as the next wider signed one.
             foreach (VerticaParameter parameter in this.Parameters)
-                command.Parameters.AddWithValue(parameter.ParameterName, parameter.Value ?? DBNull.Value);
+                command.Parameters.AddWithValue(parameter.ParameterName, ToSigned(parameter.Value) ?? DBNull.Value);
             return command;
+        }
+
+        private static Object ToSigned(Object value)
+        {
+            if (value is uint)
+                return (long)(uint)value;
+            if (value is ushort)
+                return (int)(ushort)value;
+            if (value is ulong)
+                return (decimal)(ulong)value;
+            return value;
         }
     }
 }

@@ -35,6 +35,20 @@ namespace Vertica.Data.VerticaClient
         internal NpgsqlConnection Inner { get; private set; }
 
         /// <summary>
+        /// The reader of the last query, while it is open. The server takes one result at a time:
+        /// a new command or the end of a transaction closes a reader the caller left open.
+        /// </summary>
+        internal VerticaDataReader OpenReader { get; set; }
+
+        internal void CloseOpenReader()
+        {
+            VerticaDataReader reader = this.OpenReader;
+            this.OpenReader = null;
+            if (reader != null)
+                reader.Dispose();
+        }
+
+        /// <summary>
         /// Raised for each notice the server sends while the connection is open.
         /// </summary>
         public event VerticaInfoMessageEventHandler InfoMessage;
@@ -62,6 +76,7 @@ namespace Vertica.Data.VerticaClient
 
         public void Close()
         {
+            this.CloseOpenReader();
             this.Inner.Close();
         }
 
@@ -75,7 +90,8 @@ namespace Vertica.Data.VerticaClient
         /// </summary>
         public VerticaTransaction BeginTransaction()
         {
-            return new VerticaTransaction(this.Inner.BeginTransaction());
+            this.CloseOpenReader();
+            return new VerticaTransaction(this, this.Inner.BeginTransaction());
         }
 
         public void Dispose()
@@ -89,20 +105,24 @@ namespace Vertica.Data.VerticaClient
     /// </summary>
     public class VerticaTransaction : IDisposable
     {
+        private readonly VerticaConnection m_connection;
         private readonly NpgsqlTransaction m_inner;
 
-        internal VerticaTransaction(NpgsqlTransaction inner)
+        internal VerticaTransaction(VerticaConnection connection, NpgsqlTransaction inner)
         {
+            m_connection = connection;
             m_inner = inner;
         }
 
         public void Commit()
         {
+            m_connection.CloseOpenReader();
             m_inner.Commit();
         }
 
         public void Rollback()
         {
+            m_connection.CloseOpenReader();
             m_inner.Rollback();
         }
 

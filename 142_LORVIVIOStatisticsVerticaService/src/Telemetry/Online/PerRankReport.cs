@@ -4,13 +4,11 @@ using LORVIVIO.Statistics.Common.Dto.Filters;
 using LORVIVIO.Statistics.Common.Model.Telemetry.Online;
 using LORVIVIO.Statistics.Common.Vertica.Dto.ReportParams;
 using LORVIVIO.Statistics.Common.Vertica.Report;
-using LORVIVIO.Statistics.Common.Vertica.Sql.Expression.Keywords.PreOperand;
 using LORVIVIO.Statistics.VerticaServices.DataAccess;
 using LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats;
 using System.ComponentModel.Composition;
 using System.Linq;
 using System.Text;
-using LORVIVIO.Statistics.Common.Vertica.Sql.Build;
 using LORVIVIO.Statistics.VerticaServices.Util;
 
 namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.Online

@@ -7,7 +7,6 @@ using LORVIVIO.ManagedRage;
 using LORVIVIO.Statistics.Common.Model.Telemetry.Performance;
 using LORVIVIO.Statistics.Common.Vertica.Dto.ReportParams;
 using LORVIVIO.Statistics.Common.Vertica.Report;
-using LORVIVIO.Statistics.Common.Vertica.Util;
 using LORVIVIO.Statistics.VerticaServices.Util;
 using Vertica.Data.VerticaClient;
 

@@ -7,13 +7,11 @@ using Vertica.Data.VerticaClient;
 using System.Data.Common;
 using LORVIVIO.Statistics.Common.Model.Telemetry;
 using LORVIVIO.Statistics.Common.Model.Telemetry.Performance;
-using LORVIVIO.Statistics.Common.Vertica.Schema;
 using LORVIVIO.ManagedRage;
 using LORVIVIO.Statistics.Common.Vertica.Report;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Statistics.Common.Vertica.Dto.ReportParams;
 using LORVIVIO.Statistics.VerticaServices.Util;
-using LORVIVIO.Statistics.Common.Vertica.Dto.DataSources;
 
 namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.Performance
 {

@@ -274,7 +274,7 @@ namespace LORVIVIO.Statistics.VerticaServices.DataAccess
                     // build and store the same type.
                     if (!s_propertyInfos.TryGetValue(type, out lookup))
                     {
-                        lookup = new Dictionary<String, PropertyInfo>();
+                        lookup = new Dictionary<String, PropertyInfo>(StringComparer.OrdinalIgnoreCase);
                         PropertyInfo[] props = type.GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.FlattenHierarchy);
                         foreach (PropertyInfo prop in props)
                             lookup.Add(prop.Name, prop);

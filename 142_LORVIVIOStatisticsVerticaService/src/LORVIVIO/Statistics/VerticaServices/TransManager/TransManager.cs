@@ -60,7 +60,7 @@ namespace LORVIVIO.Statistics.VerticaServices.TransManager
             {
                 // Failures are logged and swallowed, so the instance can still be built with no
                 // open connection or session.
-                Log.Log__Exception(ex);
+                Log.Log__Exception(ex, "Unable to open a session on the Vertica database.");
             }
         }
         #endregion // Constructor(s)
