@@ -4,11 +4,13 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using LORVIVIO.Base.OS;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Model.Asset.Level;
 using LORVIVIO.Model.Common;
 using LORVIVIO.Model.Map3;
 using LORVIVIO.Model.Common.Map;
+using ILevel = LORVIVIO.Model.Common.ILevel;
+using ILevelCollection = LORVIVIO.Model.Common.ILevelCollection;
 
 namespace ReportUtility
 {

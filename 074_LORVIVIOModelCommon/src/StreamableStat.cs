@@ -118,6 +118,14 @@ namespace LORVIVIO.Model.Common
         {
             return !(left == right);
         }
+
+        /// <summary>
+        /// A stat stands for its guid where a guid is asked for.
+        /// </summary>
+        public static implicit operator Guid(StreamableStat stat)
+        {
+            return stat.Guid;
+        }
         #endregion // Operators
 
         #region Object Overrides

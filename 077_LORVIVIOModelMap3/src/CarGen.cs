@@ -101,7 +101,7 @@ namespace LORVIVIO.Model.Map3
             // The model name default flows straight into ModelName, so IsSpecificModel depends on
             // that default being null or empty.
             this.ModelName = sceneObject.GetAttribute(AttrNames.CARGEN_MODEL, AttrDefaults.CARGEN_MODEL);
-            this.IsHighPriority = sceneObject.GetAttribute(AttrNames.CARGEN_HIGH_PRIORITY, AttrDefaults.CARGEN_HIGH_PRIORITY);
+            this.IsHighPriority = sceneObject.GetAttribute(AttrNames.CARGEN_HIGH_PRIORITY, AttrDefaults.CARGEN_HIGH_PRIORITY) != 0;
         }
 
         /// <summary>

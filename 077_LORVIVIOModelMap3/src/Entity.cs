@@ -616,7 +616,7 @@ namespace LORVIVIO.Model.Map3
             {
                 case ObjectDef.LodLevel.HD:
                     return LodLevel.HD;
-                case ObjectDef.LodLevel.Orphan:
+                case ObjectDef.LodLevel.ORPHANHD:
                     return LodLevel.OrphanHD;
                 case ObjectDef.LodLevel.LOD:
                     return LodLevel.LOD;

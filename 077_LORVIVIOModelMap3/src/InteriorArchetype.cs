@@ -234,7 +234,7 @@ namespace LORVIVIO.Model.Map3
                 {
                     // Only add fragments that have no drawable lods e.g. no parts.
                     bool hasDrawableLODs =
-                        child.DrawableLOD != null &&
+                        child.DrawableLOD.Children != null &&
                         child.DrawableLOD.Children != null &&
                         child.DrawableLOD.Children.Count() > 0;
 
@@ -259,7 +259,7 @@ namespace LORVIVIO.Model.Map3
                     // Only export archetypes if there are no lod parents
                     // NOTE: Some objects can't be added as an archetype as they are used as an entity too
                     //      we are solving this by exporting  multiple copies of the definition in these cases
-                    if (child.DrawableLOD == null || child.DrawableLOD.Parent == null)
+                    if (child.DrawableLOD.Children == null || child.DrawableLOD.Parent == null)
                     {
                         cObjs.Drawables.Add(child);
                         cObjs.Entities.Add(child);
@@ -396,7 +396,7 @@ namespace LORVIVIO.Model.Map3
             Rooms.EndUpdate();
         }
 
-        private void ProcessPortalStats(List<Statistics.Common.Dto.GameAssetStats.Bundles.PortalStatDto> portalDtos)
+        private void ProcessPortalStats(List<LORVIVIO.Statistics.Common.Dto.GameAssetStats.Bundles.PortalStatDto> portalDtos)
         {
             Portals = new ObservableCollection<IPortal>();
             Portals.BeginUpdate();
@@ -404,7 +404,7 @@ namespace LORVIVIO.Model.Map3
             // This needs Rooms to be set already, so the rooms stat must be processed before
             // portals. ToDictionary throws if two rooms share a hash.
             Dictionary<uint, IRoom> roomLookup = Rooms.ToDictionary(item => item.Hash);
-            foreach (Statistics.Common.Dto.GameAssetStats.Bundles.PortalStatDto portalDto in portalDtos)
+            foreach (LORVIVIO.Statistics.Common.Dto.GameAssetStats.Bundles.PortalStatDto portalDto in portalDtos)
             {
                 IRoom roomA = null;
                 if (roomLookup.ContainsKey(portalDto.RoomAIdentifier))

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using LORVIVIO.Base.ConfigParser;
+using LORVIVIO.Base.Extensions;
 using LORVIVIO.Base.Math;
 using LORVIVIO.Base.Tasks;
 using LORVIVIO.Model.Common;
@@ -50,7 +51,7 @@ namespace LORVIVIO.Model.Map3
         [Browsable(false)]
         public IMapSection ParentSection { get; protected set; }
 
-        [StreamableStat(StreamableStatAttribute.BOUNDING_BOX)]
+        [StreamableStat(StreamableMapArchetypeStat.BoundingBoxString)]
         public BoundingBox3f BoundingBox
         {
             get { return this.m_boundingBox; }
@@ -79,7 +80,7 @@ namespace LORVIVIO.Model.Map3
         }
         
         [Browsable(false)]
-        [StreamableStat(StreamableStatAttribute.SHADERS)]
+        [StreamableStat(StreamableMapArchetypeStat.ShadersString)]
         public IShader[] Shaders
         {
             get { return this.m_shaders; }
@@ -112,7 +113,7 @@ namespace LORVIVIO.Model.Map3
             get { return (this.Shaders == null ? 0 : this.Shaders.Count()); }
         }
         
-        [StreamableStat(StreamableStatAttribute.EXPORT_GEOMETRY_SIZE)]
+        [StreamableStat(StreamableMapArchetypeStat.ExportGeometrySizeString)]
         public uint ExportGeometrySize
         {
             get { return this.m_exportGeometrySize; }
@@ -123,7 +124,7 @@ namespace LORVIVIO.Model.Map3
             }
         }
 
-        [StreamableStat(StreamableStatAttribute.TXD_EXPORT_SIZES)]
+        [StreamableStat(StreamableMapArchetypeStat.TxdExportSizesString)]
         public IDictionary<String, uint> TxdExportSizes
         {
             get { return this.m_txdExportSizes; }
@@ -134,7 +135,7 @@ namespace LORVIVIO.Model.Map3
             }
         }
 
-        [StreamableStat(StreamableStatAttribute.POLYGON_COUNT)]
+        [StreamableStat(StreamableMapArchetypeStat.PolygonCountString)]
         public uint PolygonCount
         {
             get { return this.m_polygonCount; }
@@ -145,7 +146,7 @@ namespace LORVIVIO.Model.Map3
             }
         }
 
-        [StreamableStat(StreamableStatAttribute.COLLISION_POLY_COUNT)]
+        [StreamableStat(StreamableMapArchetypeStat.CollisionPolygonCountString)]
         public uint CollisionPolygonCount
         {
             get { return this.m_collisionPolygonCount; }
@@ -157,7 +158,7 @@ namespace LORVIVIO.Model.Map3
         }
 
         [Browsable(false)]
-        [StreamableStat(StreamableStatAttribute.COLLISION_TYPE_POLYCOUNTS)]
+        [StreamableStat(StreamableMapArchetypeStat.CollisionTypePolygonCountsString)]
         public IDictionary<CollisionType, uint> CollisionTypePolygonCounts
         {
             get { return this.m_collisionTypePolygonCounts; }
@@ -171,7 +172,7 @@ namespace LORVIVIO.Model.Map3
         /// <summary>
         /// Flag determining whether this archetype has a light attached (using 2dfx light effects).
         /// </summary>
-        [StreamableStat(StreamableStatAttribute.HAS_ATTACHED_LIGHT)]
+        [StreamableStat(StreamableMapArchetypeStat.HasAttachedLightString)]
         public bool HasAttachedLight
         {
             get { return this.m_hasAttachedLight; }
@@ -185,7 +186,7 @@ namespace LORVIVIO.Model.Map3
         /// <summary>
         /// Flag determining whether this archetype has a 2dfx explosive effect.
         /// </summary>
-        [StreamableStat(StreamableStatAttribute.HAS_EXPLOSIVE_EFFECT)]
+        [StreamableStat(StreamableMapArchetypeStat.HasExplosiveEffectString)]
         public bool HasExplosiveEffect
         {
             get { return this.m_hasExplosiveEffect; }
@@ -231,7 +232,7 @@ namespace LORVIVIO.Model.Map3
             get { return m_SceneLinks; }
         }
 
-        [StreamableStat(StreamableStatAttribute.DONTADDTOIPL)]
+        [StreamableStat(StreamableMapArchetypeStat.DontAddToIplString)]
         public bool DontAddToIpl
         {
             get { return _dontAddToIpl; }
@@ -242,7 +243,7 @@ namespace LORVIVIO.Model.Map3
             }
         }
 
-        [StreamableStat(StreamableStatAttribute.IS_PERMANENT_ARCHETYPE)]
+        [StreamableStat(StreamableMapArchetypeStat.IsPermanentArchetypeString)]
         public bool IsPermanentArchetype
         {
             get { return _isPermanentArchetype; }
@@ -275,7 +276,7 @@ namespace LORVIVIO.Model.Map3
 
             if (sceneObject.SceneLinks.Count > 0)
             {
-                LODHierarchyDef shadowLinkHierarchy = null;
+                sSceneLinkChannel shadowLinkHierarchy;
                 // Shadow proxies are counted only when the ShadowMesh link has a parent; a link
                 // with no parent leaves the flag unchanged.
                 if (sceneObject.SceneLinks.TryGetValue("ShadowMesh", out shadowLinkHierarchy))
@@ -290,7 +291,7 @@ namespace LORVIVIO.Model.Map3
             TargetObjectDef drawableDefinition = sceneObject;
             // Any object with a drawable LOD link counts as being in a drawable LOD hierarchy,
             // even if it is already the highest level.
-            if (sceneObject.DrawableLOD != null)
+            if (sceneObject.HasDrawableLODParent() || sceneObject.HasDrawableLODChildren())
             {
                 _isInDrawableLodHierarchy = true;
                 drawableDefinition = GetHighestDefinition(sceneObject);
@@ -391,7 +392,7 @@ namespace LORVIVIO.Model.Map3
         /// the drawable lod hierarchy.</returns>
         private TargetObjectDef GetHighestDefinition(TargetObjectDef sceneObject)
         {
-            if (sceneObject.DrawableLOD != null)
+            if (sceneObject.HasDrawableLODParent() || sceneObject.HasDrawableLODChildren())
             {
                 if ((sceneObject.DrawableLOD.Children == null) ||
                     (sceneObject.DrawableLOD.Children.Count() == 0))
@@ -521,7 +522,7 @@ namespace LORVIVIO.Model.Map3
             {
                 bool defaultValue = type.IsSetByDefault();
                 bool isSet = false;
-                if (!Boolean.TryParse(sceneObject.GetUserProperty(type.GetUserPropertyName(), defaultValue.ToString()), out isSet))
+                if (!Boolean.TryParse(sceneObject.GetProperty(type.GetUserPropertyName(), defaultValue.ToString()), out isSet))
                 {
                     isSet = defaultValue;
                 }
@@ -591,7 +592,7 @@ namespace LORVIVIO.Model.Map3
         {
             switch (material.MaterialType)
             {
-                case MaterialTypes.RageMaterial:
+                case MaterialTypes.Rage:
                     this.GetShadersForRageMaterial(material, ref shaders);
                     break;
                 case MaterialTypes.MultiMaterial:
@@ -695,7 +696,7 @@ namespace LORVIVIO.Model.Map3
         {
             foreach (TargetObjectDef child in this.GetChildren(sceneObject))
             {
-                if (child.IsMaxSuperclass("light"))
+                if (String.Equals(child.SuperClass, "light", StringComparison.OrdinalIgnoreCase))
                 {
                     return true;
                 }

@@ -12,7 +12,7 @@ using Ionic.Zip;
 using LORVIVIO.ManagedRage;
 using LORVIVIO.Base.Collections;
 using LORVIVIO.Base.ConfigParser;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Extensions;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Base.Math;
@@ -418,7 +418,7 @@ namespace LORVIVIO.Model.Map3
             ContentNodeMap map = (ContentNodeMap)node;
             if (map != null)
             {
-                this.DCCSourceFilename = Path.Combine(map.Path, map.Name);
+                this.DCCSourceFilename = Path.Combine(((ContentNodeGroup)map.Parent).AbsolutePath, map.Name);
                 this.ExportArchetypes = map.ExportDefinitions;
                 this.ExportEntities = map.ExportInstances;
 
@@ -511,10 +511,9 @@ namespace LORVIVIO.Model.Map3
                         if (results.Length > 0)
                         {
                             FileType type = results[0];
-                            if (type == FileType.ZipArchive || type == FileType.Shader ||
-                                type == FileType.MetaData || type == FileType.MapData ||
-                                type == FileType.Composite || type == FileType.Unknown ||
-                                type == FileType.ShaderDBArchive)
+                            if (type == FileType.ZipArchive || type == FileType.Metadata ||
+                                type == FileType.ITYP || type == FileType.IMAP ||
+                                type == FileType.Unknown)
                             {
                                 if (!platformStat.FileTypeSizes.ContainsKey(type))
                                 {
@@ -782,7 +781,7 @@ namespace LORVIVIO.Model.Map3
                 if (sceneObject.IsCloth())
                 {
                     // Objects whose drawable LOD has children are skipped as archetypes.
-                    if (sceneObject.DrawableLOD != null && sceneObject.DrawableLOD.Children != null && sceneObject.DrawableLOD.Children.Count() != 0)
+                    if (sceneObject.DrawableLOD.Children != null && sceneObject.DrawableLOD.Children != null && sceneObject.DrawableLOD.Children.Count() != 0)
                     {
                         return;
                     }
@@ -790,7 +789,7 @@ namespace LORVIVIO.Model.Map3
                 }
                 else if (sceneObject.IsFragment() && sceneObject.IsXRef() == false && sceneObject.IsRefObject() == false && sceneObject.IsInternalRef() == false && sceneObject.IsRefInternalObject() == false)
                 {
-                    if (sceneObject.DrawableLOD != null && sceneObject.DrawableLOD.Children != null && sceneObject.DrawableLOD.Children.Count() != 0)
+                    if (sceneObject.DrawableLOD.Children != null && sceneObject.DrawableLOD.Children != null && sceneObject.DrawableLOD.Children.Count() != 0)
                     {
                         return;
                     }
@@ -820,7 +819,7 @@ namespace LORVIVIO.Model.Map3
                 }
                 else if (sceneObject.IsObject() && sceneObject.IsXRef() == false && sceneObject.IsRefObject() == false && sceneObject.IsInternalRef() == false && sceneObject.IsRefInternalObject() == false)
                 {
-                    if (sceneObject.DrawableLOD != null && sceneObject.DrawableLOD.Children != null && sceneObject.DrawableLOD.Children.Count() != 0)
+                    if (sceneObject.DrawableLOD.Children != null && sceneObject.DrawableLOD.Children != null && sceneObject.DrawableLOD.Children.Count() != 0)
                     {
                         return;
                     }
@@ -964,7 +963,7 @@ namespace LORVIVIO.Model.Map3
             // If the NoCollision property is true, every other flag defaults to false. Otherwise
             // each flag defaults to true, and a value that cannot be parsed falls back to that
             // same default.
-            bool.TryParse(sceneObject.GetUserProperty<string>(CollisionType.NoCollision.GetUserPropertyName(), "false"), out noCollision);
+            bool.TryParse(sceneObject.GetProperty<string>(CollisionType.NoCollision.GetUserPropertyName(), "false"), out noCollision);
             if (noCollision)
             {
                 collisionFlags |= CollisionType.NoCollision;
@@ -977,7 +976,7 @@ namespace LORVIVIO.Model.Map3
                 if (type != CollisionType.NoCollision)
                 {
                     bool value = false;
-                    if (!bool.TryParse(sceneObject.GetUserProperty<string>(type.GetUserPropertyName(), defaultValueStr), out value))
+                    if (!bool.TryParse(sceneObject.GetProperty<string>(type.GetUserPropertyName(), defaultValueStr), out value))
                     {
                         value = defaultValue;
                     }

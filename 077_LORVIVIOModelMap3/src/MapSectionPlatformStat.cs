@@ -32,7 +32,7 @@ namespace LORVIVIO.Model.Map3
             {
                 // Sums every file type's physical size; an empty map gives 0. With sizes 100 and
                 // 250 the total is 350.
-                return FileTypeSizes.Select(item => item.Value).Select(item => item.PhysicalSize).Sum();
+                return FileTypeSizes.Select(item => item.Value).Select(item => (long)item.PhysicalSize).Sum();
             }
         }
 
@@ -44,7 +44,7 @@ namespace LORVIVIO.Model.Map3
             get
             {
                 // Same sum over virtual sizes, so it is 0 until a file type is added.
-                return FileTypeSizes.Select(item => item.Value).Select(item => item.VirtualSize).Sum();
+                return FileTypeSizes.Select(item => item.Value).Select(item => (long)item.VirtualSize).Sum();
             }
         }
         #endregion Properties

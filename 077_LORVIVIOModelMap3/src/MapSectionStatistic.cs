@@ -7,13 +7,8 @@ using LORVIVIO.Statistics.Common;
 using LORVIVIO.Statistics.Common.Dto;
 using LORVIVIO.Statistics.Common.Dto.GameAssetStats;
 using LORVIVIO.Statistics.Common.Dto.GameAssetStats.Bundles;
-using LORVIVIO.Statistics.Common.Spreadsheet;
-using LORVIVIO.Statistics.Common.Cache;
-using LORVIVIO.Statistics.Common.Service;
-using LORVIVIO.Statistics.Client.Parameters;
 using LORVIVIO.Model.GlobalTXD;
-using LORVIVIO.Base.Configuration;
-using LORVIVIO.Model.Common.Util;
+using LORVIVIO.Configuration;
 using LORVIVIO.Model.Common.Report;
 using LORVIVIO.Model.Common.Extensions;
 
@@ -278,13 +273,13 @@ namespace LORVIVIO.Model.Map3
                     case StatLodLevel.HighLod:
                         // Each band takes two lod levels, so every level on the switch falls in
                         // exactly one of High, Medium or Low.
-                        entities = filteredValues.Where(ent => ent.LodLevel == LodLevel.High || ent.LodLevel == LodLevel.Slig);
+                        entities = filteredValues.Where(ent => ent.LodLevel == LodLevel.HD || ent.LodLevel == LodLevel.OrphanHD);
                         break;
                     case StatLodLevel.MediumLod:
-                        entities = filteredValues.Where(ent => ent.LodLevel == LodLevel.Med || ent.LodLevel == LodLevel.SuperLod);
+                        entities = filteredValues.Where(ent => ent.LodLevel == LodLevel.LOD || ent.LodLevel == LodLevel.SLOD1);
                         break;
                     case StatLodLevel.LowLod:
-                        entities = filteredValues.Where(ent => ent.LodLevel == LodLevel.Low || ent.LodLevel == LodLevel.Orphan);
+                        entities = filteredValues.Where(ent => ent.LodLevel >= LodLevel.SLOD2 && ent.LodLevel <= LodLevel.SLOD4 || ent.LodLevel == LodLevel.Orphan);
                         break;
                     case StatLodLevel.Entire:
                         entities = filteredValues;

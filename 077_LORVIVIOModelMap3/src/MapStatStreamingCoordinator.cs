@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.ConfigParser;
 using LORVIVIO.Base.Extensions;
 using LORVIVIO.Base.Logging;
@@ -14,6 +14,7 @@ using LORVIVIO.Statistics.Client.ServiceClients;
 using LORVIVIO.Statistics.Common.Dto.GameAssetStats;
 using System.Threading;
 using LORVIVIO.Base.Collections;
+using ILevel = LORVIVIO.Model.Common.ILevel;
 
 namespace LORVIVIO.Model.Map3
 {
@@ -1085,10 +1086,8 @@ namespace LORVIVIO.Model.Map3
                 Objects = sections.Cast<IStreamableObject>().ToList(),
                 Stats = requestedStats.ToList()
             };
-            return new ActionTask(String.Format("Loading data for {0} sections.", sections.Count()))
-            {
-                ExecuteAction = (ctx, prg) => this.LoadSectionDatabaseStats(context),
-            };
+            return new ActionTask(String.Format("Loading data for {0} sections.", sections.Count()),
+                (ctx, prg) => this.LoadSectionDatabaseStats(context));
         }
 
         /// <summary>

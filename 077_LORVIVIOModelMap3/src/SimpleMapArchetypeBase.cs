@@ -286,7 +286,7 @@ namespace LORVIVIO.Model.Map3
         {
             // The object itself is not stored, and the first entry is its LOD parent at the HD
             // level. With no LOD link the dictionary stays empty.
-            if (drawableSceneObject.DrawableLOD != null && drawableSceneObject.DrawableLOD.Parent != null)
+            if (drawableSceneObject.DrawableLOD.Children != null && drawableSceneObject.DrawableLOD.Parent != null)
             {
                 WalkDrawableLODs(drawableSceneObject.DrawableLOD.Parent, MapDrawableLODLevel.HD);
             }
@@ -310,7 +310,7 @@ namespace LORVIVIO.Model.Map3
             // Each level is visited once per walk on the fresh dictionary from the scene load, so
             // Add meets no duplicate key here.
             DrawableLODs.Add(lodType, new MapDrawableLOD(drawableLodObject, lodType));
-            if (drawableLodObject.DrawableLOD != null && drawableLodObject.DrawableLOD.Parent != null)
+            if (drawableLodObject.DrawableLOD.Children != null && drawableLodObject.DrawableLOD.Parent != null)
             {
                 WalkDrawableLODs(drawableLodObject.DrawableLOD.Parent, lodType + 1);
             }

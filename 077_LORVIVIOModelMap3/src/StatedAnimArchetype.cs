@@ -223,14 +223,14 @@ namespace LORVIVIO.Model.Map3
                     {
                         // Objects with drawable LOD children are left out. Only objects with no
                         // LOD children become components.
-                        if (objectDef.DrawableLOD == null || objectDef.DrawableLOD.Children == null || objectDef.DrawableLOD.Children.Count() == 0)
+                        if (objectDef.DrawableLOD.Children == null || objectDef.DrawableLOD.Children == null || objectDef.DrawableLOD.Children.Count() == 0)
                         {
                             drawables.Add(objectDef);
                         }
                     }
                     else if (objectDef.IsFragment())
                     {
-                        if (objectDef.DrawableLOD == null || objectDef.DrawableLOD.Children == null || objectDef.DrawableLOD.Children.Count() == 0)
+                        if (objectDef.DrawableLOD.Children == null || objectDef.DrawableLOD.Children == null || objectDef.DrawableLOD.Children.Count() == 0)
                         {
                             fragments.Add(objectDef);
                         }
@@ -241,7 +241,7 @@ namespace LORVIVIO.Model.Map3
                         // drawables.
                         if (objectDef.IsObject() && !objectDef.IsXRef() && !objectDef.IsRefObject() && !objectDef.IsInternalRef() && !objectDef.IsRefInternalObject())
                         {
-                            if (objectDef.DrawableLOD == null || objectDef.DrawableLOD.Children == null || objectDef.DrawableLOD.Children.Count() == 0)
+                            if (objectDef.DrawableLOD.Children == null || objectDef.DrawableLOD.Children == null || objectDef.DrawableLOD.Children.Count() == 0)
                             {
                                 drawables.Add(objectDef);
                             }

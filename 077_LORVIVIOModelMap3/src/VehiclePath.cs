@@ -33,7 +33,7 @@ namespace LORVIVIO.Model.Map3
                 node.LanesOut = GetNumeric(obj, AttrNames.VEHLNK_LANES_OUT, AttrDefaults.VEHLNK_LANES_OUT);
                 // The raw integer is cast without range checking, so a value outside the enum's
                 // members still produces a VehicleNodeSpecialUse.
-                node.SpecialUse = (VehicleNodeSpecialUse)GetNumeric(obj, AttrNames.VEHNOD_SPECIAL, AttrDefaults.VEHNOD_SPECIAL);
+                node.SpecialUse = (VehicleNodeSpecialUse)GetNumeric(obj, AttrNames.VEHNOD_SPECIAL, AttrDefaults.VEHNOD_SPECIAL ? 1 : 0);
                 node.IsDisabled = GetBoolean(obj, AttrNames.VEHNOD_DISABLED, AttrDefaults.VEHNOD_DISABLED);
 
                 node.Guid = obj.Guid;

@@ -115,6 +115,9 @@ namespace LORVIVIO.Base.OS
             this._supportedOptions = new Dictionary<String, LongOption>(StringComparer.OrdinalIgnoreCase);
             foreach (LongOption option in options)
                 this._supportedOptions[option.Longopt] = option;
+            foreach (LongOption option in options)
+                if ('\0' != option.Shortopt)
+                    this._supportedOptions[option.Shortopt.ToString()] = option;
 
             this.Options = new Dictionary<String, Object>(StringComparer.OrdinalIgnoreCase);
             this._trailingOptions = new List<String>();

@@ -74,6 +74,20 @@ namespace LORVIVIO.Base.OS
             this.ArgumentPresence = presence;
             this.Description = desc;
         }
+
+        /// <summary>
+        /// This overload also gives the option a one-letter name (e.g. 'l' for "-l").
+        /// </summary>
+        public LongOption(String longopt, ArgType optarg, char shortopt)
+            : this(longopt, optarg, String.Empty)
+        {
+            this.Shortopt = shortopt;
+        }
+
+        /// <summary>
+        /// One-letter name of the option; '\0' when it has none.
+        /// </summary>
+        public char Shortopt;
         #endregion
     }
 }

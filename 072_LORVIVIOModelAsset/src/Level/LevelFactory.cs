@@ -36,6 +36,15 @@ namespace LORVIVIO.Model.Asset.Level
 
         #region Constructor(s)
         /// <summary>
+        /// Initializes a new instance of the <see cref="LevelFactory"/> class over the tools
+        /// configuration found through the environment.
+        /// </summary>
+        public LevelFactory()
+            : this(ConfigFactory.CreateConfig(), null)
+        {
+        }
+
+        /// <summary>
         /// Initializes a new instance of the <see cref="LevelFactory"/> class.
         /// </summary>
         public LevelFactory(IConfig config, IBugstarConfig bugstarConfig)

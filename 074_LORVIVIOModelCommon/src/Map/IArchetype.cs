@@ -94,6 +94,13 @@ namespace LORVIVIO.Model.Common.Map
     public interface IRoom : IAsset, IStreamableObject, IHasEntityChildren
     {
         IInteriorArchetype ParentArchetype { get; }
+        BoundingBox3f BoundingBox { get; }
+        IShader[] Shaders { get; }
+        uint ExportGeometrySize { get; }
+        IDictionary<String, uint> TxdExportSizes { get; }
+        uint PolygonCount { get; }
+        uint CollisionPolygonCount { get; }
+        IDictionary<CollisionType, uint> CollisionTypePolygonCounts { get; }
     } // IRoom
 
     /// <summary>

@@ -16,8 +16,9 @@ namespace LORVIVIO.Model.Common.Map
         BoundingBox2f BoundingBox { get; }
         float Area { get; }
         IMapSection PropGroup { get; }
-        bool IsPropGroup { get; }
+        bool IsPropGroup { get; set; }
         IList<IMapSection>[] Neighbours { get; }
+        void SetNeighbours(IList<IMapSection>[] neighbours);
         bool ExportArchetypes { get; }
         bool ExportEntities { get; }
         ObservableCollection<IMapArchetype> Archetypes { get; }

@@ -6,7 +6,6 @@ using LORVIVIO.Base.Editor;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Model.Common;
 using LORVIVIO.Model.Common.Map;
-using LORVIVIO.Model.Common.Util;
 using LORVIVIO.SceneXml;
 
 namespace LORVIVIO.Model.Map3.Util

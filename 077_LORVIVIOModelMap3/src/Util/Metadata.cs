@@ -101,7 +101,7 @@ namespace LORVIVIO.Model.Map3.Util
                             // hierarchy and then load the tcl from the exported gtxd.zip file.
                             GlobalRoot root = new GlobalRoot(Path.Combine(gv.AssetsDir, "maps", "ParentTxds.xml"),
                                                              Path.Combine(gv.AssetsDir, "maps", "Textures"),
-                                                             ValidationOptions.None, true);
+                                                             ValidationOptions.DontValidate, true);
                             GlobalTextureDictionary globalDictionary = null;
                             FindGlobalDictionaryWithTexture(root, textureName, ref globalDictionary);
 

@@ -116,6 +116,18 @@ namespace LORVIVIO.SceneXml.Material
         SpecularAlpha,
 
         /// <summary>
+        /// Diffuse map shared between shaders, and its alpha.
+        /// </summary>
+        SharedDiffuse,
+        SharedDiffuseAlpha,
+
+        /// <summary>
+        /// UV-animated map, and its alpha.
+        /// </summary>
+        UVAnim,
+        UVAnimAlpha,
+
+        /// <summary>
         /// Diffuse map, under its shorter name.
         /// </summary>
         Diffuse = DiffuseMap,

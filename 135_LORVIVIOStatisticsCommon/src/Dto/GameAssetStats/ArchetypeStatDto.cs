@@ -15,6 +15,16 @@ namespace LORVIVIO.Statistics.Common.Dto.GameAssetStats
         /// </summary>
         [DataMember]
         public String IdentifierString { get; set; }
+
+        /// <summary>
+        /// The identifier as a number (its text form is IdentifierString).
+        /// </summary>
+        [System.Xml.Serialization.XmlIgnore]
+        public uint Identifier
+        {
+            get { return uint.Parse(this.IdentifierString); }
+            set { this.IdentifierString = value.ToString(); }
+        }
         #endregion // Properties
     } // ArchetypeStatDto
 } // LORVIVIO.Statistics.Common.Dto.GameAssetStats

@@ -17,6 +17,16 @@ namespace LORVIVIO.Statistics.Common.Dto.GameAssetStats
         [DataMember]
         public String IdentifierString { get; set; }
 
+        /// <summary>
+        /// The identifier as a number (its text form is IdentifierString).
+        /// </summary>
+        [System.Xml.Serialization.XmlIgnore]
+        public uint Identifier
+        {
+            get { return uint.Parse(this.IdentifierString); }
+            set { this.IdentifierString = value.ToString(); }
+        }
+
         [DataMember]
         [StreamableStat(StreamableEntityStat.PositionString)]
         public Vector3f Position { get; set; }

@@ -9,5 +9,27 @@ namespace LORVIVIO.Statistics.Common.Dto.GameAssetStats
     [DataContract]
     public abstract class MapArchetypeStatDto : ArchetypeStatDto
     {
+        #region Properties
+        /// <summary>
+        /// Shaders the archetype uses, with their textures.
+        /// </summary>
+        [DataMember]
+        [LORVIVIO.Model.Common.StreamableStat(LORVIVIO.Model.Common.Map.StreamableMapArchetypeStat.ShadersString)]
+        public System.Collections.Generic.List<ShaderStatDto> Shaders { get; set; }
+
+        /// <summary>
+        /// Sizes of the texture dictionaries the archetype exports.
+        /// </summary>
+        [DataMember]
+        [LORVIVIO.Model.Common.StreamableStat(LORVIVIO.Model.Common.Map.StreamableMapArchetypeStat.TxdExportSizesString)]
+        public System.Collections.Generic.List<Bundles.TxdExportStatDto> TxdExportSizes { get; set; }
+
+        /// <summary>
+        /// Collision polygon counts per collision type.
+        /// </summary>
+        [DataMember]
+        [LORVIVIO.Model.Common.StreamableStat(LORVIVIO.Model.Common.Map.StreamableMapArchetypeStat.CollisionTypePolygonCountsString)]
+        public System.Collections.Generic.List<Bundles.CollisionPolyStatDto> CollisionTypePolygonCounts { get; set; }
+        #endregion // Properties
     } // MapArchetypeStatDto
 } // LORVIVIO.Statistics.Common.Dto.GameAssetStats
