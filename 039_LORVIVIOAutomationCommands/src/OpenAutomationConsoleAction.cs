@@ -1,7 +1,7 @@
 using System;
 using System.Diagnostics;
 using LORVIVIO.Automation.ViewModel;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Editor;
 
 namespace LORVIVIO.Automation.Commands

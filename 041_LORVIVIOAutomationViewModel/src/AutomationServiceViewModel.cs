@@ -11,7 +11,7 @@ using LORVIVIO.Pipeline.Automation.Common.Jobs;
 using LORVIVIO.Pipeline.Automation.Common.Services.Messages;
 using LORVIVIO.Base.IO;
 using LORVIVIO.Base;
-using LORVIVIO.Base.Configuration.Automation;
+using LORVIVIO.Configuration.Automation;
 
 namespace LORVIVIO.Automation.ViewModel
 {

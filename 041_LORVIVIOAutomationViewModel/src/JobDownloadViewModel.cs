@@ -18,7 +18,7 @@ using LORVIVIO.Base.IO;
 using LORVIVIO.Base;
 using System.IO;
 using System.Diagnostics;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 
 namespace LORVIVIO.Automation.ViewModel
 {

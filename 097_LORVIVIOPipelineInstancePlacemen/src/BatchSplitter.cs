@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using LORVIVIO.SceneXml;
 using LORVIVIO.SceneXml.Material;
 using LORVIVIO.SceneXml.MapExport;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Pipeline.Core;
 using LORVIVIO.Pipeline.Services;
 using LORVIVIO.Pipeline.Content;

@@ -31,6 +31,15 @@ namespace LORVIVIO.Statistics.Client.ServiceClients
             : base(server)
         {
         }
+
+        /// <summary>
+        /// Lets a caller supply the binding and address in code instead of relying on
+        /// configuration.
+        /// </summary>
+        public LevelClient(Binding binding, EndpointAddress remoteAddress, Boolean displayMessageBox)
+            : base(binding, remoteAddress, displayMessageBox)
+        {
+        }
         #endregion // Constructor(s)
 
         #region IGameAssetServiceBase<LevelDto, LevelDtos> Implementation

@@ -32,6 +32,15 @@ namespace LORVIVIO.Statistics.Client.ServiceClients
             : base(server)
         {
         }
+
+        /// <summary>
+        /// Lets a caller supply the binding and address in code instead of relying on
+        /// configuration.
+        /// </summary>
+        public MapSectionClient(Binding binding, EndpointAddress remoteAddress, Boolean displayMessageBox)
+            : base(binding, remoteAddress, displayMessageBox)
+        {
+        }
         #endregion // Constructor(s)
 
         #region IGameAssetServiceBase<MapSectionDto, MapSectionDtos> Implementation

@@ -7,8 +7,9 @@ using System.Linq;
 using System.Xml.Linq;
 using System.Xml.XPath;
 using AutoMapper;
-using LORVIVIO.Base.Configuration;
-using LORVIVIO.Base.Configuration.Services;
+using LORVIVIO.Configuration;
+using ILevel = LORVIVIO.Model.Common.ILevel;
+using ILevelCollection = LORVIVIO.Model.Common.ILevelCollection;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Base.Logging.Universal;
 using LORVIVIO.Base.Security.Cryptography;
@@ -48,7 +49,7 @@ namespace LORVIVIO.Statistics.Client.Common
             Log.Profile("Syncing Archetypes");
             try
             {
-                using (ArchetypeClient client = new ArchetypeClient(m_server as IServiceHostConfig))
+                using (ArchetypeClient client = new ArchetypeClient(m_server))
                 {
                     // Hierarchies whose owning level is named "None" are skipped.
                     IEnumerable<IMapHierarchy> hierarchies =
@@ -144,7 +145,7 @@ namespace LORVIVIO.Statistics.Client.Common
             
             try
             {
-                using (CaptureClient client = new CaptureClient(m_server as IServiceHostConfig))
+                using (CaptureClient client = new CaptureClient(m_server))
                 {
                     Log.Message("Syncing Capture Zones");
                     String debugLocationListFilename = Branch.Environment.Subst(c_debugLocationListPath);
@@ -232,7 +233,7 @@ namespace LORVIVIO.Statistics.Client.Common
                 // Loaded inside the try block, so a missing or unreadable cash pack file is logged
                 // rather than thrown.
                 IList<CashPack> gameAssets = LoadCashPacksFromFile(filename);
-                using (GameAssetClient client = new GameAssetClient(m_server as IServiceHostConfig))
+                using (GameAssetClient client = new GameAssetClient(m_server))
                 {
                     client.UpdateCashPacks(gameAssets);
                 }
@@ -278,7 +279,7 @@ namespace LORVIVIO.Statistics.Client.Common
             // DLC projects that follow.
             try
             {
-                using (CharacterClient client = new CharacterClient(m_server as IServiceHostConfig))
+                using (CharacterClient client = new CharacterClient(m_server))
                 {
                     foreach (LORVIVIO.Model.Common.ICharacter character in collection.AllCharacters)
                     {
@@ -303,7 +304,7 @@ namespace LORVIVIO.Statistics.Client.Common
             
             try
             {
-                using (GameAssetClient client = new GameAssetClient(m_server as IServiceHostConfig))
+                using (GameAssetClient client = new GameAssetClient(m_server))
                 {
                     client.UpdateClipDictionaries(ClipDictionaries);
                 }
@@ -331,7 +332,7 @@ namespace LORVIVIO.Statistics.Client.Common
                     });
                 }
 
-                using (GameAssetClient client = new GameAssetClient(m_server as IServiceHostConfig))
+                using (GameAssetClient client = new GameAssetClient(m_server))
                 {
                     client.UpdateCutscenes(Cutscenes);
                 }
@@ -358,7 +359,7 @@ namespace LORVIVIO.Statistics.Client.Common
                 // sent to the server.
                 IDictionary<uint, string> drawLists = 
                     this.LoadAssetsFromFile(filename, @"/drawlists/drawlists", "@name", "@name");
-                using (GameAssetClient client = new GameAssetClient(m_server as IServiceHostConfig))
+                using (GameAssetClient client = new GameAssetClient(m_server))
                 {
                     client.UpdateDrawLists(
                         drawLists
@@ -381,7 +382,7 @@ namespace LORVIVIO.Statistics.Client.Common
             Log.Profile("Syncing Entities");
             try
             {
-                using (EntityClient client = new EntityClient(m_server as IServiceHostConfig))
+                using (EntityClient client = new EntityClient(m_server))
                 {
                     IEnumerable<IMapHierarchy> hierarchies =
                         MapHierarchies.Values.Where(item => (item.OwningLevel as IAsset).Name != "None");
@@ -456,7 +457,7 @@ namespace LORVIVIO.Statistics.Client.Common
 
                 try
                 {
-                    using (LevelClient client = new LevelClient(m_server as IServiceHostConfig))
+                    using (LevelClient client = new LevelClient(m_server))
                     {
                         // Levels named "None" are never uploaded.
                         IEnumerable<ILevel> levels = Levels.Where(item => (item as IAsset).Name != "None");
@@ -512,7 +513,7 @@ namespace LORVIVIO.Statistics.Client.Common
                 // level is still processed.
                 try
                 {
-                    using (MapAreaClient client = new MapAreaClient(m_server as IServiceHostConfig))
+                    using (MapAreaClient client = new MapAreaClient(m_server))
                     {
                         // Put all areas up for updating
                         foreach (IMapArea area in hierarchy.AllAreas)
@@ -548,7 +549,7 @@ namespace LORVIVIO.Statistics.Client.Common
                 // level is still processed.
                 try
                 {
-                    using (MapSectionClient client = new MapSectionClient(m_server as IServiceHostConfig))
+                    using (MapSectionClient client = new MapSectionClient(m_server))
                     {
                         // Put all sections up for updating
                         foreach (IMapSection section in hierarchy.AllSections)
@@ -602,7 +603,7 @@ namespace LORVIVIO.Statistics.Client.Common
 
             try
             {
-                using (GameAssetClient client = new GameAssetClient(m_server as IServiceHostConfig))
+                using (GameAssetClient client = new GameAssetClient(m_server))
                 {
                     // Pools, stores and heaps share one client, so a failure in the first call
                     // skips the others.
@@ -705,7 +706,7 @@ namespace LORVIVIO.Statistics.Client.Common
                 // Loaded inside the try block, so a missing or unreadable mini-game file is logged
                 // rather than thrown.
                 IList<MiniGameVariant> gameAssets = LoadMiniGameVariantsFromFile(filename);
-                using (GameAssetClient client = new GameAssetClient(m_server as IServiceHostConfig))
+                using (GameAssetClient client = new GameAssetClient(m_server))
                 {
                     client.UpdateMiniGameVariants(gameAssets);
                 }
@@ -726,7 +727,7 @@ namespace LORVIVIO.Statistics.Client.Common
 
             try
             {
-                using (GameAssetClient client = new GameAssetClient(m_server as IServiceHostConfig))
+                using (GameAssetClient client = new GameAssetClient(m_server))
                 {
                     client.UpdateMissions(Missions);
                 }
@@ -752,7 +753,7 @@ namespace LORVIVIO.Statistics.Client.Common
                 IList<FriendlyGameAsset> gameAssets = this.LoadAssetsWithFriendlyNameFromFile(
                     filename, @"/movies/movie", "@asset_name", "@friendly_name");
                 
-                using (GameAssetClient client = new GameAssetClient(m_server as IServiceHostConfig))
+                using (GameAssetClient client = new GameAssetClient(m_server))
                 {
                     client.UpdateMovies(gameAssets);
                 }

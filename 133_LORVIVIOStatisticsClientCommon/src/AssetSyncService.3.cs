@@ -6,8 +6,7 @@ using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using System.Xml.XPath;
 using AutoMapper;
-using LORVIVIO.Base.Configuration;
-using LORVIVIO.Base.Configuration.Services;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Extensions;
 using LORVIVIO.Base.Security.Cryptography;
 using LORVIVIO.Interop.Bugstar;
@@ -406,22 +405,22 @@ namespace LORVIVIO.Statistics.Client.Common
             // Load the shop items from all required files into the returned collection.
             foreach (String filepath in DLCContentUtil.GetFilenames(branch, "TATTOO_SHOP_DLC_FILE"))
             {
-                shopItems.AddRange(GetShopItemsFromDLCFile(filepath, gtCollection));
+                shopItems.AddRange(GetShopItems(filepath, gtCollection));
             }
 
             foreach (String filepath in DLCContentUtil.GetFilenames(branch, "VEHICLE_SHOP_DLC_FILE"))
             {
-                shopItems.AddRange(GetShopItemsFromDLCFile(filepath, gtCollection));
+                shopItems.AddRange(GetShopItems(filepath, gtCollection));
             }
 
             foreach (String filepath in DLCContentUtil.GetFilenames(branch, "SHOP_PED_APPAREL_META_FILE"))
             {
-                shopItems.AddRange(GetShopItemsFromDLCFile(filepath, gtCollection));
+                shopItems.AddRange(GetShopItems(filepath, gtCollection));
             }
 
             foreach (String filepath in DLCContentUtil.GetFilenames(branch, "WEAPON_SHOP_INFO_METADATA_FILE"))
             {
-                shopItems.AddRange(GetShopItemsFromDLCFile(filepath, gtCollection));
+                shopItems.AddRange(GetShopItems(filepath, gtCollection));
             }
 
             return shopItems;

@@ -54,7 +54,7 @@ namespace LORVIVIO.Statistics.Client.Common
                                 mapSection.Name);
                             // The full statistics must be loaded before entities are mapped,
                             // otherwise the mapped bundles would lack their stat values.
-                            mapSection.RequestAllStatistics(silent: false);
+                            mapSection.RequestAllStatistics(false);
 
                             EntityStatBundles dto = new EntityStatBundles();
                             foreach (IEntity entity in mapSection.ChildEntities)
@@ -134,7 +134,7 @@ namespace LORVIVIO.Statistics.Client.Common
                             Log.Debug(
                                 "Syncing car gen stats for section {0}",
                                 mapSection.Name);
-                            mapSection.RequestAllStatistics(silent: false);
+                            mapSection.RequestAllStatistics(false);
 
                             CarGenStatDtos dto = new CarGenStatDtos();
                             foreach (ICarGen entity in mapSection.CarGens)
@@ -231,7 +231,7 @@ namespace LORVIVIO.Statistics.Client.Common
                         {
                             Log.Debug("Syncing spawn point stats for section {0}",
                                 mapSection.Name);
-                            mapSection.RequestAllStatistics(silent: false);
+                            mapSection.RequestAllStatistics(false);
 
                             foreach (ISimpleMapArchetype archetype in
                                 mapSection.Archetypes.OfType<ISimpleMapArchetype>())
@@ -500,12 +500,12 @@ namespace LORVIVIO.Statistics.Client.Common
             // RequestAllStatistics calls rely on both sets already being loaded.
             foreach (IMapSection section in hierarchy.AllSections.Where(item => item.Type == SectionType.Exported))
             {
-                section.RequestStatistics(preloadStats, silent: false);
+                section.RequestStatistics(preloadStats, false);
             }
 
             foreach (IMapSection section in hierarchy.AllSections.Where(item => item.Type == SectionType.Interior))
             {
-                section.RequestStatistics(preloadStats, silent: false);
+                section.RequestStatistics(preloadStats, false);
             }
         }
         #endregion // Map Statistics
@@ -559,7 +559,7 @@ namespace LORVIVIO.Statistics.Client.Common
 
         public void Dispose()
         {
-            LORVIVIO.Base.Logging.Log.Debug("Disposing of asset sync service.");
+            LORVIVIO.Base.Logging.Log.Log__Debug("Disposing of asset sync service.");
         }
 
         #endregion // IDisposable Implementation

@@ -3,8 +3,10 @@ using System.Collections.Generic;
 using System.IO;
 using System.Runtime;
 using AutoMapper;
-using LORVIVIO.Base.Configuration;
-using LORVIVIO.Base.Configuration.Bugstar;
+using LORVIVIO.Configuration;
+using ILevel = LORVIVIO.Model.Common.ILevel;
+using ILevelCollection = LORVIVIO.Model.Common.ILevelCollection;
+using LORVIVIO.Configuration.Bugstar;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Interop.Bugstar;
 using LORVIVIO.Interop.Bugstar.Organisation;
@@ -27,10 +29,7 @@ using LORVIVIO.Statistics.Common.Model.GameAssets;
 using System.Xml.Schema;
 using System.Xml.Serialization;
 using System.Xml.XPath;
-using MapDrawableLODLevel = LORVIVIO.Model.Common.Map.MapDrawableLODLevel;
-using MapInstanceLODLevel = LORVIVIO.Model.Common.Map.MapInstanceLODLevel;
 using LORVIVIO.Model.Common.RadioStation;
-using LORVIVIO.Statistics.Common.Model.Versioning;
 
 namespace LORVIVIO.Statistics.Client.Common
 {
@@ -82,7 +81,7 @@ namespace LORVIVIO.Statistics.Client.Common
         /// Reference to the configuration object that represents the server that we are syncing
         /// data down to.
         /// </summary>
-        protected IStatsServer m_server;
+        protected IServer m_server;
         #endregion // Protected Member Data
 
         #region Private Properties
@@ -258,13 +257,13 @@ namespace LORVIVIO.Statistics.Client.Common
         /// so the Levels, MapHierarchies and Missions properties can use an open connection. A
         /// login failure surfaces here, before any asset is loaded.
         /// </summary>
-        public AssetSyncService(IBranch branch, IStatsServer server)
+        public AssetSyncService(IBranch branch, IServer server)
         {
             this.Branch = branch;
             this.m_server = server;
             this.Log = LogFactory.CreateUniversalLog("Asset Sync Service");
 
-            _bugstarConfig = ConfigFactory.CreateBugstarConfig(branch.Project);
+            _bugstarConfig = ConfigFactory.CreateBugstarConfig(this.Log, branch.Project);
             _bugstarConnection = new BugstarConnection(_bugstarConfig.RESTService, _bugstarConfig.AttachmentService);
             _bugstarConnection.Login(_bugstarConfig.ReadOnlyUsername, _bugstarConfig.ReadOnlyPassword, "");
         }

@@ -20,11 +20,11 @@ namespace LORVIVIO.Statistics.Client.Common
     public class CaptureStatSyncService
     {
         #region Member Data
-        protected IStatsServer m_server = null;
+        protected IServer m_server = null;
         #endregion // Member Data
 
         #region Constructor(s)
-        public CaptureStatSyncService(IStatsServer server)
+        public CaptureStatSyncService(IServer server)
         {
             m_server = server;
         }

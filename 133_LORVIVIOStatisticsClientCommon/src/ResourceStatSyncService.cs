@@ -20,7 +20,7 @@ namespace LORVIVIO.Statistics.Client.Common
         /// and sends them to the stats server.
         /// </summary>
         /// <param name="wildcard"></param>
-        public void SyncStatsWildcard(string wildcard, IStatsServer server)
+        public void SyncStatsWildcard(string wildcard, IServer server)
         {
             LORVIVIO.Base.Logging.Log.Log__Message("Populating resourcing stats from wildcard {0}", wildcard);
             // Profiling covers both building the stats and uploading them, and is closed after the

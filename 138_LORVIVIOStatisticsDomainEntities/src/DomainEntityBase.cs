@@ -4,7 +4,7 @@ namespace LORVIVIO.Statistics.Domain.Entities
     /// Base class for the statistics domain entities (objects mapped to and from database
     /// tables).
     /// </summary>
-    public abstract class DomainEntityBase
+    public abstract class DomainEntityBase : IDomainEntity
     {
         #region Properties
         /// <summary>

@@ -52,6 +52,31 @@ namespace LORVIVIO.Statistics.Common.Config
         /// The configuration that holds the server.
         /// </summary>
         IStatisticsConfig Config { get; }
+
+        /// <summary>
+        /// Whether the server only reads from its database.
+        /// </summary>
+        bool ReadOnly { get; }
+
+        /// <summary>
+        /// The host of the server's database.
+        /// </summary>
+        String DatabaseLocation { get; }
+
+        /// <summary>
+        /// The name of the server's database.
+        /// </summary>
+        String DatabaseName { get; }
+
+        /// <summary>
+        /// The user the server logs in to its database as.
+        /// </summary>
+        String DatabaseUsername { get; }
+
+        /// <summary>
+        /// The password of that user.
+        /// </summary>
+        String DatabasePassword { get; }
         #endregion // Properties
     } // IServer
 } // LORVIVIO.Statistics.Common.Config namespace

@@ -17,6 +17,11 @@ namespace LORVIVIO.Statistics.Common.Config
         public String ReportCacheDir { get; private set; }
         public IVerticaServer VerticaServer { get; private set; }
         public IStatisticsConfig Config { get; private set; }
+        public bool ReadOnly { get; internal set; }
+        public String DatabaseLocation { get; internal set; }
+        public String DatabaseName { get; internal set; }
+        public String DatabaseUsername { get; internal set; }
+        public String DatabasePassword { get; internal set; }
         #endregion // Properties
 
         #region Constructor(s)

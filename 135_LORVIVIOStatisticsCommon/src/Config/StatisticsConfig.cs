@@ -104,6 +104,11 @@ namespace LORVIVIO.Statistics.Common.Config
                     (bool?)elem.Attribute("iis") ?? false,
                     subst((String)elem.Attribute("report_cache_dir")),
                     verticaName == null ? null : this.VerticaServers[verticaName]);
+                server.ReadOnly = (bool?)elem.Attribute("read_only") ?? false;
+                server.DatabaseLocation = subst((String)elem.Attribute("db_location"));
+                server.DatabaseName = subst((String)elem.Attribute("db_name"));
+                server.DatabaseUsername = subst((String)elem.Attribute("db_username"));
+                server.DatabasePassword = subst((String)elem.Attribute("db_password"));
                 this.Servers[server.Name] = server;
             }
 

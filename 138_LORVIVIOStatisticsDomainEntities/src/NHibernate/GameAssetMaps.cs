@@ -75,6 +75,14 @@ namespace LORVIVIO.Statistics.Domain.NHibernate
         }
     }
 
+    public class CutsceneMap : GameAssetMap<Cutscene>
+    {
+        public CutsceneMap()
+        {
+            this.Property(x => x.Duration);
+        }
+    }
+
     public class LevelMap : GameAssetMap<Level>
     {
         public LevelMap()

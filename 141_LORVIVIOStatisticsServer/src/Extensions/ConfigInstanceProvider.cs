@@ -1,3 +1,4 @@
+extern alias ServiceModelWeb;
 using System;
 using System.ServiceModel.Dispatcher;
 using System.ServiceModel.Description;
@@ -108,7 +109,7 @@ namespace LORVIVIO.Statistics.Server.Extensions
             if (!c_server.UsingIIS)
             {
                 string uri = endpoint.Address.Uri.ToString();
-                if (endpoint.Binding is System.ServiceModel.WebHttpBinding)
+                if (endpoint.Binding is ServiceModelWeb::System.ServiceModel.WebHttpBinding)
                 {
                     uri = uri.Replace("8080", c_server.HttpPort.ToString());
                 }

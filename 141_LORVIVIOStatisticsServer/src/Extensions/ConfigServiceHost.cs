@@ -1,3 +1,4 @@
+extern alias ServiceModelWeb;
 using System;
 using System.Linq;
 using System.ServiceModel;
@@ -66,7 +67,7 @@ namespace LORVIVIO.Statistics.Server.Extensions
                     string uri = endpoint.Address.Uri.ToString();
                     // Endpoints with other binding types keep their address unchanged apart from
                     // being rebuilt.
-                    if (endpoint.Binding is System.ServiceModel.WebHttpBinding)
+                    if (endpoint.Binding is ServiceModelWeb::System.ServiceModel.WebHttpBinding)
                     {
                         // The text "8080" is replaced anywhere in the URI, not only in the port
                         // position.

@@ -4,19 +4,21 @@ using System.Linq;
 using NHibernate;
 using NHibernate.Criterion;
 using LORVIVIO.Statistics.Domain;
-using LORVIVIO.Statistics.Domain.Attributes;
 using LORVIVIO.Statistics.Domain.Entities;
-using LORVIVIO.Statistics.Domain.Entities.EntityEnums;
 using LORVIVIO.Statistics.Domain.Entities.GameAssets;
 using LORVIVIO.Statistics.Domain.Entities.GameAssetStats;
 using LORVIVIO.Statistics.Domain.Entities.GameAssetStats.Animation;
 using LORVIVIO.Statistics.Domain.Entities.Memory;
-using LORVIVIO.Statistics.Domain.Entities.ReferenceStats;
 using LORVIVIO.Statistics.Domain.Entities.ResourceStats;
 using LORVIVIO.Model.Common.Animation;
 using LORVIVIO.Model.Common.Map;
 using LORVIVIO.Model.Common.Mission;
 using LORVIVIO.Model.Statistics.Platform;
+using Animation = LORVIVIO.Statistics.Domain.Entities.GameAssets.Animation;
+using Clip = LORVIVIO.Statistics.Domain.Entities.GameAssets.Clip;
+using ClipDictionary = LORVIVIO.Statistics.Domain.Entities.GameAssets.ClipDictionary;
+using Mission = LORVIVIO.Statistics.Domain.Entities.GameAssets.Mission;
+using Property = LORVIVIO.Statistics.Domain.Entities.GameAssets.Property;
 
 namespace LORVIVIO.Statistics.Server.Repository
 {

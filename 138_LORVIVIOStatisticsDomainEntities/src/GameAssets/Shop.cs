@@ -1,0 +1,18 @@
+namespace LORVIVIO.Statistics.Domain.Entities.GameAssets
+{
+    /// <summary>
+    /// A shop of the game.
+    /// </summary>
+    public class Shop : FriendlyGameAssetBase
+    {
+        #region Constructor(s)
+        /// <summary>
+        /// Initialises a new instance of the <see cref="Shop"/> class.
+        /// </summary>
+        public Shop()
+            : base()
+        {
+        }
+        #endregion // Constructor(s)
+    } // Shop
+} // LORVIVIO.Statistics.Domain.Entities.GameAssets namespace
