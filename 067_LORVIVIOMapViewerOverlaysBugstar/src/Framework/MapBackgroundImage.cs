@@ -12,8 +12,6 @@ namespace LORVIVIO.MapViewer.Overlays
     {
         #region Fields
         private readonly string _imagePath;
-
-        private ImageSource _image;
         #endregion // Fields
 
         #region Constructors
@@ -40,18 +38,11 @@ namespace LORVIVIO.MapViewer.Overlays
         public Rect Bounds { get; private set; }
 
         /// <summary>
-        /// Gets the image.
+        /// Gets the image, read from its file.
         /// </summary>
         public virtual ImageSource Image
         {
-            get
-            {
-                if (_image == null && _imagePath != null)
-                {
-                    _image = new BitmapImage(new Uri(System.IO.Path.GetFullPath(_imagePath)));
-                }
-                return _image;
-            }
+            get { return (_imagePath != null) ? new BitmapImage(new Uri(System.IO.Path.GetFullPath(_imagePath))) : null; }
         }
 
         /// <summary>

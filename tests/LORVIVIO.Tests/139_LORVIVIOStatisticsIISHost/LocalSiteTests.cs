@@ -38,34 +38,37 @@ namespace LORVIVIO.Tests.StatisticsIISHost
         [Fact]
         public void FactoryHostsTheConfiguredServerServiceOnThisMachine()
         {
-            GameAssetServiceTests.Server();
-            string configFile = Path.Combine(Path.GetTempPath(), "statistics_site_" + Guid.NewGuid().ToString("N") + ".config");
-            File.WriteAllText(configFile, "<configuration><appSettings><add key=\"server\" value=\"iis\" /></appSettings></configuration>");
-            AppDomain domain = AppDomain.CreateDomain("statistics_site", null, new AppDomainSetup
+            OwnThread.Run(() =>
             {
-                ApplicationBase = AppDomain.CurrentDomain.BaseDirectory,
-                ConfigurationFile = configFile,
-            });
-            try
-            {
-                Site site = (Site)domain.CreateInstanceAndUnwrap(typeof(Site).Assembly.FullName, typeof(Site).FullName);
-                Uri address = GameAssetServiceTests.FreeAddress("Level.svc");
-                site.Open(typeof(LevelService), address);
-                string id = Guid.NewGuid().ToString("N");
-                using (LevelClient levels = new LevelClient(new BasicHttpBinding(), new EndpointAddress(address), false))
+                GameAssetServiceTests.Server();
+                string configFile = Path.Combine(Path.GetTempPath(), "statistics_site_" + Guid.NewGuid().ToString("N") + ".config");
+                File.WriteAllText(configFile, "<configuration><appSettings><add key=\"server\" value=\"iis\" /></appSettings></configuration>");
+                AppDomain domain = AppDomain.CreateDomain("statistics_site", null, new AppDomainSetup
                 {
-                    levels.PutAsset(id, new LevelDto { Identifier = id, Name = "site_level" });
-                    Assert.Equal("site_level", levels.GetByIdentifier(id).Name);
-                }
+                    ApplicationBase = AppDomain.CurrentDomain.BaseDirectory,
+                    ConfigurationFile = configFile,
+                });
+                try
+                {
+                    Site site = (Site)domain.CreateInstanceAndUnwrap(typeof(Site).Assembly.FullName, typeof(Site).FullName);
+                    Uri address = GameAssetServiceTests.FreeAddress("Level.svc");
+                    site.Open(typeof(LevelService), address);
+                    string id = Guid.NewGuid().ToString("N");
+                    using (LevelClient levels = new LevelClient(new BasicHttpBinding(), new EndpointAddress(address), false))
+                    {
+                        levels.PutAsset(id, new LevelDto { Identifier = id, Name = "site_level" });
+                        Assert.Equal("site_level", levels.GetByIdentifier(id).Name);
+                    }
 
-                site.Close();
-            }
-            finally
-            {
-                // The domain is not unloaded: Mono's unloading of a domain that ran WCF and
-                // MySQL threads can abort the process.
-                File.Delete(configFile);
-            }
+                    site.Close();
+                }
+                finally
+                {
+                    // The domain is not unloaded: Mono's unloading of a domain that ran WCF and
+                    // MySQL threads can abort the process.
+                    File.Delete(configFile);
+                }
+            });
         }
     }
 }

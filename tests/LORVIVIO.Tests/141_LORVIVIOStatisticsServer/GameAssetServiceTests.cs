@@ -66,64 +66,70 @@ namespace LORVIVIO.Tests.StatsServer
         [Fact]
         public void LevelAndMapSectionStoredThroughTheServiceAreQueriedBack()
         {
-            IServer server = Server();
-            string id = Guid.NewGuid().ToString("N");
-            Uri levelAddress = FreeAddress("Level.svc");
-            Uri sectionAddress = FreeAddress("MapSection.svc");
-            ServiceHost levelHost = Open<ILevelService>(new LevelService(server), levelAddress);
-            ServiceHost sectionHost = Open<IMapSectionService>(new MapSectionService(server), sectionAddress);
-            try
+            OwnThread.Run(() =>
             {
-                using (LevelClient levels = new LevelClient(new BasicHttpBinding(), new EndpointAddress(levelAddress), false))
-                using (MapSectionClient sections = new MapSectionClient(new BasicHttpBinding(), new EndpointAddress(sectionAddress), false))
+                IServer server = Server();
+                string id = Guid.NewGuid().ToString("N");
+                Uri levelAddress = FreeAddress("Level.svc");
+                Uri sectionAddress = FreeAddress("MapSection.svc");
+                ServiceHost levelHost = Open<ILevelService>(new LevelService(server), levelAddress);
+                ServiceHost sectionHost = Open<IMapSectionService>(new MapSectionService(server), sectionAddress);
+                try
                 {
-                    levels.PutAsset(id, new LevelDto { Identifier = id, Name = "testbed", Description = "test level", LevelIdx = 3 });
-                    sections.PutAsset(id, new MapSectionDto { Identifier = id, Name = "downtown_01" });
+                    using (LevelClient levels = new LevelClient(new BasicHttpBinding(), new EndpointAddress(levelAddress), false))
+                    using (MapSectionClient sections = new MapSectionClient(new BasicHttpBinding(), new EndpointAddress(sectionAddress), false))
+                    {
+                        levels.PutAsset(id, new LevelDto { Identifier = id, Name = "testbed", Description = "test level", LevelIdx = 3 });
+                        sections.PutAsset(id, new MapSectionDto { Identifier = id, Name = "downtown_01" });
 
-                    LevelDto level = levels.GetByIdentifier(id);
-                    Assert.Equal("testbed", level.Name);
-                    Assert.Equal("test level", level.Description);
-                    Assert.Equal(3u, level.LevelIdx);
-                    Assert.Equal("downtown_01", sections.GetAll().Items.Single(section => section.Identifier == id).Name);
+                        LevelDto level = levels.GetByIdentifier(id);
+                        Assert.Equal("testbed", level.Name);
+                        Assert.Equal("test level", level.Description);
+                        Assert.Equal(3u, level.LevelIdx);
+                        Assert.Equal("downtown_01", sections.GetAll().Items.Single(section => section.Identifier == id).Name);
 
-                    // A second put of the same identifier updates the stored level.
-                    levels.PutAsset(id, new LevelDto { Identifier = id, Name = "testbed_v2" });
-                    Assert.Equal("testbed_v2", levels.GetAll().Items.Single(item => item.Identifier == id).Name);
+                        // A second put of the same identifier updates the stored level.
+                        levels.PutAsset(id, new LevelDto { Identifier = id, Name = "testbed_v2" });
+                        Assert.Equal("testbed_v2", levels.GetAll().Items.Single(item => item.Identifier == id).Name);
+                    }
                 }
-            }
-            finally
-            {
-                levelHost.Close();
-                sectionHost.Close();
-            }
+                finally
+                {
+                    levelHost.Close();
+                    sectionHost.Close();
+                }
+            });
         }
 
         [Fact]
         public void UnknownIdentifierFaultsAndDeletedAssetIsGone()
         {
-            IServer server = Server();
-            string id = Guid.NewGuid().ToString("N");
-            Uri address = FreeAddress("Level.svc");
-            ServiceHost host = Open<ILevelService>(new LevelService(server), address);
-            try
+            OwnThread.Run(() =>
             {
-                using (LevelClient levels = new LevelClient(new BasicHttpBinding(), new EndpointAddress(address), false))
+                IServer server = Server();
+                string id = Guid.NewGuid().ToString("N");
+                Uri address = FreeAddress("Level.svc");
+                ServiceHost host = Open<ILevelService>(new LevelService(server), address);
+                try
                 {
-                    Assert.ThrowsAny<FaultException>(() => levels.GetByIdentifier(id));
-                    levels.Abort();
-                }
+                    using (LevelClient levels = new LevelClient(new BasicHttpBinding(), new EndpointAddress(address), false))
+                    {
+                        Assert.ThrowsAny<FaultException>(() => levels.GetByIdentifier(id));
+                        levels.Abort();
+                    }
 
-                using (LevelClient levels = new LevelClient(new BasicHttpBinding(), new EndpointAddress(address), false))
-                {
-                    levels.PutAsset(id, new LevelDto { Identifier = id, Name = "gone" });
-                    levels.DeleteAsset(id);
-                    Assert.DoesNotContain(levels.GetAll().Items, item => item.Identifier == id);
+                    using (LevelClient levels = new LevelClient(new BasicHttpBinding(), new EndpointAddress(address), false))
+                    {
+                        levels.PutAsset(id, new LevelDto { Identifier = id, Name = "gone" });
+                        levels.DeleteAsset(id);
+                        Assert.DoesNotContain(levels.GetAll().Items, item => item.Identifier == id);
+                    }
                 }
-            }
-            finally
-            {
-                host.Close();
-            }
+                finally
+                {
+                    host.Close();
+                }
+            });
         }
     }
 }

@@ -30,47 +30,50 @@ namespace LORVIVIO.Tests.VerticaServices
         [Fact]
         public void MemoryPoolsReportRunsThroughTheService()
         {
-            Assert.NotNull(ToolsRoot.Config);
-            IVerticaServer server = new StatisticsConfig().DefaultServer.VerticaServer;
-            uint releaseHash = StringHashUtil.atStringHash(BuildConfig.Release.ToString(), 0);
-            PrepareDatabase(server, releaseHash);
-
-            IList<ServiceHost> hosts = VerticaServiceHost.Start(server);
-            try
+            OwnThread.Run(() =>
             {
-                String address = String.Format("http://{0}:{1}/{2}/Reports", server.Address, server.Port, server.Service);
-                using (ChannelFactory<IReportService> factory = new ChannelFactory<IReportService>(
-                    new BasicHttpBinding { MaxReceivedMessageSize = Int32.MaxValue }, new EndpointAddress(address)))
+                Assert.NotNull(ToolsRoot.Config);
+                IVerticaServer server = new StatisticsConfig().DefaultServer.VerticaServer;
+                uint releaseHash = StringHashUtil.atStringHash(BuildConfig.Release.ToString(), 0);
+                PrepareDatabase(server, releaseHash);
+
+                IList<ServiceHost> hosts = VerticaServiceHost.Start(server);
+                try
                 {
-                    VerticaKnownTypesBehavior.Apply(factory.Endpoint);
-                    IReportService client = factory.CreateChannel();
-                    PerformanceParams parameters = new PerformanceParams
+                    String address = String.Format("http://{0}:{1}/{2}/Reports", server.Address, server.Port, server.Service);
+                    using (ChannelFactory<IReportService> factory = new ChannelFactory<IReportService>(
+                        new BasicHttpBinding { MaxReceivedMessageSize = Int32.MaxValue }, new EndpointAddress(address)))
                     {
-                        Build = TestBuild,
-                        Platform = TELLAVOPlatform.PS3,
-                        BuildConfig = BuildConfig.Release
-                    };
+                        VerticaKnownTypesBehavior.Apply(factory.Endpoint);
+                        IReportService client = factory.CreateChannel();
+                        PerformanceParams parameters = new PerformanceParams
+                        {
+                            Build = TestBuild,
+                            Platform = TELLAVOPlatform.PS3,
+                            BuildConfig = BuildConfig.Release
+                        };
 
-                    List<MemoryPoolStat> stats = (List<MemoryPoolStat>)client.RunReport(ReportNames.MemoryPoolsReport, parameters);
+                        List<MemoryPoolStat> stats = (List<MemoryPoolStat>)client.RunReport(ReportNames.MemoryPoolsReport, parameters);
 
-                    // Two submissions of the build sampled pool 5 in mission 77; the Debug build's
-                    // sample is left out.
-                    MemoryPoolStat stat = Assert.Single(stats);
-                    Assert.Equal("5", stat.PoolName);
-                    Assert.Equal("77", stat.MissionName);
-                    Assert.Equal(2, stat.NumSamples);
-                    Assert.Equal(100u, stat.MinPeak);
-                    Assert.Equal(200.0, stat.AvgPeak);
-                    Assert.Equal(300u, stat.MaxPeak);
+                        // Two submissions of the build sampled pool 5 in mission 77; the Debug build's
+                        // sample is left out.
+                        MemoryPoolStat stat = Assert.Single(stats);
+                        Assert.Equal("5", stat.PoolName);
+                        Assert.Equal("77", stat.MissionName);
+                        Assert.Equal(2, stat.NumSamples);
+                        Assert.Equal(100u, stat.MinPeak);
+                        Assert.Equal(200.0, stat.AvgPeak);
+                        Assert.Equal(300u, stat.MaxPeak);
 
-                    Assert.Throws<FaultException>(() => client.RunReport("NoSuchReport", parameters));
+                        Assert.Throws<FaultException>(() => client.RunReport("NoSuchReport", parameters));
+                    }
                 }
-            }
-            finally
-            {
-                foreach (ServiceHost host in hosts)
-                    host.Close();
-            }
+                finally
+                {
+                    foreach (ServiceHost host in hosts)
+                        host.Close();
+                }
+            });
         }
 
         /// <summary>
