@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Configuration;
 
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Pipeline.Automation.Consumers;
 using LORVIVIO.Pipeline.Automation.Common.Jobs;
 using LORVIVIO.Pipeline.Automation.Common.Triggers;
@@ -13,7 +13,7 @@ using System.IO;
 using LORVIVIO.SourceControl.Perforce;
 using LORVIVIO.Base.Extensions;
 using LORVIVIO.Pipeline.Automation.Common.Tasks;
-using LORVIVIO.Base.Configuration.Automation;
+using LORVIVIO.Configuration.Automation;
 using System.Web;
 using Newtonsoft.Json;
 using System.Text;
@@ -67,7 +67,7 @@ namespace LORVIVIO.ToolsPortal.Classes
         /// </summary>
         /// <param name="automationServiceView"></param>
         public AutomationWrapper(IAutomationServiceViewConfig automationServiceView)
-            : this(automationServiceView.Service.ServerHost)
+            : this(new Uri(automationServiceView.Service.ServerHost))
         {
             // The view is set only after the Uri constructor has already called the monitor. An
             // instance built from a bare Uri has no view, and every method that reads FilterKey,
@@ -557,8 +557,8 @@ namespace LORVIVIO.ToolsPortal.Classes
             else if (job is BaseSmokeTestJob)
             {
                 return new string[] { ((BaseSmokeTestJob) job).FriendlyName
-                                        , ((BaseSmokeTestJob) job).Platform
-                                        , ((BaseSmokeTestJob) job).BuildConfig };
+                                        , ((BaseSmokeTestJob) job).Platform.ToString()
+                                        , ((BaseSmokeTestJob) job).BuildConfig.ToString() };
             }
             else if (job is CommandRunnerJob)
             {
@@ -880,20 +880,20 @@ namespace LORVIVIO.ToolsPortal.Classes
             TriggerId = trigger.TriggerId;
             TriggeredAt = trigger.TriggeredAt;
 
-            if (trigger is IHasDescription)
+            if (trigger is IChangelistTrigger || trigger is IUserRequestTrigger)
             {
-                Description = ((IHasDescription)trigger).Description;
+                Description = trigger.Descriptions().First();
             }
-            if (trigger is IHasUsername)
+            if (trigger is IChangelistTrigger || trigger is IUserRequestTrigger)
             {
-                Username = ((IHasUsername)trigger).Username;
+                Username = trigger.Usernames().First();
             }
             if (trigger is ChangelistTrigger)
             {
                 Changelist = ((ChangelistTrigger)trigger).Changelist;
                 // Changelist triggers are read as FilesTrigger, so every ChangelistTrigger must
                 // also be a FilesTrigger or this cast throws.
-                Files = ((FilesTrigger)(ChangelistTrigger)trigger).Files;                
+                Files = ((FilesTrigger)(ChangelistTrigger)trigger).Files.ToArray();                
             }
         }
     }

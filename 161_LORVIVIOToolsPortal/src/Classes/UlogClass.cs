@@ -11,10 +11,9 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Xml.Linq;
 using LORVIVIO.Base.Logging;
-using LORVIVIO.Base.Logging.Message;
 using LORVIVIO.Base.Logging.Universal;
-using LORVIVIO.Base.Configuration.Automation;
-using LORVIVIO.Base.Configuration.Portal;
+using LORVIVIO.Configuration.Automation;
+using LORVIVIO.Configuration.Portal;
 using LORVIVIO.Pipeline.Automation.Common.Jobs;
 using LORVIVIO.Pipeline.Automation.Consumers;
 
@@ -324,7 +323,7 @@ namespace LORVIVIO.ToolsPortal.Classes
                         // The log level is decided by the element's name, not its attributes. Only
                         // Error and Exception entries are kept, each as its text value.
                         LogLevel errorLevel = LogLevelUtils.GetLogLevelFromXmlElementName(xe2.Name.ToString());
-                        if (LogLevel.Exception == errorLevel || LogLevel.Error == errorLevel)
+                        if (LogLevel.ToolException == errorLevel || LogLevel.Error == errorLevel)
                         {
                             output.Add(xe2.Value);
                         }

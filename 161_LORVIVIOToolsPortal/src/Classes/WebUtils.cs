@@ -5,12 +5,11 @@ using System.IO;
 using System.Linq;
 using System.Web;
 using System.Web.Hosting;
-using LORVIVIO.Base.Configuration;
-using LORVIVIO.Base.Configuration.Automation;
-using LORVIVIO.Base.Configuration.Perforce;
-using LORVIVIO.Base.Configuration.Portal;
-using LORVIVIO.Base.Configuration.Reports;
+using LORVIVIO.Configuration;
+using LORVIVIO.Configuration.Automation;
+using LORVIVIO.Configuration.Portal;
 using LORVIVIO.Base.Extensions;
+using LORVIVIO.Base.Logging;
 using LORVIVIO.Interop.Bugstar;
 
 namespace LORVIVIO.ToolsPortal.Classes
@@ -54,7 +53,7 @@ namespace LORVIVIO.ToolsPortal.Classes
                 {
                     // Every portal config is created against the same Config.Project. Only the
                     // path differs per project.
-                    IPortalConfig pconfig = ConfigFactory.CreatePortalConfig(Config.Project, proj.Path);
+                    IPortalConfig pconfig = ConfigFactory.CreatePortalConfig(LogFactory.ApplicationLog, Config.Project, proj.Path);
                     Projects.Add(pconfig);
                 }
             }
@@ -80,7 +79,8 @@ namespace LORVIVIO.ToolsPortal.Classes
             // Config.Project.
             if (null == ProjectAutomationServicesConfig)
             {
-                ProjectAutomationServicesConfig = ConfigFactory.CreateAutomationServicesConfig(Config.Project);
+                ProjectAutomationServicesConfig = ConfigFactory.CreateAutomationServicesConfig(LogFactory.ApplicationLog, Config.Project,
+                    AutomationConfig.GetAutomationConfig(Config.Project).FullServicesConfigPath());
             }
             return ProjectAutomationServicesConfig;
         }
@@ -97,7 +97,7 @@ namespace LORVIVIO.ToolsPortal.Classes
             return GetProjectAutomationServices(projectPortalConfig).GetServiceView(webAlias);
         }
 
-        public static BugstarConnection GetBugstarConnection(LORVIVIO.Base.Configuration.Bugstar.IBugstarConfig BugstarConfig)
+        public static BugstarConnection GetBugstarConnection(LORVIVIO.Configuration.Bugstar.IBugstarConfig BugstarConfig)
         {
             // A new connection is created per call from the configured REST and attachment service
             // addresses. Nothing is cached here.

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Web.Mvc;
 using System.Web.Security;
-using LORVIVIO.Base.Configuration.Portal;
+using LORVIVIO.Configuration.Portal;
 using LORVIVIO.ToolsPortal.Classes;
 using LORVIVIO.ToolsPortal.ViewModels;
 using System.Text;
@@ -82,7 +82,7 @@ namespace LORVIVIO.ToolsPortal.Controllers
         public ActionResult AutomationEvents(string projectRouteName, string id)
         {
             IPortalConfig projPortalConfig = WebUtils.GetProjectPortalConfig(projectRouteName);
-            LORVIVIO.Base.Configuration.Automation.IAutomationServiceViewConfig automationServiceViewConfig = GetAutomationServiceViewConfig(projPortalConfig, id);
+            LORVIVIO.Configuration.Automation.IAutomationServiceViewConfig automationServiceViewConfig = GetAutomationServiceViewConfig(projPortalConfig, id);
             if (automationServiceViewConfig == null)
             {
                 return HttpNotFound();
@@ -100,7 +100,7 @@ namespace LORVIVIO.ToolsPortal.Controllers
                 return RedirectToAction("AutomationStatus", new { projectRouteName = projectRouteName });
 
             IPortalConfig projPortalConfig = WebUtils.GetProjectPortalConfig(projectRouteName);
-            LORVIVIO.Base.Configuration.Automation.IAutomationServiceViewConfig automationServiceViewConfig = GetAutomationServiceViewConfig(projPortalConfig, id);
+            LORVIVIO.Configuration.Automation.IAutomationServiceViewConfig automationServiceViewConfig = GetAutomationServiceViewConfig(projPortalConfig, id);
             if (automationServiceViewConfig == null)
             {               
                 return RedirectToAction("Login","Account", new { returnUrl = Request.Url.AbsolutePath });
@@ -114,7 +114,7 @@ namespace LORVIVIO.ToolsPortal.Controllers
         public ActionResult AutomationGraphs(string projectRouteName, string id)
         {
             IPortalConfig projPortalConfig = WebUtils.GetProjectPortalConfig(projectRouteName);
-            LORVIVIO.Base.Configuration.Automation.IAutomationServiceViewConfig automationServiceViewConfig = GetAutomationServiceViewConfig(projPortalConfig, id);
+            LORVIVIO.Configuration.Automation.IAutomationServiceViewConfig automationServiceViewConfig = GetAutomationServiceViewConfig(projPortalConfig, id);
             if (automationServiceViewConfig == null)
             {
                 return HttpNotFound();
@@ -129,7 +129,7 @@ namespace LORVIVIO.ToolsPortal.Controllers
         public ActionResult AutomationMonitor(string projectRouteName, string id)
         {
             IPortalConfig projPortalConfig = WebUtils.GetProjectPortalConfig(projectRouteName);
-            LORVIVIO.Base.Configuration.Automation.IAutomationServiceViewConfig automationServiceViewConfig = GetAutomationServiceViewConfig(projPortalConfig, id);
+            LORVIVIO.Configuration.Automation.IAutomationServiceViewConfig automationServiceViewConfig = GetAutomationServiceViewConfig(projPortalConfig, id);
             if (automationServiceViewConfig == null)
             {
                 return HttpNotFound();
@@ -149,7 +149,7 @@ namespace LORVIVIO.ToolsPortal.Controllers
         public ActionResult AutomationAdmin(string projectRouteName, string id, string actionName, string jobID)
         {
             IPortalConfig projPortalConfig = WebUtils.GetProjectPortalConfig(projectRouteName);
-            LORVIVIO.Base.Configuration.Automation.IAutomationServiceViewConfig automationServiceViewConfig = GetAutomationServiceViewConfig(projPortalConfig, id);
+            LORVIVIO.Configuration.Automation.IAutomationServiceViewConfig automationServiceViewConfig = GetAutomationServiceViewConfig(projPortalConfig, id);
             if (automationServiceViewConfig == null)
             {
                 return HttpNotFound();
@@ -167,11 +167,11 @@ namespace LORVIVIO.ToolsPortal.Controllers
             {
                 jobResponse = automationWrapper.AutomationConsumer.SkipJob(new Guid(jobID));
             }
-            else if (actionName == JobOp.Reprocess.ToString())
+            else if (actionName == JobOp.Reprocessed.ToString())
             {
                 jobResponse = automationWrapper.AutomationConsumer.ReprocessJob(new Guid(jobID));
             }
-            else if (actionName == JobOp.Prioritise.ToString())
+            else if (actionName == JobOp.Prioritised.ToString())
             {
                 jobResponse = automationWrapper.AutomationConsumer.PrioritiseJob(new Guid(jobID));
             }
@@ -187,7 +187,7 @@ namespace LORVIVIO.ToolsPortal.Controllers
         public ActionResult AutomationMonitorJobs(string projectRouteName, string id)
         {
             IPortalConfig projPortalConfig = WebUtils.GetProjectPortalConfig(projectRouteName);
-            LORVIVIO.Base.Configuration.Automation.IAutomationServiceViewConfig automationServiceViewConfig = GetAutomationServiceViewConfig(projPortalConfig, id);
+            LORVIVIO.Configuration.Automation.IAutomationServiceViewConfig automationServiceViewConfig = GetAutomationServiceViewConfig(projPortalConfig, id);
             if (automationServiceViewConfig == null)
             {
                 return HttpNotFound();
@@ -206,7 +206,7 @@ namespace LORVIVIO.ToolsPortal.Controllers
         public ActionResult AutomationMonitorGroupedJobs(string projectRouteName, string id)
         {
             IPortalConfig projPortalConfig = WebUtils.GetProjectPortalConfig(projectRouteName);
-            LORVIVIO.Base.Configuration.Automation.IAutomationServiceViewConfig automationServiceViewConfig = GetAutomationServiceViewConfig(projPortalConfig, id);
+            LORVIVIO.Configuration.Automation.IAutomationServiceViewConfig automationServiceViewConfig = GetAutomationServiceViewConfig(projPortalConfig, id);
             if (automationServiceViewConfig == null)
             {
                 return HttpNotFound();
@@ -234,7 +234,7 @@ namespace LORVIVIO.ToolsPortal.Controllers
         public ActionResult AutomationMonitorGroupedJobsStatic(string projectRouteName, string id)
         {
             IPortalConfig projPortalConfig = WebUtils.GetProjectPortalConfig(projectRouteName);
-            LORVIVIO.Base.Configuration.Automation.IAutomationServiceViewConfig automationServiceViewConfig = GetAutomationServiceViewConfig(projPortalConfig, id);
+            LORVIVIO.Configuration.Automation.IAutomationServiceViewConfig automationServiceViewConfig = GetAutomationServiceViewConfig(projPortalConfig, id);
             if (automationServiceViewConfig == null)
             {
                 return HttpNotFound();
@@ -259,7 +259,7 @@ namespace LORVIVIO.ToolsPortal.Controllers
         public ActionResult AutomationJobFullInfo(string projectRouteName, string id, string jobId)
         {
             IPortalConfig projPortalConfig = WebUtils.GetProjectPortalConfig(projectRouteName);
-            LORVIVIO.Base.Configuration.Automation.IAutomationServiceViewConfig automationServiceViewConfig = GetAutomationServiceViewConfig(projPortalConfig, id);
+            LORVIVIO.Configuration.Automation.IAutomationServiceViewConfig automationServiceViewConfig = GetAutomationServiceViewConfig(projPortalConfig, id);
             if (automationServiceViewConfig == null)
             {
                 return HttpNotFound();
@@ -271,7 +271,7 @@ namespace LORVIVIO.ToolsPortal.Controllers
             var jobResult = (LORVIVIO.Pipeline.Automation.Common.Jobs.IJobResult)null;
 
             UlogClass ulogClass = new UlogClass(
-                automationServiceViewConfig.Service.ServerHost.Host);
+                new Uri(automationServiceViewConfig.Service.ServerHost).Host);
 
             var ulogErrors = ulogClass.GetErrors(job);
             var jobData = new
@@ -286,7 +286,7 @@ namespace LORVIVIO.ToolsPortal.Controllers
         public ActionResult AutomationStatisticsPerHost(string projectRouteName, string id)
         {
             IPortalConfig projPortalConfig = WebUtils.GetProjectPortalConfig(projectRouteName);
-            LORVIVIO.Base.Configuration.Automation.IAutomationServiceViewConfig automationServiceViewConfig = GetAutomationServiceViewConfig(projPortalConfig, id);
+            LORVIVIO.Configuration.Automation.IAutomationServiceViewConfig automationServiceViewConfig = GetAutomationServiceViewConfig(projPortalConfig, id);
             if (automationServiceViewConfig == null)
             {
                 return HttpNotFound();
@@ -305,7 +305,7 @@ namespace LORVIVIO.ToolsPortal.Controllers
         public ActionResult AutomationStatisticsPerHostCSV(string projectRouteName, string id)
         {
             IPortalConfig projPortalConfig = WebUtils.GetProjectPortalConfig(projectRouteName);
-            LORVIVIO.Base.Configuration.Automation.IAutomationServiceViewConfig automationServiceViewConfig = GetAutomationServiceViewConfig(projPortalConfig, id);
+            LORVIVIO.Configuration.Automation.IAutomationServiceViewConfig automationServiceViewConfig = GetAutomationServiceViewConfig(projPortalConfig, id);
             if (automationServiceViewConfig == null)
             {
                 return HttpNotFound();
@@ -319,10 +319,10 @@ namespace LORVIVIO.ToolsPortal.Controllers
 
         #region Private Helper Methods
 
-        private LORVIVIO.Base.Configuration.Automation.IAutomationServiceViewConfig GetAutomationServiceViewConfig
+        private LORVIVIO.Configuration.Automation.IAutomationServiceViewConfig GetAutomationServiceViewConfig
             (IPortalConfig projectPortalConfig, string webAlias)
         {
-            LORVIVIO.Base.Configuration.Automation.IAutomationServiceViewConfig automationServiceViewConfig =
+            LORVIVIO.Configuration.Automation.IAutomationServiceViewConfig automationServiceViewConfig =
                 WebUtils.GetProjectAutomationServiceView(projectPortalConfig, webAlias);
 
             if (projectPortalConfig == null || automationServiceViewConfig == null)

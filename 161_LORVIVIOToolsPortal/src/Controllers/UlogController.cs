@@ -1,6 +1,6 @@
 using System;
 using System.Web.Mvc;
-using LORVIVIO.Base.Configuration.Portal;
+using LORVIVIO.Configuration.Portal;
 using LORVIVIO.ToolsPortal.Classes;
 using LORVIVIO.ToolsPortal.ViewModels;
 using System.Text;
