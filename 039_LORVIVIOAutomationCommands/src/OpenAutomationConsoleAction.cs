@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using LORVIVIO.Automation.ViewModel;
+using LORVIVIO.Base;
 using LORVIVIO.Configuration;
 using LORVIVIO.Editor;
 
@@ -37,7 +38,7 @@ namespace LORVIVIO.Automation.Commands
             // argument template.
             IEnvironment environment = ConfigFactory.CreateEnvironment();
             environment.Add(@"branch", dc.SelectedAutomationService.AutomationService.Console.BranchName);
-            environment.Add(@"host", dc.SelectedAutomationService.AutomationService.ServerHost.Host);
+            environment.Add(@"host", new Uri(dc.SelectedAutomationService.AutomationService.ServerHost).Host);
 
             String arguments = environment.Subst(dc.SelectedAutomationService.AutomationService.Console.Arguments);
 

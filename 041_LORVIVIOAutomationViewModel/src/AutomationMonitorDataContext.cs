@@ -308,7 +308,7 @@ namespace LORVIVIO.Automation.ViewModel
                             AutomationAdminConsumer consumer =
                                 new AutomationAdminConsumer(
                                     new Uri(
-                                        this.SelectedAutomationService.AutomationService.ServerHost,
+                                        new Uri(this.SelectedAutomationService.AutomationService.ServerHost),
                                         "automation.svc"
                                     )
                                 );
@@ -484,7 +484,7 @@ namespace LORVIVIO.Automation.ViewModel
         public bool AreAllJobsLogDownloadable(IEnumerable<JobViewModel> jobs)
         {
             IEnumerable<JobViewModel> filteredJobs =
-                jobs.Where(j => j.State.Equals(JobState.Finished) || j.State.Equals(JobState.Errored));
+                jobs.Where(j => j.State.Equals(JobState.Completed) || j.State.Equals(JobState.Errors));
             // An empty selection returns false, so the download command stays disabled when
             // nothing is selected. The source sequence is enumerated three times, so a lazily
             // evaluated selection is re-run each time.
@@ -534,8 +534,8 @@ namespace LORVIVIO.Automation.ViewModel
         public bool AreAllJobsDataDownloadable(IEnumerable<JobViewModel> jobs)
         {
             IEnumerable<JobViewModel> filteredJobs =
-                jobs.Where(j => j.State.Equals(JobState.Finished) && j.Job is MapExportJob);
-            // Output is only offered for finished MapExportJob jobs; an errored job, or a job of
+                jobs.Where(j => j.State.Equals(JobState.Completed) && j.Job is MapExportJob);
+            // Output is only offered for completed MapExportJob jobs; an errored job, or a job of
             // any other type, disables the command for the whole selection. As with logs, an empty
             // selection returns false.
             return ((jobs.Count() == filteredJobs.Count()) && (jobs.Count() > 0));
@@ -573,8 +573,8 @@ namespace LORVIVIO.Automation.ViewModel
         public bool AreAllJobsSkippable(IEnumerable<JobViewModel> jobs)
         {
             IEnumerable<JobViewModel> filteredJobs =
-                jobs.Where(j => j.State.Equals(JobState.Waiting));
-            // Only jobs still in the Waiting state may be skipped; one running or finished job in
+                jobs.Where(j => j.State.Equals(JobState.Pending));
+            // Only jobs still in the Pending state may be skipped; one running or finished job in
             // the selection disables skipping for all of them, and an empty selection returns
             // false.
             return ((jobs.Count() == filteredJobs.Count()) && (jobs.Count() > 0));
@@ -647,7 +647,7 @@ namespace LORVIVIO.Automation.ViewModel
             TaskStatus taskStatus = (TaskStatus)parameter;
             List<JobViewModel> newViewModels = new List<JobViewModel>();
 
-            Uri filebrowserUri = new Uri(String.Format("http://{0}", _config.Studios.ThisStudio.PerforceWebServer));
+            Uri filebrowserUri = new Uri(String.Format("http://{0}", _config.CurrentStudio.PerforceSwarmServer));
             foreach (IJob job in taskStatus.Jobs)
             {
                 // The selected service is read on the worker thread for every job; it is the

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using LORVIVIO.Pipeline.Automation.Common.Client;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Pipeline.Automation.Consumers;
-using LORVIVIO.Pipeline.Automation.Common.Messages;
 using P4API;
 using LORVIVIO.SourceControl.Perforce;
 using LORVIVIO.Pipeline.Automation.Common.Triggers;
@@ -42,7 +41,7 @@ namespace LORVIVIO.Automation.ViewModel
             {
                 // The host is upper-cased only for display; FriendlyName and ServerHost must both
                 // be set or this getter throws.
-                return String.Format("{0} [{1}]", _automationService.FriendlyName, _automationService.ServerHost.Host.ToUpper());
+                return String.Format("{0} [{1}]", _automationService.FriendlyName, new Uri(_automationService.ServerHost).Host.ToUpper());
             }
         }
 

@@ -8,7 +8,6 @@ using LORVIVIO.Pipeline.Automation.Common.Services.Messages;
 using LORVIVIO.Pipeline.Automation.Common.Client;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Pipeline.Automation.Consumers;
-using LORVIVIO.Pipeline.Automation.Common.Messages;
 using P4API;
 using LORVIVIO.SourceControl.Perforce;
 using LORVIVIO.Pipeline.Automation.Common.Triggers;
@@ -142,7 +141,7 @@ namespace LORVIVIO.Automation.ViewModel
             if (_job.Trigger is ChangelistTrigger)
             {
                 ChangelistTrigger x = (ChangelistTrigger)Trigger;
-                Uri uri = new Uri(String.Format("http://{0}", _config.Studios.ThisStudio.PerforceWebServer));
+                Uri uri = new Uri(String.Format("http://{0}", _config.CurrentStudio.PerforceSwarmServer));
                 // The changelist number is appended straight after the server address built from
                 // the Uri, with the query "?ac=10" added.
                 this.ChangelistUri = String.Format("{0}{1}?ac=10", uri, x.Changelist);
@@ -191,7 +190,7 @@ namespace LORVIVIO.Automation.ViewModel
                     // the size; the size stays 0 if no name contains "job.ulog".
                     if (consumer.FileAvailability2(last_job).Any(f => f.Filename.Contains("job.ulog")))
                     {
-                        OutputFileSize = (UInt64)consumer.FileAvailability2(last_job).First(f => f.Filename.Contains("job.ulog")).FileSize;
+                        OutputFileSize = (UInt64)consumer.FileAvailability2(last_job).First(f => f.Filename.Contains("job.ulog")).Length;
                     }
 
                     Byte[] md5;

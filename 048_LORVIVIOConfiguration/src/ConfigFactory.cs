@@ -227,6 +227,17 @@ namespace LORVIVIO.Configuration
         }
 
         /// <summary>
+        /// Create the automation services configuration object of the project's default automation
+        /// setup (AutomationConfig.GetAutomationConfig).
+        /// </summary>
+        /// <param name="project">Project.</param>
+        public static Automation.IAutomationServicesConfig CreateAutomationServicesConfig(IProject project)
+        {
+            IAutomationConfig automationConfig = AutomationConfig.GetAutomationConfig(project);
+            return (CreateAutomationServicesConfig(LogFactory.ApplicationLog, project, automationConfig.FullServicesConfigPath()));
+        }
+
+        /// <summary>
         /// Create a automation services configuration object.
         /// </summary>
         /// <param name="log">Log.</param>

@@ -13,6 +13,11 @@ namespace LORVIVIO.Editor
         void Show(string message);
 
         /// <summary>
+        /// Shows a message box with the specified text, caption, buttons and image.
+        /// </summary>
+        System.Windows.MessageBoxResult Show(string message, string caption, System.Windows.MessageBoxButton button, System.Windows.MessageBoxImage icon);
+
+        /// <summary>
         /// Shows the standard error message box with the specified text and caption.
         /// </summary>
         void ShowStandardErrorBox(string message, string caption);

@@ -14,6 +14,19 @@ namespace System.Windows.Media.Imaging
     /// </summary>
     public sealed class BitmapImage : BitmapSource
     {
+        public BitmapImage()
+        {
+        }
+
+        /// <summary>
+        /// A bitmap to be loaded from the address; the address is kept, the image is not decoded here.
+        /// </summary>
+        public BitmapImage(Uri uriSource)
+        {
+            UriSource = uriSource;
+        }
+
+        public Uri UriSource { get; set; }
     }
 }
 
