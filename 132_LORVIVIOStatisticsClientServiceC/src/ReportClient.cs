@@ -31,6 +31,14 @@ namespace LORVIVIO.Statistics.Client.ServiceClients
         {
 
         }
+
+        /// <summary>
+        /// Talks to the given statistics server.
+        /// </summary>
+        public ReportClient(LORVIVIO.Statistics.Common.Config.IServer server)
+            : base(server)
+        {
+        }
         /// <summary>
         /// Constructor.
         /// </summary>

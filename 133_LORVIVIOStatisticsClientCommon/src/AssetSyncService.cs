@@ -262,6 +262,7 @@ namespace LORVIVIO.Statistics.Client.Common
             this.Branch = branch;
             this.m_server = server;
             this.Log = LogFactory.CreateUniversalLog("Asset Sync Service");
+            AutoMapperConfiguration.Initialise();
 
             _bugstarConfig = ConfigFactory.CreateBugstarConfig(this.Log, branch.Project);
             _bugstarConnection = new BugstarConnection(_bugstarConfig.RESTService, _bugstarConfig.AttachmentService);

@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.TELLAVO;
 using LORVIVIO.Statistics.Client.Common;
@@ -148,7 +148,8 @@ namespace LORVIVIO.Statistics.PopulateTelemetryStats
                 // can resolve against current missions, vehicles, weapons and the rest.
                 if (performSync)
                 {
-                    AssetSyncService assetService = new AssetSyncService();
+                    IBranch branch = ConfigFactory.CreateConfig().Project.DefaultBranch;
+                    AssetSyncService assetService = new AssetSyncService(branch, new LORVIVIO.Statistics.Common.Config.StatisticsConfig(branch).DefaultServer);
                     assetService.SyncCaptureRelatedStrings();
                     assetService.SyncClipDictionaries();
                     assetService.SyncCutscenes();
@@ -156,10 +157,10 @@ namespace LORVIVIO.Statistics.PopulateTelemetryStats
                     assetService.SyncLevels();
                     assetService.SyncMemoryNames();
                     assetService.SyncMissions();
-                    assetService.SyncOddJobNames();
+                    assetService.SyncMiniGameVariants();
                     assetService.SyncRadioStations();
                     assetService.SyncRanks();
-                    assetService.SyncShopNames();
+                    assetService.SyncShops();
                     assetService.SyncShopItems();
                     assetService.SyncTVShows();
                     assetService.SyncUnlocks();

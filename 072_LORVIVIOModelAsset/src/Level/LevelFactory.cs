@@ -74,7 +74,7 @@ namespace LORVIVIO.Model.Asset.Level
         public ILevelCollection CreateCollection(DataSource source, string buildIdentifier = null)
         {
             ILevelCollection collection = null;
-            if (source == DataSource.Local)
+            if (source == DataSource.Local || source == DataSource.SourceControl)
             {
                 Log.Log__Profile("Level collection creation - export data.");
                 collection = this.CreateCollectionFromExportData();

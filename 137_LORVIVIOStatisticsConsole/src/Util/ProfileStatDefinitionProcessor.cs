@@ -5,8 +5,8 @@ using System.Linq;
 using System.Xml;
 using System.Xml.Linq;
 using System.Xml.XPath;
-using LORVIVIO.Base.Configuration;
-using LORVIVIO.Base.Configuration.TELLAVO;
+using LORVIVIO.Configuration;
+using LORVIVIO.Configuration.TELLAVO;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.TELLAVO;
 using LORVIVIO.Statistics.Client.ServiceClients;
@@ -22,9 +22,9 @@ namespace LORVIVIO.Statistics.Console.Util
     {
         protected ILog m_log;
         protected IROSConfig m_tellavoConfig;
-        protected IStatsServer m_server;
+        protected IServer m_server;
 
-        public ProfileStatDefinitionProcessor(IStatsServer server)
+        public ProfileStatDefinitionProcessor(IServer server)
         {
             this.m_log = LogFactory.CreateUniversalLog(GetType().Name);
             this.m_tellavoConfig = ConfigFactory.CreateTELLAVOConfig();

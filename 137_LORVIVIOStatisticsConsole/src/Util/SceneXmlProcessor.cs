@@ -28,14 +28,14 @@ namespace LORVIVIO.Statistics.Console.Util
         /// <summary>
         /// Statistics server.
         /// </summary>
-        protected IStatsServer _server;
+        protected IServer _server;
         #endregion // Fields
 
         #region Constructor(s)
         /// <summary>
         /// Constructor.
         /// </summary>
-        public SceneXmlProcessor(IStatsServer server)
+        public SceneXmlProcessor(IServer server)
         {
             _log = LogFactory.CreateUniversalLog(GetType().Name);
             _server = server;
@@ -45,7 +45,7 @@ namespace LORVIVIO.Statistics.Console.Util
         public void SyncSceneXmlData(String filename)
         {
             // Load the scene xml file.
-            SXml::Scene scene = new SXml::Scene(filename, SXml::LoadOptions.ExportSceneFull, true);
+            SXml::Scene scene = new SXml::Scene(filename, SXml::LoadOptions.All, true);
             Scene sceneDto = ConvertSceneModelToDto(scene);
 
             // The file is held open for reading while the upload runs; the stream itself is not
@@ -124,7 +124,7 @@ namespace LORVIVIO.Statistics.Console.Util
                 ? objectDef.ObjectTransform.Translation
                 : new LORVIVIO.Base.Math.Vector3f();
 
-            objectDto.ObjectRotation = objectDef.ObjectRotation
+            objectDto.ObjectRotation = (objectDef.ObjectTransform != null ? new LORVIVIO.Base.Math.Quaternionf(objectDef.ObjectTransform) : null)
                 ?? new LORVIVIO.Base.Math.Quaternionf();
 
             objectDto.ObjectScale = objectDef.ObjectScale
@@ -134,7 +134,7 @@ namespace LORVIVIO.Statistics.Console.Util
                 ? objectDef.NodeTransform.Translation
                 : new LORVIVIO.Base.Math.Vector3f();
 
-            objectDto.NodeRotation = objectDef.NodeRotation
+            objectDto.NodeRotation = (objectDef.NodeTransform != null ? new LORVIVIO.Base.Math.Quaternionf(objectDef.NodeTransform) : null)
                 ?? new LORVIVIO.Base.Math.Quaternionf();
 
             objectDto.NodeScale = objectDef.NodeScale
@@ -332,18 +332,18 @@ namespace LORVIVIO.Statistics.Console.Util
                     // base map of the same kind; the alpha path goes on the base texture. For
                     // example Diffuse, DiffuseAlpha, Bump gives the Diffuse entry the DiffuseAlpha
                     // filename and leaves Bump unpaired.
-                    if ((currType == LORVIVIO.SceneXml.Material.TextureTypes.Diffuse && nextType == LORVIVIO.SceneXml.Material.TextureTypes.DiffuseAlpha) ||
-                        (currType == LORVIVIO.SceneXml.Material.TextureTypes.Bump && nextType == LORVIVIO.SceneXml.Material.TextureTypes.BumpAlpha) ||
-                        (currType == LORVIVIO.SceneXml.Material.TextureTypes.Specular && nextType == LORVIVIO.SceneXml.Material.TextureTypes.SpecularAlpha))
+                    if ((currType == LORVIVIO.SceneXml.Material.TextureTypes.DiffuseMap && nextType == LORVIVIO.SceneXml.Material.TextureTypes.DiffuseAlpha) ||
+                        (currType == LORVIVIO.SceneXml.Material.TextureTypes.BumpMap && nextType == LORVIVIO.SceneXml.Material.TextureTypes.BumpAlpha) ||
+                        (currType == LORVIVIO.SceneXml.Material.TextureTypes.SpecularMap && nextType == LORVIVIO.SceneXml.Material.TextureTypes.SpecularAlpha))
                     {
                         currTextureDto.AlphaFilename = nextTextureDto.Filename;
                         // Skipping the partner stops it from being paired again with the texture
                         // after it, so each texture joins at most one pair.
                         ++i;
                     }
-                    else if ((currType == LORVIVIO.SceneXml.Material.TextureTypes.DiffuseAlpha && nextType == LORVIVIO.SceneXml.Material.TextureTypes.Diffuse) ||
-                             (currType == LORVIVIO.SceneXml.Material.TextureTypes.BumpAlpha && nextType == LORVIVIO.SceneXml.Material.TextureTypes.Bump) ||
-                             (currType == LORVIVIO.SceneXml.Material.TextureTypes.SpecularAlpha && nextType == LORVIVIO.SceneXml.Material.TextureTypes.Specular))
+                    else if ((currType == LORVIVIO.SceneXml.Material.TextureTypes.DiffuseAlpha && nextType == LORVIVIO.SceneXml.Material.TextureTypes.DiffuseMap) ||
+                             (currType == LORVIVIO.SceneXml.Material.TextureTypes.BumpAlpha && nextType == LORVIVIO.SceneXml.Material.TextureTypes.BumpMap) ||
+                             (currType == LORVIVIO.SceneXml.Material.TextureTypes.SpecularAlpha && nextType == LORVIVIO.SceneXml.Material.TextureTypes.SpecularMap))
                     {
                         nextTextureDto.AlphaFilename = currTextureDto.Filename;
                         ++i;

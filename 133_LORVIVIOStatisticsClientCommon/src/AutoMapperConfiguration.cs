@@ -1,0 +1,48 @@
+using System;
+using AutoMapper;
+using LORVIVIO.Base.Security.Cryptography;
+using LORVIVIO.Model.Common;
+using LORVIVIO.Statistics.Common.Dto.GameAssets;
+
+namespace LORVIVIO.Statistics.Client.Common
+{
+    /// <summary>
+    /// The maps from the local game asset model to the statistics DTOs that the sync services
+    /// send; a game asset is identified on the server by the hash of its name.
+    /// </summary>
+    internal static class AutoMapperConfiguration
+    {
+        #region Fields
+        private static readonly object s_lock = new object();
+        private static bool s_initialised;
+        #endregion // Fields
+
+        #region Public Methods
+        /// <summary>
+        /// Sets up the static mapper once per process.
+        /// </summary>
+        public static void Initialise()
+        {
+            lock (s_lock)
+            {
+                if (s_initialised)
+                {
+                    return;
+                }
+
+                Mapper.Initialize(cfg =>
+                {
+                    cfg.CreateMap<ILevel, LevelDto>()
+                        .ForMember(dest => dest.Id, opt => opt.Ignore())
+                        .ForMember(dest => dest.ModifiedOn, opt => opt.Ignore())
+                        .ForMember(dest => dest.Description, opt => opt.Ignore())
+                        .ForMember(dest => dest.LevelIdx, opt => opt.Ignore())
+                        .ForMember(dest => dest.Name, opt => opt.MapFrom(src => (src as IAsset).Name))
+                        .ForMember(dest => dest.Identifier, opt => opt.MapFrom(src => OneAtATime.ComputeHash((src as IAsset).Name).ToString()));
+                });
+                s_initialised = true;
+            }
+        }
+        #endregion // Public Methods
+    } // AutoMapperConfiguration
+} // LORVIVIO.Statistics.Client.Common
