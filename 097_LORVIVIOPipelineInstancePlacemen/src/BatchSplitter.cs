@@ -88,11 +88,11 @@ namespace LORVIVIO.Pipeline.InstancePlacementProcessor
                 foreach (InstancedEntity entity in entityList)
                 {
                     // Entities that lie in neither box are silently left out of both children.
-                    if (bbox1.Contains(entity.Position, false))
+                    if (bbox1.Contains(entity.Position, true))
                     {
                         list1.Add(entity);
                     }
-                    else if (bbox2.Contains(entity.Position, false))
+                    else if (bbox2.Contains(entity.Position, true))
                     {
                         list2.Add(entity);
                     }
@@ -167,11 +167,11 @@ namespace LORVIVIO.Pipeline.InstancePlacementProcessor
                 InstancedEntityList list2 = new InstancedEntityList();
                 foreach (InstancedEntity entity in entityList)
                 {
-                    if (bbox1.Contains(entity.Position, false))
+                    if (bbox1.Contains(entity.Position, true))
                     {
                         list1.Add(entity);
                     }
-                    else if (bbox2.Contains(entity.Position, false))
+                    else if (bbox2.Contains(entity.Position, true))
                     {
                         list2.Add(entity);
                     }

@@ -45,7 +45,7 @@ namespace LORVIVIO.Pipeline.InstancePlacementProcessor
         /// </summary>
         public bool GenerateBoundsManifest(InstancePlacementSerialiserTask task)
         {
-            IEnumerable<string> collisionPaths = from taskInput in task.Inputs select taskInput.CollisionPath;
+            IEnumerable<string> collisionPaths = from taskInput in task.Inputs select taskInput.CollisionFilename;
             List<BoundsEntry> entries = new List<BoundsEntry>();
 
             foreach (string path in collisionPaths)

@@ -89,7 +89,7 @@ namespace LORVIVIO.Pipeline.InstancePlacementProcessor
             { 
                 // Non-container scenes are processed here, whereas GenerateArchetypeList processes
                 // only container scenes.
-                if (subscene.SceneType != SceneType.Container)
+                if (subscene.SceneType != SceneType.EnvironmentContainer)
                 {
                     Extractor.Log.MessageCtx(LOG_CTX, String.Format("Processing scene \"{0}\"...", Path.GetFileNameWithoutExtension(subscene.Filename)));
 
@@ -171,7 +171,7 @@ namespace LORVIVIO.Pipeline.InstancePlacementProcessor
 
                 foreach (Scene subscene in sceneCollection)
                 {
-                    if (subscene == null || subscene.SceneType != SceneType.Container)
+                    if (subscene == null || subscene.SceneType != SceneType.EnvironmentContainer)
                         continue;
 
                     foreach (TargetObjectDef targetObjectDef in subscene.Walk(Scene.WalkMode.DepthFirst))
@@ -182,7 +182,7 @@ namespace LORVIVIO.Pipeline.InstancePlacementProcessor
 
                         MaterialDef material = subscene.MaterialLookup[targetObjectDef.Material];
 
-                        if (material.MaterialType == MaterialTypes.Shader)
+                        if (material.MaterialType == MaterialTypes.Rage)
                         {
                             foreach (string texture in texturesToCheck)
                             {
@@ -206,7 +206,7 @@ namespace LORVIVIO.Pipeline.InstancePlacementProcessor
 
                         foreach (MaterialDef subMaterial in material.SubMaterials)
                         {
-                            if (subMaterial.MaterialType != MaterialTypes.Shader)
+                            if (subMaterial.MaterialType != MaterialTypes.Rage)
                                 continue;
 
                             foreach (string texture in texturesToCheck)

@@ -246,7 +246,7 @@ namespace LORVIVIO.Pipeline.InstancePlacementProcessor
 					// Load in the collision file and create a spatial partition around all the primitives for 
 					// fast collision tests.
 					List<OptimisedBound> optimisedPrimitives = new List<OptimisedBound>();
-					BoundsProcessing.ProcessBounds(InstancePlacementTask.Inputs.First().CollisionPath, optimisedPrimitives, this.ContainerExtents, Log);
+					BoundsProcessing.ProcessBounds(InstancePlacementTask.Inputs.First().CollisionFilename, optimisedPrimitives, this.ContainerExtents, Log);
 
 					this.ContainerExtents.Min.X = BoundsProcessing.RoundNearest(this.ContainerExtents.Min.X);
 					this.ContainerExtents.Min.Y = BoundsProcessing.RoundNearest(this.ContainerExtents.Min.Y);
@@ -322,7 +322,7 @@ namespace LORVIVIO.Pipeline.InstancePlacementProcessor
 					Scene containerScene = SceneCollection.LoadScene(InstancePlacementTask.Inputs.First().SceneFilename);
 					List<Scene> refScenes = new List<Scene>();
 					InteriorContainerNameMap interiorDictionary = new InteriorContainerNameMap();
-					SceneSerialiserIMAP imapSerialiser = new SceneSerialiserIMAP(Branch, refScenes.ToArray(), null, null, "", "", interiorDictionary);
+					SceneSerialiserIMAP imapSerialiser = new SceneSerialiserIMAP(Branch, refScenes.ToArray(), null, null, "", "", interiorDictionary, null);
 					IMAPPreview.GenerateIMAPsForPreview_GTA5_NG(Branch, outputDirectory, ContentTree, containerScene, imapSerialiser, false);
 				}
 			}
@@ -351,7 +351,7 @@ namespace LORVIVIO.Pipeline.InstancePlacementProcessor
 
 					LORVIVIO.Pipeline.Content.File file = (mapExportNode as LORVIVIO.Pipeline.Content.File);
 					SceneType sceneType = Scene.GetSceneType(ContentTree, file.AbsolutePath);
-					if (sceneType == SceneType.ArchetypeExport)
+					if (sceneType == SceneType.EnvironmentContainer)
 					{
 						string sceneXmlFilename = Path.ChangeExtension(processZipNode.AbsolutePath, ".xml");
 						if (File.Exists(sceneXmlFilename))
@@ -369,7 +369,7 @@ namespace LORVIVIO.Pipeline.InstancePlacementProcessor
 				List<Scene> refScenes = new List<Scene>();
 				refScenes.Add(scene);
 				InteriorContainerNameMap interiorDictionary = new InteriorContainerNameMap();
-				SceneSerialiserIMAP imapSerialiser = new SceneSerialiserIMAP(Branch, refScenes.ToArray(), null, null, imapFilename, Branch.Build, interiorDictionary);
+				SceneSerialiserIMAP imapSerialiser = new SceneSerialiserIMAP(Branch, refScenes.ToArray(), null, null, imapFilename, Branch.Build, interiorDictionary, null);
 				imapSerialiser.Process(imapFilename);
 
 				infoList.Add(imapSerialiser.GetMapDataInfo());
@@ -734,7 +734,7 @@ namespace LORVIVIO.Pipeline.InstancePlacementProcessor
 					{
 						foreach (KeyValuePair<BoundingBox3f, InstancedEntityList> bounds in boundsDictionary)
 						{
-							if (bounds.Key.Contains(entity.Position))
+							if (bounds.Key.Contains(entity.Position, true))
 							{
 								boundsDictionary[bounds.Key].Add(entity);
 							}
@@ -914,7 +914,7 @@ namespace LORVIVIO.Pipeline.InstancePlacementProcessor
 				// Create the separate containers based off of the spatial grid.
 				foreach (List<InstancedEntityList> entityLists in batchedGrassEntityLists)
 				{
-					SceneSerialiserIMAP serialiser = new SceneSerialiserIMAP(Branch, emptyScene.ToArray(), null, null, "", "", dictionary);
+					SceneSerialiserIMAP serialiser = new SceneSerialiserIMAP(Branch, emptyScene.ToArray(), null, null, "", "", dictionary, null);
 					string containerName = String.Format("{0}", InstancePlacementTask.Name);
 					IMAPContainer container = new IMAPContainer(containerName);
 
@@ -1227,7 +1227,7 @@ namespace LORVIVIO.Pipeline.InstancePlacementProcessor
 
 					List<Scene> emptyScene = new List<Scene>();
 					InteriorContainerNameMap dictionary = new InteriorContainerNameMap();
-					SceneSerialiserIMAP serialiser = new SceneSerialiserIMAP(Branch, emptyScene.ToArray(), null, null, "", "", dictionary);
+					SceneSerialiserIMAP serialiser = new SceneSerialiserIMAP(Branch, emptyScene.ToArray(), null, null, "", "", dictionary, null);
 					String imapFilename = Path.Combine(InstancePlacementTask.Outputs.First().OutputDirectory, String.Format("{0}_{1}.imap", InstancePlacementTask.Name, InstancePlacementTask.PlacementType.ToString().ToLower(), ".imap"));
 
 					Log.MessageCtx(LOG_CTX, String.Format("Writing {0}...", imapFilename));
@@ -1285,7 +1285,7 @@ namespace LORVIVIO.Pipeline.InstancePlacementProcessor
 
 					List<Scene> emptyScene = new List<Scene>();
 					InteriorContainerNameMap dictionary = new InteriorContainerNameMap();
-					SceneSerialiserIMAP serialiser = new SceneSerialiserIMAP(Branch, emptyScene.ToArray(), null, null, "", "", dictionary);
+					SceneSerialiserIMAP serialiser = new SceneSerialiserIMAP(Branch, emptyScene.ToArray(), null, null, "", "", dictionary, null);
 					int containerIndex = 0;
 					for (int x = 0; x < xCount; x++)
 					{
@@ -1456,7 +1456,7 @@ namespace LORVIVIO.Pipeline.InstancePlacementProcessor
 			Log.MessageCtx(LOG_CTX, String.Format("Writing {0}...", outputFile));
 			List<Scene> emptyScene = new List<Scene>();
 			InteriorContainerNameMap dictionary = new InteriorContainerNameMap();
-			SceneSerialiserIMAP serialiser = new SceneSerialiserIMAP(Branch, emptyScene.ToArray(), null, null, "", "", dictionary);
+			SceneSerialiserIMAP serialiser = new SceneSerialiserIMAP(Branch, emptyScene.ToArray(), null, null, "", "", dictionary, null);
 			serialiser.WriteInstanceMapDataContainer(newContainer, outputFile);
 		}
 
@@ -1482,7 +1482,7 @@ namespace LORVIVIO.Pipeline.InstancePlacementProcessor
 				Scene scene = SceneCollection.LoadScene(input.SceneFilename);
 				Dictionary<Scene, List<TargetObjectDef>> lookup = new Dictionary<Scene, List<TargetObjectDef>>();
 				// Find all the archetypes used.
-				foreach (TargetObjectDef obj in scene.Walk(Scene.WalkMode.ExportReferences))
+				foreach (TargetObjectDef obj in scene.Walk(Scene.WalkMode.DepthFirst))
 				{
 					string refFile = obj.RefFile;
 					if (refFile == null)
@@ -1510,8 +1510,8 @@ namespace LORVIVIO.Pipeline.InstancePlacementProcessor
 				}
 
 				List<Guid> excludedGuids = new List<Guid>();
-				String entityFileSuffix = "." + FileTypeUtils.GetExportExtension(FileType.EntityType) + "." + FileTypeUtils.GetExportExtension(FileType.ZipArchive);
-				String fragmentFileSuffix = "." + FileTypeUtils.GetExportExtension(FileType.FragType) + "." + FileTypeUtils.GetExportExtension(FileType.ZipArchive);
+				String entityFileSuffix = "." + FileTypeUtils.GetExportExtension(FileType.Drawable) + "." + FileTypeUtils.GetExportExtension(FileType.ZipArchive);
+				String fragmentFileSuffix = "." + FileTypeUtils.GetExportExtension(FileType.Fragment) + "." + FileTypeUtils.GetExportExtension(FileType.ZipArchive);
 				foreach (KeyValuePair<Scene, List<TargetObjectDef>> refSceneInfo in lookup)
 				{
 					String zipFilename = Path.ChangeExtension(refSceneInfo.Key.Filename, "zip");

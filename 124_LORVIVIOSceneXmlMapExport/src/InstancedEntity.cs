@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.Linq;
 using LORVIVIO.Base.Math;
 
@@ -34,6 +35,11 @@ namespace LORVIVIO.SceneXml.MapExport
 
         /// <summary>Index into the batch's archetype list; -1 when not written.</summary>
         public int Index { get; set; }
+
+        /// <summary>Position in the batch box, 0..65535 on each axis (set by the batch's Process).</summary>
+        public UInt32 CompressedX { get; private set; }
+        public UInt32 CompressedY { get; private set; }
+        public UInt32 CompressedZ { get; private set; }
         #endregion // Properties
 
         #region Constructor(s)
@@ -50,6 +56,35 @@ namespace LORVIVIO.SceneXml.MapExport
             this.Index = -1;
         }
         #endregion // Constructor(s)
+
+        #region Controller Methods
+        /// <summary>
+        /// Compresses the position into the box: 0 at the minimum, 65535 at the maximum.
+        /// </summary>
+        internal void Compress(BoundingBox3f box)
+        {
+            this.CompressedX = CompressAxis(this.Position.X, box.Min.X, box.Max.X);
+            this.CompressedY = CompressAxis(this.Position.Y, box.Min.Y, box.Max.Y);
+            this.CompressedZ = CompressAxis(this.Position.Z, box.Min.Z, box.Max.Z);
+        }
+
+        /// <summary>
+        /// Names the instance after another archetype (a DLC archetype's prefixed name).
+        /// </summary>
+        internal void Rename(String archetypeName)
+        {
+            this.ArchetypeName = archetypeName;
+        }
+
+        private static UInt32 CompressAxis(float value, float min, float max)
+        {
+            float range = max - min;
+            if (range <= 0.0f)
+                return (0);
+            float t = System.Math.Max(0.0f, System.Math.Min(1.0f, (value - min) / range));
+            return ((UInt32)System.Math.Round(t * 65535.0f));
+        }
+        #endregion // Controller Methods
     }
 
     /// <summary>
@@ -85,11 +120,6 @@ namespace LORVIVIO.SceneXml.MapExport
         {
             get { return (this.GroundPlane.GetNormal()); }
         }
-
-        /// <summary>Position in the batch box, 0..65535 on each axis (set by the batch's Process).</summary>
-        public UInt32 CompressedX { get; private set; }
-        public UInt32 CompressedY { get; private set; }
-        public UInt32 CompressedZ { get; private set; }
         #endregion // Properties
 
         #region Constructor(s)
@@ -103,33 +133,21 @@ namespace LORVIVIO.SceneXml.MapExport
             this.AO = ao;
         }
         #endregion // Constructor(s)
+    }
 
-        #region Controller Methods
-        /// <summary>
-        /// Compresses the position into the box: 0 at the minimum, 65535 at the maximum.
-        /// </summary>
-        internal void Compress(BoundingBox3f box)
-        {
-            this.CompressedX = CompressAxis(this.Position.X, box.Min.X, box.Max.X);
-            this.CompressedY = CompressAxis(this.Position.Y, box.Min.Y, box.Max.Y);
-            this.CompressedZ = CompressAxis(this.Position.Z, box.Min.Z, box.Max.Z);
-        }
-
-        private static UInt32 CompressAxis(float value, float min, float max)
-        {
-            float range = max - min;
-            if (range <= 0.0f)
-                return (0);
-            float t = System.Math.Max(0.0f, System.Math.Min(1.0f, (value - min) / range));
-            return ((UInt32)System.Math.Round(t * 65535.0f));
-        }
-        #endregion // Controller Methods
+    /// <summary>
+    /// Batch settings a batch of instances is processed with.
+    /// </summary>
+    public interface IInstancedEntityList
+    {
+        void Process(BoundingBox3f archetypeBox, float lodDistance, float lodFadeStartDistance,
+            float lodInstFadeRange, float orientToTerrain, Vector3f scaleRange, float brightness);
     }
 
     /// <summary>
     /// Batch of instances of one archetype, with the batch's drawing settings.
     /// </summary>
-    public class InstancedEntityList : List<InstancedEntity>
+    public class InstancedEntityList : List<InstancedEntity>, IInstancedEntityList
     {
         #region Properties
         /// <summary>Batch bounds: every instance's position widened by the archetype bounds (set by Process).</summary>
@@ -143,7 +161,10 @@ namespace LORVIVIO.SceneXml.MapExport
         public float MaxScale { get; set; }
         public float RandomScale { get; set; }
         public float Brightness { get; set; }
-        public Vector3f ListColour { get; set; }
+        /// <summary>Bounds of the instances' positions alone (set by Process).</summary>
+        public BoundingBox3f PositionBoundingBox { get; private set; }
+        /// <summary>Colour the batch is drawn in on statistics images.</summary>
+        public Color ListColour { get; set; }
         #endregion // Properties
 
         #region Constructor(s)
@@ -151,7 +172,8 @@ namespace LORVIVIO.SceneXml.MapExport
         {
             this.BoundingBox = new BoundingBox3f();
             this.ArchetypeBoundingBox = new BoundingBox3f();
-            this.ListColour = new Vector3f();
+            this.PositionBoundingBox = new BoundingBox3f();
+            this.ListColour = Color.White;
         }
         #endregion // Constructor(s)
 
@@ -173,19 +195,56 @@ namespace LORVIVIO.SceneXml.MapExport
             this.RandomScale = scaleRange.Z;
             this.Brightness = brightness;
 
+            BoundingBox3f box = this.GetBoundingBox(this.ArchetypeBoundingBox);
+            this.BoundingBox = box;
+            this.PositionBoundingBox = this.GetBoundingBox(new BoundingBox3f());
+            foreach (InstancedEntity entity in this)
+                entity.Compress(box);
+        }
+
+        /// <summary>
+        /// Bounds of every instance's position widened by the archetype bounds at its scale
+        /// (an empty archetype box widens nothing). A grass instance's scale is a 0..255 step in
+        /// the batch's scale range, so grass is widened at the range's largest scale.
+        /// </summary>
+        public BoundingBox3f GetBoundingBox(BoundingBox3f archetypeBox)
+        {
             BoundingBox3f box = new BoundingBox3f();
             foreach (InstancedEntity entity in this)
             {
                 box.Expand(entity.Position);
-                if (!this.ArchetypeBoundingBox.IsEmpty)
+                if (archetypeBox != null && !archetypeBox.IsEmpty)
                 {
-                    box.Expand(entity.Position + this.ArchetypeBoundingBox.Min * entity.ScaleXY);
-                    box.Expand(entity.Position + this.ArchetypeBoundingBox.Max * entity.ScaleXY);
+                    float scale = (entity is InstancedGrassEntity) ? this.MaxScale : entity.ScaleXY;
+                    box.Expand(entity.Position + archetypeBox.Min * scale);
+                    box.Expand(entity.Position + archetypeBox.Max * scale);
                 }
             }
-            this.BoundingBox = box;
-            foreach (InstancedGrassEntity grass in this.OfType<InstancedGrassEntity>())
-                grass.Compress(box);
+            return (box);
+        }
+
+        /// <summary>
+        /// Puts the instances in a random order.
+        /// </summary>
+        public void Shuffle()
+        {
+            Random random = new Random();
+            for (int i = this.Count - 1; i > 0; --i)
+            {
+                int j = random.Next(i + 1);
+                InstancedEntity entity = this[i];
+                this[i] = this[j];
+                this[j] = entity;
+            }
+        }
+
+        /// <summary>
+        /// Names every instance after another archetype.
+        /// </summary>
+        public void UpdateArchetypeNames(String archetypeName)
+        {
+            foreach (InstancedEntity entity in this)
+                entity.Rename(archetypeName);
         }
         #endregion // Controller Methods
     }

@@ -12,13 +12,21 @@ namespace LORVIVIO.SceneXml.MapExport
     {
         #region Properties
         /// <summary>Map data name.</summary>
-        public String Name { get; private set; }
+        public String Name { get; set; }
 
         /// <summary>Extents of the map data's entities.</summary>
         public BoundingBox3f EntityBoundingBox { get; set; }
         #endregion // Properties
 
         #region Constructor(s)
+        /// <summary>
+        /// For XML serialisation of map data info files.
+        /// </summary>
+        public MapDataInfo()
+            : this(String.Empty)
+        {
+        }
+
         public MapDataInfo(String name)
         {
             this.Name = name;

@@ -5,6 +5,9 @@
 -- Vertica's ISNULL(a, b) is COALESCE(a, b).
 CREATE OR REPLACE FUNCTION ISNULL(anyelement, anyelement) RETURNS anyelement
     LANGUAGE SQL IMMUTABLE AS 'SELECT COALESCE($1, $2)';
+-- Vertica's IFNULL(a, b) is the same.
+CREATE OR REPLACE FUNCTION IFNULL(anyelement, anyelement) RETURNS anyelement
+    LANGUAGE SQL IMMUTABLE AS 'SELECT COALESCE($1, $2)';
 
 -- Social club accounts, clans and countries (Conversion.SocialClubSchema).
 CREATE SCHEMA IF NOT EXISTS socialclub;
@@ -72,5 +75,10 @@ BEGIN
         EXECUTE format('CREATE TABLE IF NOT EXISTS %I.Telemetry_Gta5Debug_MEMORY_USAGE_USAGE (
             SubmissionId BIGINT NOT NULL, TupleId BIGINT, ParentId BIGINT NOT NULL, name BIGINT,
             used BIGINT, free BIGINT, peak BIGINT)', s);
+        -- Profile stats: one row per stat value a gamer's profile held at LastUpdated, the
+        -- integer or the float value set.
+        EXECUTE format('CREATE TABLE IF NOT EXISTS %I.ProfileStats (
+            PlayerAccountId BIGINT, GamerHandle VARCHAR(64), StatId BIGINT, StatName VARCHAR(128),
+            IntegerValue BIGINT, FloatValue DOUBLE PRECISION, LastUpdated TIMESTAMP)', s);
     END LOOP;
 END $$;

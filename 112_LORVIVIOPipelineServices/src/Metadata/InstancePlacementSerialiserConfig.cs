@@ -44,9 +44,9 @@ namespace LORVIVIO.Pipeline.Services.Metadata
     public class InstancePlacementSerialiserOptions
     {
         #region Properties
-        /// <summary>Largest bound edge of a batch (negative: no limit).</summary>
+        /// <summary>Largest bound edge of a batch (the k-d tree takes a negative value as no limit).</summary>
         public float MaxBoundLength { get; set; }
-        /// <summary>Most instances in one batch (-1: no limit).</summary>
+        /// <summary>Most instances in one batch (the batch splitter takes -1 as no limit).</summary>
         public int MaxInstancesPerBatch { get; set; }
         /// <summary>Fewest instances a batch is split down to.</summary>
         public int MinInstancesPerBatch { get; set; }
@@ -63,8 +63,10 @@ namespace LORVIVIO.Pipeline.Services.Metadata
         #region Constructor(s)
         public InstancePlacementSerialiserOptions()
         {
-            this.MaxBoundLength = -1.0f;
-            this.MaxInstancesPerBatch = -1;
+            // The batch splitter only stops under a bound length, the k-d tree only under an
+            // instance count, so both default to limits.
+            this.MaxBoundLength = 100.0f;
+            this.MaxInstancesPerBatch = 1000;
             this.MinInstancesPerBatch = 0;
             this.MaxBatchesPerImap = Int32.MaxValue;
             this.DegreeOfParallelism = Environment.ProcessorCount;
@@ -196,11 +198,11 @@ namespace LORVIVIO.Pipeline.Services.Metadata
         public String ManifestFile { get; private set; }
 
         public InstancePlacementSerialiserOutput(String outputDirectory, String outputFile, String sceneXml, String manifestFile)
-            : this(outputDirectory, outputFile, sceneXml, null, manifestFile)
+            : this(outputDirectory, outputFile, null, sceneXml, manifestFile)
         {
         }
 
-        public InstancePlacementSerialiserOutput(String outputDirectory, String outputFile, String sceneXml, String preloadFile, String manifestFile)
+        public InstancePlacementSerialiserOutput(String outputDirectory, String outputFile, String preloadFile, String sceneXml, String manifestFile)
         {
             this.OutputDirectory = outputDirectory;
             this.OutputFile = outputFile;
@@ -210,8 +212,8 @@ namespace LORVIVIO.Pipeline.Services.Metadata
         }
 
         internal InstancePlacementSerialiserOutput(XElement elem)
-            : this((String)elem.Attribute("directory"), (String)elem.Attribute("file"), (String)elem.Attribute("scenexml"),
-                (String)elem.Attribute("preload"), (String)elem.Attribute("manifest"))
+            : this((String)elem.Attribute("directory"), (String)elem.Attribute("file"), (String)elem.Attribute("preload"),
+                (String)elem.Attribute("scenexml"), (String)elem.Attribute("manifest"))
         {
         }
 

@@ -33,6 +33,7 @@ namespace LORVIVIO.Pipeline.Services.Metadata
                 TextureMetadata metadata = new TextureMetadata();
                 metadata.GlobalDataTexture = branch.Environment.Subst((String)root.Element("GlobalDataTexture") ?? String.Empty);
                 metadata.GlobalTintTexture = branch.Environment.Subst((String)root.Element("GlobalTintTexture") ?? String.Empty);
+                metadata.LoadPlacementData(root, branch, log);
                 return (metadata);
             }
             catch (Exception ex) when (ex is IOException || ex is System.Xml.XmlException || ex is UnauthorizedAccessException)

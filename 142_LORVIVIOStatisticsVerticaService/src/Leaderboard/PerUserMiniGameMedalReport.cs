@@ -104,12 +104,12 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Leaderboard
             {
                 return UInt32.Parse(ConfigurationManager.AppSettings["xboxLeaderboardVersion"]);
             }
-            else if (platform == TELLAVOPlatform.Win64)
+            else if (platform == TELLAVOPlatform.Win)
             {
                 return UInt32.Parse(ConfigurationManager.AppSettings["winLeaderboardVersion"]);
             }
 
-            // Only PS3, Xbox360 and Win64 have a configured version. Any other platform in the
+            // Only PS3, Xbox360 and Win have a configured version. Any other platform in the
             // parameters stops the report.
             throw new ArgumentException(String.Format("Unknown TELLAVO platform '{0}' encountered.", platform));
         }

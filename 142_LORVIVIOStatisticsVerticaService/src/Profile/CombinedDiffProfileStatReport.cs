@@ -9,7 +9,6 @@ using LORVIVIO.Statistics.Common.Dto.ProfileStats;
 using LORVIVIO.Statistics.Common.Vertica;
 using LORVIVIO.Statistics.Common.Vertica.Dto.ReportParams;
 using LORVIVIO.Statistics.Common.Vertica.Report;
-using LORVIVIO.Statistics.Common.Vertica.Report.Profile;
 using LORVIVIO.Statistics.VerticaServices.Util;
 using Vertica.Data.VerticaClient;
 

@@ -8,6 +8,7 @@ using LORVIVIO.Statistics.Common.Dto;
 using LORVIVIO.Statistics.Common.Vertica.Dto.ReportParams;
 using LORVIVIO.Statistics.Common.Vertica.Report;
 using LORVIVIO.Statistics.VerticaServices.Util;
+using ProfileStats = LORVIVIO.Statistics.Common.Dto.ProfileStats;
 
 namespace LORVIVIO.Statistics.VerticaServices.Report.Profile
 {

@@ -51,6 +51,9 @@ namespace LORVIVIO.SceneXml.MapExport.Framework.Collections
 
         /// <summary>Occlusion tree node of the container's occluders (null when none).</summary>
         public Node OcclusionNode { get; set; }
+
+        /// <summary>AddEntity adds without looking for the entity first (for large generated containers).</summary>
+        public bool DisableEntityDuplicationCheck { get; set; }
         #endregion // Properties
 
         #region Member Data
@@ -93,6 +96,8 @@ namespace LORVIVIO.SceneXml.MapExport.Framework.Collections
         /// </summary>
         public void AddEntity(Entity entity)
         {
+            if (!this.DisableEntityDuplicationCheck && this.Entities.Contains(entity))
+                return;
             this.Entities.Add(entity);
             this.EntityBoundingBox.Expand(entity.WorldBoundingBox);
             this.StreamingBoundingBox.Expand(entity.GetStreamingExtents());
@@ -137,6 +142,20 @@ namespace LORVIVIO.SceneXml.MapExport.Framework.Collections
                 if (!m_Dependencies.Contains(target, StringComparer.OrdinalIgnoreCase))
                     m_Dependencies.Insert(index++, target);
             }
+        }
+
+        /// <summary>Adds a physics dictionary once (names compare case-insensitively).</summary>
+        public void AddPhysicsDictionary(String name)
+        {
+            if (!String.IsNullOrEmpty(name) && !m_PhysicsDictionaries.Contains(name, StringComparer.OrdinalIgnoreCase))
+                m_PhysicsDictionaries.Add(name);
+        }
+
+        /// <summary>Adds physics dictionaries, each once.</summary>
+        public void AddPhysicsDictionaryRange(IEnumerable<String> names)
+        {
+            foreach (String name in names)
+                AddPhysicsDictionary(name);
         }
 
         /// <summary>

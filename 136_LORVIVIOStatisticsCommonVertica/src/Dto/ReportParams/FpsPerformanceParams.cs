@@ -34,6 +34,12 @@ namespace LORVIVIO.Statistics.Common.Vertica.Dto.ReportParams
         /// </summary>
         [DataMember]
         public bool OffMissionAndCutsceneOnly { get; set; }
+
+        /// <summary>
+        /// Game type the samples come from.
+        /// </summary>
+        [DataMember]
+        public GameType GameType { get; set; }
         #endregion // Properties
     } // FpsPerformanceParams
 } // LORVIVIO.Statistics.Common.Vertica.Dto.ReportParams namespace

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Text;
 using Vertica.Data.VerticaClient;
 using LORVIVIO.Statistics.Common.Model.Telemetry.Debug;
-using LORVIVIO.Statistics.Common.Vertica.Dto.Stats;
 using LORVIVIO.Statistics.Common.Vertica.Report;
 using LORVIVIO.Statistics.Common.Vertica.Dto.ReportParams;
 using LORVIVIO.Statistics.VerticaServices.Util;

@@ -7,7 +7,6 @@ using LORVIVIO.Base.Logging;
 using LORVIVIO.Statistics.Common;
 using LORVIVIO.Statistics.Common.Model;
 using LORVIVIO.Statistics.Common.Model.Telemetry;
-using LORVIVIO.Statistics.Common.Log;
 using LORVIVIO.Statistics.Common.Vertica.Dto;
 using LORVIVIO.Statistics.Common.Vertica.Dto.ReportParams;
 using LORVIVIO.Statistics.Common.Vertica.Report;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using LORVIVIO.Statistics.Common;
-using LORVIVIO.Statistics.Common.Dto.Filters;
 using LORVIVIO.Statistics.Common.Model.Telemetry.Performance;
 using LORVIVIO.Statistics.Common.Vertica.Dto.ReportParams;
 using LORVIVIO.Statistics.Common.Vertica.Report;

@@ -9,7 +9,6 @@ using LORVIVIO.Statistics.Common;
 using LORVIVIO.Statistics.Common.Model.Telemetry;
 using LORVIVIO.Statistics.Common.Vertica.Dto.ReportParams;
 using LORVIVIO.Statistics.Common.Vertica.Report;
-using LORVIVIO.Statistics.Common.Vertica.Report.Telemetry.PlayerStats;
 using LORVIVIO.Statistics.VerticaServices.Util;
 using Vertica.Data.VerticaClient;
 

@@ -6,11 +6,9 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
     using System.Text;
     using LORVIVIO.Statistics.Common;
     using LORVIVIO.Statistics.Common.Model.Telemetry;
-    using LORVIVIO.Statistics.Common.ReportParams;
     using LORVIVIO.Statistics.Common.Vertica.Dto.ReportParams;
     using LORVIVIO.Statistics.Common.Vertica.Report;
     using LORVIVIO.Statistics.VerticaServices.DataAccess;
-    using LORVIVIO.Statistics.VerticaServices.VerticaExtensions;
     using Conversion = LORVIVIO.Statistics.VerticaServices.Util.Conversion;
 
     /// <summary>

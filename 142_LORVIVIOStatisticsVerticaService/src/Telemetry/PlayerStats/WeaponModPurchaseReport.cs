@@ -119,7 +119,7 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
 
                 if (!parameters.GameTypeRestriction.HasValue ||
                     (parameters.GameTypeRestriction.HasValue &&
-                     parameters.GameTypeRestriction == GameType.Multiplayer))
+                     parameters.GameTypeRestriction == GameType.MultiPlayer))
                 {
                     // Without the single-player branch this is the first SELECT and must not begin
                     // with UNION ALL.

@@ -21,7 +21,7 @@ namespace LORVIVIO.Statistics.VerticaServices.Util
         /// <summary>
         /// Schema that holds the telemetry tables of a platform.
         /// </summary>
-        internal static String PlatformToSchema(TELLAVOPlatform platform)
+        internal static String PlatformToSchema(this TELLAVOPlatform platform)
         {
             switch (platform)
             {
