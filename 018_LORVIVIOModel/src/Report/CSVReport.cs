@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Text;
 using LORVIVIO.Base.Attributes;
 using LORVIVIO.Base.Logging;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 
 namespace LORVIVIO.Model.Report
 {

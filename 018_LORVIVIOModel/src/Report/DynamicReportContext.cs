@@ -4,7 +4,8 @@ using LORVIVIO.Base.Tasks;
 using LORVIVIO.Model.Common;
 using LORVIVIO.Model.Common.Map;
 using LORVIVIO.SourceControl.Perforce;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
+using ILevel = LORVIVIO.Model.Common.ILevel;
 using LORVIVIO.Base.ConfigParser;
 
 namespace LORVIVIO.Model.Report

@@ -38,6 +38,7 @@ namespace LORVIVIO.Model.Common.Map
         bool HasShadowProxies { get; }
         bool DontAddToIpl { get; }
         bool IsPermanentArchetype { get; }
+        IDictionary<String, LORVIVIO.SceneXml.LODHierarchyDef> SceneLinks { get; }
     } // IMapArchetype
 
     /// <summary>

@@ -39,7 +39,7 @@ namespace LORVIVIO.Model.Common.Map
     /// <summary>
     /// An object holding entities: a section, an interior or a room.
     /// </summary>
-    public interface IHasEntityChildren
+    public interface IHasEntityChildren : IAsset
     {
         ObservableCollection<IEntity> ChildEntities { get; }
     } // IHasEntityChildren

@@ -1,4 +1,4 @@
-// Stand-in for the WPF Toolkit's data point series (BarSeries, PieSeries): each reads an independent and a dependent
+// Stand-in for the WPF Toolkit's data point series (BarSeries, PieSeries, ColumnSeries, LineSeries): each reads an independent and a dependent
 // value from every item of its ItemsSource through the property paths it is given, and draws them.
 using System.Collections;
 using System.Collections.Generic;
@@ -41,6 +41,21 @@ namespace System.Windows.Controls.DataVisualization.Charting
             set { SetValue(DependentValuePathProperty, value); }
         }
 
+        /// <summary>
+        /// Binding of the independent value (its path is read from each item; it wins over IndependentValuePath).
+        /// </summary>
+        public System.Windows.Data.Binding IndependentValueBinding { get; set; }
+
+        /// <summary>
+        /// Binding of the dependent value (its path is read from each item; it wins over DependentValuePath).
+        /// </summary>
+        public System.Windows.Data.Binding DependentValueBinding { get; set; }
+
+        /// <summary>
+        /// Title of the series, shown in the chart's legend.
+        /// </summary>
+        public object Title { get; set; }
+
         private static void OnItemsSourceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             Series series = (Series)d;
@@ -58,6 +73,11 @@ namespace System.Windows.Controls.DataVisualization.Charting
         /// <summary>
         /// The data points: (independent value, dependent value) of each item.
         /// </summary>
+        internal List<KeyValuePair<object, double>> Points()
+        {
+            return GetPoints();
+        }
+
         protected List<KeyValuePair<object, double>> GetPoints()
         {
             List<KeyValuePair<object, double>> points = new List<KeyValuePair<object, double>>();
@@ -65,8 +85,10 @@ namespace System.Windows.Controls.DataVisualization.Charting
                 return points;
             foreach (object item in this.ItemsSource)
             {
-                object independent = ReadPath(item, this.IndependentValuePath);
-                object dependent = ReadPath(item, this.DependentValuePath);
+                object independent = ReadPath(item, this.IndependentValueBinding != null && this.IndependentValueBinding.Path != null
+                    ? this.IndependentValueBinding.Path.Path : this.IndependentValuePath);
+                object dependent = ReadPath(item, this.DependentValueBinding != null && this.DependentValueBinding.Path != null
+                    ? this.DependentValueBinding.Path.Path : this.DependentValuePath);
                 points.Add(new KeyValuePair<object, double>(independent, Convert.ToDouble(dependent, CultureInfo.InvariantCulture)));
             }
             return points;
@@ -85,7 +107,21 @@ namespace System.Windows.Controls.DataVisualization.Charting
             return item;
         }
 
-        protected static FormattedText Label(object value)
+        internal static Brush PaletteBrush(int index)
+        {
+            return Palette[index % Palette.Length];
+        }
+
+        /// <summary>
+        /// Index of this series in its chart (its colour).
+        /// </summary>
+        protected int IndexInChart()
+        {
+            Chart chart = this.Parent as Chart;
+            return chart == null ? 0 : Math.Max(0, chart.Series.IndexOf(this));
+        }
+
+        protected internal static FormattedText Label(object value)
         {
             return new FormattedText(Convert.ToString(value, CultureInfo.CurrentCulture), CultureInfo.CurrentCulture,
                 FlowDirection.LeftToRight, new Typeface("Segoe UI"), 11.0, Brushes.Black);
@@ -147,6 +183,77 @@ namespace System.Windows.Controls.DataVisualization.Charting
                 drawingContext.DrawText(Label(points[i].Key),
                     new Point(centre.X + radius * 0.6 * Math.Cos(middle), centre.Y + radius * 0.6 * Math.Sin(middle)));
                 angle += sweep;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Vertical columns, one an item, heights in proportion to the largest dependent value; the column series of a
+    /// chart stand side by side in each item's slot.
+    /// </summary>
+    public class ColumnSeries : Series
+    {
+        protected override void OnRender(DrawingContext drawingContext)
+        {
+            List<KeyValuePair<object, double>> points = GetPoints();
+            if (points.Count == 0)
+                return;
+            Chart chart = this.Parent as Chart;
+            List<ColumnSeries> columns = new List<ColumnSeries>();
+            if (chart != null)
+                foreach (Series series in chart.Series)
+                    if (series is ColumnSeries column)
+                        columns.Add(column);
+            int count = Math.Max(1, columns.Count);
+            int index = Math.Max(0, columns.IndexOf(this));
+            double max = 0.0;
+            foreach (KeyValuePair<object, double> point in points)
+                max = Math.Max(max, point.Value);
+            double slot = this.ActualWidth / points.Count;
+            double width = slot * 0.8 / count;
+            for (int i = 0; i < points.Count; ++i)
+            {
+                double height = max > 0.0 ? this.ActualHeight * Math.Max(0.0, points[i].Value) / max : 0.0;
+                double x = slot * i + slot * 0.1 + width * index;
+                drawingContext.DrawRectangle(PaletteBrush(IndexInChart()), null, new Rect(x, this.ActualHeight - height, width, height));
+                if (index == 0)
+                    drawingContext.DrawText(Label(points[i].Key), new Point(slot * i + slot * 0.1, this.ActualHeight - 14));
+            }
+        }
+    }
+
+    /// <summary>
+    /// A line through the items in order; the independent values (numbers or dates) spread along the width from the
+    /// smallest to the largest, the dependent values up the height from zero to the largest.
+    /// </summary>
+    public class LineSeries : Series
+    {
+        protected override void OnRender(DrawingContext drawingContext)
+        {
+            List<KeyValuePair<object, double>> points = GetPoints();
+            if (points.Count == 0)
+                return;
+            double[] xs = new double[points.Count];
+            double minX = double.MaxValue, maxX = double.MinValue, maxY = 0.0;
+            for (int i = 0; i < points.Count; ++i)
+            {
+                object key = points[i].Key;
+                xs[i] = key is DateTime date ? date.Ticks : key is IConvertible ? Convert.ToDouble(key, CultureInfo.InvariantCulture) : i;
+                minX = Math.Min(minX, xs[i]);
+                maxX = Math.Max(maxX, xs[i]);
+                maxY = Math.Max(maxY, points[i].Value);
+            }
+            Pen pen = new Pen(PaletteBrush(IndexInChart()), 2.0);
+            Point? previous = null;
+            for (int i = 0; i < points.Count; ++i)
+            {
+                double x = maxX > minX ? this.ActualWidth * (xs[i] - minX) / (maxX - minX) : this.ActualWidth / 2;
+                double y = maxY > 0.0 ? this.ActualHeight * (1.0 - points[i].Value / maxY) : this.ActualHeight;
+                Point current = new Point(x, y);
+                if (previous != null)
+                    drawingContext.DrawLine(pen, previous.Value, current);
+                drawingContext.DrawEllipse(pen.Brush, null, current, 2.5, 2.5);
+                previous = current;
             }
         }
     }

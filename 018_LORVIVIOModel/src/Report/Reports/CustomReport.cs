@@ -5,7 +5,7 @@ using System.Diagnostics;
 using System.IO;
 using LORVIVIO.Base.Tasks;
 using LORVIVIO.Model.Report;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 
 namespace LORVIVIO.Model.Report.Reports
 {

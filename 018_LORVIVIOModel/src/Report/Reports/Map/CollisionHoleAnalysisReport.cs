@@ -3,12 +3,13 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
 using LORVIVIO.Base.Tasks;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.ConfigParser;
 using System.Diagnostics;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Model.Common;
 using LORVIVIO.Interop.Incredibuild.XGE;
+using ITask = LORVIVIO.Base.Tasks.ITask;
 using System.IO;
 
 namespace LORVIVIO.Model.Report.Reports.Map

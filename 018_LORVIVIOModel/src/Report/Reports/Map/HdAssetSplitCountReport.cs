@@ -6,7 +6,7 @@ namespace LORVIVIO.Model.Report.Reports.Map
     using System.Linq;
     using LORVIVIO.Base.Attributes;
     using LORVIVIO.Base.ConfigParser;
-    using LORVIVIO.Base.Configuration;
+    using LORVIVIO.Configuration;
     using LORVIVIO.Base.Tasks;
     using LORVIVIO.Base.Logging;
     using LORVIVIO.Model.Common;
@@ -301,7 +301,7 @@ namespace LORVIVIO.Model.Report.Reports.Map
             [FriendlyName("Grandparent Area")]
             public String GrandParentArea { get; set; }
 
-            public IDictionary<Platform, Report.Reports.Map.HdAssetSplitCountReport.PlatformCsvData> PerPlatformData { get; set; }
+            public IDictionary<Platform, Model.Report.Reports.Map.HdAssetSplitCountReport.PlatformCsvData> PerPlatformData { get; set; }
         }
 
         private class PlatformCsvData

@@ -9,7 +9,6 @@ using LORVIVIO.Base.Tasks;
 using LORVIVIO.Base.Math;
 using LORVIVIO.Model.Common;
 using LORVIVIO.Model.Common.Map;
-using LORVIVIO.Model.Map.Utilities;
 using LORVIVIO.Platform;
 
 namespace LORVIVIO.Model.Report.Reports.Map
@@ -277,7 +276,7 @@ namespace LORVIVIO.Model.Report.Reports.Map
             // character to give the real entry names inside the packfile.
             char platformRageBuilderCharacter = PlatformUtils.PlatformRagebuilderCharacter(Platform.Platform.PS3);
             String geometryFilenameExt = FileTypeUtils.GetPlatformExtension(FileType.ZipArchive).Replace('?', platformRageBuilderCharacter);
-            String geometryFilenameFragmentExt = FileTypeUtils.GetPlatformExtension(FileType.FragmentZipArchive).Replace('?', platformRageBuilderCharacter);
+            String geometryFilenameFragmentExt = FileTypeUtils.GetPlatformExtension(FileType.Fragment).Replace('?', platformRageBuilderCharacter);
             String txdFilenameExt = FileTypeUtils.GetPlatformExtension(FileType.TextureDictionary).Replace('?', platformRageBuilderCharacter);
             foreach (KeyValuePair<IMapSection, List<IMapArchetype>> item in sectionMap)
             {
@@ -314,8 +313,8 @@ namespace LORVIVIO.Model.Report.Reports.Map
                             LORVIVIO.ManagedRage.PackEntry geometryEntry = pf.FindEntry(geometryFilename, true);
                             if (geometryEntry != null)
                             {
-                                archetypeSizes.PhysicalGeometry = geometryEntry.PhysicalSize;
-                                archetypeSizes.VirtualGeometry = geometryEntry.VirtualSize;
+                                archetypeSizes.PhysicalGeometry = (UInt64)geometryEntry.PhysicalSize;
+                                archetypeSizes.VirtualGeometry = (UInt64)geometryEntry.VirtualSize;
                             }
 
                             // Load the .itd.zips
@@ -326,8 +325,8 @@ namespace LORVIVIO.Model.Report.Reports.Map
 
                                 if (textureEntry != null)
                                 {
-                                    archetypeSizes.PhysicalTexture += textureEntry.PhysicalSize;
-                                    archetypeSizes.VirtualTexture += textureEntry.VirtualSize;
+                                    archetypeSizes.PhysicalTexture += (UInt64)textureEntry.PhysicalSize;
+                                    archetypeSizes.VirtualTexture += (UInt64)textureEntry.VirtualSize;
                                 }
                             }
                             archetypeSizesMap.Add(archetype.Name, archetypeSizes);
@@ -375,7 +374,7 @@ namespace LORVIVIO.Model.Report.Reports.Map
                         // The PriorityLevel and LodDistance values here fill the single header
                         // column "PriorityLod Distance", which leaves the header one column short
                         // of the data.
-                        firstPart += String.Format("{0},{1},{2}", entity.PriorityLevel, entity.LodDistance, entity.LodLevel == LodLevel.OrphanHd ? "True" : "False");
+                        firstPart += String.Format("{0},{1},{2}", entity.PriorityLevel, entity.LodDistance, entity.LodLevel == LodLevel.OrphanHD ? "True" : "False");
                         writer.WriteLine(firstPart);
                     }
                 }

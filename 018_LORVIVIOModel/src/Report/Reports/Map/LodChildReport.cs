@@ -7,7 +7,6 @@ using LORVIVIO.Base.Logging;
 using LORVIVIO.Base.Tasks;
 using LORVIVIO.Model.Common;
 using LORVIVIO.Model.Common.Map;
-using LORVIVIO.Model.Map.Utilities;
 
 namespace LORVIVIO.Model.Report.Reports.Map
 {
@@ -124,7 +123,7 @@ namespace LORVIVIO.Model.Report.Reports.Map
                 foreach (IMapSection section in hierarchy.AllSections)
                 {
 
-                    IEnumerable<IEntity> potentialObjects = section.ChildEntities.Where(entity => entity.LodLevel == LodLevel.Lod);
+                    IEnumerable<IEntity> potentialObjects = section.ChildEntities.Where(entity => entity.LodLevel == LodLevel.LOD);
                     foreach (IEntity baseObject in potentialObjects)
                     {
                         ISet<String> names = new HashSet<String>();
@@ -132,7 +131,7 @@ namespace LORVIVIO.Model.Report.Reports.Map
                         {
                             // Only Hd children count, and children with no archetype are ignored.
                             // A name is counted once however many children share it.
-                            if (entity.LodLevel == LodLevel.Hd && entity.ReferencedArchetype != null && !names.Contains(entity.ReferencedArchetype.Name))
+                            if (entity.LodLevel == LodLevel.HD && entity.ReferencedArchetype != null && !names.Contains(entity.ReferencedArchetype.Name))
                             {
                                 names.Add(entity.ReferencedArchetype.Name);
                             }

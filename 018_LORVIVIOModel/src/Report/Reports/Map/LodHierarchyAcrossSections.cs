@@ -125,11 +125,11 @@ namespace LORVIVIO.Model.Report.Reports.Map
         /// </summary>
         public void AddBranch(IEntity root, IList<IEntity> children)
         {
-            if (root.LodLevel == LodLevel.Slod3)
+            if (root.LodLevel == LodLevel.SLOD3)
             {
                 SLOD3Branches.Add(new LodBranch(root, children));
             }
-            else if (root.LodLevel == LodLevel.Slod2)
+            else if (root.LodLevel == LodLevel.SLOD2)
             {
                 SLOD2Branches.Add(new LodBranch(root, children));
             }

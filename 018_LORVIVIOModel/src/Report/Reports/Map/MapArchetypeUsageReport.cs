@@ -13,7 +13,7 @@ namespace LORVIVIO.Model.Report.Reports.Map
     /// <summary>
     /// Report listing the map archetypes that have no entities placed in the world.
     /// </summary>
-    public class MapArchetypeUsageReport : Report.CSVReport, IDynamicLevelReport
+    public class MapArchetypeUsageReport : Model.Report.CSVReport, IDynamicLevelReport
     {
         #region Constants
 

@@ -6,7 +6,7 @@ using System.Linq;
 using System.Web.UI;
 using System.Xml.Linq;
 using System.Xml.XPath;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.ConfigParser;
 using LORVIVIO.Base.Extensions;
 using LORVIVIO.Base.Logging;
@@ -336,7 +336,7 @@ namespace LORVIVIO.Model.Report.Reports.Map
                 if (mapZipNode != null && File.Exists(zipPath))
                 {
                     // The scene XML sits next to the zip, with the same name but a .xml extension.
-                    Scene scene = new Scene(Path.ChangeExtension(zipPath, ".xml"), LORVIVIO.SceneXml.LoadOptions.Attributes, true);
+                    Scene scene = new Scene(Path.ChangeExtension(zipPath, ".xml"), LORVIVIO.SceneXml.LoadOptions.Objects, true);
                     foreach (TargetObjectDef target in scene.Walk(Scene.WalkMode.DepthFirst))
                     {
                         if (target.Is2dfxProcObject())

@@ -5,7 +5,7 @@ using System.IO;
 using LORVIVIO.Base.Tasks;
 using LORVIVIO.Model.Common;
 using LORVIVIO.Model.Common.Map;
-using LORVIVIO.Bounds.BNDFile;
+using CollisionType = LORVIVIO.Bounds.BNDFile.CollisionType;
 using LORVIVIO.Base.Attributes;
 
 namespace LORVIVIO.Model.Report.Reports.Map
@@ -402,9 +402,9 @@ namespace LORVIVIO.Model.Report.Reports.Map
 
                 // The bound flag is tested first, so any combination containing it lands in Mover
                 // or Weapon Mover whatever other bits it carries.
-                if (collInfo.Key.HasFlag(CollisionType.COLLISION_MEMBER_IS_BOUND))
+                if (collInfo.Key.HasFlag(CollisionType.Mover))
                 {
-                    if (collInfo.Key.HasFlag(CollisionType.COLLISION_MEMBER_WEAPON))
+                    if (collInfo.Key.HasFlag(CollisionType.Weapons))
                     {
                         weaponMoverColl += (UInt64)count;
                     }
@@ -413,35 +413,35 @@ namespace LORVIVIO.Model.Report.Reports.Map
                         moverColl += (UInt64)count;
                     }
                 }
-                else if (collInfo.Key == (CollisionType.COLLISION_UNK_7 | CollisionType.COLLISION_UNK_5))
+                else if (collInfo.Key == (CollisionType.Vehicle | CollisionType.Horse))
                 {
                     horseVehicleColl += (UInt64)count;
                 }
-                else if (collInfo.Key == CollisionType.COLLISION_MEMBER_WEAPON)
+                else if (collInfo.Key == CollisionType.Weapons)
                 {
                     weaponColl += (UInt64)count;
                 }
-                else if (collInfo.Key == CollisionType.COLLISION_UNK_5)
+                else if (collInfo.Key == CollisionType.Horse)
                 {
                     horseColl += (UInt64)count;
                 }
-                else if (collInfo.Key == CollisionType.COLLISION_UNK_7)
+                else if (collInfo.Key == CollisionType.Vehicle)
                 {
                     vehicleColl += (UInt64)count;
                 }
-                else if (collInfo.Key == CollisionType.COLLISION_UNK_6)
+                else if (collInfo.Key == CollisionType.Cover)
                 {
                     coverColl += (UInt64)count;
                 }
-                else if (collInfo.Key == CollisionType.COLLISION_UNK_4)
+                else if (collInfo.Key == CollisionType.Foliage)
                 {
                     foliageColl += (UInt64)count;
                 }
-                else if (collInfo.Key == CollisionType.COLLISION_UNK_3)
+                else if (collInfo.Key == CollisionType.River)
                 {
                     riverColl += (UInt64)count;
                 }
-                else if (collInfo.Key == CollisionType.COLLISION_UNK_8)
+                else if (collInfo.Key == CollisionType.StairSlope)
                 {
                     stairSlopeColl += (UInt64)count;
                 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using LORVIVIO.Base.Extensions;
 using LORVIVIO.Base.Tasks;
 using LORVIVIO.Model.Common;
 using LORVIVIO.Model.Common.Map;
@@ -9,7 +10,7 @@ using LORVIVIO.Model.Report;
 using LORVIVIO.Model.Statistics.Captures;
 using LORVIVIO.Statistics.Common;
 using LORVIVIO.Base.Logging;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 
 namespace LORVIVIO.Model.Report.Reports.Map
 {

@@ -39,8 +39,8 @@ namespace LORVIVIO.Model.Report.Reports.Map
                 if (m_task == null)
                 {
                     m_task = new CompositeTask("Generate Report");
-                    (m_task as CompositeTask).AddSubTask(new ActionTask("Loading data", (context, progress) => EnsureDataLoaded((Reports.DynamicSectionReportContext)context, progress)));
-                    (m_task as CompositeTask).AddSubTask(new ActionTask("Generating report", (context, progress) => GenerateReport((Reports.DynamicSectionReportContext)context, progress)));
+                    (m_task as CompositeTask).AddSubTask(new ActionTask("Loading data", (context, progress) => EnsureDataLoaded((DynamicSectionReportContext)context, progress)));
+                    (m_task as CompositeTask).AddSubTask(new ActionTask("Generating report", (context, progress) => GenerateReport((DynamicSectionReportContext)context, progress)));
                 }
                 return (m_task);
             }

@@ -35,8 +35,8 @@ namespace LORVIVIO.Model.Report.Reports.Map
                 if (m_task == null)
                 {
                     m_task = new CompositeTask("Generate Report");
-                    (m_task as CompositeTask).AddSubTask(new ActionTask("Loading data", (context, progress) => EnsureDataLoaded((Reports.DynamicLevelReportContext)context, progress)));
-                    (m_task as CompositeTask).AddSubTask(new ActionTask("Generating report", (context, progress) => GenerateReport((Reports.DynamicLevelReportContext)context, progress)));
+                    (m_task as CompositeTask).AddSubTask(new ActionTask("Loading data", (context, progress) => EnsureDataLoaded((DynamicLevelReportContext)context, progress)));
+                    (m_task as CompositeTask).AddSubTask(new ActionTask("Generating report", (context, progress) => GenerateReport((DynamicLevelReportContext)context, progress)));
                 }
                 return (m_task);
             }

@@ -8,7 +8,8 @@ using LORVIVIO.Base.Tasks;
 using LORVIVIO.Model.Common;
 using LORVIVIO.Model.Report;
 using LORVIVIO.Platform;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
+using ILevel = LORVIVIO.Model.Common.ILevel;
 using LORVIVIO.Metadata.Model;
 using LORVIVIO.Model.Vehicle.Game;
 using System.IO;
@@ -23,7 +24,7 @@ namespace LORVIVIO.Model.Report2.Reports.GameAssetUsage
     /// metadata, the referenced assets that cannot be found, and the vehicle
     /// variations and modification kits that are not referenced.
     /// </summary>
-    public class VehicleAssetUsageReport : Report, IReportFileProvider, IDynamicLevelReport
+    public class VehicleAssetUsageReport : Model.Report.Report, IReportFileProvider, IDynamicLevelReport
     {
         #region Class
 

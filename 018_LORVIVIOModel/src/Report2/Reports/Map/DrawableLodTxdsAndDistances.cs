@@ -151,7 +151,7 @@ namespace LORVIVIO.Model.Report2.Reports.Map
                             {
                                 foreach (IEntity entity in archetype.Entities)
                                 {
-                                    if (entity != null && entity.LodLevel == LodLevel.High)
+                                    if (entity != null && entity.LodLevel == LodLevel.HD)
                                     {
                                         List<IEntity> list = null;
                                         if (validEntities.TryGetValue(archetype, out list) == false)
@@ -255,8 +255,8 @@ namespace LORVIVIO.Model.Report2.Reports.Map
                             PackEntry archetypeEntry = packFile.FindEntry(archetypeName, true);
                             if (archetypeEntry != null)
                             {
-                                archetypeSizes.PhysicalGeometry = archetypeEntry.PhysicalSize;
-                                archetypeSizes.VirtualGeometry = archetypeEntry.VirtualSize;
+                                archetypeSizes.PhysicalGeometry = (UInt64)archetypeEntry.PhysicalSize;
+                                archetypeSizes.VirtualGeometry = (UInt64)archetypeEntry.VirtualSize;
                             }
 
                             // Texture size is the sum over every texture dictionary the archetype
@@ -268,8 +268,8 @@ namespace LORVIVIO.Model.Report2.Reports.Map
 
                                 if (txdEntry != null)
                                 {
-                                    archetypeSizes.PhysicalTexture += txdEntry.PhysicalSize;
-                                    archetypeSizes.VirtualTexture += txdEntry.VirtualSize;
+                                    archetypeSizes.PhysicalTexture += (UInt64)txdEntry.PhysicalSize;
+                                    archetypeSizes.VirtualTexture += (UInt64)txdEntry.VirtualSize;
                                 }
                             }
                             // Keyed by name; a second archetype with the same name would make Add

@@ -3,7 +3,7 @@ using System.IO;
 using System.Collections.Generic;
 using System.Linq;
 using LORVIVIO.Base.Tasks;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.SourceControl.Perforce;
 using P4API;
 using LORVIVIO.Model.Report;

@@ -162,7 +162,7 @@ namespace LORVIVIO.Model.Report2.Reports.Map
                     string filename = Path.Combine(dcontext.GameView.ExportDir, "levels", dcontext.Level.Name, "_prologue", section.Name + ".xml");
                     if (File.Exists(filename))
                     {
-                        Scene scene = new Scene(filename, LoadOptions.BoundingBoxes, true);
+                        Scene scene = new Scene(filename, LoadOptions.Objects, true);
 
                         // The counter starts at -1 so the first node the walk yields gets index 0.
                         int count = -1;

@@ -281,9 +281,9 @@ namespace LORVIVIO.Model.Report2.Reports.Map
             // The platform character replaces the '?' placeholder in each extension template to
             // give the PS3 form.
             char platformChar = PlatformUtils.PlatformRagebuilderCharacter(LORVIVIO.Platform.Platform.PS3);
-            String vgmExt = FileTypeUtils.GetPlatformExtension(FileType.VirtualGeometry).Replace('?', platformChar);
-            String vgmTexExt = FileTypeUtils.GetPlatformExtension(FileType.VirtualTexture).Replace('?', platformChar);
-            String pgmTexExt = FileTypeUtils.GetPlatformExtension(FileType.PhysicalTexture).Replace('?', platformChar);
+            String vgmExt = FileTypeUtils.GetPlatformExtension(FileType.Drawable).Replace('?', platformChar);
+            String vgmTexExt = FileTypeUtils.GetPlatformExtension(FileType.TextureDictionary).Replace('?', platformChar);
+            String pgmTexExt = FileTypeUtils.GetPlatformExtension(FileType.TextureDictionary).Replace('?', platformChar);
 
             foreach (KeyValuePair<IMapArchetype, List<IEntity>> item in offsetEntities)
             {

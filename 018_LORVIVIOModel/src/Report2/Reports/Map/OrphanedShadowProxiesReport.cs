@@ -259,8 +259,8 @@ namespace LORVIVIO.Model.Report2.Reports.Map
                     PackEntry geoFileEntry = rpfFile.FindEntry(geoLookupName, true);
                     if (geoFileEntry != null)
                     {
-                        sizes.PhysicalGeometry = geoFileEntry.PhysicalSize;
-                        sizes.VirtualGeometry = geoFileEntry.VirtualSize;
+                        sizes.PhysicalGeometry = (UInt64)geoFileEntry.PhysicalSize;
+                        sizes.VirtualGeometry = (UInt64)geoFileEntry.VirtualSize;
                     }
 
                     // Texture sizes are summed over every texture dictionary the archetype
@@ -272,8 +272,8 @@ namespace LORVIVIO.Model.Report2.Reports.Map
                         PackEntry txdFileEntry = rpfFile.FindEntry(txdLookupName, true);
                         if (txdFileEntry != null)
                         {
-                            sizes.PhysicalTexture += txdFileEntry.PhysicalSize;
-                            sizes.VirtualTexture += txdFileEntry.VirtualSize;
+                            sizes.PhysicalTexture += (UInt64)txdFileEntry.PhysicalSize;
+                            sizes.VirtualTexture += (UInt64)txdFileEntry.VirtualSize;
                         }
                     }
 

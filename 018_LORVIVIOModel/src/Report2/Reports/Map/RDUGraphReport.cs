@@ -125,7 +125,7 @@ namespace LORVIVIO.Model.Report2.Reports.Map
 
                 try
                 {
-                    LORVIVIO.Base.Configuration.Bugstar.IBugstarConfig bugstarConfig = LORVIVIO.Base.Configuration.ConfigFactory.CreateBugstarConfig();
+                    LORVIVIO.Configuration.Bugstar.IBugstarConfig bugstarConfig = LORVIVIO.Configuration.ConfigFactory.CreateBugstarConfig(Log.StaticLog, reportContext.Branch.Project);
                     bugstarConnection = new LORVIVIO.Interop.Bugstar.BugstarConnection(bugstarConfig.RESTService, bugstarConfig.AttachmentService);
                     bugstarConnection.Login(bugstarConfig.ReadOnlyUsername, bugstarConfig.ReadOnlyPassword, "");
                     bugstarIndyProject = LORVIVIO.Interop.Bugstar.Organisation.Project.GetProjectById(bugstarConnection, bugstarConfig.ProjectId);
@@ -186,7 +186,7 @@ namespace LORVIVIO.Model.Report2.Reports.Map
         private Stream GetExportStream(P4 p4, LORVIVIO.Interop.Bugstar.Search.Graph outsourceGraph)
         {
             Dictionary<String, FileState> containers = new Dictionary<String, FileState>();
-            LORVIVIO.Base.Configuration.IConfig config = LORVIVIO.Base.Configuration.ConfigFactory.CreateConfig();
+            LORVIVIO.Configuration.IConfig config = LORVIVIO.Configuration.ConfigFactory.CreateConfig();
             string artBranch = config.Project.DefaultBranch.Art;
             // Each "..." pattern matches .maxc containers anywhere below that art area in the
             // depot.
@@ -331,7 +331,7 @@ namespace LORVIVIO.Model.Report2.Reports.Map
             stream.Position = 0L;
             // The attachment name carries the current date, zero padded, for example
             // RDU_containers_2013-04-07.csv.
-            this.mailMessage.Attachments.Add(new Attachment(stream, String.Format("RDU_containers_{0}-{1:00}-{2:00}.csv", now.Year, now.Month, now.Day)));
+            this.mailMessage.Attachments.Add(new System.Net.Mail.Attachment(stream, String.Format("RDU_containers_{0}-{1:00}-{2:00}.csv", now.Year, now.Month, now.Day)));
             // Rewound again so a later reader of the attachment starts at the beginning.
             stream.Position = 0L;
         }

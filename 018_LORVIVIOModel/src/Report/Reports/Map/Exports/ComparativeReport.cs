@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using LORVIVIO.Base.Configuration;
-using LORVIVIO.Base.Configuration.Bugstar;
+using LORVIVIO.Configuration;
+using LORVIVIO.Configuration.Bugstar;
 using LORVIVIO.Base.Configuration.Reports;
-using LORVIVIO.Base.Configuration.Reports.Export;
-using LORVIVIO.Base.Configuration.ReportNet;
-using LORVIVIO.Base.Configuration.Services;
+using LORVIVIO.Configuration.Services;
 using LORVIVIO.Base.ConfigParser;
 using LORVIVIO.Base.Tasks;
 using LORVIVIO.Base.Logging;
@@ -78,7 +76,7 @@ namespace LORVIVIO.Model.Report.Reports.Map.Exports
                 EndpointAddress endpoint = new EndpointAddress(String.Format("http://{0}:{1}/MapExportStats", config.DefaultServer.Address, config.DefaultServer.HttpPort));
                 MapExportStatClient mapExportStatClient = new MapExportStatClient(
                     new WebHttpBinding(WebHttpSecurityMode.None) { MaxReceivedMessageSize = 4194304 },
-                    endpoint);
+                    endpoint, false);
                 mapExportStatClient.Endpoint.Behaviors.Add(new WebHttpBehavior());
                 // Any failure in building the client or in the call is logged below and leaves
                 // comparativeStats null, so no file is written.

@@ -7,7 +7,7 @@ using System.ServiceModel.Channels;
 using System.ServiceModel.Description;
 using System.ServiceModel.Web;
 using System.Text;
-using LORVIVIO.Base.Configuration.Services;
+using LORVIVIO.Configuration.Services;
 using LORVIVIO.Base.Tasks;
 using LORVIVIO.Model.Common;
 using LORVIVIO.Model.Common.Map;
@@ -86,7 +86,7 @@ namespace LORVIVIO.Model.Report.Reports.Map.Exports
                 EndpointAddress serverAddress = new EndpointAddress(
                     String.Format("http://{0}:{1}/MapExportStats", serverHostCfg.Address, serverHostCfg.HttpPort));
                 MapExportStatClient serviceProxy = new MapExportStatClient(
-                    new WebHttpBinding(WebHttpSecurityMode.None) { MaxReceivedMessageSize = 20971520 }, serverAddress);
+                    new WebHttpBinding(WebHttpSecurityMode.None) { MaxReceivedMessageSize = 20971520 }, serverAddress, false);
                 // The web behaviour is needed for the REST-style endpoint reached over
                 // WebHttpBinding; without it the channel does not map the contract onto HTTP
                 // requests.
