@@ -79,6 +79,11 @@ namespace LORVIVIO.Model.Common
                         continue;
                 }
 
+                // Only this assembly and those built against it can declare stat fields.
+                Assembly self = typeof(StreamableStat).Assembly;
+                if (assembly != self && !assembly.GetReferencedAssemblies().Any(name => name.Name == self.GetName().Name))
+                    continue;
+
                 Type[] types;
                 try
                 {
@@ -92,10 +97,26 @@ namespace LORVIVIO.Model.Common
                 foreach (Type type in types)
                 {
                     bool hasStats = type.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static)
-                        .Any(field => field.FieldType == typeof(StreamableStat));
+                        .Any(IsStatField);
                     if (hasStats)
                         RuntimeHelpers.RunClassConstructor(type.TypeHandle);
                 }
+            }
+        }
+
+        /// <summary>
+        /// Whether the field holds a stat; a field whose type cannot be loaded here (a WPF type
+        /// under Mono) does not.
+        /// </summary>
+        private static bool IsStatField(FieldInfo field)
+        {
+            try
+            {
+                return field.FieldType == typeof(StreamableStat);
+            }
+            catch (TypeLoadException)
+            {
+                return false;
             }
         }
         #endregion // Private Methods

@@ -282,6 +282,7 @@ namespace LORVIVIO.Model.Map3
                         entities = filteredValues.Where(ent => ent.LodLevel >= LodLevel.SLOD2 && ent.LodLevel <= LodLevel.SLOD4 || ent.LodLevel == LodLevel.Orphan);
                         break;
                     case StatLodLevel.Entire:
+                    case StatLodLevel.Total:
                         entities = filteredValues;
                         break;
                     default:
@@ -314,6 +315,7 @@ namespace LORVIVIO.Model.Map3
                     archetypesCollection = allArchetypes.Where(item => !(item is ISimpleMapArchetype) || !((ISimpleMapArchetype)item).IsDynamic);
                     break;
                 case StatEntityType.Entire:
+                case StatEntityType.Total:
                     archetypesCollection = allArchetypes;
                     break;
                 default:
