@@ -25,6 +25,9 @@ namespace LORVIVIO.Configuration
         ToolsVersion,
 
         [ConfigurationConstant("automation_version")]
-        AutomationVersion
+        AutomationVersion,
+
+        [ConfigurationConstant("build_package_tools")]
+        BuildPackageTools
     } // Label
 } // LORVIVIO.Configuration

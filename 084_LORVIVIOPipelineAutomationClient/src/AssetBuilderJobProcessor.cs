@@ -508,7 +508,7 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
 
             // Create our asset builder engine, and have the processors
             // that create outputs report back to us.
-            LORVIVIO.Pipeline.Engine.Engine engine = new LORVIVIO.Pipeline.Engine.Engine(Options, Options.Config, project, branch, engineFlags, null, engineCallbacks);
+            LORVIVIO.Pipeline.Engine.Engine2 engine = new LORVIVIO.Pipeline.Engine.Engine2(branch, engineFlags, null, engineCallbacks);
 
             engine.Build(inputs, out outputs, out buildTime);
 
@@ -1045,6 +1045,48 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
 
             // Submit all of the files
             return SubmitPendingFiles(log, p4, this.CurrentAssetBuilderJob);
+        }
+
+        /// <summary>
+        /// Submit the current asset builder changelist: resolve it when auto-resolve is set,
+        /// revert its unchanged files when asked, and submit it unless submission is disabled
+        /// (or the job has errors and submission on error is disabled).
+        /// </summary>
+        /// <returns>false on failure</returns>
+        private bool SubmitPendingFiles(IUniversalLog log, P4 p4, IJob job)
+        {
+            if (null == this.CurrentPendingChangelist)
+            {
+                log.ErrorCtx(LOG_CTX, "There is no pending changelist to submit for job {0}.", job.ID);
+                return false;
+            }
+
+            String changelist = this.CurrentPendingChangelist.Number.ToString();
+            if (this.AutoResolveFiles && !P4Run(log, p4, job, "resolve", "-am", "-c", changelist))
+                return false;
+            if (this.RevertUnchangedFiles && !P4SilentRun(log, p4, job, "revert", "-a", "-c", changelist))
+                return false;
+
+            if (!this.SubmitConvertedFiles)
+            {
+                log.MessageCtx(LOG_CTX, "*** Submit is disabled: CL {0} stays pending. ***", changelist);
+                return true;
+            }
+            if (log.HasErrors && !this.SubmitConvertedFilesOnError)
+            {
+                log.WarningCtx(LOG_CTX, "*** Submit is disabled upon Error: CL {0} stays pending. ***", changelist);
+                return false;
+            }
+
+            P4UnParsedRecordSet submitResult = this.CurrentPendingChangelist.Submit();
+            foreach (String error in submitResult.Errors)
+                log.ErrorCtx(LOG_CTX, "{0}", error);
+            if (submitResult.HasErrors())
+                return false;
+
+            this.SubmittedChangelistNumber = this.CurrentPendingChangelist.Number;
+            log.MessageCtx(LOG_CTX, "*** CL {0} submitted. ***", changelist);
+            return true;
         }
 
         /// <summary>

@@ -18,7 +18,7 @@ using System.IO;
 using Directory = System.IO.Directory;
 using File = System.IO.File;
 using Process = System.Diagnostics.Process;
-using Label = LORVIVIO.SourceControl.Perforce.Label;
+using Label = LORVIVIO.Configuration.Label;
 using System.Linq;
 using System.Net;
 
@@ -458,7 +458,7 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
                 {
                     // DLC projects build their content tree from the project's dlc_content.xml.
                     // Core uses this.Branch, which was set from Options.Branch in Process.
-                    GraphML.GraphCollection projects = new GraphML.GraphCollection(Path.Combine(p.Root, "dlc_content.xml"), branchToUse);
+                    GraphML.GraphCollection projects = new GraphML.GraphCollection(Path.Combine(p.Root, "dlc_content.xml"));
                     this.Content = Factory.CreateTree(branchToUse, projects);
                 }
                 else

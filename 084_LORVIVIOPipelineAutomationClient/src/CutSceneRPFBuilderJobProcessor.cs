@@ -315,7 +315,7 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
                         // built files that fall under the valid submission paths; the filtering
                         // and publish steps below read OutputFiles only after Build returns.
                         engineDelegate.PreBuildCallback += BuildOutputCallback;
-                        Engine.Engine assetBuilder = new Engine.Engine(this.Options, Options.Config, Options.Project, firstKey.Branch, this.CurrentJob.EngineFlags, null, engineDelegate, platforms);
+                        Engine.Engine2 assetBuilder = new Engine.Engine2(firstKey.Branch, this.CurrentJob.EngineFlags, platforms, engineDelegate);
                         bSuccess = bSuccess && assetBuilder.Build(configsToBuild, out outputs, out duration);
                         engineDelegate.PostBuildCallback -= BuildOutputCallback;
                     }

@@ -219,7 +219,7 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
 
                 //Sync the value synchronized and dev branch now.
                 this.BuildStage = ScriptBuilderBuildStage.PreBuild;
-                this.SyncToCL(jobLog, p4, isBuildingDevScripts);
+                this.SyncToCL(jobLog, p4, this.CurrentJob, isBuildingDevScripts);
 
                 // Prepare the custom process environment
                 SetPrebuildEnvironment(jobLog, changelistNumber, this.CurrentJob.Trigger);

@@ -70,9 +70,11 @@ namespace LORVIVIO.Pipeline.Automation.Common.Tasks
             this.CurrentChangelist = this.MaximumChangelist;
             foreach (String path in this.MonitoredPaths)
             {
-                String spec = String.Format("{0}/...@>{1}", path.TrimEnd('/'), this.MaximumChangelist);
+                // A path may already name everything under it ("//depot/dir/...").
+                String root = path.EndsWith("/...") ? path.Substring(0, path.Length - 4) : path.TrimEnd('/');
+                String spec = String.Format("{0}/...@>{1}", root, this.MaximumChangelist);
                 if (0 == this.MaximumChangelist)
-                    spec = String.Format("{0}/...", path.TrimEnd('/'));
+                    spec = String.Format("{0}/...", root);
                 P4API.P4RecordSet records = this.P4.Run("changes", "-s", "submitted", spec);
                 foreach (P4API.P4Record record in records)
                 {

@@ -1,14 +1,16 @@
 // Stand-in for the automation worker host program (not in the repository). "serve": host the worker's services on
 // 127.0.0.1:7001 (not its administration service), register with the server and hand back each job it is given until Enter (or the given number of
-// jobs). "submit": send an asset build job for the given files to the server through the automation service
-// consumer, wait for it to finish and fetch its results and log back through the administration and file transfer
-// consumers.
+// jobs); each job goes to the worker's job processors (see WorkerService). "submit": send an asset build job for
+// the given files to the server through the automation service consumer, wait for it to finish and fetch its
+// results and log back through the administration and file transfer consumers. "fetch": the same wait and fetch
+// for a job the server made itself (for instance a command runner job for a submitted changelist).
 using System;
 using System.IO;
 using System.Linq;
 using System.ServiceModel;
 using System.Threading;
 using LORVIVIO.Base.Logging;
+using LORVIVIO.Base.OS;
 using LORVIVIO.Configuration;
 using LORVIVIO.Pipeline.Automation.Common;
 using LORVIVIO.Pipeline.Automation.Common.Jobs;
@@ -32,6 +34,8 @@ namespace AutomationWorkerHost
             String mode = args.Length > 0 ? args[0] : "serve";
             if (mode == "submit")
                 return (Submit(args.Skip(1).ToArray()));
+            if (mode == "fetch")
+                return (Fetch(ConfigFactory.CreateConfig(), new Guid(args[1])));
             int jobs = (args.Length > 1) ? int.Parse(args[1]) : 0;
             return (Serve(jobs));
         }
@@ -41,9 +45,9 @@ namespace AutomationWorkerHost
         /// </summary>
         public static int Serve(int jobs)
         {
-            IConfig config = ConfigFactory.CreateConfig();
+            CommandOptions options = new CommandOptions(new String[0], new LongOption[0]);
             AutomationServiceConsumer server = new AutomationServiceConsumer(ServerUri);
-            WorkerService worker = new WorkerService(config, server, FileTransferUri);
+            WorkerService worker = new WorkerService(options, server, FileTransferUri);
             int reported = 0;
             ManualResetEvent done = new ManualResetEvent(false);
             worker.JobReported += (sender, job) =>
@@ -90,7 +94,14 @@ namespace AutomationWorkerHost
                 return (1);
             }
             Console.WriteLine("Submitted job {0}", job.ID);
+            return (Fetch(config, job.ID));
+        }
 
+        /// <summary>
+        /// Wait for a job to finish; print its state, results and the log fetched back.
+        /// </summary>
+        public static int Fetch(IConfig config, Guid jobId)
+        {
             AutomationAdminConsumer admin = new AutomationAdminConsumer(ServerUri);
             IJob finished = null;
             IJobResult[] results = new IJobResult[0];
@@ -99,17 +110,17 @@ namespace AutomationWorkerHost
                 Thread.Sleep(1000);
                 foreach (TaskStatus status in admin.Monitor())
                 {
-                    IJob current = status.Jobs.FirstOrDefault(j => j.ID == job.ID);
+                    IJob current = status.Jobs.FirstOrDefault(j => j.ID == jobId);
                     if (null != current && (current.State == JobState.Completed || current.State == JobState.Errors))
                     {
                         finished = current;
-                        results = status.JobResults.Where(r => r.JobId == job.ID).ToArray();
+                        results = status.JobResults.Where(r => r.JobId == jobId).ToArray();
                     }
                 }
             }
             if (null == finished)
             {
-                Console.WriteLine("Job {0} did not finish.", job.ID);
+                Console.WriteLine("Job {0} did not finish.", jobId);
                 return (1);
             }
             Console.WriteLine("Job {0}: {1} on {2} in {3}", finished.ID, finished.State, finished.ProcessingHost, finished.ProcessingTime);
@@ -120,7 +131,7 @@ namespace AutomationWorkerHost
             byte[] md5;
             if (!files2.DownloadFile(finished, "job.ulog", "job.ulog", out md5))
             {
-                Console.WriteLine("Log of job {0} not fetched.", job.ID);
+                Console.WriteLine("Log of job {0} not fetched.", jobId);
                 return (1);
             }
             String logFile = Path.Combine(files2.GetClientFileDirectory(finished), "job.ulog");

@@ -1,11 +1,14 @@
 // Stand-in for the automation worker host's worker services (the host is not in the repository): takes a job
-// from the server, runs it on its own thread, uploads the job's log to the server's file store and reports the
-// job and its result back. What a real job runs (the pipeline engine, 3ds Max, compilers, the game) is not here:
-// the job's work is to log what it was asked to do (trigger, files, commands) and succeed.
+// from the server and, on its own thread, hands it to the job processors the host loaded from the worker's
+// plug-in (LORVIVIO.Pipeline.Automation.ClientWorker.dll): those of the job's role first, the first whose Process
+// gives a result runs it. The processor uploads the job's log to the server's file store; the host reports the
+// job (completed when the result succeeded) and its result back. A job no processor takes, or whose processor
+// throws, fails, and the host's own log of it is uploaded instead.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.ServiceModel;
 using System.Threading;
 using LORVIVIO.Base.Logging;
@@ -50,9 +53,12 @@ namespace AutomationWorkerHost
     [AutomationKnownTypes]
     public class WorkerService : IAutomationWorkerService, IAutomationWorkerAdminService
     {
+        private const String PROCESSOR_ASSEMBLY = "LORVIVIO.Pipeline.Automation.ClientWorker";
+
         private readonly IConfig m_Config;
         private readonly AutomationServiceConsumer m_Server;
         private readonly Uri m_FileTransfer;
+        private readonly IList<IJobProcessor> m_Processors;
         private volatile WorkerState m_State = WorkerState.Idle;
 
         /// <summary>
@@ -60,11 +66,57 @@ namespace AutomationWorkerHost
         /// </summary>
         public event EventHandler<IJob> JobReported;
 
-        public WorkerService(IConfig config, AutomationServiceConsumer server, Uri fileTransfer)
+        public WorkerService(CommandOptions options, AutomationServiceConsumer server, Uri fileTransfer)
         {
-            m_Config = config;
+            m_Config = options.Config;
             m_Server = server;
             m_FileTransfer = fileTransfer;
+            m_Processors = LoadProcessors(options, new FileTransferServiceConsumer(m_Config, fileTransfer));
+        }
+
+        /// <summary>
+        /// The job processors of the worker's plug-in: each processor class with an (options, file transfer
+        /// consumer) constructor; one that cannot be made is left out with a warning.
+        /// </summary>
+        public static IList<IJobProcessor> LoadProcessors(CommandOptions options, FileTransferServiceConsumer fileTransfer)
+        {
+            List<IJobProcessor> processors = new List<IJobProcessor>();
+            Assembly assembly = Assembly.Load(PROCESSOR_ASSEMBLY);
+            Type[] signature = new Type[] { typeof(CommandOptions), typeof(FileTransferServiceConsumer) };
+            foreach (Type type in assembly.GetTypes().Where(t => !t.IsAbstract && typeof(IJobProcessor).IsAssignableFrom(t)))
+            {
+                ConstructorInfo constructor = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, signature, null);
+                if (null == constructor)
+                    continue;
+                try
+                {
+                    processors.Add((IJobProcessor)constructor.Invoke(new Object[] { options, fileTransfer }));
+                }
+                catch (TargetInvocationException ex)
+                {
+                    LogFactory.ApplicationLog.Warning("Job processor {0} not loaded: {1}", type.Name, ex.InnerException.Message);
+                }
+            }
+            return (processors);
+        }
+
+        /// <summary>
+        /// Hand the job to the processors, those of its role first; the result of the first that takes it and
+        /// that processor (null, null when none takes it).
+        /// </summary>
+        public static IJobResult RunProcessor(IEnumerable<IJobProcessor> processors, IJob job, out IJobProcessor processor)
+        {
+            foreach (IJobProcessor candidate in processors.OrderBy(p => (p.Role & job.Role) != 0 ? 0 : 1))
+            {
+                IJobResult result = candidate.Process(job);
+                if (null != result)
+                {
+                    processor = candidate;
+                    return (result);
+                }
+            }
+            processor = null;
+            return (null);
         }
 
         public WorkerState GetState()
@@ -100,38 +152,47 @@ namespace AutomationWorkerHost
         private void Run(IJob job)
         {
             DateTime started = DateTime.UtcNow;
-            IUniversalLog log = LogFactory.CreateUniversalLog(String.Format("job_{0}", job.ID));
-            IUniversalLogFile logFile = LogFactory.CreateUniversalLogFile(String.Format("job_{0}", job.ID), log);
+            IUniversalLog log = LogFactory.CreateUniversalLog(String.Format("worker_{0}", job.ID));
+            IUniversalLogFile logFile = LogFactory.CreateUniversalLogFile(String.Format("worker_{0}", job.ID), log);
             String logFilename = logFile.Filename;
-            List<IJobResult> results = new List<IJobResult>();
+            IJobResult result = null;
+            IJobProcessor processor = null;
             try
             {
                 log.Message("Job {0} ({1}) for branch {2} on {3}.", job.ID, job.GetType().Name, job.BranchName, Environment.MachineName);
                 foreach (String file in TriggerHelper.TriggeringFiles(job.Trigger))
                     log.Message("Triggering file: {0}", file);
-                foreach (String command in (job.PrebuildCommands ?? Enumerable.Empty<String>()).Concat(job.PostbuildCommands ?? Enumerable.Empty<String>()))
-                    log.Message("Command: {0}", command);
-                job.State = JobState.Completed;
-                results.Add((job is AssetBuilderJob) ? new AssetBuilderJobResult(job.ID, true) : new JobResult(job.ID, true));
-                log.Message("Job {0} completed.", job.ID);
+                // On disk before the processor runs, so the processor's merge of the job's logs takes it in.
+                logFile.Flush();
+                result = RunProcessor(m_Processors, job, out processor);
+                if (null == result)
+                    log.Error("No job processor takes job {0} ({1}).", job.ID, job.GetType().Name);
+                else
+                    log.Message("Job {0} run by {1}: {2}.", job.ID, processor.GetType().Name, result.Succeeded ? "succeeded" : "failed");
             }
             catch (Exception ex)
             {
-                job.State = JobState.Errors;
-                results.Add(new JobResult(job.ID, false));
                 log.ToolException(ex, "Job {0} failed.", job.ID);
+                result = null;
+                processor = null;
             }
             finally
             {
                 LogFactory.CloseUniversalLogFile(logFile);
                 LogFactory.CloseUniversalLog(log);
             }
+            if (null == result)
+                result = (job is AssetBuilderJob) ? new AssetBuilderJobResult(job.ID, false) : new JobResult(job.ID, false);
+            job.State = result.Succeeded ? JobState.Completed : JobState.Errors;
             job.ProcessingHost = Environment.MachineName;
             job.ProcessingTime = DateTime.UtcNow - started;
             job.CompletedAt = DateTime.UtcNow;
+            Console.WriteLine("Job {0} run by {1}: {2}", job.ID, (null != processor) ? processor.GetType().Name : "no processor", job.State);
 
-            new FileTransferServiceConsumer(m_Config, m_FileTransfer).UploadFile(job, logFilename, "job.ulog");
-            m_Server.JobCompleted(job, results);
+            // The processor uploads the job's own log; the host's log stands in for it when none ran.
+            if (null == processor)
+                new FileTransferServiceConsumer(m_Config, m_FileTransfer).UploadFile(job, logFilename, "job.ulog");
+            m_Server.JobCompleted(job, new List<IJobResult>() { result });
             m_State = WorkerState.Idle;
             EventHandler<IJob> reported = this.JobReported;
             if (null != reported)
