@@ -1,5 +1,7 @@
 using System;
 using System.Linq;
+using System.ServiceModel;
+using System.ServiceModel.Channels;
 using LORVIVIO.Statistics.Common.Dto.GameAssets;
 using LORVIVIO.Statistics.Common.Config;
 using LORVIVIO.Statistics.Common.ServiceContract;
@@ -37,6 +39,15 @@ namespace LORVIVIO.Statistics.Client.ServiceClients
         /// </summary>
         public ArchetypeClient(IServer server)
             : base(server)
+        {
+        }
+
+        /// <summary>
+        /// Initialises a new instance of the <see cref="ArchetypeClient"/> class with the binding and
+        /// address given in code instead of configuration.
+        /// </summary>
+        public ArchetypeClient(Binding binding, EndpointAddress remoteAddress, bool displayMessageBox)
+            : base(binding, remoteAddress, displayMessageBox)
         {
         }
         #endregion // Constructors

@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.ServiceModel;
+using System.ServiceModel.Channels;
 using LORVIVIO.Model.Common.Animation;
 using LORVIVIO.Statistics.Common.Dto.GameAssets;
 using LORVIVIO.Statistics.Common.Dto.GameAssetStats;
@@ -41,6 +43,15 @@ namespace LORVIVIO.Statistics.Client.ServiceClients
         /// </summary>
         public BuildClient(IServer server)
             : base(server)
+        {
+        }
+
+        /// <summary>
+        /// Initialises a new instance of the <see cref="BuildClient"/> class with the binding and
+        /// address given in code instead of configuration.
+        /// </summary>
+        public BuildClient(Binding binding, EndpointAddress remoteAddress, bool displayMessageBox)
+            : base(binding, remoteAddress, displayMessageBox)
         {
         }
         #endregion // Constructors

@@ -2,6 +2,7 @@ using System;
 using AutoMapper;
 using LORVIVIO.Base.Security.Cryptography;
 using LORVIVIO.Model.Common;
+using LORVIVIO.Model.Common.Map;
 using LORVIVIO.Statistics.Common.Dto.GameAssets;
 
 namespace LORVIVIO.Statistics.Client.Common
@@ -39,10 +40,36 @@ namespace LORVIVIO.Statistics.Client.Common
                         .ForMember(dest => dest.LevelIdx, opt => opt.Ignore())
                         .ForMember(dest => dest.Name, opt => opt.MapFrom(src => (src as IAsset).Name))
                         .ForMember(dest => dest.Identifier, opt => opt.MapFrom(src => OneAtATime.ComputeHash((src as IAsset).Name).ToString()));
+                    cfg.CreateMap<IMapSection, MapSectionDto>()
+                        .ForMember(dest => dest.Id, opt => opt.Ignore())
+                        .ForMember(dest => dest.ModifiedOn, opt => opt.Ignore())
+                        .ForMember(dest => dest.Name, opt => opt.MapFrom(src => (src as IAsset).Name))
+                        .ForMember(dest => dest.Identifier, opt => opt.MapFrom(src => (src as IAsset).Hash.ToString()))
+                        .ForMember(dest => dest.Type, opt => opt.MapFrom(src => src.Type.ToString()));
+                    CreateArchetypeMap<IDrawableArchetype, DrawableArchetypeDto>(cfg);
+                    CreateArchetypeMap<IFragmentArchetype, FragmentArchetypeDto>(cfg);
+                    CreateArchetypeMap<IInteriorArchetype, InteriorArchetypeDto>(cfg);
+                    CreateArchetypeMap<IStatedAnimArchetype, StatedAnimArchetypeDto>(cfg);
                 });
                 s_initialised = true;
             }
         }
         #endregion // Public Methods
+
+        #region Private Methods
+        /// <summary>
+        /// An archetype of a map section, identified by the hash of its name.
+        /// </summary>
+        private static void CreateArchetypeMap<TArchetype, TDto>(IMapperConfigurationExpression cfg)
+            where TArchetype : IMapArchetype
+            where TDto : ArchetypeDto
+        {
+            cfg.CreateMap<TArchetype, TDto>()
+                .ForMember(dest => dest.Id, opt => opt.Ignore())
+                .ForMember(dest => dest.ModifiedOn, opt => opt.Ignore())
+                .ForMember(dest => dest.Name, opt => opt.MapFrom(src => (src as IAsset).Name))
+                .ForMember(dest => dest.Identifier, opt => opt.MapFrom(src => (src as IAsset).Hash.ToString()));
+        }
+        #endregion // Private Methods
     } // AutoMapperConfiguration
 } // LORVIVIO.Statistics.Client.Common

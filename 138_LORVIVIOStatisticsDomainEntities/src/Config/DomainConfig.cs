@@ -25,7 +25,7 @@ namespace LORVIVIO.Statistics.Domain.Config
             global::NHibernate.Cfg.Configuration configuration = new global::NHibernate.Cfg.Configuration();
             configuration.DataBaseIntegration(db =>
             {
-                db.Dialect<MySQL5Dialect>();
+                db.Dialect<StatisticsMySQLDialect>();
                 db.Driver<MySqlDataDriver>();
                 db.ConnectionString = String.Format("Server={0};Database={1};Uid={2};Pwd={3};SslMode=None;AutoEnlist=false",
                     server.DatabaseLocation, server.DatabaseName, server.DatabaseUsername, server.DatabasePassword);

@@ -57,6 +57,15 @@ namespace LORVIVIO.Statistics.Domain.Entities.GameAssetStats
             get;
             set;
         }
+
+        /// <summary>
+        /// Export sizes of the texture dictionaries the archetype uses.
+        /// </summary>
+        public virtual IList<TxdExportSizeStat<ArchetypeStat>> TxdExportSizes
+        {
+            get;
+            set;
+        }
         #endregion // Properties
     } // ArchetypeStat
 } // LORVIVIO.Statistics.Domain.Entities.GameAssetStats namespace

@@ -19,7 +19,7 @@ namespace LORVIVIO.Statistics.Domain.Entities.GameAssetStats
         /// </summary>
         public CollisionPolyStat(T owner, uint collisionFlags, uint polygonCount)
         {
-            this.Owner = owner;
+            this.ReferencedStat = owner;
             this.CollisionFlags = collisionFlags;
             this.PolygonCount = polygonCount;
         }
@@ -29,7 +29,7 @@ namespace LORVIVIO.Statistics.Domain.Entities.GameAssetStats
         /// <summary>
         /// The stat the count belongs to.
         /// </summary>
-        public virtual T Owner
+        public virtual T ReferencedStat
         {
             get;
             set;
@@ -45,6 +45,15 @@ namespace LORVIVIO.Statistics.Domain.Entities.GameAssetStats
         }
 
         public virtual uint PolygonCount
+        {
+            get;
+            set;
+        }
+
+        /// <summary>
+        /// The primitive type of the collision, where the count is for one type only.
+        /// </summary>
+        public virtual EnumReference<LORVIVIO.Model.Common.Map.CollisionPrimitiveType> PrimitiveType
         {
             get;
             set;

@@ -26,19 +26,19 @@ namespace LORVIVIO.Statistics.Domain.Entities.GameAssetStats
             set;
         }
 
-        public virtual StatGroup Group
+        public virtual EnumReference<StatGroup> Group
         {
             get;
             set;
         }
 
-        public virtual StatLodLevel LodLevel
+        public virtual EnumReference<StatLodLevel> LodLevel
         {
             get;
             set;
         }
 
-        public virtual StatEntityType EntityType
+        public virtual EnumReference<StatEntityType> EntityType
         {
             get;
             set;
@@ -87,6 +87,15 @@ namespace LORVIVIO.Statistics.Domain.Entities.GameAssetStats
         }
 
         public virtual uint TextureCount
+        {
+            get;
+            set;
+        }
+
+        /// <summary>
+        /// Polygon counts per collision type.
+        /// </summary>
+        public virtual System.Collections.Generic.IList<CollisionPolyStat<MapSectionAggregateStat>> CollisionTypePolygonCounts
         {
             get;
             set;

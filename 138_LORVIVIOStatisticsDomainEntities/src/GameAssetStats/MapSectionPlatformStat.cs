@@ -30,6 +30,12 @@ namespace LORVIVIO.Statistics.Domain.Entities.GameAssetStats
             set;
         }
 
+        public virtual EnumReference<LORVIVIO.Platform.FileType> FileType
+        {
+            get;
+            set;
+        }
+
         public virtual uint PhysicalSize
         {
             get;

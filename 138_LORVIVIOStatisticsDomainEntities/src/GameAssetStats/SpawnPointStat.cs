@@ -28,6 +28,30 @@ namespace LORVIVIO.Statistics.Domain.Entities.GameAssetStats
             get;
             set;
         }
+
+        /// <summary>
+        /// The archetype stat the spawn point belongs to, when it comes from an archetype.
+        /// </summary>
+        public virtual ArchetypeStat ArchetypeStat
+        {
+            get;
+            set;
+        }
+
+        /// <summary>
+        /// The level stat the spawn point belongs to, when it is placed in the level.
+        /// </summary>
+        public virtual LevelStat LevelStat
+        {
+            get;
+            set;
+        }
+
+        public virtual EnumReference<LORVIVIO.Model.Common.Map.SpawnPointAvailableModes> AvailabilityMode
+        {
+            get;
+            set;
+        }
         #endregion // Properties
     } // SpawnPointStat
 } // LORVIVIO.Statistics.Domain.Entities.GameAssetStats namespace

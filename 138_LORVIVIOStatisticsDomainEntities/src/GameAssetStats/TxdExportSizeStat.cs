@@ -13,13 +13,20 @@ namespace LORVIVIO.Statistics.Domain.Entities.GameAssetStats
         public TxdExportSizeStat()
         {
         }
+
+        public TxdExportSizeStat(T referencedStat, string txdName, uint size)
+        {
+            this.ReferencedStat = referencedStat;
+            this.TxdName = txdName;
+            this.Size = size;
+        }
         #endregion // Constructor(s)
 
         #region Properties
         /// <summary>
         /// The stat the size belongs to.
         /// </summary>
-        public virtual T Owner
+        public virtual T ReferencedStat
         {
             get;
             set;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using LORVIVIO.Statistics.Domain.Entities.GameAssets;
 
 namespace LORVIVIO.Statistics.Domain.Entities.GameAssetStats
 {
@@ -17,6 +18,16 @@ namespace LORVIVIO.Statistics.Domain.Entities.GameAssetStats
         #endregion // Constructor(s)
 
         #region Properties
+        public virtual Weapon Weapon { get; set; }
+        public virtual int PolyCount { get; set; }
+        public virtual int CollisionCount { get; set; }
+        public virtual int BoneCount { get; set; }
+        public virtual int GripCount { get; set; }
+        public virtual int MagazineCount { get; set; }
+        public virtual int AttachmentCount { get; set; }
+        public virtual int LodPolyCount { get; set; }
+        public virtual bool HasLod { get; set; }
+
         /// <summary>
         /// Per-platform stats; the inverse of WeaponPlatformStat.WeaponStat.
         /// </summary>

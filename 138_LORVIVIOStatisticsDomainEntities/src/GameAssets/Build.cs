@@ -17,6 +17,25 @@ namespace LORVIVIO.Statistics.Domain.Entities.GameAssets
         #endregion // Constructor(s)
 
         #region Properties
+        public virtual uint? GameVersion { get; set; }
+        public virtual bool HasAssetStats { get; set; }
+        public virtual bool HasProcessedStats { get; set; }
+        public virtual bool HasAutomatedEverythingStats { get; set; }
+        public virtual bool HasAutomatedMapOnlyStats { get; set; }
+        public virtual bool HasAutomatedNighttimeMapOnlyStats { get; set; }
+        public virtual bool HasMagDemoStats { get; set; }
+        public virtual bool HasMemShortfallStats { get; set; }
+        public virtual bool HasShapeTestStats { get; set; }
         #endregion // Properties
+
+        /// <summary>
+        /// Takes the game version with the name and identifier; the Has... features are worked
+        /// out by the server from the stats it holds.
+        /// </summary>
+        public override void Update(BuildDto dto)
+        {
+            base.Update(dto);
+            this.GameVersion = dto.GameVersion;
+        } // Update
     } // Build
 } // LORVIVIO.Statistics.Domain.Entities.GameAssets namespace

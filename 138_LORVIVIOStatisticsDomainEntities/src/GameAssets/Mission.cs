@@ -1,9 +1,12 @@
+using LORVIVIO.Statistics.Common;
+using LORVIVIO.Statistics.Common.Dto.GameAssets;
+
 namespace LORVIVIO.Statistics.Domain.Entities.GameAssets
 {
     /// <summary>
     /// A mission of the game.
     /// </summary>
-    public class Mission : GameAssetBase
+    public class Mission : GameAssetBase<MissionDto>
     {
         #region Constructor(s)
         /// <summary>
@@ -14,5 +17,40 @@ namespace LORVIVIO.Statistics.Domain.Entities.GameAssets
         {
         }
         #endregion // Constructor(s)
+
+        #region Properties
+        public virtual string Description { get; set; }
+        public virtual string ScriptName { get; set; }
+        public virtual uint Variant { get; set; }
+        public virtual string MissionId { get; set; }
+        public virtual long BugstarId { get; set; }
+        public virtual uint ProjectedAttempts { get; set; }
+        public virtual uint ProjectedAttemptsMin { get; set; }
+        public virtual uint ProjectedAttemptsMax { get; set; }
+
+        /// <summary>
+        /// The identifier the mission is known under in the game's other data.
+        /// </summary>
+        public virtual string AltIdentifier { get; set; }
+
+        /// <summary>
+        /// The game type the mission is played in; the service sets it from the dto's.
+        /// </summary>
+        public virtual EnumReference<GameType> GameType { get; set; }
+        #endregion // Properties
+
+        public override void Update(MissionDto dto)
+        {
+            base.Update(dto);
+            this.Description = dto.Description;
+            this.ScriptName = dto.ScriptName;
+            this.Variant = dto.Variant;
+            this.MissionId = dto.MissionId;
+            this.BugstarId = dto.BugstarId;
+            this.ProjectedAttempts = dto.ProjectedAttempts;
+            this.ProjectedAttemptsMin = dto.ProjectedAttemptsMin;
+            this.ProjectedAttemptsMax = dto.ProjectedAttemptsMax;
+            this.AltIdentifier = dto.AltIdentifier;
+        } // Update
     } // Mission
 } // LORVIVIO.Statistics.Domain.Entities.GameAssets namespace

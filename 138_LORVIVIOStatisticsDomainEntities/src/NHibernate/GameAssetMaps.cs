@@ -38,7 +38,6 @@ namespace LORVIVIO.Statistics.Domain.NHibernate
 
     #region Game asset mappings
     public class AnimationMap : GameAssetMap<Animation> { }
-    public class BuildMap : GameAssetMap<Build> { }
     public class ClipMap : GameAssetMap<Clip> { }
     public class DrawListMap : GameAssetMap<DrawList> { }
     public class EntityMap : GameAssetMap<Entity> { }
@@ -46,9 +45,72 @@ namespace LORVIVIO.Statistics.Domain.NHibernate
     public class MapSectionMap : GameAssetMap<MapSection> { }
     public class RoomMap : GameAssetMap<Room> { }
     public class ShaderMap : GameAssetMap<Shader> { }
-    public class TextureMap : GameAssetMap<Texture> { }
     public class XPCategoryMap : FriendlyGameAssetMap<XPCategory> { }
     public class XPTypeMap : FriendlyGameAssetMap<XPType> { }
+
+    public class BuildMap : GameAssetMap<Build>
+    {
+        public BuildMap()
+        {
+            this.Property(x => x.GameVersion);
+            this.Property(x => x.HasAssetStats);
+            this.Property(x => x.HasProcessedStats);
+            this.Property(x => x.HasAutomatedEverythingStats);
+            this.Property(x => x.HasAutomatedMapOnlyStats);
+            this.Property(x => x.HasAutomatedNighttimeMapOnlyStats);
+            this.Property(x => x.HasMagDemoStats);
+            this.Property(x => x.HasMemShortfallStats);
+            this.Property(x => x.HasShapeTestStats);
+        }
+    }
+
+    public class TextureMap : GameAssetMap<Texture>
+    {
+        public TextureMap()
+        {
+            this.Property(x => x.Filename);
+            this.Property(x => x.AlphaFilename);
+            this.Property(x => x.TextureType);
+        }
+    }
+
+    public class MissionMap : GameAssetMap<Mission>
+    {
+        public MissionMap()
+        {
+            this.Property(x => x.Description);
+            this.Property(x => x.ScriptName);
+            this.Property(x => x.Variant);
+            this.Property(x => x.MissionId);
+            this.Property(x => x.BugstarId);
+            this.Property(x => x.ProjectedAttempts);
+            this.Property(x => x.ProjectedAttemptsMin);
+            this.Property(x => x.ProjectedAttemptsMax);
+            this.Property(x => x.AltIdentifier);
+            this.ManyToOne(x => x.GameType, m => m.Column("GameTypeId"));
+        }
+    }
+
+    public class VehicleMap : GameAssetMap<Vehicle>
+    {
+        public VehicleMap()
+        {
+            this.Property(x => x.Category);
+            this.Property(x => x.FriendlyName);
+            this.Property(x => x.GameName);
+        }
+    }
+
+    public class WeaponMap : GameAssetMap<Weapon>
+    {
+        public WeaponMap()
+        {
+            this.Property(x => x.Category);
+            this.Property(x => x.FriendlyName);
+            this.Property(x => x.ModelName);
+            this.Property(x => x.StatName);
+        }
+    }
 
     public class CashPackMap : GameAssetMap<CashPack>
     {
@@ -153,5 +215,9 @@ namespace LORVIVIO.Statistics.Domain.NHibernate
     } // EnumReferenceMap<T>
 
     public class ClipDictionaryCategoryMap : EnumReferenceMap<ClipDictionaryCategory> { }
+    public class PlatformMap : EnumReferenceMap<LORVIVIO.Platform.Platform> { }
+    public class GameTypeMap : EnumReferenceMap<LORVIVIO.Statistics.Common.GameType> { }
+    public class FileTypeMap : EnumReferenceMap<LORVIVIO.Platform.FileType> { }
+    public class SpawnPointAvailableModesMap : EnumReferenceMap<LORVIVIO.Model.Common.Map.SpawnPointAvailableModes> { }
     #endregion // Enum reference mappings
 } // LORVIVIO.Statistics.Domain.NHibernate namespace

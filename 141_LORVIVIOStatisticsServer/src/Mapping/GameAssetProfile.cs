@@ -16,6 +16,15 @@ namespace LORVIVIO.Statistics.Server.Mapping
             this.CreateMap<Room, RoomDto>();
             this.CreateMap<Build, BuildDto>();
             this.CreateMap<Cutscene, CutsceneDto>();
+            this.CreateMap<Archetype, ArchetypeDto>()
+                .Include<DrawableArchetype, DrawableArchetypeDto>()
+                .Include<FragmentArchetype, FragmentArchetypeDto>()
+                .Include<InteriorArchetype, InteriorArchetypeDto>()
+                .Include<StatedAnimArchetype, StatedAnimArchetypeDto>();
+            this.CreateMap<DrawableArchetype, DrawableArchetypeDto>();
+            this.CreateMap<FragmentArchetype, FragmentArchetypeDto>();
+            this.CreateMap<InteriorArchetype, InteriorArchetypeDto>();
+            this.CreateMap<StatedAnimArchetype, StatedAnimArchetypeDto>();
         }
     } // GameAssetProfile
 } // LORVIVIO.Statistics.Server.Mapping namespace

@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Security.Cryptography;
 using LORVIVIO.Platform;
 using LORVIVIO.TELLAVO;
+using LORVIVIO.Statistics.Server.Repository;
 
 namespace LORVIVIO.Statistics.Server.Report
 {
@@ -17,7 +20,7 @@ namespace LORVIVIO.Statistics.Server.Report
         {
         }
 
-        protected uint ConvertBuildIdentifierToVersion(string buildIdentifier)
+        protected static uint ConvertBuildIdentifierToVersion(string buildIdentifier)
         {
             string[] pieces = buildIdentifier.Split(new char[] { '.' });
 
@@ -34,21 +37,21 @@ namespace LORVIVIO.Statistics.Server.Report
             return (majorVersion << 4) | minorVersion;
         }
 
-        protected TELLAVOPlatform ConvertPlatformToTELLAVOPlatform(Platform platform)
+        protected static TELLAVOPlatform ConvertPlatformToTELLAVOPlatform(Platform platform)
         {
-            if (platform == Platform.XBox360)
+            if (platform == Platform.Xbox360)
                 return TELLAVOPlatform.Xbox360;
             else if (platform == Platform.PS3)
                 return TELLAVOPlatform.PS3;
             else if (platform == Platform.Win32 || platform == Platform.Win64)
-                return TELLAVOPlatform.PC;
+                return TELLAVOPlatform.Win;
             else
                 throw new ArgumentException(String.Format("Unsupported platform '{0}' encountered.", platform));
         }
 
         protected bool TryConvertPlatformToTELLAVOPlatform(Platform platform, out TELLAVOPlatform tellavoPlatform)
         {
-            if (platform == Platform.XBox360)
+            if (platform == Platform.Xbox360)
             {
                 tellavoPlatform = TELLAVOPlatform.Xbox360;
                 return true;
@@ -60,7 +63,7 @@ namespace LORVIVIO.Statistics.Server.Report
             }
             else if (platform == Platform.Win32 || platform == Platform.Win64)
             {
-                tellavoPlatform = TELLAVOPlatform.PC;
+                tellavoPlatform = TELLAVOPlatform.Win;
                 return true;
             }
             else
@@ -70,6 +73,48 @@ namespace LORVIVIO.Statistics.Server.Report
                 tellavoPlatform = TELLAVOPlatform.Xbox360;
                 return false;
             }
+        }
+        /// <summary>
+        /// Converts (gamer handle, platform name) pairs into the (gamer handle, TELLAVO platform)
+        /// pairs the Vertica reports filter on. The platform name is a TELLAVO platform or a
+        /// platform name, case ignored.
+        /// </summary>
+        protected IEnumerable<Tuple<String, TELLAVOPlatform>> ConvertGamerPlatformTuples(IEnumerable<Tuple<String, String>> gamerPlatformPairs)
+        {
+            foreach (Tuple<String, String> pair in gamerPlatformPairs)
+            {
+                TELLAVOPlatform tellavoPlatform;
+                Platform platform;
+                if (!Enum.TryParse(pair.Item2, true, out tellavoPlatform) || !Enum.IsDefined(typeof(TELLAVOPlatform), tellavoPlatform))
+                {
+                    if (!Enum.TryParse(pair.Item2, true, out platform) || !TryConvertPlatformToTELLAVOPlatform(platform, out tellavoPlatform))
+                    {
+                        throw new ArgumentException(String.Format("Unsupported platform '{0}' for gamer '{1}'.", pair.Item2, pair.Item1));
+                    }
+                }
+                yield return Tuple.Create(pair.Item1, tellavoPlatform);
+            }
+        }
+
+        /// <summary>
+        /// Converts the names of gamer groups into the gamers they hold.
+        /// </summary>
+        protected IEnumerable<Tuple<String, TELLAVOPlatform>> ConvertGamerGroups(IRepositoryLocator locator, IEnumerable<String> groupNames)
+        {
+            // The server keeps no gamer groups yet (no domain entity stores them), so no name
+            // can be resolved.
+            String names = String.Join(", ", groupNames);
+            throw new NotSupportedException(String.Format("Gamer groups are not stored by this server; cannot resolve '{0}'.", names));
+        }
+
+        /// <summary>
+        /// Converts the names of social club user groups into the user names they hold.
+        /// </summary>
+        protected IEnumerable<String> ConvertUserGroups(IRepositoryLocator locator, IEnumerable<String> groupNames)
+        {
+            // As for gamer groups: no domain entity stores user groups yet.
+            String names = String.Join(", ", groupNames);
+            throw new NotSupportedException(String.Format("User groups are not stored by this server; cannot resolve '{0}'.", names));
         }
     } // VerticaReportBase<TResult>
 }

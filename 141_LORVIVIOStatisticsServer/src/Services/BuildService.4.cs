@@ -23,6 +23,8 @@ using LORVIVIO.Statistics.Domain.Entities.GameAssets;
 using LORVIVIO.Statistics.Domain.Entities.GameAssetStats;
 using LORVIVIO.Statistics.Server.Repository;
 using LORVIVIO.Base.Math;
+using ShaderStatDto = LORVIVIO.Statistics.Common.Dto.GameAssetStats.ShaderStatDto;
+using TextureStatDto = LORVIVIO.Statistics.Common.Dto.GameAssetStats.TextureStatDto;
 
 namespace LORVIVIO.Statistics.Server.Services
 {
@@ -205,7 +207,7 @@ namespace LORVIVIO.Statistics.Server.Services
                 {
                     // Location is stored at a wider precision and narrowed to float for the DTO,
                     // so very large coordinates lose their low digits.
-                    entityDto.Location = new Vector3f(
+                    entityDto.Position = new Vector3f(
                         (float)entityStat.Location.X,
                         (float)entityStat.Location.Y,
                         (float)entityStat.Location.Z);
@@ -432,7 +434,7 @@ namespace LORVIVIO.Statistics.Server.Services
             #region Get Asset From Database
 
             Build buildDatabase = 
-                this.GetAssetByIdentifier<Build>(locator, buildIdentifier, throwIfNotFound: true);
+                this.GetAssetByIdentifier<Build>(locator, buildIdentifier, throwIfNotExist: true);
 
             #endregion // Get Asset From Database
 
@@ -458,12 +460,12 @@ namespace LORVIVIO.Statistics.Server.Services
             #region Get Asset From Database
 
             Build buildDatabase =
-                this.GetAssetByIdentifier<Build>(locator, buildIdentifier, throwIfNotFound: true);
+                this.GetAssetByIdentifier<Build>(locator, buildIdentifier, throwIfNotExist: true);
 
             // A vehicle that is not known at all fails here, before the build check below is
             // reached.
             Vehicle vehicleDatabase =
-                this.GetAssetByIdentifier<Vehicle>(locator, vehicleHash, throwIfNotFound: true);
+                this.GetAssetByIdentifier<Vehicle>(locator, vehicleHash, throwIfNotExist: true);
 
             #endregion // Get Asset From Database
 

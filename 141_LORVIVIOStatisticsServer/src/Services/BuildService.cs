@@ -6,7 +6,6 @@ using System.ServiceModel;
 using System.ServiceModel.Web;
 using AutoMapper;
 using GisSharpBlog.NetTopologySuite.Geometries;
-using GisSharpBlog.NetTopologySuite.IO;
 using NHibernate.Criterion;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Base.Math;
@@ -18,14 +17,11 @@ using LORVIVIO.Statistics.Common.Dto.GameAssetStats;
 using LORVIVIO.Statistics.Common.Dto.GameAssetStats.Bundles;
 using LORVIVIO.Statistics.Common.Dto.GameAssets;
 using LORVIVIO.Statistics.Common.Dto.GameAssets.Bundles;
-using LORVIVIO.Statistics.Common.Dto.Stats;
 using LORVIVIO.Statistics.Common.ServiceContract;
 using LORVIVIO.Statistics.Domain.Entities;
 using LORVIVIO.Statistics.Domain.Entities.GameAssets;
 using LORVIVIO.Statistics.Domain.Entities.GameAssetStats;
-using LORVIVIO.Statistics.Domain.Entities.Stats;
 using LORVIVIO.Statistics.Server.Repository;
-using LORVIVIO.Statistics.Server.Repository.UnitOfWork;
 
 namespace LORVIVIO.Statistics.Server.Services
 {

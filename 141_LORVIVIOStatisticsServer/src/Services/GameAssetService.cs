@@ -15,6 +15,12 @@ using System.ServiceModel;
 using NHibernate.Criterion;
 using LORVIVIO.Model.Common.Weapon;
 using LORVIVIO.Base;
+using CashPack = LORVIVIO.Statistics.Common.Model.GameAssets.CashPack;
+using MiniGameVariant = LORVIVIO.Statistics.Common.Model.GameAssets.MiniGameVariant;
+using Shop = LORVIVIO.Statistics.Common.Model.GameAssets.Shop;
+using ShopItem = LORVIVIO.Statistics.Common.Model.GameAssets.ShopItem;
+using Vehicle = LORVIVIO.Statistics.Common.Model.GameAssets.Vehicle;
+using Weapon = LORVIVIO.Statistics.Common.Model.GameAssets.Weapon;
 
 namespace LORVIVIO.Statistics.Server.Services
 {
@@ -156,17 +162,17 @@ namespace LORVIVIO.Statistics.Server.Services
 
         public void UpdateMemoryPools(IDictionary<uint, String> memoryPoolsDictionary)
         {
-            ExecuteCommand(locator => this.UpdateGameAssetsCommand<LORVIVIO.Statistics.Domain.Entities.GameAssets.MemoryPool>(locator, memoryPoolsDictionary));
+            ExecuteCommand(locator => this.UpdateGameAssetsCommand<LORVIVIO.Statistics.Domain.Entities.Memory.MemoryPool>(locator, memoryPoolsDictionary));
         }
 
         public void UpdateMemoryStores(IDictionary<uint, String> memoryStoresDictionary)
         {
-            ExecuteCommand(locator => this.UpdateGameAssetsCommand<LORVIVIO.Statistics.Domain.Entities.GameAssets.MemoryStore>(locator, memoryStoresDictionary));
+            ExecuteCommand(locator => this.UpdateGameAssetsCommand<LORVIVIO.Statistics.Domain.Entities.Memory.MemoryStore>(locator, memoryStoresDictionary));
         }
 
         public void UpdateMemoryHeaps(IDictionary<uint, String> memoryHeapsDictionary)
         {
-            ExecuteCommand(locator => this.UpdateGameAssetsCommand<LORVIVIO.Statistics.Domain.Entities.GameAssets.MemoryHeap>(locator, memoryHeapsDictionary));
+            ExecuteCommand(locator => this.UpdateGameAssetsCommand<LORVIVIO.Statistics.Domain.Entities.Memory.MemoryHeap>(locator, memoryHeapsDictionary));
         }
 
         public void UpdateMiniGameVariants(IList<MiniGameVariant> miniGames)

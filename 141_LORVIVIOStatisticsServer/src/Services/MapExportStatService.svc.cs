@@ -390,7 +390,7 @@ namespace LORVIVIO.Statistics.Server.Services
             // The dto value is cast to UInt64 before storing.
             exportStat.PrivateBytesStart = (UInt64)dto.PrivateBytesStart;
 
-            foreach (Platform platform in dto.Platforms)
+            foreach (LORVIVIO.Platform.Platform platform in dto.Platforms)
             {
                 exportStat.Platforms.Add(locator.GetEnumReferenceByValue(platform, true));
             }

@@ -4,7 +4,6 @@ using AutoMapper;
 using NHibernate;
 using NHibernate.Criterion;
 using NHibernate.Linq;
-using LORVIVIO.Base.ConfigParser;
 using LORVIVIO.Statistics.Common.Config;
 using LORVIVIO.Statistics.Common.Dto;
 using LORVIVIO.Statistics.Common.Dto.Enums;

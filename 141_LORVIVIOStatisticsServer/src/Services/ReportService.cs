@@ -84,7 +84,7 @@ namespace LORVIVIO.Statistics.Server.Services
             // The cache and stylesheet directory come from server configuration and are fixed for
             // the service's lifetime.
             Cache = new ReportCache(server.ReportCacheDir);
-            ReportStylesheetBaseDir = server.Config.StylesheetsDirectory;
+            ReportStylesheetBaseDir = server.Config.Reports.StylesheetsDirectory;
         }
 
         #endregion

@@ -228,13 +228,13 @@ namespace LORVIVIO.Statistics.Server.Services
         /// <typeparam name="T"></typeparam>
         /// <param name="locator"></param>
         /// <param name="identifier"></param>
-        /// <param name="throwIfNull"></param>
+        /// <param name="throwIfNotExist"></param>
         /// <returns></returns>
         [Obsolete]
-        protected T GetAssetByIdentifier<T>(IRepositoryLocator locator, string identifier, bool throwIfNull = true)
+        protected T GetAssetByIdentifier<T>(IRepositoryLocator locator, string identifier, bool throwIfNotExist = true)
             where T : class, IDomainEntity
         {
-            return locator.GetAssetByIdentifier<T>(identifier, throwIfNull);
+            return locator.GetAssetByIdentifier<T>(identifier, throwIfNotExist);
         }
 
         /// <summary>

@@ -42,7 +42,7 @@ namespace LORVIVIO.Tests.StatisticsDomainEntities
             Assert.True(stat.ExportArchetypes);
             Assert.Equal("someone", stat.LastExportUser);
             CollisionPolyStat<MapSectionStat> collision = Assert.Single(stat.CollisionTypePolygonCounts);
-            Assert.Same(stat, collision.Owner);
+            Assert.Same(stat, collision.ReferencedStat);
             Assert.Equal(4u, collision.CollisionFlags);
             Assert.Equal(100u, collision.PolygonCount);
             MapSectionAttributeStat attribute = Assert.Single(stat.Attributes);

@@ -7,6 +7,10 @@ namespace LORVIVIO.Statistics.Common.Dto.GameAssetStats
     /// DTO base class for the stats of an archetype.
     /// </summary>
     [DataContract]
+    [KnownType(typeof(DrawableArchetypeStatDto))]
+    [KnownType(typeof(FragmentArchetypeStatDto))]
+    [KnownType(typeof(InteriorArchetypeStatDto))]
+    [KnownType(typeof(StatedAnimArchetypeStatDto))]
     public abstract class ArchetypeStatDto : EntityDtoBase
     {
         #region Properties

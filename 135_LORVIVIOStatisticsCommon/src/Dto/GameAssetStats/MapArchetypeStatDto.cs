@@ -11,6 +11,13 @@ namespace LORVIVIO.Statistics.Common.Dto.GameAssetStats
     {
         #region Properties
         /// <summary>
+        /// Bounds of the archetype.
+        /// </summary>
+        [DataMember]
+        [LORVIVIO.Model.Common.StreamableStat(LORVIVIO.Model.Common.Map.StreamableMapArchetypeStat.BoundingBoxString)]
+        public LORVIVIO.Base.Math.BoundingBox3f BoundingBox { get; set; }
+
+        /// <summary>
         /// Shaders the archetype uses, with their textures.
         /// </summary>
         [DataMember]

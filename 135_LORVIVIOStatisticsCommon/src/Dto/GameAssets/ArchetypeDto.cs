@@ -7,6 +7,7 @@ namespace LORVIVIO.Statistics.Common.Dto.GameAssets
     /// <summary>
     /// DTO base class for a archetype
     /// </summary>
+    [Serializable, System.Runtime.Serialization.KnownType(typeof(FragmentArchetypeDto)), System.Runtime.Serialization.KnownType(typeof(DrawableArchetypeDto)), System.Runtime.Serialization.KnownType(typeof(InteriorArchetypeDto)), System.Runtime.Serialization.KnownType(typeof(StatedAnimArchetypeDto))]
     public abstract class ArchetypeDto : GameAssetDtoBase
     {
         #region Constructor(s)

@@ -14,5 +14,16 @@ namespace LORVIVIO.Statistics.Domain.Entities.GameAssetStats.Animation
         {
         }
         #endregion // Constructor(s)
+
+        #region Properties
+        public virtual LORVIVIO.Statistics.Domain.Entities.GameAssets.Build Build { get; set; }
+
+        public virtual LORVIVIO.Statistics.Domain.Entities.GameAssets.ClipDictionary ClipDictionary { get; set; }
+
+        /// <summary>
+        /// The number of clips in the dictionary.
+        /// </summary>
+        public virtual int ClipCount { get; set; }
+        #endregion // Properties
     } // ClipDictionaryStat
 } // LORVIVIO.Statistics.Domain.Entities.GameAssetStats.Animation namespace

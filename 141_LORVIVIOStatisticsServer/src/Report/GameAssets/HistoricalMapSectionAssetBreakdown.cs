@@ -4,7 +4,7 @@ using System.ComponentModel.Composition;
 using System.Linq;
 using NHibernate.Criterion;
 using NHibernate.Transform;
-using LORVIVIO.Base.Configuration;
+using LORVIVIO.Configuration;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Model.Common;
 using LORVIVIO.Model.Common.Map;

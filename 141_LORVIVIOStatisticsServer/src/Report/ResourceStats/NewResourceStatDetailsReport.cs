@@ -15,6 +15,7 @@ using LORVIVIO.Base.Logging;
 using LORVIVIO.Model.Statistics.Platform;
 using LORVIVIO.Statistics.Domain.Entities;
 using LORVIVIO.Statistics.Domain.Entities.ResourceStats;
+using ResourceStat = LORVIVIO.Statistics.Domain.Entities.ResourceStats.ResourceStat;
 using LORVIVIO.Statistics.Server.Repository;
 
 namespace LORVIVIO.Statistics.Server.Report.ResourceStats

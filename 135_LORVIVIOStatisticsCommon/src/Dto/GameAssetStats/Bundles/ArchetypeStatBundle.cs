@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
+using LORVIVIO.Base.Math;
+using LORVIVIO.Statistics.Common.Dto.GameAssets.Bundles;
 
 namespace LORVIVIO.Statistics.Common.Dto.GameAssetStats.Bundles
 {
@@ -9,9 +11,27 @@ namespace LORVIVIO.Statistics.Common.Dto.GameAssetStats.Bundles
     /// </summary>
     [DataContract]
     [KnownType(typeof(StatedAnimArchetypeStatBundle))]
-    public abstract class ArchetypeStatBundle : DtoBase
+    [KnownType(typeof(DrawableArchetypeStatBundle))]
+    [KnownType(typeof(FragmentArchetypeStatBundle))]
+    [KnownType(typeof(InteriorArchetypeStatBundle))]
+    public abstract class ArchetypeStatBundle : GameAssetStatBundleDtoBase
     {
         #region Properties
+        /// <summary>
+        /// Identifier of the archetype the stats are for.
+        /// </summary>
+        [DataMember]
+        public String ArchetypeIdentifier { get; set; }
+
+        [DataMember]
+        public BoundingBox3f BoundingBox { get; set; }
+
+        /// <summary>
+        /// Export sizes of the texture dictionaries the archetype uses.
+        /// </summary>
+        [DataMember]
+        public List<TxdExportStatDto> TxdExportSizes { get; set; }
+
         /// <summary>
         /// Polygon counts per collision type.
         /// </summary>
@@ -26,6 +46,7 @@ namespace LORVIVIO.Statistics.Common.Dto.GameAssetStats.Bundles
         protected ArchetypeStatBundle()
         {
             this.CollisionTypePolygonCounts = new List<CollisionPolyStatDto>();
+            this.TxdExportSizes = new List<TxdExportStatDto>();
         }
         #endregion // Constructor(s)
     } // ArchetypeStatBundle

@@ -63,7 +63,13 @@ namespace LORVIVIO.Statistics.Common.Dto.GameAssetStats.Bundles
         public bool IsInteriorReference { get; set; }
 
         [DataMember]
-        public LodLevel LodLevel { get; set; }
+        public LodLevel? LodLevel { get; set; }
+
+        /// <summary>
+        /// Identifier of the entity this entity is a lod child of; empty when it has no lod parent.
+        /// </summary>
+        [DataMember]
+        public String LodParentEntityIdentifier { get; set; }
 
         [DataMember]
         public float? LodDistanceOverride { get; set; }

@@ -8,7 +8,6 @@ using LORVIVIO.Statistics.Common.Model.Telemetry.Online;
 using LORVIVIO.Statistics.Common.Report;
 using LORVIVIO.Statistics.Common.Vertica.Dto.ReportParams;
 using LORVIVIO.Statistics.Common.Vertica.Report;
-using LORVIVIO.Statistics.Domain.Entities.DataEntries.Metrics;
 using LORVIVIO.Statistics.Server.Repository;
 
 namespace LORVIVIO.Statistics.Server.Report.Telemetry.Online

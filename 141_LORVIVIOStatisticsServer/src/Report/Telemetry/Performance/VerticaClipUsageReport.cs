@@ -12,6 +12,8 @@ using LORVIVIO.Statistics.Common.Vertica.Dto.ReportParams;
 using LORVIVIO.Statistics.Common.Vertica.Report;
 using LORVIVIO.Statistics.Domain.Entities.GameAssets;
 using LORVIVIO.Statistics.Server.Repository;
+using Clip = LORVIVIO.Statistics.Domain.Entities.GameAssets.Clip;
+using ClipDictionary = LORVIVIO.Statistics.Domain.Entities.GameAssets.ClipDictionary;
 
 namespace LORVIVIO.Statistics.Server.Report.Telemetry.Performance
 {

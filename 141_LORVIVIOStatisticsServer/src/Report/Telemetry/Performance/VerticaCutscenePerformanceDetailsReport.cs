@@ -16,7 +16,6 @@ using LORVIVIO.Statistics.Common.Report;
 using LORVIVIO.Statistics.Common.Vertica.Dto;
 using LORVIVIO.Statistics.Common.Vertica.Dto.ReportParams;
 using LORVIVIO.Statistics.Common.Vertica.Report;
-using LORVIVIO.Statistics.Domain.Entities.DataEntries.Metrics;
 using LORVIVIO.Statistics.Server.Repository;
 using LORVIVIO.Statistics.Domain.Entities.GameAssets;
 using NHibernate.Criterion;

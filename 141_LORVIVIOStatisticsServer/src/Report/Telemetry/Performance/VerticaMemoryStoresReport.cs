@@ -12,6 +12,7 @@ namespace LORVIVIO.Statistics.Server.Report.Telemetry.Performance
     using LORVIVIO.Statistics.Common.Vertica.Dto.ReportParams;
     using LORVIVIO.Statistics.Common.Vertica.Report;
     using LORVIVIO.Statistics.Domain.Entities.GameAssets;
+    using LORVIVIO.Statistics.Domain.Entities.Memory;
     using LORVIVIO.Statistics.Server.Repository;
 
     /// <summary>

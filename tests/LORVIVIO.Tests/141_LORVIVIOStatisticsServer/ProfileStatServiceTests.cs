@@ -1,0 +1,56 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.ServiceModel;
+using LORVIVIO.Statistics.Common.Config;
+using LORVIVIO.Statistics.Common.Dto.ProfileStats;
+using LORVIVIO.Statistics.Common.ServiceContract;
+using LORVIVIO.Statistics.Server.Services;
+using Xunit;
+
+namespace LORVIVIO.Tests.StatsServer
+{
+    /// <summary>
+    /// The profile stat definitions kept by the server, over the MariaDB database of the
+    /// toolsroot's "iis" statistics server.
+    /// </summary>
+    [Collection("RS_TOOLSROOT")]
+    public class ProfileStatServiceTests
+    {
+        [Fact]
+        public void DefinitionsNoLongerSentAreDeactivatedAndResentOnesUpdated()
+        {
+            OwnThread.Run(() =>
+            {
+                IServer server = GameAssetServiceTests.Server();
+                Uri address = GameAssetServiceTests.FreeAddress("ProfileStat.svc");
+                ServiceHost host = BuildServiceTests.Open<IProfileStatService>(new ProfileStatService(server), address);
+                try
+                {
+                    using (ChannelFactory<IProfileStatService> factory = new ChannelFactory<IProfileStatService>(new BasicHttpBinding(), new EndpointAddress(address)))
+                    {
+                        IProfileStatService service = factory.CreateChannel();
+                        int first = new Random().Next(1, int.MaxValue - 1);
+                        service.UpdateDefinitions(new List<ProfileStatDefinitionDto>
+                        {
+                            new ProfileStatDefinitionDto { TellavoId = first, Name = "CASH", Type = "int", DefaultValue = "0" },
+                            new ProfileStatDefinitionDto { TellavoId = first + 1, Name = "RANK", Type = "int", DefaultValue = "1" },
+                        });
+                        service.UpdateDefinitions(new List<ProfileStatDefinitionDto>
+                        {
+                            new ProfileStatDefinitionDto { TellavoId = first + 1, Name = "RANK_MP", Type = "int", DefaultValue = "1" },
+                        });
+
+                        ProfileStatDefinitionDto active = service.GetActiveDefinitions().Single(item => item.TellavoId == first || item.TellavoId == first + 1);
+                        Assert.Equal(first + 1, active.TellavoId);
+                        Assert.Equal("RANK_MP", active.Name);
+                    }
+                }
+                finally
+                {
+                    host.Close();
+                }
+            });
+        }
+    }
+}
