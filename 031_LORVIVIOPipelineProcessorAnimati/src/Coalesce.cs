@@ -74,6 +74,7 @@ namespace LORVIVIO.Pipeline.Processor.Animation.InGame
             // One XGE task per process, so the task count always matches the process count.
             foreach (IProcess process in processes)
             {
+                XGEUtil.CreateCacheOutputDirectory(process);
                 ITask task = XGEUtil.GetCoalesceTask(param.Log, param.Branch.Environment, process, tool, this.Parameters);
                 prepareTasks.Add(task);
             }

@@ -146,7 +146,7 @@ namespace LORVIVIO.Pipeline.Processor.Animation.InGame
                 }
 
                 // Create a process for each input.
-                String targetDirectory = Path.Combine(param.Branch.Processed, "anim", "ingame", string.Format("clip_{0}\\", groupInput.Name));
+                String targetDirectory = Path.Combine(param.Branch.Processed, "anim", "ingame", string.Format("clip_{0}{1}", groupInput.Name, Path.DirectorySeparatorChar));
                 // Each dictionary input becomes a chain: clip dictionary processor into wr,
                 // coalesce into cp, per-platform compression into cmp, then post-process into the
                 // processed folder.
@@ -157,10 +157,10 @@ namespace LORVIVIO.Pipeline.Processor.Animation.InGame
 
                     // Each dictionary gets separate cache subfolders keyed by basename, so two
                     // inputs with the same basename in different groups would share them.
-                    string formatedDir = Path.Combine(cache, baseName, "mf\\");
-                    string rageDir = Path.Combine(cache, baseName, "wr\\");
-                    string processedDir = Path.Combine(cache, baseName, "cp\\");
-                    string cmpDir = Path.Combine(cache, baseName, "cmp\\");
+                    string formatedDir = Path.Combine(cache, baseName, "mf" + Path.DirectorySeparatorChar);
+                    string rageDir = Path.Combine(cache, baseName, "wr" + Path.DirectorySeparatorChar);
+                    string processedDir = Path.Combine(cache, baseName, "cp" + Path.DirectorySeparatorChar);
+                    string cmpDir = Path.Combine(cache, baseName, "cmp" + Path.DirectorySeparatorChar);
                     string compressionTemplatesDir = Path.Combine(param.Branch.Project.Config.ToolsConfig, "config", "anim", "compression_templates");
                     string childOutputDir = Path.Combine(targetDirectory, Path.GetFileName((input as File).AbsolutePath));
 

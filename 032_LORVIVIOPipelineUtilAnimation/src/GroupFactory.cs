@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Xml.Linq;
 using System.IO;
 using LORVIVIO.ManagedRage.ClipAnimation;
 using Ionic.Zip;
@@ -155,6 +156,7 @@ namespace LORVIVIO.Pipeline.Util.Animation
                 List<string> extractedClips = clipFiles.Select(entry => Extract(entry, outputDir)).ToList();
                 foreach (Entry entry in animFiles.Concat(otherFiles))
                     Extract(entry, outputDir);
+                ApplyDictionaryMods(modsDir, outputDir, extractedClips);
 
                 // XML clips cannot be loaded as binary clips; they are converted after extraction.
                 if (xml)
@@ -183,6 +185,7 @@ namespace LORVIVIO.Pipeline.Util.Animation
                     }
                 }
                 Serialise(clipGroups, outputDir);
+                WriteClipListsDocument(clipGroups, outputDir);
                 return (true);
             }
             catch (Exception ex)
@@ -229,6 +232,47 @@ namespace LORVIVIO.Pipeline.Util.Animation
             {
                 group.WriteClipList(outputDir);
             }
+        }
+
+        /// <summary>
+        /// Applies the dictionary's modlists of the mods folder, when given: the clips (and their anims)
+        /// that exclusions.modlist names by basename leave the output, and the ones inclusions.modlist
+        /// names ("basename, folder, override name") are copied in under their override name, if any
+        /// </summary>
+        private static void ApplyDictionaryMods(string modsDir, string outputDir, List<string> clips)
+        {
+            if (String.IsNullOrEmpty(modsDir) || !Directory.Exists(modsDir))
+                return;
+            string exclusions = Path.Combine(modsDir, "exclusions.modlist");
+            foreach (string name in File.Exists(exclusions) ? File.ReadAllLines(exclusions).Select(l => l.Trim()).Where(l => l.Length > 0) : new string[0])
+            {
+                foreach (string file in new[] { ".clip", ".anim" }.Select(ext => Path.Combine(outputDir, name + ext)).Where(File.Exists))
+                    File.Delete(file);
+                clips.RemoveAll(clip => String.Equals(Path.GetFileNameWithoutExtension(clip), name, StringComparison.OrdinalIgnoreCase));
+            }
+            string inclusions = Path.Combine(modsDir, "inclusions.modlist");
+            foreach (string[] item in File.Exists(inclusions) ? File.ReadAllLines(inclusions).Select(l => l.Split(',').Select(f => f.Trim()).ToArray()).Where(f => f.Length >= 2) : new string[0][])
+            {
+                string name = (item.Length > 2 && item[2].Length > 0) ? item[2] : item[0];
+                foreach (string ext in new[] { ".clip", ".anim" }.Where(ext => File.Exists(Path.Combine(item[1], item[0] + ext))))
+                    File.Copy(Path.Combine(item[1], item[0] + ext), Path.Combine(outputDir, name + ext), true);
+                if (File.Exists(Path.Combine(outputDir, name + ".clip")))
+                    clips.Add(Path.Combine(outputDir, name + ".clip"));
+            }
+        }
+
+        /// <summary>
+        /// Writes the groups as the cliplists.xml document the coalesce step reads (one List a group:
+        /// compression template name, skeleton, additive flag and clips)
+        /// </summary>
+        private static void WriteClipListsDocument(GroupCollection clipGroups, string outputDir)
+        {
+            new XDocument(new XElement("Lists", clipGroups.Select(group => new XElement("List",
+                new XElement("Compression", Path.GetFileNameWithoutExtension(group.CompressionTemplate ?? String.Empty)),
+                new XElement("Skeleton", group.SkeletonFile ?? String.Empty),
+                new XElement("Additive", group.Additive ? "true" : "false"),
+                new XElement("Clips", group.ClipFiles.Select(clip => new XElement("Clip", clip)))))))
+                .Save(Path.Combine(outputDir, "cliplists.xml"));
         }
 
         /// <summary>

@@ -142,6 +142,9 @@ namespace LORVIVIO.Pipeline.Content
                 // a null dictionary.
                 Parameters = new Dictionary<String, Object>();
             }
+            // A node asked to copy its own parameters (a tree hands back the node it already holds for a path) has them.
+            if (ReferenceEquals(fromNode, this))
+                return;
             foreach (KeyValuePair<String, Object> kvp in fromNode.Parameters)
             {
                 // Values are copied by reference and overwrite existing keys. Keys that exist only

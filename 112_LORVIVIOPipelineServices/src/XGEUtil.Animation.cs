@@ -70,6 +70,8 @@ namespace LORVIVIO.Pipeline.Services
             if (process.GetParameter("Grouping", false))
                 args.Append(" --group");
             AppendTools(args, env, parameters, "clipxmledit");
+            foreach (IFilesystemNode node in process.AdditionalDependentContent.OfType<IFilesystemNode>().Where(n => System.IO.Directory.Exists(env.Subst(n.AbsolutePath))))
+                AppendOption(args, "moddir", env.Subst(node.AbsolutePath)); // the folder of the dictionary's modlists
             AppendParameters(args, env, parameters, "templatedir", "skeldir", "defaultskeleton", "dlcprefix");
             return (CreateAnimationTask(log, env, process, tool, "Animation_ClipDictionary", args));
         }

@@ -144,6 +144,7 @@ namespace LORVIVIO.Pipeline.Services.Platform
             {
                 // Only the second extension is converted; the basename and the platform form of
                 // that extension make up the name.
+                case FileType.ZipArchive: // An export zip of a resource type ("x.idr.zip") converts as its type ("x.wdr").
                 case FileType.FileContainer:
                     {
                         // Union.

@@ -53,6 +53,10 @@ namespace AnimTools
                         string input = line.Trim();
                         Write(Path.Combine(opts["outdir"], prefix + Path.GetFileName(input)),
                             File.Exists(input) ? File.ReadAllBytes(input) : content);
+                        // A clip's animation is coalesced with it.
+                        string anim = Path.ChangeExtension(input, ".anim");
+                        if (File.Exists(anim))
+                            Write(Path.Combine(opts["outdir"], prefix + Path.GetFileName(anim)), File.ReadAllBytes(anim));
                     }
                 }
                 if (opts.ContainsKey("outputDir"))

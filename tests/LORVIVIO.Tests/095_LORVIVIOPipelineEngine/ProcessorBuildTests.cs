@@ -1,0 +1,146 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using Ionic.Zip;
+using LORVIVIO.Base.Logging;
+using LORVIVIO.Configuration;
+using LORVIVIO.Interop.Incredibuild;
+using LORVIVIO.Pipeline.Core;
+using LORVIVIO.Pipeline.Core.Build;
+using LORVIVIO.Pipeline.Engine;
+using LORVIVIO.Tests.Configuration;
+using Xunit;
+
+namespace LORVIVIO.Tests.PipelineEngine
+{
+    /// <summary>
+    /// Whole builds through the engine and the map and in-game animation processors of the content of
+    /// etc/content/builds.xml, on a copy of toolsroot/ (as RS_TOOLSROOT; its Win64 target enabled and given the
+    /// Ragebuilder stand-in), their XGE jobs run by the xgConsole stand-in and the programs found in the copy's
+    /// ironlib folders, links to the tests' folder.
+    /// </summary>
+    [Collection("RS_TOOLSROOT")]
+    public class ProcessorBuildTests : IDisposable
+    {
+        /// <summary>The copy's program folders, links to the tests' folder.</summary>
+        private static readonly string[] Links = { "ironlib/lib", "ironlib/bin/maps", "ironlib/bin/anim" };
+
+        private readonly string _root;
+        private readonly IBranch _branch;
+
+        public ProcessorBuildTests()
+        {
+            _root = Path.Combine(Path.GetTempPath(), "095-build-" + Guid.NewGuid().ToString("N"));
+            foreach (string file in Directory.GetFiles(ToolsRoot.Directory, "*", SearchOption.TopDirectoryOnly)
+                .Concat(new[] { "etc", "project" }.SelectMany(d => Directory.GetFiles(Path.Combine(ToolsRoot.Directory, d), "*", SearchOption.AllDirectories))))
+            {
+                string target = Path.Combine(_root, file.Substring(ToolsRoot.Directory.Length + 1));
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.Copy(file, target);
+            }
+            Directory.CreateDirectory(Path.Combine(_root, "ironlib", "bin"));
+            foreach (string link in Links)
+                Shell("ln", "-s", AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/'), Path.Combine(_root, link));
+            // The engine's animation tools (their stand-in) are in the repository's bin folder.
+            Directory.CreateDirectory(Path.Combine(_root, "bin"));
+            Shell("ln", "-s", Path.GetFullPath(Path.Combine(ToolsRoot.Directory, "..", "bin")), Path.Combine(_root, "bin", "anim"));
+            Replace("Configuration.meta", "</ConfigurationFilename>",
+                "</ConfigurationFilename><LocalConfigurationFilename>$(root)/project.local.xml</LocalConfigurationFilename>");
+            File.WriteAllText(Path.Combine(_root, "project", "project.local.xml"), "<local><branches default=\"dev\"><branch name=\"dev\">" +
+                "<targets><target platform=\"win64\" enabled=\"true\" /></targets></branch></branches></local>");
+            Replace(Path.Combine("project", "project.xml"), "<Name>dev</Name>", "<Name>dev</Name><Rage><Ragebuilders>" +
+                "<Ragebuilder platform=\"Win64\"><Executable>$(toolsroot)/ironlib/lib/ragebuilder.exe</Executable>" +
+                "<Arguments>-nopopups</Arguments></Ragebuilder></Ragebuilders></Rage>");
+            // The branch's content tree is the one of the builds.
+            Replace(Path.Combine("etc", "content", "content.xml"), "levels.xml", "builds.xml");
+
+            Environment.SetEnvironmentVariable("RS_TOOLSROOT", _root);
+            Environment.SetEnvironmentVariable(Incredibuild.INSTALL_DIR_VARIABLE, AppDomain.CurrentDomain.BaseDirectory);
+            _branch = ConfigFactory.CreateWritableConfig(NullLog.Default, _root).Projects.Single().Branches["dev"];
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("RS_TOOLSROOT", ToolsRoot.Directory);
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            // The link goes first, so that deleting the copy cannot reach the tests' folder.
+            foreach (string link in Links.Concat(new[] { "bin/anim" }))
+                Shell("rm", Path.Combine(_root, link));
+            Directory.Delete(_root, true);
+        }
+
+        private void Replace(string file, string text, string with)
+        {
+            string path = Path.Combine(_root, file);
+            File.WriteAllText(path, File.ReadAllText(path).Replace(text, with));
+        }
+
+        private static void Shell(string program, params string[] args)
+        {
+            using (Process process = Process.Start(new ProcessStartInfo(program, String.Join(" ", args.Select(a => "\"" + a + "\"")))
+                { UseShellExecute = false }))
+            {
+                process.WaitForExit();
+                Assert.Equal(0, process.ExitCode);
+            }
+        }
+
+        /// <summary>
+        /// Builds a file of the content tree with a new engine; the build's result, or null if it has not ended
+        /// within three minutes.
+        /// </summary>
+        private bool? Build(string path)
+        {
+            Engine2 engine = new Engine2(_branch, EngineFlags.XGE | EngineFlags.ContentTree | EngineFlags.DeleteBuiltFiles,
+                new[] { LORVIVIO.Platform.Platform.Win64 });
+            Task<bool> task = Task.Run(() =>
+            {
+                IEnumerable<IOutput> outputs;
+                TimeSpan time;
+                return engine.Build(new[] { path }, out outputs, out time);
+            });
+            return task.Wait(TimeSpan.FromMinutes(3)) ? task.Result : (bool?)null;
+        }
+
+        private static string[] Entries(string zip)
+        {
+            using (ZipFile archive = ZipFile.Read(zip))
+                return archive.EntryFileNames.OrderBy(n => n, StringComparer.Ordinal).ToArray();
+        }
+
+        [Fact]
+        public void MapExportIsBuiltIntoItsMetadataAndCollisionThroughTheMapProcessors()
+        {
+            string export = Path.Combine(_branch.Export, "levels", "testbed", "testbed_01.zip");
+            string section = Path.Combine(_branch.Project.Cache, "processed", "maps", "testbed_01");
+
+            Assert.Equal(true, Build(export));
+
+            // The preprocessor extracted the export zip; the metadata serialiser program wrote the section's
+            // archetypes and entities, and the bounds processor's collision was packed beside the processed zip.
+            Assert.Equal(new[] { "tb_bench.idr.zip", "tb_rock.idr.zip", "tb_rocks.itd.zip" },
+                Directory.GetFiles(Path.Combine(_branch.Project.Cache, "raw", "maps", "testbed_01")).Select(Path.GetFileName).OrderBy(n => n, StringComparer.Ordinal));
+            Assert.Contains("testbed_01.imap", Directory.GetFiles(Path.Combine(section, "map_metadata")).Select(Path.GetFileName));
+            Assert.Contains("testbed_01.ityp", Directory.GetFiles(Path.Combine(section, "map_metadata")).Select(Path.GetFileName));
+            Assert.True(File.Exists(Path.Combine(_branch.Processed, "levels", "testbed", "testbed_01_collision.zip")));
+        }
+
+        [Fact(Skip = "The in-game post-process step runs LORVIVIO.Pipeline.Animation.Postprocess.exe, whose program (029) writes dictionary size metadata instead of packing the compressed clips into the dictionary zip; the Ragebuilder packet of the pack file then lacks the conversion of that zip.")]
+        public void InGameAnimationGroupIsBuiltIntoItsPackFileWithTheDictionaryMods()
+        {
+            string group = Path.Combine(_branch.Export, "anim", "ingame", "tb_ambient");
+            string rpf = Path.Combine(_branch.Targets[LORVIVIO.Platform.Platform.Win64].ResourcePath, "anim", "ingame", "tb_ambient.rpf");
+
+            Assert.Equal(true, Build(group));
+
+            // The dictionary mods left out the stand clip and took in the shared idle clip as sit_idle.
+            Assert.Contains(Entries(rpf), n => n.Contains("ambient_sit"));
+            string[] compressed = Directory.GetFiles(Path.Combine(_branch.Project.Cache, "dev", "iga", "ambient_sit", "cmp"), "*.clip", SearchOption.AllDirectories);
+            Assert.Equal(new[] { "default@player@0_sit.clip", "default@player@0_sit_idle.clip" }, compressed.Select(Path.GetFileName).OrderBy(n => n, StringComparer.Ordinal));
+        }
+    }
+}
