@@ -208,6 +208,11 @@ namespace ReportUtility
                         StreamableMapSectionStat.Entities
                     }
                     );
+                    // The textures that the scan compares come with each archetype's shaders.
+                    foreach (IMapArchetype archetype in section.Archetypes)
+                    {
+                        archetype.LoadStats(new StreamableStat[] { StreamableMapArchetypeStat.Shaders });
+                    }
                     // Sections load in parallel, so the shared progress and console output are
                     // updated under one lock.
                     lock (objectLock)

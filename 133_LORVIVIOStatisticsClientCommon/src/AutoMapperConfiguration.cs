@@ -46,10 +46,16 @@ namespace LORVIVIO.Statistics.Client.Common
                         .ForMember(dest => dest.Name, opt => opt.MapFrom(src => (src as IAsset).Name))
                         .ForMember(dest => dest.Identifier, opt => opt.MapFrom(src => (src as IAsset).Hash.ToString()))
                         .ForMember(dest => dest.Type, opt => opt.MapFrom(src => src.Type.ToString()));
+                    cfg.CreateMap<IEntity, EntityDto>()
+                        .ForMember(dest => dest.Id, opt => opt.Ignore())
+                        .ForMember(dest => dest.ModifiedOn, opt => opt.Ignore())
+                        .ForMember(dest => dest.Name, opt => opt.MapFrom(src => (src as IAsset).Name))
+                        .ForMember(dest => dest.Identifier, opt => opt.MapFrom(src => (src as IAsset).Hash.ToString()));
                     CreateArchetypeMap<IDrawableArchetype, DrawableArchetypeDto>(cfg);
                     CreateArchetypeMap<IFragmentArchetype, FragmentArchetypeDto>(cfg);
                     CreateArchetypeMap<IInteriorArchetype, InteriorArchetypeDto>(cfg);
                     CreateArchetypeMap<IStatedAnimArchetype, StatedAnimArchetypeDto>(cfg);
+                    AssetSyncService.CreateStatBundleMaps(cfg);
                 });
                 s_initialised = true;
             }

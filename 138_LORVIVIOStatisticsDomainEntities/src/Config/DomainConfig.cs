@@ -40,6 +40,10 @@ namespace LORVIVIO.Statistics.Domain.Config
             }
 
             this.SessionFactory = configuration.BuildSessionFactory();
+            if (!server.ReadOnly)
+            {
+                EnumTables.Fill(this.SessionFactory);
+            }
         }
         #endregion // Constructor(s)
     } // DomainConfig

@@ -36,6 +36,14 @@ namespace LORVIVIO.Statistics.Domain.Entities.GameAssets
         {
             base.Update(dto);
             this.GameVersion = dto.GameVersion;
+            this.HasAssetStats = dto.HasAssetStats;
+            this.HasProcessedStats = dto.HasProcessedStats;
+            this.HasAutomatedEverythingStats = dto.HasAutomatedEverythingStats;
+            this.HasAutomatedMapOnlyStats = dto.HasAutomatedMapOnlyStats;
+            this.HasAutomatedNighttimeMapOnlyStats = dto.HasAutomatedNighttimeMapOnlyStats;
+            this.HasMagDemoStats = dto.HasMagDemoStats;
+            this.HasMemShortfallStats = dto.HasMemShortfallStats;
+            this.HasShapeTestStats = dto.HasShapeTestStats;
         } // Update
     } // Build
 } // LORVIVIO.Statistics.Domain.Entities.GameAssets namespace

@@ -7,6 +7,7 @@ using System.ServiceModel;
 using System.ServiceModel.Web;
 using AutoMapper;
 using NHibernate.Criterion;
+using NHibernate.Transform;
 using LORVIVIO.Model.Common;
 using LORVIVIO.Model.Common.Animation;
 using LORVIVIO.Model.Common.Map;
@@ -22,6 +23,8 @@ using LORVIVIO.Statistics.Domain.Entities.GameAssetStats;
 using LORVIVIO.Statistics.Domain.Entities.GameAssetStats.Animation;
 using LORVIVIO.Statistics.Server.Repository;
 using ClipDictionary = LORVIVIO.Statistics.Domain.Entities.GameAssets.ClipDictionary;
+using ShaderStatDto = LORVIVIO.Statistics.Common.Dto.GameAssetStats.ShaderStatDto;
+using TextureStatDto = LORVIVIO.Statistics.Common.Dto.GameAssetStats.TextureStatDto;
 
 namespace LORVIVIO.Statistics.Server.Services
 {
@@ -497,6 +500,9 @@ namespace LORVIVIO.Statistics.Server.Services
                     lookup[pair.Key] = pair.Value;
                 }
             }
+            // An archetype's shaders are held on the stat base that rooms, characters and the
+            // other asset stats share.
+            lookup[StreamableMapArchetypeStat.Shaders] = typeof(GameAssetStatBase).GetProperty("ShaderStats");
             return lookup;
         }
 
@@ -522,6 +528,67 @@ namespace LORVIVIO.Statistics.Server.Services
             else if (stat == StreamableStatedAnimArchetypeStat.ComponentArchetypes)
             {
                 ProcessComponentArchetypeStats(locator, dtos.OfType<StatedAnimArchetypeStatDto>().ToDictionary(item => item.Id));
+            }
+            else if (stat == StreamableMapArchetypeStat.Shaders)
+            {
+                ProcessArchetypeShaderStats(locator, dtos.OfType<MapArchetypeStatDto>().ToDictionary(item => item.Id));
+            }
+        }
+
+        /// <summary>
+        /// Loads the shader stats for the archetypes, then the texture stats for those shaders, in
+        /// two queries for the whole batch, as for rooms.
+        /// </summary>
+        private void ProcessArchetypeShaderStats(IRepositoryLocator locator, IDictionary<long, MapArchetypeStatDto> dtoLookup)
+        {
+            foreach (MapArchetypeStatDto item in dtoLookup.Values)
+            {
+                item.Shaders = new List<ShaderStatDto>();
+            }
+            if (!dtoLookup.Any())
+            {
+                return;
+            }
+
+            DetachedCriteria criteria = DetachedCriteria.For<ShaderStat>();
+            criteria.CreateAlias("Shader", "s");
+            criteria.SetProjection(
+                Projections.ProjectionList()
+                .Add(Projections.Property("Id"), "Id")
+                .Add(Projections.Property("s.Name"), "Name")
+                .Add(Projections.Property("s.Identifier"), "IdentifierString")
+                .Add(Projections.Property("GameAssetStatBase.Id"), "GameAssetStatId"));
+            criteria.Add(Restrictions.In("GameAssetStatBase.Id", dtoLookup.Keys.ToList()));
+            criteria.SetResultTransformer(Transformers.AliasToBean(typeof(ShaderStatDto)));
+            IList<ShaderStatDto> shaderStats = locator.FindAll<ShaderStat, ShaderStatDto>(criteria);
+            foreach (ShaderStatDto shaderStat in shaderStats)
+            {
+                if (dtoLookup.ContainsKey(shaderStat.GameAssetStatId))
+                {
+                    dtoLookup[shaderStat.GameAssetStatId].Shaders.Add(shaderStat);
+                }
+            }
+            if (!shaderStats.Any())
+            {
+                return;
+            }
+
+            IDictionary<long, ShaderStatDto> idLookup = shaderStats.ToDictionary(shader => shader.Id);
+            criteria = DetachedCriteria.For<TextureStat>();
+            criteria.CreateAlias("Texture", "t");
+            criteria.SetProjection(
+                Projections.ProjectionList()
+                .Add(Projections.Property("ShaderStat.Id"), "ShaderStatId")
+                .Add(Projections.Property("t.Name"), "Name")
+                .Add(Projections.Property("t.Identifier"), "IdentifierString")
+                .Add(Projections.Property("t.Filename"), "Filename")
+                .Add(Projections.Property("t.AlphaFilename"), "AlphaFilename")
+                .Add(Projections.Property("t.TextureType"), "TextureType"));
+            criteria.Add(Restrictions.In("ShaderStat.Id", shaderStats.Select(item => item.Id).ToList()));
+            criteria.SetResultTransformer(Transformers.AliasToBean(typeof(TextureStatDto)));
+            foreach (TextureStatDto textureStat in locator.FindAll<TextureStat, TextureStatDto>(criteria))
+            {
+                idLookup[textureStat.ShaderStatId].TextureStats.Add(textureStat);
             }
         }
         /// <summary>

@@ -38,13 +38,15 @@ namespace LORVIVIO.Statistics.Common.Dto.GameAssetStats
         }
 
         /// <summary>
-        /// Filename, AlphaFilename and TextureType have no DataMember, so the data contract
-        /// serializer does not send them.
+        /// The texture's file, alpha file and type, sent with the texture's name.
         /// </summary>
+        [DataMember]
         public String Filename { get; set; }
 
+        [DataMember]
         public String AlphaFilename { get; set; }
 
+        [DataMember]
         public String TextureType { get; set; }
 
         /// <summary>
