@@ -179,10 +179,14 @@ public static unsafe class Module1
         NodeData.Of(group).Children.Remove(NodeData.Of(child));
     }
 
-    /// <summary>A file node's file name: its "filename" attribute.</summary>
+    /// <summary>A file node's file name: its "filename" attribute, a relative one under the node's directory.</summary>
     public static sbyte* ContentNodeFile_GetFilename(ContentNodeFile* file)
     {
-        return NativeHandle.Str(NodeData.Of(file).Get("filename"));
+        NodeData node = NodeData.Of(file);
+        string filename = node.Get("filename");
+        if (filename.Length > 0 && !System.IO.Path.IsPathRooted(filename))
+            filename = System.IO.Path.Combine(node.Model.AbsoluteDirectory(node), filename);
+        return NativeHandle.Str(filename);
     }
 
     /// <summary>The extension of a file node's file name, without its dot.</summary>

@@ -14,7 +14,7 @@ namespace LORVIVIO.Tests.ModelAnimation
         public void InGameClipDictionariesAreTheClipsOfEachSectionsZips()
         {
             AnimationFactory factory = new AnimationFactory(ToolsRoot.Config.Project.DefaultBranch, null);
-            IClipDictionaryCollection section = factory.CreateInGameClipDictionaryCollectionsFromExportData().Single();
+            IClipDictionaryCollection section = factory.CreateInGameClipDictionaryCollectionsFromExportData().Single(s => s.ClipDictionaries.Any(d => d.Name == "move_walk"));
             IClipDictionary dictionary = section.ClipDictionaries.Single();
             Assert.Equal("move_walk", dictionary.Name);
             Assert.Equal(ClipDictionaryCategory.GAME, dictionary.Category);

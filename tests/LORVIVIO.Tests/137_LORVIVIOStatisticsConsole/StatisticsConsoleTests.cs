@@ -57,10 +57,6 @@ namespace LORVIVIO.Tests.StatisticsConsole
                 File.WriteAllText(bugstarXml, File.ReadAllText(bugstarXml).Replace("127.0.0.1:8080", "127.0.0.1:" + bugstarPort));
                 string statisticsXml = Path.Combine(root, "etc", "statistics.xml");
                 File.WriteAllText(statisticsXml, File.ReadAllText(statisticsXml).Replace("\"8092\"", "\"" + site.Port + "\""));
-                // The section's SceneXml file lies beside the export zip that the content tree names.
-                string contentXml = Path.Combine(root, "content.xml");
-                string zip = Path.Combine(root, "project", "assets", "export", "levels", "testbed", "testbed_01.zip");
-                File.WriteAllText(contentXml, File.ReadAllText(contentXml).Replace("inputs=\"testbed_01\" />", "inputs=\"testbed_01\" filename=\"" + zip + "\" />"));
                 string script = Path.Combine(root, "script.txt");
                 // A build is made on the server the first time a command names it; its game version comes from its number.
                 uint buildNumber = (uint)new Random().Next(1000, 100000);

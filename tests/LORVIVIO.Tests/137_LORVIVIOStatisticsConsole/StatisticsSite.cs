@@ -46,9 +46,6 @@ namespace LORVIVIO.Tests.StatisticsConsole
             Patch(Path.Combine("etc", "statistics.xml"), "\"8092\"", "\"" + this.Address.Port + "\"");
             Patch(Path.Combine("etc", "statistics.xml"), "db_name=\"" + server.DatabaseName + "\"", "db_name=\"" + this.m_database + "\"");
             Patch(Path.Combine("etc", "statistics.xml"), "<servers default=\"local\">", "<servers default=\"iis\">");
-            // The section's SceneXml file lies beside the export zip that the content tree names.
-            string zip = Path.Combine(this.Root, "project", "assets", "export", "levels", "testbed", "testbed_01.zip");
-            Patch("content.xml", "inputs=\"testbed_01\" />", "inputs=\"testbed_01\" filename=\"" + zip + "\" />");
 
             BugstarServer.BugstarStore store = new BugstarServer.BugstarStore();
             store.Load(XElement.Parse("<bugstar><studio id='1' name='North'/><project id='1' name='Testbed'>" +
