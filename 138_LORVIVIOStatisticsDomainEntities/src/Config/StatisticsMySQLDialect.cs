@@ -1,6 +1,8 @@
 using System.Data;
 using System.Data.Common;
+using NHibernate;
 using NHibernate.Dialect;
+using NHibernate.Dialect.Function;
 using NHibernate.Dialect.Schema;
 
 namespace LORVIVIO.Statistics.Domain.Config
@@ -12,6 +14,15 @@ namespace LORVIVIO.Statistics.Domain.Config
     /// </summary>
     public class StatisticsMySQLDialect : MySQL5Dialect
     {
+        /// <summary>
+        /// Registers TIMESTAMPDIFF in seconds between its two arguments, as the map export reports
+        /// project it.
+        /// </summary>
+        public StatisticsMySQLDialect()
+        {
+            RegisterFunction("TIMESTAMPDIFF", new SQLFunctionTemplate(NHibernateUtil.Int32, "TIMESTAMPDIFF(SECOND, ?1, ?2)"));
+        }
+
         public override IDataBaseSchema GetDataBaseSchema(DbConnection connection)
         {
             return new StatisticsDataBaseSchema(connection);

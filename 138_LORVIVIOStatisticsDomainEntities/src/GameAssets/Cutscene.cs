@@ -26,6 +26,21 @@ namespace LORVIVIO.Statistics.Domain.Entities.GameAssets
             get;
             set;
         }
+
+        /// <summary>
+        /// The display name of the cutscene.
+        /// </summary>
+        public virtual string FriendlyName { get; set; }
+
+        /// <summary>
+        /// The mission the cutscene plays in, if any.
+        /// </summary>
+        public virtual Mission Mission { get; set; }
+
+        /// <summary>
+        /// Whether the cutscene has branches.
+        /// </summary>
+        public virtual bool HasBranch { get; set; }
         #endregion // Properties
 
         #region Member Methods

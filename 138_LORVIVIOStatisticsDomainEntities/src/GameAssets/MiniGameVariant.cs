@@ -3,7 +3,7 @@ namespace LORVIVIO.Statistics.Domain.Entities.GameAssets
     /// <summary>
     /// A variant of a mini game.
     /// </summary>
-    public class MiniGameVariant : GameAssetBase
+    public class MiniGameVariant : FriendlyGameAssetBase
     {
         #region Constructor(s)
         /// <summary>
@@ -14,5 +14,19 @@ namespace LORVIVIO.Statistics.Domain.Entities.GameAssets
         {
         }
         #endregion // Constructor(s)
+
+        #region Properties
+        /// <summary>
+        /// The match type the variant is played as.
+        /// </summary>
+        public virtual EnumReference<LORVIVIO.Statistics.Common.MatchType> MatchType { get; set; }
+
+        /// <summary>
+        /// Where the variant is started in the world.
+        /// </summary>
+        public virtual float X { get; set; }
+        public virtual float Y { get; set; }
+        public virtual float Z { get; set; }
+        #endregion // Properties
     } // MiniGameVariant
 } // LORVIVIO.Statistics.Domain.Entities.GameAssets namespace

@@ -15,6 +15,7 @@ namespace LORVIVIO.Statistics.Domain.Entities.GameAssets
         public Mission()
             : base()
         {
+            this.Checkpoints = new System.Collections.Generic.List<MissionCheckpoint>();
         }
         #endregion // Constructor(s)
 
@@ -37,6 +38,26 @@ namespace LORVIVIO.Statistics.Domain.Entities.GameAssets
         /// The game type the mission is played in; the service sets it from the dto's.
         /// </summary>
         public virtual EnumReference<GameType> GameType { get; set; }
+
+        /// <summary>
+        /// Whether the mission is active in the game.
+        /// </summary>
+        public virtual bool Active { get; set; }
+
+        /// <summary>
+        /// Whether the mission is still listed in the bug tracker's mission data.
+        /// </summary>
+        public virtual bool InBugstar { get; set; }
+
+        /// <summary>
+        /// The category of the mission.
+        /// </summary>
+        public virtual EnumReference<LORVIVIO.Model.Common.Mission.MissionCategory> Category { get; set; }
+
+        /// <summary>
+        /// The checkpoints of the mission.
+        /// </summary>
+        public virtual System.Collections.Generic.IList<MissionCheckpoint> Checkpoints { get; set; }
         #endregion // Properties
 
         public override void Update(MissionDto dto)

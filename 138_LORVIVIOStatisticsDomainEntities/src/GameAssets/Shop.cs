@@ -14,5 +14,12 @@ namespace LORVIVIO.Statistics.Domain.Entities.GameAssets
         {
         }
         #endregion // Constructor(s)
+
+        #region Properties
+        /// <summary>
+        /// The kind of shop.
+        /// </summary>
+        public virtual EnumReference<LORVIVIO.Statistics.Common.ShopType> ShopType { get; set; }
+        #endregion // Properties
     } // Shop
 } // LORVIVIO.Statistics.Domain.Entities.GameAssets namespace

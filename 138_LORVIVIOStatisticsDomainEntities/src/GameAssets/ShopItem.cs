@@ -14,5 +14,10 @@ namespace LORVIVIO.Statistics.Domain.Entities.GameAssets
         {
         }
         #endregion // Constructor(s)
+
+        #region Properties
+        public virtual string Category { get; set; }
+        public virtual string SubCategory { get; set; }
+        #endregion // Properties
     } // ShopItem
 } // LORVIVIO.Statistics.Domain.Entities.GameAssets namespace

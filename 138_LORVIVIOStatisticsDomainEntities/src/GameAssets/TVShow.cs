@@ -3,7 +3,7 @@ namespace LORVIVIO.Statistics.Domain.Entities.GameAssets
     /// <summary>
     /// A TV show the game shows.
     /// </summary>
-    public class TVShow : GameAssetBase
+    public class TVShow : FriendlyGameAssetBase
     {
         #region Constructor(s)
         /// <summary>

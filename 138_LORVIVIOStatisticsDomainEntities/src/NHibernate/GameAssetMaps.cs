@@ -88,6 +88,15 @@ namespace LORVIVIO.Statistics.Domain.NHibernate
             this.Property(x => x.ProjectedAttemptsMax);
             this.Property(x => x.AltIdentifier);
             this.ManyToOne(x => x.GameType, m => m.Column("GameTypeId"));
+            this.Property(x => x.Active);
+            this.Property(x => x.InBugstar);
+            this.ManyToOne(x => x.Category, m => m.Column("CategoryId"));
+            this.Bag(x => x.Checkpoints, m =>
+            {
+                m.Key(k => k.Column("MissionId"));
+                m.Inverse(true);
+                m.Cascade(Cascade.All | Cascade.DeleteOrphans);
+            }, r => r.OneToMany());
         }
     }
 
@@ -142,6 +151,9 @@ namespace LORVIVIO.Statistics.Domain.NHibernate
         public CutsceneMap()
         {
             this.Property(x => x.Duration);
+            this.Property(x => x.FriendlyName);
+            this.ManyToOne(x => x.Mission, m => m.Column("MissionId"));
+            this.Property(x => x.HasBranch);
         }
     }
 

@@ -15,16 +15,6 @@ namespace LORVIVIO.Statistics.Server.Report
     {
         #region Static Methods
         /// <summary>
-        /// Every stored asset by its identifier (the hash of its name). Identifiers that are not
-        /// a hash are left out; of two assets with one identifier the first is kept.
-        /// </summary>
-        public static IDictionary<uint, T> CreateAssetLookup<T>(this IGameAssetRepository<T> repository)
-            where T : class, IDomainEntity, IGameAsset
-        {
-            return CreateLookup(repository.FindAll().ToList(), asset => asset.Identifier);
-        }
-
-        /// <summary>
         /// The name of every stored asset by its identifier.
         /// </summary>
         public static IDictionary<uint, String> CreateAssetNameLookup<T>(this IGameAssetRepository<T> repository)

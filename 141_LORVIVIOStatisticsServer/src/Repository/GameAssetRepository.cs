@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using NHibernate;
 using NHibernate.Criterion;
 using LORVIVIO.ManagedRage;
@@ -15,6 +17,22 @@ namespace LORVIVIO.Statistics.Server.Repository
         /// Gets the asset with the given name, creating and saving it when there is none.
         /// </summary>
         T GetOrCreateByName(string name);
+
+        /// <summary>
+        /// Gets the asset whose identifier is the given hash, or null when there is none.
+        /// </summary>
+        T GetByHash(uint hash);
+
+        /// <summary>
+        /// Gets the asset with the given name, or null when there is none.
+        /// </summary>
+        T GetByName(string name);
+
+        /// <summary>
+        /// Every stored asset by its identifier (the hash of its name). Identifiers that are not
+        /// a hash are left out; of two assets with one identifier the first is kept.
+        /// </summary>
+        IDictionary<uint, T> CreateAssetLookup();
     } // IGameAssetRepository<T>
 
     /// <summary>
@@ -44,6 +62,30 @@ namespace LORVIVIO.Statistics.Server.Repository
 
             return asset;
         }
+
+        public T GetByHash(uint hash)
+        {
+            return this.FindFirst(DetachedCriteria.For<T>().Add(Restrictions.Eq("Identifier", hash.ToString())));
+        }
+
+        public T GetByName(string name)
+        {
+            return this.FindFirst(DetachedCriteria.For<T>().Add(Restrictions.Eq("Name", name)));
+        }
+
+        public IDictionary<uint, T> CreateAssetLookup()
+        {
+            IDictionary<uint, T> lookup = new Dictionary<uint, T>();
+            foreach (T asset in this.FindAll().ToList())
+            {
+                uint hash;
+                if (UInt32.TryParse(asset.Identifier, out hash) && !lookup.ContainsKey(hash))
+                {
+                    lookup.Add(hash, asset);
+                }
+            }
+            return lookup;
+        }
         #endregion // IGameAssetRepository<T> Implementation
     } // GameAssetRepository<T>
 
@@ -52,6 +94,10 @@ namespace LORVIVIO.Statistics.Server.Repository
     /// </summary>
     public interface IMissionRepository : IGameAssetRepository<LORVIVIO.Statistics.Domain.Entities.GameAssets.Mission>
     {
+        /// <summary>
+        /// Gets the mission with the given mission id, or null when there is none.
+        /// </summary>
+        LORVIVIO.Statistics.Domain.Entities.GameAssets.Mission GetByMissionId(string missionId);
     } // IMissionRepository
 
     /// <summary>
@@ -62,6 +108,12 @@ namespace LORVIVIO.Statistics.Server.Repository
         public MissionRepository(ISession session)
             : base(session)
         {
+        }
+
+        public LORVIVIO.Statistics.Domain.Entities.GameAssets.Mission GetByMissionId(string missionId)
+        {
+            return this.FindFirst(DetachedCriteria.For<LORVIVIO.Statistics.Domain.Entities.GameAssets.Mission>()
+                .Add(Restrictions.Eq("MissionId", missionId)));
         }
     } // MissionRepository
 } // LORVIVIO.Statistics.Server.Repository namespace

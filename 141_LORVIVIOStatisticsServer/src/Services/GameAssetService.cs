@@ -17,8 +17,12 @@ using LORVIVIO.Model.Common.Weapon;
 using LORVIVIO.Base;
 using CashPack = LORVIVIO.Statistics.Common.Model.GameAssets.CashPack;
 using MiniGameVariant = LORVIVIO.Statistics.Common.Model.GameAssets.MiniGameVariant;
+using Mission = LORVIVIO.Model.Common.Mission.Mission;
+using MissionCheckpoint = LORVIVIO.Model.Common.Mission.MissionCheckpoint;
+using Rank = LORVIVIO.Statistics.Common.Model.GameAssets.Rank;
 using Shop = LORVIVIO.Statistics.Common.Model.GameAssets.Shop;
 using ShopItem = LORVIVIO.Statistics.Common.Model.GameAssets.ShopItem;
+using Unlock = LORVIVIO.Statistics.Common.Model.GameAssets.Unlock;
 using Vehicle = LORVIVIO.Statistics.Common.Model.GameAssets.Vehicle;
 using Weapon = LORVIVIO.Statistics.Common.Model.GameAssets.Weapon;
 
@@ -230,7 +234,7 @@ namespace LORVIVIO.Statistics.Server.Services
                 stub.Singleplayer = mission.GameType.Value == LORVIVIO.Statistics.Common.GameType.SinglePlayer;
                 stub.Active = mission.Active;
                 stub.InBugstar = mission.InBugstar;
-                stub.Category = mission.Category.Value.Value;
+                stub.Category = mission.Category.Value;
                 collection.Add(stub);
                 missionMap.Add(mission.Id, stub);
             }
@@ -525,7 +529,7 @@ namespace LORVIVIO.Statistics.Server.Services
             {
                 // The stored type is read back through its enum reference so that stored and
                 // submitted keys compare as the same tuple.
-                Tuple<string, UnlockType> key = Tuple.Create(dataunlock.Name, (UnlockType)dataunlock.UnlockType.Value.Value);
+                Tuple<string, UnlockType> key = Tuple.Create(dataunlock.Name, dataunlock.UnlockType.Value);
                 if (!submissions.ContainsKey(key))
                 {
                     locator.Delete(dataunlock);
@@ -577,14 +581,14 @@ namespace LORVIVIO.Statistics.Server.Services
                 serviceVehicle.ModelName = vehicle.Name;
                 VehicleCategory categoryValue;
                 // Stored categories are free text; any value that is null or does not parse as a
-                // VehicleCategory member is reported as uncategorized instead of failing the read.
+                // VehicleCategory member is reported as None instead of failing the read.
                 if (Enum.TryParse<VehicleCategory>(vehicle.Category, out categoryValue))
                 {
                     serviceVehicle.Category = categoryValue;
                 }
                 else
                 {
-                    serviceVehicle.Category = VehicleCategory.uncategorized;
+                    serviceVehicle.Category = VehicleCategory.None;
                 }
                 serviceVehicles.Add(serviceVehicle);
             }
@@ -611,7 +615,7 @@ namespace LORVIVIO.Statistics.Server.Services
                 serviceWeapon.ProfileStatName = weapon.StatName;
                 serviceWeapon.ModelName = weapon.ModelName;
                 WeaponCategory result;
-                // Unparsable or null weapon categories fall back to uncategorized so that one bad
+                // Unparsable or null weapon categories fall back to Unknown so that one bad
                 // row does not break the whole list.
                 if (Enum.TryParse<WeaponCategory>(weapon.Category, out result))
                 {
@@ -619,7 +623,7 @@ namespace LORVIVIO.Statistics.Server.Services
                 }
                 else
                 {
-                    serviceWeapon.Category = WeaponCategory.uncategorized;
+                    serviceWeapon.Category = WeaponCategory.Unknown;
                 }
                 weapons.Add(serviceWeapon);
             }
@@ -669,7 +673,7 @@ namespace LORVIVIO.Statistics.Server.Services
             }
         }
 
-        private void UpdateGameAssetsCommand<T>(IRepositoryLocator locator, IList<GameAsset> assets) where T : GameAssetBase, new()
+        private void UpdateGameAssetsCommand<T>(IRepositoryLocator locator, IEnumerable<GameAsset> assets) where T : GameAssetBase, new()
         {
             // ToDictionary throws on a repeated Hash, so a list with duplicate hashes is rejected
             // before anything is saved.

@@ -24,7 +24,7 @@ namespace LORVIVIO.Statistics.Common.Model.MapExport
         /// Seconds spent exporting, in total and in the longest export.
         /// </summary>
         [DataMember]
-        public Int64? TotalTime { get; set; }
+        public Int32? TotalTime { get; set; }
 
         [DataMember]
         public Int32? MaxTime { get; set; }

@@ -26,6 +26,12 @@ namespace LORVIVIO.Statistics.Common.Model.Telemetry
         public String Name { get; set; }
 
         /// <summary>
+        /// Display name of the media, filled in from the game assets.
+        /// </summary>
+        [DataMember]
+        public String FriendlyName { get; set; }
+
+        /// <summary>
         /// Number of times the media was visited.
         /// </summary>
         [DataMember]

@@ -17,7 +17,6 @@ using LORVIVIO.Statistics.Domain.Entities.GameAssetStats;
 using LORVIVIO.Statistics.Domain.Entities.GameAssets;
 using LORVIVIO.Statistics.Server.Extensions;
 using LORVIVIO.Statistics.Server.Repository;
-using LORVIVIO.Statistics.Server.Repository.GameAssetStats;
 
 namespace LORVIVIO.Statistics.Server.Report.GameAssets
 {

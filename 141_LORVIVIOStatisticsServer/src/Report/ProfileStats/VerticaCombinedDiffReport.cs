@@ -4,9 +4,7 @@
  using System.Linq;
  using LORVIVIO.Base.Logging;
  using LORVIVIO.Statistics.Common.Config;
- using LORVIVIO.Statistics.Common.Query;
  using LORVIVIO.Statistics.Common.Report;
- using LORVIVIO.Statistics.Common.Vertica.Dto.CommonParams;
  using LORVIVIO.Statistics.Common.Vertica.Dto.ReportParams;
  using LORVIVIO.Statistics.Common.Vertica.Report;
  using LORVIVIO.Statistics.Client.Vertica.Client;
@@ -14,11 +12,8 @@
  using LORVIVIO.Statistics.Domain.Entities;
  using LORVIVIO.Statistics.Domain.Entities.Profile;
  using LORVIVIO.Statistics.Server.Repository;
- using LORVIVIO.Statistics.Server.Repository.Filter;
  using Nhc = NHibernate.Criterion;
  using LORVIVIO.Model.Common.Extensions;
- using LORVIVIO.Statistics.Server.DataPipeline.Aggregation;
- using LORVIVIO.Statistics.Common.Dto.GameAsset;
  using NHibernate;
 
  namespace LORVIVIO.Statistics.Server.Report.ProfileStats

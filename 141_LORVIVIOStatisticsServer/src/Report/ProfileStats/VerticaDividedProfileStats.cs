@@ -3,23 +3,18 @@
  using System.ComponentModel.Composition;
  using LORVIVIO.Base.Logging;
  using LORVIVIO.Statistics.Common.Config;
- using LORVIVIO.Statistics.Common.Query;
  using LORVIVIO.Statistics.Common.Report;
- using LORVIVIO.Statistics.Common.Vertica.Dto.CommonParams;
  using LORVIVIO.Statistics.Common.Vertica.Dto.ReportParams;
  using LORVIVIO.Statistics.Common.Vertica.Report;
  using LORVIVIO.Statistics.Client.Vertica.Client;
- using LORVIVIO.Statistics.Common.Dto.GameAsset;
  using LORVIVIO.Statistics.Common.Dto.ProfileStats;
  using LORVIVIO.Statistics.Domain.Entities;
  using LORVIVIO.Statistics.Domain.Entities.Profile;
  using LORVIVIO.Statistics.Server.Repository;
- using LORVIVIO.Statistics.Server.Repository.Filter;
  using Nhc = NHibernate.Criterion;
  using LORVIVIO.Model.Common.Extensions;
  using NHibernate;
  using Nh = NHibernate.Mapping;
- using LORVIVIO.Statistics.Server.DataPipeline.Aggregation;
 
  namespace LORVIVIO.Statistics.Server.Report.ProfileStats
  {

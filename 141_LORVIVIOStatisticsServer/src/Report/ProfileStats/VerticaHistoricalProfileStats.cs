@@ -3,9 +3,7 @@
  using System.ComponentModel.Composition;
  using LORVIVIO.Base.Logging;
  using LORVIVIO.Statistics.Common.Config;
- using LORVIVIO.Statistics.Common.Query;
  using LORVIVIO.Statistics.Common.Report;
- using LORVIVIO.Statistics.Common.Vertica.Dto.CommonParams;
  using LORVIVIO.Statistics.Common.Vertica.Dto.ReportParams;
  using LORVIVIO.Statistics.Common.Vertica.Report;
  using LORVIVIO.Statistics.Client.Vertica.Client;
@@ -13,10 +11,7 @@
  using LORVIVIO.Statistics.Domain.Entities;
  using LORVIVIO.Statistics.Domain.Entities.Profile;
  using LORVIVIO.Statistics.Server.Repository;
- using LORVIVIO.Statistics.Server.Repository.Filter;
  using Nhc = NHibernate.Criterion;
- using LORVIVIO.Statistics.Server.DataPipeline.Aggregation;
- using LORVIVIO.Statistics.Common.Dto.GameAsset;
  using NHibernate;
 
  namespace LORVIVIO.Statistics.Server.Report.ProfileStats

@@ -20,7 +20,6 @@ using LORVIVIO.Statistics.Domain.Entities;
 using LORVIVIO.Statistics.Domain.Entities.ResourceStats;
 using LORVIVIO.Statistics.Server.Repository;
 using LORVIVIO.Statistics.Common.Model.ResourceStats;
-using LORVIVIO.Statistics.Common.Dto.GameAsset;
 
 namespace LORVIVIO.Statistics.Server.Report.ResourceStats
 {

@@ -152,13 +152,13 @@ namespace LORVIVIO.Statistics.Server.Report.Telemetry
         public DateTimeGroupMode GroupMode
         {
             // Parsing ignores case, so "daily" and "DAILY" both work. A null or unrecognised
-            // Grouping falls back to Monthly instead of raising an error.
+            // Grouping falls back to Month instead of raising an error.
             get
             {
                 DateTimeGroupMode mode;
                 if (!Enum.TryParse(this.Grouping, true, out mode))
                 {
-                    mode = DateTimeGroupMode.Monthly;
+                    mode = DateTimeGroupMode.Month;
                 }
                 return mode;
             }

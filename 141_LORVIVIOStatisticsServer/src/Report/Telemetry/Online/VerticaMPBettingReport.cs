@@ -7,7 +7,6 @@ using LORVIVIO.Statistics.Common.Model.Telemetry;
 using LORVIVIO.Statistics.Common.Report;
 using LORVIVIO.Statistics.Common.Vertica.Dto.ReportParams;
 using LORVIVIO.Statistics.Common.Vertica.Report;
-using LORVIVIO.Statistics.Domain.Entities.Multiplayer;
 using LORVIVIO.Statistics.Server.Repository;
 using System;
 using System.Collections.Generic;

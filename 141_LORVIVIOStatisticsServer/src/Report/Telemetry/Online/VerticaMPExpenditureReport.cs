@@ -154,7 +154,7 @@ namespace LORVIVIO.Statistics.Server.Report.Telemetry.Online
         private void ResolveHashes(TransactionStat stat, ILog log, IDictionary<UInt32, ShopItem> shopItemLookup, 
             IDictionary<UInt32, Property> propertyLookup, IDictionary<UInt32, Vehicle> vehicleLookup, IDictionary<UInt32, Weapon> weaponLookup)
         {
-            if (stat.HashType == TransactionStat.TransactionHashType.Shop)
+            if (stat.HashType == TransactionStat.TransactionHashType.ShopItem)
             {
                 ShopItem shopItem;
                 if (shopItemLookup.TryGetValue(stat.Hash, out shopItem))

@@ -1,0 +1,54 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using LORVIVIO.Statistics.Common.Config;
+using LORVIVIO.Statistics.Common.Dto.ExportStats;
+using LORVIVIO.Statistics.Common.Dto.Reports;
+using LORVIVIO.Statistics.Server.Services;
+using Xunit;
+using DailySummary = LORVIVIO.Statistics.Common.Model.MapExport.DailySummary;
+
+namespace LORVIVIO.Tests.StatsServer
+{
+    /// <summary>
+    /// The map export reports run through the report service over the MariaDB database of the
+    /// toolsroot's "iis" statistics server.
+    /// </summary>
+    [Collection("RS_TOOLSROOT")]
+    public class MapExportReportTests
+    {
+        [Fact]
+        public void DailySummaryTimesEachUsersExportsInSeconds()
+        {
+            OwnThread.Run(() =>
+            {
+                IServer server = GameAssetServiceTests.Server();
+                string user = "exporter" + Guid.NewGuid().ToString("N");
+                DateTime start = new DateTime(2001, 2, 3, 10, 0, 0);
+                MapExportStatService exports = new MapExportStatService(server);
+                MapExportStatDto export = exports.CreateMapExportStat(new MapExportStatDto
+                {
+                    Start = start,
+                    Username = user,
+                    MachineName = "builder",
+                    ExportType = "Everything",
+                    Platforms = new List<LORVIVIO.Platform.Platform>(),
+                    SectionNames = new List<string>(),
+                });
+                export.End = start.AddSeconds(150);
+                export.Success = true;
+                exports.UpdateMapExportStat(export.Id.ToString(), export);
+
+                ReportService reports = new ReportService(server);
+                List<ReportParameter> parameters = reports.GetReportParameters("MapExportsDailySummary");
+                parameters.Single(item => item.Name == "Date").Value = start.Date.ToString("yyyy-MM-dd");
+                parameters.Where(item => item.Name == "HourOffset").ToList().ForEach(item => item.Value = "0");
+
+                DailySummary summary = (DailySummary)reports.RunReport("MapExportsDailySummary", true, parameters);
+                var stats = summary.UserStats.Single(item => item.Username == user);
+                Assert.Equal(150, stats.TotalTime);
+                Assert.Equal(150, stats.MaxTime);
+            });
+        }
+    }
+}
