@@ -510,7 +510,8 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
             // that create outputs report back to us.
             LORVIVIO.Pipeline.Engine.Engine2 engine = new LORVIVIO.Pipeline.Engine.Engine2(branch, engineFlags, null, engineCallbacks);
 
-            engine.Build(inputs, out outputs, out buildTime);
+            if (!engine.Build(inputs, out outputs, out buildTime))
+                log.ErrorCtx(LOG_CTX, "Asset Pipeline Engine build failed.");
 
             // The handlers are removed only when Build returns normally. If it throws, the
             // delegate object is abandoned anyway.

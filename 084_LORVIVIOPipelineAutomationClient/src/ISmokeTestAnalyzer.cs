@@ -354,7 +354,7 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
                         }
                     }
                     break;
-                case Platform.ORBIS:
+                case Platform.PS4:
                     {
                         SmoketestTargetOrbisParameters parameters = new SmoketestTargetOrbisParameters();
                         parameters.CommandLineArguments = this.CurrentJob.CommandLine;
@@ -369,7 +369,7 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
                         }
                     }
                     break;
-                case Platform.Durango:
+                case Platform.XboxOne:
                     {
                         if (!this.Parameters.ContainsKey(APPLICATION_USER_MODEL_ID))
                         {
@@ -421,10 +421,10 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
                 case Platform.Win64:
                     filename = "rsm_rebuild_win32_40.bat";
                     break;
-                case Platform.ORBIS:
+                case Platform.PS4:
                     filename = "Rsm_rebuild_orbis.bat";
                     break;
-                case Platform.Durango:
+                case Platform.XboxOne:
                     filename = "Rsm_rebuild_durango.bat";
                     break;
                 case Platform.Xbox360:
@@ -513,10 +513,10 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
                     case Platform.Win64:
                         platformTarget = new SmoketestTargetx64(Log, target, Options);
                         break;
-                    case Platform.ORBIS:
+                    case Platform.PS4:
                         platformTarget = new SmoketestTargetOrbis(Log, target, Options);
                         break;
-                    case Platform.Durango:
+                    case Platform.XboxOne:
                         platformTarget = new SmoketestTargetDurango(Log, target, Options);
                         break;
                     case Platform.PS3:
@@ -544,8 +544,8 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
                 }
 
                 SmoketestTargetObserver observer = new SmoketestTargetObserver(Log, platformTarget, this.CurrentJob.OutputDir, successMessages, failureMessages,
-                    this.CurrentJob.HangTimeout, this.CurrentJob.LogNotFoundTimeout, this.CurrentJob.FatalTimeout,
-                    this.CurrentJob.CrashWaitForStartCoreDumpTimeout, this.CurrentJob.CrashWaitForEndCoreDumpTimeout);
+                    TimeSpan.FromSeconds(this.CurrentJob.HangTimeout), TimeSpan.FromSeconds(this.CurrentJob.LogNotFoundTimeout), TimeSpan.FromSeconds(this.CurrentJob.FatalTimeout),
+                    TimeSpan.FromSeconds(this.CurrentJob.CrashWaitForStartCoreDumpTimeout), TimeSpan.FromSeconds(this.CurrentJob.CrashWaitForEndCoreDumpTimeout));
 
                 // Add the target to the list
                 m_Targets.Add(platformTarget);
@@ -703,11 +703,11 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
                     debugFiles.Add(Path.ChangeExtension(exePath, ".cmp"));
                     debugFiles.Add(Path.ChangeExtension(exePath, ".map"));
                     break;
-                case Platform.ORBIS:
+                case Platform.PS4:
                     debugFiles.Add(Path.ChangeExtension(exePath, ".cmp"));
                     debugFiles.Add(Path.ChangeExtension(exePath, ".map"));
                     break;
-                case Platform.Durango:
+                case Platform.XboxOne:
                     debugFiles.Add(Path.ChangeExtension(exePath, ".cmp"));
                     break;
                 case Platform.Xbox360:

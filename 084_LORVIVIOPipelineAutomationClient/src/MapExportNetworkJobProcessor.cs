@@ -202,7 +202,7 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
                     // texture sync happens.
                     if (File.Exists(sceneXMLFile))
                     {
-                        Scene scene = Scene.Load(sceneXMLFile, LORVIVIO.SceneXml.LoadOptions.Textures, false);
+                        Scene scene = Scene.Load(sceneXMLFile, LORVIVIO.SceneXml.LoadOptions.Export, false);
                         if (scene != null)
                         {
                             scene.GetSceneTextureFilenames(ref textureDependencies, true);

@@ -730,7 +730,7 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
                 if (String.Equals(existingPerf.MemoryBuckets.ElementAt(i).Name, "slosh", StringComparison.CurrentCultureIgnoreCase))
                 {
                     //except durango doesn't have one.
-                    if (Platform == LORVIVIO.Platform.Platform.Durango)
+                    if (Platform == LORVIVIO.Platform.Platform.XboxOne)
                         continue;
                     score += CompareMetric64(existingPerf.VirtualSlosh, newPerf.VirtualSlosh, threshold.VirtualSlosh, existingPerf.MemoryBuckets.ElementAt(i).Name, "virt", false);
                     score += CompareMetric64(existingPerf.PhysicalSlosh, newPerf.PhysicalSlosh, threshold.PhysicalSlosh, existingPerf.MemoryBuckets.ElementAt(i).Name, "phys", false);

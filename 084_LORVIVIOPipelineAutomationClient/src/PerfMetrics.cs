@@ -330,7 +330,7 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
             {
                 // x64 is never stored under its plain name; for a PC it is added below as a
                 // per-machine name.
-                if (plat != LORVIVIO.Platform.Platform.x64)
+                if (plat != LORVIVIO.Platform.Platform.Win64)
                 {
                     allPlatforms[index] = LORVIVIO.Platform.PlatformUtils.PlatformToRagebuilderPlatform(plat);
                     index++;
@@ -361,7 +361,7 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
                 // producing names such as "<x64 name>_A". This only stays readable while IDs
                 // remain small.
                 int hashIndex = DBPlatformPCLookup.LookUpValue(x64TargetPlatform[0], Log) + 64;
-                string str_platform = String.Format("{0}_{1}", LORVIVIO.Platform.PlatformUtils.PlatformToRagebuilderPlatform(LORVIVIO.Platform.Platform.x64), (Char)hashIndex);
+                string str_platform = String.Format("{0}_{1}", LORVIVIO.Platform.PlatformUtils.PlatformToRagebuilderPlatform(LORVIVIO.Platform.Platform.Win64), (Char)hashIndex);
                 allPlatforms[index] = str_platform;
                 Str_Plat = str_platform;
             }

@@ -13,7 +13,6 @@ using LORVIVIO.UniversalLog.Util;
 using System.Threading;
 using LORVIVIO.Base.Extensions;
 using LORVIVIO.Configuration.Automation;
-using LORVIVIO.Pipeline.Automation.Common.SDK;
 namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
 {
     /// <summary>

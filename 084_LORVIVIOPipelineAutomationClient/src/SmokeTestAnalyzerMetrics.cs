@@ -354,7 +354,7 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
 
             // PC results carry the machine name, because different PCs share the same platform
             // name.
-            if (Platform == LORVIVIO.Platform.Platform.x64)
+            if (Platform == LORVIVIO.Platform.Platform.Win64)
             {
                 platform = string.Format("{0} {1}", platform, Environment.MachineName);                
             }

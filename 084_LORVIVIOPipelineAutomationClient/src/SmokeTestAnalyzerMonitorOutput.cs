@@ -12,7 +12,6 @@ using LORVIVIO.UniversalLog.Util;
 using LORVIVIO.Base.Extensions;
 using System.Threading;
 using LORVIVIO.Configuration.Automation;
-using LORVIVIO.Pipeline.Automation.Common.SDK;
 
 namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
 {

@@ -13,7 +13,6 @@ using LORVIVIO.SourceControl.Perforce;
 using P4API;
 using LORVIVIO.Pipeline.Core;
 using LORVIVIO.Base.Editor;
-using LORVIVIO.Pipeline.Core.Platform;
 using LORVIVIO.Base.Configuration.Reports;
 
 namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs

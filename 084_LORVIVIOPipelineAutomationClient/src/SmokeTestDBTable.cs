@@ -13,14 +13,12 @@ using LORVIVIO.SourceControl.Perforce;
 using P4API;
 using LORVIVIO.Pipeline.Core;
 using LORVIVIO.Base.Editor;
-using LORVIVIO.Pipeline.Core.Platform;
 using LORVIVIO.Configuration;
 using LORVIVIO.UniversalLog.Util;
 using LORVIVIO.Platform;
 using LORVIVIO.Pipeline.Content;
 using System.Net.Mail;
 using LORVIVIO.Configuration.Automation;
-using LORVIVIO.Pipeline.Automation.Common.SDK;
 using LORVIVIO.Interop.Microsoft.Windows;
 using LORVIVIO.Base.OS;
 

@@ -10,7 +10,6 @@ using LORVIVIO.Pipeline.Automation.Common.Jobs;
 using LORVIVIO.Pipeline.Automation.Consumers;
 using LORVIVIO.SourceControl.Perforce;
 using LORVIVIO.Pipeline.Core;
-using LORVIVIO.Pipeline.Core.Platform;
 using System.Net.Mail;
 using LORVIVIO.Configuration.Automation;
 using LORVIVIO.UniversalLog.Util;
@@ -74,7 +73,7 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
             // The branch is looked up by name in the project config. The indexer's behaviour for
             // an unknown name depends on the collection type.
             IBranch branch = this.Config.Project.Branches[smokeJob.BranchName];
-            switch (smokeJob.AnalysisType)
+            switch ((SmokeTesterAnalysisType)Enum.Parse(typeof(SmokeTesterAnalysisType), smokeJob.AnalysisType, true))
             {
                 case SmokeTesterAnalysisType.Metrics:
                     analysis = new SmokeTestAnalyzerMetrics(Parameters, branch, smokeJob, Log, LogFile, Options);

@@ -377,9 +377,12 @@ namespace LORVIVIO.Pipeline.Content
                     owner.CreateProcess(processor, outputs, inputs, new IContentNode[0], allowRemoteType, rebuildType) :
                     owner.CreateProcess(processor, processors, outputs, inputs, new IContentNode[0], allowRemoteType, rebuildType);
 
-                // Read all parameter data for this node.
+                // Read all parameter data for this node; a process of the content tree starts Created.
                 if (null != process)
+                {
                     ReadAllAttributeData(edge, process.Parameters);
+                    process.State = ProcessState.Created;
+                }
 
                 // Every edge merged into this process is marked, so each source/processor group
                 // becomes exactly one process.

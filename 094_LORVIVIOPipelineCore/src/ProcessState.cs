@@ -4,7 +4,7 @@ namespace LORVIVIO.Pipeline.Core
     /// <summary>
     /// State of a content-tree process as it goes through the engine.
     /// </summary>
-    /// The engine prebuilds UnBuilt and Prebuilding processes, builds BuildSelf processes
+    /// The engine prebuilds UnBuilt, Initialised and Prebuilding processes, builds BuildSelf processes
     /// and keeps iterating while any process is in one of those states. Processors name the
     /// same states under other names; those names share the value of the state
     /// the engine acts on.
@@ -14,9 +14,7 @@ namespace LORVIVIO.Pipeline.Core
         None,
         /// <summary>Not yet prebuilt; the engine prebuilds it.</summary>
         UnBuilt,
-        /// <summary>Newly created process; waits for its prebuild.</summary>
-        Initialised = UnBuilt,
-        /// <summary>Newly created process; waits for its prebuild.</summary>
+        /// <summary>Process of the content tree, as the engine receives it; waits for its prebuild.</summary>
         Created = UnBuilt,
         /// <summary>Process waiting for (another) prebuild by its processor.</summary>
         Prebuild = UnBuilt,
@@ -34,6 +32,11 @@ namespace LORVIVIO.Pipeline.Core
         Ready = BuildSelf,
         /// <summary>Being processed; the process builds itself in this iteration.</summary>
         Processing = BuildSelf,
+        /// <summary>
+        /// Builds itself in this iteration; its outputs are made outside the content tree's view (resource
+        /// conversions), so the engine may skip it when it is up to date.
+        /// </summary>
+        Skippable = BuildSelf,
         /// <summary>Built.</summary>
         Built,
         /// <summary>Done; replaced by the processes its prebuild produced.</summary>
@@ -46,8 +49,6 @@ namespace LORVIVIO.Pipeline.Core
         Discard,
         /// <summary>Skipped; nothing to build.</summary>
         Skipped,
-        /// <summary>May be skipped; nothing to build.</summary>
-        Skippable,
         /// <summary>Disabled by configuration.</summary>
         Disabled,
         /// <summary>Ignored.</summary>
@@ -58,6 +59,11 @@ namespace LORVIVIO.Pipeline.Core
         BuildInvalid,
         /// <summary>First prebuild pass done (its dependencies synced); the processor's prebuild runs again.</summary>
         Prebuilding,
+        /// <summary>
+        /// Process made by a processor (the state every new process starts in); the engine prebuilds it. The
+        /// platform processor takes one as already prebuilt by the processor that made it.
+        /// </summary>
+        Initialised,
         /// <summary>Not initialised.</summary>
         Uninitialised = None,
     }

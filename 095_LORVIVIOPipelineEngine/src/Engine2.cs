@@ -429,12 +429,12 @@ namespace LORVIVIO.Pipeline.Engine
                 param.Log.Error("No processes to consider for initial iteration.  Internal error.");
                 result = false;
             }
-            // The loop continues while any queued process is still UnBuilt, BuildSelf or Prebuilding.
+            // The loop continues while any queued process is still UnBuilt, Initialised, BuildSelf or Prebuilding.
             // Processes that were built or became invalid no longer keep it running.
             while (result && (actualQueuedProcesses.Count > 0) &&
                 actualQueuedProcesses.Any(p =>
                     p.State == ProcessState.UnBuilt || p.State == ProcessState.BuildSelf ||
-                    p.State == ProcessState.Prebuilding))
+                    p.State == ProcessState.Prebuilding || p.State == ProcessState.Initialised))
             {
                 // Each iteration will generate a new set of processes which will be kept
                 // and processed in the next iteration.  This loop runs until there are no
@@ -957,7 +957,7 @@ namespace LORVIVIO.Pipeline.Engine
                 // PrebuildChildrenlater.
                 // A process in mid-prebuild is Prebuilding (Prebuilt is the state processors give the
                 // processes they hand back for building, the same state as BuildSelf).
-                if (p.State == ProcessState.UnBuilt || ProcessState.Prebuilding == p.State)
+                if (p.State == ProcessState.UnBuilt || ProcessState.Prebuilding == p.State || ProcessState.Initialised == p.State)
                 {
                     // Inputs to this process; if none then we should immediately
                     // add it as we know it is buildable.

@@ -51,6 +51,8 @@ namespace LORVIVIO.Pipeline.Automation.Common.Jobs
         [DataMember] public int FatalTimeout { get; set; }
         [DataMember] public int CrashWaitForStartCoreDumpTimeout { get; set; }
         [DataMember] public int CrashWaitForEndCoreDumpTimeout { get; set; }
+        /// <summary>Files the game writes beside its build that are kept with each run's output (patterns with [TargetIP], [Changelist], [RunIndex]).</summary>
+        [DataMember] public IEnumerable<String> Artifacts { get; set; }
         #endregion // Properties
 
         #region Constructor(s)
@@ -127,6 +129,7 @@ namespace LORVIVIO.Pipeline.Automation.Common.Jobs
             this.AnalysisType = Text(xmlJob, "AnalysisType") ?? String.Empty;
             XElement xmlTargets = xmlJob.Element("Targets");
             this.Targets = (null != xmlTargets) ? xmlTargets.Elements().Select(t => Environment.ExpandEnvironmentVariables(t.Value)).ToList() : new List<String>();
+            this.Artifacts = (null != xmlJob.Element("Artifacts")) ? xmlJob.Element("Artifacts").Elements().Select(t => t.Value).ToList() : new List<String>();
             this.RebootOnFailure = Number(xmlJob, "RebootOnFailure", 0) != 0 || String.Equals(Text(xmlJob, "RebootOnFailure"), "true", StringComparison.OrdinalIgnoreCase);
             this.Runtime = Number(xmlJob, "Runtime", 0);
             this.HangTimeout = Number(xmlJob, "HangTimeout", 0);
@@ -141,6 +144,7 @@ namespace LORVIVIO.Pipeline.Automation.Common.Jobs
             xmlJob.Add(new XElement("CommandLine", this.CommandLine), new XElement("LogFile", this.LogFile),
                 new XElement("OutputDir", this.OutputDir), new XElement("AnalysisType", this.AnalysisType),
                 new XElement("Targets", this.Targets.Select(t => new XElement("Target", t))),
+                new XElement("Artifacts", (this.Artifacts ?? new List<String>()).Select(a => new XElement("Artifact", a))),
                 new XElement("RebootOnFailure", this.RebootOnFailure), new XElement("Runtime", this.Runtime),
                 new XElement("HangTimeout", this.HangTimeout), new XElement("LogNotFoundTimeout", this.LogNotFoundTimeout),
                 new XElement("FatalTimeout", this.FatalTimeout),

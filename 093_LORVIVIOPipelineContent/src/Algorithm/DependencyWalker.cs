@@ -199,7 +199,6 @@ namespace LORVIVIO.Pipeline.Content.Algorithm
                 case ProcessState.Synthesized:
                 case ProcessState.Discard:
                 case ProcessState.Skipped:
-                case ProcessState.Skippable:
                 case ProcessState.Disabled:
                 case ProcessState.Ignored:
                     return (true);

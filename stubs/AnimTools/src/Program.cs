@@ -1,6 +1,7 @@
 // Stand-in for the engine's animation command-line tools (animcombine, animedit, animquery, animconcat,
 // clipconcat, clipedit, clipxmledit, coalesce, compress, the cutf* cutscene tools, and the Ruby interpreter
-// that runs the cutscene build script). The exe is copied
+// that runs the cutscene build script), and the in-game animation post-process program, which packs the
+// compressed dictionary folder (--sourcedir) into the dictionary zip (--outputfile). The exe is copied
 // under each tool's name; it reads the tool name from its own file name, parses "-name=value" and
 // "-name value" arguments, and writes the output files and folders they name so that the programs
 // driving these tools run on this machine. No animation data is computed: an output takes the bytes of
@@ -8,6 +9,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Reflection;
 
@@ -74,6 +76,15 @@ namespace AnimTools
                         File.WriteAllText(Path.Combine(opts["intermediateDir"], targets),
                             "<Project xmlns=\"http://schemas.microsoft.com/developer/msbuild/2003\"><ItemGroup>" +
                             (tool == "cutfanimsection" ? SectionItems(opts) : String.Empty) + "</ItemGroup></Project>");
+                }
+                if (tool == "lorvivio.pipeline.animation.postprocess" && opts.ContainsKey("sourcedir") && opts.ContainsKey("outputfile"))
+                {
+                    // The post-processed dictionary: every file of the compressed folder, at the zip's root.
+                    Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(opts["outputfile"])));
+                    File.Delete(opts["outputfile"]);
+                    using (ZipArchive zip = ZipFile.Open(opts["outputfile"], ZipArchiveMode.Create))
+                        foreach (string file in Directory.GetFiles(opts["sourcedir"]))
+                            zip.CreateEntryFromFile(file, Path.GetFileName(file));
                 }
                 if (tool == "ruby" && opts.ContainsKey("inputDir") && opts.ContainsKey("saveStreamOnly"))
                 {

@@ -16,7 +16,7 @@ namespace LORVIVIO.Tests.Animation
             AnimationProgram.Write(root, "proc/ps3/clip_a.rpf", new string('a', 40));
             string output = Path.Combine(root, "meta.xml");
 
-            int exit = AnimationProgram.Run("LORVIVIO.Pipeline.Animation.Postprocess", "LORVIVIO.Pipeline.Animation.Postprocess",
+            int exit = AnimationProgram.Run("LORVIVIO.Pipeline.Animation.DictionaryMetadata", "LORVIVIO.Pipeline.Animation.Postprocess",
                 "--sourcedir", Path.Combine(root, "src"), "--processeddir", Path.Combine(root, "proc", "ps3") + Path.DirectorySeparatorChar,
                 "--outputfile", output);
 

@@ -33,6 +33,7 @@ namespace LORVIVIO.Tests.PipelineAnimationProcessors
                 IContentNode rpf = root.Tree.CreateFile(Path.Combine(root.Branch.Processed, "anim", "ingame", "misc.rpf"));
                 IProcessor processor = root.Processor("LORVIVIO.Pipeline.Processor.Animation.InGame.PreProcess");
                 IProcess process = root.Tree.CreateProcess(processor, new[] { root.Tree.CreateDirectory(group, "*.icd.zip") }, new[] { rpf });
+                process.State = ProcessState.Created; // as the content tree gives it
 
                 IEnumerable<IContentNode> sync;
                 IEnumerable<IProcess> resultant;

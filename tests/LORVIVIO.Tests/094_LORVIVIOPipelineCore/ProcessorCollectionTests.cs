@@ -140,7 +140,7 @@ namespace TestProcessors
                 Assert.Equal(new[] { a, b }, sync[first]);
                 Assert.Equal(new[] { b }, sync[second]);
                 Assert.Equal(3, resultant.Count());
-                Assert.All(resultant, p => Assert.Equal(ProcessState.UnBuilt, p.State));
+                Assert.All(resultant, p => Assert.Equal(ProcessState.Initialised, p.State));
                 Assert.Equal(ProcessState.Complete, first.State);
             });
         }

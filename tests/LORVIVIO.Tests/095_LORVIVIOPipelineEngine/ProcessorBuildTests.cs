@@ -20,13 +20,14 @@ namespace LORVIVIO.Tests.PipelineEngine
     /// Whole builds through the engine and the map and in-game animation processors of the content of
     /// etc/content/builds.xml, on a copy of toolsroot/ (as RS_TOOLSROOT; its Win64 target enabled and given the
     /// Ragebuilder stand-in), their XGE jobs run by the xgConsole stand-in and the programs found in the copy's
-    /// ironlib folders, links to the tests' folder.
+    /// ironlib folders, links to the tests' folder (the animation programs' folder holds links to its files and
+    /// to the post-process program's stand-in).
     /// </summary>
     [Collection("RS_TOOLSROOT")]
     public class ProcessorBuildTests : IDisposable
     {
         /// <summary>The copy's program folders, links to the tests' folder.</summary>
-        private static readonly string[] Links = { "ironlib/lib", "ironlib/bin/maps", "ironlib/bin/anim" };
+        private static readonly string[] Links = { "ironlib/lib", "ironlib/bin/maps" };
 
         private readonly string _root;
         private readonly IBranch _branch;
@@ -44,6 +45,10 @@ namespace LORVIVIO.Tests.PipelineEngine
             Directory.CreateDirectory(Path.Combine(_root, "ironlib", "bin"));
             foreach (string link in Links)
                 Shell("ln", "-s", AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/'), Path.Combine(_root, link));
+            string anim = Path.Combine(_root, "ironlib", "bin", "anim");
+            Directory.CreateDirectory(anim);
+            Shell("sh", "-c", "ln -s $0/* $1 && ln -sf $2 $1", AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/'), anim,
+                Path.GetFullPath(Path.Combine(ToolsRoot.Directory, "..", "bin", "LORVIVIO.Pipeline.Animation.Postprocess.exe")));
             // The engine's animation tools (their stand-in) are in the repository's bin folder.
             Directory.CreateDirectory(Path.Combine(_root, "bin"));
             Shell("ln", "-s", Path.GetFullPath(Path.Combine(ToolsRoot.Directory, "..", "bin")), Path.Combine(_root, "bin", "anim"));
@@ -70,6 +75,7 @@ namespace LORVIVIO.Tests.PipelineEngine
             // The link goes first, so that deleting the copy cannot reach the tests' folder.
             foreach (string link in Links.Concat(new[] { "bin/anim" }))
                 Shell("rm", Path.Combine(_root, link));
+            Shell("rm", "-r", Path.Combine(_root, "ironlib", "bin", "anim"));
             Directory.Delete(_root, true);
         }
 
@@ -129,7 +135,7 @@ namespace LORVIVIO.Tests.PipelineEngine
             Assert.True(File.Exists(Path.Combine(_branch.Processed, "levels", "testbed", "testbed_01_collision.zip")));
         }
 
-        [Fact(Skip = "The in-game post-process step runs LORVIVIO.Pipeline.Animation.Postprocess.exe, whose program (029) writes dictionary size metadata instead of packing the compressed clips into the dictionary zip; the Ragebuilder packet of the pack file then lacks the conversion of that zip.")]
+        [Fact]
         public void InGameAnimationGroupIsBuiltIntoItsPackFileWithTheDictionaryMods()
         {
             string group = Path.Combine(_branch.Export, "anim", "ingame", "tb_ambient");
@@ -137,6 +143,8 @@ namespace LORVIVIO.Tests.PipelineEngine
 
             Assert.Equal(true, Build(group));
 
+            // The post-process step packed the compressed clips into the dictionary zip that was converted and packed.
+            Assert.Contains("default@player@0_sit.clip", Entries(Path.Combine(_branch.Processed, "anim", "ingame", "clip_tb_ambient", "win64", "ambient_sit.icd.zip")));
             // The dictionary mods left out the stand clip and took in the shared idle clip as sit_idle.
             Assert.Contains(Entries(rpf), n => n.Contains("ambient_sit"));
             string[] compressed = Directory.GetFiles(Path.Combine(_branch.Project.Cache, "dev", "iga", "ambient_sit", "cmp"), "*.clip", SearchOption.AllDirectories);

@@ -155,6 +155,25 @@ namespace LORVIVIO.Tests.PipelineProcessors
         }
 
         [Fact]
+        public void RageProcessOfTheContentTreeIsReplacedByItsConversionsButOneMadeByAProcessorIsKept()
+        {
+            using (PipelineToolsRoot root = new PipelineToolsRoot())
+            {
+                IContentNode input = root.Tree.CreateAsset(root.Write(Path.Combine(root.Branch.Export, "models", "lamp.idr"), "drawable"), Pf.Independent);
+                IContentNode output = root.Tree.CreateAsset(Path.Combine(root.Branch.Targets[Pf.Win64].ResourcePath, "models", "lamp.ydr"), Pf.Win64);
+                IProcess fromTree = root.Tree.CreateProcess(root.Processor(Ns + "Rage"), new[] { input }, new[] { output });
+                fromTree.State = ProcessState.Created;
+                IProcess madeByProcessor = root.Tree.CreateProcess(root.Processor(Ns + "Rage"), new[] { input }, new[] { output });
+
+                IEnumerable<IContentNode> sync;
+                Assert.NotEmpty(Prebuild(root, fromTree, out sync));
+                Assert.Equal(ProcessState.Discard, fromTree.State);
+                Assert.Empty(Prebuild(root, madeByProcessor, out sync));
+                Assert.Equal(ProcessState.Prebuilt, madeByProcessor.State);
+            }
+        }
+
+        [Fact]
         public void PreprocessorConvertsEachInputIntoTheResourceCacheAndPacksTheResourcesIntoTheRpf()
         {
             using (PipelineToolsRoot root = new PipelineToolsRoot())
