@@ -34,7 +34,7 @@ namespace LORVIVIO.Tests.PipelineContent
             Assert.Same(input, process.Inputs.Single());
             Assert.Same(output, process.Outputs.Single());
             Assert.Equal("data/a.txt", process.GetParameter(Constants.Asset_ZipPath, ""));
-            Assert.Equal(ProcessState.UnBuilt, process.State);
+            Assert.Equal(ProcessState.Initialised, process.State);
         }
 
         [Fact]

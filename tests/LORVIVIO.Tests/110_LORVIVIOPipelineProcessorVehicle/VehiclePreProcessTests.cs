@@ -34,6 +34,7 @@ namespace LORVIVIO.Tests.PipelineProcessorVehicle
                 ProcessorBase vehicle = (ProcessorBase)root.Processor("LORVIVIO.Pipeline.Processor.Vehicle.PreProcess");
                 IContentNode rpf = root.Tree.CreateFile(Path.Combine(root.Branch.Processed, "vehicles.rpf"));
                 IProcess process = root.Tree.CreateProcess(vehicle, new[] { root.Tree.CreateDirectory(vehicles, "*.zip", false) }, new[] { rpf });
+                process.State = ProcessState.Created; // as the content tree gives it
 
                 IEnumerable<IContentNode> sync;
                 IEnumerable<IProcess> resultant;
