@@ -67,6 +67,7 @@ namespace P4API
         public bool ClientExists(String name)
         {
             lock (s_lock)
+            using (ServerLock())
                 return ServerState.Load(this.StateFile).Clients.ContainsKey(name ?? "");
         }
 
@@ -76,6 +77,7 @@ namespace P4API
         public Output Login(P4Connection conn, String password)
         {
             lock (s_lock)
+            using (ServerLock())
             {
                 Begin(conn);
                 UserSpec user;
@@ -99,6 +101,7 @@ namespace P4API
         public Output Execute(P4Connection conn, String command, String[] args, P4Form input)
         {
             lock (s_lock)
+            using (ServerLock())
             {
                 Begin(conn);
                 if ("login" != command && "info" != command && !Authenticated())
@@ -109,6 +112,30 @@ namespace P4API
                 Dispatch(command, args ?? new String[0], input);
                 m_state.Save(this.StateFile);
                 return m_out;
+            }
+        }
+
+        /// <summary>
+        /// Holds the server folder for one command against other processes (the server and its workers share a
+        /// depot): a lock file made only if none is there, removed when closed; one left by a process that ended is
+        /// taken over after a minute.
+        /// </summary>
+        private IDisposable ServerLock()
+        {
+            Directory.CreateDirectory(m_root);
+            String path = Path.Combine(m_root, "server.lock");
+            while (true)
+            {
+                try
+                {
+                    return new FileStream(path, FileMode.CreateNew, FileAccess.Write, FileShare.None, 1, FileOptions.DeleteOnClose);
+                }
+                catch (IOException)
+                {
+                    if (File.Exists(path) && File.GetLastWriteTimeUtc(path) < DateTime.UtcNow.AddMinutes(-1))
+                        File.Delete(path);
+                    System.Threading.Thread.Sleep(10);
+                }
             }
         }
 
