@@ -84,6 +84,15 @@ namespace LORVIVIO.Tests.AutomationClientWorker
             m_Server = Start("LORVIVIO.Pipeline.Automation.ServerHost.exe", "--role commandrunner", null);
             Thread.Sleep(5000);
             m_Worker = Start("AutomationWorkerHost.exe", "serve 1", m_WorkerOutput);
+            // The server takes its changelist baseline once it is up (the worker registers then): the changelist
+            // is submitted after that, however long a loaded machine takes to start them.
+            bool registered = false;
+            for (int n = 0; n < 60 && !registered; ++n)
+            {
+                Thread.Sleep(1000);
+                lock (m_WorkerOutput)
+                    registered = m_WorkerOutput.Any(l => l.Contains("registered with"));
+            }
             Thread.Sleep(5000);
 
             string trigger = Path.Combine(m_Depot.WorkspaceRoot, "commands", name, "run.txt");
