@@ -1,8 +1,9 @@
 // Stands in for Autodesk MotionBuilder (motionbuilder.exe): prints its arguments and the
 // environment the launcher prepared, then checks out its licence as the real program does before
-// it opens. With MOTIONBUILDER_LICENSE_METHOD "network" it asks each "port@host" server named in
-// ADSKFLEX_LICENSE_FILE (separated by ';'); with "standalone" it looks for the local licence file
-// named by ADSKFLEX_LOCAL_LICENSE. Without a licence it reports the refusal and exits with code 3.
+// it opens. This machine holds no licence, so the stand-in refuses every licence and exits with
+// code 3: with MOTIONBUILDER_LICENSE_METHOD "network" it asks each "port@host" server named in
+// ADSKFLEX_LICENSE_FILE (separated by ';') and reports their refusals, whatever they answer; with
+// "standalone" it refuses the local licence, whatever ADSKFLEX_LOCAL_LICENSE names.
 using System;
 using System.Collections;
 using System.IO;
@@ -28,17 +29,16 @@ namespace MotionBuilderHost
             String productKey = Environment.GetEnvironmentVariable(PRODUCT + "_LICENSE");
             String method = Environment.GetEnvironmentVariable(PRODUCT + "_LICENSE_METHOD");
             String refusal;
-            bool licensed = String.Equals(method, "standalone", StringComparison.OrdinalIgnoreCase)
-                ? CheckLocalLicence(productKey, out refusal)
-                : CheckNetworkLicence(productKey, Environment.GetEnvironmentVariable("ADSKFLEX_LICENSE_FILE"), out refusal);
-            if (!licensed)
+            if (String.Equals(method, "standalone", StringComparison.OrdinalIgnoreCase))
             {
-                Console.Error.WriteLine("License checkout failed for {0} ({1}): {2}", PRODUCT, productKey, refusal);
-                return 3;
+                refusal = "local licences are refused: this machine holds no licence";
             }
-
-            Console.WriteLine("License checked out.");
-            return 0;
+            else
+            {
+                refusal = CheckNetworkLicence(productKey, Environment.GetEnvironmentVariable("ADSKFLEX_LICENSE_FILE"));
+            }
+            Console.Error.WriteLine("License checkout failed for {0} ({1}): {2}", PRODUCT, productKey, refusal);
+            return 3;
         }
 
         private static bool IsLauncherVariable(String name)
@@ -47,26 +47,13 @@ namespace MotionBuilderHost
                 || name == "MB_CONFIG_DIR" || name == "AUTODESK_ADLM_THINCLIENT_ENV" || name == "LAUNCHED_VIA_LAUNCHER";
         }
 
-        private static bool CheckLocalLicence(String productKey, out String refusal)
+        /// <summary>
+        /// Asks each licence server in turn and returns the last refusal: a reply, even a grant,
+        /// licenses nothing here.
+        /// </summary>
+        private static String CheckNetworkLicence(String productKey, String servers)
         {
-            String licenceFile = Environment.GetEnvironmentVariable("ADSKFLEX_LOCAL_LICENSE");
-            if (String.IsNullOrEmpty(licenceFile) || !File.Exists(licenceFile))
-            {
-                refusal = "no local licence file";
-                return false;
-            }
-            if (!File.ReadAllLines(licenceFile).Any(line => line.Trim() == productKey))
-            {
-                refusal = "the local licence file holds no licence for the product key";
-                return false;
-            }
-            refusal = null;
-            return true;
-        }
-
-        private static bool CheckNetworkLicence(String productKey, String servers, out String refusal)
-        {
-            refusal = "no licence server set (ADSKFLEX_LICENSE_FILE)";
+            String refusal = "no licence server set (ADSKFLEX_LICENSE_FILE)";
             foreach (String server in (servers ?? String.Empty).Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
             {
                 String[] portAndHost = server.Split('@');
@@ -83,12 +70,7 @@ namespace MotionBuilderHost
                     using (StreamWriter writer = new StreamWriter(client.GetStream()) { AutoFlush = true, NewLine = "\n" })
                     {
                         writer.WriteLine("CHECKOUT {0} {1} {2}", productKey, Environment.UserName, Environment.MachineName);
-                        String reply = reader.ReadLine() ?? "no reply";
-                        if (reply.StartsWith("GRANTED"))
-                        {
-                            return true;
-                        }
-                        refusal = server + ": " + reply;
+                        refusal = server + ": " + (reader.ReadLine() ?? "no reply");
                     }
                 }
                 catch (SocketException ex)
@@ -96,7 +78,7 @@ namespace MotionBuilderHost
                     refusal = server + ": " + ex.Message;
                 }
             }
-            return false;
+            return refusal;
         }
     }
 }

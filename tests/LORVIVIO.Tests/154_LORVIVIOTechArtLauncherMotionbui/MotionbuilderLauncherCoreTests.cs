@@ -104,7 +104,7 @@ namespace LORVIVIO.Tests.TechArtLauncherMotionbuilder
             }
         }
 
-        private LaunchResult Run(String configurationPath, MemoryTarget target)
+        private LaunchResult Run(String configurationPath, MemoryTarget target, bool useLocalLicence = false)
         {
             PresetAnalyticsSettings();
             Log log = new Log("launcher");
@@ -116,6 +116,7 @@ namespace LORVIVIO.Tests.TechArtLauncherMotionbuilder
                 PerforceEnabled = false,
                 RpcEnabled = false,
                 WaitForWindow = false,
+                UseLocalLicence = useLocalLicence,
             };
             return new MotionbuilderLauncherCore().Run(parameters);
         }
@@ -159,6 +160,35 @@ namespace LORVIVIO.Tests.TechArtLauncherMotionbuilder
                 {
                     licenceServer.Kill();
                 }
+            }
+        }
+
+        /// <summary>
+        /// With -use_local_licence the host is started standalone and refuses the local licence,
+        /// even where the local licence file it names holds the product key.
+        /// </summary>
+        [Fact]
+        public void StartsMotionbuilderWithLocalLicenceAndTheHostIsRefused()
+        {
+            String licenceFile = Path.Combine(_dir, "local.lic");
+            File.WriteAllText(licenceFile, "727N1" + Environment.NewLine);
+            Environment.SetEnvironmentVariable("ADSKFLEX_LOCAL_LICENSE", licenceFile);
+            try
+            {
+                MemoryTarget target = new MemoryTarget();
+
+                LaunchResult result = this.Run(this.WriteConfiguration("727N1", "1@127.0.0.1"), target, true);
+
+                String[] messages = target.Messages.Select(m => m.Message).ToArray();
+                Assert.Equal(LaunchResult.Success, result);
+                Assert.Contains("MOTIONBUILDER_LICENSE_METHOD=standalone", messages);
+                Assert.Contains(messages, m => m.StartsWith("License checkout failed for MOTIONBUILDER (727N1): local licences are refused"));
+                Assert.DoesNotContain("License checked out.", messages);
+                Assert.Contains("Motionbuilder returned a failure exit code (which suggests a crash or process termination).", messages);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("ADSKFLEX_LOCAL_LICENSE", null);
             }
         }
 
