@@ -55,6 +55,18 @@ namespace LORVIVIO.TechArt.UI
 
         #region Methods
         /// <summary>
+        /// Runs the <see cref="DoubleClickCommand"/>.
+        /// </summary>
+        protected override void OnDoubleClick()
+        {
+            ICommand command = this.DoubleClickCommand;
+            if (command != null && command.CanExecute(null))
+            {
+                command.Execute(null);
+            }
+        }
+
+        /// <summary>
         /// Shows a balloon tip with the title and message at the bottom right of the work area;
         /// it closes after a few seconds or when clicked.
         /// </summary>

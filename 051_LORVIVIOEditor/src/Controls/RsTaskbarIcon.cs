@@ -9,8 +9,8 @@ namespace LORVIVIO.Editor.Controls
 {
     /// <summary>
     /// An icon in the notification area of the taskbar, showing the application's icon with
-    /// <see cref="ToolTipText"/> as its tool tip and opening its context menu on a right
-    /// click. The icon is added when the element is created and removed when the application
+    /// <see cref="ToolTipText"/> as its tool tip, opening its context menu on a right
+    /// click and calling <see cref="OnDoubleClick"/> on a double click. The icon is added when the element is created and removed when the application
     /// exits or the element is disposed.
     /// </summary>
     public class RsTaskbarIcon : FrameworkElement, IDisposable
@@ -25,6 +25,11 @@ namespace LORVIVIO.Editor.Controls
         /// The mouse message of a right button release.
         /// </summary>
         private const int RightButtonUp = 0x0205;
+
+        /// <summary>
+        /// The mouse message of a left button double click.
+        /// </summary>
+        private const int LeftButtonDoubleClick = 0x0203;
 
         /// <summary>
         /// The flags that say the message, icon and tip fields are set.
@@ -149,7 +154,15 @@ namespace LORVIVIO.Editor.Controls
         }
 
         /// <summary>
-        /// Opens the context menu at the mouse when the icon is right clicked.
+        /// Called when the icon is double clicked.
+        /// </summary>
+        protected virtual void OnDoubleClick()
+        {
+        }
+
+        /// <summary>
+        /// Opens the context menu at the mouse when the icon is right clicked, and calls
+        /// <see cref="OnDoubleClick"/> when it is double clicked.
         /// </summary>
         private IntPtr OnMessage(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled)
         {
@@ -157,6 +170,11 @@ namespace LORVIVIO.Editor.Controls
             {
                 this.ContextMenu.Placement = PlacementMode.MousePoint;
                 this.ContextMenu.IsOpen = true;
+                handled = true;
+            }
+            else if (msg == CallbackMessage && (lParam.ToInt64() & 0xFFFF) == LeftButtonDoubleClick)
+            {
+                this.OnDoubleClick();
                 handled = true;
             }
 
