@@ -1,0 +1,1 @@
+<%@ Application Codebehind="Global.asax.cs" Inherits="LORVIVIO.ToolsPortal.MvcApplication" Language="C#" %>

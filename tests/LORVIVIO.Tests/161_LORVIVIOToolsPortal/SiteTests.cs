@@ -1,0 +1,144 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text.RegularExpressions;
+using System.Threading;
+using LORVIVIO.Tests.Configuration;
+using LORVIVIO.Tests.SourceControlPerforce;
+using Xunit;
+
+namespace LORVIVIO.Tests.ToolsPortal
+{
+    /// <summary>
+    /// The portal site (161) served from its folder by the web server, next to the automation server (089) on a copy
+    /// of toolsroot/ with the worker host stand-in as its worker: after a job has run, the asset builder's page lists
+    /// it, its universal log page shows its log and the grouped jobs come back as JSON.
+    /// </summary>
+    [Collection("Perforce depot")]
+    public class SiteTests
+    {
+        /// <summary>The depot the server and the worker reach through P4PORT, P4USER and P4CLIENT.</summary>
+        private static readonly StandInDepot s_Depot = new StandInDepot();
+
+        [Fact]
+        public void ServesTheAutomationServersJobsAndTheirLogs()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "161-toolsroot-" + Path.GetRandomFileName());
+            string repository = Path.GetDirectoryName(ToolsRoot.Directory);
+            string bin = Path.Combine(repository, "bin");
+            Process server = null;
+            Process worker = null;
+            Process site = null;
+            try
+            {
+                foreach (string file in Directory.GetFiles(ToolsRoot.Directory, "*", SearchOption.AllDirectories))
+                {
+                    string relative = file.Substring(ToolsRoot.Directory.Length + 1);
+                    if (relative.StartsWith("logs") || relative.StartsWith("tmp"))
+                        continue;
+                    string target = Path.Combine(root, relative);
+                    Directory.CreateDirectory(Path.GetDirectoryName(target));
+                    File.Copy(file, target);
+                }
+
+                server = Start(root, bin, Path.Combine(bin, "LORVIVIO.Pipeline.Automation.ServerHost.exe"), "--role assetbuilder");
+                Thread.Sleep(5000);
+                worker = Start(root, bin, Path.Combine(bin, "AutomationWorkerHost.exe"), "serve 1");
+                Thread.Sleep(5000);
+                string jobId;
+                using (Process submit = Start(root, bin, Path.Combine(bin, "AutomationWorkerHost.exe"), "submit //depot/sample/assets/maps/testbed.xml", false))
+                {
+                    string output = submit.StandardOutput.ReadToEnd();
+                    Assert.True(submit.WaitForExit(120000));
+                    jobId = Regex.Match(output, "Submitted job ([0-9a-f-]+)").Groups[1].Value;
+                    Assert.True(jobId.Length > 0, output);
+                }
+
+                TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+                probe.Start();
+                int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+                probe.Stop();
+                site = Start(root, Path.Combine(repository, "161_LORVIVIOToolsPortal"), Path.Combine(bin, "xsp4.exe"), "--port " + port + " --nonstop");
+                string url = "http://127.0.0.1:" + port + "/";
+
+                string page = Get(url + "sample/Automation/assetbuilder");
+                Assert.Contains(jobId, page);
+                Assert.Contains("AssetBuilderJob", page);
+
+                // The job failed: the engine's error is in its log.
+                page = Get(url + "ulog/Index?serverHost=127.0.0.1&jobId=" + jobId);
+                Assert.Contains("Asset Pipeline Engine build failed.", page);
+
+                string json = Get(url + "sample/AutomationMonitorGroupedJobs/assetbuilder");
+                Assert.StartsWith("{\"GroupedJobs\":", json);
+                Assert.Contains(jobId, json);
+
+                page = Get(url + "ulog/Index?serverHost=127.0.0.1");
+                Assert.Contains("Both ServerHost &amp; JobId parameters must be provided", page);
+            }
+            finally
+            {
+                if (null != site && !site.HasExited)
+                    site.Kill();
+                if (null != server)
+                {
+                    // Enter stops the server; it saves its task's state and exits.
+                    server.StandardInput.WriteLine();
+                    if (!server.WaitForExit(30000))
+                        server.Kill();
+                }
+                if (null != worker && !worker.HasExited)
+                    worker.Kill();
+                try { Directory.Delete(root, true); } catch (IOException) { } catch (UnauthorizedAccessException) { }
+            }
+        }
+
+        /// <summary>
+        /// The page at the address, once the web server answers (the first request compiles the site).
+        /// </summary>
+        private static string Get(string address)
+        {
+            for (int attempt = 0; ; ++attempt)
+            {
+                try
+                {
+                    using (WebClient client = new WebClient())
+                        return (client.DownloadString(address));
+                }
+                catch (WebException ex) when (ex.Status == WebExceptionStatus.ConnectFailure && attempt < 60)
+                {
+                    Thread.Sleep(1000);
+                }
+            }
+        }
+
+        private static Process Start(string root, string folder, string exe, string arguments, bool drain = true)
+        {
+            bool mono = Type.GetType("Mono.Runtime") != null;
+            ProcessStartInfo info = new ProcessStartInfo(mono ? "mono" : exe, mono ? "\"" + exe + "\" " + arguments : arguments)
+            {
+                UseShellExecute = false,
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+                WorkingDirectory = folder,
+            };
+            info.EnvironmentVariables["RS_TOOLSROOT"] = root;
+            info.EnvironmentVariables["MONO_IOMAP"] = "all";
+            info.EnvironmentVariables["P4PORT"] = s_Depot.Port;
+            info.EnvironmentVariables["P4USER"] = StandInDepot.User;
+            info.EnvironmentVariables["P4CLIENT"] = StandInDepot.Client;
+            Process process = Process.Start(info);
+            if (drain)
+            {
+                process.OutputDataReceived += (sender, e) => { };
+                process.ErrorDataReceived += (sender, e) => { };
+                process.BeginOutputReadLine();
+                process.BeginErrorReadLine();
+            }
+            return (process);
+        }
+    }
+}
