@@ -75,6 +75,8 @@ namespace LORVIVIO.Statistics.Client.ServiceClients
                     contract.MaxItemsInObjectGraph = Int32.MaxValue;
                 }
             }
+            // The contract's known types (the reports' results) travel with every operation.
+            LORVIVIO.Statistics.Common.Report.ReportKnownTypesBehavior.Apply(this.Endpoint);
             // This is set last, so commands only run on a fully constructed client that has its
             // address and serializer limits already applied.
             m_displayMessageBox = displayMessageBox;
@@ -103,6 +105,8 @@ namespace LORVIVIO.Statistics.Client.ServiceClients
                     contract.MaxItemsInObjectGraph = Int32.MaxValue;
                 }
             }
+            // The contract's known types (the reports' results) travel with every operation.
+            LORVIVIO.Statistics.Common.Report.ReportKnownTypesBehavior.Apply(this.Endpoint);
         }
 
         /// <summary>
@@ -125,6 +129,8 @@ namespace LORVIVIO.Statistics.Client.ServiceClients
             // This constructor keeps the given binding and address exactly as passed: no host or
             // port rewrite and no serializer limit change happens on this path.
             m_displayMessageBox = displayMessageBox;
+            // The contract's known types (the reports' results) travel with every operation.
+            LORVIVIO.Statistics.Common.Report.ReportKnownTypesBehavior.Apply(this.Endpoint);
         }
 
         /// <summary>

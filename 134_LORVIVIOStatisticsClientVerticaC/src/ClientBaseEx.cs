@@ -47,9 +47,6 @@ namespace LORVIVIO.Statistics.Client.Vertica.Client
                     dataContractBehavior.MaxItemsInObjectGraph = int.MaxValue;
                 }
             }
-
-            // The untyped report parameters and results travel as the report service's known types.
-            LORVIVIO.Statistics.Common.Vertica.Report.VerticaKnownTypesBehavior.Apply(this.Endpoint);
         }
 
         #endregion // Constructor

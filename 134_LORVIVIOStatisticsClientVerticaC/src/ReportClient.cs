@@ -19,6 +19,8 @@ namespace LORVIVIO.Statistics.Client.Vertica.Client
         public ReportClient(IVerticaServer server)
             : base(server)
         {
+            // The untyped report parameters and results travel as the report service's known types.
+            LORVIVIO.Statistics.Common.Vertica.Report.VerticaKnownTypesBehavior.Apply(this.Endpoint);
         }
 
         #endregion // Constructor

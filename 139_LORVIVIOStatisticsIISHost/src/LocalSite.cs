@@ -24,7 +24,8 @@ namespace LORVIVIO.Statistics.IISHost
             BasicHttpBinding binding = new BasicHttpBinding() { HostNameComparisonMode = HostNameComparisonMode.Exact };
             foreach (Type contract in contracts.Where(type => !contracts.Any(other => other != type && type.IsAssignableFrom(other))))
             {
-                host.AddServiceEndpoint(contract, binding, address);
+                // The contract's known types (the reports' results) travel with every operation.
+                LORVIVIO.Statistics.Common.Report.ReportKnownTypesBehavior.Apply(host.AddServiceEndpoint(contract, binding, address));
             }
 
             host.Open();

@@ -4,6 +4,7 @@ using System.IO;
 using System.ServiceModel;
 using LORVIVIO.Statistics.Common.Async;
 using LORVIVIO.Statistics.Common.Dto.Reports;
+using LORVIVIO.Statistics.Common.Report;
 
 namespace LORVIVIO.Statistics.Common.ServiceContract
 {
@@ -12,6 +13,7 @@ namespace LORVIVIO.Statistics.Common.ServiceContract
     /// </summary>
     [ServiceContract]
     [ServiceKnownType(typeof(AsyncCommandResult))]
+    [ServiceKnownType("GetKnownTypes", typeof(ReportKnownTypesBehavior))]
     public interface IReportService : IQueryAsyncService
     {
         #region Methods

@@ -2,6 +2,7 @@
 // LORVIVIO.Statistics.Server (a class implementing a [ServiceContract] interface) it does what the site does for
 // its .svc file, creating the host through the site's ConfigServiceHostFactory (LORVIVIO.Statistics.IISHost
 // LocalSite) at http://address:port/<Name>.svc on the statistics server that App.config's "server" setting names,
+// and the Vertica data and report services (LORVIVIO.Statistics.VerticaServices) on that server's Vertica server,
 // and keeps them open until the process is stopped.
 using System;
 using System.Collections.Generic;
@@ -57,6 +58,21 @@ namespace StatisticsServerHost
                         Console.Error.WriteLine("{0} failed to start: {1}", address, ex.GetBaseException().Message);
                         failed++;
                     }
+                }
+
+                // The same web server hosts the Vertica data and report services (142) on the server's Vertica server.
+                try
+                {
+                    foreach (ServiceHost host in LORVIVIO.Statistics.VerticaServices.Service.VerticaServiceHost.Start(server.VerticaServer))
+                    {
+                        hosts.Add(host);
+                        Console.WriteLine("Listening: {0}", host.BaseAddresses[0]);
+                    }
+                }
+                catch (Exception ex)
+                {
+                    Console.Error.WriteLine("Vertica services failed to start: {0}", ex.GetBaseException().Message);
+                    failed++;
                 }
 
                 if (hosts.Count == 0)

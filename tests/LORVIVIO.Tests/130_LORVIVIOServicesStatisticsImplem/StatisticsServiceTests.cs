@@ -1,4 +1,6 @@
 using System;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Xml.Linq;
@@ -8,7 +10,6 @@ using LORVIVIO.Services.Configuration.Statistics;
 using LORVIVIO.Services.Statistics.Clients;
 using LORVIVIO.Services.Statistics.Contracts.DataContracts;
 using LORVIVIO.Services.Statistics.Implementations;
-using StatisticsServiceHost = LORVIVIO.Services.Statistics.Host.Program;
 using LORVIVIO.Tests.Configuration;
 using MySql.Data.MySqlClient;
 using Xunit;
@@ -16,9 +17,9 @@ using Xunit;
 namespace LORVIVIO.Tests.StatisticsServices
 {
     /// <summary>
-    /// The tool-statistics services hosted (as IIS would) through StatisticsServiceHostFactory on
-    /// the default server of toolsroot's statistics.xml (127.0.0.1), over a MariaDB database of
-    /// their own that is dropped afterwards.
+    /// The tool-statistics services hosted (as IIS would) by bin/StatisticsServiceHost.exe on the
+    /// default server of toolsroot's statistics.xml (127.0.0.1), over a MariaDB database of their
+    /// own that is dropped afterwards.
     /// </summary>
     [Collection("LogFactory")]
     public class StatisticsServiceTests : IDisposable
@@ -28,6 +29,8 @@ namespace LORVIVIO.Tests.StatisticsServices
         private readonly string _database = "lorvivio_statistics_" + Guid.NewGuid().ToString("N").Substring(0, 12);
 
         private readonly IStatisticsServer _server;
+
+        private readonly string _root = Path.Combine(Path.GetTempPath(), "130-toolsroot-" + Path.GetRandomFileName());
 
         public StatisticsServiceTests()
         {
@@ -44,6 +47,7 @@ namespace LORVIVIO.Tests.StatisticsServices
         public void Dispose()
         {
             Execute("DROP DATABASE IF EXISTS " + _database);
+            try { Directory.Delete(_root, true); } catch (IOException) { }
         }
 
         [Fact]
@@ -51,7 +55,8 @@ namespace LORVIVIO.Tests.StatisticsServices
         {
             OnOwnThread(() =>
             {
-            using (StatisticsServiceHost.Start(_server))
+            using (Process host = StartHost())
+            try
             {
                 Guid parentGuid = Guid.NewGuid();
                 Guid childGuid = Guid.NewGuid();
@@ -81,7 +86,47 @@ namespace LORVIVIO.Tests.StatisticsServices
                     Assert.Equal(1, launches.LaunchCount);
                 }
             }
+            finally
+            {
+                host.StandardInput.WriteLine();
+                if (!host.WaitForExit(60000))
+                    host.Kill();
+            }
             });
+        }
+
+        /// <summary>
+        /// Starts bin/StatisticsServiceHost.exe, as the README does, on a copy of toolsroot/ whose
+        /// server keeps its sessions in this test's database, and waits until its services are open.
+        /// </summary>
+        private Process StartHost()
+        {
+            foreach (string file in Directory.GetFiles(ToolsRoot.Directory, "*", SearchOption.AllDirectories))
+            {
+                string target = Path.Combine(_root, file.Substring(ToolsRoot.Directory.Length + 1));
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.Copy(file, target);
+            }
+            string statisticsXml = Path.Combine(_root, "etc", "services", "statistics.xml");
+            File.WriteAllText(statisticsXml, File.ReadAllText(statisticsXml).Replace("Database=lorvivio_statistics;", "Database=" + _database + ";"));
+
+            string exe = Path.Combine(Path.GetDirectoryName(ToolsRoot.Directory), "bin", "StatisticsServiceHost.exe");
+            bool mono = Type.GetType("Mono.Runtime") != null;
+            ProcessStartInfo info = new ProcessStartInfo(mono ? "mono" : exe, mono ? "\"" + exe + "\"" : "")
+            {
+                UseShellExecute = false,
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+            };
+            info.EnvironmentVariables["RS_TOOLSROOT"] = _root;
+            info.EnvironmentVariables["MONO_IOMAP"] = "all";
+            Process host = Process.Start(info);
+            string line = host.StandardOutput.ReadLine();
+            if (line == null || !line.Contains("press Enter"))
+                Assert.Fail(line + host.StandardError.ReadToEnd());
+            host.StandardError.ReadToEndAsync();
+            return host;
         }
 
         [Fact]

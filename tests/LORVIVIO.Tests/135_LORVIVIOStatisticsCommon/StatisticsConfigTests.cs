@@ -17,8 +17,8 @@ namespace LORVIVIO.Tests.StatisticsCommon
             IStatisticsConfig config = new StatisticsConfig();
 
             Assert.Equal("127.0.0.1", config.DefaultServer.Address);
-            Assert.Equal(8090u, config.DefaultServer.Port);
-            Assert.Same(config.DefaultServer, config.Servers["LOCAL"]);
+            Assert.Equal(8092u, config.DefaultServer.Port);
+            Assert.Same(config.DefaultServer, config.Servers["IIS"]);
             Assert.Same(config.VerticaServers["local"], config.DefaultServer.VerticaServer);
             Assert.Equal("VerticaService", config.DefaultServer.VerticaServer.Service);
             Assert.Equal(ToolsRoot.FullPath("etc", "statistics", "stylesheets"), config.Reports.StylesheetsDirectory);

@@ -20,7 +20,7 @@ namespace LORVIVIO.Tests.PopulateTelemetryStats
 {
     /// <summary>
     /// Runs the telemetry import program against the statistics server's web server stand-in, each as its own
-    /// process, on a copy of toolsroot/ whose default statistics server is "iis" at a free port; and the raw
+    /// process, on a copy of toolsroot/ whose default statistics server ("iis") and its Vertica server are at free ports; and the raw
     /// telemetry service's refusals.
     /// </summary>
     [Collection("RS_TOOLSROOT")]
@@ -99,7 +99,7 @@ namespace LORVIVIO.Tests.PopulateTelemetryStats
                 }
                 string statisticsXml = Path.Combine(root, "etc", "statistics.xml");
                 File.WriteAllText(statisticsXml, File.ReadAllText(statisticsXml)
-                    .Replace("\"8092\"", "\"" + site.Port + "\"").Replace("<servers default=\"local\">", "<servers default=\"iis\">"));
+                    .Replace("\"8092\"", "\"" + site.Port + "\"").Replace("port=\"8091\"", "port=\"" + GameAssetServiceTests.FreeAddress("").Port + "\""));
                 long gamerId = new Random().Next(1, int.MaxValue);
                 string packets = Path.Combine(root, "packets.xml");
 

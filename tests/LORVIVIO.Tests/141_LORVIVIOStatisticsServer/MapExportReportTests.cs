@@ -1,9 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.ServiceModel;
+using LORVIVIO.Statistics.Client.ServiceClients;
 using LORVIVIO.Statistics.Common.Config;
 using LORVIVIO.Statistics.Common.Dto.ExportStats;
 using LORVIVIO.Statistics.Common.Dto.Reports;
+using LORVIVIO.Statistics.IISHost;
 using LORVIVIO.Statistics.Server.Services;
 using Xunit;
 using DailySummary = LORVIVIO.Statistics.Common.Model.MapExport.DailySummary;
@@ -11,8 +14,8 @@ using DailySummary = LORVIVIO.Statistics.Common.Model.MapExport.DailySummary;
 namespace LORVIVIO.Tests.StatsServer
 {
     /// <summary>
-    /// The map export reports run through the report service over the MariaDB database of the
-    /// toolsroot's "iis" statistics server.
+    /// The map export reports run through the report service, over the wire, on the MariaDB
+    /// database of the toolsroot's "iis" statistics server.
     /// </summary>
     [Collection("RS_TOOLSROOT")]
     public class MapExportReportTests
@@ -39,15 +42,27 @@ namespace LORVIVIO.Tests.StatsServer
                 export.Success = true;
                 exports.UpdateMapExportStat(export.Id.ToString(), export);
 
-                ReportService reports = new ReportService(server);
-                List<ReportParameter> parameters = reports.GetReportParameters("MapExportsDailySummary");
-                parameters.Single(item => item.Name == "Date").Value = start.Date.ToString("yyyy-MM-dd");
-                parameters.Where(item => item.Name == "HourOffset").ToList().ForEach(item => item.Value = "0");
+                // The report service hosted as the web server hosts it, asked by a client over the wire.
+                Uri address = GameAssetServiceTests.FreeAddress("Report.svc");
+                ServiceHost host = LocalSite.Open(typeof(ReportService), address);
+                try
+                {
+                    using (ReportClient reports = new ReportClient(new BasicHttpBinding(), new EndpointAddress(address), false))
+                    {
+                        List<ReportParameter> parameters = reports.GetReportParameters("MapExportsDailySummary");
+                        parameters.Single(item => item.Name == "Date").Value = start.Date.ToString("yyyy-MM-dd");
+                        parameters.Where(item => item.Name == "HourOffset").ToList().ForEach(item => item.Value = "0");
 
-                DailySummary summary = (DailySummary)reports.RunReport("MapExportsDailySummary", true, parameters);
-                var stats = summary.UserStats.Single(item => item.Username == user);
-                Assert.Equal(150, stats.TotalTime);
-                Assert.Equal(150, stats.MaxTime);
+                        DailySummary summary = (DailySummary)reports.RunReport("MapExportsDailySummary", true, parameters);
+                        var stats = summary.UserStats.Single(item => item.Username == user);
+                        Assert.Equal(150, stats.TotalTime);
+                        Assert.Equal(150, stats.MaxTime);
+                    }
+                }
+                finally
+                {
+                    host.Close();
+                }
             });
         }
     }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.ServiceModel;
 using LORVIVIO.ManagedRage;
 using LORVIVIO.Statistics.Common;
@@ -19,8 +20,8 @@ using Xunit;
 namespace LORVIVIO.Tests.VerticaServices
 {
     /// <summary>
-    /// The Vertica report service, hosted as the web server would host it, running its reports
-    /// against the statistics database (PostgreSQL standing in for Vertica).
+    /// The Vertica data and report services, hosted as the web server would host them, answering
+    /// from the statistics database (PostgreSQL standing in for Vertica).
     /// </summary>
     [Collection("RS_TOOLSROOT")]
     public class VerticaReportServiceTests
@@ -40,6 +41,13 @@ namespace LORVIVIO.Tests.VerticaServices
                 IList<ServiceHost> hosts = VerticaServiceHost.Start(server);
                 try
                 {
+                    // The data service (REST) answers with the countries the database holds.
+                    using (WebClient web = new WebClient())
+                    {
+                        Assert.Contains("<Code>TL</Code><Name>Testland</Name>",
+                            web.DownloadString(String.Format("http://{0}:{1}/{2}/Data/Countries", server.Address, server.Port, server.Service)));
+                    }
+
                     String address = String.Format("http://{0}:{1}/{2}/Reports", server.Address, server.Port, server.Service);
                     using (ChannelFactory<IReportService> factory = new ChannelFactory<IReportService>(
                         new BasicHttpBinding { MaxReceivedMessageSize = Int32.MaxValue }, new EndpointAddress(address)))
@@ -95,6 +103,8 @@ namespace LORVIVIO.Tests.VerticaServices
             {
                 conn.Open();
                 Execute(conn, schema);
+                Execute(conn, "DELETE FROM socialclub.Country WHERE Code = 'TL'");
+                Execute(conn, "INSERT INTO socialclub.Country (Name, Code) VALUES ('Testland', 'TL')");
                 Execute(conn, "DELETE FROM gta5_ps3.Telemetry_Gta5Debug_MEMORY_POOL_POOLS WHERE SubmissionId IN (SELECT SubmissionId FROM gta5_ps3.Telemetry_Gta5_header WHERE ver=@ver)");
                 Execute(conn, "DELETE FROM gta5_ps3.Telemetry_Gta5Debug_MEMORY_POOL WHERE SubmissionId IN (SELECT SubmissionId FROM gta5_ps3.Telemetry_Gta5_header WHERE ver=@ver)");
                 Execute(conn, "DELETE FROM gta5_ps3.Telemetry_Gta5_header WHERE ver=@ver");

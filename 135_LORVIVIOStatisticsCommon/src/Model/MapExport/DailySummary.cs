@@ -9,6 +9,7 @@ namespace LORVIVIO.Statistics.Common.Model.MapExport
     /// </summary>
     [DataContract]
     [Serializable]
+    [LORVIVIO.Model.Common.Report.ReportTypeAttribute]
     public class DailySummary
     {
         #region Properties

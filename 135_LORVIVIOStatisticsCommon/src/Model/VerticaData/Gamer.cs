@@ -9,6 +9,7 @@ namespace LORVIVIO.Statistics.Common.Model.VerticaData
     /// </summary>
     [Serializable]
     [DataContract]
+    [LORVIVIO.Model.Common.Report.ReportTypeAttribute]
     public class Gamer
     {
         #region Properties

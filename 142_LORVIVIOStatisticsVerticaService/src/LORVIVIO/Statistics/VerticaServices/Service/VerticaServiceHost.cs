@@ -46,9 +46,9 @@ namespace LORVIVIO.Statistics.VerticaServices.Service
                 // The report service's untyped parameters and results need their known types,
                 // which the REST message formatter does not apply; it is a SOAP endpoint.
                 endpoint = host.AddServiceEndpoint(contract, new BasicHttpBinding { MaxReceivedMessageSize = Int32.MaxValue }, String.Empty);
+                // The untyped report parameters and results travel as the report service's known types.
+                VerticaKnownTypesBehavior.Apply(endpoint);
             }
-            // The untyped report parameters and results travel as the report service's known types.
-            VerticaKnownTypesBehavior.Apply(endpoint);
             host.Open();
             return host;
         }
