@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Threading;
 using System.Threading.Tasks;
 using LORVIVIO.Base.Collections;
 using LORVIVIO.Base.Extensions;
@@ -16,6 +17,7 @@ namespace LORVIVIO.Base.Logging
     {
         private readonly BlockingCollection<LogMessageEventArgs> _messageQueue;
         private readonly Task _processTask;
+        private int _unwritten;
 
         #region Constructor(s)
         protected ThreadedLogTargetBase(bool enabled, bool outputTimestamps, bool outputContext)
@@ -42,6 +44,7 @@ namespace LORVIVIO.Base.Logging
         /// </summary>
         protected sealed override void ProcessMessageCore(LogMessageEventArgs args)
         {
+            Interlocked.Increment(ref this._unwritten);
             this._messageQueue.Add(args);
         }
 
@@ -49,6 +52,15 @@ namespace LORVIVIO.Base.Logging
         #endregion // Message Processing Methods
 
         #region Controller Methods
+        /// <summary>
+        /// Waits until every message queued so far is written (or the consumer loop has ended).
+        /// </summary>
+        public override void Flush()
+        {
+            while (Volatile.Read(ref this._unwritten) > 0 && !this._processTask.IsCompleted)
+                Thread.Sleep(1);
+        }
+
         /// <summary>
         /// The order matters. CompleteAdding lets the consumer loop end after the queue drains, and
         /// Wait blocks until every queued message is written. Only then does the base shut down.
@@ -67,6 +79,7 @@ namespace LORVIVIO.Base.Logging
             foreach (LogMessageEventArgs args in this._messageQueue.GetConsumingEnumerable())
             {
                 this.ThreadedProcessMessageCore(args);
+                Interlocked.Decrement(ref this._unwritten);
             }
         }
         #endregion // Controller Methods
