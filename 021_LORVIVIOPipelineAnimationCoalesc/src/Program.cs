@@ -240,7 +240,7 @@ namespace LORVIVIO.Pipeline.Animation.Coalesce
                         foreach (String animFilenameAll in animList[cliplists])
                         {
                             // we might have passed in an .extradof.anim file to apply these below string command modifications to
-                            String animFilename = animFilenameAll.Substring(0, animFilenameAll.IndexOf('.')) + ".anim";
+                            String animFilename = Path.Combine(Path.GetDirectoryName(animFilenameAll), Path.GetFileName(animFilenameAll).Split('.')[0] + ".anim");
 
                             if (!File.Exists(animFilename))
                             {
@@ -329,7 +329,7 @@ namespace LORVIVIO.Pipeline.Animation.Coalesce
                                     animFilename, strTrackAdditive, strTrackCyclic, strTrackNoZeroTransform);
                                 // Every backslash in the argument string becomes a forward slash,
                                 // which also rewrites any backslash inside the op text.
-                                strArgs = strArgs.Replace(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
+                                strArgs = strArgs.Replace('\\', '/');
                                 if (RunProcess(strAnimEditExe, strArgs, Log) != 0)
                                 {
                                     returnCode = EXIT_ERROR;

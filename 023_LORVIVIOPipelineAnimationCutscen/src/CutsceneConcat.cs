@@ -824,7 +824,7 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.CutsceneConcatenation
 
                 if (string.Compare((Path.GetFileNameWithoutExtension(strAnimFile) + ".clip"), ceClip.ClipName, true) == 0)
                 {
-                    ceClip.ClipFiles.Add(Path.GetDirectoryName(strAnimFile) + "\\" + Path.GetFileNameWithoutExtension(strAnimFile) + ".clip");
+                    ceClip.ClipFiles.Add(Path.Combine(Path.GetDirectoryName(strAnimFile), Path.GetFileNameWithoutExtension(strAnimFile) + ".clip"));
                     return;
                 }
             }
@@ -832,7 +832,7 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.CutsceneConcatenation
             ClipEntry ceClipNew = new ClipEntry();
 
             ceClipNew.ClipName = Path.GetFileNameWithoutExtension(strAnimFile) + ".clip";
-            ceClipNew.ClipFiles.Add(Path.GetDirectoryName(strAnimFile) + "\\" + Path.GetFileNameWithoutExtension(strAnimFile) + ".clip");
+            ceClipNew.ClipFiles.Add(Path.Combine(Path.GetDirectoryName(strAnimFile), Path.GetFileNameWithoutExtension(strAnimFile) + ".clip"));
 
             lstClipEntries.Add(ceClipNew);
 

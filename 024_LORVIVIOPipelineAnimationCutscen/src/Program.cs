@@ -8,7 +8,7 @@ using LORVIVIO.Base;
 namespace LORVIVIO.Pipeline.Animation.Cutscene.CutsceneConcatenationLighting
 {
      /// <summary>
-     /// One source folder and the shot file names, without extension, that were listed from it.
+     /// One scene folder and the names of its shot folders that were listed.
      /// </summary>
      internal class PartEntry
     {
@@ -181,8 +181,8 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.CutsceneConcatenationLighting
             // Enumerate the ordered list
             for (int shotIndex = 0; shotIndex < lstOrderedParts.Count; shotIndex++)
             {
-                // Only the folder of each ordered entry is used here, so two shots from the same
-                // folder read the same data.lightxml.
+                // Only the scene folder above each shot folder is used here, so two shots of the
+                // same scene read the same data.lightxml.
                 String strLightPath = Path.Combine(Path.GetDirectoryName(lstOrderedParts[shotIndex]), "data.lightxml");
 
                 List<String> lstLights = new List<String>();
@@ -258,7 +258,7 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.CutsceneConcatenationLighting
                     for (int i = 0; i < lstLights.Count; i++)
                     {
                         // animated light anim exists
-                        String strAnimFile = strTempDir + "\\" + lstLights[i] + ".anim";
+                        String strAnimFile = Path.Combine(strTempDir, lstLights[i] + ".anim");
                         if (File.Exists(strAnimFile))
                         {
                             // Only the marker is present, meaning the light already covers the
@@ -363,7 +363,7 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.CutsceneConcatenationLighting
                         }
 
                         // animated light clip exists
-                        String strClipFile = strTempDir + "\\" + lstLights[i] + ".clip";
+                        String strClipFile = Path.Combine(strTempDir, lstLights[i] + ".clip");
                         // Clips are concatenated whenever the split produced one, independent of
                         // which anim branch ran above.
                         if (File.Exists(strClipFile))
@@ -490,8 +490,8 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.CutsceneConcatenationLighting
                 String strOutput = string.Empty;
                 if (!RunProcess(strLightMergePath, 
                         "-split" +
-                        " -cutFile=" + part.strParentFolder + "\\data.cutxml" +
-                        " -cutLight=" + part.strParentFolder + "\\data.lightxml" +
+                        " -cutFile=" + Path.Combine(part.strParentFolder, "data.cutxml") +
+                        " -cutLight=" + Path.Combine(part.strParentFolder, "data.lightxml") +
                         " -hidealloc" +
                         " -out=" + strTempDir,
                         out strOutput,
@@ -519,8 +519,8 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.CutsceneConcatenationLighting
             {
                 String strPart = lstOrderedParts[i];
                 String[] strSplit = strPart.Split('/');
-                // The name is parent folder + "_" + shot name. For "x/partA/shot01.cutxml" this
-                // gives "<temp>\partA_shot01.lightxml". It must match the names the split step
+                // The name is parent folder + "_" + shot name. For the shot folder "x/partA/shot01"
+                // this gives "<temp>\partA_shot01.lightxml". It must match the names the split step
                 // produces.
                 String strLine = 
                     strTempDir + "\\" + strSplit[strSplit.Length - 2] + "_" + Path.GetFileNameWithoutExtension(lstOrderedParts[i]) + ".lightxml";
@@ -534,7 +534,7 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.CutsceneConcatenationLighting
             String strOutput = string.Empty;
             if(!RunProcess(strCutXMLConcatPath, 
                 "-cutlistFile=" + strTemp +
-                " -outputCutfile=" + strOutputFolder + "\\data.lightxml" +
+                " -outputCutfile=" + Path.Combine(strOutputFolder, "data.lightxml") +
                 " -outputDir=" + strOutputFolder +
                 " -hidealloc" +
                 " -external" +
@@ -558,7 +558,7 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.CutsceneConcatenationLighting
         private void UpdateObjectsToAnimationManager()
         {
             XmlDocument doc = new XmlDocument();
-            doc.Load(strOutputFolder + "\\data.lightxml");
+            doc.Load(Path.Combine(strOutputFolder, "data.lightxml"));
             XmlNodeList lightList = doc.SelectNodes("/rage__cutfCutsceneFile2/pCutsceneEventList/Item[@type='rage__cutfObjectIdEvent']");
 
             foreach (XmlNode node in lightList)
@@ -570,7 +570,7 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.CutsceneConcatenationLighting
                 }
             }
 
-            doc.Save(strOutputFolder + "\\data.lightxml");
+            doc.Save(Path.Combine(strOutputFolder, "data.lightxml"));
         }
 
         /// <summary>
@@ -745,7 +745,7 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.CutsceneConcatenationLighting
                                                                                     strClipConcat,
                                                                                     log);
 
-                // The input directory option is a comma-separated list of shot files in timeline
+                // The input directory option is a comma-separated list of shot folders in timeline
                 // order. Empty entries from doubled or trailing commas are dropped.
                 String[] strCutFiles = strInput.Split(new char[]{','},StringSplitOptions.RemoveEmptyEntries);
 

@@ -9,8 +9,8 @@ namespace LORVIVIO.Tests.Animation
         [Fact]
         public void EachClipListGetsItsOwnCoalescedFolder()
         {
-            // Clip names are cut at their first '.' (to drop ".extradof"), so the folder holds no dot.
-            string root = Path.Combine(Path.GetTempPath(), "coalesce-" + System.Guid.NewGuid().ToString("N"));
+            // A dot in the folder's name; the biped clips get the DOF injection (animquery, animedit).
+            string root = Path.Combine(Path.GetTempPath(), "coalesce.v2-" + System.Guid.NewGuid().ToString("N"));
             string walk = AnimationProgram.Write(root, "in/walk.anim", "walk");
             string run = AnimationProgram.Write(root, "in/run.anim", "run");
             AnimationProgram.Write(root, "in/cliplists.xml",
@@ -18,7 +18,7 @@ namespace LORVIVIO.Tests.Animation
                 "<Clips><Clip>" + walk + "</Clip><Clip>" + run + "</Clip></Clips></List>" +
                 "<List><Compression>high</Compression><Skeleton>face.skel</Skeleton><Additive>true</Additive>" +
                 "<Clips><Clip>" + walk + "</Clip></Clips></List></Lists>");
-            string dof = AnimationProgram.Write(root, "dof.xml", "<Skeletons><Item>quadruped.skel</Item></Skeletons>");
+            string dof = AnimationProgram.Write(root, "dof.xml", "<Skeletons><Item>biped.skel</Item></Skeletons>");
             Directory.CreateDirectory(Path.Combine(root, "out"));
 
             int exit = AnimationProgram.Run("LORVIVIO.Pipeline.Animation.Coalesce", "LORVIVIO.Pipeline.Animation.Coalesce",
