@@ -118,9 +118,10 @@ namespace LORVIVIO.Pipeline.Automation.ServerHost.Tasks
                 foreach (IJob job in Jobs)
                 {
                     // A job counts as finished at ProcessedAt plus ProcessingTime. For example,
-                    // with 48 hours to keep, a job done 49 hours ago is removed.
+                    // with 48 hours to keep, a job done 49 hours ago is removed; a job that has
+                    // not run yet (ProcessedAt unset) is not.
                     DateTime processedUntil = job.ProcessedAt + job.ProcessingTime;
-                    if (processedUntil.IsEarlierThan(cleanJobTimeUtc))
+                    if (DateTime.MinValue != job.ProcessedAt && processedUntil.IsEarlierThan(cleanJobTimeUtc))
                         CleanJob(job);
 
                     // clean pending jobs.
