@@ -32,7 +32,7 @@ namespace LORVIVIO.Tests.ConfigParser
             using (ConfigGameView gv = new ConfigGameView())
             {
                 Assert.Equal(1u, gv.BugstarId);
-                Assert.Equal(8080u, gv.BugstarPort);
+                Assert.Equal(8088u, gv.BugstarPort);
                 Assert.Equal(2, gv.LogLevel);
                 Assert.True(gv.HasLevels);
                 Assert.Equal("win32", gv.Targets(gv.Branch).Single().Name);

@@ -54,7 +54,8 @@ namespace LORVIVIO.Tests.StatisticsConsole
                     File.Copy(file, target);
                 }
                 string bugstarXml = Path.Combine(root, "etc", "bugstar.xml");
-                File.WriteAllText(bugstarXml, File.ReadAllText(bugstarXml).Replace("127.0.0.1:8080", "127.0.0.1:" + bugstarPort));
+                string bugstarAt = new Uri((string)XElement.Load(bugstarXml).Element("Services").Element("RestService")).Authority;
+                File.WriteAllText(bugstarXml, File.ReadAllText(bugstarXml).Replace(bugstarAt, "127.0.0.1:" + bugstarPort));
                 string statisticsXml = Path.Combine(root, "etc", "statistics.xml");
                 File.WriteAllText(statisticsXml, File.ReadAllText(statisticsXml).Replace("\"8092\"", "\"" + site.Port + "\""));
                 string script = Path.Combine(root, "script.txt");

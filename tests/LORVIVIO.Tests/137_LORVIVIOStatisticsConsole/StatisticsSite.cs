@@ -42,7 +42,9 @@ namespace LORVIVIO.Tests.StatisticsConsole
                 Directory.CreateDirectory(Path.GetDirectoryName(target));
                 File.Copy(file, target);
             }
-            Patch(Path.Combine("etc", "bugstar.xml"), "127.0.0.1:8080", "127.0.0.1:" + bugstarPort);
+            // The bug tracker's services move from the port the settings name to the free one.
+            string bugstarAt = new Uri((string)XElement.Load(Path.Combine(this.Root, "etc", "bugstar.xml")).Element("Services").Element("RestService")).Authority;
+            Patch(Path.Combine("etc", "bugstar.xml"), bugstarAt, "127.0.0.1:" + bugstarPort);
             Patch(Path.Combine("etc", "statistics.xml"), "\"8092\"", "\"" + this.Address.Port + "\"");
             Patch(Path.Combine("etc", "statistics.xml"), "db_name=\"" + server.DatabaseName + "\"", "db_name=\"" + this.m_database + "\"");
             Patch(Path.Combine("etc", "statistics.xml"), "port=\"8091\"", "port=\"" + GameAssetServiceTests.FreeAddress("").Port + "\"");
