@@ -259,11 +259,14 @@ namespace CAT
 
         private void Button_Click(object sender, RoutedEventArgs e)
         {
-            // Status and message are shown only when submit reports success.
             if (sourceControl.submit())
             {
                 this.StatusContent = "File has been Submitted at: " + DateTime.Now;
                 MessageBox.Show("FIle has been Submitteded");
+            }
+            else
+            {
+                MessageBox.Show(String.Format("{0} could not be submitted.", CutInfo.ApprovalFilename), "Submit failed", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 

@@ -42,7 +42,9 @@ namespace CAT
             {
                 using (P4 p4 = projectConfig.branch.Project.SCMConnect())
                 {
-                    if (p4.Run("edit", filename).HasErrors())
+                    // Edit of a file the depot does not hold answers with a warning ("file(s) not on client").
+                    P4RecordSet edit = p4.Run("edit", filename);
+                    if (edit.HasErrors() || edit.HasWarnings())
                         p4.Run("add", filename);
                     return !p4.Run("submit", "-d", SUBMIT_DESCRIPTION, filename).HasErrors();
                 }
