@@ -10,8 +10,8 @@ namespace LORVIVIO.Editor.Controls
     /// <summary>
     /// An icon in the notification area of the taskbar, showing the application's icon with
     /// <see cref="ToolTipText"/> as its tool tip, opening its context menu on a right
-    /// click and calling <see cref="OnDoubleClick"/> on a double click. The icon is added when the element is created and removed when the application
-    /// exits or the element is disposed.
+    /// click and calling <see cref="OnDoubleClick"/> on a double click. The icon is added when
+    /// the element is created and removed when the application exits or the element is disposed.
     /// </summary>
     public class RsTaskbarIcon : FrameworkElement, IDisposable
     {
