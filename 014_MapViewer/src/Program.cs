@@ -128,8 +128,9 @@ namespace MapViewer
                 // block. A lazy sequence could not be enumerated after that.
                 _overlayDescriptions = composer.OverlayDescriptions.ToList();                
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Log.ToolException(ex, "Unable to gather the overlay descriptions.");
             }
             finally
             {

@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using LORVIVIO.Editor.Controls.MapViewport.OverlayComponents;
 
 namespace LORVIVIO.Editor.Controls.MapViewport
 {
@@ -64,13 +65,21 @@ namespace LORVIVIO.Editor.Controls.MapViewport
         }
 
         /// <summary>
-        /// Canvas.Left and Canvas.Top of the element; an unset (NaN) coordinate counts as 0.
+        /// Canvas.Left and Canvas.Top of the element; an unset (NaN) coordinate counts as 0. An
+        /// overlay component whose position is its centre is moved back by half its size.
         /// </summary>
         private static Point GetPosition(UIElement child)
         {
             double left = Canvas.GetLeft(child);
             double top = Canvas.GetTop(child);
-            return new Point(Double.IsNaN(left) ? 0.0 : left, Double.IsNaN(top) ? 0.0 : top);
+            Point position = new Point(Double.IsNaN(left) ? 0.0 : left, Double.IsNaN(top) ? 0.0 : top);
+            Component component = (child as FrameworkElement)?.DataContext as Component;
+            if (component != null && component.PositionOrigin == PositionOrigin.Center)
+            {
+                position.Offset(-child.DesiredSize.Width / 2.0, -child.DesiredSize.Height / 2.0);
+            }
+
+            return position;
         }
         #endregion // Methods
     } // LORVIVIO.Editor.Controls.MapViewport.MapLayerPanel {Class}

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
+using System.Windows.Media;
 
 namespace LORVIVIO.Editor.Controls.MapViewport.OverlayComponents
 {
@@ -20,7 +21,10 @@ namespace LORVIVIO.Editor.Controls.MapViewport.OverlayComponents
         #region Constructor
         public Polygon(IEnumerable<Point> points)
         {
-            _points = points.ToList();
+            // A frozen point collection, which the viewport's polygon template draws.
+            PointCollection pointCollection = new PointCollection(points);
+            pointCollection.Freeze();
+            _points = pointCollection;
             _positionOrigin = PositionOrigin.TopLeft;
             if (_points.Any())
             {
