@@ -24,6 +24,9 @@ namespace StatisticsServerHost
     {
         public static int Main(string[] args)
         {
+            // Every open service keeps pool threads waiting on its listener: the pool starts with as many threads as a
+            // web server's does, else a request waits until the pool has grown past them.
+            ThreadPool.SetMinThreads(100, 100);
             IStatisticsConfig config = new StatisticsConfig();
             String serverName = ConfigurationManager.AppSettings["server"];
             IServer server;
