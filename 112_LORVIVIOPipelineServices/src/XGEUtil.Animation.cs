@@ -131,25 +131,29 @@ namespace LORVIVIO.Pipeline.Services
         }
 
         /// <summary>
-        /// Cutscene external merge task: cut file in, cut file out.
+        /// Cutscene external merge task: the cut file of the scene's folder (first input) in, the cut
+        /// file of the output folder out; the scene is named by its dictionary (last input).
         /// </summary>
         public static ITask GetCutsceneMergeExternalTask(IUniversalLog log, IEnvironment env, IProcess process, ITool tool,
             IDictionary<String, Object> parameters)
         {
+            List<String> inputs = InputPaths(env, process);
             StringBuilder args = new StringBuilder();
-            AppendOption(args, "inputfile", InputPaths(env, process).FirstOrDefault());
-            AppendOption(args, "outputfile", OutputPaths(env, process).FirstOrDefault());
+            AppendOption(args, "inputfile", Path.Combine(inputs.First(), "data.cutxml"));
+            AppendOption(args, "outputfile", Path.Combine(OutputPaths(env, process).First(), "data.cutxml"));
+            AppendOption(args, "scenename", LORVIVIO.Platform.Filename.GetBasename(inputs.Last()));
             AppendTools(args, env, parameters, "cutfmergeexternal");
-            AppendParameters(args, env, parameters, "scenename", "errorcheck", "assets");
+            AppendParameters(args, env, parameters, "errorcheck", "assets");
             return (CreateAnimationTask(log, env, process, tool, "Cutscene_MergeExternal", args));
         }
 
         /// <summary>
-        /// Cutscene facial merge task.
+        /// Cutscene facial merge task, with the cut file of the input folder.
         /// </summary>
         public static ITask GetCutsceneFacialMergeTask(IUniversalLog log, IEnvironment env, IProcess process, ITool tool)
         {
             StringBuilder args = DirectoryArguments(env, process);
+            AppendOption(args, "cutfile", Path.Combine(InputPaths(env, process).First(), "data.cutxml"));
             AppendTools(args, env, null, "cutfanimcombine", "animcombine", "animedit", "clipedit");
             return (CreateAnimationTask(log, env, process, tool, "Cutscene_FacialMerge", args));
         }
@@ -209,7 +213,8 @@ namespace LORVIVIO.Pipeline.Services
 
         /// <summary>
         /// Cutscene section task: the first input is the animation folder, the next ones (when
-        /// given) the facial and light folders.
+        /// given) the facial and light folders; without a light folder the stream cut file is the
+        /// animation folder's.
         /// </summary>
         public static ITask GetCutsceneSectionTask(IUniversalLog log, IBranch branch, IProcess process, ITool tool,
             IDictionary<String, Object> parameters)
@@ -219,7 +224,7 @@ namespace LORVIVIO.Pipeline.Services
             StringBuilder args = new StringBuilder();
             AppendOption(args, "inputdir", inputs.FirstOrDefault());
             AppendOption(args, "inputfacedir", inputs.Skip(1).FirstOrDefault());
-            AppendOption(args, "inputlightdir", inputs.Skip(2).FirstOrDefault());
+            AppendOption(args, "inputlightdir", inputs.Skip(2).FirstOrDefault() ?? inputs.FirstOrDefault());
             AppendOption(args, "outputdir", OutputPaths(env, process).FirstOrDefault());
             AppendTools(args, env, parameters, "cutfanimsection", "animedit", "clipedit");
             AppendParameters(args, env, parameters, "multithreaded");

@@ -1,17 +1,25 @@
 // Stand-in for the engine's animation command-line tools (animcombine, animedit, animquery, animconcat,
 // clipconcat, clipedit, clipxmledit, coalesce, compress, the cutf* cutscene tools, and the Ruby interpreter
-// that runs the cutscene build script), and the in-game animation post-process program, which packs the
-// compressed dictionary folder (--sourcedir) into the dictionary zip (--outputfile). The exe is copied
-// under each tool's name; it reads the tool name from its own file name, parses "-name=value" and
-// "-name value" arguments, and writes the output files and folders they name so that the programs
-// driving these tools run on this machine. No animation data is computed: an output takes the bytes of
-// the first input file that exists, else a line naming the tool and its arguments.
+// that runs the cutscene build script), the in-game animation post-process program, which packs the
+// compressed dictionary folder (--sourcedir) into the dictionary zip (--outputfile), and the cutscene
+// pipeline programs that are not part of this repository (InjectDof, InjectPrefix, MergeSubtitle,
+// MergeLights, FinaliseCutfile, Cutscene.Postprocess), which copy their --inputdir folder into their
+// --outputdir folder. The exe is copied under each tool's name; it reads the tool name from its own file
+// name, parses "-name=value" and "-name value" arguments, and writes the output files and folders they
+// name from its inputs: concatenations join their inputs, cut file concatenations and merges join the
+// cut files listed or given (objects and events appended, durations added), clipxmledit writes a .clip beside
+// each .clipxml, a light split writes each shot's light file and the light animations, cutfanimcombine
+// lists the body and face animations of its folder, cutfrebuild completes a shot's cut file from the
+// master file; any other output takes the bytes of its first input (none given: nothing is written). No
+// animation data is computed. A missing input or option ends with a message and exit code 1.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Reflection;
+using System.Text;
+using System.Xml.Linq;
 
 namespace AnimTools
 {
@@ -21,7 +29,13 @@ namespace AnimTools
         private static readonly string[] FILE_OUTPUTS = { "out", "outputFile", "outputCutfile" };
 
         /// <summary>Options that name input files (comma-separated lists allowed).</summary>
-        private static readonly string[] INPUTS = { "anim", "anims", "clip", "clips", "cutFile", "cutsceneFile" };
+        private static readonly string[] INPUTS = { "anim", "anims", "clip", "clips", "cutFile", "cutsceneFile", "masterFile", "cutGame" };
+
+        /// <summary>The cutscene pipeline programs that copy their input folder to their output folder.</summary>
+        private static readonly string[] FOLDER_STEPS = { "injectdof", "injectprefix", "mergesubtitle", "mergelights",
+            "finalisecutfile", "postprocess" };
+
+        private const string CUTSCENE_PROGRAM = "lorvivio.pipeline.animation.cutscene.";
 
         static int Main(string[] args)
         {
@@ -30,8 +44,79 @@ namespace AnimTools
             Console.WriteLine("{0} {1}", tool, String.Join(" ", args));
             try
             {
-                byte[] content = ReadFirstInput(opts, tool, args);
-                foreach (string key in FILE_OUTPUTS.Where(opts.ContainsKey))
+                if (tool.StartsWith(CUTSCENE_PROGRAM) && FOLDER_STEPS.Contains(tool.Substring(CUTSCENE_PROGRAM.Length)))
+                {
+                    CopyFolder(Required(opts, "inputdir"), Required(opts, "outputdir"));
+                    return 0;
+                }
+                if (tool == "lorvivio.pipeline.animation.postprocess")
+                {
+                    // The post-processed dictionary: every file of the compressed folder, at the zip's root.
+                    string source = Required(opts, "sourcedir"), output = Required(opts, "outputfile");
+                    if (!Directory.Exists(source))
+                        throw new ArgumentException("folder '" + source + "' does not exist");
+                    Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(output)));
+                    File.Delete(output);
+                    using (ZipArchive zip = ZipFile.Open(output, ZipArchiveMode.Create))
+                        foreach (string file in Directory.GetFiles(source))
+                            zip.CreateEntryFromFile(file, Path.GetFileName(file));
+                    return 0;
+                }
+
+                List<string> inputs = Inputs(opts);
+                if (tool == "cutfconcat" || tool == "cutfmerge")
+                {
+                    // The cut files of the list joined, in the list's order.
+                    string output = opts.ContainsKey("outputCutfile") ? opts["outputCutfile"] : opts.ContainsKey("outputFile") ?
+                        opts["outputFile"] : Path.Combine(Required(opts, "outputDir"), "data.cutxml");
+                    Join(inputs.Select(XDocument.Load)).Save(Created(output));
+                    return 0;
+                }
+                if (tool == "cutfmergeexternal")
+                {
+                    // The cut file joined with the game's cut file, when given.
+                    List<XDocument> cutFiles = new List<XDocument> { XDocument.Load(Required(opts, "cutFile")) };
+                    if (opts.ContainsKey("cutGame"))
+                        cutFiles.Add(XDocument.Load(opts["cutGame"]));
+                    Join(cutFiles).Save(Created(Required(opts, "outputCutfile")));
+                    return 0;
+                }
+                if (tool == "cutflightmerge" && opts.ContainsKey("split"))
+                {
+                    Split(opts, Required(opts, "out"));
+                    return 0;
+                }
+                if (tool == "cutfrebuild")
+                {
+                    // The shot's cut file, with the lists (objects, ...) that only the scene's master cut file has.
+                    XDocument shot = XDocument.Load(Required(opts, "cutFile"));
+                    foreach (XElement element in XDocument.Load(Required(opts, "masterFile")).Root.Elements())
+                        if (shot.Root.Element(element.Name) == null)
+                            shot.Root.Add(new XElement(element));
+                    shot.Save(Created(Path.Combine(Required(opts, "outputDir"), "data.cutxml")));
+                    return 0;
+                }
+                if (tool == "clipxmledit" && opts.ContainsKey("toclip"))
+                {
+                    // Each XML clip converted to the clip beside it.
+                    foreach (string clipXml in inputs)
+                        File.WriteAllBytes(Path.ChangeExtension(clipXml, ".clip"), File.ReadAllBytes(clipXml));
+                    return 0;
+                }
+                if (tool == "ruby" && opts.ContainsKey("inputDir") && opts.ContainsKey("saveStreamOnly"))
+                {
+                    // The cutscene build script: the stream cut file of the shot folder it is given.
+                    string cut = Path.Combine(opts["inputDir"], "data.cutxml");
+                    if (!File.Exists(cut))
+                        throw new FileNotFoundException("input '" + cut + "' does not exist");
+                    File.Copy(cut, Path.Combine(opts["inputDir"], "data_stream.cutxml"), true);
+                    return 0;
+                }
+
+                // Concatenations and merges join their inputs; other tools copy the first one.
+                bool join = tool == "animconcat" || tool == "clipconcat" || (tool == "animcombine" && opts.ContainsKey("merge"));
+                byte[] content = inputs.Count == 0 ? null : join ? inputs.SelectMany(File.ReadAllBytes).ToArray() : File.ReadAllBytes(inputs[0]);
+                foreach (string key in FILE_OUTPUTS.Where(k => opts.ContainsKey(k) && content != null)) // no input, nothing to write
                 {
                     if (opts[key].Length == 0)
                         throw new ArgumentException("-" + key + " names no file");
@@ -41,10 +126,10 @@ namespace AnimTools
                 }
                 if (opts.ContainsKey("outlist") && opts.ContainsKey("animlist"))
                 {
-                    string[] ins = File.ReadAllLines(opts["animlist"]);
-                    string[] outs = File.ReadAllLines(opts["outlist"]);
+                    string[] ins = Lines(opts["animlist"]);
+                    string[] outs = Lines(opts["outlist"]);
                     for (int i = 0; i < outs.Length && i < ins.Length; ++i)
-                        Write(Resolve(outs[i], ins[i]), File.Exists(ins[i]) ? File.ReadAllBytes(ins[i]) : content);
+                        Write(Resolve(outs[i], ins[i]), File.ReadAllBytes(ins[i]));
                 }
                 if (opts.ContainsKey("outdir") && opts.ContainsKey("cliplist"))
                 {
@@ -53,44 +138,21 @@ namespace AnimTools
                     foreach (string line in File.ReadAllLines(opts["cliplist"]).Where(l => l.Trim().Length > 0))
                     {
                         string input = line.Trim();
-                        Write(Path.Combine(opts["outdir"], prefix + Path.GetFileName(input)),
-                            File.Exists(input) ? File.ReadAllBytes(input) : content);
+                        if (File.Exists(input))
+                            Write(Path.Combine(opts["outdir"], prefix + Path.GetFileName(input)), File.ReadAllBytes(input));
                         // A clip's animation is coalesced with it.
                         string anim = Path.ChangeExtension(input, ".anim");
                         if (File.Exists(anim))
                             Write(Path.Combine(opts["outdir"], prefix + Path.GetFileName(anim)), File.ReadAllBytes(anim));
                     }
                 }
-                if (opts.ContainsKey("outputDir"))
-                {
-                    Directory.CreateDirectory(opts["outputDir"]);
-                    if (opts.ContainsKey("cutlistFile"))
-                        Write(Path.Combine(opts["outputDir"], "data.cutxml"), content);
-                }
                 if (opts.ContainsKey("intermediateDir"))
                 {
                     Directory.CreateDirectory(opts["intermediateDir"]);
-                    string targets = tool == "cutfanimcombine" ? "anim_combine.targets" :
-                        tool == "cutfanimsection" ? "anim_section.targets" : null;
-                    if (targets != null)
-                        File.WriteAllText(Path.Combine(opts["intermediateDir"], targets),
-                            "<Project xmlns=\"http://schemas.microsoft.com/developer/msbuild/2003\"><ItemGroup>" +
-                            (tool == "cutfanimsection" ? SectionItems(opts) : String.Empty) + "</ItemGroup></Project>");
-                }
-                if (tool == "lorvivio.pipeline.animation.postprocess" && opts.ContainsKey("sourcedir") && opts.ContainsKey("outputfile"))
-                {
-                    // The post-processed dictionary: every file of the compressed folder, at the zip's root.
-                    Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(opts["outputfile"])));
-                    File.Delete(opts["outputfile"]);
-                    using (ZipArchive zip = ZipFile.Open(opts["outputfile"], ZipArchiveMode.Create))
-                        foreach (string file in Directory.GetFiles(opts["sourcedir"]))
-                            zip.CreateEntryFromFile(file, Path.GetFileName(file));
-                }
-                if (tool == "ruby" && opts.ContainsKey("inputDir") && opts.ContainsKey("saveStreamOnly"))
-                {
-                    // The cutscene build script: the stream cut file of the shot folder it is given.
-                    string cut = Path.Combine(opts["inputDir"], "data.cutxml");
-                    Write(Path.Combine(opts["inputDir"], "data_stream.cutxml"), File.Exists(cut) ? File.ReadAllBytes(cut) : content);
+                    string items = tool == "cutfanimcombine" ? CombineItems(opts) : tool == "cutfanimsection" ? SectionItems(opts) : null;
+                    if (items != null)
+                        File.WriteAllText(Path.Combine(opts["intermediateDir"], tool == "cutfanimcombine" ? "anim_combine.targets" : "anim_section.targets"),
+                            "<Project xmlns=\"http://schemas.microsoft.com/developer/msbuild/2003\"><ItemGroup>" + items + "</ItemGroup></Project>");
                 }
                 return 0;
             }
@@ -121,6 +183,43 @@ namespace AnimTools
             return opts;
         }
 
+        private static string Required(Dictionary<string, string> opts, string name)
+        {
+            string value;
+            if (!opts.TryGetValue(name, out value) || value.Length == 0)
+                throw new ArgumentException("missing option -" + name);
+            return value;
+        }
+
+        /// <summary>The non-empty lines of a list file, with the system's separator.</summary>
+        private static string[] Lines(string list)
+        {
+            return File.ReadAllLines(list).Select(l => l.Trim().Replace('\\', Path.DirectorySeparatorChar)).Where(l => l.Length > 0).ToArray();
+        }
+
+        /// <summary>
+        /// The input files the options name (lists split at commas, gaps left out) and those listed by
+        /// -cutlistFile and -animlist; each one must exist.
+        /// </summary>
+        private static List<string> Inputs(Dictionary<string, string> opts)
+        {
+            List<string> inputs = INPUTS.Where(k => opts.ContainsKey(k) && opts[k].Length > 0)
+                .SelectMany(k => opts[k].Split(',')).Select(f => f.Trim()).Where(f => f.Length > 0 && !IsDuration(f)).ToList();
+            foreach (string list in new[] { "cutlistFile", "animlist" }.Where(opts.ContainsKey))
+                inputs.AddRange(Lines(opts[list]));
+            string missing = inputs.FirstOrDefault(f => !File.Exists(f));
+            if (missing != null)
+                throw new FileNotFoundException("input '" + missing + "' does not exist");
+            return inputs;
+        }
+
+        /// <summary>A number in a list of animations or clips: a gap of that many seconds, not a file.</summary>
+        private static bool IsDuration(string entry)
+        {
+            double seconds;
+            return Double.TryParse(entry, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out seconds);
+        }
+
         /// <summary>
         /// An output "path;index" (a slice) becomes "path_index", and an output named without extension takes
         /// the input's extension.
@@ -140,22 +239,90 @@ namespace AnimTools
             return output.Substring(0, semi) + "_" + output.Substring(semi + 1) + Path.GetExtension(input);
         }
 
-        private static byte[] ReadFirstInput(Dictionary<string, string> opts, string tool, string[] args)
+        /// <summary>
+        /// Cut files joined: the first one, with the items (objects, events, ...) of the others' lists
+        /// appended and their total durations added; elements only a later file has are taken over.
+        /// </summary>
+        private static XDocument Join(IEnumerable<XDocument> documents)
         {
-            foreach (string key in INPUTS.Where(opts.ContainsKey))
+            XDocument result = null;
+            foreach (XDocument document in documents)
             {
-                string first = opts[key].Split(',').Select(f => f.Trim()).FirstOrDefault(File.Exists);
-                if (first != null)
-                    return File.ReadAllBytes(first);
+                if (result == null)
+                {
+                    result = new XDocument(document);
+                    continue;
+                }
+                foreach (XElement element in document.Root.Elements())
+                {
+                    XElement target = result.Root.Element(element.Name);
+                    if (target == null)
+                        result.Root.Add(new XElement(element));
+                    else if (element.Elements("Item").Any()) // an item both files hold is kept once
+                        target.Add(element.Elements("Item").Where(i => !target.Elements("Item").Any(t => XNode.DeepEquals(t, i)))
+                            .Select(i => new XElement(i)).ToList());
+                    else if (element.Name == "fTotalDuration")
+                        target.SetAttributeValue("value", Double.Parse((string)target.Attribute("value") ?? "0") +
+                            Double.Parse((string)element.Attribute("value") ?? "0"));
+                }
             }
-            if (opts.ContainsKey("cutlistFile"))
+            if (result == null)
+                throw new ArgumentException("no cut files to join");
+            return result;
+        }
+
+        /// <summary>
+        /// The light split of a scene folder (-cutFile's folder): for each shot cut file of the folder,
+        /// "folder_shot.lightxml" in the output folder holds the light file (-cutLight; when the scene has
+        /// none, the light objects of the cut file), and each animated light's animation and clip are copied.
+        /// </summary>
+        private static void Split(Dictionary<string, string> opts, string output)
+        {
+            string cutFile = Required(opts, "cutFile");
+            string lightFile = opts.ContainsKey("cutLight") ? opts["cutLight"] : String.Empty;
+            XDocument lights;
+            if (File.Exists(lightFile))
+                lights = XDocument.Load(lightFile);
+            else
             {
-                string first = File.ReadAllLines(opts["cutlistFile"]).Select(l => l.Trim().Replace('\\', '/'))
-                    .FirstOrDefault(File.Exists);
-                return first != null ? File.ReadAllBytes(first) :
-                    System.Text.Encoding.UTF8.GetBytes("<rage__cutfCutsceneFile2><fTotalDuration value=\"0\"/></rage__cutfCutsceneFile2>");
+                lights = XDocument.Load(cutFile);
+                XElement objects = lights.Root.Element("pCutsceneObjects");
+                if (objects != null)
+                    objects.Elements("Item").Where(i => !((string)i.Attribute("type") ?? String.Empty).Contains("Light")).Remove();
             }
-            return System.Text.Encoding.UTF8.GetBytes(tool + " " + String.Join(" ", args) + Environment.NewLine);
+            string folder = Path.GetDirectoryName(Path.GetFullPath(cutFile));
+            Directory.CreateDirectory(output);
+            foreach (string shot in Directory.GetFiles(folder, "*.cutxml").Where(f => !Path.GetFileName(f).StartsWith("data")))
+                lights.Save(Path.Combine(output, Path.GetFileName(folder) + "_" + Path.GetFileNameWithoutExtension(shot) + ".lightxml"));
+            XElement list = lights.Root.Element("pCutsceneObjects");
+            foreach (XElement light in list != null ? list.Elements("Item").Where(i => (string)i.Attribute("type") == "rage__cutfAnimatedLightObject") : Enumerable.Empty<XElement>())
+                foreach (string ext in new[] { ".anim", ".clip" })
+                {
+                    string file = Path.Combine(folder, (string)light.Element("cName") + ext);
+                    if (File.Exists(file))
+                        File.Copy(file, Path.Combine(output, Path.GetFileName(file)), true);
+                }
+        }
+
+        /// <summary>
+        /// The facial combine of -inputDir: each body animation with a clip and a face animation
+        /// (faces/name_face.anim) is merged into the output folder, its clip pointed at the merged animation.
+        /// </summary>
+        private static string CombineItems(Dictionary<string, string> opts)
+        {
+            string dir = Required(opts, "inputDir");
+            if (!Directory.Exists(dir))
+                throw new DirectoryNotFoundException("folder '" + dir + "' does not exist");
+            StringBuilder items = new StringBuilder();
+            foreach (string anim in Directory.GetFiles(dir, "*.anim").OrderBy(f => f, StringComparer.Ordinal))
+            {
+                string name = Path.GetFileNameWithoutExtension(anim);
+                if (File.Exists(Path.Combine(dir, name + ".clip")) && File.Exists(Path.Combine(dir, "faces", name + "_face.anim")))
+                    items.AppendFormat("<CombineAnimsItem Include=\"$(inputDir)/{0}.anim\"><clipFile>$(inputDir)/{0}.clip</clipFile>" +
+                        "<faceAnimFile>$(inputFaceDir)/{0}_face.anim</faceAnimFile><outputAnimFile>{0}.anim</outputAnimFile>" +
+                        "<outputClipFile>$(outputDir)/{0}.clip</outputClipFile></CombineAnimsItem>", name);
+            }
+            return items.ToString();
         }
 
         /// <summary>One section covering the whole scene (0 to 1) for each anim and clip of -inputDir.</summary>
@@ -175,11 +342,26 @@ namespace AnimTools
             return items;
         }
 
+        /// <summary>Every file and folder of one folder copied into another.</summary>
+        private static void CopyFolder(string input, string output)
+        {
+            if (!Directory.Exists(input))
+                throw new DirectoryNotFoundException("folder '" + input + "' does not exist");
+            foreach (string file in Directory.GetFiles(input, "*", SearchOption.AllDirectories))
+                Write(Path.Combine(output, file.Substring(input.TrimEnd(Path.DirectorySeparatorChar).Length + 1)), File.ReadAllBytes(file));
+            Directory.CreateDirectory(output);
+        }
+
+        /// <summary>The path, its folder made.</summary>
+        private static string Created(string path)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(path)));
+            return path;
+        }
+
         private static void Write(string path, byte[] content)
         {
-            string dir = Path.GetDirectoryName(Path.GetFullPath(path));
-            Directory.CreateDirectory(dir);
-            File.WriteAllBytes(path, content);
+            File.WriteAllBytes(Created(path), content);
         }
     }
 }

@@ -2,7 +2,8 @@
 // format is not rebuilt: the pack file is written as a zip archive (the form the rage pack file stand-in
 // reads). Usage: -output <rpf> -filelist <file> [-manifest <file>] [-metadata <dir>] [-taskname <name>]
 // [-branch <b>] [-platform <p>] [-logfile <file>]. Each file list line is "source<TAB>entry path"; the
-// manifest is packed under its file name and the metadata folder's files under "metadata/".
+// manifest is packed under its file name and the metadata folder's files under "metadata/"; a source
+// "folder\*.ext" packs the folder's matching files under the destination folder ("*" for the root).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -33,6 +34,14 @@ namespace RpfCreate
             foreach (String line in File.ReadAllLines(Existing(filelist)).Where(l => l.Trim().Length > 0))
             {
                 String[] parts = line.Split('\t');
+                int folder = parts[0].LastIndexOfAny(new[] { '\\', '/' });
+                if (parts[0].IndexOf('*') > folder && Directory.Exists(parts[0].Substring(0, folder)))
+                {
+                    // A folder packed by wildcard ("dir\*.*"): its matching files, under the destination folder ("*": the root).
+                    foreach (String file in Directory.GetFiles(parts[0].Substring(0, folder), parts[0].Substring(folder + 1)))
+                        entries[((parts.Length > 1 ? parts[1].TrimEnd('*') : String.Empty) + Path.GetFileName(file)).Replace('\\', '/').TrimStart('/')] = file;
+                    continue;
+                }
                 entries[(parts.Length > 1 ? parts[1] : Path.GetFileName(parts[0])).Replace('\\', '/').TrimStart('/')] = parts[0];
             }
             if (options.TryGetValue("manifest", out value) && File.Exists(value))

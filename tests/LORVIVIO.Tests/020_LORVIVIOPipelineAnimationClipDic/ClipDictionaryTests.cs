@@ -12,8 +12,9 @@ namespace LORVIVIO.Tests.Animation
         public void FolderInputIsConvertedAndZippedIntoANewOutputFolder()
         {
             string root = AnimationProgram.NewFolder("clipdictionary");
-            AnimationProgram.Write(root, "in/walk.clipxml", "<clip/>");
+            AnimationProgram.Write(root, "in/walk.clipxml", "<clip name=\"walk\"/>");
             AnimationProgram.Write(root, "in/walk.anim", "walk");
+            AnimationProgram.Write(root, "in/run.clipxml", "<clip name=\"run\"/>");
             string output = Path.Combine(root, "out");
             string zip = Path.Combine(root, "out.zip");
 
@@ -23,8 +24,10 @@ namespace LORVIVIO.Tests.Animation
 
             Assert.Equal(0, exitCode);
             Assert.False(File.Exists(Path.Combine(output, "walk.clipxml")));
+            // Each XML clip was converted by clipxmledit into its clip, zipped with the animation.
             using (ZipFile archive = ZipFile.Read(zip))
-                Assert.Contains("walk.anim", archive.Entries.Select(e => Path.GetFileName(e.FileName)));
+                Assert.Equal(new[] { "run.clip", "walk.anim", "walk.clip" }, archive.Entries.Select(e => Path.GetFileName(e.FileName)).OrderBy(n => n));
+            Assert.Equal("<clip name=\"run\"/>", File.ReadAllText(Path.Combine(output, "run.clip")));
         }
     }
 }

@@ -7,11 +7,16 @@ namespace LORVIVIO.Tests.Animation
     public class MergeFacialTests
     {
         [Fact]
-        public void AnimsAndClipsReachTheOutputAfterTheCombineStep()
+        public void BodyAndFaceAnimsAreMergedAndClipsReachTheOutput()
         {
             string root = AnimationProgram.NewFolder("mergefacial");
-            AnimationProgram.Write(root, "in/hero.anim", "hero");
-            AnimationProgram.Write(root, "in/hero.clip", "hero");
+            foreach (string name in new[] { "hero", "villain" })
+            {
+                AnimationProgram.Write(root, "in/" + name + ".anim", name);
+                AnimationProgram.Write(root, "in/" + name + ".clip", name + " clip");
+                AnimationProgram.Write(root, "in/faces/" + name + "_face.anim", " face");
+            }
+            AnimationProgram.Write(root, "in/camera.anim", "camera");
             string cut = AnimationProgram.Write(root, "in/data.cutxml", "<rage__cutfCutsceneFile2/>");
             string output = Path.Combine(root, "out");
 
@@ -21,8 +26,11 @@ namespace LORVIVIO.Tests.Animation
                 "--animedit", AnimationProgram.Tool("animedit"), "--clipedit", AnimationProgram.Tool("clipedit"));
 
             Assert.Equal(0, exit);
-            Assert.Equal("hero", File.ReadAllText(Path.Combine(output, "hero.anim")));
-            Assert.True(File.Exists(Path.Combine(output, "hero.clip")));
+            // Each body animation with a face animation was merged with it; the camera, which has none, is copied.
+            Assert.Equal("hero face", File.ReadAllText(Path.Combine(output, "hero.anim")));
+            Assert.Equal("villain face", File.ReadAllText(Path.Combine(output, "villain.anim")));
+            Assert.Equal("villain clip", File.ReadAllText(Path.Combine(output, "villain.clip")));
+            Assert.Equal("camera", File.ReadAllText(Path.Combine(output, "camera.anim")));
         }
     }
 }

@@ -1,4 +1,6 @@
 using System.IO;
+using System.Linq;
+using System.Xml.Linq;
 using Xunit;
 
 namespace LORVIVIO.Tests.Animation
@@ -13,8 +15,11 @@ namespace LORVIVIO.Tests.Animation
             string root = AnimationProgram.NewFolder("slicedice");
             AnimationProgram.Write(root, "in/data.cutpart", "<RexRageCutscenePartFile><parts><Item><name>shot_1</name></Item>" +
                 "<Item><name>shot_2</name></Item></parts></RexRageCutscenePartFile>");
-            foreach (string cut in new[] { "data_master", "shot_1", "shot_2" })
-                AnimationProgram.Write(root, "in/" + cut + ".cutxml", "<rage__cutfCutsceneFile2/>");
+            AnimationProgram.Write(root, "in/data_master.cutxml", "<rage__cutfCutsceneFile2><pCutsceneObjects><Item><cName>hero</cName></Item>" +
+                "</pCutsceneObjects></rage__cutfCutsceneFile2>");
+            foreach (string shot in new[] { "shot_1", "shot_2" })
+                AnimationProgram.Write(root, "in/" + shot + ".cutxml", "<rage__cutfCutsceneFile2><fTotalDuration value=\"2\"/><pCutsceneEventList>" +
+                    "<Item><cName>" + shot + "_camera</cName></Item></pCutsceneEventList></rage__cutfCutsceneFile2>");
             AnimationProgram.Write(root, "in/hero.anim", "hero");
             AnimationProgram.Write(root, "in/hero.clip", "hero");
             AnimationProgram.Write(root, "in/faces/hero_face.anim", "face");
@@ -30,10 +35,14 @@ namespace LORVIVIO.Tests.Animation
             Assert.Equal(0, exit);
             Assert.True(File.Exists(Path.Combine(output, "shot_2", "hero", "hero_1.anim")));
             Assert.False(File.Exists(Path.Combine(output, "shot_1", "hero", "hero_1.anim")));
-            Assert.Equal("hero", File.ReadAllText(Path.Combine(output, "hero.anim")));
-            Assert.Equal("face", File.ReadAllText(Path.Combine(output, "faces", "hero_face.anim")));
-            Assert.True(File.Exists(Path.Combine(output, "shot_2", "data_stream.cutxml")));
-            Assert.True(File.Exists(Path.Combine(output, "data.cutxml")));
+            // The shots' slices (one range of shot_1, two of shot_2) joined again.
+            Assert.Equal("heroherohero", File.ReadAllText(Path.Combine(output, "hero.anim")));
+            Assert.Equal("facefaceface", File.ReadAllText(Path.Combine(output, "faces", "hero_face.anim")));
+            // Each shot's cut file was rebuilt with the master's objects, and the shots' stream files joined.
+            Assert.Contains("hero", File.ReadAllText(Path.Combine(output, "shot_2", "data_stream.cutxml")));
+            XDocument cut = XDocument.Load(Path.Combine(output, "data.cutxml"));
+            Assert.Equal(new[] { "shot_1_camera", "shot_2_camera" }, cut.Root.Element("pCutsceneEventList").Elements("Item").Select(i => (string)i.Element("cName")));
+            Assert.Equal("4", (string)cut.Root.Element("fTotalDuration").Attribute("value"));
         }
     }
 }

@@ -21,13 +21,17 @@ namespace LORVIVIO.Tests.PipelineEngine
     /// etc/content/builds.xml, on a copy of toolsroot/ (as RS_TOOLSROOT; its Win64 target enabled and given the
     /// Ragebuilder stand-in), their XGE jobs run by the xgConsole stand-in and the programs found in the copy's
     /// ironlib folders, links to the tests' folder (the animation programs' folder holds links to its files and
-    /// to the post-process program's stand-in).
+    /// to the stand-ins of the animation programs that are not in the repository).
     /// </summary>
     [Collection("RS_TOOLSROOT")]
     public class ProcessorBuildTests : IDisposable
     {
         /// <summary>The copy's program folders, links to the tests' folder.</summary>
         private static readonly string[] Links = { "ironlib/lib", "ironlib/bin/maps" };
+
+        /// <summary>The animation programs that are not in the repository, their stand-ins in its bin folder.</summary>
+        private static readonly string[] StandIns = { "Postprocess", "Cutscene.InjectDof", "Cutscene.InjectPrefix",
+            "Cutscene.MergeSubtitle", "Cutscene.MergeLights", "Cutscene.FinaliseCutfile", "Cutscene.Postprocess" };
 
         private readonly string _root;
         private readonly IBranch _branch;
@@ -47,8 +51,9 @@ namespace LORVIVIO.Tests.PipelineEngine
                 Shell("ln", "-s", AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/'), Path.Combine(_root, link));
             string anim = Path.Combine(_root, "ironlib", "bin", "anim");
             Directory.CreateDirectory(anim);
-            Shell("sh", "-c", "ln -s $0/* $1 && ln -sf $2 $1", AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/'), anim,
-                Path.GetFullPath(Path.Combine(ToolsRoot.Directory, "..", "bin", "LORVIVIO.Pipeline.Animation.Postprocess.exe")));
+            Shell("sh", "-c", "ln -s $0/* $1", AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/'), anim);
+            foreach (string standIn in StandIns)
+                Shell("ln", "-sf", Path.GetFullPath(Path.Combine(ToolsRoot.Directory, "..", "bin", "LORVIVIO.Pipeline.Animation." + standIn + ".exe")), anim);
             // The engine's animation tools (their stand-in) are in the repository's bin folder.
             Directory.CreateDirectory(Path.Combine(_root, "bin"));
             Shell("ln", "-s", Path.GetFullPath(Path.Combine(ToolsRoot.Directory, "..", "bin")), Path.Combine(_root, "bin", "anim"));
@@ -149,6 +154,38 @@ namespace LORVIVIO.Tests.PipelineEngine
             Assert.Contains(Entries(rpf), n => n.Contains("ambient_sit"));
             string[] compressed = Directory.GetFiles(Path.Combine(_branch.Project.Cache, "dev", "iga", "ambient_sit", "cmp"), "*.clip", SearchOption.AllDirectories);
             Assert.Equal(new[] { "default@player@0_sit.clip", "default@player@0_sit_idle.clip" }, compressed.Select(Path.GetFileName).OrderBy(n => n, StringComparer.Ordinal));
+        }
+
+        [Fact]
+        public void CutsceneOfTwoShotsIsBuiltIntoItsPackFile()
+        {
+            // The exported scene: its cut files (the scene's, its stream, its two shots'), a character with a face
+            // animation and a camera.
+            string scene = Path.Combine(_branch.Export, "anim", "cutscene", "tb_shots", "tb_twoshot.icd.zip");
+            string rpf = Path.Combine(_branch.Targets[LORVIVIO.Platform.Platform.Win64].ResourcePath, "anim", "cutscene", "cuts_tb_shots.rpf");
+            const string clip = "<clip duration=\"2\"><property name=\"Compressionfile_DO_NOT_RESOURCE\"><attribute " +
+                "name=\"Compressionfile_DO_NOT_RESOURCE\" type=\"string\">default.txt</attribute></property></clip>";
+            const string cut = "<rage__cutfCutsceneFile2><fTotalDuration value=\"4\"/><pCutsceneObjects><Item type=\"rage__cutfPedModelObject\">" +
+                "<cName>hero</cName></Item></pCutsceneObjects></rage__cutfCutsceneFile2>";
+            Directory.CreateDirectory(Path.GetDirectoryName(scene));
+            using (ZipFile zip = new ZipFile())
+            {
+                foreach (string cutFile in new[] { "data.cutxml", "data_stream.cutxml", "shot_1.cutxml", "shot_2.cutxml" })
+                    zip.AddEntry(cutFile, cut);
+                zip.AddEntry("hero.anim", "hero anim");
+                zip.AddEntry("hero.clip", clip);
+                zip.AddEntry("faces/hero_face.anim", "hero face");
+                zip.AddEntry("camera.anim", "camera anim");
+                zip.AddEntry("camera.clip", clip);
+                zip.Save(scene);
+            }
+
+            Assert.Equal(true, Build(Path.GetDirectoryName(scene)));
+
+            // The character's face was merged into its animation on the way to the compressed clips that were packed.
+            string compressed = Path.Combine(_branch.Project.Cache, "convert", "dev", "anim", "cutscene", "tb_twoshot", "compression", "compression_templates");
+            Assert.Contains("hero face", File.ReadAllText(Path.Combine(compressed, "hero.anim")));
+            Assert.Equal(new[] { "camera.anim", "camera.clip", "hero.anim", "hero.clip" }, Entries(rpf));
         }
     }
 }
