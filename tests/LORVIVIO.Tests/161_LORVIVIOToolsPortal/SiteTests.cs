@@ -12,9 +12,9 @@ using Xunit;
 namespace LORVIVIO.Tests.ToolsPortal
 {
     /// <summary>
-    /// The portal site (161) served from its folder by the web server, next to the automation server (089) on a copy
-    /// of toolsroot/ with the worker host stand-in as its worker: after a job has run, the asset builder's page lists
-    /// it, its universal log page shows its log and the grouped jobs come back as JSON.
+    /// The portal site (161) served from its folder by fastcgi-mono-server4 behind nginx, next to the automation server
+    /// (089) on a copy of toolsroot/ with the worker host stand-in as its worker: after a job has run, the asset
+    /// builder's page lists it, its universal log page shows its log and the grouped jobs come back as JSON.
     /// </summary>
     [Collection("Perforce depot")]
     public class SiteTests
@@ -30,6 +30,7 @@ namespace LORVIVIO.Tests.ToolsPortal
             string bin = Path.Combine(repository, "bin");
             Process server = null;
             Process worker = null;
+            Process fastCgiServer = null;
             Process site = null;
             try
             {
@@ -56,11 +57,15 @@ namespace LORVIVIO.Tests.ToolsPortal
                     Assert.True(jobId.Length > 0, output);
                 }
 
-                TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-                site = Start(root, Path.Combine(repository, "161_LORVIVIOToolsPortal"), Path.Combine(bin, "xsp4.exe"), "--port " + port + " --nonstop");
+                // The site's nginx configuration on free ports, from the scratch folder (nginx keeps its pid there).
+                string portal = Path.Combine(repository, "161_LORVIVIOToolsPortal");
+                int port = FreePort();
+                string fastCgi = "127.0.0.1:" + FreePort();
+                Directory.CreateDirectory(Path.Combine(root, "App_Data"));
+                File.WriteAllText(Path.Combine(root, "nginx.conf"), File.ReadAllText(Path.Combine(portal, "nginx.conf"))
+                    .Replace("127.0.0.1:8096", "127.0.0.1:" + port).Replace("127.0.0.1:9096", fastCgi));
+                fastCgiServer = Start(root, portal, "fastcgi-mono-server4", "--socket=tcp:" + fastCgi + " --applications=/:.");
+                site = Start(root, root, "nginx", "-p " + root + " -c nginx.conf -g \"master_process off;\"");
                 string url = "http://127.0.0.1:" + port + "/";
 
                 string page = Get(url + "sample/Automation/assetbuilder");
@@ -82,6 +87,8 @@ namespace LORVIVIO.Tests.ToolsPortal
             {
                 if (null != site && !site.HasExited)
                     site.Kill();
+                if (null != fastCgiServer && !fastCgiServer.HasExited)
+                    fastCgiServer.Kill();
                 if (null != server)
                 {
                     // Enter stops the server; it saves its task's state and exits.
@@ -95,8 +102,18 @@ namespace LORVIVIO.Tests.ToolsPortal
             }
         }
 
+        private static int FreePort()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return (port);
+        }
+
         /// <summary>
-        /// The page at the address, once the web server answers (the first request compiles the site).
+        /// The page at the address, once nginx and the FastCGI server behind it answer (the first request compiles
+        /// the site).
         /// </summary>
         private static string Get(string address)
         {
@@ -107,7 +124,8 @@ namespace LORVIVIO.Tests.ToolsPortal
                     using (WebClient client = new WebClient())
                         return (client.DownloadString(address));
                 }
-                catch (WebException ex) when (ex.Status == WebExceptionStatus.ConnectFailure && attempt < 60)
+                catch (WebException ex) when ((ex.Status == WebExceptionStatus.ConnectFailure ||
+                    (ex.Response as HttpWebResponse)?.StatusCode == HttpStatusCode.BadGateway) && attempt < 60)
                 {
                     Thread.Sleep(1000);
                 }
@@ -116,7 +134,7 @@ namespace LORVIVIO.Tests.ToolsPortal
 
         private static Process Start(string root, string folder, string exe, string arguments, bool drain = true)
         {
-            bool mono = Type.GetType("Mono.Runtime") != null;
+            bool mono = exe.EndsWith(".exe") && Type.GetType("Mono.Runtime") != null;
             ProcessStartInfo info = new ProcessStartInfo(mono ? "mono" : exe, mono ? "\"" + exe + "\" " + arguments : arguments)
             {
                 UseShellExecute = false,
