@@ -39,7 +39,7 @@ namespace LORVIVIO.Pipeline.MaterialPresetConverter
                 new LongOption(OPT_OUTPUT, LongOption.ArgType.Required, "Output .zip file."),
                 new LongOption(OPT_FORCE, LongOption.ArgType.None, "Force converts; circumvents dependencies."),
                 new LongOption(OPT_SUBDIRS, LongOption.ArgType.None, "Input directory has subdirs that need to be scanned."),
-                new LongOption(OPT_DRAWABLE, LongOption.ArgType.None, "Input drawable to be extracted.")
+                new LongOption(OPT_DRAWABLE, LongOption.ArgType.Required, "Input drawable to be extracted.")
             };
             CommandOptions options = new CommandOptions(args, lopts);
             IUniversalLog log = LogFactory.CreateUniversalLog("Material Preset Converter");
@@ -142,9 +142,9 @@ namespace LORVIVIO.Pipeline.MaterialPresetConverter
                         {
                             string folderName = Path.GetDirectoryName(file);
                             string materialName = Path.GetFileName(folderName);
-                            // Entries are grouped by their source folder's name, so a file in
-                            // "expArg\Rock" lands under "\Rock\" in the archive.
-                            String zipPath = "\\" + materialName + "\\";
+                            // Entries are grouped by their source folder's name, so a file
+                            // "expArg\Rock\a.sva" becomes the entry "Rock\a.sva" in the archive.
+                            String zipPath = Path.Combine(materialName, Path.GetFileName(file));
                             inputZipFiles.Add(new Pair<String, String>(file, zipPath));
                         }
                     }

@@ -68,14 +68,17 @@ namespace LORVIVIO.Pipeline.VerifyContentTree
             }
             finally
             {
-                if (Log.HasErrors)
+                // Load errors of the tree go to the GraphML and content-tree logs, so errors of any
+                // application log fail the validation.
+                bool errors = (Log.HasErrors || LogFactory.HasError());
+                if (errors)
                     Log.Error("Content-Tree validation failed.");
                 else
                     Log.Message("Content-Tree validation was successful.");
 
-                // The exit code follows the log's error state, not this variable, so any error
+                // The exit code follows the logs' error state, not this variable, so any error
                 // logged anywhere, including each missing processor, makes the run fail.
-                result = (Log.HasErrors ? Constants.Exit_Failure : Constants.Exit_Success);
+                result = (errors ? Constants.Exit_Failure : Constants.Exit_Success);
                 // Shutdown runs last, after the final summary message has been logged.
                 LogFactory.ApplicationShutdown();
             }

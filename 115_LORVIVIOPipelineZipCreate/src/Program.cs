@@ -36,9 +36,9 @@ namespace LORVIVIO.Pipeline.ZipCreate
             {
                 foreach (string file in Directory.EnumerateFiles(directory, wildcard))
                 {
-                    // Second holds the file's directory relative to the search root, so recursion
+                    // Second holds the file's path relative to the search root, so recursion
                     // keeps the folder structure inside the archive.
-                    Pair<string, string> filepair = new Pair<string, string>(file, GetRelativeDir(root, file));
+                    Pair<string, string> filepair = new Pair<string, string>(file, Path.Combine(GetRelativeDir(root, file), Path.GetFileName(file)));
                     (files as List<Pair<string, string>>).Add(filepair);
                 }
 
@@ -58,15 +58,15 @@ namespace LORVIVIO.Pipeline.ZipCreate
         /// </summary>
         private static string GetRelativeDir(string root, string absolute)
         {
-            // Both paths are lowered and given backslashes so the root text matches the file path
-            // regardless of case or slash style.
-            string lroot = root.ToLower().Replace("/", @"\");
-            string labsolute = absolute.ToLower().Replace("/", @"\");
+            // Both paths are lowered and given the system's separators so the root text matches the
+            // file path regardless of case or slash style.
+            string lroot = root.ToLower().Replace('/', Path.DirectorySeparatorChar).Replace('\\', Path.DirectorySeparatorChar).TrimEnd(Path.DirectorySeparatorChar);
+            string labsolute = absolute.ToLower().Replace('/', Path.DirectorySeparatorChar).Replace('\\', Path.DirectorySeparatorChar);
 
             // Removes every occurrence of the lowered root from the lowered directory, not just a
-            // leading one, and the result keeps its leading backslash and is lower-cased. For root
-            // "C:\Src" and file "C:\Src\A\b.txt" this gives "\a".
-            string relative = Path.GetDirectoryName(labsolute).Replace(lroot, String.Empty);
+            // leading one, and the result is lower-cased without a leading separator. For root
+            // "C:\Src" and file "C:\Src\A\b.txt" this gives "a".
+            string relative = Path.GetDirectoryName(labsolute).Replace(lroot, String.Empty).TrimStart(Path.DirectorySeparatorChar);
             return relative;
         }
 
@@ -206,7 +206,7 @@ namespace LORVIVIO.Pipeline.ZipCreate
                                         {
                                             foreach (String file in Directory.EnumerateFiles(split[0], split[1]))
                                             {
-                                                Pair<string, string> filepair = new Pair<string, string>(file, split[2]);
+                                                Pair<string, string> filepair = new Pair<string, string>(file, Path.Combine(split[2], Path.GetFileName(file)));
                                                 (files as List<Pair<string, string>>).Add(filepair);
                                             }
                                         }

@@ -73,6 +73,7 @@ namespace LORVIVIO.Pipeline.AssetProcessor.Operations
                             // The entry is copied to a memory stream before loading, because the
                             // preset loader receives that stream.
                             inStream.CopyTo(memStream);
+                            memStream.Position = 0;
 
                             MaterialPreset preset;
                             bool loaded = MaterialPreset.LoadPreset(options.Branch, log, memStream, out preset, options.Config);

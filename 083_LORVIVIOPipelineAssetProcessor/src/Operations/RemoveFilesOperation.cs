@@ -26,15 +26,15 @@ namespace LORVIVIO.Pipeline.AssetProcessor.Operations
         public bool Run(AssetProcessorTask task, CommandOptions options, IUniversalLog log, IEnumerable<Tuple<String, System.IO.Compression.ZipArchive>> inputs, System.IO.Compression.ZipArchive output)
         {
             // The names are taken once, before any deletion, and matching is exact and
-            // case-sensitive against the URI text.
+            // case-sensitive against the URI text as the configuration gives it.
             List<string> currentFiles = output.Entries.Select(entry => entry.FullName).ToList();
             foreach (Uri removeUri in task.Elements)
             {
                 // The name must be present, so removing a missing entry is a no-op; if several
                 // entries share the name, only one is deleted.
-                if (currentFiles.Contains(removeUri.ToString()))
+                if (currentFiles.Contains(removeUri.OriginalString))
                 {
-                    System.IO.Compression.ZipArchiveEntry entry = output.GetEntry(removeUri.ToString());
+                    System.IO.Compression.ZipArchiveEntry entry = output.GetEntry(removeUri.OriginalString);
                     entry.Delete();
                 }
             }

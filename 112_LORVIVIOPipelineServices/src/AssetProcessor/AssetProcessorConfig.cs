@@ -78,7 +78,7 @@ namespace LORVIVIO.Pipeline.Services.AssetProcessor
                     foreach (XElement opElem in configElem.Elements(CONFIG_OPERATIONS).Elements(CONFIG_OPERATION))
                     {
                         IEnumerable<Uri> elements = opElem.Elements("Elements").Elements("Element").
-                            Select(e => new Uri(e.Value, UriKind.Absolute)).ToList();
+                            Select(e => new Uri(e.Value, UriKind.RelativeOrAbsolute)).ToList();
                         operations.Add(new AssetProcessorTask(opElem, elements));
                     }
                     configs.Add(new AssetProcessorConfig(operations, inputs, output, log));

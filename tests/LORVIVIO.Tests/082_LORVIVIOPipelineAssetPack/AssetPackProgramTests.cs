@@ -11,7 +11,8 @@ namespace LORVIVIO.Tests.AssetPack
     /// <summary>
     /// Runs the program, as its own process, on a copy of toolsroot/ (its Win64 target enabled, its ironlib/lib a
     /// link to the tests' folder where the zip program and the xgConsole stand-in are): the engine builds the
-    /// asset pack schedule given on the command line into its zip.
+    /// asset pack schedule given on the command line into its zip (a folder's files under its destination, a
+    /// recursive folder's files under their relative paths).
     /// </summary>
     public class AssetPackProgramTests
     {
@@ -41,15 +42,21 @@ namespace LORVIVIO.Tests.AssetPack
                 Directory.CreateDirectory(clips);
                 File.WriteAllText(Path.Combine(clips, "idle.clip"), "idle");
                 File.WriteAllText(Path.Combine(clips, "walk.clip"), "walk");
+                string tree = Path.Combine(root, "input", "tree");
+                Directory.CreateDirectory(Path.Combine(tree, "sub"));
+                File.WriteAllText(Path.Combine(tree, "top.clip"), "top");
+                File.WriteAllText(Path.Combine(tree, "sub", "deep.clip"), "deep");
                 string zip = Path.Combine(root, "output", "clips.zip");
                 string schedule = Path.Combine(root, "input", "clips_pack.xml");
                 File.WriteAllText(schedule, "<Assets><ZipArchive path=\"" + zip + "\"><Directory path=\"" + clips +
-                    "\" wildcard=\"*.clip\" /></ZipArchive></Assets>");
+                    "\" wildcard=\"*.clip\" destination=\"anims\" /><Directory path=\"" + tree +
+                    "\" wildcard=\"*.clip\" recursive=\"true\" /></ZipArchive></Assets>");
 
                 string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "LORVIVIO.Pipeline.AssetPack.exe");
                 Assert.Equal(0, Run("mono", "\"" + exe + "\" \"" + schedule + "\" --no-sync", root));
                 using (ZipFile archive = ZipFile.Read(zip))
-                    Assert.Equal(new[] { "idle.clip", "walk.clip" }, archive.EntryFileNames.OrderBy(n => n));
+                    Assert.Equal(new[] { "anims/idle.clip", "anims/walk.clip", "sub/deep.clip", "top.clip" },
+                        archive.EntryFileNames.OrderBy(n => n, StringComparer.Ordinal));
             }
             finally
             {

@@ -51,6 +51,42 @@ namespace LORVIVIO.Tests.AssetProcessor
             return new Uri(path).AbsoluteUri;
         }
 
+        [Fact]
+        public void RemoveFileTakesAnEntryOutAndPresetsAreConverted()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "083-" + Path.GetRandomFileName());
+            Directory.CreateDirectory(folder);
+            try
+            {
+                string drawable = Path.Combine(folder, "plain.idr.zip");
+                using (ZipArchive zip = ZipFile.Open(drawable, ZipArchiveMode.Create))
+                using (StreamWriter writer = new StreamWriter(zip.CreateEntry("plain.mpo").Open()))
+                    writer.Write("<MaterialPreset><Parent>templates/default.mpt</Parent><FriendlyName>plain</FriendlyName>" +
+                        "<TexMaps/><Floats/><Ints/><Vec4s/><Vec3s/><Vec2s/><Properties><Shader>default.sps</Shader></Properties></MaterialPreset>");
+                string removed = Path.Combine(folder, "out", "removed.zip");
+                string converted = Path.Combine(folder, "out", "converted.zip");
+                string config = Path.Combine(folder, "config.xml");
+                File.WriteAllText(config, "<AssetProcessorConfigs><AssetProcessorConfig><Inputs>" +
+                    "<Input>" + Zip(folder, "first.zip", "a.txt", "dir/y.txt") + "</Input></Inputs><Output>" + new Uri(removed).AbsoluteUri + "</Output>" +
+                    "<Operations><Operation name=\"Merge\" /><Operation name=\"RemoveFile\"><Elements><Element>dir/y.txt</Element></Elements></Operation>" +
+                    "</Operations></AssetProcessorConfig><AssetProcessorConfig><Inputs><Input>" + new Uri(drawable).AbsoluteUri + "</Input></Inputs>" +
+                    "<Output>" + new Uri(converted).AbsoluteUri + "</Output><Operations><Operation name=\"MaterialPresetConversion\" /></Operations>" +
+                    "</AssetProcessorConfig></AssetProcessorConfigs>");
+
+                string errors;
+                Assert.Equal(0, Run(config, out errors));
+                using (ZipArchive zip = ZipFile.OpenRead(removed))
+                    Assert.Equal(new[] { "a.txt" }, zip.Entries.Select(e => e.FullName).ToArray());
+                using (ZipArchive zip = ZipFile.OpenRead(converted))
+                using (StreamReader reader = new StreamReader(zip.GetEntry("plain.mpo").Open()))
+                    Assert.Contains("texture default_d", reader.ReadToEnd());
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+
         [Theory]
         [InlineData("b.txt", 0, new[] { "a.txt", "b.txt" })]
         [InlineData("a.txt", 1, new[] { "a.txt" })]

@@ -54,18 +54,20 @@ namespace LORVIVIO.Tests.MaterialPresetConverter
             }
         }
 
-        [Fact]
-        public void PresetsAreConvertedToSvaAndPackedWithoutTheirSources()
-        {
-            String input = Path.Combine(_folder, "in");
-            File.WriteAllText(Path.Combine(input, "plain.mpo"),
+        private const String Preset =
 @"<?xml version=""1.0"" encoding=""UTF-8""?>
 <MaterialPreset>
   <Parent>templates/default.mpt</Parent>
   <FriendlyName>plain</FriendlyName>
   <TexMaps/><Floats/><Ints/><Vec4s/><Vec3s/><Vec2s/>
   <Properties><Shader>default.sps</Shader></Properties>
-</MaterialPreset>");
+</MaterialPreset>";
+
+        [Fact]
+        public void PresetsAreConvertedToSvaAndPackedWithoutTheirSources()
+        {
+            String input = Path.Combine(_folder, "in");
+            File.WriteAllText(Path.Combine(input, "plain.mpo"), Preset);
             String output = Path.Combine(_folder, "presets.zip");
 
             Assert.Equal(0, Run("--input", input, "--output", output));
@@ -73,6 +75,24 @@ namespace LORVIVIO.Tests.MaterialPresetConverter
             Assert.Equal(new[] { "plain.sva" }, Directory.GetFiles(input).Select(Path.GetFileName));
             using (ZipFile zip = ZipFile.Read(output))
                 Assert.Equal(new[] { "plain.sva" }, zip.Entries.Select(e => e.FileName));
+        }
+
+        [Fact]
+        public void PresetsOfTheDrawablesSubfoldersArePackedUnderTheirFolders()
+        {
+            String drawable = Path.Combine(_folder, "drawable.idr.zip");
+            using (ZipFile zip = new ZipFile())
+            {
+                zip.AddEntry("Grass/plain.mpo", Preset);
+                zip.AddEntry("Rock/plain.mpo", Preset);
+                zip.Save(drawable);
+            }
+            String output = Path.Combine(_folder, "presets.zip");
+
+            Assert.Equal(0, Run("--input", Path.Combine(_folder, "in"), "--output", output, "--subdirs", "--inputDrawable", drawable));
+
+            using (ZipFile zip = ZipFile.Read(output))
+                Assert.Equal(new[] { "Grass/plain.sva", "Rock/plain.sva" }, zip.Entries.Select(e => e.FileName).OrderBy(n => n, StringComparer.Ordinal));
         }
     }
 }

@@ -70,6 +70,20 @@ namespace LORVIVIO.Tests.ZipCreate
         }
 
         [Fact]
+        public void FolderLinesZipTheirFilesUnderTheFolderOrTheirRelativePaths()
+        {
+            string list = List(Path.Combine(_folder, "one") + ",*.txt,textdir", Path.Combine(_folder, "two") + ",*.txt,recursive",
+                _folder + ",*.txt,recursive");
+            string output = Path.Combine(_folder, "out.zip");
+
+            Assert.Equal(0, Run("--output", output, "--filelist", list, "--dupebehaviour", "LastFileWins"));
+
+            using (ZipFile zip = ZipFile.Read(output))
+                Assert.Equal(new[] { "a.txt", "list.txt", "one/a.txt", "one/b.txt", "textdir/a.txt", "textdir/b.txt", "two/a.txt" },
+                    zip.Entries.Select(e => e.FileName).OrderBy(n => n, StringComparer.Ordinal));
+        }
+
+        [Fact]
         public void AbortOnDuplicateFailsWithoutWritingTheZip()
         {
             string list = List(Path.Combine(_folder, "one", "a.txt"), Path.Combine(_folder, "two", "a.txt"));
