@@ -16,14 +16,15 @@ namespace LORVIVIO.Pipeline.Core
         UnBuilt,
         /// <summary>Process of the content tree, as the engine receives it; waits for its prebuild.</summary>
         Created = UnBuilt,
-        /// <summary>Process waiting for (another) prebuild by its processor.</summary>
-        Prebuild = UnBuilt,
-        /// <summary>Process that must be prebuilt before anything that depends on it.</summary>
-        RequiredPrebuild = UnBuilt,
-        /// <summary>Process whose inputs must be built again first.</summary>
-        Input = UnBuilt,
         /// <summary>Prebuild done; the process builds itself in this iteration.</summary>
         BuildSelf,
+        /// <summary>Made by its processor's prebuild; the process builds itself in this iteration.</summary>
+        Prebuild = BuildSelf,
+        /// <summary>
+        /// Made by its processor's prebuild and required by what depends on it; the process builds itself in this
+        /// iteration.
+        /// </summary>
+        RequiredPrebuild = BuildSelf,
         /// <summary>Prebuild done; the process builds itself in this iteration.</summary>
         Prebuilt = BuildSelf,
         /// <summary>Prepared; the process builds itself in this iteration.</summary>
@@ -64,6 +65,8 @@ namespace LORVIVIO.Pipeline.Core
         /// platform processor takes one as already prebuilt by the processor that made it.
         /// </summary>
         Initialised,
+        /// <summary>Done; its work was put into other processes, and its inputs may need building again.</summary>
+        Input,
         /// <summary>Not initialised.</summary>
         Uninitialised = None,
     }

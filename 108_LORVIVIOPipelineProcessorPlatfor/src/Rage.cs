@@ -836,8 +836,8 @@ namespace LORVIVIO.Pipeline.Processor.Platform
                         ProcessBuilder convertProcessBuilder = CreateConvertProcess(
                             param, target, owner, syncDependencies, file, output, null);
                         IProcess convertProcess = convertProcessBuilder.ToProcess();
-                        // RequiredPrebuild makes the engine prebuild this conversion before
-                        // anything that depends on it.
+                        // RequiredPrebuild: the prebuild is done, the engine builds this
+                        // conversion (Prepare) before anything that depends on it.
                         convertProcess.State = ProcessState.RequiredPrebuild;
 
                         // Now modify its RPF path if we need too
@@ -1000,8 +1000,8 @@ namespace LORVIVIO.Pipeline.Processor.Platform
             // Prepare relies on this parameter to assign directory conversions to a target.
             builder.Parameters.Add("platform", target.Platform);
             IProcess deferredRageDirectoryProcess = builder.ToProcess();
-            // Marked RequiredPrebuild so that it is prebuilt again once its contents can be
-            // evaluated.
+            // Marked RequiredPrebuild so that it is built (a directory conversion in Prepare) once
+            // its contents can be evaluated.
             deferredRageDirectoryProcess.State = ProcessState.RequiredPrebuild;
             return deferredRageDirectoryProcess;
         }

@@ -162,8 +162,8 @@ namespace LORVIVIO.Pipeline.Processor.Texture
                 builder.Inputs.AddRange(sourceNodes);
                 builder.Outputs.Add(exportNode);
                 IProcess textureProcess = builder.ToProcess();
-                // The new processes start in Prebuild state, so the engine runs them through this
-                // processor's Prebuild again.
+                // The new processes start in Prebuild state: their prebuild is done, and the engine
+                // builds them through this processor's Prepare.
                 textureProcess.State = ProcessState.Prebuild;
                 output.Add(textureProcess);
                 
@@ -190,7 +190,7 @@ namespace LORVIVIO.Pipeline.Processor.Texture
             }
 
             // Only the generated per-texture processes do the exporting. The original process goes
-            // back to the Input state so its scene inputs can be built again.
+            // to the Input state: done, though its scene inputs may need building again.
             process.State = ProcessState.Input; // We might need to rebuild our input (maps).
             resultantProcesses = output;
             syncDependencies = dependencies;

@@ -63,10 +63,10 @@ namespace LORVIVIO.Pipeline.Processor.Vehicle
             List<IProcess> resultant = new List<IProcess>();
             List<IContentNode> synchronous = new List<IContentNode>();
 
-            // This is the first pass. It only declares the folders and the LOD definition file as
-            // synchronous dependencies, then returns Prepared; the engine calls back later for the
-            // real work.
-            if (process.State == ProcessState.Prebuild)
+            // This is the first pass (the process as the content tree gives it). It only declares the
+            // folders and the LOD definition file as synchronous dependencies, then returns
+            // Prebuilding; the engine calls back later for the real work.
+            if (process.State == ProcessState.Created)
             {
                 // Create output folders.
                 string spRawZipDataFolder = Path.Combine(param.Branch.Metadata, "textures", "templates", "vehicles");
@@ -103,7 +103,7 @@ namespace LORVIVIO.Pipeline.Processor.Vehicle
                 // happens on the second call.
                 syncDependencies = synchronous;
                 resultantProcesses = resultant;
-                process.State = ProcessState.Prepared;
+                process.State = ProcessState.Prebuilding;
                 return (result);
             }
 

@@ -159,15 +159,26 @@ namespace LORVIVIO.Tests.PipelineProcessors
         {
             using (PipelineToolsRoot root = new PipelineToolsRoot())
             {
-                IContentNode input = root.Tree.CreateAsset(root.Write(Path.Combine(root.Branch.Export, "models", "lamp.idr"), "drawable"), Pf.Independent);
-                IContentNode output = root.Tree.CreateAsset(Path.Combine(root.Branch.Targets[Pf.Win64].ResourcePath, "models", "lamp.ydr"), Pf.Win64);
+                string drawable = Path.Combine(root.Branch.Processed, "models", "lamp.idr.zip");
+                Directory.CreateDirectory(Path.GetDirectoryName(drawable));
+                using (ZipFile zip = new ZipFile())
+                {
+                    zip.AddEntry("lamp.mesh", "mesh");
+                    zip.Save(drawable);
+                }
+                IContentNode input = root.Tree.CreateAsset(drawable, Pf.Independent);
+                string resource = Path.Combine(root.Branch.Targets[Pf.Win64].ResourcePath, "models", "lamp.ydr");
+                IContentNode output = root.Tree.CreateAsset(resource, Pf.Win64);
                 IProcess fromTree = root.Tree.CreateProcess(root.Processor(Ns + "Rage"), new[] { input }, new[] { output });
                 fromTree.State = ProcessState.Created;
                 IProcess madeByProcessor = root.Tree.CreateProcess(root.Processor(Ns + "Rage"), new[] { input }, new[] { output });
 
-                IEnumerable<IContentNode> sync;
-                Assert.NotEmpty(Prebuild(root, fromTree, out sync));
+                // Through the engine, the conversion that replaces the process is built (by the Ragebuilder stand-in).
+                Assert.Equal(true, root.Build(fromTree));
                 Assert.Equal(ProcessState.Discard, fromTree.State);
+                using (ZipFile zip = ZipFile.Read(resource))
+                    Assert.Equal(new[] { "lamp.mesh" }, zip.EntryFileNames);
+                IEnumerable<IContentNode> sync;
                 Assert.Empty(Prebuild(root, madeByProcessor, out sync));
                 Assert.Equal(ProcessState.Prebuilt, madeByProcessor.State);
             }

@@ -1,7 +1,4 @@
-using System.Collections.Generic;
 using System.IO;
-using System.Linq;
-using LORVIVIO.Interop.Incredibuild.XGE;
 using LORVIVIO.Pipeline.Content;
 using LORVIVIO.Pipeline.Core;
 using LORVIVIO.Tests.PipelineProcessors;
@@ -36,19 +33,11 @@ namespace LORVIVIO.Tests.PipelineProcessorTexture
                 ProcessorBase processor = (ProcessorBase)root.Processor("LORVIVIO.Pipeline.Processor.Texture.TextureExporterProcessor");
                 IProcess process = root.Tree.CreateProcess(processor, new[] { root.Tree.CreateFile(scene) },
                     new[] { root.Tree.CreateDirectory(outputDir, "*.*", false) });
+                process.State = ProcessState.Created; // as the content tree gives it
 
-                IEnumerable<IContentNode> sync;
-                IEnumerable<IProcess> resultant;
-                Assert.True(processor.Prebuild(root.Param, process, root.Processors, root.Tree, out sync, out resultant));
-
-                IProcess export = resultant.Single();
-                Assert.Equal(new[] { diffuse, alpha }, export.Inputs.Cast<File>().Select(f => f.AbsolutePath));
-                Assert.Equal(Path.Combine(outputDir, "rockrock_a.tif"), ((File)export.Outputs.Single()).AbsolutePath);
-
-                IEnumerable<ITool> tools;
-                IEnumerable<ITask> tasks;
-                Assert.True(processor.Prepare(root.Param, new[] { export }, out tools, out tasks));
-                Assert.Contains("-input \"" + diffuse + "+" + alpha + "\"", ((ITaskJob)tasks.Single()).Parameters);
+                // The export process the prebuild made is built: the stand-in writes the sources' data, merged.
+                Assert.Equal(true, root.Build(process));
+                Assert.Equal("da", System.IO.File.ReadAllText(Path.Combine(outputDir, "rockrock_a.tif")));
             }
         }
     }
