@@ -88,7 +88,7 @@ namespace LORVIVIO.Model.Weapon
         {
             IWeaponCollection result = null;
 
-            if (Common.DataSource.SceneXml == source)
+            if (Common.DataSource.SceneXml == source || Common.DataSource.SourceControl == source)
             {
                 if (branch == null)
                 {

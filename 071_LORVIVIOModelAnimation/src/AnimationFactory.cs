@@ -124,7 +124,7 @@ namespace LORVIVIO.Model.Animation
             ICutsceneCollection cutscenes = null;
 
             // Determine what kind of cutscene collection it is that we should load.
-            if (source == DataSource.SceneXml)
+            if (source == DataSource.SceneXml || source == DataSource.SourceControl)
             {
                 Log.Profile("AnimationFactory:CreateCutsceneCollection:SceneXml");
                 cutscenes = CreateCutsceneCollectionFromExportData();
@@ -165,7 +165,7 @@ namespace LORVIVIO.Model.Animation
             IClipDictionaryCollection collection = null;
 
             // Determine what kind of cutscene collection it is that we should load.
-            if (source == DataSource.SceneXml)
+            if (source == DataSource.SceneXml || source == DataSource.SourceControl)
             {
                 Log.Profile("AnimationFactory:CreateClipDictionaryCollection:SceneXml");
                 collection = CreateClipDictionaryCollectionFromExportData();

@@ -22,12 +22,12 @@ namespace LORVIVIO.Model.Character
 
         #region Static Controller Methods
         /// <summary>
-        /// Creates the characters from the given source: the branch's export data (SceneXml) or
+        /// Creates the characters from the given source: the branch's export data (SceneXml, or SourceControl) or
         /// the statistics database's build (Database; a null build identifier means the latest).
         /// </summary>
         public static ICharacterCollection CreateCollection(DataSource source, IBranch branch = null, String buildIdentifier = null)
         {
-            if (source == DataSource.SceneXml)
+            if (source == DataSource.SceneXml || source == DataSource.SourceControl)
             {
                 if (branch == null)
                 {

@@ -34,12 +34,12 @@ namespace LORVIVIO.Model.Vehicle
         #region Static Controller Methods
         /// <summary>
         /// Creates the vehicles from the given source: the branch's metadata and export data
-        /// (SceneXml) or the statistics database's build (Database; a null build identifier means
+        /// (SceneXml, or SourceControl) or the statistics database's build (Database; a null build identifier means
         /// the latest).
         /// </summary>
         public static IVehicleCollection CreateCollection(DataSource source, IBranch branch = null, String buildIdentifier = null)
         {
-            if (source == DataSource.SceneXml)
+            if (source == DataSource.SceneXml || source == DataSource.SourceControl)
             {
                 if (branch == null)
                 {

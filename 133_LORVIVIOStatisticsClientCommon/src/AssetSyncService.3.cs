@@ -542,7 +542,7 @@ namespace LORVIVIO.Statistics.Client.Common
             Log.Profile("Syncing Vehicles");
 
             IVehicleCollection vehicles =
-                VehicleFactory.CreateCollection(DataSource.BugstarGTA, this.Branch, null);
+                VehicleFactory.CreateCollection(DataSource.SourceControl, this.Branch, null);
             // The main branch is synced before each DLC branch. Each collection has its own try
             // block, so one failing collection does not stop the others.
             this.SyncVehicles(vehicles);
@@ -550,7 +550,7 @@ namespace LORVIVIO.Statistics.Client.Common
             foreach (IProject project in this.Branch.Project.Config.DLCProjects.Values)
             {
                 vehicles =
-                    VehicleFactory.CreateCollection(DataSource.BugstarGTA, project.DefaultBranch, null);
+                    VehicleFactory.CreateCollection(DataSource.SourceControl, project.DefaultBranch, null);
                 this.SyncVehicles(vehicles);
             }
 
@@ -593,13 +593,13 @@ namespace LORVIVIO.Statistics.Client.Common
             Log.Profile("Syncing Weapons");
 
             IWeaponCollection weapons =
-                WeaponFactory.CreateCollection(DataSource.BugstarGTA, this.Branch, null);
+                WeaponFactory.CreateCollection(DataSource.SourceControl, this.Branch, null);
             this.SyncWeapons(weapons);
 
             foreach (IProject project in this.Branch.Project.Config.DLCProjects.Values)
             {
                 weapons =
-                    WeaponFactory.CreateCollection(DataSource.BugstarGTA, project.DefaultBranch, null);
+                    WeaponFactory.CreateCollection(DataSource.SourceControl, project.DefaultBranch, null);
                 this.SyncWeapons(weapons);
             }
 

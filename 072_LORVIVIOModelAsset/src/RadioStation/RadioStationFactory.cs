@@ -67,7 +67,7 @@ namespace LORVIVIO.Model.Asset.RadioStation
         public IRadioStationCollection CreateCollection(DataSource source, String buildIdentifier = null)
         {
             IRadioStationCollection collection = null;
-            if (source == DataSource.Local)
+            if (source == DataSource.Local || source == DataSource.SourceControl)
             {
                 Log.Log__Profile("RadioStationFactory:CreateCollection:SceneXml");
                 collection = this.CreateCollectionFromExportData();
