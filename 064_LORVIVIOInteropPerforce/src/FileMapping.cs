@@ -86,7 +86,7 @@ namespace LORVIVIO.Interop.Perforce
             // Records are grouped by local path, so several view lines for one file collapse to
             // one mapping; a record with no path field falls into the group keyed by the empty
             // string.
-            var groupedInfo = result.TaggedOutput.GroupBy(
+            var groupedInfo = (result.TaggedOutput ?? new TaggedObjectList()).GroupBy(
                 r => TaggedObjectParser.GetStringField(r, "path", ""));
             // A result with no tagged output yields an empty array rather than an error.
             if (groupedInfo.None())
@@ -177,7 +177,7 @@ namespace LORVIVIO.Interop.Perforce
             P4CommandResult result = p4.Run(P4CommandOp.Where, filename);
             // Only the first tagged record is used, and an empty but successful result is treated
             // as a failure.
-            if (result.Success && (result.TaggedOutput.Count > 0))
+            if (result.Success && (result.TaggedOutput?.Count > 0))
                 this.InitFromTaggedObject(p4, result.TaggedOutput[0]);
             else
                 throw new PerforceException("Perforce 'where' command for FileMapping failed.", result.ErrorList);

@@ -172,7 +172,7 @@ namespace LORVIVIO.Interop.Perforce
                 {
                     P4Command command = new P4Command(context.P4.Connection, op.ToString().ToLower(), true, args);
                     P4CommandResult result = command.Run(options);
-                    return (new PerforceResult(result, result.TaggedOutput.Select(o => new MapAwareFileSpec(o))));
+                    return (new PerforceResult(result, (result.TaggedOutput ?? new TaggedObjectList()).Select(o => new MapAwareFileSpec(o))));
                 }
             }
             catch (P4Exception ex)

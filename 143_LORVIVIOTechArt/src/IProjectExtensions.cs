@@ -68,9 +68,10 @@ namespace LORVIVIO.TechArt
                 return PartList;
             }
 
-            // Builds a regex from the project root: ".*" lets any folders sit between root and
-            // animation, and backslashes are doubled so they match literally.
-            String ProjectCutscenePath = String.Format(@"{0}.*animation\cutscene\!!scenes\", TargetProject.RootDirectory).ToLower();
+            // Builds a regex from the project root with backslashes, as the FBX path gets them: ".*"
+            // lets any folders sit between root and animation, and backslashes are doubled so they
+            // match literally.
+            String ProjectCutscenePath = String.Format(@"{0}.*animation\cutscene\!!scenes\", TargetProject.RootDirectory.Replace("/", @"\")).ToLower();
             ProjectCutscenePath = ProjectCutscenePath.Replace(@"\", @"\\");
 
             foreach (String MasterDataFilePath in Directory.GetFiles(CutsceneMasterDataDirectory, "data_master.cutxml", SearchOption.AllDirectories))

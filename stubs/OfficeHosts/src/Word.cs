@@ -28,7 +28,7 @@ namespace OfficeHosts.Word
         /// </summary>
         public bool HasQuit { get; private set; }
 
-        public void Quit(object saveChanges, object originalFormat, object routeDocument)
+        public void Quit([Optional] object saveChanges, [Optional] object originalFormat, [Optional] object routeDocument)
         {
             this.HasQuit = true;
         }
@@ -48,7 +48,7 @@ namespace OfficeHosts.Word
             return this.Add(Missing.Value, Missing.Value, Missing.Value, Missing.Value);
         }
 
-        public Document Add(object template, object newTemplate, object documentType, object visible)
+        public Document Add([Optional] object template, [Optional] object newTemplate, [Optional] object documentType, [Optional] object visible)
         {
             Document document = new Document("Document" + (_documents.Count + 1), String.Empty);
             _documents.Add(document);
@@ -122,7 +122,7 @@ namespace OfficeHosts.Word
         /// The range between two character positions; an end left out is the end of the
         /// document.
         /// </summary>
-        public Range Range(object start, object end)
+        public Range Range([Optional] object start, [Optional] object end)
         {
             int from = (start == null || start is Missing ? 0 : Convert.ToInt32(start));
             int to = (end == null || end is Missing ? _text.Length : Convert.ToInt32(end));

@@ -25,7 +25,7 @@ namespace P4API
                 case "fstat": Fstat(Parse(args, "cemFT")); break;
                 case "where": Where(Parse(args, "")); break;
                 case "have": Have(Parse(args, "")); break;
-                case "files": Files(Parse(args, "em")); break;
+                case "files": Files(Parse(args, "m")); break;
                 case "print": Print(Parse(args, "o")); break;
                 case "filelog": Filelog(Parse(args, "m")); break;
                 case "info": Info(); break;
@@ -528,7 +528,10 @@ namespace P4API
                     m_out.Add(options.Has("q") ? null : String.Format("{0}#{1} - {2} change {3} ({4})", depotFiles[n], revs[n].Rev, revs[n].Action, revs[n].Change, revs[n].Type),
                         "depotFile", depotFiles[n], "rev", revs[n].Rev, "change", revs[n].Change, "action", revs[n].Action,
                         "type", revs[n].Type, "time", revs[n].Time);
-                    if (!IsDeleted(revs[n]))
+                    // -o writes the content to the local file it names instead of the output.
+                    if (!IsDeleted(revs[n]) && options.Has("o"))
+                        File.Copy(ArchiveFile(depotFiles[n], revs[n].Rev), FullLocal(options.Get("o")), true);
+                    else if (!IsDeleted(revs[n]))
                         m_out.Info(File.ReadAllText(ArchiveFile(depotFiles[n], revs[n].Rev)));
                 }
             }

@@ -299,8 +299,12 @@ namespace Perforce.P4
             {
                 P4RecordSet set = engine.Run(this.Cmd, args);
                 messages = set.Messages; warnings = set.Warnings; errors = set.Errors;
-                result.TaggedOutput = new TaggedObjectList();
-                result.TaggedOutput.AddRange(set.Records.Select(ToTagged));
+                // No tagged output is null, as the client library gives it.
+                if (set.Records.Any())
+                {
+                    result.TaggedOutput = new TaggedObjectList();
+                    result.TaggedOutput.AddRange(set.Records.Select(ToTagged));
+                }
             }
             else
             {

@@ -46,7 +46,7 @@ namespace Perforce.P4
         public IList<Client> GetClients(Options options)
         {
             P4CommandResult result = new P4Command(this.Connection, "clients", true).Run(options);
-            return result.TaggedOutput.Select(o => new Client { Name = o.ContainsKey("client") ? o["client"] : null }).ToList();
+            return (result.TaggedOutput ?? new TaggedObjectList()).Select(o => new Client { Name = o.ContainsKey("client") ? o["client"] : null }).ToList();
         }
 
         /// <summary>
@@ -55,7 +55,7 @@ namespace Perforce.P4
         public IList<FileMetaData> GetFileMetaData(Options options, params FileSpec[] files)
         {
             P4CommandResult result = new P4Command(this.Connection, "fstat", true, FileSpec.ToEscapedStrings(files)).Run(options);
-            return result.TaggedOutput.Select(o =>
+            return (result.TaggedOutput ?? new TaggedObjectList()).Select(o =>
             {
                 FileMetaData data = new FileMetaData();
                 data.FromFstatCmdTaggedData(o);
@@ -80,7 +80,7 @@ namespace Perforce.P4
         public IList<Changelist> GetChangelists(Options options, params FileSpec[] files)
         {
             P4CommandResult result = new P4Command(this.Connection, "changes", true, FileSpec.ToStrings(files)).Run(options);
-            return result.TaggedOutput.Select(o => this.GetChangelist(int.Parse(o["change"]))).ToList();
+            return (result.TaggedOutput ?? new TaggedObjectList()).Select(o => this.GetChangelist(int.Parse(o["change"]))).ToList();
         }
 
         /// <summary>

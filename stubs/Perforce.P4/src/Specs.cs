@@ -133,7 +133,7 @@ namespace Perforce.P4
         public IList<FileSpec> GetClientFileMappings(IList<FileSpec> files)
         {
             P4CommandResult result = new P4Command(this.Connection, "where", true, FileSpec.ToEscapedStrings(files)).Run();
-            return result.TaggedOutput.Select(o => new FileSpec(new DepotPath(o["depotFile"]), new ClientPath(o["clientFile"]),
+            return (result.TaggedOutput ?? new TaggedObjectList()).Select(o => new FileSpec(new DepotPath(o["depotFile"]), new ClientPath(o["clientFile"]),
                 new LocalPath(o["path"]), null)).ToList();
         }
 
@@ -143,7 +143,7 @@ namespace Perforce.P4
         private IList<FileSpec> Run(String command, Options options, IList<FileSpec> files)
         {
             P4CommandResult result = new P4Command(this.Connection, command, true, FileSpec.ToEscapedStrings(files)).Run(options);
-            return result.TaggedOutput.Select(o =>
+            return (result.TaggedOutput ?? new TaggedObjectList()).Select(o =>
             {
                 FileMetaData data = new FileMetaData();
                 data.FromFstatCmdTaggedData(o);
@@ -258,6 +258,19 @@ namespace Perforce.P4
         public Changelist()
         {
             this.Files = new List<FileMetaData>();
+        }
+
+        /// <summary>
+        /// The spec form (the input of change -i); a changelist not yet saved is "new".
+        /// </summary>
+        public override String ToString()
+        {
+            StringBuilder form = new StringBuilder();
+            form.AppendFormat("Change:\t{0}\n\n", (this.Id > 0) ? this.Id.ToString() : "new");
+            if (null != this.ClientId) form.AppendFormat("Client:\t{0}\n\n", this.ClientId);
+            if (null != this.OwnerName) form.AppendFormat("User:\t{0}\n\n", this.OwnerName);
+            form.AppendFormat("Description:\n\t{0}\n\n", (this.Description ?? "").Replace("\n", "\n\t"));
+            return form.ToString();
         }
 
         /// <summary>

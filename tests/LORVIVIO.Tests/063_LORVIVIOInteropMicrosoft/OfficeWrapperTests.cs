@@ -34,17 +34,26 @@ namespace LORVIVIO.Tests.InteropMicrosoft
         [Fact]
         public void Word_AppendedTextKeepsItsStyleAndFormat()
         {
-            WordDocument document = WordApplication.Create().Documents.Add();
+            WordApplication word = WordApplication.Create();
+            WordDocument document = word.Documents.Add(true);
             WordStyle heading = document.Styles.Add("Heading", StyleType.Paragraph);
             document.AppendLine("Title", heading);
             document.AppendText("Body", true, false, Alignment.Center);
+            document.AppendLine(" end", false, true);
 
-            Assert.Equal("Title" + Environment.NewLine + "Body", document.Content.Text);
+            Assert.Equal("Title" + Environment.NewLine + "Body end" + Environment.NewLine, document.Content.Text);
             Assert.Equal("Heading", ((OfficeHosts.Word.Style)document.Range(0, 5).Style).NameLocal);
-            Range body = document.Range(document.Content.Text.Length - 4, document.Content.Text.Length);
+            Range body = document.Range(document.Content.Text.IndexOf("Body"), document.Content.Text.IndexOf(" end"));
             Assert.True(body.Bold);
             Assert.False(body.Italic);
             Assert.Equal(Alignment.Center, body.Alignment);
+            Range end = document.Range(document.Content.Text.IndexOf(" end"));
+            Assert.Equal(" end" + Environment.NewLine, end.Text);
+            Assert.True(end.Italic);
+
+            word.Documents.Add(NewDocumentType.WebPage, false);
+            Assert.Equal(2, word.Documents.Count);
+            word.Quit();
         }
 
         [Fact]

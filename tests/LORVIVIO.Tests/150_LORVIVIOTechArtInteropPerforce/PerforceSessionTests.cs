@@ -33,6 +33,7 @@ namespace LORVIVIO.Tests.TechArtInteropPerforce
                 PerforceSession session = OpenSession(depot, "other_ws");
 
                 Assert.True(session.Exists("//depot/config.xml"));
+                Assert.False(session.Exists("//depot/missing.xml"));
                 Assert.False(session.OnLatest("//depot/config.xml"));
                 session.Sync("//depot/config.xml");
 
@@ -42,7 +43,7 @@ namespace LORVIVIO.Tests.TechArtInteropPerforce
         }
 
         [Fact]
-        public void Edit_LocalPathUnderDepotFolder_OpensTheDepotFile()
+        public void Edit_LocalPathUnderDepotFolder_OpensTheDepotFileThatIsSubmittedWithItsDescription()
         {
             using (StandInDepot depot = new StandInDepot())
             {
@@ -50,8 +51,10 @@ namespace LORVIVIO.Tests.TechArtInteropPerforce
                 String root = depot.CreateWorkspace("art_ws", "//depot/... //{0}/depot/...");
                 PerforceSession session = OpenSession(depot, "art_ws");
                 session.Sync("//depot/config.xml");
+                Assert.False(session.OpenedForEdit("//depot/config.xml"));
 
-                session.Edit(Path.Combine(root, "depot", "config.xml"));
+                String local = Path.Combine(root, "depot", "config.xml");
+                session.Edit(local);
 
                 using (var p4 = depot.Connect("art_ws"))
                 {
@@ -59,6 +62,12 @@ namespace LORVIVIO.Tests.TechArtInteropPerforce
                     Assert.Equal("//depot/config.xml", opened["depotFile"]);
                     Assert.Equal("edit", opened["action"]);
                 }
+                Assert.True(session.OpenedForEdit("//depot/config.xml"));
+
+                File.WriteAllText(local, "<config art=\"1\" />");
+                int submitted = session.CreatePendingChangelistReopenAndSubmit("//depot/config.xml", "Art config");
+                Assert.Equal("Art config", session.GetChangelist(submitted).Description);
+                Assert.False(session.OpenedForEdit("//depot/config.xml"));
             }
         }
     }

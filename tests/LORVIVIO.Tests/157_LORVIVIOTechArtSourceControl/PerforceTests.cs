@@ -17,7 +17,7 @@ namespace LORVIVIO.Tests.TechArtSourceControl
     public class PerforceTests
     {
         [Fact]
-        public void AddedFileIsSubmittedInItsPendingChangelist()
+        public void AddedFileIsSubmittedInItsPendingChangelistAndPrintsToAFile()
         {
             using (StandInDepot depot = new StandInDepot())
             {
@@ -34,6 +34,10 @@ namespace LORVIVIO.Tests.TechArtSourceControl
                 Assert.Equal(1, state.HeadRevision);
                 Assert.Equal(FileAction.Add, state.HeadAction);
                 Assert.True(TechArtPerforce.IsValidConnection());
+
+                String printed = Path.Combine(depot.WorkspaceRoot, "printed.txt");
+                TechArtPerforce.PrintFile(printed, "//depot/rig.txt#1");
+                Assert.Equal("rig", File.ReadAllText(printed));
             }
         }
     }
