@@ -99,7 +99,7 @@ namespace LORVIVIO.Pipeline.Services
         /// </summary>
         public static ITask GetCutsceneConcatenationTask(IUniversalLog log, IEnvironment env, IProcess process, ITool tool)
         {
-            StringBuilder args = DirectoryArguments(env, process);
+            StringBuilder args = ConcatenationArguments(env, process);
             AppendTools(args, env, null, "animconcat", "clipconcat", "cutconcat:cutfconcat");
             if (process.HasParameter(Constants.Cutscene_Concat_Audio))
                 AppendOption(args, "audio", Convert.ToString(process.GetParameter(Constants.Cutscene_Concat_Audio, String.Empty)));
@@ -115,7 +115,7 @@ namespace LORVIVIO.Pipeline.Services
         /// </summary>
         public static ITask GetCutsceneConcatenationLightingTask(IUniversalLog log, IEnvironment env, IProcess process, ITool tool)
         {
-            StringBuilder args = DirectoryArguments(env, process);
+            StringBuilder args = ConcatenationArguments(env, process);
             AppendTools(args, env, null, "animconcat", "clipconcat", "cutconcat:cutfconcat", "cutlightmerge:cutflightmerge");
             return (CreateAnimationTask(log, env, process, tool, "Cutscene_ConcatenationLighting", args));
         }
@@ -314,6 +314,18 @@ namespace LORVIVIO.Pipeline.Services
         {
             StringBuilder args = new StringBuilder();
             AppendOption(args, "inputdir", InputPaths(env, process).FirstOrDefault());
+            AppendOption(args, "outputdir", OutputPaths(env, process).FirstOrDefault());
+            return (args);
+        }
+
+        /// <summary>
+        /// "--inputdir" (every input, the shot folders in timeline order, joined with ',') and
+        /// "--outputdir" (first output), as the concatenation programs read them.
+        /// </summary>
+        private static StringBuilder ConcatenationArguments(IEnvironment env, IProcess process)
+        {
+            StringBuilder args = new StringBuilder();
+            AppendOption(args, "inputdir", String.Join(",", InputPaths(env, process)));
             AppendOption(args, "outputdir", OutputPaths(env, process).FirstOrDefault());
             return (args);
         }
