@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Runtime.Serialization;
@@ -12,7 +11,7 @@ using LORVIVIO.Statistics.Common.Dto.Telemetry.Events;
 using LORVIVIO.Statistics.Common.Dto.Telemetry.Raw;
 using LORVIVIO.Statistics.Common.ServiceContract;
 using LORVIVIO.Statistics.Server.Services;
-using LORVIVIO.Tests.Configuration;
+using LORVIVIO.Tests.StatisticsConsole;
 using LORVIVIO.Tests.StatsServer;
 using Xunit;
 
@@ -20,27 +19,13 @@ namespace LORVIVIO.Tests.PopulateTelemetryStats
 {
     /// <summary>
     /// Runs the telemetry import program against the statistics server's web server stand-in, each as its own
-    /// process, on a copy of toolsroot/ whose default statistics server ("iis") and its Vertica server are at free ports; and the raw
-    /// telemetry service's refusals.
+    /// process, on a copy of toolsroot/ whose default statistics server ("iis") and its Vertica server are at free ports
+    /// (the statistics console's site, with the bug tracker stand-in the asset sync logs in to); and the raw telemetry
+    /// service's refusals.
     /// </summary>
     [Collection("RS_TOOLSROOT")]
     public class PopulateTelemetryStatsTests
     {
-        private static Process Start(string program, string arguments, string toolsroot)
-        {
-            string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, program);
-            bool mono = Type.GetType("Mono.Runtime") != null;
-            ProcessStartInfo info = new ProcessStartInfo(mono ? "mono" : exe, mono ? "\"" + exe + "\" " + arguments : arguments)
-            {
-                UseShellExecute = false,
-                RedirectStandardOutput = true,
-                RedirectStandardError = true,
-            };
-            info.EnvironmentVariables["RS_TOOLSROOT"] = toolsroot;
-            info.EnvironmentVariables["MONO_IOMAP"] = "all";
-            return Process.Start(info);
-        }
-
         /// <summary>
         /// A telemetry stat file of the given number of packets, each one minute after the last and holding a
         /// positional stat and a mission stat, all of one gamer's multiplayer session.
@@ -67,86 +52,50 @@ namespace LORVIVIO.Tests.PopulateTelemetryStats
             }
         }
 
-        private static string Import(string file, string root)
+        private static string Import(StatisticsSite site, string options, string file)
         {
-            using (Process import = Start("LORVIVIO.Statistics.PopulateTelemetryStats.exe", "-n -p PS3 -f \"" + file + "\"", root))
-            {
-                System.Threading.Tasks.Task<string> errors = import.StandardError.ReadToEndAsync();
-                string output = import.StandardOutput.ReadToEnd();
-                import.WaitForExit();
-                string log = output + errors.Result;
-                Assert.True(import.ExitCode == 0, log);
-                return log;
-            }
+            string log;
+            int exitCode = site.Run("LORVIVIO.Statistics.PopulateTelemetryStats.exe", options + "-p PS3 -f \"" + file + "\"", out log);
+            Assert.True(exitCode == 0, log);
+            return log;
         }
 
         [Fact]
-        public void ImportStoresTheFileAndItsPacketsAndASecondRunSendsOnlyThePacketsPastTheLast()
+        public void ImportSyncsTheAssetsStoresTheFileAndItsPacketsAndASecondRunSendsOnlyThePacketsPastTheLast()
         {
             OwnThread.Run(() =>
             {
-                GameAssetServiceTests.Server();
-                Uri site = GameAssetServiceTests.FreeAddress("");
-                string root = Path.Combine(Path.GetTempPath(), "140-toolsroot-" + Path.GetRandomFileName());
-                foreach (string file in Directory.GetFiles(ToolsRoot.Directory, "*", SearchOption.AllDirectories))
+                using (StatisticsSite site = new StatisticsSite())
                 {
-                    string relative = file.Substring(ToolsRoot.Directory.Length + 1);
-                    if (relative.StartsWith("logs"))
-                        continue;
-                    string target = Path.Combine(root, relative);
-                    Directory.CreateDirectory(Path.GetDirectoryName(target));
-                    File.Copy(file, target);
-                }
-                string statisticsXml = Path.Combine(root, "etc", "statistics.xml");
-                File.WriteAllText(statisticsXml, File.ReadAllText(statisticsXml)
-                    .Replace("\"8092\"", "\"" + site.Port + "\"").Replace("port=\"8091\"", "port=\"" + GameAssetServiceTests.FreeAddress("").Port + "\""));
-                long gamerId = new Random().Next(1, int.MaxValue);
-                string packets = Path.Combine(root, "packets.xml");
+                    long gamerId = new Random().Next(1, int.MaxValue);
+                    string packets = Path.Combine(site.Root, "packets.xml");
 
-                using (Process host = Start("StatisticsServerHost.exe", "", root))
-                {
-                    try
+                    // Without -n the branch's assets are synced first: its weapons reach the server.
+                    WritePackets(packets, 3, gamerId, 900);
+                    string log = Import(site, "", packets);
+                    Assert.Contains("Sent 3 telemetry packets", log);
+                    Assert.True(site.Count("Weapon") > 0, log);
+
+                    // The file has grown by two packets: the second run carries on after the last one stored.
+                    WritePackets(packets, 5, gamerId, 900);
+                    log = Import(site, "-n ", packets);
+                    Assert.Contains("Sent 2 telemetry packets", log);
+
+                    using (ChannelFactory<IRawTelemetryService> factory = new ChannelFactory<IRawTelemetryService>(
+                        new BasicHttpBinding(), new EndpointAddress(new Uri(site.Address, "RawTelemetry.svc"))))
                     {
-                        string hostLog = "";
-                        string line;
-                        while ((line = host.StandardOutput.ReadLine()) != null && !line.Contains(" running "))
-                            hostLog += line + "\n";
-                        if (line == null)
-                            Assert.Fail(hostLog + host.StandardError.ReadToEnd());
-                        host.StandardOutput.ReadToEndAsync();
-                        host.StandardError.ReadToEndAsync();
+                        IRawTelemetryService service = factory.CreateChannel();
+                        // The file is known by its path: registering it again gives the stored one.
+                        TelemetryStatFileDto stored = service.CreateStatFile(new TelemetryStatFileDto { FilePath = packets });
+                        Assert.Equal(5u, stored.PacketCount);
+                        Assert.Equal(LORVIVIO.Platform.Platform.PS3, stored.Platform);
+                        Assert.Equal(new DateTime(2026, 1, 2, 10, 4, 0), stored.End.Value);
+                        Assert.Equal(4, service.GetMaxPacketIdx(stored.Id.ToString()));
 
-                        WritePackets(packets, 3, gamerId, 900);
-                        string log = Import(packets, root);
-                        Assert.Contains("Sent 3 telemetry packets", log);
-
-                        // The file has grown by two packets: the second run carries on after the last one stored.
-                        WritePackets(packets, 5, gamerId, 900);
-                        log = Import(packets, root);
-                        Assert.Contains("Sent 2 telemetry packets", log);
-
-                        using (ChannelFactory<IRawTelemetryService> factory = new ChannelFactory<IRawTelemetryService>(
-                            new BasicHttpBinding(), new EndpointAddress(new Uri(site, "RawTelemetry.svc"))))
-                        {
-                            IRawTelemetryService service = factory.CreateChannel();
-                            // The file is known by its path: registering it again gives the stored one.
-                            TelemetryStatFileDto stored = service.CreateStatFile(new TelemetryStatFileDto { FilePath = packets });
-                            Assert.Equal(5u, stored.PacketCount);
-                            Assert.Equal(LORVIVIO.Platform.Platform.PS3, stored.Platform);
-                            Assert.Equal(new DateTime(2026, 1, 2, 10, 4, 0), stored.End.Value);
-                            Assert.Equal(4, service.GetMaxPacketIdx(stored.Id.ToString()));
-
-                            TelemetryEventDtos events = service.RetrieveSessionSummary("MultiPlayer", gamerId, 900);
-                            Assert.Equal(10, events.Items.Count);
-                            Assert.Equal(3f, Assert.IsType<PositionalEventDto>(events.Items[0]).Location.Z);
-                            Assert.Equal("heist1", Assert.IsType<MissionEventDto>(events.Items[1]).MissionName);
-                        }
-                    }
-                    finally
-                    {
-                        host.Kill();
-                        host.WaitForExit();
-                        try { Directory.Delete(root, true); } catch (IOException) { } catch (UnauthorizedAccessException) { }
+                        TelemetryEventDtos events = service.RetrieveSessionSummary("MultiPlayer", gamerId, 900);
+                        Assert.Equal(10, events.Items.Count);
+                        Assert.Equal(3f, Assert.IsType<PositionalEventDto>(events.Items[0]).Location.Z);
+                        Assert.Equal("heist1", Assert.IsType<MissionEventDto>(events.Items[1]).MissionName);
                     }
                 }
             });
