@@ -15,7 +15,5 @@ namespace LORVIVIO.Model.Common
         SourceControl,
         /// <summary>A network share.</summary>
         Network,
-        /// <summary>The bug tracker.</summary>
-        BugstarGTA,
     } // DataSource
 } // LORVIVIO.Model.Common namespace
