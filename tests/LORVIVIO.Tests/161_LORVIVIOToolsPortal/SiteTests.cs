@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
 using LORVIVIO.Tests.Configuration;
@@ -14,7 +15,9 @@ namespace LORVIVIO.Tests.ToolsPortal
     /// <summary>
     /// The portal site (161) served from its folder by fastcgi-mono-server4 behind nginx, next to the automation server
     /// (089) on a copy of toolsroot/ with the worker host stand-in as its worker: after a job has run, the asset
-    /// builder's page lists it, its universal log page shows its log and the grouped jobs come back as JSON.
+    /// builder's page lists it, its universal log page shows its log and the grouped jobs come back as JSON. Users sign
+    /// in to nginx; the project's automation status page lists the job to a user of its bug tracker project (the bug
+    /// tracker stand-in with its example data) and is not found for anyone else.
     /// </summary>
     [Collection("Perforce depot")]
     public class SiteTests
@@ -28,6 +31,7 @@ namespace LORVIVIO.Tests.ToolsPortal
             string root = Path.Combine(Path.GetTempPath(), "161-toolsroot-" + Path.GetRandomFileName());
             string repository = Path.GetDirectoryName(ToolsRoot.Directory);
             string bin = Path.Combine(repository, "bin");
+            Process bugstar = null;
             Process server = null;
             Process worker = null;
             Process fastCgiServer = null;
@@ -43,6 +47,12 @@ namespace LORVIVIO.Tests.ToolsPortal
                     Directory.CreateDirectory(Path.GetDirectoryName(target));
                     File.Copy(file, target);
                 }
+
+                // The bug tracker stand-in on a free port, which the site's role provider asks.
+                string bugstarXml = Path.Combine(root, "etc", "bugstar.xml");
+                File.WriteAllText(bugstarXml, File.ReadAllText(bugstarXml).Replace("127.0.0.1:8088", "127.0.0.1:" + FreePort()));
+                bugstar = Start(root, bin, Path.Combine(bin, "BugstarServer.exe"),
+                    "\"" + Path.Combine(repository, "stubs", "BugstarServer", "example.xml") + "\"");
 
                 server = Start(root, bin, Path.Combine(bin, "LORVIVIO.Pipeline.Automation.ServerHost.exe"), "--role assetbuilder");
                 Thread.Sleep(5000);
@@ -62,6 +72,7 @@ namespace LORVIVIO.Tests.ToolsPortal
                 int port = FreePort();
                 string fastCgi = "127.0.0.1:" + FreePort();
                 Directory.CreateDirectory(Path.Combine(root, "App_Data"));
+                File.WriteAllText(Path.Combine(root, "App_Data", "htpasswd"), "tester:{PLAIN}pw\nvisitor:{PLAIN}pw\n");
                 File.WriteAllText(Path.Combine(root, "nginx.conf"), File.ReadAllText(Path.Combine(portal, "nginx.conf"))
                     .Replace("127.0.0.1:8096", "127.0.0.1:" + port).Replace("127.0.0.1:9096", fastCgi));
                 fastCgiServer = Start(root, portal, "fastcgi-mono-server4", "--socket=tcp:" + fastCgi + " --applications=/:.");
@@ -82,6 +93,11 @@ namespace LORVIVIO.Tests.ToolsPortal
 
                 page = Get(url + "ulog/Index?serverHost=127.0.0.1");
                 Assert.Contains("Both ServerHost &amp; JobId parameters must be provided", page);
+
+                page = Get(url + "sample/AutomationStatus");
+                Assert.Contains(jobId, page);
+                WebException notFound = Assert.Throws<WebException>(() => Get(url + "sample/AutomationStatus", "visitor"));
+                Assert.Equal(HttpStatusCode.NotFound, ((HttpWebResponse)notFound.Response).StatusCode);
             }
             finally
             {
@@ -98,6 +114,8 @@ namespace LORVIVIO.Tests.ToolsPortal
                 }
                 if (null != worker && !worker.HasExited)
                     worker.Kill();
+                if (null != bugstar && !bugstar.HasExited)
+                    bugstar.Kill();
                 try { Directory.Delete(root, true); } catch (IOException) { } catch (UnauthorizedAccessException) { }
             }
         }
@@ -113,16 +131,19 @@ namespace LORVIVIO.Tests.ToolsPortal
 
         /// <summary>
         /// The page at the address, once nginx and the FastCGI server behind it answer (the first request compiles
-        /// the site).
+        /// the site), fetched as the user.
         /// </summary>
-        private static string Get(string address)
+        private static string Get(string address, string user = "tester")
         {
             for (int attempt = 0; ; ++attempt)
             {
                 try
                 {
                     using (WebClient client = new WebClient())
+                    {
+                        client.Headers[HttpRequestHeader.Authorization] = "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(user + ":pw"));
                         return (client.DownloadString(address));
+                    }
                 }
                 catch (WebException ex) when ((ex.Status == WebExceptionStatus.ConnectFailure ||
                     (ex.Response as HttpWebResponse)?.StatusCode == HttpStatusCode.BadGateway) && attempt < 60)
