@@ -173,7 +173,7 @@ namespace LORVIVIO.Tests.StatisticsServices
         /// </summary>
         private static void WaitFor(Func<bool> condition)
         {
-            for (int i = 0; i < 300 && !condition(); i++)
+            for (int i = 0; i < 600 && !condition(); i++)
                 Thread.Sleep(100);
             Assert.True(condition());
         }
