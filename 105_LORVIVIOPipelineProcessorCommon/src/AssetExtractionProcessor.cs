@@ -9,7 +9,7 @@ using LORVIVIO.Pipeline.Services;
 namespace LORVIVIO.Pipeline.Processor.Common
 {
     [Export(typeof(IProcessor))]
-    [ProcessorFlags(ProcessorFlags.Preprocessor)]
+    [ProcessorFlags(ProcessorFlags.Preprocessor | ProcessorFlags.PrebuildChildrenlater)]
     public class AssetExtractionProcessor : ProcessorBase
     {
         #region Constants

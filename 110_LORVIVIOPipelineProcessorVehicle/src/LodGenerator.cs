@@ -53,8 +53,9 @@ namespace LORVIVIO.Pipeline.Processor.Vehicle
                 foreach (ILodDescription description in LodDescription.LoadLodDescriptionsFromFile(
                     definition.AbsolutePath, param.Branch.Project.Config, param.Log))
                 {
+                    // Written where the process's output folders are (the content tree names them in lower case).
                     LodHierarchyBuilder builder = new LodHierarchyBuilder(description, source,
-                        description.GetDataLocation(fabrication), param.Log);
+                        description.GetDataLocation(fabrication).ToLower(), param.Log);
                     result &= builder.Fabricate();
                 }
             }

@@ -273,6 +273,11 @@ namespace LORVIVIO.Pipeline.Processor.Vehicle
                     string scheduleFile = Path.Combine(zipCacheDir, "asset_pack_schedule.xml");
                     IContentNode assetPackScheduleNode = owner.CreateFile(scheduleFile);
                     assetPackProcess.Inputs.Add(assetPackScheduleNode);
+                    // The pack and ragebuilder processes read what the extraction and the LOD generator make: they
+                    // depend on the extraction, so the engine prebuilds them, with the LOD generator, after it.
+                    assetPackProcess.AdditionalDependentContent.Add(extractionDirInput);
+                    spVehicleZipDataProcess.AdditionalDependentContent.Add(extractionDirInput);
+                    mpVehicleZipDataProcess.AdditionalDependentContent.Add(extractionDirInput);
 
                     // Loop through each LodDescription, creating the relevant resultant processes
                     foreach (ILodDescription lodDescription in loddescriptions)
