@@ -77,6 +77,9 @@ tri 0 2 3 0
                     UseShellExecute = false,
                     RedirectStandardOutput = true,
                     RedirectStandardError = true,
+                    // Its own folder: the test host's working folder is process-wide, and other tests' content
+                    // tree loads move it into scratch folders that they delete.
+                    WorkingDirectory = dir,
                 };
                 info.EnvironmentVariables["RS_TOOLSROOT"] = ToolsRoot.Directory;
                 info.EnvironmentVariables["MONO_IOMAP"] = "all";
