@@ -145,8 +145,9 @@ namespace LORVIVIO.Tests.ToolsPortal
                         return (client.DownloadString(address));
                     }
                 }
-                catch (WebException ex) when ((ex.Status == WebExceptionStatus.ConnectFailure ||
-                    (ex.Response as HttpWebResponse)?.StatusCode == HttpStatusCode.BadGateway) && attempt < 60)
+                catch (WebException ex) when ((ex.Status == WebExceptionStatus.ConnectFailure || ex.Status == WebExceptionStatus.Timeout ||
+                    (ex.Response as HttpWebResponse)?.StatusCode == HttpStatusCode.BadGateway ||
+                    (ex.Response as HttpWebResponse)?.StatusCode == HttpStatusCode.GatewayTimeout) && attempt < 60)
                 {
                     Thread.Sleep(1000);
                 }
