@@ -37,6 +37,23 @@ namespace LORVIVIO.Tests.Configuration
         }
 
         /// <summary>
+        /// Copies toolsroot/ into the folder, without the logs, job files and automation task state that runs leave
+        /// in it.
+        /// </summary>
+        public static void CopyTo(string root)
+        {
+            foreach (string file in System.IO.Directory.GetFiles(Directory, "*", SearchOption.AllDirectories))
+            {
+                string relative = file.Substring(Directory.Length + 1);
+                if (relative.StartsWith("logs") || relative.StartsWith("tmp") || relative.Contains("automation" + Path.DirectorySeparatorChar + "local"))
+                    continue;
+                string target = Path.Combine(root, relative);
+                System.IO.Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.Copy(file, target);
+            }
+        }
+
+        /// <summary>
         /// A path under toolsroot/, in this platform's full form.
         /// </summary>
         public static string FullPath(params string[] parts)

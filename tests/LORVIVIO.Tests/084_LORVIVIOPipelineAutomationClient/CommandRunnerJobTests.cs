@@ -66,15 +66,7 @@ namespace LORVIVIO.Tests.AutomationClientWorker
         /// </summary>
         private string RunJob(string name, string commands)
         {
-            foreach (string file in Directory.GetFiles(ToolsRoot.Directory, "*", SearchOption.AllDirectories))
-            {
-                string relative = file.Substring(ToolsRoot.Directory.Length + 1);
-                if (relative.StartsWith("logs") || relative.StartsWith("tmp") || relative.Contains("automation" + Path.DirectorySeparatorChar + "local"))
-                    continue;
-                string target = Path.Combine(m_Root, relative);
-                Directory.CreateDirectory(Path.GetDirectoryName(target));
-                File.Copy(file, target);
-            }
+            ToolsRoot.CopyTo(m_Root);
             string commandFolder = Path.Combine(m_Root, "etc", "automation", "commands");
             Directory.CreateDirectory(commandFolder);
             File.WriteAllText(Path.Combine(commandFolder, name + ".xml"), String.Format(

@@ -36,14 +36,7 @@ namespace LORVIVIO.Tests.AutomationClientWorker
 
         public MapExportJobTests()
         {
-            foreach (String file in Directory.GetFiles(ToolsRoot.Directory, "*", SearchOption.AllDirectories))
-            {
-                String relative = file.Substring(ToolsRoot.Directory.Length + 1);
-                if (relative.StartsWith("logs") || relative.StartsWith("tmp"))
-                    continue;
-                Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(m_Root, relative)));
-                File.Copy(file, Path.Combine(m_Root, relative));
-            }
+            ToolsRoot.CopyTo(m_Root);
             SetVariable("RS_TOOLSROOT", m_Root);
             SetVariable("MONO_IOMAP", "all");
             SetVariable("P4PORT", m_Depot.Port);

@@ -38,15 +38,7 @@ namespace LORVIVIO.Tests.ToolsPortal
             Process site = null;
             try
             {
-                foreach (string file in Directory.GetFiles(ToolsRoot.Directory, "*", SearchOption.AllDirectories))
-                {
-                    string relative = file.Substring(ToolsRoot.Directory.Length + 1);
-                    if (relative.StartsWith("logs") || relative.StartsWith("tmp"))
-                        continue;
-                    string target = Path.Combine(root, relative);
-                    Directory.CreateDirectory(Path.GetDirectoryName(target));
-                    File.Copy(file, target);
-                }
+                ToolsRoot.CopyTo(root);
 
                 // The bug tracker stand-in on a free port, which the site's role provider asks.
                 string bugstarXml = Path.Combine(root, "etc", "bugstar.xml");
