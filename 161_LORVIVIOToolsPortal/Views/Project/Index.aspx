@@ -1,5 +1,5 @@
 <%@ Page Language="C#" Inherits="System.Web.Mvc.ViewPage<BaseViewModel>" %>
-<%-- A project's portal page: its automation pages. --%>
+<%-- A project's portal page: its automation pages and the shortcut menu items it invokes on the user's machine. --%>
 <!DOCTYPE html>
 <html>
 <head><title><%: Model.PortalConfig.Name %></title></head>
@@ -14,6 +14,9 @@
       (<%: Html.ActionLink("events", "AutomationEvents", new { id = view.WebAlias }) %>,
        <%: Html.ActionLink("graphs", "AutomationGraphs", new { id = view.WebAlias }) %>)</li>
     <% } %>
+    <% } %>
+    <% foreach (IPortalShortcutMenuItemConfig item in Model.PortalConfig.ShortcutMenuItems) { %>
+    <li><%: Html.ActionLink(item.Name, "SyncBuilds", new { id = item.Guid }) %></li>
     <% } %>
   </ul>
 </body>

@@ -1,7 +1,8 @@
 <%@ Page Language="C#" Inherits="System.Web.Mvc.ViewPage<UlogViewModel>" %>
 <%@ Import Namespace="System.Xml.Linq" %>
 <%@ Import Namespace="LORVIVIO.Base.Logging" %>
-<%-- A job's universal log: each message of each context (errorsOnly: only errors and exceptions). --%>
+<%-- A job's universal log: each message of each context (errorsOnly: only errors and exceptions), and the forms that
+     download it and the job's build monitor file. --%>
 <!DOCTYPE html>
 <html>
 <head><title>Universal log</title></head>
@@ -10,6 +11,16 @@
   <%: Html.ValidationSummary() %>
   <% if (Model.Job != null) { %>
   <p>Job <%: Model.Job.ID %> (<%: Model.Job.State %>) on <%: Model.ServerHost %></p>
+  <%-- One token for both forms: each call would set a new cookie, and only the last one stays. --%>
+  <% MvcHtmlString token = Html.AntiForgeryToken(); %>
+  <% using (Html.BeginForm("DownloadULog", "Ulog", new { serverHost = Model.ServerHost, jobId = Model.Job.ID })) { %>
+  <%: token %><input type="submit" value="Download log" />
+  <% } %>
+  <% if (Model.HasBuildMonitor) { %>
+  <% using (Html.BeginForm("DownloadBuildMonitor", "Ulog", new { serverHost = Model.ServerHost, jobId = Model.Job.ID })) { %>
+  <%: token %><input type="submit" value="Download build monitor" />
+  <% } %>
+  <% } %>
   <table>
     <tr><th>Level</th><th>Context</th><th>Time</th><th>Message</th></tr>
     <% foreach (XElement context in Model.UlogDocument.Descendants("context")) { %>

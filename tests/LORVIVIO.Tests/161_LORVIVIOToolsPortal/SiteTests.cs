@@ -17,7 +17,8 @@ namespace LORVIVIO.Tests.ToolsPortal
     /// (089) on a copy of toolsroot/ with the worker host stand-in as its worker: after a job has run, the asset
     /// builder's page lists it, its universal log page shows its log and the grouped jobs come back as JSON. Users sign
     /// in to nginx; the project's automation status page lists the job to a user of its bug tracker project (the bug
-    /// tracker stand-in with its example data) and is not found for anyone else.
+    /// tracker stand-in with its example data) and is not found for anyone else. The log page's form downloads the log;
+    /// the project page's shortcut menu item has the stand-in for this machine's shortcut menu service invoke it.
     /// </summary>
     [Collection("Perforce depot")]
     public class SiteTests
@@ -36,6 +37,7 @@ namespace LORVIVIO.Tests.ToolsPortal
             Process worker = null;
             Process fastCgiServer = null;
             Process site = null;
+            Process shortcutMenu = null;
             try
             {
                 ToolsRoot.CopyTo(root);
@@ -83,6 +85,26 @@ namespace LORVIVIO.Tests.ToolsPortal
                 Assert.StartsWith("{\"GroupedJobs\":", json);
                 Assert.Contains(jobId, json);
 
+                // The log page's download form, posted with its anti-forgery token and the cookie the page set.
+                CookieContainer cookies = new CookieContainer();
+                page = Get(url + "ulog/Index?serverHost=127.0.0.1&jobId=" + jobId, "tester", cookies);
+                Match form = Regex.Match(page, "action=\"/([^\"]*DownloadULog[^\"]*)\"[^>]*>\\s*<input name=\"__RequestVerificationToken\"[^>]*value=\"([^\"]*)\"");
+                Assert.True(form.Success, page);
+                WebHeaderCollection headers = new WebHeaderCollection();
+                string log = Get(url + WebUtility.HtmlDecode(form.Groups[1].Value), "tester", cookies,
+                    "__RequestVerificationToken=" + Uri.EscapeDataString(WebUtility.HtmlDecode(form.Groups[2].Value)), headers);
+                Assert.Contains("filename=" + jobId + "-job.ulog", headers["Content-Disposition"]);
+                Assert.Contains("Asset Pipeline Engine build failed.", log);
+
+                // The stand-in for this machine's shortcut menu service (the port of web.config's ShortcutMenuServiceFormat).
+                shortcutMenu = Start(root, bin, Path.Combine(bin, "ShortcutMenuService.exe"), "", false);
+                Assert.StartsWith("Shortcut menu service listening", shortcutMenu.StandardOutput.ReadLine());
+                Match item = Regex.Match(Get(url + "sample"), "href=\"/(sample/SyncBuilds/([^\"]+))\">([^<]+)<");
+                Assert.True(item.Success);
+                Assert.Equal("{}", Get(url + item.Groups[1].Value));
+                Assert.Equal(String.Format("Invoked shortcut menu item '{0}' ({1})", item.Groups[3].Value, item.Groups[2].Value),
+                    shortcutMenu.StandardOutput.ReadLine());
+
                 page = Get(url + "ulog/Index?serverHost=127.0.0.1");
                 Assert.Contains("Both ServerHost &amp; JobId parameters must be provided", page);
 
@@ -93,6 +115,8 @@ namespace LORVIVIO.Tests.ToolsPortal
             }
             finally
             {
+                if (null != shortcutMenu && !shortcutMenu.HasExited)
+                    shortcutMenu.Kill();
                 if (null != site && !site.HasExited)
                     site.Kill();
                 if (null != fastCgiServer && !fastCgiServer.HasExited)
@@ -123,18 +147,31 @@ namespace LORVIVIO.Tests.ToolsPortal
 
         /// <summary>
         /// The page at the address, once nginx and the FastCGI server behind it answer (the first request compiles
-        /// the site), fetched as the user.
+        /// the site), fetched as the user with the cookies (or posted the form's fields); the headers get the answer's.
         /// </summary>
-        private static string Get(string address, string user = "tester")
+        private static string Get(string address, string user = "tester", CookieContainer cookies = null, string form = null,
+            WebHeaderCollection headers = null)
         {
             for (int attempt = 0; ; ++attempt)
             {
                 try
                 {
-                    using (WebClient client = new WebClient())
+                    HttpWebRequest request = (HttpWebRequest)WebRequest.Create(address);
+                    request.Headers[HttpRequestHeader.Authorization] = "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(user + ":pw"));
+                    request.CookieContainer = cookies;
+                    if (null != form)
                     {
-                        client.Headers[HttpRequestHeader.Authorization] = "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(user + ":pw"));
-                        return (client.DownloadString(address));
+                        request.Method = "POST";
+                        request.ContentType = "application/x-www-form-urlencoded";
+                        byte[] body = Encoding.UTF8.GetBytes(form);
+                        using (Stream stream = request.GetRequestStream())
+                            stream.Write(body, 0, body.Length);
+                    }
+                    using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+                    using (StreamReader reader = new StreamReader(response.GetResponseStream()))
+                    {
+                        headers?.Add(response.Headers);
+                        return (reader.ReadToEnd());
                     }
                 }
                 catch (WebException ex) when ((ex.Status == WebExceptionStatus.ConnectFailure || ex.Status == WebExceptionStatus.Timeout ||
