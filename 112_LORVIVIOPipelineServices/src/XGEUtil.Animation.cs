@@ -186,28 +186,37 @@ namespace LORVIVIO.Pipeline.Services
         }
 
         /// <summary>
-        /// Cutscene prefix injection task.
+        /// Cutscene prefix injection task: the DOF-injected folder and the folder of the merged cut
+        /// file ("--cutdir") in.
         /// </summary>
         public static ITask GetCutsceneInjectPrefixTask(IUniversalLog log, IEnvironment env, IProcess process, ITool tool)
         {
-            return (CreateAnimationTask(log, env, process, tool, "Cutscene_InjectPrefix", DirectoryArguments(env, process)));
+            return (CreateAnimationTask(log, env, process, tool, "Cutscene_InjectPrefix", DirectoryArguments(env, process, "cutdir")));
         }
 
         /// <summary>
-        /// Cutscene post-process task.
+        /// Cutscene post-process task: the compressed folder, the scene ("--scenefile") and the
+        /// folder of its finalised cut file ("--cutdir") in.
         /// </summary>
         public static ITask GetCutscenePostProcessTask(IUniversalLog log, IEnvironment env, IProcess process, ITool tool)
         {
-            return (CreateAnimationTask(log, env, process, tool, "Cutscene_PostProcess", DirectoryArguments(env, process)));
+            return (CreateAnimationTask(log, env, process, tool, "Cutscene_PostProcess", DirectoryArguments(env, process, "scenefile", "cutdir")));
         }
 
         /// <summary>
-        /// Cutscene slice task.
+        /// Cutscene slice task: the scene's folder in, named by the scene (second input) and its
+        /// mission folder.
         /// </summary>
         public static ITask GetCutsceneSliceTask(IUniversalLog log, IEnvironment env, IProcess process, ITool tool)
         {
             StringBuilder args = DirectoryArguments(env, process);
             AppendTools(args, env, null, "animedit", "clipedit", "clipconcat", "animconcat", "cutfconcat", "cutfrebuild");
+            String scene = InputPaths(env, process).Skip(1).FirstOrDefault();
+            if (null != scene)
+            {
+                AppendOption(args, "scenename", LORVIVIO.Platform.Filename.GetBasename(scene));
+                AppendOption(args, "missionname", Path.GetFileName(Path.GetDirectoryName(scene)));
+            }
             return (CreateAnimationTask(log, env, process, tool, "Cutscene_Slice", args));
         }
 
@@ -232,13 +241,14 @@ namespace LORVIVIO.Pipeline.Services
         }
 
         /// <summary>
-        /// Cutscene cut file finalise task.
+        /// Cutscene cut file finalise task: the section folder, the scene ("--scenefile") and the
+        /// folder of the scene's cut file ("--cutdir") in.
         /// </summary>
         public static ITask GetCutsceneFinaliseTask(IEngineParameters param, IProcess process, ITool tool,
             IDictionary<String, Object> parameters)
         {
             IEnvironment env = param.Branch.Environment;
-            StringBuilder args = DirectoryArguments(env, process);
+            StringBuilder args = DirectoryArguments(env, process, "scenefile", "cutdir");
             AppendParameters(args, env, parameters, parameters.Keys.ToArray());
             return (CreateAnimationTask(param.Log, env, process, tool, "Cutscene_Finalise", args));
         }
@@ -308,12 +318,16 @@ namespace LORVIVIO.Pipeline.Services
         }
 
         /// <summary>
-        /// "--inputdir" (first input) and "--outputdir" (first output).
+        /// "--inputdir" (first input), the next inputs under the names given, in order, and
+        /// "--outputdir" (first output).
         /// </summary>
-        private static StringBuilder DirectoryArguments(IEnvironment env, IProcess process)
+        private static StringBuilder DirectoryArguments(IEnvironment env, IProcess process, params String[] names)
         {
+            List<String> inputs = InputPaths(env, process);
             StringBuilder args = new StringBuilder();
-            AppendOption(args, "inputdir", InputPaths(env, process).FirstOrDefault());
+            AppendOption(args, "inputdir", inputs.FirstOrDefault());
+            for (int i = 0; i < names.Length && i + 1 < inputs.Count; ++i)
+                AppendOption(args, names[i], inputs[i + 1]);
             AppendOption(args, "outputdir", OutputPaths(env, process).FirstOrDefault());
             return (args);
         }

@@ -4,10 +4,14 @@
 // compressed dictionary folder (--sourcedir) into the dictionary zip (--outputfile), and the cutscene
 // pipeline programs that are not part of this repository (InjectDof, InjectPrefix, MergeSubtitle,
 // MergeLights, FinaliseCutfile, Cutscene.Postprocess), which copy their --inputdir folder into their
-// --outputdir folder. The exe is copied under each tool's name; it reads the tool name from its own file
+// --outputdir folder (InjectPrefix with the merged cut file's folder, --cutdir; Postprocess with the finalised
+// cut file of --cutdir named after --scenefile); FinaliseCutfile writes the scene's (--scenefile) finalised
+// cut file <scene>.cutxml from the data.cutxml of --cutdir once the sectioned --inputdir exists. The exe is
+// copied under each tool's name; it reads the tool name from its own file
 // name, parses "-name=value" and "-name value" arguments, and writes the output files and folders they
-// name from its inputs: concatenations join their inputs, cut file concatenations and merges join the
-// cut files listed or given (objects and events appended, durations added), clipxmledit writes a .clip beside
+// name from its inputs: animation concatenations join their inputs (a joined clip is the first one), cut file
+// concatenations and merges join the cut files listed or given (objects and events appended, durations added;
+// a scene's shots joined with -internal give its stream cut file data_stream.cutxml too), clipxmledit writes a .clip beside
 // each .clipxml, a light split writes each shot's light file and the light animations, cutfanimcombine
 // lists the body and face animations of its folder, cutfrebuild completes a shot's cut file from the
 // master file; any other output takes the bytes of its first input (none given: nothing is written). No
@@ -32,8 +36,7 @@ namespace AnimTools
         private static readonly string[] INPUTS = { "anim", "anims", "clip", "clips", "cutFile", "cutsceneFile", "masterFile", "cutGame" };
 
         /// <summary>The cutscene pipeline programs that copy their input folder to their output folder.</summary>
-        private static readonly string[] FOLDER_STEPS = { "injectdof", "injectprefix", "mergesubtitle", "mergelights",
-            "finalisecutfile", "postprocess" };
+        private static readonly string[] FOLDER_STEPS = { "injectdof", "injectprefix", "mergesubtitle", "mergelights", "postprocess" };
 
         private const string CUTSCENE_PROGRAM = "lorvivio.pipeline.animation.cutscene.";
 
@@ -44,9 +47,21 @@ namespace AnimTools
             Console.WriteLine("{0} {1}", tool, String.Join(" ", args));
             try
             {
-                if (tool.StartsWith(CUTSCENE_PROGRAM) && FOLDER_STEPS.Contains(tool.Substring(CUTSCENE_PROGRAM.Length)))
+                string step = tool.StartsWith(CUTSCENE_PROGRAM) ? tool.Substring(CUTSCENE_PROGRAM.Length) : null;
+                if (step == "finalisecutfile")
+                {
+                    if (!Directory.Exists(Required(opts, "inputdir")))
+                        throw new DirectoryNotFoundException("folder '" + opts["inputdir"] + "' does not exist");
+                    Write(Path.Combine(Required(opts, "outputdir"), Scene(opts) + ".cutxml"), File.ReadAllBytes(Path.Combine(Required(opts, "cutdir"), "data.cutxml")));
+                    return 0;
+                }
+                if (FOLDER_STEPS.Contains(step))
                 {
                     CopyFolder(Required(opts, "inputdir"), Required(opts, "outputdir"));
+                    if (step == "injectprefix")
+                        CopyFolder(Required(opts, "cutdir"), opts["outputdir"]);
+                    if (step == "postprocess")
+                        Write(Path.Combine(opts["outputdir"], Scene(opts) + ".cutxml"), File.ReadAllBytes(Path.Combine(Required(opts, "cutdir"), Scene(opts) + ".cutxml")));
                     return 0;
                 }
                 if (tool == "lorvivio.pipeline.animation.postprocess")
@@ -69,7 +84,10 @@ namespace AnimTools
                     // The cut files of the list joined, in the list's order.
                     string output = opts.ContainsKey("outputCutfile") ? opts["outputCutfile"] : opts.ContainsKey("outputFile") ?
                         opts["outputFile"] : Path.Combine(Required(opts, "outputDir"), "data.cutxml");
-                    Join(inputs.Select(XDocument.Load)).Save(Created(output));
+                    XDocument joined = Join(inputs.Select(XDocument.Load));
+                    joined.Save(Created(output));
+                    if (opts.ContainsKey("internal")) // a scene's own shots joined: its stream cut file too
+                        joined.Save(Path.Combine(Required(opts, "outputDir"), "data_stream.cutxml"));
                     return 0;
                 }
                 if (tool == "cutfmergeexternal")
@@ -113,8 +131,9 @@ namespace AnimTools
                     return 0;
                 }
 
-                // Concatenations and merges join their inputs; other tools copy the first one.
-                bool join = tool == "animconcat" || tool == "clipconcat" || (tool == "animcombine" && opts.ContainsKey("merge"));
+                // Animation concatenations and merges join their inputs; other tools (clipconcat too: a clip describes its
+                // animation, and the joined clip keeps the first one's description) copy the first one.
+                bool join = tool == "animconcat" || (tool == "animcombine" && opts.ContainsKey("merge"));
                 byte[] content = inputs.Count == 0 ? null : join ? inputs.SelectMany(File.ReadAllBytes).ToArray() : File.ReadAllBytes(inputs[0]);
                 foreach (string key in FILE_OUTPUTS.Where(k => opts.ContainsKey(k) && content != null)) // no input, nothing to write
                 {
@@ -189,6 +208,14 @@ namespace AnimTools
             if (!opts.TryGetValue(name, out value) || value.Length == 0)
                 throw new ArgumentException("missing option -" + name);
             return value;
+        }
+
+        /// <summary>The name of the scene file -scenefile, which must exist.</summary>
+        private static string Scene(Dictionary<string, string> opts)
+        {
+            if (!File.Exists(Required(opts, "scenefile")))
+                throw new FileNotFoundException("input '" + opts["scenefile"] + "' does not exist");
+            return Path.GetFileName(opts["scenefile"]).Split('.')[0];
         }
 
         /// <summary>The non-empty lines of a list file, with the system's separator.</summary>

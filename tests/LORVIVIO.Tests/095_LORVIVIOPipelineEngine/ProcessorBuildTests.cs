@@ -54,9 +54,11 @@ namespace LORVIVIO.Tests.PipelineEngine
             Shell("sh", "-c", "ln -s $0/* $1", AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/'), anim);
             foreach (string standIn in StandIns)
                 Shell("ln", "-sf", Path.GetFullPath(Path.Combine(ToolsRoot.Directory, "..", "bin", "LORVIVIO.Pipeline.Animation." + standIn + ".exe")), anim);
-            // The engine's animation tools (their stand-in) are in the repository's bin folder.
+            // The engine's animation tools (their stand-in) are in the repository's bin folder, the Ruby interpreter
+            // (the slice program's) in the tools root's.
             Directory.CreateDirectory(Path.Combine(_root, "bin"));
             Shell("ln", "-s", Path.GetFullPath(Path.Combine(ToolsRoot.Directory, "..", "bin")), Path.Combine(_root, "bin", "anim"));
+            Shell("ln", "-s", Path.Combine(ToolsRoot.Directory, "bin", "ruby"), Path.Combine(_root, "bin", "ruby"));
             Replace("Configuration.meta", "</ConfigurationFilename>",
                 "</ConfigurationFilename><LocalConfigurationFilename>$(root)/project.local.xml</LocalConfigurationFilename>");
             File.WriteAllText(Path.Combine(_root, "project", "project.local.xml"), "<local><branches default=\"dev\"><branch name=\"dev\">" +
@@ -78,7 +80,7 @@ namespace LORVIVIO.Tests.PipelineEngine
             GC.Collect();
             GC.WaitForPendingFinalizers();
             // The link goes first, so that deleting the copy cannot reach the tests' folder.
-            foreach (string link in Links.Concat(new[] { "bin/anim" }))
+            foreach (string link in Links.Concat(new[] { "bin/anim", "bin/ruby" }))
                 Shell("rm", Path.Combine(_root, link));
             Shell("rm", "-r", Path.Combine(_root, "ironlib", "bin", "anim"));
             Directory.Delete(_root, true);
@@ -156,22 +158,36 @@ namespace LORVIVIO.Tests.PipelineEngine
             Assert.Equal(new[] { "default@player@0_sit.clip", "default@player@0_sit_idle.clip" }, compressed.Select(Path.GetFileName).OrderBy(n => n, StringComparer.Ordinal));
         }
 
-        [Fact]
-        public void CutsceneOfTwoShotsIsBuiltIntoItsPackFile()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void CutsceneOfTwoShotsIsBuiltIntoItsPackFile(bool rebuildScene)
         {
-            // The exported scene: its cut files (the scene's, its stream, its two shots'), a character with a face
-            // animation and a camera.
+            // The exported scene: its cut files (the scene's, its stream, its master and part list, its two shots'), a
+            // character with a face animation and a camera; beside it the shots' ranges (EST metadata) for a rebuild.
             string scene = Path.Combine(_branch.Export, "anim", "cutscene", "tb_shots", "tb_twoshot.icd.zip");
             string rpf = Path.Combine(_branch.Targets[LORVIVIO.Platform.Platform.Win64].ResourcePath, "anim", "cutscene", "cuts_tb_shots.rpf");
             const string clip = "<clip duration=\"2\"><property name=\"Compressionfile_DO_NOT_RESOURCE\"><attribute " +
                 "name=\"Compressionfile_DO_NOT_RESOURCE\" type=\"string\">default.txt</attribute></property></clip>";
             const string cut = "<rage__cutfCutsceneFile2><fTotalDuration value=\"4\"/><pCutsceneObjects><Item type=\"rage__cutfPedModelObject\">" +
                 "<cName>hero</cName></Item></pCutsceneObjects></rage__cutfCutsceneFile2>";
+            const string range = "<Item><Hour value=\"0\"/><Minute value=\"0\"/><Second value=\"{0}\"/><Frame value=\"0\"/></Item>";
             Directory.CreateDirectory(Path.GetDirectoryName(scene));
+            File.WriteAllText(Path.ChangeExtension(Path.ChangeExtension(scene, null), ".xml"), "<ShotDef><ReelList>" + String.Concat(new[] { 1, 2 }.Select(i =>
+                "<Item><EditName>tb_twoshot.avi</EditName><ShotName>shot_" + i + ".cutxml</ShotName><SourceTimeCode>" +
+                String.Format(range, 2 * i - 2) + String.Format(range, 2 * i) + "</SourceTimeCode></Item>")) + "</ReelList></ShotDef>");
+            if (rebuildScene)
+                Replace(Path.Combine("etc", "processors", "LORVIVIO.Pipeline.Processor.Animation.Cutscene.PreProcess.xml"),
+                    "\"RebuildScene\" type=\"bool\" value=\"false\"", "\"RebuildScene\" type=\"bool\" value=\"true\"");
             using (ZipFile zip = new ZipFile())
             {
-                foreach (string cutFile in new[] { "data.cutxml", "data_stream.cutxml", "shot_1.cutxml", "shot_2.cutxml" })
+                foreach (string cutFile in new[] { "data.cutxml", "data_stream.cutxml", "data_master.cutxml" })
                     zip.AddEntry(cutFile, cut);
+                foreach (string shot in new[] { "shot_1", "shot_2" })
+                    zip.AddEntry(shot + ".cutxml", "<rage__cutfCutsceneFile2><fTotalDuration value=\"2\"/><pCutsceneEventList><Item><cName>" +
+                        shot + "_camera</cName></Item></pCutsceneEventList></rage__cutfCutsceneFile2>");
+                zip.AddEntry("data.cutpart", "<RexRageCutscenePartFile><parts><Item><name>shot_1</name></Item><Item><name>shot_2</name></Item>" +
+                    "</parts></RexRageCutscenePartFile>");
                 zip.AddEntry("hero.anim", "hero anim");
                 zip.AddEntry("hero.clip", clip);
                 zip.AddEntry("faces/hero_face.anim", "hero face");
@@ -185,7 +201,15 @@ namespace LORVIVIO.Tests.PipelineEngine
             // The character's face was merged into its animation on the way to the compressed clips that were packed.
             string compressed = Path.Combine(_branch.Project.Cache, "convert", "dev", "anim", "cutscene", "tb_twoshot", "compression", "compression_templates");
             Assert.Contains("hero face", File.ReadAllText(Path.Combine(compressed, "hero.anim")));
-            Assert.Equal(new[] { "camera.anim", "camera.clip", "hero.anim", "hero.clip" }, Entries(rpf));
+            Assert.Equal(new[] { "camera.anim", "camera.clip", "hero.anim", "hero.clip", "tb_twoshot.cutxml" }, Entries(rpf));
+            // The finalised cut file is the scene's; a rebuilt scene was sliced into its shots, their cut files joined.
+            string packed;
+            using (ZipFile archive = ZipFile.Read(rpf))
+            using (StreamReader reader = new StreamReader(archive["tb_twoshot.cutxml"].OpenReader()))
+                packed = reader.ReadToEnd();
+            Assert.Contains("<cName>hero</cName>", packed);
+            Assert.Equal(rebuildScene, packed.Contains("shot_2_camera"));
+            Assert.Equal(rebuildScene, File.Exists(Path.Combine(compressed, "..", "..", "rebuild", "shot_2", "hero.anim")));
         }
     }
 }
