@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
 using System.Xml.Linq;
 using LORVIVIO.Configuration;
 using LORVIVIO.Pipeline.Core;
@@ -11,6 +12,7 @@ namespace LORVIVIO.Model.Animation
     /// A cutscene built from the branch's export data: a single exported part, or a concat list
     /// that joins several parts.
     /// </summary>
+    [DataContract]
     public class LocalCutscene : Cutscene
     {
         #region Constants

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Runtime.Serialization;
 using LORVIVIO.Model.Common;
 using LORVIVIO.Model.Common.Animation;
 
@@ -9,6 +10,7 @@ namespace LORVIVIO.Model.Animation
     /// <summary>
     /// The cutscenes found in a branch's export data (or sent by the statistics server).
     /// </summary>
+    [KnownType(typeof(LocalCutscene))]
     public class LocalCutsceneCollection : AssetBase, ICutsceneCollection
     {
         #region Member Data

@@ -9,6 +9,7 @@ namespace LORVIVIO.Model.Common
     /// Derived classes override LoadStatsInternal (load the stats themselves) or RequestStatistics
     /// (hand the request on), and mark each stat loaded as its property is set.
     /// </summary>
+    [System.Runtime.Serialization.DataContract]
     public abstract class StreamableAssetBase : AssetBase, IStreamableObject
     {
         #region Member Data

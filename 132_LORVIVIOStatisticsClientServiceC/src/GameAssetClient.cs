@@ -44,6 +44,15 @@ namespace LORVIVIO.Statistics.Client.ServiceClients
             : base(server)
         {
         }
+
+        /// <summary>
+        /// Initialises a new instance of the <see cref="GameAssetClient"/> class with the given
+        /// binding and address instead of the configured endpoint.
+        /// </summary>
+        public GameAssetClient(System.ServiceModel.Channels.Binding binding, EndpointAddress remoteAddress, bool displayMessageBox)
+            : base(binding, remoteAddress, displayMessageBox)
+        {
+        }
         #endregion
 
         #region Mission Methods

@@ -11,6 +11,7 @@ namespace LORVIVIO.Statistics.Common.ServiceContract
     /// Contract of the statistics server's GameAsset service.
     /// </summary>
     [ServiceContract]
+    [ServiceKnownType("GetKnownTypes", typeof(GameAssetKnownTypes))]
     public interface IGameAssetService
     {
         #region Methods

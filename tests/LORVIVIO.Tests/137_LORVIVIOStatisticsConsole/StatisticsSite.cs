@@ -52,6 +52,8 @@ namespace LORVIVIO.Tests.StatisticsConsole
             BugstarServer.BugstarStore store = new BugstarServer.BugstarStore();
             store.Load(XElement.Parse("<bugstar><studio id='1' name='North'/><project id='1' name='Testbed'>" +
                 "<user><id>10</id><username>builder</username><password>builder</password><friendlyName>Build Account</friendlyName><studio>1</studio><developer>true</developer></user>" +
+                "<mission><id>70</id><name>Prologue</name><missionId>PRO1</missionId><singleplayer>true</singleplayer><inactive>false</inactive>" +
+                "<checkpoints><checkpoint><id>71</id><checkpoint>Start</checkpoint><ordering>0</ordering></checkpoint></checkpoints></mission>" +
                 "</project></bugstar>"));
             this.m_bugstar = new BugstarServer.Server(
                 new Uri("http://127.0.0.1:" + bugstarPort + "/BugstarRestService-1.0/rest"),

@@ -1,11 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Runtime.Serialization;
 using System.ServiceModel;
 using System.ServiceModel.Web;
 using LORVIVIO.Base.Math;
+using LORVIVIO.Model.Common.Mission;
+using LORVIVIO.Statistics.Client.ServiceClients;
 using LORVIVIO.Statistics.Common.Dto.Telemetry;
 using LORVIVIO.Statistics.Common.Dto.Telemetry.Events;
 using LORVIVIO.Statistics.Common.Dto.Telemetry.Raw;
@@ -70,11 +73,19 @@ namespace LORVIVIO.Tests.PopulateTelemetryStats
                     long gamerId = new Random().Next(1, int.MaxValue);
                     string packets = Path.Combine(site.Root, "packets.xml");
 
-                    // Without -n the branch's assets are synced first: its weapons reach the server.
+                    // Without -n the branch's assets are synced first: its weapons and cutscenes (tb_excluded left out)
+                    // and the bug tracker's mission with its checkpoint reach the server.
                     WritePackets(packets, 3, gamerId, 900);
                     string log = Import(site, "", packets);
                     Assert.Contains("Sent 3 telemetry packets", log);
                     Assert.True(site.Count("Weapon") > 0, log);
+                    Assert.True(site.Count("Cutscene") == 2, log);
+                    using (GameAssetClient assets = new GameAssetClient(new BasicHttpBinding(), new EndpointAddress(new Uri(site.Address, "GameAsset.svc")), false))
+                    {
+                        IMission mission = assets.GetMissions().Single();
+                        Assert.Equal("PRO1", mission.MissionId);
+                        Assert.Equal("Start", mission.Checkpoints.Single().Name);
+                    }
 
                     // The file has grown by two packets: the second run carries on after the last one stored.
                     WritePackets(packets, 5, gamerId, 900);
