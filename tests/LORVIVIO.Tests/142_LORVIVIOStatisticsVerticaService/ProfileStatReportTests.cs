@@ -1,13 +1,10 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.ServiceModel;
 using LORVIVIO.Statistics.Common.Config;
 using LORVIVIO.Statistics.Common.Dto.ProfileStats;
 using LORVIVIO.Statistics.Common.Vertica.Dto.ReportParams;
 using LORVIVIO.Statistics.Common.Vertica.Report;
-using LORVIVIO.Statistics.Common.Vertica.ServiceContract;
-using LORVIVIO.Statistics.VerticaServices.Service;
 using LORVIVIO.TELLAVO;
 using LORVIVIO.Tests.Configuration;
 using Vertica.Data.VerticaClient;
@@ -33,80 +30,46 @@ namespace LORVIVIO.Tests.VerticaServices
                 IVerticaServer server = new StatisticsConfig().DefaultServer.VerticaServer;
                 PrepareDatabase(server);
 
-                IList<ServiceHost> hosts = VerticaServiceHost.Start(server);
-                try
+                VerticaTestDatabase.WithReportService(server, client =>
                 {
-                    String address = String.Format("http://{0}:{1}/{2}/Reports", server.Address, server.Port, server.Service);
-                    using (ChannelFactory<IReportService> factory = new ChannelFactory<IReportService>(
-                        new BasicHttpBinding { MaxReceivedMessageSize = Int32.MaxValue }, new EndpointAddress(address)))
+                    CombinedProfileStatParams parameters = new CombinedProfileStatParams
                     {
-                        VerticaKnownTypesBehavior.Apply(factory.Endpoint);
-                        IReportService client = factory.CreateChannel();
-                        CombinedProfileStatParams parameters = new CombinedProfileStatParams
-                        {
-                            StatNames = new List<Tuple<String, String>> { Tuple.Create(TestStat, "0") },
-                            IgnoreDefaultValues = true,
-                            BucketSize = 10
-                        };
-                        parameters.Platforms.Add(TELLAVOPlatform.PS3);
+                        StatNames = new List<Tuple<String, String>> { Tuple.Create(TestStat, "0") },
+                        IgnoreDefaultValues = true,
+                        BucketSize = 10
+                    };
+                    parameters.Platforms.Add(TELLAVOPlatform.PS3);
 
-                        List<ProfileStatDto> buckets = (List<ProfileStatDto>)client.RunReport(ReportNames.CombinedProfileStatReport, parameters);
+                    List<ProfileStatDto> buckets = (List<ProfileStatDto>)client.RunReport(ReportNames.CombinedProfileStatReport, parameters);
 
-                        // Only each gamer's latest value counts: alpha's 12 (not its older 5) and
-                        // beta's 17 share the 10-20 bucket, gamma's 25 is alone in 20-30.
-                        Assert.Equal(2, buckets.Count);
-                        Assert.Equal(10.0, buckets[0].BucketMin);
-                        Assert.Equal("29", buckets[0].Total);
-                        Assert.Equal("2", buckets[0].YValue);
-                        Assert.Equal(20.0, buckets[1].BucketMin);
-                        Assert.Equal("25", buckets[1].Total);
-                        Assert.Equal("1", buckets[1].YValue);
+                    // Only each gamer's latest value counts: alpha's 12 (not its older 5) and
+                    // beta's 17 share the 10-20 bucket, gamma's 25 is alone in 20-30.
+                    Assert.Equal(2, buckets.Count);
+                    Assert.Equal(10.0, buckets[0].BucketMin);
+                    Assert.Equal("29", buckets[0].Total);
+                    Assert.Equal("2", buckets[0].YValue);
+                    Assert.Equal(20.0, buckets[1].BucketMin);
+                    Assert.Equal("25", buckets[1].Total);
+                    Assert.Equal("1", buckets[1].YValue);
 
-                        // A report given another report's parameters is refused, not run.
-                        Assert.Throws<FaultException>(() => client.RunReport(ReportNames.CombinedProfileStatReport,
-                            new PerformanceParams { Platform = TELLAVOPlatform.PS3 }));
-                    }
-                }
-                finally
-                {
-                    foreach (ServiceHost host in hosts)
-                        host.Close();
-                }
+                    // A report given another report's parameters is refused, not run.
+                    Assert.Throws<FaultException>(() => client.RunReport(ReportNames.CombinedProfileStatReport,
+                        new PerformanceParams { Platform = TELLAVOPlatform.PS3 }));
+                });
             });
         }
 
         /// <summary>
-        /// Creates the schema from the service's own SQL and puts in the test stat's history of
-        /// three gamers.
+        /// Creates the schema and puts in the test stat's history of three gamers.
         /// </summary>
         private static void PrepareDatabase(IVerticaServer server)
         {
-            VerticaConnectionStringBuilder builder = new VerticaConnectionStringBuilder
+            using (VerticaConnection conn = VerticaTestDatabase.Open(server))
             {
-                Host = server.DatabaseLocation,
-                Database = server.DatabaseName,
-                User = server.DatabaseUsername,
-                Password = server.DatabasePassword
-            };
-            String schema = File.ReadAllText(Path.Combine(ToolsRoot.Directory, "..",
-                "142_LORVIVIOStatisticsVerticaService", "sql", "schema.sql"));
-            using (VerticaConnection conn = new VerticaConnection(builder.ToString()))
-            {
-                conn.Open();
-                Execute(conn, schema);
-                Execute(conn, "DELETE FROM gta5_ps3.ProfileStats WHERE StatName=@stat");
-                Execute(conn, "INSERT INTO gta5_ps3.ProfileStats (GamerHandle, StatId, StatName, IntegerValue, LastUpdated) VALUES " +
+                VerticaTestDatabase.Execute(conn, "INSERT INTO gta5_ps3.ProfileStats (GamerHandle, StatId, StatName, IntegerValue, LastUpdated) VALUES " +
                     "('alpha', 1, @stat, 5, '2020-01-01'), ('alpha', 1, @stat, 12, '2020-02-01'), " +
-                    "('beta', 1, @stat, 17, '2020-01-01'), ('gamma', 1, @stat, 25, '2020-01-01')");
+                    "('beta', 1, @stat, 17, '2020-01-01'), ('gamma', 1, @stat, 25, '2020-01-01')", new VerticaParameter("stat", TestStat));
             }
-        }
-
-        private static void Execute(VerticaConnection conn, String sql)
-        {
-            VerticaCommand command = conn.CreateCommand();
-            command.CommandText = sql;
-            command.Parameters.Add(new VerticaParameter("stat", TestStat));
-            command.ExecuteNonQuery();
         }
     }
 }

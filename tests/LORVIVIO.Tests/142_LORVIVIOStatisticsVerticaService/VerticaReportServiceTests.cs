@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Linq;
 using System.Net;
 using System.ServiceModel;
 using LORVIVIO.ManagedRage;
@@ -10,8 +8,6 @@ using LORVIVIO.Statistics.Common.Config;
 using LORVIVIO.Statistics.Common.Model.Telemetry.Performance;
 using LORVIVIO.Statistics.Common.Vertica.Dto.ReportParams;
 using LORVIVIO.Statistics.Common.Vertica.Report;
-using LORVIVIO.Statistics.Common.Vertica.ServiceContract;
-using LORVIVIO.Statistics.VerticaServices.Service;
 using LORVIVIO.TELLAVO;
 using LORVIVIO.Tests.Configuration;
 using Vertica.Data.VerticaClient;
@@ -38,8 +34,7 @@ namespace LORVIVIO.Tests.VerticaServices
                 uint releaseHash = StringHashUtil.atStringHash(BuildConfig.Release.ToString(), 0);
                 PrepareDatabase(server, releaseHash);
 
-                IList<ServiceHost> hosts = VerticaServiceHost.Start(server);
-                try
+                VerticaTestDatabase.WithReportService(server, client =>
                 {
                     // The data service (REST) answers with the countries the database holds.
                     using (WebClient web = new WebClient())
@@ -48,89 +43,53 @@ namespace LORVIVIO.Tests.VerticaServices
                             web.DownloadString(String.Format("http://{0}:{1}/{2}/Data/Countries", server.Address, server.Port, server.Service)));
                     }
 
-                    String address = String.Format("http://{0}:{1}/{2}/Reports", server.Address, server.Port, server.Service);
-                    using (ChannelFactory<IReportService> factory = new ChannelFactory<IReportService>(
-                        new BasicHttpBinding { MaxReceivedMessageSize = Int32.MaxValue }, new EndpointAddress(address)))
+                    PerformanceParams parameters = new PerformanceParams
                     {
-                        VerticaKnownTypesBehavior.Apply(factory.Endpoint);
-                        IReportService client = factory.CreateChannel();
-                        PerformanceParams parameters = new PerformanceParams
-                        {
-                            Build = TestBuild,
-                            Platform = TELLAVOPlatform.PS3,
-                            BuildConfig = BuildConfig.Release
-                        };
+                        Build = TestBuild,
+                        Platform = TELLAVOPlatform.PS3,
+                        BuildConfig = BuildConfig.Release
+                    };
 
-                        List<MemoryPoolStat> stats = (List<MemoryPoolStat>)client.RunReport(ReportNames.MemoryPoolsReport, parameters);
+                    List<MemoryPoolStat> stats = (List<MemoryPoolStat>)client.RunReport(ReportNames.MemoryPoolsReport, parameters);
 
-                        // Two submissions of the build sampled pool 5 in mission 77; the Debug build's
-                        // sample is left out.
-                        MemoryPoolStat stat = Assert.Single(stats);
-                        Assert.Equal("5", stat.PoolName);
-                        Assert.Equal("77", stat.MissionName);
-                        Assert.Equal(2, stat.NumSamples);
-                        Assert.Equal(100u, stat.MinPeak);
-                        Assert.Equal(200.0, stat.AvgPeak);
-                        Assert.Equal(300u, stat.MaxPeak);
+                    // Two submissions of the build sampled pool 5 in mission 77; the Debug build's
+                    // sample is left out.
+                    MemoryPoolStat stat = Assert.Single(stats);
+                    Assert.Equal("5", stat.PoolName);
+                    Assert.Equal("77", stat.MissionName);
+                    Assert.Equal(2, stat.NumSamples);
+                    Assert.Equal(100u, stat.MinPeak);
+                    Assert.Equal(200.0, stat.AvgPeak);
+                    Assert.Equal(300u, stat.MaxPeak);
 
-                        Assert.Throws<FaultException>(() => client.RunReport("NoSuchReport", parameters));
-                    }
-                }
-                finally
-                {
-                    foreach (ServiceHost host in hosts)
-                        host.Close();
-                }
+                    Assert.Throws<FaultException>(() => client.RunReport("NoSuchReport", parameters));
+                });
             });
         }
 
         /// <summary>
-        /// Creates the schema from the service's own SQL and puts in three pool samples of the
-        /// test build: two in the Release configuration and one in Debug.
+        /// Creates the schema and puts in three pool samples of the test build: two in the Release
+        /// configuration and one in Debug.
         /// </summary>
         private static void PrepareDatabase(IVerticaServer server, uint releaseHash)
         {
-            VerticaConnectionStringBuilder builder = new VerticaConnectionStringBuilder
+            using (VerticaConnection conn = VerticaTestDatabase.Open(server))
             {
-                Host = server.DatabaseLocation,
-                Database = server.DatabaseName,
-                User = server.DatabaseUsername,
-                Password = server.DatabasePassword
-            };
-            String schema = File.ReadAllText(Path.Combine(ToolsRoot.Directory, "..",
-                "142_LORVIVIOStatisticsVerticaService", "sql", "schema.sql"));
-            using (VerticaConnection conn = new VerticaConnection(builder.ToString()))
-            {
-                conn.Open();
-                Execute(conn, schema);
-                Execute(conn, "DELETE FROM socialclub.Country WHERE Code = 'TL'");
-                Execute(conn, "INSERT INTO socialclub.Country (Name, Code) VALUES ('Testland', 'TL')");
-                Execute(conn, "DELETE FROM gta5_ps3.Telemetry_Gta5Debug_MEMORY_POOL_POOLS WHERE SubmissionId IN (SELECT SubmissionId FROM gta5_ps3.Telemetry_Gta5_header WHERE ver=@ver)");
-                Execute(conn, "DELETE FROM gta5_ps3.Telemetry_Gta5Debug_MEMORY_POOL WHERE SubmissionId IN (SELECT SubmissionId FROM gta5_ps3.Telemetry_Gta5_header WHERE ver=@ver)");
-                Execute(conn, "DELETE FROM gta5_ps3.Telemetry_Gta5_header WHERE ver=@ver");
+                VerticaTestDatabase.Execute(conn, "INSERT INTO socialclub.Country (Name, Code) VALUES ('Testland', 'TL')");
                 uint debugHash = StringHashUtil.atStringHash(BuildConfig.Debug.ToString(), 0);
                 long[][] samples = { new long[] { 9900011, releaseHash, 100 }, new long[] { 9900012, releaseHash, 300 }, new long[] { 9900013, debugHash, 900 } };
                 foreach (long[] sample in samples)
                 {
-                    Execute(conn, "INSERT INTO gta5_ps3.Telemetry_Gta5_header (SubmissionId, ver) VALUES (@id, @ver)", sample);
-                    Execute(conn, "INSERT INTO gta5_ps3.Telemetry_Gta5Debug_MEMORY_POOL (SubmissionId, TupleId, build, m) VALUES (@id, 1, @build, 77)", sample);
-                    Execute(conn, "INSERT INTO gta5_ps3.Telemetry_Gta5Debug_MEMORY_POOL_POOLS (SubmissionId, TupleId, ParentId, n, p) VALUES (@id, 2, 1, 5, @peak)", sample);
+                    Func<VerticaParameter[]> values = () => new[]
+                    {
+                        new VerticaParameter("ver", TestBuild), new VerticaParameter("id", sample[0]),
+                        new VerticaParameter("build", sample[1]), new VerticaParameter("peak", sample[2])
+                    };
+                    VerticaTestDatabase.Execute(conn, "INSERT INTO gta5_ps3.Telemetry_Gta5_header (SubmissionId, ver) VALUES (@id, @ver)", values());
+                    VerticaTestDatabase.Execute(conn, "INSERT INTO gta5_ps3.Telemetry_Gta5Debug_MEMORY_POOL (SubmissionId, TupleId, build, m) VALUES (@id, 1, @build, 77)", values());
+                    VerticaTestDatabase.Execute(conn, "INSERT INTO gta5_ps3.Telemetry_Gta5Debug_MEMORY_POOL_POOLS (SubmissionId, TupleId, ParentId, n, p) VALUES (@id, 2, 1, 5, @peak)", values());
                 }
             }
-        }
-
-        private static void Execute(VerticaConnection conn, String sql, long[] sample = null)
-        {
-            VerticaCommand command = conn.CreateCommand();
-            command.CommandText = sql;
-            command.Parameters.Add(new VerticaParameter("ver", TestBuild));
-            if (sample != null)
-            {
-                command.Parameters.Add(new VerticaParameter("id", sample[0]));
-                command.Parameters.Add(new VerticaParameter("build", sample[1]));
-                command.Parameters.Add(new VerticaParameter("peak", sample[2]));
-            }
-            command.ExecuteNonQuery();
         }
     }
 }

@@ -70,7 +70,7 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.Online
                 sb.AppendFormat("INNER JOIN {0}.Telemetry_Gta5_header h2 ON h.SessionId=h2.SessionId ", schema);
                 // Zero session ids and zero mp values are excluded on both headers so unrelated
                 // submissions do not share a session start.
-                sb.Append("WHERE h.SessionId != 0 AND h2.SessionId != 0 AND h.mp != 0 AND h2.mp != 0 AND IFNULL(host.SessionType, 0) = 0");
+                sb.Append("WHERE h.SessionId != 0 AND h2.SessionId != 0 AND h.mp != 0 AND h2.mp != 0 AND IFNULL(host.SessionType, 0) = 0 ");
                 sb.Append("GROUP BY h.SessionId ");
                 sb.Append(") AS SessionLimits ON h.SessionId=SessionLimits.SessionId ");
                 AddRestrictions(sb, platform, parameters, "w", null);

@@ -105,7 +105,7 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
                 // Characters whose total is at or above UpperXPLimit are excluded. Because the
                 // limit is applied inside each platform SELECT, the filter is part of every
                 // unioned branch.
-                queryBuilder.AppendFormat("WHERE MaxXp.xp < {0}", parameters.UpperXPLimit);
+                queryBuilder.AppendFormat("WHERE MaxXp.xp < {0} ", parameters.UpperXPLimit);
             }
 
             queryBuilder.AppendFormat(") AS AllStats ", new object[0]);

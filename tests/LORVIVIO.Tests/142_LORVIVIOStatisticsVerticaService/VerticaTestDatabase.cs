@@ -1,0 +1,74 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.ServiceModel;
+using LORVIVIO.Statistics.Common.Config;
+using LORVIVIO.Statistics.Common.Vertica.Report;
+using LORVIVIO.Statistics.Common.Vertica.ServiceContract;
+using LORVIVIO.Statistics.VerticaServices.Service;
+using LORVIVIO.Tests.Configuration;
+using Vertica.Data.VerticaClient;
+
+namespace LORVIVIO.Tests.VerticaServices
+{
+    /// <summary>
+    /// The statistics database as the Vertica service tests use it, and the report service hosted as
+    /// the web server would host it.
+    /// </summary>
+    internal static class VerticaTestDatabase
+    {
+        /// <summary>
+        /// Drops the schemas of the statistics database and creates them anew, empty, from the service's
+        /// own SQL; returns the open connection.
+        /// </summary>
+        public static VerticaConnection Open(IVerticaServer server)
+        {
+            VerticaConnectionStringBuilder builder = new VerticaConnectionStringBuilder
+            {
+                Host = server.DatabaseLocation,
+                Database = server.DatabaseName,
+                User = server.DatabaseUsername,
+                Password = server.DatabasePassword
+            };
+            VerticaConnection conn = new VerticaConnection(builder.ToString());
+            conn.Open();
+            Execute(conn, "DROP SCHEMA IF EXISTS socialclub, ugc, gta5_ps3, gta5_xbox360, gta5_sc, gta5_win CASCADE");
+            Execute(conn, File.ReadAllText(Path.Combine(ToolsRoot.Directory, "..",
+                "142_LORVIVIOStatisticsVerticaService", "sql", "schema.sql")));
+            return conn;
+        }
+
+        public static void Execute(VerticaConnection conn, String sql, params VerticaParameter[] parameters)
+        {
+            VerticaCommand command = conn.CreateCommand();
+            command.CommandText = sql;
+            foreach (VerticaParameter parameter in parameters)
+                command.Parameters.Add(parameter);
+            command.ExecuteNonQuery();
+        }
+
+        /// <summary>
+        /// Hosts the data and report services on the server's Vertica server and hands a report
+        /// service client to the action.
+        /// </summary>
+        public static void WithReportService(IVerticaServer server, Action<IReportService> action)
+        {
+            IList<ServiceHost> hosts = VerticaServiceHost.Start(server);
+            try
+            {
+                String address = String.Format("http://{0}:{1}/{2}/Reports", server.Address, server.Port, server.Service);
+                using (ChannelFactory<IReportService> factory = new ChannelFactory<IReportService>(
+                    new BasicHttpBinding { MaxReceivedMessageSize = Int32.MaxValue }, new EndpointAddress(address)))
+                {
+                    VerticaKnownTypesBehavior.Apply(factory.Endpoint);
+                    action(factory.CreateChannel());
+                }
+            }
+            finally
+            {
+                foreach (ServiceHost host in hosts)
+                    host.Close();
+            }
+        }
+    }
+}
