@@ -222,5 +222,23 @@ BEGIN
         EXECUTE format('CREATE TABLE IF NOT EXISTS %I.Telemetry_Gta5Debug_CAPTURE_THREAD (
             SubmissionId BIGINT NOT NULL, TupleId BIGINT, zone BIGINT, name BIGINT,
             min DOUBLE PRECISION, max DOUBLE PRECISION, avg DOUBLE PRECISION, std DOUBLE PRECISION)', s);
+        -- Mini game leaderboards of leaderboard version 1 (the version the host's ps3, xbox and win
+        -- LeaderboardVersion settings name): each player's medal, and in the detailed ones the
+        -- medal counts, at a time.
+        EXECUTE format('CREATE TABLE IF NOT EXISTS %I.Leaderboard_Player_Stats_v1_MINI_GAMES_TRIATHLON (
+            PlayerName VARCHAR(64), Timestamp TIMESTAMP, MEDAL INTEGER)', s);
+        EXECUTE format('CREATE TABLE IF NOT EXISTS %I.Leaderboard_Player_Stats_v1_MINI_GAMES_SRANGE (
+            PlayerName VARCHAR(64), Timestamp TIMESTAMP, MEDAL INTEGER)', s);
+        EXECUTE format('CREATE TABLE IF NOT EXISTS %I.Leaderboard_Player_Stats_v1_MINI_GAMES_HUNTING (
+            PlayerName VARCHAR(64), Timestamp TIMESTAMP, MEDAL_COLUMN INTEGER)', s);
+        EXECUTE format('CREATE TABLE IF NOT EXISTS %I.Leaderboard_Player_Stats_v1_MINI_GAMES_RACES (
+            PlayerName VARCHAR(64), Timestamp TIMESTAMP, MEDAL INTEGER, NUM_BRONZE_MEDALS INTEGER,
+            NUM_SILVER_MEDALS INTEGER, NUM_GOLD_MEDALS INTEGER)', s);
+        EXECUTE format('CREATE TABLE IF NOT EXISTS %I.Leaderboard_Player_Stats_v1_MINI_GAMES_FLIGHT_SCHOOL_BY_TIME (
+            PlayerName VARCHAR(64), Timestamp TIMESTAMP, MEDAL INTEGER, NUM_BRONZE_MEDALS INTEGER,
+            NUM_SILVER_MEDALS INTEGER, NUM_GOLD_MEDALS INTEGER)', s);
+        EXECUTE format('CREATE TABLE IF NOT EXISTS %I.Leaderboard_Player_Stats_v1_MINI_GAMES_FLIGHT_SCHOOL_BY_DIST (
+            PlayerName VARCHAR(64), Timestamp TIMESTAMP, MEDAL INTEGER, NUM_BRONZE_MEDALS INTEGER,
+            NUM_SILVER_MEDALS INTEGER, NUM_GOLD_MEDALS INTEGER)', s);
     END LOOP;
 END $$;

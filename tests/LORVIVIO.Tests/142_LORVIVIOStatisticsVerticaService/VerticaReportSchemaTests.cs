@@ -29,10 +29,11 @@ namespace LORVIVIO.Tests.VerticaServices
         private static readonly DateTime Day = new DateTime(2020, 1, 1);
 
         /// <summary>
-        /// Reports that PostgreSQL cannot run as Vertica does, by what stops them: Vertica's
-        /// TIMESTAMPADD/DATEDIFF with a bare date part, PERCENTILE_DISC as a window function, a sum
-        /// read as a long (PostgreSQL sums to numeric), the hourly report's maximum over no rows,
-        /// a result type the service's known types lack, and the host's leaderboard version settings.
+        /// Reports not run here, by what stops them: Vertica's TIMESTAMPADD/DATEDIFF with a bare
+        /// date part, PERCENTILE_DISC as a window function, a sum read as a long (PostgreSQL sums to
+        /// numeric), which PostgreSQL runs otherwise; the hourly report's maximum over no rows; a
+        /// result type that the service's known types lack; the leaderboard versions, which are
+        /// settings of the web server's (StatisticsServerHost's) configuration, not of the test host's.
         /// </summary>
         private static readonly String[] NotRunHere =
         {
