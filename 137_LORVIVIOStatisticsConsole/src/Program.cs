@@ -155,9 +155,11 @@ namespace LORVIVIO.Statistics.Console
                     while (continueExecution)
                     {
                         PrettyPrintCaret();
-                        // ReadLine returns null at end of input; HandleCommand ignores it, so with
-                        // redirected input the loop keeps spinning rather than exiting.
+                        // ReadLine returns null at end of input (redirected input): that ends the
+                        // program as the end of a script does.
                         String commandString = System.Console.ReadLine();
+                        if (null == commandString)
+                            break;
                         CommandResult commandResult = CommandResult.Ignored;
                         try
                         {
