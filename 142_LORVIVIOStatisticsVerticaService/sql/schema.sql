@@ -10,6 +10,33 @@ CREATE OR REPLACE FUNCTION ISNULL(anycompatible, anycompatible) RETURNS anycompa
 DROP FUNCTION IF EXISTS IFNULL(anyelement, anyelement);
 CREATE OR REPLACE FUNCTION IFNULL(anycompatible, anycompatible) RETURNS anycompatible
     LANGUAGE SQL IMMUTABLE AS 'SELECT COALESCE($1, $2)';
+-- Vertica's DATE(n) is day n counted from 0001-01-01 as day 1.
+CREATE OR REPLACE FUNCTION DATE(BIGINT) RETURNS DATE
+    LANGUAGE SQL IMMUTABLE AS 'SELECT DATE ''0001-01-01'' + ($1 - 1)::INTEGER';
+-- Vertica's TIMESTAMPADD(part, n, t) adds n of the date part ('ss' for second) to t; the Vertica
+-- client quotes a bare date part.
+CREATE OR REPLACE FUNCTION TIMESTAMPADD(datepart TEXT, BIGINT, TIMESTAMP) RETURNS TIMESTAMP LANGUAGE SQL IMMUTABLE AS
+    'SELECT $3 + $2 * (''1 '' || CASE lower($1) WHEN ''ss'' THEN ''second'' ELSE $1 END)::INTERVAL';
+-- Vertica's DATEDIFF(part, a, b) counts the boundaries of the date part crossed from a to b (a
+-- week starts on Monday); TIMESTAMPDIFF is the same.
+CREATE OR REPLACE FUNCTION DATEDIFF(datepart TEXT, TIMESTAMP, TIMESTAMP) RETURNS BIGINT LANGUAGE SQL IMMUTABLE AS
+    'SELECT CASE lower($1) WHEN ''year'' THEN (EXTRACT(YEAR FROM $3) - EXTRACT(YEAR FROM $2))::BIGINT
+        WHEN ''month'' THEN ((EXTRACT(YEAR FROM $3) - EXTRACT(YEAR FROM $2)) * 12 + EXTRACT(MONTH FROM $3) - EXTRACT(MONTH FROM $2))::BIGINT
+        ELSE ((EXTRACT(EPOCH FROM DATE_TRUNC($1, $3)) - EXTRACT(EPOCH FROM DATE_TRUNC($1, $2)))
+            / EXTRACT(EPOCH FROM (''1 '' || $1)::INTERVAL))::BIGINT END';
+CREATE OR REPLACE FUNCTION TIMESTAMPDIFF(datepart TEXT, TIMESTAMP, TIMESTAMP) RETURNS BIGINT
+    LANGUAGE SQL IMMUTABLE AS 'SELECT DATEDIFF($1, $2, $3)';
+-- Vertica's PERCENTILE_DISC(p) WITHIN GROUP (ORDER BY e) OVER (...) is the first e in order whose
+-- cumulative distribution reaches p; the Vertica client writes it PERCENTILE_DISC_OVER(p, e) OVER
+-- (...), an aggregate whose state holds p and then the values that are not null.
+CREATE OR REPLACE FUNCTION PERCENTILE_DISC_ADD(DOUBLE PRECISION[], DOUBLE PRECISION, DOUBLE PRECISION)
+    RETURNS DOUBLE PRECISION[] LANGUAGE SQL IMMUTABLE AS
+    'SELECT CASE WHEN $3 IS NULL THEN $1 ELSE COALESCE($1, ARRAY[$2]) || $3 END';
+CREATE OR REPLACE FUNCTION PERCENTILE_DISC_PICK(DOUBLE PRECISION[]) RETURNS DOUBLE PRECISION
+    LANGUAGE SQL IMMUTABLE AS 'SELECT (SELECT ARRAY_AGG(v ORDER BY v) FROM UNNEST($1[2:]) v)
+        [GREATEST(1, CEIL($1[1]::NUMERIC * (ARRAY_LENGTH($1, 1) - 1)))::INTEGER]';
+CREATE OR REPLACE AGGREGATE PERCENTILE_DISC_OVER(DOUBLE PRECISION, DOUBLE PRECISION) (
+    SFUNC = PERCENTILE_DISC_ADD, STYPE = DOUBLE PRECISION[], FINALFUNC = PERCENTILE_DISC_PICK);
 
 -- Social club accounts, clans and countries (Conversion.SocialClubSchema).
 CREATE SCHEMA IF NOT EXISTS socialclub;
@@ -49,15 +76,16 @@ BEGIN
         EXECUTE format('CREATE TABLE IF NOT EXISTS %I.Telemetry_Gta5_header (
             SubmissionId BIGINT NOT NULL, ver INTEGER, lvl BIGINT, mid BIGINT, DateTime TIMESTAMP,
             AccountId BIGINT, SessionId BIGINT, mp INTEGER, cid INTEGER)', s);
-        -- Frame samples: position (x, y), frame rate (fps), update/draw/gpu times (ut, dt, gt),
+        -- Frame samples: position (x, y, z), frame rate (fps), update/draw/gpu times (ut, dt, gt),
         -- index, gbuffer index, object and drawcall counts (idx, gidx, oc, dcc), cutscene hash
-        -- (cut), automated test number (au), game paused (gp) and loading screen (ls) flags, the
-        -- game's hour of day (th) and the mission checkpoint (chk).
+        -- (cut), the cutscene's frame, total frames and concat section (cuf, ctf, ccc), automated
+        -- test number (au), game paused (gp) and loading screen (ls) flags, the game's hour of day
+        -- (th) and the mission checkpoint (chk).
         EXECUTE format('CREATE TABLE IF NOT EXISTS %I.Telemetry_Gta5Debug_DRAW_LISTS (
             SubmissionId BIGINT NOT NULL, TupleId BIGINT, build BIGINT, au INTEGER,
-            x DOUBLE PRECISION, y DOUBLE PRECISION, fps DOUBLE PRECISION, ut DOUBLE PRECISION,
+            x DOUBLE PRECISION, y DOUBLE PRECISION, z DOUBLE PRECISION, fps DOUBLE PRECISION, ut DOUBLE PRECISION,
             dt DOUBLE PRECISION, gt DOUBLE PRECISION, idx BIGINT, gidx BIGINT, oc BIGINT, dcc BIGINT,
-            cut BIGINT, gp INTEGER, ls INTEGER, th INTEGER, chk VARCHAR(128))', s);
+            cut BIGINT, cuf BIGINT, ctf BIGINT, ccc BIGINT, gp INTEGER, ls INTEGER, th INTEGER, chk VARCHAR(128))', s);
         -- Memory shortfall samples: position (x, y), physical and virtual shortfall (msf, vsf).
         EXECUTE format('CREATE TABLE IF NOT EXISTS %I.Telemetry_Gta5Debug_HEATMAP (
             SubmissionId BIGINT NOT NULL, TupleId BIGINT, x DOUBLE PRECISION, y DOUBLE PRECISION,
@@ -193,9 +221,9 @@ BEGIN
         EXECUTE format('CREATE TABLE IF NOT EXISTS %I.Telemetry_Gta5Debug_GAMEPLAY_FPS (
             SubmissionId BIGINT NOT NULL, TupleId BIGINT, DateTime TIMESTAMP, x DOUBLE PRECISION, y DOUBLE PRECISION,
             fps DOUBLE PRECISION)', s);
-        -- Draw list entity counts (dlc) of a frame sample (ParentId).
+        -- Draw list name hashes (dln) and entity counts (dlc) of a frame sample (ParentId).
         EXECUTE format('CREATE TABLE IF NOT EXISTS %I.Telemetry_Gta5Debug_DRAW_LISTS_DLS (
-            SubmissionId BIGINT NOT NULL, TupleId BIGINT, ParentId BIGINT NOT NULL, dlc BIGINT)', s);
+            SubmissionId BIGINT NOT NULL, TupleId BIGINT, ParentId BIGINT NOT NULL, dln BIGINT, dlc BIGINT)', s);
         -- Cutscene lighting costs: cutscene hash (name), depth of field active, camera and lighting
         -- approved flags; minimum, maximum, average and deviation of each cost.
         EXECUTE format('CREATE TABLE IF NOT EXISTS %I.Telemetry_Gta5Debug_CUTSCENELIGHTS (

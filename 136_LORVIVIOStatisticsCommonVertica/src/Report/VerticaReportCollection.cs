@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
 using LORVIVIO.Model.Common.Report;
+using LORVIVIO.Model.Statistics.Captures.Historical;
 using LORVIVIO.Statistics.Common.Dto;
 
 namespace LORVIVIO.Statistics.Common.Vertica.Report
@@ -17,13 +18,14 @@ namespace LORVIVIO.Statistics.Common.Vertica.Report
         /// <summary>
         /// Known types of the report service: the report parameter data contracts of this
         /// assembly and the report result types (marked with ReportTypeAttribute) of the
-        /// statistics common assembly, each also as a list, since reports return lists of them.
+        /// statistics common and statistics model assemblies, each also as a list, since reports
+        /// return lists of them.
         /// </summary>
         public static IEnumerable<Type> GetKnownTypes(ICustomAttributeProvider provider)
         {
             IEnumerable<Type> parameterTypes = typeof(VerticaReportCollection).Assembly.GetTypes()
                 .Where(type => type.IsDefined(typeof(DataContractAttribute), false));
-            IEnumerable<Type> resultTypes = typeof(IDto).Assembly.GetTypes()
+            IEnumerable<Type> resultTypes = typeof(IDto).Assembly.GetTypes().Concat(typeof(HistoricalZoneResults).Assembly.GetTypes())
                 .Where(type => type.IsDefined(typeof(ReportTypeAttribute), false));
 
             foreach (Type type in parameterTypes.Concat(resultTypes).Where(type => !type.IsAbstract && !type.IsGenericTypeDefinition))

@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Text.RegularExpressions;
 using Npgsql;
 
 namespace Vertica.Data.VerticaClient
@@ -72,7 +73,12 @@ namespace Vertica.Data.VerticaClient
         {
             using (NpgsqlCommand command = CreateInner())
             {
-                return command.ExecuteScalar();
+                // Vertica sums integers to an integer where PostgreSQL sums a bigint to a numeric:
+                // a whole numeric comes back as the long that Vertica gives.
+                Object value = command.ExecuteScalar();
+                if (value is decimal && decimal.Truncate((decimal)value) == (decimal)value && Math.Abs((decimal)value) <= long.MaxValue)
+                    return (long)(decimal)value;
+                return value;
             }
         }
 
@@ -98,12 +104,24 @@ namespace Vertica.Data.VerticaClient
             if (this.Connection == null)
                 throw new InvalidOperationException("The command has no connection.");
             this.Connection.CloseOpenReader();
-            NpgsqlCommand command = new NpgsqlCommand(this.CommandText, this.Connection.Inner);
+            NpgsqlCommand command = new NpgsqlCommand(ToPostgreSql(this.CommandText), this.Connection.Inner);
             // A transaction open on the connection takes in the command without being named.
             // Vertica has no unsigned types: an unsigned value goes as the next wider signed one.
             foreach (VerticaParameter parameter in this.Parameters)
                 command.Parameters.AddWithValue(parameter.ParameterName, ToSigned(parameter.Value) ?? DBNull.Value);
             return command;
+        }
+
+        // Vertica's dialect where PostgreSQL lacks it, for the functions of the statistics schema's
+        // shim: TIMESTAMPADD, DATEDIFF and TIMESTAMPDIFF take their bare date part quoted, and the
+        // analytic PERCENTILE_DISC(p) WITHIN GROUP (ORDER BY e) OVER (...) becomes the aggregate
+        // PERCENTILE_DISC_OVER(p, e) OVER (...).
+        private static readonly Regex DatePart = new Regex(@"\b(TIMESTAMPADD|DATEDIFF|TIMESTAMPDIFF)\s*\(\s*(\w+)\s*,", RegexOptions.IgnoreCase);
+        private static readonly Regex Percentile = new Regex(@"\bPERCENTILE_DISC\s*\(([^()]*)\)\s*WITHIN\s+GROUP\s*\(\s*ORDER\s+BY\s+([^()]*?)\s*\)\s*(?=OVER\b)", RegexOptions.IgnoreCase);
+
+        private static String ToPostgreSql(String sql)
+        {
+            return sql == null ? null : Percentile.Replace(DatePart.Replace(sql, "$1('$2',"), "PERCENTILE_DISC_OVER($1, $2) ");
         }
 
         private static Object ToSigned(Object value)

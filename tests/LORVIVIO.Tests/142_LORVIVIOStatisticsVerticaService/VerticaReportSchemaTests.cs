@@ -29,18 +29,10 @@ namespace LORVIVIO.Tests.VerticaServices
         private static readonly DateTime Day = new DateTime(2020, 1, 1);
 
         /// <summary>
-        /// Reports not run here, by what stops them: Vertica's TIMESTAMPADD/DATEDIFF with a bare
-        /// date part, PERCENTILE_DISC as a window function, a sum read as a long (PostgreSQL sums to
-        /// numeric), which PostgreSQL runs otherwise; the hourly report's maximum over no rows; a
-        /// result type that the service's known types lack; the leaderboard versions, which are
-        /// settings of the web server's (StatisticsServerHost's) configuration, not of the test host's.
+        /// Reports not run here: the leaderboard versions are settings of the web server's
+        /// (StatisticsServerHost's) configuration, and the test host has no configuration file.
         /// </summary>
-        private static readonly String[] NotRunHere =
-        {
-            "MPBetting", "NewMPBetting", "MPInvitesReport", "MPTransactionHistory", "MPDeathmatchInjury",
-            "CutsPerf", "CutsPerfDetails", "MissionPerf", "OnlineGamerCount", "MPHourlyCash",
-            "CutsceneCaptures", "PerUserMiniGameMedals"
-        };
+        private static readonly String[] NotRunHere = { "PerUserMiniGameMedals" };
 
         [Fact]
         public void EveryReportRunsOnTheEmptySchema()
@@ -102,6 +94,8 @@ namespace LORVIVIO.Tests.VerticaServices
                     String job = "INSERT INTO gta5_ps3.Telemetry_Gta5_JOB (SubmissionId, DateTime, PublicContentId, MatchType, Result) VALUES (@id, @time, 'M1', 0, @b)";
                     Submit(conn, 21, 1, 5, 0, 20, job, null, 0);
                     Submit(conn, 22, 2, 5, 0, 21, job, null, 2);
+                    // Gamer 1 bets 40 on match 5.
+                    Submit(conn, 23, 1, 5, 0, 19, "INSERT INTO gta5_ps3.Telemetry_Gta5_TELLAVO_BET (SubmissionId, DateTime, Amount) VALUES (@id, @time, @b)", null, 40);
                 }
 
                 VerticaTestDatabase.WithReportService(server, client =>
@@ -131,6 +125,13 @@ namespace LORVIVIO.Tests.VerticaServices
                         Assert.Equal("M1", mission.PublicContentId);
                         Assert.Equal(new ulong[] { 2, 1, 1 }, new[] { mission.TimesPerformed, mission.TimesPassed, mission.TimesFailed });
                     }
+
+                    // The bet falls in the quarter hour of its match's job, 10:20.
+                    MPBettingParams betting = new MPBettingParams { StartDate = Day, EndDate = Day.AddDays(1), GroupMode = DateTimeGroupMode.Minutes15 };
+                    betting.Platforms.Add(TELLAVOPlatform.PS3);
+                    HistoricalBettingStat bet = Assert.Single(((HistoricalBettingStats)client.RunReport(ReportNames.MPBettingReport, betting)).Values);
+                    Assert.Equal(Day.AddMinutes(615), bet.StartInterval);
+                    Assert.Equal(40m, bet.AmountBet);
                 });
             });
         }

@@ -36,9 +36,19 @@ namespace LORVIVIO.Statistics.Common.Model.Telemetry
 
     [DataContract]
     [Serializable]
-    public class HistoricalBettingStat : Range<DateTime>
+    public class HistoricalBettingStat : Range<DateTime>, IComparable<HistoricalBettingStat>
     {
         #region Properties
+
+        /// <summary>
+        /// Start of the interval, as the betting reports select it; the intervals sort by it.
+        /// </summary>
+        [DataMember]
+        public DateTime StartInterval
+        {
+            get;
+            set;
+        }
 
         [DataMember]
         public UInt64 BetsMade
@@ -88,6 +98,11 @@ namespace LORVIVIO.Statistics.Common.Model.Telemetry
         }
 
         #endregion Properties
+
+        public int CompareTo(HistoricalBettingStat other)
+        {
+            return this.StartInterval.CompareTo(other.StartInterval);
+        }
     }
 
 } // LORVIVIO.Statistics.Common.Model.Telemetry

@@ -61,14 +61,13 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
                 session.RetrieveAll<IntermediateStat>(new StringQuery(this.CreateExperienceQuery(parameters))).ToList();
 
             // The hour range is taken from all three result sets, so every Hour indexed below
-            // already exists in the dictionary.
-            uint max = System.Math.Max(earns.Max(item => item.Hour), spends.Max(item => item.Hour));
-            max = System.Math.Max(max, experience.Max(item=> item.Hour));
+            // already exists in the dictionary; with no rows in them the range is empty.
+            int max = earns.Concat(spends).Concat(experience).Select(item => (int)item.Hour).DefaultIfEmpty(-1).Max();
 
             // Filling the gaps means hours with no activity still appear, with zero values.
-            for (uint i = 0; i <= max; i++)
+            for (int i = 0; i <= max; i++)
             {
-                stats[i] = new HourlyCashStat(i);
+                stats[(uint)i] = new HourlyCashStat((uint)i);
             }
             
             foreach (IntermediateStat earn in earns)
