@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.ServiceModel;
 using LORVIVIO.Statistics.Client.ServiceClients;
@@ -9,6 +8,7 @@ using LORVIVIO.Statistics.Common.Dto.Reports;
 using LORVIVIO.Statistics.Common.Model.Telemetry.Performance;
 using LORVIVIO.Tests.Configuration;
 using LORVIVIO.Tests.StatisticsConsole;
+using LORVIVIO.Tests.VerticaServices;
 using Vertica.Data.VerticaClient;
 using Xunit;
 
@@ -62,7 +62,7 @@ namespace LORVIVIO.Tests.StatsServer
 
                     // A second run of the same parameters is answered from the report cache, even with
                     // the samples gone.
-                    DeleteSamples(vertica);
+                    VerticaTestDatabase.Open(vertica).Dispose();
                     Assert.Equal(2, ((List<MemoryShortfallStat>)service.RunReport("VerticaMemoryShortfall", false, parameters)).Single().SampleSize);
 
                     // A parameter left out is refused before the report runs.
@@ -72,65 +72,23 @@ namespace LORVIVIO.Tests.StatsServer
         }
 
         /// <summary>
-        /// Creates the Vertica schema from the Vertica service's own SQL and puts in three memory
+        /// Creates the Vertica schema anew from the Vertica service's own SQL and puts in three memory
         /// shortfall samples of the test build: two in the test level, one in another level.
         /// </summary>
         private static void PrepareVertica(IVerticaServer server)
         {
-            using (VerticaConnection conn = Connect(server))
-            {
-                Execute(conn, File.ReadAllText(Path.Combine(ToolsRoot.Directory, "..", "142_LORVIVIOStatisticsVerticaService", "sql", "schema.sql")));
-            }
-            DeleteSamples(server);
-            using (VerticaConnection conn = Connect(server))
+            using (VerticaConnection conn = VerticaTestDatabase.Open(server))
             {
                 double[][] samples = { new double[] { 9920031, TestLevel, 12, 18, 100, 10 }, new double[] { 9920032, TestLevel, 15, 11, 300, 30 }, new double[] { 9920033, TestLevel + 1, 12, 18, 900, 90 } };
                 foreach (double[] sample in samples)
                 {
-                    Execute(conn, "INSERT INTO gta5_ps3.Telemetry_Gta5_header (SubmissionId, ver, lvl) VALUES (@id, @ver, @lvl)", sample);
-                    Execute(conn, "INSERT INTO gta5_ps3.Telemetry_Gta5Debug_HEATMAP (SubmissionId, TupleId, x, y, msf, vsf) VALUES (@id, 1, @x, @y, @msf, @vsf)", sample);
+                    VerticaParameter[] values = { new VerticaParameter("ver", (long)TestBuild), new VerticaParameter("id", (long)sample[0]),
+                        new VerticaParameter("lvl", (long)sample[1]), new VerticaParameter("x", sample[2]), new VerticaParameter("y", sample[3]),
+                        new VerticaParameter("msf", sample[4]), new VerticaParameter("vsf", sample[5]) };
+                    VerticaTestDatabase.Execute(conn, "INSERT INTO gta5_ps3.Telemetry_Gta5_header (SubmissionId, ver, lvl) VALUES (@id, @ver, @lvl)", values);
+                    VerticaTestDatabase.Execute(conn, "INSERT INTO gta5_ps3.Telemetry_Gta5Debug_HEATMAP (SubmissionId, TupleId, x, y, msf, vsf) VALUES (@id, 1, @x, @y, @msf, @vsf)", values);
                 }
             }
-        }
-
-        private static void DeleteSamples(IVerticaServer server)
-        {
-            using (VerticaConnection conn = Connect(server))
-            {
-                Execute(conn, "DELETE FROM gta5_ps3.Telemetry_Gta5Debug_HEATMAP WHERE SubmissionId IN (SELECT SubmissionId FROM gta5_ps3.Telemetry_Gta5_header WHERE ver=@ver)");
-                Execute(conn, "DELETE FROM gta5_ps3.Telemetry_Gta5_header WHERE ver=@ver");
-            }
-        }
-
-        private static VerticaConnection Connect(IVerticaServer server)
-        {
-            VerticaConnectionStringBuilder builder = new VerticaConnectionStringBuilder
-            {
-                Host = server.DatabaseLocation,
-                Database = server.DatabaseName,
-                User = server.DatabaseUsername,
-                Password = server.DatabasePassword
-            };
-            VerticaConnection conn = new VerticaConnection(builder.ToString());
-            conn.Open();
-            return conn;
-        }
-
-        private static void Execute(VerticaConnection conn, String sql, double[] sample = null)
-        {
-            VerticaCommand command = conn.CreateCommand();
-            command.CommandText = sql;
-            command.Parameters.Add(new VerticaParameter("ver", (long)TestBuild));
-            if (sample != null)
-            {
-                command.Parameters.Add(new VerticaParameter("id", (long)sample[0]));
-                command.Parameters.Add(new VerticaParameter("lvl", (long)sample[1]));
-                command.Parameters.Add(new VerticaParameter("x", sample[2]));
-                command.Parameters.Add(new VerticaParameter("y", sample[3]));
-                command.Parameters.Add(new VerticaParameter("msf", sample[4]));
-                command.Parameters.Add(new VerticaParameter("vsf", sample[5]));
-            }
-            command.ExecuteNonQuery();
         }
     }
 }

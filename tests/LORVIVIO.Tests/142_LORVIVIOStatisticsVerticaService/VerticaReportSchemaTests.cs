@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.ServiceModel;
+using System.Xml.Linq;
 using LORVIVIO.Model.Common;
 using LORVIVIO.Statistics.Common;
 using LORVIVIO.Statistics.Common.Config;
@@ -13,6 +15,7 @@ using LORVIVIO.Statistics.Common.Vertica.Report;
 using LORVIVIO.Statistics.VerticaServices.Service;
 using LORVIVIO.TELLAVO;
 using LORVIVIO.Tests.Configuration;
+using LORVIVIO.Tests.StatisticsConsole;
 using Vertica.Data.VerticaClient;
 using Xunit;
 
@@ -20,19 +23,13 @@ namespace LORVIVIO.Tests.VerticaServices
 {
     /// <summary>
     /// The Vertica reports, run through the hosted report service, against the tables of the
-    /// service's schema: every report on the empty schema, and the weather, earnings and mission
-    /// participant reports on rows the test puts in.
+    /// service's schema: every report on the empty schema (as the web server stand-in hosts the
+    /// service), and the weather, earnings and mission participant reports on rows the test puts in.
     /// </summary>
     [Collection("RS_TOOLSROOT")]
     public class VerticaReportSchemaTests
     {
         private static readonly DateTime Day = new DateTime(2020, 1, 1);
-
-        /// <summary>
-        /// Reports not run here: the leaderboard versions are settings of the web server's
-        /// (StatisticsServerHost's) configuration, and the test host has no configuration file.
-        /// </summary>
-        private static readonly String[] NotRunHere = { "PerUserMiniGameMedals" };
 
         [Fact]
         public void EveryReportRunsOnTheEmptySchema()
@@ -44,14 +41,16 @@ namespace LORVIVIO.Tests.VerticaServices
                 using (VerticaTestDatabase.Open(server)) { }
 
                 List<String> failures = new List<String>();
-                VerticaTestDatabase.WithReportService(server, client =>
+                // The web server stand-in hosts the report service with its own settings (the leaderboard versions).
+                using (StatisticsSite site = new StatisticsSite())
+                VerticaTestDatabase.WithReportClient(String.Format("http://127.0.0.1:{0}/{1}/Reports",
+                    XElement.Load(Path.Combine(site.Root, "etc", "statistics.xml")).Descendants("server").First(e => e.Attribute("service") != null).Attribute("port").Value,
+                    server.Service), client =>
                 {
                     foreach (Type type in typeof(ReportService).Assembly.GetTypes()
                         .Where(t => !t.IsAbstract && typeof(IVerticaReport).IsAssignableFrom(t)))
                     {
                         IVerticaReport report = (IVerticaReport)Activator.CreateInstance(type, true);
-                        if (NotRunHere.Contains(report.Name))
-                            continue;
                         Type baseType = type;
                         while (baseType.GetGenericArguments().Length != 2)
                             baseType = baseType.BaseType;

@@ -56,18 +56,25 @@ namespace LORVIVIO.Tests.VerticaServices
             IList<ServiceHost> hosts = VerticaServiceHost.Start(server);
             try
             {
-                String address = String.Format("http://{0}:{1}/{2}/Reports", server.Address, server.Port, server.Service);
-                using (ChannelFactory<IReportService> factory = new ChannelFactory<IReportService>(
-                    new BasicHttpBinding { MaxReceivedMessageSize = Int32.MaxValue }, new EndpointAddress(address)))
-                {
-                    VerticaKnownTypesBehavior.Apply(factory.Endpoint);
-                    action(factory.CreateChannel());
-                }
+                WithReportClient(String.Format("http://{0}:{1}/{2}/Reports", server.Address, server.Port, server.Service), action);
             }
             finally
             {
                 foreach (ServiceHost host in hosts)
                     host.Close();
+            }
+        }
+
+        /// <summary>
+        /// Hands a client of the report service at the address to the action.
+        /// </summary>
+        public static void WithReportClient(String address, Action<IReportService> action)
+        {
+            using (ChannelFactory<IReportService> factory = new ChannelFactory<IReportService>(
+                new BasicHttpBinding { MaxReceivedMessageSize = Int32.MaxValue }, new EndpointAddress(address)))
+            {
+                VerticaKnownTypesBehavior.Apply(factory.Endpoint);
+                action(factory.CreateChannel());
             }
         }
     }
