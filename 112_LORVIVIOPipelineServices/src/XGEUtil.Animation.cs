@@ -159,22 +159,24 @@ namespace LORVIVIO.Pipeline.Services
         }
 
         /// <summary>
-        /// Cutscene light merge task.
+        /// Cutscene light merge task: the subtitle-merged folder and the scene's folder, whose
+        /// lights are merged ("--lightdir"), in.
         /// </summary>
         public static ITask GetCutsceneLightMergeTask(IUniversalLog log, IEnvironment env, IProcess process, ITool tool,
             IDictionary<String, Object> parameters)
         {
-            StringBuilder args = DirectoryArguments(env, process);
+            StringBuilder args = DirectoryArguments(env, process, "lightdir");
             AppendTools(args, env, parameters, "cutlightmerge:cutflightmerge");
             return (CreateAnimationTask(log, env, process, tool, "Cutscene_LightMerge", args));
         }
 
         /// <summary>
-        /// Cutscene subtitle merge task.
+        /// Cutscene subtitle merge task: the externally merged folder and the scene ("--scenefile")
+        /// in.
         /// </summary>
         public static ITask GetCutsceneMergeSubtitlesTask(IUniversalLog log, IEnvironment env, IProcess process, ITool tool)
         {
-            return (CreateAnimationTask(log, env, process, tool, "Cutscene_MergeSubtitles", DirectoryArguments(env, process)));
+            return (CreateAnimationTask(log, env, process, tool, "Cutscene_MergeSubtitles", DirectoryArguments(env, process, "scenefile")));
         }
 
         /// <summary>

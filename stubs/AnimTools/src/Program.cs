@@ -4,8 +4,9 @@
 // compressed dictionary folder (--sourcedir) into the dictionary zip (--outputfile), and the cutscene
 // pipeline programs that are not part of this repository (InjectDof, InjectPrefix, MergeSubtitle,
 // MergeLights, FinaliseCutfile, Cutscene.Postprocess), which copy their --inputdir folder into their
-// --outputdir folder (InjectPrefix with the merged cut file's folder, --cutdir; Postprocess with the finalised
-// cut file of --cutdir named after --scenefile); FinaliseCutfile writes the scene's (--scenefile) finalised
+// --outputdir folder (InjectPrefix with the merged cut file's folder, --cutdir; MergeLights with the light file
+// data.lightxml of the scene's folder --lightdir; MergeSubtitle of the scene --scenefile; Postprocess with the
+// finalised cut file of --cutdir named after --scenefile); FinaliseCutfile writes the scene's (--scenefile) finalised
 // cut file <scene>.cutxml from the data.cutxml of --cutdir once the sectioned --inputdir exists. The exe is
 // copied under each tool's name; it reads the tool name from its own file
 // name, parses "-name=value" and "-name value" arguments, and writes the output files and folders they
@@ -60,6 +61,12 @@ namespace AnimTools
                     CopyFolder(Required(opts, "inputdir"), Required(opts, "outputdir"));
                     if (step == "injectprefix")
                         CopyFolder(Required(opts, "cutdir"), opts["outputdir"]);
+                    if (step == "mergesubtitle")
+                        Scene(opts);
+                    if (step == "mergelights" && !Directory.Exists(Required(opts, "lightdir")))
+                        throw new DirectoryNotFoundException("folder '" + opts["lightdir"] + "' does not exist");
+                    if (step == "mergelights" && File.Exists(Path.Combine(opts["lightdir"], "data.lightxml")))
+                        File.Copy(Path.Combine(opts["lightdir"], "data.lightxml"), Path.Combine(opts["outputdir"], "data.lightxml"), true);
                     if (step == "postprocess")
                         Write(Path.Combine(opts["outputdir"], Scene(opts) + ".cutxml"), File.ReadAllBytes(Path.Combine(Required(opts, "cutdir"), Scene(opts) + ".cutxml")));
                     return 0;
