@@ -19,6 +19,7 @@ namespace LORVIVIO.Tests.ReportUtility
             ProcessStartInfo info = new ProcessStartInfo(mono ? "mono" : exe,
                 (mono ? "\"" + exe + "\" " : "") + "-r yes -l testbed");
             info.UseShellExecute = false;
+            info.WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory;
             string root = AppDomain.CurrentDomain.BaseDirectory;
             while (!File.Exists(Path.Combine(root, "LORVIVIO.sln")))
                 root = Path.GetDirectoryName(root);

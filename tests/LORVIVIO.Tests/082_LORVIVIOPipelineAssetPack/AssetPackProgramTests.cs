@@ -68,7 +68,7 @@ namespace LORVIVIO.Tests.AssetPack
 
         private static int Run(string program, string args, string root)
         {
-            ProcessStartInfo info = new ProcessStartInfo(program, args) { UseShellExecute = false, RedirectStandardOutput = true };
+            ProcessStartInfo info = new ProcessStartInfo(program, args) { UseShellExecute = false, WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory, RedirectStandardOutput = true };
             info.EnvironmentVariables["RS_TOOLSROOT"] = root;
             info.EnvironmentVariables["RS_INCREDIBUILD_DIR"] = AppDomain.CurrentDomain.BaseDirectory;
             info.EnvironmentVariables["MONO_IOMAP"] = "all";

@@ -21,7 +21,7 @@ namespace LORVIVIO.Tests.AssetProcessor
             string args = "--config \"" + config + "\"";
             ProcessStartInfo info = new ProcessStartInfo(mono ? "mono" : exe, mono ? "\"" + exe + "\" " + args : args)
             {
-                UseShellExecute = false,
+                UseShellExecute = false, WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory,
                 RedirectStandardOutput = true,
                 RedirectStandardError = true,
             };

@@ -92,7 +92,7 @@ tri 4 7 6 0
                 string args = "--config \"" + config + "\" --rebuild";
                 ProcessStartInfo info = new ProcessStartInfo(mono ? "mono" : exe, mono ? "\"" + exe + "\" " + args : args)
                 {
-                    UseShellExecute = false,
+                    UseShellExecute = false, WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory,
                     RedirectStandardOutput = true,
                     RedirectStandardError = true,
                 };

@@ -95,7 +95,7 @@ namespace LORVIVIO.Tests.PipelineEngine
         private static void Shell(string program, params string[] args)
         {
             using (Process process = Process.Start(new ProcessStartInfo(program, String.Join(" ", args.Select(a => "\"" + a + "\"")))
-                { UseShellExecute = false }))
+                { UseShellExecute = false, WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory }))
             {
                 process.WaitForExit();
                 Assert.Equal(0, process.ExitCode);

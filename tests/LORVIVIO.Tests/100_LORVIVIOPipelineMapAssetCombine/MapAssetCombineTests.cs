@@ -58,7 +58,7 @@ namespace LORVIVIO.Tests.MapAssetCombine
                 String arguments = "--config \"" + config + "\"";
                 ProcessStartInfo info = new ProcessStartInfo(mono ? "mono" : exe, mono ? "\"" + exe + "\" " + arguments : arguments)
                 {
-                    UseShellExecute = false,
+                    UseShellExecute = false, WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory,
                     RedirectStandardOutput = true,
                     RedirectStandardError = true,
                 };

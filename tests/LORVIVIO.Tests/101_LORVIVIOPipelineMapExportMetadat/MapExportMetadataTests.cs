@@ -57,7 +57,7 @@ namespace LORVIVIO.Tests.MapExportMetadata
                 string args = "--config \"" + config + "\"";
                 ProcessStartInfo info = new ProcessStartInfo(mono ? "mono" : exe, mono ? "\"" + exe + "\" " + args : args)
                 {
-                    UseShellExecute = false,
+                    UseShellExecute = false, WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory,
                     RedirectStandardOutput = true,
                     RedirectStandardError = true,
                 };

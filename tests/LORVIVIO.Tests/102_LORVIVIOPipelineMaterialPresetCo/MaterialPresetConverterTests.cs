@@ -38,7 +38,7 @@ namespace LORVIVIO.Tests.MaterialPresetConverter
             String arguments = String.Join(" ", args.Select(a => "\"" + a + "\""));
             ProcessStartInfo info = new ProcessStartInfo(mono ? "mono" : exe, mono ? "\"" + exe + "\" " + arguments : arguments)
             {
-                UseShellExecute = false,
+                UseShellExecute = false, WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory,
                 RedirectStandardOutput = true,
                 RedirectStandardError = true,
             };

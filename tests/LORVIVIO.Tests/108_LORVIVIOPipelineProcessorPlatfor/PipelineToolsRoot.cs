@@ -109,7 +109,7 @@ namespace LORVIVIO.Tests.PipelineProcessors
         private static void Shell(string program, params string[] args)
         {
             using (System.Diagnostics.Process process = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(program, String.Join(" ", args.Select(a => "\"" + a + "\"")))
-                { UseShellExecute = false }))
+                { UseShellExecute = false, WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory }))
             {
                 process.WaitForExit();
                 Assert.Equal(0, process.ExitCode);

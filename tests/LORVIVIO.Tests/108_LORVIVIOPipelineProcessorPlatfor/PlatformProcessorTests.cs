@@ -35,7 +35,7 @@ namespace LORVIVIO.Tests.PipelineProcessors
             string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Path.GetFileName(tool.Path));
             bool mono = Type.GetType("Mono.Runtime") != null;
             using (System.Diagnostics.Process process = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(
-                mono ? "mono" : exe, (mono ? "\"" + exe + "\" " : "") + task.Parameters) { UseShellExecute = false }))
+                mono ? "mono" : exe, (mono ? "\"" + exe + "\" " : "") + task.Parameters) { UseShellExecute = false, WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory }))
             {
                 process.WaitForExit();
                 return process.ExitCode;

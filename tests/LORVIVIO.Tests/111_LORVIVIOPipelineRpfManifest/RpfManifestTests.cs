@@ -48,7 +48,7 @@ namespace LORVIVIO.Tests.RpfManifest
             bool mono = Type.GetType("Mono.Runtime") != null;
             ProcessStartInfo info = new ProcessStartInfo(mono ? "mono" : exe, (mono ? "\"" + exe + "\" " : "") + arguments)
             {
-                UseShellExecute = false,
+                UseShellExecute = false, WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory,
                 RedirectStandardOutput = true,
                 RedirectStandardError = true,
             };

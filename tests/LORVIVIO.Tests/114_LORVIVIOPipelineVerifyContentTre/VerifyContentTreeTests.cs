@@ -37,7 +37,7 @@ namespace LORVIVIO.Tests.VerifyContentTree
                 bool mono = Type.GetType("Mono.Runtime") != null;
                 ProcessStartInfo info = new ProcessStartInfo(mono ? "mono" : exe, mono ? "\"" + exe + "\"" : "")
                 {
-                    UseShellExecute = false,
+                    UseShellExecute = false, WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory,
                     RedirectStandardOutput = true,
                     RedirectStandardError = true,
                 };

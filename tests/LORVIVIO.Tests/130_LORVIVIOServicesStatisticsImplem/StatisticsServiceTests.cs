@@ -114,7 +114,7 @@ namespace LORVIVIO.Tests.StatisticsServices
             bool mono = Type.GetType("Mono.Runtime") != null;
             ProcessStartInfo info = new ProcessStartInfo(mono ? "mono" : exe, mono ? "\"" + exe + "\"" : "")
             {
-                UseShellExecute = false,
+                UseShellExecute = false, WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory,
                 RedirectStandardInput = true,
                 RedirectStandardOutput = true,
                 RedirectStandardError = true,

@@ -143,7 +143,7 @@ namespace LORVIVIO.Tests.StatisticsConsole
             bool mono = Type.GetType("Mono.Runtime") != null;
             ProcessStartInfo info = new ProcessStartInfo(mono ? "mono" : exe, mono ? "\"" + exe + "\" " + arguments : arguments)
             {
-                UseShellExecute = false,
+                UseShellExecute = false, WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory,
                 RedirectStandardOutput = true,
                 RedirectStandardError = true,
             };

@@ -27,7 +27,7 @@ namespace LORVIVIO.Tests.VerticaServices
             OwnThread.Run(() =>
             {
                 Assert.NotNull(ToolsRoot.Config);
-                IVerticaServer server = new StatisticsConfig().DefaultServer.VerticaServer;
+                IVerticaServer server = VerticaTestDatabase.OwnPort(new StatisticsConfig().DefaultServer.VerticaServer);
                 PrepareDatabase(server);
 
                 VerticaTestDatabase.WithReportService(server, client =>

@@ -37,7 +37,7 @@ namespace LORVIVIO.Tests.VerticaServices
             OwnThread.Run(() =>
             {
                 Assert.NotNull(ToolsRoot.Config);
-                IVerticaServer server = new StatisticsConfig().DefaultServer.VerticaServer;
+                IVerticaServer server = VerticaTestDatabase.OwnPort(new StatisticsConfig().DefaultServer.VerticaServer);
                 using (VerticaTestDatabase.Open(server)) { }
 
                 List<String> failures = new List<String>();
@@ -76,7 +76,7 @@ namespace LORVIVIO.Tests.VerticaServices
             OwnThread.Run(() =>
             {
                 Assert.NotNull(ToolsRoot.Config);
-                IVerticaServer server = new StatisticsConfig().DefaultServer.VerticaServer;
+                IVerticaServer server = VerticaTestDatabase.OwnPort(new StatisticsConfig().DefaultServer.VerticaServer);
                 using (VerticaConnection conn = VerticaTestDatabase.Open(server))
                 {
                     // Session 7 is hosted at 10:00; the weather changes at 10:30 and 11:30.

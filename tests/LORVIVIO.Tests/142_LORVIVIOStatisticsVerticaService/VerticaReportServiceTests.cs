@@ -30,7 +30,7 @@ namespace LORVIVIO.Tests.VerticaServices
             OwnThread.Run(() =>
             {
                 Assert.NotNull(ToolsRoot.Config);
-                IVerticaServer server = new StatisticsConfig().DefaultServer.VerticaServer;
+                IVerticaServer server = VerticaTestDatabase.OwnPort(new StatisticsConfig().DefaultServer.VerticaServer);
                 uint releaseHash = StringHashUtil.atStringHash(BuildConfig.Release.ToString(), 0);
                 PrepareDatabase(server, releaseHash);
 

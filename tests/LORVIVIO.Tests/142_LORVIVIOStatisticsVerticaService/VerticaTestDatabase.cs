@@ -48,6 +48,35 @@ namespace LORVIVIO.Tests.VerticaServices
         }
 
         /// <summary>
+        /// The configured Vertica server at a free port of its own, so that no test's services meet
+        /// a listener that an earlier test opened on the configured port.
+        /// </summary>
+        public static IVerticaServer OwnPort(IVerticaServer server)
+        {
+            return new OwnPortServer(server, StatsServer.GameAssetServiceTests.FreeAddress("").Port);
+        }
+
+        private sealed class OwnPortServer : IVerticaServer
+        {
+            private readonly IVerticaServer m_Server;
+
+            public OwnPortServer(IVerticaServer server, int port)
+            {
+                m_Server = server;
+                this.Port = port;
+            }
+
+            public int Port { get; private set; }
+            public String Name { get { return m_Server.Name; } }
+            public String Address { get { return m_Server.Address; } }
+            public String Service { get { return m_Server.Service; } }
+            public String DatabaseLocation { get { return m_Server.DatabaseLocation; } }
+            public String DatabaseName { get { return m_Server.DatabaseName; } }
+            public String DatabaseUsername { get { return m_Server.DatabaseUsername; } }
+            public String DatabasePassword { get { return m_Server.DatabasePassword; } }
+        }
+
+        /// <summary>
         /// Hosts the data and report services on the server's Vertica server and hands a report
         /// service client to the action.
         /// </summary>
