@@ -12,7 +12,7 @@ namespace LORVIVIO.Tests.StatisticsConsole
 {
     /// <summary>
     /// The statistics server's web server stand-in started as its own process on a copy of toolsroot/ whose default
-    /// statistics server "iis" and its Vertica server are at free ports, on a database of its own, with the bug tracker stand-in that
+    /// statistics server "iis" and its Vertica server are at free ports (or the Vertica port given), on a database of its own, with the bug tracker stand-in that
     /// the console logs in to; programs run against it as their own processes.
     /// </summary>
     internal sealed class StatisticsSite : IDisposable
@@ -24,7 +24,7 @@ namespace LORVIVIO.Tests.StatisticsConsole
         public string Root { get; private set; }
         public Uri Address { get; private set; }
 
-        public StatisticsSite()
+        public StatisticsSite(int verticaPort = 0)
         {
             IServer server = GameAssetServiceTests.Server();
             int bugstarPort = BugstarServer.Server.FreePort();
@@ -47,7 +47,7 @@ namespace LORVIVIO.Tests.StatisticsConsole
             Patch(Path.Combine("etc", "bugstar.xml"), bugstarAt, "127.0.0.1:" + bugstarPort);
             Patch(Path.Combine("etc", "statistics.xml"), "\"8092\"", "\"" + this.Address.Port + "\"");
             Patch(Path.Combine("etc", "statistics.xml"), "db_name=\"" + server.DatabaseName + "\"", "db_name=\"" + this.m_database + "\"");
-            Patch(Path.Combine("etc", "statistics.xml"), "port=\"8091\"", "port=\"" + GameAssetServiceTests.FreeAddress("").Port + "\"");
+            Patch(Path.Combine("etc", "statistics.xml"), "port=\"8091\"", "port=\"" + (verticaPort != 0 ? verticaPort : GameAssetServiceTests.FreeAddress("").Port) + "\"");
 
             BugstarServer.BugstarStore store = new BugstarServer.BugstarStore();
             store.Load(XElement.Parse("<bugstar><studio id='1' name='North'/><project id='1' name='Testbed'>" +

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.ServiceModel;
-using System.Xml.Linq;
 using LORVIVIO.Model.Common;
 using LORVIVIO.Statistics.Common;
 using LORVIVIO.Statistics.Common.Config;
@@ -15,7 +13,6 @@ using LORVIVIO.Statistics.Common.Vertica.Report;
 using LORVIVIO.Statistics.VerticaServices.Service;
 using LORVIVIO.TELLAVO;
 using LORVIVIO.Tests.Configuration;
-using LORVIVIO.Tests.StatisticsConsole;
 using Vertica.Data.VerticaClient;
 using Xunit;
 
@@ -42,10 +39,7 @@ namespace LORVIVIO.Tests.VerticaServices
 
                 List<String> failures = new List<String>();
                 // The web server stand-in hosts the report service with its own settings (the leaderboard versions).
-                using (StatisticsSite site = new StatisticsSite())
-                VerticaTestDatabase.WithReportClient(String.Format("http://127.0.0.1:{0}/{1}/Reports",
-                    XElement.Load(Path.Combine(site.Root, "etc", "statistics.xml")).Descendants("server").First(e => e.Attribute("service") != null).Attribute("port").Value,
-                    server.Service), client =>
+                VerticaTestDatabase.WithReportService(server, client =>
                 {
                     foreach (Type type in typeof(ReportService).Assembly.GetTypes()
                         .Where(t => !t.IsAbstract && typeof(IVerticaReport).IsAssignableFrom(t)))

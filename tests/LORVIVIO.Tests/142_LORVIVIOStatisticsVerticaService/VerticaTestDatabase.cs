@@ -7,6 +7,7 @@ using LORVIVIO.Statistics.Common.Vertica.Report;
 using LORVIVIO.Statistics.Common.Vertica.ServiceContract;
 using LORVIVIO.Statistics.VerticaServices.Service;
 using LORVIVIO.Tests.Configuration;
+using LORVIVIO.Tests.StatisticsConsole;
 using Vertica.Data.VerticaClient;
 
 namespace LORVIVIO.Tests.VerticaServices
@@ -77,20 +78,14 @@ namespace LORVIVIO.Tests.VerticaServices
         }
 
         /// <summary>
-        /// Hosts the data and report services on the server's Vertica server and hands a report
-        /// service client to the action.
+        /// Hosts the data and report services on the server's Vertica server as the web server
+        /// stand-in does, in a process of its own, and hands a report service client to the action.
         /// </summary>
         public static void WithReportService(IVerticaServer server, Action<IReportService> action)
         {
-            IList<ServiceHost> hosts = VerticaServiceHost.Start(server);
-            try
+            using (new StatisticsSite(server.Port))
             {
                 WithReportClient(String.Format("http://{0}:{1}/{2}/Reports", server.Address, server.Port, server.Service), action);
-            }
-            finally
-            {
-                foreach (ServiceHost host in hosts)
-                    host.Close();
             }
         }
 
