@@ -1,11 +1,9 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.ServiceModel;
 using LORVIVIO.Statistics.Common.Config;
 using LORVIVIO.Statistics.Common.Vertica.Report;
 using LORVIVIO.Statistics.Common.Vertica.ServiceContract;
-using LORVIVIO.Statistics.VerticaServices.Service;
 using LORVIVIO.Tests.Configuration;
 using LORVIVIO.Tests.StatisticsConsole;
 using Vertica.Data.VerticaClient;
