@@ -51,6 +51,22 @@ namespace LORVIVIO.Statistics.Client.Common
                         .ForMember(dest => dest.ModifiedOn, opt => opt.Ignore())
                         .ForMember(dest => dest.Name, opt => opt.MapFrom(src => (src as IAsset).Name))
                         .ForMember(dest => dest.Identifier, opt => opt.MapFrom(src => (src as IAsset).Hash.ToString()));
+                    cfg.CreateMap<IRoom, RoomDto>()
+                        .ForMember(dest => dest.Id, opt => opt.Ignore())
+                        .ForMember(dest => dest.ModifiedOn, opt => opt.Ignore())
+                        .ForMember(dest => dest.Name, opt => opt.MapFrom(src => (src as IAsset).Name))
+                        .ForMember(dest => dest.Identifier, opt => opt.MapFrom(src => (src as IAsset).Hash.ToString()));
+                    cfg.CreateMap<IMapArea, MapAreaDto>()
+                        .ForMember(dest => dest.Id, opt => opt.Ignore())
+                        .ForMember(dest => dest.ModifiedOn, opt => opt.Ignore())
+                        .ForMember(dest => dest.Name, opt => opt.MapFrom(src => (src as IAsset).Name))
+                        .ForMember(dest => dest.Identifier, opt => opt.MapFrom(src => (src as IAsset).Hash.ToString()));
+                    cfg.CreateMap<ICharacter, CharacterDto>()
+                        .ForMember(dest => dest.Id, opt => opt.Ignore())
+                        .ForMember(dest => dest.ModifiedOn, opt => opt.Ignore())
+                        .ForMember(dest => dest.Name, opt => opt.MapFrom(src => (src as IAsset).Name))
+                        .ForMember(dest => dest.Identifier, opt => opt.MapFrom(src => (src as IAsset).Hash.ToString()))
+                        .ForMember(dest => dest.Category, opt => opt.MapFrom(src => src.Category.ToString()));
                     CreateArchetypeMap<IDrawableArchetype, DrawableArchetypeDto>(cfg);
                     CreateArchetypeMap<IFragmentArchetype, FragmentArchetypeDto>(cfg);
                     CreateArchetypeMap<IInteriorArchetype, InteriorArchetypeDto>(cfg);

@@ -14,6 +14,8 @@ namespace LORVIVIO.Statistics.Server.Mapping
             this.CreateMap<Level, LevelDto>();
             this.CreateMap<MapSection, MapSectionDto>();
             this.CreateMap<Room, RoomDto>();
+            this.CreateMap<MapArea, MapAreaDto>();
+            this.CreateMap<Entity, EntityDto>();
             this.CreateMap<Build, BuildDto>();
             this.CreateMap<Cutscene, CutsceneDto>();
             this.CreateMap<Archetype, ArchetypeDto>()
