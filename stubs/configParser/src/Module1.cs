@@ -116,9 +116,14 @@ public static unsafe class Module1
         return NativeHandle.Str("group");
     }
 
+    /// <summary>
+    /// A group's "path" as written; the root's, which no group above it is relative to, is its directory under the
+    /// base directory.
+    /// </summary>
     public static sbyte* ContentNodeGroup_GetRawRelativeDirectory(ContentNodeGroup* group)
     {
-        return NativeHandle.Str(NodeData.Of(group).Get("path"));
+        NodeData node = NodeData.Of(group);
+        return NativeHandle.Str(node.Parent == null ? node.Model.AbsoluteDirectory(node) : node.Get("path"));
     }
 
     public static sbyte* ContentNodeGroup_GetAbsoluteDirectory(ContentNodeGroup* group)

@@ -35,7 +35,7 @@ namespace LORVIVIO.Tests.ConfigParser
                 Assert.Equal(8088u, gv.BugstarPort);
                 Assert.Equal(2, gv.LogLevel);
                 Assert.True(gv.HasLevels);
-                Assert.Equal("win32", gv.Targets(gv.Branch).Single().Name);
+                Assert.Equal("win64", gv.Targets(gv.Branch).Single().Name);
                 Assert.Equal("tools@localhost", gv.ConfigCoreView.GetLogMailAddresses().Single());
 
                 ContentNodeLevel level = (ContentNodeLevel)gv.Content.Root.FindAll("testbed", "level").Single();

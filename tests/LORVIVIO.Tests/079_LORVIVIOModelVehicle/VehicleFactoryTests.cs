@@ -27,6 +27,14 @@ namespace LORVIVIO.Tests.ModelVehicle
                 Assert.Equal(2, vehicle.WheelCount);
                 Assert.Equal(1, vehicle.DoorCount);
                 Assert.Equal("testcar_d", vehicle.Textures.Single().Name);
+
+                // The branch's one target reads the content tree's vehicles pack: sizes summed over the
+                // fragment, texture dictionary and clip dictionary, and the "_hi" fragment apart.
+                vehicles.LoadStats(new[] { StreamableVehicleStat.PlatformStats });
+                IVehiclePlatformStat win64 = vehicle.PlatformStats.Single().Value;
+                Assert.Equal(LORVIVIO.Platform.Platform.Win64, win64.Platform);
+                Assert.Equal(52u * 3, win64.VirtualSize);
+                Assert.Equal(55u, win64.HiVirtualSize);
             }
         }
     }

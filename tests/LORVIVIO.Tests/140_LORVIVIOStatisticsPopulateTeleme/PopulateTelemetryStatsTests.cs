@@ -73,12 +73,14 @@ namespace LORVIVIO.Tests.PopulateTelemetryStats
                     long gamerId = new Random().Next(1, int.MaxValue);
                     string packets = Path.Combine(site.Root, "packets.xml");
 
-                    // Without -n the branch's assets are synced first: its weapons and cutscenes (tb_excluded left out)
-                    // and the bug tracker's mission with its checkpoint reach the server.
+                    // Without -n the branch's assets are synced first: its weapons, vehicle (with its pack's stats) and
+                    // cutscenes (tb_excluded left out) and the bug tracker's mission with its checkpoint reach the server.
                     WritePackets(packets, 3, gamerId, 900);
                     string log = Import(site, "", packets);
                     Assert.Contains("Sent 3 telemetry packets", log);
                     Assert.True(site.Count("Weapon") > 0, log);
+                    Assert.DoesNotContain("exception while syncing vehicles", log);
+                    Assert.True(site.Count("Vehicle") == 1, log);
                     Assert.True(site.Count("Cutscene") == 2, log);
                     using (GameAssetClient assets = new GameAssetClient(new BasicHttpBinding(), new EndpointAddress(new Uri(site.Address, "GameAsset.svc")), false))
                     {
