@@ -122,10 +122,11 @@ BEGIN
             PlayerAccountId BIGINT, GamerHandle VARCHAR(64), StatId BIGINT, StatName VARCHAR(128),
             IntegerValue BIGINT, FloatValue DOUBLE PRECISION, LastUpdated TIMESTAMP)', s);
         -- Game events, each with its submission and time.
-        -- Missions passed or failed: mission name, each character's cash, a replay flag.
+        -- Missions passed or failed: mission name, each character's cash, a replay flag, the
+        -- result (r: 0 failed, 1 passed) and the time spent (ts).
         EXECUTE format('CREATE TABLE IF NOT EXISTS %I.Telemetry_Gta5_MISSION_OVER (
             SubmissionId BIGINT NOT NULL, TupleId BIGINT, DateTime TIMESTAMP, name VARCHAR(128),
-            CashMichael BIGINT, CashFranklin BIGINT, CashTrevor BIGINT, Replay BOOLEAN)', s);
+            CashMichael BIGINT, CashFranklin BIGINT, CashTrevor BIGINT, Replay BOOLEAN, r INTEGER, ts BIGINT)', s);
         -- Each character's skills at a mission.
         EXECUTE format('CREATE TABLE IF NOT EXISTS %I.Telemetry_Gta5_CHARACTER_SKILLS (
             SubmissionId BIGINT NOT NULL, TupleId BIGINT, DateTime TIMESTAMP, MissionName VARCHAR(128),

@@ -7,6 +7,7 @@ namespace LORVIVIO.Statistics.VerticaServices.Report
 {
     using LORVIVIO.Configuration;
     using LORVIVIO.Model.Common.Report;
+    using LORVIVIO.Statistics.Common.Vertica.Dto.ReportParams;
     using LORVIVIO.TELLAVO;
     using Vertica.Data.VerticaClient;
 
@@ -219,6 +220,118 @@ namespace LORVIVIO.Statistics.VerticaServices.Report
                 // of units since DATE(1) and adding them back.
                 return String.Format("TIMESTAMPADD({0}, DATEDIFF({0}, DATE(1), {1}), DATE(1))",
                     Util.Conversion.GetGroupModeFunction(groupMode), dateColumn);
+            }
+        }
+
+        /// <summary>
+        /// Adds the account joins that the parameters' gamer restrictions need, the player account
+        /// join also where the query reads it.
+        /// </summary>
+        /// <param name="sb">String builder to append the joins to.</param>
+        /// <param name="parameters">Parameters whose restrictions need the joins.</param>
+        /// <param name="platform">Platform the player accounts are restricted to.</param>
+        /// <param name="playerAccountColumn">Column holding the player account id to join on.</param>
+        /// <param name="readsPlayerAccount">Whether the query reads the player account (pa).</param>
+        protected void AddAccountJoins(StringBuilder sb, PerUserParams parameters,
+            TELLAVOPlatform platform, String playerAccountColumn, bool readsPlayerAccount)
+        {
+            TelemetryParams telemetry =
+                parameters as TelemetryParams;
+            bool solvitra = telemetry != null && (telemetry.AgeMin != null || telemetry.AgeMax != null ||
+                telemetry.CountryCodes.Any() || telemetry.SocialClubUsernames.Any());
+            if (readsPlayerAccount || solvitra || parameters.GamerHandlePlatformPairs.Any())
+            {
+                AddPlayerAccountJoin(sb, platform, playerAccountColumn);
+                if (solvitra)
+                {
+                    AddSolvitraAccountJoin(sb);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The restrictions of the parameters on a platform's rows, with their values added to the
+        /// command as parameters: the date range on each date column, the builds (h.ver), and the
+        /// countries, nicknames and gamer handles of the joins that AddAccountJoins adds.
+        /// </summary>
+        /// <param name="command">Command to add the values to.</param>
+        /// <param name="parameters">Parameters to derive the restrictions from.</param>
+        /// <param name="platform">Platform the gamer handle restriction is for.</param>
+        /// <param name="dateColumns">Columns holding the date times to restrict.</param>
+        /// <returns>SQL restrictions to combine with AND.</returns>
+        protected static List<String> GetParameterRestrictions(VerticaCommand command,
+            PerUserParams parameters, TELLAVOPlatform platform, params String[] dateColumns)
+        {
+            List<String> restrictions = new List<String>();
+            if (parameters.StartDate != null)
+            {
+                SetParameter(command, "startDate", parameters.StartDate.Value);
+                restrictions.AddRange(dateColumns.Select(column => column + " >= @startDate"));
+            }
+            if (parameters.EndDate != null)
+            {
+                SetParameter(command, "endDate", parameters.EndDate.Value);
+                restrictions.AddRange(dateColumns.Select(column => column + " <= @endDate"));
+            }
+
+            PerUserTelemetryParams perUser =
+                parameters as PerUserTelemetryParams;
+            if (perUser != null && perUser.Builds.Any())
+            {
+                restrictions.Add(String.Format("h.ver IN ({0})", AddParameterList(command, "build", perUser.Builds)));
+            }
+
+            TelemetryParams telemetry =
+                parameters as TelemetryParams;
+            if (telemetry != null && telemetry.CountryCodes.Any())
+            {
+                restrictions.Add(String.Format("ra.CountryCode IN ({0})", AddParameterList(command, "country", telemetry.CountryCodes)));
+            }
+            if (telemetry != null && telemetry.SocialClubUsernames.Any())
+            {
+                restrictions.Add(String.Format("ra.Nickname IN ({0})", AddParameterList(command, "nickname", telemetry.SocialClubUsernames)));
+            }
+
+            IEnumerable<String> gamerHandles = parameters.GamerHandlePlatformPairs
+                .Where(item => item.Item2 == platform).Select(item => item.Item1).ToList();
+            if (gamerHandles.Any())
+            {
+                restrictions.Add(String.Format("pa.UserName IN ({0})", AddParameterList(command, "gamer" + platform, gamerHandles)));
+            }
+            return restrictions;
+        }
+
+        /// <summary>
+        /// Adds the values to the command as parameters named by the prefix and their index, and
+        /// returns their list for an IN clause; no values give NULL, which matches nothing.
+        /// </summary>
+        /// <param name="command">Command to add the values to.</param>
+        /// <param name="prefix">Prefix of the parameter names.</param>
+        /// <param name="values">Values to add.</param>
+        /// <returns>The parameters' names, separated by commas.</returns>
+        protected static String AddParameterList<T>(VerticaCommand command, String prefix, IEnumerable<T> values)
+        {
+            List<String> names = new List<String>();
+            foreach (T value in values)
+            {
+                String name = prefix + names.Count;
+                SetParameter(command, name, value);
+                names.Add("@" + name);
+            }
+            return (names.Any() ? String.Join(", ", names) : "NULL");
+        }
+
+        /// <summary>
+        /// Adds a value to the command as the named parameter, unless the command has it already.
+        /// </summary>
+        /// <param name="command">Command to add the value to.</param>
+        /// <param name="name">Name of the parameter.</param>
+        /// <param name="value">Value of the parameter.</param>
+        protected static void SetParameter(VerticaCommand command, String name, Object value)
+        {
+            if (!command.Parameters.Any(item => item.ParameterName == name))
+            {
+                command.Parameters.Add(new VerticaParameter(name, value));
             }
         }
         #endregion // Protected Methods

@@ -170,6 +170,8 @@ namespace LORVIVIO.Tests.VerticaServices
                 ((VehicleTelemetryParams)parameters).Vehicles.Add(1, VehicleCategory.Car);
             if (parameters is WeaponModPurchaseParams)
                 ((WeaponModPurchaseParams)parameters).WeaponModHashes.Add(1);
+            if (parameters is CashPurchaseParams)
+                ((CashPurchaseParams)parameters).ValidAmounts.Add(1);
             if (parameters is ClipUsageParams)
                 ((ClipUsageParams)parameters).Builds.Add(1);
             if (parameters is AggregateProfileStatParams)

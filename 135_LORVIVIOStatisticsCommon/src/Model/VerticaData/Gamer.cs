@@ -18,6 +18,12 @@ namespace LORVIVIO.Statistics.Common.Model.VerticaData
 
         [DataMember]
         public TELLAVOPlatform Platform { get; set; }
+
+        /// <summary>
+        /// Id of the gamer's player account.
+        /// </summary>
+        [DataMember]
+        public Int64 Id { get; set; }
         #endregion // Properties
     } // Gamer
 } // LORVIVIO.Statistics.Common.Model.VerticaData namespace

@@ -74,21 +74,23 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
 
                 // Add this purchases data set to the list of data sets.
                 DateTime date = reader.GetDateTime(1);
+                // The range is the date bucket the row was grouped into, given by its start.
                 HistoricalCashPurchaseStat historicalStat = new HistoricalCashPurchaseStat()
                 {
+                    Min = date,
+                    Max = date,
                     TimesPurchased = reader.GetUInt64(2),
                     UniqueGamers = reader.GetUInt64(3)
                 };
-                // The query groups by date and amount, so a date should appear once per amount; a
-                // repeated date would overwrite the earlier entry rather than add to it.
-                stats.Stats[date] = historicalStat;
+                // The query groups by date and amount, so a date appears once per amount.
+                stats.Stats.Add(historicalStat);
             }
             result.CashPackData = historicalPurchases.Values.ToList();
 
             // Valid purchases are totalled across every amount and date bucket, which gives the
             // numerator of the share of valid purchases.
             decimal validPurchases =
-                result.CashPackData.SelectMany(item => item.Stats.Values).Sum(item => (decimal)item.TimesPurchased);
+                result.CashPackData.SelectMany(item => item.Stats).Sum(item => (decimal)item.TimesPurchased);
             // This runs a second query against the same connection, so the first reader must no
             // longer block the connection by this point.
             result.TotalPercentage = this.CalculateDataPercentage(conn, parameters, validPurchases);

@@ -25,7 +25,7 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
 
         /// <summary>
         /// The per-period query only runs when the overall count is above zero, so with no players
-        /// Values stays empty and one round trip is saved.
+        /// Stats stays empty and one round trip is saved.
         /// </summary>
         protected override HistoricalConcurrentUserStats Generate(ISession session, HistoricalTelemetryParams parameters)
         {
@@ -39,8 +39,8 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
                 foreach (OnlineGamers count in session.RetrieveAll<OnlineGamers>(new StringQuery(this.CreateHistoricalQuery(parameters))))
                 {
                     // DateVal is the grouping key, so each period appears once after the outer
-                    // GROUP BY and the indexer never overwrites an earlier row.
-                    stats.Values[count.DateVal] = count.UniqueGamers;
+                    // GROUP BY; the range is that period, given by its start.
+                    stats.Stats.Add(new ConcurrentUserStat { Min = count.DateVal, Max = count.DateVal, Value = count.UniqueGamers });
                 }
             }
             return stats;
