@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using LORVIVIO.Statistics.Client.Vertica.Client;
 using LORVIVIO.Statistics.Common;
@@ -10,6 +11,7 @@ using LORVIVIO.Statistics.Common.Model.VerticaData;
 using LORVIVIO.Statistics.Common.Vertica.Dto.ReportParams;
 using LORVIVIO.Statistics.Common.Vertica.Report;
 using LORVIVIO.Statistics.Common.Vertica.Report.ReportDto.PerUser;
+using LORVIVIO.Statistics.Common.Vertica.ServiceContract;
 using LORVIVIO.TELLAVO;
 using LORVIVIO.Tests.Configuration;
 using Vertica.Data.VerticaClient;
@@ -37,11 +39,8 @@ namespace LORVIVIO.Tests.VerticaServices
 
                 VerticaTestDatabase.WithReportService(server, client =>
                 {
-                    using (DataClient data = new DataClient(server))
-                    {
-                        Assert.Equal(new[] { "1 alpha PS3", "2 beta PS3" }, Describe(data.GetClanMembers("5")));
-                        Assert.Equal(new[] { "1 alpha PS3", "2 beta PS3" }, Describe(data.SearchForGamer("", new List<TELLAVOPlatform> { TELLAVOPlatform.PS3 })));
-                    }
+                    // The clan's members and the gamers an empty search finds, through 134's data client.
+                    Assert.Equal(new[] { "1 alpha PS3", "2 beta PS3", "1 alpha PS3", "2 beta PS3" }, SearchGamers(server.Port));
 
                     TelemetryParams telemetry = new TelemetryParams { StartDate = Day, EndDate = Day.AddDays(1) };
                     telemetry.Platforms.Add(TELLAVOPlatform.PS3);
@@ -89,6 +88,44 @@ namespace LORVIVIO.Tests.VerticaServices
         private static IEnumerable<String> Describe(IEnumerable<Gamer> gamers)
         {
             return gamers.Select(item => item.Id + " " + item.GamerHandle + " " + item.Platform).OrderBy(item => item);
+        }
+
+        /// <summary>
+        /// Runs the clan member and gamer searches through 134's data client in an application domain
+        /// whose configuration holds the client's endpoint, as a client program's configuration would.
+        /// </summary>
+        private static String[] SearchGamers(int port)
+        {
+            String config = Path.Combine(Path.GetTempPath(), "vertica-data-" + Guid.NewGuid().ToString("N") + ".config");
+            File.WriteAllText(config, "<configuration><system.serviceModel><behaviors><endpointBehaviors><behavior name='rest'><webHttp/>" +
+                "</behavior></endpointBehaviors></behaviors><client><endpoint address='http://127.0.0.1:8080/VerticaService/Data' " +
+                "binding='webHttpBinding' behaviorConfiguration='rest' contract='LORVIVIO.Statistics.Common.Vertica.ServiceContract.IDataService'/>" +
+                "</client></system.serviceModel></configuration>");
+            AppDomain domain = AppDomain.CreateDomain("DataClient", null,
+                new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = config });
+            try
+            {
+                // The contract's assembly loads first: the client looks the contract up in the loaded
+                // assemblies in their order, and can read the types of none that refers to WPF.
+                domain.Load(typeof(IDataService).Assembly.GetName());
+                domain.SetData("port", port);
+                domain.DoCallBack(() =>
+                {
+                    IVerticaServer server = new VerticaTestDatabase.OwnPortServer(
+                        new StatisticsConfig().DefaultServer.VerticaServer, (int)AppDomain.CurrentDomain.GetData("port"));
+                    using (DataClient data = new DataClient(server))
+                    {
+                        AppDomain.CurrentDomain.SetData("gamers", Describe(data.GetClanMembers("5"))
+                            .Concat(Describe(data.SearchForGamer("", new List<TELLAVOPlatform> { TELLAVOPlatform.PS3 }))).ToArray());
+                    }
+                });
+                return (String[])domain.GetData("gamers");
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+                File.Delete(config);
+            }
         }
 
         /// <summary>

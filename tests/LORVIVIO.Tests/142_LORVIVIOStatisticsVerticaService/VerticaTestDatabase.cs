@@ -55,7 +55,7 @@ namespace LORVIVIO.Tests.VerticaServices
             return new OwnPortServer(server, StatsServer.GameAssetServiceTests.FreeAddress("").Port);
         }
 
-        private sealed class OwnPortServer : IVerticaServer
+        internal sealed class OwnPortServer : IVerticaServer
         {
             private readonly IVerticaServer m_Server;
 

@@ -39,13 +39,13 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
             VerticaCommand command = conn.CreateCommand();
             command.Connection = conn;
             StringBuilder query = new StringBuilder();
-            query.Append("SELECT GamerHandle, Platform, Id FROM ( ");
+            query.Append("SELECT DISTINCT GamerHandle, Platform, Id FROM ( ");
             bool first = true;
             foreach (TELLAVOPlatform platform in parameters.Platforms)
             {
                 if (!first)
                 {
-                    query.Append("UNION ");
+                    query.Append("UNION ALL ");
                 }
                 first = false;
 
