@@ -10,7 +10,7 @@ using LORVIVIO.Statistics.Common.Model.Telemetry;
 using LORVIVIO.Statistics.Common.Model.VerticaData;
 using LORVIVIO.Statistics.Common.Vertica.Dto.ReportParams;
 using LORVIVIO.Statistics.Common.Vertica.Report;
-using LORVIVIO.Statistics.Common.Vertica.Report.ReportDto.PerUser;
+using LORVIVIO.Statistics.Common.Model.Telemetry.PerUser;
 using LORVIVIO.Statistics.Common.Vertica.ServiceContract;
 using LORVIVIO.TELLAVO;
 using LORVIVIO.Tests.Configuration;

@@ -8,7 +8,7 @@ using LORVIVIO.TELLAVO;
 using LORVIVIO.Statistics.Common.Model.Telemetry;
 using LORVIVIO.Statistics.Common.Vertica.Dto.ReportParams;
 using LORVIVIO.Statistics.Common.Vertica.Report;
-using LORVIVIO.Statistics.Common.Vertica.Report.ReportDto.PerUser;
+using LORVIVIO.Statistics.Common.Model.Telemetry.PerUser;
 using LORVIVIO.Statistics.VerticaServices.Util;
 
 namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.Media

@@ -13,7 +13,6 @@ using LORVIVIO.Statistics.Common.Vertica;
 using LORVIVIO.Statistics.Common.Vertica.Dto.ReportParams;
 using LORVIVIO.Statistics.Common.Vertica.Report;
 using LORVIVIO.Statistics.Common.Vertica.Report.ReportDto;
-using LORVIVIO.Statistics.Common.Vertica.Report.ReportDto.PerUser;
 using LORVIVIO.Statistics.Domain.Entities.GameAssets;
 using LORVIVIO.Statistics.Server.Repository;
 using LORVIVIO.Statistics.Client.Vertica.Client;

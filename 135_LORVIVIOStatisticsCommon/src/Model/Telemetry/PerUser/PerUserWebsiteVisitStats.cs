@@ -1,17 +1,16 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
-using LORVIVIO.Statistics.Common.Model.Telemetry;
-using LORVIVIO.Statistics.Common.Model.Telemetry.PerUser;
 
-namespace LORVIVIO.Statistics.Common.Vertica.Report.ReportDto.PerUser
+namespace LORVIVIO.Statistics.Common.Model.Telemetry.PerUser
 {
     /// <summary>
     /// Websites one user visited.
     /// </summary>
     [Serializable]
     [DataContract(IsReference = true)]
+    [LORVIVIO.Model.Common.Report.ReportTypeAttribute]
     public class PerUserWebsiteVisitStats : PerUserStat<List<MediaStat>>
     {
     } // PerUserWebsiteVisitStats
-} // LORVIVIO.Statistics.Common.Vertica.Report.ReportDto.PerUser namespace
+} // LORVIVIO.Statistics.Common.Model.Telemetry.PerUser namespace
