@@ -4,6 +4,7 @@ using LORVIVIO.Base.Security.Cryptography;
 using LORVIVIO.Model.Common;
 using LORVIVIO.Model.Common.Map;
 using LORVIVIO.Statistics.Common.Dto.GameAssets;
+using LORVIVIO.Statistics.Common.Dto.GameAssetStats;
 
 namespace LORVIVIO.Statistics.Client.Common
 {
@@ -56,6 +57,11 @@ namespace LORVIVIO.Statistics.Client.Common
                     CreateArchetypeMap<IInteriorArchetype, InteriorArchetypeDto>(cfg);
                     CreateArchetypeMap<IStatedAnimArchetype, StatedAnimArchetypeDto>(cfg);
                     AssetSyncService.CreateStatBundleMaps(cfg);
+                    // The sync sets a spawn point's level or archetype identifier itself.
+                    cfg.CreateMap<ISpawnPoint, SpawnPointStatDto>()
+                        .ForMember(dest => dest.Name, opt => opt.MapFrom(src => (src as IAsset).Name))
+                        .ForMember(dest => dest.LevelIdentifier, opt => opt.Ignore())
+                        .ForMember(dest => dest.ArchetypeIdentifier, opt => opt.Ignore());
                 });
                 s_initialised = true;
             }

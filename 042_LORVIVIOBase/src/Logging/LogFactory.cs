@@ -167,33 +167,29 @@ namespace LORVIVIO.Base.Logging
         /// Sets up the application log file. Without a directory the logs go below the tools
         /// logs directory: in legacy parent mode under the top-most parent process (so child
         /// processes share its folder), else under the application's name. A given directory is
-        /// used as it is, or in legacy parent mode as the logs directory.
+        /// used as it is, or in legacy parent mode as the logs directory. While the application
+        /// log file is set up (until <see cref="ApplicationShutdown"/>), a further initialisation,
+        /// such as a library's, keeps it.
         /// </summary>
         public static void Initialize(String logDirectory = null, bool legacyParentMode = true)
         {
-            IInitialisationSettings settings = CreateSettings(logDirectory, legacyParentMode);
             ILogTarget fileTarget = null;
-            if (settings.AttachFileLogTarget)
-            {
-                Directory.CreateDirectory(Path.GetDirectoryName(settings.ApplicationLogFilePath));
-                if (settings.FileFormat == LogFileFormat.Text)
-                    fileTarget = new TextFileTarget(settings.ApplicationLogFilePath);
-                else
-                    fileTarget = new ThreadedUniversalLogFile(settings.ApplicationLogFilePath, FileMode.Create, FlushMode.Default);
-            }
-
-            ILogTarget previous;
             lock (ms_lock)
             {
-                previous = ms_applicationFileTarget;
+                if (ms_applicationFileTarget != null)
+                    return;
+                IInitialisationSettings settings = CreateSettings(logDirectory, legacyParentMode);
+                if (settings.AttachFileLogTarget)
+                {
+                    Directory.CreateDirectory(Path.GetDirectoryName(settings.ApplicationLogFilePath));
+                    if (settings.FileFormat == LogFileFormat.Text)
+                        fileTarget = new TextFileTarget(settings.ApplicationLogFilePath);
+                    else
+                        fileTarget = new ThreadedUniversalLogFile(settings.ApplicationLogFilePath, FileMode.Create, FlushMode.Default);
+                }
                 ms_settings = settings;
                 ms_currentLogLevel = settings.DefaultLogLevel;
                 ms_applicationFileTarget = fileTarget;
-            }
-            if (previous != null)
-            {
-                RemoveApplicationTarget(previous);
-                previous.Shutdown();
             }
             if (fileTarget != null)
                 AddApplicationTarget(fileTarget);

@@ -14,6 +14,7 @@ namespace LORVIVIO.Statistics.Common.ServiceContract
     /// Contract of the statistics server's Build service.
     /// </summary>
     [ServiceContract]
+    [ServiceKnownType("GetKnownTypes", typeof(GameAssetKnownTypes))]
     public interface IBuildService : IGameAssetServiceBase<BuildDto, BuildDtos>
     {
         #region Methods

@@ -40,6 +40,11 @@ namespace LORVIVIO.Statistics.Domain.NHibernate
         }
     }
 
+    /// <summary>
+    /// A section's stats in a build. Its updates replace the collision counts, attributes,
+    /// platform and aggregate stats with new lists, which the bags of those take in place of
+    /// their old items (see <see cref="ReplacedBagAccessor"/>).
+    /// </summary>
     public class MapSectionStatMap : JoinedSubclassMapping<MapSectionStat>
     {
         public MapSectionStatMap()
@@ -57,6 +62,7 @@ namespace LORVIVIO.Statistics.Domain.NHibernate
             this.Property(x => x.ExportZipFilepath);
             this.Bag(x => x.CollisionTypePolygonCounts, m =>
             {
+                m.Access(typeof(ReplacedBagAccessor));
                 m.Key(k => k.Column("ReferencedStatId"));
                 m.Inverse(true);
                 m.Cascade(Cascade.All | Cascade.DeleteOrphans);
@@ -81,18 +87,21 @@ namespace LORVIVIO.Statistics.Domain.NHibernate
             }, r => r.OneToMany());
             this.Bag(x => x.MapSectionPlatformStats, m =>
             {
+                m.Access(typeof(ReplacedBagAccessor));
                 m.Key(k => k.Column("MapSectionStatId"));
                 m.Inverse(true);
                 m.Cascade(Cascade.All | Cascade.DeleteOrphans);
             }, r => r.OneToMany());
             this.Bag(x => x.Attributes, m =>
             {
+                m.Access(typeof(ReplacedBagAccessor));
                 m.Key(k => k.Column("MapSectionStatId"));
                 m.Inverse(true);
                 m.Cascade(Cascade.All | Cascade.DeleteOrphans);
             }, r => r.OneToMany());
             this.Bag(x => x.AggregatedStats, m =>
             {
+                m.Access(typeof(ReplacedBagAccessor));
                 m.Key(k => k.Column("MapSectionStatId"));
                 m.Inverse(true);
                 m.Cascade(Cascade.All | Cascade.DeleteOrphans);
