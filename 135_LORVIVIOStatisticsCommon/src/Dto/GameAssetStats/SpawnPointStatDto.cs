@@ -25,11 +25,13 @@ namespace LORVIVIO.Statistics.Common.Dto.GameAssetStats
         public Vector3f Position { get; set; }
 
         /// <summary>
-        /// LevelIdentifier and ArchetypeIdentifier have no DataMember, so the data contract
-        /// serializer does not send them.
+        /// The level or archetype the spawn point belongs to; the server stores it against the
+        /// archetype's stat when ArchetypeIdentifier is given, else against the level's.
         /// </summary>
+        [DataMember]
         public String LevelIdentifier { get; set; }
 
+        [DataMember]
         public String ArchetypeIdentifier { get; set; }
 
         [DataMember]
