@@ -36,6 +36,7 @@ namespace LORVIVIO.Tests.UniversalLog
         {
             using (TempDirectory dir = new TempDirectory())
             {
+                LogFactory.ApplicationShutdown();
                 LogFactory.Initialize(dir.Path, false);
                 try
                 {

@@ -101,14 +101,14 @@ namespace LORVIVIO.Tests.StatisticsConsole
         }
 
         /// <summary>
-        /// The number of rows of a table of this server's database.
+        /// The number of rows of a table of this server's database (those that meet the condition, when one is given).
         /// </summary>
-        public long Count(string table)
+        public long Count(string table, string condition = null)
         {
             IServer server = GameAssetServiceTests.Server();
             using (MySqlConnection connection = new MySqlConnection(String.Format(
                 "Server={0};Database={1};Uid={2};Pwd={3};SslMode=None;AutoEnlist=false", server.DatabaseLocation, this.m_database, server.DatabaseUsername, server.DatabasePassword)))
-            using (MySqlCommand command = new MySqlCommand("SELECT COUNT(*) FROM `" + table + "`", connection))
+            using (MySqlCommand command = new MySqlCommand("SELECT COUNT(*) FROM `" + table + "`" + (condition != null ? " WHERE " + condition : ""), connection))
             {
                 connection.Open();
                 return Convert.ToInt64(command.ExecuteScalar());

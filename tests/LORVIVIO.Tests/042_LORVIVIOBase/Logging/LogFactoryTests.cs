@@ -20,6 +20,7 @@ namespace LORVIVIO.Tests.Base.Logging
         {
             using (TempDirectory dir = new TempDirectory())
             {
+                LogFactory.ApplicationShutdown();
                 LogFactory.Initialize(dir.Path, false);
                 try
                 {
@@ -53,6 +54,7 @@ namespace LORVIVIO.Tests.Base.Logging
         {
             using (TempDirectory dir = new TempDirectory())
             {
+                LogFactory.ApplicationShutdown();
                 LogFactory.Initialize(dir.Path, false);
                 String filename = LogFactory.ApplicationLogFilename;
                 LogFactory.ApplicationLog.Warning("Low on {0}.", "disk");
@@ -65,6 +67,36 @@ namespace LORVIVIO.Tests.Base.Logging
                 Assert.Contains(read.Messages, m => m.Level == LogLevel.Info && m.Message == "From the static log.");
                 Assert.False(UniversalLogFile.ContainsErrors(filename));
                 Assert.Null(LogFactory.ApplicationLogFilename);
+            }
+        }
+
+        [Fact]
+        public void InitialisationWhileTheApplicationLogIsSetUpKeepsIt()
+        {
+            using (TempDirectory dir = new TempDirectory())
+            using (TempDirectory other = new TempDirectory())
+            {
+                LogFactory.ApplicationShutdown();
+                LogFactory.Initialize(dir.Path, false);
+                String filename = LogFactory.ApplicationLogFilename;
+                IUniversalLog log = LogFactory.CreateUniversalLog("sync");
+                log.Profile("Syncing");
+                // As a library that sets up logging for itself does.
+                LogFactory.Initialize(other.Path, false);
+                log.Message("Synced.");
+                log.ProfileEnd();
+                Assert.Equal(filename, LogFactory.ApplicationLogFilename);
+                LogFactory.ApplicationShutdown();
+
+                LogFile read = LogFile.Load(filename);
+                Assert.Contains(read.Messages, m => m.Message == "Syncing");
+                Assert.Contains(read.Messages, m => m.Message == "Synced.");
+                Assert.Empty(Directory.GetFiles(other.Path, "*", SearchOption.AllDirectories));
+
+                // After the shutdown, logging is set up anew.
+                LogFactory.Initialize(other.Path, false);
+                Assert.StartsWith(other.Path, LogFactory.ApplicationLogFilename);
+                LogFactory.ApplicationShutdown();
             }
         }
 
