@@ -7,7 +7,7 @@ using LORVIVIO.Model.Common.Mission;
 namespace LORVIVIO.Statistics.Common.ServiceContract
 {
     /// <summary>
-    /// The collections that travel as the game asset service's collection interfaces: the mission
+    /// The collections that travel as the game asset and build services' collection interfaces: the mission
     /// and clip dictionary collections, and the cutscene collection of LORVIVIO.Model.Animation,
     /// which builds on this assembly and so is named here.
     /// </summary>
