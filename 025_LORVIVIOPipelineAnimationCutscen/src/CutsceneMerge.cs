@@ -74,6 +74,12 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.CutsceneMerge
                 return -1;
             }
 
+            // The scene's stream cut file, which the later steps (sectioning) read, is merged too.
+            if (!MergeCutFiles(folderList, strOutputFolder, "", "data_stream.cutxml"))
+            {
+                return -1;
+            }
+
             // For each shot, its own cut file sits at the output root while its stream file sits
             // in a subfolder named after the shot.
             foreach (String s in shotnames)

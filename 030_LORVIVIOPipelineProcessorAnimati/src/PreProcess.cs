@@ -1016,7 +1016,7 @@ namespace LORVIVIO.Pipeline.Processor.Animation.Cutscene
                                     string extractDir = Path.Combine(mergeDir, "merge_extraction", filter);
                                     IContentNode extractDirNode = owner.CreateDirectory(extractDir, "*.*");
 
-                                    ProcessBuilder dictionaryBuilder = new ProcessBuilder(@"LORVIVIO.Pipeline.Processor.Animation.Common.Extract", processors, owner);
+                                    ProcessBuilder dictionaryBuilder = new ProcessBuilder(@"LORVIVIO.Pipeline.Processor.Animation.Common.ClipDictionaryProcessor", processors, owner);
 
                                     dictionaryBuilder.Inputs.Add(owner.CreateFile(zipPath));
                                     dictionaryBuilder.Outputs.Add(extractDirNode);
@@ -1186,7 +1186,7 @@ namespace LORVIVIO.Pipeline.Processor.Animation.Cutscene
                                     string extractDir = Path.Combine(concatDir, "concat_extraction", filter);
                                     IContentNode extractDirNode = owner.CreateDirectory(extractDir, "*.*");
 
-                                    ProcessBuilder dictionaryBuilder = new ProcessBuilder(@"LORVIVIO.Pipeline.Processor.Animation.Common.Extract", processors, owner);
+                                    ProcessBuilder dictionaryBuilder = new ProcessBuilder(@"LORVIVIO.Pipeline.Processor.Animation.Common.ClipDictionaryProcessor", processors, owner);
                                     if ((bool)useClipXml)
                                     {
                                         dictionaryBuilder.Inputs.Add(owner.CreateFile(Path.Combine(clipDictionaryPath, filter + ".icd.zip")));

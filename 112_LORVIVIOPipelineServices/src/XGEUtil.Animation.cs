@@ -58,15 +58,16 @@ namespace LORVIVIO.Pipeline.Services
         }
 
         /// <summary>
-        /// Clip dictionary task: dictionary zip in, prepared clip folder out; the "Grouping"
-        /// process parameter groups the clips.
+        /// Clip dictionary task: dictionary zip in, prepared clip folder (the last folder output:
+        /// a concatenation's extraction names the scene's folder, then the shot's folder it reads)
+        /// out; the "Grouping" process parameter groups the clips.
         /// </summary>
         public static ITask GetClipDictionaryTask(IUniversalLog log, IEnvironment env, IProcess process, ITool tool,
             IDictionary<String, Object> parameters)
         {
             StringBuilder args = new StringBuilder();
             AppendOption(args, "inputzip", InputPaths(env, process).FirstOrDefault());
-            AppendOption(args, "outputdir", OutputPaths(env, process).FirstOrDefault());
+            AppendOption(args, "outputdir", process.Outputs.OfType<Content.Directory>().Select(d => env.Subst(d.AbsolutePath)).LastOrDefault());
             if (process.GetParameter("Grouping", false))
                 args.Append(" --group");
             AppendTools(args, env, parameters, "clipxmledit");
@@ -121,11 +122,11 @@ namespace LORVIVIO.Pipeline.Services
         }
 
         /// <summary>
-        /// Cutscene merge task.
+        /// Cutscene merge task: every part scene's folder in.
         /// </summary>
         public static ITask GetCutsceneMergeTask(IUniversalLog log, IEnvironment env, IProcess process, ITool tool)
         {
-            StringBuilder args = DirectoryArguments(env, process);
+            StringBuilder args = ConcatenationArguments(env, process);
             AppendTools(args, env, null, "cutfmerge");
             return (CreateAnimationTask(log, env, process, tool, "Cutscene_Merge", args));
         }
@@ -336,7 +337,7 @@ namespace LORVIVIO.Pipeline.Services
 
         /// <summary>
         /// "--inputdir" (every input, the shot folders in timeline order, joined with ',') and
-        /// "--outputdir" (first output), as the concatenation programs read them.
+        /// "--outputdir" (first output), as the concatenation and merge programs read them.
         /// </summary>
         private static StringBuilder ConcatenationArguments(IEnvironment env, IProcess process)
         {

@@ -20,7 +20,9 @@ namespace LORVIVIO.Pipeline.Processor.Animation.Common
         /// <summary>Path of the concatenated scene; its file name is the concat name.</summary>
         public String OutputPath { get; set; }
 
-        /// <summary>The scene folders joined, in order.</summary>
+        /// <summary>The parts joined, in order: each the scene's folder and the name of its cut file
+        /// ("x:/cuts/tb_intro/data.cutpart" gives "x:/cuts/tb_intro/data": scene tb_intro, shot
+        /// data).</summary>
         public List<String> SceneFolders { get; set; }
 
         /// <summary>Audio track name of the concatenated scene.</summary>
@@ -122,14 +124,14 @@ namespace LORVIVIO.Pipeline.Processor.Animation.Common
                 {
                     Filename = filename,
                     OutputPath = OutputPath(root, filename),
-                    SceneFolders = SceneFolders(root),
+                    SceneFolders = SceneFolders(root, true),
                     AudioName = (String)root.Element("audio") ?? String.Empty,
                     SectionMethod = (int?)root.Element("sectionMethod") ?? 0,
                     SectionDuration = (int?)root.Element("sectionDuration") ?? 0,
                 };
                 ConcatNames.Add(Path.GetFileName(entry.OutputPath).ToLower());
                 foreach (String scene in entry.SceneFolders)
-                    Add(ConcatEntries, Path.GetFileName(scene).ToLower(), entry);
+                    Add(ConcatEntries, Path.GetFileName(Path.GetDirectoryName(scene)).ToLower(), entry);
             }
             foreach (String filename in ListFiles(mergeListDirectory, MERGE_EXTENSION))
             {
@@ -140,7 +142,7 @@ namespace LORVIVIO.Pipeline.Processor.Animation.Common
                 {
                     Filename = filename,
                     OutputPath = OutputPath(root, filename),
-                    SceneFolders = SceneFolders(root),
+                    SceneFolders = SceneFolders(root, false),
                 };
                 MergeNames.Add(Path.GetFileName(entry.OutputPath).ToLower());
                 foreach (String scene in entry.SceneFolders)
@@ -218,13 +220,15 @@ namespace LORVIVIO.Pipeline.Processor.Animation.Common
         }
 
         /// <summary>
-        /// The folder of each part's data file.
+        /// The folder of each part's data file (the scene's folder, as merges read it); with the
+        /// shot, the data file without its extension (the scene's folder and the shot's cut file,
+        /// as concatenations read it).
         /// </summary>
-        private static List<String> SceneFolders(XElement root)
+        private static List<String> SceneFolders(XElement root, bool shot)
         {
             return (root.Elements("parts").Elements("Item").Elements("filename")
                 .Select(e => e.Value.Trim().Replace('\\', '/')).Where(v => v.Length > 0)
-                .Select(v => Path.GetDirectoryName(v)).ToList());
+                .Select(v => shot ? Path.ChangeExtension(v, null) : Path.GetDirectoryName(v)).ToList());
         }
 
         private static void Add<T>(Dictionary<String, List<T>> map, String key, T entry)

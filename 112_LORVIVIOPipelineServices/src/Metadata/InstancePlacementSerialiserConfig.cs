@@ -197,8 +197,8 @@ namespace LORVIVIO.Pipeline.Services.Metadata
         public String PreloadFile { get; private set; }
         public String ManifestFile { get; private set; }
 
-        public InstancePlacementSerialiserOutput(String outputDirectory, String outputFile, String sceneXml, String manifestFile)
-            : this(outputDirectory, outputFile, null, sceneXml, manifestFile)
+        public InstancePlacementSerialiserOutput(String outputDirectory, String outputFile, String preloadFile, String sceneXml)
+            : this(outputDirectory, outputFile, preloadFile, sceneXml, null)
         {
         }
 

@@ -18,6 +18,7 @@ namespace LORVIVIO.Tests.Animation
             }
             AnimationProgram.Write(root, part + "/data.cutpart", "<RexRageCutscenePartFile><parts>" + items + "</parts></RexRageCutscenePartFile>");
             AnimationProgram.Write(root, part + "/data.cutxml", "<rage__cutfCutsceneFile2/>");
+            AnimationProgram.Write(root, part + "/data_stream.cutxml", "<rage__cutfCutsceneFile2/>");
         }
 
         private static int Run(string root, string output, params string[] parts)
@@ -39,6 +40,7 @@ namespace LORVIVIO.Tests.Animation
             string output = Path.Combine(root, "out");
             Assert.Equal(0, Run(root, output, "partA", "partB"));
             Assert.True(File.Exists(Path.Combine(output, "data.cutxml")));
+            Assert.True(File.Exists(Path.Combine(output, "data_stream.cutxml")));
             Assert.True(File.Exists(Path.Combine(output, "shot_02.cutxml")));
             Assert.True(File.Exists(Path.Combine(output, "shot_01", "data_stream.cutxml")));
 

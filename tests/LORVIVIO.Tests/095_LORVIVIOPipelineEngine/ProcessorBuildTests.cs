@@ -33,6 +33,10 @@ namespace LORVIVIO.Tests.PipelineEngine
         private static readonly string[] StandIns = { "Postprocess", "Cutscene.InjectDof", "Cutscene.InjectPrefix",
             "Cutscene.MergeSubtitle", "Cutscene.MergeLights", "Cutscene.FinaliseCutfile", "Cutscene.Postprocess" };
 
+        /// <summary>An exported clip, compressed with the default compression template.</summary>
+        private const string Clip = "<clip duration=\"2\"><property name=\"Compressionfile_DO_NOT_RESOURCE\"><attribute " +
+            "name=\"Compressionfile_DO_NOT_RESOURCE\" type=\"string\">default.txt</attribute></property></clip>";
+
         private readonly string _root;
         private readonly IBranch _branch;
 
@@ -167,8 +171,6 @@ namespace LORVIVIO.Tests.PipelineEngine
             // character with a face animation and a camera; beside it the shots' ranges (EST metadata) for a rebuild.
             string scene = Path.Combine(_branch.Export, "anim", "cutscene", "tb_shots", "tb_twoshot.icd.zip");
             string rpf = Path.Combine(_branch.Targets[LORVIVIO.Platform.Platform.Win64].ResourcePath, "anim", "cutscene", "cuts_tb_shots.rpf");
-            const string clip = "<clip duration=\"2\"><property name=\"Compressionfile_DO_NOT_RESOURCE\"><attribute " +
-                "name=\"Compressionfile_DO_NOT_RESOURCE\" type=\"string\">default.txt</attribute></property></clip>";
             const string cut = "<rage__cutfCutsceneFile2><fTotalDuration value=\"4\"/><pCutsceneObjects><Item type=\"rage__cutfPedModelObject\">" +
                 "<cName>hero</cName></Item></pCutsceneObjects></rage__cutfCutsceneFile2>";
             const string range = "<Item><Hour value=\"0\"/><Minute value=\"0\"/><Second value=\"{0}\"/><Frame value=\"0\"/></Item>";
@@ -189,10 +191,10 @@ namespace LORVIVIO.Tests.PipelineEngine
                 zip.AddEntry("data.cutpart", "<RexRageCutscenePartFile><parts><Item><name>shot_1</name></Item><Item><name>shot_2</name></Item>" +
                     "</parts></RexRageCutscenePartFile>");
                 zip.AddEntry("hero.anim", "hero anim");
-                zip.AddEntry("hero.clip", clip);
+                zip.AddEntry("hero.clip", Clip);
                 zip.AddEntry("faces/hero_face.anim", "hero face");
                 zip.AddEntry("camera.anim", "camera anim");
-                zip.AddEntry("camera.clip", clip);
+                zip.AddEntry("camera.clip", Clip);
                 zip.Save(scene);
             }
 
@@ -210,6 +212,61 @@ namespace LORVIVIO.Tests.PipelineEngine
             Assert.Contains("<cName>hero</cName>", packed);
             Assert.Equal(rebuildScene, packed.Contains("shot_2_camera"));
             Assert.Equal(rebuildScene, File.Exists(Path.Combine(compressed, "..", "..", "rebuild", "shot_2", "hero.anim")));
+        }
+
+        /// <summary>
+        /// Exports a one-shot scene (shot_1) into the zip: its cut files, part list and stream file of the shot, and an
+        /// animation and clip of each object.
+        /// </summary>
+        private static void ExportScene(string zipPath, params string[] objects)
+        {
+            string cut = "<rage__cutfCutsceneFile2><fTotalDuration value=\"2\"/><pCutsceneObjects>" + String.Concat(objects.Select(o =>
+                "<Item type=\"rage__cutfPedModelObject\"><cName>" + o + "</cName></Item>")) + "</pCutsceneObjects></rage__cutfCutsceneFile2>";
+            Directory.CreateDirectory(Path.GetDirectoryName(zipPath));
+            using (ZipFile zip = new ZipFile())
+            {
+                foreach (string cutFile in new[] { "data.cutxml", "data_stream.cutxml", "shot_1.cutxml", "shot_1/data_stream.cutxml" })
+                    zip.AddEntry(cutFile, cut);
+                zip.AddEntry("data.cutpart", "<RexRageCutscenePartFile><parts><Item><name>shot_1</name></Item></parts></RexRageCutscenePartFile>");
+                foreach (string o in objects)
+                {
+                    zip.AddEntry(o + ".anim", o + " anim");
+                    zip.AddEntry(o + ".clip", Clip);
+                }
+                zip.Save(zipPath);
+            }
+        }
+
+        [Fact]
+        public void ConcatListOfTwoScenesIsBuiltIntoItsPackWithBothScenesFiles()
+        {
+            // The shipped concat list tb_full (assets/cuts/!!Cutlists) joins tb_intro and tb_outro.
+            string mission = Path.Combine(_branch.Export, "anim", "cutscene", "tb_shots");
+            ExportScene(Path.Combine(mission, "tb_intro.icd.zip"), "hero");
+            ExportScene(Path.Combine(mission, "tb_outro.icd.zip"), "villain");
+
+            Assert.Equal(true, Build(mission));
+
+            Assert.Subset(new HashSet<string>(Entries(Path.Combine(_branch.Assets, "export", "anim", "cutscene_concat", "tb_shots", "tb_full.icd.zip"))),
+                new HashSet<string> { "hero.anim", "hero.clip", "villain.anim", "villain.clip", "data.cutxml" });
+        }
+
+        [Fact]
+        public void MergeListOfTwoScenesIsBuiltIntoItsPackWithBothScenesFiles()
+        {
+            string mission = Path.Combine(_branch.Export, "anim", "cutscene", "tb_shots");
+            ExportScene(Path.Combine(mission, "tb_body.icd.zip"), "hero");
+            ExportScene(Path.Combine(mission, "tb_face.icd.zip"), "hero_face");
+            string list = Path.Combine(_branch.Assets, "cuts", "!!Mergelists", "tb_merged.mergelist");
+            Directory.CreateDirectory(Path.GetDirectoryName(list));
+            File.WriteAllText(list, "<RexRageCutscenePartFile><path>x:/cuts/tb_merged</path><parts>" +
+                "<Item><filename>x:/cuts/tb_body/data.cutpart</filename></Item><Item><filename>x:/cuts/tb_face/data.cutpart</filename></Item>" +
+                "</parts></RexRageCutscenePartFile>");
+
+            Assert.Equal(true, Build(mission));
+
+            Assert.Subset(new HashSet<string>(Entries(Path.Combine(_branch.Assets, "export", "anim", "cutscene_merge", "tb_shots", "tb_merged.icd.zip"))),
+                new HashSet<string> { "hero.anim", "hero.clip", "hero_face.anim", "hero_face.clip", "data.cutxml", "shot_1/data_stream.cutxml" });
         }
     }
 }
