@@ -268,5 +268,43 @@ namespace LORVIVIO.Tests.PipelineEngine
             Assert.Subset(new HashSet<string>(Entries(Path.Combine(_branch.Assets, "export", "anim", "cutscene_merge", "tb_shots", "tb_merged.icd.zip"))),
                 new HashSet<string> { "hero.anim", "hero.clip", "hero_face.anim", "hero_face.clip", "data.cutxml", "shot_1/data_stream.cutxml" });
         }
+            [Fact]
+        public void PedWithAMaterialPresetIsBuiltWithThePresetConverted()
+        {
+            // A ped (its character metadata beside) whose drawable dictionary holds a drawable with a material preset
+            // (its template and the definitions are the tools root's), built by the character processor; the preset
+            // converter is found in the copy's ironlib/bin.
+            string ped = Path.Combine(_branch.Export, "models", "cdimages", "tb_peds", "tb_ped.ped.zip");
+            Replace(Path.Combine("etc", "content", "builds.xml"), "</graph>", String.Join("\n", "<node id=\"tb_ped\">",
+                "<data key=\"content_type\">asset</data>", "<data key=\"path\">$(export)/models/cdimages/tb_peds/tb_ped.ped.zip</data>",
+                "</node>", "<node id=\"tb_ped_rpf\">", "<data key=\"content_type\">asset</data>",
+                "<data key=\"path\">$(target)/models/cdimages/tb_peds/tb_ped.rpf</data>", "</node>", "<edge source=\"tb_ped\" target=\"tb_ped_rpf\">",
+                "<data key=\"processor\">LORVIVIO.Pipeline.Processor.Common.CharacterProcessor</data>", "</edge>", "</graph>"));
+            Directory.CreateDirectory(Path.Combine(_branch.Metadata, "characters"));
+            File.WriteAllText(Path.Combine(_branch.Metadata, "characters", "tb_ped.pso.meta"), "<CPedModelInfo__InitData/>");
+            Shell("sh", "-c", "for f in $0/*; do [ -f $f ] && ln -s $f $1; done; true", AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/'),
+                Path.Combine(_root, "ironlib", "bin"));
+            Directory.CreateDirectory(Path.GetDirectoryName(ped));
+            using (MemoryStream drawables = new MemoryStream())
+            {
+                using (ZipFile idd = new ZipFile())
+                {
+                    idd.AddEntry("tb_head/tb_head.mesh", "mesh");
+                    idd.AddEntry("tb_head/plain.mpo", "<MaterialPreset><Parent>templates/default.mpt</Parent><FriendlyName>plain</FriendlyName>" +
+                        "<TexMaps/><Floats/><Ints/><Vec4s/><Vec3s/><Vec2s/><Properties><Shader>default.sps</Shader></Properties></MaterialPreset>");
+                    idd.Save(drawables);
+                }
+                using (ZipFile zip = new ZipFile())
+                {
+                    zip.AddEntry("tb_ped.idd.zip", drawables.ToArray());
+                    zip.Save(ped);
+                }
+            }
+
+            Assert.Equal(true, Build(ped));
+
+            Assert.Equal(new[] { "tb_head/plain.sva", "tb_head/tb_head.mesh" },
+                Entries(Path.Combine(_branch.Processed, "models", "cdimages", "tb_peds", "tb_ped", "tb_ped.idd.zip")));
+        }
     }
 }
