@@ -17,7 +17,7 @@ using Xunit;
 namespace LORVIVIO.Tests.PipelineEngine
 {
     /// <summary>
-    /// Whole builds through the engine and the map and in-game animation processors of the content of
+    /// Whole builds through the engine and the map, character and animation processors of the content of
     /// etc/content/builds.xml, on a copy of toolsroot/ (as RS_TOOLSROOT; its Win64 target enabled and given the
     /// Ragebuilder stand-in), their XGE jobs run by the xgConsole stand-in and the programs found in the copy's
     /// ironlib folders, links to the tests' folder (the animation programs' folder holds links to its files and
@@ -144,6 +144,32 @@ namespace LORVIVIO.Tests.PipelineEngine
             Assert.Contains("testbed_01.imap", Directory.GetFiles(Path.Combine(section, "map_metadata")).Select(Path.GetFileName));
             Assert.Contains("testbed_01.ityp", Directory.GetFiles(Path.Combine(section, "map_metadata")).Select(Path.GetFileName));
             Assert.True(File.Exists(Path.Combine(_branch.Processed, "levels", "testbed", "testbed_01_collision.zip")));
+        }
+
+        [Fact]
+        public void MapExportWithGrassPlacementWritesItsPlacementOutput()
+        {
+            // Instance placement of grass on every map container from the global grass textures of the tools root.
+            File.WriteAllText(Path.Combine(_root, "etc", "processors", "LORVIVIO.Pipeline.Processor.Map.PreProcess.xml"), "<Parameters>" +
+                "<Parameter name=\"Map Instance Placement Pipeline Enabled\" type=\"bool\" value=\"true\" />" +
+                "<Parameter name=\"Place Instances on All Map Containers\" type=\"bool\" value=\"true\" />" +
+                "<Parameter name=\"Global Instance Placement Texture\" type=\"string\" value=\"$(assets)/metadata/terrain/instance_placement/grass_global.png\" />" +
+                "<Array name=\"Enabled Instance Placement Types\" type=\"string\"><Parameter name=\"Grass\" type=\"string\" value=\"Grass\" /></Array>" +
+                "</Parameters>");
+            // The section's export holds its collision (the processed one of the tools root).
+            string export = Path.Combine(_branch.Export, "levels", "testbed", "testbed_01.zip");
+            using (ZipFile zip = ZipFile.Read(export))
+            {
+                zip.AddFile(Path.Combine(_branch.Processed, "levels", "testbed", "testbed_01_collision.zip"), "");
+                zip.Save();
+            }
+            string placement = Path.Combine(_branch.Project.Cache, "processed", "maps", "testbed_01", "instance_placement");
+
+            Assert.Equal(true, Build(export));
+
+            // The placement program wrote the section's grass and its processed scene xml.
+            Assert.Contains("testbed_01_grass_0.imap", Directory.GetFiles(placement).Select(Path.GetFileName));
+            Assert.True(File.Exists(Path.Combine(placement, "testbed_01.xml")));
         }
 
         [Fact]
