@@ -17,7 +17,7 @@ using Xunit;
 namespace LORVIVIO.Tests.PipelineEngine
 {
     /// <summary>
-    /// Whole builds through the engine and the map and in-game animation processors of the content of
+    /// Whole builds through the engine and the map, character and animation processors of the content of
     /// etc/content/builds.xml, on a copy of toolsroot/ (as RS_TOOLSROOT; its Win64 target enabled and given the
     /// Ragebuilder stand-in), their XGE jobs run by the xgConsole stand-in and the programs found in the copy's
     /// ironlib folders, links to the tests' folder (the animation programs' folder holds links to its files and
@@ -32,6 +32,10 @@ namespace LORVIVIO.Tests.PipelineEngine
         /// <summary>The animation programs that are not in the repository, their stand-ins in its bin folder.</summary>
         private static readonly string[] StandIns = { "Postprocess", "Cutscene.InjectDof", "Cutscene.InjectPrefix",
             "Cutscene.MergeSubtitle", "Cutscene.MergeLights", "Cutscene.FinaliseCutfile", "Cutscene.Postprocess" };
+
+        /// <summary>An exported clip, compressed with the default compression template.</summary>
+        private const string Clip = "<clip duration=\"2\"><property name=\"Compressionfile_DO_NOT_RESOURCE\"><attribute " +
+            "name=\"Compressionfile_DO_NOT_RESOURCE\" type=\"string\">default.txt</attribute></property></clip>";
 
         private readonly string _root;
         private readonly IBranch _branch;
@@ -143,6 +147,32 @@ namespace LORVIVIO.Tests.PipelineEngine
         }
 
         [Fact]
+        public void MapExportWithGrassPlacementWritesItsPlacementOutput()
+        {
+            // Instance placement of grass on every map container from the global grass textures of the tools root.
+            File.WriteAllText(Path.Combine(_root, "etc", "processors", "LORVIVIO.Pipeline.Processor.Map.PreProcess.xml"), "<Parameters>" +
+                "<Parameter name=\"Map Instance Placement Pipeline Enabled\" type=\"bool\" value=\"true\" />" +
+                "<Parameter name=\"Place Instances on All Map Containers\" type=\"bool\" value=\"true\" />" +
+                "<Parameter name=\"Global Instance Placement Texture\" type=\"string\" value=\"$(assets)/metadata/terrain/instance_placement/grass_global.png\" />" +
+                "<Array name=\"Enabled Instance Placement Types\" type=\"string\"><Parameter name=\"Grass\" type=\"string\" value=\"Grass\" /></Array>" +
+                "</Parameters>");
+            // The section's export holds its collision (the processed one of the tools root).
+            string export = Path.Combine(_branch.Export, "levels", "testbed", "testbed_01.zip");
+            using (ZipFile zip = ZipFile.Read(export))
+            {
+                zip.AddFile(Path.Combine(_branch.Processed, "levels", "testbed", "testbed_01_collision.zip"), "");
+                zip.Save();
+            }
+            string placement = Path.Combine(_branch.Project.Cache, "processed", "maps", "testbed_01", "instance_placement");
+
+            Assert.Equal(true, Build(export));
+
+            // The placement program wrote the section's grass and its processed scene xml.
+            Assert.Contains("testbed_01_grass_0.imap", Directory.GetFiles(placement).Select(Path.GetFileName));
+            Assert.True(File.Exists(Path.Combine(placement, "testbed_01.xml")));
+        }
+
+        [Fact]
         public void InGameAnimationGroupIsBuiltIntoItsPackFileWithTheDictionaryMods()
         {
             string group = Path.Combine(_branch.Export, "anim", "ingame", "tb_ambient");
@@ -167,8 +197,6 @@ namespace LORVIVIO.Tests.PipelineEngine
             // character with a face animation and a camera; beside it the shots' ranges (EST metadata) for a rebuild.
             string scene = Path.Combine(_branch.Export, "anim", "cutscene", "tb_shots", "tb_twoshot.icd.zip");
             string rpf = Path.Combine(_branch.Targets[LORVIVIO.Platform.Platform.Win64].ResourcePath, "anim", "cutscene", "cuts_tb_shots.rpf");
-            const string clip = "<clip duration=\"2\"><property name=\"Compressionfile_DO_NOT_RESOURCE\"><attribute " +
-                "name=\"Compressionfile_DO_NOT_RESOURCE\" type=\"string\">default.txt</attribute></property></clip>";
             const string cut = "<rage__cutfCutsceneFile2><fTotalDuration value=\"4\"/><pCutsceneObjects><Item type=\"rage__cutfPedModelObject\">" +
                 "<cName>hero</cName></Item></pCutsceneObjects></rage__cutfCutsceneFile2>";
             const string range = "<Item><Hour value=\"0\"/><Minute value=\"0\"/><Second value=\"{0}\"/><Frame value=\"0\"/></Item>";
@@ -189,10 +217,10 @@ namespace LORVIVIO.Tests.PipelineEngine
                 zip.AddEntry("data.cutpart", "<RexRageCutscenePartFile><parts><Item><name>shot_1</name></Item><Item><name>shot_2</name></Item>" +
                     "</parts></RexRageCutscenePartFile>");
                 zip.AddEntry("hero.anim", "hero anim");
-                zip.AddEntry("hero.clip", clip);
+                zip.AddEntry("hero.clip", Clip);
                 zip.AddEntry("faces/hero_face.anim", "hero face");
                 zip.AddEntry("camera.anim", "camera anim");
-                zip.AddEntry("camera.clip", clip);
+                zip.AddEntry("camera.clip", Clip);
                 zip.Save(scene);
             }
 
@@ -210,6 +238,99 @@ namespace LORVIVIO.Tests.PipelineEngine
             Assert.Contains("<cName>hero</cName>", packed);
             Assert.Equal(rebuildScene, packed.Contains("shot_2_camera"));
             Assert.Equal(rebuildScene, File.Exists(Path.Combine(compressed, "..", "..", "rebuild", "shot_2", "hero.anim")));
+        }
+
+        /// <summary>
+        /// Exports a one-shot scene (shot_1) into the zip: its cut files, part list and stream file of the shot, and an
+        /// animation and clip of each object.
+        /// </summary>
+        private static void ExportScene(string zipPath, params string[] objects)
+        {
+            string cut = "<rage__cutfCutsceneFile2><fTotalDuration value=\"2\"/><pCutsceneObjects>" + String.Concat(objects.Select(o =>
+                "<Item type=\"rage__cutfPedModelObject\"><cName>" + o + "</cName></Item>")) + "</pCutsceneObjects></rage__cutfCutsceneFile2>";
+            Directory.CreateDirectory(Path.GetDirectoryName(zipPath));
+            using (ZipFile zip = new ZipFile())
+            {
+                foreach (string cutFile in new[] { "data.cutxml", "data_stream.cutxml", "shot_1.cutxml", "shot_1/data_stream.cutxml" })
+                    zip.AddEntry(cutFile, cut);
+                zip.AddEntry("data.cutpart", "<RexRageCutscenePartFile><parts><Item><name>shot_1</name></Item></parts></RexRageCutscenePartFile>");
+                foreach (string o in objects)
+                {
+                    zip.AddEntry(o + ".anim", o + " anim");
+                    zip.AddEntry(o + ".clip", Clip);
+                }
+                zip.Save(zipPath);
+            }
+        }
+
+        [Fact]
+        public void ConcatListOfTwoScenesIsBuiltIntoItsPackWithBothScenesFiles()
+        {
+            // The shipped concat list tb_full (assets/cuts/!!Cutlists) joins tb_intro and tb_outro.
+            string mission = Path.Combine(_branch.Export, "anim", "cutscene", "tb_shots");
+            ExportScene(Path.Combine(mission, "tb_intro.icd.zip"), "hero");
+            ExportScene(Path.Combine(mission, "tb_outro.icd.zip"), "villain");
+
+            Assert.Equal(true, Build(mission));
+
+            Assert.Subset(new HashSet<string>(Entries(Path.Combine(_branch.Assets, "export", "anim", "cutscene_concat", "tb_shots", "tb_full.icd.zip"))),
+                new HashSet<string> { "hero.anim", "hero.clip", "villain.anim", "villain.clip", "data.cutxml" });
+        }
+
+        [Fact]
+        public void MergeListOfTwoScenesIsBuiltIntoItsPackWithBothScenesFiles()
+        {
+            string mission = Path.Combine(_branch.Export, "anim", "cutscene", "tb_shots");
+            ExportScene(Path.Combine(mission, "tb_body.icd.zip"), "hero");
+            ExportScene(Path.Combine(mission, "tb_face.icd.zip"), "hero_face");
+            string list = Path.Combine(_branch.Assets, "cuts", "!!Mergelists", "tb_merged.mergelist");
+            Directory.CreateDirectory(Path.GetDirectoryName(list));
+            File.WriteAllText(list, "<RexRageCutscenePartFile><path>x:/cuts/tb_merged</path><parts>" +
+                "<Item><filename>x:/cuts/tb_body/data.cutpart</filename></Item><Item><filename>x:/cuts/tb_face/data.cutpart</filename></Item>" +
+                "</parts></RexRageCutscenePartFile>");
+
+            Assert.Equal(true, Build(mission));
+
+            Assert.Subset(new HashSet<string>(Entries(Path.Combine(_branch.Assets, "export", "anim", "cutscene_merge", "tb_shots", "tb_merged.icd.zip"))),
+                new HashSet<string> { "hero.anim", "hero.clip", "hero_face.anim", "hero_face.clip", "data.cutxml", "shot_1/data_stream.cutxml" });
+        }
+            [Fact]
+        public void PedWithAMaterialPresetIsBuiltWithThePresetConverted()
+        {
+            // A ped (its character metadata beside) whose drawable dictionary holds a drawable with a material preset
+            // (its template and the definitions are the tools root's), built by the character processor; the preset
+            // converter is found in the copy's ironlib/bin.
+            string ped = Path.Combine(_branch.Export, "models", "cdimages", "tb_peds", "tb_ped.ped.zip");
+            Replace(Path.Combine("etc", "content", "builds.xml"), "</graph>", String.Join("\n", "<node id=\"tb_ped\">",
+                "<data key=\"content_type\">asset</data>", "<data key=\"path\">$(export)/models/cdimages/tb_peds/tb_ped.ped.zip</data>",
+                "</node>", "<node id=\"tb_ped_rpf\">", "<data key=\"content_type\">asset</data>",
+                "<data key=\"path\">$(target)/models/cdimages/tb_peds/tb_ped.rpf</data>", "</node>", "<edge source=\"tb_ped\" target=\"tb_ped_rpf\">",
+                "<data key=\"processor\">LORVIVIO.Pipeline.Processor.Common.CharacterProcessor</data>", "</edge>", "</graph>"));
+            Directory.CreateDirectory(Path.Combine(_branch.Metadata, "characters"));
+            File.WriteAllText(Path.Combine(_branch.Metadata, "characters", "tb_ped.pso.meta"), "<CPedModelInfo__InitData/>");
+            Shell("sh", "-c", "for f in $0/*; do [ -f $f ] && ln -s $f $1; done; true", AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/'),
+                Path.Combine(_root, "ironlib", "bin"));
+            Directory.CreateDirectory(Path.GetDirectoryName(ped));
+            using (MemoryStream drawables = new MemoryStream())
+            {
+                using (ZipFile idd = new ZipFile())
+                {
+                    idd.AddEntry("tb_head/tb_head.mesh", "mesh");
+                    idd.AddEntry("tb_head/plain.mpo", "<MaterialPreset><Parent>templates/default.mpt</Parent><FriendlyName>plain</FriendlyName>" +
+                        "<TexMaps/><Floats/><Ints/><Vec4s/><Vec3s/><Vec2s/><Properties><Shader>default.sps</Shader></Properties></MaterialPreset>");
+                    idd.Save(drawables);
+                }
+                using (ZipFile zip = new ZipFile())
+                {
+                    zip.AddEntry("tb_ped.idd.zip", drawables.ToArray());
+                    zip.Save(ped);
+                }
+            }
+
+            Assert.Equal(true, Build(ped));
+
+            Assert.Equal(new[] { "tb_head/plain.sva", "tb_head/tb_head.mesh" },
+                Entries(Path.Combine(_branch.Processed, "models", "cdimages", "tb_peds", "tb_ped", "tb_ped.idd.zip")));
         }
     }
 }
