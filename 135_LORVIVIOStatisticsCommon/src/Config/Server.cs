@@ -5,7 +5,7 @@ namespace LORVIVIO.Statistics.Common.Config
     /// <summary>
     /// A statistics server read from the statistics configuration.
     /// </summary>
-    internal class Server : IServer
+    internal class Server : IServer, LORVIVIO.Configuration.Services.IServiceHostConfig
     {
         #region Properties
         public String Name { get; private set; }
