@@ -223,7 +223,7 @@ namespace LORVIVIO.Model.Report2.Reports.Map
                 char buildConfig = PlatformUtils.PlatformRagebuilderCharacter(LORVIVIO.Platform.Platform.Win32);
                 string drawableExt = FileTypeUtils.GetPlatformExtension(FileType.Drawable).Replace('?', buildConfig);
                 string fragmentExt = FileTypeUtils.GetPlatformExtension(FileType.Fragment).Replace('?', buildConfig);
-                string textureExt = FileTypeUtils.GetPlatformExtension(FileType.Texture).Replace('?', buildConfig);
+                string textureExt = FileTypeUtils.GetPlatformExtension(FileType.TextureDictionary).Replace('?', buildConfig);
                 
                 foreach (KeyValuePair<IMapSection, List<IMapArchetype>> section in groups)
                 {
