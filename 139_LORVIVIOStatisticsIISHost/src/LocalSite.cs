@@ -1,6 +1,8 @@
 using System;
 using System.Linq;
 using System.ServiceModel;
+using System.ServiceModel.Channels;
+using System.ServiceModel.Description;
 
 namespace LORVIVIO.Statistics.IISHost
 {
@@ -24,8 +26,12 @@ namespace LORVIVIO.Statistics.IISHost
             BasicHttpBinding binding = new BasicHttpBinding() { HostNameComparisonMode = HostNameComparisonMode.Exact };
             foreach (Type contract in contracts.Where(type => !contracts.Any(other => other != type && type.IsAssignableFrom(other))))
             {
-                // The contract's known types (the reports' results) travel with every operation.
-                LORVIVIO.Statistics.Common.Report.ReportKnownTypesBehavior.Apply(host.AddServiceEndpoint(contract, binding, address));
+                // The contract's known types (the reports' results) travel with every operation; not where the
+                // configuration serves the contract over REST too (a SOAP-less endpoint), whose formatters the
+                // serializer behaviour would replace under Mono.
+                ServiceEndpoint endpoint = host.AddServiceEndpoint(contract, binding, address);
+                if (!host.Description.Endpoints.Any(other => other.Contract == endpoint.Contract && other.Binding.MessageVersion == MessageVersion.None))
+                    LORVIVIO.Statistics.Common.Report.ReportKnownTypesBehavior.Apply(endpoint);
             }
 
             host.Open();

@@ -43,6 +43,7 @@ namespace LORVIVIO.Statistics.Domain.Config
             if (!server.ReadOnly)
             {
                 EnumTables.Fill(this.SessionFactory);
+                TableAliases.Create(this.SessionFactory);
             }
         }
         #endregion // Constructor(s)

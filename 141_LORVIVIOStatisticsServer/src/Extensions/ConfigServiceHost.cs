@@ -78,6 +78,8 @@ namespace LORVIVIO.Statistics.Server.Extensions
                         uri = uri.Replace("9000", service.Server.TcpPort.ToString());
                     }
                     endpoint.Address = new EndpointAddress(uri);
+                    // The endpoint listens there too (an endpoint loaded from configuration may carry its own listen URI).
+                    endpoint.ListenUri = endpoint.Address.Uri;
                 }
             }
         }
