@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using LORVIVIO.Base.ConfigParser;
 using LORVIVIO.Base.Logging;
@@ -10,6 +11,7 @@ using LORVIVIO.Model.Map3;
 using LORVIVIO.Model.Report;
 using LORVIVIO.Model.Report.Reports.Map;
 using LORVIVIO.Model.Report.Reports.Cutscene;
+using LORVIVIO.Model.Report2.Reports.Map;
 using Xunit;
 using ILevel = LORVIVIO.Model.Common.ILevel;
 
@@ -85,6 +87,49 @@ namespace LORVIVIO.Tests.ModelReport
                     "default.sps,1,1,1,testbed_01,1,artist",
                     "normal_spec.sps,2,2,1,testbed_01,1,artist" }, File.ReadAllLines(report.Filename));
                 Assert.Single(File.ReadAllLines(Path.Combine(m_copy, "shaders_interiors.csv")));
+            }
+        }
+
+        [Fact]
+        public void DrawableLodReportSizesTheHighDetailEntitiesOfDrawableLodArchetypesFromTheSectionsPackFile()
+        {
+            // tb_rock gets a higher drawable LOD, tb_rock_high; the section's processed zip names its pack file in the
+            // build folder, which holds tb_rock's drawable and its texture dictionary.
+            String scene = Path.Combine(m_copy, "project", "assets", "export", "levels", "testbed", "testbed_01.xml");
+            File.WriteAllText(scene, File.ReadAllText(scene)
+                .Replace("<lod><parent guid=\"22222222-0000-0000-0000-000000000001\"/></lod>",
+                    "<lod><parent guid=\"22222222-0000-0000-0000-000000000001\"/></lod><links><link channel=\"DrawableLod\" guid=\"22222222-0000-0000-0000-000000000004\"/></links>")
+                .Replace("   </children>", "<object name=\"tb_rock_high\" class=\"Editable_Mesh\" attr_class=\"Gta Object\" guid=\"22222222-0000-0000-0000-000000000004\">" +
+                    "<transform><node><position x=\"10\" y=\"20\" z=\"0\"/></node></transform></object></children>"));
+            String content = Path.Combine(m_copy, "content.xml");
+            File.WriteAllText(content, File.ReadAllText(content).Replace("</level>", "<processedmapzip name=\"testbed_01_processed\" inputs=\"testbed_01_zip\" filename=\"" +
+                Path.Combine(m_copy, "project", "assets", "processed", "levels", "testbed", "testbed_01.zip") + "\" /></level>"));
+            String rpf = Path.Combine(m_copy, "build", "ps3", "levels", "testbed", "testbed_01.rpf");
+            Directory.CreateDirectory(Path.GetDirectoryName(rpf));
+            using (ZipArchive archive = ZipFile.Open(rpf, ZipArchiveMode.Create))
+            {
+                foreach (var entry in new[] { Tuple.Create("tb_rock.wdr", 1000), Tuple.Create("tb_rocks.wtd", 300) })
+                    using (Stream stream = archive.CreateEntry(entry.Item1, CompressionLevel.NoCompression).Open())
+                        stream.Write(new byte[entry.Item2], 0, entry.Item2);
+            }
+
+            IConfig config = ConfigFactory.CreateConfig(NullLog.Default);
+            using (ConfigGameView gv = new ConfigGameView())
+            using (LevelFactory levelFactory = new LevelFactory(config, null))
+            {
+                ILevel level = levelFactory.CreateCollection(DataSource.Local).Single(item => item.Name == "testbed");
+                level.MapHierarchy = new MapFactory(config, null, null).CreateHierarchy(DataSource.Local, level);
+
+                DrawableLodTxdsAndDistances report = new DrawableLodTxdsAndDistances();
+                report.Filename = Path.Combine(m_copy, "drawable_lods.csv");
+                report.GenerationTask.Execute(new DynamicLevelReportContext(gv, config, level, null));
+                Assert.Null(report.GenerationTask.Exception);
+
+                String[] lines = File.ReadAllLines(report.Filename);
+                Assert.Equal(2, lines.Length);
+                // Virtual sizes are the entries' full sizes, physical ones their stored sizes.
+                Assert.StartsWith("tb_rock,testbed_01,n/a,n/a,10,20,0,tb_rock,1000,300,1300,", lines[1]);
+                Assert.EndsWith(",150", lines[1]);
             }
         }
 
