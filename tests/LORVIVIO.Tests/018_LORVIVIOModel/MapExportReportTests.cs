@@ -26,7 +26,7 @@ namespace LORVIVIO.Tests.ModelReport
         private static readonly DateTime s_start = new DateTime(2001, 2, 7, 10, 0, 0);
 
         [Fact]
-        public void ComparativeReportListsEachSectionsLatestExportPerUser()
+        public void ComparativeReportListsEachSectionsTimesPerUser()
         {
             string[] lines = Generate(new ComparativeReport());
             Assert.Equal(new[] {
