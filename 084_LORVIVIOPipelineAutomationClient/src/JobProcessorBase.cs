@@ -59,7 +59,9 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
         }
 
         /// <summary>
-        /// Constructor; parameters and log redirections may be null.
+        /// Constructor; parameters and log redirections may be null. Without parameters the processor reads its
+        /// settings file, $(toolsconfig)/automation/processors/&lt;processor class&gt;.xml (in the form of the
+        /// server tasks' settings), when there is one.
         /// </summary>
         protected JobProcessorBase(CommandOptions options, CapabilityType role, FileTransferServiceConsumer fileTransferConsumer,
             IDictionary<String, Object> parameters, Object stdOut, Object stdErr, bool createLog = false)
@@ -67,7 +69,13 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
             this.Options = options;
             this.Role = role;
             this.FileTransferServiceConsumer = fileTransferConsumer;
-            this.Parameters = parameters ?? new Dictionary<String, Object>();
+            if (null == parameters)
+            {
+                parameters = new Dictionary<String, Object>();
+                LORVIVIO.Base.Xml.Parameters.Load(Path.Combine(options.Config.ToolsConfig, "automation", "processors",
+                    String.Format("{0}.xml", GetType().Name)), ref parameters);
+            }
+            this.Parameters = parameters;
         }
         #endregion // Constructor(s)
 

@@ -621,10 +621,9 @@ namespace LORVIVIO.Pipeline.Automation.ServerHost.Tasks
                 // view of m_Jobs, the enumeration fails once a job has been removed.
                 foreach (IJob job in this.Jobs)
                 {
-                    // A job that was never processed gives an early end time, so it is pruned on
-                    // the first pass that runs.
+                    // A pending job has not been processed yet: the pending limit below applies to it.
                     DateTime end = (job.ProcessedAt + job.ProcessingTime);
-                    if (end.IsEarlierThan(prunetime))
+                    if (JobState.Pending != job.State && end.IsEarlierThan(prunetime))
                         CleanJob(job);
                 }
 

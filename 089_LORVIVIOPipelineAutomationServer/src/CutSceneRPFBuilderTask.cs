@@ -321,7 +321,7 @@ namespace LORVIVIO.Pipeline.Automation.ServerHost.Tasks
                 // compared against MonitoredPaths as depot paths in Update.
                 FileMapping[] mappings = FileMapping.Create(this.P4, monitorPaths.Distinct().ToArray());
                 (this.MonitoredPaths as List<String>).AddRange(
-                   mappings.Select(fm => fm.DepotFilename));
+                   mappings.Select(fm => fm.DepotFilename.Replace("/...", String.Empty)));
             }
             else
             {

@@ -92,8 +92,8 @@ namespace LORVIVIO.Pipeline.Automation.ServerHost.Tasks
             // Using the set of file changes since last update, and the file monitoring, determine 
             // whether we should be generating any exports.
             IEnumerable<Changelist> submittedChangelists = this.GetSubmittedChangelists();
-            // MaximumChangelist takes the first changelist in the sequence, not the largest
-            // number; this relies on the order GetSubmittedChangelists returns.
+            // MaximumChangelist takes the first changelist in the sequence, the newest, as
+            // GetSubmittedChangelists lists them newest first.
             if (submittedChangelists.Count() > 0)
             {
                 // Update the maximum changelist being processed

@@ -151,9 +151,9 @@ namespace LORVIVIO.Pipeline.Automation.ServerHost.Tasks
                 foreach (IJob job in this.Jobs)
                 {
                     // The end time is the start time plus the duration, so a job's age counts from
-                    // when it finished, not when it started.
+                    // when it finished, not when it started; a pending job has not been processed yet and stays.
                     jobEndTime = job.ProcessedAt + job.ProcessingTime;
-                    if (jobEndTime.IsEarlierThan(expiryDate))  // Removing the jobs older than the expiry date
+                    if (JobState.Pending != job.State && jobEndTime.IsEarlierThan(expiryDate))  // Removing the jobs older than the expiry date
                         CleanJob(job);
                 }
 

@@ -333,7 +333,7 @@ namespace LORVIVIO.Pipeline.Automation.ServerHost.Tasks
                 if (paths.Any())
                 {
                     FileMapping[] fms = FileMapping.Create(P4, paths.Distinct().ToArray());
-                    (MonitoredPaths as List<String>).AddRange(fms.Select((fm) => fm.DepotFilename));
+                    (MonitoredPaths as List<String>).AddRange(fms.Select((fm) => fm.DepotFilename.Replace("/...", String.Empty)));
                 }
                 else
                 {

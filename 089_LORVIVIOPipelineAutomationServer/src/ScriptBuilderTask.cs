@@ -360,7 +360,7 @@ namespace LORVIVIO.Pipeline.Automation.ServerHost.Tasks
             {
                 // Candidates must still be pending, allow merging and not already be folded into
                 // another job; oldest first, so earlier submissions lead each merged group.
-                IEnumerable<ScriptBuilderJob> scriptBuilderJobs = Jobs.OfType<ScriptBuilderJob>().Where(j => (j.State == JobState.Added)).Where(j => (j.SkipConsume >= 0)).Where(j => (j.ConsumedByJobID == Guid.Empty)).OrderBy(j => j.CreatedAt);
+                IEnumerable<ScriptBuilderJob> scriptBuilderJobs = Jobs.OfType<ScriptBuilderJob>().Where(j => (j.State == JobState.Pending)).Where(j => (j.SkipConsume >= 0)).Where(j => (j.ConsumedByJobID == Guid.Empty)).OrderBy(j => j.CreatedAt);
                 IEnumerable<ScriptBuilderJob> jobsToTry = scriptBuilderJobs;
 
                 // If a job has been specified we bind only against that job
@@ -759,10 +759,9 @@ namespace LORVIVIO.Pipeline.Automation.ServerHost.Tasks
             {
                 foreach (IJob job in Jobs)
                 {
-                    // A job never processed has ProcessedAt at its default, so it counts as
-                    // expired here unless it is still pending and younger than the pending limit.
+                    // A pending job has not been processed yet: the pending limit below applies to it.
                     DateTime date = job.ProcessedAt + job.ProcessingTime;
-                    if (date.IsEarlierThan(expire))
+                    if (JobState.Pending != job.State && date.IsEarlierThan(expire))
                     {
                         CleanJob(job);
                     }
@@ -770,7 +769,7 @@ namespace LORVIVIO.Pipeline.Automation.ServerHost.Tasks
 
                 foreach (IJob job in Jobs)
                 {
-                    if (job.State == JobState.Added)
+                    if (job.State == JobState.Pending)
                     {
                         // Pending jobs older than the pending limit are dropped even if no machine
                         // ever picked them up.

@@ -443,6 +443,8 @@ namespace LORVIVIO.Pipeline.Automation.ServerHost.Tasks
                                 // JobLock counts queued jobs. JobCompleted decrements it once per
                                 // finished job.
                                 JobLock++;
+                                // Queued jobs wait for their client: GetSuitableJob hands out waiting jobs.
+                                job.State = JobState.Waiting;
                                 EnqueueJob(job);
                             }
                         }

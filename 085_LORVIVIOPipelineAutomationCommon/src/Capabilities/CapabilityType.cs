@@ -31,21 +31,23 @@ namespace LORVIVIO.Pipeline.Automation.Common
         CutsceneScripter = 1L << 18,
         FaceAnimationProcessor = 1L << 19,
         SchedulingTest = 1L << 20,
-        SmokeTest = 1L << 21,
-        SmokeTestServer = 1L << 22,
+        // The smoke tester's server task and job processor name the same role.
+        SmokeTest = SmokeTester,
+        SmokeTestServer = SmokeTester,
         BuildCode = 1L << 23,
         CreateCutscenes = 1L << 24,
         Cutscene = 1L << 25,
         CutsceneConvert = 1L << 26,
         DetectFrameCaptureData = 1L << 27,
         EXTERNAL_DATA_COLLATOR = 1L << 28,
-        ExportMapData = 1L << 29,
+        // The map export and asset builder job processors name their jobs' roles.
+        ExportMapData = MapExport,
         ExportZips = 1L << 30,
         ExportZipsRPF = 1L << 31,
         CreateMergedMapZip = 1L << 32,
         IvAddDefinesTask = 1L << 33,
         MetadataConvert = 1L << 34,
-        RunProcessBuilder = 1L << 35,
+        RunProcessBuilder = ProcessBuilder,
         /// <summary>
         /// A task whose jobs any worker may take.
         /// </summary>

@@ -59,7 +59,8 @@ namespace LORVIVIO.Pipeline.Automation.Common.Tasks
 
         #region Protected Methods
         /// <summary>
-        /// Changelists submitted under the monitored paths after the maximum changelist seen, oldest first.
+        /// Changelists submitted under the monitored paths after the maximum changelist seen, newest first
+        /// (as <c>p4 changes</c> lists them).
         /// </summary>
         protected IEnumerable<Changelist> GetSubmittedChangelists()
         {
@@ -83,7 +84,7 @@ namespace LORVIVIO.Pipeline.Automation.Common.Tasks
                         changelists.Add(new Changelist(this.P4, number));
                 }
             }
-            return (changelists.OrderBy(c => c.Number).ToList());
+            return (changelists.OrderByDescending(c => c.Number).ToList());
         }
         #endregion // Protected Methods
     } // MonitoringTaskBase

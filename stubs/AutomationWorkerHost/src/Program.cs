@@ -1,7 +1,8 @@
-// Stand-in for the automation worker host program (not in the repository). "serve": host the worker's services on
-// 127.0.0.1:7001 (not its administration service), register with the server and hand back each job it is given until Enter (or the given number of
-// jobs); each job goes to the worker's job processors (see WorkerService). "submit": send an asset build job for
-// the given files to the server through the automation service consumer, wait for it to finish and fetch its
+// Stand-in for the automation worker host program (not in the repository). "serve [n] [roles]": host the worker's
+// services on 127.0.0.1:7001 (not its administration service), register with the server for the roles (capability
+// names separated by commas; an asset builder when none are given) and hand back each job it is given until Enter
+// (or the given number of jobs); each job goes to the worker's job processors of its role (see WorkerService). "submit [--role <capability>]": send an asset
+// build job (or a job of the role) for the given files to the server through the automation service consumer, wait for it to finish and fetch its
 // results and log back through the administration and file transfer consumers. "fetch": the same wait and fetch
 // for a job the server made itself (for instance a command runner job for a submitted changelist).
 using System;
@@ -37,13 +38,15 @@ namespace AutomationWorkerHost
             if (mode == "fetch")
                 return (Fetch(ConfigFactory.CreateConfig(), new Guid(args[1])));
             int jobs = (args.Length > 1) ? int.Parse(args[1]) : 0;
-            return (Serve(jobs));
+            CapabilityType roles = (CapabilityType)Enum.Parse(typeof(CapabilityType), (args.Length > 2) ? args[2] : "MapBuilder,ProcessBuilder", true);
+            return (Serve(jobs, roles));
         }
 
         /// <summary>
-        /// Host the worker and register it as an asset builder; stop after the given number of jobs (0: Enter).
+        /// Host the worker and register it with the roles it serves (the job processors' capabilities: an asset
+        /// builder unless told); stop after the given number of jobs (0: Enter).
         /// </summary>
-        public static int Serve(int jobs)
+        public static int Serve(int jobs, CapabilityType roles)
         {
             CommandOptions options = new CommandOptions(new String[0], new LongOption[0]);
             AutomationServiceConsumer server = new AutomationServiceConsumer(ServerUri);
@@ -62,8 +65,8 @@ namespace AutomationWorkerHost
             host.Open();
             try
             {
-                Guid id = server.RegisterWorker(new Capability(CapabilityType.MapBuilder | CapabilityType.ProcessBuilder));
-                Console.WriteLine("Worker {0} registered with {1}", id, ServerUri);
+                Guid id = server.RegisterWorker(new Capability(roles));
+                Console.WriteLine("Worker {0} registered with {1} for {2}", id, ServerUri, roles);
                 if (Guid.Empty == id)
                     return (1);
                 if (jobs > 0)
@@ -80,14 +83,23 @@ namespace AutomationWorkerHost
         }
 
         /// <summary>
-        /// Submit an asset build job for the files; print its state, results and the log fetched back.
+        /// Submit an asset build job for the files (with "--role &lt;capability&gt;" first, a job of that role for
+        /// the files); print its state, results and the log fetched back.
         /// </summary>
         public static int Submit(String[] files)
         {
             IConfig config = ConfigFactory.CreateConfig();
-            AssetBuilderJob job = new AssetBuilderJob();
-            job.BranchName = config.Project.DefaultBranch.Name;
-            job.Trigger = new UserRequestTrigger(Environment.UserName, files, Guid.NewGuid(), DateTime.UtcNow, "Submitted by hand");
+            Job job;
+            if (files.Length > 1 && files[0] == "--role")
+            {
+                job = new Job(config.Project.DefaultBranch, (CapabilityType)Enum.Parse(typeof(CapabilityType), files[1], true), files.Skip(2));
+            }
+            else
+            {
+                job = new AssetBuilderJob();
+                job.BranchName = config.Project.DefaultBranch.Name;
+                job.Trigger = new UserRequestTrigger(Environment.UserName, files, Guid.NewGuid(), DateTime.UtcNow, "Submitted by hand");
+            }
             if (!new AutomationServiceConsumer(ServerUri).EnqueueJob(job))
             {
                 Console.WriteLine("Job {0} was not accepted.", job.ID);

@@ -1,6 +1,6 @@
 // Stand-in for the automation worker host's worker services (the host is not in the repository): takes a job
 // from the server and, on its own thread, hands it to the job processors the host loaded from the worker's
-// plug-in (LORVIVIO.Pipeline.Automation.ClientWorker.dll): those of the job's role first, the first whose Process
+// plug-in (LORVIVIO.Pipeline.Automation.ClientWorker.dll): of those of the job's role, the first whose Process
 // gives a result runs it. The processor uploads the job's log to the server's file store; the host reports the
 // job (completed when the result succeeded) and its result back. A job no processor takes, or whose processor
 // throws, fails, and the host's own log of it is uploaded instead.
@@ -101,12 +101,12 @@ namespace AutomationWorkerHost
         }
 
         /// <summary>
-        /// Hand the job to the processors, those of its role first; the result of the first that takes it and
-        /// that processor (null, null when none takes it).
+        /// Hand the job to the processors of its role; the result of the first that takes it and that processor
+        /// (null, null when none takes it).
         /// </summary>
         public static IJobResult RunProcessor(IEnumerable<IJobProcessor> processors, IJob job, out IJobProcessor processor)
         {
-            foreach (IJobProcessor candidate in processors.OrderBy(p => (p.Role & job.Role) != 0 ? 0 : 1))
+            foreach (IJobProcessor candidate in processors.Where(p => (p.Role & job.Role) != 0))
             {
                 IJobResult result = candidate.Process(job);
                 if (null != result)
