@@ -108,12 +108,11 @@ namespace AutomationWorkerHost
         {
             foreach (IJobProcessor candidate in processors.Where(p => (p.Role & job.Role) != 0))
             {
+                // Set first, so that a caller knows which processor threw.
+                processor = candidate;
                 IJobResult result = candidate.Process(job);
                 if (null != result)
-                {
-                    processor = candidate;
                     return (result);
-                }
             }
             processor = null;
             return (null);
@@ -157,6 +156,7 @@ namespace AutomationWorkerHost
             String logFilename = logFile.Filename;
             IJobResult result = null;
             IJobProcessor processor = null;
+            bool threw = false;
             try
             {
                 log.Message("Job {0} ({1}) for branch {2} on {3}.", job.ID, job.GetType().Name, job.BranchName, Environment.MachineName);
@@ -172,9 +172,9 @@ namespace AutomationWorkerHost
             }
             catch (Exception ex)
             {
-                log.ToolException(ex, "Job {0} failed.", job.ID);
+                log.ToolException(ex, "Job {0} failed{1}.", job.ID, (null != processor) ? " in " + processor.GetType().Name : "");
                 result = null;
-                processor = null;
+                threw = true;
             }
             finally
             {
@@ -189,8 +189,8 @@ namespace AutomationWorkerHost
             job.CompletedAt = DateTime.UtcNow;
             Console.WriteLine("Job {0} run by {1}: {2}", job.ID, (null != processor) ? processor.GetType().Name : "no processor", job.State);
 
-            // The processor uploads the job's own log; the host's log stands in for it when none ran.
-            if (null == processor)
+            // The processor uploads the job's own log; the host's log stands in for it when none ran to its end.
+            if (null == processor || threw)
                 new FileTransferServiceConsumer(m_Config, m_FileTransfer).UploadFile(job, logFilename, "job.ulog");
             m_Server.JobCompleted(job, new List<IJobResult>() { result });
             m_State = WorkerState.Idle;

@@ -31,12 +31,13 @@ namespace LORVIVIO.Tests.AutomationServer
         private readonly List<string> m_WorkerOutput = new List<string>();
         private Process m_Server;
         private Process m_Worker;
+        private string m_ServerClient;
 
         [Fact]
         public void CodeBuilderBuildsTheSolutionOnceForEachOfTwoChangelistsOfOnePoll()
         {
             // Both changelists reach the server in one poll: one job each, built by the code compiler.
-            string[] output = Run("codebuilder2", "CodeBuilder2", 2, () => Submit("src/dev/game/a.cpp", "src/dev/game/b.cpp"));
+            string[] output = Run("codebuilder2", "CodeBuilder2", 2, () => SubmitEach("src/dev/game/a.cpp", "src/dev/game/b.cpp"));
 
             Assert.Equal(2, output.Length);
             Assert.All(output, o => Assert.Contains("Completed on", o));
@@ -49,11 +50,46 @@ namespace LORVIVIO.Tests.AutomationServer
         [Fact]
         public void ScriptBuilderCompilesTheScriptsOfTheProjectThroughXge()
         {
-            string[] output = Run("scriptbuilder", "ScriptBuilder", 1, () => Submit("script/dev/main.sc"));
+            string[] output = Run("scriptbuilder", "ScriptBuilder", 1, () => SubmitEach("script/dev/main.sc"));
 
             Assert.Contains("Completed on", output[0]);
             Assert.Contains("main.sc: 5 lines, 1 procedures compiled", output[0]);
             Assert.Equal(1, Printed("run by ScriptBuilderJobProcessor: Completed"));
+        }
+
+        [Fact]
+        public void SmokeTesterHandsTheJobOfANewerExecutableToItsProcessorOnTheClientItNames()
+        {
+            // The server watches the executable in a workspace rooted at the project (the worker keeps its own).
+            using (P4API.P4Connection p4 = new P4API.P4Connection { Port = m_Depot.Port, User = StandInDepot.User, Client = "project_ws" })
+            {
+                p4.Connect();
+                P4API.P4Form client = p4.Fetch_Form("client", "project_ws");
+                client["Root"] = Path.Combine(m_Root, "project");
+                client.ArrayFields["View"] = new[] { "//depot/... //project_ws/..." };
+                p4.Save_Form(client);
+            }
+            m_ServerClient = "project_ws";
+
+            // The executable's submit description names the code changelist it was built from.
+            string[] output = Run("smoketester", "SmokeTester", 1, () =>
+            {
+                string exe = Path.Combine(m_Root, "project", "build", "dev", "game_win64_bankrelease.exe");
+                Directory.CreateDirectory(Path.GetDirectoryName(exe));
+                File.WriteAllText(exe, "game");
+                using (P4 p4 = m_Depot.Connect("project_ws"))
+                {
+                    p4.Run("add", exe);
+                    p4.Run("submit", "-d", "Game build.CL1");
+                }
+            });
+
+            // The processor syncs the build and launches the game on its x64 target, whose machine specs come
+            // from WMI (Windows only): here the job fails there.
+            Assert.Contains("Errors on", output[0]);
+            Assert.Contains("Result: JobResult failed", output[0]);
+            Assert.Contains("failed in SmokeTestJobProcessor", output[0]);
+            Assert.Equal(1, Printed("run by SmokeTestJobProcessor: Errors"));
         }
 
         [Theory]
@@ -99,8 +135,8 @@ namespace LORVIVIO.Tests.AutomationServer
         private string[] Run(string role, string capability, int jobs, Action makeJobs)
         {
             ToolsRoot.CopyTo(m_Root);
-            // The dispatch schemes hand their jobs to this machine.
-            foreach (string scheme in Directory.GetFiles(Path.Combine(m_Root, "etc", "automation"), "dispatch.xml", SearchOption.AllDirectories))
+            // The dispatch schemes and smoke test definitions hand their jobs to this machine.
+            foreach (string scheme in Directory.GetFiles(Path.Combine(m_Root, "etc", "automation"), "*.xml", SearchOption.AllDirectories))
                 File.WriteAllText(scheme, File.ReadAllText(scheme).Replace("buildmachine", Environment.MachineName.ToLowerInvariant()));
 
             m_Server = Start("LORVIVIO.Pipeline.Automation.ServerHost.exe", "--role " + role, null);
@@ -123,7 +159,8 @@ namespace LORVIVIO.Tests.AutomationServer
             Assert.True(jobs == jobIds.Length, String.Join("\n", m_WorkerOutput));
             // No job is made or run twice.
             Thread.Sleep(10000);
-            Assert.Equal(jobs, Printed("run by "));
+            lock (m_WorkerOutput)
+                Assert.Equal(jobs, m_WorkerOutput.Count(l => ran.IsMatch(l)));
 
             List<string> fetched = new List<string>();
             foreach (string jobId in jobIds)
@@ -142,7 +179,7 @@ namespace LORVIVIO.Tests.AutomationServer
         /// <summary>
         /// Submit each file (under the depot root) in a changelist of its own.
         /// </summary>
-        private void Submit(params string[] files)
+        private void SubmitEach(params string[] files)
         {
             foreach (string file in files)
                 Submit(file, "Change " + file);
@@ -182,7 +219,7 @@ namespace LORVIVIO.Tests.AutomationServer
             info.EnvironmentVariables["MONO_IOMAP"] = "all";
             info.EnvironmentVariables["P4PORT"] = m_Depot.Port;
             info.EnvironmentVariables["P4USER"] = StandInDepot.User;
-            info.EnvironmentVariables["P4CLIENT"] = StandInDepot.Client;
+            info.EnvironmentVariables["P4CLIENT"] = (null != m_ServerClient && program.StartsWith("LORVIVIO")) ? m_ServerClient : StandInDepot.Client;
             // The programs the job processors start are found on PATH (code compiler, script compiler) and in
             // Incredibuild's folder (XGE console); the script editor's XGE files are in the user's documents.
             info.EnvironmentVariables["RS_INCREDIBUILD_DIR"] = m_Bin;
