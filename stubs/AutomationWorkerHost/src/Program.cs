@@ -1,10 +1,11 @@
 // Stand-in for the automation worker host program (not in the repository). "serve [n] [roles]": host the worker's
 // services on 127.0.0.1:7001 (not its administration service), register with the server for the roles (capability
 // names separated by commas; an asset builder when none are given) and hand back each job it is given until Enter
-// (or the given number of jobs); each job goes to the worker's job processors of its role (see WorkerService). "submit [--role <capability>]": send an asset
-// build job (or a job of the role) for the given files to the server through the automation service consumer, wait for it to finish and fetch its
-// results and log back through the administration and file transfer consumers. "fetch": the same wait and fetch
-// for a job the server made itself (for instance a command runner job for a submitted changelist).
+// (or the given number of jobs); each job goes to the worker's job processors of its role (see WorkerService).
+// "submit [--role <capability>]": send an asset build job (or a job of the role) for the given files to the server
+// through the automation service consumer, wait for it to finish and fetch its results and log back through the
+// administration and file transfer consumers. "fetch": the same wait and fetch for a job the server made itself (for
+// instance a command runner job for a submitted changelist).
 using System;
 using System.IO;
 using System.Linq;

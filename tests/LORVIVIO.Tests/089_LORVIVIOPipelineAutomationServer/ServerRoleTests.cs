@@ -93,25 +93,27 @@ namespace LORVIVIO.Tests.AutomationServer
         }
 
         [Theory]
-        [InlineData("cutsceneexport", "CreateCutscenes", "assets/cuts/tb_intro/data.cutxml", "#Cutscene")]
+        [InlineData("cutsceneexport", "CreateCutscenes", "assets/cuts/tb_intro/data.cutxml,assets/cuts/tb_outro/data.cutxml", "#Cutscene")]
         [InlineData("framecapture", "DetectFrameCaptureData", "assets/capture/tb_intro.txt", "#ERRCAPBUILD=tb_intro")]
-        [InlineData("cutscenescripter", "IvAddDefinesTask", null, null)]
-        public void AJobOfARoleWithNoProcessorIsDispatchedAndFails(string role, string capability, string file, string token)
+        [InlineData("cutscenescripter", "IvAddDefinesTask", "", null)]
+        public void JobsOfARoleWithNoProcessorAreDispatchedAndFail(string role, string capability, string files, string token)
         {
-            // A changelist with the role's token makes its job; the cutscene scripter takes jobs enqueued for files.
-            string[] output = Run(role, capability, 1, () =>
+            // Each changelist with the role's token makes one job (two in one poll make two); the cutscene scripter
+            // takes a job enqueued for files.
+            string[] changes = files.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+            string[] output = Run(role, capability, System.Math.Max(1, changes.Length), () =>
             {
-                if (null != file)
+                foreach (string file in changes)
                     Submit(file, "Export " + token);
-                else
+                if (0 == changes.Length)
                     Assert.True(new AutomationServiceConsumer(new Uri("net.tcp://127.0.0.1:7000/automation.svc")).EnqueueJob(
                         new Job(ToolsRoot.Config.Project.DefaultBranch, CapabilityType.IvAddDefinesTask, new[] { "//depot/assets/cuts/tb_intro/data.cutxml" })));
             });
 
-            Assert.Contains("Errors on", output[0]);
-            Assert.Contains("Result: JobResult failed", output[0]);
-            Assert.Contains("No job processor takes job", output[0]);
-            Assert.Equal(1, Printed("run by no processor: Errors"));
+            Assert.All(output, o => Assert.Contains("Errors on", o));
+            Assert.All(output, o => Assert.Contains("Result: JobResult failed", o));
+            Assert.All(output, o => Assert.Contains("No job processor takes job", o));
+            Assert.Equal(output.Length, Printed("run by no processor: Errors"));
         }
 
         [Fact]
@@ -161,6 +163,7 @@ namespace LORVIVIO.Tests.AutomationServer
             Thread.Sleep(10000);
             lock (m_WorkerOutput)
                 Assert.Equal(jobs, m_WorkerOutput.Count(l => ran.IsMatch(l)));
+            Assert.Equal(jobs, new AutomationAdminConsumer(new Uri("net.tcp://127.0.0.1:7000/automation.svc")).Monitor().Sum(t => t.Jobs.Count()));
 
             List<string> fetched = new List<string>();
             foreach (string jobId in jobIds)
