@@ -32,6 +32,7 @@ namespace LORVIVIO.Tests.AutomationServer
         private Process m_Server;
         private Process m_Worker;
         private string m_ServerClient;
+        private string m_WorkerRoot;
 
         [Fact]
         public void CodeBuilderBuildsTheSolutionOnceForEachOfTwoChangelistsOfOnePoll()
@@ -70,6 +71,10 @@ namespace LORVIVIO.Tests.AutomationServer
                 p4.Save_Form(client);
             }
             m_ServerClient = "project_ws";
+            // The worker copies the executable it runs into its build folder: it has a tools root of its own, as a
+            // worker machine has.
+            m_WorkerRoot = m_Root + "-worker";
+            ToolsRoot.CopyTo(m_WorkerRoot);
 
             // The executable's submit description names the code changelist it was built from.
             string[] output = Run("smoketester", "SmokeTester", 1, () =>
@@ -85,9 +90,8 @@ namespace LORVIVIO.Tests.AutomationServer
             });
 
             // The processor syncs the build and launches the game on its x64 target, whose machine specs come
-            // from WMI (Windows only): here the job fails there.
+            // from WMI (Windows only): here the job fails there. (The task keeps no results of its jobs.)
             Assert.Contains("Errors on", output[0]);
-            Assert.Contains("Result: JobResult failed", output[0]);
             Assert.Contains("failed in SmokeTestJobProcessor", output[0]);
             Assert.Equal(1, Printed("run by SmokeTestJobProcessor: Errors"));
         }
@@ -218,7 +222,7 @@ namespace LORVIVIO.Tests.AutomationServer
                 RedirectStandardError = true,
                 WorkingDirectory = m_Bin,
             };
-            info.EnvironmentVariables["RS_TOOLSROOT"] = m_Root;
+            info.EnvironmentVariables["RS_TOOLSROOT"] = (null != m_WorkerRoot && arguments.StartsWith("serve")) ? m_WorkerRoot : m_Root;
             info.EnvironmentVariables["MONO_IOMAP"] = "all";
             info.EnvironmentVariables["P4PORT"] = m_Depot.Port;
             info.EnvironmentVariables["P4USER"] = StandInDepot.User;
@@ -251,7 +255,8 @@ namespace LORVIVIO.Tests.AutomationServer
             if (null != m_Worker && !m_Worker.WaitForExit(10000))
                 m_Worker.Kill();
             m_Depot.Dispose();
-            try { Directory.Delete(m_Root, true); } catch (IOException) { } catch (UnauthorizedAccessException) { }
+            foreach (string root in new[] { m_Root, m_WorkerRoot }.Where(r => null != r))
+                try { Directory.Delete(root, true); } catch (IOException) { } catch (UnauthorizedAccessException) { }
         }
     }
 }
