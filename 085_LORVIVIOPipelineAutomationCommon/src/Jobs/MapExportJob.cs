@@ -26,6 +26,7 @@ namespace LORVIVIO.Pipeline.Automation.Common.Jobs
         public MapExportJob()
             : base()
         {
+            this.Role = CapabilityType.MapExport;
             this.ExportProcesses = new List<ExportProcess>();
         }
 
