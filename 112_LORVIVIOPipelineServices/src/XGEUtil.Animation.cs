@@ -58,16 +58,15 @@ namespace LORVIVIO.Pipeline.Services
         }
 
         /// <summary>
-        /// Clip dictionary task: dictionary zip in, prepared clip folder (the last folder output:
-        /// a concatenation's extraction names the scene's folder, then the shot's folder it reads)
-        /// out; the "Grouping" process parameter groups the clips.
+        /// Clip dictionary task: dictionary zip in, prepared clip folder out; the "Grouping"
+        /// process parameter groups the clips.
         /// </summary>
         public static ITask GetClipDictionaryTask(IUniversalLog log, IEnvironment env, IProcess process, ITool tool,
             IDictionary<String, Object> parameters)
         {
             StringBuilder args = new StringBuilder();
             AppendOption(args, "inputzip", InputPaths(env, process).FirstOrDefault());
-            AppendOption(args, "outputdir", process.Outputs.OfType<Content.Directory>().Select(d => env.Subst(d.AbsolutePath)).LastOrDefault());
+            AppendOption(args, "outputdir", OutputPaths(env, process).FirstOrDefault());
             if (process.GetParameter("Grouping", false))
                 args.Append(" --group");
             AppendTools(args, env, parameters, "clipxmledit");
@@ -208,11 +207,17 @@ namespace LORVIVIO.Pipeline.Services
 
         /// <summary>
         /// Cutscene slice task: the scene's folder in, named by the scene (second input) and its
-        /// mission folder.
+        /// mission folder; the rebuilt scene, with a folder for each shot, out into the first output
+        /// folder or, where a concatenation reads the scene's own cut file, into that part's folder
+        /// ("data").
         /// </summary>
         public static ITask GetCutsceneSliceTask(IUniversalLog log, IEnvironment env, IProcess process, ITool tool)
         {
-            StringBuilder args = DirectoryArguments(env, process);
+            List<String> outputs = OutputPaths(env, process);
+            StringBuilder args = new StringBuilder();
+            AppendOption(args, "inputdir", InputPaths(env, process).FirstOrDefault());
+            AppendOption(args, "outputdir", outputs.Skip(1).FirstOrDefault(o => String.Equals(Path.GetFileName(o), "data",
+                StringComparison.OrdinalIgnoreCase)) ?? outputs.FirstOrDefault());
             AppendTools(args, env, null, "animedit", "clipedit", "clipconcat", "animconcat", "cutfconcat", "cutfrebuild");
             String scene = InputPaths(env, process).Skip(1).FirstOrDefault();
             if (null != scene)

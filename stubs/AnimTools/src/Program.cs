@@ -13,9 +13,9 @@
 // name from its inputs: animation concatenations join their inputs (a joined clip is the first one), cut file
 // concatenations and merges join the cut files listed or given (objects and events appended, durations added;
 // a scene's shots joined with -internal give its stream cut file data_stream.cutxml too), clipxmledit writes a .clip beside
-// each .clipxml, a light split writes each shot's light file and the light animations, cutfanimcombine
-// lists the body and face animations of its folder, cutfrebuild completes a shot's cut file from the
-// master file; any other output takes the bytes of its first input (none given: nothing is written). No
+// each .clipxml, a light split writes the light file of the scene's cut file and of each shot, and the light
+// animations, cutfanimcombine lists the body and face animations of its folder, cutfrebuild completes a shot's
+// cut file from the master file; any other output takes the bytes of its first input (none given: nothing is written). No
 // animation data is computed. A missing input or option ends with a message and exit code 1.
 using System;
 using System.Collections.Generic;
@@ -306,9 +306,10 @@ namespace AnimTools
         }
 
         /// <summary>
-        /// The light split of a scene folder (-cutFile's folder): for each shot cut file of the folder,
-        /// "folder_shot.lightxml" in the output folder holds the light file (-cutLight; when the scene has
-        /// none, the light objects of the cut file), and each animated light's animation and clip are copied.
+        /// The light split of a scene folder (-cutFile's folder): for the cut file given (the whole scene,
+        /// "data") and each shot cut file of the folder, "folder_name.lightxml" in the output folder holds the
+        /// light file (-cutLight; when the scene has none, the light objects of the cut file), and each
+        /// animated light's animation and clip are copied.
         /// </summary>
         private static void Split(Dictionary<string, string> opts, string output)
         {
@@ -326,7 +327,7 @@ namespace AnimTools
             }
             string folder = Path.GetDirectoryName(Path.GetFullPath(cutFile));
             Directory.CreateDirectory(output);
-            foreach (string shot in Directory.GetFiles(folder, "*.cutxml").Where(f => !Path.GetFileName(f).StartsWith("data")))
+            foreach (string shot in Directory.GetFiles(folder, "*.cutxml").Where(f => !Path.GetFileName(f).StartsWith("data") || f == Path.GetFullPath(cutFile)))
                 lights.Save(Path.Combine(output, Path.GetFileName(folder) + "_" + Path.GetFileNameWithoutExtension(shot) + ".lightxml"));
             XElement list = lights.Root.Element("pCutsceneObjects");
             foreach (XElement light in list != null ? list.Elements("Item").Where(i => (string)i.Attribute("type") == "rage__cutfAnimatedLightObject") : Enumerable.Empty<XElement>())

@@ -241,8 +241,9 @@ namespace LORVIVIO.Tests.PipelineEngine
         }
 
         /// <summary>
-        /// Exports a one-shot scene (shot_1) into the zip: its cut files, part list and stream file of the shot, and an
-        /// animation and clip of each object.
+        /// Exports a one-shot scene (shot_1, its event named after the first object) into the zip: its cut files, part list
+        /// and stream file of the shot, a light of each object (data.lightxml), and an animation and clip of each object and
+        /// of its face; beside the zip the shot's range (EST metadata) for a rebuild.
         /// </summary>
         private static void ExportScene(string zipPath, params string[] objects)
         {
@@ -251,30 +252,56 @@ namespace LORVIVIO.Tests.PipelineEngine
             Directory.CreateDirectory(Path.GetDirectoryName(zipPath));
             using (ZipFile zip = new ZipFile())
             {
-                foreach (string cutFile in new[] { "data.cutxml", "data_stream.cutxml", "shot_1.cutxml", "shot_1/data_stream.cutxml" })
+                foreach (string cutFile in new[] { "data.cutxml", "data_stream.cutxml", "data_master.cutxml", "shot_1/data_stream.cutxml" })
                     zip.AddEntry(cutFile, cut);
+                zip.AddEntry("shot_1.cutxml", cut.Replace("</rage__cutfCutsceneFile2>", "<pCutsceneEventList><Item><cName>" +
+                    objects[0] + "_shot_1</cName></Item></pCutsceneEventList></rage__cutfCutsceneFile2>"));
                 zip.AddEntry("data.cutpart", "<RexRageCutscenePartFile><parts><Item><name>shot_1</name></Item></parts></RexRageCutscenePartFile>");
+                zip.AddEntry("data.lightxml", "<rage__cutfCutsceneFile2><pCutsceneObjects>" + String.Concat(objects.Select(o =>
+                    "<Item type=\"rage__cutfLightObject\"><cName>" + o + "_light</cName></Item>")) + "</pCutsceneObjects></rage__cutfCutsceneFile2>");
                 foreach (string o in objects)
                 {
                     zip.AddEntry(o + ".anim", o + " anim");
                     zip.AddEntry(o + ".clip", Clip);
+                    zip.AddEntry("faces/" + o + "_face.anim", o + " face");
+                    zip.AddEntry("faces/" + o + "_face.clip", Clip);
                 }
                 zip.Save(zipPath);
             }
+            const string time = "<Item><Hour value=\"0\"/><Minute value=\"0\"/><Second value=\"{0}\"/><Frame value=\"0\"/></Item>";
+            File.WriteAllText(Path.ChangeExtension(Path.ChangeExtension(zipPath, null), ".xml"), "<ShotDef><ReelList><Item><EditName>" +
+                Path.GetFileName(zipPath).Split('.')[0] + ".avi</EditName><ShotName>shot_1.cutxml</ShotName><SourceTimeCode>" +
+                String.Format(time, 0) + String.Format(time, 2) + "</SourceTimeCode></Item></ReelList></ShotDef>");
         }
 
-        [Fact]
-        public void ConcatListOfTwoScenesIsBuiltIntoItsPackWithBothScenesFiles()
+        [Theory]
+        [InlineData(null)]
+        [InlineData("ProcessConcatLighting")]
+        [InlineData("RebuildScene")]
+        public void ConcatListOfTwoScenesIsBuiltIntoItsPackWithBothScenesFiles(string parameter)
         {
-            // The shipped concat list tb_full (assets/cuts/!!Cutlists) joins tb_intro and tb_outro.
+            // The shipped concat list tb_full (assets/cuts/!!Cutlists) joins tb_intro and tb_outro, with the cutscene
+            // preprocessor's parameter set.
             string mission = Path.Combine(_branch.Export, "anim", "cutscene", "tb_shots");
             ExportScene(Path.Combine(mission, "tb_intro.icd.zip"), "hero");
             ExportScene(Path.Combine(mission, "tb_outro.icd.zip"), "villain");
+            if (parameter != null)
+                Replace(Path.Combine("etc", "processors", "LORVIVIO.Pipeline.Processor.Animation.Cutscene.PreProcess.xml"),
+                    "\"" + parameter + "\" type=\"bool\" value=\"false\"", "\"" + parameter + "\" type=\"bool\" value=\"true\"");
 
             Assert.Equal(true, Build(mission));
 
-            Assert.Subset(new HashSet<string>(Entries(Path.Combine(_branch.Assets, "export", "anim", "cutscene_concat", "tb_shots", "tb_full.icd.zip"))),
+            string concat = Path.Combine(_branch.Assets, "export", "anim", "cutscene_concat", "tb_shots", "tb_full.icd.zip");
+            Assert.Subset(new HashSet<string>(Entries(concat)),
                 new HashSet<string> { "hero.anim", "hero.clip", "villain.anim", "villain.clip", "data.cutxml" });
+            // The lighting concatenation joined both scenes' lights; the scenes rebuilt from their shots were joined.
+            using (ZipFile archive = ZipFile.Read(concat))
+            {
+                Assert.Equal(parameter == "ProcessConcatLighting", archive.ContainsEntry("data.lightxml") &&
+                    new[] { "hero_light", "villain_light" }.All(new StreamReader(archive["data.lightxml"].OpenReader()).ReadToEnd().Contains));
+                Assert.Equal(parameter == "RebuildScene", new[] { "hero_shot_1", "villain_shot_1" }.All(
+                    new StreamReader(archive["data.cutxml"].OpenReader()).ReadToEnd().Contains));
+            }
         }
 
         [Fact]
