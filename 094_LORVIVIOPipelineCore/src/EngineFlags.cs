@@ -47,6 +47,8 @@ namespace LORVIVIO.Pipeline.Core
         ValidationOnly = (1 << 16),
         /// <summary>Produce outputs that delete data from the target.</summary>
         ProduceDeleteOutupts = (1 << 17),
+        /// <summary>The high bit, set by the cutscene RPF builder job's default flags.</summary>
+        HighBit = (1 << 31),
     }
 
 } // LORVIVIO.Pipeline.Core namespace
