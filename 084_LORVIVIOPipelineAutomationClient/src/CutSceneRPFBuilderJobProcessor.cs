@@ -42,6 +42,9 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
         public CutSceneRPFBuilderJobProcessor(CommandOptions options, FileTransferServiceConsumer uploadConsumer)
             : base(options, CapabilityType.CutSceneRPFBuilder, uploadConsumer, null, null, null, true)
         {
+            this.ValidSubmissionPaths = ((IEnumerable<Object>)Parameters[PARAM_VALID_SUBMISSION_PATHS]).OfType<String>().ToList();
+            this.TargetFolder = (String)Parameters[PARAM_TARGET_FOLDER];
+            this.PublishFolder = (String)Parameters[PARAM_PUBLISH_FOLDER];
         }
    
 

@@ -244,10 +244,11 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
         }
 
         /// <summary>
-        /// Copy the files to the publish directory and submit them in a new changelist (number through newCL).
+        /// Copy the files to the publish directory and add them to a new changelist, submitted when commitOnSuccess is
+        /// set (number through newCL); the last flag is not read.
         /// </summary>
         protected IEnumerable<String> Publish(IUniversalLog log, IJob job, String targetDir, String publishDir,
-            IEnumerable<String> files, P4 p4, String context, String description, out int newCL, bool promote, bool revertUnchanged, bool submit = true)
+            IEnumerable<String> files, P4 p4, String context, String description, out int newCL, bool promote, bool commitOnSuccess, bool processedLocalPathAdd = false)
         {
             newCL = 0;
             List<String> published = new List<String>();
@@ -262,7 +263,7 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
                 p4.Run("add", "-c", change.Number.ToString(), target);
                 published.Add(target);
             }
-            if (submit && published.Any())
+            if (commitOnSuccess && published.Any())
             {
                 change.Submit();
                 newCL = change.Number;

@@ -168,10 +168,10 @@ namespace LORVIVIO.Pipeline.Content
             String np = this.ExpandAndNormalise(path);
             foreach (String key in this.DirectoryMapping.Keys)
             {
-                // The appended backslash stops "c:\a\bc" matching the directory "c:\a\b".
+                // The appended separator stops "c:\a\bc" matching the directory "c:\a\b".
                 // Dictionary key order is unspecified, so with nested known directories which one
                 // matches first is not fixed.
-                if (np.StartsWith(key + "\\"))
+                if (np.StartsWith(key + Path.DirectorySeparatorChar))
                     return this.IsDirectory(key);
             }
 
@@ -230,7 +230,7 @@ namespace LORVIVIO.Pipeline.Content
             {
                 // Stops at the first key that is a prefix even if no node there has the wildcard,
                 // then returns null without trying other parents.
-                if (np.StartsWith(key + "\\"))
+                if (np.StartsWith(key + Path.DirectorySeparatorChar))
                     return this.DirectoryMapping[key].OfType<Directory>().FirstOrDefault(d => wildcard.Equals(d.Wildcard));
             }
 
@@ -251,7 +251,7 @@ namespace LORVIVIO.Pipeline.Content
             {
                 // Every enclosing known directory contributes all its nodes, e.g. "c:\a\b\f.txt"
                 // collects nodes of both "c:\a" and "c:\a\b".
-                if (np.StartsWith(key + "\\"))
+                if (np.StartsWith(key + Path.DirectorySeparatorChar))
                     parents.AddRange(this.DirectoryMapping[key]);
             }
 
