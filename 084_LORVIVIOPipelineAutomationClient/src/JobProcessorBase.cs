@@ -257,6 +257,8 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
             foreach (String file in files)
             {
                 String target = Path.Combine(publishDir, Path.GetFileName(file));
+                // A file published before is edited at its head revision (the job may have synced to an older one).
+                p4.Run("sync", target);
                 if (File.Exists(target))
                     p4.Run("edit", "-c", change.Number.ToString(), target);
                 File.Copy(file, target, true);
