@@ -32,6 +32,7 @@ namespace LORVIVIO.Tests.AutomationServer
         private Process m_Server;
         private Process m_Worker;
         private string m_ServerClient;
+        private string m_WorkerClient;
         private string m_WorkerRoot;
 
         [Fact]
@@ -62,15 +63,7 @@ namespace LORVIVIO.Tests.AutomationServer
         public void SmokeTesterHandsTheJobOfANewerExecutableToItsProcessorOnTheClientItNames()
         {
             // The server watches the executable in a workspace rooted at the project (the worker keeps its own).
-            using (P4API.P4Connection p4 = new P4API.P4Connection { Port = m_Depot.Port, User = StandInDepot.User, Client = "project_ws" })
-            {
-                p4.Connect();
-                P4API.P4Form client = p4.Fetch_Form("client", "project_ws");
-                client["Root"] = Path.Combine(m_Root, "project");
-                client.ArrayFields["View"] = new[] { "//depot/... //project_ws/..." };
-                p4.Save_Form(client);
-            }
-            m_ServerClient = "project_ws";
+            m_ServerClient = ProjectWorkspace("project_ws", m_Root);
             // The worker copies the executable it runs into its build folder: it has a tools root of its own, as a
             // worker machine has.
             m_WorkerRoot = m_Root + "-worker";
@@ -94,6 +87,42 @@ namespace LORVIVIO.Tests.AutomationServer
             Assert.Contains("Errors on", output[0]);
             Assert.Contains("failed in SmokeTestJobProcessor", output[0]);
             Assert.Equal(1, Printed("run by SmokeTestJobProcessor: Errors"));
+        }
+
+        [Fact]
+        public void CutsceneRpfBuilderBuildsTheExportedSceneOfEachChangelistAndSubmitsItsArchive()
+        {
+            // The worker builds through the engine on a tools root of its own, synced in a workspace rooted at its
+            // project: its Win64 target enabled with the Ragebuilder stand-in, the content of builds.xml (the tb_shots
+            // mission folder) and the programs of bin/ where the tools root's ironlib and bin folders hold them.
+            m_WorkerRoot = m_Root + "-worker";
+            ToolsRoot.CopyTo(m_WorkerRoot);
+            Replace("Configuration.meta", "</ConfigurationFilename>", "</ConfigurationFilename><LocalConfigurationFilename>$(root)/project.local.xml</LocalConfigurationFilename>");
+            File.WriteAllText(Path.Combine(m_WorkerRoot, "project", "project.local.xml"), "<local><branches default=\"dev\"><branch name=\"dev\">" +
+                "<targets><target platform=\"win64\" enabled=\"true\" /></targets></branch></branches></local>");
+            Replace(Path.Combine("project", "project.xml"), "<Name>dev</Name>", "<Name>dev</Name><Rage><Ragebuilders><Ragebuilder platform=\"Win64\">" +
+                "<Executable>$(toolsroot)/ironlib/lib/ragebuilder.exe</Executable><Arguments>-nopopups</Arguments></Ragebuilder></Ragebuilders></Rage>");
+            Replace(Path.Combine("etc", "content", "content.xml"), "levels.xml", "builds.xml");
+            foreach (string link in new[] { "ironlib/lib", "ironlib/bin/anim", "bin/anim" })
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(m_WorkerRoot, link)));
+                Process.Start("ln", String.Format("-s \"{0}\" \"{1}\"", m_Bin, Path.Combine(m_WorkerRoot, link))).WaitForExit();
+            }
+            m_WorkerClient = ProjectWorkspace("worker_ws", m_WorkerRoot);
+
+            // Each changelist holds the sample's exported scene; its description names the animation and the mission
+            // folder the scene is built in.
+            string scene = ToolsRoot.FullPath("project", "assets", "export", "anim", "cutscene", "tb_scene.zip");
+            string[] output = Run("cutscenerpfbuilder", "CutSceneRPFBuilder", 2, () =>
+            {
+                foreach (string name in new[] { "tb_scene", "tb_scene2" })
+                    Submit("assets/export/anim/cutscene/" + name + ".zip", "Export #AnimationName=" + name + " #CutSceneName=tb_shots", scene);
+            });
+
+            Assert.All(output, o => Assert.Contains("Result: SubmittedChangelistJobResult succeeded", o));
+            Assert.All(output, o => Assert.Contains("Published 1 file(s)", o));
+            using (P4 p4 = m_Depot.Connect(StandInDepot.Client))
+                Assert.Equal("2", p4.Run("files", "//depot/build/dev/publish/anim/cutscene/cuts_tb_shots.rpf").Records.Single()["rev"]);
         }
 
         [Theory]
@@ -192,16 +221,44 @@ namespace LORVIVIO.Tests.AutomationServer
                 Submit(file, "Change " + file);
         }
 
-        private void Submit(string file, string description)
+        private void Submit(string file, string description, string from = null)
         {
             string local = Path.Combine(m_Depot.WorkspaceRoot, file);
             Directory.CreateDirectory(Path.GetDirectoryName(local));
-            File.WriteAllText(local, file);
+            if (null == from)
+                File.WriteAllText(local, file);
+            else
+                File.Copy(from, local);
             using (P4 p4 = m_Depot.Connect(StandInDepot.Client))
             {
                 p4.Run("add", local);
                 p4.Run("submit", "-d", description);
             }
+        }
+
+        /// <summary>
+        /// A workspace of the depot with the name, rooted at the project folder of a tools root; its name.
+        /// </summary>
+        private string ProjectWorkspace(string name, string root)
+        {
+            using (P4API.P4Connection p4 = new P4API.P4Connection { Port = m_Depot.Port, User = StandInDepot.User, Client = name })
+            {
+                p4.Connect();
+                P4API.P4Form client = p4.Fetch_Form("client", name);
+                client["Root"] = Path.Combine(root, "project");
+                client.ArrayFields["View"] = new[] { String.Format("//depot/... //{0}/...", name) };
+                p4.Save_Form(client);
+            }
+            return (name);
+        }
+
+        /// <summary>
+        /// Replace text in a file of the worker's tools root.
+        /// </summary>
+        private void Replace(string file, string text, string with)
+        {
+            string path = Path.Combine(m_WorkerRoot, file);
+            File.WriteAllText(path, File.ReadAllText(path).Replace(text, with));
         }
 
         private int Printed(string text)
@@ -226,7 +283,7 @@ namespace LORVIVIO.Tests.AutomationServer
             info.EnvironmentVariables["MONO_IOMAP"] = "all";
             info.EnvironmentVariables["P4PORT"] = m_Depot.Port;
             info.EnvironmentVariables["P4USER"] = StandInDepot.User;
-            info.EnvironmentVariables["P4CLIENT"] = (null != m_ServerClient && program.StartsWith("LORVIVIO")) ? m_ServerClient : StandInDepot.Client;
+            info.EnvironmentVariables["P4CLIENT"] = (program.StartsWith("LORVIVIO") ? m_ServerClient : m_WorkerClient) ?? StandInDepot.Client;
             // The programs the job processors start are found on PATH (code compiler, script compiler) and in
             // Incredibuild's folder (XGE console); the script editor's XGE files are in the user's documents.
             info.EnvironmentVariables["RS_INCREDIBUILD_DIR"] = m_Bin;
