@@ -1,12 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
+using System.IO;
+using System.Linq;
 using LORVIVIO.Configuration;
 using LORVIVIO.Base.Extensions;
 using LORVIVIO.Pipeline.Core;
 using LORVIVIO.Pipeline.Core.Attributes;
 using LORVIVIO.Pipeline.Processor.Animation.Common;
 using LORVIVIO.Pipeline.Services;
+using Content = LORVIVIO.Pipeline.Content;
 using XGE = LORVIVIO.Interop.Incredibuild.XGE;
 
 namespace LORVIVIO.Pipeline.Processor.Animation.Cutscene
@@ -38,11 +41,14 @@ namespace LORVIVIO.Pipeline.Processor.Animation.Cutscene
         {
             List<IProcess> rps = new List<IProcess>();
 
-            // The process is marked Prebuilt and handed back unchanged as its own result, so it
-            // waits for Prepare instead of the regular compile step.
+            // The process is marked Prebuilt and handed back as its own result, so it waits for
+            // Prepare instead of the regular compile step.
             process.State = ProcessState.Prebuilt;
-            // This blocks processing - so that the regular compile step doesn't run
-            rps.Add(process);
+            // This blocks processing - so that the regular compile step doesn't run. The rebuilt
+            // scene fills its folder and its shots' folders; the folder of the scene's own cut file
+            // (a concatenation's part "data") is filled by a process of its own.
+            rps.AddRange(PrebuildEachFolder(process, process.Outputs.OfType<Content.Directory>().Where((folder, i) => 0 == i ||
+                String.Equals(Path.GetFileName(folder.AbsolutePath), "data", StringComparison.OrdinalIgnoreCase)).Cast<IContentNode>().ToList()));
             resultantProcesses = rps;
             // Nothing needs syncing before this step runs, so an empty list is returned rather
             // than null.

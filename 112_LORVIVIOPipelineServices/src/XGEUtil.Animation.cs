@@ -207,17 +207,11 @@ namespace LORVIVIO.Pipeline.Services
 
         /// <summary>
         /// Cutscene slice task: the scene's folder in, named by the scene (second input) and its
-        /// mission folder; the rebuilt scene, with a folder for each shot, out into the first output
-        /// folder or, where a concatenation reads the scene's own cut file, into that part's folder
-        /// ("data").
+        /// mission folder; the rebuilt scene, with a folder for each shot, out.
         /// </summary>
         public static ITask GetCutsceneSliceTask(IUniversalLog log, IEnvironment env, IProcess process, ITool tool)
         {
-            List<String> outputs = OutputPaths(env, process);
-            StringBuilder args = new StringBuilder();
-            AppendOption(args, "inputdir", InputPaths(env, process).FirstOrDefault());
-            AppendOption(args, "outputdir", outputs.Skip(1).FirstOrDefault(o => String.Equals(Path.GetFileName(o), "data",
-                StringComparison.OrdinalIgnoreCase)) ?? outputs.FirstOrDefault());
+            StringBuilder args = DirectoryArguments(env, process);
             AppendTools(args, env, null, "animedit", "clipedit", "clipconcat", "animconcat", "cutfconcat", "cutfrebuild");
             String scene = InputPaths(env, process).Skip(1).FirstOrDefault();
             if (null != scene)

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using LORVIVIO.Pipeline.Core;
 using Content = LORVIVIO.Pipeline.Content;
 
@@ -37,6 +38,35 @@ namespace LORVIVIO.Pipeline.Processor.Animation.Common
             }
             realInputs = nodes;
             return (true);
+        }
+
+        /// <summary>
+        /// The processes that fill the folders given, of the process's outputs: with fewer than two the
+        /// process itself, marked Prebuilt; else one process a folder, which keeps the process's other
+        /// outputs and, past the first, takes the first folder as an input too, so that it follows it
+        /// (the process itself is discarded).
+        /// </summary>
+        protected static IEnumerable<IProcess> PrebuildEachFolder(IProcess process, IList<IContentNode> folders)
+        {
+            if (folders.Count < 2)
+            {
+                process.State = ProcessState.Prebuilt;
+                return (new List<IProcess>() { process });
+            }
+
+            List<IProcess> folderProcesses = new List<IProcess>();
+            foreach (IContentNode folder in folders)
+            {
+                Content.ProcessBuilder builder = new Content.ProcessBuilder(process);
+                builder.Outputs.RemoveAll(o => folders.Contains(o) && o != folder);
+                if (folder != folders[0])
+                    builder.Inputs.Add(folders[0]);
+                IProcess folderProcess = builder.ToProcess();
+                folderProcess.State = ProcessState.Prebuilt;
+                folderProcesses.Add(folderProcess);
+            }
+            process.State = ProcessState.Discard;
+            return (folderProcesses);
         }
         #endregion // Protected Methods
     } // BaseAnimationProcessor

@@ -34,34 +34,14 @@ namespace LORVIVIO.Pipeline.Processor.Animation.Common
         /// A process with one output folder is marked Prebuilt and handed back. One with more (a
         /// concatenation's extraction: the scene's folder, then the folder of the part the
         /// concatenation reads) is replaced by one process a folder, each preparing the dictionary
-        /// into its folder; a later one takes the first folder as an input too, so that it follows it.
+        /// into its folder.
         /// </summary>
         public override bool Prebuild(IEngineParameters param, IProcess process,
             IProcessorCollection processors, IContentTree owner,
             out IEnumerable<IContentNode> syncDependencies, out IEnumerable<IProcess> resultantProcesses)
         {
             syncDependencies = new List<IContentNode>();
-            List<IContentNode> folders = process.Outputs.OfType<Directory>().Cast<IContentNode>().ToList();
-            if (folders.Count < 2)
-            {
-                process.State = ProcessState.Prebuilt;
-                resultantProcesses = new List<IProcess>() { process };
-                return (true);
-            }
-
-            List<IProcess> folderProcesses = new List<IProcess>();
-            foreach (IContentNode folder in folders)
-            {
-                ProcessBuilder builder = new ProcessBuilder(process);
-                builder.Outputs.RemoveAll(o => folders.Contains(o) && o != folder);
-                if (folder != folders[0])
-                    builder.Inputs.Add(folders[0]);
-                IProcess folderProcess = builder.ToProcess();
-                folderProcess.State = ProcessState.Prebuilt;
-                folderProcesses.Add(folderProcess);
-            }
-            process.State = ProcessState.Discard;
-            resultantProcesses = folderProcesses;
+            resultantProcesses = PrebuildEachFolder(process, process.Outputs.OfType<Directory>().Cast<IContentNode>().ToList());
             return (true);
         }
 

@@ -307,7 +307,8 @@ namespace AnimTools
 
         /// <summary>
         /// The light split of a scene folder (-cutFile's folder): for the cut file given (the whole scene,
-        /// "data") and each shot cut file of the folder, "folder_name.lightxml" in the output folder holds the
+        /// "data") and each shot of the folder (its cut file, or a rebuilt scene's shot folder with its cut file),
+        /// "folder_name.lightxml" in the output folder holds the
         /// light file (-cutLight; when the scene has none, the light objects of the cut file), and each
         /// animated light's animation and clip are copied.
         /// </summary>
@@ -327,7 +328,8 @@ namespace AnimTools
             }
             string folder = Path.GetDirectoryName(Path.GetFullPath(cutFile));
             Directory.CreateDirectory(output);
-            foreach (string shot in Directory.GetFiles(folder, "*.cutxml").Where(f => !Path.GetFileName(f).StartsWith("data") || f == Path.GetFullPath(cutFile)))
+            foreach (string shot in Directory.GetFiles(folder, "*.cutxml").Where(f => !Path.GetFileName(f).StartsWith("data") || f == Path.GetFullPath(cutFile))
+                .Concat(Directory.GetDirectories(folder).Where(d => File.Exists(Path.Combine(d, "data.cutxml")))))
                 lights.Save(Path.Combine(output, Path.GetFileName(folder) + "_" + Path.GetFileNameWithoutExtension(shot) + ".lightxml"));
             XElement list = lights.Root.Element("pCutsceneObjects");
             foreach (XElement light in list != null ? list.Elements("Item").Where(i => (string)i.Attribute("type") == "rage__cutfAnimatedLightObject") : Enumerable.Empty<XElement>())

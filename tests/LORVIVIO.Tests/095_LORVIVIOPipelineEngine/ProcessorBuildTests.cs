@@ -278,14 +278,15 @@ namespace LORVIVIO.Tests.PipelineEngine
         [InlineData(null)]
         [InlineData("ProcessConcatLighting")]
         [InlineData("RebuildScene")]
-        public void ConcatListOfTwoScenesIsBuiltIntoItsPackWithBothScenesFiles(string parameter)
+        [InlineData("ProcessConcatLighting,RebuildScene")]
+        public void ConcatListOfTwoScenesIsBuiltIntoItsPackWithBothScenesFiles(string parameters)
         {
             // The shipped concat list tb_full (assets/cuts/!!Cutlists) joins tb_intro and tb_outro, with the cutscene
-            // preprocessor's parameter set.
+            // preprocessor's parameters set.
             string mission = Path.Combine(_branch.Export, "anim", "cutscene", "tb_shots");
             ExportScene(Path.Combine(mission, "tb_intro.icd.zip"), "hero");
             ExportScene(Path.Combine(mission, "tb_outro.icd.zip"), "villain");
-            if (parameter != null)
+            foreach (string parameter in (parameters ?? String.Empty).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
                 Replace(Path.Combine("etc", "processors", "LORVIVIO.Pipeline.Processor.Animation.Cutscene.PreProcess.xml"),
                     "\"" + parameter + "\" type=\"bool\" value=\"false\"", "\"" + parameter + "\" type=\"bool\" value=\"true\"");
 
@@ -294,12 +295,16 @@ namespace LORVIVIO.Tests.PipelineEngine
             string concat = Path.Combine(_branch.Assets, "export", "anim", "cutscene_concat", "tb_shots", "tb_full.icd.zip");
             Assert.Subset(new HashSet<string>(Entries(concat)),
                 new HashSet<string> { "hero.anim", "hero.clip", "villain.anim", "villain.clip", "data.cutxml" });
-            // The lighting concatenation joined both scenes' lights; the scenes rebuilt from their shots were joined.
+            // The lighting concatenation joined both scenes' lights (a rebuilt scene has no light file of its own); the
+            // scenes rebuilt from their shots were joined.
+            bool lighting = parameters != null && parameters.Contains("ProcessConcatLighting");
+            bool rebuild = parameters != null && parameters.Contains("RebuildScene");
             using (ZipFile archive = ZipFile.Read(concat))
             {
-                Assert.Equal(parameter == "ProcessConcatLighting", archive.ContainsEntry("data.lightxml") &&
-                    new[] { "hero_light", "villain_light" }.All(new StreamReader(archive["data.lightxml"].OpenReader()).ReadToEnd().Contains));
-                Assert.Equal(parameter == "RebuildScene", new[] { "hero_shot_1", "villain_shot_1" }.All(
+                Assert.Equal(lighting, archive.ContainsEntry("data.lightxml"));
+                Assert.Equal(lighting && !rebuild, lighting && new[] { "hero_light", "villain_light" }.All(
+                    new StreamReader(archive["data.lightxml"].OpenReader()).ReadToEnd().Contains));
+                Assert.Equal(rebuild, new[] { "hero_shot_1", "villain_shot_1" }.All(
                     new StreamReader(archive["data.cutxml"].OpenReader()).ReadToEnd().Contains));
             }
         }
