@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using LORVIVIO.Pipeline.Core;
 using Content = LORVIVIO.Pipeline.Content;
 

@@ -308,9 +308,8 @@ namespace AnimTools
         /// <summary>
         /// The light split of a scene folder (-cutFile's folder): for the cut file given (the whole scene,
         /// "data") and each shot of the folder (its cut file, or a rebuilt scene's shot folder with its cut file),
-        /// "folder_name.lightxml" in the output folder holds the
-        /// light file (-cutLight; when the scene has none, the light objects of the cut file), and each
-        /// animated light's animation and clip are copied.
+        /// "folder_name.lightxml" in the output folder holds the light file (-cutLight; when the scene has none,
+        /// the light objects of the cut file), and each animated light's animation and clip are copied.
         /// </summary>
         private static void Split(Dictionary<string, string> opts, string output)
         {
