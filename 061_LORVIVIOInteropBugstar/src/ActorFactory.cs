@@ -42,10 +42,12 @@ namespace LORVIVIO.Interop.Bugstar
         /// <param name="id">BugStar Id number of the actor.</param>
         public static Actor CreateActorById(Project project, uint id)
         {
-            // Always goes through the user endpoint, so a team id yields a user lookup; call
-            // CreateTeamById when the id is known to be a team.
-            Actor team = CreateUserById(project, id);
-            return team;
+            // Tries the team endpoint first and falls back to the user endpoint when no team
+            // is found for the id.
+            Actor team = CreateTeamById(project, id);
+            if (team != null)
+                return team;
+            return CreateUserById(project, id);
         }
 
         /// <summary>
