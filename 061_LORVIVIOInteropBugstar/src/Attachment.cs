@@ -46,21 +46,24 @@ namespace LORVIVIO.Interop.Bugstar
             try
             {
                 // Download attachment to specified filename
+                using (Stream stream = this.Download())
+                {
+                    if (null == stream)
+                        throw new InvalidOperationException("No attachment data was returned.");
+
 				using (FileStream fsDisk = new FileStream(filename, FileMode.CreateNew, FileAccess.Write))
 				{
 					byte[] buffer = new byte[DOWNLOAD_BUFFER_SIZE];
 					int bytesRead = 0;
 
-                    using (Stream stream = this.Download())
-                    {
                         while ((bytesRead = stream.Read(buffer, 0, buffer.Length)) > 0)
                         {
                             fsDisk.Write(buffer, 0, bytesRead);
                         }
-                    }
 
                     return true;
 				}
+                }
             }
             catch (Exception ex)
             {
