@@ -37,7 +37,7 @@ namespace LORVIVIO.Model.Bugstar
         private Component m_component;
         private uint m_componentId;
         private List<Actor> m_CCList;
-        private IEnumerable<uint> m_ccListIds;
+        private IEnumerable<uint> m_ccListIds = new List<uint>();
 
         /// <summary>
         /// Rebuilt on every read from the current Id and project query, so it reflects whatever Id
@@ -529,6 +529,14 @@ namespace LORVIVIO.Model.Bugstar
                 if (null != description_n)
                     this.Description = description_n.Value;
 
+                // Cached objects are resolved again from the ids read below.
+                this.m_developer = null;
+                this.m_tester = null;
+                this.m_reviewer = null;
+                this.m_mission = null;
+                this.m_component = null;
+                this.m_CCList = null;
+
                 XElement developer_n = xmlBugElem.Element("developer");
                 if (null != developer_n)
                     UInt32.TryParse(developer_n.Value, out this.m_developerId);
@@ -537,8 +545,14 @@ namespace LORVIVIO.Model.Bugstar
                 if (null != tester_n)
                     UInt32.TryParse(tester_n.Value, out this.m_testerId);
 
-                // The reviewer and component ids are not read here, so they keep whatever they
-                // held before; after a fresh load they are 0.
+                XElement reviewer_n = xmlBugElem.Element("reviewer");
+                if (null != reviewer_n)
+                    UInt32.TryParse(reviewer_n.Value, out this.m_reviewerId);
+
+                XElement component_n = xmlBugElem.Element("component");
+                if (null != component_n)
+                    UInt32.TryParse(component_n.Value, out this.m_componentId);
+
                 XElement mission_n = xmlBugElem.Element("mission");
                 if (null != mission_n)
                     UInt32.TryParse(mission_n.Value, out this.m_missionId);
@@ -593,6 +607,28 @@ namespace LORVIVIO.Model.Bugstar
                 if (null != zNode)
                     float.TryParse(zNode.Value, out z);
                 this.Location = new Vector3f(x, y, z);
+
+                XElement duedate_n = xmlBugElem.Element("dueDate");
+                DateTime dueDate;
+                if (null != duedate_n && DateTime.TryParse(duedate_n.Value, out dueDate))
+                    this.DueDate = dueDate;
+
+                XElement colour_n = xmlBugElem.Element("colour");
+                int colourValue;
+                if (null != colour_n && Int32.TryParse(colour_n.Value, out colourValue))
+                {
+                    Color color = new Color();
+                    color.A = (byte)((colourValue >> 24) & 0xFF);
+                    color.R = (byte)((colourValue >> 16) & 0xFF);
+                    color.G = (byte)((colourValue >> 8) & 0xFF);
+                    color.B = (byte)(colourValue & 0xFF);
+                    this.Colour = color;
+                }
+
+                XElement grid_n = xmlBugElem.Element("grid");
+                uint grid;
+                if (null != grid_n && UInt32.TryParse(grid_n.Value, out grid))
+                    this.Grid = grid;
 
                 // Comments
                 IEnumerable<XElement> commentNodes_xl = xmlBugElem.XPathSelectElements("comments/comment");
