@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Windows.Media.Imaging;
 using System.Xml;
@@ -145,9 +146,9 @@ namespace LORVIVIO.Model.Bugstar.Game
             if (lowerLeftYNode == null)
                 throw new ArgumentException(String.Format("Lower-left bound y coordinate node missing for map '{0}' (id: {1}).",
                     Name, Id));
-            // float.Parse uses the current culture, so the decimal separator in the service data
-            // must match it.
-            this.LowerLeft = new Vector2f(float.Parse(lowerLeftXNode.InnerText), float.Parse(lowerLeftYNode.InnerText));
+            // float.Parse uses the invariant culture, so the service data is read with a dot
+            // decimal separator whatever the client locale.
+            this.LowerLeft = new Vector2f(float.Parse(lowerLeftXNode.InnerText, CultureInfo.InvariantCulture), float.Parse(lowerLeftYNode.InnerText, CultureInfo.InvariantCulture));
 
             XmlNode upperRightXNode = node.SelectSingleNode("upperRight/x");
             if (upperRightXNode == null)
@@ -157,7 +158,7 @@ namespace LORVIVIO.Model.Bugstar.Game
             if (upperRightYNode == null)
                 throw new ArgumentException(String.Format("Upper-right bound y coordinate node missing for map '{0}' (id: {1}).",
                     Name, Id));
-            this.UpperRight = new Vector2f(float.Parse(upperRightXNode.InnerText), float.Parse(upperRightYNode.InnerText));
+            this.UpperRight = new Vector2f(float.Parse(upperRightXNode.InnerText, CultureInfo.InvariantCulture), float.Parse(upperRightYNode.InnerText, CultureInfo.InvariantCulture));
 
             XmlNode imageIdNode = node.SelectSingleNode("imageId");
             if (imageIdNode == null)
@@ -270,14 +271,14 @@ namespace LORVIVIO.Model.Bugstar.Game
                     frame.StreamSource = httpStream;
                     frame.EndInit();
 
-                    // The stride assumes four bytes per pixel in the decoded format. For example,
-                    // a 1024x512 image needs a 2 MB buffer.
-                    int stride = frame.PixelWidth * 4;
+                    // The stride follows the bits per pixel of the decoded format. For example,
+                    // a 1024x512 image at 32 bits per pixel needs a 2 MB buffer.
+                    int stride = (frame.PixelWidth * frame.Format.BitsPerPixel + 7) / 8;
                     byte[] buffer = new byte[stride * frame.PixelHeight];
                     frame.CopyPixels(buffer, stride, 0);
                     // The image is rebuilt at 96 DPI from the raw pixels so that its display size
                     // follows its pixel size, whatever DPI the source file declares.
-                    BitmapSource source = BitmapSource.Create(frame.PixelWidth, frame.PixelHeight, 96, 96, frame.Format, null, buffer, stride);
+                    BitmapSource source = BitmapSource.Create(frame.PixelWidth, frame.PixelHeight, 96, 96, frame.Format, frame.Palette, buffer, stride);
 
                     // The frame is re-encoded into a memory stream so the returned image no longer
                     // depends on the HTTP stream closed below. This memory stream is left open
