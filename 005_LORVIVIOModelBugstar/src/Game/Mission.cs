@@ -409,9 +409,9 @@ namespace LORVIVIO.Model.Bugstar.Game
             if (other == null)
                 return (1);
 
-            // Orders missions by name. Name is optional in the data, so this mission's Name must
-            // be non-null before comparing. A null other sorts first.
-            return (this.Name.CompareTo(other.Name));
+            // Orders missions by name. Name is optional in the data, so a null Name sorts before
+            // any non-null Name. A null other sorts first.
+            return (String.Compare(this.Name, other.Name));
         }
         #endregion // IComparable implementation
     }
