@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml;
@@ -275,11 +276,11 @@ namespace LORVIVIO.Model.Bugstar.Organisation
 
             BugstarQueryBuilder builder = new BugstarQueryBuilder(this.Connection.Config, this.Query);
             builder.RelativeQuery = String.Format("{0}/{1}/{2}", Common.Commands.BUGSTAR_BUGS, Common.Commands.BUGSTAR_SEARCHES, Common.Commands.BUGSTAR_SEARCH_MODE_OPENBYLOCATION);
-            // The float values use the current culture's ToString, so the decimal separator
-            // depends on the machine's locale.
-            builder.Parameters.Add("radius", radius.ToString());
-            builder.Parameters.Add("x", location.X.ToString());
-            builder.Parameters.Add("y", location.Y.ToString());
+            // The float values use the invariant culture, so the decimal separator does not
+            // depend on the machine's locale.
+            builder.Parameters.Add("radius", radius.ToString(CultureInfo.InvariantCulture));
+            builder.Parameters.Add("x", location.X.ToString(CultureInfo.InvariantCulture));
+            builder.Parameters.Add("y", location.Y.ToString(CultureInfo.InvariantCulture));
             // z is always sent as the fixed value 100 and cannot be set by the caller.
             builder.Parameters.Add("z", "100");
             builder.Parameters.Add("fields", fields);
