@@ -519,10 +519,10 @@ namespace LORVIVIO.Model.Bugstar.Organisation
             IDictionary<PermissionType, bool> results = new Dictionary<PermissionType, bool>();
             try
             {
-                // The permissions come from the current-user document, not from this user's own
-                // URI, so every User instance gets the authenticated user's permissions.
-                Stream s = Connection.RunQuery(
-                    new BugstarQuery(Connection.Config, this.Project.Query, Common.Commands.BUGSTAR_CURRENTUSER));
+                // The permissions come from this user's own document under the project's URI.
+                BugstarQueryBuilder builder = new BugstarQueryBuilder(this.Connection.Config, this.Project.Query);
+                builder.RelativeQuery = String.Format("{0}/{1}", Common.Commands.BUGSTAR_USERS, this.Id.ToString());
+                Stream s = Connection.RunQuery(builder.ToQuery());
                 if (null != s)
                 {
                     // Deserialise the Stream into an XmlDocument.
