@@ -101,8 +101,11 @@ namespace LORVIVIO.SourceControl.Perforce
                         {
                             PerformLogin();
                         }
-                        Log.Message("Successfully connected to the Perforce server.");
-                        connected = true;
+                        if (TicketExpiry >= DateTime.UtcNow)
+                        {
+                            Log.Message("Successfully connected to the Perforce server.");
+                            connected = true;
+                        }
                     }
                     catch
                     {
@@ -156,6 +159,8 @@ namespace LORVIVIO.SourceControl.Perforce
                     Log.Message("Logging into the server with user password...");
                     this.Login(viewmodel.Password);
                     base.Connect();
+                    P4RecordSet set = Run("login", "-s");
+                    TicketExpiry = DateTime.UtcNow.AddSeconds(int.Parse(set[0].Fields["TicketExpiration"]));
                 }
                 else
                 {
