@@ -109,7 +109,7 @@ namespace LORVIVIO.SourceControl.Perforce
                     modifiers |= fmodifier;
                     // We then update our remaining modifiers string so that we have
                     // a reduced search space going forward.
-                    remainingModifiers = remainingModifiers.Substring(modifierConstant.Length-1);
+                    remainingModifiers = remainingModifiers.Remove(remainingModifiers.IndexOf(modifierConstant), modifierConstant.Length);
                 }
             }
             return (modifiers);
