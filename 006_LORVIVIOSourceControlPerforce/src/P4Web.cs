@@ -46,7 +46,7 @@ namespace LORVIVIO.SourceControl.Perforce
             // The prefix goes into the pattern unescaped, so regex characters in it change the
             // match. The greedy first group makes each pass replace the last prefixed number in
             // the text.
-            Regex clRe = new Regex(String.Format("(.*){0}([\\d]+)(.*)", ClPrefix));
+            Regex clRe = new Regex(String.Format("(.*){0}([\\d]+)(.*)", ClPrefix), RegexOptions.Singleline);
             // Loops until no prefixed number remains; each pass replaces the prefix and digits
             // with a link, so the same number is not matched again.
             while (true)
