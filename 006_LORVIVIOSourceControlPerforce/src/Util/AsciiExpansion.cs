@@ -37,10 +37,11 @@ namespace LORVIVIO.SourceControl.Perforce.Util
         public static String Collapse(String filename)
         {
             String retval = filename;
-            // Collapse walks the same list, so "%25" turns back into '%' before the other codes
+            // Collapse walks the same list in reverse, so "%25" turns back into '%' only after the other codes
             // are searched for.
-            foreach (char replace in expansion)
+            for (int i = expansion.Length - 1; i >= 0; i--)
             {
+                char replace = expansion[i];
                 UInt32 expch = Convert.ToUInt32(replace);
                 String search = String.Format("%{0:X}", expch); 
                 retval = retval.Replace(search, replace.ToString());
