@@ -117,7 +117,7 @@ namespace ragWidgets
 
 			if ( IsModified () )
 			{
-				data["default"] = m_Items[(int)m_DefaultValue];
+				data["default"] = m_Items[(int)( m_DefaultValue - m_Offset )];
 			}
 
 			return true;
@@ -126,7 +126,10 @@ namespace ragWidgets
 		public override void DeSerializeFromJSON ( JsonData data )
 		{
 			int found = m_Items.IndexOf ( (string)data["value"] );
-			Value = found;
+			if ( found >= 0 )
+			{
+				Value = found;
+			}
 		}
 
 
@@ -150,7 +153,7 @@ namespace ragWidgets
 				string str = m_Items[i];
 				if ( str.ToLower () == args[0].ToLower () )
 				{
-					Value = i - m_Offset;
+					Value = i;
 					return "";
 				}
 			}
@@ -170,7 +173,7 @@ namespace ragWidgets
 				string str = m_Items[i];
 				if ( str.ToLower () == finder.ToLower () )
 				{
-					Value = i - m_Offset;
+					Value = i;
 					return;
 				}
 			}
