@@ -14,7 +14,8 @@ namespace ragWidgets
             : base(pipe, id, title, memo, fillColor, readOnly)
         {
             // m_Open and m_PrevOpen are counters, not flags: AddRefGroup and ReleaseGroup move
-            // them by one, and a value above zero counts as open.
+            // m_Open by one and keep its earlier value in m_PrevOpen, and a value above zero
+            // counts as open.
             m_Open = m_PrevOpen = open ? 1 : 0;
         }
 
@@ -886,10 +887,9 @@ namespace ragWidgets
         /// </summary>
         public void ReleaseGroup()
         {
-            // The two counters move in opposite directions, so their sum stays at its starting
-            // value.
+            // m_PrevOpen keeps the open count from before this change.
+            m_PrevOpen = m_Open;
             --m_Open;
-            ++m_PrevOpen;
             UpdateRemote();
 
             // propagate to all parent containers
@@ -910,8 +910,8 @@ namespace ragWidgets
         /// </summary>
         public void AddRefGroup()
         {
+            m_PrevOpen = m_Open;
             ++m_Open;
-            --m_PrevOpen;
 
             UpdateRemote();
 
