@@ -168,11 +168,16 @@ namespace LORVIVIO.UniversalLog
 
         /// <summary>
         /// Each new source that raises collection changes gets a handler added; the old source
-        /// keeps its handler, so its later changes still rebuild Items.
+        /// has its handler removed, so its later changes no longer rebuild Items.
         /// </summary>
         private static void OnSourceChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
             ((ContextFilter)sender).Items.Clear();
+            if (e.OldValue is INotifyCollectionChanged)
+            {
+                (e.OldValue as INotifyCollectionChanged).CollectionChanged -=
+                    new NotifyCollectionChangedEventHandler(((ContextFilter)sender).ContextFilter_CollectionChanged);
+            }
             if (e.NewValue != null)
             {
                 if (e.NewValue is INotifyCollectionChanged)
