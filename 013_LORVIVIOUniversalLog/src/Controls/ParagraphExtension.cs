@@ -343,7 +343,7 @@ namespace LORVIVIO.UniversalLog.Controls
 								component.TimeStamp,
 								component.Type,
 								component.Context,
-								component.Message);
+								"");
 
 						Inline foundInline = null;
 						foreach (Inline currentInline in paragraph.Inlines)
@@ -356,7 +356,16 @@ namespace LORVIVIO.UniversalLog.Controls
 						}
 						if (foundInline != null)
 						{
-							paragraph.Inlines.Remove(foundInline);
+							// Removes the leader and every inline after it up to and including its LineBreak.
+							Inline currentInline = foundInline;
+							while (currentInline != null)
+							{
+								Inline followingInline = currentInline.NextInline;
+								paragraph.Inlines.Remove(currentInline);
+								if (currentInline is LineBreak)
+									break;
+								currentInline = followingInline;
+							}
 						}
 					}
 				}
