@@ -19,7 +19,7 @@ namespace LORVIVIO.UniversalLog.DefaultViewer
     /// View model for the default viewer: loads the files, keeps every entry merged by time, and
     /// fills Components with the entries that pass the current filters.
     /// </summary>
-    public class DefaultViewerViewModel
+    public class DefaultViewerViewModel : INotifyPropertyChanged
     {
 
         #region Commands and Command Related Object
@@ -317,9 +317,12 @@ namespace LORVIVIO.UniversalLog.DefaultViewer
 
         private void Copy()
         {
-            // Clipboard.SetText throws ArgumentNullException on null, so copying with no selection
-            // fails.
-            Clipboard.SetText(SelectedText);
+            // Clipboard.SetText throws ArgumentNullException on null, so nothing is copied with no
+            // selection.
+            if (SelectedText != null)
+            {
+                Clipboard.SetText(SelectedText);
+            }
         }
 
         #endregion // Copy Command
@@ -983,7 +986,7 @@ namespace LORVIVIO.UniversalLog.DefaultViewer
                                 if (!MatchCase)
                                 {
                                     // A new Regex is built for every entry. An invalid pattern
-                                    // throws out of the loop, leaving Components partly filled.
+                                    // throws out of the loop, and Components is then left empty.
                                     Regex reg = new Regex(term, RegexOptions.IgnoreCase);
                                     if (!reg.IsMatch(message))
                                     {
@@ -1056,6 +1059,10 @@ namespace LORVIVIO.UniversalLog.DefaultViewer
                         this.Components.Remove(viewModel);
                     }
                 }
+            }
+            catch (ArgumentException)
+            {
+                this.Components.Clear();
             }
             finally
             {
