@@ -126,16 +126,23 @@ namespace LORVIVIO.UniversalLog
 		} // RefreshVM
 		
 		/// <summary>
-		/// Runs on a thread-pool thread, not the UI thread. Deleted events arrive here too.
+		/// Raised on a thread-pool thread and passed on to the UI thread. Deleted events arrive here too.
 		/// </summary>
 		private void FileChanged(object sender, FileSystemEventArgs e)
 		{
+			System.Windows.Application app = System.Windows.Application.Current;
+			if (app != null && !app.Dispatcher.CheckAccess())
+			{
+				app.Dispatcher.BeginInvoke(new Action(() => FileChanged(sender, e)));
+				return;
+			}
 			Log.Log__Debug("ULog Change: {0}.", e.FullPath);
 
 			if (this.m_logs.ContainsKey(e.FullPath))
 			{
-				new UniversalLogFile(e.FullPath);
+				UniversalLogFile log = new UniversalLogFile(e.FullPath);
 				ObservableCollection<UniversalLogMessage> messages = new ObservableCollection<UniversalLogMessage>();
+				messages.AddRange(log.GetMessages(0, -1));
 				this.m_logs[e.FullPath] = messages;
 				RefreshVM(e.FullPath);
 			}
