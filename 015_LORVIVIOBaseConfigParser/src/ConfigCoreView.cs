@@ -83,10 +83,11 @@ namespace LORVIVIO.Base.ConfigParser
                     if (ptr != null)
                     {
                         configParser.ConfigCoreView* native_pView = ptr;
-                        // Native teardown must run before the memory is freed. The pointer is not
+                        // Native teardown must run before the memory is freed. The pointer is
                         // nulled afterwards.
                         Module1.DisposeConfigCoreView(native_pView);
                         Module1.FreeMemory((void*)native_pView);
+                        m_pView = (configParser.ConfigCoreView*)null;
                     }
                 }
             }
