@@ -158,7 +158,7 @@ namespace LORVIVIO.Base.ConfigParser
 
         public unsafe bool HasChildren()
         {
-            bool hasChildren = Module1.IsModelDataEmpty(m_pData);
+            bool hasChildren = !Module1.IsModelDataEmpty(m_pData);
             return hasChildren;
         }
 

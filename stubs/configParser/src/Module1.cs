@@ -274,10 +274,10 @@ public static unsafe class Module1
         return NativeHandle.Get<ModelDataValue>(data).Type;
     }
 
-    /// <summary>Whether the value has children.</summary>
+    /// <summary>Whether the value has no children.</summary>
     public static bool IsModelDataEmpty(ConfigModelData* data)
     {
-        return NativeHandle.Get<ModelDataValue>(data).Children.Count > 0;
+        return NativeHandle.Get<ModelDataValue>(data).Children.Count == 0;
     }
 
     public static ulong GetModelDataCount(ConfigModelData* data)
