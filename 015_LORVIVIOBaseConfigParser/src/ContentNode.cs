@@ -249,8 +249,8 @@ namespace LORVIVIO.Base.ConfigParser
         public unsafe void AddOutput(ContentNode node)
         {
             // The native call runs before the managed list is updated and the change event is
-            // raised.
-            Module1.DetachContentNode(m_pNode, node.m_pNode);
+            // raised; the output node takes this node as its input.
+            Module1.AttachContentNode(node.m_pNode, m_pNode);
             m_aOutputs.Add(node);
             m_Model.RaiseChangedEvent();
         }

@@ -158,12 +158,6 @@ public static unsafe class Module1
         NodeData.Of(node).Inputs.Add(NodeData.Of(input));
     }
 
-    /// <summary>output takes node as an input dependency (node gains output).</summary>
-    public static void DetachContentNode(ContentNode* node, ContentNode* output)
-    {
-        NodeData.Of(output).Inputs.Add(NodeData.Of(node));
-    }
-
     public static void ContentNode_RemoveInput(ContentNode* node, ContentNode* input)
     {
         NodeData.Of(node).Inputs.Remove(NodeData.Of(input));
