@@ -158,7 +158,7 @@ namespace LORVIVIO.MaxUtils
                                     DataGridCellInfo cInfo = new DataGridCellInfo(current, MtlComparatorGrid.Columns[x]);
                                     // A null value in the selected row never matches, so an empty
                                     // property does not count as shared.
-                                    if (OtherRowval.Equals(selViewVal))
+                                    if (selViewVal.Equals(OtherRowval))
                                     {
                                         if (!MtlComparatorGrid.SelectedCells.Contains(cInfo))
                                         {
@@ -245,8 +245,11 @@ namespace LORVIVIO.MaxUtils
                 CompareAllWithRow(selectedViewRow);
             }
             /*Remove the highlight due to cell selection being set */
-            Object original = dg.Items[0];
-            dg.SelectedItem = original;
+            if (dg.Items.Count > 0)
+            {
+                Object original = dg.Items[0];
+                dg.SelectedItem = original;
+            }
         }
 
     }
