@@ -267,31 +267,38 @@ namespace LORVIVIO.MaxUtils
         }
 
         /// <summary>
-        /// Scans the X-sorted list and stops once a vertex is more than deltaThreshold to the right
-        /// in X, since later ones cannot be closer in X. Returns a list position, not a vertex
-        /// index; secondClosestIndex is the previous best, so it is only the runner-up in scan
-        /// order, and -1 if the first hit was already the best.
+        /// Scans the X-sorted list and stops once a vertex is more than deltaThreshold and the
+        /// second-closest distance to the right in X, since later ones cannot be closer. Returns a
+        /// list position, not a vertex index; secondClosestIndex is the runner-up by distance, or
+        /// -1 if only one vertex was measured.
         /// </summary>
         private int FindClosestVertexIndex(Vector3f vertex, float deltaThreshold, out float closestDistance, out int secondClosestIndex)
         {
             closestDistance = float.MaxValue;
             int closestIndex = -1;
             secondClosestIndex = -1;
+            float secondClosestDistance = float.MaxValue;
             for (int count = 0; count < m_Vertices.Count; count++)
             {
                 VertexInfo info = m_Vertices[count];
                 // Only the positive X gap ends the scan; vertices far to the left are still
                 // measured.
-                if ((info.m_Vertex.X - vertex.X) > deltaThreshold)
+                if (((info.m_Vertex.X - vertex.X) > deltaThreshold) && ((info.m_Vertex.X - vertex.X) > secondClosestDistance))
                 {
                     break;
                 }
                 float tempDist = (float)vertex.Dist(info.m_Vertex);
                 if (tempDist < closestDistance)
                 {
+                    secondClosestDistance = closestDistance;
                     closestDistance = tempDist;
                     secondClosestIndex = closestIndex;
                     closestIndex = count;
+                }
+                else if (tempDist < secondClosestDistance)
+                {
+                    secondClosestDistance = tempDist;
+                    secondClosestIndex = count;
                 }
 
                 // A vertex under the threshold ends the search at once, even if a closer one
