@@ -70,6 +70,8 @@ namespace LORVIVIO.MaxUtils
 			Definitions = new List<VegetationDefinition>();
 			Categories = new List<VegetationCategory>();
 			RegisteredLists = new List<RegisteredPixels>();
+			FirstLayer = new List<VegetationTexture>();
+			SecondLayer = new List<VegetationTexture>();
 		}
 
 		/// <summary>
@@ -201,9 +203,9 @@ namespace LORVIVIO.MaxUtils
 			float textureHeight = this.Bounds.MaxBounds.Y - this.Bounds.MinBounds.Y;
 
 			// The casts truncate, so a part tile at the far edge is not counted. For example, a
-			// width of 4100 with TextureSize 512 gives 8.
-			int maxRowIndex = (int)(textureWidth / this.Bounds.TextureSize);
-			int maxColIndex = (int)(textureHeight / this.Bounds.TextureSize);
+			// width of 4100 with TextureSize 512 and PixelResolution 1 gives 8.
+			int maxRowIndex = (int)(textureHeight / (this.Bounds.TextureSize * this.Bounds.PixelResolution));
+			int maxColIndex = (int)(textureWidth / (this.Bounds.TextureSize * this.Bounds.PixelResolution));
 			this.Bounds.MaxRowIndex = maxRowIndex;
 			this.Bounds.MaxColIndex = maxColIndex;
 
@@ -828,7 +830,7 @@ namespace LORVIVIO.MaxUtils
 							break;
 						}
 
-                        System.Drawing.Color pixel = GetPixelFromVector(x, y, this.FirstLayer);
+                        System.Drawing.Color pixel = GetPixelFromVector(texture.SectionStart.X + x, texture.SectionStart.Y + y, this.FirstLayer);
 						VegetationDefinition definition = GetObjectFromPixel(pixel);
 
 						// Only suggest pieces that are not yet registered
@@ -1041,8 +1043,8 @@ namespace LORVIVIO.MaxUtils
 					p2 = poly [i + 1];
 				}
 
-				// This is a ray cast. Each edge whose Y range contains p toggles the result when
-				// it crosses to the left of p.
+				// This is a ray cast. Each edge whose half-open Y range contains p toggles the
+				// result when it crosses to the left of p.
 				if ((p1.Y <= p.Y && p2.Y >= p.Y) || (p2.Y <= p.Y && p1.Y >= p.Y))
 				{
 					//On a horizontal line
@@ -1067,7 +1069,7 @@ namespace LORVIVIO.MaxUtils
 					 */
 					float b = (float)(p1.X + (p.Y - p1.Y) / (p2.Y - p1.Y) * (p2.X - p1.X));
 
-					if (b < p.X)
+					if (b < p.X && ((p1.Y <= p.Y && p2.Y > p.Y) || (p2.Y <= p.Y && p1.Y > p.Y)))
 					{
 						returnValue = !returnValue;
 					}
