@@ -1691,13 +1691,13 @@ namespace LORVIVIO.Model.GlobalTXD
             }
 
             GlobalTextureDictionary current = (root.Parent as GlobalTextureDictionary);
-            while (parent != null)
+            while (current != null)
             {
                 if (current == parent)
                 {
                     return true;
                 }
-                parent = (parent.Parent as GlobalTextureDictionary);
+                current = (current.Parent as GlobalTextureDictionary);
             }
 
             return false;
