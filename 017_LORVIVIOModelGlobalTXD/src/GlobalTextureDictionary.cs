@@ -1001,13 +1001,20 @@ namespace LORVIVIO.Model.GlobalTXD
         /// </summary>
         public bool AddNewParent(String name)
         {
+            // Top-level dictionaries have a null Parent and live directly under Root.
+            IDictionaryContainer parent = Parent;
+            if (parent == null)
+            {
+                parent = Root;
+            }
+
             // Returns false without changes when the parent already has a child with this name.
-            if (!Parent.AddNewGlobalDictionary(name))
+            if (!parent.AddNewGlobalDictionary(name))
             {
                 return false;
             }
 
-            GlobalTextureDictionary newParent = Parent.GlobalTextureDictionaries[name];
+            GlobalTextureDictionary newParent = parent.GlobalTextureDictionaries[name];
             newParent.MoveGlobalDictionaryHere(this);
 
             return true;
