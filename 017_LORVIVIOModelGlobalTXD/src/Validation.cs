@@ -164,17 +164,16 @@ namespace LORVIVIO.Model.GlobalTXD
         private static void ValidateGlobalTxdAgainstZipFile(GlobalTextureDictionary globalTxd, Stream txdZipStream, 
                                                             String zipFilepath, ILog log)
         {
-            // The texture keys are compared without their extensions, and the comparison is
-            // case-sensitive.
-            IList<String> globalTextures = globalTxd.Textures.Keys.Select(item => Path.GetFileNameWithoutExtension(item)).ToList();
+            // The texture keys are compared without their extensions, and are lowercased to match
+            // the entry names.
+            IList<String> globalTextures = globalTxd.Textures.Keys.Select(item => Path.GetFileNameWithoutExtension(item).ToLower()).ToList();
             IList<String> texturesFoundInZipFile = new List<String>();
 
             using (ZipFile file = ZipFile.Read(txdZipStream))
             {
                 foreach (ZipEntry entry in file.Entries.Where(item => item.FileName.EndsWith(".tcl")))
                 {
-                    // Entry names are lowercased here, so model keys with upper-case letters would
-                    // be reported as missing.
+                    // Entry names are lowercased here, as are the model keys above.
                     String textureName = StripAllExtensions(entry.FileName);
 
                     if (globalTextures.Contains(textureName))
