@@ -136,7 +136,12 @@ namespace LORVIVIO.Model.Report
                     }
                     else
                     {
-                        builder.Append(value);
+                        string text = value.ToString();
+                        if (text.IndexOfAny(new char[] { ',', '"', '\r', '\n' }) >= 0)
+                        {
+                            text = "\"" + text.Replace("\"", "\"\"") + "\"";
+                        }
+                        builder.Append(text);
                     }
                 }
                 // Every field, including the last, is followed by a comma, so each line ends with
