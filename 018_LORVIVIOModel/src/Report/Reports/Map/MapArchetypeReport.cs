@@ -164,6 +164,11 @@ namespace LORVIVIO.Model.Report.Reports.Map
         /// <param name="writer"></param>
         private void WriteTextureDictionaries(DynamicLevelReportContext context, HtmlTextWriter writer)
         {
+            if (this.m_txds == null)
+            {
+                return;
+            }
+
             // Missing TXDs
             this.WriteHeader(writer, HtmlTextWriterTag.H3, String.Format("Missing TXDs"));
             foreach (string s in this.GetSortedList(this.m_txds.NotFound))
@@ -175,7 +180,7 @@ namespace LORVIVIO.Model.Report.Reports.Map
             this.WriteHeader(writer, HtmlTextWriterTag.H3, String.Format("Redundant TXDs"));
             // The unused list depends on the source names gathered during parsing, so this must
             // run after data loading.
-            foreach (string s in this.GetSortedList(this.m_txds.GetUnusedTXDs(TextureDictionary.DictionaryType.Source)))
+            foreach (string s in this.GetSortedList(this.m_txds.GetUnusedTXDs(TextureDictionary.DictionaryType.Source).Distinct()))
             {
                 writer.WriteLine(String.Format("{0}<br />", s));
             }
@@ -330,7 +335,8 @@ namespace LORVIVIO.Model.Report.Reports.Map
 
             foreach (IEntity ent in section.ChildEntities)
             {
-                if (ent.ReferencedArchetype is IDrawableArchetype ||
+                if (ent.ReferencedArchetype == null ||
+                    ent.ReferencedArchetype is IDrawableArchetype ||
                     ent.ReferencedArchetype is IFragmentArchetype)
                 {
                     if (ent.ReferencedArchetype == null)
