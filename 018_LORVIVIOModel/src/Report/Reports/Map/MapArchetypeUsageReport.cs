@@ -129,7 +129,7 @@ namespace LORVIVIO.Model.Report.Reports.Map
 
         /// <summary>
         /// Collects archetypes with zero placed entities and writes them to the CSV; any exception
-        /// while collecting is swallowed and the archetypes gathered so far are still written.
+        /// while collecting, including cancellation, is rethrown and no file is written.
         /// </summary>
         private void GenerateReport(ITaskContext context, IProgress<TaskProgress> progress)
         {
@@ -194,11 +194,10 @@ namespace LORVIVIO.Model.Report.Reports.Map
             catch
             {
                 Trace.Write("fdsfadsafd");
-
+                throw;
             }
            
-            // Runs after the catch, so the file is written even when collection stopped early,
-            // including on cancellation.
+            // Runs only when collection completes without an exception or cancellation.
             WriteCsvFile(validArchetypes, realContext.GameView, realContext.Level.Name);
         }
         #endregion
