@@ -103,7 +103,8 @@ namespace LORVIVIO.Model.Report.Reports.Map
         private void EnsureDataLoaded(DynamicLevelReportContext context, IProgress<TaskProgress> progress)
         {
             // If the metadata file is missing, or the level has no hierarchy, m_typeMap is left
-            // unset and the generating step cannot use it.
+            // empty for the generating step.
+            m_typeMap = new Dictionary<String, HashSet<IMapSection>>();
             if (!GetTypesFromMeta(context, c_metaFile))
             {
                 return;
@@ -148,8 +149,8 @@ namespace LORVIVIO.Model.Report.Reports.Map
 
             IList<String> missingProcTypes = new List<String>();
             // A key counts as defined if it matches any metadata type's name or one of its lookup
-            // names. The match is exact and case-sensitive, while metadata names are lower-cased,
-            // so a mixed-case tag from the scene shows up here as missing.
+            // names. The match is exact and case-sensitive; metadata names and scene tags are
+            // lower-cased.
             foreach (KeyValuePair<String, HashSet<IMapSection>> kvp in this.m_typeMap)
             {
 
@@ -348,6 +349,7 @@ namespace LORVIVIO.Model.Report.Reports.Map
                             {
                                 continue;
                             }
+                            procType = procType.ToLower();
 
                             HashSet<IMapSection> sections;
                             if (!procTypes.TryGetValue(procType, out sections))
@@ -372,11 +374,10 @@ namespace LORVIVIO.Model.Report.Reports.Map
 
                     try
                     {
-                        using (Process archiveProcess = Process.Start(archiveProcessStartInfo))
+                        using (Process archiveProcess = new Process())
                         {
-                            // Process.Start(ProcessStartInfo) has already started the process.
-                            // This second Start on the same object returns false without launching
-                            // another one.
+                            // The process is configured here and started once.
+                            archiveProcess.StartInfo = archiveProcessStartInfo;
                             archiveProcess.Start();
                             // All output is read before WaitForExit, so a full redirected pipe
                             // cannot block the child process while this thread waits.
