@@ -167,12 +167,11 @@ namespace LORVIVIO.Model.Report2.Reports.Map
                         // The counter starts at -1 so the first node the walk yields gets index 0.
                         int count = -1;
                         
-                        // When the first top-level scene object is a container, the node at walk
-                        // index 1 is taken; otherwise the one at index 0. Every other node is
-                        // skipped, so each scene adds at most one row. An empty object list makes
-                        // Objects[0] throw.
+                        // When the first top-level scene object is a container, nodes are taken
+                        // from walk index 1 on; otherwise from index 0. Nodes before that index
+                        // are skipped. An empty object list yields no rows.
                         int objectIndex = 1;
-                        if (!scene.Objects[0].IsContainer())
+                        if (scene.Objects.Any() && !scene.Objects[0].IsContainer())
                         {
                             objectIndex = 0;
                         }
@@ -181,7 +180,7 @@ namespace LORVIVIO.Model.Report2.Reports.Map
                         {
                             count++;
 
-                            if (count != objectIndex)
+                            if (count < objectIndex)
                             {
                                 continue;
                             }
