@@ -155,8 +155,8 @@ namespace LORVIVIO.Model.Report2.Reports.Map
 
             Dictionary<IMapArchetype, List<IEntity>> offsetEntities = 
                 new Dictionary<IMapArchetype, List<IEntity>>();
-            // Any failure during analysis is traced and swallowed, so the csv is still written
-            // with whatever offsets were collected before the error.
+            // Any failure or cancellation during analysis is traced and rethrown, so no csv is
+            // written from partial results.
             try
             {
                 #region Data Analysis
@@ -238,6 +238,7 @@ namespace LORVIVIO.Model.Report2.Reports.Map
             catch ( Exception ex )
             {
                 Trace.Write("Error occured during data anlysis: " + ex.StackTrace);
+                throw;
             }
 
             WriteCsvFile(offsetEntities, _context.GameView, _context.Level.Name);
