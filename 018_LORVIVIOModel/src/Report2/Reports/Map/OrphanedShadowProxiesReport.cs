@@ -172,9 +172,10 @@ namespace LORVIVIO.Model.Report2.Reports.Map
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
-                System.Diagnostics.Trace.Write("fdsfadsafd");
+                System.Diagnostics.Trace.WriteLine(ex.ToString());
+                throw;
             }
 
             WriteCsvFile(validEntities, loadContext.GameView, loadContext.Level.Name);
@@ -217,10 +218,10 @@ namespace LORVIVIO.Model.Report2.Reports.Map
             }
 
             Dictionary<string, ArchetypeSizes> archetypeSizes = new Dictionary<string, ArchetypeSizes>();
-            // Extensions are built from the Win32 ragebuilder character, even though the archive
-            // path below points at the ps3 build folder. Entry lookups depend on these two
+            // Extensions are built from the PS3 ragebuilder character, matching the archive
+            // path below, which points at the ps3 build folder. Entry lookups depend on these two
             // agreeing.
-            char platformExtension = PlatformUtils.PlatformRagebuilderCharacter(Platform.Platform.Win32);
+            char platformExtension = PlatformUtils.PlatformRagebuilderCharacter(Platform.Platform.PS3);
             string drawableExtension = FileTypeUtils.GetPlatformExtension(FileType.Drawable).Replace('?', platformExtension);
             string fragmentExtension = FileTypeUtils.GetPlatformExtension(FileType.Fragment).Replace('?', platformExtension);
             string txdExtension = FileTypeUtils.GetPlatformExtension(FileType.TextureDictionary).Replace('?', platformExtension);
