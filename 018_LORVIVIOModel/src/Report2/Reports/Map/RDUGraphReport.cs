@@ -204,8 +204,8 @@ namespace LORVIVIO.Model.Report2.Reports.Map
                 {
                     String name = System.IO.Path.GetFileNameWithoutExtension(state.ClientFilename);
                     // Keys are lower-cased file names; a container name found twice, even across
-                    // areas, makes Add throw.
-                    containers.Add(name.ToLower(), state);
+                    // areas, keeps the last one found.
+                    containers[name.ToLower()] = state;
                 }
             }
 
@@ -215,7 +215,7 @@ namespace LORVIVIO.Model.Report2.Reports.Map
                     && !state.ClientFilename.Contains("WIP") && !state.ClientFilename.Contains("Old_Max_Files"))
                 {
                     String name = System.IO.Path.GetFileNameWithoutExtension(state.ClientFilename);
-                    containers.Add(name.ToLower(), state);
+                    containers[name.ToLower()] = state;
                 }
             }
 
@@ -225,7 +225,7 @@ namespace LORVIVIO.Model.Report2.Reports.Map
                     && !state.ClientFilename.Contains("WIP") && !state.ClientFilename.Contains("Old_Max_Files"))
                 {
                     String name = System.IO.Path.GetFileNameWithoutExtension(state.ClientFilename);
-                    containers.Add(name.ToLower(), state);
+                    containers[name.ToLower()] = state;
                 }
             }
 
@@ -235,7 +235,7 @@ namespace LORVIVIO.Model.Report2.Reports.Map
                     && !state.ClientFilename.Contains("WIP") && !state.ClientFilename.Contains("Old_Max_Files"))
                 {
                     String name = System.IO.Path.GetFileNameWithoutExtension(state.ClientFilename);
-                    containers.Add(name.ToLower(), state);
+                    containers[name.ToLower()] = state;
                 }
             }
 
