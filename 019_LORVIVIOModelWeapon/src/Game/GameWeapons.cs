@@ -658,7 +658,7 @@ namespace LORVIVIO.Model.Weapon.Game
                     if (String.Compare(child.Name, "Name", true) == 0)
                     {
                         GameWeaponComponent component = 
-                            _weaponComponents.Where(
+                            (_weaponComponents ?? Enumerable.Empty<GameWeaponComponent>()).Where(
                             c => c.Name == (child.Value)).FirstOrDefault();
 
                         weapon.AddComponent(child.Value, component);
@@ -688,7 +688,7 @@ namespace LORVIVIO.Model.Weapon.Game
 
             // Animation sets are linked by matching the map key to the weapon name with a
             // culture-sensitive, case-sensitive compare; every matching set is added.
-            foreach (GameWeaponAnimationSet animSet in this._weaponAnimations)
+            foreach (GameWeaponAnimationSet animSet in this._weaponAnimations ?? Enumerable.Empty<GameWeaponAnimationSet>())
             {
                 if (String.Compare(animSet.Name, weapon.Name) == 0)
                 {
