@@ -73,7 +73,7 @@ namespace LORVIVIO.Pipeline.Animation.Coalesce
         {
             // The compression rules are passed inline as one argument. That is why the rules file
             // is read with every line trimmed and joined together with no separator.
-            string str = "-anim={0} -skel={1} -out={2} -maxblocksize={3} -compressionrotation={4} -compressiontranslation={5} -compressionscale={6} -compressiondefault={7} -compressioncost={8} -decompressioncost={9} -compressionrules={10} -nopopups";
+            string str = "-anim=\"{0}\" -skel=\"{1}\" -out=\"{2}\" -maxblocksize={3} -compressionrotation={4} -compressiontranslation={5} -compressionscale={6} -compressiondefault={7} -compressioncost={8} -decompressioncost={9} -compressionrules=\"{10}\" -nopopups";
             string s = String.Format(str, inFile, skelFilePath, outFile, maxBlockSize, COMPRESS_SETTING_ROTATION, COMPRESS_SETTING_TRANSLATION, COMPRESS_SETTING_SCALE, COMPRESS_SETTING_DEFAULT, COMPRESS_SETTING_COMPRESS_COST, COMPRESS_SETTING_DECOMPRESS_COST, compressionRules);
             ProcessStartInfo procStartInfo = new ProcessStartInfo();
             procStartInfo.Arguments = s;
@@ -106,7 +106,16 @@ namespace LORVIVIO.Pipeline.Animation.Coalesce
         public static void ProcessCompressionThread(Object run)
         {
             CompressionEntry actionEntry = run as CompressionEntry;
-            int result = RunCompressionProcess(actionEntry._compressExe, actionEntry._inFile, actionEntry._skelFilePath, actionEntry._outFile, actionEntry._compressionRules, actionEntry._maxBlockSizeValue, actionEntry._log);
+            int result;
+            try
+            {
+                result = RunCompressionProcess(actionEntry._compressExe, actionEntry._inFile, actionEntry._skelFilePath, actionEntry._outFile, actionEntry._compressionRules, actionEntry._maxBlockSizeValue, actionEntry._log);
+            }
+            catch (Exception ex)
+            {
+                actionEntry._log.ToolExceptionCtx(LOG_CTX, ex, "Unhandled Exception during animation compression");
+                result = -1;
+            }
             if (result != 0)
             {
                 // Any failing run clears this shared flag, and nothing in the threads sets it back
