@@ -58,7 +58,11 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.CutsceneConcatenation
         private string strClipConcatPath = String.Empty;
         private string strCutXMLConcatPath = String.Empty;
         
-        private string TempFileNamePrefix = "cutsceneconcat";
+        /// <summary>
+        /// Temp file name prefix. It holds the process id, so two instances running at once make
+        /// different names and neither cleans up the other's files.
+        /// </summary>
+        private string TempFileNamePrefix = "cutsceneconcat" + System.Diagnostics.Process.GetCurrentProcess().Id + "_";
         private string OutputFolder;
 
         private List<Thread> ActiveThreads;
@@ -326,7 +330,7 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.CutsceneConcatenation
                 string strCurrentAnim = CreateInitialAnim((string)arRun.Operations[0], (string)arRun.Operations[1]);
 
                 // An empty name means the tool failed or both entries were paddings. In that case
-                // nothing is copied and the run still reports true.
+                // nothing is copied and the run reports false.
                 if (strCurrentAnim != string.Empty)
                 {
                     // Copy the initial file to the output location and delete the temp
@@ -342,6 +346,7 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.CutsceneConcatenation
                     // copied.
                     File.Delete(strCurrentAnim);
                 }
+                else { return false; }
             }
             else
             {
@@ -358,9 +363,9 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.CutsceneConcatenation
                         // example, [a, 2.5, b] goes a+leadout 2.5 to t1, then t1+b to t2.
                         strCurrentAnim = AppendOperation(strCurrentAnim, arRun.Operations[j].ToString());
 
-                        // A failed step stops the run here, and the method returns true without
+                        // A failed step stops the run here, and the method returns false without
                         // writing output.
-                        if (strCurrentAnim == string.Empty) { return true; }
+                        if (strCurrentAnim == string.Empty) { return false; }
                     }
 
                     // Copy the initial file to the output location and delete the temp
@@ -374,6 +379,7 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.CutsceneConcatenation
                     }
                     File.Delete(strCurrentAnim);
                 }
+                else { return false; }
             }
 
             return true;
@@ -803,9 +809,9 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.CutsceneConcatenation
                         else
                         {
                             log.ErrorCtx(LOG_CTX, "Unable to retrieve duration from cutfile: {0}", aceConcat.CutFile);
-                            // The current run is left half-built and is not added. Runs already
-                            // added for earlier anims are kept.
-                            return;
+                            // The current run is left half-built and is not added, and the whole
+                            // process fails.
+                            throw new InvalidDataException("Unable to retrieve duration from cutfile: " + aceConcat.CutFile);
                         }
                     }
                 }
@@ -951,7 +957,7 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.CutsceneConcatenation
             for (int i = 0; i < lstClipEntries.Count; ++i)
             {
                 ClipEntry ceClip = (ClipEntry)lstClipEntries[i];
-                ConcatClip(ceClip, strOutputFolder);
+                if (ConcatClip(ceClip, strOutputFolder) == -1) { return -1; }
             }
 
             return 0;
@@ -967,6 +973,7 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.CutsceneConcatenation
 
             for (int i = 0; i < folderList.Length; ++i)
             {
+                if (folderList[i].Replace(" ", "") == string.Empty) { continue; }
                 cutfileList.WriteLine(folderList[i] + "\\data_stream.cutxml");
             }
 
@@ -1025,13 +1032,13 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.CutsceneConcatenation
         /// </summary>
         private string GetTempAnimFileName()
         {
-            // The prefix assigned here is replaced by the number below. The resulting name is only
-            // the zero-padded counter, such as 00007.anim.
+            // The number below is appended to the prefix. The resulting name is the prefix
+            // followed by the zero-padded counter, such as cutsceneconcat1234_00007.anim.
             string tempName = TempFileNamePrefix;
             // The lock guarantees that concurrent runs get distinct numbers.
             lock (m_FileIdentifierLock)
             {
-                tempName = UniqueFileIdentifier.ToString("D5");
+                tempName = TempFileNamePrefix + UniqueFileIdentifier.ToString("D5");
             }
             string strTempFile = Path.GetTempPath() + Path.GetFileNameWithoutExtension(tempName) + ".anim";
             return strTempFile;
@@ -1045,7 +1052,7 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.CutsceneConcatenation
             string tempName = TempFileNamePrefix;
             lock (m_FileIdentifierLock)
             {
-                tempName = UniqueFileIdentifier.ToString("D5");
+                tempName = TempFileNamePrefix + UniqueFileIdentifier.ToString("D5");
             }
             string strTempFile = Path.GetTempPath() + Path.GetFileNameWithoutExtension(tempName) + ".clip";
             return strTempFile;
@@ -1060,8 +1067,8 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.CutsceneConcatenation
             // start.
             try
             {
-                // This only matches names that begin with the prefix. Names made by the two
-                // temp-name methods are only the counter, so they do not match.
+                // This only matches names that begin with the prefix, which the two temp-name
+                // methods put on every name they make.
                 string[] strFiles = Directory.GetFiles(Path.GetTempPath(), TempFileNamePrefix + "*.*");
                 for (int i = 0; i < strFiles.Length; ++i)
                 {
