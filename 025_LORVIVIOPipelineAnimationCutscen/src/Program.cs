@@ -59,6 +59,7 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.CutsceneMerge
                 }
 
                 log.MessageCtx(LOG_CTX, "Creating directory '{0}'", outputDir);
+                System.IO.Directory.CreateDirectory(outputDir);
                 CutsceneMerge cMerge = new CutsceneMerge(cutfmergeExe, log);
                 // Input folders are comma-separated; empty entries from extra commas are dropped,
                 // so no empty path reaches the merge.
