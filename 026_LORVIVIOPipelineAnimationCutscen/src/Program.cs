@@ -223,7 +223,7 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.MergeExternal
 
 					// Merging goes ahead when at least one of the two files exists. Only when both
 					// are missing is the input passed through unchanged.
-					if (!File.Exists(gameFile) && !File.Exists(metaFile))
+					if (!File.Exists(gameFile) && !File.Exists(metaFile) && !log.HasErrors)
 					{
 						log.MessageCtx(LOG_CTX, "Game/Replay files '{0}' not found, no concat dropback found, copying file '{1}' to '{2}'", String.Format("{0}/cuts/!!game_data//{1}.cutxml", assetsDir, scenename), inputFilename, outputFilename);
                         File.Copy(inputFilename, outputFilename, true);
