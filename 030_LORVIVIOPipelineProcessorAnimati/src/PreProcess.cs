@@ -577,9 +577,9 @@ namespace LORVIVIO.Pipeline.Processor.Animation.Cutscene
                         {
                             if (facialProcess.Parameters.ContainsKey("platform") && (LORVIVIO.Platform.Platform)facialProcess.Parameters["platform"] == target.Platform)
                             {
-                                // Only resource outputs whose input directory appears in the first
-                                // collected static directory are packed here.
-                                StaticDirectory staticDirInput = facialOutputs.First() as StaticDirectory;
+                                // Only resource outputs whose input directory appears in the current
+                                // dictionary's collected static directory are packed here.
+                                StaticDirectory staticDirInput = treeContent;
                                 foreach (IContentNode container in staticDirInput.StaticFiles)
                                 {
                                     if ((facialProcess.Inputs.First() as ContentTree.Directory).AbsolutePath == (container as ContentTree.Directory).AbsolutePath)
@@ -588,7 +588,7 @@ namespace LORVIVIO.Pipeline.Processor.Animation.Cutscene
                                     }
                                 }
 
-                                StaticDirectory staticTruncatedDirInput = finalOutputs.First() as StaticDirectory;
+                                StaticDirectory staticTruncatedDirInput = finalOutputs[facialOutputs.IndexOf(content)] as StaticDirectory;
                                 foreach (IContentNode container in staticTruncatedDirInput.StaticFiles)
                                 {
                                     if ((facialProcess.Inputs.First() as ContentTree.Directory).AbsolutePath == (container as ContentTree.Directory).AbsolutePath)
