@@ -222,8 +222,7 @@ namespace LORVIVIO.Pipeline.Processor.Animation.InGame
                     }
 
                     object defaultSkel;
-                    // The default skeleton is optional here, but PerformPlatformCompression casts
-                    // it to a String without a check.
+                    // The default skeleton is optional here and in PerformPlatformCompression.
                     if (this.Parameters.TryGetValue("DefaultSkel", out defaultSkel))
                     {
                         builder.AdditionalDependentContent.Add(owner.CreateFile((String)defaultSkel));
@@ -479,7 +478,8 @@ namespace LORVIVIO.Pipeline.Processor.Animation.InGame
                 //  Setup content processor for initial compression
                 ProcessBuilder platformCompressionBuilder = new ProcessBuilder("LORVIVIO.Pipeline.Processor.Animation.Common.Compression", processors, owner);
                 platformCompressionBuilder.Inputs.Add(groupDirNode);
-                platformCompressionBuilder.AdditionalDependentContent.Add(owner.CreateFile((String)defaultSkel));
+                if (defaultSkel != null)
+                    platformCompressionBuilder.AdditionalDependentContent.Add(owner.CreateFile((String)defaultSkel));
                 platformCompressionBuilder.AdditionalDependentContent.Add(owner.CreateDirectory(platformCompressionFile, "*.*", false));
                 platformCompressionBuilder.Outputs.Add(platformCompressionOutput);
 
