@@ -171,7 +171,16 @@ namespace LORVIVIO.ToolsService.Services
             this._dispatcherTimer.Interval = TimeSpan.FromSeconds(interval);
 
             this._log.MessageCtx(this.ServiceName, "Checking Log Directory for out of date log files.");
-            IEnumerable<String> files = GetOldLogDirectories(this._config);
+            IEnumerable<String> files;
+            try
+            {
+                files = GetOldLogDirectories(this._config);
+            }
+            catch (System.IO.IOException ex)
+            {
+                this._log.ToolExceptionCtx(this.ServiceName, ex, "Exception reading log directory.");
+                return;
+            }
             foreach (String path in files)
             {
                 try
@@ -183,8 +192,12 @@ namespace LORVIVIO.ToolsService.Services
                 catch (System.IO.IOException)
                 {
                     // An IOException on one folder skips only that folder, and it is tried again
-                    // on a later tick. Other exception types are not caught here and leave the
-                    // handler.
+                    // on a later tick.
+                    continue;
+                }
+                catch (System.UnauthorizedAccessException)
+                {
+                    // A folder holding a read-only or inaccessible file is skipped the same way.
                     continue;
                 }
             }
