@@ -100,6 +100,11 @@ namespace ReportUtility
                 }
 
                 ILevel level = LoadLevel(levelName);
+                if (null == level)
+                {
+                    Console.WriteLine("Level not found.  Aborting...");
+                    return -1;
+                }
 
                 level.MapHierarchy.AllSections.AsParallel().ForAll(
                     section =>
@@ -188,8 +193,7 @@ namespace ReportUtility
                 StreamableLevelStat.ImageBounds,
                 StreamableLevelStat.BackgroundImage
             });
-            // FirstOrDefault yields null for an unknown name; the caller uses the result without
-            // checking.
+            // FirstOrDefault yields null for an unknown name; the caller checks the result.
             ILevel level = (from item in levels where item.Name == levelName select item).FirstOrDefault();
             if (null != level)
             {
