@@ -236,6 +236,7 @@ namespace LORVIVIO.AnimationToolkit.Commands
                 // go through one lock.
                 lock (_internalCommands)
                 {
+                    command = _internalCommands[id];
                     if (command == null)
                     {
                         // The enum name becomes the resource key. For example, CommandId.SelectAll
