@@ -363,13 +363,15 @@ namespace LORVIVIO.Automation.ViewModel
             IEnumerable<WorkerStatus> clientStatus
         )
         {
-            // Only the first task status is turned into job view models; any further entries
-            // returned by the monitor are ignored. When the sequence is empty, FirstOrDefault
-            // yields null and RebuildJobViewModels returns an empty array.
+            // Every task status is turned into job view models. The selected service is captured
+            // here, on the calling thread; when none is selected RebuildJobViewModels receives null
+            // and returns an empty array.
+            AutomationServiceViewModel service = this.SelectedAutomationService;
             Task<IEnumerable<JobViewModel>> jobTask = 
                 Task.Factory.StartNew<IEnumerable<JobViewModel>>(
                     RebuildJobViewModels,
-                    taskStatus.FirstOrDefault()
+                    service == null ? null :
+                        new Tuple<IEnumerable<TaskStatus>, IAutomationServiceConfig>(taskStatus, service.AutomationService)
                 );
             Task<IEnumerable<ClientViewModel>> clientTask =
                 Task.Factory.StartNew<IEnumerable<ClientViewModel>>(
@@ -637,24 +639,25 @@ namespace LORVIVIO.Automation.ViewModel
         /// </summary>
         private IEnumerable<JobViewModel> RebuildJobViewModels(Object parameter)
         {
-            // A null task status, which comes from an empty monitor result, yields an empty job
+            // A null parameter, which comes from having no selected service, yields an empty job
             // list.
             if (parameter == null)
             {
                 return (new JobViewModel[0]);
             }
 
-            TaskStatus taskStatus = (TaskStatus)parameter;
+            Tuple<IEnumerable<TaskStatus>, IAutomationServiceConfig> state =
+                (Tuple<IEnumerable<TaskStatus>, IAutomationServiceConfig>)parameter;
             List<JobViewModel> newViewModels = new List<JobViewModel>();
 
             Uri filebrowserUri = new Uri(String.Format("http://{0}", _config.CurrentStudio.PerforceSwarmServer));
+            foreach (TaskStatus taskStatus in state.Item1)
             foreach (IJob job in taskStatus.Jobs)
             {
-                // The selected service is read on the worker thread for every job; it is the
-                // service that was selected when the view models are built, which may differ from
-                // the one that was queried if the selection changed in between.
+                // The service was captured on the calling thread before this task started, so a
+                // later change of selection does not affect the view models built here.
                 IAutomationServiceConfig sconfig =
-                    this._selectedAutomationService.AutomationService;
+                    state.Item2;
                 newViewModels.Add(
                     new JobViewModel(sconfig, job, filebrowserUri, this._bugstarUsers, this.UseUTC)
                 );
