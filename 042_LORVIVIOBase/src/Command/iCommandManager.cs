@@ -78,11 +78,12 @@ namespace LORVIVIO.Base.Command
         {
             try
             {
-                // Pop on an empty stack throws InvalidOperationException, which is caught, so Undo
-                // with nothing to undo does nothing. If command.Undo throws, the command has
-                // already been popped and is lost from both stacks.
-                iCommand command = DoneStack.Pop();
+                // Peek on an empty stack throws InvalidOperationException, which is caught, so Undo
+                // with nothing to undo does nothing. If command.Undo throws, the command stays on
+                // the done stack.
+                iCommand command = DoneStack.Peek();
                 command.Undo();
+                DoneStack.Pop();
                 UndoneStack.Push(command);
 
                 // Emit Event
@@ -128,8 +129,9 @@ namespace LORVIVIO.Base.Command
                 // On an empty stack this does nothing, in the same way as Undo. Redo raises
                 // CommandDoneEvent, so listeners cannot tell a redo from a first Do except through
                 // cCommandEventArgs.Command.State.
-                iCommand command = UndoneStack.Pop();
+                iCommand command = UndoneStack.Peek();
                 command.Redo();
+                UndoneStack.Pop();
                 DoneStack.Push(command);
 
                 // Emit Event
