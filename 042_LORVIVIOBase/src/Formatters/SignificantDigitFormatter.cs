@@ -79,6 +79,12 @@ namespace LORVIVIO.Base.Formatters
             
             // We can round the number appropriately for the position and return it
             int positionOfDecimal = significantDigits - numbersDueToPosition[0].Length;
+            if (number != 0 && System.Math.Abs(number) < 1)
+            {
+                // Leading zeros after the decimal point are not significant, so they add to the
+                // rounding position; Math.Round accepts at most 15 decimal places.
+                positionOfDecimal = System.Math.Min(15, significantDigits - (int)System.Math.Floor(System.Math.Log10(System.Math.Abs(number))) - 1);
+            }
             return System.Math.Round(number, positionOfDecimal).ToString(NumberFormatInfo.CurrentInfo);
         }
 
