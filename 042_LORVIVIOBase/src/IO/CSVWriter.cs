@@ -111,7 +111,9 @@ namespace LORVIVIO.Base.IO
             int itemCount = items.Count();
             int writeWait = this._params.WriteWaitAsync;
             // This single consumer owns the MemoryStream and the StreamWriter and is the only task
-            // that writes lines, so lines appear in dequeue order, not input order.
+            // that writes lines, so lines appear in dequeue order, not input order. The token is
+            // read only inside the loop, so a writer that has not started by the time the items
+            // are done still runs and writes the file.
             var writeStream = Task.Run(async () =>
             {
                 using (Stream stream = new MemoryStream())
@@ -162,7 +164,7 @@ namespace LORVIVIO.Base.IO
                         }
                     }
                 }
-            }, token);
+            });
 
             int taskWait = this._params.TaskWaitAsync;
             // TasksAllocatedAsync must be at least 1, or the division below throws
@@ -219,9 +221,8 @@ namespace LORVIVIO.Base.IO
             // Cancel the write stream
             tokenSource.Cancel();
 
-            // WhenAny over this single task waits for the writer to finish but does not rethrow
-            // its exceptions.
-            await Task.WhenAny(new Task[] { writeStream });
+            // Awaiting the writer waits for it to finish and rethrows its exceptions.
+            await writeStream;
             return success;
         }
 
@@ -271,7 +272,7 @@ namespace LORVIVIO.Base.IO
 
             if (this._params.IncludeHeader)
             {
-                OutputCsvHeader(streamWriter, items.First());
+                OutputCsvHeader(streamWriter, items.FirstOrDefault());
             }
 
             // Create the data lines in bulk.
@@ -317,7 +318,7 @@ namespace LORVIVIO.Base.IO
                 {
                     // With IgnoreNullProperties the header columns depend on which properties of
                     // the first item are null.
-                    if (this._params.IgnoreNullProperties) 
+                    if (this._params.IgnoreNullProperties && example != null) 
                     {
                         object value = property.GetValue(example, null);
                         if (value == null)
@@ -395,8 +396,7 @@ namespace LORVIVIO.Base.IO
             {
                 // We are being given a user defined type. Interrogate!
                 PropertyInfo[] properties = type.GetProperties();
-                // Values are appended without quoting or escaping, so a comma or newline inside a
-                // value shifts the columns.
+                // Values holding a comma, quote or newline are quoted so the columns stay in place.
                 foreach (PropertyInfo property in properties)
                 {
                     object value = property.GetValue(item, null);
@@ -405,7 +405,7 @@ namespace LORVIVIO.Base.IO
                         if (value is TimeSpan)
                             builder.Append(TruncateTimeSpan((TimeSpan)value));
                         else
-                            builder.Append(value);
+                            builder.Append(EscapeCsvValue(value.ToString()));
                     }
 
                     // A null value adds nothing but, unless nulls are ignored, still writes its
@@ -413,11 +413,24 @@ namespace LORVIVIO.Base.IO
                     if (!this._params.IgnoreNullProperties || value != null)
                         builder.Append(",");
                 }
+
+                // Every kept column is followed by a comma, so the last one is removed to match the
+                // header.
+                if (builder.Length > 0)
+                    builder.Length--;
             }
 
-            // Every kept column is followed by a comma, so each data line ends with one more comma
-            // than the header has.
-            return builder.ToString().TrimEnd('.');
+            return builder.ToString();
+        }
+
+        /// <summary>
+        /// Quotes a value that holds a comma, quote or line break.
+        /// </summary>
+        private static string EscapeCsvValue(string value)
+        {
+            if (value == null || value.IndexOfAny(new[] { ',', '"', '\r', '\n' }) < 0)
+                return value;
+            return "\"" + value.Replace("\"", "\"\"") + "\"";
         }
 
         #endregion
