@@ -36,25 +36,25 @@ namespace LORVIVIO.Base.IO
             String file;
             if (recurse)
             {
-                // In this branch only files inside subdirectories are collected; files directly in
-                // wildpath itself are not scanned here.
+                // In this branch files directly in wildpath are collected first, then each
+                // subdirectory is handled by a recursive call.
+                files = System.IO.Directory.GetFiles(wildpath);
+                for (int i = 0; i < files.Length; ++i)
+                {
+                    file = (String)files[i];
+                    // The match is tested against the full path returned by GetFiles, not just
+                    // the file name.
+                    if (!w.IsMatch(file))
+                        continue;
+
+                    l.Add(file);
+                }
                 dirs = Directory.GetDirectories(wildpath);
                 for (int n = 0; n < dirs.Length; ++n)
                 {
                     directory = dirs[n];
-                    files = System.IO.Directory.GetFiles(directory);
-                    for (int i = 0; i < files.Length; ++i)
-                    {
-                        file = (String)files[i];
-                        // The match is tested against the full path returned by GetFiles, not just
-                        // the file name.
-                        if (!w.IsMatch(file))
-                            continue;
-
-                        l.Add(file);
-                    }
-                    // Recursion repeats the subdirectory scan one level down, so every directory
-                    // below the root is visited once.
+                    // Recursion scans each subdirectory's own files and then its subdirectories,
+                    // so every directory below the root is visited once.
                     l.AddRange(new List<String>(Find(System.IO.Path.Combine(directory, wildext), recurse)));
                 }
             }
