@@ -221,11 +221,9 @@ namespace LORVIVIO.Base.Logging
 			try
 			{
 				TextWriter tw = TextWriter.Synchronized(m_TextFileWriter);
-				// A new Synchronized wrapper is made on every call, so this lock is on an object
-				// private to this call. Only the wrapper's own per-method locking is shared
-				// between threads, and the timestamp and the message may interleave with other
-				// threads.
-				lock (tw)
+				// The lock is taken on the shared writer, so the timestamp and the message are
+				// written together without interleaving with other threads.
+				lock (m_TextFileWriter)
 				{
 					if (Timestamp)
 						tw.Write(DateTime.Now.ToString() + " ");
@@ -259,7 +257,7 @@ namespace LORVIVIO.Base.Logging
 			try
 			{
 				TextWriter tw = TextWriter.Synchronized(m_TextFileWriter);
-				lock (tw)
+				lock (m_TextFileWriter)
 				{
 					if (Timestamp)
 						tw.Write(DateTime.Now.ToString() + " ");
@@ -289,7 +287,7 @@ namespace LORVIVIO.Base.Logging
 			try
 			{
 				TextWriter tw = TextWriter.Synchronized(m_TextFileWriter);
-				lock (tw)
+				lock (m_TextFileWriter)
 				{
 					if (Timestamp)
 						tw.Write(DateTime.Now.ToString() + " ");
@@ -317,7 +315,7 @@ namespace LORVIVIO.Base.Logging
 			try
 			{
 				TextWriter tw = TextWriter.Synchronized(m_TextFileWriter);
-				lock (tw)
+				lock (m_TextFileWriter)
 				{
 					if (Timestamp)
 						tw.Write(DateTime.Now.ToString() + " ");
