@@ -86,6 +86,7 @@ namespace LORVIVIO.Base.Logging.Model
                 _machineName = logFileReader.GetAttribute(XmlMachineAttr);
                 // Throws if the root element is not named "ulog". The root is consumed here, so
                 // every following element is read as a context.
+                bool emptyRoot = logFileReader.IsEmptyElement;
                 logFileReader.ReadStartElement(XmlRootElem);
                 // Each pass reads one context element. The loop ends at the root's end tag or when
                 // the message limit is reached.
@@ -120,7 +121,7 @@ namespace LORVIVIO.Base.Logging.Model
                         logFileReader.ReadEndElement();
                 }
 
-                if (!complete)
+                if (!complete && !emptyRoot)
                     logFileReader.ReadEndElement();
             }
         }
