@@ -69,7 +69,7 @@ namespace LORVIVIO.Base.Logging.Model
             IFormatProvider provider = CultureInfo.InvariantCulture;
             // Only levels listed in RestrictToLevels are written, in message order; an empty list
             // writes nothing.
-            foreach (LogMessage message in file.Messages.Where(item => saveOptions.RestrictToLevels.Contains(item.Level)))
+            foreach (LogMessage message in file.Messages.Where(item => saveOptions.RestrictToLevels == null || saveOptions.RestrictToLevels.Contains(item.Level)))
             {
                 Write(message, provider);
             }
