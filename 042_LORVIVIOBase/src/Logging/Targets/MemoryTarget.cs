@@ -92,7 +92,7 @@ namespace LORVIVIO.Base.Logging.Targets
             // Drops the oldest message to keep the count at the buffer size. Because this checks
             // for equality, a buffer of 0 or a count already above the limit is never trimmed
             // here.
-            if (this._messages.Count == this._bufferSize)
+            if (this._messages.Count == this._bufferSize && this._messages.Count > 0)
                 this._messages.RemoveAt(0);
             // Every message from this target is stored under the default context.
             this._messages.Add(new LogMessage(e, LogFile.DefaultSystemContext));
