@@ -171,11 +171,10 @@ namespace LORVIVIO.Base.Logging.Universal
 
             if (dumpContents)
             {
-                // Deleting while enumerating Rows is allowed here because Delete only marks rows
-                // as Deleted in this table until AcceptChanges. Marked rows stay in Rows and
-                // reading their ItemArray throws, so calling this again with dumpContents set will
-                // fail.
-                foreach (DataRow row in Data.Rows)
+                // The rows are enumerated from a snapshot taken by Select, because Delete detaches
+                // rows that were added since the last AcceptChanges. Select leaves out rows already
+                // marked as Deleted.
+                foreach (DataRow row in Data.Select())
                 {
                     if (row.ItemArray[0].ToString() == name)
                         row.Delete();
