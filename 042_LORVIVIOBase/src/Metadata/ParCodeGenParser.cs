@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
 
@@ -60,9 +61,14 @@ namespace LORVIVIO.Base.Metadata
         /// <returns></returns>
         public static bool TryParseGuid(XElement xmlElem, String elemName, out Guid value)
         {
-            // A missing child element throws a NullReferenceException here instead of returning
-            // false.
-            return (Guid.TryParse(xmlElem.Element(elemName).Value, out value));
+            // A missing child element returns false with an empty Guid.
+            XElement guidElement = xmlElem.Element(elemName);
+            if (guidElement != null)
+            {
+                return (Guid.TryParse(guidElement.Value, out value));
+            }
+            value = Guid.Empty;
+            return (false);
         }
         
         /// <summary>
@@ -209,9 +215,8 @@ namespace LORVIVIO.Base.Metadata
             XElement valueElement = xmlElem.Element(elemName);
             if (valueElement != null)
             {
-                // The current culture decides the decimal separator, so "1.5" can fail where ','
-                // is the separator.
-                return (float.TryParse(valueElement.Value, out value));
+                // The invariant culture is used, so '.' is always the decimal separator.
+                return (float.TryParse(valueElement.Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out value));
             }
             value = 0.0f;
             return (false);
@@ -228,7 +233,7 @@ namespace LORVIVIO.Base.Metadata
             XAttribute valueAttribute = xmlElem.Attribute("value");
             if (valueAttribute != null)
             {
-                return (float.TryParse(valueAttribute.Value, out value));
+                return (float.TryParse(valueAttribute.Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out value));
             }
             value = 0.0f;
             return (false);
@@ -253,7 +258,7 @@ namespace LORVIVIO.Base.Metadata
                 foreach (string s in splitValues)
                 {
                     float value;
-                    if (float.TryParse(s, out value))
+                    if (float.TryParse(s, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out value))
                     {
                         returnVal.Add(value);
                     }
