@@ -113,7 +113,7 @@ namespace LORVIVIO.Base.Net
             Description = "MPEG-1 standard.")]
         Mpeg,
 
-        [MimeContentType("audio/x-midi", MimeType.Audio,
+        [MimeContentType("audio/x-aiff", MimeType.Audio,
             Description = "Audio Interchange File Format.")]
         Aiff,
 
