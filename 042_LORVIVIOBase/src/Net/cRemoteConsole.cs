@@ -204,7 +204,7 @@ namespace LORVIVIO.Base.Net
                         buff[i] = (byte)nChar;
                         i++;
 
-                        if (255 == i)
+                        if (255 == i && 0 != nChar)
                         {
                             fullResponse += m_Encoder.GetString(buff, 0, i);
                             i = 0;
