@@ -809,6 +809,10 @@ namespace LORVIVIO.Base.Network
             // with the name and type separated by a tab.
             string result = SendCommand("dir -t \"" + parentDir + "\"");
             List<WidgetEntry> widgets = new List<WidgetEntry>();
+            if (result == null)
+            {
+                return widgets;
+            }
             // Empty lines, including a trailing newline, are dropped before parsing.
             string[] lines = result.Split(new char[] { '\n' }, System.StringSplitOptions.RemoveEmptyEntries);
             foreach (string line in lines)
