@@ -67,7 +67,7 @@ namespace LORVIVIO.Base.Profiling
         public void WriteLog(string pathname)
         {
             string outputPath = System.IO.Path.GetDirectoryName(pathname);
-            if (!System.IO.Directory.Exists(outputPath))
+            if (!string.IsNullOrEmpty(outputPath) && !System.IO.Directory.Exists(outputPath))
                 System.IO.Directory.CreateDirectory(outputPath);
 
             using (StreamWriter file = File.CreateText(pathname))
