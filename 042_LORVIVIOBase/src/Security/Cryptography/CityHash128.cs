@@ -1,16 +1,18 @@
+using System.IO;
 using System.Security.Cryptography;
 
 namespace LORVIVIO.Base.Security.Cryptography
 {
     /// <summary>
-    /// 128-bit non-cryptographic hash built on CityHash128WithSeed; each HashCore call replaces the
-    /// result instead of adding to it, so only the last block is hashed.
+    /// 128-bit non-cryptographic hash built on CityHash128WithSeed; data from all HashCore calls is
+    /// collected and hashed as a whole in HashFinal.
     /// </summary>
     public class CityHash128 : HashAlgorithm
     {
         #region Private Data
 
         private byte[] _hashValue;
+        private MemoryStream _buffer;
         #endregion
 
         #region Constructor(s)
@@ -21,6 +23,7 @@ namespace LORVIVIO.Base.Security.Cryptography
         public CityHash128()
         {
             _hashValue = new byte[16];
+            _buffer = new MemoryStream();
         }
 
         #endregion //Constructor(s)
@@ -39,6 +42,7 @@ namespace LORVIVIO.Base.Security.Cryptography
         public override void Initialize()
         {
             _hashValue = new byte[16];
+            _buffer = new MemoryStream();
         }
 
         /// <summary>
@@ -46,6 +50,17 @@ namespace LORVIVIO.Base.Security.Cryptography
         /// </summary>
         protected override void HashCore(byte[] array, int ibStart, int cbSize)
         {
+            _buffer.Write(array, ibStart, cbSize);
+        }
+
+        /// <summary>
+        /// Finalizes the hash computation after the last data is processed by the cryptographic stream object.
+        /// </summary>
+        protected override byte[] HashFinal()
+        {
+            byte[] array = _buffer.ToArray();
+            int ibStart = 0;
+            int cbSize = array.Length;
             // Inputs of 16 bytes or more use their first 16 bytes as the seed and hash only the
             // rest; shorter inputs are hashed whole with fixed seed constants.
             if (cbSize >= 16)
@@ -59,13 +74,6 @@ namespace LORVIVIO.Base.Security.Cryptography
                 CityHash128WithSeed crcCalculator = new CityHash128WithSeed(new HashUInt128(0xc3a5c85c97cb3127, 0xb492b66fbe98f273));
                 _hashValue = crcCalculator.ComputeHash(array, ibStart, cbSize);
             }
-        }
-
-        /// <summary>
-        /// Finalizes the hash computation after the last data is processed by the cryptographic stream object.
-        /// </summary>
-        protected override byte[] HashFinal()
-        {
             return _hashValue;
         }
     }
