@@ -210,9 +210,9 @@ namespace LORVIVIO.Base.Serialization
                 throw new ArgumentNullException("The array is null.");
             }
 
-            // arrayIndex is checked against this list's Count, not the array length, so copying an
-            // empty list always throws here.
-            if (arrayIndex < 0 || arrayIndex >= m_collection.Count)
+            // arrayIndex is checked against the array length; an index equal to the length is
+            // allowed, so an empty list can be copied there.
+            if (arrayIndex < 0 || arrayIndex > array.Length)
             {
                 throw new ArgumentOutOfRangeException("The index is out of range.");
             }
@@ -277,7 +277,15 @@ namespace LORVIVIO.Base.Serialization
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            unchecked
+            {
+                int hash = 17;
+                foreach (T item in m_collection)
+                {
+                    hash = hash * 31 + (item == null ? 0 : item.GetHashCode());
+                }
+                return hash;
+            }
         }
         #endregion // Object Overrides
 
