@@ -218,9 +218,25 @@ namespace LORVIVIO.Base.Serialization
             // GetTempFileName creates an empty file on disk, so every return path below deletes
             // it.
             string tempfile = Path.GetTempFileName();
-            // SaveFile records the temp file's directory and name in OriginalFileLocation and
-            // CurrentFilename, and they keep those values after the file is deleted.
-            SaveFile(tempfile, out status);
+            // Written directly rather than through SaveFile so OriginalFileLocation and
+            // CurrentFilename keep their values, both in this object and in the text.
+            TextWriter fileWriter = null;
+            try
+            {
+                fileWriter = new StreamWriter(tempfile);
+                XmlSerializer serOut = new XmlSerializer(this.GetType());
+                serOut.Serialize(fileWriter, this);
+                status = new rageStatus();
+            }
+            catch (System.Exception ex)
+            {
+                status = new rageStatus(String.Format("Error serializing '{0}': {1}", tempfile, ex.Message));
+            }
+            finally
+            {
+                if (fileWriter != null)
+                    fileWriter.Close();
+            }
             if (!status.Success())
             {
                 File.Delete(tempfile);
