@@ -206,6 +206,11 @@ namespace LORVIVIO.Base.Text
                     }
                 }
 
+                if (!_splitters.ContainsKey(1))
+                {
+                    valuesFormat.Append(@"[\s\S]");
+                }
+
                 // Example: single splitter '.' gives "(?<delim>[\.])|(?<value>([^\.])+)".
                 return string.Format("(?<delim>{0})|(?<value>({1})+)", delimitersFormat, valuesFormat);
             }
@@ -290,7 +295,7 @@ namespace LORVIVIO.Base.Text
         public static SplitString SplitCapital(string content)
         {
             // Split the content into a series of uppercase words and number
-            return SplitNameWithPattern(content, @"(?<value>\p{Lu}+[\p{Ll}\p{P}]+|\p{Lu}+[\p{Pc}]+|\p{N}+|[\p{P}]+|\p{Lu}+)");
+            return SplitNameWithPattern(content, @"(?<value>\p{Lu}+[\p{Ll}\p{P}]+|\p{Lu}+[\p{Pc}]+|\p{N}+|[\p{P}]+|\p{Lu}+|\p{Ll}+)");
         }
 
         /// <summary>
