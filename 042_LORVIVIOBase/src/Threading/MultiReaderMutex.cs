@@ -212,7 +212,7 @@ namespace LORVIVIO.Base.Threading
                 // what takes it.
                 using (_mutex = new Mutex(false, _mutexID))
                 {
-                    while (!_mutex.WaitOne(_pollingTime))
+                    while (!WaitForMutex())
                     {
                         _log.Message("Reader waiting for " + _id + " lock");
                         if (sw.ElapsedMilliseconds > _timeoutTime)
@@ -230,6 +230,7 @@ namespace LORVIVIO.Base.Threading
                         _log.Message("Reader waiting for " + _id + " semaphore");
                         if (sw.ElapsedMilliseconds > _timeoutTime)
                         {
+                            _mutex.ReleaseMutex();
                             throw new TimeoutException("A reader thread/process has starved for too long waiting for a reader ticket from " + _id + " .");
                         }
                     }
@@ -246,6 +247,22 @@ namespace LORVIVIO.Base.Threading
             {
                 _log.ToolExceptionAsWarning(ex, "Abandoned {0} mutex, another process may have failed", _id);
                 _mutex.ReleaseMutex();
+            }
+        }
+
+        /// <summary>
+        /// Waits one polling interval for the mutex; an abandoned mutex counts as acquired.
+        /// </summary>
+        private bool WaitForMutex()
+        {
+            try
+            {
+                return _mutex.WaitOne(_pollingTime);
+            }
+            catch (AbandonedMutexException ex)
+            {
+                _log.ToolExceptionAsWarning(ex, "Abandoned {0} mutex, another process may have failed", _id);
+                return true;
             }
         }
 
@@ -277,11 +294,11 @@ namespace LORVIVIO.Base.Threading
             {
                 Stopwatch sw = new Stopwatch();
                 sw.Start();
-                // Requests initial ownership of the named mutex; the WaitOne loop below then waits
-                // on it as well.
-                using (_mutex = new Mutex(true, _mutexID))
+                // The mutex is created without initial ownership, so the WaitOne loop below is
+                // what takes it.
+                using (_mutex = new Mutex(false, _mutexID))
                 {
-                    while (!_mutex.WaitOne(_pollingTime))
+                    while (!WaitForMutex())
                     {
                         _log.Message("Writer waiting for " + _id + " lock");
                         if (sw.ElapsedMilliseconds > _timeoutTime)
@@ -299,6 +316,11 @@ namespace LORVIVIO.Base.Threading
                             _log.Message(string.Format("Writer waiting for {0} reader number {1} to finish before locking", _id, maxReservation - i));
                             if (sw.ElapsedMilliseconds > _timeoutTime)
                             {
+                                if (i > 0)
+                                {
+                                    _semaphore.Release(i);
+                                }
+                                _mutex.ReleaseMutex();
                                 throw new TimeoutException("A writer thread/process has starved for too long waiting for a reader(s) ticket from " + _id + " .");
                             }
                         }
