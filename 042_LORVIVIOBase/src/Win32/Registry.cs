@@ -106,7 +106,7 @@ namespace LORVIVIO.Base.Win32
                         // "{00000000-0000-0000-0000-000000000000}".
                         nextKey.SetValue(sValueName, ((Guid)value).ToString("B"));
                     }
-                    else if (value is uint || value.GetType().IsEnum)
+                    else if (value is uint || value is int || value.GetType().IsEnum)
                     {
                         // A value that does not exist yet is always created as a DWORD. An
                         // existing value keeps its current kind and is rewritten in that kind
@@ -126,7 +126,7 @@ namespace LORVIVIO.Base.Win32
                             }
                             else if (type == RegistryValueKind.Binary)
                             {
-                                uint val = (uint)value;
+                                uint val = unchecked((uint)Convert.ToInt64(value));
                                 byte[] out32bit = new byte[4];
                                 // assign crappy endian stored values
                                 out32bit[0] = (byte)(val & 0x000000FF);
@@ -138,7 +138,7 @@ namespace LORVIVIO.Base.Win32
                             else if (type == RegistryValueKind.String)
                             {
                                 // assume app that cares about this set it as a hex value.  I hope!
-                                nextKey.SetValue(sValueName, "x" + ((uint)value).ToString("X8"));
+                                nextKey.SetValue(sValueName, "x" + unchecked((uint)Convert.ToInt64(value)).ToString("X8"));
                             }
                             #endregion // Legacy Support
                         }
