@@ -202,13 +202,14 @@ namespace LORVIVIO.Base.Xml
         /// <param name="stream"></param>
         public void Save(System.IO.Stream stream)
         {
-            // Writes a ParameterCollection root with one Item element per dictionary, in list
-            // order.
+            // Writes a ParameterCollection root with a ParameterDictionaries element holding one
+            // Item element per dictionary, in list order.
             XDocument xmlDoc = new XDocument(
                 new XDeclaration("1.0", "utf-8", "yes"),
                 new XElement("ParameterCollection",
-                    from c in this._parameterCollection
-                    select c.ToXElement("Item"))
+                    new XElement("ParameterDictionaries",
+                        from c in this._parameterCollection
+                        select c.ToXElement("Item")))
             );
 
             xmlDoc.Save(stream);
