@@ -408,9 +408,10 @@ namespace LORVIVIO.Base.Xml
         /// <param name="xmlElem"></param>
         private void LoadInline(XElement xmlElem)
         {
-            // Name comes from a Name element, else the key attribute, else "undefined". It is
-            // always reassigned, so an override file with neither renames the dictionary.
-            XElement xmlNameElem = xmlElem.Element("Name");
+            // Name comes from a Name element, else a FriendlyName element, else the key attribute,
+            // else "undefined". It is always reassigned, so an override file with none of these
+            // renames the dictionary.
+            XElement xmlNameElem = xmlElem.Element("Name") ?? xmlElem.Element("FriendlyName");
             if (null != xmlNameElem && null != xmlNameElem.Value)
                 Name = xmlNameElem.Value;
             else if (null != xmlElem.Attribute("key"))
