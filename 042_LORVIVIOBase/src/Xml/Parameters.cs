@@ -97,7 +97,7 @@ namespace LORVIVIO.Base.Xml
                     // A missing name or type attribute throws, which the catch below turns into a
                     // false result and stops processing the rest of the root.
                     Debug.Assert(null != arrayParameter.Attribute("type"), "Array doesn't have type specified.");
-                    String itemName = arrayParameter.Attribute("name").Value;
+                    String itemName = keysToLower ? arrayParameter.Attribute("name").Value.ToLower() : arrayParameter.Attribute("name").Value;
                     String itemTypeName = arrayParameter.Attribute("type").Value;
 
                     var itemParameters = arrayParameter.Elements("Parameter");
@@ -137,8 +137,7 @@ namespace LORVIVIO.Base.Xml
         public static void Save(String filename, IDictionary<String, Object> parameters)
         {
             XDocument parameterDoc = new XDocument();
-            // Only scalar parameters are written; IList values from arrays reach the default case
-            // and throw.
+            // Scalar parameters are written as Parameter elements and IList values as Array elements.
             XElement parameterDocRootElement = ToXElement("Parameters", parameters);
             parameterDoc.Add(parameterDocRootElement);
 
@@ -160,6 +159,27 @@ namespace LORVIVIO.Base.Xml
                 Object value = keyValue.Value;
                 XElement parameter = new XElement("Parameter");
                 parameter.SetAttributeValue("name", key);
+
+                IList<Object> items = value as IList<Object>;
+                if (items != null)
+                {
+                    XElement array = new XElement("Array");
+                    array.SetAttributeValue("name", key);
+                    String itemType = "string";
+                    foreach (Object item in items)
+                    {
+                        XElement itemParameter = ToXElement("Array", new Dictionary<String, Object> { { key, item } }).Element("Parameter");
+                        itemType = itemParameter.Attribute("type").Value;
+                        // As in the parameter files, an item holds only its value; the type is
+                        // on the Array element.
+                        itemParameter.SetAttributeValue("name", null);
+                        itemParameter.SetAttributeValue("type", null);
+                        array.Add(itemParameter);
+                    }
+                    array.SetAttributeValue("type", itemType);
+                    elem.Add(array);
+                    continue;
+                }
 
                 String type;
                 // A null value throws here, and any type outside the listed ones throws
