@@ -169,7 +169,7 @@ namespace LORVIVIO.Base
             int index = -1;
             if (item.NumExpectedValues > 0)
             {
-                if (startIndex > -1)
+                if (startIndex > -1 && item != m_noNameItem)
                 {
                     index = args[startIndex].IndexOf("=");
                 }
@@ -228,7 +228,7 @@ namespace LORVIVIO.Base
                         break;
                     case rageCommandLineItem.NumValues.NoneOrMore:
                         {
-                            if (startIndex > -1)
+                            if (startIndex > -1 && item != m_noNameItem)
                             {
                                 index = args[startIndex].IndexOf("=");
                             }
@@ -264,7 +264,7 @@ namespace LORVIVIO.Base
                         {
                             string value = String.Empty;
 
-                            if (startIndex > -1)
+                            if (startIndex > -1 && item != m_noNameItem)
                             {
                                 index = args[startIndex].IndexOf("=");
                             }
@@ -288,7 +288,7 @@ namespace LORVIVIO.Base
                         break;
                     case rageCommandLineItem.NumValues.OneOrMore:
                         {
-                            if (startIndex > -1)
+                            if (startIndex > -1 && item != m_noNameItem)
                             {
                                 index = args[startIndex].IndexOf("=");
                             }
