@@ -79,13 +79,18 @@ namespace LORVIVIO.Base.Actions
         }
 
         /// <summary>
-        /// This item is not recorded in ContextMenus and is not checked for duplicates. Enabled and
-        /// Visible changes therefore never reach it, and repeated calls add repeated items.
+        /// This item is recorded in ContextMenus so Enabled and Visible changes reach it. Each
+        /// context menu may hold this action only once; a second add throws.
         /// </summary>
         public override void AddTo(ContextMenuStrip ctrl)
         {
+            foreach (Pair<ContextMenuStrip, ToolStripMenuItem> pair in ContextMenus)
+                if (pair.First == ctrl)
+                    throw new exActionException("This action has already been added to this menu.");
+
             ToolStripMenuItem item = new ToolStripMenuItem(Text, Image, CommandActionEventHandler, ShortcutKey);
             item.ImageTransparentColor = TransparentColour;
+            this.ContextMenus.Add(new Pair<ContextMenuStrip, ToolStripMenuItem>(ctrl, item));
             ctrl.Items.Add(item);
         }
 
@@ -128,10 +133,19 @@ namespace LORVIVIO.Base.Actions
         }
 
         /// <summary>
-        /// Context menu items are not tracked, so there is nothing here to remove.
+        /// Removes the tracked item from the context menu; an unknown menu is ignored.
         /// </summary>
         public override void RemoveFrom(ContextMenuStrip ctrl)
         {
+            foreach (Pair<ContextMenuStrip, ToolStripMenuItem> pair in ContextMenus)
+            {
+                if (pair.First == ctrl)
+                {
+                    ctrl.Items.Remove(pair.Second);
+                    ContextMenus.Remove(pair);
+                    break;
+                }
+            }
         }
 
         public override void Update(object sender, cActionUpdateEventArgs e)
