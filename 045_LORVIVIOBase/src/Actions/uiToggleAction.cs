@@ -167,7 +167,7 @@ namespace LORVIVIO.Base.Actions
         }
 
         /// <summary>
-        /// The item is recorded in ContextMenus, but RaiseToggledEvent never updates its Checked
+        /// The item is recorded in ContextMenus, and RaiseToggledEvent updates its Checked
         /// state.
         /// </summary>
         public override void AddTo(ContextMenuStrip ctrl)
@@ -274,7 +274,7 @@ namespace LORVIVIO.Base.Actions
         }
 
         /// <summary>
-        /// Context menu items are not included in this Checked update.
+        /// Context menu items are included in this Checked update.
         /// </summary>
         private void RaiseToggledEvent()
         {
@@ -283,6 +283,10 @@ namespace LORVIVIO.Base.Actions
                 item.Second.Checked = Toggled;
             }
             foreach (Pair<ToolStrip, ToolStripButton> item in ToolStripButtons)
+            {
+                item.Second.Checked = Toggled;
+            }
+            foreach (Pair<ContextMenuStrip, ToolStripMenuItem> item in ContextMenus)
             {
                 item.Second.Checked = Toggled;
             }
