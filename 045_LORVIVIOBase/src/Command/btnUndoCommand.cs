@@ -67,7 +67,7 @@ namespace LORVIVIO.Base.Command
         public btnUndoCommand(cCommandManager manager, string text)
             : base()
         {
-            // The text argument is never used, so this button has no text.
+            this.Text = text;
             this.Image = Forms.Resources.UNDO;
             Initialise(manager);
         }
