@@ -21,9 +21,9 @@ namespace LORVIVIO.Base.Controls
             set
             {
                 m_Plugins = value;
-                // Every assignment adds items for the new list to whatever items already exist,
-                // and nothing is cleared, so assigning the same list twice shows each plugin
-                // twice.
+                // Every assignment clears the existing items before adding items for the new list,
+                // so each plugin is shown once.
+                this.Items.Clear();
                 Repopulate();
             }
         }
