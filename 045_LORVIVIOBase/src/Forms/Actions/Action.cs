@@ -420,14 +420,19 @@ namespace LORVIVIO.Base.Forms.Actions
         }
 
         /// <summary>
-        /// Items added here are not recorded in ContextMenus, so UpdateUIElements never changes
-        /// them, repeated calls add duplicates, and RemoveFrom for a context menu has nothing to
-        /// remove.
+        /// One item per context menu; adding twice to the same menu throws.
         /// </summary>
         public override void AddTo(System.Windows.Forms.ContextMenuStrip ctrl)
         {
+            foreach (Pair<ContextMenuStrip, ToolStripMenuItem> p in ContextMenus)
+            {
+                if (p.First == ctrl)
+                    throw (new exActionException("This action has already been added to this menu."));
+            }
+
             ToolStripMenuItem ctlNewItem = new System.Windows.Forms.ToolStripMenuItem(Text, Image, CommandActionEventHandler, ShortcutKey);
             ctlNewItem.ImageTransparentColor = TransparentColour;
+            ContextMenus.Add(new Pair<ContextMenuStrip, ToolStripMenuItem>(ctrl, ctlNewItem));
             ctrl.Items.Add(ctlNewItem);
         }
 
@@ -472,6 +477,16 @@ namespace LORVIVIO.Base.Forms.Actions
 
         public override void RemoveFrom(System.Windows.Forms.ContextMenuStrip pCtrl)
         {
+            // An unknown menu is ignored; the tracked item is removed so the action can be added
+            // to the menu again.
+            foreach (Pair<ContextMenuStrip, ToolStripMenuItem> pair in ContextMenus.ToArray())
+            {
+                if (pair.First == pCtrl)
+                {
+                    pCtrl.Items.Remove(pair.Second);
+                    ContextMenus.Remove(pair);
+                }
+            }
         }
 
         /// <summary>
