@@ -215,8 +215,8 @@ namespace LORVIVIO.Base.Forms.Actions
         public override void AddTo(ContextMenuStrip ctrl)
         {
             #region Sanity Checks
-            // Context-menu items are tracked in ContextMenus, but RaiseToggledEvent does not
-            // update their check state from here.
+            // Context-menu items are tracked in ContextMenus, and RaiseToggledEvent
+            // updates their check state from there.
             foreach (LORVIVIO.Base.Collections.Pair<ContextMenuStrip, ToolStripMenuItem> pair in this.ContextMenus)
             {
                 if (pair.First == ctrl)
@@ -309,8 +309,9 @@ namespace LORVIVIO.Base.Forms.Actions
         /// <param name="e"></param>
         private void ToggleActionEventHandler(Object sender, EventArgs e)
         {
-            // The Toggled setter already raises the event, so one click raises ToggledEvent twice.
-            Toggled = !Toggled;
+            // The backing field is set directly so that one click raises ToggledEvent once.
+            m_bToggled = !m_bToggled;
+            UpdateUIElements();
             RaiseToggledEvent();
         }
         #endregion // Private Event Handlers
@@ -328,9 +329,13 @@ namespace LORVIVIO.Base.Forms.Actions
         /// </summary>
         private void RaiseToggledEvent()
         {
-            // This walks MenuItems and ToolStripButtons only; context-menu entries are not
-            // included.
+            // This walks MenuItems, ContextMenus and ToolStripButtons.
             foreach (LORVIVIO.Base.Collections.Pair<ToolStripMenuItem, ToolStripMenuItem> pair in this.MenuItems)
+            {
+                pair.Second.Checked = this.Toggled;
+            }
+
+            foreach (LORVIVIO.Base.Collections.Pair<ContextMenuStrip, ToolStripMenuItem> pair in this.ContextMenus)
             {
                 pair.Second.Checked = this.Toggled;
             }
