@@ -158,10 +158,10 @@ namespace LORVIVIO.Base.Forms.Controls
 			// Clear all tabs
 			m_tabContext.TabPages.Clear();
 
-			ReadXmlDoc();
-
 			// Reset all flags
 			HasErrors = HasWarnings = false;
+
+			ReadXmlDoc();
 
 			UpdateSelectedTabFilter();
 		}
@@ -308,8 +308,8 @@ namespace LORVIVIO.Base.Forms.Controls
 			{
 				if (m_dataTags[i] == type.ToLower())
 				{
-					HasErrors = (i == 3);
-					HasWarnings = (i == 2);
+					if (i == 3) HasErrors = true;
+					if (i == 2) HasWarnings = true;
 					return m_typeColors[i];
 				}
 			}
@@ -408,7 +408,14 @@ namespace LORVIVIO.Base.Forms.Controls
 				if ((null != adressHistory.Text) && (lastHistoryEntry != adressHistory.Text))
 				{
 					lastHistoryEntry = adressHistory.Text;
-					Init(adressHistory.Text);
+					try
+					{
+						Init(adressHistory.Text);
+					}
+					catch (Exception ex)
+					{
+						MessageBox.Show(ex.Message);
+					}
 				}
 		}
 
