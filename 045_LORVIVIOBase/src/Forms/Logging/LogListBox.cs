@@ -542,9 +542,9 @@ namespace LORVIVIO.Base.Forms.Logging
             lvMessages.Columns.Add("Class");
             lvMessages.Columns.Add("Message");
 
-            // Subscribes to the static Log events for the life of the process, so every LogListBox
-            // created keeps receiving messages. LogDebug is not subscribed and only runs when
-            // called directly.
+            // Subscribes to the static Log events until the form is disposed. LogDebug is not
+            // subscribed and only runs when called directly.
+            Disposed += new EventHandler(LogListBox_Disposed);
             LORVIVIO.Base.Logging.Log.LogMessage += new EventHandler<LogMessageEventArgs>( LogMessage );
             LORVIVIO.Base.Logging.Log.LogWarning += new EventHandler<LogMessageEventArgs>( LogWarning );
             LORVIVIO.Base.Logging.Log.LogError += new EventHandler<LogMessageEventArgs>( LogError );
@@ -561,6 +561,12 @@ namespace LORVIVIO.Base.Forms.Logging
         {
             if ( !Enabled )
                 return;
+
+            if (InvokeRequired)
+            {
+                BeginInvoke(new EventHandler<LogMessageEventArgs>(LogMessage), sender, e);
+                return;
+            }
 
             ListViewItem lvi = new ListViewItem(grpInfo);
             
@@ -579,6 +585,12 @@ namespace LORVIVIO.Base.Forms.Logging
         {
             if ( !Enabled )
                 return;
+
+            if (InvokeRequired)
+            {
+                BeginInvoke(new EventHandler<LogMessageEventArgs>(LogWarning), sender, e);
+                return;
+            }
 
             HasWarnings = true;
 
@@ -601,6 +613,12 @@ namespace LORVIVIO.Base.Forms.Logging
         {
             if ( !Enabled )
                 return;
+
+            if (InvokeRequired)
+            {
+                BeginInvoke(new EventHandler<LogMessageEventArgs>(LogError), sender, e);
+                return;
+            }
 
             HasErrors = true;
 
@@ -640,6 +658,13 @@ namespace LORVIVIO.Base.Forms.Logging
         #endregion // Controller Methods
 
         #region Private Methods
+        private void LogListBox_Disposed(object sender, EventArgs e)
+        {
+            LORVIVIO.Base.Logging.Log.LogMessage -= new EventHandler<LogMessageEventArgs>( LogMessage );
+            LORVIVIO.Base.Logging.Log.LogWarning -= new EventHandler<LogMessageEventArgs>( LogWarning );
+            LORVIVIO.Base.Logging.Log.LogError -= new EventHandler<LogMessageEventArgs>( LogError );
+        }
+
         private void LogListBox_Resize(object sender, EventArgs e)
         {
             int columnWidth = 0;
