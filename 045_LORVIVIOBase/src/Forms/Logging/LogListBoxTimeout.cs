@@ -150,6 +150,7 @@ namespace LORVIVIO.Base.Forms.Logging
             Log.LogMessage += new EventHandler<LogMessageEventArgs>( LogMessage );
             Log.LogWarning += new EventHandler<LogMessageEventArgs>( LogWarning );
             Log.LogError += new EventHandler<LogMessageEventArgs>( LogError );
+            Disposed += new EventHandler( LogListBox_Disposed );
         }
         #endregion // Constructor
 
@@ -287,6 +288,18 @@ namespace LORVIVIO.Base.Forms.Logging
             // so the message column fills the space that is left.
             lvMessages.Columns[0].AutoResize( ColumnHeaderAutoResizeStyle.ColumnContent );
             LogListBox_Resize( this, EventArgs.Empty );
+        }
+
+        /// <summary>
+        /// Detaches the log handlers when the window is disposed.
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void LogListBox_Disposed( object sender, EventArgs e )
+        {
+            Log.LogMessage -= new EventHandler<LogMessageEventArgs>( LogMessage );
+            Log.LogWarning -= new EventHandler<LogMessageEventArgs>( LogWarning );
+            Log.LogError -= new EventHandler<LogMessageEventArgs>( LogError );
         }
         #endregion // Public Methods
 
