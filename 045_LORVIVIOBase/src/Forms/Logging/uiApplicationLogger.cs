@@ -19,11 +19,25 @@ namespace LORVIVIO.Base.Forms.Logging
         public uiApplicationLogger( )
             : base( )
         {
-            // These handlers are attached to the static Log and stay for the application's
-            // lifetime, so this control keeps receiving every application log message.
+            // These handlers are attached to the static Log until the control is disposed,
+            // so this control keeps receiving every application log message.
             Log.LogMessage += new EventHandler<LogMessageEventArgs>( LogMessage );
             Log.LogError += new EventHandler<LogMessageEventArgs>( LogError );
             Log.LogWarning += new EventHandler<LogMessageEventArgs>( LogWarning );
+        }
+
+        /// <summary>
+        /// Detaches the static Log handlers
+        /// </summary>
+        protected override void Dispose( bool disposing )
+        {
+            if ( disposing )
+            {
+                Log.LogMessage -= new EventHandler<LogMessageEventArgs>( LogMessage );
+                Log.LogError -= new EventHandler<LogMessageEventArgs>( LogError );
+                Log.LogWarning -= new EventHandler<LogMessageEventArgs>( LogWarning );
+            }
+            base.Dispose( disposing );
         }
     }
 }
