@@ -150,8 +150,8 @@ namespace LORVIVIO.Base.Forms.Logging
                 // the length of the log so far.
                 if (Timestamp)
                     this.Text = (this.Text + DateTime.Now.ToString() + " ");
-                // The line ends with "\n" only, with no carriage return.
-                this.Text = (this.Text + e.Message + "\n");
+                // The line ends with Environment.NewLine.
+                this.Text = (this.Text + e.Message + Environment.NewLine);
             }
             else
             {
@@ -185,7 +185,7 @@ namespace LORVIVIO.Base.Forms.Logging
                     this.Text = (this.Text + DateTime.Now.ToString() + " ");
                 // The prefix is written as given, so a null or empty prefix writes the message
                 // with no label.
-                this.Text = (this.Text + this.m_sErrorPrefix + e.Message + "\n");
+                this.Text = (this.Text + this.m_sErrorPrefix + e.Message + Environment.NewLine);
             }
             else
             {
@@ -212,7 +212,7 @@ namespace LORVIVIO.Base.Forms.Logging
             {
                 if (Timestamp)
                     this.Text = (this.Text + DateTime.Now.ToString() + " ");
-                this.Text = (this.Text + this.m_sWarningPrefix + e.Message + "\n");
+                this.Text = (this.Text + this.m_sWarningPrefix + e.Message + Environment.NewLine);
             }
             else
             {
