@@ -139,7 +139,7 @@ namespace LORVIVIO.Base.Logging
                     this.Text += DateTime.Now.ToString() + " ";
                 // Appending to Text copies the whole contents each time, so the cost grows with
                 // the size of the log.
-                this.Text += e.Message + "\n";
+                this.Text += e.Message + Environment.NewLine;
             }
         }
 
@@ -160,7 +160,7 @@ namespace LORVIVIO.Base.Logging
             {
                 if (Timestamp)
                     this.Text += DateTime.Now.ToString() + " ";
-                this.Text += ErrorPrefix + e.Message + "\n";
+                this.Text += ErrorPrefix + e.Message + Environment.NewLine;
             }
         }
 
@@ -181,7 +181,7 @@ namespace LORVIVIO.Base.Logging
             {
                 if (Timestamp)
                     this.Text += DateTime.Now.ToString() + " ";
-                this.Text += WarningPrefix + e.Message + "\n";
+                this.Text += WarningPrefix + e.Message + Environment.NewLine;
             }
         }
 
