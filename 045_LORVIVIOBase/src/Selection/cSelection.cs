@@ -146,10 +146,25 @@ namespace LORVIVIO.Base.Selection
         /// </summary>
         protected override void OnClear()
         {
-            Object[] previousSelection = InnerList.ToArray();
+            m_ClearPreviousSelection = InnerList.ToArray();
             base.OnClear();
+        }
+
+        /// <summary>
+        /// Raises the change event once the inner list has been emptied.
+        /// </summary>
+        protected override void OnClearComplete()
+        {
+            base.OnClearComplete();
+            Object[] previousSelection = m_ClearPreviousSelection;
+            m_ClearPreviousSelection = null;
             RaiseSelectionChangedEvent(previousSelection);
         }
+
+        /// <summary>
+        /// Selection held between OnClear and OnClearComplete.
+        /// </summary>
+        private Object[] m_ClearPreviousSelection;
 
         #endregion // Collection Base Methods
 
