@@ -119,6 +119,10 @@ namespace LORVIVIO.Base.Threading
         /// </summary>
         protected override void Dispose(bool disposing)
         {
+            if (disposing)
+            {
+                Monitoring = false;
+            }
             if (disposing && (this.components != null))
             {
                 this.components.Dispose();
