@@ -8,6 +8,7 @@ using System.ComponentModel;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Diagnostics;
+using System.Collections.Specialized;
 
 namespace LORVIVIO.Base.Windows.Controls
 {
@@ -735,6 +736,10 @@ namespace LORVIVIO.Base.Windows.Controls
             // Any item change makes the cached layout invalid and scrolls back to the top, so the
             // next measure rebuilds the section layout for the new count.
             base.OnItemsChanged(sender, args);
+            if (args.Action == NotifyCollectionChangedAction.Remove || args.Action == NotifyCollectionChangedAction.Replace)
+            {
+                RemoveInternalChildRange(args.Position.Index, args.ItemUICount);
+            }
             PanelManager = null;
             ResetScrollInfo();
         }
