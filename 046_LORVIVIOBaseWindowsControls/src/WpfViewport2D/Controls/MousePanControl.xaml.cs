@@ -73,7 +73,7 @@ namespace LORVIVIO.Base.Windows.Controls.WpfViewport2D.Controls
                 // running.
                 if (e.MiddleButton == MouseButtonState.Released)
                 {
-                    e.MouseDevice.OverrideCursor = Cursors.Arrow;
+                    e.MouseDevice.OverrideCursor = null;
                     // CaptureMode.None releases the capture taken on mouse down.
                     e.MouseDevice.Capture(sender as Viewport2D, CaptureMode.None);
 
