@@ -108,7 +108,7 @@ namespace LORVIVIO.Base.Windows.Controls.WpfViewport2D.Controls
             // handlers must not branch on the action. Both lists are made non-null first because
             // the Replace constructor needs two lists; a pure removal arrives as the removed items
             // with an empty new list.
-            NotifyCollectionChangedEventArgs args = new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Replace, oldItems, newItems);
+            NotifyCollectionChangedEventArgs args = new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Replace, newItems, oldItems);
             if (SelectionChanged != null) SelectionChanged(this, args);
         }
         private void OnViewportClicked(Point viewPosition, Point worldPosition)
