@@ -275,6 +275,7 @@ namespace LORVIVIO.Configuration
                     }
 
                     this.CoreProject = getProject;
+                    coreProject = getProject;
                     this.Project = getProject;
                 }
 
@@ -304,12 +305,12 @@ namespace LORVIVIO.Configuration
                 {
                     throw new NotSupportedException("Undefined branch key.");
                 }
-                System.Diagnostics.Debug.Assert(coreProject.Branches.ContainsKey(branchName), 
+                System.Diagnostics.Debug.Assert(this.Project.Branches.ContainsKey(branchName), 
                     string.Format("Branch key '{0}' not found; default branch {1} will be used.", branchName, defaultBranchName));
-                if (!coreProject.Branches.ContainsKey(branchName))
+                if (!this.Project.Branches.ContainsKey(branchName))
                 {
                     // Hmm; mis-configured program/branch combination.
-                    System.Diagnostics.Debug.Assert(coreProject.Branches.ContainsKey(branchName), string.Format("Branch key '{0}' not found.  Aborting.", branchName));
+                    System.Diagnostics.Debug.Assert(this.Project.Branches.ContainsKey(branchName), string.Format("Branch key '{0}' not found.  Aborting.", branchName));
                     throw new NotSupportedException(string.Format("Branch key '{0}' not found.  Aborting.", branchName));
                 }
 
