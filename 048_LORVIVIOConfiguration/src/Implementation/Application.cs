@@ -124,6 +124,10 @@ namespace LORVIVIO.Configuration.Implementation
 		[In] int dwFlags,
 		[Out] StringBuilder lpExeName,
 		ref int lpdwSize);
+
+		[DllImport("kernel32.dll", SetLastError = true)]
+		[return: MarshalAs(UnmanagedType.Bool)]
+		private static extern bool CloseHandle(IntPtr hObject);
 		#endregion //Imports
 
 		#region IApplication Implementation
@@ -464,9 +468,10 @@ namespace LORVIVIO.Configuration.Implementation
 				int capacity = 2000;
 				StringBuilder builder = new StringBuilder(capacity);
 
+				IntPtr ptr = IntPtr.Zero;
 				try
 				{
-					IntPtr ptr = OpenProcess(ProcessAccessFlags.QueryLimitedInformation, false, process.Id);
+					ptr = OpenProcess(ProcessAccessFlags.QueryLimitedInformation, false, process.Id);
 
 					// Flag 0 asks for a Win32 path. If OpenProcess failed, it returns a zero
 					// handle rather than throwing, so the query fails here and the process is
@@ -486,6 +491,13 @@ namespace LORVIVIO.Configuration.Implementation
 					// we dont care if there are errors, as this will throw if we cant read the process
 					// id... most likely because its trying to open a system process.
 				}
+				finally
+				{
+					if (ptr != IntPtr.Zero)
+					{
+						CloseHandle(ptr);
+					}
+				}
 			}
 
 			return matchingProcesses;
@@ -500,7 +512,7 @@ namespace LORVIVIO.Configuration.Implementation
 			// Only the first matching extension entry is used; later entries for the same
 			// extension are never consulted.
 			IFileExtension fe = FileExtensions.FirstOrDefault(fa => fa.Extension.Equals(extension, StringComparison.CurrentCultureIgnoreCase));
-			return fe?.Handler.Commands.FirstOrDefault(c => c.Command.Equals(command, StringComparison.CurrentCultureIgnoreCase));
+			return fe?.Handler?.Commands.FirstOrDefault(c => c.Command.Equals(command, StringComparison.CurrentCultureIgnoreCase));
 		}
 
 		/// <summary>
