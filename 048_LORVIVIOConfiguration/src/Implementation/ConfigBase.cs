@@ -1,5 +1,6 @@
 using System;
 using System.Xml.Linq;
+using System.Globalization;
 
 namespace LORVIVIO.Configuration.Implementation
 {
@@ -40,9 +41,9 @@ namespace LORVIVIO.Configuration.Implementation
                     "Unable to read the '{0}' attribute under the '{1}' element.", attr, elem.Name));
             }
 
-            // Convert.ChangeType uses the current culture. Text that cannot convert throws its own
+            // Convert.ChangeType uses the invariant culture. Text that cannot convert throws its own
             // exception, not a ConfigurationException.
-            return (T)Convert.ChangeType(elem.Attribute(attr).Value, typeof(T));
+            return (T)Convert.ChangeType(elem.Attribute(attr).Value, typeof(T), CultureInfo.InvariantCulture);
         }
         #endregion // Protected Methods
     }
