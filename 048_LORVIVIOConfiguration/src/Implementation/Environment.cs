@@ -53,8 +53,13 @@ namespace LORVIVIO.Configuration.Implementation
             foreach (KeyValuePair<string, string> kvp in environment)
             {
                 // Strips the "$(" and ")" that stored keys carry, since Add rejects "$(" and
-                // applies the brackets itself: "$(root)" becomes "root". Every copied key gets the
-                // parenthesis form.
+                // applies the brackets itself: "$(root)" becomes "root". Brace keys such as
+                // "${root}" keep the brace form.
+                if (kvp.Key.StartsWith("${") && kvp.Key.EndsWith("}"))
+                {
+                    this.Add(kvp.Key.Substring(2, kvp.Key.Length - 3), kvp.Value, EnvironmentBracketType.NoParenthesis);
+                    continue;
+                }
                 string key = kvp.Key.TrimStart(new[] { '$' }).TrimStart(new[] { '(' }).TrimEnd(new[] { ')' });
                 this.Add(key, kvp.Value);
             }
@@ -99,8 +104,12 @@ namespace LORVIVIO.Configuration.Implementation
             {
                 Dictionary<string, string> environment = this._variables.Peek();
                 // Reads the top layer only. The key must be in its stored bracketed form, such as
-                // "$(root)", and is lower-cased before lookup. A missing key throws
-                // KeyNotFoundException.
+                // "$(root)"; an exact match is tried first, then the lower-cased key. A missing key
+                // throws KeyNotFoundException.
+                if (environment.ContainsKey(key))
+                {
+                    return (environment[key]);
+                }
                 return (environment[key.ToLower()]);
             }
         }
