@@ -121,7 +121,7 @@ namespace LORVIVIO.Configuration
 
             XElement root = XElement.Load(stream);
 
-            IEnumerable<XElement> items = root.XPathSelectElements("/IgnoredConnectionSources/Item");
+            IEnumerable<XElement> items = root.XPathSelectElements("self::IgnoredConnectionSources/Item");
             foreach (XElement item in items)
             {
                 XElement nameElem = item.Element("Name");
