@@ -373,22 +373,23 @@ namespace LORVIVIO.Deployment.Consumers
             IEnumerable<GameBuildVersion> possibleLatestBuilds = this.GetAllGameVersions();
             if (possibleLatestBuilds != null && possibleLatestBuilds.Any())
             {
-                // Where keeps the order from OrderBy/ThenBy, so Last is the highest deployed
-                // major/minor pair. If two entries share a version, the later one in the service's
-                // list wins, because OrderBy is stable.
+                // Where keeps the order from OrderBy/ThenBy, so LastOrDefault is the highest deployed
+                // major/minor pair, or null when nothing is deployed. If two entries share a version,
+                // the later one in the service's list wins, because OrderBy is stable.
                 GameBuildVersion latestDeployed = possibleLatestBuilds
                                                     .OrderBy(gv => gv.MajorVersion)
                                                     .ThenBy(gv => gv.MinorVersion)
                                                     .Where(gv => gv.Deployed)
-                                                    .Last();
+                                                    .LastOrDefault();
 
                 // This picks the lowest undeployed version strictly above the latest deployed one.
                 // For example, if 2.3 is deployed and 2.1, 2.4 and 3.0 are not, the result is 2.4.
                 // Version 2.1 is skipped because it is below 2.3, even though it was never
-                // deployed. With no newer undeployed version, the result is null.
+                // deployed. With no newer undeployed version, the result is null. With nothing
+                // deployed yet, the lowest undeployed version is picked.
                 nextBuildToDeploy = possibleLatestBuilds.OrderBy(gv => gv.MajorVersion)
                                                         .ThenBy(gv => gv.MinorVersion)
-                                                        .Where(gv => (gv.Deployed == false) && (gv.MajorVersion > latestDeployed.MajorVersion || (gv.MajorVersion >= latestDeployed.MajorVersion && gv.MinorVersion > latestDeployed.MinorVersion)))
+                                                        .Where(gv => (gv.Deployed == false) && (latestDeployed == null || gv.MajorVersion > latestDeployed.MajorVersion || (gv.MajorVersion >= latestDeployed.MajorVersion && gv.MinorVersion > latestDeployed.MinorVersion)))
                                                         .FirstOrDefault();
             }
             return nextBuildToDeploy;
