@@ -46,7 +46,7 @@ namespace LORVIVIO.Editor.Attributes
                 byte red = (byte)(((uint)constructorParam & 0x00FF0000) >> 16);
                 byte green = (byte)(((uint)constructorParam & 0x0000FF00) >> 8);
                 byte blue = (byte)(((uint)constructorParam & 0x000000FF) >> 0);
-                this.InitializationValue = Color.FromArgb(alpha, blue, green, red);
+                this.InitializationValue = Color.FromArgb(alpha, red, green, blue);
             }
             else
             {
