@@ -937,12 +937,21 @@ namespace LORVIVIO.Editor
 		{
 			get
 			{
-				// This is the only accessor that does not check for a separator's null item, so
-				// reading it on a separator throws.
+				// Separators have no item and are always visible.
+				if (this._commandBarItem == null)
+				{
+					return true;
+				}
+
 				return this._commandBarItem.IsVisible;
 			}
 			set
 			{
+				if (this._commandBarItem == null)
+				{
+					return;
+				}
+
 				this._commandBarItem.IsVisible = value;
 			}
 		}
