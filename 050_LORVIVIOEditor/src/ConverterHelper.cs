@@ -1,3 +1,5 @@
+using System;
+using System.Globalization;
 using System.Windows.Media;
 
 namespace LORVIVIO.Editor
@@ -127,15 +129,16 @@ namespace LORVIVIO.Editor
         private static string FloatingPointStringIntoString(string floatingPointString, int requiredDecimals)
         {
             string res = floatingPointString;
-            // Only '.' is searched for, so a culture that uses a comma separator takes the
-            // no-point path and gets ".000000" appended.
-            int decimalPointStartIndex = res.IndexOf('.');
+            // The current culture's decimal separator is searched for, matching the culture used
+            // to produce the string.
+            string separator = NumberFormatInfo.CurrentInfo.NumberDecimalSeparator;
+            int decimalPointStartIndex = res.IndexOf(separator, StringComparison.Ordinal);
             if (decimalPointStartIndex < 0)
             {
-                return res = res + "." + new string('0', requiredDecimals);
+                return res = res + separator + new string('0', requiredDecimals);
             }
 
-            int decimalCount = res.Length - decimalPointStartIndex - 1;
+            int decimalCount = res.Length - decimalPointStartIndex - separator.Length;
             if (decimalCount < requiredDecimals)
             {
                 return res = res + new string('0', requiredDecimals - decimalCount);
@@ -143,7 +146,7 @@ namespace LORVIVIO.Editor
 
             // Cuts off extra digits without rounding; callers round first, so this normally only
             // trims to length.
-            return res.Substring(0, decimalPointStartIndex + requiredDecimals + 1);
+            return res.Substring(0, decimalPointStartIndex + requiredDecimals + separator.Length);
         }
         #endregion
     }
