@@ -481,8 +481,16 @@ namespace LORVIVIO.Editor.Extensions
 
             dictionary.Remove((TKey)oldKey);
             // When the new key already exists, Add throws after the old entry has been removed,
-            // and that entry is lost.
-            dictionary.Add((TKey)newKey, value);
+            // so that entry is put back before the exception is rethrown.
+            try
+            {
+                dictionary.Add((TKey)newKey, value);
+            }
+            catch
+            {
+                dictionary.Add((TKey)oldKey, value);
+                throw;
+            }
         }
 
         /// <summary>
