@@ -13,8 +13,8 @@ namespace LORVIVIO.Editor
     {
         #region Fields
         /// <summary>
-        /// There is one watcher per directory and file name pair. Tuple equality compares these
-        /// strings case-sensitively.
+        /// There is one watcher per directory and file name pair, keyed by the lowercased strings
+        /// so that paths differing only in case share one watcher.
         /// </summary>
         private Dictionary<Key, FileSystemWatcher> _cache;
 
@@ -29,6 +29,11 @@ namespace LORVIVIO.Editor
         /// suspensions of the same path do not nest, and disposing any one scope lifts it.
         /// </summary>
         private HashSet<string> _suspendedChangePaths;
+
+        /// <summary>
+        /// Guards the cache, the stored values and the suspended paths.
+        /// </summary>
+        private readonly object _syncRoot = new object();
         #endregion
         
         #region Events
@@ -62,35 +67,38 @@ namespace LORVIVIO.Editor
         {
             String dir = Path.GetDirectoryName(fullPath);
             String file = Path.GetFileName(fullPath);
-            Key key = new Key(dir, file);
+            Key key = new Key(Path.GetDirectoryName(fullPath.ToLowerInvariant()), Path.GetFileName(fullPath.ToLowerInvariant()));
 
             FileSystemWatcher watcher = null;
-            // Registering a path that is already watched does nothing.
-            if (!_cache.TryGetValue(key, out watcher))
+            lock (_syncRoot)
             {
-                // The file name is used as the filter, so only that one file in that directory
-                // raises events.
-                watcher = new FileSystemWatcher(dir, file);
-                watcher.IncludeSubdirectories = false;
-                // Attributes reports changes to the read-only flag; LastWrite reports content
-                // writes.
-                watcher.NotifyFilter = NotifyFilters.Attributes | NotifyFilters.LastWrite;
-                watcher.Changed += OnWatcherChanged;
-                watcher.EnableRaisingEvents = true;
-
-                _cache.Add(key, watcher);
-
-                FileInfo fi = new FileInfo(fullPath);
-                CurrentValues values = new CurrentValues();
-                // For a missing file, the baseline stays not read-only and takes the registration
-                // time as its write time.
-                if (fi.Exists)
+                // Registering a path that is already watched does nothing.
+                if (!_cache.TryGetValue(key, out watcher))
                 {
-                    values.IsReadOnly = fi.IsReadOnly;
-                    values.LastWriteTimeUtc = fi.LastWriteTimeUtc.Ticks;
-                }
+                    // The file name is used as the filter, so only that one file in that directory
+                    // raises events.
+                    watcher = new FileSystemWatcher(dir, file);
+                    watcher.IncludeSubdirectories = false;
+                    // Attributes reports changes to the read-only flag; LastWrite reports content
+                    // writes.
+                    watcher.NotifyFilter = NotifyFilters.Attributes | NotifyFilters.LastWrite;
+                    watcher.Changed += OnWatcherChanged;
+                    watcher.EnableRaisingEvents = true;
 
-                _currentValues.Add(fullPath.ToLowerInvariant(), values);
+                    _cache.Add(key, watcher);
+
+                    FileInfo fi = new FileInfo(fullPath);
+                    CurrentValues values = new CurrentValues();
+                    // For a missing file, the baseline stays not read-only and takes the registration
+                    // time as its write time.
+                    if (fi.Exists)
+                    {
+                        values.IsReadOnly = fi.IsReadOnly;
+                        values.LastWriteTimeUtc = fi.LastWriteTimeUtc.Ticks;
+                    }
+
+                    _currentValues.Add(fullPath.ToLowerInvariant(), values);
+                }
             }
         }
 
@@ -109,25 +117,28 @@ namespace LORVIVIO.Editor
         {
             String dir = Path.GetDirectoryName(fullPath);
             String file = Path.GetFileName(fullPath);
-            Key key = new Key(dir, file);
+            Key key = new Key(Path.GetDirectoryName(fullPath.ToLowerInvariant()), Path.GetFileName(fullPath.ToLowerInvariant()));
 
             FileSystemWatcher watcher = null;
-            if (_cache.TryGetValue(key, out watcher))
+            lock (_syncRoot)
             {
-                // The handler is detached and events are disabled before the watcher is disposed
-                // at the end of the block.
-                using (watcher)
+                if (_cache.TryGetValue(key, out watcher))
                 {
-                    watcher.Changed -= OnWatcherChanged;
-                    watcher.EnableRaisingEvents = false;
+                    // The handler is detached and events are disabled before the watcher is disposed
+                    // at the end of the block.
+                    using (watcher)
+                    {
+                        watcher.Changed -= OnWatcherChanged;
+                        watcher.EnableRaisingEvents = false;
+                    }
+
+                    _cache.Remove(key);
                 }
 
-                _cache.Remove(key);
-            }
-
-            if (_currentValues.ContainsKey(fullPath.ToLowerInvariant()))
-            {
-                _currentValues.Remove(fullPath.ToLowerInvariant());
+                if (_currentValues.ContainsKey(fullPath.ToLowerInvariant()))
+                {
+                    _currentValues.Remove(fullPath.ToLowerInvariant());
+                }
             }
         }
 
@@ -147,50 +158,53 @@ namespace LORVIVIO.Editor
             long dateModifiedTick = 0;
 
             string filePath = e.FullPath.ToLowerInvariant();
-            // The set holds lowercased GetFullPath results, so the event path is normalised the
-            // same way before the test.
-            if (_suspendedChangePaths.Contains(Path.GetFullPath(filePath)))
+            lock (_syncRoot)
             {
-                isSuspended = true;
-            }
-
-            CurrentValues currentValues = new CurrentValues();
-            if (!_currentValues.TryGetValue(filePath.ToLowerInvariant(), out currentValues))
-            {
-                // A path with no stored baseline raises both events.
-                firstTimeDetected = true;
-                changeDetected = true;
-            }
-            else
-            {
-                FileInfo fi = new FileInfo(filePath);
-                if (currentValues.IsReadOnly != fi.IsReadOnly)
+                // The set holds lowercased GetFullPath results, so the event path is normalised the
+                // same way before the test.
+                if (_suspendedChangePaths.Contains(Path.GetFullPath(filePath)))
                 {
-                    // A changed read-only flag raises ReadOnlyFlagChanged even when the write time
-                    // moved by less than the threshold.
-                    firstTimeDetected = true;
+                    isSuspended = true;
                 }
 
-                // This is a workaround to the double change event when a server side write happens, normally
-                // the two events happen within the same minute of ~03 (63450201301168917).
-                dateModifiedTick = fi.LastWriteTimeUtc.Ticks - currentValues.LastWriteTimeUtc;
-                // 250 ms is 2,500,000 ticks of 100 ns. For example, a second event whose write
-                // time is 0.1 s (1,000,000 ticks) from the stored one is treated as the same
-                // write.
-                long millisecondTicks = TimeSpan.FromMilliseconds(250).Ticks;
-                if (Math.Abs(dateModifiedTick) > millisecondTicks)
+                CurrentValues currentValues = new CurrentValues();
+                if (!_currentValues.TryGetValue(filePath.ToLowerInvariant(), out currentValues))
                 {
+                    // A path with no stored baseline raises both events.
+                    firstTimeDetected = true;
                     changeDetected = true;
                 }
-
-                // The baseline only moves forward while the file exists, so a deleted file keeps
-                // its last known values.
-                if (fi.Exists)
+                else
                 {
-                    isReadOnly = fi.IsReadOnly;
-                    currentValues.IsReadOnly = fi.IsReadOnly;
-                    currentValues.LastWriteTimeUtc = fi.LastWriteTimeUtc.Ticks;
-                    this._currentValues[filePath] = currentValues;
+                    FileInfo fi = new FileInfo(filePath);
+                    if (currentValues.IsReadOnly != fi.IsReadOnly)
+                    {
+                        // A changed read-only flag raises ReadOnlyFlagChanged even when the write time
+                        // moved by less than the threshold.
+                        firstTimeDetected = true;
+                    }
+
+                    // This is a workaround to the double change event when a server side write happens, normally
+                    // the two events happen within the same minute of ~03 (63450201301168917).
+                    dateModifiedTick = fi.LastWriteTimeUtc.Ticks - currentValues.LastWriteTimeUtc;
+                    // 250 ms is 2,500,000 ticks of 100 ns. For example, a second event whose write
+                    // time is 0.1 s (1,000,000 ticks) from the stored one is treated as the same
+                    // write.
+                    long millisecondTicks = TimeSpan.FromMilliseconds(250).Ticks;
+                    if (Math.Abs(dateModifiedTick) > millisecondTicks)
+                    {
+                        changeDetected = true;
+                    }
+
+                    // The baseline only moves forward while the file exists, so a deleted file keeps
+                    // its last known values.
+                    if (fi.Exists)
+                    {
+                        isReadOnly = fi.IsReadOnly;
+                        currentValues.IsReadOnly = fi.IsReadOnly;
+                        currentValues.LastWriteTimeUtc = fi.LastWriteTimeUtc.Ticks;
+                        this._currentValues[filePath] = currentValues;
+                    }
                 }
             }
 
@@ -302,7 +316,10 @@ namespace LORVIVIO.Editor
                 // OnWatcherChanged.
                 this._fullPath = System.IO.Path.GetFullPath(fullPath);
                 this._manager = manager;
-                this._manager._suspendedChangePaths.Add(this._fullPath.ToLowerInvariant());
+                lock (this._manager._syncRoot)
+                {
+                    this._manager._suspendedChangePaths.Add(this._fullPath.ToLowerInvariant());
+                }
             }
             #endregion
 
@@ -328,11 +345,14 @@ namespace LORVIVIO.Editor
                     values.IsReadOnly = false;
                 }
 
-                this._manager._suspendedChangePaths.Remove(this._fullPath.ToLowerInvariant());
-                // Only a path that is still registered is updated; otherwise no entry is added.
-                if (this._manager._currentValues.ContainsKey(this._fullPath.ToLowerInvariant()))
+                lock (this._manager._syncRoot)
                 {
-                    this._manager._currentValues[this._fullPath.ToLowerInvariant()] = values;
+                    this._manager._suspendedChangePaths.Remove(this._fullPath.ToLowerInvariant());
+                    // Only a path that is still registered is updated; otherwise no entry is added.
+                    if (this._manager._currentValues.ContainsKey(this._fullPath.ToLowerInvariant()))
+                    {
+                        this._manager._currentValues[this._fullPath.ToLowerInvariant()] = values;
+                    }
                 }
             }
             #endregion
