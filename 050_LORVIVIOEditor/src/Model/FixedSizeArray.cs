@@ -315,7 +315,7 @@ namespace LORVIVIO.Editor.Model
                     IUndoEngineContainerProvider container = subItem as IUndoEngineContainerProvider;
                     // Each cloned item is attached to the clone's provider, which is null for a
                     // clone built from the capacity-only constructor.
-                    container.SetUndoEngineProvider(clone.UndoEngineProvider);
+                    container?.SetUndoEngineProvider(clone.UndoEngineProvider);
                 }
             }
 
