@@ -459,7 +459,7 @@ namespace LORVIVIO.Editor.Model
                         object sourceClone = genericGeneratedModelSource == null ? null : genericGeneratedModelSource.Clone();
                         if (sourceClone != null && isGeneratedModel)
                         {
-                            (sourceClone as IGeneratedModel).ChangeParent(source);
+                            (sourceClone as IGeneratedModel).ChangeParent(dest);
                             // A clone is used only when the declared element type implements
                             // IGeneratedModel. Otherwise the source item itself is shared.
                             destArray.Add(sourceClone);
@@ -489,7 +489,7 @@ namespace LORVIVIO.Editor.Model
                         object sourceClone = genericGeneratedModelSource == null ? null : genericGeneratedModelSource.Clone();
                         if (sourceClone != null && isGeneratedModel)
                         {
-                            (sourceClone as IGeneratedModel).ChangeParent(source);
+                            (sourceClone as IGeneratedModel).ChangeParent(dest);
                             destArray.SetElementAt(i, sourceClone);
                         }
                         else
@@ -573,7 +573,7 @@ namespace LORVIVIO.Editor.Model
                             if (sourceClone != null && isGeneratedModel)
                             {
                                 IGeneratedModel genericGeneratedSourceClone = sourceClone as IGeneratedModel;
-                                genericGeneratedSourceClone.ChangeParent(source);
+                                genericGeneratedSourceClone.ChangeParent(dest);
                                 destDictionary[key] = genericGeneratedSourceClone;
                             }
                             else
@@ -589,7 +589,7 @@ namespace LORVIVIO.Editor.Model
                     if (sourceClone != null && isGeneratedModel)
                     {
                         IGeneratedModel genericGeneratedSourceClone = sourceClone as IGeneratedModel;
-                        genericGeneratedSourceClone.ChangeParent(source);
+                        genericGeneratedSourceClone.ChangeParent(dest);
                         destDictionary.Add(key, genericGeneratedSourceClone);
                     }
                     else
