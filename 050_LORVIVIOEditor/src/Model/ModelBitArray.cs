@@ -343,7 +343,16 @@ namespace LORVIVIO.Editor.Model
 		/// </returns>
 		public override int GetHashCode()
 		{
-			return this._bitArray.GetHashCode();
+			int hash = this.Count;
+			for (int i = 0; i < this.Count; i++)
+			{
+				if (this._bitArray[i])
+				{
+					hash = unchecked(hash * 31 + i);
+				}
+			}
+
+			return hash;
 		}
 		#endregion // Override[s]
 
@@ -997,7 +1006,7 @@ namespace LORVIVIO.Editor.Model
 
 			NotifyCollectionChangedEventHandler h = this.CollectionChanged;
 			NotifyCollectionChangedEventArgs e = 
-				new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Replace, changes, null, 0);
+				new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset);
 			if (h != null)
 			{
 				h(this, e);
