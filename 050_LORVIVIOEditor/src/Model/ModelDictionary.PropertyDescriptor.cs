@@ -25,7 +25,7 @@ namespace LORVIVIO.Editor.Model
         /// <summary>
         /// The key of this property in the dictionary.
         /// </summary>
-        private readonly TKey _key;
+        private TKey _key;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="DictionaryPropertyDescriptor&lt;TKey, TValue&gt;"/>
@@ -127,9 +127,8 @@ namespace LORVIVIO.Editor.Model
         /// </returns>
         public override object GetValue(object component)
         {
-            // Reads by position rather than by key, so after the dictionary changes this can
-            // return a different entry than the one _key names.
-            return _internalDictionary.ElementAt(_index).Value;
+            // Reads by key, matching SetValue, so the entry read is the one _key names.
+            return _internalDictionary[_key];
         }
 
         /// <summary>
@@ -184,7 +183,7 @@ namespace LORVIVIO.Editor.Model
         /// </param>
         public override void SetValue(object component, object newValue)
         {
-            // Writes by key, unlike GetValue which reads by position.
+            // Writes by key, like GetValue.
             _internalDictionary[_key] = (TValue)newValue;
         }
 
@@ -210,6 +209,9 @@ namespace LORVIVIO.Editor.Model
                 // If the new key equals the old key, Add throws because the entry already exists.
                 _internalDictionary.Add((TKey)newKey, value);
                 _internalDictionary.Remove(_key);
+                // The descriptor follows its entry under the new key, as GetValue and SetValue
+                // read and write by key.
+                _key = (TKey)newKey;
             }
         }
     }
