@@ -2036,8 +2036,8 @@ namespace LORVIVIO.Editor
                     }
                     else if (String.Equals(reader.Name, "Removed"))
                     {
-                        // ReadElementContentAsString already moves past the Removed element. The
-                        // Read at the bottom of the loop then moves on from the following node.
+                        // ReadElementContentAsString already moves past the Removed element, so
+                        // the Read at the bottom of the loop is bypassed with continue.
                         String removedElement = reader.ReadElementContentAsString();
                         Guid removedId;
                         // The "D" format means the hyphenated 32-digit form, which is the form
@@ -2046,6 +2046,7 @@ namespace LORVIVIO.Editor
                         if (success)
                         {
                             _removedCommandBarItemIds.Add(removedId);
+                            continue;
                         }
                         else
                         {
