@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
+using System.ComponentModel;
 using LORVIVIO.Base.Extensions;
 
 namespace LORVIVIO.Editor.View
@@ -16,6 +17,7 @@ namespace LORVIVIO.Editor.View
         private readonly Func<TTarget, TSource> _convertBack;
         private readonly CollectionConverter<TSource, TTarget> _collectionConverter;
         private readonly object _collectionLock = new object();
+        private bool _handlingChange;
 
         #endregion Fields
 
@@ -69,28 +71,46 @@ namespace LORVIVIO.Editor.View
 
         protected virtual void AddTargetItem(TTarget item)
         {
+            int index;
             lock (this._collectionLock)
             {
-                // Writing to Items skips this collection's change events, so updates mirrored from
-                // the source do not loop back into OnCollectionChanged.
+                // Writing to Items and raising the events through RaiseTargetChanged keeps updates
+                // mirrored from the source from looping back into OnCollectionChanged.
                 this.Items.Add(item);
+                index = this.Items.Count - 1;
             }
+            this.RaiseTargetChanged(new NotifyCollectionChangedEventArgs(
+                NotifyCollectionChangedAction.Add, item, index));
         }
 
         protected virtual void RemoveTargetItem(TTarget item)
         {
+            int index;
             lock (this._collectionLock)
             {
-                this.Items.Remove(item);
+                index = this.Items.IndexOf(item);
+                if (index >= 0)
+                {
+                    this.Items.RemoveAt(index);
+                }
+            }
+            if (index >= 0)
+            {
+                this.RaiseTargetChanged(new NotifyCollectionChangedEventArgs(
+                    NotifyCollectionChangedAction.Remove, item, index));
             }
         }
 
         protected virtual void ReplaceTargetItem(int index, TTarget item)
         {
+            TTarget oldItem;
             lock (this._collectionLock)
             {
+                oldItem = this.Items[index];
                 this.Items[index] = item;
             }
+            this.RaiseTargetChanged(new NotifyCollectionChangedEventArgs(
+                NotifyCollectionChangedAction.Replace, item, oldItem, index));
         }
 
         protected virtual void ResetTarget()
@@ -100,11 +120,35 @@ namespace LORVIVIO.Editor.View
                 this.Items.Clear();
                 this.Initialise();
             }
+            this.RaiseTargetChanged(new NotifyCollectionChangedEventArgs(
+                NotifyCollectionChangedAction.Reset));
         }
 
         private void Initialise()
         {
             this.Items.AddRange(this._collectionConverter);
+        }
+
+        private void RaiseTargetChanged(NotifyCollectionChangedEventArgs e)
+        {
+            // A change made through this collection has already been raised, so the source's
+            // echo of it is not raised a second time.
+            if (this._handlingChange == true)
+            {
+                return;
+            }
+
+            this._handlingChange = true;
+            try
+            {
+                this.OnPropertyChanged(new PropertyChangedEventArgs("Count"));
+                this.OnPropertyChanged(new PropertyChangedEventArgs("Item[]"));
+                this.OnCollectionChanged(e);
+            }
+            finally
+            {
+                this._handlingChange = false;
+            }
         }
 
         private void OnSourceCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
@@ -139,6 +183,24 @@ namespace LORVIVIO.Editor.View
         }
 
         private void OnCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            if (this._handlingChange == true)
+            {
+                return;
+            }
+
+            this._handlingChange = true;
+            try
+            {
+                this.ApplyToSource(e);
+            }
+            finally
+            {
+                this._handlingChange = false;
+            }
+        }
+
+        private void ApplyToSource(NotifyCollectionChangedEventArgs e)
         {
             // A change made through this collection is undone on Items first and then applied to
             // the source. The source's own change event then brings the converted item back, so
