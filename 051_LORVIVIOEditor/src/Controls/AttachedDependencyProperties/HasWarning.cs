@@ -265,6 +265,25 @@ namespace LORVIVIO.Editor.Controls.AttachedDependencyProperties
             ShowTemplateAdorner(obj);
         }
 
+        /// <summary>
+        /// Shows the adorner once the element loads, when HasWarning was set before an adorner
+        /// layer existed.
+        /// </summary>
+        private static void OnWarningElementLoaded(object s, RoutedEventArgs e)
+        {
+            FrameworkElement element = s as FrameworkElement;
+            if (element == null)
+            {
+                return;
+            }
+
+            element.Loaded -= OnWarningElementLoaded;
+            if (GetHasWarning(element) && GetCurrentAdorner(element) == null)
+            {
+                ShowTemplateAdorner(element);
+            }
+        }
+
         private static void OnHasWarningChanged(
             DependencyObject s,
             DependencyPropertyChangedEventArgs e)
@@ -278,6 +297,12 @@ namespace LORVIVIO.Editor.Controls.AttachedDependencyProperties
             if ((bool)e.NewValue)
             {
                 ShowTemplateAdorner(obj);
+                FrameworkElement frameworkElement = obj as FrameworkElement;
+                if (frameworkElement != null && GetCurrentAdorner(obj) == null)
+                {
+                    frameworkElement.Loaded -= OnWarningElementLoaded;
+                    frameworkElement.Loaded += OnWarningElementLoaded;
+                }
             }
             else
             {
