@@ -189,6 +189,7 @@ namespace LORVIVIO.Editor.Controls.AttachedDependencyProperties
             }
 
             scrollViewer.ScrollToHorizontalOffset(offset);
+            scrollViewer.UpdateLayout();
             // Writes back the offset the viewer actually accepted, so the property stays within
             // the scroll range. For example, 500 requested with an extent allowing 300 stores 300.
             SetHorizontalScrollOffset(element, scrollViewer.HorizontalOffset);
