@@ -148,7 +148,7 @@ namespace LORVIVIO.Editor.Controls.AttachedDependencyProperties
                 !IsPropertySetLocally(d, AttachedThemeProperties.ThemeBackgroundProperty))
             {
                 Color colour = Convert(e.NewValue as Brush);
-                AttachedThemeProperties.SetThemeBackground(d, colour);
+                d.SetCurrentValue(AttachedThemeProperties.ThemeBackgroundProperty, colour);
             }
         }
     } // LORVIVIO.Editor.Controls.AttachedDependencyProperties.ThemeProperties {Static Class}
