@@ -504,7 +504,7 @@ namespace LORVIVIO.Editor.Controls.Commands
         /// Initialises a new instance of the <see cref="HelpToolBarBuilder"/> class.
         /// </summary>
         public HelpToolBarBuilder(IToolBarContainer container)
-            : base(container, "Edit", 0, int.MaxValue)
+            : base(container, "Help", 0, int.MaxValue)
         {
         }
         #endregion Constructors
