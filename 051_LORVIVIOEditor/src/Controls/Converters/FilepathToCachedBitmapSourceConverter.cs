@@ -46,7 +46,7 @@ namespace LORVIVIO.Editor.Controls.Converters
                 bitmap.Freeze();
                 bitmap.StreamSource.Dispose();
             }
-            catch (IOException) { }
+            catch (IOException) { bitmap = null; }
 
             return bitmap;
         }
