@@ -16,7 +16,7 @@ namespace LORVIVIO.Editor.Controls.Converters
 
             // value must be a boxed int exactly; a non-null int? boxes as a plain int, but a boxed
             // long throws InvalidCastException.
-            return (int)value;
+            return (long)(int)value;
         }
 
         public object ConvertBack(object value, Type targetType, object param, CultureInfo culture)
@@ -26,8 +26,8 @@ namespace LORVIVIO.Editor.Controls.Converters
                 return null;
             }
 
-            // value must be a boxed long exactly; a boxed int throws InvalidCastException.
-            return (long)value;
+            // value may be a boxed long or int; it is converted to an int for the source.
+            return System.Convert.ToInt32(value, culture);
         }
         #endregion // IValueConverter Implementation
     }
