@@ -9,8 +9,8 @@ namespace LORVIVIO.Editor.Controls.Converters
     {
         protected override bool Convert(object element1, object element2, object param, CultureInfo culture)
         {
-            // Equality follows element1's Equals, and a null element1 throws.
-            return element1.Equals(element2);
+            // Equality follows element1's Equals, and a null element1 equals only a null element2.
+            return object.Equals(element1, element2);
         }
     }
 
