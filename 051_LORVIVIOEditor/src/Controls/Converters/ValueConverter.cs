@@ -82,7 +82,7 @@ namespace LORVIVIO.Editor.Controls.Converters
             }
 
             // These casts are safe only because ValidateConvert has already confirmed the count
-            // and each item's type. A null is allowed only for reference types.
+            // and each item's type. A null is allowed only for reference and nullable types.
             TSource1 valueCasted1 = (TSource1)values[0];
             TSource2 valueCasted2 = (TSource2)values[1];
             TSource3 valueCasted3 = (TSource3)values[2];
@@ -334,7 +334,7 @@ namespace LORVIVIO.Editor.Controls.Converters
         {
             if (!(value is T))
             {
-                if (value != null || typeof(T).IsValueType)
+                if (value != null || (typeof(T).IsValueType && Nullable.GetUnderlyingType(typeof(T)) == null))
                 {
                     return false;
                 }
