@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
+using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Xml;
@@ -197,8 +198,8 @@ namespace LORVIVIO.Editor.Controls.Helpers
             // the next.
             while (reader.MoveToContent() == XmlNodeType.Element)
             {
-                // Columns are matched only by their SerialiseUid value. Elements that name no such
-                // column are skipped.
+                // Columns are matched by the same name they were written under. Elements that name
+                // no such column are skipped.
                 columnPositions.Remove(reader.Name);
                 DataGridColumn column = dataGrid.GetColumnFromUid(reader.Name);
 
@@ -242,11 +243,20 @@ namespace LORVIVIO.Editor.Controls.Helpers
                 string widthAttr = reader.GetAttribute("width");
                 if (widthAttr != null)
                 {
-                    // Read with the invariant culture. Only a DataGridLength result is applied.
-                    object converted = converter.ConvertFromInvariantString(widthAttr);
-                    if (converted is DataGridLength)
+                    // Plain pixel values are read with the provider; anything else with the
+                    // invariant culture. Only a DataGridLength result is applied.
+                    double pixelWidth;
+                    if (double.TryParse(widthAttr, NumberStyles.Float, provider, out pixelWidth))
                     {
-                        column.Width = (DataGridLength)converted;
+                        column.Width = new DataGridLength(pixelWidth);
+                    }
+                    else
+                    {
+                        object converted = converter.ConvertFromInvariantString(widthAttr);
+                        if (converted is DataGridLength)
+                        {
+                            column.Width = (DataGridLength)converted;
+                        }
                     }
                 }
 
@@ -326,7 +336,7 @@ namespace LORVIVIO.Editor.Controls.Helpers
         {
             foreach (DataGridColumn column in dataGrid.Columns)
             {
-                string colId = SerialisationProperties.GetSerialiseUid(column);
+                string colId = GetUidFromColumn(dataGrid, column);
                 if (string.CompareOrdinal(uid, colId) == 0)
                 {
                     return column;
