@@ -148,7 +148,7 @@ namespace LORVIVIO.Editor.Controls.Helpers
 
                 RsMenuItem menuItem = new RsMenuItem(menu);
                 items.Add(menuItem);
-                foreach (DependencyObject obj in CreateItems(menu.Id, ids.Skip(1)))
+                foreach (DependencyObject obj in CreateItems(menu.Id, ids))
                 {
                     menuItem.Items.Add(obj);
                 }
