@@ -71,8 +71,8 @@ namespace LORVIVIO.Editor.Controls.Helpers
             if (!themedContainer.TryGetValue(args.Input, out themedSource))
             {
                 // It doesn't exist, there we must create a themed version and add it to the cache
-                themedSource = CreateThemedBitmapSource(args);
-                themedContainer.Add(args.Input, themedSource);
+                var created = CreateThemedBitmapSource(args);
+                themedSource = themedContainer.GetValue(args.Input, _ => created);
             }
 
             return themedSource;
