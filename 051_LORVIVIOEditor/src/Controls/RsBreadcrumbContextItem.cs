@@ -105,7 +105,16 @@ namespace LORVIVIO.Editor.Controls
             {
                 // The selection is the bound data item when there is one, falling back to the
                 // control itself for items declared directly in markup.
-                Object item = this.DataContext ?? this;
+                Object item = this;
+                ItemsControl owner = ItemsControl.ItemsControlFromItemContainer(this);
+                if (owner != null)
+                {
+                    Object data = owner.ItemContainerGenerator.ItemFromContainer(this);
+                    if (data != null && data != DependencyProperty.UnsetValue)
+                    {
+                        item = data;
+                    }
+                }
                 // SetCurrentValue keeps any binding on SelectedItem in place instead of replacing
                 // it with a local value.
                 trailItem.SetCurrentValue(
