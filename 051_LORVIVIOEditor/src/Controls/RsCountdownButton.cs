@@ -175,11 +175,14 @@ namespace LORVIVIO.Editor.Controls
                 // OnInitialized is expected to run once per instance, and a second run would add
                 // OnTick again and double the counting.
                 _timer.Tick += OnTick;
-                // Start sets IsEnabled to true, so the Active and IsEnabled gating set just before
-                // it does not hold after this method returns; the timer runs until a later Active
-                // or IsEnabled change or Unloaded.
+                // Start sets IsEnabled to true, so it is called only when Active and IsEnabled
+                // allow it; the timer then runs until a later Active or IsEnabled change or
+                // Unloaded.
                 _timer.IsEnabled = Active && IsEnabled;
-                _timer.Start();
+                if (Active && IsEnabled)
+                {
+                    _timer.Start();
+                }
             }
 
             #endregion Protected/Internal Methods
