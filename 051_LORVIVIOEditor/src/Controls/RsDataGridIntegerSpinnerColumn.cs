@@ -45,17 +45,17 @@ namespace LORVIVIO.Editor.Controls
         /// <summary>
         /// Defines the typed dependency property that backs the <see cref="Step"/> property.
         /// </summary>
-        private static readonly DependencyProperty<RsDataGridIntegerSpinnerColumn, int> _step;
+        private static readonly DependencyProperty<RsDataGridIntegerSpinnerColumn, long> _step;
 
         /// <summary>
         /// Defines the typed dependency property that backs the <see cref="Minimum"/> property.
         /// </summary>
-        private static readonly DependencyProperty<RsDataGridIntegerSpinnerColumn, int> _minimum;
+        private static readonly DependencyProperty<RsDataGridIntegerSpinnerColumn, long> _minimum;
 
         /// <summary>
         /// Defines the typed dependency property that backs the <see cref="Maximum"/> property.
         /// </summary>
-        private static readonly DependencyProperty<RsDataGridIntegerSpinnerColumn, int> _maximum;
+        private static readonly DependencyProperty<RsDataGridIntegerSpinnerColumn, long> _maximum;
         #endregion
 
         #region Constructors
@@ -120,9 +120,9 @@ namespace LORVIVIO.Editor.Controls
         public float Step
         {
             // The getter and setter pass through the typed wrapper; the public type is float while
-            // the wrapper is declared with int.
+            // the wrapper is declared with long, the type of the spinner's own property.
             get { return _step.GetValue(this); }
-            set { _step.SetValue(this, value); }
+            set { _step.SetValue(this, (long)value); }
         }
 
         /// <summary>
@@ -132,7 +132,7 @@ namespace LORVIVIO.Editor.Controls
         public float Minimum
         {
             get { return _minimum.GetValue(this); }
-            set { _minimum.SetValue(this, value); }
+            set { _minimum.SetValue(this, (long)value); }
         }
 
         /// <summary>
@@ -142,7 +142,7 @@ namespace LORVIVIO.Editor.Controls
         public float Maximum
         {
             get { return _maximum.GetValue(this); }
-            set { _maximum.SetValue(this, value); }
+            set { _maximum.SetValue(this, (long)value); }
         }
         #endregion
 
