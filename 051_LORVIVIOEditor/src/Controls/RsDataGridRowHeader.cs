@@ -198,7 +198,7 @@ namespace LORVIVIO.Editor.Controls
             {
                 DataGridRow row = ParentRow;
                 Debug.Assert(row != null);
-                return (bool)row.GetValue(IsDragEnabledProperty);
+                return (bool)this.GetValue(IsDragEnabledProperty);
             }
 
             set { SetValue(IsDragEnabledProperty, value); }
@@ -388,6 +388,11 @@ namespace LORVIVIO.Editor.Controls
         /// </param>
         protected override void OnMouseLeftButtonDown(MouseButtonEventArgs e)
         {
+            if (this.SupportsDragging == false)
+            {
+                base.OnMouseLeftButtonDown(e);
+                return;
+            }
             // Defer selection until mouse-up if this row is already selected --
             // in case we are beginning a drag.
             if (this.ParentRow.IsSelected)
