@@ -69,7 +69,21 @@ namespace LORVIVIO.Editor.Controls
                 foreach (RsGridViewColumn oldItem in e.OldItems)
                 {
                     oldItem.Owner = null;
+                    this.Columns.Remove(oldItem);
                 }
+            }
+
+            if (e.Action == NotifyCollectionChangedAction.Reset)
+            {
+                foreach (GridViewColumn shownColumn in this.Columns)
+                {
+                    RsGridViewColumn rsColumn = shownColumn as RsGridViewColumn;
+                    if (rsColumn != null)
+                    {
+                        rsColumn.Owner = null;
+                    }
+                }
+                this.Columns.Clear();
             }
 
             if (e.NewItems != null)
