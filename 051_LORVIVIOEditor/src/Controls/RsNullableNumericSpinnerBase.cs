@@ -35,7 +35,7 @@ namespace LORVIVIO.Editor.Controls
         {
             // Throws FormatException for non-numeric text and OverflowException for values outside
             // T, for example "200" for sbyte.
-            return (T?)Convert.ChangeType(this._textBox.Text, typeof(T));
+            return (T?)Convert.ChangeType(text, typeof(T), CultureInfo.InvariantCulture);
         } // ConvertStringToValue
 
         protected override T? GetDecrementedValue(T? inputValue, T stepValue)
