@@ -324,7 +324,7 @@ namespace LORVIVIO.Editor.Controls
 
                 Text = _textBox.Text;
                 ManualValidation.HideManualValidationAdorner(this);
-                FireValueChangedEvent(cachedValue, default(T));
+                FireValueChangedEvent(cachedValue, (T?)null);
             }
             else
             {
@@ -372,7 +372,7 @@ namespace LORVIVIO.Editor.Controls
         /// </returns>
         protected override T? ConvertStringToValue(string text)
         {
-            return (T?)Convert.ChangeType(_textBox.Text, typeof(T));
+            return (T?)Convert.ChangeType(_textBox.Text, typeof(T), CultureInfo.InvariantCulture);
         }
         #endregion Methods
     }
