@@ -290,7 +290,7 @@ namespace LORVIVIO.Editor.Controls
         {
             if (!RenamingAllowed)
             {
-                return true;
+                return false;
             }
             
             // While renaming is allowed, confirming is possible only during a rename.
