@@ -1213,9 +1213,8 @@ namespace LORVIVIO.Editor.Controls
                 if (!string.IsNullOrWhiteSpace(_textbox.Text))
                 {
                     StringComparison comparison = StringComparison.OrdinalIgnoreCase;
-                    // This enumerates ItemsSource without a null check, so a null source with text
-                    // entered throws here.
-                    foreach (object item in this.ItemsSource)
+                    // A null ItemsSource is treated as empty, so the typed text creates a new tag.
+                    foreach (object item in this.ItemsSource ?? Enumerable.Empty<object>())
                     {
                         // The untrimmed text is compared, but a created tag gets the trimmed text.
                         // For example, " Car" with an existing "Car" does not match here and
@@ -1266,7 +1265,7 @@ namespace LORVIVIO.Editor.Controls
         {
             var handled = false;
             // A routed command is checked and run against the target element. A plain ICommand
-            // ignores the target. A null command throws on the CanExecute call.
+            // ignores the target. A null command is not run.
             var routed = command as RoutedCommand;
             if (routed != null)
             {
@@ -1276,7 +1275,7 @@ namespace LORVIVIO.Editor.Controls
                     handled = true;
                 }
             }
-            else if (command.CanExecute(parameter))
+            else if (command != null && command.CanExecute(parameter))
             {
                 command.Execute(parameter);
                 handled = true;
