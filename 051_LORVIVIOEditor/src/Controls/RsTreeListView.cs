@@ -742,7 +742,7 @@ namespace LORVIVIO.Editor.Controls
             // without rebuilding the template.
             factory.SetBinding(
                 TreeListItemPresenter.ContentTemplateSelectorProperty,
-                new Binding("ExpansionContentTemplateSelector") { Source = this });
+                new Binding() { Path = new PropertyPath(ExpansionContentTemplateSelectorProperty), Source = this });
             return factory;
         }
 
@@ -874,9 +874,10 @@ namespace LORVIVIO.Editor.Controls
 
                     break;
                 case NotifyCollectionChangedAction.Reset:
-                    // Clear empties ActualColumns completely, and that includes the expansion
-                    // column.
+                    // Clear empties ActualColumns, and the expansion column is then put back at
+                    // index 0.
                     _columns.Clear();
+                    _columns.Add(_expansionColumn);
                     break;
                 default:
                     break;
