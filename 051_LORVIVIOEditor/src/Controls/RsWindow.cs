@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Diagnostics;
+using System.Globalization;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Windows;
@@ -601,18 +602,18 @@ namespace LORVIVIO.Editor.Controls
             double left;
             // The Width and Height values are applied before position. Reading from the current
             // element's attributes must finish before ReadStartElement moves the reader.
-            if (Double.TryParse(reader.GetAttribute("width"), out left))
+            if (Double.TryParse(reader.GetAttribute("width"), NumberStyles.Float | NumberStyles.AllowThousands, provider, out left))
             {
                 this.Width = left;
             }
 
             double top;
-            if (Double.TryParse(reader.GetAttribute("height"), out top))
+            if (Double.TryParse(reader.GetAttribute("height"), NumberStyles.Float | NumberStyles.AllowThousands, provider, out top))
             {
                 this.Height = top;
             }
 
-            if (Double.TryParse(reader.GetAttribute("top"), out top))
+            if (Double.TryParse(reader.GetAttribute("top"), NumberStyles.Float | NumberStyles.AllowThousands, provider, out top))
             {
                 // A coordinate that lies on no monitor falls back to 8 pixels, so a saved layout
                 // from a removed monitor still opens on screen. Top is tested at x = 0 and left at
@@ -627,7 +628,7 @@ namespace LORVIVIO.Editor.Controls
                 }
             }
 
-            if (Double.TryParse(reader.GetAttribute("left"), out left))
+            if (Double.TryParse(reader.GetAttribute("left"), NumberStyles.Float | NumberStyles.AllowThousands, provider, out left))
             {
                 if (User32.GetMonitorFromPoint(new POINT((int)left, 0), GetMonitorFlag.None) != IntPtr.Zero)
                 {
@@ -1950,8 +1951,8 @@ namespace LORVIVIO.Editor.Controls
             // left of or above the primary one stay negative.
             POINT screenPoint = new POINT
             {
-                X = RsWindow.GetLowWord(longParam.ToInt32()),
-                Y = RsWindow.GetHiWord(longParam.ToInt32()),
+                X = RsWindow.GetLowWord(longParam.ToInt64()),
+                Y = RsWindow.GetHiWord(longParam.ToInt64()),
             };
 
             // The offset between WM_LBUTTONDOWN (0x201) and WM_NCLBUTTONDOWN (0xA1) is 0x160, and
