@@ -89,10 +89,16 @@ namespace LORVIVIO.Editor.Controls
                 return;
             }
 
+            String branchName = this.SelectedItem as String;
+            if (branchName == null)
+            {
+                return;
+            }
+
             IBranch newBranch;
             // A name missing from Branches leaves newBranch null, and that null is still assigned
             // to the provider.
-            project.Branches.TryGetValue(this.SelectedItem as String, out newBranch);
+            project.Branches.TryGetValue(branchName, out newBranch);
             provider.Branch = newBranch;
         }
         #endregion // Control Event Handlers
