@@ -244,9 +244,8 @@ namespace LORVIVIO.Editor.Controls.Settings
         /// </returns>
         public bool HasKeyRegistered(SettingStoreKey setting)
         {
-            // Checks stored values, not registrations, so a registered key with no stored value
-            // gives false.
-            return this._store.ContainsKey(setting);
+            // Checks registrations, so a registered key with no stored value gives true.
+            return this._registeredSettings.ContainsKey(setting);
         }
 
         /// <summary>
@@ -262,8 +261,8 @@ namespace LORVIVIO.Editor.Controls.Settings
         /// </returns>
         public bool IsDefault(SettingStoreKey key)
         {
-            // True when a value is stored for the key, which is the same test as HasKeyRegistered.
-            return this._store.ContainsKey(key);
+            // True when no value is stored for the key, so reads give the fallback.
+            return !this._store.ContainsKey(key);
         }
 
         /// <summary>
@@ -509,7 +508,7 @@ namespace LORVIVIO.Editor.Controls.Settings
                     if (object.Equals(value, registeredType.FallbackValue))
                     {
                         // Setting the fallback removes the stored entry, so a later read falls
-                        // back and IsDefault turns false.
+                        // back and IsDefault turns true.
                         this._store.Remove(key);
                     }
                     else
