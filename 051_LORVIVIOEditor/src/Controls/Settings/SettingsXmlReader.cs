@@ -82,9 +82,24 @@ namespace LORVIVIO.Editor.Controls.Settings
         {
             // The stream is opened here and disposed after reading, so the other Read overload
             // never owns the reader it is given.
-            using (StreamReader reader = new StreamReader(path))
+            try
             {
-                this.Read(store, reader, path);
+                using (StreamReader reader = new StreamReader(path))
+                {
+                    this.Read(store, reader, path);
+                }
+            }
+            catch (Exception ex)
+            {
+                Exception caught = SettingsXmlReader.IsCatchableException(ex);
+                if (caught == null)
+                {
+                    throw;
+                }
+                else
+                {
+                    store.AddException(caught);
+                }
             }
         }
 
@@ -106,9 +121,9 @@ namespace LORVIVIO.Editor.Controls.Settings
             {
                 using (XmlReader xmlReader = XmlReader.Create(reader, this._readerSettings))
                 {
-                    // FromTypes is used so that the framework caches the generated serializer
-                    // assembly instead of building a new one on each call.
-                    XmlSerializer serializer = XmlSerializer.FromTypes(new[] { typeof(XmlSettings) })[0];
+                    // The type-only constructor is used so that the framework caches the generated
+                    // serializer assembly instead of building a new one on each call.
+                    XmlSerializer serializer = new XmlSerializer(typeof(XmlSettings));
                     XmlSettings settings = (XmlSettings)serializer.Deserialize(xmlReader);
                     // Groups that fail to convert are recorded one by one inside ProcessGroups, so
                     // one bad group does not drop the others.
@@ -177,6 +192,7 @@ namespace LORVIVIO.Editor.Controls.Settings
                 if (exType.IsAssignableFrom(typeof(XmlException)) ||
                     exType.IsAssignableFrom(typeof(XmlSchemaValidationException)) ||
                     exType.IsAssignableFrom(typeof(FileNotFoundException)) ||
+                    exType.IsAssignableFrom(typeof(DirectoryNotFoundException)) ||
                     exType.IsAssignableFrom(typeof(UnauthorizedAccessException)))
                 {
                     return ex;
