@@ -743,7 +743,13 @@ namespace LORVIVIO.Editor.Controls
                 this.UpdateValueOnTextChange();
             }
 
-            this._textBox.Text = this.ConvertValueToString(Value);
+            if (this._textBox != null)
+            {
+                this._dontResponsedToTextChange = true;
+                this._textBox.Text = IsValueUnset ? UnsetValueText : this.ConvertValueToString(Value);
+                this._dontResponsedToTextChange = false;
+            }
+
             ManualValidation.HideManualValidationAdorner(this);
         }
 
