@@ -192,7 +192,7 @@ namespace LORVIVIO.Editor.Controls
                     return "*";
                 }
 
-                return String.Format("{0}*", length.Value);
+                return String.Format(cultureInfo, "{0}*", length.Value);
             }
 
             // Stretch values carry no suffix, so passing the text back through FromString gives
