@@ -212,7 +212,7 @@ namespace LORVIVIO.Editor.UI.Behaviours
         {
             // Every previous member is detached first, then every current member is added and
             // attached again.
-            foreach (Behaviour item in _snapshot)
+            foreach (Behaviour item in _snapshot.ToArray())
             {
                 OnBehaviourRemoved(item);
             }
