@@ -209,7 +209,15 @@ namespace LORVIVIO.Editor.UI.Behaviours
             {
                 // The selector is overwritten from the new list, so the bound list wins when a new
                 // list is assigned.
-                SyncTargetSelection(newValue);
+                try
+                {
+                    _selectionSyncInProgress = true;
+                    SyncTargetSelection(newValue);
+                }
+                finally
+                {
+                    _selectionSyncInProgress = false;
+                }
                 INotifyCollectionChanged newCollection = newValue as INotifyCollectionChanged;
                 if (newCollection != null)
                 {
