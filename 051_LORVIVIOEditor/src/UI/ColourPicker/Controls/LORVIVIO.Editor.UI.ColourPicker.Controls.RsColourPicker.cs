@@ -1018,6 +1018,10 @@ namespace LORVIVIO.Editor.UI.ColourPicker.Controls
             // refreshed whenever it changes.
             source.UpdateChannels();
             source.UpdateGreyscalePalette();
+            // The colours and the main selector type are coerced by IsGreyscale as well.
+            source.CoerceValue(InternalColourProperty);
+            source.CoerceValue(SelectedColourProperty);
+            source.CoerceValue(MainSelectorTypeProperty);
         }
 
         /// <summary>
