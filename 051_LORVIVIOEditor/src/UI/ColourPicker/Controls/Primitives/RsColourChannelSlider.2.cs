@@ -591,7 +591,8 @@ namespace LORVIVIO.Editor.UI.ColourPicker.Controls.Primitives
             // range of 0..255, an offset of 50 gives 63.75, which rounds to 64. Offsets past
             // either edge, which capture allows, are clamped by coercion: an offset of 250 gives
             // 319, which becomes 255.
-            ChannelValue = (int)Math.Round((offset / actualWidth) * mappedWidth, MidpointRounding.AwayFromZero);
+            ChannelValue = (int)Math.Round(
+                _slider.Minimum + ((offset / actualWidth) * mappedWidth), MidpointRounding.AwayFromZero);
         }
         #endregion // Methods
     }
