@@ -375,8 +375,12 @@ namespace LORVIVIO.Editor.UI.ColourPicker.Controls.Primitives
         protected override void OnSelectedColourChanged(Color oldValue, Color newValue)
         {
             // The event is raised for every change to SelectedColour, including each step of a
-            // drag, because CalculateColour sets the colour while dragging.
-            SetPickersToSelectedColour();
+            // drag, because CalculateColour sets the colour while dragging. The pickers are only
+            // placed from the colour outside a drag, since grey or black carries no hue.
+            if (!IsDragging)
+            {
+                SetPickersToSelectedColour();
+            }
             _selectedColourChangedEvent.Raise(
                 this, new ColourCubeSelectedColourChangedEventArgs(this, oldValue, newValue));
         }
@@ -484,9 +488,10 @@ namespace LORVIVIO.Editor.UI.ColourPicker.Controls.Primitives
         {
             // The position and colour are set before capture, so a single click already picks a
             // colour. Capture keeps move events arriving after the pointer leaves the canvas.
+            // IsDragging is set first, so this first step keeps the pickers where they were put.
+            IsDragging = true;
             UpdateCubePickerPositionAndColour(e.GetPosition(_colourCube));
             _colourCube.CaptureMouse();
-            IsDragging = true;
             _dragStartedEvent.Raise(this, new ColourCubeDragStartedEventArgs(this));
             e.Handled = true;
         }
@@ -531,9 +536,9 @@ namespace LORVIVIO.Editor.UI.ColourPicker.Controls.Primitives
         /// <param name="e">The event arguments from the event</param>
         private void OnHuePickerMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
+            IsDragging = true;
             UpdateHuePickerPositionAndColour(e.GetPosition(_hueGradient));
             _hueGradient.CaptureMouse();
-            IsDragging = true;
 
             _dragStartedEvent.Raise(this, new ColourCubeDragStartedEventArgs(this));
             e.Handled = true;
