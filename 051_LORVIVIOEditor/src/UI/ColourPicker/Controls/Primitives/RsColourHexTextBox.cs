@@ -262,7 +262,7 @@ namespace LORVIVIO.Editor.UI.ColourPicker.Controls.Primitives
         /// </param>
         protected override void OnGotKeyboardFocus(KeyboardFocusChangedEventArgs e)
         {
-            if (this._hexTextBox != null)
+            if (this._hexTextBox != null && e.NewFocus == this)
             {
                 // Focus landing on the control is handed to the inner text box, so the user can
                 // type straight away.
@@ -415,10 +415,11 @@ namespace LORVIVIO.Editor.UI.ColourPicker.Controls.Primitives
                 }
                 else
                 {
-                    // With greyscale only, the text has two digits. Alpha is set by FromRgb rather
-                    // than kept from the current colour.
+                    // With greyscale only, the text has two digits. The existing alpha is carried
+                    // over from the current colour.
+                    byte alpha = this.SelectedColour.A;
                     byte grey = (byte)(selected & 0x000000FF);
-                    newColour = Color.FromRgb(grey, grey, grey);
+                    newColour = Color.FromArgb(alpha, grey, grey, grey);
                 }
             }
             else
