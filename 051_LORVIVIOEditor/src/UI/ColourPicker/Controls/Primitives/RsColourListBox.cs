@@ -42,7 +42,9 @@ namespace LORVIVIO.Editor.UI.ColourPicker.Controls.Primitives
             // pick it up.
             _selectedColour = colour;
             RsColourPaletteItem item = this.FindItemByColour(colour);
-            if ((item != null) && !item.IsSelected)
+            if (item == null)
+                this.SelectedItem = null;
+            else if (!item.IsSelected)
                 this.SelectedItem = item;
         }
 
