@@ -142,6 +142,7 @@ namespace LORVIVIO.Editor.UI.ColourPicker.Controls.Primitives
             {
                 _colourListBox.SelectionChanged -= OnColourListBoxSelectionChanged;
                 BindingOperations.ClearBinding(_colourListBox, ItemsControl.ItemsSourceProperty);
+                _colourListBox.Items.Clear();
             }
 
             base.OnApplyTemplate();
