@@ -138,6 +138,7 @@ namespace LORVIVIO.Editor.UI.ColourPicker.Controls.Primitives
 
             // Brush has a private setter, so this callback is the only place it changes.
             item.Brush = brush;
+            item.CoerceValue(UIElement.VisibilityProperty);
         }
 
         private static void OnShowAlphaChanged(DependencyObject source)
