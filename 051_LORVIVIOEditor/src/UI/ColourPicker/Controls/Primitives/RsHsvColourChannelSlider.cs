@@ -114,7 +114,7 @@ namespace LORVIVIO.Editor.UI.ColourPicker.Controls.Primitives
                 case HsvChannelType.Hue:
                     LinearGradientBrush spectrumBrush = new LinearGradientBrush
                     {
-                        StartPoint = new Point(0, 0.5),
+                        StartPoint = new Point(0, 0),
                         EndPoint = new Point(1, 0)
                     };
 
