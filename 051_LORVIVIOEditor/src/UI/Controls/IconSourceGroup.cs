@@ -330,9 +330,11 @@ namespace LORVIVIO.Editor.UI.Controls
             private void Add(IconSource source, BaseTheme theme, int size)
             {
                 IconResource resource = source.GetIconResource(theme, size);
-                // A wrapper is added even when the source returns a null resource. The null check
-                // in Add applies only to the wrapper.
-                Add(new SourceOptimizedResource(resource, source));
+                // No wrapper is added when the source returns a null resource.
+                if (resource != null)
+                {
+                    Add(new SourceOptimizedResource(resource, source));
+                }
             }
             #endregion // Methods
         } // IconSourceGroup.IconResourceList {Class}
