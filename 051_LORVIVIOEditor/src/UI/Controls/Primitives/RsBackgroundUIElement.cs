@@ -288,6 +288,11 @@ namespace LORVIVIO.Editor.UI.Controls.Primitives
             private Size _arrangedSize;
 
             /// <summary>
+            /// The desired size from the last background measure of the background element.
+            /// </summary>
+            private Size _desiredSize;
+
+            /// <summary>
             /// The dispatcher this object is currently running on.
             /// </summary>
             private Dispatcher? _dispatcher;
@@ -394,6 +399,7 @@ namespace LORVIVIO.Editor.UI.Controls.Primitives
             /// </returns>
             public Size Measure(Size availableSize)
             {
+                Size desiredSize;
                 lock (_syncObject)
                 {
                     if (_element == null)
@@ -404,12 +410,14 @@ namespace LORVIVIO.Editor.UI.Controls.Primitives
                         // it.
                         return Size.Empty;
                     }
+
+                    desiredSize = _desiredSize;
                 }
 
                 this.BeginInvoke(InnerMeasure, availableSize);
                 // The desired size is read across threads without waiting, so it is the value from
                 // the previous background measure.
-                return _element.DesiredSize;
+                return desiredSize;
             }
 
             /// <summary>
@@ -654,6 +662,10 @@ namespace LORVIVIO.Editor.UI.Controls.Primitives
             {
                 Size origDesiredSize = _element.DesiredSize;
                 _element.Measure(availableSize);
+                lock (_syncObject)
+                {
+                    _desiredSize = _element.DesiredSize;
+                }
 
                 // A changed desired size sends the host through measure again, so that it picks up
                 // the new value returned by Measure.
