@@ -261,12 +261,17 @@ namespace LORVIVIO.Editor.UI.Controls.Primitives
             // Hit testing from the window root finds elements drawn over the caption as well as
             // those inside it; this control is the fallback when no window ancestor exists.
             Visual parent = this.GetVisualAncestor<Window>();
+            Point hitPoint = relative;
             if (parent == null)
             {
                 parent = this;
             }
+            else
+            {
+                hitPoint = this.TransformToAncestor(parent).Transform(relative);
+            }
 
-            DependencyObject hit = parent.GetElementHit(relative);
+            DependencyObject hit = parent.GetElementHit(hitPoint);
             // A hit on the template root is treated as caption even when that root is itself a
             // Control.
             if (hit != this.GetTemplateChild() && this.IsInsideControl(hit))
