@@ -1559,10 +1559,9 @@ namespace LORVIVIO.Editor.UI.Controls.Primitives
         /// <returns>A <see cref="IntPtr"/> value containing the native message result.</returns>
         private IntPtr HandleWindowNonClientCreateEvent()
         {
-            // WM_NCCREATE is the first message a window gets, and this line sets the destroying
-            // flag at that point. Nothing shown here clears it again, so every check of
-            // _isBeingDestroyed that follows depends on this value.
-            this._isBeingDestroyed = true;
+            // WM_NCCREATE is the first message a window gets, and this line clears the destroying
+            // flag at that point, so a newly created window is never treated as being destroyed.
+            this._isBeingDestroyed = false;
             return IntPtr.Zero;
         }
 
