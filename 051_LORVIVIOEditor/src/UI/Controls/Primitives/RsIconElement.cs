@@ -474,6 +474,7 @@ namespace LORVIVIO.Editor.UI.Controls.Primitives
             // Sealed so the DPI-driven size notification always runs; the size itself is unchanged
             // but the loaded pixel size depends on DPI scale.
             this.OnSizeChanged(this.Size, newDpi.DpiScaleX, true);
+            this.InvalidateResources();
             base.OnDpiChanged(oldDpi, newDpi);
         }
 
