@@ -149,6 +149,8 @@ namespace LORVIVIO.Editor.UI.Controls
             // There is one visualizer per button. It draws the defaulted highlight in the style
             // given by IsDefaultedVisualStyle, and that style may be null.
             _defaultedVisualizer = new AdornerVisualizer(this);
+            Loaded += OnLoaded;
+            Unloaded += OnUnloaded;
         }
         #endregion Constructors
 
@@ -453,9 +455,12 @@ namespace LORVIVIO.Editor.UI.Controls
                 AccessKeyManager.Register("\x000d", button);
                 // PostProcessInput is a process-wide hook on InputManager.Current. Only default
                 // buttons subscribe, so that focus changes anywhere can re-evaluate the highlight.
-                // The handler is removed when IsDefault turns false. A button that is still
-                // default keeps receiving the event through this subscription.
-                InputManager.Current.PostProcessInput += button.OnPostProcessInput;
+                // The handler is removed when IsDefault turns false or the button is unloaded,
+                // and added again when a default button is loaded.
+                if (button.IsLoaded)
+                {
+                    InputManager.Current.PostProcessInput += button.OnPostProcessInput;
+                }
                 // The highlight is evaluated at once against the current focus, rather than
                 // waiting for the next focus change to arrive through the input hook.
                 button.UpdateIsDefaulted(Keyboard.FocusedElement);
@@ -616,6 +621,21 @@ namespace LORVIVIO.Editor.UI.Controls
             // This is recomputed immediately, so CanExecute reflects the new command without
             // waiting for its next CanExecuteChanged.
             UpdateCanExecute();
+        }
+
+        private void OnLoaded(object sender, RoutedEventArgs e)
+        {
+            if (IsDefault)
+            {
+                InputManager.Current.PostProcessInput -= OnPostProcessInput;
+                InputManager.Current.PostProcessInput += OnPostProcessInput;
+                UpdateIsDefaulted(Keyboard.FocusedElement);
+            }
+        }
+
+        private void OnUnloaded(object sender, RoutedEventArgs e)
+        {
+            InputManager.Current.PostProcessInput -= OnPostProcessInput;
         }
 
         private void OnPostProcessInput(object sender, ProcessInputEventArgs e)
