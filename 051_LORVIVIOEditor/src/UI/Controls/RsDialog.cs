@@ -1139,9 +1139,8 @@ namespace LORVIVIO.Editor.UI.Controls
         {
             IModalStrategy strategy = ModalStrategyFactory.GetModalStrategy(this.ModalHandling);
             // CreateWindow sets the dialog as the window's content before SetOwnership runs. It
-            // also uses ActualWidth and ActualHeight for the fallback sizes, and these are still
-            // the values from any earlier layout pass because the window has not been measured
-            // yet.
+            // also uses the owner's ActualWidth and ActualHeight for the fallback sizes, because
+            // the new window has not been measured yet.
             RsDialogWindow window = CreateWindow(config);
             UIEnvironment.SynchronizeWindowThemeWithOwner(window);
             ResolveCommandBindingsWithContent(window);
@@ -1932,9 +1931,8 @@ namespace LORVIVIO.Editor.UI.Controls
             /// </returns>
             public override double FallbackDialogHeight(RsDialog dialogSpec)
             {
-                // The fallback height is half of the dialog's last laid-out height. Before any
-                // layout this is 0 × 0.5 = 0.
-                return dialogSpec.ActualHeight * 0.5;
+                // The fallback height is half of the owner window's height.
+                return _owner.ActualHeight * 0.5;
             }
 
             /// <summary>
@@ -1949,9 +1947,9 @@ namespace LORVIVIO.Editor.UI.Controls
             /// </returns>
             public override double FallbackDialogWidth(RsDialog dialogSpec)
             {
-                // The fallback width is 55% of the dialog's last laid-out width. For example, an
+                // The fallback width is 55% of the owner window's width. For example, an
                 // actual width of 800 gives 440.
-                return dialogSpec.ActualWidth * 0.55;
+                return _owner.ActualWidth * 0.55;
             }
 
             /// <summary>
