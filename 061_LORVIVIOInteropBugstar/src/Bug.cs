@@ -107,7 +107,7 @@ namespace LORVIVIO.Interop.Bugstar
         }
 
         private List<Actor> _ccList = null;
-        private IEnumerable<uint> _ccListIds;
+        private IEnumerable<uint> _ccListIds = new List<uint>();
 
         /// <summary>
         /// Gets the list of actors to notify when this bug is modified.
@@ -795,6 +795,13 @@ namespace LORVIVIO.Interop.Bugstar
             // reply surfaces as the ArgumentException from Deserialise.
             XDocument xmlBugDocument = Connection.RunQueryWithXmlResult(Query);
             XElement xmlBugElem = xmlBugDocument.Element("bug");
+            // Cached objects are resolved again from the ids read below.
+            _developer = null;
+            _tester = null;
+            _reviewer = null;
+            _mission = null;
+            _component = null;
+            _ccList = null;
             Deserialise(xmlBugElem);
         }
         #endregion // Query Methods
