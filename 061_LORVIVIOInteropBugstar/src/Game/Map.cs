@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Threading.Tasks;
 using System.Windows.Media.Imaging;
@@ -246,9 +247,10 @@ namespace LORVIVIO.Interop.Bugstar.Game
             XElement lowerLeftY = node.XPathSelectElement("lowerLeft/y");
             if (null == lowerLeftY)
                 throw new ArgumentException(String.Format("Lower-left bound y coordinate node missing for map '{0}' (id: {1}).", Name, Id));
-            // float.Parse uses the current culture, so a machine using a comma as decimal
-            // separator parses a value such as "1.5" differently or fails.
-            this.LowerLeft = new Vector2f(float.Parse(lowerLeftX.Value), float.Parse(lowerLeftY.Value));
+            // float.Parse uses the invariant culture, so the service data is read with a dot
+            // decimal separator whatever the client locale.
+            this.LowerLeft = new Vector2f(float.Parse(lowerLeftX.Value, CultureInfo.InvariantCulture),
+                float.Parse(lowerLeftY.Value, CultureInfo.InvariantCulture));
 
             XElement upperRightX = node.XPathSelectElement("upperRight/x");
             if (null == upperRightX)
@@ -256,8 +258,8 @@ namespace LORVIVIO.Interop.Bugstar.Game
             XElement upperRightY = node.XPathSelectElement("upperRight/y");
             if (null == upperRightY)
                 throw new ArgumentException(String.Format("Upper-right bound y coordinate node missing for map '{0}' (id: {1}).", Name, Id));
-            this.UpperRight = new Vector2f(float.Parse(upperRightX.Value),
-                float.Parse(upperRightY.Value));
+            this.UpperRight = new Vector2f(float.Parse(upperRightX.Value, CultureInfo.InvariantCulture),
+                float.Parse(upperRightY.Value, CultureInfo.InvariantCulture));
 
             XElement imageIdNode = node.Element("imageId");
             if (null == imageIdNode)
@@ -319,16 +321,16 @@ namespace LORVIVIO.Interop.Bugstar.Game
                     img.StreamSource = stream;
                     img.EndInit();
 
-                    // The stride assumes 4 bytes per pixel; for a 1024-pixel-wide image that is
-                    // 4096 bytes per row and 4096 * height bytes in total.
-                    int stride = 4 * img.PixelWidth;
+                    // The stride follows the bits per pixel of the decoded format; for a
+                    // 1024-pixel-wide image at 32 bits per pixel that is 4096 bytes per row.
+                    int stride = (img.PixelWidth * img.Format.BitsPerPixel + 7) / 8;
                     byte[] pixels = new byte[stride * img.PixelHeight];
                     img.CopyPixels(pixels, stride, 0);
                     // The pixels are copied into a new source fixed at 96 DPI so the displayed
                     // size depends only on pixel dimensions, not on the source file's DPI.
                     BitmapSource bmpSource = BitmapSource.Create(
                         img.PixelWidth, img.PixelHeight, 96, 96,
-                        img.Format, null, pixels, stride);
+                        img.Format, img.Palette, pixels, stride);
                     MemoryStream ms = new MemoryStream();
                     JpegBitmapEncoder jpgEncoder = new JpegBitmapEncoder();
                     jpgEncoder.Frames.Add(BitmapFrame.Create(bmpSource));
