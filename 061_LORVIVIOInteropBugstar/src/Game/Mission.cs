@@ -277,9 +277,9 @@ namespace LORVIVIO.Interop.Bugstar.Game
         {
             if (null == other)
                 return (1);
-            // A null mission sorts before any mission; a mission whose Name was never set throws
-            // here.
-            return (this.Name.CompareTo(other.Name));
+            // A null mission sorts before any mission; a null Name sorts before any non-null
+            // Name.
+            return (String.Compare(this.Name, other.Name));
         }
         #endregion // IComparable<Mission> Interface Methods
 
