@@ -6,6 +6,7 @@ using LORVIVIO.Interop.Bugstar.Game;
 using LORVIVIO.Interop.Bugstar.Search;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -343,11 +344,11 @@ namespace LORVIVIO.Interop.Bugstar.Organisation
             // caller, unlike most lookups in this class.
             BugstarQueryBuilder queryBuilder = new BugstarQueryBuilder(Query);
             queryBuilder.RelativeQuery = String.Format("{0}/{1}/{2}", "Bugs", "Searches", "OpenByLocation");
-            // Single.ToString() uses the current thread culture, so the decimal separator in
-            // radius, x and y follows that culture.
-            queryBuilder.Parameters.Add("radius", radius.ToString());
-            queryBuilder.Parameters.Add("x", location.X.ToString());
-            queryBuilder.Parameters.Add("y", location.Y.ToString());
+            // The float values use the invariant culture, so the decimal separator in radius, x
+            // and y does not depend on the machine's locale.
+            queryBuilder.Parameters.Add("radius", radius.ToString(CultureInfo.InvariantCulture));
+            queryBuilder.Parameters.Add("x", location.X.ToString(CultureInfo.InvariantCulture));
+            queryBuilder.Parameters.Add("y", location.Y.ToString(CultureInfo.InvariantCulture));
             // z is always sent as the fixed value 100, whatever location is passed in.
             queryBuilder.Parameters.Add("z", "100");
             queryBuilder.Parameters.Add("fields", fields);
