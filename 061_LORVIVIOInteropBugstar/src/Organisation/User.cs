@@ -146,8 +146,7 @@ namespace LORVIVIO.Interop.Bugstar.Organisation
         {
             get
             {
-                // Each read sends a new request. Because the query goes to CurrentUser, the table
-                // holds the connected user's permissions, not those of this instance.
+                // Each read sends a new request to this user's own document.
                 return (this.GetPermissionsTable());
             }
         }
@@ -595,7 +594,7 @@ namespace LORVIVIO.Interop.Bugstar.Organisation
             try
             {
                 BugstarQueryBuilder qb = new BugstarQueryBuilder(this.Project.Query);
-                qb.RelativeQuery = "CurrentUser";
+                qb.RelativeQuery = String.Format("{0}/{1}", "Users", this.Id);
                 BugstarQuery query = qb.ToQuery();
                 XDocument xmlDocument = Connection.RunQueryWithXmlResult(query);
                 foreach (XElement xmlElement in xmlDocument.XPathSelectElements("user/*"))
