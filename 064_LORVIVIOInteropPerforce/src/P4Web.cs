@@ -58,9 +58,8 @@ namespace LORVIVIO.Interop.Perforce
         public static String ChangelistHyperLinks(IPerforceConnection p4, String sourceString, String ClPrefix = CHANGELIST_PREFIX)
         {
             // ClPrefix goes into the pattern unescaped, so any regex metacharacters in it act as
-            // pattern syntax. Because '.' does not match a newline, each match stays within one
-            // line.
-            Regex clRegex = new Regex(String.Format("(.*){0}([\\d]+)(.*)", ClPrefix));
+            // pattern syntax. '.' also matches a newline, so the text on other lines is kept.
+            Regex clRegex = new Regex(String.Format("(.*){0}([\\d]+)(.*)", ClPrefix), RegexOptions.Singleline);
 
             while (true)
             {
