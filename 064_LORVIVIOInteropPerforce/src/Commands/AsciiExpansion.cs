@@ -63,10 +63,11 @@ namespace LORVIVIO.Interop.Perforce.Commands
         public static string Collapse(String filename)
         {
             string revisedName = filename;
-            // The sequences are collapsed in the same order, percent first, so "%2540" becomes
+            // The sequences are collapsed in reverse order, percent last, so "%2540" becomes
             // "%40" and not "@". Lowercase sequences such as "%2a" are left as they are.
-            foreach (char expanded in Expansion)
+            for (int i = Expansion.Length - 1; i >= 0; i--)
             {
+                char expanded = Expansion[i];
                 uint asciiValue = Convert.ToUInt32(expanded);
                 string seq = String.Format("%{0:X}", asciiValue);
                 revisedName = revisedName.Replace(seq, expanded.ToString());
