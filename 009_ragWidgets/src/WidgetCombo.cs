@@ -198,7 +198,7 @@ namespace ragWidgets
 
 		public override void ResetToDefault ()
 		{
-			Value = m_DefaultValue;
+			Value = m_DefaultValue - m_Offset;
 		}
 
 		public override void UpdateRemote ()
