@@ -1,12 +1,16 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Xml.Linq;
 using LORVIVIO.Base.Logging;
+using LORVIVIO.Base.Math;
 using LORVIVIO.Configuration;
 using LORVIVIO.Configuration.Bugstar;
 using LORVIVIO.Interop.Bugstar;
+using LORVIVIO.Interop.Bugstar.Game;
 using LORVIVIO.Interop.Bugstar.Organisation;
 using LORVIVIO.Interop.Bugstar.Search;
 using LORVIVIO.Tests.Configuration;
@@ -41,9 +45,12 @@ namespace LORVIVIO.Tests.Bugstar
                 "<bugstar><studio id='1' name='North'/><project id='1' name='Testbed'>" +
                 "<user><id>10</id><username>builder</username><password>builder</password><friendlyName>Build Account</friendlyName><studio>1</studio><developer>true</developer></user>" +
                 "<user><id>11</id><username>tester</username><password>pw</password><friendlyName>Tess Ter</friendlyName><studio>1</studio><tester>true</tester></user>" +
+                "<team><id>20</id><name>Tools</name></team>" +
                 "<component><id>40</id><name>Audio</name></component>" +
                 "<component><id>41</id><name>Music</name><parentId>40</parentId></component>" +
                 "<search><id>50</id><name>Crashes</name><owner>10</owner><query>crash</query></search>" +
+                "<map><id>60</id><name>World</name><description>Whole world</description><lowerLeft><x>-100.5</x><y>-100</y></lowerLeft><upperRight><x>100.5</x><y>100</y></upperRight><imageId>0</imageId></map>" +
+                "<bug><id>90</id><summary>Floating rock near the docks</summary><state>DEV</state><x>10</x><y>20</y><z>0</z></bug>" +
                 "</project></bugstar>"));
             _server = new BugstarServer.Server(RestService, AttachmentService, AuthenticationService, store);
             _server.Start();
@@ -161,6 +168,63 @@ namespace LORVIVIO.Tests.Bugstar
             Assert.Contains(found, b => b.Id == crash.Id && b.Summary == "Crash in the pause menu");
             Assert.DoesNotContain(found, b => b.Id == typo.Id);
             Assert.Equal(new[] { typo.Id }, BugstarHelper.FindBugIdsWithText(connection, project, "typo"));
+        }
+
+        [Fact]
+        public void ActorLookupFindsATeamById()
+        {
+            BugstarConnection connection = _fixture.Connect();
+            Project project = Project.GetProjectById(connection, _fixture.Config.ProjectId);
+
+            Actor team = ActorFactory.CreateActorById(project, 20);
+
+            Assert.IsType<Team>(team);
+            Assert.Equal("Tools", team.Name);
+        }
+
+        [Fact]
+        public void FailedAttachmentDownloadLeavesNoFile()
+        {
+            BugstarConnection connection = _fixture.Connect();
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".txt");
+
+            Assert.False(new Attachment(connection, 4000000000).Download(file));
+            Assert.False(File.Exists(file));
+        }
+
+        [Fact]
+        public void PermissionsAreThoseOfTheUserAsked()
+        {
+            BugstarConnection connection = _fixture.Connect();
+            Project project = Project.GetProjectById(connection, _fixture.Config.ProjectId);
+
+            IDictionary<PermissionType, bool> permissions = project.Users.Single(u => u.UserName == "tester").Permissions;
+
+            Assert.True(permissions[PermissionType.Tester]);
+            Assert.False(permissions.ContainsKey(PermissionType.Developer));
+        }
+
+        [Fact]
+        public void MapBoundsAndAreaSearchKeepTheirDecimalsUnderACommaLocale()
+        {
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                BugstarConnection connection = _fixture.Connect();
+                Project project = Project.GetProjectById(connection, _fixture.Config.ProjectId);
+
+                Map map = Map.GetMapById(project, 60);
+                List<Bug> found = project.GetOpenBugsInArea(new Vector2f(10.5f, 20f), 1.5f);
+
+                Assert.Equal(-100.5f, map.LowerLeft.X);
+                Assert.Equal(100.5f, map.UpperRight.X);
+                Assert.Contains(found, b => b.Id == 90);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Fact]
