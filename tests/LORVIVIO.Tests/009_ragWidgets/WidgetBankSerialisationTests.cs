@@ -158,6 +158,31 @@ namespace LORVIVIO.Tests.Part009
         }
 
         [Fact]
+        public void ComboWithOffsetSelectsSavesAndResetsByItem()
+        {
+            int guid = Widget.ComputeGUID('c', 'o', 'u', '8');
+            Create(guid, 6, "Quality", p => { p.Write_u8(2); p.Write_s32(3); p.Write_s32(1); });
+            string[] names = { "Low", "Medium", "High" };
+            for (int i = 0; i < names.Length; i++)
+            {
+                Assert.True(Send(BankRemotePacket.EnumPacketType.UpdateAddData, guid, 6, p => { p.Write_s32(i); p.Write_const_char(names[i]); }));
+            }
+            WidgetCombo quality = (WidgetCombo)_bank.FindFirstWidgetFromPath("Quality");
+
+            Assert.Equal("", quality.ProcessCommand(new[] { "High" }));
+            Assert.Equal(2, quality.Value);
+            JsonData data = new JsonData();
+            Assert.True(quality.SerializeToJSON(data));
+            Assert.Equal("High", (string)data["value"]);
+            Assert.Equal("Medium", (string)data["default"]);
+
+            quality.DeSerializeFromJSON(JsonMapper.ToObject("{\"value\":\"Ultra\"}"));
+            Assert.Equal(2, quality.Value);
+            quality.ResetToDefault();
+            Assert.Equal(1, quality.Value);
+        }
+
+        [Fact]
         public void ComboItemOutsideItsCountIsRefused()
         {
             BankRemotePacket packet = new BankRemotePacket(_pipe);
