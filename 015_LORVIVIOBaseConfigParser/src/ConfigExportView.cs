@@ -44,8 +44,8 @@ namespace LORVIVIO.Base.ConfigParser
 
 
         /// <summary>
-        /// Tears down and then frees the view. The pointer is not nulled, so Dispose should be
-        /// called only once.
+        /// Tears down and then frees the view. The pointer is nulled afterwards, so a second
+        /// Dispose does nothing.
         /// </summary>
         protected virtual unsafe void Dispose(bool disposing)
         {
@@ -57,6 +57,7 @@ namespace LORVIVIO.Base.ConfigParser
               configParser.ConfigExportView* native_pView = ptr;
               Module1.DisposeExportView(native_pView);
               Module1.FreeMemory((void*)native_pView);
+              m_pView = (configParser.ConfigExportView*)null;
             }
           }
         }
