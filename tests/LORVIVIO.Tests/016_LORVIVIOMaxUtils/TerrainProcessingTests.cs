@@ -51,6 +51,29 @@ namespace LORVIVIO.Tests.MaxUtils
         }
 
         [Fact]
+        public void EdgeNormalisationFindsTheFarEndOfAnEdgeAlongX()
+        {
+            // The edge runs along X from (0,0,0) (index 20) to (2,0,0) (index 21); the vertex lies
+            // on it, nearer the lower-X end.
+            TerrainProcessing terrain = new TerrainProcessing();
+            terrain.SetMode(ProcessingMode.EdgeNormalisation);
+            ContainerMesh mesh = terrain.GetInfo("b").GetMesh("b_mesh");
+            mesh.AddVertex(21, new Vector3f(2, 0, 0));
+            mesh.AddVertex(20, new Vector3f(0, 0, 0));
+            mesh.Sort();
+            terrain.GetInfo("a");
+            terrain.SetTarget("a");
+            terrain.AddAdjacent("b");
+            terrain.AddVertex(0, new Vector3f(0.5f, 0, 0));
+            terrain.Process("a_mesh");
+
+            ResultInfo onEdge = terrain.GetResultInfo(0)[0];
+            Assert.Equal("b", onEdge.GetBestContainer());
+            Assert.Equal(20, onEdge.GetBestVertexIndex());
+            Assert.Equal(21, onEdge.GetBestSecondVertexIndex());
+        }
+
+        [Fact]
         public void VertexMatchingTakesOnlyVerticesWithinTheThreshold()
         {
             TerrainProcessing terrain = Terrain(ProcessingMode.VertexMatching);
