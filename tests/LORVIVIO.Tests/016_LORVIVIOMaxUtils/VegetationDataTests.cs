@@ -2,14 +2,15 @@ using System;
 using System.Drawing;
 using System.Globalization;
 using System.IO;
+using LORVIVIO.Base.Math;
 using LORVIVIO.MaxUtils;
 using Xunit;
 
 namespace LORVIVIO.Tests.MaxUtils
 {
     /// <summary>
-    /// Vegetation settings with one category whose 8x8 colour-map tile veg_00_00.png is white but
-    /// for the pixel at world (1,1), which carries the colour of definition "bush_01".
+    /// Vegetation settings with one category whose 8x8 colour-map tile (veg_00_00.png unless
+    /// named) is white but for its pixel (1,1), which carries the colour of definition "bush_01".
     /// </summary>
     public class VegetationDataTests : IDisposable
     {
@@ -25,7 +26,7 @@ namespace LORVIVIO.Tests.MaxUtils
             try { Directory.Delete(_folder, true); } catch (IOException) { } catch (UnauthorizedAccessException) { }
         }
 
-        private VegetationData LoadData()
+        private VegetationData LoadData(String tileName = "veg_00_00.png", int maxX = 8)
         {
             using (Bitmap tile = new Bitmap(8, 8))
             {
@@ -34,7 +35,7 @@ namespace LORVIVIO.Tests.MaxUtils
                         tile.SetPixel(x, y, Color.White);
                 // Bitmap rows run top down: world (1,1) is row 8 - 1 - 1.
                 tile.SetPixel(1, 6, Color.FromArgb(255, 0, 200, 0));
-                tile.Save(Path.Combine(_folder, "veg_00_00.png"));
+                tile.Save(Path.Combine(_folder, tileName));
             }
             String settings = Path.Combine(_folder, "vegetation.xml");
             File.WriteAllText(settings,
@@ -46,7 +47,7 @@ namespace LORVIVIO.Tests.MaxUtils
   <RandomizeScaleAndDensity>false</RandomizeScaleAndDensity>
   <Bounds>
     <MinBounds><X>0</X><Y>0</Y></MinBounds>
-    <MaxBounds><X>8</X><Y>8</Y></MaxBounds>
+    <MaxBounds><X>" + maxX + @"</X><Y>8</Y></MaxBounds>
     <TextureSize>8</TextureSize>
     <PixelResolution>1</PixelResolution>
   </Bounds>
@@ -75,6 +76,40 @@ namespace LORVIVIO.Tests.MaxUtils
             Assert.True(data.IsPixelRegistered(1, 1));
             // The face's pixels are registered now, so dropping again places nothing.
             Assert.Null(data.DropReferencesOnFace(0, 0, 0, 4, 0, 0, 0, 4, 0));
+        }
+
+        [Fact]
+        public void ReferencesAreDroppedOnAPixelInLineWithAVertexOfTheFace()
+        {
+            VegetationData data = LoadData();
+            Assert.True(data.LoadTexturesFromBound(0, 0, 4, 4));
+
+            // The face's vertex (0,1) lies on the row of the definition's pixel (1,1), to its left.
+            String references = data.DropReferencesOnFace(0, 1, 0, 3, 0, 0, 3, 3, 0);
+
+            Assert.NotNull(references);
+            Assert.Equal("bush_01", references.Split(',')[0]);
+        }
+
+        [Fact]
+        public void PixelInfoLoadsItsTileWhenNoneIsLoaded()
+        {
+            VegetationData data = LoadData();
+
+            Assert.Contains("Definition: bush_01", data.GetPixelInfo(1, 1));
+        }
+
+        [Fact]
+        public void UnregisteredPixelsAreFoundInATileAwayFromTheOriginOfWideBounds()
+        {
+            // Bounds three tiles wide and one high; the definition's pixel is at world (17,1) in
+            // the third tile.
+            VegetationData data = LoadData("veg_00_02.png", 24);
+            Assert.True(data.LoadTexturesFromBound(16, 0, 20, 4));
+
+            Vector2f pixel = Assert.Single(data.GetUnregisteredPixels(16, 0, 20, 4));
+            Assert.Equal(17.0f, pixel.X);
+            Assert.Equal(1.0f, pixel.Y);
         }
 
         [Fact]
