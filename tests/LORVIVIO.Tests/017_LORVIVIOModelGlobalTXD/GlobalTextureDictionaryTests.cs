@@ -29,5 +29,20 @@ namespace LORVIVIO.Tests.ModelGlobalTXD
             Assert.False(global.ContainsTexture("rock_d"));
             Assert.False(rock.Promoted);
         }
+
+        [Fact]
+        public void ATopLevelDictionaryGetsANewParentUnderTheRoot()
+        {
+            GlobalRoot root = new GlobalRoot(new Dictionary<string, List<ITexture>>(), "x:/textures");
+            Assert.True(root.AddNewGlobalDictionary("gtxd_testbed"));
+            GlobalTextureDictionary global = root.GlobalTextureDictionaries["gtxd_testbed"];
+
+            Assert.True(global.AddNewParent("gtxd_parent"));
+
+            GlobalTextureDictionary parent = root.GlobalTextureDictionaries["gtxd_parent"];
+            Assert.False(root.GlobalTextureDictionaries.ContainsKey("gtxd_testbed"));
+            Assert.Same(global, parent.GlobalTextureDictionaries["gtxd_testbed"]);
+            Assert.Same(parent, global.Parent);
+        }
     }
 }
