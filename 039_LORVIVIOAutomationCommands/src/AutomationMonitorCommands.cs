@@ -398,8 +398,9 @@ namespace LORVIVIO.Automation.Commands
             {
                 lock (_internalCommands)
                 {
-                    // This re-checks the local copy read before the lock, not the array slot, so
-                    // two threads can both create a command and the last write wins.
+                    // The slot is read again under the lock, since another thread may have
+                    // created the command since the first read.
+                    command = _internalCommands[id];
                     if (command == null)
                     {
                         // The enum member name is the resource key prefix, so renaming a member
