@@ -68,6 +68,7 @@ namespace MapViewer
             {
                 lock (_internalCommands)
                 {
+                    command = _internalCommands[commandId];
                     if (command == null)
                     {
                         // The command is created from the enum member's name, so renaming a
