@@ -108,7 +108,7 @@ namespace LORVIVIO.Tests.ModelReport
             Directory.CreateDirectory(Path.GetDirectoryName(rpf));
             using (ZipArchive archive = ZipFile.Open(rpf, ZipArchiveMode.Create))
             {
-                foreach (var entry in new[] { Tuple.Create("tb_rock.wdr", 1000), Tuple.Create("tb_rocks.wtd", 300) })
+                foreach (var entry in new[] { Tuple.Create("tb_rock.cdr", 1000), Tuple.Create("tb_rocks.ctd", 300) })
                     using (Stream stream = archive.CreateEntry(entry.Item1, CompressionLevel.NoCompression).Open())
                         stream.Write(new byte[entry.Item2], 0, entry.Item2);
             }

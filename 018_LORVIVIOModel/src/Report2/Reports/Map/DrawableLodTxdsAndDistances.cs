@@ -218,9 +218,10 @@ namespace LORVIVIO.Model.Report2.Reports.Map
 
             Dictionary<string, ArchetypeSizes> dictionary = new Dictionary<string, ArchetypeSizes>();
             {
-                // Extensions are built for the Win32 build character by replacing '?' in the
-                // platform extension template.
-                char buildConfig = PlatformUtils.PlatformRagebuilderCharacter(LORVIVIO.Platform.Platform.Win32);
+                // Extensions are built for the PS3 build character by replacing '?' in the
+                // platform extension template, matching the ps3 build folder the packfiles are
+                // read from.
+                char buildConfig = PlatformUtils.PlatformRagebuilderCharacter(LORVIVIO.Platform.Platform.PS3);
                 string drawableExt = FileTypeUtils.GetPlatformExtension(FileType.Drawable).Replace('?', buildConfig);
                 string fragmentExt = FileTypeUtils.GetPlatformExtension(FileType.Fragment).Replace('?', buildConfig);
                 string textureExt = FileTypeUtils.GetPlatformExtension(FileType.TextureDictionary).Replace('?', buildConfig);
