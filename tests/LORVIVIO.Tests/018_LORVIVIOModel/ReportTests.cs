@@ -160,5 +160,23 @@ namespace LORVIVIO.Tests.ModelReport
                 Assert.Matches(@"Prop Models\s*</h2>tb_bench<br />\s*</body>", html);
             }
         }
+
+        [Fact]
+        public void ArchetypeAndProcTypeReportsAreGeneratedForALevelWithoutMapHierarchyOrProcTypeMetadata()
+        {
+            IConfig config = ConfigFactory.CreateConfig(NullLog.Default);
+            using (ConfigGameView gv = new ConfigGameView())
+            using (LevelFactory levelFactory = new LevelFactory(config, null))
+            {
+                ILevel level = levelFactory.CreateCollection(DataSource.Local).Single(item => item.Name == "testbed");
+                MapArchetypeReport archetypes = new MapArchetypeReport();
+                Run(archetypes, new DynamicLevelReportContext(gv, config, level, null));
+                Assert.Contains("Map Archetypes Report", new StreamReader(archetypes.Stream).ReadToEnd());
+
+                ProcTypeMissingReport procTypes = new ProcTypeMissingReport();
+                Run(procTypes, new DynamicLevelReportContext(gv, config, level, null));
+                Assert.Contains("Number of Missing Procedual Types: 0", new StreamReader(procTypes.Stream).ReadToEnd());
+            }
+        }
     }
 }
