@@ -40,5 +40,24 @@ namespace LORVIVIO.Tests.Animation
             Assert.Equal(1, AnimationProgram.Run("LORVIVIO.Pipeline.Animation.Cutscene.CutsceneConcatenation",
                 "LORVIVIO.Pipeline.Animation.Cutscene.CutsceneConcatenation", "--outputdir", output));
         }
+
+        [Fact]
+        public void AnAnimConcatToolThatCannotRunFailsTheConcatenation()
+        {
+            string root = AnimationProgram.NewFolder("concatfail");
+            Shot(root, "shotA", "walk");
+            Shot(root, "shotB", "walk");
+            string output = Path.Combine(root, "out");
+            Directory.CreateDirectory(output);
+
+            int exit = AnimationProgram.Run("LORVIVIO.Pipeline.Animation.Cutscene.CutsceneConcatenation",
+                "LORVIVIO.Pipeline.Animation.Cutscene.CutsceneConcatenation",
+                "--inputdir", Path.Combine(root, "shotA") + "," + Path.Combine(root, "shotB"), "--outputdir", output,
+                "--animconcat", AnimationProgram.Tool("nosuchtool"), "--clipconcat", AnimationProgram.Tool("clipconcat"),
+                "--cutconcat", AnimationProgram.Tool("cutfconcat"), "--audio", "scene.wav");
+
+            Assert.NotEqual(0, exit);
+            Assert.False(File.Exists(Path.Combine(output, "walk.anim")));
+        }
     }
 }
