@@ -48,5 +48,22 @@ namespace LORVIVIO.Tests.Animation
             Assert.Equal(1, Run(root, failed, "partA", "partC"));
             Assert.False(Directory.Exists(failed));
         }
+
+        [Fact]
+        public void AMissingOutputFolderIsCreated()
+        {
+            string root = AnimationProgram.NewFolder("mergenew");
+            Part(root, "partA", "Shot_01");
+            Part(root, "partB", "shot_01");
+            AnimationProgram.Write(root, "partA/hero.anim", "hero");
+
+            string output = Path.Combine(root, "new", "out");
+            Assert.Equal(0, AnimationProgram.Run("LORVIVIO.Pipeline.Animation.Cutscene.CutsceneMerge", "LORVIVIO.Pipeline.Animation.Cutscene.CutsceneMerge",
+                "--inputdir", Path.Combine(root, "partA") + "," + Path.Combine(root, "partB"),
+                "--outputdir", output, "--cutfmerge", AnimationProgram.Tool("cutfmerge")));
+            Assert.True(File.Exists(Path.Combine(output, "data.cutxml")));
+            Assert.True(File.Exists(Path.Combine(output, "shot_01", "data_stream.cutxml")));
+            Assert.Equal("hero", File.ReadAllText(Path.Combine(output, "hero.anim")));
+        }
     }
 }
