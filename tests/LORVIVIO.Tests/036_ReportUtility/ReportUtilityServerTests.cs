@@ -30,6 +30,11 @@ namespace LORVIVIO.Tests.ReportUtility
                     Assert.Contains("x:/project/assets/maps/textures/tb_rock_d.tif is referenced by 2 object definition(s).", output);
                     Assert.Contains("\ttestbed_01 - tb_rock\n", output);
                     Assert.Contains("\ttestbed_01 - tb_rock_lod\n", output);
+
+                    // A level the server does not know ends the run with an error code.
+                    exitCode = site.Run("ReportUtility.exe", "-r yes -l nosuchlevel x:/project/assets/maps/textures/tb_rock_d.tif", out output);
+                    Assert.True((sbyte)exitCode == -1, output);
+                    Assert.Contains("Level not found.", output);
                 }
             });
         }
