@@ -69,5 +69,20 @@ namespace LORVIVIO.Tests.DeploymentConsumers
             Assert.Equal(2, next.MajorVersion);
             Assert.Equal(4, next.MinorVersion);
         }
+
+        [Fact]
+        public void FirstUndeployedGameVersionIsTheLowestOneWhenNoneIsDeployedYet()
+        {
+            DeploymentVersionConsumer consumer = new DeploymentVersionConsumer(HostConfig);
+            foreach (GameBuildVersion version in consumer.GetAllGameVersions())
+                consumer.DeleteGameVersion(version);
+            consumer.CreateGameVersion(new GameBuildVersion { MajorVersion = 5, MinorVersion = 2 });
+            consumer.CreateGameVersion(new GameBuildVersion { MajorVersion = 5, MinorVersion = 1 });
+
+            Assert.Null(consumer.GetLatestDeployedGameVersion());
+            GameBuildVersion next = consumer.GetFirstUndeployedGameVersion();
+            Assert.Equal(5, next.MajorVersion);
+            Assert.Equal(1, next.MinorVersion);
+        }
     }
 }
