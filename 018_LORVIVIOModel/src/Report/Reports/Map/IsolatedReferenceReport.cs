@@ -228,12 +228,13 @@ namespace LORVIVIO.Model.Report.Reports.Map
             }
             catch
             {
-                // Any exception stops the scan, but the entities gathered up to that point are
-                // still written out below.
+                // Any exception stops the scan and is rethrown, so no file is written from
+                // partial results.
                 Trace.Write("fdsfadsafd");
+                throw;
             }
-            // Runs after both the try and the catch, so a file is always produced, possibly with a
-            // header only.
+            // Runs only when the scan completes, so a file is always produced then, possibly with
+            // a header only.
             WriteCsvFile(validEntities, gv, level.Name);
         }
        
