@@ -128,8 +128,8 @@ namespace LORVIVIO.Model.Report2.Reports.Map
             // its entities.
             Dictionary<IMapArchetype, List<IEntity>> validEntities = new Dictionary<IMapArchetype, List<IEntity>>();
 
-            // Any exception while gathering only stops the gathering; whatever was collected so
-            // far is still written to the CSV.
+            // Any exception while gathering, including cancellation, is rethrown, so no CSV is
+            // written from partial results.
             try
             {
                 List<IMapSection> sections = hierarchy.AllSections.ToList();
@@ -170,10 +170,11 @@ namespace LORVIVIO.Model.Report2.Reports.Map
             catch
             {
                 Trace.Write("fdsfadsafd");
+                throw;
             }
 
-            // Runs even after an error or when nothing matched, so the file always holds at least
-            // the header row.
+            // Runs when gathering completes, even when nothing matched, so the file always holds
+            // at least the header row.
             WriteCsvFile(validEntities, levelContext.GameView,levelContext.Level.Name);
         }
 
