@@ -255,7 +255,7 @@ namespace LORVIVIO.Pipeline.Animation.Coalesce
                                 // The clip is passed as both inputs and as the output, with frame
                                 // 0 as the base, so the file is rewritten in place as the
                                 // difference from its own first pose.
-                                string additiveArgs = String.Format("-anims {0},{0} -subtract -time 0 -out {0} -nocompression -nopopups", animFilename);
+                                string additiveArgs = String.Format("-anims \"{0},{0}\" -subtract -time 0 -out \"{0}\" -nocompression -nopopups", animFilename);
 
                                 if (RunProcess(strAnimCombineExe, additiveArgs, Log) != 0)
                                 {
@@ -273,7 +273,7 @@ namespace LORVIVIO.Pipeline.Animation.Coalesce
                                 // and appended to the edit op; any other exit code ends the whole
                                 // run with an error.
                                 String strTrackAdditive = ";add[138,0]=";
-                                String strArgsAll = String.Format("-anim {0} -track {1} -id {2}",
+                                String strArgsAll = String.Format("-anim \"{0}\" -track {1} -id {2}",
                                     animFilename, 
                                     "53",
                                     "45733");
@@ -289,7 +289,7 @@ namespace LORVIVIO.Pipeline.Animation.Coalesce
                                 }
 
                                 String strTrackCyclic = ";add[139,0]=";
-                                strArgsAll = String.Format("-anim {0} -track {1} -id {2}",
+                                strArgsAll = String.Format("-anim \"{0}\" -track {1} -id {2}",
                                     animFilename, 
                                     "1",
                                     "33869");
@@ -306,7 +306,7 @@ namespace LORVIVIO.Pipeline.Animation.Coalesce
 
 
                                 String strTrackNoZeroTransform = ";add[140,0]=";
-                                strArgsAll = String.Format("-anim {0} -track {1} -id {2}",
+                                strArgsAll = String.Format("-anim \"{0}\" -track {1} -id {2}",
                                     animFilename, 
                                     "1", 
                                     "4126");
@@ -325,7 +325,7 @@ namespace LORVIVIO.Pipeline.Animation.Coalesce
                                 // tracks, and each fragment begins with ';' so the op string stays
                                 // one semicolon-separated list.
                                 String strArgs = String.Format(
-                                    "-anim={0} -out={0} -op add[134,0]=float(0.0);add[137,0]=float(0.0){1}{2}{3} -nopopups -all_tty=error",
+                                    "-anim=\"{0}\" -out=\"{0}\" -op add[134,0]=float(0.0);add[137,0]=float(0.0){1}{2}{3} -nopopups -all_tty=error",
                                     animFilename, strTrackAdditive, strTrackCyclic, strTrackNoZeroTransform);
                                 // Every backslash in the argument string becomes a forward slash,
                                 // which also rewrites any backslash inside the op text.
@@ -362,7 +362,7 @@ namespace LORVIVIO.Pipeline.Animation.Coalesce
 
                     // coalesce
                     String strCoalesceArgs = String.Format(
-                        "-cliplist={0} -outdir={1} -outprefix={2}_ -framelimit={3} -nopopups",
+                        "-cliplist=\"{0}\" -outdir=\"{1}\" -outprefix={2}_ -framelimit={3} -nopopups",
                         strClipListFile,
                         strOutDir,
                         strOutSubDir,
