@@ -122,10 +122,9 @@ namespace LORVIVIO.Base.IO
                     {
                         if (this._params.IncludeHeader)
                         {
-                            // items.First() throws on an empty sequence when a header is
-                            // requested; the header reads its property values from the first item
-                            // only.
-                            OutputCsvHeader(streamWriter, items.First());
+                            // An empty sequence gives a header-only file; the header reads its
+                            // property values from the first item only.
+                            OutputCsvHeader(streamWriter, items.FirstOrDefault());
                         }
 
                         int numberProccessed = 0;
