@@ -183,11 +183,12 @@ namespace LORVIVIO.Base.Logging
         public void Flush()
         {
             Debug.Assert(null != m_TextFileWriter);
-            // Wrapping the writer makes each call take a lock on the wrapper, not on
-            // m_TextFileWriter. Callers elsewhere that lock on the raw writer are not serialised
-            // with this.
-            TextWriter tw = TextWriter.Synchronized(m_TextFileWriter);
-            tw.Flush();
+            // The lock is taken on the shared writer, as the logging methods do, so a flush never
+            // runs in the middle of another thread's write.
+            lock (m_TextFileWriter)
+            {
+                m_TextFileWriter.Flush();
+            }
         }
 
         /// <summary>
