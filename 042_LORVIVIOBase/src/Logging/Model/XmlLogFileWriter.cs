@@ -94,7 +94,7 @@ namespace LORVIVIO.Base.Logging.Model
             // Group the messages by context
             IEnumerable<IGrouping<string, LogMessage>> grouppedLogMessages =
                 file.Messages.
-                Where(item => saveOptions.RestrictToLevels.Contains(item.Level)).
+                Where(item => saveOptions.RestrictToLevels == null || saveOptions.RestrictToLevels.Contains(item.Level)).
                 GroupBy(item => item.SystemContext ?? "Default");
 
             // Go through all the messages
