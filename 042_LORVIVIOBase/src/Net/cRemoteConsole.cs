@@ -504,6 +504,9 @@ namespace LORVIVIO.Base.Net
             string result = SendCommand(string.Format("dir -t \"{0}\"", parentDir));
 
             System.Collections.Generic.List<WidgetEntry> widgetsList = new System.Collections.Generic.List<WidgetEntry>();
+            // SendCommand returns null when not connected or when the connection drops.
+            if (null == result)
+                return widgetsList;
 
             string[] separator = new string[1];
             separator[0] = "\n";
