@@ -23,7 +23,8 @@ namespace LORVIVIO.Tests.Base.IO
                 Assert.Equal(new[] { Path.Combine(root, "a.txt"), Path.Combine(root, "d1.txt") },
                     Sort(FindUtil.Find(Path.Combine(root, "*.txt"), false)));
                 Assert.Equal(new[] { Path.Combine(root, "d1.txt") }, FindUtil.Find(Path.Combine(root, "*d?.txt"), false));
-                Assert.Equal(new[] { Path.Combine(root, "sub", "e.txt") }, FindUtil.Find(Path.Combine(root, "*.txt"), true));
+                Assert.Equal(new[] { Path.Combine(root, "a.txt"), Path.Combine(root, "d1.txt"), Path.Combine(root, "sub", "e.txt") },
+                    Sort(FindUtil.Find(Path.Combine(root, "*.txt"), true)));
             }
             finally
             {
