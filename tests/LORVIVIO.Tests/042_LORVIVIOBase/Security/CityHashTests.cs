@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using LORVIVIO.Base.Security.Cryptography;
 using Xunit;
@@ -33,6 +34,17 @@ namespace LORVIVIO.Tests.Base.Security
                         Assert.NotEqual(expected, hash.ComputeHash(changed));
                     }
                 }
+            }
+        }
+
+        [Fact]
+        public void StreamHashCoversEveryChunk()
+        {
+            byte[] data = Data(10000);
+            using (CityHash128 hash = new CityHash128())
+            using (MemoryStream stream = new MemoryStream(data))
+            {
+                Assert.Equal(hash.ComputeHash(data), hash.ComputeHash(stream));
             }
         }
 
