@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using LORVIVIO.Base;
 using Xunit;
 
@@ -29,6 +30,20 @@ namespace LORVIVIO.Tests.Base.OS
             Assert.False(missing.Parse(new[] { "-other" }));
             Assert.Contains("Unrecognized command 'other'", missing.Error);
             Assert.Contains("Missing required argument 'size'", missing.Error);
+        }
+
+        [Fact]
+        public void PositionalArgumentAfterAnEqualsOptionGoesToTheUnnamedItem()
+        {
+            rageCommandLineParser parser = new rageCommandLineParser();
+            rageCommandLineItem name = parser.AddItem(new rageCommandLineItem("name", 1, false, "NAME", "Name."));
+            rageCommandLineItem file = parser.AddItem(new rageCommandLineItem(String.Empty, 1, true, "FILE", "File."));
+
+            Task<bool> parse = Task.Run(() => parser.Parse(new[] { "-name=x", "a.txt" }));
+            Assert.True(parse.Wait(10000), "Parse did not finish.");
+            Assert.True(parse.Result, parser.Error);
+            Assert.Equal("x", name.Value);
+            Assert.Equal("a.txt", file.Value);
         }
     }
 }
