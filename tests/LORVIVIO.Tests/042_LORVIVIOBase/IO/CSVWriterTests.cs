@@ -27,6 +27,9 @@ namespace LORVIVIO.Tests.Base.IO
 
                 Assert.True(writer.CreateCsv(new List<Row>()));
                 Assert.Equal(new[] { "Name,Note" }, File.ReadAllLines(path));
+                File.Delete(path);
+                Assert.True(writer.CreateCsvAsync(new List<Row>()).Result);
+                Assert.Equal(new[] { "Name,Note" }, File.ReadAllLines(path));
 
                 Assert.True(writer.CreateCsv(new List<Row> { new Row { Name = "a", Note = "x, y" } }));
                 Assert.Equal(new[] { "Name,Note", "a,\"x, y\"" }, File.ReadAllLines(path));
