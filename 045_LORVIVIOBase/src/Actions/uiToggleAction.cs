@@ -255,13 +255,11 @@ namespace LORVIVIO.Base.Actions
         #region Event Controller Methods
 
         /// <summary>
-        /// Setting Toggled already raises the event, so each click notifies listeners twice: once
-        /// from the setter and once from the explicit call.
+        /// Setting Toggled raises the event, so each click notifies listeners once.
         /// </summary>
         private void ToggleActionEventHandler(object sender, EventArgs e)
         {
             Toggled = !Toggled; // Toggle
-            RaiseToggledEvent();
         }
 
         #endregion // Event Controller Methods
