@@ -642,6 +642,12 @@ namespace LORVIVIO.Base.Forms.Logging
             if (!Enabled)
                 return;
 
+            if (InvokeRequired)
+            {
+                BeginInvoke(new EventHandler<LogMessageEventArgs>(LogDebug), sender, e);
+                return;
+            }
+
             // Debug messages also set HasWarnings.
             HasWarnings = true;
 
