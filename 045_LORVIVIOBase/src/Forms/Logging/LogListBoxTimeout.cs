@@ -175,6 +175,12 @@ namespace LORVIVIO.Base.Forms.Logging
             if ( false == Enabled )
                 return;
 
+            if ( InvokeRequired )
+            {
+                BeginInvoke( new EventHandler<LogMessageEventArgs>( LogMessage ), sender, e );
+                return;
+            }
+
             ListViewItem item = new ListViewItem( grpInfo );
             // Index 2 is the information icon in the order set up in the constructor.
             item.ImageIndex = 2;
@@ -194,6 +200,12 @@ namespace LORVIVIO.Base.Forms.Logging
         {
             if ( false == Enabled )
                 return;
+
+            if ( InvokeRequired )
+            {
+                BeginInvoke( new EventHandler<LogMessageEventArgs>( LogWarning ), sender, e );
+                return;
+            }
 
             HasWarnings = true;
 
@@ -222,6 +234,12 @@ namespace LORVIVIO.Base.Forms.Logging
             if ( false == Enabled )
                 return;
 
+            if ( InvokeRequired )
+            {
+                BeginInvoke( new EventHandler<LogMessageEventArgs>( LogError ), sender, e );
+                return;
+            }
+
             HasErrors = true;
 
             // Errors are placed in the warning group, not in grpError.
@@ -241,6 +259,12 @@ namespace LORVIVIO.Base.Forms.Logging
         {
             if ( false == Enabled )
                 return;
+
+            if ( InvokeRequired )
+            {
+                BeginInvoke( new EventHandler<LogMessageEventArgs>( LogDebug ), sender, e );
+                return;
+            }
 
             // Debug entries also set HasWarnings.
             HasWarnings = true;
