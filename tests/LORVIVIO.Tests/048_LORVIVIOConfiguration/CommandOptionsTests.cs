@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using LORVIVIO.Base.Logging;
 using LORVIVIO.Base.OS;
 using LORVIVIO.Configuration;
 using Xunit;
@@ -26,6 +28,41 @@ namespace LORVIVIO.Tests.Configuration
         {
             Assert.Throws<NotSupportedException>(() => new CommandOptions(ToolsRoot.Config,
                 new[] { "--branch", "nosuchbranch" }, new LongOption[0]));
+        }
+
+        [Fact]
+        public void ProjectOptionTakesTheDefaultBranchOfTheChosenProject()
+        {
+            // A copy of toolsroot/ with a second project, "second", whose only (default) branch
+            // is "release".
+            string root = Path.Combine(Path.GetTempPath(), "048-projects-" + Guid.NewGuid().ToString("N"));
+            string saved = Environment.GetEnvironmentVariable("RS_TOOLSROOT");
+            try
+            {
+                ToolsRoot.CopyTo(root);
+                string meta = Path.Combine(root, "Configuration.meta");
+                File.WriteAllText(meta, File.ReadAllText(meta).Replace("</Projects>",
+                    "  <Item><Key>second</Key><FriendlyName>Second</FriendlyName>" +
+                    "<RootDirectory>$(toolsroot)/second</RootDirectory>" +
+                    "<ConfigurationFilename>$(root)/project.xml</ConfigurationFilename></Item>\n  </Projects>"));
+                Directory.CreateDirectory(Path.Combine(root, "second"));
+                File.WriteAllText(Path.Combine(root, "second", "project.xml"),
+                    File.ReadAllText(Path.Combine(root, "project", "project.xml"))
+                        .Replace("<branches default=\"dev\">", "<branches default=\"release\">")
+                        .Replace("<Name>dev</Name>", "<Name>release</Name>"));
+
+                Environment.SetEnvironmentVariable("RS_TOOLSROOT", root);
+                IConfig config = ConfigFactory.CreateConfig(NullLog.Default);
+                CommandOptions options = new CommandOptions(config, new[] { "--project", "second" }, new LongOption[0]);
+
+                Assert.Equal("second", options.Project.Name);
+                Assert.Equal("release", options.Branch.Name);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("RS_TOOLSROOT", saved);
+                try { Directory.Delete(root, true); } catch (IOException) { }
+            }
         }
     }
 }
