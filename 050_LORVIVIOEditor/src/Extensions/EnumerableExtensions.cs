@@ -517,7 +517,17 @@ namespace LORVIVIO.Editor.Extensions
                 TValue value = modelDictionary[(TKey)oldKey];
 
                 ((IDictionary<TKey, TValue>)modelDictionary).Remove((TKey)oldKey);
-                modelDictionary.Add((TKey)newKey, value);
+                // When the new key already exists, Add throws after the old entry has been
+                // removed, so that entry is put back before the exception is rethrown.
+                try
+                {
+                    modelDictionary.Add((TKey)newKey, value);
+                }
+                catch
+                {
+                    modelDictionary.Add((TKey)oldKey, value);
+                    throw;
+                }
             }
         }
 
