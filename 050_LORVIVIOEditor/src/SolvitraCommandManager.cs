@@ -2051,7 +2051,6 @@ namespace LORVIVIO.Editor
                         else
                         {
                             Debug.Assert(false, "Failed to load a removed items id.");
-                            reader.Skip();
                             continue;
                         }
                     }
