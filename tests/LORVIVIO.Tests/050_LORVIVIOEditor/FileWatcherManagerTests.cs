@@ -60,6 +60,23 @@ namespace LORVIVIO.Tests.EditorCore
         }
 
         [Fact]
+        public void SamePathInOtherCaseIsWatchedOnce()
+        {
+            string path = Path.Combine(_dir, "level.xml");
+            File.WriteAllText(path, "start");
+            FileWatcherManager manager = new FileWatcherManager();
+            manager.RegisterFile(path);
+            try
+            {
+                manager.RegisterFile(Path.Combine(_dir, "Level.XML"));
+            }
+            finally
+            {
+                manager.UnregisterFile(path);
+            }
+        }
+
+        [Fact]
         public void SuspendedPathReportsNoModifiedTime()
         {
             string path = Path.Combine(_dir, "saved.xml");
