@@ -218,6 +218,7 @@ namespace LORVIVIO.Editor.Controls.AttachedDependencyProperties
             }
 
             scrollViewer.ScrollToVerticalOffset(offset);
+            scrollViewer.UpdateLayout();
             // As with the horizontal offset, this stores the clamped offset. An unchanged value
             // stops the recursion.
             SetVerticalScrollOffset(element, scrollViewer.VerticalOffset);
