@@ -277,7 +277,7 @@ namespace LORVIVIO.Editor.Controls.Converters
         {
             if (!(value is T))
             {
-                if (value != null || typeof(T).IsValueType)
+                if (value != null || (typeof(T).IsValueType && Nullable.GetUnderlyingType(typeof(T)) == null))
                 {
                     return false;
                 }
