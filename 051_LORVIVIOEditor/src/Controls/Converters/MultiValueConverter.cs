@@ -231,10 +231,11 @@ namespace LORVIVIO.Editor.Controls.Converters
         /// </returns>
         private static bool CheckValue<T>(object value)
         {
-            // Passes when the value is a T, or when it is null and T is a reference type. For
-            // bool, null fails; for string, null passes; for double, a boxed int fails. For
-            // Nullable<int>, null fails because IsValueType is true.
-            if (!(value is T) && (value != null || typeof(T).IsValueType))
+            // Passes when the value is a T, or when it is null and T is a reference or nullable
+            // type. For bool, null fails; for string and Nullable<int>, null passes; for double, a
+            // boxed int fails.
+            if (!(value is T) &&
+                (value != null || (typeof(T).IsValueType && System.Nullable.GetUnderlyingType(typeof(T)) == null)))
             {
                 return false;
             }
