@@ -565,7 +565,12 @@ namespace LORVIVIO.Editor.Controls
                 {
                     // The data item is reported when there is one, else the container itself,
                     // matching how items may be their own containers.
-                    object value = HighlightedContainer.DataContext ?? HighlightedContainer;
+                    object value = ItemContainerGenerator.ItemFromContainer(HighlightedContainer);
+                    if (value == null || value == DependencyProperty.UnsetValue)
+                    {
+                        value = HighlightedContainer;
+                    }
+
                     SetCurrentValue(SelectedItemProperty, value);
                 }
             }
