@@ -167,7 +167,7 @@ namespace LORVIVIO.Editor.Controls.Settings
         /// </returns>
         public bool HasKeyRegistered(SettingStoreKey key)
         {
-            // Checks stored values only; see the inner store.
+            // Checks registrations, not stored values; see the inner store.
             return _innerStore.HasKeyRegistered(key);
         }
 
@@ -184,7 +184,7 @@ namespace LORVIVIO.Editor.Controls.Settings
         /// </returns>
         public bool IsDefault(SettingStoreKey key)
         {
-            // Checks whether a value is stored; see the inner store.
+            // True when no value is stored, so reads give the fallback; see the inner store.
             return _innerStore.IsDefault(key);
         }
 
