@@ -78,7 +78,9 @@ namespace LORVIVIO.Editor.Controls.Settings
 
             XmlSettings settingsStore = new XmlSettings();
             settingsStore.Groups = groupElements.Values.ToArray();
-            XmlSerializer serializer = XmlSerializer.FromTypes(new[] { typeof(XmlSettings) })[0];
+            // The type-only constructor is used so that the framework caches the generated
+            // serializer assembly instead of building a new one on each save.
+            XmlSerializer serializer = new XmlSerializer(typeof(XmlSettings));
 
             // The folder is created first so a first save on a new machine does not fail; this
             // throws if the path has no directory part.
