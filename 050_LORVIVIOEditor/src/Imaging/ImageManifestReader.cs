@@ -77,8 +77,9 @@ namespace LORVIVIO.Editor.Imaging
             {
                 using (XmlReader r = XmlReader.Create(reader, _readerSettings))
                 {
-                    XmlSerializer serializer =
-                        XmlSerializer.FromTypes(new Type[] { typeof(Serialisation.XmlImageManifest) })[0];
+                    // The type-only constructor is used so that the framework caches the generated
+                    // serializer assembly instead of building a new one on each read.
+                    XmlSerializer serializer = new XmlSerializer(typeof(Serialisation.XmlImageManifest));
 
                     Serialisation.XmlImageManifest xml = (Serialisation.XmlImageManifest)serializer.Deserialize(r);
                     // Symbols must be processed before images, because image GUIDs, ids and URIs
