@@ -351,8 +351,8 @@ namespace LORVIVIO.Editor.UI.Controls.Primitives
         {
             // Non-client mouse coordinates are signed 16-bit screen values; the short casts keep
             // negative positions on monitors to the left of or above the primary one.
-            int x = (short)(lParam.ToInt32() & 0xFFFF);
-            int y = (short)(lParam.ToInt32() >> 16);
+            int x = (short)(lParam.ToInt64() & 0xFFFF);
+            int y = (short)(lParam.ToInt64() >> 16);
 
             POINT point = new POINT(x, y);
 
