@@ -183,11 +183,12 @@ namespace LORVIVIO.Base.Logging
         public void Flush()
         {
             Debug.Assert(null != m_TextFileWriter);
-            // Wrapping the writer makes each call take a lock on the wrapper, not on
-            // m_TextFileWriter. Callers elsewhere that lock on the raw writer are not serialised
-            // with this.
-            TextWriter tw = TextWriter.Synchronized(m_TextFileWriter);
-            tw.Flush();
+            // The lock is taken on the shared writer, as the logging methods do, so a flush never
+            // runs in the middle of another thread's write.
+            lock (m_TextFileWriter)
+            {
+                m_TextFileWriter.Flush();
+            }
         }
 
         /// <summary>
@@ -221,11 +222,9 @@ namespace LORVIVIO.Base.Logging
 			try
 			{
 				TextWriter tw = TextWriter.Synchronized(m_TextFileWriter);
-				// A new Synchronized wrapper is made on every call, so this lock is on an object
-				// private to this call. Only the wrapper's own per-method locking is shared
-				// between threads, and the timestamp and the message may interleave with other
-				// threads.
-				lock (tw)
+				// The lock is taken on the shared writer, so the timestamp and the message are
+				// written together without interleaving with other threads.
+				lock (m_TextFileWriter)
 				{
 					if (Timestamp)
 						tw.Write(DateTime.Now.ToString() + " ");
@@ -259,7 +258,7 @@ namespace LORVIVIO.Base.Logging
 			try
 			{
 				TextWriter tw = TextWriter.Synchronized(m_TextFileWriter);
-				lock (tw)
+				lock (m_TextFileWriter)
 				{
 					if (Timestamp)
 						tw.Write(DateTime.Now.ToString() + " ");
@@ -289,7 +288,7 @@ namespace LORVIVIO.Base.Logging
 			try
 			{
 				TextWriter tw = TextWriter.Synchronized(m_TextFileWriter);
-				lock (tw)
+				lock (m_TextFileWriter)
 				{
 					if (Timestamp)
 						tw.Write(DateTime.Now.ToString() + " ");
@@ -317,7 +316,7 @@ namespace LORVIVIO.Base.Logging
 			try
 			{
 				TextWriter tw = TextWriter.Synchronized(m_TextFileWriter);
-				lock (tw)
+				lock (m_TextFileWriter)
 				{
 					if (Timestamp)
 						tw.Write(DateTime.Now.ToString() + " ");

@@ -167,7 +167,7 @@ namespace LORVIVIO.Base.Actions
         }
 
         /// <summary>
-        /// The item is recorded in ContextMenus, but RaiseToggledEvent never updates its Checked
+        /// The item is recorded in ContextMenus, and RaiseToggledEvent updates its Checked
         /// state.
         /// </summary>
         public override void AddTo(ContextMenuStrip ctrl)
@@ -255,13 +255,11 @@ namespace LORVIVIO.Base.Actions
         #region Event Controller Methods
 
         /// <summary>
-        /// Setting Toggled already raises the event, so each click notifies listeners twice: once
-        /// from the setter and once from the explicit call.
+        /// Setting Toggled raises the event, so each click notifies listeners once.
         /// </summary>
         private void ToggleActionEventHandler(object sender, EventArgs e)
         {
             Toggled = !Toggled; // Toggle
-            RaiseToggledEvent();
         }
 
         #endregion // Event Controller Methods
@@ -274,7 +272,7 @@ namespace LORVIVIO.Base.Actions
         }
 
         /// <summary>
-        /// Context menu items are not included in this Checked update.
+        /// Context menu items are included in this Checked update.
         /// </summary>
         private void RaiseToggledEvent()
         {
@@ -283,6 +281,10 @@ namespace LORVIVIO.Base.Actions
                 item.Second.Checked = Toggled;
             }
             foreach (Pair<ToolStrip, ToolStripButton> item in ToolStripButtons)
+            {
+                item.Second.Checked = Toggled;
+            }
+            foreach (Pair<ContextMenuStrip, ToolStripMenuItem> item in ContextMenus)
             {
                 item.Second.Checked = Toggled;
             }

@@ -158,12 +158,6 @@ public static unsafe class Module1
         NodeData.Of(node).Inputs.Add(NodeData.Of(input));
     }
 
-    /// <summary>output takes node as an input dependency (node gains output).</summary>
-    public static void DetachContentNode(ContentNode* node, ContentNode* output)
-    {
-        NodeData.Of(output).Inputs.Add(NodeData.Of(node));
-    }
-
     public static void ContentNode_RemoveInput(ContentNode* node, ContentNode* input)
     {
         NodeData.Of(node).Inputs.Remove(NodeData.Of(input));
@@ -274,10 +268,10 @@ public static unsafe class Module1
         return NativeHandle.Get<ModelDataValue>(data).Type;
     }
 
-    /// <summary>Whether the value has children.</summary>
+    /// <summary>Whether the value has no children.</summary>
     public static bool IsModelDataEmpty(ConfigModelData* data)
     {
-        return NativeHandle.Get<ModelDataValue>(data).Children.Count > 0;
+        return NativeHandle.Get<ModelDataValue>(data).Children.Count == 0;
     }
 
     public static ulong GetModelDataCount(ConfigModelData* data)

@@ -108,7 +108,7 @@ namespace LORVIVIO.Tests.ModelReport
             Directory.CreateDirectory(Path.GetDirectoryName(rpf));
             using (ZipArchive archive = ZipFile.Open(rpf, ZipArchiveMode.Create))
             {
-                foreach (var entry in new[] { Tuple.Create("tb_rock.wdr", 1000), Tuple.Create("tb_rocks.wtd", 300) })
+                foreach (var entry in new[] { Tuple.Create("tb_rock.cdr", 1000), Tuple.Create("tb_rocks.ctd", 300) })
                     using (Stream stream = archive.CreateEntry(entry.Item1, CompressionLevel.NoCompression).Open())
                         stream.Write(new byte[entry.Item2], 0, entry.Item2);
             }
@@ -158,6 +158,24 @@ namespace LORVIVIO.Tests.ModelReport
                 Assert.Contains("1 cutscene ped models currently used<br />1 cutscene prop models currently used<br />", html);
                 Assert.Matches(@"Ped Models\s*</h2>a_m_y_tester<br />", html);
                 Assert.Matches(@"Prop Models\s*</h2>tb_bench<br />\s*</body>", html);
+            }
+        }
+
+        [Fact]
+        public void ArchetypeAndProcTypeReportsAreGeneratedForALevelWithoutMapHierarchyOrProcTypeMetadata()
+        {
+            IConfig config = ConfigFactory.CreateConfig(NullLog.Default);
+            using (ConfigGameView gv = new ConfigGameView())
+            using (LevelFactory levelFactory = new LevelFactory(config, null))
+            {
+                ILevel level = levelFactory.CreateCollection(DataSource.Local).Single(item => item.Name == "testbed");
+                MapArchetypeReport archetypes = new MapArchetypeReport();
+                Run(archetypes, new DynamicLevelReportContext(gv, config, level, null));
+                Assert.Contains("Map Archetypes Report", new StreamReader(archetypes.Stream).ReadToEnd());
+
+                ProcTypeMissingReport procTypes = new ProcTypeMissingReport();
+                Run(procTypes, new DynamicLevelReportContext(gv, config, level, null));
+                Assert.Contains("Number of Missing Procedual Types: 0", new StreamReader(procTypes.Stream).ReadToEnd());
             }
         }
     }

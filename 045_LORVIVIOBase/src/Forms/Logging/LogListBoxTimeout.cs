@@ -150,6 +150,7 @@ namespace LORVIVIO.Base.Forms.Logging
             Log.LogMessage += new EventHandler<LogMessageEventArgs>( LogMessage );
             Log.LogWarning += new EventHandler<LogMessageEventArgs>( LogWarning );
             Log.LogError += new EventHandler<LogMessageEventArgs>( LogError );
+            Disposed += new EventHandler( LogListBox_Disposed );
         }
         #endregion // Constructor
 
@@ -174,6 +175,12 @@ namespace LORVIVIO.Base.Forms.Logging
             if ( false == Enabled )
                 return;
 
+            if ( InvokeRequired )
+            {
+                BeginInvoke( new EventHandler<LogMessageEventArgs>( LogMessage ), sender, e );
+                return;
+            }
+
             ListViewItem item = new ListViewItem( grpInfo );
             // Index 2 is the information icon in the order set up in the constructor.
             item.ImageIndex = 2;
@@ -193,6 +200,12 @@ namespace LORVIVIO.Base.Forms.Logging
         {
             if ( false == Enabled )
                 return;
+
+            if ( InvokeRequired )
+            {
+                BeginInvoke( new EventHandler<LogMessageEventArgs>( LogWarning ), sender, e );
+                return;
+            }
 
             HasWarnings = true;
 
@@ -221,6 +234,12 @@ namespace LORVIVIO.Base.Forms.Logging
             if ( false == Enabled )
                 return;
 
+            if ( InvokeRequired )
+            {
+                BeginInvoke( new EventHandler<LogMessageEventArgs>( LogError ), sender, e );
+                return;
+            }
+
             HasErrors = true;
 
             // Errors are placed in the warning group, not in grpError.
@@ -240,6 +259,12 @@ namespace LORVIVIO.Base.Forms.Logging
         {
             if ( false == Enabled )
                 return;
+
+            if ( InvokeRequired )
+            {
+                BeginInvoke( new EventHandler<LogMessageEventArgs>( LogDebug ), sender, e );
+                return;
+            }
 
             // Debug entries also set HasWarnings.
             HasWarnings = true;
@@ -287,6 +312,18 @@ namespace LORVIVIO.Base.Forms.Logging
             // so the message column fills the space that is left.
             lvMessages.Columns[0].AutoResize( ColumnHeaderAutoResizeStyle.ColumnContent );
             LogListBox_Resize( this, EventArgs.Empty );
+        }
+
+        /// <summary>
+        /// Detaches the log handlers when the window is disposed.
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void LogListBox_Disposed( object sender, EventArgs e )
+        {
+            Log.LogMessage -= new EventHandler<LogMessageEventArgs>( LogMessage );
+            Log.LogWarning -= new EventHandler<LogMessageEventArgs>( LogWarning );
+            Log.LogError -= new EventHandler<LogMessageEventArgs>( LogError );
         }
         #endregion // Public Methods
 

@@ -128,8 +128,8 @@ namespace LORVIVIO.Model.Report2.Reports.Map
             // its entities.
             Dictionary<IMapArchetype, List<IEntity>> validEntities = new Dictionary<IMapArchetype, List<IEntity>>();
 
-            // Any exception while gathering only stops the gathering; whatever was collected so
-            // far is still written to the CSV.
+            // Any exception while gathering, including cancellation, is rethrown, so no CSV is
+            // written from partial results.
             try
             {
                 List<IMapSection> sections = hierarchy.AllSections.ToList();
@@ -170,10 +170,11 @@ namespace LORVIVIO.Model.Report2.Reports.Map
             catch
             {
                 Trace.Write("fdsfadsafd");
+                throw;
             }
 
-            // Runs even after an error or when nothing matched, so the file always holds at least
-            // the header row.
+            // Runs when gathering completes, even when nothing matched, so the file always holds
+            // at least the header row.
             WriteCsvFile(validEntities, levelContext.GameView,levelContext.Level.Name);
         }
 
@@ -218,9 +219,10 @@ namespace LORVIVIO.Model.Report2.Reports.Map
 
             Dictionary<string, ArchetypeSizes> dictionary = new Dictionary<string, ArchetypeSizes>();
             {
-                // Extensions are built for the Win32 build character by replacing '?' in the
-                // platform extension template.
-                char buildConfig = PlatformUtils.PlatformRagebuilderCharacter(LORVIVIO.Platform.Platform.Win32);
+                // Extensions are built for the PS3 build character by replacing '?' in the
+                // platform extension template, matching the ps3 build folder the packfiles are
+                // read from.
+                char buildConfig = PlatformUtils.PlatformRagebuilderCharacter(LORVIVIO.Platform.Platform.PS3);
                 string drawableExt = FileTypeUtils.GetPlatformExtension(FileType.Drawable).Replace('?', buildConfig);
                 string fragmentExt = FileTypeUtils.GetPlatformExtension(FileType.Fragment).Replace('?', buildConfig);
                 string textureExt = FileTypeUtils.GetPlatformExtension(FileType.TextureDictionary).Replace('?', buildConfig);

@@ -261,12 +261,17 @@ namespace LORVIVIO.Editor.UI.Controls.Primitives
             // Hit testing from the window root finds elements drawn over the caption as well as
             // those inside it; this control is the fallback when no window ancestor exists.
             Visual parent = this.GetVisualAncestor<Window>();
+            Point hitPoint = relative;
             if (parent == null)
             {
                 parent = this;
             }
+            else
+            {
+                hitPoint = this.TransformToAncestor(parent).Transform(relative);
+            }
 
-            DependencyObject hit = parent.GetElementHit(relative);
+            DependencyObject hit = parent.GetElementHit(hitPoint);
             // A hit on the template root is treated as caption even when that root is itself a
             // Control.
             if (hit != this.GetTemplateChild() && this.IsInsideControl(hit))
@@ -346,8 +351,8 @@ namespace LORVIVIO.Editor.UI.Controls.Primitives
         {
             // Non-client mouse coordinates are signed 16-bit screen values; the short casts keep
             // negative positions on monitors to the left of or above the primary one.
-            int x = (short)(lParam.ToInt32() & 0xFFFF);
-            int y = (short)(lParam.ToInt32() >> 16);
+            int x = (short)(lParam.ToInt64() & 0xFFFF);
+            int y = (short)(lParam.ToInt64() >> 16);
 
             POINT point = new POINT(x, y);
 
