@@ -144,6 +144,10 @@ namespace LORVIVIO.Editor.UI.Controls
         {
             if (baseValue != null)
             {
+                if (_iconPlacement != null)
+                {
+                    _iconPlacement.Icon = baseValue;
+                }
                 return baseValue;
             }
 
@@ -165,6 +169,10 @@ namespace LORVIVIO.Editor.UI.Controls
                 }
             }
 
+            if (_iconPlacement != null)
+            {
+                _iconPlacement.Icon = null;
+            }
             return null;
         }
 
