@@ -38,9 +38,8 @@ namespace LORVIVIO.Editor.UI.Controls
         /// <param name="newValue">The new value of the property.</param>
         private void OnImageChanged(MessageDialogImage newValue)
         {
-            // IconSource is replaced on every Image change. newValue is dereferenced directly, so
-            // the new Image must not be null.
-            this.IconSource = newValue.IconSource;
+            // IconSource is replaced on every Image change. A null Image clears the IconSource.
+            this.IconSource = newValue == null ? null : newValue.IconSource;
         }
         #endregion // Methods
     } // LORVIVIO.Editor.UI.Controls.RsMessageDialogControl {Class}
