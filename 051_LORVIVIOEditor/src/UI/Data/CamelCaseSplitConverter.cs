@@ -19,12 +19,13 @@ namespace LORVIVIO.Editor.UI.Data
         /// </summary>
         static CamelCaseSplitConverter()
         {
-            // Splits at zero-width positions before an uppercase letter or digit that follows a
-            // lowercase one, and before an uppercase letter followed by lowercase, which breaks
-            // runs of capitals. For example, "HTTPServerName" becomes "HTTP Server Name". Compiled
-            // because it is shared by every instance.
+            // Splits at zero-width positions before an uppercase letter that follows a lowercase
+            // letter or digit, before the first digit of a number, and before an uppercase letter
+            // followed by lowercase, which breaks runs of capitals. For example, "HTTPServerName"
+            // becomes "HTTP Server Name" and "Level10" becomes "Level 10". Compiled because it is
+            // shared by every instance.
             CamelCaseSplitRegex = new Regex(
-                @"(?<!(^|[A-Z]))(?=[A-Z0-9])|(?<!^)(?=[A-Z][a-z]|[0-9])",
+                @"(?<!(^|[A-Z]))(?=[A-Z])|(?<!(^|[0-9]))(?=[0-9])|(?<!^)(?=[A-Z][a-z])",
                 RegexOptions.Compiled);
         }
 
