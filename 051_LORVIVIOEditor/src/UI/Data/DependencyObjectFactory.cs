@@ -149,7 +149,7 @@ namespace LORVIVIO.Editor.UI.Data
         /// </param>
         private void Capture(DependencyObject subject, DependencyProperty dp)
         {
-            BindingExpression binding = BindingOperations.GetBindingExpression(subject, dp);
+            BindingExpressionBase binding = BindingOperations.GetBindingExpressionBase(subject, dp);
             // A property that is bound is copied as its binding definition, not as its current
             // value, so each built object evaluates the binding against its own context.
             if (binding != null && binding.ParentBindingBase != null)
@@ -161,6 +161,12 @@ namespace LORVIVIO.Editor.UI.Data
             // ReadLocalValue can return DependencyProperty.UnsetValue, and that sentinel is stored
             // and applied unchanged.
             object value = subject.ReadLocalValue(dp);
+            if (value is Expression)
+            {
+                // An expression belongs to the subject, so its current value is copied instead.
+                value = subject.GetValue(dp);
+            }
+
             this.SetValue(dp, value);
         }
         #endregion Methods
