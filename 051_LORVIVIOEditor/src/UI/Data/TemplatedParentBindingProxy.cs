@@ -16,10 +16,10 @@ namespace LORVIVIO.Editor.UI.Data
         /// </summary>
         public static readonly DependencyProperty TemplatedParentProperty;
         /// <summary>
-        /// The owner type argument here is FrameworkElementBindingProxy, not this class. The
+        /// The owner type argument here is this class. The
         /// backing property is registered through that wrapper.
         /// </summary>
-        private static readonly DependencyProperty<FrameworkElementBindingProxy, FrameworkElement> _templatedParent;
+        private static readonly DependencyProperty<TemplatedParentBindingProxy, FrameworkElement> _templatedParent;
         #endregion Fields
 
         #region Constructors
