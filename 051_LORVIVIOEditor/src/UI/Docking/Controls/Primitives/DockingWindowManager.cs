@@ -127,8 +127,11 @@ namespace LORVIVIO.Editor.UI.Docking.Controls.Primitives
             this._activationHistory.Clear();
             this._windows.Clear();
 
-            // If no owner has been set, this adds a null entry to the history.
-            this._activationHistory.Add(this._owner);
+            // If no owner has been set, the history is left empty.
+            if (this._owner != null)
+            {
+                this._activationHistory.Add(this._owner);
+            }
         }
 
         /// <summary>
@@ -228,11 +231,11 @@ namespace LORVIVIO.Editor.UI.Docking.Controls.Primitives
                 }
             }
 
-            // Windows created before this call are re-parented to the new owner; this dereferences
-            // _owner, so a null owner reaches this line only when there are no windows.
+            // Windows created before this call are re-parented to the new owner; a null owner
+            // leaves them without an owner window.
             foreach (RsDockingFloatingWindow window in this._windows)
             {
-                window.Owner = this._owner.Window;
+                window.Owner = this._owner?.Window;
             }
         }
 
@@ -373,9 +376,9 @@ namespace LORVIVIO.Editor.UI.Docking.Controls.Primitives
             ((Window)sender).Closing -= this.OnWindowClosing;
             ((Window)sender).Activated -= this.OnWindowActivated;
             // By this point the window is closed, so it is no longer counted, enumerated or
-            // updated from the owner; its history entry is kept until another activation with the
-            // same handle removes it.
+            // updated from the owner; its history entries are removed as well.
             this._windows.Remove((RsDockingFloatingWindow)sender);
+            this._activationHistory.RemoveAll(info => info != null && info.Window == sender);
         }
 
         /// <summary>
