@@ -73,10 +73,11 @@ namespace LORVIVIO.Editor.UI.Docking.Controls.Primitives.Operators
                 // The index is taken before removal, so a bookmark can be inserted back at the
                 // same place.
                 int sourcePos = source.Items.IndexOf(_item);
+                bool bookmarked = _item.ShouldBookmark();
                 RemoveItem(source, sourcePos);
                 // A floating source keeps a bookmark at the item's old place, so the item can
                 // later float back there.
-                if (DockingProperties.GetIsDocked(source) != true)
+                if (DockingProperties.GetIsDocked(source) != true && !bookmarked)
                 {
                     RsViewGroupItemBookmark bookmark = this.Manager.Factory.CreateBookmarkControl();
                     bookmark.Priority = GetNextBookmarkPriority(Manager, _item.View);
