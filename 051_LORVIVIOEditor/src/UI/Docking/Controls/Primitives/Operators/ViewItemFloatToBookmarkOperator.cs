@@ -142,7 +142,7 @@ namespace LORVIVIO.Editor.UI.Docking.Controls.Primitives.Operators
                 return null;
             }
 
-            return Window.GetWindow(_bookmarkLocation.Bookmark) as RsDockingFloatingWindow;
+            return Window.GetWindow(_bookmarkLocation.Group) as RsDockingFloatingWindow;
         }
 
         /// <summary>
