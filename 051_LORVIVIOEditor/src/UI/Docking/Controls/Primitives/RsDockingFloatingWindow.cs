@@ -233,10 +233,10 @@ namespace LORVIVIO.Editor.UI.Docking.Controls.Primitives
 
                 Point location = this.Anchor.GetLocation(this);
                 // The cursor is in device pixels and is scaled to units; for example, at 125%
-                // scaling with the cursor at 500 and the anchor at 100, Top becomes 400 × 0.8 =
-                // 320.
-                this.Top = (cursor.Y - location.Y) * dpiScale;
-                this.Left = (cursor.X - location.X) * dpiScale;
+                // scaling with the cursor at 500 and the anchor at 100, Top becomes 500 × 0.8 -
+                // 100 = 300.
+                this.Top = (cursor.Y * dpiScale) - location.Y;
+                this.Left = (cursor.X * dpiScale) - location.X;
                 this.Anchor = null;
             }
         }
