@@ -876,6 +876,7 @@ namespace LORVIVIO.Editor.UI.Docking.Controls.Primitives
 
         private void BuildLayout()
         {
+            CreateCollectionsAndGenerators();
             RemoveCurrentChild();
             LayoutBase layout = _layout.GetValue(this);
             RsAutoHideControl newVisualChild;
