@@ -867,7 +867,7 @@ namespace LORVIVIO.Editor.UI.Docking.Controls.Primitives
                     freeSpace -= this[n].DesiredWidth;
                     if (freeSpace < 0)
                     {
-                        _firstVisibleIndex = n + 1;
+                        _firstVisibleIndex = Math.Min(n + 1, _selectedItem.Index);
                         break;
                     }
                 }
