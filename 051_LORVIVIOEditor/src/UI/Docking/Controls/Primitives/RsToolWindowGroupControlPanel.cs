@@ -417,7 +417,10 @@ namespace LORVIVIO.Editor.UI.Docking.Controls.Primitives
                 double x = 0.0;
                 foreach (ItemMeasureInfo item in Items)
                 {
-                    item.IsCompressed = hideTabText;
+                    if (!_preview)
+                    {
+                        item.IsCompressed = hideTabText;
+                    }
                     item.ResolveSize(widthThreshold, truncatedWidth);
                     item.X = x;
                     if (item.Visibility != Visibility.Collapsed)
