@@ -361,6 +361,8 @@ namespace LORVIVIO.Editor.UI.Docking.Controls.Primitives
                 return;
             }
 
+            base.OnItemsChanged(args);
+
             if (args.OldItems != null)
             {
                 foreach (object item in args.OldItems)
