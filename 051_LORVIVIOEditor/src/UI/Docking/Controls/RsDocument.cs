@@ -115,8 +115,8 @@ namespace LORVIVIO.Editor.UI.Docking.Controls
                         // The new group goes just after the middle visible child. Example: 5
                         // visible children give ceil(2.5) = 3, so it is inserted after the third
                         // visible one; 4 give 2, after the second. With no visible children the
-                        // index starts at 0, never hits 0 after decrementing, and the group is not
-                        // inserted.
+                        // index starts at 0, never hits 0 after decrementing, so the group is
+                        // appended instead.
                         int index = (int)System.Math.Ceiling(visibleCount / 2.0);
                         for (int i = 0; i < dockGroup.Items.Count; ++i)
                         {
@@ -132,6 +132,11 @@ namespace LORVIVIO.Editor.UI.Docking.Controls
                                     break;
                                 }
                             }
+                        }
+
+                        if (visibleCount == 0)
+                        {
+                            dockGroup.Items.Add(newGroup);
                         }
                     }
                     else
