@@ -145,7 +145,7 @@ namespace LORVIVIO.Editor.UI.Docking.Controls
                 toolWindow.Bind(RsDockingView.TitleProperty, this.Title);
             }
 
-            if (this.TitleTemplate != null)
+            if (this.TitleTemplate != null && this.Title != null)
             {
                 toolWindow.Bind(RsDockingView.TitleProperty, this.Title);
             }
