@@ -314,7 +314,7 @@ namespace LORVIVIO.Editor.UI.Docking.Controls
 
                 // If the event contains old items remove the containers for the objects so
                 // that they are not used when generating item managers later
-                if (e.OldItems != null)
+                if (e.OldItems != null && e.Action != NotifyCollectionChangedAction.Move)
                 {
                     // A set is used so the same window is reported only once, even if an item
                     // appears twice in the old items.
