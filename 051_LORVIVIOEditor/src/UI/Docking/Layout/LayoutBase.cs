@@ -115,7 +115,7 @@ namespace LORVIVIO.Editor.UI.Docking.Layout
                 // is set.
                 this.Root = layout.Root.Resolve(null, identifiers);
                 _floatingLayouts = new List<FloatingLayout>();
-                foreach (FloatingLayout floating in layout.GetFloatingLayouts())
+                foreach (FloatingLayout floating in layout.GetFloatingLayouts() ?? new FloatingLayout[0])
                 {
                     // Floating roots that resolve to null are dropped. The kept ones are copied
                     // with their original position and size.
