@@ -344,9 +344,12 @@ namespace LORVIVIO.Editor.UI.Docking.Layout
                         element.Add(new XAttribute("Name", layout.Name));
                     }
 
-                    // Unlike CurrentLayout, the root is written without a null check, so a null
-                    // Root reaches GetConverter and its GetType call.
-                    element.Add(LayoutItemConverter.CreateXml(layout.Root));
+                    // As with CurrentLayout, the root is only written when it is not null.
+                    if (layout.Root != null)
+                    {
+                        element.Add(LayoutItemConverter.CreateXml(layout.Root));
+                    }
+
                     if (layout.Floating.Length > 0)
                     {
                         // There is no null check here, and XElement.Add ignores a null argument,
