@@ -135,15 +135,14 @@ namespace LORVIVIO.Editor.UI.Docking
         {
             foreach (RsDockingView view in views)
             {
-                // Only the first info holding each view is closed and removed. The break also
-                // keeps the index valid after RemoveAt.
+                // Only the first info holding each view is closed. The info stays in the list so
+                // EnsureGeneration can regenerate its view.
                 for (int i = 0; i < _infos.Count; i++)
                 {
                     ViewInfo info = _infos[i];
                     if (info.View == view)
                     {
                         info.Close();
-                        _infos.RemoveAt(i);
                         break;
                     }
                 }
@@ -250,8 +249,14 @@ namespace LORVIVIO.Editor.UI.Docking
                     List<RsDockingView> removed = new List<RsDockingView>();
                     foreach (object item in e.OldItems)
                     {
+                        if (e.NewItems != null && e.NewItems.Cast<object>().Any(n => n == item))
+                        {
+                            continue;
+                        }
+
+                        // A partly closed info has no view left to report.
                         RsDockingView removedView;
-                        if (RemoveInfo(item, out removedView))
+                        if (RemoveInfo(item, out removedView) && removedView != null)
                         {
                             removed.Add(removedView);
                         }
@@ -291,9 +296,12 @@ namespace LORVIVIO.Editor.UI.Docking
                 ViewInfo info = _infos[i];
                 if (info.Source == source)
                 {
-                    // Infos removed on Reset are not closed here, and infos without a view add
-                    // null entries to the returned array.
-                    removed.Add(info.View);
+                    // Infos removed on Reset are not closed here. Infos without a view, such as
+                    // partly closed ones, add nothing to the returned array.
+                    if (info.View != null)
+                    {
+                        removed.Add(info.View);
+                    }
                     _infos.RemoveAt(i);
                 }
             }
@@ -378,6 +386,13 @@ namespace LORVIVIO.Editor.UI.Docking
 
             private ViewProvider CreateAndPrepareView()
             {
+                // An item that is itself a view, closed by a partial close, is used again as it
+                // was when its info was created.
+                if (Item is RsDockingView itemView)
+                {
+                    return ViewProvider.Direct(itemView);
+                }
+
                 IDockingViewTemplate template = Source.GetTemplate(Item);
                 if (template != null)
                 {
