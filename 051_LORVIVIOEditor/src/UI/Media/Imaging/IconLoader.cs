@@ -44,7 +44,8 @@ namespace LORVIVIO.Editor.UI.Media.Imaging
         public void Dispose()
         {
             _request.Dispose();
-            LoadingTask.Dispose();
+            if (LoadingTask.IsCompleted)
+                LoadingTask.Dispose();
         }
 
         private async Task<LoadedIcon> CreateIconAsync()
