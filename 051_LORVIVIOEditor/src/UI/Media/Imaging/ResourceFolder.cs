@@ -100,11 +100,11 @@ namespace LORVIVIO.Editor.UI.Media.Imaging
             if (path[0] == '/')
             {
                 // For example, "/Icons/Edit" becomes "icons/edit".
-                return path.Substring(1, path.Length - 1).ToLower();
+                return path.Substring(1, path.Length - 1).ToLowerInvariant();
             }
             else
             {
-                return path.ToLower();
+                return path.ToLowerInvariant();
             }
         }
 
