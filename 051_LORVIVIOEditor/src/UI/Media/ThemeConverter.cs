@@ -123,6 +123,8 @@ namespace LORVIVIO.Editor.UI.Media
                     return (bl * (l - 1)) / -0.03529411764705881;
                 }
 
+                // The hue thresholds below are in degrees.
+                h *= 360;
                 double cvrtf;
                 if (s < 0.2)
                 {
