@@ -16,6 +16,11 @@ namespace LORVIVIO.Editor.UI.Native
         private readonly NativeBitmap _bitmap;
 
         /// <summary>
+        /// The object that was selected into the window device context before the bitmap.
+        /// </summary>
+        private readonly IntPtr _oldWindowObject;
+
+        /// <summary>
         /// A private value indicating whether the managed resources have been disposed yet.
         /// </summary>
         private bool _isDisposed;
@@ -60,7 +65,7 @@ namespace LORVIVIO.Editor.UI.Native
             _bitmap = new NativeBitmap(ScreenDeviceContext, width, height);
             // Selecting _bitmap here means everything blended into WindowDeviceContext is written
             // into _bitmap.
-            NativeMethods.SelectObject(WindowDeviceContext, _bitmap.Handle);
+            _oldWindowObject = NativeMethods.SelectObject(WindowDeviceContext, _bitmap.Handle);
         }
         #endregion Constructors
 
@@ -248,7 +253,11 @@ namespace LORVIVIO.Editor.UI.Native
         /// </summary>
         private void DisposeManagedResources()
         {
-            _bitmap.Dispose();
+            if (_bitmap != null)
+            {
+                NativeMethods.SelectObject(WindowDeviceContext, _oldWindowObject);
+                _bitmap.Dispose();
+            }
         }
 
         /// <summary>
