@@ -92,7 +92,7 @@ namespace LORVIVIO.Editor.UI.Native
         /// <summary>
         /// Excludes the specified region from the device context.
         /// </summary>
-        DCX_EXCLUDERGN = 0x00000100,
+        DCX_EXCLUDERGN = 0x00000040,
 
         /// <summary>
         /// Intersects the specified region with the device context.
