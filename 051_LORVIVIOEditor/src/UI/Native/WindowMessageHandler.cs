@@ -64,6 +64,12 @@ namespace LORVIVIO.Editor.UI.Native
             // The hook is removed through Source, so this must run before Clear nulls Source; the
             // other order would leave FilterMessage attached to the window.
             this.RemoveHooksToHwndSource();
+            if (this.Window != null)
+            {
+                PresentationSource.RemoveSourceChangedHandler(
+                    this.Window, this.OnPresentationSourceChanged);
+            }
+
             this.Clear();
         }
 
