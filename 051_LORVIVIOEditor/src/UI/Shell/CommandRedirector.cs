@@ -25,6 +25,11 @@ namespace LORVIVIO.Editor.UI.Shell
         /// The window this class is attached to.
         /// </summary>
         private readonly Window _window;
+
+        /// <summary>
+        /// Whether the application wide class handlers for command sources have been registered.
+        /// </summary>
+        private static bool _classHandlersRegistered;
         #endregion Fields
 
         #region Constructors
@@ -45,16 +50,20 @@ namespace LORVIVIO.Editor.UI.Shell
                 window, OnPreviewExecutedRoutedEvent);
 
             // Class handlers are registered for every ButtonBase and MenuItem in the application,
-            // once per constructed redirector; handledEventsToo is false, so already handled keys
+            // once for all redirectors; handledEventsToo is false, so already handled keys
             // are ignored.
-            EventManager.RegisterClassHandler(
-                typeof(ButtonBase),
-                Keyboard.PreviewKeyDownEvent,
-                new KeyEventHandler(OnCommandSourcePreviewKeyDown), false);
+            if (!_classHandlersRegistered)
+            {
+                _classHandlersRegistered = true;
+                EventManager.RegisterClassHandler(
+                    typeof(ButtonBase),
+                    Keyboard.PreviewKeyDownEvent,
+                    new KeyEventHandler(OnAnyCommandSourcePreviewKeyDown), false);
 
-            EventManager.RegisterClassHandler(
-                typeof(global::System.Windows.Controls.MenuItem), Keyboard.PreviewKeyDownEvent,
-                new KeyEventHandler(OnCommandSourcePreviewKeyDown), false);
+                EventManager.RegisterClassHandler(
+                    typeof(global::System.Windows.Controls.MenuItem), Keyboard.PreviewKeyDownEvent,
+                    new KeyEventHandler(OnAnyCommandSourcePreviewKeyDown), false);
+            }
 
             // Global input hook used to drop redirection as soon as keyboard focus leaves the
             // command bar.
@@ -107,6 +116,19 @@ namespace LORVIVIO.Editor.UI.Shell
             }
 
             return Window.GetWindow(rootAsDependencyObject);
+        }
+
+        private static void OnAnyCommandSourcePreviewKeyDown(object sender, KeyEventArgs e)
+        {
+            foreach (CommandRedirector redirector in new List<CommandRedirector>(Cache.Values))
+            {
+                if (e.Handled)
+                {
+                    return;
+                }
+
+                redirector.OnCommandSourcePreviewKeyDown(sender, e);
+            }
         }
 
         private static bool IsInMainMenu(object source)
@@ -294,10 +316,16 @@ namespace LORVIVIO.Editor.UI.Shell
             IInputElement target = GetRedirectTarget(source);
             if (target != null)
             {
+                // The command's own preview handler resets the redirection values, so the scope
+                // is read before it runs.
+                DependencyObject scope = CommandProperties.RedirectScope;
                 Redirect(command, commandSource.CommandParameter, target, e);
                 // After running the command, keyboard focus is returned to the element inside the
                 // redirection scope so typing continues there.
-                Keyboard.Focus(FocusManager.GetFocusedElement(CommandProperties.RedirectScope));
+                if (scope != null)
+                {
+                    Keyboard.Focus(FocusManager.GetFocusedElement(scope));
+                }
             }
         }
 
