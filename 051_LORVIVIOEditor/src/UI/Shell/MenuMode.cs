@@ -97,7 +97,7 @@ namespace LORVIVIO.Editor.UI.Shell
 
             EventManager.RegisterClassHandler(
                 typeof(T),
-                Keyboard.LostKeyboardFocusEvent,
+                Keyboard.PreviewLostKeyboardFocusEvent,
                 new KeyboardFocusChangedEventHandler(OnPreviewLostKeyboardFocus));
         }
 
