@@ -32,14 +32,14 @@ namespace LORVIVIO.Editor.UI.Shell.Theming
 
         #region Methods
         /// <summary>
-        /// Calling this again while the thread is alive does nothing; the thread is created once
-        /// and started only if not yet running.
+        /// Calling this again while the thread is alive does nothing; the thread is created anew
+        /// when none exists or the previous one has finished, and started only if not yet running.
         /// </summary>
         public void StartWatching()
         {
             lock (this)
             {
-                if (_monitorThread == null)
+                if (_monitorThread == null || (_monitorThread.ThreadState & ThreadState.Stopped) != 0)
                 {
                     ThreadStart threadStart = MonitorThread;
                     _monitorThread = new Thread(threadStart) { IsBackground = true };
