@@ -102,7 +102,9 @@ namespace LORVIVIO.Editor.UI
                         return element;
                     }
 
-                    element = VisualTreeHelper.GetParent(element);
+                    element = element is Visual || element is Visual3D
+                        ? VisualTreeHelper.GetParent(element)
+                        : LogicalTreeHelper.GetParent(element);
                 }
             }
 
