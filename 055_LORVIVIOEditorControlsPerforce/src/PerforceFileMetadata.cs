@@ -43,9 +43,9 @@ namespace LORVIVIO.Editor.Controls.Perforce
         /// </summary>
         public string ClientPath
         {
-            // ClientPath, DepotPath and LocalPath dereference the path object directly, so a file
-            // with no such path throws instead of returning null.
-            get { return _metadata.ClientPath.Path; }
+            // ClientPath and LocalPath return null when the path object is absent; DepotPath
+            // dereferences the path object directly, so a file with no such path throws.
+            get { return _metadata.ClientPath != null ? _metadata.ClientPath.Path : null; }
         }
 
         /// <summary>
@@ -119,7 +119,7 @@ namespace LORVIVIO.Editor.Controls.Perforce
         /// </summary>
         public string LocalPath
         {
-            get { return _metadata.LocalPath.Path; }
+            get { return _metadata.LocalPath != null ? _metadata.LocalPath.Path : null; }
         }
 
         /// <summary>
