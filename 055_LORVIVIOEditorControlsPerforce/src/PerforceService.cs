@@ -674,8 +674,8 @@ namespace LORVIVIO.Editor.Controls.Perforce
                 EnsureConnection(perforce, true);
                 IList<FileSpec> specs = CreateFileSpecs(sourcePaths);
                 Options ResolveOptions = new Options();
-                // The option is added under the key "0", with the flag name as its value.
-                ResolveOptions.Add("0", ResolveFilesCmdFlags.ForceResolve.ToString());
+                // The force-resolve flag is added as "-f".
+                ResolveOptions.Add("-f", null);
                 perforce.Client.ResolveFiles(specs, ResolveOptions);
 
             }
@@ -1154,40 +1154,44 @@ namespace LORVIVIO.Editor.Controls.Perforce
             }
 
             IPerforceFileSpec spec = fileSpecs[0];
-            // Only the first spec is inspected; when it has all three paths set, the rest of the
-            // list is ignored and one spec is returned.
+            // Only the first spec decides the kind; when it has all three paths set, every spec in
+            // the list is converted.
             if (spec.DepotPath != null && spec.LocalPath != null && spec.ClientPath != null)
             {
-                String perfPath = "";
-                // Without "/...", a depot path containing a dot is treated as a single file and
-                // any other as a folder. For example, "//a/b" becomes "//a/b/..." while
-                // "//a/b.txt" stays as it is.
-                if (!spec.DepotPath.Contains("/..."))
+                IList<FileSpec> specs = new List<FileSpec>();
+                foreach (IPerforceFileSpec item in fileSpecs)
                 {
-                    if(spec.DepotPath.Contains("."))
+                    spec = item;
+                    String perfPath = "";
+                    // Without "/...", a depot path containing a dot is treated as a single file and
+                    // any other as a folder. For example, "//a/b" becomes "//a/b/..." while
+                    // "//a/b.txt" stays as it is.
+                    if (!spec.DepotPath.Contains("/..."))
                     {
-                        perfPath = spec.DepotPath;
+                        if(spec.DepotPath.Contains("."))
+                        {
+                            perfPath = spec.DepotPath;
+                        }
+                        else
+                        {
+                            perfPath = spec.DepotPath + "/...";
+                        }
                     }
                     else
                     {
-                        perfPath = spec.DepotPath + "/...";
+                        perfPath = spec.DepotPath;
                     }
-                }
-                else
-                {
-                    perfPath = spec.DepotPath;
-                }
 
-                // The client and local paths always get "/..." appended, even when the depot path
-                // names a single file.
-                FileSpec fileSpec = new FileSpec(
-                new DepotPath(perfPath),
-                new ClientPath(spec.ClientPath + "/..."),
-                new LocalPath(spec.LocalPath + "/..."),
-                versionSpec);
+                    // The client and local paths always get "/..." appended, even when the depot path
+                    // names a single file.
+                    FileSpec fileSpec = new FileSpec(
+                    new DepotPath(perfPath),
+                    new ClientPath(spec.ClientPath + "/..."),
+                    new LocalPath(spec.LocalPath + "/..."),
+                    versionSpec);
 
-                IList<FileSpec> specs = new List<FileSpec>();
-                specs.Add(fileSpec);
+                    specs.Add(fileSpec);
+                }
                 return specs;
             }
             else if (spec.DepotPath != null)
@@ -1223,18 +1227,21 @@ namespace LORVIVIO.Editor.Controls.Perforce
             }
 
             IPerforceFileSpec spec = fileSpecs[0];
-            // As in the overload above, a fully specified first spec yields a single head-revision
-            // spec and the other items are dropped.
+            // As in the overload above, the first spec decides the kind; when it has all three
+            // paths set, every spec in the list becomes a head-revision spec.
             if (spec.DepotPath != null && spec.LocalPath != null && spec.ClientPath != null)
             {
-                FileSpec fileSpec = new FileSpec(
-                new DepotPath(spec.DepotPath),
-                new ClientPath(spec.ClientPath),
-                new LocalPath(spec.LocalPath),
-                VersionSpec.Head);
-
                 IList<FileSpec> specs = new List<FileSpec>();
-                specs.Add(fileSpec);
+                foreach (IPerforceFileSpec item in fileSpecs)
+                {
+                    FileSpec fileSpec = new FileSpec(
+                    new DepotPath(item.DepotPath),
+                    new ClientPath(item.ClientPath),
+                    new LocalPath(item.LocalPath),
+                    VersionSpec.Head);
+
+                    specs.Add(fileSpec);
+                }
                 return specs;
             }
             else if (spec.DepotPath != null)
