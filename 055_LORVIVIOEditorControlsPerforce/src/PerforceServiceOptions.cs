@@ -110,10 +110,10 @@ namespace LORVIVIO.Editor.Controls.Perforce
         [Obsolete("Use DialogFlags property instead.")]
         public bool SuppressPopups
         {
-            // The getter reports true only when nothing is suppressed, while the setter maps true
-            // to All. Setting true and reading back therefore returns false, so callers should not
+            // The getter reports true only when every dialog is suppressed, and the setter maps true
+            // to All. Setting true and reading back therefore returns true, so callers may
             // round-trip this value.
-            get { return (_dialogFlags == PerforceDialogFlags.None); }
+            get { return (_dialogFlags == PerforceDialogFlags.All); }
             set
             {
                 if (value)
