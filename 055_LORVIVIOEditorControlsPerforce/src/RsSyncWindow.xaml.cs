@@ -117,6 +117,7 @@ namespace LORVIVIO.Editor.Controls.Perforce
         #region Event Handlers
         private async void OnSync(object sender, ExecutedRoutedEventArgs e)
         {
+            bool synced = false;
             try
             {
                 ProgressBar.Visibility = Visibility.Visible;
@@ -130,6 +131,11 @@ namespace LORVIVIO.Editor.Controls.Perforce
                 // The task has already completed here, so Result does not block. A fault rethrows
                 // at the await and skips this line, leaving Result unchanged.
                 _syncResult = syncTask.Result;
+                synced = true;
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(this, ex.Message);
             }
             finally
             {
@@ -138,9 +144,8 @@ namespace LORVIVIO.Editor.Controls.Perforce
                 btnSync.IsEnabled = true;
 
                 // Close the window
-                DialogResult = true;
-                // The window closes with DialogResult true even when the sync throws, because this
-                // runs in finally.
+                DialogResult = synced;
+                // The window closes in finally; DialogResult is true only when the sync completed.
                 Close();
             }
         }
