@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.Linq;
 using System.Xml;
 
@@ -239,9 +240,10 @@ namespace LORVIVIO.GraphML
                 if (typeof(float) == this.Attribute.ValueType)
                 {
                     float floatValue = 0.0f;
-                    // Parsing uses the current culture, so a decimal separator other than the
-                    // culture's may fail and take the default.
-                    if (!Single.TryParse(value, out floatValue))
+                    // Parsing uses the invariant culture, so a decimal separator other than '.'
+                    // may fail and take the default.
+                    if (!Single.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands,
+                        CultureInfo.InvariantCulture, out floatValue))
                     {
                         this.Value = this.Attribute.DefaultValue;
                         LogXmlInfo.Warning(Graph.Log, reader, 
@@ -256,7 +258,8 @@ namespace LORVIVIO.GraphML
                 if (typeof(double) == this.Attribute.ValueType)
                 {
                     double doubleValue = 0.0;
-                    if (!Double.TryParse(value, out doubleValue))
+                    if (!Double.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands,
+                        CultureInfo.InvariantCulture, out doubleValue))
                     {
                         this.Value = this.Attribute.DefaultValue;
                         LogXmlInfo.Warning(Graph.Log, reader, 
