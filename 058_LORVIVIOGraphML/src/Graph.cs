@@ -267,15 +267,15 @@ namespace LORVIVIO.GraphML
         public IEnumerable<Edge> AllEdges()
         {
             List<Edge> edges = new List<Edge>();
-            IEnumerable<Node> nodes = this.AllNodes();
+            IEnumerable<Node> nodes = this.Nodes();
             // Direct edges come first, then edges of each nested graph.
             foreach (Edge e in this.m_edges)
             {
                 edges.Add(e);
             }
 
-            // AllNodes already reaches nodes at every depth, and each nested AllEdges recurses
-            // again, so deeper edges can be added more than once.
+            // Only direct nodes are visited; each nested AllEdges recurses into deeper graphs,
+            // so every edge is added once.
             foreach (Node n in nodes)
             {
                 if (null != n.NestedGraph)
@@ -438,8 +438,8 @@ namespace LORVIVIO.GraphML
             IEnumerable<Edge> edges = this.AllEdges();
             IEnumerable<Edge> foundEdges = 
                 edges.Where(e => Util.GraphML.AreIDsEqual(e.ID, id));
-            // Because AllEdges may hold nested edges more than once, a single nested edge can
-            // count twice here and give null.
+            // An ambiguous id, matching several edges at any depth, yields null just like no
+            // match.
             if (1 == foundEdges.Count())
             {
                 return (foundEdges.First());
