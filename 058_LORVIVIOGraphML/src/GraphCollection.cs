@@ -119,7 +119,9 @@ namespace LORVIVIO.GraphML
                     // The working directory is switched to the file's folder for the whole load,
                     // so relative paths taken against it point beside the file. It is
                     // process-wide, so loads must not run concurrently.
-                    Directory.SetCurrentDirectory(System.IO.Path.GetDirectoryName(filename));
+                    String fileDir = System.IO.Path.GetDirectoryName(filename);
+                    if (!String.IsNullOrEmpty(fileDir))
+                        Directory.SetCurrentDirectory(fileDir);
                     using (FileStream stream = new FileStream(filename, FileMode.Open, FileAccess.Read))
                         LoadGraphs(stream, settings);
                 }
@@ -178,6 +180,7 @@ namespace LORVIVIO.GraphML
                 {
                     settings = new XmlReaderSettings();
                     settings.ValidationType = ValidationType.None;
+                    settings.DtdProcessing = DtdProcessing.Ignore;
                     settings.CloseInput = true;
                 }
                 else
@@ -190,7 +193,8 @@ namespace LORVIVIO.GraphML
                     }
                 }
 
-                using (XIncludingReader reader = new XIncludingReader(stream))
+                settings.ValidationEventHandler += XmlValidationCallback;
+                using (XIncludingReader reader = new XIncludingReader(XmlReader.Create(stream, settings)))
                 {
                     // We allow URL resolution, but only to the local filesystem.
                     reader.XmlResolver = new LocalFileXmlResolver();

@@ -53,6 +53,15 @@ namespace Mvp.Xml.XInclude
             this.XmlResolver = new XmlUrlResolver();
         }
 
+        /// <summary>
+        /// Reads the document that the given reader reads.
+        /// </summary>
+        public XIncludingReader(XmlReader reader)
+        {
+            m_levels.Push(new Level() { Reader = reader, Uri = String.Empty });
+            this.XmlResolver = new XmlUrlResolver();
+        }
+
         private XmlReader Top
         {
             get { return (m_levels.Peek().Reader); }
