@@ -118,13 +118,12 @@ namespace LORVIVIO.Interop.Autodesk3dsmax
                 userKey = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Registry32);
             }
 
-            // No null check: for a version with no HKCU key this throws NullReferenceException, so
-            // callers should confirm the version has been run by this user.
+            // For a version with no HKCU key (never run by this user) the default language is used.
             RegistryKey rootKey = userKey.OpenSubKey(version.RegistryKey(is64bit));
-            // Used only when the user key has no CurrentLanguage value. Example: no value gives
+            // Used only when the user key or its CurrentLanguage value is missing. Example: no value gives
             // "...\2009 - 64bit\enu".
             String langKey = "enu"; // Default: U.S. English.
-            if (rootKey.GetValueNames().Contains(MAX_REGISTRY_LANG_KEYNAME))
+            if (null != rootKey && rootKey.GetValueNames().Contains(MAX_REGISTRY_LANG_KEYNAME))
                 langKey = (String)rootKey.GetValue(MAX_REGISTRY_LANG_KEYNAME);
             String userPathValue = version.UserConfigPath(is64bit);
             String dir = Path.Combine(userPathValue, langKey);
@@ -133,7 +132,7 @@ namespace LORVIVIO.Interop.Autodesk3dsmax
             // language is not registered, the unlocalised path is returned silently.
             if (localised)
             {
-                // No null check here either, so this throws if HKLM lacks the version key even
+                // No null check here, so this throws if HKLM lacks the version key even
                 // though HKCU has it.
                 RegistryKey maxRootKey = localMachineKey.OpenSubKey(version.RegistryKey(is64bit));
                 RegistryKey langKey3dsmax = maxRootKey.OpenSubKey(@"LanguagesInstalled\"+langKey);
