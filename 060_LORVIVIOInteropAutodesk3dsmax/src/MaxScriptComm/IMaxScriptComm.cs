@@ -69,7 +69,7 @@ namespace LORVIVIO.Interop.Autodesk3dsmax.MaxScriptComm
         /// <summary>
         /// Run Macroscript.
         /// </summary>
-        [OperationContract]
+        [OperationContract(Name = "RunMacroById")]
         void RunMacro(int macroId);
 
         #endregion
