@@ -79,7 +79,7 @@ namespace LORVIVIO.Interop.Bugstar.Asserts
             this.AssertType = assertType;
             this.AssertId = assertId;
             // The sequence is stored as given and enumerated by Serialize. The project-only
-            // constructor leaves it null, so Serialize throws until it is set.
+            // constructor leaves it null, and Serialize then writes no secondary ids.
             this.SecondaryAssertId = secondaryAssertId;
         }
 
@@ -108,7 +108,8 @@ namespace LORVIVIO.Interop.Bugstar.Asserts
                 new XElement("typeId", (int)this.AssertType),
                 new XElement("assertId", this.AssertId));
 
-            gameAssertElem.Add(this.SecondaryAssertId.Select(aid => new XElement("secondaryId", aid)));
+            if (this.SecondaryAssertId != null)
+                gameAssertElem.Add(this.SecondaryAssertId.Select(aid => new XElement("secondaryId", aid)));
 
             return (gameAssertElem);
         }
