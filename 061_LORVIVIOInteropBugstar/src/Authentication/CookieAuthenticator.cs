@@ -51,8 +51,13 @@ namespace LORVIVIO.Interop.Bugstar.Authentication
 			// the session is refreshed with the saved form data.
 			if (IsAuthenticationCookieExpired())
 			{
-				// _authDataBytes is set only by the username/password Login, so refreshing a
-				// session that came from a ticket throws.
+				// _authDataBytes is set only by the username/password Login, so a session that
+				// came from a ticket cannot be refreshed and must log in again.
+				if (_authDataBytes == null)
+				{
+					_authenticatedCookie = null;
+					throw new InvalidLoginException("Login session has expired.");
+				}
 				AcquireAuthenticatedCookie(_authenticatedCookie);
 			}
 
