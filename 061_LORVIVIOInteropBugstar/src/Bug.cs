@@ -1080,10 +1080,9 @@ namespace LORVIVIO.Interop.Bugstar
                 // earlier colour.
                 if (colour != 0)
                 {
-                    // Format "X" writes no leading zeros, so 16711680 becomes "#FF0000" but 255
-                    // becomes "#FF". The converter only accepts certain digit counts, so such
-                    // short values throw and fail the load.
-                    String hexColour = String.Format("#{0}", colour.ToString("X"));
+                    // Format "X6" pads to at least six digits, so 16711680 becomes "#FF0000" and
+                    // 255 becomes "#0000FF".
+                    String hexColour = String.Format("#{0}", colour.ToString("X6"));
                     this.Colour = (System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString(hexColour);
                 }
 
