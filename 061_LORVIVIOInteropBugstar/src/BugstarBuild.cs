@@ -97,8 +97,7 @@ namespace LORVIVIO.Interop.Bugstar
 
         /// <summary>
         /// The query is relative to the owning project, giving "Builds/{Id}" under it. This throws
-        /// when Project is null, which happens for builds made by the XElement constructor or by
-        /// GetBuilds.
+        /// when Project is null, which happens for builds made by the XElement constructor.
         /// </summary>
         public override IRestQuery Query
         {
@@ -130,9 +129,8 @@ namespace LORVIVIO.Interop.Bugstar
             {
                 foreach (var xmlBuild in xmlBuilds)
                 {
-                    // These builds get the connection but no Project, so their Query property
-                    // cannot be used.
-                    builds.Add(new BugstarBuild(project.Connection, xmlBuild));
+                    // These builds get the connection and the owning Project.
+                    builds.Add(new BugstarBuild(project.Connection, xmlBuild) { Project = project });
                 }
             }
             return builds;
