@@ -82,10 +82,10 @@ namespace LORVIVIO.Interop.Bugstar
 
                 // Append query parameters.
                 String queryParameters = "?";
-                // Keys and values are inserted as given. For example, {a:1, b:2} gives "?a=1&b=2"
+                // Keys and values are URL-encoded. For example, {a:1, b:2} gives "?a=1&b=2"
                 // after the trailing '&' is trimmed.
                 foreach (var parameter in Parameters)
-                    queryParameters += String.Format("{0}={1}&", parameter.Key, parameter.Value);
+                    queryParameters += String.Format("{0}={1}&", Uri.EscapeDataString(parameter.Key ?? String.Empty), Uri.EscapeDataString(parameter.Value ?? String.Empty));
                 queryParameters = queryParameters.TrimEnd( '&' );
                 relative += queryParameters;  
             }
