@@ -328,9 +328,10 @@ namespace LORVIVIO.Interop.Bugstar
 		/// </param>
 		public void AddTimeToBug(Project project, uint bugId, uint timeInMinutes, TimeType timeType, string comment)
 		{
-			// No ValidateBugstarConnection call is made before this, so an expired session is not
-			// renewed here. A null project, or a project whose CurrentUser is null, throws a
-			// NullReferenceException before any request is sent.
+			// The connection is validated first, as in the other members, so a connection that is
+			// not logged in logs in here. A null project, or a project whose CurrentUser is null,
+			// throws a NullReferenceException before the time entry request is sent.
+			this.ValidateBugstarConnection();
 			BugstarHelper.AddTime(_bugstarConnection, project, bugId, timeInMinutes, timeType, comment, project.CurrentUser.Id);
 		}
 
