@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Media;
@@ -306,7 +307,7 @@ namespace LORVIVIO.Interop.Bugstar.Game
                 XElement yElem = pointHolderElem.Element("y");
                 if ((null != xElem) && (null != yElem))
                 {
-                    Vector2f p = new Vector2f(float.Parse(xElem.Value), float.Parse(yElem.Value));
+                    Vector2f p = new Vector2f(float.Parse(xElem.Value, CultureInfo.InvariantCulture), float.Parse(yElem.Value, CultureInfo.InvariantCulture));
                     this.Points.Add(p);
                 }
             }
