@@ -96,13 +96,13 @@ namespace LORVIVIO.Interop.Bugstar.Game
                 Name = checkpointElem.Value;
             XElement projectedAttempts = node.Element("expectedAttempts");
             if (null != projectedAttempts)
-                ProjectedAttempts = (uint)float.Parse(projectedAttempts.Value);
+                ProjectedAttempts = float.Parse(projectedAttempts.Value);
             XElement projectedMinAttempts = node.Element("minAttempts");
             if (null != projectedMinAttempts)
-                ProjectedAttemptsMin = (uint)float.Parse(projectedMinAttempts.Value);
+                ProjectedAttemptsMin = float.Parse(projectedMinAttempts.Value);
             XElement projectedMaxAttempts = node.Element("maxAttempts");
             if (null != projectedMaxAttempts)
-                ProjectedAttemptsMax = (uint)float.Parse(projectedMaxAttempts.Value);
+                ProjectedAttemptsMax = float.Parse(projectedMaxAttempts.Value);
             XElement orderElem = node.Element("ordering");
             if (null != orderElem)
                 Ordering = uint.Parse(orderElem.Value);
