@@ -80,7 +80,7 @@ namespace LORVIVIO.Interop.Bugstar.Time
 
             // Minutes.
             if (match.Groups["minutes"].Success)
-                minutes = (UInt32)this.ParseInt(match.Groups["minutes"].Value);
+                minutes = (UInt32)this.ParseDouble(match.Groups["minutes"].Value);
 
             // Are we even parsing a Bugstar type string?
             if (!days.HasValue && !hours.HasValue && !minutes.HasValue)
