@@ -54,8 +54,10 @@ namespace LORVIVIO.Interop.Incredibuild.XGE
                 );
 
             // Creates the parent folder first so Save does not fail on a fresh output path; a bare
-            // filename with no folder part gives a null directory name here.
-            Directory.CreateDirectory(Path.GetDirectoryName(filename));
+            // filename with no folder part has no folder to create.
+            String directory = Path.GetDirectoryName(filename);
+            if (!String.IsNullOrEmpty(directory))
+                Directory.CreateDirectory(directory);
             doc.Save(filename);
         }
 
@@ -99,7 +101,9 @@ namespace LORVIVIO.Interop.Incredibuild.XGE
                 Serialise(projects)
                 );
 
-            Directory.CreateDirectory(Path.GetDirectoryName(filename));
+            String directory = Path.GetDirectoryName(filename);
+            if (!String.IsNullOrEmpty(directory))
+                Directory.CreateDirectory(directory);
             doc.Save(filename);
         }
 
@@ -442,8 +446,8 @@ namespace LORVIVIO.Interop.Incredibuild.XGE
         /// <returns></returns>
         private IEnumerable<Environment> GetUniqueEnvironments(Project project)
         {
-            // Only the default environment and environments of task groups listed among the
-            // project's tasks are collected; groups in TaskGroups are not inspected here.
+            // The default environment and environments of task groups listed among the
+            // project's tasks or in its TaskGroups are collected.
             List<LORVIVIO.Interop.Incredibuild.XGE.Environment> environments = new List<LORVIVIO.Interop.Incredibuild.XGE.Environment>();
             if (project.DefaultEnvironment != null)
                     environments.Add(project.DefaultEnvironment);
@@ -454,6 +458,11 @@ namespace LORVIVIO.Interop.Incredibuild.XGE
                     if ((task as LORVIVIO.Interop.Incredibuild.XGE.TaskGroup).Environment != null)
                         environments.Add((task as LORVIVIO.Interop.Incredibuild.XGE.TaskGroup).Environment);
                 }
+            }
+            foreach (TaskGroup taskGroup in project.TaskGroups)
+            {
+                if (taskGroup.Environment != null)
+                    environments.Add(taskGroup.Environment);
             }
             return (environments);
         }
