@@ -18,7 +18,7 @@ namespace LORVIVIO.Interop.Microsoft.Windows
         CLIPCHILDREN = 0x00000008,
         NORESETATTRS = 0x00000004,
         LOCKWINDOWUPDATE = 0x00000400,
-        EXCLUDERGN = 0x00000100,
+        EXCLUDERGN = 0x00000040,
         INTERSECTRGN = 0x00000080
     }
 }
