@@ -21,7 +21,7 @@ namespace LORVIVIO.Interop.Perforce.Commands
         public static byte[] GetFileHash(String file, BaseFileType fileType)
         {
             byte[] hash;
-            // Both Unicode types go through the text path, with the first three bytes skipped.
+            // Both Unicode types go through the text path, with a leading byte order mark skipped.
             bool isU = fileType == BaseFileType.Unicode ||
                 fileType == BaseFileType.UTF16;
 
@@ -47,7 +47,12 @@ namespace LORVIVIO.Interop.Perforce.Commands
                         int read;
 
                         if (isU)
-                            fs.Read(b, 0, 3);
+                        {
+                            int n = fileType == BaseFileType.UTF16 ? 2 : 3;
+                            fs.Read(b, 0, n);
+                            if (n == 2 && !((b[0] == 0xFF && b[1] == 0xFE) || (b[0] == 0xFE && b[1] == 0xFF)))
+                                fs.Seek(0, SeekOrigin.Begin);
+                        }
 
                         while ((read = fs.Read(b, 0, b.Length)) > 0)
                         {
