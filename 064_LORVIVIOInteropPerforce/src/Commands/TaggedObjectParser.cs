@@ -87,9 +87,9 @@ namespace LORVIVIO.Interop.Perforce.Commands
             if (String.IsNullOrEmpty(value))
                 return (defaultValue);
 
-            // The value is read as a Windows file time, in 100-nanosecond ticks from 1601. For
-            // example, 0 gives 1 January 1601 UTC. A value above Int32 range throws.
-            return DateTime.FromFileTimeUtc((long)Int32.Parse(value));
+            // The value is read as Unix epoch seconds. For
+            // example, 0 gives 1 January 1970 UTC. A value above Int32 range throws.
+            return new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddSeconds(Int32.Parse(value));
         }
         #endregion // Static Methods
     }
