@@ -155,7 +155,7 @@ namespace LORVIVIO.Interop.Perforce
 		public void Dispose()
 		{
 			// Disposing runs any pending commands, so a batch wrapped in a using block executes at
-			// scope exit, and a failure there can throw from Dispose.
+			// scope exit; a failed command there does not stop the commands after it.
 			if (this.Executed == false)
 				this.Execute(P4BatchExecutionMode.ContinueOnError);
 		}
@@ -259,9 +259,9 @@ namespace LORVIVIO.Interop.Perforce
 						// batch.
 						result &= res.Success;
 
-						// In ContinueOnError mode the loop stops at the first failed result; later
-						// commands get no entry in the results.
-						if ((P4BatchExecutionMode.ContinueOnError == mode) &&
+						// Outside ContinueOnError mode the loop stops at the first failed result;
+						// later commands get no entry in the results.
+						if ((P4BatchExecutionMode.ContinueOnError != mode) &&
 							(false == result))
 						{
 							break;
@@ -270,7 +270,7 @@ namespace LORVIVIO.Interop.Perforce
 					catch (P4Exception ex)
 					{
 						result = false;
-						if ((P4BatchExecutionMode.ContinueOnError == mode) &&
+						if ((P4BatchExecutionMode.ContinueOnError != mode) &&
 							(false == result))
 						{
 							String message = String.Format(
