@@ -63,9 +63,10 @@ namespace LORVIVIO.Interop.Perforce
             }
 
             Port = p4port;
-            // The text before the first colon is taken as host, e.g. "server:1666" gives "server";
+            // The text before the last colon is taken as host, e.g. "server:1666" or "ssl:server:1666" gives "server";
             // a port string with no colon is used whole.
-            UnresolvedHost = p4port.Split(':').FirstOrDefault();
+            var portParts = p4port.Split(':');
+            UnresolvedHost = portParts.Length > 2 ? portParts[portParts.Length - 2] : portParts.FirstOrDefault();
             Username = user;
             Ticket = ticket;
 
