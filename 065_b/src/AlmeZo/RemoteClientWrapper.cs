@@ -40,7 +40,7 @@ namespace AlmeZo
         {
             // Only the game this instance was built for changes the status. Disconnects of any
             // other game leave it untouched.
-            if (_gameConnection.Equals(connection))
+            if (null != _gameConnection && _gameConnection.Equals(connection))
             {
                 _gameStatus = false;
                 // The reference is dropped once the game is gone, and the status is then fixed at
