@@ -240,9 +240,9 @@ namespace LORVIVIO.Model.MaterialPresets
                     StringTunable presetParentTexMapName = presetParentTexMapStruct[m_NameTunable] as StringTunable;
 
                     // Entries are matched by Name, ignoring case. A missing entry is added, and an
-                    // existing one keeps its own value but takes the ancestor's index. Ancestors
-                    // are applied in list order, so the last one visited that has the entry sets
-                    // the index: direct parent index 3 and grandparent index 5 give 5.
+                    // existing one keeps its own value but takes the ancestor's index. Only the
+                    // nearest ancestor that has the entry sets the index: direct parent index 3
+                    // and grandparent index 5 give 3.
                     presetTexMap = this.GetTextureMap(presetParentTexMapName.Value);
                     if (presetTexMap == null)
                     {
@@ -263,7 +263,7 @@ namespace LORVIVIO.Model.MaterialPresets
 
                         IntTunable presetTexMapIndex = presetTexMapStruct[m_IndexTunable] as IntTunable;
                         IntTunable presetParentTexMapIndex = presetParentTexMapStruct[m_IndexTunable] as IntTunable;
-                        if (presetTexMapIndex.Value != presetParentTexMapIndex.Value)
+                        if (presetTexMapIndex.Value != presetParentTexMapIndex.Value && !HasNearerEntry(parentalPreset, parentPreset, p => p.GetTextureMap(presetParentTexMapName.Value)))
                         {
                             presetTexMapIndex.Value = presetParentTexMapIndex.Value;
                         }
@@ -288,7 +288,7 @@ namespace LORVIVIO.Model.MaterialPresets
                     {
                         IntTunable presetFloatIndex = (presetFloat as ITunableStructure)[m_IndexTunable] as IntTunable;
                         IntTunable presetParentFloatIndex = presetParentFloatStruct[m_IndexTunable] as IntTunable;
-                        if (presetFloatIndex.Value != presetParentFloatIndex.Value)
+                        if (presetFloatIndex.Value != presetParentFloatIndex.Value && !HasNearerEntry(parentalPreset, parentPreset, p => p.GetFloat(presetParentFloatName.Value)))
                         {
                             presetFloatIndex.Value = presetParentFloatIndex.Value;
                         }
@@ -311,7 +311,7 @@ namespace LORVIVIO.Model.MaterialPresets
                     {
                         IntTunable presetIntIndex = (presetInt as ITunableStructure)[m_IndexTunable] as IntTunable;
                         IntTunable presetParentIntIndex = presetParentIntStruct[m_IndexTunable] as IntTunable;
-                        if (presetIntIndex.Value != presetParentIntIndex.Value)
+                        if (presetIntIndex.Value != presetParentIntIndex.Value && !HasNearerEntry(parentalPreset, parentPreset, p => p.GetInt(presetParentIntName.Value)))
                         {
                             presetIntIndex.Value = presetParentIntIndex.Value;
                         }
@@ -334,7 +334,7 @@ namespace LORVIVIO.Model.MaterialPresets
                     {
                         IntTunable presetVec2Index = (presetVec2 as ITunableStructure)[m_IndexTunable] as IntTunable;
                         IntTunable presetParentVec2Index = presetParentVec2Struct[m_IndexTunable] as IntTunable;
-                        if (presetVec2Index.Value != presetParentVec2Index.Value)
+                        if (presetVec2Index.Value != presetParentVec2Index.Value && !HasNearerEntry(parentalPreset, parentPreset, p => p.GetVector2(presetParentVec2Name.Value)))
                         {
                             presetVec2Index.Value = presetParentVec2Index.Value;
                         }
@@ -357,7 +357,7 @@ namespace LORVIVIO.Model.MaterialPresets
                     {
                         IntTunable presetVec3Index = (presetVec3 as ITunableStructure)[m_IndexTunable] as IntTunable;
                         IntTunable presetParentVec3Index = presetParentVec3Struct[m_IndexTunable] as IntTunable;
-                        if (presetVec3Index.Value != presetParentVec3Index.Value)
+                        if (presetVec3Index.Value != presetParentVec3Index.Value && !HasNearerEntry(parentalPreset, parentPreset, p => p.GetVector3(presetParentVec3Name.Value)))
                         {
                             presetVec3Index.Value = presetParentVec3Index.Value;
                         }
@@ -380,7 +380,7 @@ namespace LORVIVIO.Model.MaterialPresets
                     {
                         IntTunable presetVec4Index = (presetVec4 as ITunableStructure)[m_IndexTunable] as IntTunable;
                         IntTunable presetParentVec4Index = presetParentVec4Struct[m_IndexTunable] as IntTunable;
-                        if (presetVec4Index.Value != presetParentVec4Index.Value)
+                        if (presetVec4Index.Value != presetParentVec4Index.Value && !HasNearerEntry(parentalPreset, parentPreset, p => p.GetVector4(presetParentVec4Name.Value)))
                         {
                             presetVec4Index.Value = presetParentVec4Index.Value;
                         }
@@ -391,9 +391,9 @@ namespace LORVIVIO.Model.MaterialPresets
             // Apply the newest parents properties to the current preset.
             if (parentalPreset.Count > 0)
             {
-                // This is the last entry in the list, which is the ancestor furthest up the chain,
-                // not the direct parent. Properties from the other ancestors are not merged.
-                MaterialPreset newestPreset = parentalPreset[parentalPreset.Count - 1];
+                // Every ancestor is visited, nearest first, so the nearest one that defines a
+                // property supplies it.
+                foreach (MaterialPreset newestPreset in parentalPreset)
                 foreach (KeyValuePair<String, ITunable> kvp in newestPreset.m_Properties)
                 {
                     ITunable property = this.GetProperty(kvp.Key);
@@ -411,6 +411,17 @@ namespace LORVIVIO.Model.MaterialPresets
             }
             // Always returns true. A missing or unloadable parent just ends the chain early.
             return (true);
+        }
+
+        private static bool HasNearerEntry(List<MaterialPreset> parents, MaterialPreset current, Func<MaterialPreset, ITunable> lookup)
+        {
+            int position = parents.IndexOf(current);
+            for (int i = 0; i < position; ++i)
+            {
+                if (lookup(parents[i]) != null)
+                    return (true);
+            }
+            return (false);
         }
 
         /// <summary>
