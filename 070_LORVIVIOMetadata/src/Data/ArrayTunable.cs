@@ -249,10 +249,11 @@ namespace LORVIVIO.Metadata.Data
                             // subtree.
                             if (reader.Name == "Item")
                             {
+                                bool bItemIsEmpty = reader.IsEmptyElement;
                                 reader.ReadStartElement();
 
                                 // An empty or text-less Item adds no element to the array.
-                                if (reader.NodeType == XmlNodeType.Text)
+                                if (!bItemIsEmpty && reader.NodeType == XmlNodeType.Text)
                                 {
                                     ITunable tunable = TunableFactory.CreateScalarMember(
                                         this, aMemberDef.ElementType, reader.ReadString().Trim());
@@ -261,7 +262,7 @@ namespace LORVIVIO.Metadata.Data
 
                                 // The end tag is consumed only if the reader is actually on it. A
                                 // self-closing Item has no end tag.
-                                if (reader.NodeType == XmlNodeType.EndElement)
+                                if (!bItemIsEmpty && reader.NodeType == XmlNodeType.EndElement)
                                     reader.ReadEndElement();
                             }
                             else
@@ -614,7 +615,7 @@ namespace LORVIVIO.Metadata.Data
             ITunable newTunable;
             foreach (var item in tunable.Items)
             {
-                newTunable = TunableFactory.Create(this.ParentModel as ITunable, item.Definition);
+                newTunable = TunableFactory.Create(this, item.Definition);
                 newTunable.SetTunableValue(item);
                 Items.Add(newTunable);
             }
