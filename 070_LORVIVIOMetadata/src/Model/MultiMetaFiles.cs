@@ -86,6 +86,7 @@ namespace LORVIVIO.Metadata.Model
             : base(null)
         {
             this.SetDefaults();
+            this.m_resolvedTunables = new Dictionary<ITunable, List<ITunable>>();
             if (filenames != null)
             {
                 foreach (String filename in filenames)
@@ -108,6 +109,7 @@ namespace LORVIVIO.Metadata.Model
                         this.Members.Add(member.FriendlyTypeName, root);
 
                         this.Deserialise(filenames, defDict);
+                        this.ResolveAndListen();
                     }
                     else
                     {
@@ -157,6 +159,11 @@ namespace LORVIVIO.Metadata.Model
             if (this.Filename != null && this.Filename.Length >= 2)
                 this.Filename = this.Filename.Substring(0, this.Filename.Length - 2);
 
+            this.ResolveAndListen();
+        }
+
+        private void ResolveAndListen()
+        {
             // This must run after MetaFiles is complete, because each node's list gets one entry
             // per file already in MetaFiles.
             foreach (ITunable root in this.Members.Values)
@@ -444,7 +451,7 @@ namespace LORVIVIO.Metadata.Model
                     }
                 }
 
-                if (foundTunable != null)
+                if (foundTunable != null && foundTunable == rootTunable)
                 {
                     if (parts.Length > 1)
                     {
