@@ -78,9 +78,9 @@ namespace LORVIVIO.Metadata.Parser
             get
             {
                 StringBuilder builder = new StringBuilder();
-                // Throws when ElementType is null, which happens after post-processing clears an
-                // unresolved struct element.
-                builder.AppendFormat("Array of {0}", ElementType.FriendlyTypeName);
+                // ElementType is null after post-processing clears an unresolved struct element;
+                // the recorded structure type name is used then.
+                builder.AppendFormat("Array of {0}", null != ElementType ? ElementType.FriendlyTypeName : ElementStructureType);
                 return (builder.ToString());
             }
 
