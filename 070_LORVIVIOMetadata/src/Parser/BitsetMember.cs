@@ -350,8 +350,8 @@ namespace LORVIVIO.Metadata.Parser
             }
 
             String type = reader.GetAttribute("type");
-            // Fixed types overwrite any numBits size with 8, 16 or 32. So numBits only takes
-            // effect for atBitSet, or when the type is missing or unknown.
+            // The fixed8/16/32 types overwrite any numBits size with 8, 16 or 32. So numBits only
+            // takes effect for fixed, atBitSet, or when the type is missing or unknown.
             switch (type)
             {
                 case "fixed8":
@@ -363,6 +363,8 @@ namespace LORVIVIO.Metadata.Parser
                     Size = 16;
                     break;
                 case "fixed":
+                    Type = BitsetType.Fixed;
+                    break;
                 case "fixed32":
                     Type = BitsetType.Fixed32;
                     Size = 32;
