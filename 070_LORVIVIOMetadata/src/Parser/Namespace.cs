@@ -135,7 +135,7 @@ namespace LORVIVIO.Metadata.Parser
 
                 // Depth-first search. The first match wins, and null is returned if nothing
                 // matches.
-                nsFind = (o as Namespace).Find(ns);
+                nsFind = (o as Namespace).Find(datatypeOrNamespace);
                 if (null != nsFind)
                     return (nsFind);
             }
