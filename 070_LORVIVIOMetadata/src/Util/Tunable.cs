@@ -24,10 +24,13 @@ namespace LORVIVIO.Metadata.Util
 
             foreach (ITunable child in tunableArray)
             {
+                ITunable found = null;
                 if (child is ITunableArray)
-                    return FindFirstArrayNamed(name, (child as ITunableArray));
+                    found = FindFirstArrayNamed(name, (child as ITunableArray));
                 else if (child is ITunableStructure)
-                    return FindFirstStuctureNamed(name, (child as ITunableStructure));
+                    found = FindFirstStuctureNamed(name, (child as ITunableStructure));
+                if (found != null)
+                    return found;
             }
 
             return null;
