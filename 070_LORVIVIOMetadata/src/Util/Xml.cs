@@ -615,7 +615,8 @@ namespace LORVIVIO.Metadata.Util
             // comparison is ordinal and case-sensitive.
             foreach (XmlNode node in parent.ChildNodes)
             {
-                if (node.Attributes[attr] != null &&
+                if (node.Attributes != null &&
+                    node.Attributes[attr] != null &&
                     node.Attributes[attr].Value == val)
                 {
                     return node as XmlElement;
