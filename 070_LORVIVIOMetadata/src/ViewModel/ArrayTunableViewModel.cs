@@ -101,6 +101,7 @@ namespace LORVIVIO.Metadata.ViewModel
                 }
 
                 row.EndEdit();
+                this.Data2.Rows.Add(row);
             }
         }
         #endregion // Initialisation Functions
