@@ -53,7 +53,8 @@ namespace LORVIVIO.Metadata.ViewModel
             // Children are copied from the model once; later changes to the model's children are
             // not reflected.
             if (m != null)
-                this.Children = new ObservableCollection<Object>(m.Children);
+                this.Children = new ObservableCollection<Object>(m.Children.Cast<Object>().Select(
+                    c => c is Namespace ? new NamespaceViewModel((Namespace)c) : c));
             else
                 this.Children = new ObservableCollection<Object>();
         }
