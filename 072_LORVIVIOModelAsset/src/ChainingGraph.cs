@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
 using LORVIVIO.Base.Math;
@@ -100,10 +101,10 @@ namespace LORVIVIO.Model.Asset
                 // ignored rather than filling the missing axes.
                 if (posX != null && posY != null && posZ != null)
                 {
-                    // double.Parse uses the current culture and throws on malformed text, so a bad
+                    // double.Parse uses the invariant culture and throws on malformed text, so a bad
                     // coordinate fails the whole node; the value is narrowed to float after
                     // parsing.
-                    this.Position = new Vector3f((float)double.Parse(posX.Value), (float)double.Parse(posY.Value), (float)double.Parse(posZ.Value));
+                    this.Position = new Vector3f((float)double.Parse(posX.Value, CultureInfo.InvariantCulture), (float)double.Parse(posY.Value, CultureInfo.InvariantCulture), (float)double.Parse(posZ.Value, CultureInfo.InvariantCulture));
                 }
             }
 
@@ -345,11 +346,10 @@ namespace LORVIVIO.Model.Asset
                         }
                     }
 
-                    if (path != null)
+                    if (path != null && startInPath.Next == null)
                     {
-                        // Inserting directly after the start node keeps the chain ordered; with a
-                        // branch, a second edge from the same node lands between the start and the
-                        // earlier successor.
+                        // Appending after the start node keeps the chain ordered; a branch from a
+                        // node that already has a successor opens a new path instead.
                         path.AddAfter(startInPath, endNode);
                     }
                     else
