@@ -74,9 +74,10 @@ namespace LORVIVIO.Model.Asset.GameText
                 sectionName = _globalSectionName;
             }
 
-            // Section names are stored lower-cased by the parser, so a mixed-case sectionName here
-            // will not match.
-            IGameTextSection section = allSections.FirstOrDefault(item => item.Name == sectionName);
+            // Section names are stored lower-cased by the parser, so the lookup name is lower-cased
+            // to match.
+            String lookupName = sectionName.ToLower();
+            IGameTextSection section = allSections.FirstOrDefault(item => item.Name == lookupName);
             if (section == null)
             {
                 throw new KeyNotFoundException(String.Format("A section with name '{0}' doesn't exist.",
