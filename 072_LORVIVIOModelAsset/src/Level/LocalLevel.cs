@@ -116,8 +116,17 @@ namespace LORVIVIO.Model.Asset.Level
                 bool retrieved = false;
 
                 // connect to bugstar to get the image for the level
-                BugstarConnection connection = new BugstarConnection(bugstarConfig.RESTService, bugstarConfig.AttachmentService);
-                connection.Login(bugstarConfig.ReadOnlyUsername, bugstarConfig.ReadOnlyPassword, "");
+                BugstarConnection connection = null;
+                try
+                {
+                    connection = new BugstarConnection(bugstarConfig.RESTService, bugstarConfig.AttachmentService);
+                    connection.Login(bugstarConfig.ReadOnlyUsername, bugstarConfig.ReadOnlyPassword, "");
+                }
+                catch (Exception e)
+                {
+                    Log.Log__Exception(e, "Unhandled exception during Bugstar connection.");
+                    connection = null;
+                }
 
                 if (connection != null)
                 {
@@ -299,8 +308,16 @@ namespace LORVIVIO.Model.Asset.Level
                 imageStreamSource = new FileStream(imageFile, FileMode.Open, FileAccess.Read, FileShare.Read);
                 BitmapImage bitmapImage = new BitmapImage();
                 bitmapImage.BeginInit();
+                bitmapImage.CacheOption = BitmapCacheOption.OnLoad;
                 bitmapImage.StreamSource = imageStreamSource;
-                bitmapImage.EndInit();
+                try
+                {
+                    bitmapImage.EndInit();
+                }
+                finally
+                {
+                    imageStreamSource.Close();
+                }
                 this.Image = bitmapImage;
                 this.Image.Freeze();
             }
