@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Xml.Linq;
@@ -193,13 +194,13 @@ namespace LORVIVIO.Model.Asset
                 
                 // Position is set only when all three coordinates exist. A partial element leaves
                 // Position at its default. Double.Parse throws on a value that is not a number and
-                // uses the current culture.
+                // uses the invariant culture.
                 if (xa != null && ya != null && za != null)
                 {
                     this.Position = new Vector3f(
-                        (float)Double.Parse(xa.Value),
-                        (float)Double.Parse(ya.Value),
-                        (float)Double.Parse(za.Value));
+                        (float)Double.Parse(xa.Value, CultureInfo.InvariantCulture),
+                        (float)Double.Parse(ya.Value, CultureInfo.InvariantCulture),
+                        (float)Double.Parse(za.Value, CultureInfo.InvariantCulture));
                 }
             }
 
