@@ -11,7 +11,7 @@ using LORVIVIO.ManagedRage;
 namespace LORVIVIO.Model.Asset
 {
     /// <summary>
-    /// Texture asset. Equality compares Hash, while ordering and GetHashCode use Name.
+    /// Texture asset. Equality and GetHashCode use Hash, while ordering uses Name.
     /// </summary>
     public class Texture : FileAssetBase, ITexture
     {
@@ -202,9 +202,8 @@ namespace LORVIVIO.Model.Asset
 
         public override int GetHashCode()
         {
-            // Uses Name while Equals uses Hash, so hash-based collections group by name, not by
-            // the equality rule.
-            return this.Name.GetHashCode();
+            // Uses Hash, matching Equals, so hash-based collections follow the equality rule.
+            return this.Hash.GetHashCode();
         }
         #endregion // IEquatable, IComparable Bullshit
     }
