@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
@@ -518,12 +519,12 @@ namespace LORVIVIO.Model.Map.SceneOverride
                             UInt32.Parse(recordEl.Attribute("Hash").Value),                            
                             UInt32.Parse(recordEl.Attribute("Guid").Value),
                             modelName,
-                            Single.Parse(recordEl.Attribute("PosX").Value),
-                            Single.Parse(recordEl.Attribute("PosY").Value),
-                            Single.Parse(recordEl.Attribute("PosZ").Value),
+                            Single.Parse(recordEl.Attribute("PosX").Value, CultureInfo.InvariantCulture),
+                            Single.Parse(recordEl.Attribute("PosY").Value, CultureInfo.InvariantCulture),
+                            Single.Parse(recordEl.Attribute("PosZ").Value, CultureInfo.InvariantCulture),
                             Int32.Parse(recordEl.Attribute("UserId").Value),
-                            Single.Parse(recordEl.Attribute("Distance").Value),
-                            Single.Parse(recordEl.Attribute("ChildDistance").Value),
+                            Single.Parse(recordEl.Attribute("Distance").Value, CultureInfo.InvariantCulture),
+                            Single.Parse(recordEl.Attribute("ChildDistance").Value, CultureInfo.InvariantCulture),
                             Int64.Parse(recordEl.Attribute("DateTimeSubmitted").Value)));                    
                 }
             }
