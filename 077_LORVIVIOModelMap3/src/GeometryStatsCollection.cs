@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Xml.Linq;
+using System.Globalization;
 using System.IO;
 using LORVIVIO.Base.Logging;
 
@@ -27,9 +28,9 @@ namespace LORVIVIO.Model.Map3
                         foreach (XElement archetype in item.Element("Archetypes").Elements("Item"))
                         {
                             String archetypeName = archetype.Element("Name").Value;
-                            // float.Parse uses the current culture, so a decimal separator in the
-                            // file that differs from the culture's fails to parse.
-                            float heuristic = float.Parse(archetype.Element("Heuristic").Attribute("value").Value);
+                            // float.Parse uses the invariant culture, so the file's decimal
+                            // separator is read the same on every machine.
+                            float heuristic = float.Parse(archetype.Element("Heuristic").Attribute("value").Value, CultureInfo.InvariantCulture);
 
                             // Duplicates across sections keep the first heuristic seen and ignore
                             // later ones.
