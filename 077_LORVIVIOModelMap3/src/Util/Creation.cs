@@ -117,8 +117,8 @@ namespace LORVIVIO.Model.Map3.Util
                 }
             }
 
-            // With a single entity there is nothing to link, so linking only runs for two or more.
-            if (entityPairs.Count > 1)
+            // Linking runs for any created entity, since even a single one may need its SLOD2 link flag.
+            if (entityPairs.Count > 0)
             {
                 // Link them all up together
                 IEnumerable<KeyValuePair<TargetObjectDef, Entity>> lodObjs = entityPairs.Where(item => item.Key.LOD != null);
