@@ -1,5 +1,6 @@
 using System;
 using System.Xml.Linq;
+using System.Globalization;
 using System.Runtime.Serialization;
 
 namespace LORVIVIO.Model.Statistics.Captures
@@ -75,25 +76,25 @@ namespace LORVIVIO.Model.Statistics.Captures
             XElement minElem = element.Element("min");
             if (minElem != null && minElem.Attribute("value") != null)
             {
-                Min = float.Parse(minElem.Attribute("value").Value);
+                Min = float.Parse(minElem.Attribute("value").Value, CultureInfo.InvariantCulture);
             }
 
             XElement maxElem = element.Element("max");
             if (maxElem != null && maxElem.Attribute("value") != null)
             {
-                Max = float.Parse(maxElem.Attribute("value").Value);
+                Max = float.Parse(maxElem.Attribute("value").Value, CultureInfo.InvariantCulture);
             }
 
             XElement avgElem = element.Element("average");
             if (avgElem != null && avgElem.Attribute("value") != null)
             {
-                Average = float.Parse(avgElem.Attribute("value").Value);
+                Average = float.Parse(avgElem.Attribute("value").Value, CultureInfo.InvariantCulture);
             }
 
             XElement stdElem = element.Element("std");
             if (stdElem != null && stdElem.Attribute("value") != null)
             {
-                StandardDeviation = float.Parse(stdElem.Attribute("value").Value);
+                StandardDeviation = float.Parse(stdElem.Attribute("value").Value, CultureInfo.InvariantCulture);
             }
         }
 
