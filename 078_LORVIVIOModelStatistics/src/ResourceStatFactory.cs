@@ -22,6 +22,8 @@ static public class ResourceStatFactory
         // "reports" and "*.xml"; the search also descends into every subdirectory.
         string path = System.IO.Path.GetDirectoryName(wildcard);
         string filter = System.IO.Path.GetFileName(wildcard);
+        if (String.IsNullOrEmpty(path))
+            path = ".";
 
         string[] filenames = Directory.GetFiles(path, filter, SearchOption.AllDirectories);
 
