@@ -75,8 +75,8 @@ namespace LORVIVIO.ObjectLinks
 
             string definitionPath = Path.Combine( branch.Metadata, "definitions", "tools", subpath);
             // The cache is keyed by the branch path, but an entry is added under the core project
-            // path when falling back. A fallback load is therefore never found by this lookup, and
-            // a second call reaches Add with a key that already exists.
+            // path when falling back. A fallback load is therefore not found by this lookup, so the
+            // fallback path is looked up again after falling back.
             if (MetaAssetResolver.StructDictCache.ContainsKey(definitionPath))
             {
                 return MetaAssetResolver.StructDictCache[definitionPath];
@@ -88,6 +88,10 @@ namespace LORVIVIO.ObjectLinks
                 // definition file.
                 IBranch project_branch = branch.Project.Config.CoreProject.Branches[branch.Name];
                 definitionPath = Path.Combine(project_branch.Metadata, "definitions", "tools", subpath);
+                if (MetaAssetResolver.StructDictCache.ContainsKey(definitionPath))
+                {
+                    return MetaAssetResolver.StructDictCache[definitionPath];
+                }
             }
             psc.Load(branch, definitionPath);
             MetaAssetResolver.StructDictCache.Add(definitionPath, psc);
