@@ -62,7 +62,14 @@ namespace LORVIVIO.ObjectLinks
 		{
 			// The finaliser writes out pending nodes. It runs on the finaliser thread, where Log
 			// and other managed objects may already be finalised.
-			FlushEditedNodes();
+			try
+			{
+				FlushEditedNodes();
+			}
+			catch (Exception)
+			{
+				// Nothing can be reported or rethrown from the finaliser thread.
+			}
 		}
 		#endregion
 
