@@ -324,7 +324,7 @@ namespace LORVIVIO.ObjectLinks
         {
             string metaFilePath = MetaAssetResolver.GetMetaFilePath(branchOption == null ? linkMgr.Branch : branchOption, Guid, MetaTypes.MetaTypeLinks);
             // If the two filenames don't match up any more delete the old file.
-            if (m_Filename != metaFilePath)
+            if (branchOption == null && m_Filename != metaFilePath)
             {
                 try
                 {
@@ -338,18 +338,20 @@ namespace LORVIVIO.ObjectLinks
                     linkMgr.Log.ToolError("trying to delete old link file failed: {0}", m_Filename);
                 }
             }
-            m_Filename = metaFilePath;
+            if (branchOption == null)
+                m_Filename = metaFilePath;
             this.CleanChannels();
             StructureTunable metaDataRoot = null;
             try
             {
-                // A changed definition shows up here as KeyNotFoundException. That leaves the root
-                // null, and the existing file is then deleted.
+                // A changed definition shows up here as KeyNotFoundException. The existing file is
+                // then kept and false is returned.
                 metaDataRoot = this.ToTunable(GetPscDef(linkMgr), null);
             }
             catch (KeyNotFoundException)
             {
                 linkMgr.Log.ToolError("There has been a KeyNotFoundException during attempted meta data serialisation. Likely the psc file has changed.");
+                return false;
             }
             if (metaDataRoot == null)
             {
@@ -366,7 +368,7 @@ namespace LORVIVIO.ObjectLinks
                     linkMgr.Log.ToolError("Link deletion failed for file {0}", metaFilePath);
                 }
                 // Returns true even when deletion fails. Save failures further down also return
-                // true, so false never comes from this method.
+                // true; false comes only from a definition mismatch.
                 return true;
             }
 
