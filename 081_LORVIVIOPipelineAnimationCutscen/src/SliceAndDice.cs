@@ -58,6 +58,26 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.SliceDice
             return p.ExitCode;
         }
 
+        private static String[] SortByRangeIndex(String[] files)
+        {
+            String[] sorted = (String[])files.Clone();
+            Array.Sort<String>(sorted, delegate(String a, String b) { return RangeIndexOf(a).CompareTo(RangeIndexOf(b)); });
+            return sorted;
+        }
+
+        private static int RangeIndexOf(String file)
+        {
+            // The range index is the number at the end of the piece's name; the tool may write the
+            // ";" of ";index" as another character.
+            String name = Path.GetFileNameWithoutExtension(file);
+            int start = name.Length;
+            while (start > 0 && Char.IsDigit(name[start - 1]))
+                --start;
+            int value;
+            int.TryParse(name.Substring(start), out value);
+            return value;
+        }
+
         #endregion // Private Processing functions
         
         #region EST File Processing
@@ -120,10 +140,10 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.SliceDice
                         XmlNode startsec = timeItems[i].SelectSingleNode("Second");
                         XmlNode startfrm = timeItems[i].SelectSingleNode("Frame");
 
-                        // Converts to seconds at 30 frames per second. The Hour field is read but
-                        // not used, and the minute value is multiplied by 30 rather than 60. For
-                        // example, 1 min 2 s 15 frames gives 30 + 2 + 0.5 = 32.5.
-                        float start = (float)(System.Convert.ToDouble(startmin.Attributes["value"].Value) * 30d +
+                        // Converts to seconds at 30 frames per second. For example, 1 min 2 s
+                        // 15 frames gives 60 + 2 + 0.5 = 62.5.
+                        float start = (float)(System.Convert.ToDouble(starthr.Attributes["value"].Value) * 3600d +
+                                       System.Convert.ToDouble(startmin.Attributes["value"].Value) * 60d +
                                        System.Convert.ToDouble(startsec.Attributes["value"].Value) +
                                        System.Convert.ToDouble(startfrm.Attributes["value"].Value) / 30d);
 
@@ -132,7 +152,8 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.SliceDice
                         XmlNode endsec = timeItems[i + 1].SelectSingleNode("Second");
                         XmlNode endfrm = timeItems[i + 1].SelectSingleNode("Frame");
 
-                        float end = (float)(System.Convert.ToDouble(endmin.Attributes["value"].Value) * 30d +
+                        float end = (float)(System.Convert.ToDouble(endhr.Attributes["value"].Value) * 3600d +
+                                     System.Convert.ToDouble(endmin.Attributes["value"].Value) * 60d +
                                      System.Convert.ToDouble(endsec.Attributes["value"].Value) +
                                      System.Convert.ToDouble(endfrm.Attributes["value"].Value) / 30d);
 
@@ -148,7 +169,7 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.SliceDice
                     for (int i = 1; i < item.Ranges.Count; i++)
                     {
                         droppedTime += item.Ranges[i].Key - item.Ranges[i - 1].Value;
-                        item.AjustedRanges[i] = new KeyValuePair<float, float>(item.Ranges[i - 1].Value, item.Ranges[i].Value - droppedTime);
+                        item.AjustedRanges[i] = new KeyValuePair<float, float>(item.Ranges[i].Key - droppedTime, item.Ranges[i].Value - droppedTime);
                         item.DroppedTimes[i - 1] = droppedTime;
                     }
 
@@ -204,7 +225,7 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.SliceDice
                 animWriter.Close();
                 outWriter.Close();
 
-                String argument = String.Format("-animlist={0} -outlist={1} -op crop={2},{3} -nopopups", animFile, outFile, range.Key, range.Value);
+                String argument = String.Format("-animlist=\"{0}\" -outlist=\"{1}\" -op crop={2},{3} -nopopups", animFile, outFile, range.Key, range.Value);
 
                 if (RunProcess(animEditExe, argument, log) != 0)
                     return false;
@@ -220,7 +241,7 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.SliceDice
                 // avoid joining outputs back into themselves.
                 if (dirName != "faces")
                 {
-                    String[] dirAnimFiles = Directory.GetFiles(entry, "*.anim");
+                    String[] dirAnimFiles = SortByRangeIndex(Directory.GetFiles(entry, "*.anim"));
                     // create the directory if we need to
                     String newOutputDir = Path.Combine(outputDir, shotName, dirName.EndsWith("_face")? "faces": String.Empty);
                     if (!Directory.Exists(newOutputDir))
@@ -270,7 +291,7 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.SliceDice
                 String dirName = Path.GetFileName(entry);
                 if (dirName != "faces")
                 {
-                    String[] dirClipFiles = Directory.GetFiles(entry, "*.clip");
+                    String[] dirClipFiles = SortByRangeIndex(Directory.GetFiles(entry, "*.clip"));
                     String argument = String.Format(@"-clips={0} -out={1} -nopopups -hidealloc",
                                                         String.Join(",", dirClipFiles), Path.Combine(outputDir, shotName, dirName.EndsWith("_face") ? "faces" : String.Empty, dirName));
 
