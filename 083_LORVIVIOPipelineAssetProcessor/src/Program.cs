@@ -127,8 +127,8 @@ namespace LORVIVIO.Pipeline.AssetProcessor
                     if (failedConversion)
                     {
                         log.ErrorCtx(LOG_CTX, "Skipping AssetProcessor for {0}.", config.Output.AbsolutePath);
-                        // Continue still runs the finally block, so the output file is written
-                        // even for a skipped configuration.
+                        // Continue still runs the finally block, but nothing is written to the
+                        // output stream, so the existing output file is left untouched.
                         continue;
                     }
 
@@ -178,15 +178,18 @@ namespace LORVIVIO.Pipeline.AssetProcessor
                     if (log.HasErrors || LORVIVIO.Base.Logging.Log.StaticLog.HasErrors)
                         result = Constants.Exit_Failure;
 
-                    log.MessageCtx(LOG_CTX, "Writing output file: {0}", config.Output.AbsolutePath);
-                    // The output is written even after a failure or skip, with FileMode.Create
-                    // replacing any existing file.
-                    using (FileStream fs = new FileStream(config.Output.AbsolutePath, FileMode.Create))
+                    // The output is written even after a task failure, with FileMode.Create
+                    // replacing any existing file; an empty stream (skip) is not written.
+                    if (output.Length > 0)
                     {
-                        // Rewinds the stream, since the archive has left its position at the end.
-                        output.Seek(0, SeekOrigin.Begin);
-                        output.CopyTo(fs);
-                    };
+                        log.MessageCtx(LOG_CTX, "Writing output file: {0}", config.Output.AbsolutePath);
+                        using (FileStream fs = new FileStream(config.Output.AbsolutePath, FileMode.Create))
+                        {
+                            // Rewinds the stream, since the archive has left its position at the end.
+                            output.Seek(0, SeekOrigin.Begin);
+                            output.CopyTo(fs);
+                        };
+                    }
                     output.Close();
                 }
             }
