@@ -378,6 +378,7 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
                     {
                         processLog.WarningCtx(LOG_CTX, "Force Rebuild flag set.");
                         CurrentAssetBuilderJob.EngineFlags |= LORVIVIO.Pipeline.Core.EngineFlags.ForceRebuild;
+                        engineFlags |= LORVIVIO.Pipeline.Core.EngineFlags.ForceRebuild;
                     }
 
                     // Inputs are empty here only when deletion handling removed every mapping.
