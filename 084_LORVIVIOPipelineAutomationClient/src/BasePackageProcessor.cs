@@ -615,7 +615,7 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
                         try
                         {
                             File.Copy(Path.Combine(sceneDownloadCacheDir, RpfZipsToUploadFileName), 
-                                Path.Combine(sceneDownloadCacheDir.Replace("client", "server"), RpfZipsToUploadFileName));
+                                Path.Combine(sceneDownloadCacheDir.Replace("client", "server"), RpfZipsToUploadFileName), true);
                             success = success && true;
                         }
                         catch (Exception ex)
