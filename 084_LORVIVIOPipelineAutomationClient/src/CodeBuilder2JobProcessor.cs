@@ -450,6 +450,8 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
         private void InitialiseBuildEnvironment(IUniversalLog log)
         {
             this.BuildEnvironment = new Dictionary<String, String>();
+            if (!Parameters.ContainsKey(PARAM_BUILD_ENVIRONMENT))
+                return;
             IEnumerable<String> envVars = ((IEnumerable<Object>)Parameters[PARAM_BUILD_ENVIRONMENT]).OfType<String>();
             foreach (String keyValueStr in envVars)
             {
@@ -781,7 +783,7 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
         {
             string desc = String.Format("Shelve QA Automated Integration for changelist #{0}", clToUnshelve);
             P4PendingChangelist changelist = p4.CreatePendingChangelist(desc);
-            outCL = changelist.Number;
+            outCL = (changelist != null) ? changelist.Number : 0;
 
             if( changelist != null )
             {
