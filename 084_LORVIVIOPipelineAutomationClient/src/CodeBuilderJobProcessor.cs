@@ -159,13 +159,13 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
             outputThread.Start(process);
             errorThread.Start(process);
 
-            // The readers loop until aborted and never stop on their own, so they are aborted as
-            // soon as the process has exited.
+            // The readers stop at the end of their streams, so they are joined once the process
+            // has exited to let them drain any remaining output.
             process.WaitForExit();
             
-            // Kill the threads
-            outputThread.Abort();
-            errorThread.Abort();
+            // Wait for the reader threads to finish
+            outputThread.Join();
+            errorThread.Join();
             
             // A non-zero exit code is passed through unchanged, and -1 is also returned when the
             // command file is missing.
@@ -324,7 +324,11 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
                     {
                         output = p.StandardOutput.ReadLine();
                         // Empty stdout lines are dropped. At end of stream ReadLine returns null,
-                        // and the loop keeps polling until it is aborted.
+                        // and the loop ends.
+                        if (output == null)
+                        {
+                            break;
+                        }
                         if (!String.IsNullOrEmpty(output))
                         {
                             ParseLine(output);
@@ -334,8 +338,7 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
                     {
                     }
 
-                    // This yields the CPU between reads so the loop does not spin at full speed
-                    // after the stream ends.
+                    // This yields the CPU between reads so the loop does not spin at full speed.
                     Thread.Sleep(1);
                 }
             }
@@ -357,6 +360,10 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
                     try
                     {
                         output = p.StandardError.ReadLine();
+                        if (output == null)
+                        {
+                            break;
+                        }
                         // Every non-blank stderr line counts as an error, whatever its content.
                         if (!String.IsNullOrWhiteSpace(output))
                         {
