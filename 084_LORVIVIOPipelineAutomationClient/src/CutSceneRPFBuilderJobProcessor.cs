@@ -239,7 +239,7 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
                             String authoringScene = FindBuildTokens(Log, job, BuildToken.CutSceneName).FirstOrDefault();
 
                             exportPath = Path.Combine(theBranch.Environment.Subst("$(export)"), "anim", "cutscene", authoringScene);
-                            if (System.IO.Directory.Exists(exportPath))
+                            if (zipsToCopy.Count == 0 && System.IO.Directory.Exists(exportPath))
                             {
                                 try
                                 {
