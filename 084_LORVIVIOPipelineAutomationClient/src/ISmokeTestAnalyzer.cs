@@ -634,12 +634,11 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
 
                     string sBranchBuild = Branch.Build;
 
-                    string looseSyncCommand = String.Format(@"{0}{1}{2} {3}", sBranchBuild, @"\", "%%1", SyncTo);
+                    string looseSyncCommand = String.Format(@"{0}{1}{2}{3}", sBranchBuild, @"\", "%%1", SyncTo);
                     SyncCommand(p4, looseSyncCommand, "loose");
 
                     // SyncTo is appended straight after "\..." with no space, so it must carry its
-                    // own revision specifier. The loose command above instead puts a space before
-                    // it.
+                    // own revision specifier. The loose command above appends it the same way.
                     string commonSyncCommand = String.Format(@"{0}{1}{2}{3}", sBranchBuild, @"\common", @"\...", SyncTo);
                     SyncCommand(p4, commonSyncCommand, "common");
 
