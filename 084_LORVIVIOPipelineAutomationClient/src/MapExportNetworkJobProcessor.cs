@@ -616,11 +616,10 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
 
                             string artDirectory = Path.GetFullPath(Options.Branch.Environment.Subst("$(art)"));
 
-                            // Paths are lowercased before the Contains test, but artDirectory is
-                            // not, so an art path with capitals never matches. Those files are
-                            // then included as well.
+                            // Both the paths and artDirectory are lowercased before the Contains
+                            // test, so the match ignores case.
                             IEnumerable<string> excludedChangelistFiles = deps.Select(fileMap => Path.GetFullPath(fileMap.LocalFilename).ToLower())
-                                .Where(fileMap => !fileMap.Contains(artDirectory));
+                                .Where(fileMap => !fileMap.Contains(artDirectory.ToLower()));
 
                                 if (excludedChangelistFiles.Any())
                                 {
