@@ -306,6 +306,8 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
                     {
                         foreach (XElement child in element.Nodes())
                         {
+                            if (memoryBucketIndex == MemBucketNames.Count())
+                                break;
                             if (skipped == false)
                             {
                                 // A bucket starts only when a "name" child matches the next
@@ -709,7 +711,7 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
             {
                 if (i >= newPerf.MemoryHeaps.Count())
                     continue;
-                if (i >= MemHeapThreshold.Count())
+                if (MemHeapThreshold == null || i >= MemHeapThreshold.Count())
                     continue;
 
                 // Score memory heaps
@@ -761,7 +763,7 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
             {
                 if (i >= newPerf.StreamingModules.Count())
                     continue;
-                if (i >= StreamingModuleThreshold.Count())
+                if (StreamingModuleThreshold == null || i >= StreamingModuleThreshold.Count())
                     continue;
 
                 // Score streaming modules
