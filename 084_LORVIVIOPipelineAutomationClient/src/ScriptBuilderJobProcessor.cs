@@ -194,9 +194,8 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
             {
                 IEnumerable<uint> changelists =
                     TriggerHelper.ChangelistNumbers(job.Trigger);
-                // Max throws InvalidOperationException on an empty sequence, so a non-user trigger
-                // with no changelists fails here before the Any branch can run.
-                changelistNumber = changelists.Max();
+                // A non-user trigger with no changelists keeps changelist number 0.
+                changelistNumber = changelists.Any() ? changelists.Max() : 0;
                 // Two or more changelists give a range, e.g. "dev.game.debug.inc.CL100-105"; one
                 // gives "...CL105".
                 if (changelists.HasAtLeast(2))
@@ -252,9 +251,12 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
                     // run yet.
                     SetPostBuildEnvironment(jobLog, stageSucceeded[CurrentBuildStage]);
                 }
+                else
+                {
+                    SetPostBuildEnvironment(jobLog, false);
+                }
                 
                 // Do the postbuild.
-                if (stageSucceeded[CurrentBuildStage])
                 {
                     this.BuildStage = ScriptBuilderBuildStage.PostBuild;
                     stageSucceeded[CurrentBuildStage] = Postbuild(jobLog, CurrentJob, BuildEnvironment, ReadStandardOutput, ReadStandardError);
@@ -342,7 +344,7 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
             this.BuildEnvironment = new Dictionary<string, string>();
 
             // Add custom build environment pieces.
-            IEnumerable<string> environmentItems = ((IEnumerable<object>)Parameters[PARAM_BUILD_ENVIRONMENT]).OfType<string>();
+            IEnumerable<string> environmentItems = Parameters.ContainsKey(PARAM_BUILD_ENVIRONMENT) ? ((IEnumerable<object>)Parameters[PARAM_BUILD_ENVIRONMENT]).OfType<string>() : Enumerable.Empty<string>();
             // Entries are "NAME=VALUE"; an item with no '=' or more than one is skipped (with a
             // warning only when a log is supplied).
             foreach (string item in environmentItems)
@@ -398,9 +400,9 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
                         String name = match.Groups[1].Value;
                         String value = match.Groups[2].Value;
 
-                        // Add throws if a command sets a name already present, such as one of the
-                        // automation variables or a parameter-driven entry.
-                        this.BuildEnvironment.Add(name, value);
+                        // A command that sets a name already present, such as one of the
+                        // automation variables or a parameter-driven entry, overrides it.
+                        this.BuildEnvironment[name] = value;
                     }
                 }
             }
