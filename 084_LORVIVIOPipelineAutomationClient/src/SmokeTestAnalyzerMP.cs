@@ -64,9 +64,8 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
 
             bool succeeded = WatchForCrashes(out outCrashMsg);
 
-            // Always reports success. The result of WatchForCrashes does not affect the job
-            // outcome.
-            return true;
+            // The result of WatchForCrashes decides the job outcome.
+            return succeeded;
         }
 
         private void OnRunFinished(LogMonitor log, ISmoketestTarget target)
@@ -77,8 +76,8 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
 
         /// <summary>
         /// Polls once a second until GameRunTimeMS has passed. When CurrentJob.RebootOnFailure is
-        /// set, a target that is no longer running the game is relaunched. The succeeded flag is
-        /// never cleared, so this always returns true.
+        /// set, a target that is no longer running the game is relaunched. Returns false if any
+        /// target stopped running the game.
         /// </summary>
         protected virtual Boolean WatchForCrashes(out String outCrashMsg)
         {
@@ -96,6 +95,8 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
                     observer.Tick();
                     if (false == observer.IsTargetRunningGame())
                     {
+                        succeeded = false;
+                        outCrashMsg = "Target stopped running the game.";
                         if (CurrentJob.RebootOnFailure)
                         {
                             observer.Target.Relaunch();
