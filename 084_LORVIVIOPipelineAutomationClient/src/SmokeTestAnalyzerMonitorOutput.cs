@@ -150,17 +150,19 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
             if (Job.FilesToUpdate.Any())
             {
                 String filestoEdit = "";
+                List<String> editPaths = new List<String>();
                 foreach (String file in Job.FilesToUpdate)
                 {
-                    // Every path goes into one string with spaces between. The string is passed to
-                    // p4 as a single argument, so more than one file, or a path with a space,
-                    // reaches p4 as one filespec.
-                    filestoEdit += Options.Branch.Environment.Subst(file) + " ";
+                    // Each path is passed to p4 as its own argument. The joined string with
+                    // spaces between is kept for logging only.
+                    // Forward slashes become backslashes for local Windows paths.
+                    String editPath = Options.Branch.Environment.Subst(file).Replace("/", "\\");
+                    editPaths.Add(editPath);
+                    filestoEdit += editPath + " ";
                 }
-                // Forward slashes become backslashes for local Windows paths.
-                filestoEdit = filestoEdit.Replace("/", "\\").Trim();
-                p4.Run("sync", new[] { filestoEdit });
-                P4RecordSet plRecE = p4.Run("edit", new[] {"-c",pendingCLNum, filestoEdit });
+                filestoEdit = filestoEdit.Trim();
+                p4.Run("sync", editPaths.ToArray());
+                P4RecordSet plRecE = p4.Run("edit", new[] {"-c",pendingCLNum }.Concat(editPaths).ToArray());
                 if (plRecE.HasErrors())
                 {
                     Log.ErrorCtx(LOG_CTX, "Errors ocurred during p4 edit command: -c {0} {1}", pendingCLNum, filestoEdit);
