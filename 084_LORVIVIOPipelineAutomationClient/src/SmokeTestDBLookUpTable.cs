@@ -104,11 +104,13 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
                 }
             }
 
-            // Reloads only when something was inserted. CacheTable skips reloading if
-            // columnNames[0] is cached already, so a later name added in this call may not get its
-            // id.
+            // Reloads only when something was inserted. The cache is cleared first because
+            // CacheTable skips reloading if columnNames[0] is cached already.
             if (nNewRows > 0)
+            {
+                this.LookUpTable.Clear();
                 CacheTable(sqlConnection, log, columnNames);
+            }
         }
 
         protected void Dump(IUniversalLog log)
