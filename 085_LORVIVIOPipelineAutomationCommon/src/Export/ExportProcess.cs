@@ -145,7 +145,7 @@ namespace LORVIVIO.Pipeline.Automation.Common.Export
 				DateTime.TryParse(xmlExportProcessElem.XPathSelectElement("ExportAt").Value, out m_dtExportAt);
 
 				ExportTime = TimeSpan.MinValue;
-				TimeSpan.TryParse(xmlExportProcessElem.XPathSelectElement("ExportTime").Value, out m_tsExportTime);
+				ExportTime = (TimeSpan)xmlExportProcessElem.XPathSelectElement("ExportTime");
 			}
 			catch (Exception ex)
 			{
