@@ -119,9 +119,9 @@ namespace LORVIVIO.Pipeline.Automation.Common.JobManagement
 
                     (this.Groups as List<DispatchGroup>).Clear();
 
-                    // The field is replaced by a new list, so a later call locks that new list,
-                    // not the one locked here.
-                    this.Groups = dispatchGroups;
+                    // The existing list is refilled in place, so a later call locks the same list
+                    // as the one locked here.
+                    (this.Groups as List<DispatchGroup>).AddRange(dispatchGroups);
                 }
             }
             catch (Exception ex)
@@ -355,8 +355,8 @@ namespace LORVIVIO.Pipeline.Automation.Common.JobManagement
                     break;
                 case ItemType.RegEx:
                     string regExFilename = itemElement.Attribute("value").Value;
-                    // The value is expanded before substitution for the main branch, but the DLC
-                    // projects below substitute the unexpanded value.
+                    // The value is expanded before substitution for the main branch and for the
+                    // DLC projects below.
                     string expandedPath = LORVIVIO.SourceControl.Perforce.Util.AsciiExpansion.Expand(regExFilename);
                     string expandedParsedPath = this.CommandOptions.Branch.Environment.Subst(expandedPath).Replace("/", "\\");
                     ICollection<String> paths2 = new List<string>(new String[] { expandedParsedPath });
@@ -367,7 +367,7 @@ namespace LORVIVIO.Pipeline.Automation.Common.JobManagement
                         IProject proj = projInfo.Value;
                         if (proj.Branches.ContainsKey(currentBranchName2))
                         {
-                            string filename = proj.Branches[currentBranchName2].Environment.Subst(regExFilename).Replace("/", "\\");
+                            string filename = proj.Branches[currentBranchName2].Environment.Subst(expandedPath).Replace("/", "\\");
                             paths2.Add(filename);
                         }
                     }
