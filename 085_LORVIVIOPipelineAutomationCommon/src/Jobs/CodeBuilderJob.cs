@@ -114,10 +114,10 @@ namespace LORVIVIO.Pipeline.Automation.Common.Jobs
             {
                 InitializeBuildConfigurations();
             }
-            // First() throws InvalidOperationException when the configurations file was missing or
-            // had no configuration entries, because the set is then null or empty. HashSet order
+            // Configuration is left null when the configurations file was missing or had no
+            // configuration entries, because the set is then null or empty. HashSet order
             // is not guaranteed, so "first" is not necessarily the first entry in the file.
-            this.Configuration = BuildConfigurations.First();
+            this.Configuration = (null != BuildConfigurations) ? BuildConfigurations.FirstOrDefault() : null;
             this.BuildSystem = BuildSystemType.Incredibuild;
 
             this.BuildCodeCommand = BuildCommand.Build;
@@ -506,10 +506,9 @@ namespace LORVIVIO.Pipeline.Automation.Common.Jobs
                 }
                 
 
-                // XPath "UploadFile" only matches direct children, but Serialise nests these
-                // elements under UploadFiles. As a result, this block is skipped for serialised
-                // jobs.
-                if (xmlJobElem.XPathSelectElement("UploadFile") != null)
+                // Serialise nests these elements under UploadFiles, so they are matched at any
+                // depth.
+                if (xmlJobElem.Descendants("UploadFile").Any())
                 {
                     // Upload Files
                     IEnumerable<XElement> xmlUploadFiles = xmlJobElem.Descendants("UploadFile");
