@@ -106,7 +106,7 @@ namespace LORVIVIO.Pipeline.Automation.Common.Jobs
             Guid triggerId = default(Guid),
             DateTime triggeredAt = default(DateTime))
             : base(branch, CapabilityType.CommandRunner, change, pathnamesToProcess, monitoringPaths,
-            prebuildCommands, postbuildCommands, null, new Guid())
+            prebuildCommands, postbuildCommands, null, triggerId)
         {
             this.Commands = commands;
             this.CommandName = commandName;
