@@ -54,9 +54,9 @@ namespace LORVIVIO.Pipeline.Automation.Common.Jobs
             {
                 MapExportJob exportJob = CreateBasicJob(branch, tree, p4, mapDccFilename, network);
 
-                // Stops at the first failure but still returns the jobs built before it, so a
-                // caller cannot tell a partial list from a complete one.
-                if (null == exportJob) return exportJobs;  //  if any files fail, best not to submit anything at all.
+                // Stops at the first failure and returns no jobs, so nothing from a partial batch
+                // is submitted.
+                if (null == exportJob) return new List<MapExportJob>();  //  if any files fail, best not to submit anything at all.
                 IEnumerable<string> pathnamesToProcess = exportJob.ExportProcesses.Select(p => p.DCCSourceFilename);
                 exportJob.Trigger = new Triggers.UserRequestTrigger(Environment.UserName, pathnamesToProcess);
                 exportJobs.Add(exportJob);
@@ -137,9 +137,8 @@ namespace LORVIVIO.Pipeline.Automation.Common.Jobs
                             }
                         }
                     }
-                    // Adds every output again, so paths added in the loop above appear twice. This
-                    // cast throws if an output is not a File.
-                    outputProcessFiles.AddRange(subProcess.Outputs.Select(output => (((LORVIVIO.Pipeline.Content.File)output).AbsolutePath)));                  
+                    // Adds any File outputs whose paths the loop above has not already listed.
+                    outputProcessFiles.AddRange(subProcess.Outputs.OfType<LORVIVIO.Pipeline.Content.File>().Select(output => output.AbsolutePath).Where(path => !outputProcessFiles.Contains(path)).ToList());                  
                 }
             }
             if (!texturesRequired.Any())
