@@ -266,6 +266,10 @@ namespace LORVIVIO.Pipeline.Automation.Common.Tasks
         protected static DateTime GetNextScheduledTime(TimedTrigger timedTrigger)
         {
             TimeSpan timeElapsed = DateTime.UtcNow - timedTrigger.Start;
+            if (timeElapsed < TimeSpan.Zero)
+            {
+                return timedTrigger.Start;
+            }
 
             // percentage of how far we are into the current interval.
             double percentageComplete = ((double)timeElapsed.Ticks % timedTrigger.Interval.Ticks) / timedTrigger.Interval.Ticks;
