@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.ServiceModel.Channels;
 using LORVIVIO.Pipeline.Automation.Database.Common.ServiceContract;
 using LORVIVIO.Pipeline.Automation.Database.Domain.Entities;
@@ -234,9 +235,9 @@ namespace LORVIVIO.Pipeline.Automation.Database.Consumers
             try
             {
                 // Both dates go to UTC before formatting, so the same moment gives the same text
-                // whatever the caller's time zone. ToString() with no format uses the current
-                // culture, so the text depends on the calling machine's culture settings.
-                return GetAllJobsByDate(from.ToUniversalTime().ToString(), to.ToUniversalTime().ToString(), server, limit, offset);
+                // whatever the caller's time zone. The sortable format with the invariant
+                // culture keeps the text independent of the calling machine's culture settings.
+                return GetAllJobsByDate(from.ToUniversalTime().ToString("s", CultureInfo.InvariantCulture), to.ToUniversalTime().ToString("s", CultureInfo.InvariantCulture), server, limit, offset);
             }
             catch (Exception ex)
             {
@@ -265,7 +266,7 @@ namespace LORVIVIO.Pipeline.Automation.Database.Consumers
                 // Type names go over the wire as the assembly-qualified name, so the server
                 // receives the full name with assembly and version, not the short class name. A
                 // null type throws NullReferenceException here, before any call is made.
-                return GetAllJobsByDateAndType(type.AssemblyQualifiedName, from.ToUniversalTime().ToString(), to.ToUniversalTime().ToString(), server, limit, offset);
+                return GetAllJobsByDateAndType(type.AssemblyQualifiedName, from.ToUniversalTime().ToString("s", CultureInfo.InvariantCulture), to.ToUniversalTime().ToString("s", CultureInfo.InvariantCulture), server, limit, offset);
             } 
             catch (Exception ex)
             {
@@ -279,7 +280,7 @@ namespace LORVIVIO.Pipeline.Automation.Database.Consumers
             {
                 // Only the dates are converted here; typeStr is passed through unchanged, so it
                 // must already be in the form the server expects.
-                return GetAllJobsByDateAndType(typeStr, from.ToUniversalTime().ToString(), to.ToUniversalTime().ToString(), server, limit, offset);
+                return GetAllJobsByDateAndType(typeStr, from.ToUniversalTime().ToString("s", CultureInfo.InvariantCulture), to.ToUniversalTime().ToString("s", CultureInfo.InvariantCulture), server, limit, offset);
             }
             catch (Exception ex)
             {
