@@ -101,6 +101,7 @@ namespace LORVIVIO.Pipeline.Automation.Database.Server.TransactionManager
             // Each call gets a fresh id, and this object is returned while the task may still be
             // running.
             this.AsyncTaskResults = new AsyncCommandResult(Guid.NewGuid());
+            IAsyncCommandResult asyncResults = this.AsyncTaskResults;
 
             this.AsyncTask = new ActionTask("", (context, progress) =>
             {
@@ -110,13 +111,13 @@ namespace LORVIVIO.Pipeline.Automation.Database.Server.TransactionManager
                     {
                         BeginTransaction();
 
-                        T result = command(this.Locator, this.AsyncTaskResults);
+                        T result = command(this.Locator, asyncResults);
 
                         CommitTransaction();
 
                         // The result is published only after the commit succeeds, so a failed
                         // commit reports an exception and never a result.
-                        this.AsyncTaskResults.Result = result;
+                        asyncResults.Result = result;
                     }
                     catch (WebFaultException<string> ex)
                     {
@@ -124,27 +125,27 @@ namespace LORVIVIO.Pipeline.Automation.Database.Server.TransactionManager
                         Rollback();
                         // Background errors are not rethrown, so callers must check Exception to
                         // tell failure from success.
-                        this.AsyncTaskResults.Exception = ex.ToString();
+                        asyncResults.Exception = ex.ToString();
                     }
                     catch (Exception ex)
                     {
                         this.Log.ToolException(ex, "Unexpected exception occurred while executing a command.");
                         Rollback();
-                        this.AsyncTaskResults.Exception = ex.ToString();
+                        asyncResults.Exception = ex.ToString();
                     }
                 }
                 finally
                 {
                     // Runs on success and on failure, so callers polling Progress always see it
                     // reach 1 when the task ends.
-                    this.AsyncTaskResults.Message = null;
-                    this.AsyncTaskResults.Progress = 1;
+                    asyncResults.Message = null;
+                    asyncResults.Progress = 1;
                 }
             });
 
             this.AsyncTask.ExecuteAsync(new TaskContext());
 
-            return this.AsyncTaskResults;
+            return asyncResults;
         }
 
         private void BeginTransaction()
