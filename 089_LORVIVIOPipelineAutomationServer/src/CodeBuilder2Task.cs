@@ -696,6 +696,7 @@ namespace LORVIVIO.Pipeline.Automation.ServerHost.Tasks
             if (!File.Exists(monitoringFilename) && this.MonitoredPaths.Count() == 0)
             {
                 Log.ErrorCtx(LOG_CTX, "Monitoring file does not exist ({0}).  Asset builder task will not be monitoring any locations.", monitoringFilename);
+                return;
             }
 
             // This timestamp is only used for logging changes. The file is reparsed every cycle
