@@ -193,7 +193,7 @@ namespace LORVIVIO.Pipeline.Automation.ServerHost.Tasks
                 IEnumerable<XElement> xmlJobs = jobDefDocument.Descendants("Job");
 
                 // Append wildcards to our monitoring paths
-                monitoringPaths.ForEach(f => f += "/...");
+                monitoringPaths = monitoringPaths.Select(f => f + "/...").ToList();
 
                 xmlJobs.ForEach(xmlJob =>
                 {
