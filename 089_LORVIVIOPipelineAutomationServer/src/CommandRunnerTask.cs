@@ -236,7 +236,7 @@ namespace LORVIVIO.Pipeline.Automation.ServerHost.Tasks
         {
             int consumedFiles = 0;
 
-            foreach(CommandRunnerSubTask task in Tasks)
+            foreach(CommandRunnerSubTask task in Tasks.Where(t => null != t.MonitorPaths))
             {
                 ICollection<String> monitoredFilenames = new List<String>();                
                 foreach (String p in task.MonitorPaths)
@@ -518,6 +518,7 @@ namespace LORVIVIO.Pipeline.Automation.ServerHost.Tasks
             // select right command.
             CommandRunnerSubTask task = Tasks.Where(t => t.Name == commandJob.CommandName).FirstOrDefault();
             List<IEmailRecipient> sendList = new List<IEmailRecipient>();
+            if (null != task)
             foreach (IEmailRecipient addressee in task.Notifications)
             {
                 if (NotificationRequired(job, addressee, triggeringFiles))
@@ -722,6 +723,9 @@ namespace LORVIVIO.Pipeline.Automation.ServerHost.Tasks
                 return false;
 
             if (!(job2.Trigger is IChangelistTrigger))
+                return false;
+
+            if (job1.TargetRegex != job2.TargetRegex)
                 return false;
 
             if (!Associated(job1, job2))
