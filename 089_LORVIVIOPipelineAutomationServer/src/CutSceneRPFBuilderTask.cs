@@ -212,13 +212,13 @@ namespace LORVIVIO.Pipeline.Automation.ServerHost.Tasks
             (this.MonitoredPaths as List<String>).Clear();
             String monitoringFilePath = this.Config.Environment.Subst((string)Parameters[PARAM_MONITOR_PATH_FILE]);
             // This check runs after MonitoredPaths was cleared, so the count is always zero and a
-            // missing file is always logged; execution continues, and XDocument.Load below then
-            // throws for the missing file.
+            // missing file is always logged; the load then stops with no locations monitored.
             if (!File.Exists(monitoringFilePath) && this.MonitoredPaths.Count() == 0)
             {
                 this.Log.ErrorCtx(LOG_CTX,
                     "Monitoring file does not exist ({0}).  Asset builder task will not be monitoring any locations.",
                     monitoringFilePath);
+                return;
             }
 
             DateTime lastModifiedTime = File.GetLastWriteTime(monitoringFilePath);
