@@ -213,14 +213,15 @@ namespace LORVIVIO.Pipeline.Automation.ServerHost.Tasks
         private void LoadMonitoringLocations()
         {
             String monitoringFile = Config.Environment.Subst((String)this.Parameters[PARAM_MONITOR_PATH_FILE]);
-            // This is logged as an error, but execution continues and XDocument.Load below throws
-            // when the file is missing.
+            // This is logged as an error, and loading is skipped when the file is missing.
             if (!File.Exists(monitoringFile) && MonitoredPaths.Count() == 0)
             {
                 // Unless we've previously loaded monitoring data, this is an error.
                 Log.ErrorCtx(TaskBase.LOG_CTX, "Monitoring file does not exist ({0}).  " +
                     "Cutscene Export task will not be monitoring any locations.", monitoringFile);
             }
+            if (!File.Exists(monitoringFile))
+                return;
 
             ((List<String>)base.MonitoredPaths).Clear();
             XDocument monitoringXml = XDocument.Load(monitoringFile);
