@@ -238,13 +238,13 @@ namespace LORVIVIO.Pipeline.Automation.ServerHost.Tasks
             String monitoringFilename =
                 Config.Environment.Subst((String)Parameters[PARAM_MONITOR_PATH_FILE]);
             // After the clear above, MonitoredPaths is always empty here, so the error is logged
-            // whenever the file is missing. Execution still continues, and XDocument.Load below
-            // then throws for the missing file.
+            // whenever the file is missing. The method then returns with no monitored paths.
             if (!File.Exists(monitoringFilename) && MonitoredPaths.Count() == 0)
             {
                 Log.ErrorCtx(LOG_CTX,
                             "Monitoring file does not exist ({0}).  Asset builder task will not be monitoring any locations.",
                             monitoringFilename);
+                return;
             }
 
             DateTime lastWriteTime = File.GetLastWriteTime(monitoringFilename);
