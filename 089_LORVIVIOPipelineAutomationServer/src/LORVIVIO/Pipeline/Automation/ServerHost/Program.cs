@@ -190,8 +190,8 @@ namespace LORVIVIO.Pipeline.Automation.ServerHost
 
         #region Member Data
         /// <summary>
-        /// Created in Main before the hosts; ComputeExitCode and Shutdown both read it, so they
-        /// assume construction got that far.
+        /// Created in Main before the hosts; ComputeExitCode and Shutdown both read it. While it
+        /// is null, ComputeExitCode returns a failure code.
         /// </summary>
         private static Services.AutomationService m_AutomationService;
 
@@ -246,9 +246,9 @@ namespace LORVIVIO.Pipeline.Automation.ServerHost
                 // and "mapexport;codebuilder" yield the same two entries.
                 string[] roleOptions = roles.Split(new char[] { ',', ';', '.' });
                 CapabilityType capabilities = DeriveCapabilitiesFromRoles(roleOptions);
-                // The flag is true when the option is absent, so syncing is disabled unless
+                // The flag is true only when the option is present, so syncing is enabled unless
                 // disable_config_sync is passed.
-                bool disableConfigSync = options.ContainsOption(OPT_DISABLE_CONFIG_SYNC) ? false : true;
+                bool disableConfigSync = options.ContainsOption(OPT_DISABLE_CONFIG_SYNC) ? true : false;
 
                 // Creates the log used by every later step, so it must come before the first
                 // log.Message call.
@@ -307,10 +307,11 @@ namespace LORVIVIO.Pipeline.Automation.ServerHost
             }
             catch (Exception ex)
             {
-                log.Exception(ex, "Hosting exception");
-                // If the exception came before the automation service was constructed, this
-                // dereferences a null field.
-                m_AutomationService.ExceptionAlert(log, ex, String.Format("Top Level Hosting Exception: {0}", Environment.MachineName));
+                if (log != null)
+                    log.Exception(ex, "Hosting exception");
+                // The alert is only sent once the automation service has been constructed.
+                if (m_AutomationService != null)
+                    m_AutomationService.ExceptionAlert(log, ex, String.Format("Top Level Hosting Exception: {0}", Environment.MachineName));
             }
             finally
             {
@@ -321,7 +322,8 @@ namespace LORVIVIO.Pipeline.Automation.ServerHost
             // Reads the shutdown type recorded by the automation service, so it runs only after
             // Shutdown has stopped it.
             int exitCode = ComputeExitCode();
-            log.Message("Shutting down with exit code {0}", exitCode);
+            if (log != null)
+                log.Message("Shutting down with exit code {0}", exitCode);
             // Gives log targets a moment to flush before the process exits.
             Thread.Sleep(1000);
 
@@ -388,6 +390,11 @@ namespace LORVIVIO.Pipeline.Automation.ServerHost
             // Each shutdown flag adds its own exit bit, so several launcher actions can be
             // requested at once, for example resume together with a config sync.
             int exitCode = Constants.Exit_Success;
+            // Hosting failed before the automation service was constructed.
+            if (null == m_AutomationService)
+            {
+                return (Constants.Exit_Failure);
+            }
             if (m_AutomationService.ShutdownType.HasFlag(ShutdownType.Resume))
             {
                 exitCode |= Constants.Exit_Resume;
@@ -465,7 +472,8 @@ namespace LORVIVIO.Pipeline.Automation.ServerHost
             }
             catch (Exception ex)
             {
-                log.ToolException(ex, "Server host encountered an error while shutting down.");
+                if (log != null)
+                    log.ToolException(ex, "Server host encountered an error while shutting down.");
             }
         }
 
