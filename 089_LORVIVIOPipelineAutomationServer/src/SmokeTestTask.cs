@@ -319,6 +319,9 @@ namespace LORVIVIO.Pipeline.Automation.ServerHost.Tasks
 
             Log.MessageCtx(LOG_CTX, "Checking for update in Monitoring Locations...{0}", monitoringPath);
             MonitoredFiles.Clear();
+            LastWriteTime.Clear();
+            MonitoredFilesCLs.Clear();
+            MonitoredFilesSubmittedAsCLs.Clear();
             LastMonitoringFileWriteTime = System.IO.File.GetLastWriteTimeUtc(monitoringPath);
 
             XDocument xmlDoc = XDocument.Load(monitoringPath);
