@@ -557,8 +557,9 @@ namespace LORVIVIO.Pipeline.BoundsProcessor.BVHBuilder
             Vector3f v1 = (verts_[triangle.Index1].Position);
             Vector3f v2 = (verts_[triangle.Index2].Position);
 
-            // Only the angle at v1 between edges 0→1 and 1→2 is tested; a small angle means the
-            // points continue nearly straight. A zero-length edge would normalise a zero vector.
+            // The angle at v1 between edges 0→1 and 1→2 is tested, a small angle meaning the
+            // points continue nearly straight, along with the inner angles at v0 and v2. A
+            // zero-length edge would normalise a zero vector.
             Vector3f dir01 = v1 - v0;
             dir01.Normalise();
 
@@ -573,8 +574,19 @@ namespace LORVIVIO.Pipeline.BoundsProcessor.BVHBuilder
             clampedDot = Math.Min(1.0f, (float)clampedDot);
             float ang = (float)Math.Acos((float)clampedDot);
 
-            // Check if triangle is colinear
-            return (ang < tolerance);
+            Vector3f dir02 = v2 - v0;
+            dir02.Normalise();
+
+            // Check if triangle is colinear or has a tiny inner angle at v0 or v2
+            return (ang < tolerance) ||
+                (ClampedAngle(dir01, dir02) < tolerance) ||
+                (ClampedAngle(dir02, dir12) < tolerance);
+        }
+
+        private static float ClampedAngle(Vector3f a, Vector3f b)
+        {
+            float dot = Vector3f.Dot(a, b);
+            return (float)Math.Acos(Math.Min(1.0f, Math.Max(-1.0f, (float)dot)));
         }
         #endregion
 
@@ -619,6 +631,10 @@ namespace LORVIVIO.Pipeline.BoundsProcessor.BVHBuilder
                     if (secondSurfaceDisplacements_.Count > 0)
                     {
                         secondSurfaceDisplacements_.RemoveAt(delVert);
+                    }
+                    if (shrunkVerts_.Count > 0)
+                    {
+                        shrunkVerts_.RemoveAt(delVert);
                     }
 
                     foreach (BVHPrimitive currentPrimitive in this.primitives_)
