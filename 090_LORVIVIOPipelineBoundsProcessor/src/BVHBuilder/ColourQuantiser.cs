@@ -22,6 +22,7 @@ namespace LORVIVIO.Pipeline.BoundsProcessor.BVHBuilder
         {
             rootNode_ = new ColourQuantiserOctreeNode();
             rootNode_.Level = 0;
+            MakeReducible(0, rootNode_);
 
             foreach (ColourRGB colour in colours)
             {
