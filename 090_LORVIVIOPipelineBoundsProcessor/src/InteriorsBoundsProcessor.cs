@@ -214,6 +214,15 @@ namespace LORVIVIO.Pipeline.BoundsProcessor
 
                 Dictionary<BNDFile.CollisionType, List<BVH>> highDetailBVHList = kvp.Value;
 
+                if (!interiorManifestBoundsMap_.ContainsKey(prefixedMiloParentName))
+                {
+                    interiorManifestBoundsMap_.Add(prefixedMiloParentName, new List<string>());
+                }
+                if (!interiorBoundsDictionaryMap_.ContainsKey(prefixedMiloParentName))
+                {
+                    interiorBoundsDictionaryMap_.Add(prefixedMiloParentName, new IndexedBoundsDictionary());
+                }
+
                 foreach (KeyValuePair<BNDFile.CollisionType, List<BVH>> bvhPair in highDetailBVHList)
                 {
                     string prefixedParentName = prefixedMiloParentName;
@@ -234,9 +243,8 @@ namespace LORVIVIO.Pipeline.BoundsProcessor
                     if (!boundsMap.ContainsKey(prefixedParentName))
                     {
                         boundsMap.Add(prefixedParentName, new IndexedBounds(IndexedBounds.SerialisationOptions.AsBVH));
-                        // This indexes the manifest entry by the MILO name without creating it, so
-                        // LoadSceneBounds must already have added that MILO's manifest list for
-                        // this call to succeed.
+                        // This indexes the manifest entry by the MILO name. The entry is created
+                        // above when LoadSceneBounds has not already added that MILO's manifest list.
                         interiorManifestBoundsMap_[prefixedMiloParentName].Add(prefixedParentName);
                     }
 
