@@ -559,16 +559,15 @@ namespace LORVIVIO.Pipeline.BoundsProcessor
             {
                 try
                 {
-                    // The bound is added at the archive root. A failure is logged as a message and
-                    // not rethrown, so the run continues and the output archive may not be
-                    // written.
+                    // The bound is added at the archive root. A failure is logged as an error, so
+                    // the run fails, and the remaining drawables are still packed.
                     zip.AddFile(boundPath, "");
                     zip.Save(transformedDrawablePath);
 
                 }
                 catch (Exception ex)
                 {
-                    Log.Log__Message("Error packing bounds for '{0}' with {1}\nException: {2}", drawablePath, boundPath, ex.Message);
+                    Log.Log__Error("Error packing bounds for '{0}' with {1}\nException: {2}", drawablePath, boundPath, ex.Message);
                 }
             }
         }
