@@ -80,12 +80,12 @@ namespace LORVIVIO.Pipeline.BoundsProcessor.OrphanedData
             var centreY = (vert0.Position.Y + vert1.Position.Y) * 0.5f;
             this.CentreXY = new Vector2f(centreX, centreY);
 
-            // The extents come from the two end point positions alone and the radius is not added.
+            // The extents come from the two end point positions widened by the radius.
             // Min and Max keep them ordered whichever end point comes first.
-            this.MinX = System.Math.Min(vert0.Position.X, vert1.Position.X);
-            this.MaxX = System.Math.Max(vert0.Position.X, vert1.Position.X);
-            this.MinY = System.Math.Min(vert0.Position.Y, vert1.Position.Y);
-            this.MaxY = System.Math.Max(vert0.Position.Y, vert1.Position.Y);
+            this.MinX = System.Math.Min(vert0.Position.X, vert1.Position.X) - radius;
+            this.MaxX = System.Math.Max(vert0.Position.X, vert1.Position.X) + radius;
+            this.MinY = System.Math.Min(vert0.Position.Y, vert1.Position.Y) - radius;
+            this.MaxY = System.Math.Max(vert0.Position.Y, vert1.Position.Y) + radius;
         }
 
         #endregion // Constructor
