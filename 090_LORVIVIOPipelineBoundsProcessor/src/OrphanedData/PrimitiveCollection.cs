@@ -172,7 +172,11 @@ namespace LORVIVIO.Pipeline.BoundsProcessor.OrphanedData
 
                     float sectionSizeX = (maxX - minX) / (float)(numDivisions);
                     float sectionSizeY = (maxY - minY) / (float)(numDivisions);
-                    Split(numDivisions, numDivisions, minX, minY, sectionSizeX, sectionSizeY);
+                    // Centres that all coincide cannot be separated, so such a leaf is kept whole.
+                    if (centreDistributionBounds.Width > 0.0f || centreDistributionBounds.Height > 0.0f)
+                    {
+                        Split(numDivisions, numDivisions, minX, minY, sectionSizeX, sectionSizeY);
+                    }
                 }
             }
             // This is re-checked rather than handled with else, because the split above has just
