@@ -14,9 +14,9 @@ namespace LORVIVIO.Pipeline.BoundsProcessor.OrphanedData
         internal TriangleEdge(Vector3f v0, Vector3f v1, Triangle triangle0)
         {
             // Orders the endpoints by squared distance from the origin. Two endpoints at the same
-            // distance keep the order they were passed in, so such an edge can fail to match its
+            // distance are ordered by their X, Y and Z components, so an edge matches its
             // reverse.
-            if (v0.Dist2(Vector3f.Zero) < v1.Dist2(Vector3f.Zero))
+            if (TriangleEdge.PrecedesCanonically(v0, v1))
             {
                 this.V0 = v0;
                 this.V1 = v1;
@@ -28,6 +28,16 @@ namespace LORVIVIO.Pipeline.BoundsProcessor.OrphanedData
             }
 
             this.Triangle0 = triangle0;
+        }
+
+        private static bool PrecedesCanonically(Vector3f a, Vector3f b)
+        {
+            var distA = a.Dist2(Vector3f.Zero);
+            var distB = b.Dist2(Vector3f.Zero);
+            if (distA != distB) return distA < distB;
+            if (a.X != b.X) return a.X < b.X;
+            if (a.Y != b.Y) return a.Y < b.Y;
+            return a.Z < b.Z;
         }
 
         internal Vector3f V0 { get; private set; }
