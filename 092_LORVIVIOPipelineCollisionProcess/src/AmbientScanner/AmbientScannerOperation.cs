@@ -320,8 +320,8 @@ namespace LORVIVIO.Pipeline.CollisionProcessor.AmbientScanner
 
             // Rounding off bounds region to nearest cell size.
             Vector2f covers2DMin = new Vector2f(
-                covers.Min.X % gridsize != 0 ? covers.Min.X + (gridsize - covers.Min.X % gridsize) : covers.Min.X,
-                covers.Min.Y % gridsize != 0 ? covers.Min.Y + (gridsize - covers.Min.Y % gridsize) : covers.Min.Y);
+                covers.Min.X % gridsize != 0 ? (float)Math.Floor(covers.Min.X / gridsize) * gridsize : covers.Min.X,
+                covers.Min.Y % gridsize != 0 ? (float)Math.Floor(covers.Min.Y / gridsize) * gridsize : covers.Min.Y);
             Vector2f covers2DMax = new Vector2f(
                 covers.Max.X % gridsize != 0 ? covers.Max.X + (gridsize - covers.Max.X % gridsize) : covers.Max.X,
                 covers.Max.Y % gridsize != 0 ? covers.Max.Y + (gridsize - covers.Max.Y % gridsize) : covers.Max.Y);
