@@ -43,7 +43,7 @@ namespace LORVIVIO.Pipeline.CollisionProcessor.AmbientScanner.EventSearches
             foreach (InputCell neighborCell in neighboringCells)
             {
                 // Cells without valid bounds are skipped, so they can never make the search fail.
-                if (neighborCell.HasValidBounds())
+                if (!neighborCell.Equals(inputCell) && neighborCell.HasValidBounds())
                 {
                     // A single matching material is enough to mark the region. An empty material
                     // list always counts 0, so the search then returns true.
