@@ -316,7 +316,7 @@ namespace LORVIVIO.Pipeline.CollisionProcessor.AmbientScanner
                 int yPivot = searchCell.Y;
 
                 // Find the range of grid cells to loop over.
-                int xyRange = (int)Math.Ceiling((radius / 2.0f) / CellDimension);
+                int xyRange = (int)Math.Ceiling(radius / CellDimension);
 
                 // Check grid cells within the range to find the closest radius.
                 for (int x = xPivot - xyRange; x <= xPivot + xyRange; x++)
