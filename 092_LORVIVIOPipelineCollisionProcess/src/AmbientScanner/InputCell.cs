@@ -240,10 +240,12 @@ namespace LORVIVIO.Pipeline.CollisionProcessor.AmbientScanner
                 CollectBoundMaterials(boundObj);
             }
             // The averages we have calculated need to be divided by the amount counted to get the true averages.
-            this.AverageSlope /= averageSlopeCount;
+            if (averageSlopeCount > 0)
+                this.AverageSlope /= averageSlopeCount;
             // The sums are turned into means. For example, vertex heights 2, 4 and 6 sum to 12,
             // and 12 / 3 = 4.
-            this.AverageHeight /= averageHeightCount;
+            if (averageHeightCount > 0)
+                this.AverageHeight /= averageHeightCount;
 
             // Set last, so AddBoundObject stays allowed for the whole time the statistics are
             // being computed.
@@ -405,7 +407,7 @@ namespace LORVIVIO.Pipeline.CollisionProcessor.AmbientScanner
                 float slope = (float) Math.Acos(tPlane.Z);
                 if (slope > this.MaximumSlope)
                     this.MaximumSlope = slope;
-                if (slope < this.MinimumSlope)
+                if (this.averageSlopeCount == 0 || slope < this.MinimumSlope)
                     this.MinimumSlope = slope;
 
                 this.AverageSlope += slope;
@@ -420,7 +422,7 @@ namespace LORVIVIO.Pipeline.CollisionProcessor.AmbientScanner
                 float tSlope = (float) Math.Acos(tPlane.Z);
                 if (tSlope > this.MaximumSlope)
                     this.MaximumSlope = tSlope;
-                if (tSlope < this.MinimumSlope)
+                if (this.averageSlopeCount == 0 || tSlope < this.MinimumSlope)
                     this.MinimumSlope = tSlope;
 
                 this.AverageSlope += tSlope;
