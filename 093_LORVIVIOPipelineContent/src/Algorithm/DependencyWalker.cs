@@ -121,8 +121,8 @@ namespace LORVIVIO.Pipeline.Content.Algorithm
 
         #region DependencyFor Methods
         /// <summary>
-        /// Walks the opposite way to DependsOn: it finds processes whose outputs intersect this
-        /// process's inputs. AdditionalDependentContent is not considered here.
+        /// Walks the opposite way to DependsOn: it finds processes whose inputs intersect this
+        /// process's outputs. AdditionalDependentContent is not considered here.
         /// </summary>
         public static IEnumerable<IProcess> DependencyFor(this IProcess process)
         {
@@ -136,7 +136,7 @@ namespace LORVIVIO.Pipeline.Content.Algorithm
             // runs it again, so results come in no fixed order.
             IEnumerable<IProcess> immediateDependencyFor = process.Owner.Processes.AsParallel().
                 Where(p => !ReferenceEquals(p, process)).
-                Where(p => p.Outputs.Intersect(process.Inputs).Any());
+                Where(p => p.Inputs.Intersect(process.Outputs).Any());
             ICollection<IProcess> depsFor = new List<IProcess>();
             depsFor.AddRange(immediateDependencyFor);
             if (DependencyTrackMode.Recursive == mode)
