@@ -119,10 +119,10 @@ namespace LORVIVIO.Pipeline.Content.Algorithm
             }
             else
             {
-                // Unrelated processes compare as equal. The sort may put them in any order, and
-                // since this order is not transitive, a sort of unrelated chains can still
-                // misplace items.
-                return (0);
+                // Unrelated processes are ordered by their number of recursive dependencies. A
+                // dependent always has more than what it depends on, so the order stays transitive.
+                return (aDependencies.Distinct().Count().CompareTo(
+                    bDependencies.Distinct().Count()));
             }
         }
         #endregion // Controller Methods
