@@ -162,14 +162,14 @@ namespace LORVIVIO.Pipeline.Content
                     ZipEntry b = zf[nextPath];
                     // A nested archive is extracted fully into memory. The int cast limits the
                     // capacity to 2 GB, and a larger size wraps to an invalid value.
-                    using (MemoryStream ms = new MemoryStream((int)b.UncompressedSize))
+                    MemoryStream ms = new MemoryStream((int)b.UncompressedSize);
                     {
                         b.Extract(ms);
-                        using (ZipFile nzf = ZipFile.Read(ms))
+                        ms.Position = 0;
+                        ZipFile nzf = ZipFile.Read(ms);
                         {
-                            // The returned ZipEntry belongs to nzf and ms, which are disposed when
-                            // this using block exits. Reading its data afterwards can fail,
-                            // although its metadata stays readable.
+                            // The returned ZipEntry belongs to nzf and ms, which are left open so
+                            // that its data stays readable.
                             return (GetZipEntryRecursive(nzf, nextPaths));
                         }
                     }
@@ -207,13 +207,12 @@ namespace LORVIVIO.Pipeline.Content
             IEnumerable<String> paths, String wildcard, bool recursive)
         {
             // This follows the same layering as GetZipEntryRecursive. The descent into nested
-            // archives only happens when recursive is true.
+            // archives happens whatever the value of recursive.
             String nextPath = paths.First();
             IEnumerable<String> nextPaths = paths.Skip(1);
 
-            // When recursive is false and there is more than one path, neither branch matches and
-            // the final throw is reached.
-            if (recursive && nextPaths.Any())
+            // Descend into the nested archive while more paths remain.
+            if (nextPaths.Any())
             {
                 // This is an archive in an archive in an archive, etc; go recursive.
                 if (nextPath.EndsWith(".zip"))
@@ -227,13 +226,14 @@ namespace LORVIVIO.Pipeline.Content
                     ZipEntry b = zf[nextPath];
                     // As above, the nested archive is fully buffered, and the int cast limits its
                     // size.
-                    using (MemoryStream ms = new MemoryStream((int)b.UncompressedSize))
+                    MemoryStream ms = new MemoryStream((int)b.UncompressedSize);
                     {
                         b.Extract(ms);
-                        using (ZipFile nzf = ZipFile.Read(ms))
+                        ms.Position = 0;
+                        ZipFile nzf = ZipFile.Read(ms);
                         {
-                            // The query below is deferred, and the nested ZipFile is disposed on
-                            // return. Enumerating the result later reads from a disposed archive.
+                            // The query below is deferred, so the nested ZipFile and its stream
+                            // are left open for the result to be enumerated later.
                             return (GetZipEntriesRecursive(nzf, nextPaths, wildcard, recursive));
                         }
                     }
@@ -250,10 +250,10 @@ namespace LORVIVIO.Pipeline.Content
                 // If in this last archive we don't have the path we simply return an empty list
                 Wildcard wc = new Wildcard(wildcard, System.Text.RegularExpressions.RegexOptions.IgnoreCase);
 
-                // This is a plain prefix match, so "Foo" also matches entries under "Foobar". The
-                // wildcard is tested against the whole entry name, directories included.
+                // Entries must lie under the directory path itself. The wildcard is tested against
+                // the whole entry name, directories included.
                 IEnumerable<ZipEntry> matchingEntries = (from entry in zf.Entries
-                                                         where entry.FileName.StartsWith(nextPath) && wc.IsMatch(entry.FileName)
+                                                         where IsEntryUnder(entry.FileName, nextPath, recursive) && wc.IsMatch(entry.FileName)
                                                          select entry);
                 return matchingEntries;
             }
@@ -261,6 +261,16 @@ namespace LORVIVIO.Pipeline.Content
             {
                 throw (new NotSupportedException("Invalid archive found!"));
             }
+        }
+
+        private static bool IsEntryUnder(String fileName, String dir, bool recursive)
+        {
+            if (fileName == dir)
+                return true;
+            String prefix = (dir.Length == 0 || dir.EndsWith("/")) ? dir : dir + "/";
+            if (!fileName.StartsWith(prefix))
+                return false;
+            return recursive || fileName.Substring(prefix.Length).TrimEnd('/').IndexOf('/') < 0;
         }
         #endregion // Protected Methods
     } // ArchiveFilesystemNodeBase class
