@@ -505,10 +505,9 @@ namespace LORVIVIO.Pipeline.Content
             {
                 // Does content-tree contain a RegexDirectory node with the same expression?
                 List<IContentNode> nodeList = this.DirectoryMapping[ndir] as List<IContentNode>;
-                // As with CreateDirectory, every node at the path is assumed to be a
-                // RegexDirectory; the match is on the expression text only, so a differing
-                // wildcard reuses the existing node.
-                dirNode = nodeList.FirstOrDefault(c => (c as RegexDirectory).Expression.ToString().Equals(regex));
+                // Only RegexDirectory nodes at the path are considered; the match is on the
+                // expression text only, so a differing wildcard reuses the existing node.
+                dirNode = nodeList.FirstOrDefault(c => (c is RegexDirectory) && (c as RegexDirectory).Expression.ToString().Equals(regex));
                 if (null == dirNode)
                 {
                     // No; create a new RegexDirectory node and add it to the tree.
