@@ -227,6 +227,10 @@ namespace LORVIVIO.Pipeline.Content
         public IContentNode GetParentTXDFileNode()
         {
             IProcess parentProcess = ContentTree.Processes.FirstOrDefault(item => item.ProcessorClassName.Equals(Processor_MapParentTextureDictionary));
+            if (parentProcess == null)
+            {
+                return null;
+            }
             return (parentProcess.Inputs.FirstOrDefault());
         }
 
