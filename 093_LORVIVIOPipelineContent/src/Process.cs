@@ -160,10 +160,9 @@ namespace LORVIVIO.Pipeline.Content
             // we add that type of parameter key to the process if it hasn't already been added
             if (forceBuild)
             {
-                // Add throws if the incoming parameters already hold this key. Cloning a forced
-                // process passes it in again, so cloning a process with a forcing output throws
-                // ArgumentException here.
-                this.Parameters.Add(Constants.Force_Create_If_Empty, true);
+                // An existing value for this key from the incoming parameters is overwritten, so
+                // cloning a forced process keeps the key once.
+                this.Parameters[Constants.Force_Create_If_Empty] = true;
             }
 
             if (additionalDependentContent != null)
