@@ -51,6 +51,7 @@ namespace LORVIVIO.Pipeline.Core.Util
             ProcessStartInfo startinfo = new ProcessStartInfo();
             startinfo.FileName = this.Executable;
             startinfo.Arguments = this.Arguments;
+            startinfo.WorkingDirectory = this.WorkingDirectory;
             startinfo.CreateNoWindow = true;
             // Redirecting output requires UseShellExecute to be false.
             startinfo.UseShellExecute = false;
