@@ -250,12 +250,19 @@ namespace LORVIVIO.Pipeline.Engine
             // from excessively hogging resources.
             if (this.Flags.HasFlag(EngineFlags.AcquireEngineLock))
             {
-                // initiallyOwned is true, but ownership is granted only when this call creates the
-                // named mutex. WaitForMutex handles the case where another build already holds it.
-                using (Mutex m = new Mutex(true, MUTEX_NAME))
+                // initiallyOwned is false; WaitForMutex acquires the named mutex and it is
+                // released once the build has finished.
+                using (Mutex m = new Mutex(false, MUTEX_NAME))
                 {
                     this.WaitForMutex(log, m);
-                    result = BuildImpl(param, lowercaseFilenames, types, out outputs, out build_time);
+                    try
+                    {
+                        result = BuildImpl(param, lowercaseFilenames, types, out outputs, out build_time);
+                    }
+                    finally
+                    {
+                        m.ReleaseMutex();
+                    }
                 }
             }
             else
@@ -289,10 +296,17 @@ namespace LORVIVIO.Pipeline.Engine
             // from excessively hogging resources.
             if (this.Flags.HasFlag(EngineFlags.AcquireEngineLock))
             {
-                using (Mutex m = new Mutex(true, MUTEX_NAME))
+                using (Mutex m = new Mutex(false, MUTEX_NAME))
                 {
                     this.WaitForMutex(log, m);
-                    result = BuildImpl(param, input, out outputs, out build_time);
+                    try
+                    {
+                        result = BuildImpl(param, input, out outputs, out build_time);
+                    }
+                    finally
+                    {
+                        m.ReleaseMutex();
+                    }
                 }
             }
             else
@@ -321,10 +335,17 @@ namespace LORVIVIO.Pipeline.Engine
             // from excessively hogging resources.
             if (this.Flags.HasFlag(EngineFlags.AcquireEngineLock))
             {
-                using (Mutex m = new Mutex(true, MUTEX_NAME))
+                using (Mutex m = new Mutex(false, MUTEX_NAME))
                 {
                     WaitForMutex(log, m);
-                    result = CleanImpl(log, input, out clean_time);
+                    try
+                    {
+                        result = CleanImpl(log, input, out clean_time);
+                    }
+                    finally
+                    {
+                        m.ReleaseMutex();
+                    }
                 }
             }
             else
