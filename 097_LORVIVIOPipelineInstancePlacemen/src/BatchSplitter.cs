@@ -141,6 +141,14 @@ namespace LORVIVIO.Pipeline.InstancePlacementProcessor
             }
             else
             {
+                // Zero width and height means every entity shares one position and no cut can
+                // separate them, so the batch is kept as it is.
+                if (height <= 0)
+                {
+                    validEntityLists.Add(entityList);
+                    return;
+                }
+
                 float yOffset = 0;
                 if (this.Options.UseAveragePositionSplitting) {
                     float yTotal = 0;
