@@ -88,6 +88,11 @@ namespace LORVIVIO.Pipeline.InstancePlacementProcessor
 		/// </summary>
 		private bool SerialiseManifestData;
 
+		/// <summary>
+		/// Directory the imap files are written to: the output's directory, else its file's.
+		/// </summary>
+		private String OutputDirectory;
+
 		public List<ManifestDependency> ManifestDependencies;
 		#endregion // Variables
 
@@ -219,8 +224,9 @@ namespace LORVIVIO.Pipeline.InstancePlacementProcessor
 				{
 					Directory.CreateDirectory(outputDirectory);
 				}
+				this.OutputDirectory = outputDirectory;
 
-				String[] filesToDelete = Directory.GetFiles(output.OutputDirectory, String.Format("{0}_{1}*.imap", baseName, InstancePlacementTask.PlacementType.ToString().ToLower()));
+				String[] filesToDelete = Directory.GetFiles(outputDirectory, String.Format("{0}_{1}*.imap", baseName, InstancePlacementTask.PlacementType.ToString().ToLower()));
 				foreach (String fileToDelete in filesToDelete)
 				{
 					try
@@ -923,7 +929,7 @@ namespace LORVIVIO.Pipeline.InstancePlacementProcessor
 						container.AddPhysicsDictionary(Path.GetFileNameWithoutExtension(refFile));
 					}
 
-					string imapFilename = Path.Combine(InstancePlacementTask.Outputs.First().OutputDirectory, String.Format("{0}_{1}_{2}.imap", InstancePlacementTask.Name, InstancePlacementTask.PlacementType.ToString().ToLower(), gridCount));
+					string imapFilename = Path.Combine(this.OutputDirectory, String.Format("{0}_{1}_{2}.imap", InstancePlacementTask.Name, InstancePlacementTask.PlacementType.ToString().ToLower(), gridCount));
 					Log.MessageCtx(LOG_CTX, String.Format("Writing {0}...", imapFilename));
 
 					foreach (string platform in platformLists)
@@ -1123,7 +1129,7 @@ namespace LORVIVIO.Pipeline.InstancePlacementProcessor
 				else
 				{
 					String highDetailLookup = instanceDefinition.HighDetailName.ToLower();
-					if (!archetypesHD.ContainsKey(highDetailLookup))
+					if (!archetypesHD.ContainsKey(lodLookup + ":" + highDetailLookup))
 					{
 						archetypesHD.Add(lodLookup + ":" + highDetailLookup, highDetailArchetype);
 					}
@@ -1184,7 +1190,12 @@ namespace LORVIVIO.Pipeline.InstancePlacementProcessor
 							InstanceDefinition instanceDefinition = TextureMetadata.GetDefinition(lodEntity.ArchetypeName);
 							foreach (InstancedEntity entity in entityList)
 							{
-								TargetObjectDef archetype = archetypes[entity.ArchetypeName];
+								TargetObjectDef archetype;
+								if (!archetypes.TryGetValue(entity.ArchetypeName.ToLower(), out archetype))
+								{
+									Log.WarningCtx(LOG_CTX, String.Format("Archetype \"{0}\" could not be found.", entity.ArchetypeName));
+									continue;
+								}
 								Entity e = new Entity(archetype);
 								e.LODDistance = entityList.LODDistance;
 								e.IsInstancedObject = true;
@@ -1228,7 +1239,7 @@ namespace LORVIVIO.Pipeline.InstancePlacementProcessor
 					List<Scene> emptyScene = new List<Scene>();
 					InteriorContainerNameMap dictionary = new InteriorContainerNameMap();
 					SceneSerialiserIMAP serialiser = new SceneSerialiserIMAP(Branch, emptyScene.ToArray(), null, null, "", "", dictionary, null);
-					String imapFilename = Path.Combine(InstancePlacementTask.Outputs.First().OutputDirectory, String.Format("{0}_{1}.imap", InstancePlacementTask.Name, InstancePlacementTask.PlacementType.ToString().ToLower(), ".imap"));
+					String imapFilename = Path.Combine(this.OutputDirectory, String.Format("{0}_{1}.imap", InstancePlacementTask.Name, InstancePlacementTask.PlacementType.ToString().ToLower(), ".imap"));
 
 					Log.MessageCtx(LOG_CTX, String.Format("Writing {0}...", imapFilename));
 					serialiser.Write(imapFilename, container);
@@ -1295,11 +1306,11 @@ namespace LORVIVIO.Pipeline.InstancePlacementProcessor
 							{
 								ProcessIMAPContainer(containers[x][y]);
 
-								string imapFilename = Path.Combine(output.OutputDirectory, String.Format("{0}_{1}_{2}.imap", InstancePlacementTask.Name, InstancePlacementTask.PlacementType.ToString().ToLower(), containerIndex, ".imap"));
+								string imapFilename = Path.Combine(this.OutputDirectory, String.Format("{0}_{1}_{2}.imap", InstancePlacementTask.Name, InstancePlacementTask.PlacementType.ToString().ToLower(), containerIndex, ".imap"));
 								
 								if (TextureMetadata.EnableHighDefEntityGeneration == true)
 								{
-									string imapFilenameHD = Path.Combine(output.OutputDirectory, String.Format("{0}_{1}_{2}_hi.imap", InstancePlacementTask.Name, InstancePlacementTask.PlacementType.ToString().ToLower(), containerIndex, ".imap"));
+									string imapFilenameHD = Path.Combine(this.OutputDirectory, String.Format("{0}_{1}_{2}_hi.imap", InstancePlacementTask.Name, InstancePlacementTask.PlacementType.ToString().ToLower(), containerIndex, ".imap"));
 									string imapHDContainerName = Path.GetFileNameWithoutExtension(imapFilenameHD);
 									containers[x][y].SetInstancedDataIMAPLink(imapHDContainerName);
 									Log.MessageCtx(LOG_CTX, String.Format("Writing {0}...", imapFilenameHD));
