@@ -59,7 +59,7 @@ namespace LORVIVIO.Pipeline.InteriorProxyGenerator
                 // version-controlled list rather than a stale local copy.
                 p4.Run("sync", false, contentXml);
             }
-            IEnumerable<String> validMapProcessed = null;
+            IEnumerable<String> validMapProcessed = new String[0];
             if (Options.ContainsOption(ArgContentFilter) && bool.Parse((String)Options[ArgContentFilter]))
             {
                 using (FileStream st = System.IO.File.OpenRead(contentXml))
@@ -86,7 +86,7 @@ namespace LORVIVIO.Pipeline.InteriorProxyGenerator
             }
             else
             {
-                validMapProcessed = new String[0];
+                validMapProcessed = null;
             }
 
             IEnumerable<IContentNode> metadataNodes = contentTree.GetMetadataNodes();
@@ -103,7 +103,7 @@ namespace LORVIVIO.Pipeline.InteriorProxyGenerator
             for (int i = textureNodes.Count - 1; i >= 0; i--)
             {
                 string filename = textureNodes[i].Basename;
-                if (!validMapProcessed.Contains(filename))
+                if (validMapProcessed != null && !validMapProcessed.Contains(filename))
                 {
                     textureNodes.RemoveAt(i);
                 }
@@ -125,7 +125,8 @@ namespace LORVIVIO.Pipeline.InteriorProxyGenerator
                 // client already has them.
                 String[] syncList = forceSync ? new String[] { "-f" }.Concat(syncFilenames).ToArray() : syncFilenames.ToArray();
                 log.Message("Syncing Metadata.");
-                p4.Run("sync", false, syncList);
+                if (syncFilenames.Count > 0)
+                    p4.Run("sync", false, syncList);
             }
 
             log.Message("Parsing files...");
