@@ -306,6 +306,24 @@ internal class ITYPContainerBuilder
             }
         }
 
+        foreach (ITYPContainerNode containerNode in completePermanentContainerNodes_)
+        {
+            XElement xmlElement = SceneSerialiserITYP.AsManifestITYPDependency2(containerNode.Container, null);
+            if (xmlElement != null)
+            {
+                xmlManifestAdditionsDocument.Root.Add(xmlElement);
+            }
+        }
+
+        foreach (ITYPContainerNode containerNode in completeStreamedContainerNodes_)
+        {
+            XElement xmlElement = SceneSerialiserITYP.AsManifestITYPDependency2(containerNode.Container, null);
+            if (xmlElement != null)
+            {
+                xmlManifestAdditionsDocument.Root.Add(xmlElement);
+            }
+        }
+
         foreach (KeyValuePair<string, ITYPContainer> kvpair in interiorContainerMap_)
         {
             XElement xmlElement = SceneSerialiserITYP.AsManifestITYPDependency2(kvpair.Value, null);
