@@ -67,6 +67,8 @@ namespace LORVIVIO.Pipeline.Processor.Animation.Basic
             }
 
             string flattenDir = Path.Combine(GetCacheDir(param), "flatten");
+            if (System.IO.Directory.Exists(flattenDir))
+                System.IO.Directory.Delete(flattenDir, true);
 
             String leadingPath = (String)leadingPathObj;
             leadingPath = param.Branch.Environment.Subst(leadingPath);
@@ -100,8 +102,8 @@ namespace LORVIVIO.Pipeline.Processor.Animation.Basic
             ProcessBuilder rageProcess = new ProcessBuilder("LORVIVIO.Pipeline.Processor.Platform.RagePreprocessor", processors, owner);
             if (System.IO.Directory.Exists(flattenDir))
             {
-                // All files in the flatten folder are packed, including ones left from earlier
-                // builds whose sources are gone.
+                // All files in the flatten folder are packed; it is cleared before this build's
+                // copies are made.
                 foreach (string inFile in System.IO.Directory.GetFiles(flattenDir))
                 {
                     rageProcess.Inputs.Add(owner.CreateFile(inFile));
