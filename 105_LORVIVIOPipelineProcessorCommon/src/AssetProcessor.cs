@@ -43,7 +43,7 @@ namespace LORVIVIO.Pipeline.Processor.Common
 
         #region ProcessorBase Interface
         /// <summary>
-        /// Checks that the process has at least one File input, at most one output and a non-empty
+        /// Checks that the process has at least one File input, exactly one File output and a non-empty
         /// operations dictionary. Every error is logged before returning, instead of stopping at
         /// the first one.
         /// </summary>
@@ -63,6 +63,12 @@ namespace LORVIVIO.Pipeline.Processor.Common
             if (process.Outputs.Count() > 1)
             {
                 param.Log.ErrorCtx(LoggingContext, "AssetProcessor does not support multiple outputs.");
+                success = false;
+            }
+
+            if (!process.Outputs.Any(o => o is File))
+            {
+                param.Log.ErrorCtx(LoggingContext, "AssetProcessor requires a File output.");
                 success = false;
             }
 
@@ -143,6 +149,11 @@ namespace LORVIVIO.Pipeline.Processor.Common
 
             foreach (var process in processes)
             {
+                // A process without a File output has been reported by Prebuild, which the engine
+                // still hands on for building; it is left out here.
+                if (!process.Outputs.OfType<File>().Any())
+                    continue;
+
                 // The limits are checked before the next process is added, so a batch closes only
                 // after it has already gone past a limit. With the defaults a batch can hold 21 or
                 // more input files, or more than 10 MB, and a single huge process still gets a
@@ -173,8 +184,7 @@ namespace LORVIVIO.Pipeline.Processor.Common
                 var translatedOperations = TranslateParamToOperationDictionary(operations);
                 var inputs = process.Inputs.OfType<File>().ToList();
                 var inputUris = inputs.Select(i => new Uri(i.AbsolutePath, UriKind.Absolute));
-                // This takes the first File output and throws if there is none. Prebuild allows at
-                // most one output but does not require one.
+                // This takes the first File output; processes without one were left out above.
                 var outputUri = new Uri(process.Outputs.OfType<File>().First().AbsolutePath, UriKind.Absolute);
                 List<AssetProcessorTask> tasksForProcess = translatedOperations.Select(op => new AssetProcessorTask(op.Key, op.Value)).ToList();
 
