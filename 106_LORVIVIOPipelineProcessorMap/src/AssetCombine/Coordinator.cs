@@ -195,13 +195,13 @@ namespace LORVIVIO.Pipeline.Processor.Map.AssetCombine
 
                 ProcessBuilder assetPackProcessBuilder;
                 CreateAssetPackProcessBuilder(processors, targetOwner, out assetPackProcessBuilder);
-                // The asset pack builder is given its input but never turned into a process here,
-                // so only Rage processes are returned. If the asset pack processor is missing, the
-                // builder is null and this dereference throws.
+                // The asset pack builder is given its input and turned into a process here. If the
+                // asset pack processor is missing, the builder is null and this dereference throws.
                 IContentNode assetPackScheduleFileNode = targetOwner.CreateFile(assetPackScheduleFile);
 
                 // Set up the asset pack processor to use the schedule file.
                 assetPackProcessBuilder.Inputs.Add(assetPackScheduleFileNode);
+                processesBuilt.Add(assetPackProcessBuilder.ToProcess());
 
                 ProcessBuilder rageProcessBuilder;
                 // If the Rage processor is missing the builder is null and the Inputs access below
