@@ -52,9 +52,8 @@ namespace LORVIVIO.Pipeline.Processor.Map
 
             foreach (File unprocessedCollision in unprocessedCollisions)
             {
-                // Every process built here shares the same manifest path, since it depends only on
-                // the first output's name and not on the collision file.
-                String processedTracker = Path.Combine(param.Branch.Project.Cache, param.Branch.Name, "manifest", process.Outputs.First().Name, "BoundsProcessorAdditions.xml");
+                // Each process built here gets its own manifest path, keyed on the collision file.
+                String processedTracker = Path.Combine(param.Branch.Project.Cache, param.Branch.Name, "manifest", process.Outputs.First().Name, Path.GetFileNameWithoutExtension(unprocessedCollision.AbsolutePath), "BoundsProcessorAdditions.xml");
 
                 // Looks up the Collision stage by its full type name; a null result is passed on
                 // to the builder unchecked.
