@@ -223,10 +223,10 @@ namespace LORVIVIO.Pipeline.Processor.Map
                     Directory outdir = proc.Outputs.ElementAt(1) as Directory;
 
                     List<InstancePlacementSerialiserOutput> tasksOutputs = new List<InstancePlacementSerialiserOutput>();
-                    // manifestOutput is only assigned when the process has manifest inputs, so a
-                    // process without them reaches this line with a null manifestOutput.
+                    // manifestOutput is only assigned when the process has manifest inputs; a
+                    // process without them gets an output without that path.
                     InstancePlacementSerialiserOutput serialiserOutput = new InstancePlacementSerialiserOutput(outdir.AbsolutePath,
-                        null, null, manifestOutput.AbsolutePath);
+                        null, null, manifestOutput != null ? manifestOutput.AbsolutePath : null);
                     tasksOutputs.Add(serialiserOutput);
 
                     InstancePlacementSerialiserTask task = new InstancePlacementSerialiserTask(currInput.Name, tasksInputs, tasksIntersectionInputs, tasksTexInputs, tasksOutputs, manifestDependencies, placementType);
