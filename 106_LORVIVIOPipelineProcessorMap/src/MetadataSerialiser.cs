@@ -216,7 +216,7 @@ namespace LORVIVIO.Pipeline.Processor.Map
 					int taskCounter = 0;
 					List<IProcess> groupedProcesses = new List<IProcess>();
 					// Do LOD processes first.
-					IEnumerable<IProcess> lodProcesses = pair.Value.Where(process => (bool)process.Parameters[Consts.MetadataSerialiser_IsLODParameterName]);
+					IEnumerable<IProcess> lodProcesses = pair.Value.Where(process => process.Parameters.ContainsKey(Consts.MetadataSerialiser_IsLODParameterName) && (bool)process.Parameters[Consts.MetadataSerialiser_IsLODParameterName]);
 					foreach (IProcess groupedProcess in lodProcesses)
 					{
 						groupedProcesses.Add(groupedProcess);
@@ -230,7 +230,7 @@ namespace LORVIVIO.Pipeline.Processor.Map
 						taskCounter += lodTaskWeight + lodProcesses.Count() - 1;
 					}
 					// Do nonLOD processes second so they appear after the LOD processes in the list of inputs.  Analysis will then automatically pick the LOD files before the non LOD ones.
-                    IEnumerable<IProcess> nonLODProcesses = pair.Value.Where(process => !(bool)process.Parameters[Consts.MetadataSerialiser_IsLODParameterName]);
+                    IEnumerable<IProcess> nonLODProcesses = pair.Value.Where(process => !process.Parameters.ContainsKey(Consts.MetadataSerialiser_IsLODParameterName) || !(bool)process.Parameters[Consts.MetadataSerialiser_IsLODParameterName]);
 					foreach (IProcess process in nonLODProcesses)
 					{
 						// The check runs before adding, so a bucket closes only once a further
