@@ -685,11 +685,14 @@ namespace LORVIVIO.Pipeline.Processor.Map
                 }
 
                 // Merge collision outputs will all be processed by the engine (so they need to be inputs to the collision processor).
-                foreach (ProcessBuilder pb in instancePlacementProcessBuilders)
+                if (collisionProcessBuilder != null)
                 {
-                    // Placement outputs feed the collision processor, so collision runs after
-                    // placement.
-                    collisionProcessBuilder.Inputs.AddRange(pb.Outputs);
+                    foreach (ProcessBuilder pb in instancePlacementProcessBuilders)
+                    {
+                        // Placement outputs feed the collision processor, so collision runs after
+                        // placement.
+                        collisionProcessBuilder.Inputs.AddRange(pb.Outputs);
+                    }
                 }
 
                 // Similarly, any instance placement outputs will need to be inputs into the metadata serialiser, since they are
