@@ -85,13 +85,12 @@ namespace LORVIVIO.Pipeline.Processor.Map.InstancePlacement
                     String inputName = Path.GetFileNameWithoutExtension(input.AbsolutePath);
                     String collisionFilename = inputName + "_collision.zip";
 
-                    // Matches by suffix and ignoring case, so "a_collision.zip" also matches a
-                    // scene named "xa"; the first node found wins.
-                    Asset procBounds = owner.Nodes.OfType<Asset>().FirstOrDefault(n => n.AbsolutePath.EndsWith(collisionFilename, StringComparison.OrdinalIgnoreCase));
+                    // Matches the whole file name, ignoring case; the first node found wins.
+                    Asset procBounds = owner.Nodes.OfType<Asset>().FirstOrDefault(n => Path.GetFileName(n.AbsolutePath).Equals(collisionFilename, StringComparison.OrdinalIgnoreCase));
                     if (procBounds == null)
                     {
                         // Only logs; the null is still added to the sync list below, and Prepare
-                        // later dereferences the same lookup.
+                        // later logs the same lookup again and skips the scene.
                         param.Log.Error("Processed bound not found in the content tree.");
                     }
 
@@ -182,9 +181,13 @@ namespace LORVIVIO.Pipeline.Processor.Map.InstancePlacement
 
                         String scenexmlFileName = Path.GetFileNameWithoutExtension(scenexmlFile.AbsolutePath);
                         String collisionFilename = scenexmlFileName + "_collision.zip";
-                        // No null check here: a missing collision throws below rather than being
-                        // logged.
-                        Asset procBound = instancePlacementPreProcess.Owner.Nodes.OfType<Asset>().FirstOrDefault(n => n.AbsolutePath.EndsWith(collisionFilename, StringComparison.OrdinalIgnoreCase));
+                        // A collision missing from the content tree is logged and the scene skipped.
+                        Asset procBound = instancePlacementPreProcess.Owner.Nodes.OfType<Asset>().FirstOrDefault(n => Path.GetFileName(n.AbsolutePath).Equals(collisionFilename, StringComparison.OrdinalIgnoreCase));
+                        if (procBound == null)
+                        {
+                            param.Log.ErrorCtx(LOG_CTX, String.Format("Processed bound {0} not found in the content tree for input node {1}.", collisionFilename, scenexmlFile.AbsolutePath));
+                            continue;
+                        }
 
                         // Only logs, because the collision may still be produced by another job in
                         // the same build.
@@ -266,9 +269,15 @@ namespace LORVIVIO.Pipeline.Processor.Map.InstancePlacement
                             else if (imageFile.Parameters.ContainsKey(Consts.InstancePlacement_PlacementType))
                             {
                                 InstancePlacementType inputPlacementType = (InstancePlacementType)imageFile.Parameters[Consts.InstancePlacement_PlacementType];
-                                // Throws if the texture's placement type is not among the enabled
-                                // types, because no list was created for it.
-                                texturesPerPlacementType[inputPlacementType].Add(texture);
+                                // A texture whose placement type is not among the enabled types is
+                                // logged and skipped, because no list was created for it.
+                                List<InstancePlacementSerialiserInputTexture> placementTextures;
+                                if (!texturesPerPlacementType.TryGetValue(inputPlacementType, out placementTextures))
+                                {
+                                    param.Log.Error("Placement type {0} is not enabled for texture: {1}", inputPlacementType, imageFile.AbsolutePath);
+                                    continue;
+                                }
+                                placementTextures.Add(texture);
                             }
                             else
                             {
