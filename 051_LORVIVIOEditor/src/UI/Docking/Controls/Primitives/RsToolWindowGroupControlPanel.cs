@@ -356,7 +356,10 @@ namespace LORVIVIO.Editor.UI.Docking.Controls.Primitives
                 for (int i = 0; i < Items.Length; i++)
                 {
                     ItemMeasureInfo item = Items[i];
-                    item.IsCompressed = false;
+                    if (!_preview)
+                    {
+                        item.IsCompressed = false;
+                    }
                     item.X = x;
                     if (item.Visibility != Visibility.Collapsed)
                     {
