@@ -324,7 +324,7 @@ namespace LORVIVIO.Editor.UI.Docking.Controls.Primitives
         {
             // The owner is read again on every change so that the shared icon stays current; all
             // floating windows receive the same icon instance.
-            IconSource source = (this._owner.Window as RsChromelessWindow)?.IconSource;
+            IconSource source = (this._owner?.Window as RsChromelessWindow)?.IconSource;
             foreach (RsDockingFloatingWindow window in this._windows)
             {
                 window.TitleBarIconSource = source;
