@@ -186,9 +186,8 @@ namespace LORVIVIO.Editor.UI.Docking.Layout
                         element.Add(LayoutItemConverter.CreateXml(layout.Root));
                     }
 
-                    // Floating is read here without a null check, so a CurrentLayout always needs
-                    // a non-null array, empty when there are none.
-                    if (layout.Floating.Length > 0)
+                    // A null floating array is written like an empty one.
+                    if (layout.Floating != null && layout.Floating.Length > 0)
                     {
                         XElement floatingLayouts = FloatingLayoutConverter.Create(layout.Floating, "FloatingLayouts");
                         // Create returns null when every floating layout has a null root, so the
@@ -350,7 +349,7 @@ namespace LORVIVIO.Editor.UI.Docking.Layout
                         element.Add(LayoutItemConverter.CreateXml(layout.Root));
                     }
 
-                    if (layout.Floating.Length > 0)
+                    if (layout.Floating != null && layout.Floating.Length > 0)
                     {
                         // There is no null check here, and XElement.Add ignores a null argument,
                         // so an all-rootless floating list simply writes nothing.
