@@ -176,6 +176,10 @@ namespace LORVIVIO.Editor.Controls.Perforce
                 PerforceResult results = syncTask.Result;
                 ((SyncWindowContext)DataContext).Paths = new List<FileSpec>(results.Files);
             }
+            catch (Exception ex)
+            {
+                MessageBox.Show(this, ex.Message);
+            }
             finally
             {
                 // Unlike Sync, a preview leaves the window open so the user can still sync or
