@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using LORVIVIO.Editor.Controls.Perforce;
+using LORVIVIO.Interop.Perforce;
 using LORVIVIO.Tests.SourceControlPerforce;
 using Xunit;
 
@@ -30,6 +31,28 @@ namespace LORVIVIO.Tests.EditorControlsPerforce
                 File.WriteAllText(depot.ConfigFile, "<config edited=\"true\" />");
                 service.SubmitChangelist(changelistId);
                 Assert.Equal(new[] { 2, 1 }, service.GetFileMetaData(new[] { depot.ConfigFile, added }).Select(m => m.HeadRevision));
+            }
+        }
+
+        [Fact]
+        public void Revert_FullySpecifiedFiles_RevertsEveryFile()
+        {
+            using (StandInDepot depot = new StandInDepot())
+            {
+                depot.SetToolsEnvironment();
+                PerforceService service = new PerforceService();
+                String added = Path.Combine(depot.WorkspaceRoot, "levels.xml");
+                File.WriteAllText(added, "<levels />");
+                service.EditFiles(new[] { depot.ConfigFile, added }, service.CreateChangelist("Tools data edit"), true);
+
+                service.Revert(new IPerforceFileSpec[] {
+                    new PerforceFileSpec("//tools_ws/config.xml", "//depot/config.xml", depot.ConfigFile),
+                    new PerforceFileSpec("//tools_ws/levels.xml", "//depot/levels.xml", added) });
+
+                using (var p4 = depot.Connect(StandInDepot.Client))
+                {
+                    Assert.Empty(p4.Run("opened").Records);
+                }
             }
         }
 
