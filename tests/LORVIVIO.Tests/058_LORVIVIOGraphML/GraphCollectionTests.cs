@@ -104,6 +104,74 @@ namespace LORVIVIO.Tests.GraphML
         }
 
         [Fact]
+        public void EdgeTwoGraphsDownIsFoundOnce()
+        {
+            String main = Write("deep.graphml",
+                "  <graph id=\"g\" edgedefault=\"directed\">\n" +
+                "    <node id=\"n0\">\n" +
+                "      <graph id=\"n0:\" edgedefault=\"directed\">\n" +
+                "        <node id=\"n0::n1\">\n" +
+                "          <graph id=\"n0::n1:\" edgedefault=\"directed\">\n" +
+                "            <node id=\"n0::n1::a\"/>\n" +
+                "            <node id=\"n0::n1::b\"/>\n" +
+                "            <edge id=\"deep\" source=\"n0::n1::a\" target=\"n0::n1::b\"/>\n" +
+                "          </graph>\n" +
+                "        </node>\n" +
+                "      </graph>\n" +
+                "    </node>\n" +
+                "  </graph>");
+
+            Graph graph = new GraphCollection(main)["g"];
+
+            Assert.Single(graph.AllEdges());
+            Assert.NotNull(graph.GetAnyEdge("deep"));
+        }
+
+        [Fact]
+        public void FileGivenByBareNameLoads()
+        {
+            Write("bare.graphml", "  <graph id=\"g\" edgedefault=\"directed\"/>");
+
+            String saved = Directory.GetCurrentDirectory();
+            Directory.SetCurrentDirectory(_dir);
+            GraphCollection graphs;
+            try
+            {
+                graphs = new GraphCollection("bare.graphml");
+            }
+            finally
+            {
+                Directory.SetCurrentDirectory(saved);
+            }
+
+            Assert.Equal(1, graphs.Count);
+        }
+
+        [Fact]
+        public void DecimalDataReadsTheSameUnderACommaCulture()
+        {
+            String main = Write("weights.graphml",
+                "  <key id=\"w\" for=\"node\" attr.name=\"weight\" attr.type=\"double\"/>\n" +
+                "  <graph id=\"g\" edgedefault=\"directed\">\n" +
+                "    <node id=\"n0\"><data key=\"w\">1.5</data></node>\n" +
+                "  </graph>");
+
+            System.Globalization.CultureInfo saved = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            GraphCollection graphs;
+            try
+            {
+                graphs = new GraphCollection(main);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = saved;
+            }
+
+            Assert.Equal(1.5, graphs["g"].GetNode("n0").Data.Single().Value);
+        }
+
+        [Fact]
         public void MissingIncludedFileLoadsNoGraphs()
         {
             String main = Write("broken.graphml", "  <xi:include href=\"parts/missing.graphml\"/>");
