@@ -1,5 +1,7 @@
 using System;
+using System.ServiceModel.Description;
 using LORVIVIO.Interop.Autodesk3dsmax;
+using LORVIVIO.Interop.Autodesk3dsmax.MaxScriptComm;
 using Xunit;
 
 namespace LORVIVIO.Tests.InteropAutodesk3dsmax
@@ -16,6 +18,20 @@ namespace LORVIVIO.Tests.InteropAutodesk3dsmax
             Assert.EndsWith(@"Autodesk\3dsmax\2014 - 32bit", version.UserConfigPath(false));
             Assert.StartsWith(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), version.UserConfigPath(true));
             Assert.Throws<ArgumentException>(() => MaxVersion.None.ToolPath());
+        }
+
+        [Fact]
+        public void VersionNeverRunByThisUserHasNoPluginPaths()
+        {
+            // No user registry key exists for this version here.
+            Assert.Empty(Autodesk3dsmax.GetAdditionalPluginPaths(MaxVersion.Autodesk3dsmax2014, true));
+        }
+
+        [Fact]
+        public void MaxScriptContractLoads()
+        {
+            ContractDescription contract = ContractDescription.GetContract(typeof(IMaxScriptComm));
+            Assert.Equal(9, contract.Operations.Count);
         }
     }
 }
