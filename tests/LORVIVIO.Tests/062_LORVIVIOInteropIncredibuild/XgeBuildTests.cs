@@ -116,6 +116,42 @@ namespace LORVIVIO.Tests.InteropIncredibuild
         }
 
         [Fact]
+        public void TaskGroupWithItsOwnEnvironmentHasItDeclared()
+        {
+            Tool shell = new Tool("Shell", "/bin/sh", String.Empty);
+            Tool packer = new Tool("Packer", "/bin/sh", String.Empty);
+            Project project = NewProject(shell);
+            project.TaskGroups.Add(new TaskGroup("Pack", new[] { Append("p1") }, new XgeEnvironment("Packing", new[] { packer }), packer));
+
+            String xml = Path.Combine(_dir, "build.xml");
+            project.Write(xml);
+
+            Assert.Equal(new[] { "Default", "Packing" }, XDocument.Load(xml).Root.Element("Environments")
+                .Elements("Environment").Select(e => (String)e.Attribute("Name")));
+        }
+
+        [Fact]
+        public void ProjectIsWrittenToABareFilename()
+        {
+            Tool shell = new Tool("Shell", "/bin/sh", String.Empty);
+            Project project = NewProject(shell);
+            project.Tasks.Add(Append("b1"));
+
+            String saved = Directory.GetCurrentDirectory();
+            Directory.SetCurrentDirectory(_dir);
+            try
+            {
+                project.Write("build.xml");
+            }
+            finally
+            {
+                Directory.SetCurrentDirectory(saved);
+            }
+
+            Assert.True(File.Exists(Path.Combine(_dir, "build.xml")));
+        }
+
+        [Fact]
         public void ProjectWithoutDefaultEnvironmentIsRejected()
         {
             Project project = new Project("Build");
