@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Configuration;
+using LORVIVIO.Metadata.Data;
 using LORVIVIO.Model.MaterialPresets;
 using LORVIVIO.Tests.Configuration;
 using Xunit;
@@ -60,6 +61,21 @@ namespace LORVIVIO.Tests.MaterialPresets
             Assert.True(MaterialPreset.WriteSvaFile(sva, preset));
             String[] lines = File.ReadAllLines(sva).Select(l => l.Trim()).ToArray();
             Assert.Equal(new[] { "DiffuseTex {", "texture rock_d", "}", "SpecularFactor {", "float 0.75", "}", "TintColour {", "Vector4 1 1 1 1", "}" }, lines);
+        }
+
+        [Fact]
+        public void NearestAncestorGivesTheIndex()
+        {
+            // rock -> stone (Specular index 4) -> templates/default.mpt (Specular index 1).
+            String stone = Path.Combine(_folder, "stone.mpt");
+            File.WriteAllText(stone, Preset.Replace("<FriendlyName>rock", "<FriendlyName>stone").Replace("<Index value=\"5\"/>", "<Index value=\"4\"/>"));
+            IBranch branch = ToolsRoot.Config.Projects.Single().Branches["dev"];
+            MaterialPreset preset;
+            using (MemoryStream stream = new MemoryStream(Encoding.UTF8.GetBytes(Preset.Replace("templates/default.mpt", stone))))
+                Assert.True(MaterialPreset.LoadPreset(branch, LogFactory.CreateUniversalLog("MaterialPresetTests"), stream, out preset, ToolsRoot.Config));
+
+            Assert.True(preset.ExpandPreset());
+            Assert.Equal(4, ((Int32Tunable)((ITunableStructure)preset.GetFloat("Specular"))["Index"]).Value);
         }
     }
 }
