@@ -572,6 +572,14 @@ namespace LORVIVIO.Interop.Bugstar
         /// </summary>
         private void AcquireAuthenticatedCookie(System.Net.Cookie cookie)
         {
+            // The credential bytes are set only by the username/password Login, so a session that
+            // came from a ticket cannot be renewed and must log in again.
+            if (null == this._authDataBytes)
+            {
+                _authenticatedCookie = null;
+                throw new InvalidLoginException("Login session has expired.");
+            }
+
             // Acquire cookie credentials.
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(this.AuthenticationService);
             CookieContainer cookies = new CookieContainer();
