@@ -183,6 +183,10 @@ namespace LORVIVIO.Interop.Bugstar
 					throw;
 				}
 			}
+			catch (BugstarException)
+			{
+				throw;
+			}
 			catch (Exception ex)
 			{
 				throw new BugstarException("Bugstar encountered an error retrieving the Query", ex);
