@@ -339,18 +339,17 @@ namespace LORVIVIO.Interop.Bugstar.Game
                 this.MissionId = missionIdElem.Value;
 
             XElement projectedAttemptsElem = node.Element("projectedAttempts");
-            // The value is parsed as a float and cast to UInt32, so fractions are dropped: "2.7"
-            // becomes 2.
+            // The value is parsed as a float and kept whole: "2.7" stays 2.7.
             if (null != projectedAttemptsElem)
-                this.ProjectedAttempts = (UInt32)float.Parse(projectedAttemptsElem.Value);
+                this.ProjectedAttempts = float.Parse(projectedAttemptsElem.Value);
 
             XElement projectedAttemptsMinElem = node.Element("projectedAttemptsMin");
             if (null != projectedAttemptsMinElem)
-                this.ProjectedAttemptsMin = (UInt32)float.Parse(projectedAttemptsMinElem.Value);
+                this.ProjectedAttemptsMin = float.Parse(projectedAttemptsMinElem.Value);
 
             XElement projectedAttemptsMaxElem = node.Element("projectedAttemptsMax");
             if (null != projectedAttemptsMaxElem)
-                this.ProjectedAttemptsMax = (UInt32)float.Parse(projectedAttemptsMaxElem.Value);
+                this.ProjectedAttemptsMax = float.Parse(projectedAttemptsMaxElem.Value);
 
             XElement singleplayerElem = node.Element("singleplayer");
             // singleplayer is required. A missing or non-boolean value fails an assertion in debug
