@@ -39,9 +39,10 @@ namespace LORVIVIO.Interop.Perforce
             if (null == serverAddress)
                 throw (new ArgumentNullException("serverAddress"));
 
-            // Keeps only the text before the first colon, so "perforce:1666" gives "perforce". An
-            // empty Uri gives no host, and the plain number is returned.
-            String hostname = serverAddress.Uri.Split(new [] { ':' }, StringSplitOptions.RemoveEmptyEntries).FirstOrDefault();
+            // Keeps only the text before the last colon, so "perforce:1666" or "ssl:perforce:1666"
+            // gives "perforce". An empty Uri gives no host, and the plain number is returned.
+            String[] portParts = serverAddress.Uri.Split(new [] { ':' }, StringSplitOptions.RemoveEmptyEntries);
+            String hostname = portParts.Length > 2 ? portParts[portParts.Length - 2] : portParts.FirstOrDefault();
             if (!String.IsNullOrEmpty(hostname))
             {
                 // Argument 0 is the changelist, 1 the host and 2 the port. The '&' is written as
