@@ -5,6 +5,7 @@ using LORVIVIO.Interop.Bugstar.Game;
 using LORVIVIO.Interop.Bugstar.Organisation;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -1307,7 +1308,7 @@ namespace LORVIVIO.Interop.Bugstar
                     // EstimatedTimeDefault only survives when the element is absent. Present but
                     // malformed text gives 0, not -1.
                     float estimatedTime;
-                    if (float.TryParse(xmlElement.Value, out estimatedTime))
+                    if (float.TryParse(xmlElement.Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out estimatedTime))
                         this.EstimatedTime = estimatedTime;
                 }
 
@@ -1344,7 +1345,7 @@ namespace LORVIVIO.Interop.Bugstar
                 if (null != xmlElement)
                 {
                     float actualTime;
-                    if (float.TryParse(xmlElement.Value, out actualTime))
+                    if (float.TryParse(xmlElement.Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out actualTime))
                         this.ActualTime = actualTime;
                 }
                 else
@@ -1353,7 +1354,7 @@ namespace LORVIVIO.Interop.Bugstar
                     if (null != xmlElement)
                     {
                         float actualTime;
-                        if (float.TryParse(xmlElement.Value, out actualTime))
+                        if (float.TryParse(xmlElement.Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out actualTime))
                             this.ActualTime = actualTime;
                     }
                 }
@@ -1370,8 +1371,8 @@ namespace LORVIVIO.Interop.Bugstar
 
         /// <summary>
         /// Builds a vector from three child elements. A missing or unparsable component becomes 0,
-        /// since float.TryParse zeroes its out value. Parsing uses the current culture, so the
-        /// decimal separator must match it.
+        /// since float.TryParse zeroes its out value. Parsing uses the invariant culture, so the
+        /// decimal separator is always a point.
         /// </summary>
         private Vector3f ParseVector3f(XElement bugElement, string xElementName, string yElementName, string zElementName)
         {
@@ -1383,11 +1384,11 @@ namespace LORVIVIO.Interop.Bugstar
             float z = 0.0f;
 
             if (null != xMapElement)
-                float.TryParse(xMapElement.Value, out x);
+                float.TryParse(xMapElement.Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out x);
             if (null != yMapElement)
-                float.TryParse(yMapElement.Value, out y);
+                float.TryParse(yMapElement.Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out y);
             if (null != zMapElement)
-                float.TryParse(zMapElement.Value, out z);
+                float.TryParse(zMapElement.Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out z);
 
             return new Vector3f(x, y, z);
         }
