@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml.Linq;
 
 namespace LORVIVIO.Interop.Bugstar
@@ -71,9 +72,8 @@ namespace LORVIVIO.Interop.Bugstar
                 XElement xmlTimeElem = xmlBugElem.Element("time");
                 if (xmlTimeElem != null)
                 {
-                    // Parsed with the current culture, so a decimal separator that differs from
-                    // the service's can make this fail and leave 0.
-                    float.TryParse(xmlTimeElem.Value, out _time);
+                    // Parsed with the invariant culture, the service's point decimal separator.
+                    float.TryParse(xmlTimeElem.Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out _time);
                 }
 
                 XElement xmlAttributeTimeTo = xmlBugElem.Element("attributeTimeToId");
