@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
 using System.Xml.XPath;
@@ -96,13 +97,13 @@ namespace LORVIVIO.Interop.Bugstar.Game
                 Name = checkpointElem.Value;
             XElement projectedAttempts = node.Element("expectedAttempts");
             if (null != projectedAttempts)
-                ProjectedAttempts = float.Parse(projectedAttempts.Value);
+                ProjectedAttempts = float.Parse(projectedAttempts.Value, CultureInfo.InvariantCulture);
             XElement projectedMinAttempts = node.Element("minAttempts");
             if (null != projectedMinAttempts)
-                ProjectedAttemptsMin = float.Parse(projectedMinAttempts.Value);
+                ProjectedAttemptsMin = float.Parse(projectedMinAttempts.Value, CultureInfo.InvariantCulture);
             XElement projectedMaxAttempts = node.Element("maxAttempts");
             if (null != projectedMaxAttempts)
-                ProjectedAttemptsMax = float.Parse(projectedMaxAttempts.Value);
+                ProjectedAttemptsMax = float.Parse(projectedMaxAttempts.Value, CultureInfo.InvariantCulture);
             XElement orderElem = node.Element("ordering");
             if (null != orderElem)
                 Ordering = uint.Parse(orderElem.Value);
