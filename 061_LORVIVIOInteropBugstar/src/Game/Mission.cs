@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Diagnostics;
 using System.Linq;
 using System.Threading.Tasks;
@@ -339,17 +340,17 @@ namespace LORVIVIO.Interop.Bugstar.Game
                 this.MissionId = missionIdElem.Value;
 
             XElement projectedAttemptsElem = node.Element("projectedAttempts");
-            // The value is parsed as a float and kept whole: "2.7" stays 2.7.
+            // The value is parsed as a float and keeps its fraction: "2.7" stays 2.7.
             if (null != projectedAttemptsElem)
-                this.ProjectedAttempts = float.Parse(projectedAttemptsElem.Value);
+                this.ProjectedAttempts = float.Parse(projectedAttemptsElem.Value, CultureInfo.InvariantCulture);
 
             XElement projectedAttemptsMinElem = node.Element("projectedAttemptsMin");
             if (null != projectedAttemptsMinElem)
-                this.ProjectedAttemptsMin = float.Parse(projectedAttemptsMinElem.Value);
+                this.ProjectedAttemptsMin = float.Parse(projectedAttemptsMinElem.Value, CultureInfo.InvariantCulture);
 
             XElement projectedAttemptsMaxElem = node.Element("projectedAttemptsMax");
             if (null != projectedAttemptsMaxElem)
-                this.ProjectedAttemptsMax = float.Parse(projectedAttemptsMaxElem.Value);
+                this.ProjectedAttemptsMax = float.Parse(projectedAttemptsMaxElem.Value, CultureInfo.InvariantCulture);
 
             XElement singleplayerElem = node.Element("singleplayer");
             // singleplayer is required. A missing or non-boolean value fails an assertion in debug
