@@ -240,6 +240,65 @@ namespace LORVIVIO.Tests.Bugstar
         }
 
         [Fact]
+        public void BugWithASmallColourValueLoads()
+        {
+            BugstarConnection connection = _fixture.Connect();
+            Project project = Project.GetProjectById(connection, _fixture.Config.ProjectId);
+
+            Bug bug;
+            using (MemoryStream stream = new MemoryStream(System.Text.Encoding.UTF8.GetBytes("<bug><id>7</id><summary>Blue marker</summary><colour>255</colour></bug>")))
+                bug = new Bug(project, stream);
+
+            Assert.Equal(System.Windows.Media.Color.FromRgb(0, 0, 255), bug.Colour);
+        }
+
+        [Fact]
+        public void TimeWithFractionalMinutesParses()
+        {
+            LORVIVIO.Interop.Bugstar.Time.BugstarTime time = new LORVIVIO.Interop.Bugstar.Time.BugstarTimeParser().Parse("1h 1.5m");
+
+            Assert.Equal(61u, time.TotalMinutes);
+        }
+
+        [Fact]
+        public void AssertWithoutSecondaryIdsSerialises()
+        {
+            BugstarConnection connection = _fixture.Connect();
+            Project project = Project.GetProjectById(connection, _fixture.Config.ProjectId);
+
+            XElement xml = new LORVIVIO.Interop.Bugstar.Asserts.GameAssert(project).Serialize();
+
+            Assert.Empty(xml.Elements("secondaryId"));
+        }
+
+        [Fact]
+        public void CheckpointKeepsFractionalAttempts()
+        {
+            BugstarConnection connection = _fixture.Connect();
+            Project project = Project.GetProjectById(connection, _fixture.Config.ProjectId);
+
+            MissionCheckpoint checkpoint = new MissionCheckpoint(new Mission(project),
+                XElement.Parse("<checkpoint><id>1</id><checkpoint>Bridge</checkpoint><expectedAttempts>2.5</expectedAttempts></checkpoint>"));
+
+            Assert.Equal(2.5f, checkpoint.ProjectedAttempts);
+        }
+
+        [Fact]
+        public void ExpiredTicketSessionAsksForANewLogin()
+        {
+            BugstarConnection first = new BugstarConnection(_fixture.RestService, _fixture.AttachmentService, _fixture.AuthenticationService, 1000);
+            BugstarTicket ticket = first.Login(_fixture.Config.ReadOnlyUsername, _fixture.Config.ReadOnlyPassword, _fixture.Config.UserDomain);
+            BugstarConnection connection = new BugstarConnection(_fixture.RestService, _fixture.AttachmentService, _fixture.AuthenticationService, 1000);
+            Assert.True(connection.Login(ticket));
+            Thread.Sleep(1500);
+            BugstarQuery query = new BugstarQueryBuilder(_fixture.RestService) { RelativeQuery = "Projects" }.ToQuery();
+
+            BugstarException expired = Assert.Throws<BugstarException>(() => connection.RunQuery(query));
+            Assert.IsType<InvalidLoginException>(expired.InnerException);
+            Assert.False(connection.IsValidConnection());
+        }
+
+        [Fact]
         public void MissingResourceGivesNotFound()
         {
             BugstarConnection connection = _fixture.Connect();
