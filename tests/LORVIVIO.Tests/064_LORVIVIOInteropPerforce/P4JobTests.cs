@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using LORVIVIO.Interop.Perforce;
+using LORVIVIO.Interop.Perforce.Commands;
 using LORVIVIO.Tests.SourceControlPerforce;
 using Perforce.P4;
 using Xunit;
@@ -144,6 +145,58 @@ namespace LORVIVIO.Tests.InteropPerforce
                     Assert.True(batch.Execute(P4BatchExecutionMode.StopOnError));
                 }
                 Assert.Equal(2, p4.Run(P4CommandOp.Opened).TaggedOutput.Count);
+            }
+        }
+
+        /// <summary>
+        /// In ContinueOnError mode a failed command leaves the later commands to run.
+        /// </summary>
+        [Fact]
+        public void Batch_ContinueOnError_RunsCommandsAfterAFailure()
+        {
+            using (StandInDepot depot = new StandInDepot())
+            using (P4 p4 = Open(depot, StandInDepot.Client, depot.WorkspaceRoot))
+            {
+                String file = Path.Combine(depot.WorkspaceRoot, "a.txt");
+                File.WriteAllText(file, "a");
+                using (P4Batch batch = new P4Batch(p4, "mixed"))
+                {
+                    batch.Add(P4CommandOp.Describe, "-s", "999");
+                    batch.Add(P4CommandOp.Add, file);
+                    Assert.False(batch.Execute(P4BatchExecutionMode.ContinueOnError));
+                }
+                Assert.Equal("//depot/a.txt", p4.Run(P4CommandOp.Opened).TaggedOutput.Single()["depotFile"]);
+            }
+        }
+
+        /// <summary>
+        /// The server sends dates as seconds since 1970.
+        /// </summary>
+        [Fact]
+        public void TaggedDate_IsReadAsUnixSeconds()
+        {
+            TaggedObject record = new TaggedObject { { "time", "1500000000" } };
+
+            Assert.Equal(new DateTime(2017, 7, 14, 2, 40, 0, DateTimeKind.Utc), TaggedObjectParser.GetDateTimeField(record, "time"));
+        }
+
+        /// <summary>
+        /// A UTF-16 file without a byte order mark is hashed whole.
+        /// </summary>
+        [Fact]
+        public void FileDigest_Utf16WithoutByteOrderMark_KeepsTheFirstCharacters()
+        {
+            String file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".txt");
+            byte[] content = System.Text.Encoding.Unicode.GetBytes("abc");
+            File.WriteAllBytes(file, content);
+            try
+            {
+                using (System.Security.Cryptography.MD5 md5 = System.Security.Cryptography.MD5.Create())
+                    Assert.Equal(md5.ComputeHash(content), FileDigest.GetFileHash(file, BaseFileType.UTF16));
+            }
+            finally
+            {
+                File.Delete(file);
             }
         }
     }
