@@ -77,7 +77,7 @@ namespace LORVIVIO.Metadata.ViewModel
             {
                 if (o is NamespaceViewModel)
                 {
-                    NamespaceViewModel vm = (o as NamespaceViewModel).Find(nsName);
+                    NamespaceViewModel vm = (o as NamespaceViewModel).Find(datatypeOrNamespace);
                     if (null != vm)
                         return (vm);
                 }
