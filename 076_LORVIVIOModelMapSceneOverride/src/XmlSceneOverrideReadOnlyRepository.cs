@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
 using System.IO;
@@ -305,18 +306,18 @@ namespace LORVIVIO.Model.Map.SceneOverride
                      // ContentId, Guid, Hash, PosX/Y/Z, UserId, Distance, ChildDistance and
                      // DateTimeSubmitted are required: a missing one throws NullReferenceException
                      // and a bad value throws FormatException or OverflowException. Floats are
-                     // parsed with the current culture.
+                     // parsed with the invariant culture, as they are saved.
                      records.Add(new EntityKey(Int32.Parse(element.Attribute("ContentId").Value), UInt32.Parse(element.Attribute("Guid").Value), UInt32.Parse(element.Attribute("Hash").Value)),
                        new LODOverrideRecord(Int32.Parse(element.Attribute("ContentId").Value),
                        UInt32.Parse(element.Attribute("Hash").Value),
                        UInt32.Parse(element.Attribute("Guid").Value),
                        modelName,
-                       Single.Parse(element.Attribute("PosX").Value),
-                       Single.Parse(element.Attribute("PosY").Value),
-                       Single.Parse(element.Attribute("PosZ").Value),
+                       Single.Parse(element.Attribute("PosX").Value, CultureInfo.InvariantCulture),
+                       Single.Parse(element.Attribute("PosY").Value, CultureInfo.InvariantCulture),
+                       Single.Parse(element.Attribute("PosZ").Value, CultureInfo.InvariantCulture),
                        Int32.Parse(element.Attribute("UserId").Value),
-                       Single.Parse(element.Attribute("Distance").Value),
-                       Single.Parse(element.Attribute("ChildDistance").Value),
+                       Single.Parse(element.Attribute("Distance").Value, CultureInfo.InvariantCulture),
+                       Single.Parse(element.Attribute("ChildDistance").Value, CultureInfo.InvariantCulture),
                        Int64.Parse(element.Attribute("DateTimeSubmitted").Value)));
                  }
              }
@@ -350,9 +351,9 @@ namespace LORVIVIO.Model.Map.SceneOverride
                        UInt32.Parse(element.Attribute("Hash").Value),
                        UInt32.Parse(element.Attribute("Guid").Value),
                        modelName,
-                       Single.Parse(element.Attribute("PosX").Value),
-                       Single.Parse(element.Attribute("PosY").Value),
-                       Single.Parse(element.Attribute("PosZ").Value),
+                       Single.Parse(element.Attribute("PosX").Value, CultureInfo.InvariantCulture),
+                       Single.Parse(element.Attribute("PosY").Value, CultureInfo.InvariantCulture),
+                       Single.Parse(element.Attribute("PosZ").Value, CultureInfo.InvariantCulture),
                        Int32.Parse(element.Attribute("UserId").Value),
                        Int64.Parse(element.Attribute("DateTimeSubmitted").Value)));
                  }
@@ -430,9 +431,9 @@ namespace LORVIVIO.Model.Map.SceneOverride
                        UInt32.Parse(element.Attribute("Hash").Value),
                        UInt32.Parse(element.Attribute("Guid").Value),
                        modelName,
-                       Single.Parse(element.Attribute("PosX").Value),
-                       Single.Parse(element.Attribute("PosY").Value),
-                       Single.Parse(element.Attribute("PosZ").Value),
+                       Single.Parse(element.Attribute("PosX").Value, CultureInfo.InvariantCulture),
+                       Single.Parse(element.Attribute("PosY").Value, CultureInfo.InvariantCulture),
+                       Single.Parse(element.Attribute("PosZ").Value, CultureInfo.InvariantCulture),
                        Int32.Parse(element.Attribute("UserId").Value),
                        Boolean.Parse(element.Attribute("DontCastShadows").Value),
                        Boolean.Parse(element.Attribute("DontRenderInShadows").Value),
