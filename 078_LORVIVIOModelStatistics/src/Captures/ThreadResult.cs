@@ -1,5 +1,6 @@
 using System;
 using System.Xml.Linq;
+using System.Globalization;
 
 namespace LORVIVIO.Model.Statistics.Captures
 {
@@ -32,7 +33,7 @@ namespace LORVIVIO.Model.Statistics.Captures
         }
 
         /// <summary>
-        /// Floats parse with the current culture, and an unparsable value throws for the whole
+        /// Floats parse with the invariant culture, and an unparsable value throws for the whole
         /// thread. TestResults then logs it and skips the thread.
         /// </summary>
         public ThreadResult(XElement element)
@@ -46,25 +47,25 @@ namespace LORVIVIO.Model.Statistics.Captures
             XElement minElement = element.Element("min");
             if (minElement != null && minElement.Attribute("value") != null)
             {
-                Min = float.Parse(minElement.Attribute("value").Value);
+                Min = float.Parse(minElement.Attribute("value").Value, CultureInfo.InvariantCulture);
             }
 
             XElement maxElement = element.Element("max");
             if (maxElement != null && maxElement.Attribute("value") != null)
             {
-                Max = float.Parse(maxElement.Attribute("value").Value);
+                Max = float.Parse(maxElement.Attribute("value").Value, CultureInfo.InvariantCulture);
             }
 
             XElement averageElement = element.Element("average");
             if (averageElement != null && averageElement.Attribute("value") != null)
             {
-                Average = float.Parse(averageElement.Attribute("value").Value);
+                Average = float.Parse(averageElement.Attribute("value").Value, CultureInfo.InvariantCulture);
             }
 
             XElement stdElement = element.Element("std");
             if (stdElement != null && stdElement.Attribute("value") != null)
             {
-                StandardDeviation = float.Parse(stdElement.Attribute("value").Value);
+                StandardDeviation = float.Parse(stdElement.Attribute("value").Value, CultureInfo.InvariantCulture);
             }
         }
 
