@@ -1,5 +1,6 @@
 using System;
 using System.Xml.Linq;
+using System.Globalization;
 
 namespace LORVIVIO.Model.Statistics.Captures
 {
@@ -77,9 +78,7 @@ namespace LORVIVIO.Model.Statistics.Captures
             XElement stdElement = element.Element("std");
             if (stdElement != null && stdElement.Attribute("value") != null)
             {
-                // float.Parse uses the current culture, so a machine whose decimal separator is a
-                // comma reads "1.5" differently or throws.
-                std = float.Parse(stdElement.Attribute("value").Value);
+                std = float.Parse(stdElement.Attribute("value").Value, CultureInfo.InvariantCulture);
             }
 
             return new MemoryStat(min, max, average, std);
