@@ -1,5 +1,6 @@
 using System;
 using System.Xml.Linq;
+using System.Globalization;
 using System.Runtime.Serialization;
 
 namespace LORVIVIO.Model.Statistics.Captures
@@ -34,7 +35,7 @@ namespace LORVIVIO.Model.Statistics.Captures
             XElement timeElem = element.Element("time");
             if (timeElem != null && timeElem.Attribute("value") != null)
             {
-                Time = float.Parse(timeElem.Attribute("value").Value);
+                Time = float.Parse(timeElem.Attribute("value").Value, CultureInfo.InvariantCulture);
             }
         }
 
