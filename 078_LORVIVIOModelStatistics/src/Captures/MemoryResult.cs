@@ -1,5 +1,6 @@
 using System;
 using System.Xml.Linq;
+using System.Globalization;
 using System.Runtime.Serialization;
 
 namespace LORVIVIO.Model.Statistics.Captures
@@ -100,7 +101,7 @@ namespace LORVIVIO.Model.Statistics.Captures
             XElement stdElem = element.Element("std");
             if (stdElem != null && stdElem.Attribute("value") != null)
             {
-                std = float.Parse(stdElem.Attribute("value").Value);
+                std = float.Parse(stdElem.Attribute("value").Value, CultureInfo.InvariantCulture);
             }
 
             return (new MemoryStat(min, max, avg, std));
