@@ -1,5 +1,6 @@
 using System;
 using System.Xml.Linq;
+using System.Globalization;
 using System.Runtime.Serialization;
 
 namespace LORVIVIO.Model.Statistics.Captures
@@ -66,7 +67,7 @@ namespace LORVIVIO.Model.Statistics.Captures
             XElement stdElem = element.Element("std");
             if (stdElem != null && stdElem.Attribute("value") != null)
             {
-                StandardDeviation = float.Parse(stdElem.Attribute("value").Value);
+                StandardDeviation = float.Parse(stdElem.Attribute("value").Value, CultureInfo.InvariantCulture);
             }
         }
         #endregion
