@@ -1,5 +1,6 @@
 using System;
 using System.Xml.Linq;
+using System.Globalization;
 using System.Runtime.Serialization;
 
 namespace LORVIVIO.Model.Statistics.Captures
@@ -38,22 +39,22 @@ namespace LORVIVIO.Model.Statistics.Captures
             XElement minEl = elem.Element("min");
             if (minEl == null)
                 throw new ArgumentNullException("MS element is missing the min sub-element.");
-            msResult.Min = float.Parse(minEl.Attribute("value").Value);
+            msResult.Min = float.Parse(minEl.Attribute("value").Value, CultureInfo.InvariantCulture);
 
             XElement maxEl = elem.Element("max");
             if (maxEl == null)
                 throw new ArgumentNullException("MS element is missing the max sub-element.");
-            msResult.Max = float.Parse(maxEl.Attribute("value").Value);
+            msResult.Max = float.Parse(maxEl.Attribute("value").Value, CultureInfo.InvariantCulture);
 
             XElement avgEl = elem.Element("average");
             if (avgEl == null)
                 throw new ArgumentNullException("MS element is missing the average sub-element.");
-            msResult.Average = float.Parse(avgEl.Attribute("value").Value);
+            msResult.Average = float.Parse(avgEl.Attribute("value").Value, CultureInfo.InvariantCulture);
 
             XElement stdEl = elem.Element("std");
             if (stdEl == null)
                 throw new ArgumentNullException("MS element is missing the std sub-element.");
-            msResult.StandardDeviation = float.Parse(stdEl.Attribute("value").Value);
+            msResult.StandardDeviation = float.Parse(stdEl.Attribute("value").Value, CultureInfo.InvariantCulture);
 
             return (msResult);
         }
