@@ -1,5 +1,6 @@
 using System;
 using System.Xml.Linq;
+using System.Globalization;
 using System.Runtime.Serialization;
 
 namespace LORVIVIO.Model.Statistics.Captures
@@ -42,22 +43,22 @@ namespace LORVIVIO.Model.Statistics.Captures
             XElement minEl = elem.Element("min");
             if (minEl == null)
                 throw new ArgumentNullException("Fps element is missing the min sub-element.");
-            fpsResult.Min = float.Parse(minEl.Attribute("value").Value);
+            fpsResult.Min = float.Parse(minEl.Attribute("value").Value, CultureInfo.InvariantCulture);
 
             XElement maxEl = elem.Element("max");
             if (maxEl == null)
                 throw new ArgumentNullException("Fps element is missing the max sub-element.");
-            fpsResult.Max = float.Parse(maxEl.Attribute("value").Value);
+            fpsResult.Max = float.Parse(maxEl.Attribute("value").Value, CultureInfo.InvariantCulture);
 
             XElement avgEl = elem.Element("average");
             if (avgEl == null)
                 throw new ArgumentNullException("Fps element is missing the average sub-element.");
-            fpsResult.Average = float.Parse(avgEl.Attribute("value").Value);
+            fpsResult.Average = float.Parse(avgEl.Attribute("value").Value, CultureInfo.InvariantCulture);
 
             XElement stdEl = elem.Element("std");
             if (stdEl == null)
                 throw new ArgumentNullException("Fps element is missing the std sub-element.");
-            fpsResult.StandardDeviation = float.Parse(stdEl.Attribute("value").Value);
+            fpsResult.StandardDeviation = float.Parse(stdEl.Attribute("value").Value, CultureInfo.InvariantCulture);
 
             return (fpsResult);
         }
