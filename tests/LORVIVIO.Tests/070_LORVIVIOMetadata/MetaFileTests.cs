@@ -172,6 +172,18 @@ namespace LORVIVIO.Tests.Metadata
         }
 
         [Fact]
+        public void SelfClosingLastItemOfAnEnumArrayDoesNotSwallowTheFollowingMembers()
+        {
+            StructureDictionary structures = LoadDefinitions(Psc.Replace("<bitset name=\"m_Flags\"",
+                "<array name=\"m_Colours\" type=\"atArray\"><enum type=\"eColour\"/></array>\n    <bitset name=\"m_Flags\""));
+            MetaFile file = new MetaFile(WriteFile("colours.meta",
+                "<CWeaponInfo><Colours><Item>COLOUR_BLUE</Item><Item/></Colours><Damage value=\"5\"/></CWeaponInfo>"), structures);
+            StructureTunable root = file.Members["CWeaponInfo"] as StructureTunable;
+            Assert.Equal(1, (root["Colours"] as ArrayTunable).Length);
+            Assert.Equal(5, (root["Damage"] as Int32Tunable).Value);
+        }
+
+        [Fact]
         public void UnresolvedTypesAndBadAttributesAreReportedAsErrors()
         {
             StructureDictionary structures = LoadDefinitions(
