@@ -24,5 +24,13 @@ namespace LORVIVIO.Tests.ModelAsset
             Assert.Null(missing);
             Assert.Throws<System.Collections.Generic.KeyNotFoundException>(() => text.GetText("menu_title", Language.French, PlatformKind.Win64));
         }
+
+        [Fact]
+        public void SectionIsFoundWhateverTheCaseOfItsName()
+        {
+            GameTextCollection text = new GameTextCollection(ToolsRoot.Config.Project.DefaultBranch);
+            Assert.True(text.LoadLanguage(Language.English));
+            Assert.Equal("Testbed Mission", text.GetText("tb_name", Language.English, PlatformKind.Win64, "TB_Mission"));
+        }
     }
 }
