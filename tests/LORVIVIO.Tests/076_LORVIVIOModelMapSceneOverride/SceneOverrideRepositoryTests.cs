@@ -1,7 +1,9 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using LORVIVIO.Model.Map.SceneOverride;
 using Xunit;
 
@@ -67,6 +69,30 @@ namespace LORVIVIO.Tests.ModelMapSceneOverride
             LODOverrideRecord lod = repository.GetLODOverride(new EntityKey(1, 7u, 0xABCDu));
             Assert.Equal(120.0f, lod.Distance);
             Assert.Equal(55.0f, lod.ChildDistance);
+        }
+
+        [Fact]
+        public void OverridesSavedOnACommaDecimalMachineReloadUnchanged()
+        {
+            CultureInfo original = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                ISceneOverrideRepository writer = Create("XmlSceneOverrideRepository");
+                writer.CreateOrUpdateLODOverride(Lod(1, 7u, 120.5f, 40.25f));
+                writer.CreateOrUpdateEntityDelete(new EntityDeleteRecord(1, 0xABCDu, 8u, "prop_bin", 2.5f, 0f, 0f, 1, 5L));
+
+                LODOverrideRecord lod = Create("XmlSceneOverrideRepository").GetLODOverride(new EntityKey(1, 7u, 0xABCDu));
+                Assert.Equal(120.5f, lod.Distance);
+                Assert.Equal(1.5f, lod.PosX);
+                ISceneOverrideRepository reader = Create("XmlSceneOverrideReadOnlyRepository");
+                Assert.Equal(40.25f, reader.GetLODOverride(new EntityKey(1, 7u, 0xABCDu)).ChildDistance);
+                Assert.Equal(2.5f, reader.GetEntityDelete(new EntityKey(1, 8u, 0xABCDu)).PosX);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = original;
+            }
         }
 
         [Fact]
