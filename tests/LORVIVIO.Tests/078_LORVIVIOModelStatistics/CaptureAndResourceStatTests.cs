@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using LORVIVIO.Model.Statistics.Captures;
 using LORVIVIO.Model.Statistics.Platform;
 using Xunit;
@@ -71,6 +73,24 @@ namespace LORVIVIO.Tests.ModelStatistics
             StreamingMemoryStat map = test.StreamingMemoryResults.Single().Categories["map"];
             Assert.Equal(64u, map.Virtual);
             Assert.Equal(128u, map.Physical);
+        }
+
+        [Fact]
+        public void CaptureValuesReadTheSameOnACommaDecimalMachine()
+        {
+            CultureInfo original = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                TestResults test = Parse("<Item><name>docks</name>" + Stat("fpsResult", "24.5", "31", "29.75", "1.5") +
+                    "<cpuResults><Item><name>a</name><average value=\"2.5\"/></Item></cpuResults></Item>").TestResults.Single();
+                Assert.Equal(2.5f, test.CpuResults.Single().Average);
+                Assert.Equal(29.75f, test.FpsResult.Average);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = original;
+            }
         }
 
         private static string Bucket(string platform, string name, string type, uint id, uint size, uint capacity)
