@@ -440,7 +440,7 @@ namespace LORVIVIO.Pipeline.BoundsProcessor
                 }
                 catch (Exception e)
                 {
-                    Log.Log__Message("Error packing bounds for '{0}' with {1}\nException: {2}", drawablePath, boundPath, e.Message);
+                    Log.Log__Error("Error packing bounds for '{0}' with {1}\nException: {2}", drawablePath, boundPath, e.Message);
                 }
             }
         }
