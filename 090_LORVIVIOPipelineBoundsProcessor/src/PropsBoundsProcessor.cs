@@ -282,9 +282,8 @@ namespace LORVIVIO.Pipeline.BoundsProcessor
                 }
                 catch (Exception ex)
                 {
-                    // Failures are logged as plain messages rather than errors, so a failed pack
-                    // does not change the process exit code.
-                    Log.Log__Message("Error packing bounds for '{0}' with {1}\nException: {2}",
+                    // Failures are logged as errors, so a failed pack fails the run.
+                    Log.Log__Error("Error packing bounds for '{0}' with {1}\nException: {2}",
                         drawablePath, boundPath, ex.Message);
                 }
             }
