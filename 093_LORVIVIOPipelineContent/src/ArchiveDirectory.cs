@@ -91,7 +91,7 @@ namespace LORVIVIO.Pipeline.Content
             using (ZipFile zf = new ZipFile(this.ArchiveAbsolutePath))
             {
                 IEnumerable<ZipEntry> results = GetZipEntriesRecursive(zf,
-                    this.m_RelativeFilePaths, this.Wildcard, this.Recursive);
+                    this.m_RelativeFilePaths.Reverse(), this.Wildcard, this.Recursive);
                 if (!results.Any())
                     return (DateTime.MinValue);
 
@@ -132,7 +132,7 @@ namespace LORVIVIO.Pipeline.Content
             using (ZipFile zf = new ZipFile(this.ArchiveAbsolutePath))
             {
                 IEnumerable<ZipEntry> results = GetZipEntriesRecursive(zf,
-                    this.m_RelativeFilePaths, this.Wildcard, this.Recursive);
+                    this.m_RelativeFilePaths.Reverse(), this.Wildcard, this.Recursive);
                 if (!results.Any())
                     return (DateTime.MinValue);
 
@@ -165,7 +165,7 @@ namespace LORVIVIO.Pipeline.Content
             using (ZipFile zf = new ZipFile(this.ArchiveAbsolutePath))
             {
                 IEnumerable<ZipEntry> results = GetZipEntriesRecursive(zf,
-                    this.m_RelativeFilePaths, this.Wildcard, this.Recursive);
+                    this.m_RelativeFilePaths.Reverse(), this.Wildcard, this.Recursive);
                 if (!results.Any())
                     return (0);
 
@@ -196,7 +196,7 @@ namespace LORVIVIO.Pipeline.Content
             using (ZipFile zf = new ZipFile(this.ArchiveAbsolutePath))
             {
                 IEnumerable<ZipEntry> results = GetZipEntriesRecursive(zf,
-                    this.m_RelativeFilePaths, this.Wildcard, this.Recursive);
+                    this.m_RelativeFilePaths.Reverse(), this.Wildcard, this.Recursive);
                 
                 return (results.Any());
             }
