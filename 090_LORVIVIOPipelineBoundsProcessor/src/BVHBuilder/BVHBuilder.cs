@@ -286,6 +286,10 @@ namespace LORVIVIO.Pipeline.BoundsProcessor.BVHBuilder
                     {
                         // Remove the duplicate vertex
                         verts_.RemoveAt(innerIdx);
+                        if (shrunkVerts_.Count > 0)
+                        {
+                            shrunkVerts_.RemoveAt(innerIdx);
+                        }
 
                         // Update the affected primitives
                         // Each one keeps references to vertices as indexes to the
@@ -325,6 +329,10 @@ namespace LORVIVIO.Pipeline.BoundsProcessor.BVHBuilder
                         //  -- array for second surface buffer only which would be shorter than the main vertex buffer.
                         //  -- This in-turn causes rageCompiler to choke later on.
                         secondSurfaceDisplacements_.RemoveAt(innerIdx);
+                        if (shrunkVerts_.Count > 0)
+                        {
+                            shrunkVerts_.RemoveAt(innerIdx);
+                        }
 
                         // Update the affected primitives
                         // Each one keeps references to vertices as indexes to the
