@@ -247,7 +247,7 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.SliceDice
                     if (!Directory.Exists(newOutputDir))
                         Directory.CreateDirectory(newOutputDir);
                     
-                    String argument = String.Format(@"-anims={0} -out={1} -overlap=0 -absolutemover -superset -nopopups", String.Join(",", dirAnimFiles), Path.Combine(outputDir, shotName, dirName.EndsWith("_face")? "faces": String.Empty, dirName));
+                    String argument = String.Format(@"-anims=""{0}"" -out=""{1}"" -overlap=0 -absolutemover -superset -nopopups", String.Join(",", dirAnimFiles), Path.Combine(outputDir, shotName, dirName.EndsWith("_face")? "faces": String.Empty, dirName));
 
                     if (RunProcess(animConcatExe, argument, log) != 0)
                         return false;
@@ -273,7 +273,7 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.SliceDice
                     if(!Directory.Exists(Path.Combine(outputDir, shotName, Path.GetFileNameWithoutExtension(entry).ToLower())))
                         Directory.CreateDirectory(Path.Combine(outputDir, shotName, Path.GetFileNameWithoutExtension(entry).ToLower()));
 
-                    String cargument = String.Format("-clips={0} -out={1} -clipanimation={2},{3},,{1}", entry, 
+                    String cargument = String.Format("-clips=\"{0}\" -out=\"{1}\" -clipanimation={2},{3},,\"{1}\"", entry, 
                                                      (Path.Combine(outputDir, shotName, Path.GetFileNameWithoutExtension(entry).ToLower(), Path.GetFileNameWithoutExtension(entry).ToLower()) + String.Format(";{0}", index)), 
                                                      range.Key, range.Value);
 
@@ -292,7 +292,7 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.SliceDice
                 if (dirName != "faces")
                 {
                     String[] dirClipFiles = SortByRangeIndex(Directory.GetFiles(entry, "*.clip"));
-                    String argument = String.Format(@"-clips={0} -out={1} -nopopups -hidealloc",
+                    String argument = String.Format(@"-clips=""{0}"" -out=""{1}"" -nopopups -hidealloc",
                                                         String.Join(",", dirClipFiles), Path.Combine(outputDir, shotName, dirName.EndsWith("_face") ? "faces" : String.Empty, dirName));
 
                     if (RunProcess(clipConcatExe, argument, log) != 0)
@@ -324,7 +324,7 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.SliceDice
                 if (!Directory.Exists(finalOutputDirectory))
                     Directory.CreateDirectory(finalOutputDirectory);    
 
-                String argument = String.Format(@"-anims={0} -out={1} -nopopups", String.Join(",", newFilesList), Path.Combine(outputDirectory, (Path.GetFileNameWithoutExtension(entry).EndsWith("_face") ? "faces" : String.Empty) ,Path.GetFileName(entry)) );
+                String argument = String.Format(@"-anims=""{0}"" -out=""{1}"" -nopopups", String.Join(",", newFilesList), Path.Combine(outputDirectory, (Path.GetFileNameWithoutExtension(entry).EndsWith("_face") ? "faces" : String.Empty) ,Path.GetFileName(entry)) );
 
                 if (RunProcess(animConcatExe, argument, log) != 0)
                     return false;
@@ -344,7 +344,7 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.SliceDice
                     newFilesList.Add( Path.Combine(outputDirectory, e, (Path.GetFileNameWithoutExtension(entry).EndsWith("_face")? "faces": String.Empty), Path.GetFileName(entry)));
                 }
 
-                String argument = String.Format(@"-clips={0} -out={1} -nopopups -hidealloc", String.Join(",", newFilesList), Path.Combine(outputDirectory, (Path.GetFileNameWithoutExtension(entry).EndsWith("_face") ? "faces" : String.Empty) ,Path.GetFileName(entry)) );
+                String argument = String.Format(@"-clips=""{0}"" -out=""{1}"" -nopopups -hidealloc", String.Join(",", newFilesList), Path.Combine(outputDirectory, (Path.GetFileNameWithoutExtension(entry).EndsWith("_face") ? "faces" : String.Empty) ,Path.GetFileName(entry)) );
 
                 if (RunProcess(clipConcatExe, argument, log) != 0)
                     return false;
@@ -364,7 +364,7 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.SliceDice
             {
                 String inputCutFile = Path.Combine(inputDir, shot + ".cutxml");
                 String masterCutFile = Path.Combine(inputDir, "data_master.cutxml");
-                String argument = String.Format(@"-cutFile={0} -masterFile={1} -metaFile={2} -outputDir={3} -cutscene={4} -shot={5}",
+                String argument = String.Format(@"-cutFile=""{0}"" -masterFile=""{1}"" -metaFile=""{2}"" -outputDir=""{3}"" -cutscene={4} -shot={5}",
                     inputCutFile, masterCutFile, metaFile, Path.Combine(outputDir, shot), cutscene, shot);
 
                 if (RunProcess(cutfRebuildExe, argument, log) != 0)
@@ -372,7 +372,7 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.SliceDice
 
                 // The RS_TOOLSROOT environment variable must be set. If it is not, the script path
                 // and the interpreter path begin with "/lib" and "/bin" and the launch fails.
-                String argument2 = String.Format(@"{0}/lib/util/motionbuilder/cutscene.rb --build --inputDir={1} --sectionMethod=0 --sceneName={2} --saveStreamOnly",
+                String argument2 = String.Format(@"{0}/lib/util/motionbuilder/cutscene.rb --build --inputDir=""{1}"" --sectionMethod=0 --sceneName={2} --saveStreamOnly",
                                      Environment.GetEnvironmentVariable("RS_TOOLSROOT"), Path.Combine(outputDir, shot), sceneName);
 
                 if (RunProcess(Environment.GetEnvironmentVariable("RS_TOOLSROOT") + "/bin/ruby/bin/ruby.exe", argument2, log) != 0)
@@ -389,7 +389,7 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.SliceDice
             
             cutListWriter.Close();
 
-            String argument3 = String.Format("-cutlistFile={0} -outputDir={1} -audioFile={2} -hidealloc -internal", tempFile, outputDir, audio);
+            String argument3 = String.Format("-cutlistFile=\"{0}\" -outputDir=\"{1}\" -audioFile=\"{2}\" -hidealloc -internal", tempFile, outputDir, audio);
 
             if (RunProcess(cutfConcatExe, argument3, log) != 0)
                 return false;
