@@ -1,5 +1,9 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Xml.Linq;
 using Xunit;
 
@@ -43,6 +47,23 @@ namespace LORVIVIO.Tests.Animation
             XDocument cut = XDocument.Load(Path.Combine(output, "data.cutxml"));
             Assert.Equal(new[] { "shot_1_camera", "shot_2_camera" }, cut.Root.Element("pCutsceneEventList").Elements("Item").Select(i => (string)i.Element("cName")));
             Assert.Equal("4", (string)cut.Root.Element("fTotalDuration").Attribute("value"));
+        }
+
+        [Fact]
+        public void SourceTimeCodesPastTheFirstMinuteGiveTheirRangeInSeconds()
+        {
+            string root = AnimationProgram.NewFolder("timecode");
+            string meta = AnimationProgram.Write(root, "sdscene.xml", "<ShotDef><ReelList><Item><EditName>sdscene.avi</EditName><ShotName>shot_1.cutxml</ShotName>" +
+                "<SourceTimeCode><Item><Hour value=\"1\"/><Minute value=\"0\"/><Second value=\"0\"/><Frame value=\"0\"/></Item>" +
+                "<Item><Hour value=\"1\"/><Minute value=\"1\"/><Second value=\"2\"/><Frame value=\"15\"/></Item></SourceTimeCode></Item></ReelList></ShotDef>");
+            MethodInfo parse = Type.GetType("LORVIVIO.Pipeline.Animation.Cutscene.SliceDice.SliceAndDice, LORVIVIO.Pipeline.Animation.Cutscene.SliceDice", true)
+                .GetMethod("ParseMetaFile");
+
+            IDictionary items = (IDictionary)parse.Invoke(null, new object[] { meta, "sdscene" });
+
+            object item = ((IList)items["sdscene"])[0];
+            List<KeyValuePair<float, float>> ranges = (List<KeyValuePair<float, float>>)item.GetType().GetField("Ranges").GetValue(item);
+            Assert.Equal(new KeyValuePair<float, float>(3600f, 3662.5f), Assert.Single(ranges));
         }
     }
 }
