@@ -119,5 +119,30 @@ namespace LORVIVIO.Tests.AssetProcessor
                 Directory.Delete(folder, true);
             }
         }
+
+        [Fact]
+        public void SkippedConfigurationLeavesTheExistingOutputAsItWas()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "083-" + Path.GetRandomFileName());
+            Directory.CreateDirectory(folder);
+            try
+            {
+                string output = new Uri(Zip(folder, "merged.zip", "old.txt")).LocalPath;
+                string config = Path.Combine(folder, "config.xml");
+                File.WriteAllText(config, "<AssetProcessorConfigs><AssetProcessorConfig><Inputs>" +
+                    "<Input>" + new Uri(Path.Combine(folder, "missing.zip")).AbsoluteUri + "</Input>" +
+                    "</Inputs><Output>" + new Uri(output).AbsoluteUri + "</Output>" +
+                    "<Operations><Operation name=\"Merge\" /></Operations></AssetProcessorConfig></AssetProcessorConfigs>");
+
+                string errors;
+                Assert.Equal(1, Run(config, out errors));
+                using (ZipArchive zip = ZipFile.OpenRead(output))
+                    Assert.Equal(new[] { "old.txt" }, zip.Entries.Select(e => e.FullName).ToArray());
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
     }
 }
