@@ -42,8 +42,8 @@ tri 0 1 2 0
 tri 0 2 3 0
 ";
 
-        [Fact]
-        public void MapSectionCollisionIsBuiltIntoAZippedCompositeWithTheSceneCollisionType()
+        /// <summary>Builds the map section whose one collision mesh is the given BVH and returns its composite.</summary>
+        private static Composite Build(string bvhText)
         {
             string dir = Path.Combine(Path.GetTempPath(), "090-bounds-" + Path.GetRandomFileName());
             Directory.CreateDirectory(dir);
@@ -60,7 +60,7 @@ tri 0 2 3 0
                 string bounds = Path.Combine(dir, "test_map.zip");
                 using (ZipArchive zip = ZipFile.Open(bounds, ZipArchiveMode.Create))
                 using (StreamWriter writer = new StreamWriter(zip.CreateEntry("col_ground.bnd").Open()))
-                    writer.Write(Bvh);
+                    writer.Write(bvhText);
                 string output = Path.Combine(dir, "out");
                 string config = Path.Combine(dir, "config.xml");
                 File.WriteAllText(config,
@@ -91,26 +91,46 @@ tri 0 2 3 0
                     Assert.True(0 == process.ExitCode, text + errors.Result);
                 }
 
-                // Loose output is zipped one file a zip; the composite holds the section's one BVH.
+                // Loose output is zipped one file a zip.
                 using (ZipArchive zip = ZipFile.OpenRead(Path.Combine(output, "test_map_0.ibn.zip")))
                 using (Stream stream = zip.Entries.Single().Open())
                 using (MemoryStream memory = new MemoryStream())
                 {
                     stream.CopyTo(memory);
                     memory.Position = 0;
-                    Composite composite = Assert.IsType<Composite>(BNDFile.Load(memory).BoundObject);
-                    CompositeChild child = Assert.Single(composite.Children);
-                    BVH bvh = Assert.IsType<BVH>(child.BoundObject);
-                    Assert.Equal(2, bvh.Primitives.Length);
-                    // "weapons" false drops the weapon bit; mover and its horse, cover and vehicle stay.
-                    Assert.Equal(BNDFile.CollisionType.Mover | BNDFile.CollisionType.Horse |
-                        BNDFile.CollisionType.Cover | BNDFile.CollisionType.Vehicle, child.CollisionType);
+                    return Assert.IsType<Composite>(BNDFile.Load(memory).BoundObject);
                 }
             }
             finally
             {
                 try { Directory.Delete(dir, true); } catch (IOException) { } catch (UnauthorizedAccessException) { }
             }
+        }
+
+        [Fact]
+        public void MapSectionCollisionIsBuiltIntoAZippedCompositeWithTheSceneCollisionType()
+        {
+            Composite composite = Build(Bvh);
+
+            // The composite holds the section's one BVH.
+            CompositeChild child = Assert.Single(composite.Children);
+            BVH bvh = Assert.IsType<BVH>(child.BoundObject);
+            Assert.Equal(2, bvh.Primitives.Length);
+            // "weapons" false drops the weapon bit; mover and its horse, cover and vehicle stay.
+            Assert.Equal(BNDFile.CollisionType.Mover | BNDFile.CollisionType.Horse |
+                BNDFile.CollisionType.Cover | BNDFile.CollisionType.Vehicle, child.CollisionType);
+        }
+
+        [Fact]
+        public void TriangleWhoseThirdCornerLiesBetweenTheOtherTwoIsLeftOut()
+        {
+            // A third triangle from (0,0) to (10,0) with its third corner at (5,0) on that edge.
+            string withLine = Bvh.Replace("verts: 4", "verts: 5").Replace("polys: 2", "polys: 3")
+                .Replace("v 0 10 0\n", "v 0 10 0\nv 5 0 0\n").Replace("tri 0 2 3 0\n", "tri 0 2 3 0\ntri 0 1 4 0\n");
+
+            BVH bvh = Assert.IsType<BVH>(Assert.Single(Build(withLine).Children).BoundObject);
+
+            Assert.Equal(2, bvh.Primitives.Length);
         }
     }
 }
