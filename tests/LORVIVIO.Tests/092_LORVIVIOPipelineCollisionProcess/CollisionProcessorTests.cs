@@ -67,15 +67,15 @@ tri 4 7 6 0
   </EventSearches>
 </AmbientScannerConfiguration>";
 
-        [Fact]
-        public void AmbientScanFlagsTheCellsThatPassItsSearch()
+        /// <summary>Runs an ambient scan of the given collision and returns its cell data.</summary>
+        private static XDocument Scan(string ground)
         {
             string dir = Path.Combine(Path.GetTempPath(), "092-collision-" + Path.GetRandomFileName());
             Directory.CreateDirectory(dir);
             try
             {
                 string bnd = Path.Combine(dir, "ground.bnd");
-                File.WriteAllText(bnd, Ground);
+                File.WriteAllText(bnd, ground);
                 string meta = Path.Combine(dir, "hilltop.meta");
                 File.WriteAllText(meta, Meta);
                 string output = Path.Combine(dir, "out");
@@ -106,20 +106,36 @@ tri 4 7 6 0
                     Assert.True(0 == process.ExitCode, text + errors.Result);
                 }
 
-                XDocument cells = XDocument.Load(Path.Combine(output, "hilltop.pso.meta"));
-                int[] flaggedColumns = cells.Descendants("CellData")
-                    .Where(c => c.Element("SearchResults").Value == "AMBIENT_EVENT_HILLTOP")
-                    .Select(c => (int)c.Element("CellX").Attribute("value"))
-                    .Distinct().OrderBy(x => x).ToArray();
-                // Column 2 touches the low half (its edge at x 20), so only column 3 stands wholly above 2 m.
-                Assert.Equal(new[] { 3 }, flaggedColumns);
-                Assert.Equal("1", cells.Root.Element("MinZ").Value);
                 Assert.True(File.Exists(Path.Combine(output, "hilltop.bmp")));
+                return XDocument.Load(Path.Combine(output, "hilltop.pso.meta"));
             }
             finally
             {
                 try { Directory.Delete(dir, true); } catch (IOException) { } catch (UnauthorizedAccessException) { }
             }
+        }
+
+        [Fact]
+        public void AmbientScanFlagsTheCellsThatPassItsSearch()
+        {
+            XDocument cells = Scan(Ground);
+
+            int[] flaggedColumns = cells.Descendants("CellData")
+                .Where(c => c.Element("SearchResults").Value == "AMBIENT_EVENT_HILLTOP")
+                .Select(c => (int)c.Element("CellX").Attribute("value"))
+                .Distinct().OrderBy(x => x).ToArray();
+            // Column 2 touches the low half (its edge at x 20), so only column 3 stands wholly above 2 m.
+            Assert.Equal(new[] { 3 }, flaggedColumns);
+            Assert.Equal("1", cells.Root.Element("MinZ").Value);
+        }
+
+        [Fact]
+        public void GridStartsAtTheCellBoundaryBelowTheCollision()
+        {
+            // The same ground moved 5 m along x: it starts inside the cell from 0 to 10.
+            XDocument cells = Scan(Ground.Replace("v 0 ", "v 5 ").Replace("v 20 ", "v 25 ").Replace("v 40 ", "v 45 "));
+
+            Assert.Equal("0", (string)cells.Root.Element("Grid").Element("MinX").Attribute("value"));
         }
     }
 }
