@@ -62,6 +62,67 @@ namespace LORVIVIO.Tests.PipelineContent
         }
 
         [Fact]
+        public void RegexDirectoryIsMadeAtAPathThatHoldsAPlainDirectory()
+        {
+            IContentTree tree = Factory.CreateEmptyTree(Branch);
+            string path = Path.Combine(Branch.Export, "data");
+            IContentNode plain = tree.CreateDirectory(path, "*.meta", false);
+
+            IContentNode regex = tree.CreateRegexDirectory(path, "*.*", "a.*", false);
+
+            Assert.IsType<RegexDirectory>(regex);
+            Assert.Equal(new[] { plain, regex }, tree.GetDirectories(path));
+        }
+
+        [Fact]
+        public void ProcessWithAForcedOutputIsCloned()
+        {
+            IContentTree tree = Factory.CreateEmptyTree(Branch);
+            IContentNode output = tree.CreateFile(Path.Combine(Branch.Processed, "a.zip"));
+            output.Parameters.Add(Constants.Force_Create_If_Empty, true);
+            Process process = (Process)tree.CreateProcess("P", new[] { tree.CreateFile(Path.Combine(Branch.Export, "a.txt")) }, new[] { output });
+
+            Process clone = process.Clone();
+
+            Assert.True(clone.HasParameter(Constants.Force_Create_If_Empty));
+        }
+
+        [Fact]
+        public void DirectoryInANestedArchiveListsOnlyItsOwnTopLevelEntries()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "093-archive-" + Path.GetRandomFileName());
+            System.IO.Directory.CreateDirectory(dir);
+            try
+            {
+                string archive = Path.Combine(dir, "outer.zip");
+                using (MemoryStream inner = new MemoryStream())
+                {
+                    using (Ionic.Zip.ZipFile zip = new Ionic.Zip.ZipFile())
+                    {
+                        zip.AddEntry("dir/a.txt", new byte[5]);
+                        zip.AddEntry("dir/sub/b.txt", new byte[7]);
+                        zip.AddEntry("dirx/c.txt", new byte[9]);
+                        zip.Save(inner);
+                    }
+                    using (Ionic.Zip.ZipFile zip = new Ionic.Zip.ZipFile())
+                    {
+                        zip.AddEntry("inner.zip", inner.ToArray());
+                        zip.Save(archive);
+                    }
+                }
+                IContentTree tree = Factory.CreateEmptyTree(Branch);
+
+                IArchiveFilesystemNode node = (IArchiveFilesystemNode)tree.CreateArchiveDirectory(archive + "|inner.zip|dir");
+
+                Assert.Equal(5, node.GetSize());
+            }
+            finally
+            {
+                System.IO.Directory.Delete(dir, true);
+            }
+        }
+
+        [Fact]
         public void StaticDirectoryKeepsTheFilesMatchedWhenItWasMadeAndReplacesTheDirectoryInProcesses()
         {
             string dir = Path.Combine(Path.GetTempPath(), "093-static-" + Path.GetRandomFileName());
@@ -101,6 +162,22 @@ namespace LORVIVIO.Tests.PipelineContent
             producer.State = ProcessState.Discard;
             Assert.Empty(consumer.DependsOn(DependencyTrackMode.OnlyBuildRequired));
             Assert.Same(producer, consumer.DependsOn(DependencyTrackMode.Immediate).Single());
+        }
+
+        [Fact]
+        public void ExecutionOrderPutsAProcessAfterItsDependencyAmongUnrelatedProcesses()
+        {
+            IContentTree tree = Factory.CreateEmptyTree(Branch);
+            IContentNode processed = tree.CreateFile(Path.Combine(Branch.Processed, "a.zip"));
+            IProcess producer = tree.CreateProcess("Producer", new[] { tree.CreateFile(Path.Combine(Branch.Export, "a.zip")) }, new[] { processed });
+            IProcess consumer = tree.CreateProcess("Consumer", new[] { processed }, new[] { tree.CreateFile(Path.Combine(Branch.Processed, "a.rpf")) });
+            IProcess other = tree.CreateProcess("Other", new[] { tree.CreateFile(Path.Combine(Branch.Export, "b.zip")) }, new[] { tree.CreateFile(Path.Combine(Branch.Processed, "b.zip")) });
+            IProcess another = tree.CreateProcess("Other", new[] { tree.CreateFile(Path.Combine(Branch.Export, "c.zip")) }, new[] { tree.CreateFile(Path.Combine(Branch.Processed, "c.zip")) });
+            System.Collections.Generic.List<IProcess> order = new System.Collections.Generic.List<IProcess> { consumer, other, another, producer };
+
+            order.Sort(new ProcessExecOrderComparer());
+
+            Assert.True(order.IndexOf(producer) < order.IndexOf(consumer));
         }
     }
 }
