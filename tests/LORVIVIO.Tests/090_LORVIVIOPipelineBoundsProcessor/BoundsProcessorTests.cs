@@ -42,6 +42,10 @@ tri 0 1 2 0
 tri 0 2 3 0
 ";
 
+        // A third triangle from (0,0) to (10,0) with its third corner at (5,0) on that edge.
+        private static readonly string WithLine = Bvh.Replace("verts: 4", "verts: 5").Replace("polys: 2", "polys: 3")
+            .Replace("v 0 10 0\n", "v 0 10 0\nv 5 0 0\n").Replace("tri 0 2 3 0\n", "tri 0 2 3 0\ntri 0 1 4 0\n");
+
         /// <summary>Builds the map section whose one collision mesh is the given BVH and returns its composite.</summary>
         private static Composite Build(string bvhText)
         {
@@ -124,13 +128,20 @@ tri 0 2 3 0
         [Fact]
         public void TriangleWhoseThirdCornerLiesBetweenTheOtherTwoIsLeftOut()
         {
-            // A third triangle from (0,0) to (10,0) with its third corner at (5,0) on that edge.
-            string withLine = Bvh.Replace("verts: 4", "verts: 5").Replace("polys: 2", "polys: 3")
-                .Replace("v 0 10 0\n", "v 0 10 0\nv 5 0 0\n").Replace("tri 0 2 3 0\n", "tri 0 2 3 0\ntri 0 1 4 0\n");
-
-            BVH bvh = Assert.IsType<BVH>(Assert.Single(Build(withLine).Children).BoundObject);
+            BVH bvh = Assert.IsType<BVH>(Assert.Single(Build(WithLine).Children).BoundObject);
 
             Assert.Equal(2, bvh.Primitives.Length);
+        }
+
+        [Fact]
+        public void ShrunkVerticesStayOneAVertexWhenVerticesAreWeldedAndLeftOut()
+        {
+            // Shrunk vertices for the five vertices; the shared corners weld and (5,0) is left unused.
+            string withShrunk = WithLine.Replace("\ndefault\n", "\nshrunk:\nv 0 0 0\nv 10 0 0\nv 10 10 0\nv 0 10 0\nv 5 0 0\n\ndefault\n");
+
+            BVH bvh = Assert.IsType<BVH>(Assert.Single(Build(withShrunk).Children).BoundObject);
+
+            Assert.Equal(bvh.Verts.Length, bvh.ShrunkVerts.Length);
         }
     }
 }
