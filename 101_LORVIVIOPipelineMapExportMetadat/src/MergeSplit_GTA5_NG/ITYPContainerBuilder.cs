@@ -368,12 +368,16 @@ namespace LORVIVIO.Pipeline.MapExportMetadata.MergeSplit_GTA5_NG
         internal void WriteManifestData(XDocument xmlManifestAdditionsDocument)
         {
             XElement dependencyElement;
-            // Only standard and interior containers get manifest entries; streamed and permanent
-            // ones get none here.
             foreach (ITYPContainerNode containerNode in this.completeStandardContainerNodes_)
             {
                 dependencyElement = SceneSerialiserITYP.AsManifestITYPDependency2(containerNode.Container, null);
                 // A null result adds nothing for that container.
+                if (null != dependencyElement)
+                    xmlManifestAdditionsDocument.Root.Add(dependencyElement);
+            }
+            foreach (ITYPContainerNode containerNode in this.completePermanentContainerNodes_.Concat(this.completeStreamedContainerNodes_))
+            {
+                dependencyElement = SceneSerialiserITYP.AsManifestITYPDependency2(containerNode.Container, null);
                 if (null != dependencyElement)
                     xmlManifestAdditionsDocument.Root.Add(dependencyElement);
             }
