@@ -153,9 +153,9 @@ namespace EngineTestProcessors
             return Build(_branch, build);
         }
 
-        private static bool? Build(IBranch branch, Func<Engine2, bool> build)
+        private static bool? Build(IBranch branch, Func<Engine2, bool> build, EngineFlags flags = EngineFlags.XGE | EngineFlags.ContentTree)
         {
-            Engine2 engine = new Engine2(branch, EngineFlags.XGE | EngineFlags.ContentTree, new[] { LORVIVIO.Platform.Platform.Win64 });
+            Engine2 engine = new Engine2(branch, flags, new[] { LORVIVIO.Platform.Platform.Win64 });
             Task<bool> task = Task.Run(() => build(engine));
             return task.Wait(TimeSpan.FromMinutes(1)) ? task.Result : (bool?)null;
         }
@@ -199,6 +199,23 @@ namespace EngineTestProcessors
 
             Assert.Equal(true, BuildSchedule());
             Assert.Equal(built, File.GetLastWriteTimeUtc(_zip));
+        }
+
+        [Fact]
+        public void TwoLockedBuildsAtOnceBothEnd()
+        {
+            // The second build waits for the engine lock that the first holds; the first build's thread lives on.
+            Func<bool?> build = () => Build(_branch, engine =>
+            {
+                IEnumerable<IOutput> outputs;
+                TimeSpan time;
+                return engine.Build(new[] { Path.Combine(_branch.Export, "data", "data_pack.xml") }, out outputs, out time);
+            }, EngineFlags.XGE | EngineFlags.ContentTree | EngineFlags.AcquireEngineLock);
+            Task<bool?> first = Task.Run(build);
+            Task<bool?> second = Task.Run(build);
+
+            Assert.Equal(true, first.Result);
+            Assert.Equal(true, second.Result);
         }
 
         [Fact]
