@@ -185,5 +185,21 @@ tri 8 11 10 0
             // The lone instance far east is a batch of one and is dropped; the flat four stay together.
             Assert.Equal(new[] { 0f, 1f, 2f, 3f }, batches.Single().Select(e => e.Position.X));
         }
+
+        [Fact]
+        public void BatchSplitterKeepsInstancesOfOnePositionInOneBatch()
+        {
+            InstancedEntityList entities = new InstancedEntityList();
+            for (int i = 0; i < 4; ++i)
+                entities.Add(new InstancedGrassEntity("grass", "", new Vector3f(5, 5, 1), new Quaternionf(), 1, 1,
+                    new Plane(), new Vector3f(), new Vector3f(), 0));
+            entities.Process(new BoundingBox3f(), -1, 0, 0, 0, new Vector3f(), 0);
+            InstancePlacementSerialiserOptions options = new InstancePlacementSerialiserOptions { MaxInstancesPerBatch = 4 };
+
+            List<InstancedEntityList> batches = new List<InstancedEntityList>();
+            new BatchSplitter(options, m_log).Split(entities, ref batches);
+
+            Assert.Equal(4, batches.Single().Count);
+        }
     }
 }
