@@ -41,5 +41,28 @@ namespace LORVIVIO.Tests.PipelineAnimationProcessors
                 Assert.Equal(ProcessState.Ignored, process.State);
             }
         }
+
+        [Fact]
+        public void AnimSceneDeletedSinceTheLastBuildIsNotPackedAgain()
+        {
+            using (PipelineToolsRoot root = new PipelineToolsRoot())
+            {
+                string scenes = Path.Combine(root.Branch.Export, "anim", "anim_scenes");
+                root.Write(Path.Combine(scenes, "bar", "fight.pso.meta"), "<fight />");
+                string dance = root.Write(Path.Combine(scenes, "club", "dance.pso.meta"), "<dance />");
+                IContentNode rpf = root.Tree.CreateFile(Path.Combine(root.Branch.Processed, "anim", "anim_scenes.rpf"));
+                IProcessor processor = root.Processor("LORVIVIO.Pipeline.Processor.Animation.Basic.AnimScenePreProcess");
+                IEnumerable<IContentNode> sync;
+                IEnumerable<IProcess> resultant;
+                Assert.True(((ProcessorBase)processor).Prebuild(root.Param, root.Tree.CreateProcess(processor,
+                    new[] { root.Tree.CreateDirectory(scenes, "*.pso.meta", true) }, new[] { rpf }), root.Processors, root.Tree, out sync, out resultant));
+
+                File.Delete(dance);
+                Assert.True(((ProcessorBase)processor).Prebuild(root.Param, root.Tree.CreateProcess(processor,
+                    new[] { root.Tree.CreateDirectory(scenes, "*.pso.meta", true) }, new[] { rpf }), root.Processors, root.Tree, out sync, out resultant));
+
+                Assert.Equal(new[] { "_bar_fight.pso.meta" }, resultant.Single().Inputs.Select(i => Path.GetFileName(((Content.File)i).AbsolutePath)));
+            }
+        }
     }
 }
