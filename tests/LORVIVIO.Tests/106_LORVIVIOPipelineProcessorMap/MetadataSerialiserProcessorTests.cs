@@ -42,5 +42,30 @@ namespace LORVIVIO.Tests.MapProcessors
                 Assert.Equal(((LORVIVIO.Pipeline.Content.Directory)imapDir).AbsolutePath, task.OutputDirectory);
             }
         }
+
+        [Fact]
+        public void ScenesOfTwoCombineDocumentsWithoutTheLodFlagGoIntoTwoJobs()
+        {
+            using (PipelineToolsRoot root = new PipelineToolsRoot())
+            {
+                IProcessor processor = root.Processor(Name);
+                processor.Parameters["Processed Cache Directory"] = Path.Combine(root.Root, "cache");
+                List<IProcess> processes = new List<IProcess>();
+                foreach (string map in new[] { "map_a", "map_b" })
+                {
+                    IProcess process = root.Tree.CreateProcess(processor,
+                        new[] { root.Tree.CreateFile(Path.Combine(root.Branch.Export, "levels", "test", map + ".xml")) },
+                        new[] { root.Tree.CreateDirectory(Path.Combine(root.Root, "cache", map)) });
+                    process.Parameters["metadata_asset_combine_document_pathname"] = Path.Combine(root.Root, "cache", map + "_combine.xml");
+                    process.State = ProcessState.Prebuilt;
+                    processes.Add(process);
+                }
+
+                IEnumerable<ITool> tools;
+                IEnumerable<ITask> tasks;
+                Assert.True(processor.Prepare(root.Param, processes, out tools, out tasks));
+                Assert.Equal(2, ((ITaskJobGroup)tasks.Single()).Tasks.Count);
+            }
+        }
     }
 }
