@@ -882,7 +882,10 @@ namespace LORVIVIO.Pipeline.InstancePlacementProcessor
 				}
 
 				dependencies.Add(entityListPair.Key.Name);
-				archetypes.Add(entityListPair.Key.Name, lodArchetype);
+				if (!archetypes.ContainsKey(entityListPair.Key.Name))
+				{
+					archetypes.Add(entityListPair.Key.Name, lodArchetype);
+				}
 			}
 
 			// Attempt to reduce the number of entities in the lists besed on distance from any existing neighbour entities.
