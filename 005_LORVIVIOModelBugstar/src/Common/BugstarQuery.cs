@@ -105,9 +105,8 @@ namespace LORVIVIO.Model.Bugstar.Common
                     String parametersString = "?";
                     foreach (KeyValuePair<String, String> kvp in Parameters)
                     {
-                        // Keys and values are inserted as they stand, without escaping, so they
-                        // must already be valid in an address.
-                        parametersString += String.Format("{0}={1}&", kvp.Key, kvp.Value);
+                        // Keys and values are URL-encoded.
+                        parametersString += String.Format("{0}={1}&", Uri.EscapeDataString(kvp.Key ?? String.Empty), Uri.EscapeDataString(kvp.Value ?? String.Empty));
                     }
                     // Removes the trailing separator, e.g. a=1 and b=2 give "?a=1&b=2".
                     parametersString = parametersString.TrimEnd(new char[] { '&' });
