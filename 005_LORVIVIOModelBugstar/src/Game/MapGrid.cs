@@ -131,7 +131,7 @@ namespace LORVIVIO.Model.Bugstar.Game
                 // with fewer vertices than the source.
                 if (xNode != null && yNode != null)
                 {
-                    this.Points.Add(new Vector2f(float.Parse(xNode.InnerText), float.Parse(yNode.InnerText)));
+                    this.Points.Add(new Vector2f(float.Parse(xNode.InnerText, System.Globalization.CultureInfo.InvariantCulture), float.Parse(yNode.InnerText, System.Globalization.CultureInfo.InvariantCulture)));
                 }
             }
         }
