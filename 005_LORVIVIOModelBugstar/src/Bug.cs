@@ -420,13 +420,13 @@ namespace LORVIVIO.Model.Bugstar
             float x = 0.0f, y = 0.0f, z = 0.0f;
             XmlNode xNode = node.SelectSingleNode("x");
             if (null != xNode)
-                x = float.Parse(xNode.InnerText);
+                x = float.Parse(xNode.InnerText, System.Globalization.CultureInfo.InvariantCulture);
             XmlNode yNode = node.SelectSingleNode("y");
             if (null != yNode)
-                y = float.Parse(yNode.InnerText);
+                y = float.Parse(yNode.InnerText, System.Globalization.CultureInfo.InvariantCulture);
             XmlNode zNode = node.SelectSingleNode("z");
             if (null != zNode)
-                z = float.Parse(zNode.InnerText);
+                z = float.Parse(zNode.InnerText, System.Globalization.CultureInfo.InvariantCulture);
             this.Location = new Vector3f(x, y, z);
 
             XmlNode mission_n = node.SelectSingleNode("mission");
