@@ -94,21 +94,19 @@ namespace LORVIVIO.Model.Bugstar.Game
             XmlNode attemptsNode = node.SelectSingleNode("expectedAttempts");
             if (null != attemptsNode)
             {
-                // The uint cast drops any fraction, so "2.7" becomes 2 and "0.5" becomes 0, which
-                // then falls to the defaults below.
-                this.ProjectedAttempts = (float)(uint)float.Parse(attemptsNode.InnerText);
+                this.ProjectedAttempts = float.Parse(attemptsNode.InnerText, System.Globalization.CultureInfo.InvariantCulture);
             }
 
             XmlNode minAttemptsNode = node.SelectSingleNode("minAttempts");
             if (null != minAttemptsNode)
             {
-                this.ProjectedAttemptsMin = (float)(uint)float.Parse(minAttemptsNode.InnerText);
+                this.ProjectedAttemptsMin = float.Parse(minAttemptsNode.InnerText, System.Globalization.CultureInfo.InvariantCulture);
             }
 
             XmlNode maxAttemptsNode = node.SelectSingleNode("maxAttempts");
             if (null != maxAttemptsNode)
             {
-                this.ProjectedAttemptsMax = (float)(uint)float.Parse(maxAttemptsNode.InnerText);
+                this.ProjectedAttemptsMax = float.Parse(maxAttemptsNode.InnerText, System.Globalization.CultureInfo.InvariantCulture);
             }
 
             XmlNode orderingNode = node.SelectSingleNode("ordering");
