@@ -206,16 +206,16 @@ namespace LORVIVIO.Model.Bugstar.Game
                 if (null != missionIdNode)
                     this.MissionId = missionIdNode.InnerText;
                 XmlNode projectedAttempts = node.SelectSingleNode("projectedAttempts");
-                // The value is parsed as a float and then truncated to a whole number, so "2.7"
-                // becomes 2. A stored 0 means unspecified and is filled in below.
+                // The value is parsed as a float and keeps its fraction, so "2.7" stays 2.7. A
+                // stored 0 means unspecified and is filled in below.
                 if (null != projectedAttempts)
-                    this.ProjectedAttempts = (uint)float.Parse(projectedAttempts.InnerText);
+                    this.ProjectedAttempts = float.Parse(projectedAttempts.InnerText, System.Globalization.CultureInfo.InvariantCulture);
                 XmlNode projectedAttemptsMin = node.SelectSingleNode("projectedAttemptsMin");
                 if (null != projectedAttemptsMin)
-                    this.ProjectedAttemptsMin = (uint)float.Parse(projectedAttemptsMin.InnerText);
+                    this.ProjectedAttemptsMin = float.Parse(projectedAttemptsMin.InnerText, System.Globalization.CultureInfo.InvariantCulture);
                 XmlNode projectedAttemptsMax = node.SelectSingleNode("projectedAttemptsMax");
                 if (null != projectedAttemptsMax)
-                    this.ProjectedAttemptsMax = (uint)float.Parse(projectedAttemptsMax.InnerText);
+                    this.ProjectedAttemptsMax = float.Parse(projectedAttemptsMax.InnerText, System.Globalization.CultureInfo.InvariantCulture);
             }
 
             // Compulsory root child elements.
