@@ -166,7 +166,7 @@ namespace LORVIVIO.Pipeline.Automation.Common.Jobs
             else
             {
                 Log.Log__Error("Error creating CodeBuilderJob from XML. Missing Build Configuration");
-                this.Configuration = BuildConfigurations.First();
+                this.Configuration = (null != BuildConfigurations) ? BuildConfigurations.FirstOrDefault() : null;
             }
 
             // Build Platform
