@@ -841,10 +841,11 @@ namespace LORVIVIO.Pipeline.Automation.ServerHost.Tasks
 
             String filename = Config.Environment.Subst((String)Parameters[PARAM_MONITOR_PATH_FILE]);
 
-            // A missing file is logged only; XDocument.Load below will still throw for it.
+            // A missing file is logged, and the load stops with no locations monitored.
             if (!File.Exists(filename) && MonitoredPaths.Count() == 0)
             {
                 Log.ErrorCtx(LOG_CTX, "Monitoring file does not exist ({0}).  Script Builder task will not be monitoring any locations.", filename);
+                return;
             }
 
             DateTime modificationTime = File.GetLastWriteTime(filename);
