@@ -221,13 +221,13 @@ namespace LORVIVIO.Pipeline.Automation.ServerHost.Tasks
             // Grab monitoring.xml path specified from the setting file
             string monitoringFile = Config.Environment.Subst((string)this.Parameters[PARAM_MONITOR_PATH_FILE]);
 
-            // This is only a warning; the write time check below still runs against the missing
-            // file.
+            // This is only a warning, and the load stops with no locations monitored.
             if (!File.Exists(monitoringFile) && MonitoredPaths.Count() == 0)
             {
                 // Unless we've previously loaded monitoring data, this is an error.
                 Log.WarningCtx(LOG_CTX, "Monitoring file does not exist ({0}).  " +
                     "Code builder task will not be monitoring any locations.", monitoringFile);
+                return;
             }
 
             // Only update our montoring locations if there have been changes.
