@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.ServiceModel;
 using System.ServiceModel.Description;
+using System.Threading;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Configuration.Services;
 using LORVIVIO.Pipeline.Automation.Database.Common.ServiceContract;
@@ -145,6 +147,27 @@ namespace LORVIVIO.Tests.AutomationDatabase
             Assert.Equal(2, summary.JobStateTotals["Completed"]);
             Assert.Equal(1, summary.JobStateTotals["Errors"]);
             Assert.Equal(String.Format("{0}: 3 jobs (Completed: 2, Errors: 1)", server.ToUpperInvariant()), summary.ToString());
+        }
+
+        [Fact]
+        public void JobsOfADateRangeAreFoundFromAClientWithADayFirstCulture()
+        {
+            String server = "dates-" + Guid.NewGuid().ToString("N");
+            AssetBuilderJobModel job = NewJob(server, "Completed");
+            Consumer().CreateJob(job);
+
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("en-GB");
+            try
+            {
+                IList<JobModel> jobs = Consumer().GetAllJobsByDate(new DateTime(2026, 11, 30, 0, 0, 0, DateTimeKind.Utc),
+                    new DateTime(2026, 12, 2, 0, 0, 0, DateTimeKind.Utc), server);
+                Assert.Equal(job.ID, jobs.Single().ID);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Fact]
