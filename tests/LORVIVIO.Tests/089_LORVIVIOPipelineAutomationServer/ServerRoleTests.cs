@@ -60,6 +60,23 @@ namespace LORVIVIO.Tests.AutomationServer
         }
 
         [Fact]
+        public void ScriptBuilderRunsThePostbuildCommandsOfAJobWhosePrebuildFailed()
+        {
+            // The prebuild fails, so the scripts are not compiled: the postbuild still runs and is told the build failed.
+            string[] output = Run("scriptbuilder", "ScriptBuilder", 1, () =>
+            {
+                string dispatch = Path.Combine(m_Root, "etc", "automation", "scriptbuilder", "dispatch.xml");
+                File.WriteAllText(dispatch, File.ReadAllText(dispatch).Replace("rebuild=\"false\"", "rebuild=\"false\" prebuild_commands=\"exit 1\" " +
+                    "postbuild_commands=\"echo postbuild ran after a build that succeeded: $LORVIVIO_AUTOMATION_SCRIPTBUILDER_BUILD_SUCCEEDED\""));
+                SubmitEach("script/dev/main.sc");
+            });
+
+            Assert.Contains("Errors on", output[0]);
+            Assert.Contains("postbuild ran after a build that succeeded: False", output[0]);
+            Assert.DoesNotContain("procedures compiled", output[0]);
+        }
+
+        [Fact]
         public void SmokeTesterHandsTheJobOfANewerExecutableToItsProcessorOnTheClientItNames()
         {
             // The server watches the executable in a workspace rooted at the project (the worker keeps its own).
