@@ -97,6 +97,7 @@ namespace LORVIVIO.Statistics.Server.TransManager
         {
             // Create a new result object 
             AsyncTaskResults = new AsyncCommandResult(Guid.NewGuid());
+            IAsyncCommandResult asyncResults = AsyncTaskResults;
             
             // Create action task
             AsyncTask = new ActionTask(
@@ -110,11 +111,11 @@ namespace LORVIVIO.Statistics.Server.TransManager
                             BeginTransaction();
                             // The command gets the same result object, so it can report progress
                             // and messages while it runs.
-                            T result = command(this.Locator, this.AsyncTaskResults);
+                            T result = command(this.Locator, asyncResults);
                             CommitTransaction();
                             // Result is set only after the commit succeeds, so a failed commit
                             // leaves it unset and records Exception instead.
-                            this.AsyncTaskResults.Result = result;
+                            asyncResults.Result = result;
                         }
                         catch (WebFaultException<String> WebFaultEx)
                         {
@@ -122,22 +123,22 @@ namespace LORVIVIO.Statistics.Server.TransManager
                             Rollback();
                             // Errors are not rethrown on the background task. Callers see them
                             // only as the string stored in Exception.
-                            this.AsyncTaskResults.Exception = WebFaultEx.ToString();
+                            asyncResults.Exception = WebFaultEx.ToString();
                         }
                         // catches anything that isnt a web fault
                         catch (Exception ex)
                         {
                             Base.Logging.Log.Log__Exception(ex, "Unexpected exception occurred while executing a command.");
                             Rollback();
-                            this.AsyncTaskResults.Exception = ex.ToString();
+                            asyncResults.Exception = ex.ToString();
                         }
                     }
                     finally
                     {
                         // Runs on success and failure alike, so Progress equal to 1 marks
                         // completion, not success. Check Exception to tell them apart.
-                        this.AsyncTaskResults.Message = null;
-                        this.AsyncTaskResults.Progress = 1;
+                        asyncResults.Message = null;
+                        asyncResults.Progress = 1;
                     }
                 });
             
@@ -147,7 +148,7 @@ namespace LORVIVIO.Statistics.Server.TransManager
 
             // This returns before the background work finishes, and callers poll this object. A
             // later call replaces AsyncTaskResults but not the object already handed out.
-            return AsyncTaskResults;
+            return asyncResults;
         }
         #endregion
         #endregion // Methods

@@ -117,6 +117,7 @@ namespace LORVIVIO.Statistics.VerticaServices.TransManager
         {
             // Set the return type of the command
             AsyncTaskResults = new AsyncCommandResult(Guid.NewGuid());
+            IAsyncCommandResult asyncResults = AsyncTaskResults;
 
             // Create a task that will execute the command
             this.AsyncTask = new ActionTask("", (ctx, progress) =>
@@ -125,11 +126,11 @@ namespace LORVIVIO.Statistics.VerticaServices.TransManager
                 {
                     // Execute the command
                     this.BeginTransaction();
-                    T obj = command(this.Session, AsyncTaskResults);
+                    T obj = command(this.Session, asyncResults);
                     this.CommitTransaction();
                     // Result is set only after the commit, so a caller that sees it knows the work
                     // was committed.
-                    AsyncTaskResults.Result = obj;
+                    asyncResults.Result = obj;
                 }
                 catch (WebFaultException<String> ex)
                 {
@@ -137,20 +138,20 @@ namespace LORVIVIO.Statistics.VerticaServices.TransManager
                     this.Rollback();
                     // Failures are not rethrown here; the caller learns of them only through the
                     // Exception text on the returned result.
-                    AsyncTaskResults.Exception = ex.ToString();
+                    asyncResults.Exception = ex.ToString();
                 }
                 catch (Exception ex)
                 {
                     Log.Log__Exception(ex, "Unexpected exception occurred while executing a command.");
                     this.Rollback();
-                    AsyncTaskResults.Exception = ex.ToString();
+                    asyncResults.Exception = ex.ToString();
                 }
                 finally
                 {
                     // Runs on success and failure alike, so Progress reaching 1.0 marks the end of
                     // the task, not success.
-                    AsyncTaskResults.Message = null;
-                    AsyncTaskResults.Progress = 1.0;
+                    asyncResults.Message = null;
+                    asyncResults.Progress = 1.0;
                 }
             });
 
@@ -158,7 +159,7 @@ namespace LORVIVIO.Statistics.VerticaServices.TransManager
             AsyncTask.ExecuteAsync(new TaskContext());
             
             // Return a result from the call
-            return AsyncTaskResults;
+            return asyncResults;
         }
         #endregion // ITransManager Interface Methods
 
