@@ -356,7 +356,10 @@ namespace LORVIVIO.Editor.UI.Docking.Controls.Primitives
                 for (int i = 0; i < Items.Length; i++)
                 {
                     ItemMeasureInfo item = Items[i];
-                    item.IsCompressed = false;
+                    if (!_preview)
+                    {
+                        item.IsCompressed = false;
+                    }
                     item.X = x;
                     if (item.Visibility != Visibility.Collapsed)
                     {
@@ -417,7 +420,10 @@ namespace LORVIVIO.Editor.UI.Docking.Controls.Primitives
                 double x = 0.0;
                 foreach (ItemMeasureInfo item in Items)
                 {
-                    item.IsCompressed = hideTabText;
+                    if (!_preview)
+                    {
+                        item.IsCompressed = hideTabText;
+                    }
                     item.ResolveSize(widthThreshold, truncatedWidth);
                     item.X = x;
                     if (item.Visibility != Visibility.Collapsed)
