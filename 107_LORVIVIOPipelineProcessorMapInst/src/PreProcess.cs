@@ -577,23 +577,23 @@ namespace LORVIVIO.Pipeline.Processor.Map.InstancePlacement
                             }
                         }
 
+                        if (!processedNodes.ContainsKey(ipl))
+                        {
+                            processedNodes.Add(ipl, new List<IContentNode>());
+                        }
+
                         foreach (IContentNode textureNode in foundTextureContentNodes)
                         {
-                            if (!processedNodes.ContainsKey(ipl))
-                            {
-                                processedNodes.Add(ipl, new List<IContentNode>());
-                            }
-
                             processedNodes[ipl].Add(textureNode);
 
                             // Each found texture node carries its section's collision zip,
                             // placement type and global flag, which are read back by later
                             // processes.
-                            textureNode.Parameters.Add(Consts.InstancePlacement_ProcessedCollision, processedCollisionFilename);
+                            textureNode.SetParameter(Consts.InstancePlacement_ProcessedCollision, processedCollisionFilename);
 
-                            textureNode.Parameters.Add(Consts.InstancePlacement_PlacementType, placementType);
+                            textureNode.SetParameter(Consts.InstancePlacement_PlacementType, placementType);
 
-                            textureNode.Parameters.Add(Consts.InstancePlacement_GlobalTextureParameter, isGlobalTexture);
+                            textureNode.SetParameter(Consts.InstancePlacement_GlobalTextureParameter, isGlobalTexture);
 
                             textureInputNodes.Add(textureNode);
                         }
