@@ -91,8 +91,7 @@ namespace LORVIVIO.Pipeline.Processor.Platform
             IEnumerable<LORVIVIO.Platform.Platform> SupportedPlatforms = process.GetParameter<String>(Constants.Supported_Platforms, "").Split(';').Select(token => PlatformUtils.PlatformFromString(token));
             ISet<LORVIVIO.Platform.Platform> RelevantSupportedPlatforms = SupportedPlatforms.Where(platform => platform != LORVIVIO.Platform.Platform.Independent).ToSet<LORVIVIO.Platform.Platform>();
             // This runs before the Processes keys are created, so filtered-out targets have no
-            // entry. Deferred directory processes for such targets would then fail on
-            // processes[target].
+            // entry. Deferred directory processes are only created for targets that have one.
             if(RelevantSupportedPlatforms.Any())
             {
                 // Only filter if supported platforms actually restricts the set.
@@ -434,26 +433,25 @@ namespace LORVIVIO.Pipeline.Processor.Platform
             {
                 if (directoryInput.Parameters.ContainsKey(Constants.Platform_Override))
                 {
-                    // The override value is read here as an ITarget, while the file path and the
-                    // branch below cast the same key to a Platform. A Platform value therefore
-                    // fails this cast and stops the loop.
-                    ITarget target = directoryInput.Parameters[Constants.Platform_Override] as ITarget;
+                    // The override value is read as a Platform, as in the file path, and matched
+                    // to a target that has an entry in processes.
+                    LORVIVIO.Platform.Platform overridePlatform = (LORVIVIO.Platform.Platform)directoryInput.Parameters[Constants.Platform_Override];
+                    ITarget target = processes.Keys.FirstOrDefault(t => t.Platform == overridePlatform);
                     if(target == null)
                     {
                         param.Log.ErrorCtx(LOG_CTX, "A platform override parameter has been provided but it is not a valid target!");
-                        // This returns rather than continues, so deferred directories after the
-                        // bad one get no process.
-                        return;
+                        // Only this directory is skipped; the remaining deferred directories
+                        // are still processed.
+                        continue;
                     }
 
                     IProcess deferredProcess = CreateDeferredRageDirectoryProcess(param, owner, processors, target, dependencies, directoryInput);
-                    // This throws if the override target is not one of the keys built from the
-                    // enabled targets in Prebuild.
+                    // The target is one of the keys built from the enabled targets in Prebuild.
                     processes[target].Add(deferredProcess);
                 }
                 else
                 {
-                    foreach (ITarget target in EnabledTargets)
+                    foreach (ITarget target in EnabledTargets.Where(t => processes.ContainsKey(t)))
                     {
                         // The first clause can never hold in this branch, since the key is absent
                         // here. Only the OverriddenOutput test decides which targets are used.
