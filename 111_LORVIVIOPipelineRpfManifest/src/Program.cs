@@ -173,7 +173,7 @@ namespace LORVIVIO.Pipeline.RpfManifest
 
                 // The output folder is created just before saving, so Save can write into a folder
                 // that does not exist yet.
-                if (!Directory.Exists(manifestDirectory))
+                if (!String.IsNullOrEmpty(manifestDirectory) && !Directory.Exists(manifestDirectory))
                     Directory.CreateDirectory(manifestDirectory);
 
                 log.MessageCtx(LOG_CTX, "Saving manifest file {0}.", manifestFilename);
