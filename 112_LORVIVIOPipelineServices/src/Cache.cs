@@ -40,7 +40,15 @@ namespace LORVIVIO.Pipeline.Services
                 // The subdirectory is cleared before Delete, because non-recursive Delete only
                 // works on an empty directory and throws otherwise.
                 result &= ClearDirectory(log, subDi.FullName);
-                subDi.Delete();
+                try
+                {
+                    subDi.Delete();
+                }
+                catch (IOException)
+                {
+                    log.Error("Failed to delete directory: {0}", subDi.FullName);
+                    result = false;
+                }
             }
             return (result);
         }
