@@ -156,22 +156,21 @@ namespace LORVIVIO.Pipeline.Services.InstancePlacement
                 foreach (XElement batch in batches)
                 {
                     InstancePlacementArchetypeStat batchStats = new InstancePlacementArchetypeStat(archetypeName);
-                    // Parse uses the current culture, as do the unformatted writes in
-                    // SaveContainerStatsFile. A file written under one decimal separator may fail
-                    // to load under another.
+                    // Floats are read with XmlConvert, matching the invariant format that the
+                    // attribute writes in SaveContainerStatsFile produce.
                     int instanceCount = Int32.Parse(batch.Attribute("InstanceCount").Value);
-                    float occupancy = Single.Parse(batch.Attribute("Occupancy").Value);
-                    float volume = Single.Parse(batch.Attribute("Volume").Value);
+                    float occupancy = XmlConvert.ToSingle(batch.Attribute("Occupancy").Value);
+                    float volume = XmlConvert.ToSingle(batch.Attribute("Volume").Value);
 
                     XElement boundElement = batch.Element("BatchBounds");
                     XElement boundElemMin = boundElement.Element("Min");
                     XElement boundElemMax = boundElement.Element("Max");
-                    float minX = Single.Parse(boundElemMin.Attribute("X").Value);
-                    float minY = Single.Parse(boundElemMin.Attribute("Y").Value);
-                    float minZ = Single.Parse(boundElemMin.Attribute("Z").Value);
-                    float maxX = Single.Parse(boundElemMax.Attribute("X").Value);
-                    float maxY = Single.Parse(boundElemMax.Attribute("Y").Value);
-                    float maxZ = Single.Parse(boundElemMax.Attribute("Z").Value);
+                    float minX = XmlConvert.ToSingle(boundElemMin.Attribute("X").Value);
+                    float minY = XmlConvert.ToSingle(boundElemMin.Attribute("Y").Value);
+                    float minZ = XmlConvert.ToSingle(boundElemMin.Attribute("Z").Value);
+                    float maxX = XmlConvert.ToSingle(boundElemMax.Attribute("X").Value);
+                    float maxY = XmlConvert.ToSingle(boundElemMax.Attribute("Y").Value);
+                    float maxZ = XmlConvert.ToSingle(boundElemMax.Attribute("Z").Value);
 
                     BoundingBox3f batchBounds = new BoundingBox3f(
                         new Vector3f(minX, minY, minZ),
@@ -312,11 +311,14 @@ namespace LORVIVIO.Pipeline.Services.InstancePlacement
 
         public InstanceTextureEntry(String texturePath)
         {
-            // The stream is closed right after the Bitmap is built. GDI+ generally needs the
-            // source stream for the bitmap's lifetime, so pixel reads after this point depend on
-            // how System.Drawing handles the closed stream.
+            // The image is copied into a memory-backed Bitmap before the stream is closed, so
+            // pixel reads after this point do not depend on the source stream.
             FileStream fileStream = new FileStream(texturePath, FileMode.Open, FileAccess.Read, FileShare.Read, 256);
-            Bitmap texture = new System.Drawing.Bitmap(fileStream);
+            Bitmap texture;
+            using (Bitmap loaded = new System.Drawing.Bitmap(fileStream))
+            {
+                texture = new System.Drawing.Bitmap(loaded);
+            }
             fileStream.Close();
 
             this.Texture = texture;
