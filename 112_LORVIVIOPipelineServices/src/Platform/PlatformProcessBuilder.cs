@@ -160,6 +160,7 @@ namespace LORVIVIO.Pipeline.Services.Platform
                 outputName = Path.Combine(input.AbsolutePath, target.Platform.ToString());
             }
             builder.Outputs.Add(owner.CreateDirectory(outputName));
+            builder.Parameters.Add("platform", target.Platform);
 
             return (builder);
         }
