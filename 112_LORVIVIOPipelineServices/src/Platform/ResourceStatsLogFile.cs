@@ -67,7 +67,7 @@ namespace LORVIVIO.Pipeline.Services.Platform
             String directory = Path.GetDirectoryName(this.Filename);
             // GetDirectoryName returns an empty string for a bare filename, and
             // Directory.CreateDirectory throws on an empty string.
-            if (!Directory.Exists(directory))
+            if (!String.IsNullOrEmpty(directory) && !Directory.Exists(directory))
                 Directory.CreateDirectory(directory);
         }
         #endregion // Constructor
@@ -145,7 +145,7 @@ namespace LORVIVIO.Pipeline.Services.Platform
             lock (m_BufferedStats)
             {
                 String directory = Path.GetDirectoryName(this.Filename);
-                if (!Directory.Exists(directory))
+                if (!String.IsNullOrEmpty(directory) && !Directory.Exists(directory))
                     Directory.CreateDirectory(directory);
 
                 try
