@@ -82,8 +82,8 @@ namespace LORVIVIO.Pipeline.Services
             //** Then look for zips.
             //*** Then look for underlying objects within that zip as a fallback.
             ICollection<IContentNode> contentNodes = new List<IContentNode>();
-            // This list is never cleared between filenames, so directories found for earlier
-            // inputs are searched again for each later input and their processes are added again.
+            // This list is reset for each filename, so only directories found for that input
+            // are searched.
             ICollection<IContentNode> staticDirectories = new List<IContentNode>();
             
             foreach (String filename in filenames)
@@ -92,6 +92,7 @@ namespace LORVIVIO.Pipeline.Services
                 // Reset per filename so that only this input's nodes are searched in the first
                 // loop below.
                 contentNodes = new List<IContentNode>();
+                staticDirectories = new List<IContentNode>();
 
                 /**
                   * Is there a parent directory that contains the file in question?  It's possible this file was a part of the output
@@ -296,6 +297,11 @@ namespace LORVIVIO.Pipeline.Services
                 if (param.Flags.HasFlag(EngineFlags.Preview))
                 {
                     Asset fileAsset = tree.CreateAsset(filename, LORVIVIO.Platform.Platform.Independent) as Asset;
+                    if (fileAsset == null)
+                    {
+                        param.Log.WarningCtx(LOG_CTX, "Input file does not resolve to Content.Asset content type.  It will be ignored.  Filename: {0}.", filename);
+                        continue;
+                    }
                     // In preview the output goes under $(preview) with the same name, for example
                     // "a/b/car.zip" gives "$(preview)/car.zip", and the branch-root check is
                     // skipped.
