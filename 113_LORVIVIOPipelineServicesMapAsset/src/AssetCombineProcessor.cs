@@ -225,12 +225,13 @@ namespace LORVIVIO.Pipeline.Services.Map.AssetCombine
             MapAssetCollection asset_dictionary = new MapAssetCollection(outputName, outputFilename);
 
             // Algorithms run in the order GetTypes returns them, each passing the same collection
-            // by ref, so later algorithms see and can replace earlier results. Their bool results
-            // are ignored.
+            // by ref, so later algorithms see and can replace earlier results. If any of them
+            // returns false, null is returned.
+            bool algsSucceeded = true;
             foreach (IAssetCombineAlgorithm alg in algs)
-                alg.ProcessArea(branch, log, ref asset_dictionary, inputs);
+                algsSucceeded &= alg.ProcessArea(branch, log, ref asset_dictionary, inputs);
 
-            return asset_dictionary;
+            return (algsSucceeded ? asset_dictionary : null);
         }
 
         /// <summary>
