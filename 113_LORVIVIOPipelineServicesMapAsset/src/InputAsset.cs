@@ -60,7 +60,7 @@ namespace LORVIVIO.Pipeline.Services.Map.AssetCombine
             SourceZipFilename = String.Intern(xmlElem.Element(_xmlElemSourceZipFilename).Value);
 
             // IsNewDLC is optional here: an absent or unparsable element leaves it false.
-            // ToXElement never writes it, so a save and reload always clears the flag.
+            // ToXElement writes it, so a save and reload keeps the flag.
             if (xmlElem.Element(_xmlElemIsNewDLC) != null)
             {
                 bool result = false;
@@ -80,12 +80,13 @@ namespace LORVIVIO.Pipeline.Services.Map.AssetCombine
         /// <returns>A new XElement instance generated from this instance.</returns>
         public virtual XElement ToXElement(String xmlElemName)
         {
-            // Writes Name, CacheDirectory and SourceZipFilename only; subclasses add the type
+            // Writes Name, CacheDirectory, SourceZipFilename and IsNewDLC only; subclasses add the type
             // attribute and their own children.
             XElement result = new XElement(xmlElemName,
                 new XElement(_xmlElemName, Name),
                 new XElement(_xmlElemCacheDirectory, CacheDirectory),
-                new XElement(_xmlElemSourceZipFilename, SourceZipFilename)
+                new XElement(_xmlElemSourceZipFilename, SourceZipFilename),
+                new XElement(_xmlElemIsNewDLC, IsNewDLC)
             );
 
             return (result);
