@@ -130,10 +130,13 @@ namespace LORVIVIO.Pipeline.ZipMerge
                 ZipArchive current = zip.Item2;
                 foreach (ZipArchiveEntry entry in current.Entries)
                 {
-                    // Copy each entry; this method does not check if overwrites the same entry.
+                    // Copy each entry; an existing entry with the same path is replaced.
                     String entryPath = entry.FullName;
-                    // Entries with the same path from later sources are added again rather than
-                    // replacing earlier ones, so a path can appear more than once in the output.
+                    // Entries with the same path from later sources replace earlier ones, so a
+                    // path appears only once in the output.
+                    ZipArchiveEntry existing = merged.GetEntry(entryPath);
+                    if (existing != null)
+                        existing.Delete();
                     ZipArchiveEntry newEntry = merged.CreateEntry(entryPath);
                     using (Stream destination = newEntry.Open(), source = entry.Open())
                     {
@@ -160,7 +163,7 @@ namespace LORVIVIO.Pipeline.ZipMerge
 
             // Missing parent folders are created so the output path can be written on a fresh
             // build machine.
-            if (!Directory.Exists(outputDirectory))
+            if (!String.IsNullOrEmpty(outputDirectory) && !Directory.Exists(outputDirectory))
                 Directory.CreateDirectory(outputDirectory);
 
             using (FileStream fileStream = new FileStream(output, FileMode.Create))
