@@ -101,11 +101,11 @@ namespace LORVIVIO.Platform
         /// <returns></returns>
         public static bool IsSubPath(String path, String root)
         {
-            // This is a plain prefix test on the full paths, so "c:\data2" counts as lying under
-            // "c:\data". A path also counts as lying under itself.
+            // This is a prefix test on the full paths that must end at a separator, so "c:\data2"
+            // does not count as lying under "c:\data". A path also counts as lying under itself.
             String fullPath = System.IO.Path.GetFullPath(path).ToLower();
-            String fullRoot = System.IO.Path.GetFullPath(root).ToLower();
-            return (fullPath.StartsWith(fullRoot));
+            String fullRoot = System.IO.Path.GetFullPath(root).ToLower().TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
+            return (fullPath == fullRoot || fullPath.StartsWith(fullRoot + Path.DirectorySeparatorChar));
         }
 
         /// <summary>
