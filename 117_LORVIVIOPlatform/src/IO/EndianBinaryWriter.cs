@@ -36,7 +36,7 @@ namespace LORVIVIO.Platform.IO
         /// The bit converter that provides the writer with an endianness setting.
         /// </param>
         public EndianBinaryWriter(EndianBitConverter converter)
-            : this(converter, null, Encoding.UTF8)
+            : this(converter, Stream.Null, Encoding.UTF8)
         {
         }
 
