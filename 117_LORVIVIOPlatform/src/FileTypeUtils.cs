@@ -25,7 +25,7 @@ namespace LORVIVIO.Platform
         #region Static Data
         /// <summary>
         /// Each FileType field with a Regex attribute, in declaration order. Read from the fields,
-        /// not the values, because some members share a value and each keeps its own pattern.
+        /// not the values, so each member keeps its own pattern.
         /// </summary>
         private static readonly KeyValuePair<Regex, FileType>[] FileTypePatterns =
             typeof(FileType).GetFields(BindingFlags.Public | BindingFlags.Static)

@@ -24,7 +24,7 @@ namespace LORVIVIO.Platform {
         [LORVIVIO.Base.Attributes.RegexAttribute("^\\.?\\wnv$")]
         [LORVIVIO.Platform.Attributes.ResourceFileType(true, LORVIVIO.Platform.ResourceCompressionType.Zlib)]
         [LORVIVIO.Platform.Attributes.FileTypeExtension("inv", "?nv")]
-        Navmesh = 0,
+        Navmesh = 69,
         
         [System.Runtime.Serialization.EnumMemberAttribute()]
         [LORVIVIO.Base.Attributes.RegexAttribute("^\\.?\\wbn$")]
