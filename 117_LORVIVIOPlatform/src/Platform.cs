@@ -307,7 +307,7 @@ namespace LORVIVIO.Platform
         [EnumMember]
         [RagebuilderPlatform("durango")]
         [GamePlatformString("Gaming.Xbox.XboxOne.x64")]
-        [RagebuilderTextureTemplate(".xb1.tcp", TextureTemplateModifiers.UHD)]
+        [RagebuilderTextureTemplate(".xb1.tcp")]
         [FieldDisplayName("Xbox One (GDK)")]
         [PlatformExtensionCharacter('d')]
         [PlatformEndianness(Endianness.LittleEndian)]
