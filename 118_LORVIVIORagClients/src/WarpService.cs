@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using LORVIVIO.Rag.Contracts.Data;
 using LORVIVIO.Rag.Contracts.Services;
@@ -19,7 +20,7 @@ namespace LORVIVIO.Rag.Clients
         public void WarpToLocation(Single x, Single y)
         {
             // Two coordinates are joined by a single space. For example, 10 and -3 become "10 -3".
-            this.WarpToLocation(() => $"{x} {y}");
+            this.WarpToLocation(() => String.Format(CultureInfo.InvariantCulture, "{0} {1}", x, y));
         }
 
         /// <summary>
@@ -31,7 +32,7 @@ namespace LORVIVIO.Rag.Clients
         public void WarpToLocation(Single x, Single y, Single z)
         {
             // Three coordinates use the same layout. For example, 10, -3 and 5 become "10 -3 5".
-            this.WarpToLocation(() => $"{x} {y} {z}");
+            this.WarpToLocation(() => String.Format(CultureInfo.InvariantCulture, "{0} {1} {2}", x, y, z));
         }
 
         /// <summary>
@@ -50,7 +51,7 @@ namespace LORVIVIO.Rag.Clients
             // The position appears twice in this string, with four literal zeros between the two
             // copies, and is followed by the map coordinates, hour and minute. The order of the
             // fields has to stay exactly as written.
-            this.WarpToLocation(() => $"{x} {y} {z} 0 0 0 0 {x} {y} {z} {mapX} {mapY} {mapZ} {hour} {minute}");
+            this.WarpToLocation(() => String.Format(CultureInfo.InvariantCulture, "{0} {1} {2} 0 0 0 0 {0} {1} {2} {3} {4} {5} {6} {7}", x, y, z, mapX, mapY, mapZ, hour, minute));
         }
         #endregion // IWarpService Interface Methods
 
