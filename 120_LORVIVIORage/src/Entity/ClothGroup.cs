@@ -50,9 +50,10 @@ namespace LORVIVIO.Rage.Entity
         /// </summary>
         public ClothGroup()
         {
-            // Lods starts empty; SaveAscii indexes all four levels, so saving before loading
-            // throws KeyNotFoundException.
+            // Lods starts with an empty entry for each of the four levels that SaveAscii indexes.
             this.Lods = new Dictionary<LodLevel, ILod>();
+            foreach (LodLevel level in new LodLevel[] { LodLevel.High, LodLevel.Medium, LodLevel.Low, LodLevel.VeryLow })
+                this.Lods[level] = new ClothLod(level, LodGroup.LodLevelToName(level), 0);
             this.CullSphere = new Vector3(0.0f, 0.0f, 0.0f);
             this.ClothOffset = new Vector3(0.0f, 0.0f, 0.0f);
             this.CullRadius = 0.0f;
@@ -157,8 +158,7 @@ namespace LORVIVIO.Rage.Entity
             // Not in PC level info format as of 12/20, but format years old.
             tokenizer.CheckToken("}", true);
 
-            // boneCount is read after the mesh block closes and before the outer brace; SaveAscii
-            // never writes it.
+            // boneCount is read after the mesh block closes and before the outer brace.
             if (tokenizer.CheckToken("boneCount", true))
                 this.BoneCount = tokenizer.GetInt(true);
 
@@ -236,10 +236,14 @@ namespace LORVIVIO.Rage.Entity
             // This closes the mesh block; the one after it closes the piece block.
             tokenizer.EndBlock();
 
+            // Bone count, written between the mesh block and the piece block as LoadAscii reads it.
+            tokenizer.PutIndented("boneCount");
+            tokenizer.PutDelimiter(" ");
+            tokenizer.PutDelimiter(this.BoneCount.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            tokenizer.PutDelimiter("\n");
+
             // Not in the PC level info format as of 12/20.  Old format from years ago.
             tokenizer.EndBlock();
-            // There is no boneCount line, so a value that was read in is lost when the file is
-            // saved.
             return (true);
         }
         #endregion Controller Method(s)
