@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using LORVIVIO.Rage.Entity;
 using LORVIVIO.ManagedRage.File;
@@ -121,11 +122,11 @@ namespace LORVIVIO.Rage.Entity
                 // Indent is raised for the distance lines and lowered again afterwards. Every path
                 // must keep the +1/-1 pair, or later output drifts.
                 tokenizer.Indent(1);
-                // Convert.ToString follows the current culture, so a comma decimal separator can
-                // end up in the file.
-                tokenizer.PutIndented(Convert.ToString(SwitchDistanceDown));
+                // The distances are written with the invariant culture, so the decimal separator
+                // does not depend on the machine.
+                tokenizer.PutIndented(Convert.ToString(SwitchDistanceDown, CultureInfo.InvariantCulture));
                 Extensions.Put(tokenizer, "\n");
-                tokenizer.PutIndented(Convert.ToString(SwitchDistanceUp));
+                tokenizer.PutIndented(Convert.ToString(SwitchDistanceUp, CultureInfo.InvariantCulture));
                 tokenizer.Indent(-1);
             }
             else
@@ -141,9 +142,9 @@ namespace LORVIVIO.Rage.Entity
                     tokenizer.Put(model.BondIdx);
                 }
                 Extensions.Put(tokenizer, "\n");
-                tokenizer.PutIndented(Convert.ToString(SwitchDistanceDown));
+                tokenizer.PutIndented(Convert.ToString(SwitchDistanceDown, CultureInfo.InvariantCulture));
                 Extensions.Put(tokenizer, "\n");
-                tokenizer.PutIndented(Convert.ToString(SwitchDistanceUp));
+                tokenizer.PutIndented(Convert.ToString(SwitchDistanceUp, CultureInfo.InvariantCulture));
                 tokenizer.Indent(-1);
             }
             return (true);
