@@ -210,7 +210,7 @@ namespace LORVIVIO.Rage.Entity
             // Save our version type
             tokenizer.PutDelimiter("\t\t\t");
             tokenizer.Put("Vers: ");
-            tokenizer.Put(Version);
+            tokenizer.Put(1);
             tokenizer.PutDelimiter("\n");
 
             foreach (Shader shader in Shaders)
