@@ -239,10 +239,11 @@ namespace LORVIVIO.Rage.Mesh
                 ((List<int>)FloatBlindDataIds)[i] = id;
             }
 
-            // On read BlendTargetNames is not grown, so a nonzero count on a fresh mesh throws
-            // ArgumentOutOfRangeException.
+            // BlendTargetNames is grown as needed, so a nonzero count on a fresh mesh can be read.
             for (int i = 0; i < Mesh.BlendTargetCount; ++i)
             {
+                if (((List<string>)BlendTargetNames).Count <= i)
+                    ((List<string>)BlendTargetNames).Add(String.Empty);
                 string name = ((List<string>)BlendTargetNames)[i];
                 serialiser.Serialise(ref name);
                 ((List<string>)BlendTargetNames)[i] = name;
