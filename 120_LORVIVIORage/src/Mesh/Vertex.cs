@@ -311,11 +311,12 @@ namespace LORVIVIO.Rage.Mesh
                 // BlendTargetCount. When that count is 0, only the separator is written.
                 if (Mesh.BlendTargetCount > 0)
                 {
-                    // Fix up delta collection if we are loading and the size is not asserted
-                    if (!serialiser.Writing)
+                    // Fix up delta collection if we are loading, or writing with no deltas set
+                    if (!serialiser.Writing || this.m_BlendTargetDeltas.Count() == 0)
                     {
-                        // On read the list is rebuilt with placeholder deltas, so indexing by n
-                        // below is valid even for a freshly built vertex.
+                        // On read, or on write with an empty list, the list is rebuilt with
+                        // placeholder deltas, so indexing by n below is valid even for a freshly
+                        // built vertex.
                         this.m_BlendTargetDeltas = new List<BlendTargetDelta>((int)Mesh.BlendTargetCount);
                         for (int n = 0; n < Mesh.BlendTargetCount; ++n)
                         {
@@ -326,7 +327,7 @@ namespace LORVIVIO.Rage.Mesh
 
                     // Now assert we have the right collection size to work with
                     int nDeltaCount = (this.m_BlendTargetDeltas.Count());
-                    // On write, an empty delta list skips the data altogether. A non-empty list
+                    // An empty delta list has been filled with placeholders above. A non-empty list
                     // must hold at least Mesh.BlendTargetCount entries.
                     if (nDeltaCount > 0)
                     {
