@@ -282,7 +282,10 @@ namespace LORVIVIO.Rage
                             {
                                 while (!Convert.ToBoolean(tokenizer.CheckToken("}", true)))
                                 {
-                                    tokenizer.GetToken(ref sectionName, MAX_NAMELEN);
+                                    if (Convert.ToInt32(tokenizer.GetToken(ref sectionName, MAX_NAMELEN)) == 0)
+                                    {
+                                        break;
+                                    }
                                 }
                             }
                         }
