@@ -35,12 +35,24 @@ namespace LORVIVIO.Rocky
         public static async void WarpToLocationInGame(IPAddress ip, System.Windows.Media.Media3D.Point3D pos, double heading = 0.0)
         {
             // The 0.### format keeps at most three decimals, so 12.34567 is sent as 12.346.
-            await GameSendRestRequest(ip, $"Player/Warp?x={pos.X:0.###}&y={pos.Y:0.###}&z={pos.Z:0.###}&h={heading:0.###}");
+            try
+            {
+                await GameSendRestRequest(ip, FormattableString.Invariant($"Player/Warp?x={pos.X:0.###}&y={pos.Y:0.###}&z={pos.Z:0.###}&h={heading:0.###}"));
+            }
+            catch (Exception ex) when (ex is HttpRequestException || ex is TaskCanceledException)
+            {
+            }
         }
 
         public static async void GamePickerEntitySelect(IPAddress ip, ulong entityID)
 		{
-			await GameSendRestRequest(ip, $"Entity/Select?id={entityID}");
+			try
+			{
+				await GameSendRestRequest(ip, $"Entity/Select?id={entityID}");
+			}
+			catch (Exception ex) when (ex is HttpRequestException || ex is TaskCanceledException)
+			{
+			}
 		}
 
 		private static bool TryParse(string strX, string strY, string strZ, out System.Windows.Media.Media3D.Point3D point)
@@ -119,7 +131,13 @@ namespace LORVIVIO.Rocky
 
 		public static async void GameSetCameraRotation(IPAddress ip, CamRotation rotation)
 		{
-			await GameSendRestRequest(ip, $"CameraControl/SetRotation?h={rotation.Heading:0.###}&p={rotation.Pitch:0.###}");
+			try
+			{
+				await GameSendRestRequest(ip, $"CameraControl/SetRotation?h={rotation.Heading:0.###}&p={rotation.Pitch:0.###}");
+			}
+			catch (Exception ex) when (ex is HttpRequestException || ex is TaskCanceledException)
+			{
+			}
 		}
 
 		private static async Task<string> GameSendRestRequest(IPAddress ip, string msg)
