@@ -321,15 +321,16 @@ namespace LORVIVIO.SceneXml.Material
                 return;
             }
 
+            int depth = reader.Depth;
             ParseAttributes(reader);
             // Members are read only after ParseAttributes has moved the reader past the start tag.
             ParseMembers(reader);
 
             // Advance past the end element if necessary (text only elements => end
             // element is lazy read).
-            if (XmlNodeType.Text == reader.NodeType)
+            if (XmlNodeType.Text == reader.NodeType && reader.Depth > depth)
                 reader.ReadString();
-            if (XmlNodeType.EndElement == reader.NodeType)
+            if (XmlNodeType.EndElement == reader.NodeType && reader.Depth == depth)
                 reader.ReadEndElement();
         }
 
@@ -441,7 +442,7 @@ namespace LORVIVIO.SceneXml.Material
             if (XmlNodeType.Text == reader.NodeType)
                 reader.ReadString();
             // This consumes the material's own end tag; Parse's later checks then see the next
-            // node and do nothing, unless it is another end tag.
+            // node, which lies outside the material, and leave it.
             if (XmlNodeType.EndElement == reader.NodeType)
                 reader.ReadEndElement();
         }
