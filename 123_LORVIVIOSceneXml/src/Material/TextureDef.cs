@@ -142,14 +142,15 @@ namespace LORVIVIO.SceneXml.Material
                 return;
             }
 
+            int depth = reader.Depth;
             ParseAttributes(reader);
             ParseMembers(reader);
 
             // Advance past the end element if necessary (text only elements => end
             // element is lazy read).
-            if (XmlNodeType.Text == reader.NodeType)
+            if (XmlNodeType.Text == reader.NodeType && reader.Depth > depth)
                 reader.ReadString();
-            if (XmlNodeType.EndElement == reader.NodeType)
+            if (XmlNodeType.EndElement == reader.NodeType && reader.Depth >= depth)
                 reader.ReadEndElement();
         }
 
