@@ -683,8 +683,8 @@ namespace LORVIVIO.SceneXml
         private void InitAndLoadFrom(String filename, LoadOptions loadOptions, bool useTextReaderMethod)
         {
             // Both branches start by resetting the lookup tables, Filename and Statistics, because
-            // the parse methods fill them and FindObject reads them. Only the text-reader branch
-            // also gives Objects, Materials, ExcludedObjects and the stats lookups empty defaults
+            // the parse methods fill them and FindObject reads them. Both branches also give
+            // Objects, Materials, ExcludedObjects and the stats lookups empty defaults
             // before parsing, so that a missing or unreadable file still leaves non-null arrays.
             if (useTextReaderMethod)
             {
@@ -734,14 +734,19 @@ namespace LORVIVIO.SceneXml
                 this.m_MaterialTableLookup = new Dictionary<Guid, MaterialDef>();
                 this.Filename = Path.GetFullPath(filename);
                 this.Statistics = new Stats(this);
+                this.Objects = new TargetObjectDef[0];
+                this.Materials = new MaterialDef[0];
+                this.ExcludedObjects = new Guid[0];
+                this.GeometryStatsLookup = new Dictionary<Guid, DrawableStats>();
+                this.TxdStatsLookup = new Dictionary<String, TxdStats>();
 
                 try
                 {
                     XmlDocument document = new XmlDocument();
                     document.XmlResolver = null;
                     // A missing file or malformed XML throws here and is caught below; in that
-                    // case Objects, Materials and the stats lookups stay null, unlike in the
-                    // text-reader branch.
+                    // case Objects, Materials and the stats lookups keep their empty defaults,
+                    // as in the text-reader branch.
                     document.Load(filename);
 
                     // Excluded objects must be parsed before objects, because
