@@ -129,22 +129,22 @@ namespace LORVIVIO.SceneXml.MapExport.Algorithm
             splits = new BoundingBox2f[2];
             switch (splitAxis)
             {
-                // The cut sits at Max minus the mean offset, measured back from Max and not
-                // forward from Min. With Min 0, Max 100 and a mean of 30, the cut is at 70.
+                // The cut sits at Min plus the mean offset, measured forward from Min. With
+                // Min 0, Max 100 and a mean of 30, the cut is at 30.
                 case SplitAxis.XAxis:
                     splits[0] = new BoundingBox2f(
                         new Vector2f(node.Area.Min),
-                        new Vector2f(node.Area.Max.X - average2, node.Area.Max.Y));
+                        new Vector2f(node.Area.Min.X + average2, node.Area.Max.Y));
                     splits[1] = new BoundingBox2f(
-                        new Vector2f(node.Area.Max.X - average2, node.Area.Min.Y),
+                        new Vector2f(node.Area.Min.X + average2, node.Area.Min.Y),
                         new Vector2f(node.Area.Max));
                     break;
                 case SplitAxis.YAxis:
                     splits[0] = new BoundingBox2f(
                         new Vector2f(node.Area.Min),
-                        new Vector2f(node.Area.Max.X, node.Area.Max.Y - average2));
+                        new Vector2f(node.Area.Max.X, node.Area.Min.Y + average2));
                     splits[1] = new BoundingBox2f(
-                        new Vector2f(node.Area.Min.X, node.Area.Max.Y - average2),
+                        new Vector2f(node.Area.Min.X, node.Area.Min.Y + average2),
                         new Vector2f(node.Area.Max));
                     break;
             }
