@@ -299,9 +299,8 @@ namespace LORVIVIO.SceneXml.MapExport
         /// <returns></returns>
         public override int GetHashCode()
         {
-            // Based on this instance rather than on Object, so equal Archetypes may hash
-            // differently in hashed collections.
-            return base.GetHashCode();
+            // Based on Object, consistent with Equals.
+            return (Object.GetHashCode());
         }
 
         /// <summary>
