@@ -53,9 +53,9 @@ namespace LORVIVIO.SceneXml.MapExport
                 0 == String.Compare(Name, obj.Name))
                 return (0);
             
-            // Index only matters for equality; values with the same Name and different Index
-            // compare as 0 here while Equals is false.
-            return (String.Compare(Name, obj.Name));
+            // Name orders first; Index breaks ties between values with the same Name.
+            int nameCompare = String.Compare(Name, obj.Name);
+            return (0 != nameCompare ? nameCompare : Index.CompareTo(obj.Index));
         }
         #endregion // IComparable Methods
     }
