@@ -50,8 +50,8 @@ namespace LORVIVIO.SceneXml.MapExport.Framework
         }
 
         /// <summary>
-        /// Empty boxes are not skipped here, unlike in BoundsXYZ, so their min and max corners are
-        /// still passed to Expand.
+        /// Empty boxes are skipped here, as in BoundsXYZ, so their min and max corners are not
+        /// passed to Expand.
         /// </summary>
         public BoundingBox2f BoundsXY
         {
@@ -70,6 +70,8 @@ namespace LORVIVIO.SceneXml.MapExport.Framework
                 BoundingBox2f bb2f = new BoundingBox2f();
                 foreach (BoundingBox3f bb in boundingBoxes)
                 {
+                    if (bb.IsEmpty)
+                        continue;
                     bb2f.Expand(new Vector2f(bb.Min.X, bb.Min.Y));
                     bb2f.Expand(new Vector2f(bb.Max.X, bb.Max.Y));
                 }
@@ -186,12 +188,11 @@ namespace LORVIVIO.SceneXml.MapExport.Framework
             Quaternionf localRotation = new Quaternionf(parentInvTransform * entity.Object.NodeTransform);
             Vector3f localScale = entity.Object.NodeScale;
 
-            // An override takes its translation as given, not relative to the parent, while its
-            // rotation is still made relative to the parent. Scale also comes from the override
-            // rather than from the node.
+            // An override's translation and rotation are both made relative to the parent. Scale
+            // also comes from the override rather than from the node.
             if (entity.WorldTransformOverride != null)
             {
-                localPosition = entity.WorldTransformOverride.Translation;
+                localPosition = parentInvTransform * entity.WorldTransformOverride.Translation;
                 localRotation = new Quaternionf(parentInvTransform * entity.WorldTransformOverride);
                 localScale = entity.ScaleOverride;
             }
