@@ -81,14 +81,14 @@ namespace LORVIVIO.SceneXml.MapExport.Occlusion
 
         /// <summary>
         /// Splits a leaf recursively until every leaf's summed data size is no more than
-        /// maxNodeDataSize; inner nodes just pass the call on.
+        /// maxNodeDataSize or it holds a single model; inner nodes just pass the call on.
         /// </summary>
         public void Split( int maxNodeDataSize )
         {
             if ( IsLeaf )
             {
                 int dataSize = models_.Sum( model => model.DataSize );
-                if ( dataSize > maxNodeDataSize )
+                if ( dataSize > maxNodeDataSize && models_.Count > 1 )
                 {
                     BoundingBox3f boundingBox = new BoundingBox3f();
                     foreach ( Model model in models_ )
@@ -120,16 +120,15 @@ namespace LORVIVIO.SceneXml.MapExport.Occlusion
                             // total, then sends all the rest to the second child. For sizes 10, 10
                             // and 30 (total 50, half 25), the first child gets 20 and the second
                             // gets 30.
-                            if ( nodeDataSizeAcc + model.DataSize <= ( dataSize / 2 ) )
+                            if ( nodeDataSizeAcc + model.DataSize <= ( dataSize / 2 ) || childNode1Models.Count == 0 )
                             {
                                 childNode1Models.Add( model );
                                 nodeDataSizeAcc += model.DataSize;
                             }
                             else
                             {
-                                // If the first model alone is over half, the first child stays
-                                // empty. An empty node is not a leaf, so it is neither split
-                                // further nor returned as a leaf.
+                                // The first model always goes to the first child, even when it
+                                // alone is over half, so neither child is left empty.
                                 childNode1 = false;
                                 childNode2Models.Add( model );
                             }
@@ -149,9 +148,8 @@ namespace LORVIVIO.SceneXml.MapExport.Occlusion
 
                     foreach ( Node childNode in childNodes_ )
                     {
-                        // A single model larger than the limit lands alone in a child that splits
-                        // again into an empty node and itself, so the recursion has no floor
-                        // there.
+                        // A single model larger than the limit ends alone in a leaf, because a
+                        // node with one model is not split again.
                         childNode.Split( maxNodeDataSize );
                     }
                 }
