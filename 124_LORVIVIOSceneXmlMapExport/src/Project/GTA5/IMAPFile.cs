@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
 using System.Xml.XPath;
@@ -50,12 +51,12 @@ namespace LORVIVIO.SceneXml.MapExport.Project.GTA5
 
                 IMAPFile imapFile = new IMAPFile();
                 imapFile.Name = Element_Name.Value;
-                // float.Parse uses the current culture, so in a locale that uses decimal commas a
-                // value like "1.5" fails and Load returns null.
-                imapFile.StreamingExtents.Min = new Vector3f(float.Parse(Element_StreamingExtentsMin.Attribute("x").Value), float.Parse(Element_StreamingExtentsMin.Attribute("y").Value), float.Parse(Element_StreamingExtentsMin.Attribute("z").Value));
-                imapFile.StreamingExtents.Max = new Vector3f(float.Parse(Element_StreamingExtentsMax.Attribute("x").Value), float.Parse(Element_StreamingExtentsMax.Attribute("y").Value), float.Parse(Element_StreamingExtentsMax.Attribute("z").Value));
-                imapFile.EntityExtents.Min = new Vector3f(float.Parse(Element_EntityExtentsMin.Attribute("x").Value), float.Parse(Element_EntityExtentsMin.Attribute("y").Value), float.Parse(Element_EntityExtentsMin.Attribute("z").Value));
-                imapFile.EntityExtents.Max = new Vector3f(float.Parse(Element_EntityExtentsMax.Attribute("x").Value), float.Parse(Element_EntityExtentsMax.Attribute("y").Value), float.Parse(Element_EntityExtentsMax.Attribute("z").Value));
+                // float.Parse uses the invariant culture, so dot-formatted values such as "1.5"
+                // read the same in every locale.
+                imapFile.StreamingExtents.Min = new Vector3f(float.Parse(Element_StreamingExtentsMin.Attribute("x").Value, CultureInfo.InvariantCulture), float.Parse(Element_StreamingExtentsMin.Attribute("y").Value, CultureInfo.InvariantCulture), float.Parse(Element_StreamingExtentsMin.Attribute("z").Value, CultureInfo.InvariantCulture));
+                imapFile.StreamingExtents.Max = new Vector3f(float.Parse(Element_StreamingExtentsMax.Attribute("x").Value, CultureInfo.InvariantCulture), float.Parse(Element_StreamingExtentsMax.Attribute("y").Value, CultureInfo.InvariantCulture), float.Parse(Element_StreamingExtentsMax.Attribute("z").Value, CultureInfo.InvariantCulture));
+                imapFile.EntityExtents.Min = new Vector3f(float.Parse(Element_EntityExtentsMin.Attribute("x").Value, CultureInfo.InvariantCulture), float.Parse(Element_EntityExtentsMin.Attribute("y").Value, CultureInfo.InvariantCulture), float.Parse(Element_EntityExtentsMin.Attribute("z").Value, CultureInfo.InvariantCulture));
+                imapFile.EntityExtents.Max = new Vector3f(float.Parse(Element_EntityExtentsMax.Attribute("x").Value, CultureInfo.InvariantCulture), float.Parse(Element_EntityExtentsMax.Attribute("y").Value, CultureInfo.InvariantCulture), float.Parse(Element_EntityExtentsMax.Attribute("z").Value, CultureInfo.InvariantCulture));
                 foreach (XElement Element_PhysicsDictionary in Element_PhysicsDictionaries)
                     imapFile.PhysicsDictionaries.Add(Element_PhysicsDictionary.Value);
 
