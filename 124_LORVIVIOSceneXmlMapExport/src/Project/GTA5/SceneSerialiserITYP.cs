@@ -1895,7 +1895,7 @@ namespace LORVIVIO.SceneXml.MapExport.Project.GTA5
             Xml.CreateElementWithValueAttribute<bool>(elem, "startsLocked", startsLocked);
             Xml.CreateElementWithValueAttribute<bool>(elem, "canBreak", canBreak);
             Xml.CreateElementWithValueAttribute<float>(elem, "limitAngle", limitAngle * DEGREES_TO_RADIANS);
-            Xml.CreateElementWithValueAttribute<float>(elem, "doorTargetRatio", doorTargetRatio * DEGREES_TO_RADIANS);
+            Xml.CreateElementWithValueAttribute<float>(elem, "doorTargetRatio", doorTargetRatio);
 
             return elem;
         }
@@ -2275,7 +2275,7 @@ namespace LORVIVIO.SceneXml.MapExport.Project.GTA5
             bool isInterior = container.Archetypes.Any(archetype => archetype.Object.IsMilo());
             // A container is written to the manifest only if it holds an interior or has
             // dependencies.
-            bool hasDependencies = (container.Dependencies.Length > 0);
+            bool hasDependencies = (container.Dependencies.Length > 0) || (null != forceDependency && forceDependency.Any());
 
             if (isInterior || hasDependencies)
             {
