@@ -87,12 +87,13 @@ namespace LORVIVIO.SceneXml.MapExport.Project.GTA5_NG.Algorithm
                                 {
 
                                     // An SLOD1 entry expands two levels: LOD children with their
-                                    // own children add those grandchildren, without a stream mode
-                                    // check.
+                                    // own children add those grandchildren that match the requested
+                                    // stream mode.
                                     if (e.Children.Count > 0) // Add the HD children of each LOD, if they exist.
                                         foreach (Entity c in e.Children)
                                         {
-                                            imap.AddEntity(c);
+                                            if (streamMode == c.StreamMode)
+                                                imap.AddEntity(c);
                                         }
                                     else if (e.Object.LODLevel == ObjectDef.LodLevel.HD) // Otherwise add the entity only if its HD.
                                     {
