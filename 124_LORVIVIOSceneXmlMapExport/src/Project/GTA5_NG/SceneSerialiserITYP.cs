@@ -1971,9 +1971,8 @@ namespace LORVIVIO.SceneXml.MapExport.Project.GTA5_NG
             Xml.CreateElementWithValueAttribute<bool>(parent, "startsLocked", startsLocked);
             Xml.CreateElementWithValueAttribute<bool>(parent, "canBreak", canBreak);
             Xml.CreateElementWithValueAttribute<float>(parent, "limitAngle", limitAngle * degreesToRadians);
-            // The target ratio is multiplied by the same degree-to-radian factor as the angle, so
-            // 1.0 is written as about 0.01745.
-            Xml.CreateElementWithValueAttribute<float>(parent, "doorTargetRatio", doorTargetRatio * degreesToRadians);
+            // The target ratio is unitless, so it is written as set, without the angle conversion.
+            Xml.CreateElementWithValueAttribute<float>(parent, "doorTargetRatio", doorTargetRatio);
 
             return (parent);
         }
