@@ -79,9 +79,9 @@ namespace LORVIVIO.SceneXml.MapExport
             Scene[] scenes, String iplstream, String builddir, bool single)
             : base(branch, scenes, iplstream, builddir, single)
         {
-            // Node GUIDs are collected once, over every scene object, whatever its export flags.
-            // Link lines are written against these lists, so node numbering stays stable across
-            // Write calls on the same serialiser.
+            // Node GUIDs are collected here over every scene object, whatever its export flags.
+            // Vehicle node GUIDs are collected again on each Write from the written nodes. Link
+            // lines are written against these lists.
             CacheVehicleNodes();
             CachePatrolNodes();
         }
@@ -114,7 +114,7 @@ namespace LORVIVIO.SceneXml.MapExport
             // Initialise Arrays
             this.StaticIPL = new StaticIPL6Container();
             // The containers are rebuilt on each Write so that a second call does not add
-            // instances twice. The cached node GUID lists are not rebuilt.
+            // instances twice. Only the vehicle node GUID list is rebuilt, after processing.
             this.SceneStreamedInstances = new StreamedIPL6Container();
             this.SceneStreamedBigInstances = new StreamedIPL6Container();
             this.IPLGroups = new Dictionary<String, GroupIPL6Container>();
@@ -123,6 +123,7 @@ namespace LORVIVIO.SceneXml.MapExport
             // cached, then streamed instances are split spatially. The writers rely on all three
             // being done.
             ProcessSceneObjects();
+            CacheVehicleNodes();
             CacheBlocks();
             {
                 Algorithm.StreamInstSplitIPL6 split = new Algorithm.StreamInstSplitIPL6();
@@ -211,6 +212,12 @@ namespace LORVIVIO.SceneXml.MapExport
         protected virtual void CacheVehicleNodes()
         {
             VehicleNodes = new List<Guid>();
+            if (null != this.StaticIPL)
+            {
+                foreach (Instance6 node in this.StaticIPL.VehicleNodes)
+                    VehicleNodes.Add(node.Object.Guid);
+                return;
+            }
             foreach (Scene scene in this.Scenes)
             {
                 foreach (TargetObjectDef obj in scene.Objects)
@@ -458,8 +465,8 @@ namespace LORVIVIO.SceneXml.MapExport
 
                 /* Vehicle Links. */
                 fpFile.WriteLine(this.TAG_LINK);
-                // Links are written against the full GUID lists cached at construction, not
-                // against the nodes written above.
+                // Vehicle links are written against the GUIDs of the nodes written above. Patrol
+                // links use the full GUID list cached at construction.
                 foreach (Instance6 veh in container.VehicleLinks)
                     fpFile.WriteLine(veh.ToIPLVehicleLink(VehicleNodes));
                 fpFile.WriteLine(this.TAG_END);
@@ -756,11 +763,23 @@ namespace LORVIVIO.SceneXml.MapExport
         protected virtual void ExpandBoundsForInstance(Instance6 inst,
             BoundingBox3f localbox, ref BoundingBox3f bbox)
         {
-            // An object's world box is preferred when it has one. Otherwise only its position is
-            // added, which grows the box by a point.
+            // An object's world box is preferred when it has one. Otherwise the local box is
+            // transformed into the world, or only its position is added when there is none.
             if (null != inst.Object.WorldBoundingBox)
             {
                 bbox.Expand(inst.Object.WorldBoundingBox);
+                return;
+            }
+            if (null != localbox && !localbox.IsEmpty)
+            {
+                for (int i = 0; i < 8; i++)
+                {
+                    Vector3f corner = new Vector3f(
+                        (0 != (i & 1)) ? localbox.Max.X : localbox.Min.X,
+                        (0 != (i & 2)) ? localbox.Max.Y : localbox.Min.Y,
+                        (0 != (i & 4)) ? localbox.Max.Z : localbox.Min.Z);
+                    bbox.Expand(inst.Object.NodeTransform * corner);
+                }
                 return;
             }
             bbox.Expand(inst.Object.NodeTransform.Translation);
