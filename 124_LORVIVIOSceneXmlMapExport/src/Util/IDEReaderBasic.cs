@@ -2,6 +2,7 @@ using LORVIVIO.Base.IO;
 using LORVIVIO.Base.Math;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 
@@ -180,9 +181,9 @@ namespace LORVIVIO.SceneXml.MapExport.Util
                     else if (IDESection.Ignore != sectionType)
                     {
                         String[] tokens = line.Split(new char[] { ',' });
-                        // Lines with fewer than three fields are skipped. Deeper indices are still
-                        // unchecked in some cases: an objs line needs 11 fields, and anim and tanm
-                        // lines need 12, or float.Parse or the index throws.
+                        // Lines with fewer than three fields are skipped. Each case below also
+                        // skips lines too short for it: objs and tobj lines need 11 fields, and
+                        // anim and tanm lines need 12.
                         if (tokens.Length < 3)
                             continue;   // Invalid data line.
 
@@ -195,9 +196,8 @@ namespace LORVIVIO.SceneXml.MapExport.Util
                             case IDESection.Ignore:
                                 continue;
                             case IDESection.Objects:
-                                // This guard admits exactly 10 fields, yet the code below reads
-                                // tokens[10]. A 10-field line throws an IndexOutOfRangeException.
-                                if (tokens.Length < 10)
+                                // The code below reads up to tokens[10], so 11 fields are needed.
+                                if (tokens.Length < 11)
                                     continue;
 
                                 // Texture dictionary names are kept unique per section. Object
@@ -207,24 +207,25 @@ namespace LORVIVIO.SceneXml.MapExport.Util
                                 m_dObjectNames[section].Add(object_name);
                                 // LOD distances and bounds are global across all files, so a name
                                 // repeated in a later file overwrites the earlier value.
-                                m_dLODDistances[object_name] = float.Parse(tokens[2]);
-                                Vector3f bmin = new Vector3f(float.Parse(tokens[5]), float.Parse(tokens[6]), float.Parse(tokens[7]));
-                                Vector3f bmax = new Vector3f(float.Parse(tokens[8]), float.Parse(tokens[9]), float.Parse(tokens[10]));
+                                m_dLODDistances[object_name] = float.Parse(tokens[2], CultureInfo.InvariantCulture);
+                                Vector3f bmin = new Vector3f(float.Parse(tokens[5], CultureInfo.InvariantCulture), float.Parse(tokens[6], CultureInfo.InvariantCulture), float.Parse(tokens[7], CultureInfo.InvariantCulture));
+                                Vector3f bmax = new Vector3f(float.Parse(tokens[8], CultureInfo.InvariantCulture), float.Parse(tokens[9], CultureInfo.InvariantCulture), float.Parse(tokens[10], CultureInfo.InvariantCulture));
                                 ObjectBounds[object_name] = new BoundingBox3f(bmin, bmax);
                                 break;
-                            // There is no length guard beyond the shared three-field check, so a
-                            // short tobj line throws on tokens[5] and beyond.
+                            // A tobj line reads up to tokens[10], so shorter lines are skipped.
                             case IDESection.TimeObjects:
+                                if (tokens.Length < 11)
+                                    continue;
                                 if (!m_dTXDNames[section].Contains(tokens[1].ToLower()))
                                     m_dTXDNames[section].Add(tokens[1].ToLower());
                                 m_dObjectNames[section].Add(tokens[0].ToLower());
-                                m_dLODDistances[object_name] = float.Parse(tokens[2]);
-                                bmin = new Vector3f(float.Parse(tokens[5]), float.Parse(tokens[6]), float.Parse(tokens[7]));
-                                bmax = new Vector3f(float.Parse(tokens[8]), float.Parse(tokens[9]), float.Parse(tokens[10]));
+                                m_dLODDistances[object_name] = float.Parse(tokens[2], CultureInfo.InvariantCulture);
+                                bmin = new Vector3f(float.Parse(tokens[5], CultureInfo.InvariantCulture), float.Parse(tokens[6], CultureInfo.InvariantCulture), float.Parse(tokens[7], CultureInfo.InvariantCulture));
+                                bmax = new Vector3f(float.Parse(tokens[8], CultureInfo.InvariantCulture), float.Parse(tokens[9], CultureInfo.InvariantCulture), float.Parse(tokens[10], CultureInfo.InvariantCulture));
                                 ObjectBounds[object_name] = new BoundingBox3f(bmin, bmax);
                                 break;
                             case IDESection.AnimObjects:
-                                if (tokens.Length < 4)
+                                if (tokens.Length < 12)
                                     continue;
 
                                 if (!m_dTXDNames[section].Contains(tokens[1].ToLower()))
@@ -233,21 +234,21 @@ namespace LORVIVIO.SceneXml.MapExport.Util
                                 // In anim and tanm lines the LOD distance sits one field later
                                 // than in objs, at index 3, and the bounds start at index 6
                                 // instead of 5.
-                                m_dLODDistances[object_name] = float.Parse(tokens[3]);
-                                bmin = new Vector3f(float.Parse(tokens[6]), float.Parse(tokens[7]), float.Parse(tokens[8]));
-                                bmax = new Vector3f(float.Parse(tokens[9]), float.Parse(tokens[10]), float.Parse(tokens[11]));
+                                m_dLODDistances[object_name] = float.Parse(tokens[3], CultureInfo.InvariantCulture);
+                                bmin = new Vector3f(float.Parse(tokens[6], CultureInfo.InvariantCulture), float.Parse(tokens[7], CultureInfo.InvariantCulture), float.Parse(tokens[8], CultureInfo.InvariantCulture));
+                                bmax = new Vector3f(float.Parse(tokens[9], CultureInfo.InvariantCulture), float.Parse(tokens[10], CultureInfo.InvariantCulture), float.Parse(tokens[11], CultureInfo.InvariantCulture));
                                 ObjectBounds[object_name] = new BoundingBox3f(bmin, bmax);
                                 break;
                             case IDESection.TimeAnimObjects:
-                                if (tokens.Length < 4)
+                                if (tokens.Length < 12)
                                     continue;
 
                                 if (!m_dTXDNames[section].Contains(tokens[1].ToLower()))
                                     m_dTXDNames[section].Add(tokens[1].ToLower());
                                 m_dObjectNames[section].Add(tokens[0].ToLower());
-                                m_dLODDistances[object_name] = float.Parse(tokens[3]);
-                                bmin = new Vector3f(float.Parse(tokens[6]), float.Parse(tokens[7]), float.Parse(tokens[8]));
-                                bmax = new Vector3f(float.Parse(tokens[9]), float.Parse(tokens[10]), float.Parse(tokens[11]));
+                                m_dLODDistances[object_name] = float.Parse(tokens[3], CultureInfo.InvariantCulture);
+                                bmin = new Vector3f(float.Parse(tokens[6], CultureInfo.InvariantCulture), float.Parse(tokens[7], CultureInfo.InvariantCulture), float.Parse(tokens[8], CultureInfo.InvariantCulture));
+                                bmax = new Vector3f(float.Parse(tokens[9], CultureInfo.InvariantCulture), float.Parse(tokens[10], CultureInfo.InvariantCulture), float.Parse(tokens[11], CultureInfo.InvariantCulture));
                                 ObjectBounds[object_name] = new BoundingBox3f(bmin, bmax);
                                 break;
                             case IDESection.MiloObjects:
@@ -255,7 +256,7 @@ namespace LORVIVIO.SceneXml.MapExport.Util
                                 // only when at least six fields are present. No bounds or texture
                                 // dictionary is recorded for them.
                                 if (tokens.Length >= 6)
-                                    m_dLODDistances[object_name] = float.Parse(tokens[5]);
+                                    m_dLODDistances[object_name] = float.Parse(tokens[5], CultureInfo.InvariantCulture);
                                 break;
                         }                        
                     }
