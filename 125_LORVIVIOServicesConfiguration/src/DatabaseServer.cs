@@ -45,6 +45,10 @@ namespace LORVIVIO.Services.Configuration
         public DatabaseServer(IDatabaseServer template, Uri address)
             : base(template, address)
         {
+            this._connectionString = template.ConnectionString;
+            this._commandTimeout = template.CommandTimeout;
+            this._debugMode = template.DebugMode;
+            this._readOnly = template.ReadOnly;
         }
 
         /// <summary>
