@@ -135,7 +135,7 @@ namespace LORVIVIO.Services.Configuration
             {
                 foreach (var endpoint in service.Endpoints)
                 {
-                    var subEndpoint = environmentDictionary.Aggregate(endpoint.Address.ToString(), (s, kvp) => s.Replace(kvp.Value, kvp.Key));
+                    var subEndpoint = environmentDictionary.Aggregate(endpoint.Address.ToString(), (s, kvp) => string.IsNullOrEmpty(kvp.Value) ? s : s.Replace(kvp.Value, kvp.Key));
                     var newAddress = Environment.Subst(subEndpoint);
                     endpoint.Address = new EndpointAddress(newAddress);
                 }
