@@ -159,13 +159,14 @@ namespace LORVIVIO.Services.Deployment.Clients
 
         /// <summary>
         /// Unlike the blocking GetMinimalGameVersions, this overload takes count first and branch
-        /// second. It still hands the channel branch then count. Swapping the parameters here to
+        /// second, but interface callers pass branch then count, so the first value is forwarded
+        /// first and the channel receives branch then count. Swapping the parameters here to
         /// match would silently change the meaning of every positional caller, and both arguments
         /// are strings, so the compiler would not catch it.
         /// </summary>
         public async Task<List<MinimalGameBuildVersion>> GetMinimalGameVersionsAsync(string count, string branch)
         {
-            return await ExecuteAsyncClientAction(channel => channel.GetMinimalGameVersionsAsync(branch, count));
+            return await ExecuteAsyncClientAction(channel => channel.GetMinimalGameVersionsAsync(count, branch));
         }
 
         public async Task<List<MinimalGameBuildVersion>> GetAllMinimalGameVersionBranchesAsync()
