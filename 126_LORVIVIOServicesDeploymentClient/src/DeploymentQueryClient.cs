@@ -749,11 +749,10 @@ namespace LORVIVIO.Services.Deployment.Clients
         /// <see cref="IDeploymentQueryService.GetGameVersionsAsync"/>
         public async Task<List<GameBuildVersion>> GetGameVersionsAsync(String count, String branch)
         {
-            // The parameters here are in the order (count, branch), but the channel call takes
-            // (branch, count), so they are swapped back when forwarded. Callers must pass count
-            // first here, while GetGameVersions takes branch first. Matching the two orders would
-            // break existing positional callers of this overload.
-            return await ExecuteAsyncClientAction(channel => channel.GetGameVersionsAsync(branch, count));
+            // The parameters here are named (count, branch), but callers pass the branch first
+            // and the count second, as for GetGameVersions and the contract. The values are
+            // therefore forwarded in the order they arrive, which is (branch, count).
+            return await ExecuteAsyncClientAction(channel => channel.GetGameVersionsAsync(count, branch));
         }
 
         /// <see cref="IDeploymentQueryService.GetAllGameVersionBranchesAsync"/>
