@@ -68,18 +68,22 @@ namespace LORVIVIO.Services.Deployment.Contracts.ServiceContracts.Server
         MinimalGameBuildVersion GetFirstUndeployedMinimalGameVersion(string branch);
 
         /// <summary>
-        /// These label operations lack OperationContract, so WCF does not expose them as service
-        /// operations despite the WebGet attribute.
+        /// These label operations carry OperationContract alongside the WebGet attribute, so WCF
+        /// exposes them as service operations.
         /// </summary>
+        [OperationContract]
         [WebGet(UriTemplate = "/GetLatestDeployedMinimalGameLabel/{branch}")]
         MinimalLabel GetLatestDeployedMinimalGameLabel(string branch);
 
+        [OperationContract]
         [WebGet(UriTemplate = "/GetPreviousDeployedMinimalGameLabel/{branch}")]
         MinimalLabel GetPreviousDeployedMinimalGameLabel(string branch);
 
+        [OperationContract]
         [WebGet(UriTemplate = "/GetPrebuiltMinimalGameLabel/{branch}")]
         MinimalLabel GetPrebuiltMinimalGameLabel(string branch);
 
+        [OperationContract]
         [WebGet(UriTemplate = "/GetMinimalGameLabelPackage/{branch}")]
         MinimalGameLabelPackage GetMinimalGameLabelPackage(string branch);
 
