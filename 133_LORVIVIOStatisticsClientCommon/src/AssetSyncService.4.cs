@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml;
@@ -418,9 +419,9 @@ namespace LORVIVIO.Statistics.Client.Common
                             FriendlyName = friendlyName.Value,
                             MatchType = (MatchType)Enum.Parse(typeof(MatchType), id.Value),
                             Location = new Vector3f(
-                                float.Parse(x.Value),
-                                float.Parse(y.Value),
-                                float.Parse(z.Value)
+                                float.Parse(x.Value, CultureInfo.InvariantCulture),
+                                float.Parse(y.Value, CultureInfo.InvariantCulture),
+                                float.Parse(z.Value, CultureInfo.InvariantCulture)
                             )
                         });
                     }
@@ -531,10 +532,10 @@ namespace LORVIVIO.Statistics.Client.Common
                     {
                         // Add the element for this position.
                         writer.WriteStartElement("point");
-                        // ToString uses the current culture, so the decimal separator in the
-                        // output depends on the machine's settings.
-                        writer.WriteAttributeString("x", position.X.ToString());
-                        writer.WriteAttributeString("y", position.Y.ToString());
+                        // ToString uses the invariant culture, so the decimal separator in the
+                        // output does not depend on the machine's settings.
+                        writer.WriteAttributeString("x", position.X.ToString(CultureInfo.InvariantCulture));
+                        writer.WriteAttributeString("y", position.Y.ToString(CultureInfo.InvariantCulture));
                         writer.WriteEndElement();
                     }
                 }
