@@ -112,7 +112,7 @@ namespace LORVIVIO.Statistics.Client.Common
             Log.Log__Message("Highest Build Version is {0}", highestBuildVersion);
 
             // Only include those that are the highest build version
-            TestSession highest = new TestSession(sessionsList);
+            TestSession highest = sessionsList.Any() ? new TestSession(sessionsList) : null;
 
             if (highest != null)
             {
