@@ -18,6 +18,7 @@ namespace LORVIVIO.Statistics.Common.Dto.GameAssetStats.Bundles
         /// <summary>
         /// Name for this portal
         /// </summary>
+        [DataMember]
         public String Name { get; set; }
 
         /// <summary>
