@@ -76,10 +76,15 @@ namespace LORVIVIO.Statistics.Common.Dto.GameAssets
 
         /// <summary>
         /// Orders missions by MissionId with null ids sorted first. If both ids are null, the
-        /// result is 1 in both directions, so the order between them is not stable.
+        /// missions are treated as equal.
         /// </summary>
         public int CompareTo(MissionDto other)
         {
+            if (other != null && this.MissionId == null && other.MissionId == null)
+            {
+                return 0;
+            }
+
             if (other == null || other.MissionId == null)
             {
                 return 1;
