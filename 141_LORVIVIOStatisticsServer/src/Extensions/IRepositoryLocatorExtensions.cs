@@ -18,8 +18,8 @@ namespace LORVIVIO.Statistics.Server.Extensions
     public static class IRepositoryLocatorExtensions
     {
         /// <summary>
-        /// These caches are process-wide, are never cleared, and are not synchronised, so
-        /// concurrent first lookups of a type can race on the dictionaries.
+        /// These caches are process-wide and are never cleared; all access to them is made
+        /// under s_lookupLock.
         /// </summary>
         public static IDictionary<Type, IDictionary<object, long>> s_enumLookup = new Dictionary<Type, IDictionary<object, long>>();
         /// <summary>
@@ -27,6 +27,7 @@ namespace LORVIVIO.Statistics.Server.Extensions
         /// by primary key instead of querying again.
         /// </summary>
         public static IDictionary<Type, IDictionary<string, long>> s_assetLookup = new Dictionary<Type, IDictionary<string, long>>();
+        private static readonly object s_lookupLock = new object();
 
         /// <summary>
         /// Returns the domain object with the name matching the specified value from the data
@@ -56,20 +57,29 @@ namespace LORVIVIO.Statistics.Server.Extensions
             }
 
             Type type = typeof(TDomain);
-            if (!s_assetLookup.ContainsKey(type))
+            long cachedId;
+            bool cached;
+            lock (s_lookupLock)
             {
-                s_assetLookup[type] = new Dictionary<string, long>();
+                if (!s_assetLookup.ContainsKey(type))
+                {
+                    s_assetLookup[type] = new Dictionary<string, long>();
+                }
+                cached = s_assetLookup[type].TryGetValue(identifier, out cachedId);
             }
 
             // Only successful lookups are remembered, so a missing asset is queried again on every
             // call.
-            if (!s_assetLookup[type].ContainsKey(identifier))
+            if (!cached)
             {
                 DetachedCriteria criteria = DetachedCriteria.For<TDomain>().Add(Restrictions.Eq("Identifier", identifier));
                 TDomain foundAsset = locator.FindFirst<TDomain>(criteria);
                 if (foundAsset != null)
                 {
-                    s_assetLookup[type][identifier] = foundAsset.Id;
+                    lock (s_lookupLock)
+                    {
+                        s_assetLookup[type][identifier] = foundAsset.Id;
+                    }
                 }
                 else if (throwIfNull)
                 {
@@ -89,7 +99,7 @@ namespace LORVIVIO.Statistics.Server.Extensions
             {
                 // If a cached id was deleted from the database afterwards, the id stays cached and
                 // this result depends on GetById.
-                return locator.GetById<TDomain>(s_assetLookup[type][identifier]);
+                return locator.GetById<TDomain>(cachedId);
             }
         }
 
@@ -101,19 +111,28 @@ namespace LORVIVIO.Statistics.Server.Extensions
             where TEnum : struct
         {
             Type type = typeof(TEnum);
-            if (!s_enumLookup.ContainsKey(type))
+            long cachedId;
+            bool cached;
+            lock (s_lookupLock)
             {
-                s_enumLookup[type] = new Dictionary<object, long>();
+                if (!s_enumLookup.ContainsKey(type))
+                {
+                    s_enumLookup[type] = new Dictionary<object, long>();
+                }
+                cached = s_enumLookup[type].TryGetValue(value, out cachedId);
             }
 
-            if (!s_enumLookup[type].ContainsKey(value))
+            if (!cached)
             {
                 // Enum rows are matched by their Name column against the enum member's name.
                 DetachedCriteria criteria = DetachedCriteria.For<EnumReference<TEnum>>().Add(Restrictions.Eq("Name", value.ToString()));
                 EnumReference<TEnum> foundEnum = locator.FindFirst<EnumReference<TEnum>>(criteria);
                 if (foundEnum != null)
                 {
-                    s_enumLookup[type][value] = foundEnum.Id;
+                    lock (s_lookupLock)
+                    {
+                        s_enumLookup[type][value] = foundEnum.Id;
+                    }
                 }
                 else if (throwIfNull)
                 {
@@ -130,7 +149,7 @@ namespace LORVIVIO.Statistics.Server.Extensions
             }
             else
             {
-                return locator.GetById<EnumReference<TEnum>>(s_enumLookup[type][value]);
+                return locator.GetById<EnumReference<TEnum>>(cachedId);
             }
         }
     } // IRepositoryLocatorExtensions
