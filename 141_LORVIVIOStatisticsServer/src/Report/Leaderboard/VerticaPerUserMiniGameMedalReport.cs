@@ -46,10 +46,11 @@ namespace LORVIVIO.Statistics.Server.Report.Leaderboard
                 .Add(Restrictions.IsNotNull("GamerHandle"))
                 .Add(Restrictions.IsNotNull("LeaderboardVersion"))
                 .List<PlaythroughUser>();
-            // Keyed on the gamer handle alone, so a handle that has more than one playthrough row
-            // makes ToDictionary throw.
+            // Keyed on the gamer handle alone; a handle that has more than one playthrough row
+            // takes the highest version recorded for it.
             IDictionary<String, uint?> leaderboardVersions = entries
-                .ToDictionary(item => item.GamerHandle, item => item.LeaderboardVersion);
+                .GroupBy(item => item.GamerHandle)
+                .ToDictionary(group => group.Key, group => group.Max(item => item.LeaderboardVersion));
 
             // Create a new dictionary based off this by detecting the platform from the parameters
             parameters.GamerHandleLeaderboardVersions = new Dictionary<Tuple<String, TELLAVOPlatform>, uint>();
