@@ -27,7 +27,7 @@ namespace LORVIVIO.Statistics.Server.Report.MapExport
             public Int64 Id { get; set; }
             public Int64 ExportId { get; set; }
             public String SectionName { get; set; }
-            public UInt64 SectionExportTime { get; set; }
+            public Int32 SectionExportTime { get; set; }
             public Boolean Success { get; set; }
             public DateTime Start { get; set; }
             public DateTime? End { get; set; }
