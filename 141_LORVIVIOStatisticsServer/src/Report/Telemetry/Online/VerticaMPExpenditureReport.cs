@@ -135,11 +135,10 @@ namespace LORVIVIO.Statistics.Server.Report.Telemetry.Online
             // Get the asset lookups
             IDictionary<UInt32, ShopItem> shopItemLookup = shopItemRepo.CreateAssetLookup();
             IDictionary<UInt32, Property> propertyLookup = propertyRepo.CreateAssetLookup();
-            // Unlike the TryParse in Generate, Parse throws on a non-numeric identifier.
-            // ToDictionary also throws on two vehicles with the same hash, so one bad row fails
-            // the whole report.
-            IDictionary<UInt32, Vehicle> vehicleLookup = vehicles.ToDictionary(item => UInt32.Parse(item.Identifier));
-            IDictionary<UInt32, Weapon> weaponLookup = weapons.ToDictionary(item => UInt32.Parse(item.Identifier));
+            // As with the TryParse in Generate, a non-numeric identifier is skipped. Only the
+            // first row with a given hash is kept.
+            IDictionary<UInt32, Vehicle> vehicleLookup = CreateHashLookup(vehicles, item => item.Identifier);
+            IDictionary<UInt32, Weapon> weaponLookup = CreateHashLookup(weapons, item => item.Identifier);
 
             foreach (TransactionStat stat in stats)
             {
@@ -224,6 +223,23 @@ namespace LORVIVIO.Statistics.Server.Report.Telemetry.Online
             {
                 ResolveHashes(subStat, log, shopItemLookup, propertyLookup, vehicleLookup, weaponLookup);
             }
+        }
+
+        /// <summary>
+        /// Builds a lookup keyed by the parsed identifier, skipping unparsable and duplicate ones.
+        /// </summary>
+        private static IDictionary<UInt32, T> CreateHashLookup<T>(IEnumerable<T> items, Func<T, string> identifier)
+        {
+            IDictionary<UInt32, T> lookup = new Dictionary<UInt32, T>();
+            UInt32 hashcode;
+            foreach (T item in items)
+            {
+                if (UInt32.TryParse(identifier(item), out hashcode) && !lookup.ContainsKey(hashcode))
+                {
+                    lookup[hashcode] = item;
+                }
+            }
+            return lookup;
         }
 
         #endregion // VerticaTelemetryReportBase Methods
