@@ -112,10 +112,10 @@ namespace LORVIVIO.Statistics.Server.Report.Telemetry.Online
 
                 float prevRankExperience = prevRank != null ? prevRank.Experience : 0;
                 // prevRank.Level is read without a null check, so XP below every rank threshold
-                // throws. At level 100 the divisor becomes 100 minus that rank's experience.
+                // throws. At level 100 no progress fraction is added.
                 float nextRankExperience = prevRank.Level == 100 ? 100 : nextRank.Experience;
                 item.Rank = (prevRank != null ? prevRank.Level : 0);
-                item.Rank += (((float)totalXP - prevRankExperience) / (nextRankExperience - prevRankExperience));
+                item.Rank += (prevRank.Level == 100 ? 0 : (((float)totalXP - prevRankExperience) / (nextRankExperience - prevRankExperience)));
             }
         }
 
