@@ -127,7 +127,7 @@ namespace LORVIVIO.Statistics.Server.Report.Telemetry.Performance
                     if (!usedClips.Contains(new KeyValuePair<string, string>(clipDictionary.Asset.Identifier, clip.Asset.Identifier)))
                     {
                         // Results carry readable Names, while the check above uses Identifiers.
-                        results.Add(new ClipUsageStat() { DictionaryName = clipDictionary.Asset.Name, ClipName = clip.Asset.Name, Category = clipDictionary.Category.Value, TimesPlayed = 0 });
+                        results.Add(new ClipUsageStat() { DictionaryName = clipDictionary.Asset.Name, ClipName = clip.Asset.Name, Category = clipDictionary.Category.GetValueOrDefault(), TimesPlayed = 0 });
                     }
                 }
             }
