@@ -119,7 +119,7 @@ namespace LORVIVIO.Statistics.Server.Services
             }
 
             // Handle the stats that require a little bit of extra work.
-            IDictionary<StreamableStat, PropertyInfo> lookup = StreamableStatUtils.GetPropertyInfoLookup(typeof(RoomStat));
+            IDictionary<StreamableStat, PropertyInfo> lookup = StreamableStatUtils.GetPropertyInfoLookup(typeof(LevelStat));
             // Stats that need extra queries are filled after all DTOs exist, so each is done in
             // one batched query across every level rather than per level.
             foreach (StreamableStat stat in fetchDto.RequestedStats)
