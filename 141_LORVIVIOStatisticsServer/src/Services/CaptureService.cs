@@ -414,11 +414,13 @@ namespace LORVIVIO.Statistics.Server.Services
         {
             // Throws a 400 fault when no session has this changelist, before the zone query runs.
             CaptureSession captureSession = this.GetCaptureSessionByChangelist(locator, changelist);
+            IList<CaptureSession> captureSessions = locator.FindAll<CaptureSession>(DetachedCriteria.For<CaptureSession>()
+                .Add(Restrictions.Eq("ChangelistNumber", changelist)));
 
             // The query runs over the result base type, so zones from every kind of result in the
-            // session are gathered, grouped so each zone appears once per result table.
+            // sessions are gathered, grouped so each zone appears once per result table.
             DetachedCriteria criteria = DetachedCriteria.For<CaptureResultBase>()
-                .Add(Restrictions.Eq("Session", captureSession))
+                .Add(Restrictions.In("Session", captureSessions.ToArray()))
                 .SetProjection(Projections.ProjectionList().Add(Projections.GroupProperty("Zone")));
 
             IList<CaptureZone> matched = locator.FindAll<CaptureSession, CaptureZone>(criteria);
@@ -469,7 +471,7 @@ namespace LORVIVIO.Statistics.Server.Services
                 {
                     results.CpuResults.AddResult(session.ChangelistNumber.Value, this.ConvertToCpuResult(cpuResult));
                 }
-                foreach (CaptureGpuResult gpuResult in session.GpuResults.Where(item => item.Zone == zone))
+                foreach (CaptureGpuResult gpuResult in session.GpuResults.Where(item => item.Zone == zone && item.DrawList != null))
                 {
                     results.GpuResults.AddResult(session.ChangelistNumber.Value, this.ConvertToGpuResult(gpuResult));
                 }
@@ -485,9 +487,13 @@ namespace LORVIVIO.Statistics.Server.Services
         {
             // Throws a 400 fault when the build has no PerfStats session.
             CaptureSession captureSession = this.GetPerfStatCaptureSessionByBuild(locator, buildNumber);
+            IList<CaptureSession> captureSessions = locator.FindAll<CaptureSession>(DetachedCriteria.For<CaptureSession>()
+                .CreateAlias("Build", "b")
+                .Add(Restrictions.Eq("b.Identifier", buildNumber))
+                .Add(Restrictions.Eq("PerfStats", true)));
 
             DetachedCriteria criteria = DetachedCriteria.For<CaptureResultBase>()
-                .Add(Restrictions.Eq("Session", captureSession))
+                .Add(Restrictions.In("Session", captureSessions.ToArray()))
                 .SetProjection(Projections.ProjectionList().Add(Projections.GroupProperty("Zone")));
 
             IList<CaptureZone> matched = locator.FindAll<CaptureSession, CaptureZone>(criteria);
@@ -549,7 +555,7 @@ namespace LORVIVIO.Statistics.Server.Services
                         session.Build.Identifier, 
                         this.ConvertToCpuResult(cpuResult));
                 }
-                foreach (CaptureGpuResult gpuResult in session.GpuResults.Where(item => item.Zone == zone))
+                foreach (CaptureGpuResult gpuResult in session.GpuResults.Where(item => item.Zone == zone && item.DrawList != null))
                 {
                     results.GpuResults.AddResult(session.Build.Identifier, this.ConvertToGpuResult(gpuResult));
                 }
@@ -1099,8 +1105,8 @@ namespace LORVIVIO.Statistics.Server.Services
             DetachedCriteria sessionCriteria = DetachedCriteria.For<CaptureSession>()
                 .Add(Restrictions.Eq("ChangelistNumber", changelistNumber));
 
-            // FindOne is used here, so the lookup expects a single session for the changelist.
-            CaptureSession captureSession = locator.FindOne<CaptureSession>(sessionCriteria);
+            // FindFirst is used here, so several sessions may share the changelist.
+            CaptureSession captureSession = locator.FindFirst<CaptureSession>(sessionCriteria);
             if (captureSession == null)
             {
                 throw new WebFaultException<string>(
@@ -1118,7 +1124,7 @@ namespace LORVIVIO.Statistics.Server.Services
                 .Add(Restrictions.Eq("b.Identifier", buildNumber))
                 .Add(Restrictions.Eq("PerfStats", true));
 
-            CaptureSession captureSession = locator.FindOne<CaptureSession>(sessionCriteria);
+            CaptureSession captureSession = locator.FindFirst<CaptureSession>(sessionCriteria);
             if (captureSession == null)
             {
                 throw new WebFaultException<string>(
