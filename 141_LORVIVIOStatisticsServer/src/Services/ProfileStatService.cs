@@ -58,6 +58,7 @@ namespace LORVIVIO.Statistics.Server.Services
                 if (!dictExistingStats.TryGetValue(def.TellavoId, out stat))
                 {
                     stat = new ProfileStatDefinition();
+                    dictExistingStats.Add(def.TellavoId, stat);
                 }
 
                 stat.TellavoId = def.TellavoId;
