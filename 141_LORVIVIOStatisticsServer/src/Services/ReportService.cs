@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -58,8 +59,8 @@ namespace LORVIVIO.Statistics.Server.Services
             // service is a single instance with multiple concurrency. The parameter and stylesheet
             // dictionaries are written on first use of each report.
             ReportLookup = new Dictionary<string, IStatsReport>();
-            ReportParameters = new Dictionary<string, IList<ServerReportParameterInfo>>();
-            ReportStylesheets = new Dictionary<string, List<StylesheetInfo>>();
+            ReportParameters = new ConcurrentDictionary<string, IList<ServerReportParameterInfo>>();
+            ReportStylesheets = new ConcurrentDictionary<string, List<StylesheetInfo>>();
             StatsReportCollection.Initialise(server);
             // Reports are registered in name order, so the duplicate check below is deterministic.
             // The report name doubles as the public identifier for every other method.
