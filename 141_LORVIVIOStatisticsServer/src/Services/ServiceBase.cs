@@ -54,19 +54,27 @@ namespace LORVIVIO.Statistics.Server.Services
         private IDictionary<Guid, ITransManager> m_asyncOperations;
 
         /// <summary>
+        /// Guards creation of and access to the async operations dictionary.
+        /// </summary>
+        private readonly object m_asyncOperationsLock = new object();
+
+        /// <summary>
         /// Gets or sets the list of async operations.
         /// </summary>
         private IDictionary<Guid, ITransManager> AsyncOperations
         {
             get
             {
-                // Created lazily on first use; the check and the creation are not locked.
-                if (this.m_asyncOperations == null)
+                // Created lazily on first use; the check and the creation are locked.
+                lock (this.m_asyncOperationsLock)
                 {
-                    this.m_asyncOperations = new Dictionary<Guid, ITransManager>();
-                }
+                    if (this.m_asyncOperations == null)
+                    {
+                        this.m_asyncOperations = new Dictionary<Guid, ITransManager>();
+                    }
 
-                return this.m_asyncOperations;
+                    return this.m_asyncOperations;
+                }
             }
         }
         #endregion
@@ -171,7 +179,10 @@ namespace LORVIVIO.Statistics.Server.Services
             IAsyncCommandResult result = manager.ExecuteAsyncCommand<T>(command);
             // The manager is kept by task identifier so QueryAsyncOperation can report on it and
             // dispose it later; a reused identifier would overwrite the earlier manager.
-            this.AsyncOperations[result.TaskIdentifier] = manager;
+            lock (this.m_asyncOperationsLock)
+            {
+                this.AsyncOperations[result.TaskIdentifier] = manager;
+            }
             return result;
         }
 
@@ -180,25 +191,28 @@ namespace LORVIVIO.Statistics.Server.Services
         /// </summary>
         public IAsyncCommandResult QueryAsyncOperation(Guid taskIdentifier)
         {
-            // Unknown identifiers, including tasks already completed and removed, are reported to
-            // the client as a bad request.
-            if (!this.AsyncOperations.ContainsKey(taskIdentifier))
+            lock (this.m_asyncOperationsLock)
             {
-                throw new WebFaultException<string>(
-                    String.Format("Task with identifier '{0}' doesn't exist.", taskIdentifier), HttpStatusCode.BadRequest);
-            }
+                // Unknown identifiers, including tasks already completed and removed, are reported to
+                // the client as a bad request.
+                if (!this.AsyncOperations.ContainsKey(taskIdentifier))
+                {
+                    throw new WebFaultException<string>(
+                        String.Format("Task with identifier '{0}' doesn't exist.", taskIdentifier), HttpStatusCode.BadRequest);
+                }
 
-            ITransManager manager = this.AsyncOperations[taskIdentifier];
-            IAsyncCommandResult result = manager.AsyncTaskResults;
-            // Only an exact progress of 1.0 releases the task; after that call the identifier is
-            // unknown, so the final result can be read only once.
-            if (result.Progress == 1.0)
-            {
-                this.AsyncOperations.Remove(taskIdentifier);
-                manager.Dispose();
-            }
+                ITransManager manager = this.AsyncOperations[taskIdentifier];
+                IAsyncCommandResult result = manager.AsyncTaskResults;
+                // Only an exact progress of 1.0 releases the task; after that call the identifier is
+                // unknown, so the final result can be read only once.
+                if (result.Progress == 1.0)
+                {
+                    this.AsyncOperations.Remove(taskIdentifier);
+                    manager.Dispose();
+                }
 
-            return result;
+                return result;
+            }
         }
         #endregion
 
