@@ -82,9 +82,10 @@ namespace LORVIVIO.Statistics.VerticaServices.DataAccess
             ulong num = 0;
             VerticaCommand verticaCommand = this.m_connection.CreateCommand();
             verticaCommand.CommandText = query.GetQueryString();
-            // The reader is never disposed in this method, so it stays open on the connection for
-            // as long as the enumeration is alive.
-            VerticaDataReader reader = verticaCommand.ExecuteReader(System.Data.CommandBehavior.Default);
+            // The command and reader are disposed when the enumeration ends or is disposed early.
+            using (verticaCommand)
+            using (VerticaDataReader reader = verticaCommand.ExecuteReader(System.Data.CommandBehavior.Default))
+            {
 
             // Firstly, determine what type we're being asked to operate on.
             Type returnType = typeof(T);
@@ -139,6 +140,7 @@ namespace LORVIVIO.Statistics.VerticaServices.DataAccess
                 // not when RetrieveAll is called.
                 throw new ArgumentException(String.Format("Unknown return type '{0}' encountered.", returnType));
             }
+            }
 
             this.m_log.Message("{0} results returned.", new object[1]
             {
@@ -163,7 +165,9 @@ namespace LORVIVIO.Statistics.VerticaServices.DataAccess
             this.m_log.Debug(query.GetQueryString(), new object[0]);
             VerticaCommand verticaCommand = this.m_connection.CreateCommand();
             verticaCommand.CommandText = query.GetQueryString();
-            VerticaDataReader reader = verticaCommand.ExecuteReader(System.Data.CommandBehavior.Default);
+            using (verticaCommand)
+            using (VerticaDataReader reader = verticaCommand.ExecuteReader(System.Data.CommandBehavior.Default))
+            {
 
             // Firstly, determine what type we're being asked to operate on.
             Type returnType = typeof(T);
@@ -199,6 +203,7 @@ namespace LORVIVIO.Statistics.VerticaServices.DataAccess
 
             this.m_log.ProfileEnd();
             return result;
+            }
         }
 
         /// <summary>
@@ -215,8 +220,13 @@ namespace LORVIVIO.Statistics.VerticaServices.DataAccess
             VerticaCommand verticaCommand = this.m_connection.CreateCommand();
             verticaCommand.CommandText = query.GetQueryString();
             object obj = verticaCommand.ExecuteScalar();
-            // ExecuteScalar can give null or DBNull for an empty or NULL result. A null makes this
-            // line throw, and DBNull fails the cast below.
+            // ExecuteScalar can give null or DBNull for an empty or NULL result; both come back
+            // as default(T).
+            if (obj == null || obj is DBNull)
+            {
+                this.m_log.ProfileEnd();
+                return default(T);
+            }
             Type type = obj.GetType();
             this.m_log.ProfileEnd();
             return (T)obj;
