@@ -335,12 +335,13 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Leaderboard
 
             sb.Append(") AS AllStats WHERE HistoryIndex = 1; ");
 
-            VerticaCommand command = conn.CreateCommand();
-            command.CommandText = sb.ToString();
-            command.Connection = conn;
-            AddGamerHandleParameters(command, gamerHandles);
-            VerticaDataReader reader = command.ExecuteReader();
-
+            using (VerticaCommand command = conn.CreateCommand())
+            {
+                command.CommandText = sb.ToString();
+                command.Connection = conn;
+                AddGamerHandleParameters(command, gamerHandles);
+                using (VerticaDataReader reader = command.ExecuteReader())
+                {
             IDictionary<string, MiniGameMedalStat> perUserHighestMedals =
                 new Dictionary<string, MiniGameMedalStat>();
 
@@ -388,6 +389,8 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Leaderboard
             #endregion // Read the medals data and store the stats per player 
 
             return perUserHighestMedals;
+                }
+            }
         }
 
         private IDictionary<string, MiniGameMedalStat> GetDetailedMedalDataFromTable(VerticaConnection conn,
@@ -428,12 +431,13 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Leaderboard
 
             sb.Append(") AS AllStats WHERE HistoryIndex = 1; ");
 
-            VerticaCommand command = conn.CreateCommand();
-            command.CommandText = sb.ToString();
-            command.Connection = conn;
-            AddGamerHandleParameters(command, gamerHandles);
-            VerticaDataReader reader = command.ExecuteReader();
-
+            using (VerticaCommand command = conn.CreateCommand())
+            {
+                command.CommandText = sb.ToString();
+                command.Connection = conn;
+                AddGamerHandleParameters(command, gamerHandles);
+                using (VerticaDataReader reader = command.ExecuteReader())
+                {
             IDictionary<string, MiniGameMedalStat> perUserHighestMedals =
                 new Dictionary<string, MiniGameMedalStat>();
 
@@ -487,6 +491,8 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Leaderboard
             #endregion // Read the detail medals data and store the stats per player 
 
             return perUserHighestMedals;
+                }
+            }
         }
         #endregion // Private Methods
     }
