@@ -170,10 +170,12 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Profile
         /// </summary>
         protected IList<AggregatedProfileStatValue> RetrievePerStatAggregateData(VerticaConnection conn, string dbQueryString)
         {
-            VerticaCommand cmd = conn.CreateCommand();
+            using (VerticaCommand cmd = conn.CreateCommand())
+            {
             cmd.CommandText = dbQueryString;
             cmd.Connection = conn;
-            VerticaDataReader reader = cmd.ExecuteReader();
+            using (VerticaDataReader reader = cmd.ExecuteReader())
+            {
             IList<AggregatedProfileStatValue> statsData = new List<AggregatedProfileStatValue>();
             while (reader.Read())
             {
@@ -193,6 +195,8 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Profile
             }
   
             return statsData;
+            }
+            }
         }
         #endregion // Protected Method(s)
 
