@@ -80,8 +80,8 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Profile
 
                 if (reader[2] != DBNull.Value)
                 {
-                    // Column 2 is read as an unsigned 64-bit integer to match COUNT's result type.
-                    dto.YValue = reader.GetUInt64(2).ToString();
+                    // Column 2 is read as a signed 64-bit integer to match COUNT's result type.
+                    dto.YValue = reader.GetInt64(2).ToString();
                 }
 
                 dtos.Add(dto);
