@@ -98,16 +98,17 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Profile
                     // default combined value by the number of missing gamers, first off make sure that a default
                     // bucket exists, if it doesn't add it now.
                     ProfileStatDto defaultBucket = results.FirstOrDefault(item =>
-                        item.BucketMin <= combinedDefaultValue &&
-                        item.BucketMax >= combinedDefaultValue);
+                        parameters.BucketSize == null ||
+                        (item.BucketMin <= combinedDefaultValue &&
+                        item.BucketMax >= combinedDefaultValue));
                     if (defaultBucket == null)
                     {
-                        // Bucket index matches the SQL bucket key, FLOOR(sum / size) * size
-                        // divided by size; e.g. default 25 with size 10 gives 2. With no bucket
+                        // Bucket start matches the SQL bucket key, FLOOR(sum / size) * size;
+                        // e.g. default 25 with size 10 gives 20. With no bucket
                         // size everything lands in bucket 0.
-                        double bucketIndex = parameters.BucketSize != null ?
-                            Math.Floor(combinedDefaultValue / (double)parameters.BucketSize) : 0;
-                        defaultBucket = new ProfileStatDto(bucketIndex,
+                        double bucketMin = parameters.BucketSize != null ?
+                            Math.Floor(combinedDefaultValue / (double)parameters.BucketSize) * (double)parameters.BucketSize : 0;
+                        defaultBucket = new ProfileStatDto(bucketMin,
                             parameters.BucketSize != null ? (double)parameters.BucketSize : 0);
                         results.Add(defaultBucket);
                     }
