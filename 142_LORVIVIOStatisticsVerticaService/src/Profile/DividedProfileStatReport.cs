@@ -40,28 +40,32 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Profile
             }
 
             // Run the queries
-            VerticaCommand statCommand = conn.CreateCommand();
-            statCommand.CommandText = soloStatQuery;
-            statCommand.Connection = conn;
-            VerticaDataReader statReader = statCommand.ExecuteReader();
             List<ProfileStatDto> soloProfileStats = new List<ProfileStatDto>();
-            while (statReader.Read())
+            using (VerticaCommand statCommand = conn.CreateCommand())
             {
-                ProfileStatDto item = new ProfileStatDto(
-                    statReader.GetDouble(0),
-                    (parameters.BucketSize != null ? parameters.BucketSize.Value : 0));
-                // SUM and COUNT can come back NULL, and the DTO fields are then left at their
-                // defaults.
-                if (statReader[1] != DBNull.Value)
+                statCommand.CommandText = soloStatQuery;
+                statCommand.Connection = conn;
+                using (VerticaDataReader statReader = statCommand.ExecuteReader())
                 {
-                    item.Total = statReader.GetUInt64(1).ToString();
-                }
+                    while (statReader.Read())
+                    {
+                        ProfileStatDto item = new ProfileStatDto(
+                            statReader.GetDouble(0),
+                            (parameters.BucketSize != null ? parameters.BucketSize.Value : 0));
+                        // SUM and COUNT can come back NULL, and the DTO fields are then left at their
+                        // defaults.
+                        if (statReader[1] != DBNull.Value)
+                        {
+                            item.Total = statReader.GetDouble(1).ToString();
+                        }
 
-                if (statReader[2] != DBNull.Value)
-                {
-                    item.YValue = statReader.GetUInt64(2).ToString();
+                        if (statReader[2] != DBNull.Value)
+                        {
+                            item.YValue = statReader.GetUInt64(2).ToString();
+                        }
+                        soloProfileStats.Add(item);
+                    }
                 }
-                soloProfileStats.Add(item);
             }
 
             // Column 2 is the per-bucket distinct gamer count, so this sum is how many gamers the
@@ -84,10 +88,11 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Profile
                     defaultValue = value / denomDefault;
                 }
 
-                // Reuses the existing bucket whose inclusive range holds the default ratio, so the
+                // Reuses the existing bucket whose inclusive range holds the default ratio (or the
+                // single bucket when there is no bucket size), so the
                 // padding merges with real data instead of forming a duplicate bucket.
                 ProfileStatDto defaultDto = soloProfileStats.FirstOrDefault(
-                    item => (item.BucketMin <= defaultValue && item.BucketMax >= defaultValue));
+                    item => parameters.BucketSize == null || (item.BucketMin <= defaultValue && item.BucketMax >= defaultValue));
                 if (defaultDto == null)
                 {
                     // Aligns the new bucket the same way the SQL FLOOR(x / size) * size does.
