@@ -156,7 +156,8 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Profile
 
             if (parameters.CountryCodes.Any())
             {
-                dbQuery.Append(string.Format(" AND ra.CountryCode IN ('{0}')",
+                dbQuery.Append((statNames.Any() || gamerHandles.Any() ? " AND " : " WHERE "));
+                dbQuery.Append(string.Format(" ra.CountryCode IN ('{0}')",
                     string.Join("', '", EscapeSqlLiterals(parameters.CountryCodes))));
             }
 
@@ -186,20 +187,24 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Profile
             VerticaConnection conn,
             string dbQueryString)
         {
-            VerticaCommand command = conn.CreateCommand();
-            command.CommandText = dbQueryString;
-            command.Connection = conn;
-            VerticaDataReader reader = command.ExecuteReader();
             IList<PerIntervalData> results = new List<PerIntervalData>();
-            while (reader.Read())
+            using (VerticaCommand command = conn.CreateCommand())
             {
-                PerIntervalData result = new PerIntervalData();
-                result.Interval = reader.GetInt64(0);
-                if (reader[1] != DBNull.Value)
+                command.CommandText = dbQueryString;
+                command.Connection = conn;
+                using (VerticaDataReader reader = command.ExecuteReader())
                 {
-                    result.Value = reader.GetDouble(1);
+                    while (reader.Read())
+                    {
+                        PerIntervalData result = new PerIntervalData();
+                        result.Interval = reader.GetInt64(0);
+                        if (reader[1] != DBNull.Value)
+                        {
+                            result.Value = reader.GetDouble(1);
+                        }
+                        results.Add(result);
+                    }
                 }
-                results.Add(result);
             }
             return results;
         }
