@@ -79,10 +79,12 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Profile
                 Where(item => item.Platform == platform).
                 ToDictionary(item => item.GamerHandle, item => item);
 
-            VerticaCommand command = conn.CreateCommand();
+            using (VerticaCommand command = conn.CreateCommand())
+            {
             command.CommandText = CreateSqlQueryString(platform, parameters);
             command.Connection = conn;
-            VerticaDataReader reader = command.ExecuteReader();
+            using (VerticaDataReader reader = command.ExecuteReader())
+            {
             while (reader.Read())
             {
                 string account = reader.GetString(0);
@@ -90,11 +92,13 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Profile
                 LORVIVIO.Statistics.Common.Dto.ProfileStats.PerUserProfileStatValues entry = 
                     gamerStats[account];
                 LORVIVIO.Statistics.Common.Dto.ProfileStats.ProfileStatValue column = 
-                    entry.Data.First(item => item.StatName == statName);
-                if (reader[2] != DBNull.Value)
+                    entry.Data.FirstOrDefault(item => item.StatName == statName);
+                if (column != null && reader[2] != DBNull.Value)
                 {
                     column.Value = reader.GetDouble(2).ToString();
                 }
+            }
+            }
             }
         }
 
