@@ -194,32 +194,35 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Profile
         private IList<PerGamerData> RetrievePerGamerData(VerticaConnection conn, TELLAVOPlatform platform,
             IEnumerable<String> statNames, ProfileStatParams parameters)
         {
-            VerticaCommand cmd = conn.CreateCommand();
-            cmd.CommandText = CreateSqlQueryString(platform, statNames, parameters);
-            cmd.Connection = conn;
-
-            VerticaDataReader reader = cmd.ExecuteReader(CommandBehavior.Default);
-
-            IList<PerGamerData> perGamerData = new List<ProfileStatReportBase<TParam>.PerGamerData>();
-            while (reader.Read())
+            using (VerticaCommand cmd = conn.CreateCommand())
             {
-                PerGamerData gamerData = new ProfileStatReportBase<TParam>.PerGamerData();
-                gamerData.Platform = platform;
-                gamerData.Gamer = reader.GetString(0);
-                // The float sum takes precedence; the integer sum is read only when no float
-                // values were summed. If both are null, Value stays 0.
-                if (reader[1] != DBNull.Value)
-                {
-                    gamerData.Value = reader.GetDouble(1);
-                }
-                else if (reader[2] != DBNull.Value)
-                {
-                    gamerData.Value = reader.GetInt64(2);
-                }
-                perGamerData.Add(gamerData);
-            }
+                cmd.CommandText = CreateSqlQueryString(platform, statNames, parameters);
+                cmd.Connection = conn;
 
-            return perGamerData;
+                using (VerticaDataReader reader = cmd.ExecuteReader(CommandBehavior.Default))
+                {
+                    IList<PerGamerData> perGamerData = new List<ProfileStatReportBase<TParam>.PerGamerData>();
+                    while (reader.Read())
+                    {
+                        PerGamerData gamerData = new ProfileStatReportBase<TParam>.PerGamerData();
+                        gamerData.Platform = platform;
+                        gamerData.Gamer = reader.GetString(0);
+                        // The float sum takes precedence; the integer sum is read only when no float
+                        // values were summed. If both are null, Value stays 0.
+                        if (reader[1] != DBNull.Value)
+                        {
+                            gamerData.Value = reader.GetDouble(1);
+                        }
+                        else if (reader[2] != DBNull.Value)
+                        {
+                            gamerData.Value = reader.GetInt64(2);
+                        }
+                        perGamerData.Add(gamerData);
+                    }
+
+                    return perGamerData;
+                }
+            }
         }
 
         /// <summary>
@@ -335,23 +338,26 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Profile
 
             sb.Append(";");
 
-            VerticaCommand cmd = conn.CreateCommand();
-            cmd.CommandText = sb.ToString();
-            cmd.Connection = conn;
-
-            VerticaDataReader reader = cmd.ExecuteReader(CommandBehavior.Default);
-
-            ulong numGamers = 0;
-            while (reader.Read())
+            using (VerticaCommand cmd = conn.CreateCommand())
             {
-                // A COUNT query returns one row, so the loop keeps that row's value; the value
-                // stays 0 if the row is null.
-                if (reader[0] != DBNull.Value)
+                cmd.CommandText = sb.ToString();
+                cmd.Connection = conn;
+
+                using (VerticaDataReader reader = cmd.ExecuteReader(CommandBehavior.Default))
                 {
-                    numGamers = reader.GetUInt64(0);
+                    ulong numGamers = 0;
+                    while (reader.Read())
+                    {
+                        // A COUNT query returns one row, so the loop keeps that row's value; the value
+                        // stays 0 if the row is null.
+                        if (reader[0] != DBNull.Value)
+                        {
+                            numGamers = reader.GetUInt64(0);
+                        }
+                    }
+                    return numGamers;
                 }
             }
-            return numGamers;
         }
 
         /// <summary>
