@@ -128,24 +128,28 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.Captures
             // parameter.
             sb.Append(String.Format("WHERE c.zone={0};", parameters.ZoneHash));
 
-            VerticaCommand command = conn.CreateCommand();
-            command.CommandText = sb.ToString();
-            command.Connection = conn;
-
-            // The reader is consumed lazily: rows are only fetched as Generate enumerates, so the
-            // connection must stay open until the loop ends.
-            VerticaDataReader dr = command.ExecuteReader(CommandBehavior.Default);
-            while (dr.Read())
+            using (VerticaCommand command = conn.CreateCommand())
             {
-                // Column order must match the SELECT list: build, average, standard deviation.
-                int idx = 0;
-                BasicResult stat = new BasicResult();
-                // The build column is read as an unsigned 32-bit number and turned into a string
-                // identifier before storing.
-                stat.Build = ConvertBuildVersionToIdentifier(dr.GetUInt32(idx++));
-                stat.Average = dr.GetFloat(idx++);
-                stat.StandardDeviation = dr.GetFloat(idx++);
-                yield return (stat);
+                command.CommandText = sb.ToString();
+                command.Connection = conn;
+
+                // The reader is consumed lazily: rows are only fetched as Generate enumerates, so the
+                // connection must stay open until the loop ends.
+                using (VerticaDataReader dr = command.ExecuteReader(CommandBehavior.Default))
+                {
+                    while (dr.Read())
+                    {
+                        // Column order must match the SELECT list: build, average, standard deviation.
+                        int idx = 0;
+                        BasicResult stat = new BasicResult();
+                        // The build column is read as an unsigned 32-bit number and turned into a string
+                        // identifier before storing.
+                        stat.Build = ConvertBuildVersionToIdentifier(dr.GetUInt32(idx++));
+                        stat.Average = dr.GetFloat(idx++);
+                        stat.StandardDeviation = dr.GetFloat(idx++);
+                        yield return (stat);
+                    }
+                }
             }
         }
 
@@ -165,19 +169,23 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.Captures
             // Same zone filter and header join as the FPS query; only the source table differs.
             sb.Append(String.Format("WHERE c.zone={0};", parameters.ZoneHash));
 
-            VerticaCommand command = conn.CreateCommand();
-            command.CommandText = sb.ToString();
-            command.Connection = conn;
-
-            VerticaDataReader dr = command.ExecuteReader(CommandBehavior.Default);
-            while (dr.Read())
+            using (VerticaCommand command = conn.CreateCommand())
             {
-                int idx = 0;
-                BasicResult stat = new BasicResult();
-                stat.Build = ConvertBuildVersionToIdentifier(dr.GetUInt32(idx++));
-                stat.Average = dr.GetFloat(idx++);
-                stat.StandardDeviation = dr.GetFloat(idx++);
-                yield return (stat);
+                command.CommandText = sb.ToString();
+                command.Connection = conn;
+
+                using (VerticaDataReader dr = command.ExecuteReader(CommandBehavior.Default))
+                {
+                    while (dr.Read())
+                    {
+                        int idx = 0;
+                        BasicResult stat = new BasicResult();
+                        stat.Build = ConvertBuildVersionToIdentifier(dr.GetUInt32(idx++));
+                        stat.Average = dr.GetFloat(idx++);
+                        stat.StandardDeviation = dr.GetFloat(idx++);
+                        yield return (stat);
+                    }
+                }
             }
         }
 
@@ -200,26 +208,30 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.Captures
             sb.Append(String.Format("INNER JOIN {0}.Telemetry_Gta5_header h on h.SubmissionId=c.SubmissionId ", schema));
             sb.Append(String.Format("WHERE c.zone={0};", parameters.ZoneHash));
 
-            VerticaCommand command = conn.CreateCommand();
-            command.CommandText = sb.ToString();
-            command.Connection = conn;
-
-            VerticaDataReader dr = command.ExecuteReader(CommandBehavior.Default);
-            while (dr.Read())
+            using (VerticaCommand command = conn.CreateCommand())
             {
-                // Reads follow the SELECT order: build, name, set, min, max, avg, std; adding a
-                // column shifts every index after it.
-                int idx = 0;
-                BuildCpuResult stat = new BuildCpuResult();
-                stat.Build = ConvertBuildVersionToIdentifier(dr.GetUInt32(idx++));
-                // Name and set are numeric in the table and stored as their decimal text.
-                stat.Name = dr.GetUInt32(idx++).ToString();
-                stat.Set = dr.GetUInt32(idx++).ToString();
-                stat.Min = dr.GetFloat(idx++);
-                stat.Max = dr.GetFloat(idx++);
-                stat.Average = dr.GetFloat(idx++);
-                stat.StandardDeviation = dr.GetFloat(idx++);
-                yield return (stat);
+                command.CommandText = sb.ToString();
+                command.Connection = conn;
+
+                using (VerticaDataReader dr = command.ExecuteReader(CommandBehavior.Default))
+                {
+                    while (dr.Read())
+                    {
+                        // Reads follow the SELECT order: build, name, set, min, max, avg, std; adding a
+                        // column shifts every index after it.
+                        int idx = 0;
+                        BuildCpuResult stat = new BuildCpuResult();
+                        stat.Build = ConvertBuildVersionToIdentifier(dr.GetUInt32(idx++));
+                        // Name and set are numeric in the table and stored as their decimal text.
+                        stat.Name = dr.GetUInt32(idx++).ToString();
+                        stat.Set = dr.GetUInt32(idx++).ToString();
+                        stat.Min = dr.GetFloat(idx++);
+                        stat.Max = dr.GetFloat(idx++);
+                        stat.Average = dr.GetFloat(idx++);
+                        stat.StandardDeviation = dr.GetFloat(idx++);
+                        yield return (stat);
+                    }
+                }
             }
         }
 
@@ -238,20 +250,24 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.Captures
             sb.Append(String.Format("INNER JOIN {0}.Telemetry_Gta5_header h on h.SubmissionId=c.SubmissionId ", schema));
             sb.Append(String.Format("WHERE c.zone={0};", parameters.ZoneHash));
 
-            VerticaCommand command = conn.CreateCommand();
-            command.CommandText = sb.ToString();
-            command.Connection = conn;
-
-            VerticaDataReader dr = command.ExecuteReader(CommandBehavior.Default);
-            while (dr.Read())
+            using (VerticaCommand command = conn.CreateCommand())
             {
-                int idx = 0;
-                BuildGpuResult stat = new BuildGpuResult();
-                // The GPU table has only a single time value per row, not min, max or deviation.
-                stat.Build = ConvertBuildVersionToIdentifier(dr.GetUInt32(idx++));
-                stat.Name = dr.GetUInt32(idx++).ToString();
-                stat.Time = dr.GetFloat(idx++);
-                yield return (stat);
+                command.CommandText = sb.ToString();
+                command.Connection = conn;
+
+                using (VerticaDataReader dr = command.ExecuteReader(CommandBehavior.Default))
+                {
+                    while (dr.Read())
+                    {
+                        int idx = 0;
+                        BuildGpuResult stat = new BuildGpuResult();
+                        // The GPU table has only a single time value per row, not min, max or deviation.
+                        stat.Build = ConvertBuildVersionToIdentifier(dr.GetUInt32(idx++));
+                        stat.Name = dr.GetUInt32(idx++).ToString();
+                        stat.Time = dr.GetFloat(idx++);
+                        yield return (stat);
+                    }
+                }
             }
         }
 
