@@ -296,7 +296,7 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.Online
                     builder.AppendFormat("INNER JOIN ( ");
                     builder.AppendFormat("SELECT PublicContentId, CategoryId, CreatedDate, PublishedDate, ROW_NUMBER() OVER(PARTITION BY PublicContentId ORDER BY IFNULL(UpdatedDate, CreatedDate) DESC) AS HistoryIndex ");
                     builder.AppendFormat("FROM {0}.gta5mission_metadata ", Conversion.UGCSchema());
-                    builder.AppendFormat(") AS UGCInfo ON UGCInfo.HistoryIndex=1 AND UGCInfo.PublicContentId=j.PublicContentId ");
+                    builder.AppendFormat(") AS MissionMetadata ON MissionMetadata.HistoryIndex=1 AND MissionMetadata.PublicContentId=j.PublicContentId ");
 
                     restrictions.AddRange(this.GetUGCRestrictions(parameters));
                 }
