@@ -77,25 +77,28 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.Performance
 
         private IList<ClipUsageStat> RetrieveClipUsageStats(VerticaConnection conn, String sql)
         {
-            VerticaCommand command = conn.CreateCommand();
-            command.CommandText = sql;
-            command.Connection = conn;
-            VerticaDataReader results = command.ExecuteReader();
-
             IList<ClipUsageStat> stats = new List<ClipUsageStat>();
 
-            // Columns are read by position, so their order must match the SELECT list: clip,
-            // dictionary, then times played.
-            while (results.Read())
+            using (VerticaCommand command = conn.CreateCommand())
             {
-                Int32 offset = 0;
-                
-                ClipUsageStat stat = new ClipUsageStat();
-                stat.ClipName = results.GetInt64(offset++).ToString();
-                stat.DictionaryName = results.GetInt64(offset++).ToString();
-                // The summed play count is read as an unsigned 32-bit value.
-                stat.TimesPlayed = results.GetUInt32(offset++);
-                stats.Add(stat);
+                command.CommandText = sql;
+                command.Connection = conn;
+                using (VerticaDataReader results = command.ExecuteReader())
+                {
+                    // Columns are read by position, so their order must match the SELECT list: clip,
+                    // dictionary, then times played.
+                    while (results.Read())
+                    {
+                        Int32 offset = 0;
+                        
+                        ClipUsageStat stat = new ClipUsageStat();
+                        stat.ClipName = results.GetInt64(offset++).ToString();
+                        stat.DictionaryName = results.GetInt64(offset++).ToString();
+                        // The summed play count is read as an unsigned 32-bit value.
+                        stat.TimesPlayed = results.GetUInt32(offset++);
+                        stats.Add(stat);
+                    }
+                }
             }
 
             return stats;
