@@ -127,7 +127,7 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.Performance
             command.Connection = conn;
 
             List<CutscenePerformanceDetails> results = new List<CutscenePerformanceDetails>();
-            Vertica.Data.VerticaClient.VerticaDataReader reader = command.ExecuteReader(CommandBehavior.Default);
+            using (Vertica.Data.VerticaClient.VerticaDataReader reader = command.ExecuteReader(CommandBehavior.Default))
             while (reader.Read())
             {
                 // Column order must match the SELECT list above; fieldIdx walks them in that
@@ -160,6 +160,7 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.Performance
                     stat.CutsceneCurrentConcatSection = reader.GetUInt32(fieldIdx);
                 results.Add(stat);
             }
+            command.Dispose();
             return results;
         }
 
@@ -221,7 +222,7 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.Performance
             command.Connection = conn;
 
             List<DrawListDetails> results = new List<DrawListDetails>();
-            Vertica.Data.VerticaClient.VerticaDataReader reader = command.ExecuteReader(CommandBehavior.Default);
+            using (Vertica.Data.VerticaClient.VerticaDataReader reader = command.ExecuteReader(CommandBehavior.Default))
             while (reader.Read())
             {
                 int fieldIdx = 0;
@@ -234,6 +235,7 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.Performance
                 stat.EntityCount = reader.GetUInt32(fieldIdx++);
                 results.Add(stat);
             }
+            command.Dispose();
             return results;
         }
         #endregion // VerticaReportBase
