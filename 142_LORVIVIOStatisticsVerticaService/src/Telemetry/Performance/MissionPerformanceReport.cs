@@ -6,6 +6,7 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.Performance
     using System.Collections.Generic;
     using System.ComponentModel.Composition;
     using System.Data;
+    using System.Globalization;
     using System.Linq;
     using System.Text;
     using LORVIVIO.ManagedRage;
@@ -74,7 +75,7 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.Performance
                 // The percentile is computed per dl.cut partition inside the inner query, because
                 // a window function cannot be referenced in the same level's WHERE. The filter is
                 // applied in the outer query for that reason.
-                command.Append(string.Format(", PERCENTILE_DISC({0}) WITHIN GROUP(ORDER BY dl.fps) OVER (PARTITION BY dl.cut) AS LowerFpsPercentile ",
+                command.Append(string.Format(CultureInfo.InvariantCulture, ", PERCENTILE_DISC({0}) WITHIN GROUP(ORDER BY dl.fps) OVER (PARTITION BY dl.cut) AS LowerFpsPercentile ",
                     parameters.LowerPercentileClamp / 100.0));
                 // The comparison is strict, so samples exactly equal to the percentile value are
                 // dropped as well.
@@ -85,7 +86,7 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.Performance
             // example 95 becomes PERCENTILE_DISC(0.95).
             if (parameters.UpperPercentileClamp < 100)
             {
-                command.Append(string.Format(", PERCENTILE_DISC({0}) WITHIN GROUP(ORDER BY dl.fps) OVER (PARTITION BY dl.cut) AS UpperFpsPercentile ",
+                command.Append(string.Format(CultureInfo.InvariantCulture, ", PERCENTILE_DISC({0}) WITHIN GROUP(ORDER BY dl.fps) OVER (PARTITION BY dl.cut) AS UpperFpsPercentile ",
                     parameters.UpperPercentileClamp / 100.0));
                 framerateClamping.Add("fps < UpperFpsPercentile");
             }
@@ -198,6 +199,8 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.Performance
 
                 missionStats.Add(entry);
             }
+            reader.Close();
+            vertCmd.Dispose();
 
             // The checkpoint breakdown is run as a second query with the same filters. It is then
             // attached to each mission by name, and a mission with no matching checkpoints gets an
@@ -257,14 +260,14 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.Performance
 
             if (parameters.LowerPercentileClamp > 0)
             {
-                command.Append(string.Format(", PERCENTILE_DISC({0}) WITHIN GROUP(ORDER BY dl.fps) OVER (PARTITION BY dl.cut) AS LowerFpsPercentile ",
+                command.Append(string.Format(CultureInfo.InvariantCulture, ", PERCENTILE_DISC({0}) WITHIN GROUP(ORDER BY dl.fps) OVER (PARTITION BY dl.cut) AS LowerFpsPercentile ",
                     parameters.LowerPercentileClamp / 100.0));
                 framerateClamping.Add("fps > LowerFpsPercentile");
             }
 
             if (parameters.UpperPercentileClamp < 100)
             {
-                command.Append(string.Format(", PERCENTILE_DISC({0}) WITHIN GROUP(ORDER BY dl.fps) OVER (PARTITION BY dl.cut) AS UpperFpsPercentile ",
+                command.Append(string.Format(CultureInfo.InvariantCulture, ", PERCENTILE_DISC({0}) WITHIN GROUP(ORDER BY dl.fps) OVER (PARTITION BY dl.cut) AS UpperFpsPercentile ",
                     parameters.UpperPercentileClamp / 100.0));
                 framerateClamping.Add("fps < UpperFpsPercentile");
             }
@@ -378,6 +381,8 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.Performance
 
                 checkpointStats.Add(entry);
             }
+            reader.Close();
+            vertCmd.Dispose();
 
             return checkpointStats;
         }
