@@ -50,8 +50,8 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
         {
             StringBuilder sb = new StringBuilder();
             sb.AppendFormat("SELECT ");
-            // IFNULL turns the NULL that SUM gives over no rows into 0, e.g. when no platform
-            // passes ShouldQueryPlatform.
+            // IFNULL turns the NULL that SUM gives over no rows into 0; when no platform
+            // passes ShouldQueryPlatform a single zero row stands in for the subquery.
             sb.AppendFormat("IFNULL(SUM(UniqueGamers), 0) AS UniqueGamers ");
             sb.AppendFormat("FROM ( ");
 
@@ -76,6 +76,11 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
                 sb.AppendFormat("FROM {0}.Telemetry_Gta5_header h ", schema);
 
                 this.AddRestrictions(sb, platform, parameters, null, null);
+            }
+
+            if (isFirst)
+            {
+                sb.Append("SELECT 0 AS UniqueGamers ");
             }
 
             sb.AppendFormat(") AS AllStats;");
