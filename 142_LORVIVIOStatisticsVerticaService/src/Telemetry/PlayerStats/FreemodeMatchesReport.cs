@@ -117,6 +117,8 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
                 results.Add(stat);
             }
 
+            dr.Close();
+            command.Dispose();
             return results;
         }
 
@@ -364,6 +366,9 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
 
                 matchTypeMap[matchType].Variants.Add(statBase);
             }
+
+            dr.Close();
+            command.Dispose();
         }
 
         /// <summary>
@@ -705,6 +710,9 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
                 stat.TotalGamers = (UInt64)dr.GetUInt64(4);
                 yield return stat;
             }
+
+            dr.Close();
+            command.Dispose();
         }
 
         /// <summary>
@@ -837,6 +845,9 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
                 stat.TotalGamers = (UInt64)dr.GetUInt64(4);
                 yield return stat;
             }
+
+            dr.Close();
+            command.Dispose();
         }
 
         /// <summary>
@@ -1037,6 +1048,9 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
                 stat.TotalGamers = (UInt64)dr.GetUInt64(5);
                 yield return stat;
             }
+
+            dr.Close();
+            command.Dispose();
         }
 
         private string CreateRaceTypeAggregatedDataQuery(FreemodeMatchParams parameters)
@@ -1211,6 +1225,9 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
                 stat.TotalGamers = (UInt64)dr.GetUInt64(4);
                 yield return stat;
             }
+
+            dr.Close();
+            command.Dispose();
         }
 
         private string CreateDeathmatchVehicleTypeAggregatedDataQuery(FreemodeMatchParams parameters)
@@ -1360,6 +1377,9 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
                 stat.UniqueGamers = (UInt64)dr.GetUInt64(2);
                 yield return stat;
             }
+
+            dr.Close();
+            command.Dispose();
         }
 
         private string CreateSurvivalWaveDataQuery(FreemodeMatchParams parameters)
@@ -1367,7 +1387,7 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
             StringBuilder sb = new StringBuilder();
             sb.Append("SELECT ");
             // UniquePlayers is distinct per platform and summed across platforms here.
-            sb.Append("MaxSurvivalWave, COUNT(*) AS TimesReached, SUM(UniquePlayers) AS UniquePlayers ");
+            sb.Append("MaxSurvivalWave, SUM(TimesReached) AS TimesReached, SUM(UniquePlayers) AS UniquePlayers ");
             sb.Append("FROM (");
             bool firstPlatform = true;
             foreach (TELLAVOPlatform platform in
