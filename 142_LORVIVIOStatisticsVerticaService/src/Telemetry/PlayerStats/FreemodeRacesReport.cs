@@ -216,6 +216,8 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
                 stats.Add(jsonResult);
             }
 
+            reader.Close();
+            cmd.Dispose();
             return stats;
         }
 
@@ -331,6 +333,8 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
                 stats.Add(jsonResult);
             }
 
+            reader.Close();
+            cmd.Dispose();
             return stats;
         }
 
@@ -378,6 +382,8 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
                 stats.Add(jsonResult);
             }
 
+            reader.Close();
+            cmd.Dispose();
             return stats;
         }
 
