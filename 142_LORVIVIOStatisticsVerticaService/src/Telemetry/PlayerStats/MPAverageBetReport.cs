@@ -40,6 +40,7 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
             {
                 VerticaCommand cmd = conn.CreateCommand();
                 cmd.CommandText = CreateTotalBetsQueryString(parameters);
+                cmd.Parameters.Add(new VerticaParameter("BucketSize", parameters.BucketSize));
 
                 using (VerticaDataReader reader = cmd.ExecuteReader(System.Data.CommandBehavior.Default))
                 {
@@ -73,6 +74,7 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
                 // pass created.
                 VerticaCommand cmd = conn.CreateCommand();
                 cmd.CommandText = CreateWinningBetsQueryString(parameters);
+                cmd.Parameters.Add(new VerticaParameter("BucketSize", parameters.BucketSize));
 
                 using (VerticaDataReader reader = cmd.ExecuteReader(System.Data.CommandBehavior.Default))
                 {
@@ -135,9 +137,9 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
                 }
                 String platformSchema = platform.PlatformToSchema();
                 builder.AppendFormat("SELECT ");
-                // The buckets are a fixed 100 wide no matter what parameters.BucketSize holds, so
+                // The buckets are parameters.BucketSize wide, so with a size of 100
                 // an amount of 250 lands in bucket 200 and one of 99 lands in bucket 0.
-                builder.AppendFormat("FLOOR(rb.amount / 100) * 100 AS Bucket, ");
+                builder.AppendFormat("FLOOR(rb.amount / @BucketSize) * @BucketSize AS Bucket, ");
                 builder.AppendFormat("COUNT(DISTINCT(h.AccountId)) AS Gamers, ");
                 builder.AppendFormat("SUM(rb.amount) AS AmountBet, ");
                 builder.AppendFormat("COUNT(rb.SubmissionId) AS NumBets ");
@@ -181,9 +183,9 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
                 }
                 String platformSchema = platform.PlatformToSchema();
                 builder.AppendFormat("SELECT ");
-                // This is the same 100-wide bucketing as the total-bets query, so that the bucket
+                // This is the same BucketSize-wide bucketing as the total-bets query, so that the bucket
                 // keys match when the two results are merged in Generate.
-                builder.AppendFormat("FLOOR(job.WinningBetWagerAmount / 100) * 100 AS Bucket, ");
+                builder.AppendFormat("FLOOR(job.WinningBetWagerAmount / @BucketSize) * @BucketSize AS Bucket, ");
                 builder.AppendFormat("SUM(job.WinningBetWagerAmount) AS AmountBetThatWon, ");
                 builder.AppendFormat("COUNT(*) AS NumWinningBets ");
                 builder.AppendFormat("FROM {0}.Telemetry_Gta5_JOB job ", platformSchema);
