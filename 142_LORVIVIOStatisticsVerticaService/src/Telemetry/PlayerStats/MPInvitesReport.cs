@@ -61,6 +61,9 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
                 invitesStat.Add(time, stat);
             }
 
+            reader.Dispose();
+            command.Dispose();
+
             // Next get all of the invites that have been sent by players to NPCs.
             command = conn.CreateCommand();
             command.CommandText = this.CreateQueryForPacket(parameters, "NPC_INVITE_RECEIVED");
@@ -95,6 +98,9 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
                     }
                 }
             }
+
+            reader.Dispose();
+            command.Dispose();
 
             return invitesStat;
         }
