@@ -51,31 +51,34 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
         private void AddOverallStats(VerticaConnection conn, FreemodeTelemetryParams parameters, 
             TutorialData data)
         {
-            VerticaCommand command = conn.CreateCommand();
-            command.CommandText = CreateOverallStats(parameters);
-            VerticaDataReader reader = command.ExecuteReader(CommandBehavior.Default);
-
-            while (reader.Read())
+            using (VerticaCommand command = conn.CreateCommand())
             {
-                string contentId = reader.GetString(0);
-                // A content id in both the race and mission lists is counted only as a race,
-                // because the race test comes first. Rows for ids in neither list are ignored.
-                if (parameters.TutorialRaceRootContentIds.Contains(contentId))
+                command.CommandText = CreateOverallStats(parameters);
+                using (VerticaDataReader reader = command.ExecuteReader(CommandBehavior.Default))
                 {
-                    // The += matters because each root id appears only once after the outer GROUP
-                    // BY, but several root ids can belong to the same tutorial. Their totals add
-                    // up, for example 2 race ids with 300 and 120 seconds give 420.
-                    data.RacePlayerDetails.TimeSpentPlaying += reader.GetUInt64(1);
-                    data.RacePlayerDetails.TimesPlayed += reader.GetUInt64(2);
-                    data.RacePlayerDetails.TotalGamers += reader.GetUInt64(3);
-                    data.RacePlayerDetails.UniqueGamers += reader.GetUInt64(4);
-                }
-                else if (parameters.TutorialMissionRootContentIds.Contains(contentId))
-                {
-                    data.MissionPlayerDetails.TimeSpentPlaying += reader.GetUInt64(1);
-                    data.MissionPlayerDetails.TimesPlayed += reader.GetUInt64(2);
-                    data.MissionPlayerDetails.TotalGamers += reader.GetUInt64(3);
-                    data.MissionPlayerDetails.UniqueGamers += reader.GetUInt64(4);
+                    while (reader.Read())
+                    {
+                        string contentId = reader.GetString(0);
+                        // A content id in both the race and mission lists is counted only as a race,
+                        // because the race test comes first. Rows for ids in neither list are ignored.
+                        if (parameters.TutorialRaceRootContentIds.Contains(contentId))
+                        {
+                            // The += matters because each root id appears only once after the outer GROUP
+                            // BY, but several root ids can belong to the same tutorial. Their totals add
+                            // up, for example 2 race ids with 300 and 120 seconds give 420.
+                            data.RacePlayerDetails.TimeSpentPlaying += reader.GetUInt64(1);
+                            data.RacePlayerDetails.TimesPlayed += reader.GetUInt64(2);
+                            data.RacePlayerDetails.TotalGamers += reader.GetUInt64(3);
+                            data.RacePlayerDetails.UniqueGamers += reader.GetUInt64(4);
+                        }
+                        else if (parameters.TutorialMissionRootContentIds.Contains(contentId))
+                        {
+                            data.MissionPlayerDetails.TimeSpentPlaying += reader.GetUInt64(1);
+                            data.MissionPlayerDetails.TimesPlayed += reader.GetUInt64(2);
+                            data.MissionPlayerDetails.TotalGamers += reader.GetUInt64(3);
+                            data.MissionPlayerDetails.UniqueGamers += reader.GetUInt64(4);
+                        }
+                    }
                 }
             }
         }
@@ -156,39 +159,42 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
         private void AddPlayerCounts(VerticaConnection conn, FreemodeTelemetryParams parameters,
             TutorialData data)
         {
-            VerticaCommand command = conn.CreateCommand();
-            command.CommandText = CreatePlayerCountQuery(parameters);
-            VerticaDataReader reader = command.ExecuteReader(CommandBehavior.Default);
-
-            while (reader.Read())
+            using (VerticaCommand command = conn.CreateCommand())
             {
-                String contentId = reader.GetString(0);
-                // The first column is the number of distinct players in one match. The third
-                // column sums that number over every such match, so it counts player entries, not
-                // matches. For example, 3 matches with 4 players each give key 4 and a total of
-                // 12.
-                uint count = reader.GetUInt32(1);
-                ulong total = reader.GetUInt64(2);
-
-                if (parameters.TutorialRaceRootContentIds.Contains(contentId))
+                command.CommandText = CreatePlayerCountQuery(parameters);
+                using (VerticaDataReader reader = command.ExecuteReader(CommandBehavior.Default))
                 {
-                    // Creates the entry for a player count only the first time that count is seen.
-                    // Later rows for the same count, from other root ids, add to the same entry.
-                    if (!data.RacePlayerDetails.ParticipantInfo.ContainsKey(count))
+                    while (reader.Read())
                     {
-                        data.RacePlayerDetails.ParticipantInfo[count] = new ParticipantInfo();
-                    }
+                        String contentId = reader.GetString(0);
+                        // The first column is the number of distinct players in one match. The third
+                        // column sums that number over every such match, so it counts player entries, not
+                        // matches. For example, 3 matches with 4 players each give key 4 and a total of
+                        // 12.
+                        uint count = reader.GetUInt32(1);
+                        ulong total = reader.GetUInt64(2);
 
-                    data.RacePlayerDetails.ParticipantInfo[count].Count += total;
-                }
-                else if (parameters.TutorialMissionRootContentIds.Contains(contentId))
-                {
-                    if (!data.MissionPlayerDetails.ParticipantInfo.ContainsKey(count))
-                    {
-                        data.MissionPlayerDetails.ParticipantInfo[count] = new ParticipantInfo();
-                    }
+                        if (parameters.TutorialRaceRootContentIds.Contains(contentId))
+                        {
+                            // Creates the entry for a player count only the first time that count is seen.
+                            // Later rows for the same count, from other root ids, add to the same entry.
+                            if (!data.RacePlayerDetails.ParticipantInfo.ContainsKey(count))
+                            {
+                                data.RacePlayerDetails.ParticipantInfo[count] = new ParticipantInfo();
+                            }
 
-                    data.MissionPlayerDetails.ParticipantInfo[count].Count += total;
+                            data.RacePlayerDetails.ParticipantInfo[count].Count += total;
+                        }
+                        else if (parameters.TutorialMissionRootContentIds.Contains(contentId))
+                        {
+                            if (!data.MissionPlayerDetails.ParticipantInfo.ContainsKey(count))
+                            {
+                                data.MissionPlayerDetails.ParticipantInfo[count] = new ParticipantInfo();
+                            }
+
+                            data.MissionPlayerDetails.ParticipantInfo[count].Count += total;
+                        }
+                    }
                 }
             }
         }
@@ -246,23 +252,26 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
         private void AddMissionDeaths(VerticaConnection conn, FreemodeTelemetryParams parameters,
             TutorialData data)
         {
-            VerticaCommand command = conn.CreateCommand();
-            command.CommandText = CreateMissionDeathsQuery(parameters);
-            VerticaDataReader reader = command.ExecuteReader(CommandBehavior.Default);
-
-            while (reader.Read())
+            using (VerticaCommand command = conn.CreateCommand())
             {
-                uint count = reader.GetUInt32(0);
-                float deaths = reader.GetFloat(1);
-                // This keys the map by number of players, just as AddPlayerCounts does, but the
-                // value here is averaged across all tutorial mission ids and all platforms. If the
-                // same count appears on two rows, the last row read wins.
-                if (!data.MissionPlayerDetails.ParticipantInfo.ContainsKey(count))
+                command.CommandText = CreateMissionDeathsQuery(parameters);
+                using (VerticaDataReader reader = command.ExecuteReader(CommandBehavior.Default))
                 {
-                    data.MissionPlayerDetails.ParticipantInfo[count] = new ParticipantInfo();
-                }
+                    while (reader.Read())
+                    {
+                        uint count = reader.GetUInt32(0);
+                        float deaths = reader.GetFloat(1);
+                        // This keys the map by number of players, just as AddPlayerCounts does, but the
+                        // value here is averaged across all tutorial mission ids and all platforms. If the
+                        // same count appears on two rows, the last row read wins.
+                        if (!data.MissionPlayerDetails.ParticipantInfo.ContainsKey(count))
+                        {
+                            data.MissionPlayerDetails.ParticipantInfo[count] = new ParticipantInfo();
+                        }
 
-                data.MissionPlayerDetails.ParticipantInfo[count].AverageDeaths = deaths;
+                        data.MissionPlayerDetails.ParticipantInfo[count].AverageDeaths = deaths;
+                    }
+                }
             }
         }
 
