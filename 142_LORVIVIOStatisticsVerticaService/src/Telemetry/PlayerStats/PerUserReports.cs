@@ -95,7 +95,9 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
             VerticaCommand cmd = conn.CreateCommand();
             cmd.CommandText = sql;
             cmd.Connection = conn;
-            VerticaDataReader reader = (VerticaDataReader)cmd.ExecuteReader();
+            using (cmd)
+            using (VerticaDataReader reader = (VerticaDataReader)cmd.ExecuteReader())
+            {
             IDictionary<String, PerUserClothesChangeStat> perUserStats = new Dictionary<String, PerUserClothesChangeStat>();
             while (reader.Read())
             {
@@ -108,6 +110,7 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
                 perUserStats[username].Data = reader.GetUInt64(ordinal++);
         }
             return perUserStats.Values.ToList<PerUserClothesChangeStat>();
+            }
         }
         #endregion // Private Methods
     } // PerUserClothChangesReport
@@ -163,7 +166,9 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
             VerticaCommand cmd = conn.CreateCommand();
             cmd.CommandText = sql;
             cmd.Connection = conn;
-            VerticaDataReader reader = (VerticaDataReader)cmd.ExecuteReader();
+            using (cmd)
+            using (VerticaDataReader reader = (VerticaDataReader)cmd.ExecuteReader())
+            {
             IDictionary<String, PerUserFriendActivityStats> perUserStats = new Dictionary<String, PerUserFriendActivityStats>();
             while (reader.Read())
             {
@@ -197,6 +202,7 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
                 }
             }
             return perUserStats.Values.ToList<PerUserFriendActivityStats>();
+            }
         }
         #endregion // Private Methods
     } // PerUserFriendActivitiesReport
@@ -252,7 +258,9 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
             VerticaCommand cmd = conn.CreateCommand();
             cmd.CommandText = sql;
             cmd.Connection = conn;
-            VerticaDataReader reader = (VerticaDataReader)cmd.ExecuteReader();
+            using (cmd)
+            using (VerticaDataReader reader = (VerticaDataReader)cmd.ExecuteReader())
+            {
             IDictionary<String, PerUserMissionAttemptStats> perUserStats = new Dictionary<String, PerUserMissionAttemptStats>();
             while (reader.Read())
             {
@@ -263,8 +271,14 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
                     perUserStats.Add(username, new PerUserMissionAttemptStats(username, platform));
                 }
 
-                MissionAttemptStat missionStats = new MissionAttemptStat();
-                missionStats.MissionName = reader.GetString(ordinal++);
+                String missionName = reader.GetString(ordinal++);
+                MissionAttemptStat missionStats = perUserStats[username].Data.FirstOrDefault(item => item.MissionName == missionName);
+                if (missionStats == null)
+                {
+                    missionStats = new MissionAttemptStat();
+                    missionStats.MissionName = missionName;
+                    perUserStats[username].Data.Add(missionStats);
+                }
 
                 UInt32 r = reader.GetUInt32(ordinal++);
                 UInt64 attempts = reader.GetUInt64(ordinal++);
@@ -288,9 +302,9 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
                     missionStats.TotalUnknown += attempts;
                 }
 
-                perUserStats[username].Data.Add(missionStats);
             }
             return perUserStats.Values.ToList<PerUserMissionAttemptStats>();
+            }
         }
         #endregion // Private Methods
     } // PerUserMissionAttemptReport
@@ -358,7 +372,9 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
             VerticaCommand cmd = conn.CreateCommand();
             cmd.CommandText = sql;
             cmd.Connection = conn;
-            VerticaDataReader reader = (VerticaDataReader)cmd.ExecuteReader();
+            using (cmd)
+            using (VerticaDataReader reader = (VerticaDataReader)cmd.ExecuteReader())
+            {
             IDictionary<String, PerUserMissionCashStats> perUserStats = new Dictionary<String, PerUserMissionCashStats>();
             while (reader.Read())
             {
@@ -379,6 +395,7 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
                 perUserStats[username].Data.Add(missionStats);
             }
             return perUserStats.Values.ToList<PerUserMissionCashStats>();
+            }
         }
         #endregion // Private Methods
     } // PerUserMissionCashReport
@@ -432,7 +449,9 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
             VerticaCommand cmd = conn.CreateCommand();
             cmd.CommandText = sql;
             cmd.Connection = conn;
-            VerticaDataReader reader = (VerticaDataReader)cmd.ExecuteReader();
+            using (cmd)
+            using (VerticaDataReader reader = (VerticaDataReader)cmd.ExecuteReader())
+            {
             IDictionary<String, PerUserPropChangeStat> perUserStats = new Dictionary<String, PerUserPropChangeStat>();
             while (reader.Read())
             {
@@ -445,6 +464,7 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
                 perUserStats[username].Data = reader.GetUInt64(ordinal++);
         }
             return perUserStats.Values.ToList<PerUserPropChangeStat>();
+            }
         }
         #endregion // Private Methods
     } // PerUserPropChangesReport
