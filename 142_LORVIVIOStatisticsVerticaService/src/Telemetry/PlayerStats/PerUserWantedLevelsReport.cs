@@ -96,35 +96,39 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
             String sql,
             TELLAVOPlatform platform)
         {
-            Vertica.Data.VerticaClient.VerticaCommand cmd = conn.CreateCommand();
-            cmd.CommandText = sql;
-            cmd.Connection = conn;
-
-            Vertica.Data.VerticaClient.VerticaDataReader reader =
-                cmd.ExecuteReader(CommandBehavior.Default);
-            // Keyed by gamer handle so that several level rows for one user are gathered under one
-            // entry.
-            IDictionary<String, PerUserWantedLevelStats> results =
-                new Dictionary<String, PerUserWantedLevelStats>();
-            while (reader.Read())
+            using (Vertica.Data.VerticaClient.VerticaCommand cmd = conn.CreateCommand())
             {
-                int i = 0; // Current column index.
+                cmd.CommandText = sql;
+                cmd.Connection = conn;
 
-                String gamerHandle = reader.GetString(i++);
-                // The first row for a handle creates its entry; later rows only add levels.
-                if (!results.ContainsKey(gamerHandle))
+                using (Vertica.Data.VerticaClient.VerticaDataReader reader =
+                    cmd.ExecuteReader(CommandBehavior.Default))
                 {
-                    results.Add(gamerHandle, new PerUserWantedLevelStats(gamerHandle, platform));
+                    // Keyed by gamer handle so that several level rows for one user are gathered under one
+                    // entry.
+                    IDictionary<String, PerUserWantedLevelStats> results =
+                        new Dictionary<String, PerUserWantedLevelStats>();
+                    while (reader.Read())
+                    {
+                        int i = 0; // Current column index.
+
+                        String gamerHandle = reader.GetString(i++);
+                        // The first row for a handle creates its entry; later rows only add levels.
+                        if (!results.ContainsKey(gamerHandle))
+                        {
+                            results.Add(gamerHandle, new PerUserWantedLevelStats(gamerHandle, platform));
+                        }
+
+                        WantedLevelStat stat = new WantedLevelStat();
+                        // Read order must match the SELECT: handle, wanted level, count.
+                        stat.Level = reader.GetUInt32(i++);
+                        stat.TimesAchieved = reader.GetUInt32(i++);
+                        results[gamerHandle].Data.Add(stat);
+                    } // while ...
+
+                    return (results.Values.ToList());
                 }
-
-                WantedLevelStat stat = new WantedLevelStat();
-                // Read order must match the SELECT: handle, wanted level, count.
-                stat.Level = reader.GetUInt32(i++);
-                stat.TimesAchieved = reader.GetUInt32(i++);
-                results[gamerHandle].Data.Add(stat);
-            } // while ...
-
-            return (results.Values.ToList());
+            }
         }
         #endregion // Helper Methods
     }
