@@ -56,7 +56,7 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
             // summary query must have run first.
             foreach (VehicleUsageStat stat in perVehicleStats)
             {
-                // Throws if a hash returned by the database is not a key of Vehicles.
+                // Both queries read only the vehicles listed in Vehicles, so every hash is a key.
                 VehicleCategory category = parameters.Vehicles[stat.Hash];
                 // Throws if the category has no summary row; vehicles that fell into the 'Unknown'
                 // bucket in SQL only have a matching entry if a category parses from that label.
@@ -136,8 +136,8 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
                         sql.AppendFormat("WHEN d.name IN ({0}) THEN '{1}' ",
                             String.Join(", ", grouping), grouping.Key);
                     }
-                    // Names not listed in Vehicles are grouped under 'Unknown' rather than
-                    // dropped.
+                    // Names not listed in Vehicles are left out by the restriction below, so no
+                    // row reaches 'Unknown', which is not a category.
                     sql.Append("ELSE 'Unknown' ");
                     sql.Append("END AS VehicleCategory, ");
                 }
@@ -148,7 +148,8 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
                 sql.AppendFormat("FROM {0}.Telemetry_Gta5_VEHICLE_DIST_DRIVEN d ", platformSchema);
                 sql.AppendFormat("INNER JOIN {0}.Telemetry_Gta5_header h on h.SubmissionId=d.SubmissionId ",
                     platformSchema);
-                AddRestrictions(sql, platform, parameters, "d", null);
+                AddRestrictions(sql, platform, parameters, "d", parameters.Vehicles.Any() ?
+                    new[] { String.Format("d.name IN ({0})", String.Join(", ", parameters.Vehicles.Keys)) } : null);
                 // Grouping uses the output alias, so the per-platform rows collapse to one per
                 // hash or category before the union.
                 sql.AppendFormat("GROUP BY {0} ", perVehicle ? "VehicleHash" : "VehicleCategory");
