@@ -5,8 +5,8 @@ using System.IO;
 namespace LORVIVIO.TechArt
 {
     /// <summary>
-    /// Caches the result of a load function per file version, keyed by last write time and length
-    /// rather than by path, so edits to a file produce a new entry.
+    /// Caches the result of a load function per file version, keyed by path, last write time and
+    /// length, so edits to a file produce a new entry.
     /// </summary>
     public class CachedFileLoader<T>
     {
@@ -26,9 +26,9 @@ namespace LORVIVIO.TechArt
             if (!fileInfo.Exists)
                 throw (new FileNotFoundException("The file was not found.", filePath));
 
-            // Two different files with the same timestamp and length share one key and return the
-            // same cached value.
-            String fileId = String.Format("{0}_{1}", fileInfo.LastWriteTime, fileInfo.Length);
+            // The key combines path, timestamp and length, so each file version gets its own
+            // cached value.
+            String fileId = String.Format("{0}_{1}_{2}", fileInfo.FullName, fileInfo.LastWriteTime, fileInfo.Length);
 
             if (!_cache.ContainsKey(fileId))
                 _cache[fileId] = _loadFunc(filePath);
