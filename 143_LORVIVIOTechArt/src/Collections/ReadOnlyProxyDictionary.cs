@@ -54,10 +54,10 @@ namespace LORVIVIO.TechArt.Collections
 
         public bool TryGetValue(TKey key, out TValueReadOnly value)
         {
-            // The conversion still runs when the key is missing, on default(TValue), so it must
-            // accept that value.
+            // The conversion runs only when the key is found; otherwise value is left at its
+            // default.
             bool result = SourceDictionary.TryGetValue(key, out TValue sourceValue);
-            value = ConversionFunc(sourceValue);
+            value = result ? ConversionFunc(sourceValue) : default(TValueReadOnly);
 
             return result;
         }
