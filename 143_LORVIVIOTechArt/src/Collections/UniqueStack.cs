@@ -30,6 +30,12 @@ namespace LORVIVIO.TechArt.Collections
             }
         }
 
+        public new void Clear()
+        {
+            base.Clear();
+            _hashSet.Clear();
+        }
+
         public new T Peek()
         {
             return base.Peek();
