@@ -439,7 +439,10 @@ namespace LORVIVIO.TechArt
                     // unchanged.
                     foreach (Object obj in tokenableList)
                     {
-                        ProcessProperties(obj, allowExcessTokens);
+                        if (obj != null)
+                        {
+                            ProcessProperties(obj, allowExcessTokens);
+                        }
                     }
                 }
                 else if (prop.PropertyType.GetInterfaces().Contains(typeof(IDictionary)))
@@ -461,7 +464,7 @@ namespace LORVIVIO.TechArt
                         {
                             tokenableDictionary[key] = Detokenize((String)tokenableDictionary[key], allowExcessTokens);
                         }
-                        else
+                        else if (tokenableDictionary[key] != null)
                         {
                             ProcessProperties(tokenableDictionary[key], allowExcessTokens);
                         }
@@ -511,7 +514,7 @@ namespace LORVIVIO.TechArt
 
             if (seenTokens == null)
             {
-                seenTokens = new HashSet<string>();
+                seenTokens = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
             }
 
             seenTokens.Add(tokenKey);
@@ -524,7 +527,7 @@ namespace LORVIVIO.TechArt
                     return true;
                 }
 
-                if (_tokens.ContainsKey(tokenName) && WillCauseDetokenizationCycle(tokenName, _tokens[tokenName], new HashSet<string>(seenTokens)))
+                if (_tokens.ContainsKey(tokenName) && WillCauseDetokenizationCycle(tokenName, _tokens[tokenName], new HashSet<string>(seenTokens, StringComparer.OrdinalIgnoreCase)))
                 {
                     return true;
                 }
