@@ -106,9 +106,9 @@ namespace LORVIVIO.TechArt.Automation.Tasks
                 // one line in the merge list, in playback order.
                 for (int Index = 0; Index <= MaxParts; ++Index)
                 {
-                    // The closing quote is only added when TargetFileType contains "*.mov"; for
-                    // other types the line is left without it.
-                    ConcatListFileContents.AppendLine("file '" + Path.Combine(this.CompressCachePath, Index.ToString() + TargetFileType.Replace("*.mov", ".mov'")));
+                    // The extension is TargetFileType with the wildcard removed, and the path is
+                    // closed with a quote.
+                    ConcatListFileContents.AppendLine("file '" + Path.Combine(this.CompressCachePath, Index.ToString() + TargetFileType.Replace("*", "")) + "'");
                 }
                 using (System.IO.StreamWriter File = new System.IO.StreamWriter(ConcatListFilePath))
                 {
