@@ -53,6 +53,7 @@ namespace LORVIVIO.TechArt.Cutscene.Grading
                 String TempFilePathName = Path.GetTempFileName();
                 File.Delete(TempFilePathName);
                 ShotDataZipFile.GetEntry("shot.data").ExtractToFile(TempFilePathName);
+                ShotDataZipFile.Dispose();
                 GradingShotInfo CurrentShotInfo = Serializer.Deserialize<GradingShotInfo>(TempFilePathName);
                 // The first archive sets the reference. Every later one must name the same cut
                 // file at the same revision, or loading stops.
@@ -104,7 +105,7 @@ namespace LORVIVIO.TechArt.Cutscene.Grading
         /// </summary>
         public Entity ResolveEntity(String StreamName, String TypeName, Vector3 RootPosition, IEnumerable<Entity> ExclusionEntities)
         {
-            List<Entity> MatchingEntities = EntityList.Where(entity => ((entity.StreamName == StreamName) && (entity.Type.Name == TypeName))).ToList();
+            List<Entity> MatchingEntities = EntityList.Where(entity => ((entity.StreamName == StreamName) && (entity.Type.Name == TypeName) && ((ExclusionEntities == null) || !ExclusionEntities.Contains(entity)))).ToList();
 
             FrameData LastFrame = this.GetLastFrameData();
 
