@@ -102,6 +102,10 @@ namespace LORVIVIO.TechArt.Cutscene.Grading
                 {
                     this.ReadShotInfoFile();
                 }
+                if (this._gradingShotInfo.DataTimeStamp == null)
+                {
+                    return DateTime.MinValue;
+                }
                 // Parsed with the current culture, unlike ShotData which tries British then US
                 // formats.
                 return DateTime.Parse(this._gradingShotInfo.DataTimeStamp);
