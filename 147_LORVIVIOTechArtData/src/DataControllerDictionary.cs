@@ -141,6 +141,10 @@ namespace LORVIVIO.TechArt.Data
             foreach (KeyValuePair<TKey, TValue> item in dictionary)
             {
                 XElement xItemElement = this.ValueDataController.MetaSerialize(item.Value, serializeDefaultValues, indentation + 1);
+                if (xItemElement == null)
+                {
+                    continue;
+                }
                 xItemElement.Name = "Item";
                 // The current attributes are saved, removed and added back after "key", so "key"
                 // always comes first on the element.
