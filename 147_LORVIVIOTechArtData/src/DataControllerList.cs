@@ -100,23 +100,32 @@ namespace LORVIVIO.TechArt.Data
                 // once.
                 ranges.Add((i, list.Count - 1));
 
+                List<Task> tasks = new List<Task>();
                 foreach((int start, int end) in ranges)
                 {
                     // Child streams are opened in range order on this thread, before each task
                     // starts, so the order of children follows the list even though the tasks
                     // finish in any order.
                     HashStream subStream = hashStream.OpenChildStream();
-                    Task.Run(() =>
+                    tasks.Add(Task.Run(() =>
                     {
-                        for(int index = start; index <= end; index++)
+                        try
                         {
-                            this.ItemDataController.Hash(list[index], subStream);
+                            for(int index = start; index <= end; index++)
+                            {
+                                this.ItemDataController.Hash(list[index], subStream);
+                            }
                         }
-                        // Each task closes its own child stream. The parent stream handles putting
-                        // the children back together.
-                        subStream.Close();
-                    });
+                        finally
+                        {
+                            // Each task closes its own child stream. The parent stream handles putting
+                            // the children back together.
+                            subStream.Close();
+                        }
+                    }));
                 }
+                // Waiting on the tasks passes an item's exception on to the caller.
+                Task.WaitAll(tasks.ToArray());
             }
             else
             {
