@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
 using LORVIVIO.Math;
@@ -32,9 +33,9 @@ namespace LORVIVIO.TechArt.Data
                     return DefaultValue;
                 foreach(var floatStringElement in floatString)
                 {
-                    // Parses with the current culture, while the writer uses ToParseableString. If
-                    // these disagree on the decimal point, the read falls back to the default.
-                    if(!float.TryParse(floatStringElement, out var f))
+                    // Parses with the invariant culture, to agree with the writer's ToParseableString
+                    // on the decimal point.
+                    if(!float.TryParse(floatStringElement, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var f))
                         return DefaultValue;
                     floats.Add(f);
                 }
