@@ -17,9 +17,9 @@ namespace LORVIVIO.TechArt.Data
         {
             if (unparsed.TryGetAttributeValue("value", out string value, null))
             {
-                // float.Parse uses the current culture, while the writer uses ToParseableString,
-                // so the two must agree on the decimal point.
-                return float.Parse(value);
+                // float.Parse uses the invariant culture, as the writer's ToParseableString does,
+                // so the two agree on the decimal point.
+                return float.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
             }
 
             return this.DefaultValue;
@@ -30,7 +30,7 @@ namespace LORVIVIO.TechArt.Data
 
         protected override string MetaSerializeString(float value) => value.ToParseableString();
 
-        internal override float MetaDeserializeString(string unparsedValue) => float.Parse(unparsedValue);
+        internal override float MetaDeserializeString(string unparsedValue) => float.Parse(unparsedValue, System.Globalization.CultureInfo.InvariantCulture);
 
         /// <summary>
         /// The tag is only written as the "content" attribute and is not checked on read.
