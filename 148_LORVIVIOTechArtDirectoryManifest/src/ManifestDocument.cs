@@ -56,7 +56,7 @@ namespace LORVIVIO.TechArt.DirectoryManifest
                     {
                         var item = new ManifestItem
                         {
-                            RelativeFilePath = MakePathRelativeTo(sourceFile.FullName, rootDirectoryPath),
+                            RelativeFilePath = MakePathRelativeTo(sourceFile.FullName, rootDirectory.FullName),
                             FileSize = sourceFile.Length,
                             HashDigest = GetDigest(sourceFile, hashAlgorithm)
                         };
