@@ -238,7 +238,8 @@ namespace LORVIVIO.TechArt.Interop.MongoDB
             }
 
             // Define the filter and new
-            FilterDefinition<T> filter = Builders<T>.Filter.Eq(x => x.Id, item.Id);
+            FilterDefinition<T> filter = Builders<T>.Filter.Eq(x => x.Id, item.Id)
+                & Builders<T>.Filter.Eq(x => x.LockKey, LockKey);
             FindOneAndUpdateOptions<T> options = new FindOneAndUpdateOptions<T>()
             {
                 IsUpsert = false,
@@ -247,9 +248,9 @@ namespace LORVIVIO.TechArt.Interop.MongoDB
 
             // Save editable fields
             item.EditTime = DateTime.MinValue;
-            // The filter matches on id only, so a document whose lock was force-taken by another
-            // process is still overwritten. A replace that changes no field also gives a count of
-            // 0 and throws.
+            // The filter matches on id and our lock key, so a document whose lock was force-taken
+            // by another process is not overwritten. A replace that changes no field also gives a
+            // count of 0 and throws.
             if (ItemCollection.ReplaceOne(filter, item).ModifiedCount != 1)
             {
                 throw new InvalidOperationException("Failed to save update on passed item. Item may not be locked for edits or deleted.");
