@@ -15,7 +15,7 @@ namespace LORVIVIO.TechArt.Interop.MongoDB.Utilities
             {
                 Username = userName,
                 Password = password,
-                Server = new MongoServerAddress(serverName)
+                Server = MongoServerAddress.Parse(serverName)
             };
             return str.ToMongoUrl().ToString();
         }
