@@ -63,7 +63,8 @@ namespace LORVIVIO.TechArt.Interop.Perforce
         public void RefreshCachedPaths()
         {
             // remove any depot paths that are not synced to the latest revision
-            _syncedDepotPaths.RemoveWhere(depotPath => !OnLatest(depotPath.depotPath));
+            lock (_syncedDepotPaths)
+                _syncedDepotPaths.RemoveWhere(depotPath => !OnLatest(depotPath.depotPath));
         }
 
         public void Sync(FileSpecArgs fileSpecArgs, bool ignoreCache, SyncBehaviour syncBehaviour = SyncBehaviour.Normal, int? maxItems = default, CancellationToken cancellationToken = default)
@@ -79,9 +80,10 @@ namespace LORVIVIO.TechArt.Interop.Perforce
             {
                 // remove any file spec args that are already present and not out of date in the cache
                 // file spec args with version specifications are always synced so leave them.
-                fileSpecArgsArray = fileSpecArgs
-                    .Where(fileSpecArg => fileSpecArg.VersionSpec != null || _syncedDepotPaths.None(syncedDepotPathRegex => syncedDepotPathRegex.regex.IsMatch(fileSpecArg.ToFileSpec(P4).DepotPath.Path)))
-                    .ToArray();
+                lock (_syncedDepotPaths)
+                    fileSpecArgsArray = fileSpecArgs
+                        .Where(fileSpecArg => fileSpecArg.VersionSpec != null || _syncedDepotPaths.None(syncedDepotPathRegex => syncedDepotPathRegex.regex.IsMatch(fileSpecArg.ToFileSpec(P4).DepotPath.Path)))
+                        .ToArray();
 
                 // If every spec is already cached, the base sync is never called.
                 if (fileSpecArgsArray.None())
@@ -100,7 +102,8 @@ namespace LORVIVIO.TechArt.Interop.Perforce
                     continue;
 
                 DepotPath depotPath = fileSpecArg.ToFileSpec(P4).DepotPath;
-                _syncedDepotPaths.Add((depotPath.Path, depotPath.AsRegex()));
+                lock (_syncedDepotPaths)
+                    _syncedDepotPaths.Add((depotPath.Path, depotPath.AsRegex()));
             }
         }
 
@@ -116,8 +119,8 @@ namespace LORVIVIO.TechArt.Interop.Perforce
                     return;
                 }
                 // The timer is created only once and is reused through Change afterwards. Its
-                // callback runs on a thread-pool thread, which means it can remove entries while
-                // Sync is adding to the same set.
+                // callback runs on a thread-pool thread, so every access to the set is made
+                // under a lock on the set.
                 _refreshCachedPathsTimer = new Timer(e => RefreshCachedPaths(), null, RefreshCacheInterval, RefreshCacheInterval);
                 return;
             }
