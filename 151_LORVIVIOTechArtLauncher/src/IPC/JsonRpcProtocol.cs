@@ -149,6 +149,11 @@ namespace LORVIVIO.TechArt.Launcher.IPC
                 return (TResult)rpcResponse.Result;
             }
 
+            if (rpcResponse.Result == null && default(TResult) == null)
+            {
+                return default(TResult);
+            }
+
             try
             {
                 if (rpcResponse.Result is JToken token)
@@ -162,8 +167,8 @@ namespace LORVIVIO.TechArt.Launcher.IPC
             }
 
             // Reached when conversion fails or the result is neither TResult nor a JToken. A null
-            // result makes GetType throw here instead of raising an RpcException.
-            throw new RpcException($"Incorrect type returned from RPC: Method [{rpcCallDef.MethodName}] returned [{rpcResponse.Result.GetType()}] expected [{typeof(TResult)}] (ID:{rpcResponse.Id})");
+            // result for a non-nullable TResult also raises an RpcException here.
+            throw new RpcException($"Incorrect type returned from RPC: Method [{rpcCallDef.MethodName}] returned [{rpcResponse.Result?.GetType().ToString() ?? "null"}] expected [{typeof(TResult)}] (ID:{rpcResponse.Id})");
         }
 
         public async Task CallRemoteAsync(RpcCallDefinition rpcCallDef)
