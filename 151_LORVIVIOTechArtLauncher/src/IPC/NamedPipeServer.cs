@@ -66,6 +66,11 @@ namespace LORVIVIO.TechArt.Launcher.IPC
         /// </summary>
         private Task ReadMessagesTask { get; set; }
 
+        /// <summary>
+        /// True on the read loop and the calls it awaits, where awaiting <c>ReadMessagesTask</c> would wait on itself.
+        /// </summary>
+        private readonly AsyncLocal<bool> _onReadLoop = new AsyncLocal<bool>();
+
         #endregion
 
         #region Constructors
@@ -185,7 +190,7 @@ namespace LORVIVIO.TechArt.Launcher.IPC
             // loop is stopped.
             if (PipeStream.IsConnected)
             {
-                // Only need to wait for the read loop if a client is connected.
+                // Only need to drain and disconnect if a client is connected.
 
                 try
                 {
@@ -197,12 +202,12 @@ namespace LORVIVIO.TechArt.Launcher.IPC
                     Log?.MessageCtx(LOG_CONTEXT, "Client disconnected before shutdown: " + e.Message);
                 }
 
-                // Stop trying to read messages from the client.
-                await StopReadingMessages();
-
-                // Disconnect the client.
+                // Disconnect the client. This also ends a read that is waiting for data.
                 PipeStream.Disconnect();
             }
+
+            // Stop trying to read messages from the client.
+            await StopReadingMessages();
 
             // Clean up the pipe stream and reset.
             PipeStream.Dispose();
@@ -217,9 +222,11 @@ namespace LORVIVIO.TechArt.Launcher.IPC
         /// <param name="result">Result of <c>PipeStream.BeginWaitForConnection</c>.</param>
         protected void ClientConnected(IAsyncResult result)
         {
+            var stream = (NamedPipeServerStream)result.AsyncState;
+
             // The wait callback still fires when the stream is disposed before any client
             // connects.
-            if (PipeStream == null)
+            if (PipeStream == null || PipeStream != stream)
             {
                 // The pipe has been shut down before a client connected.
                 Log?.WarningCtx(LOG_CONTEXT, "Server was shut down before client connected.");
@@ -228,12 +235,18 @@ namespace LORVIVIO.TechArt.Launcher.IPC
 
             try
             {
-                PipeStream.EndWaitForConnection(result);
+                stream.EndWaitForConnection(result);
             }
             catch (IOException e)
             {
                 // The client disconnected while connecting.
                 Log?.WarningCtx(LOG_CONTEXT, "Client failed to connect: " + e.Message);
+                return;
+            }
+            catch (ObjectDisposedException)
+            {
+                // The pipe has been shut down before a client connected.
+                Log?.WarningCtx(LOG_CONTEXT, "Server was shut down before client connected.");
                 return;
             }
 
@@ -430,6 +443,7 @@ namespace LORVIVIO.TechArt.Launcher.IPC
         protected async Task StartReadingMessagesAsync(CancellationToken cancellationToken)
         {
             ProcessingMessages = true;
+            _onReadLoop.Value = true;
 
             while (true)
             {
@@ -485,9 +499,16 @@ namespace LORVIVIO.TechArt.Launcher.IPC
                 return;
             }
 
-            // Cancellation is only seen between reads, so the await below can wait until the
-            // client sends or disconnects.
+            // Cancellation is only seen between reads; Shutdown disconnects the client first,
+            // which ends a read that is waiting for data.
             ReadMessageCts.Cancel();
+
+            // Called from the loop itself, as by a discard that fails: the loop ends on its own
+            // once it sees the cancellation.
+            if (_onReadLoop.Value)
+            {
+                return;
+            }
 
             try
             {
@@ -500,6 +521,10 @@ namespace LORVIVIO.TechArt.Launcher.IPC
                 {
                     Log?.WarningCtx(LOG_CONTEXT, "Error while reading messages: " + ex.Message);
                 }
+            }
+            catch (Exception e)
+            {
+                Log?.WarningCtx(LOG_CONTEXT, "Error while reading messages: " + e.Message);
             }
 
             // Clean up values so we know messages aren't being read.
