@@ -928,7 +928,7 @@ public abstract class LauncherBase : ILauncher
                     message: message,
                     title: title,
                     timeout: TimeSpan.FromSeconds(30),
-                    preselectCancel: useSoftwareRecommended,
+                    preselectCancel: !useSoftwareRecommended,
                     okText: "Software Driver",
                     cancelText: "Temporary Disconnect");
 
@@ -959,7 +959,7 @@ public abstract class LauncherBase : ILauncher
                 String message = "Failed to remove OpenGL Software driver. Try closing all running "
                                  + this.AppFriendlyName + " processes to resolve this.\n"
                                  + "Would you like to continue launching using the software driver?";
-                Boolean continueLaunch = this.UiService.ShowConfirmContinueDialogTimed(
+                Boolean continueLaunch = this.UiService == null || this.UiService.ShowConfirmContinueDialogTimed(
                     message: message,
                     title: title,
                     timeout: TimeSpan.FromSeconds(20),
@@ -1924,12 +1924,15 @@ public abstract class LauncherBase : ILauncher
                         break;
                     }
                 }
-                else if (valueObj.ToString() != setting.Value)
+                else
                 {
                     // The old value is saved on the setting, so a later call with restore set can
                     // put it back.
                     setting.PreviousValue = valueObj.ToString();
-                    allKeysSet = false;
+                    if (valueObj.ToString() != setting.Value)
+                    {
+                        allKeysSet = false;
+                    }
                 }
             }
         }
