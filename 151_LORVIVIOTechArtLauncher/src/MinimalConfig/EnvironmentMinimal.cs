@@ -20,8 +20,10 @@ namespace LORVIVIO.TechArt.Launcher.MinimalConfig
         {
             get
             {
-                // The key is lowercased; a missing key throws KeyNotFoundException.
-                return ( _variables.Peek()[key.ToLower()] );
+                // The key is in its stored "$(name)" form; an exact match is tried first, then the
+                // lowercased key. A missing key throws KeyNotFoundException.
+                Dictionary<String, String> variables = _variables.Peek();
+                return ( variables.ContainsKey(key) ? variables[key] : variables[key.ToLower()] );
             }
         }
         #endregion // Properties
