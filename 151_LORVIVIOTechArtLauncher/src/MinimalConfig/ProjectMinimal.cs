@@ -450,8 +450,7 @@ namespace LORVIVIO.TechArt.Launcher.MinimalConfig
         private void SetupDefaultBranch(ILog log, XDocument xmlDoc, bool local)
         {
             // The local file can only choose a default among branches already loaded. An unknown
-            // name leaves the earlier default in place, while a missing attribute resets it to
-            // empty.
+            // name or a missing attribute leaves the earlier default in place.
             if (local)
             {
                 XElement xmlBranchElem = xmlDoc.XPathSelectElement("local/branches");
@@ -467,7 +466,7 @@ namespace LORVIVIO.TechArt.Launcher.MinimalConfig
                 }
                 else
                 {
-                    this.DefaultBranchName = string.Empty;
+                    this.DefaultBranchName = this.DefaultBranchName ?? string.Empty;
                     LogXmlInfo.Warning(log, xmlDoc, "Default branch not set if config data.");
                 }
             }
