@@ -48,11 +48,9 @@ namespace LORVIVIO.TechArt.Launcher.Motionbuilder
             {
                 if (!String.IsNullOrWhiteSpace(line))
                 {
-                    // Any line containing a bracketed run counts as a header. The class A-z also
-                    // spans the punctuation between 'Z' and 'a', and digit 0 is outside 1-9,
-                    // though the single-character wildcard before ']' still lets a name end in any
-                    // character.
-                    if (Regex.IsMatch(line, @"\[[A-z1-9*. ]*.\]"))
+                    // A line that starts with a bracketed run counts as a header; the name may
+                    // hold any character except ']'.
+                    if (Regex.IsMatch(line, @"^\s*\[[^\]]+\]"))
                     {
                         // The name is the first non-empty piece between brackets, so "[Python]"
                         // gives "Python"; text after ']' is ignored.
