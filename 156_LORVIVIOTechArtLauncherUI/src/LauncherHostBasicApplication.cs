@@ -224,7 +224,7 @@ namespace LORVIVIO.TechArt.Launcher.UI
             Boolean vcEnabled = true;
             // The global tools setting takes precedence; the command line option is only checked,
             // and only warned about, when version control is still enabled globally.
-            if (false == ConfigProvider.Config.VersionControlEnabled)
+            if (ConfigProvider != null && false == ConfigProvider.Config.VersionControlEnabled)
             {
                 Log.Warning("Perforce disabled through global tools setting. This may cause inconsistent behaviour or the launch may fail all together.");
                 vcEnabled = false;
@@ -342,7 +342,7 @@ namespace LORVIVIO.TechArt.Launcher.UI
                 Int32 retryLaunch = 0;
                 // Only launchers that require tools config load it here; otherwise ConfigProvider
                 // stays unset, and members that read ConfigProvider.Config, such as
-                // CreateLauncherParameters and OnShowLauncherLog, depend on it being set.
+                // OnShowLauncherLog, depend on it being set.
                 if (this.Launcher.ToolsConfigRequired())
                 {
                     this.ConfigProvider = GetConfigProvider();
