@@ -7,6 +7,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.ServiceModel;
+using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
@@ -359,7 +360,7 @@ namespace LORVIVIO.TechArt.UI
 					new ProcessStartInfo
 					{
 						FileName = shadowExecutableFilePath,
-						Arguments = String.Join(" ", Environment.GetCommandLineArgs().Skip(1)),
+						Arguments = JoinCommandLineArguments(Environment.GetCommandLineArgs().Skip(1)),
 						WorkingDirectory = Environment.CurrentDirectory,
 						UseShellExecute = false
 					};
@@ -480,7 +481,7 @@ namespace LORVIVIO.TechArt.UI
 				typeof(StringData),
 				typeof(StringKeyStringValueDictionaryData),
 				typeof(StringListData),
-				typeof(UInt32),
+				typeof(UInt32Data),
 				typeof(UInt32ListData),
 				typeof(Vector2Data),
 				typeof(Vector2ListData),
@@ -505,7 +506,7 @@ namespace LORVIVIO.TechArt.UI
 			ProcessStartInfo startInfo =
 				new ProcessStartInfo
 				{
-					Arguments = String.Join(" ", Environment.GetCommandLineArgs().Skip(1)),
+					Arguments = JoinCommandLineArguments(Environment.GetCommandLineArgs().Skip(1)),
 					WorkingDirectory = Environment.CurrentDirectory,
 					UseShellExecute = false,
 					FileName = this.ExecutableFilePath
@@ -540,6 +541,32 @@ namespace LORVIVIO.TechArt.UI
 
 			// This process will be shutdown, but the restarted one will know to wait for it to finish before it actually starts up.
 			this.Shutdown(1073741824);
+		}
+
+		private static string JoinCommandLineArguments(IEnumerable<string> arguments)
+		{
+			return String.Join(" ", arguments.Select(argument =>
+			{
+				if (argument.Length > 0 && argument.IndexOfAny(new[] { ' ', '\t', '"' }) < 0)
+				{
+					return argument;
+				}
+				StringBuilder builder = new StringBuilder("\"");
+				int backslashes = 0;
+				foreach (char c in argument)
+				{
+					if (c == '\\')
+					{
+						backslashes++;
+						continue;
+					}
+					builder.Append('\\', c == '"' ? backslashes * 2 + 1 : backslashes);
+					backslashes = 0;
+					builder.Append(c);
+				}
+				builder.Append('\\', backslashes * 2).Append('"');
+				return builder.ToString();
+			}));
 		}
 
 		private void CheckForUpdates()
