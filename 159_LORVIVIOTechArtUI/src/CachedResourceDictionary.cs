@@ -26,14 +26,18 @@ namespace LORVIVIO.TechArt.UI
                 return _resourceDictionaryDictionary[key];
             }
 
-            // Another thread is loading this key; waiting on its lock object returns only once
-            // that load has stored a result.
+            // Another thread is loading this key; waiting on its lock object returns its result
+            // once stored, otherwise this thread goes on to load it below.
             if (_beingLoadedDictionary.ContainsKey(key))
             {
                 object lockObject = _beingLoadedDictionary[key];
                 lock (lockObject)
                 {
-                    return _resourceDictionaryDictionary[key];
+                    ResourceDictionary loaded;
+                    if (_resourceDictionaryDictionary.TryGetValue(key, out loaded))
+                    {
+                        return loaded;
+                    }
                 }
             }
 
