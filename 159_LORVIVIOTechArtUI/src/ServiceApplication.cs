@@ -324,6 +324,7 @@ namespace LORVIVIO.TechArt.UI
                     if (!CleanedUp)
                     {
                         CleanUp(Log);
+                        CleanedUp = true;
                     }
                 }
                 catch (Exception e)
