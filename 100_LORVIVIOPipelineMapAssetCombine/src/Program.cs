@@ -130,8 +130,11 @@ namespace LORVIVIO.Pipeline.MapAssetCombine
                         CheckOutputDirectory(task.Output.Pathname);
 
                         MapAssetCollection[] combinedMapAssets;
-                        AssetCombineProcessor.Process(options.Branch, Log, assetCombineInputs.ToArray(),
-                            task.Output.CacheDirectory, task.Name, out combinedMapAssets);
+                        if (!AssetCombineProcessor.Process(options.Branch, Log, assetCombineInputs.ToArray(),
+                            task.Output.CacheDirectory, task.Name, out combinedMapAssets))
+                        {
+                            status = Constants.Exit_Failure;
+                        }
 
                         AssetFile file = new AssetFile(options.Branch, combinedMapAssets);
                         file.Save(task.Output.Pathname, options.Branch.Project.IsDLC);
@@ -166,9 +169,9 @@ namespace LORVIVIO.Pipeline.MapAssetCombine
             if (String.IsNullOrEmpty(filepath))
                 return;
 
-            // A bare file name gives an empty directory name.
+            // A bare file name gives an empty directory name: the current directory.
             string directory = Path.GetDirectoryName(filepath);
-            if (!Directory.Exists(directory))
+            if (!String.IsNullOrEmpty(directory) && !Directory.Exists(directory))
                 Directory.CreateDirectory(directory);
         }
         #endregion // Methods
