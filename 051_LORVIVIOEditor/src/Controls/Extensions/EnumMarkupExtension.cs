@@ -55,9 +55,9 @@ namespace LORVIVIO.Editor.Controls.Extensions
                 return enumCases;
             }
 
-            // For a nullable enum, slot 0 is left at the enum's zero value and the listed values
-            // follow from slot 1, so the list is one longer.
-            Array variations = Array.CreateInstance(actualEnumType, enumCases.Length + 1);
+            // For a nullable enum, slot 0 is left null and the listed values follow from slot 1,
+            // so the list is one longer.
+            Array variations = Array.CreateInstance(typeof(object), enumCases.Length + 1);
             enumCases.CopyTo(variations, 1);
 
             return variations;
