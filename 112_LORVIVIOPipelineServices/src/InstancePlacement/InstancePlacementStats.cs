@@ -332,7 +332,11 @@ namespace LORVIVIO.Pipeline.Services.InstancePlacement
         public InstanceTextureEntry(String texturePath, String dataTexturePath = null, String tintTexturePath = null)
         {
             FileStream fileStream = new FileStream(texturePath, FileMode.Open, FileAccess.Read, FileShare.Read);
-            Bitmap texture = new System.Drawing.Bitmap(fileStream);
+            Bitmap texture;
+            using (Bitmap loaded = new System.Drawing.Bitmap(fileStream))
+            {
+                texture = new System.Drawing.Bitmap(loaded);
+            }
             fileStream.Close();
 
             this.Texture = texture;
@@ -341,7 +345,11 @@ namespace LORVIVIO.Pipeline.Services.InstancePlacement
             if (!String.IsNullOrEmpty(dataTexturePath))
             {
                 fileStream = new FileStream(dataTexturePath, FileMode.Open, FileAccess.Read, FileShare.Read);
-                Bitmap dataTexture = new System.Drawing.Bitmap(fileStream);
+                Bitmap dataTexture;
+                using (Bitmap loaded = new System.Drawing.Bitmap(fileStream))
+                {
+                    dataTexture = new System.Drawing.Bitmap(loaded);
+                }
                 fileStream.Close();
 
                 this.DataTexture = dataTexture;
@@ -351,7 +359,11 @@ namespace LORVIVIO.Pipeline.Services.InstancePlacement
             if (!String.IsNullOrEmpty(tintTexturePath))
             {
                 fileStream = new FileStream(tintTexturePath, FileMode.Open, FileAccess.Read, FileShare.Read);
-                Bitmap tintTexture = new System.Drawing.Bitmap(fileStream);
+                Bitmap tintTexture;
+                using (Bitmap loaded = new System.Drawing.Bitmap(fileStream))
+                {
+                    tintTexture = new System.Drawing.Bitmap(loaded);
+                }
                 fileStream.Close();
 
                 this.TintTexture = tintTexture;
@@ -503,7 +515,11 @@ namespace LORVIVIO.Pipeline.Services.InstancePlacement
             if (!String.IsNullOrEmpty(globalTintTexturePath))
             {
                 FileStream fileStream = new FileStream(globalTintTexturePath, FileMode.Open, FileAccess.Read, FileShare.Read);
-                Bitmap tintTexture = new System.Drawing.Bitmap(fileStream);
+                Bitmap tintTexture;
+                using (Bitmap loaded = new System.Drawing.Bitmap(fileStream))
+                {
+                    tintTexture = new System.Drawing.Bitmap(loaded);
+                }
                 fileStream.Close();
 
                 this.GlobalTintTexture = tintTexture;
@@ -516,7 +532,11 @@ namespace LORVIVIO.Pipeline.Services.InstancePlacement
             if (!String.IsNullOrEmpty(globalDataTexturePath))
             {
                 FileStream fileStream = new FileStream(globalDataTexturePath, FileMode.Open, FileAccess.Read);
-                Bitmap dataTexture = new System.Drawing.Bitmap(fileStream);
+                Bitmap dataTexture;
+                using (Bitmap loaded = new System.Drawing.Bitmap(fileStream))
+                {
+                    dataTexture = new System.Drawing.Bitmap(loaded);
+                }
                 fileStream.Close();
 
                 this.GlobalDataTexture = dataTexture;
