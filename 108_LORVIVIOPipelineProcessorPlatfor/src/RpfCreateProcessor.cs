@@ -481,7 +481,7 @@ namespace LORVIVIO.Pipeline.Processor.Platform
         {
             IEnumerable<ITarget> enabledTargets = PlatformProcessBuilder.GetEnabledTargets(param);
             Asset outputAsset = (process.Outputs.First() as Asset);
-            foreach (ITarget target in enabledTargets)
+            foreach (ITarget target in enabledTargets.Where(t => processes.ContainsKey(t)))
             {
                 // Determine the inputs and outputs for the XGE rpf packing task.
                 IEnumerable<IContentNode> inputs = processes[target].SelectMany(p => p.Outputs);
