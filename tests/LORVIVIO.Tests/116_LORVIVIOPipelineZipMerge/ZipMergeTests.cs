@@ -72,6 +72,23 @@ namespace LORVIVIO.Tests.ZipMerge
         }
 
         [Fact]
+        public void EntryOfALaterSourceReplacesTheEntryWithTheSamePath()
+        {
+            string a = MakeZip("a.zip", "x.txt", "common.txt");
+            string b = MakeZip("b.zip", "common.txt");
+            string output = Path.Combine(_folder, "merged.zip");
+
+            Assert.Equal(0, Run("--output", output, a, b));
+
+            using (ZipFile merged = ZipFile.Read(output))
+            {
+                Assert.Equal(new[] { "x.txt", "common.txt" }, merged.Entries.Select(e => e.FileName));
+                using (StreamReader reader = new StreamReader(merged["common.txt"].OpenReader()))
+                    Assert.Equal("b.zip:common.txt", reader.ReadToEnd());
+            }
+        }
+
+        [Fact]
         public void MissingSourceOrExistingOutputFailsAndLeavesTheOutput()
         {
             string a = MakeZip("a.zip", "x.txt");
