@@ -89,6 +89,27 @@ namespace LORVIVIO.Tests.ZipMerge
         }
 
         [Fact]
+        public void OutputGivenAsABareFileNameIsWrittenToTheCurrentFolder()
+        {
+            string a = MakeZip("a.zip", "x.txt");
+            string b = MakeZip("b.zip", "y.txt");
+
+            string saved = Directory.GetCurrentDirectory();
+            Directory.SetCurrentDirectory(_folder);
+            try
+            {
+                Assert.Equal(0, Run("--output", "merged.zip", a, b));
+            }
+            finally
+            {
+                Directory.SetCurrentDirectory(saved);
+            }
+
+            using (ZipFile merged = ZipFile.Read(Path.Combine(_folder, "merged.zip")))
+                Assert.Equal(new[] { "x.txt", "y.txt" }, merged.Entries.Select(e => e.FileName));
+        }
+
+        [Fact]
         public void MissingSourceOrExistingOutputFailsAndLeavesTheOutput()
         {
             string a = MakeZip("a.zip", "x.txt");
