@@ -208,6 +208,33 @@ namespace LORVIVIO.Tests.PipelineProcessors
             }
         }
 
+        /// <summary>
+        /// A preprocess whose directory input is converted at build time, as a map or vehicle preprocess makes it.
+        /// </summary>
+        private static IProcess DeferredDirectory(PipelineToolsRoot root, IContentNode directory)
+        {
+            IContentNode rpf = root.Tree.CreateAsset("$(target)/models.rpf", Pf.Independent);
+            IProcess process = root.Tree.CreateProcess(root.Processor(Ns + "RagePreprocessor"), new[] { directory }, new[] { rpf });
+            process.Parameters.Add(Constants.RageProcess_DelayedDirectoryEvaluationParameterName, true);
+            return process;
+        }
+
+        [Fact]
+        public void DeferredDirectoryWithAPlatformOverrideIsConvertedForThatPlatform()
+        {
+            using (PipelineToolsRoot root = new PipelineToolsRoot())
+            {
+                IContentNode directory = root.Tree.CreateDirectory(Path.Combine(root.Branch.Export, "models"), "*.*", false);
+                directory.Parameters.Add(Constants.Platform_Override, Pf.Win64);
+
+                IEnumerable<IContentNode> sync;
+                IProcess convert = Prebuild(root, DeferredDirectory(root, directory), out sync).Single(p => p.ProcessorClassName == Ns + "RageProcessor");
+
+                Assert.Same(directory, convert.Inputs.Single());
+                Assert.Equal(Pf.Win64, convert.GetParameter("platform", Pf.Independent));
+            }
+        }
+
         [Fact]
         public void PlatformIndependentRpfIsPackedForEachEnabledTargetFromTheProcessInputs()
         {
