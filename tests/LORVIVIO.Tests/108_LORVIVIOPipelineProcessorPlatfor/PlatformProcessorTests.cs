@@ -236,6 +236,20 @@ namespace LORVIVIO.Tests.PipelineProcessors
         }
 
         [Fact]
+        public void DeferredDirectoryIsNotConvertedForATargetTheSupportedPlatformsLeaveOut()
+        {
+            using (PipelineToolsRoot root = new PipelineToolsRoot())
+            {
+                IContentNode directory = root.Tree.CreateDirectory(Path.Combine(root.Branch.Export, "models"), "*.*", false);
+                IProcess process = DeferredDirectory(root, directory);
+                process.Parameters.Add(Constants.Supported_Platforms, "PS4");
+
+                IEnumerable<IContentNode> sync;
+                Assert.DoesNotContain(Prebuild(root, process, out sync), p => p.ProcessorClassName == Ns + "RageProcessor");
+            }
+        }
+
+        [Fact]
         public void PlatformIndependentRpfIsPackedForEachEnabledTargetFromTheProcessInputs()
         {
             using (PipelineToolsRoot root = new PipelineToolsRoot())
