@@ -42,13 +42,13 @@ namespace LORVIVIO.Tests.RpfManifest
             return path;
         }
 
-        private static int Run(string arguments)
+        private static int Run(string arguments, string workingDirectory = null)
         {
             string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "LORVIVIO.Pipeline.RpfManifest.exe");
             bool mono = Type.GetType("Mono.Runtime") != null;
             ProcessStartInfo info = new ProcessStartInfo(mono ? "mono" : exe, (mono ? "\"" + exe + "\" " : "") + arguments)
             {
-                UseShellExecute = false, WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory,
+                UseShellExecute = false, WorkingDirectory = workingDirectory ?? AppDomain.CurrentDomain.BaseDirectory,
                 RedirectStandardOutput = true,
                 RedirectStandardError = true,
             };
@@ -87,6 +87,14 @@ namespace LORVIVIO.Tests.RpfManifest
                 Path.Combine(_dir, "missing.xml"), Path.Combine(_dir, "bindings.xml"), output)));
 
             Assert.Single(XDocument.Load(output).Root.Element("HDTxdAssetBindings").Elements("Item"));
+        }
+
+        [Fact]
+        public void OutputGivenAsABareFileNameIsSavedInTheCurrentFolder()
+        {
+            Assert.Equal(0, Run(String.Format("--assetbindings {0} --output tb.imf", Path.Combine(_dir, "bindings.xml")), _dir));
+
+            Assert.Single(XDocument.Load(Path.Combine(_dir, "tb.imf")).Root.Element("HDTxdAssetBindings").Elements("Item"));
         }
     }
 }
