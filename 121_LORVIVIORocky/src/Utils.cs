@@ -133,7 +133,7 @@ namespace LORVIVIO.Rocky
 		{
 			try
 			{
-				await GameSendRestRequest(ip, $"CameraControl/SetRotation?h={rotation.Heading:0.###}&p={rotation.Pitch:0.###}");
+				await GameSendRestRequest(ip, FormattableString.Invariant($"CameraControl/SetRotation?h={rotation.Heading:0.###}&p={rotation.Pitch:0.###}"));
 			}
 			catch (Exception ex) when (ex is HttpRequestException || ex is TaskCanceledException)
 			{
