@@ -87,6 +87,47 @@ namespace LORVIVIO.Tests.Rage
         }
 
         [Fact]
+        public void MeshWithBlendTargetsIsReadBackIntoANewMesh()
+        {
+            Material material = new Material();
+            material.Name = "#0";
+            ((List<Vertex>)material.Verts).Add(MakeVertex(0.5f));
+            Mesh mesh = new Mesh();
+            ((List<Material>)mesh.Mtls).Add(material);
+            mesh.Sphere = new Vector4f(0.5f, 2.0f, -3.5f, 1.0f);
+            mesh.BoxSize = new Vector3f(0.0f, 0.0f, 0.0f);
+            ((List<string>)mesh.BlendTargetNames).Add("smile");
+
+            string filename = Path.Combine(m_Dir, "face.mesh");
+            Mesh.BlendTargetCount = 1;
+            try
+            {
+                BaseTokenizer writer = TokenUtility.CreateTokenizedFile(filename, TokenizerType.ASCII);
+                MeshSerialiser save = new MeshSerialiser(ref writer, true);
+                mesh.Serialise(ref save);
+                writer.Save();
+                writer.Dispose();
+
+                Mesh loaded = new Mesh();
+                using (BaseTokenizer reader = TokenUtility.OpenTokenizedFile(filename))
+                {
+                    BaseTokenizer tokenizer = reader;
+                    MeshSerialiser load = new MeshSerialiser(ref tokenizer, false);
+                    loaded.Serialise(ref load);
+                }
+
+                Assert.Equal(new[] { "smile" }, loaded.BlendTargetNames);
+                Vertex vertex = loaded.Mtls.Single().Verts.Single();
+                Assert.Equal(0.5f, vertex.Pos.X);
+                Assert.Single(vertex.BlendTargetDeltas);
+            }
+            finally
+            {
+                Mesh.BlendTargetCount = 0;
+            }
+        }
+
+        [Fact]
         public void TypeFileLodGroupIsParsed()
         {
             string filename = Path.Combine(m_Dir, "entity.type");
