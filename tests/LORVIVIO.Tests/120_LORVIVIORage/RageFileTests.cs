@@ -181,6 +181,33 @@ namespace LORVIVIO.Tests.Rage
             Assert.Contains("body_high.mesh 3", File.ReadAllText(Path.Combine(m_Dir, "entity.type")));
         }
 
+        private FragmentType SaveAndReload(string typeFile)
+        {
+            string source = Path.Combine(m_Dir, "source.type");
+            File.WriteAllText(source, typeFile);
+            FragmentType loaded = new FragmentType(LORVIVIO.Base.Logging.Log.StaticLog);
+            Assert.True(loaded.LoadFromFile(source));
+            loaded.SaveToFile(Path.Combine(m_Dir, "entity"), "type");
+            FragmentType reloaded = new FragmentType(LORVIVIO.Base.Logging.Log.StaticLog);
+            Assert.True(reloaded.LoadFromFile(Path.Combine(m_Dir, "entity"), "type"));
+            return (reloaded);
+        }
+
+        private const string LodGroupText =
+            "lodgroup {\n\tmesh {\n\t\thigh none 30.0\n\t\tmed none 60.0\n\t\tlow none 90.0\n\t\tvlow none 120.0\n\t\tradius 1.5\n\t}\n}\n";
+
+        [Fact]
+        public void ShadingGroupOfVersionTwoIsLoadedAgainAfterSaving()
+        {
+            FragmentType reloaded = SaveAndReload(
+                "Version: 103\n" +
+                "shadinggroup {\n\tshadinggroup {\n\t\tShaders 1 {\n\t\t\tVers: 2\n" +
+                "\t\t\tpreset Template default Bucket 0 default.sps 0 {\n\t\t\t}\n\t\t}\n\t}\n}\n" +
+                LodGroupText);
+
+            Assert.Equal("default.sps", reloaded.ShadingGroup.Shaders.Single().PresetName);
+        }
+
         private static byte[] Header(string magic, params uint[] words)
         {
             List<byte> bytes = new List<byte>(magic.Select(c => (byte)c));
