@@ -208,6 +208,16 @@ namespace LORVIVIO.Tests.Rage
             Assert.Equal("default.sps", reloaded.ShadingGroup.Shaders.Single().PresetName);
         }
 
+        [Fact]
+        public void ClothPieceWithoutAMeshBlockIsSavedWithItsBoneCount()
+        {
+            SaveAndReload(
+                "Version: 103\n" + LodGroupText +
+                "cloth {\n\tClothPiece {\n\t\tboneCount 12\n\t}\n}\n");
+
+            Assert.Matches(@"boneCount\s+12", File.ReadAllText(Path.Combine(m_Dir, "entity.type")));
+        }
+
         private static byte[] Header(string magic, params uint[] words)
         {
             List<byte> bytes = new List<byte>(magic.Select(c => (byte)c));
