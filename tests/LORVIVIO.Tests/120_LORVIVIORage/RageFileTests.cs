@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using LORVIVIO.Base.Math;
 using LORVIVIO.ManagedRage.File;
 using LORVIVIO.Rage;
@@ -216,6 +217,18 @@ namespace LORVIVIO.Tests.Rage
                 "cloth {\n\tClothPiece {\n\t\tboneCount 12\n\t}\n}\n");
 
             Assert.Matches(@"boneCount\s+12", File.ReadAllText(Path.Combine(m_Dir, "entity.type")));
+        }
+
+        [Fact]
+        public void TypeFileEndingInsideAnUnhandledEntityIsParsedToTheEnd()
+        {
+            string source = Path.Combine(m_Dir, "truncated.type");
+            File.WriteAllText(source, "Version: 103\nlodgroup {\n\textra {\n\t\t1 2");
+            FragmentType loaded = new FragmentType(LORVIVIO.Base.Logging.Log.StaticLog);
+
+            Task<bool> load = Task.Run(() => loaded.LoadFromFile(source));
+
+            Assert.True(load.Wait(TimeSpan.FromSeconds(10)));
         }
 
         private static byte[] Header(string magic, params uint[] words)
