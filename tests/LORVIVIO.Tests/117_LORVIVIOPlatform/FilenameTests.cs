@@ -37,6 +37,13 @@ namespace LORVIVIO.Tests.Part117
         }
 
         [Fact]
+        public void BoundsDictionaryAndNavmeshKeepTheirOwnExtensions()
+        {
+            Assert.Equal("ibd", FileTypeUtils.GetExportExtension(FileType.BoundsDictionary));
+            Assert.Equal("inv", FileTypeUtils.GetExportExtension(FileType.Navmesh));
+        }
+
+        [Fact]
         public void GameFilenamesMapToPipelineFilenames()
         {
             Assert.Equal("$(build)/common/data/a.zip", Filename.GameToPipelineFilename("Common:/data/A.zip"));
