@@ -59,6 +59,13 @@ namespace LORVIVIO.Tests.Part117
             Assert.True(Filename.ComparePaths("a/../b.txt", Path.GetFullPath("B.TXT")));
         }
 
+        [Fact]
+        public void SiblingFolderSharingTheRootsNameIsNotASubPath()
+        {
+            Assert.False(Filename.IsSubPath(Path.Combine("data2", "a.txt"), "data"));
+            Assert.True(Filename.IsSubPath(Path.Combine("data", "a.txt"), "data"));
+        }
+
 #pragma warning disable CS0618 // Filename.GetGuidPath is obsolete but still hands on to LocalPath.
         [Fact]
         public void GuidPathNestsFoldersFromTheLeadingHexDigits()
