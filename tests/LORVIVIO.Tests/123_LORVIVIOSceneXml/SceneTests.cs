@@ -77,5 +77,29 @@ namespace LORVIVIO.Tests.SceneXml
             Assert.Equal("rock_mat", scene.Materials[0].Name);
             Assert.Equal(new Guid(MaterialGuid), rock.Material);
         }
+
+        [Fact]
+        public void ReaderKeepsTheTagsAroundASubMaterialAndATextureThatCloseTheirParent()
+        {
+            // No white space between the end tags, so each last child is followed at once by its
+            // parent's end tag.
+            File.WriteAllText(m_filename,
+                "<scene version=\"1.3\" filename=\"\" timestamp=\"2020-01-01T00:00:00\" user=\"artist\">\n" +
+                " <objects/>\n" +
+                " <materials>\n" +
+                "  <material name=\"multi\" type=\"Multi/Sub-Object\" guid=\"" + MaterialGuid + "\">" +
+                "<submaterials><material name=\"sub\" type=\"Rage Shader\"><textures/></material></submaterials>" +
+                "<textures><texture filename=\"rock.dds\" type=\"Diffuse Texture\"><map/></texture></textures></material>\n" +
+                "  <material name=\"second\" type=\"Rage Shader\"/>\n" +
+                " </materials>\n" +
+                "</scene>\n");
+
+            Scene scene = new Scene(SceneType.Unknown, m_filename, LoadOptions.All, true);
+
+            Assert.Equal(new[] { "multi", "second" }, scene.Materials.Select(m => m.Name).ToArray());
+            Assert.Equal("sub", scene.Materials[0].SubMaterials.Single().Name);
+            Assert.Equal("rock.dds", scene.Materials[0].Textures.Single().FilePath);
+        }
+
     }
 }
