@@ -101,5 +101,13 @@ namespace LORVIVIO.Tests.SceneXml
             Assert.Equal("rock.dds", scene.Materials[0].Textures.Single().FilePath);
         }
 
+        [Fact]
+        public void MissingFileLoadedWithTheDocumentMethodGivesAnEmptyScene()
+        {
+            Scene scene = new Scene(SceneType.Unknown, Path.Combine(m_dir, "missing.xml"), LoadOptions.All, false);
+
+            Assert.Empty(scene.Walk(Scene.WalkMode.DepthFirst));
+            Assert.Empty(scene.Materials);
+        }
     }
 }
