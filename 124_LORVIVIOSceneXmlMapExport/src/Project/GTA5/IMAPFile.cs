@@ -98,21 +98,21 @@ namespace LORVIVIO.SceneXml.MapExport.Project.GTA5
 
             XElement Element_Position = entityElement.XPathSelectElement("position");
             Vector3f position = new Vector3f(
-                Convert.ToSingle(Element_Position.Attribute("x").Value),
-                Convert.ToSingle(Element_Position.Attribute("y").Value),
-                Convert.ToSingle(Element_Position.Attribute("z").Value));
+                Convert.ToSingle(Element_Position.Attribute("x").Value, CultureInfo.InvariantCulture),
+                Convert.ToSingle(Element_Position.Attribute("y").Value, CultureInfo.InvariantCulture),
+                Convert.ToSingle(Element_Position.Attribute("z").Value, CultureInfo.InvariantCulture));
 
             XElement Element_Rotation = entityElement.XPathSelectElement("rotation");
             Quaternionf rotation = new Quaternionf(
-                Convert.ToSingle(Element_Rotation.Attribute("x").Value),
-                Convert.ToSingle(Element_Rotation.Attribute("y").Value),
-                Convert.ToSingle(Element_Rotation.Attribute("z").Value),
-                Convert.ToSingle(Element_Rotation.Attribute("w").Value));
+                Convert.ToSingle(Element_Rotation.Attribute("x").Value, CultureInfo.InvariantCulture),
+                Convert.ToSingle(Element_Rotation.Attribute("y").Value, CultureInfo.InvariantCulture),
+                Convert.ToSingle(Element_Rotation.Attribute("z").Value, CultureInfo.InvariantCulture),
+                Convert.ToSingle(Element_Rotation.Attribute("w").Value, CultureInfo.InvariantCulture));
 
             XElement Element_ScaleXY = entityElement.XPathSelectElement("scaleXY");
-            float scaleXY = Convert.ToSingle(Element_ScaleXY.Attribute("value").Value);
+            float scaleXY = Convert.ToSingle(Element_ScaleXY.Attribute("value").Value, CultureInfo.InvariantCulture);
             XElement Element_ScaleZ = entityElement.XPathSelectElement("scaleZ");
-            float scaleZ = Convert.ToSingle(Element_ScaleZ.Attribute("value").Value);
+            float scaleZ = Convert.ToSingle(Element_ScaleZ.Attribute("value").Value, CultureInfo.InvariantCulture);
 
             Entity entity = new Entity(searchResult.Second);
             // The rotation builds the matrix first and the translation is set after. Reversing the
