@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Xml.XPath;
 using System.Xml.Linq;
@@ -120,23 +121,23 @@ namespace LORVIVIO.SceneXml.MapExport.Project.GTA5_NG
                 IMAPFile imap = new IMAPFile();
                 imap.Name = name.Value;
 
-                // float.Parse uses the current culture. Coordinates such as "1.5" can fail to
-                // parse, and so make the load fail, where the decimal separator is a comma.
-                imap.StreamingExtents.Min = new Vector3f(float.Parse(streamingExtentsMin.Attribute("x").Value),
-                    float.Parse(streamingExtentsMin.Attribute("y").Value),
-                    float.Parse(streamingExtentsMin.Attribute("z").Value));
+                // float.Parse uses the invariant culture, so dot-formatted values such as "1.5"
+                // read the same in every locale.
+                imap.StreamingExtents.Min = new Vector3f(float.Parse(streamingExtentsMin.Attribute("x").Value, CultureInfo.InvariantCulture),
+                    float.Parse(streamingExtentsMin.Attribute("y").Value, CultureInfo.InvariantCulture),
+                    float.Parse(streamingExtentsMin.Attribute("z").Value, CultureInfo.InvariantCulture));
 
-                imap.StreamingExtents.Max = new Vector3f(float.Parse(streamingExtentsMax.Attribute("x").Value),
-                    float.Parse(streamingExtentsMax.Attribute("y").Value),
-                    float.Parse(streamingExtentsMax.Attribute("z").Value));
+                imap.StreamingExtents.Max = new Vector3f(float.Parse(streamingExtentsMax.Attribute("x").Value, CultureInfo.InvariantCulture),
+                    float.Parse(streamingExtentsMax.Attribute("y").Value, CultureInfo.InvariantCulture),
+                    float.Parse(streamingExtentsMax.Attribute("z").Value, CultureInfo.InvariantCulture));
 
-                imap.EntityExtents.Min = new Vector3f(float.Parse(entitiesExtentsMin.Attribute("x").Value),
-                    float.Parse(entitiesExtentsMin.Attribute("y").Value),
-                    float.Parse(entitiesExtentsMin.Attribute("z").Value));
+                imap.EntityExtents.Min = new Vector3f(float.Parse(entitiesExtentsMin.Attribute("x").Value, CultureInfo.InvariantCulture),
+                    float.Parse(entitiesExtentsMin.Attribute("y").Value, CultureInfo.InvariantCulture),
+                    float.Parse(entitiesExtentsMin.Attribute("z").Value, CultureInfo.InvariantCulture));
 
-                imap.EntityExtents.Max = new Vector3f(float.Parse(entitiesExtentsMax.Attribute("x").Value),
-                    float.Parse(entitiesExtentsMax.Attribute("y").Value),
-                    float.Parse(entitiesExtentsMax.Attribute("z").Value));
+                imap.EntityExtents.Max = new Vector3f(float.Parse(entitiesExtentsMax.Attribute("x").Value, CultureInfo.InvariantCulture),
+                    float.Parse(entitiesExtentsMax.Attribute("y").Value, CultureInfo.InvariantCulture),
+                    float.Parse(entitiesExtentsMax.Attribute("z").Value, CultureInfo.InvariantCulture));
 
                 // Dictionary names are kept in file order, and duplicates are not removed.
                 foreach (XElement physicsDictionary in physicsDictionaries)
@@ -180,23 +181,23 @@ namespace LORVIVIO.SceneXml.MapExport.Project.GTA5_NG
             Pair<string, TargetObjectDef> archetype = sceneCollection.Find(archetypeNameElem.Value, null);
 
             var translationElem = entityElement.XPathSelectElement("position");
-            Vector3f translation = new Vector3f(Convert.ToSingle(translationElem.Attribute("x").Value),
-                                                Convert.ToSingle(translationElem.Attribute("y").Value),
-                                                Convert.ToSingle(translationElem.Attribute("z").Value));
+            Vector3f translation = new Vector3f(Convert.ToSingle(translationElem.Attribute("x").Value, CultureInfo.InvariantCulture),
+                                                Convert.ToSingle(translationElem.Attribute("y").Value, CultureInfo.InvariantCulture),
+                                                Convert.ToSingle(translationElem.Attribute("z").Value, CultureInfo.InvariantCulture));
 
             var rotationElem = entityElement.XPathSelectElement("rotation");
-            Quaternionf rotation = new Quaternionf(Convert.ToSingle(rotationElem.Attribute("x").Value),
-                                                     Convert.ToSingle(rotationElem.Attribute("y").Value),
-                                                     Convert.ToSingle(rotationElem.Attribute("z").Value),
-                                                     Convert.ToSingle(rotationElem.Attribute("w").Value));
+            Quaternionf rotation = new Quaternionf(Convert.ToSingle(rotationElem.Attribute("x").Value, CultureInfo.InvariantCulture),
+                                                     Convert.ToSingle(rotationElem.Attribute("y").Value, CultureInfo.InvariantCulture),
+                                                     Convert.ToSingle(rotationElem.Attribute("z").Value, CultureInfo.InvariantCulture),
+                                                     Convert.ToSingle(rotationElem.Attribute("w").Value, CultureInfo.InvariantCulture));
 
             var scaleXYElem = entityElement.XPathSelectElement("scaleXY");
             // The single XY value is used for both X and Z... the entity scale below becomes
             // (scaleXY, scaleXY, scaleZ), e.g. 2 and 3 give (2, 2, 3).
-            float scaleXY = Convert.ToSingle(scaleXYElem.Attribute("value").Value);
+            float scaleXY = Convert.ToSingle(scaleXYElem.Attribute("value").Value, CultureInfo.InvariantCulture);
 
             var scaleZElem = entityElement.XPathSelectElement("scaleZ");
-            float scaleZ = Convert.ToSingle(scaleZElem.Attribute("value").Value);
+            float scaleZ = Convert.ToSingle(scaleZElem.Attribute("value").Value, CultureInfo.InvariantCulture);
 
             Entity e = new Entity(archetype.Second);
             // Rotation is set first and translation after it, because building the matrix from the
