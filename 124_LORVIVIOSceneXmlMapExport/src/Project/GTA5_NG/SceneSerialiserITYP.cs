@@ -2402,7 +2402,7 @@ namespace LORVIVIO.SceneXml.MapExport.Project.GTA5_NG
             // Any interior marks the dependency as an interior even without listed dependencies.
             // With neither, no element is written.
             bool anyMilos = container.Archetypes.Any(archetype => archetype.Object.IsMilo());
-            bool hasDependencies = (container.Dependencies.Length > 0);
+            bool hasDependencies = (container.Dependencies.Length > 0) || (forceDependency != null && forceDependency.Any());
 
             // it doesn't really matter what the data is from this node, but it needs to be there
             // for the vast majority of ITYP's that are referencing another model (TXD)
