@@ -80,8 +80,8 @@ namespace LORVIVIO.SceneXml.MapExport
             : base(branch, scenes, iplstream, builddir, single)
         {
             // Node GUIDs are collected here over every scene object, whatever its export flags.
-            // Vehicle node GUIDs are collected again on each Write from the written nodes. Link
-            // lines are written against these lists.
+            // They are collected again on each Write from the written nodes. Link lines are
+            // written against these lists.
             CacheVehicleNodes();
             CachePatrolNodes();
         }
@@ -114,7 +114,7 @@ namespace LORVIVIO.SceneXml.MapExport
             // Initialise Arrays
             this.StaticIPL = new StaticIPL6Container();
             // The containers are rebuilt on each Write so that a second call does not add
-            // instances twice. Only the vehicle node GUID list is rebuilt, after processing.
+            // instances twice. The node GUID lists are rebuilt after processing.
             this.SceneStreamedInstances = new StreamedIPL6Container();
             this.SceneStreamedBigInstances = new StreamedIPL6Container();
             this.IPLGroups = new Dictionary<String, GroupIPL6Container>();
@@ -124,6 +124,7 @@ namespace LORVIVIO.SceneXml.MapExport
             // being done.
             ProcessSceneObjects();
             CacheVehicleNodes();
+            CachePatrolNodes();
             CacheBlocks();
             {
                 Algorithm.StreamInstSplitIPL6 split = new Algorithm.StreamInstSplitIPL6();
@@ -234,6 +235,12 @@ namespace LORVIVIO.SceneXml.MapExport
         protected virtual void CachePatrolNodes()
         {
             PatrolNodes = new List<Guid>();
+            if (null != this.StaticIPL)
+            {
+                foreach (Instance6 node in this.StaticIPL.PatrolNodes)
+                    PatrolNodes.Add(node.Object.Guid);
+                return;
+            }
             foreach (Scene scene in this.Scenes)
             {
                 foreach (TargetObjectDef obj in scene.Objects)
@@ -465,8 +472,7 @@ namespace LORVIVIO.SceneXml.MapExport
 
                 /* Vehicle Links. */
                 fpFile.WriteLine(this.TAG_LINK);
-                // Vehicle links are written against the GUIDs of the nodes written above. Patrol
-                // links use the full GUID list cached at construction.
+                // Links are written against the GUIDs of the nodes written above.
                 foreach (Instance6 veh in container.VehicleLinks)
                     fpFile.WriteLine(veh.ToIPLVehicleLink(VehicleNodes));
                 fpFile.WriteLine(this.TAG_END);
