@@ -106,6 +106,20 @@ namespace LORVIVIO.Tests.SceneXml.MapExport
         }
 
         [Fact]
+        public void ForcedITYPDependencyIsWrittenToTheManifestOfAContainerWithoutDependencies()
+        {
+            String ityp = Path.Combine(m_dir, "test_area.ityp");
+            NG.SceneSerialiserITYP itypSerialiser = new NG.SceneSerialiserITYP(m_branch, new[] { m_scene }, false, null,
+                new NG.InteriorContainerNameMap(), null, null);
+            Assert.True(itypSerialiser.Process(ityp));
+            XDocument manifest = new XDocument(new XElement("ManifestData"));
+            Assert.True(itypSerialiser.WriteManifestData(manifest, new[] { "parent_ityp" }));
+
+            XElement dependency = manifest.Root.Elements("ITYPDependency2").Single();
+            Assert.Equal("parent_ityp", (String)dependency.Attribute("itypNames"));
+        }
+
+        [Fact]
         public void SceneIsWrittenAsIDEAndIPL()
         {
             Scene[] scenes = new[] { m_scene };
