@@ -148,6 +148,42 @@ namespace LORVIVIO.Tests.SceneXml.MapExport
         }
 
         [Fact]
+        public void VehicleLinksPointAtTheVehicleNodesWrittenToTheIPL()
+        {
+            // The first node is not exported, so the written nodes are node_a (0) and node_b (1).
+            String filename = Path.Combine(m_dir, "roads.xml");
+            File.WriteAllText(filename,
+                "<scene version=\"1.3\" filename=\"\" timestamp=\"2020-01-01T00:00:00\" user=\"artist\">\n" +
+                " <objects>\n" +
+                "  <object name=\"roads\" class=\"Container\" guid=\"22222222-0000-0000-0000-0000000000ff\">\n" +
+                "   <children>\n" +
+                "    <object name=\"node_old\" class=\"Point\" attr_class=\"Gta VehicleNode\" guid=\"22222222-0000-0000-0000-000000000001\">\n" +
+                "     <attributes><attribute name=\"Dont Export\" type=\"bool\" value=\"true\"/></attributes>\n" +
+                "    </object>\n" +
+                "    <object name=\"node_a\" class=\"Point\" attr_class=\"Gta VehicleNode\" guid=\"22222222-0000-0000-0000-000000000002\">\n" +
+                "     <transform><node><position x=\"10\" y=\"0\" z=\"0\"/></node></transform>\n" +
+                "    </object>\n" +
+                "    <object name=\"node_b\" class=\"Point\" attr_class=\"Gta VehicleNode\" guid=\"22222222-0000-0000-0000-000000000003\">\n" +
+                "     <transform><node><position x=\"20\" y=\"0\" z=\"0\"/></node></transform>\n" +
+                "    </object>\n" +
+                "    <object name=\"link_ab\" class=\"Point\" attr_class=\"Gta VehicleLink\" guid=\"22222222-0000-0000-0000-000000000004\">\n" +
+                "     <paramblocks><paramblock><parameter name=\"node a\" type=\"string\" value=\"22222222-0000-0000-0000-000000000002\"/>" +
+                "<parameter name=\"node b\" type=\"string\" value=\"22222222-0000-0000-0000-000000000003\"/></paramblock></paramblocks>\n" +
+                "    </object>\n" +
+                "   </children>\n" +
+                "  </object>\n" +
+                " </objects>\n" +
+                "</scene>\n");
+            Scene roads = new Scene(SceneType.EnvironmentContainer, filename, LORVIVIO.SceneXml.LoadOptions.All, false);
+            String ipl = Path.Combine(m_dir, "roads.ipl");
+            Assert.True(new SceneSerialiserIPL6(m_branch, new[] { roads }, m_dir, m_dir, false).Write(ipl));
+
+            String[] main = File.ReadAllLines(ipl);
+            Assert.Equal(2, main.SkipWhile(l => l != "vnod").Skip(1).TakeWhile(l => l != "end").Count());
+            Assert.StartsWith("0, 1, ", main.SkipWhile(l => l != "link").Skip(1).First());
+        }
+
+        [Fact]
         public void LODDistanceOverrideOfTheSceneIsWrittenToTheMapData()
         {
             // An override stored for the rock (scene "test_area", attribute Guid 0, name hash of
