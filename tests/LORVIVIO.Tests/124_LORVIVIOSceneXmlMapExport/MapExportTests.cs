@@ -184,6 +184,17 @@ namespace LORVIVIO.Tests.SceneXml.MapExport
         }
 
         [Fact]
+        public void IDELineWithTooFewFieldsIsSkippedWhenTheIPLSerialiserReadsTheBuildFolder()
+        {
+            Assert.True(new SceneSerialiserIDE(m_branch, new[] { m_scene }).Write(Path.Combine(m_dir, "test_area.ide")));
+            File.WriteAllText(Path.Combine(m_dir, "short.ide"), "objs\nbroken, rocks, 10, 0, 0, -1, -1, 0, 1, 1\nend\n");
+
+            SceneSerialiserIPL6 serialiser = new SceneSerialiserIPL6(m_branch, new[] { m_scene }, m_dir, m_dir, false);
+            Assert.False(serialiser.IDEData.HasBoundingBox("broken"));
+            Assert.Equal(150.5f, serialiser.IDEData.GetLODDistance("rock"));
+        }
+
+        [Fact]
         public void LODDistanceOverrideOfTheSceneIsWrittenToTheMapData()
         {
             // An override stored for the rock (scene "test_area", attribute Guid 0, name hash of
