@@ -148,6 +148,41 @@ namespace LORVIVIO.Tests.SceneXml.MapExport
         }
 
         [Fact]
+        public void StreamedInstancesCrowdedAtOneEndAreSplitWithinThePerFileLimit()
+        {
+            // 499 HD objects lie between x 0 and 10 and one lies at x 1000, all under one LOD.
+            System.Text.StringBuilder objects = new System.Text.StringBuilder();
+            for (int i = 0; i < 500; ++i)
+            {
+                float x = (i < 499) ? i * 0.02f : 1000.0f;
+                objects.AppendFormat(System.Globalization.CultureInfo.InvariantCulture,
+                    "    <object name=\"hd{0}\" class=\"Editable_Mesh\" attr_class=\"Gta Object\" guid=\"33333333-0000-0000-0000-{0:D12}\">" +
+                    "<transform><node><position x=\"{1}\" y=\"0\" z=\"0\"/></node></transform>" +
+                    "<lod><parent guid=\"33333333-0000-0000-0000-0000000fffff\"/></lod></object>\n", i, x);
+            }
+            String filename = Path.Combine(m_dir, "dense.xml");
+            File.WriteAllText(filename,
+                "<scene version=\"1.3\" filename=\"\" timestamp=\"2020-01-01T00:00:00\" user=\"artist\">\n" +
+                " <objects>\n" +
+                "  <object name=\"dense\" class=\"Container\" guid=\"33333333-0000-0000-0000-0000000000ff\">\n" +
+                "   <children>\n" +
+                "    <object name=\"dense_lod\" class=\"Editable_Mesh\" attr_class=\"Gta Object\" guid=\"33333333-0000-0000-0000-0000000fffff\">" +
+                "<transform><node><position x=\"0\" y=\"0\" z=\"0\"/></node></transform></object>\n" +
+                objects.ToString() +
+                "   </children>\n" +
+                "  </object>\n" +
+                " </objects>\n" +
+                "</scene>\n");
+            Scene dense = new Scene(SceneType.EnvironmentContainer, filename, LORVIVIO.SceneXml.LoadOptions.All, false);
+            Assert.True(new SceneSerialiserIPL6(m_branch, new[] { dense }, m_dir, m_dir, false).Write(Path.Combine(m_dir, "dense.ipl")));
+
+            int[] counts = Directory.GetFiles(m_dir, "dense_*.ipl").Select(f => File.ReadAllLines(f)
+                .SkipWhile(l => l != "inst").Skip(1).TakeWhile(l => l != "end").Count()).ToArray();
+            Assert.Equal(500, counts.Sum());
+            Assert.All(counts, c => Assert.InRange(c, 1, 400));
+        }
+
+        [Fact]
         public void VehicleLinksPointAtTheVehicleNodesWrittenToTheIPL()
         {
             // The first node is not exported, so the written nodes are node_a (0) and node_b (1).
