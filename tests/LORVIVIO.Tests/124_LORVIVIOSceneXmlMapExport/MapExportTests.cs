@@ -120,6 +120,42 @@ namespace LORVIVIO.Tests.SceneXml.MapExport
         }
 
         [Fact]
+        public void DoorTargetRatioIsWrittenToTheITYPAsSet()
+        {
+            String filename = Path.Combine(m_dir, "doors.xml");
+            File.WriteAllText(filename,
+                "<scene version=\"1.3\" filename=\"\" timestamp=\"2020-01-01T00:00:00\" user=\"artist\">\n" +
+                " <objects>\n" +
+                "  <object name=\"doors\" class=\"Container\" guid=\"44444444-0000-0000-0000-0000000000ff\">\n" +
+                "   <children>\n" +
+                "    <object name=\"gate\" class=\"Editable_Mesh\" attr_class=\"Gta Object\" guid=\"44444444-0000-0000-0000-000000000001\">\n" +
+                "     <attributes><attribute name=\"LOD distance\" type=\"float\" value=\"100\"/><attribute name=\"TXD\" type=\"string\" value=\"gates\"/></attributes>\n" +
+                "     <transform><node><position x=\"0\" y=\"0\" z=\"0\"/></node></transform>\n" +
+                "     <boundingbox><min x=\"-1\" y=\"-1\" z=\"0\"/><max x=\"1\" y=\"1\" z=\"2\"/></boundingbox>\n" +
+                "     <children>\n" +
+                "      <object name=\"gate_door\" class=\"Point\" attr_class=\"Gta 2dfx Door\" guid=\"44444444-0000-0000-0000-000000000002\">\n" +
+                "       <attributes><attribute name=\"Door Door Target Ratio\" type=\"float\" value=\"0.5\"/></attributes>\n" +
+                "       <transform><node><position x=\"0\" y=\"0\" z=\"0\"/></node></transform>\n" +
+                "      </object>\n" +
+                "     </children>\n" +
+                "    </object>\n" +
+                "   </children>\n" +
+                "  </object>\n" +
+                " </objects>\n" +
+                "</scene>\n");
+            Scene doors = new Scene(SceneType.EnvironmentContainer, filename, LORVIVIO.SceneXml.LoadOptions.All, false);
+            String ityp = Path.Combine(m_dir, "doors.ityp");
+            NG.SceneSerialiserITYP itypSerialiser = new NG.SceneSerialiserITYP(m_branch, new[] { doors }, false, null,
+                new NG.InteriorContainerNameMap(), null, null);
+            Assert.True(itypSerialiser.Process(ityp));
+            Assert.True(itypSerialiser.Serialise(ityp));
+
+            XElement door = XDocument.Load(ityp).Descendants("Item")
+                .Single(i => (String)i.Attribute("type") == "CExtensionDefDoor");
+            Assert.Equal("0.5", (String)door.Element("doorTargetRatio").Attribute("value"));
+        }
+
+        [Fact]
         public void SceneIsWrittenAsIDEAndIPL()
         {
             Scene[] scenes = new[] { m_scene };
