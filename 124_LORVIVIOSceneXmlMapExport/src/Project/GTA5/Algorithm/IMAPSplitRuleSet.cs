@@ -167,14 +167,16 @@ namespace LORVIVIO.SceneXml.MapExport.Project.GTA5.Algorithm
                         case ObjectDef.LodLevel.SLOD1:
                             foreach (Entity child in node2.Entity.Children)
                             {
-                                // A child that has children of its own adds all of them, with no
-                                // check on stream mode or LOD level. A child with no children is
-                                // added only if it is HD and matches the requested stream mode.
+                                // A child that has children of its own adds those that match the
+                                // requested stream mode, with no check on LOD level. A child with
+                                // no children is added only if it is HD and matches the requested
+                                // stream mode.
                                 if (child.Children.Count > 0)
                                 {
                                     foreach (Entity child2 in child.Children)
                                     {
-                                        lodContainer.AddEntity(child2);
+                                        if (streamMode == child2.StreamMode)
+                                            lodContainer.AddEntity(child2);
                                     }
                                 }
                                 else if (child.Object.LODLevel == ObjectDef.LodLevel.HD && streamMode == child.StreamMode)
