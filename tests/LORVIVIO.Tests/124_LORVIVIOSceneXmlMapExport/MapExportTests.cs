@@ -156,6 +156,28 @@ namespace LORVIVIO.Tests.SceneXml.MapExport
         }
 
         [Fact]
+        public void IMAPFileIsReadAlikeInACultureWithADecimalComma()
+        {
+            String imap = Path.Combine(m_dir, "area.imap");
+            File.WriteAllText(imap, "<CMapData><name>area</name>" +
+                "<entitiesExtentsMin x=\"-1.5\" y=\"0\" z=\"0\"/><entitiesExtentsMax x=\"1.5\" y=\"2\" z=\"3\"/>" +
+                "<streamingExtentsMin x=\"-2.5\" y=\"0\" z=\"0\"/><streamingExtentsMax x=\"2.5\" y=\"2\" z=\"3\"/>" +
+                "<entities/></CMapData>");
+            System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                NG.IMAPFile file = NG.IMAPFile.Load(imap, null);
+                Assert.Equal(1.5f, file.EntityExtents.Max.X);
+                Assert.Equal(-2.5f, file.StreamingExtents.Min.X);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void SceneIsWrittenAsIDEAndIPL()
         {
             Scene[] scenes = new[] { m_scene };
