@@ -36,6 +36,7 @@ namespace LORVIVIO.Tests.TechArt
             Tokenizer tokenizer = Create();
 
             Assert.Throws<Tokenizer.DetokenizationCycleException>(() => tokenizer.AddToken("art", @"$(chars)\more"));
+            Assert.Throws<Tokenizer.DetokenizationCycleException>(() => tokenizer.AddToken("ART", @"$(chars)\more"));
             Assert.Equal(@"x:\art", tokenizer.Tokens["art"]);
         }
 
@@ -47,6 +48,28 @@ namespace LORVIVIO.Tests.TechArt
             Tokenizer.ExcessTokensException ex = Assert.Throws<Tokenizer.ExcessTokensException>(() => tokenizer.Detokenize(@"$(art)\$(missing)"));
             Assert.Contains("missing", ex.Tokens);
             Assert.Equal(@"x:\art\$(missing)", tokenizer.Detokenize(@"$(art)\$(missing)", allowExcessTokens: true));
+        }
+
+        public class Settings
+        {
+            public List<Object> Items { get; set; }
+
+            public Dictionary<String, Object> Paths { get; set; }
+        }
+
+        [Fact]
+        public void ProcessPropertiesSkipsNullListItemsAndDictionaryValues()
+        {
+            Settings settings = new Settings
+            {
+                Items = new List<Object> { null },
+                Paths = new Dictionary<String, Object> { { "none", null }, { "hero", @"$(chars)\hero.fbx" } },
+            };
+
+            Create().ProcessProperties(settings);
+
+            Assert.Null(settings.Paths["none"]);
+            Assert.Equal(@"x:\art\chars\hero.fbx", settings.Paths["hero"]);
         }
     }
 }
