@@ -1,5 +1,7 @@
 using System;
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using System.Xml.Linq;
 using LORVIVIO.Math;
 using LORVIVIO.TechArt.Data;
@@ -74,6 +76,45 @@ namespace LORVIVIO.Tests.TechArtData
             Assert.Equal(2f, transform.M12);
             Assert.Equal(16f, transform.M44);
             Assert.True(loaded.ContentEquals(data));
+        }
+
+        [Fact]
+        public void DictionaryWithANullValueSavesTheOtherValues()
+        {
+            String path = Path.Combine(_directory, "partial.meta");
+            StringKeyDataValueDictionaryData data = new StringKeyDataValueDictionaryData();
+            data.Value["count"] = new Int32Data(42);
+            data.Value["unset"] = null;
+            data.Save(path, FileFormat.Metadata);
+
+            StringKeyDataValueDictionaryData loaded = StringKeyDataValueDictionaryData.Create(path, FileFormat.Metadata);
+
+            Assert.Equal(42, Assert.IsType<Int32Data>(loaded.Value["count"]).Value);
+            Assert.False(loaded.Value.ContainsKey("unset"));
+        }
+
+        [Fact]
+        public void FloatsLoadBackUnderACultureWithADecimalComma()
+        {
+            String singlePath = Path.Combine(_directory, "single.meta");
+            String listPath = Path.Combine(_directory, "singles.meta");
+            String matrixPath = Path.Combine(_directory, "matrix.meta");
+            new SingleData(1.5f).Save(singlePath, FileFormat.Metadata);
+            new SingleListData(2, 0.25f).Save(listPath, FileFormat.Metadata);
+            new MatrixData(0.5f).Save(matrixPath, FileFormat.Metadata);
+
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal(1.5f, SingleData.Create(singlePath, FileFormat.Metadata).Value);
+                Assert.Equal(new[] { 0.25f, 0.25f }, SingleListData.Create(listPath, FileFormat.Metadata).Value);
+                Assert.Equal(0.5f, MatrixData.Create(matrixPath, FileFormat.Metadata).Value.M11);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Fact]
