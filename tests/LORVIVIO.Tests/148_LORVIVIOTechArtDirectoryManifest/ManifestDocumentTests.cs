@@ -72,6 +72,25 @@ namespace LORVIVIO.Tests.TechArtDirectoryManifest
         }
 
         [Fact]
+        public void RelativeRootGivesPathsRelativeToIt()
+        {
+            String root = "148-relative-" + Guid.NewGuid().ToString("N");
+            Directory.CreateDirectory(Path.Combine(root, "sub"));
+            try
+            {
+                File.WriteAllText(Path.Combine(root, "sub", "b.txt"), "beta");
+
+                ManifestDocument manifest = ManifestDocument.CreateFromDirectory(root);
+
+                Assert.Equal(new[] { Path.Combine("sub", "b.txt") }, manifest.Items.ConvertAll(i => i.RelativeFilePath));
+            }
+            finally
+            {
+                Directory.Delete(root, true);
+            }
+        }
+
+        [Fact]
         public void LoadRefusesAFileWithoutTheManifestExtension()
         {
             Assert.Throws<IOException>(() => ManifestDocument.Load(Build("a.txt")));
