@@ -294,15 +294,15 @@ namespace LORVIVIO.TechArt.Launcher.UI
 
             TrayIcon?.Dispatcher?.Invoke(() =>
             {
-                String projectNameInfo = ConfigProvider.Project.FriendlyName;
-                if (ConfigProvider.Project is IProjectDLC)
+                String projectNameInfo = ConfigProvider?.Project.FriendlyName;
+                if (ConfigProvider?.Project is IProjectDLC)
                 {
                     projectNameInfo = (ConfigProvider.Project as IProjectDLC).CoreProject.FriendlyName + " - " + projectNameInfo;
                 }
 
                 TrayIcon.ToolTipText = Launcher.AppFriendlyName + " - " + launcherConfig.ActiveBuildMajor.Id
                     + " " + launcherConfig.ActiveBuildMinor.Id + " [" + launcherConfig.ActiveProfile.Id + "]"
-                    + " - " + projectNameInfo + " [" + ConfigProvider.Branch.Name + "]";
+                    + (ConfigProvider == null ? "" : " - " + projectNameInfo + " [" + ConfigProvider.Branch.Name + "]");
 
                 RsMenuItem focusItem = TrayIcon.MakeMenuItem("Show " + Launcher.AppFriendlyName + " Window",
                                                              OnFocusLaunchedApp);
