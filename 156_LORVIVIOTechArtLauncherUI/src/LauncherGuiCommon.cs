@@ -265,8 +265,8 @@ namespace LORVIVIO.TechArt.Launcher.UI
         {
             splashScreenViewModel.ApplicationDeveloper = launcher.AppDeveloperFriendlyName;
             splashScreenViewModel.ApplicationTitle = launcher.AppFriendlyName;
-            string projectName = configProvider.Project.FriendlyName;
-            if (configProvider.Project is IProjectDLC dlcProject)
+            string projectName = configProvider?.Project.FriendlyName;
+            if (configProvider?.Project is IProjectDLC dlcProject)
             {
                 // DLC projects show as "Core - DLC" so the base project is visible on the splash
                 // screen.
@@ -275,7 +275,10 @@ namespace LORVIVIO.TechArt.Launcher.UI
             splashScreenViewModel.ApplicationMajorVersionTitle = launcherConfig.ActiveBuildMajor.Id;
             splashScreenViewModel.ApplicationMinorVersionTitle = launcherConfig.ActiveBuildMinor.FriendlyName;
             splashScreenViewModel.ApplicationProfileTitle = launcherConfig.ActiveProfile.Id;
-            splashScreenViewModel.ProjectName = $"{projectName} - {configProvider.Config.CurrentToolsBranch.FriendlyName}";
+            if (configProvider != null)
+            {
+                splashScreenViewModel.ProjectName = $"{projectName} - {configProvider.Config.CurrentToolsBranch.FriendlyName}";
+            }
         }
 
         internal static void OnLauncherLaunchComplete(Dispatcher dispatcher, ILog log, SplashScreenViewModel splashScreenViewModel, EventHandler layoutUpdatedCallback, LauncherParameters launcherParameters)
