@@ -192,6 +192,24 @@ namespace LORVIVIO.Tests.TechArtLauncherMotionbuilder
             }
         }
 
+        /// <summary>
+        /// A user configuration file read and written back: a section name may hold a hyphen or a
+        /// zero, and a value holding bracketed text stays a value.
+        /// </summary>
+        [Fact]
+        public void ConfigurationFileKeepsHyphenatedSectionsAndBracketedValues()
+        {
+            String path = Path.Combine(_dir, "config", "user", "HOST.APPLICATION.txt");
+            File.WriteAllText(path, "[Application]\nWidth = 1920\n[Audio-Device0]\nName = Out\n[Python]\nPath = C:\\[x]\\lib\nMode = 1\n");
+
+            ConfigurationFile file = new ConfigurationFile();
+            file.Load(path);
+            file.Save(path);
+
+            Assert.Equal(new[] { "Config File Version 1", "", "[Application]", "Width = 1920", "", "[Audio-Device0]", "Name = Out", "",
+                "[Python]", "Mode = 1", "Path = C:\\[x]\\lib", "" }, File.ReadAllLines(path));
+        }
+
         [Fact]
         public void MajorBuildWithoutProductKeyStopsBeforeTheHostStarts()
         {
