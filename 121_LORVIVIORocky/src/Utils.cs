@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Net;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -62,7 +63,7 @@ namespace LORVIVIO.Rocky
 			var z = 0.0;
 			// The && chain stops at the first failure, so later coordinates stay 0.0 even if their
 			// strings are valid.
-			var result = double.TryParse(strX, out x) && double.TryParse(strY, out y) && double.TryParse(strZ, out z);
+			var result = double.TryParse(strX, NumberStyles.Float, CultureInfo.InvariantCulture, out x) && double.TryParse(strY, NumberStyles.Float, CultureInfo.InvariantCulture, out y) && double.TryParse(strZ, NumberStyles.Float, CultureInfo.InvariantCulture, out z);
 
 			point = new System.Windows.Media.Media3D.Point3D(x, y, z);
 			return result;
@@ -92,7 +93,7 @@ namespace LORVIVIO.Rocky
 				// ten tokens keep Heading at 0.
 				if (tokens.Length >= 10)
 				{
-					double.TryParse(tokens[9], out pl.Heading);
+					double.TryParse(tokens[9], NumberStyles.Float, CultureInfo.InvariantCulture, out pl.Heading);
 				}
 			}
 			return pl;
@@ -118,8 +119,8 @@ namespace LORVIVIO.Rocky
 				var tokens = response.Split(new char[] { ',' });
 				var rot = new CamRotation();
 				if (tokens.Length >= 2 &&
-					double.TryParse(tokens[0], out rot.Heading) &&
-					double.TryParse(tokens[1], out rot.Pitch))
+					double.TryParse(tokens[0], NumberStyles.Float, CultureInfo.InvariantCulture, out rot.Heading) &&
+					double.TryParse(tokens[1], NumberStyles.Float, CultureInfo.InvariantCulture, out rot.Pitch))
 				{
 					return rot;
 				}
