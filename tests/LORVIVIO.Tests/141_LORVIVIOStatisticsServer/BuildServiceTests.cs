@@ -144,6 +144,27 @@ namespace LORVIVIO.Tests.StatsServer
         }
 
         [Fact]
+        public void LevelSpawnPointsAreQueriedBackWithTheLevelStat()
+        {
+            WithServices((builds, levels, vehicles) =>
+            {
+                string build = NewHash();
+                string level = NewHash();
+                builds.PutAsset(build, new BuildDto { Identifier = build, Name = "build" });
+                levels.PutAsset(level, new LevelDto { Identifier = level, Name = "testbed" });
+                builds.CreateLevelStat(build, level, new LevelStatBundleDto { ImageBugstarId = long.Parse(level), ImageData = new byte[] { 1 } });
+
+                SpawnPointStatDtos spawnPoints = new SpawnPointStatDtos();
+                spawnPoints.Items.Add(new SpawnPointStatDto { Name = "start", LevelIdentifier = level, Position = new Vector3f(1, 2, 3) });
+                builds.CreateSpawnPointStats(build, level, spawnPoints);
+
+                LevelStatDto stat = builds.GetMultipleLevelStats(build, new StreamableStatFetchDto(
+                    new List<uint> { uint.Parse(level) }, new List<StreamableStat> { StreamableLevelStat.SpawnPoints })).Single();
+                Assert.Equal(2f, Assert.Single(stat.SpawnPoints).Position.Y);
+            });
+        }
+
+        [Fact]
         public void MapHierarchyCreatedForABuildIsQueriedBackAndReplacedWhole()
         {
             WithServices((builds, levels, vehicles) =>
