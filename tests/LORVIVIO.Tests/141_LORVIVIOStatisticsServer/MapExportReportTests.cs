@@ -65,5 +65,48 @@ namespace LORVIVIO.Tests.StatsServer
                 }
             });
         }
+
+        [Fact]
+        public void DailySummaryListsEachSectionExportWithItsTime()
+        {
+            OwnThread.Run(() =>
+            {
+                IServer server = GameAssetServiceTests.Server();
+                string user = "exporter" + Guid.NewGuid().ToString("N");
+                DateTime start = new DateTime(2001, 2, 4, 10, 0, 0);
+                MapExportStatService exports = new MapExportStatService(server);
+                MapExportStatDto export = exports.CreateMapExportStat(new MapExportStatDto
+                {
+                    Start = start,
+                    Username = user,
+                    MachineName = "builder",
+                    ExportType = "Everything",
+                    Platforms = new List<LORVIVIO.Platform.Platform>(),
+                    SectionNames = new List<string>(),
+                });
+                exports.CreateSectionExportStat(export.Id.ToString(), new SectionExportStatDto { Start = start, End = start.AddSeconds(60), Success = true });
+
+                Uri address = GameAssetServiceTests.FreeAddress("Report.svc");
+                ServiceHost host = LocalSite.Open(typeof(ReportService), address);
+                try
+                {
+                    using (ReportClient reports = new ReportClient(new BasicHttpBinding(), new EndpointAddress(address), false))
+                    {
+                        List<ReportParameter> parameters = reports.GetReportParameters("MapExportsDailySummary");
+                        parameters.Single(item => item.Name == "Date").Value = start.Date.ToString("yyyy-MM-dd");
+                        parameters.Where(item => item.Name == "HourOffset").ToList().ForEach(item => item.Value = "0");
+
+                        DailySummary summary = (DailySummary)reports.RunReport("MapExportsDailySummary", true, parameters);
+                        var step = summary.ExportStats.Single(item => item.Username == user).SubSteps.Single();
+                        Assert.Equal("Unknown section export", step.Name);
+                        Assert.Equal(60.0, step.Time);
+                    }
+                }
+                finally
+                {
+                    host.Close();
+                }
+            });
+        }
     }
 }
