@@ -52,5 +52,35 @@ namespace LORVIVIO.Tests.StatsServer
                 }
             });
         }
+
+        [Fact]
+        public void ANewIdSentTwiceInOneListIsStoredOnce()
+        {
+            OwnThread.Run(() =>
+            {
+                IServer server = GameAssetServiceTests.Server();
+                Uri address = GameAssetServiceTests.FreeAddress("ProfileStat.svc");
+                ServiceHost host = BuildServiceTests.Open<IProfileStatService>(new ProfileStatService(server), address);
+                try
+                {
+                    using (ChannelFactory<IProfileStatService> factory = new ChannelFactory<IProfileStatService>(new BasicHttpBinding(), new EndpointAddress(address)))
+                    {
+                        IProfileStatService service = factory.CreateChannel();
+                        int id = new Random().Next(1, int.MaxValue);
+                        service.UpdateDefinitions(new List<ProfileStatDefinitionDto>
+                        {
+                            new ProfileStatDefinitionDto { TellavoId = id, Name = "KILLS", Type = "int", DefaultValue = "0" },
+                            new ProfileStatDefinitionDto { TellavoId = id, Name = "KILLS_MP", Type = "int", DefaultValue = "0" },
+                        });
+
+                        Assert.Equal("KILLS_MP", service.GetActiveDefinitions().Single(item => item.TellavoId == id).Name);
+                    }
+                }
+                finally
+                {
+                    host.Close();
+                }
+            });
+        }
     }
 }
