@@ -1,14 +1,18 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.ServiceModel;
+using System.Xml.Linq;
 using LORVIVIO.Statistics.Client.ServiceClients;
 using LORVIVIO.Statistics.Common.Config;
 using LORVIVIO.Statistics.Common.Dto.Reports;
+using LORVIVIO.Statistics.Common.Model.Leaderboard;
 using LORVIVIO.Statistics.Common.Model.Telemetry.Performance;
 using LORVIVIO.Tests.Configuration;
 using LORVIVIO.Tests.StatisticsConsole;
 using LORVIVIO.Tests.VerticaServices;
+using MySql.Data.MySqlClient;
 using Vertica.Data.VerticaClient;
 using Xunit;
 
@@ -67,6 +71,39 @@ namespace LORVIVIO.Tests.StatsServer
 
                     // A parameter left out is refused before the report runs.
                     Assert.ThrowsAny<FaultException>(() => { service.RunReport("VerticaMemoryShortfall", true, parameters.Skip(1).ToList()); });
+                }
+            });
+        }
+
+        [Fact]
+        public void MiniGameMedalReportRunsForAGamerWithTwoPlaythroughs()
+        {
+            OwnThread.Run(() =>
+            {
+                IVerticaServer vertica = new StatisticsConfig().DefaultServer.VerticaServer;
+                VerticaTestDatabase.Open(vertica).Dispose();
+                using (StatisticsSite site = new StatisticsSite())
+                using (ReportClient service = new ReportClient(new BasicHttpBinding { MaxReceivedMessageSize = Int32.MaxValue }, new EndpointAddress(new Uri(site.Address, "Report.svc")), false))
+                {
+                    // The server makes its tables on its first command; then the same gamer plays through
+                    // twice, as repeat players do.
+                    service.GetPresets();
+                    IServer server = GameAssetServiceTests.Server();
+                    string database = (string)XElement.Load(Path.Combine(site.Root, "etc", "statistics.xml")).Element("servers").Elements("server").Single(item => (string)item.Attribute("name") == "iis").Attribute("db_name");
+                    using (MySqlConnection connection = new MySqlConnection(String.Format(
+                        "Server={0};Database={1};Uid={2};Pwd={3};SslMode=None;AutoEnlist=false", server.DatabaseLocation, database, server.DatabaseUsername, server.DatabasePassword)))
+                    using (MySqlCommand command = new MySqlCommand("INSERT INTO PlaythroughUser (GamerHandle, LeaderboardVersion) VALUES (@handle, 1), (@handle, 1)", connection))
+                    {
+                        command.Parameters.AddWithValue("@handle", "alpha");
+                        connection.Open();
+                        command.ExecuteNonQuery();
+                    }
+
+                    List<ReportParameter> parameters = service.GetReportParameters("VerticaPerUserMiniGameMedals");
+                    parameters.ForEach(item => item.Value = item.Name == "GamerHandlePlatformPairs" ? "<alpha|PS3>" : null);
+                    List<PerUserMiniGameMedalStats> stats = (List<PerUserMiniGameMedalStats>)service.RunReport("VerticaPerUserMiniGameMedals", true, parameters);
+                    // No medals are recorded for the gamer, so the report answers with none.
+                    Assert.Empty(stats);
                 }
             });
         }
