@@ -129,7 +129,7 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Profile
                 parameters.SocialClubUsernames.Any() ||
                 parameters.GamerHandlePlatformPairs.Any())
             {
-                AddPlayerAccountJoin(dbQuery, platform, "p.PlayerAccountId");
+                AddPlayerAccountJoin(dbQuery, platform, "AllStats.PlayerAccountId");
 
                 if (parameters.AgeMin != null ||
                     parameters.AgeMax != null ||
@@ -163,7 +163,8 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Profile
 
             if (parameters.SocialClubUsernames.Any())
             {
-                dbQuery.Append(string.Format(" AND ra.Nickname IN ('{0}')",
+                dbQuery.Append((statNames.Any() || gamerHandles.Any() || parameters.CountryCodes.Any() ? " AND " : " WHERE "));
+                dbQuery.Append(string.Format(" ra.Nickname IN ('{0}')",
                     string.Join("', '", EscapeSqlLiterals(parameters.SocialClubUsernames))));
             }
 
