@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.ComponentModel.Composition;
 using System.Linq;
 using System.Text;
@@ -61,7 +62,7 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.Performance
             {
                 // The cutoff is partitioned by cutscene, so each cutscene is trimmed against its
                 // own fps distribution; 10 becomes 0.10.
-                sqlQuery.Append(String.Format(", PERCENTILE_DISC({0}) WITHIN GROUP(ORDER BY dl.fps) OVER (PARTITION BY dl.cut) AS LowerFpsPercentile ", parameters.LowerPercentileClamp / 100.0));
+                sqlQuery.Append(String.Format(CultureInfo.InvariantCulture, ", PERCENTILE_DISC({0}) WITHIN GROUP(ORDER BY dl.fps) OVER (PARTITION BY dl.cut) AS LowerFpsPercentile ", parameters.LowerPercentileClamp / 100.0));
                 // Strict comparison also removes frames equal to the cutoff, so with few samples a
                 // cutscene can lose all its rows and vanish from the result.
                 whereClauses.Add("fps > LowerFpsPercentile");
@@ -69,7 +70,7 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.Performance
             // A clamp of 0 or 100 skips that bound entirely.
             if (parameters.UpperPercentileClamp < 100)
             {
-                sqlQuery.Append(String.Format(", PERCENTILE_DISC({0}) WITHIN GROUP(ORDER BY dl.fps) OVER (PARTITION BY dl.cut) AS UpperFpsPercentile ", parameters.UpperPercentileClamp / 100.0));
+                sqlQuery.Append(String.Format(CultureInfo.InvariantCulture, ", PERCENTILE_DISC({0}) WITHIN GROUP(ORDER BY dl.fps) OVER (PARTITION BY dl.cut) AS UpperFpsPercentile ", parameters.UpperPercentileClamp / 100.0));
                 whereClauses.Add("fps < UpperFpsPercentile");
             }
             sqlQuery.Append(String.Format("FROM {0}.Telemetry_Gta5Debug_DRAW_LISTS dl ", platformSchema));
