@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using LORVIVIO.Statistics.Common.Dto;
@@ -86,7 +87,7 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.Performance
                 // The clamp is a whole percentage, so 5 becomes 0.05 for PERCENTILE_DISC. The
                 // cutoff is a value from the filtered rows' fps, computed per cutscene before the
                 // outer WHERE trims them.
-                sqlQuery.Append(String.Format(", PERCENTILE_DISC({0}) WITHIN GROUP(ORDER BY dl.fps) OVER (PARTITION BY dl.cut) AS LowerFpsPercentile ", parameters.LowerPercentileClamp / 100.0));
+                sqlQuery.Append(String.Format(CultureInfo.InvariantCulture, ", PERCENTILE_DISC({0}) WITHIN GROUP(ORDER BY dl.fps) OVER (PARTITION BY dl.cut) AS LowerFpsPercentile ", parameters.LowerPercentileClamp / 100.0));
                 // Strict comparison drops the frames equal to the cutoff too, not just those
                 // beyond it.
                 whereClauses.Add("fps > LowerFpsPercentile");
@@ -95,7 +96,7 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.Performance
             // range untrimmed.
             if (parameters.UpperPercentileClamp < 100)
             {
-                sqlQuery.Append(String.Format(", PERCENTILE_DISC({0}) WITHIN GROUP(ORDER BY dl.fps) OVER (PARTITION BY dl.cut) AS UpperFpsPercentile ", parameters.UpperPercentileClamp / 100.0));
+                sqlQuery.Append(String.Format(CultureInfo.InvariantCulture, ", PERCENTILE_DISC({0}) WITHIN GROUP(ORDER BY dl.fps) OVER (PARTITION BY dl.cut) AS UpperFpsPercentile ", parameters.UpperPercentileClamp / 100.0));
                 whereClauses.Add("fps < UpperFpsPercentile");
             }
             sqlQuery.Append(String.Format("FROM {0}.Telemetry_Gta5Debug_DRAW_LISTS dl ", platformSchema));
@@ -185,12 +186,12 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.Performance
             sqlQuery.Append("         dls.*, dl.fps ");
             if (parameters.LowerPercentileClamp > 0)
             {
-                sqlQuery.Append(String.Format(", PERCENTILE_DISC({0}) WITHIN GROUP(ORDER BY dl.fps) OVER (PARTITION BY dl.cut) AS LowerFpsPercentile ", parameters.LowerPercentileClamp / 100.0));
+                sqlQuery.Append(String.Format(CultureInfo.InvariantCulture, ", PERCENTILE_DISC({0}) WITHIN GROUP(ORDER BY dl.fps) OVER (PARTITION BY dl.cut) AS LowerFpsPercentile ", parameters.LowerPercentileClamp / 100.0));
                 whereClauses.Add("fps > LowerFpsPercentile");
             }
             if (parameters.UpperPercentileClamp < 100)
             {
-                sqlQuery.Append(String.Format(", PERCENTILE_DISC({0}) WITHIN GROUP(ORDER BY dl.fps) OVER (PARTITION BY dl.cut) AS UpperFpsPercentile ", parameters.UpperPercentileClamp / 100.0));
+                sqlQuery.Append(String.Format(CultureInfo.InvariantCulture, ", PERCENTILE_DISC({0}) WITHIN GROUP(ORDER BY dl.fps) OVER (PARTITION BY dl.cut) AS UpperFpsPercentile ", parameters.UpperPercentileClamp / 100.0));
                 whereClauses.Add("fps < UpperFpsPercentile");
             }
             sqlQuery.Append(String.Format("FROM {0}.Telemetry_Gta5Debug_DRAW_LISTS_DLS dls ", platformSchema));
