@@ -6,6 +6,7 @@ using System.ServiceModel;
 using LORVIVIO.Model.Common;
 using LORVIVIO.Statistics.Common;
 using LORVIVIO.Statistics.Common.Config;
+using LORVIVIO.Statistics.Common.Dto.GameAssetStats;
 using LORVIVIO.Statistics.Common.Model.Telemetry;
 using LORVIVIO.Statistics.Common.Model.Telemetry.Online;
 using LORVIVIO.Statistics.Common.Vertica.Dto.ReportParams;
@@ -21,7 +22,8 @@ namespace LORVIVIO.Tests.VerticaServices
     /// <summary>
     /// The Vertica reports, run through the hosted report service, against the tables of the
     /// service's schema: every report on the empty schema (as the web server stand-in hosts the
-    /// service), and the weather, earnings and mission participant reports on rows the test puts in.
+    /// service), and the weather, earnings, mission participant, betting and vehicle distance reports on rows
+    /// the test puts in.
     /// </summary>
     [Collection("RS_TOOLSROOT")]
     public class VerticaReportSchemaTests
@@ -89,6 +91,7 @@ namespace LORVIVIO.Tests.VerticaServices
                     Submit(conn, 22, 2, 5, 0, 21, job, null, 2);
                     // Gamer 1 bets 40 on match 5.
                     Submit(conn, 23, 1, 5, 0, 19, "INSERT INTO gta5_ps3.Telemetry_Gta5_TELLAVO_BET (SubmissionId, DateTime, Amount) VALUES (@id, @time, @b)", null, 40);
+                    VerticaTestDatabase.Execute(conn, "INSERT INTO ugc.gta5mission_metadata (PublicContentId, CreatedDate) VALUES ('M1', '2019-12-01')");
                 }
 
                 VerticaTestDatabase.WithReportService(server, client =>
@@ -125,6 +128,47 @@ namespace LORVIVIO.Tests.VerticaServices
                     HistoricalBettingStat bet = Assert.Single(((HistoricalBettingStats)client.RunReport(ReportNames.MPBettingReport, betting)).Values);
                     Assert.Equal(Day.AddMinutes(615), bet.StartInterval);
                     Assert.Equal(40m, bet.AmountBet);
+
+                    // A mission filter joins the bets to the mission's metadata: the bet's match has a job of M1.
+                    betting.UGCIdentifiers.Add("M1");
+                    Assert.Equal(1UL, Assert.Single(((HistoricalBettingStats)client.RunReport(ReportNames.NewBettingReport, betting)).Rakes).Value);
+
+                    // Bets are bucketed by the size asked for: 40 falls in the bucket from 25.
+                    MPAverageBetCountParams averageBets = new MPAverageBetCountParams { StartDate = Day, EndDate = Day.AddDays(1), BucketSize = 25 };
+                    averageBets.Platforms.Add(TELLAVOPlatform.PS3);
+                    Assert.Equal(25.0, Assert.Single((List<AverageBetStat>)client.RunReport(ReportNames.MPAverageBetCountReport, averageBets)).BucketMin);
+
+                    // With no platform asked for, no gamer is counted.
+                    Assert.Equal(0L, ((HistoricalConcurrentUserStats)client.RunReport(ReportNames.ConcurrentUsersReport,
+                        new HistoricalTelemetryParams { StartDate = Day, EndDate = Day.AddDays(1) })).UniqueGamers);
+                });
+            });
+        }
+
+        [Fact]
+        public void VehicleDistancesAreReadForTheListedVehicles()
+        {
+            OwnThread.Run(() =>
+            {
+                Assert.NotNull(ToolsRoot.Config);
+                IVerticaServer server = VerticaTestDatabase.OwnPort(new StatisticsConfig().DefaultServer.VerticaServer);
+                using (VerticaConnection conn = VerticaTestDatabase.Open(server))
+                {
+                    // Gamer 1 drives vehicle 1 for 5 and vehicle 2, which the report is not asked about, for 7.
+                    String drive = "INSERT INTO gta5_ps3.Telemetry_Gta5_VEHICLE_DIST_DRIVEN (SubmissionId, DateTime, name, dist) VALUES (@id, @time, @b, @a)";
+                    Submit(conn, 1, 1, 0, 0, 0, drive, 5.0, 1);
+                    Submit(conn, 2, 1, 0, 0, 1, drive, 7.0, 2);
+                }
+
+                VerticaTestDatabase.WithReportService(server, client =>
+                {
+                    VehicleTelemetryParams parameters = new VehicleTelemetryParams { StartDate = Day, EndDate = Day.AddDays(1) };
+                    parameters.Platforms.Add(TELLAVOPlatform.PS3);
+                    parameters.Vehicles.Add(1, VehicleCategory.Car);
+                    VehicleCategoryUsageStat cars = Assert.Single((List<VehicleCategoryUsageStat>)client.RunReport(ReportNames.VehicleDistanceDrivenReport, parameters));
+                    Assert.Equal(VehicleCategory.Car, cars.Category);
+                    Assert.Equal(5.0, cars.DistanceDriven);
+                    Assert.Equal(1u, Assert.Single(cars.PerVehicleStats).Hash);
                 });
             });
         }
