@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using Vertica.Data.VerticaClient;
@@ -148,7 +149,7 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Profile
             // Bucket key is the lower edge of the bucket, e.g. size 10 and summed value 37 gives
             // 30. BucketSize is written straight into the SQL text, so its string form must be a
             // valid numeric literal.
-            builder.Append(String.Format("FLOOR(SUM(Value) / {0}) * {0} AS Bucket ", parameters.BucketSize));
+            builder.Append(String.Format(CultureInfo.InvariantCulture, "FLOOR(SUM(Value) / {0}) * {0} AS Bucket ", parameters.BucketSize));
             builder.Append("FROM (");
             bool first = true;
             foreach (TELLAVOPlatform platform in parameters.Platforms.Where(item =>
