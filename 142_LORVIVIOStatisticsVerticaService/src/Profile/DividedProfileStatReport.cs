@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using LORVIVIO.TELLAVO;
@@ -140,7 +141,7 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Profile
             // BucketSize is formatted straight into the SQL, and {0} appears twice so the division
             // and the multiply use the same width.
             builder.Append(
-                String.Format(
+                String.Format(CultureInfo.InvariantCulture,
                 "FLOOR((PerGamerNumeratorStats.SummedValues / PerGamerDenominatorStats.SummedValues) / {0}) * {0} AS Bucket ",
                 parameters.BucketSize));
             builder.Append("FROM (");
