@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using System.ServiceModel;
+using System.ServiceModel.Description;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Services.Configuration;
 using LORVIVIO.Services.Configuration.Deployment;
@@ -61,6 +63,15 @@ namespace LORVIVIO.Tests.DeploymentClients
             AssertSameNamespace(typeof(ClientContracts.IDeploymentQueryService), typeof(ClientContracts.Server.IDeploymentQueryService));
             AssertSameNamespace(typeof(ClientContracts.IDeploymentMinimalQueryService), typeof(ClientContracts.Server.IDeploymentMinimalQueryService));
             AssertSameNamespace(typeof(ClientContracts.IDeploymentCachedQueryService), typeof(ClientContracts.Server.IDeploymentCachedQueryService));
+        }
+
+        [Fact]
+        public void EveryMethodOfTheMinimalQueryServiceContractIsAnOperation()
+        {
+            Type contract = typeof(ClientContracts.Server.IDeploymentMinimalQueryService);
+            ContractDescription description = ContractDescription.GetContract(contract);
+            foreach (MethodInfo method in contract.GetMethods())
+                Assert.NotNull(description.Operations.Find(method.Name));
         }
 
         /// <summary>
