@@ -6,6 +6,8 @@ using LORVIVIO.ManagedRage;
 using LORVIVIO.Model.Common.Mission;
 using LORVIVIO.Statistics.Common;
 using LORVIVIO.Statistics.Common.Dto.Enums;
+using LORVIVIO.Statistics.Common.Dto.GameAssetStats.Bundles;
+using LORVIVIO.Statistics.Common.Dto.Telemetry.Events;
 using LORVIVIO.Statistics.Common.Dto.Telemetry.Raw;
 using LORVIVIO.Statistics.Common.Model.Telemetry;
 using Xunit;
@@ -78,6 +80,31 @@ namespace LORVIVIO.Tests.StatisticsCommon
                 Assert.Equal("intro", received.CutsceneName);
                 Assert.Equal(sent.Timestamp, received.Timestamp);
                 Assert.Equal(0, received.Id);
+            }
+        }
+
+        [Fact]
+        public void CheckpointsAndPortalNamesTravelWithTheirDtos()
+        {
+            CheckpointEventDto checkpoint = RoundTrip<TelemetryEventDto, CheckpointEventDto>(new CheckpointEventDto { Checkpoint = 4, PreviousCheckpoint = 3 });
+            Assert.Equal(4u, checkpoint.Checkpoint);
+            Assert.Equal(3u, checkpoint.PreviousCheckpoint);
+
+            PortalStatDto portal = RoundTrip<PortalStatDto, PortalStatDto>(new PortalStatDto { Name = "door_01", RoomAIdentifier = 1, RoomBIdentifier = 2 });
+            Assert.Equal("door_01", portal.Name);
+        }
+
+        /// <summary>
+        /// Sends a DTO through the data contract serializer as the given contract type.
+        /// </summary>
+        private static TReceived RoundTrip<TContract, TReceived>(TContract sent)
+        {
+            DataContractSerializer serializer = new DataContractSerializer(typeof(TContract));
+            using (MemoryStream stream = new MemoryStream())
+            {
+                serializer.WriteObject(stream, sent);
+                stream.Position = 0;
+                return Assert.IsType<TReceived>(serializer.ReadObject(stream));
             }
         }
 
