@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Runtime.Remoting.Channels;
 using System.Xml.Linq;
@@ -89,7 +90,7 @@ namespace LORVIVIO.Statistics.Client.Common
                     continue;
                 }
                 // Build text is parsed as a float, so "12.5" sorts above "12" and below "13".
-                float number = float.Parse(testSession.Build);
+                float number = float.Parse(testSession.Build, CultureInfo.InvariantCulture);
                 Log.Log__Message("{0} {1}", statFile, number);
 
                 // A higher build number discards every session gathered for lower builds. For
