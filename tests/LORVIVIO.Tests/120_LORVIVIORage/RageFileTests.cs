@@ -28,6 +28,27 @@ namespace LORVIVIO.Tests.Rage
             Directory.Delete(m_Dir, true);
         }
 
+        /// <summary>
+        /// Saves the mesh as an ASCII file and reads it back into a new mesh.
+        /// </summary>
+        private static Mesh SaveAndLoad(Mesh mesh, string filename)
+        {
+            BaseTokenizer writer = TokenUtility.CreateTokenizedFile(filename, TokenizerType.ASCII);
+            MeshSerialiser save = new MeshSerialiser(ref writer, true);
+            mesh.Serialise(ref save);
+            writer.Save();
+            writer.Dispose();
+
+            Mesh loaded = new Mesh();
+            using (BaseTokenizer reader = TokenUtility.OpenTokenizedFile(filename))
+            {
+                BaseTokenizer tokenizer = reader;
+                MeshSerialiser load = new MeshSerialiser(ref tokenizer, false);
+                loaded.Serialise(ref load);
+            }
+            return loaded;
+        }
+
         private static Vertex MakeVertex(float x)
         {
             Vertex vertex = new Vertex();
@@ -57,19 +78,7 @@ namespace LORVIVIO.Tests.Rage
             mesh.BoxSize = new Vector3f(1.0f, 0.0f, 0.0f);
 
             string filename = Path.Combine(m_Dir, "body.mesh");
-            BaseTokenizer writer = TokenUtility.CreateTokenizedFile(filename, TokenizerType.ASCII);
-            MeshSerialiser save = new MeshSerialiser(ref writer, true);
-            mesh.Serialise(ref save);
-            writer.Save();
-            writer.Dispose();
-
-            Mesh loaded = new Mesh();
-            using (BaseTokenizer reader = TokenUtility.OpenTokenizedFile(filename))
-            {
-                BaseTokenizer tokenizer = reader;
-                MeshSerialiser load = new MeshSerialiser(ref tokenizer, false);
-                loaded.Serialise(ref load);
-            }
+            Mesh loaded = SaveAndLoad(mesh, filename);
 
             Assert.Equal(12, Mesh.Version);
             Assert.Equal(1, loaded.Skinned);
@@ -103,19 +112,7 @@ namespace LORVIVIO.Tests.Rage
             Mesh.BlendTargetCount = 1;
             try
             {
-                BaseTokenizer writer = TokenUtility.CreateTokenizedFile(filename, TokenizerType.ASCII);
-                MeshSerialiser save = new MeshSerialiser(ref writer, true);
-                mesh.Serialise(ref save);
-                writer.Save();
-                writer.Dispose();
-
-                Mesh loaded = new Mesh();
-                using (BaseTokenizer reader = TokenUtility.OpenTokenizedFile(filename))
-                {
-                    BaseTokenizer tokenizer = reader;
-                    MeshSerialiser load = new MeshSerialiser(ref tokenizer, false);
-                    loaded.Serialise(ref load);
-                }
+                Mesh loaded = SaveAndLoad(mesh, filename);
 
                 Assert.Equal(new[] { "smile" }, loaded.BlendTargetNames);
                 Vertex vertex = loaded.Mtls.Single().Verts.Single();

@@ -20,41 +20,45 @@ namespace LORVIVIO.Tests.StatsServer
         [Fact]
         public void DefinitionsNoLongerSentAreDeactivatedAndResentOnesUpdated()
         {
-            OwnThread.Run(() =>
+            OnService(service =>
             {
-                IServer server = GameAssetServiceTests.Server();
-                Uri address = GameAssetServiceTests.FreeAddress("ProfileStat.svc");
-                ServiceHost host = BuildServiceTests.Open<IProfileStatService>(new ProfileStatService(server), address);
-                try
+                int first = new Random().Next(1, int.MaxValue - 1);
+                service.UpdateDefinitions(new List<ProfileStatDefinitionDto>
                 {
-                    using (ChannelFactory<IProfileStatService> factory = new ChannelFactory<IProfileStatService>(new BasicHttpBinding(), new EndpointAddress(address)))
-                    {
-                        IProfileStatService service = factory.CreateChannel();
-                        int first = new Random().Next(1, int.MaxValue - 1);
-                        service.UpdateDefinitions(new List<ProfileStatDefinitionDto>
-                        {
-                            new ProfileStatDefinitionDto { TellavoId = first, Name = "CASH", Type = "int", DefaultValue = "0" },
-                            new ProfileStatDefinitionDto { TellavoId = first + 1, Name = "RANK", Type = "int", DefaultValue = "1" },
-                        });
-                        service.UpdateDefinitions(new List<ProfileStatDefinitionDto>
-                        {
-                            new ProfileStatDefinitionDto { TellavoId = first + 1, Name = "RANK_MP", Type = "int", DefaultValue = "1" },
-                        });
+                    new ProfileStatDefinitionDto { TellavoId = first, Name = "CASH", Type = "int", DefaultValue = "0" },
+                    new ProfileStatDefinitionDto { TellavoId = first + 1, Name = "RANK", Type = "int", DefaultValue = "1" },
+                });
+                service.UpdateDefinitions(new List<ProfileStatDefinitionDto>
+                {
+                    new ProfileStatDefinitionDto { TellavoId = first + 1, Name = "RANK_MP", Type = "int", DefaultValue = "1" },
+                });
 
-                        ProfileStatDefinitionDto active = service.GetActiveDefinitions().Single(item => item.TellavoId == first || item.TellavoId == first + 1);
-                        Assert.Equal(first + 1, active.TellavoId);
-                        Assert.Equal("RANK_MP", active.Name);
-                    }
-                }
-                finally
-                {
-                    host.Close();
-                }
+                ProfileStatDefinitionDto active = service.GetActiveDefinitions().Single(item => item.TellavoId == first || item.TellavoId == first + 1);
+                Assert.Equal(first + 1, active.TellavoId);
+                Assert.Equal("RANK_MP", active.Name);
             });
         }
 
         [Fact]
         public void ANewIdSentTwiceInOneListIsStoredOnce()
+        {
+            OnService(service =>
+            {
+                int id = new Random().Next(1, int.MaxValue);
+                service.UpdateDefinitions(new List<ProfileStatDefinitionDto>
+                {
+                    new ProfileStatDefinitionDto { TellavoId = id, Name = "KILLS", Type = "int", DefaultValue = "0" },
+                    new ProfileStatDefinitionDto { TellavoId = id, Name = "KILLS_MP", Type = "int", DefaultValue = "0" },
+                });
+
+                Assert.Equal("KILLS_MP", service.GetActiveDefinitions().Single(item => item.TellavoId == id).Name);
+            });
+        }
+
+        /// <summary>
+        /// Hosts the service over the server's database and hands a client of it to the test, on a thread of its own.
+        /// </summary>
+        private static void OnService(Action<IProfileStatService> use)
         {
             OwnThread.Run(() =>
             {
@@ -65,15 +69,7 @@ namespace LORVIVIO.Tests.StatsServer
                 {
                     using (ChannelFactory<IProfileStatService> factory = new ChannelFactory<IProfileStatService>(new BasicHttpBinding(), new EndpointAddress(address)))
                     {
-                        IProfileStatService service = factory.CreateChannel();
-                        int id = new Random().Next(1, int.MaxValue);
-                        service.UpdateDefinitions(new List<ProfileStatDefinitionDto>
-                        {
-                            new ProfileStatDefinitionDto { TellavoId = id, Name = "KILLS", Type = "int", DefaultValue = "0" },
-                            new ProfileStatDefinitionDto { TellavoId = id, Name = "KILLS_MP", Type = "int", DefaultValue = "0" },
-                        });
-
-                        Assert.Equal("KILLS_MP", service.GetActiveDefinitions().Single(item => item.TellavoId == id).Name);
+                        use(factory.CreateChannel());
                     }
                 }
                 finally

@@ -5,6 +5,7 @@ using LORVIVIO.Statistics.Common.Config;
 using LORVIVIO.Statistics.Common.Dto.ProfileStats;
 using LORVIVIO.Statistics.Common.Vertica.Dto.ReportParams;
 using LORVIVIO.Statistics.Common.Vertica.Report;
+using LORVIVIO.Statistics.Common.Vertica.ServiceContract;
 using LORVIVIO.TELLAVO;
 using LORVIVIO.Tests.Configuration;
 using Vertica.Data.VerticaClient;
@@ -24,100 +25,94 @@ namespace LORVIVIO.Tests.VerticaServices
         [Fact]
         public void CombinedProfileStatsAreBucketedThroughTheService()
         {
-            OwnThread.Run(() =>
+            WithPreparedReportService(client =>
             {
-                Assert.NotNull(ToolsRoot.Config);
-                IVerticaServer server = VerticaTestDatabase.OwnPort(new StatisticsConfig().DefaultServer.VerticaServer);
-                PrepareDatabase(server);
-
-                VerticaTestDatabase.WithReportService(server, client =>
+                CombinedProfileStatParams parameters = new CombinedProfileStatParams
                 {
-                    CombinedProfileStatParams parameters = new CombinedProfileStatParams
-                    {
-                        StatNames = new List<Tuple<String, String>> { Tuple.Create(TestStat, "0") },
-                        IgnoreDefaultValues = true,
-                        BucketSize = 10
-                    };
-                    parameters.Platforms.Add(TELLAVOPlatform.PS3);
+                    StatNames = new List<Tuple<String, String>> { Tuple.Create(TestStat, "0") },
+                    IgnoreDefaultValues = true,
+                    BucketSize = 10
+                };
+                parameters.Platforms.Add(TELLAVOPlatform.PS3);
 
-                    List<ProfileStatDto> buckets = (List<ProfileStatDto>)client.RunReport(ReportNames.CombinedProfileStatReport, parameters);
+                List<ProfileStatDto> buckets = (List<ProfileStatDto>)client.RunReport(ReportNames.CombinedProfileStatReport, parameters);
 
-                    // Only each gamer's latest value counts: alpha's 12 (not its older 5) and
-                    // beta's 17 share the 10-20 bucket, gamma's 25 is alone in 20-30.
-                    Assert.Equal(2, buckets.Count);
-                    Assert.Equal(10.0, buckets[0].BucketMin);
-                    Assert.Equal("29", buckets[0].Total);
-                    Assert.Equal("2", buckets[0].YValue);
-                    Assert.Equal(20.0, buckets[1].BucketMin);
-                    Assert.Equal("25", buckets[1].Total);
-                    Assert.Equal("1", buckets[1].YValue);
+                // Only each gamer's latest value counts: alpha's 12 (not its older 5) and
+                // beta's 17 share the 10-20 bucket, gamma's 25 is alone in 20-30.
+                Assert.Equal(2, buckets.Count);
+                Assert.Equal(10.0, buckets[0].BucketMin);
+                Assert.Equal("29", buckets[0].Total);
+                Assert.Equal("2", buckets[0].YValue);
+                Assert.Equal(20.0, buckets[1].BucketMin);
+                Assert.Equal("25", buckets[1].Total);
+                Assert.Equal("1", buckets[1].YValue);
 
-                    // A report given another report's parameters is refused, not run.
-                    Assert.Throws<FaultException>(() => client.RunReport(ReportNames.CombinedProfileStatReport,
-                        new PerformanceParams { Platform = TELLAVOPlatform.PS3 }));
-                });
+                // A report given another report's parameters is refused, not run.
+                Assert.Throws<FaultException>(() => client.RunReport(ReportNames.CombinedProfileStatReport,
+                    new PerformanceParams { Platform = TELLAVOPlatform.PS3 }));
             });
         }
 
         [Fact]
         public void CombinedProfileStatDefaultsOfMissingGamersFillTheBucketOfTheDefault()
         {
-            OwnThread.Run(() =>
+            WithPreparedReportService(client =>
             {
-                Assert.NotNull(ToolsRoot.Config);
-                IVerticaServer server = VerticaTestDatabase.OwnPort(new StatisticsConfig().DefaultServer.VerticaServer);
-                PrepareDatabase(server);
-
-                VerticaTestDatabase.WithReportService(server, client =>
+                // Four gamers are counted and three have the stat, so one gamer gets its default 35.
+                CombinedProfileStatParams parameters = new CombinedProfileStatParams
                 {
-                    // Four gamers are counted and three have the stat, so one gamer gets its default 35.
-                    CombinedProfileStatParams parameters = new CombinedProfileStatParams
-                    {
-                        StatNames = new List<Tuple<String, String>> { Tuple.Create(TestStat, "35") },
-                        BucketSize = 10
-                    };
-                    parameters.Platforms.Add(TELLAVOPlatform.PS3);
+                    StatNames = new List<Tuple<String, String>> { Tuple.Create(TestStat, "35") },
+                    BucketSize = 10
+                };
+                parameters.Platforms.Add(TELLAVOPlatform.PS3);
 
-                    List<ProfileStatDto> buckets = (List<ProfileStatDto>)client.RunReport(ReportNames.CombinedProfileStatReport, parameters);
-                    Assert.Equal(3, buckets.Count);
-                    Assert.Equal(30.0, buckets[2].BucketMin);
-                    Assert.Equal("35", buckets[2].Total);
-                    Assert.Equal("1", buckets[2].YValue);
+                List<ProfileStatDto> buckets = (List<ProfileStatDto>)client.RunReport(ReportNames.CombinedProfileStatReport, parameters);
+                Assert.Equal(3, buckets.Count);
+                Assert.Equal(30.0, buckets[2].BucketMin);
+                Assert.Equal("35", buckets[2].Total);
+                Assert.Equal("1", buckets[2].YValue);
 
-                    // Without a bucket size the default joins the single bucket.
-                    parameters.BucketSize = null;
-                    buckets = (List<ProfileStatDto>)client.RunReport(ReportNames.CombinedProfileStatReport, parameters);
-                    ProfileStatDto bucket = Assert.Single(buckets);
-                    Assert.Equal("89", bucket.Total);
-                    Assert.Equal("4", bucket.YValue);
-                });
+                // Without a bucket size the default joins the single bucket.
+                parameters.BucketSize = null;
+                buckets = (List<ProfileStatDto>)client.RunReport(ReportNames.CombinedProfileStatReport, parameters);
+                ProfileStatDto bucket = Assert.Single(buckets);
+                Assert.Equal("89", bucket.Total);
+                Assert.Equal("4", bucket.YValue);
             });
         }
 
         [Fact]
         public void HistoricalProfileStatsAreFilteredByCountryAlone()
         {
+            WithPreparedReportService(client =>
+            {
+                // Of the accounts only account 1 is in GB, so its walking time is the one value.
+                HistoricalProfileStatParams parameters = new HistoricalProfileStatParams
+                {
+                    StartDate = new DateTime(2020, 1, 1),
+                    EndDate = new DateTime(2020, 1, 2),
+                    SampleIntervalMinutes = 60
+                };
+                parameters.Platforms.Add(TELLAVOPlatform.PS3);
+                parameters.CountryCodes.Add("GB");
+
+                List<ProfileStatHistoricalDto> values = (List<ProfileStatHistoricalDto>)client.RunReport(ReportNames.HistoricalProfileStatReport, parameters);
+                Assert.Equal("1", Assert.Single(values).Value);
+            });
+        }
+
+        /// <summary>
+        /// Prepares the database on a Vertica server of the test's own and hands a client of the hosted report
+        /// service to the test, on a thread of its own.
+        /// </summary>
+        private static void WithPreparedReportService(Action<IReportService> action)
+        {
             OwnThread.Run(() =>
             {
                 Assert.NotNull(ToolsRoot.Config);
                 IVerticaServer server = VerticaTestDatabase.OwnPort(new StatisticsConfig().DefaultServer.VerticaServer);
                 PrepareDatabase(server);
-
-                VerticaTestDatabase.WithReportService(server, client =>
-                {
-                    // Of the accounts only account 1 is in GB, so its walking time is the one value.
-                    HistoricalProfileStatParams parameters = new HistoricalProfileStatParams
-                    {
-                        StartDate = new DateTime(2020, 1, 1),
-                        EndDate = new DateTime(2020, 1, 2),
-                        SampleIntervalMinutes = 60
-                    };
-                    parameters.Platforms.Add(TELLAVOPlatform.PS3);
-                    parameters.CountryCodes.Add("GB");
-
-                    List<ProfileStatHistoricalDto> values = (List<ProfileStatHistoricalDto>)client.RunReport(ReportNames.HistoricalProfileStatReport, parameters);
-                    Assert.Equal("1", Assert.Single(values).Value);
-                });
+                VerticaTestDatabase.WithReportService(server, action);
             });
         }
 
