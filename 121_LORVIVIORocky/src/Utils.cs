@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Net;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -35,12 +36,24 @@ namespace LORVIVIO.Rocky
         public static async void WarpToLocationInGame(IPAddress ip, System.Windows.Media.Media3D.Point3D pos, double heading = 0.0)
         {
             // The 0.### format keeps at most three decimals, so 12.34567 is sent as 12.346.
-            await GameSendRestRequest(ip, $"Player/Warp?x={pos.X:0.###}&y={pos.Y:0.###}&z={pos.Z:0.###}&h={heading:0.###}");
+            try
+            {
+                await GameSendRestRequest(ip, FormattableString.Invariant($"Player/Warp?x={pos.X:0.###}&y={pos.Y:0.###}&z={pos.Z:0.###}&h={heading:0.###}"));
+            }
+            catch (Exception ex) when (ex is HttpRequestException || ex is TaskCanceledException)
+            {
+            }
         }
 
         public static async void GamePickerEntitySelect(IPAddress ip, ulong entityID)
 		{
-			await GameSendRestRequest(ip, $"Entity/Select?id={entityID}");
+			try
+			{
+				await GameSendRestRequest(ip, $"Entity/Select?id={entityID}");
+			}
+			catch (Exception ex) when (ex is HttpRequestException || ex is TaskCanceledException)
+			{
+			}
 		}
 
 		private static bool TryParse(string strX, string strY, string strZ, out System.Windows.Media.Media3D.Point3D point)
@@ -50,7 +63,7 @@ namespace LORVIVIO.Rocky
 			var z = 0.0;
 			// The && chain stops at the first failure, so later coordinates stay 0.0 even if their
 			// strings are valid.
-			var result = double.TryParse(strX, out x) && double.TryParse(strY, out y) && double.TryParse(strZ, out z);
+			var result = double.TryParse(strX, NumberStyles.Float, CultureInfo.InvariantCulture, out x) && double.TryParse(strY, NumberStyles.Float, CultureInfo.InvariantCulture, out y) && double.TryParse(strZ, NumberStyles.Float, CultureInfo.InvariantCulture, out z);
 
 			point = new System.Windows.Media.Media3D.Point3D(x, y, z);
 			return result;
@@ -80,7 +93,7 @@ namespace LORVIVIO.Rocky
 				// ten tokens keep Heading at 0.
 				if (tokens.Length >= 10)
 				{
-					double.TryParse(tokens[9], out pl.Heading);
+					double.TryParse(tokens[9], NumberStyles.Float, CultureInfo.InvariantCulture, out pl.Heading);
 				}
 			}
 			return pl;
@@ -106,8 +119,8 @@ namespace LORVIVIO.Rocky
 				var tokens = response.Split(new char[] { ',' });
 				var rot = new CamRotation();
 				if (tokens.Length >= 2 &&
-					double.TryParse(tokens[0], out rot.Heading) &&
-					double.TryParse(tokens[1], out rot.Pitch))
+					double.TryParse(tokens[0], NumberStyles.Float, CultureInfo.InvariantCulture, out rot.Heading) &&
+					double.TryParse(tokens[1], NumberStyles.Float, CultureInfo.InvariantCulture, out rot.Pitch))
 				{
 					return rot;
 				}
@@ -119,7 +132,13 @@ namespace LORVIVIO.Rocky
 
 		public static async void GameSetCameraRotation(IPAddress ip, CamRotation rotation)
 		{
-			await GameSendRestRequest(ip, $"CameraControl/SetRotation?h={rotation.Heading:0.###}&p={rotation.Pitch:0.###}");
+			try
+			{
+				await GameSendRestRequest(ip, FormattableString.Invariant($"CameraControl/SetRotation?h={rotation.Heading:0.###}&p={rotation.Pitch:0.###}"));
+			}
+			catch (Exception ex) when (ex is HttpRequestException || ex is TaskCanceledException)
+			{
+			}
 		}
 
 		private static async Task<string> GameSendRestRequest(IPAddress ip, string msg)

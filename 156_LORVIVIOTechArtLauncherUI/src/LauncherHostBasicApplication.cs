@@ -224,7 +224,7 @@ namespace LORVIVIO.TechArt.Launcher.UI
             Boolean vcEnabled = true;
             // The global tools setting takes precedence; the command line option is only checked,
             // and only warned about, when version control is still enabled globally.
-            if (false == ConfigProvider.Config.VersionControlEnabled)
+            if (ConfigProvider != null && false == ConfigProvider.Config.VersionControlEnabled)
             {
                 Log.Warning("Perforce disabled through global tools setting. This may cause inconsistent behaviour or the launch may fail all together.");
                 vcEnabled = false;
@@ -294,15 +294,15 @@ namespace LORVIVIO.TechArt.Launcher.UI
 
             TrayIcon?.Dispatcher?.Invoke(() =>
             {
-                String projectNameInfo = ConfigProvider.Project.FriendlyName;
-                if (ConfigProvider.Project is IProjectDLC)
+                String projectNameInfo = ConfigProvider?.Project.FriendlyName;
+                if (ConfigProvider?.Project is IProjectDLC)
                 {
                     projectNameInfo = (ConfigProvider.Project as IProjectDLC).CoreProject.FriendlyName + " - " + projectNameInfo;
                 }
 
                 TrayIcon.ToolTipText = Launcher.AppFriendlyName + " - " + launcherConfig.ActiveBuildMajor.Id
                     + " " + launcherConfig.ActiveBuildMinor.Id + " [" + launcherConfig.ActiveProfile.Id + "]"
-                    + " - " + projectNameInfo + " [" + ConfigProvider.Branch.Name + "]";
+                    + (ConfigProvider == null ? "" : " - " + projectNameInfo + " [" + ConfigProvider.Branch.Name + "]");
 
                 RsMenuItem focusItem = TrayIcon.MakeMenuItem("Show " + Launcher.AppFriendlyName + " Window",
                                                              OnFocusLaunchedApp);
@@ -342,7 +342,7 @@ namespace LORVIVIO.TechArt.Launcher.UI
                 Int32 retryLaunch = 0;
                 // Only launchers that require tools config load it here; otherwise ConfigProvider
                 // stays unset, and members that read ConfigProvider.Config, such as
-                // CreateLauncherParameters and OnShowLauncherLog, depend on it being set.
+                // OnShowLauncherLog, depend on it being set.
                 if (this.Launcher.ToolsConfigRequired())
                 {
                     this.ConfigProvider = GetConfigProvider();

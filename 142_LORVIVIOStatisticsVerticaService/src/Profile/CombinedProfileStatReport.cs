@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using Vertica.Data.VerticaClient;
@@ -98,16 +99,17 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Profile
                     // default combined value by the number of missing gamers, first off make sure that a default
                     // bucket exists, if it doesn't add it now.
                     ProfileStatDto defaultBucket = results.FirstOrDefault(item =>
-                        item.BucketMin <= combinedDefaultValue &&
-                        item.BucketMax >= combinedDefaultValue);
+                        parameters.BucketSize == null ||
+                        (item.BucketMin <= combinedDefaultValue &&
+                        item.BucketMax >= combinedDefaultValue));
                     if (defaultBucket == null)
                     {
-                        // Bucket index matches the SQL bucket key, FLOOR(sum / size) * size
-                        // divided by size; e.g. default 25 with size 10 gives 2. With no bucket
+                        // Bucket start matches the SQL bucket key, FLOOR(sum / size) * size;
+                        // e.g. default 25 with size 10 gives 20. With no bucket
                         // size everything lands in bucket 0.
-                        double bucketIndex = parameters.BucketSize != null ?
-                            Math.Floor(combinedDefaultValue / (double)parameters.BucketSize) : 0;
-                        defaultBucket = new ProfileStatDto(bucketIndex,
+                        double bucketMin = parameters.BucketSize != null ?
+                            Math.Floor(combinedDefaultValue / (double)parameters.BucketSize) * (double)parameters.BucketSize : 0;
+                        defaultBucket = new ProfileStatDto(bucketMin,
                             parameters.BucketSize != null ? (double)parameters.BucketSize : 0);
                         results.Add(defaultBucket);
                     }
@@ -147,7 +149,7 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Profile
             // Bucket key is the lower edge of the bucket, e.g. size 10 and summed value 37 gives
             // 30. BucketSize is written straight into the SQL text, so its string form must be a
             // valid numeric literal.
-            builder.Append(String.Format("FLOOR(SUM(Value) / {0}) * {0} AS Bucket ", parameters.BucketSize));
+            builder.Append(String.Format(CultureInfo.InvariantCulture, "FLOOR(SUM(Value) / {0}) * {0} AS Bucket ", parameters.BucketSize));
             builder.Append("FROM (");
             bool first = true;
             foreach (TELLAVOPlatform platform in parameters.Platforms.Where(item =>

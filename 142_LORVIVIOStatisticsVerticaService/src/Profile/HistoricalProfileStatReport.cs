@@ -129,7 +129,7 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Profile
                 parameters.SocialClubUsernames.Any() ||
                 parameters.GamerHandlePlatformPairs.Any())
             {
-                AddPlayerAccountJoin(dbQuery, platform, "p.PlayerAccountId");
+                AddPlayerAccountJoin(dbQuery, platform, "AllStats.PlayerAccountId");
 
                 if (parameters.AgeMin != null ||
                     parameters.AgeMax != null ||
@@ -156,13 +156,15 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Profile
 
             if (parameters.CountryCodes.Any())
             {
-                dbQuery.Append(string.Format(" AND ra.CountryCode IN ('{0}')",
+                dbQuery.Append((statNames.Any() || gamerHandles.Any() ? " AND " : " WHERE "));
+                dbQuery.Append(string.Format(" ra.CountryCode IN ('{0}')",
                     string.Join("', '", EscapeSqlLiterals(parameters.CountryCodes))));
             }
 
             if (parameters.SocialClubUsernames.Any())
             {
-                dbQuery.Append(string.Format(" AND ra.Nickname IN ('{0}')",
+                dbQuery.Append((statNames.Any() || gamerHandles.Any() || parameters.CountryCodes.Any() ? " AND " : " WHERE "));
+                dbQuery.Append(string.Format(" ra.Nickname IN ('{0}')",
                     string.Join("', '", EscapeSqlLiterals(parameters.SocialClubUsernames))));
             }
 
@@ -186,20 +188,24 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Profile
             VerticaConnection conn,
             string dbQueryString)
         {
-            VerticaCommand command = conn.CreateCommand();
-            command.CommandText = dbQueryString;
-            command.Connection = conn;
-            VerticaDataReader reader = command.ExecuteReader();
             IList<PerIntervalData> results = new List<PerIntervalData>();
-            while (reader.Read())
+            using (VerticaCommand command = conn.CreateCommand())
             {
-                PerIntervalData result = new PerIntervalData();
-                result.Interval = reader.GetInt64(0);
-                if (reader[1] != DBNull.Value)
+                command.CommandText = dbQueryString;
+                command.Connection = conn;
+                using (VerticaDataReader reader = command.ExecuteReader())
                 {
-                    result.Value = reader.GetDouble(1);
+                    while (reader.Read())
+                    {
+                        PerIntervalData result = new PerIntervalData();
+                        result.Interval = reader.GetInt64(0);
+                        if (reader[1] != DBNull.Value)
+                        {
+                            result.Value = reader.GetDouble(1);
+                        }
+                        results.Add(result);
+                    }
                 }
-                results.Add(result);
             }
             return results;
         }

@@ -37,6 +37,13 @@ namespace LORVIVIO.Tests.Part117
         }
 
         [Fact]
+        public void BoundsDictionaryAndNavmeshKeepTheirOwnExtensions()
+        {
+            Assert.Equal("ibd", FileTypeUtils.GetExportExtension(FileType.BoundsDictionary));
+            Assert.Equal("inv", FileTypeUtils.GetExportExtension(FileType.Navmesh));
+        }
+
+        [Fact]
         public void GameFilenamesMapToPipelineFilenames()
         {
             Assert.Equal("$(build)/common/data/a.zip", Filename.GameToPipelineFilename("Common:/data/A.zip"));
@@ -50,6 +57,13 @@ namespace LORVIVIO.Tests.Part117
             Assert.True(Filename.IsVaultAssetPath("Asset:/Project/Thing"));
             Assert.Equal(new[] { "Asset:/Project/Thing" }, Filename.GetFullPaths(new[] { "Asset:/Project/Thing", "" }));
             Assert.True(Filename.ComparePaths("a/../b.txt", Path.GetFullPath("B.TXT")));
+        }
+
+        [Fact]
+        public void SiblingFolderSharingTheRootsNameIsNotASubPath()
+        {
+            Assert.False(Filename.IsSubPath(Path.Combine("data2", "a.txt"), "data"));
+            Assert.True(Filename.IsSubPath(Path.Combine("data", "a.txt"), "data"));
         }
 
 #pragma warning disable CS0618 // Filename.GetGuidPath is obsolete but still hands on to LocalPath.

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using LORVIVIO.Base.Math;
 using LORVIVIO.ManagedRage.File;
 using LORVIVIO.Rage;
@@ -25,6 +26,27 @@ namespace LORVIVIO.Tests.Rage
         public void Dispose()
         {
             Directory.Delete(m_Dir, true);
+        }
+
+        /// <summary>
+        /// Saves the mesh as an ASCII file and reads it back into a new mesh.
+        /// </summary>
+        private static Mesh SaveAndLoad(Mesh mesh, string filename)
+        {
+            BaseTokenizer writer = TokenUtility.CreateTokenizedFile(filename, TokenizerType.ASCII);
+            MeshSerialiser save = new MeshSerialiser(ref writer, true);
+            mesh.Serialise(ref save);
+            writer.Save();
+            writer.Dispose();
+
+            Mesh loaded = new Mesh();
+            using (BaseTokenizer reader = TokenUtility.OpenTokenizedFile(filename))
+            {
+                BaseTokenizer tokenizer = reader;
+                MeshSerialiser load = new MeshSerialiser(ref tokenizer, false);
+                loaded.Serialise(ref load);
+            }
+            return loaded;
         }
 
         private static Vertex MakeVertex(float x)
@@ -56,19 +78,7 @@ namespace LORVIVIO.Tests.Rage
             mesh.BoxSize = new Vector3f(1.0f, 0.0f, 0.0f);
 
             string filename = Path.Combine(m_Dir, "body.mesh");
-            BaseTokenizer writer = TokenUtility.CreateTokenizedFile(filename, TokenizerType.ASCII);
-            MeshSerialiser save = new MeshSerialiser(ref writer, true);
-            mesh.Serialise(ref save);
-            writer.Save();
-            writer.Dispose();
-
-            Mesh loaded = new Mesh();
-            using (BaseTokenizer reader = TokenUtility.OpenTokenizedFile(filename))
-            {
-                BaseTokenizer tokenizer = reader;
-                MeshSerialiser load = new MeshSerialiser(ref tokenizer, false);
-                loaded.Serialise(ref load);
-            }
+            Mesh loaded = SaveAndLoad(mesh, filename);
 
             Assert.Equal(12, Mesh.Version);
             Assert.Equal(1, loaded.Skinned);
@@ -84,6 +94,35 @@ namespace LORVIVIO.Tests.Rage
             Assert.Equal(2, last.Binding.Matrices.First());
             Assert.Equal(0.25f, last.Tex.Single().Y);
             Assert.Equal(1, readMaterial.TexSetCount);
+        }
+
+        [Fact]
+        public void MeshWithBlendTargetsIsReadBackIntoANewMesh()
+        {
+            Material material = new Material();
+            material.Name = "#0";
+            ((List<Vertex>)material.Verts).Add(MakeVertex(0.5f));
+            Mesh mesh = new Mesh();
+            ((List<Material>)mesh.Mtls).Add(material);
+            mesh.Sphere = new Vector4f(0.5f, 2.0f, -3.5f, 1.0f);
+            mesh.BoxSize = new Vector3f(0.0f, 0.0f, 0.0f);
+            ((List<string>)mesh.BlendTargetNames).Add("smile");
+
+            string filename = Path.Combine(m_Dir, "face.mesh");
+            Mesh.BlendTargetCount = 1;
+            try
+            {
+                Mesh loaded = SaveAndLoad(mesh, filename);
+
+                Assert.Equal(new[] { "smile" }, loaded.BlendTargetNames);
+                Vertex vertex = loaded.Mtls.Single().Verts.Single();
+                Assert.Equal(0.5f, vertex.Pos.X);
+                Assert.Single(vertex.BlendTargetDeltas);
+            }
+            finally
+            {
+                Mesh.BlendTargetCount = 0;
+            }
         }
 
         [Fact]
@@ -138,6 +177,55 @@ namespace LORVIVIO.Tests.Rage
             Assert.Equal(new[] { "default.sps", "glass.sps" }, reloaded.ShadingGroup.Shaders.Select(s => s.PresetName));
             Assert.Equal("glass.sva", reloaded.ShadingGroup.Shaders.Last().SvaFile);
             Assert.Contains("body_high.mesh 3", File.ReadAllText(Path.Combine(m_Dir, "entity.type")));
+        }
+
+        private FragmentType SaveAndReload(string typeFile)
+        {
+            string source = Path.Combine(m_Dir, "source.type");
+            File.WriteAllText(source, typeFile);
+            FragmentType loaded = new FragmentType(LORVIVIO.Base.Logging.Log.StaticLog);
+            Assert.True(loaded.LoadFromFile(source));
+            loaded.SaveToFile(Path.Combine(m_Dir, "entity"), "type");
+            FragmentType reloaded = new FragmentType(LORVIVIO.Base.Logging.Log.StaticLog);
+            Assert.True(reloaded.LoadFromFile(Path.Combine(m_Dir, "entity"), "type"));
+            return (reloaded);
+        }
+
+        private const string LodGroupText =
+            "lodgroup {\n\tmesh {\n\t\thigh none 30.0\n\t\tmed none 60.0\n\t\tlow none 90.0\n\t\tvlow none 120.0\n\t\tradius 1.5\n\t}\n}\n";
+
+        [Fact]
+        public void ShadingGroupOfVersionTwoIsLoadedAgainAfterSaving()
+        {
+            FragmentType reloaded = SaveAndReload(
+                "Version: 103\n" +
+                "shadinggroup {\n\tshadinggroup {\n\t\tShaders 1 {\n\t\t\tVers: 2\n" +
+                "\t\t\tpreset Template default Bucket 0 default.sps 0 {\n\t\t\t}\n\t\t}\n\t}\n}\n" +
+                LodGroupText);
+
+            Assert.Equal("default.sps", reloaded.ShadingGroup.Shaders.Single().PresetName);
+        }
+
+        [Fact]
+        public void ClothPieceWithoutAMeshBlockIsSavedWithItsBoneCount()
+        {
+            SaveAndReload(
+                "Version: 103\n" + LodGroupText +
+                "cloth {\n\tClothPiece {\n\t\tboneCount 12\n\t}\n}\n");
+
+            Assert.Matches(@"boneCount\s+12", File.ReadAllText(Path.Combine(m_Dir, "entity.type")));
+        }
+
+        [Fact]
+        public void TypeFileEndingInsideAnUnhandledEntityIsParsedToTheEnd()
+        {
+            string source = Path.Combine(m_Dir, "truncated.type");
+            File.WriteAllText(source, "Version: 103\nlodgroup {\n\textra {\n\t\t1 2");
+            FragmentType loaded = new FragmentType(LORVIVIO.Base.Logging.Log.StaticLog);
+
+            Task<bool> load = Task.Run(() => loaded.LoadFromFile(source));
+
+            Assert.True(load.Wait(TimeSpan.FromSeconds(10)));
         }
 
         private static byte[] Header(string magic, params uint[] words)

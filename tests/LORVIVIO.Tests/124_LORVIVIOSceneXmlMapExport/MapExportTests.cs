@@ -106,6 +106,78 @@ namespace LORVIVIO.Tests.SceneXml.MapExport
         }
 
         [Fact]
+        public void ForcedITYPDependencyIsWrittenToTheManifestOfAContainerWithoutDependencies()
+        {
+            String ityp = Path.Combine(m_dir, "test_area.ityp");
+            NG.SceneSerialiserITYP itypSerialiser = new NG.SceneSerialiserITYP(m_branch, new[] { m_scene }, false, null,
+                new NG.InteriorContainerNameMap(), null, null);
+            Assert.True(itypSerialiser.Process(ityp));
+            XDocument manifest = new XDocument(new XElement("ManifestData"));
+            Assert.True(itypSerialiser.WriteManifestData(manifest, new[] { "parent_ityp" }));
+
+            XElement dependency = manifest.Root.Elements("ITYPDependency2").Single();
+            Assert.Equal("parent_ityp", (String)dependency.Attribute("itypNames"));
+        }
+
+        [Fact]
+        public void DoorTargetRatioIsWrittenToTheITYPAsSet()
+        {
+            String filename = Path.Combine(m_dir, "doors.xml");
+            File.WriteAllText(filename,
+                "<scene version=\"1.3\" filename=\"\" timestamp=\"2020-01-01T00:00:00\" user=\"artist\">\n" +
+                " <objects>\n" +
+                "  <object name=\"doors\" class=\"Container\" guid=\"44444444-0000-0000-0000-0000000000ff\">\n" +
+                "   <children>\n" +
+                "    <object name=\"gate\" class=\"Editable_Mesh\" attr_class=\"Gta Object\" guid=\"44444444-0000-0000-0000-000000000001\">\n" +
+                "     <attributes><attribute name=\"LOD distance\" type=\"float\" value=\"100\"/><attribute name=\"TXD\" type=\"string\" value=\"gates\"/></attributes>\n" +
+                "     <transform><node><position x=\"0\" y=\"0\" z=\"0\"/></node></transform>\n" +
+                "     <boundingbox><min x=\"-1\" y=\"-1\" z=\"0\"/><max x=\"1\" y=\"1\" z=\"2\"/></boundingbox>\n" +
+                "     <children>\n" +
+                "      <object name=\"gate_door\" class=\"Point\" attr_class=\"Gta 2dfx Door\" guid=\"44444444-0000-0000-0000-000000000002\">\n" +
+                "       <attributes><attribute name=\"Door Door Target Ratio\" type=\"float\" value=\"0.5\"/></attributes>\n" +
+                "       <transform><node><position x=\"0\" y=\"0\" z=\"0\"/></node></transform>\n" +
+                "      </object>\n" +
+                "     </children>\n" +
+                "    </object>\n" +
+                "   </children>\n" +
+                "  </object>\n" +
+                " </objects>\n" +
+                "</scene>\n");
+            Scene doors = new Scene(SceneType.EnvironmentContainer, filename, LORVIVIO.SceneXml.LoadOptions.All, false);
+            String ityp = Path.Combine(m_dir, "doors.ityp");
+            NG.SceneSerialiserITYP itypSerialiser = new NG.SceneSerialiserITYP(m_branch, new[] { doors }, false, null,
+                new NG.InteriorContainerNameMap(), null, null);
+            Assert.True(itypSerialiser.Process(ityp));
+            Assert.True(itypSerialiser.Serialise(ityp));
+
+            XElement door = XDocument.Load(ityp).Descendants("Item")
+                .Single(i => (String)i.Attribute("type") == "CExtensionDefDoor");
+            Assert.Equal("0.5", (String)door.Element("doorTargetRatio").Attribute("value"));
+        }
+
+        [Fact]
+        public void IMAPFileIsReadAlikeInACultureWithADecimalComma()
+        {
+            String imap = Path.Combine(m_dir, "area.imap");
+            File.WriteAllText(imap, "<CMapData><name>area</name>" +
+                "<entitiesExtentsMin x=\"-1.5\" y=\"0\" z=\"0\"/><entitiesExtentsMax x=\"1.5\" y=\"2\" z=\"3\"/>" +
+                "<streamingExtentsMin x=\"-2.5\" y=\"0\" z=\"0\"/><streamingExtentsMax x=\"2.5\" y=\"2\" z=\"3\"/>" +
+                "<entities/></CMapData>");
+            System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                NG.IMAPFile file = NG.IMAPFile.Load(imap, null);
+                Assert.Equal(1.5f, file.EntityExtents.Max.X);
+                Assert.Equal(-2.5f, file.StreamingExtents.Min.X);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void SceneIsWrittenAsIDEAndIPL()
         {
             Scene[] scenes = new[] { m_scene };
@@ -131,6 +203,88 @@ namespace LORVIVIO.Tests.SceneXml.MapExport
             Assert.Equal("rock, 0, 10, 20, 0, 0, 0, 0, 1, 0, 0, 150.5",
                 streamed.SkipWhile(l => l != "inst").Skip(1).First());
             Assert.StartsWith("11, 21, 0, 0, taxi, ", streamed.SkipWhile(l => l != "cars").Skip(1).First());
+        }
+
+        [Fact]
+        public void StreamedInstancesCrowdedAtOneEndAreSplitWithinThePerFileLimit()
+        {
+            // 499 HD objects lie between x 0 and 10 and one lies at x 1000, all under one LOD.
+            System.Text.StringBuilder objects = new System.Text.StringBuilder();
+            for (int i = 0; i < 500; ++i)
+            {
+                float x = (i < 499) ? i * 0.02f : 1000.0f;
+                objects.AppendFormat(System.Globalization.CultureInfo.InvariantCulture,
+                    "    <object name=\"hd{0}\" class=\"Editable_Mesh\" attr_class=\"Gta Object\" guid=\"33333333-0000-0000-0000-{0:D12}\">" +
+                    "<transform><node><position x=\"{1}\" y=\"0\" z=\"0\"/></node></transform>" +
+                    "<lod><parent guid=\"33333333-0000-0000-0000-0000000fffff\"/></lod></object>\n", i, x);
+            }
+            String filename = Path.Combine(m_dir, "dense.xml");
+            File.WriteAllText(filename,
+                "<scene version=\"1.3\" filename=\"\" timestamp=\"2020-01-01T00:00:00\" user=\"artist\">\n" +
+                " <objects>\n" +
+                "  <object name=\"dense\" class=\"Container\" guid=\"33333333-0000-0000-0000-0000000000ff\">\n" +
+                "   <children>\n" +
+                "    <object name=\"dense_lod\" class=\"Editable_Mesh\" attr_class=\"Gta Object\" guid=\"33333333-0000-0000-0000-0000000fffff\">" +
+                "<transform><node><position x=\"0\" y=\"0\" z=\"0\"/></node></transform></object>\n" +
+                objects.ToString() +
+                "   </children>\n" +
+                "  </object>\n" +
+                " </objects>\n" +
+                "</scene>\n");
+            Scene dense = new Scene(SceneType.EnvironmentContainer, filename, LORVIVIO.SceneXml.LoadOptions.All, false);
+            Assert.True(new SceneSerialiserIPL6(m_branch, new[] { dense }, m_dir, m_dir, false).Write(Path.Combine(m_dir, "dense.ipl")));
+
+            int[] counts = Directory.GetFiles(m_dir, "dense_*.ipl").Select(f => File.ReadAllLines(f)
+                .SkipWhile(l => l != "inst").Skip(1).TakeWhile(l => l != "end").Count()).ToArray();
+            Assert.Equal(500, counts.Sum());
+            Assert.All(counts, c => Assert.InRange(c, 1, 400));
+        }
+
+        [Fact]
+        public void VehicleLinksPointAtTheVehicleNodesWrittenToTheIPL()
+        {
+            // The first node is not exported, so the written nodes are node_a (0) and node_b (1).
+            String filename = Path.Combine(m_dir, "roads.xml");
+            File.WriteAllText(filename,
+                "<scene version=\"1.3\" filename=\"\" timestamp=\"2020-01-01T00:00:00\" user=\"artist\">\n" +
+                " <objects>\n" +
+                "  <object name=\"roads\" class=\"Container\" guid=\"22222222-0000-0000-0000-0000000000ff\">\n" +
+                "   <children>\n" +
+                "    <object name=\"node_old\" class=\"Point\" attr_class=\"Gta VehicleNode\" guid=\"22222222-0000-0000-0000-000000000001\">\n" +
+                "     <attributes><attribute name=\"Dont Export\" type=\"bool\" value=\"true\"/></attributes>\n" +
+                "    </object>\n" +
+                "    <object name=\"node_a\" class=\"Point\" attr_class=\"Gta VehicleNode\" guid=\"22222222-0000-0000-0000-000000000002\">\n" +
+                "     <transform><node><position x=\"10\" y=\"0\" z=\"0\"/></node></transform>\n" +
+                "    </object>\n" +
+                "    <object name=\"node_b\" class=\"Point\" attr_class=\"Gta VehicleNode\" guid=\"22222222-0000-0000-0000-000000000003\">\n" +
+                "     <transform><node><position x=\"20\" y=\"0\" z=\"0\"/></node></transform>\n" +
+                "    </object>\n" +
+                "    <object name=\"link_ab\" class=\"Point\" attr_class=\"Gta VehicleLink\" guid=\"22222222-0000-0000-0000-000000000004\">\n" +
+                "     <paramblocks><paramblock><parameter name=\"node a\" type=\"string\" value=\"22222222-0000-0000-0000-000000000002\"/>" +
+                "<parameter name=\"node b\" type=\"string\" value=\"22222222-0000-0000-0000-000000000003\"/></paramblock></paramblocks>\n" +
+                "    </object>\n" +
+                "   </children>\n" +
+                "  </object>\n" +
+                " </objects>\n" +
+                "</scene>\n");
+            Scene roads = new Scene(SceneType.EnvironmentContainer, filename, LORVIVIO.SceneXml.LoadOptions.All, false);
+            String ipl = Path.Combine(m_dir, "roads.ipl");
+            Assert.True(new SceneSerialiserIPL6(m_branch, new[] { roads }, m_dir, m_dir, false).Write(ipl));
+
+            String[] main = File.ReadAllLines(ipl);
+            Assert.Equal(2, main.SkipWhile(l => l != "vnod").Skip(1).TakeWhile(l => l != "end").Count());
+            Assert.StartsWith("0, 1, ", main.SkipWhile(l => l != "link").Skip(1).First());
+        }
+
+        [Fact]
+        public void IDELineWithTooFewFieldsIsSkippedWhenTheIPLSerialiserReadsTheBuildFolder()
+        {
+            Assert.True(new SceneSerialiserIDE(m_branch, new[] { m_scene }).Write(Path.Combine(m_dir, "test_area.ide")));
+            File.WriteAllText(Path.Combine(m_dir, "short.ide"), "objs\nbroken, rocks, 10, 0, 0, -1, -1, 0, 1, 1\nend\n");
+
+            SceneSerialiserIPL6 serialiser = new SceneSerialiserIPL6(m_branch, new[] { m_scene }, m_dir, m_dir, false);
+            Assert.False(serialiser.IDEData.HasBoundingBox("broken"));
+            Assert.Equal(150.5f, serialiser.IDEData.GetLODDistance("rock"));
         }
 
         [Fact]
