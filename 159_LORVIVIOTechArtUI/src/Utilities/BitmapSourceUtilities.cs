@@ -31,7 +31,7 @@ namespace LORVIVIO.TechArt.UI.Utilities
             byte[] pixelData = new byte[stride * height];
             bitmapSource.CopyPixels(pixelData, stride, 0);
 
-            return BitmapSource.Create(width, height, dpi, dpi, bitmapSource.Format, null, pixelData, stride);
+            return BitmapSource.Create(width, height, dpi, dpi, bitmapSource.Format, bitmapSource.Palette, pixelData, stride);
         }
 
         /// <summary>
