@@ -12,7 +12,7 @@ namespace LORVIVIO.TechArt.UI.Views
         /// <summary>
         /// Gets the new selection for the control.
         /// </summary>
-        private DateTime? Value { get; }
+        public DateTime? Value { get; }
         #endregion
 
         #region Constructors
@@ -24,8 +24,7 @@ namespace LORVIVIO.TechArt.UI.Views
         /// </param>
         public DataTimeChangedEventArgs(DateTime? dateTime)
         {
-            // The value is held only in a private property, so nothing outside this class can read
-            // it.
+            // The value is held in a public property so that event subscribers can read it.
             Value = dateTime;
         }
         #endregion // Constructors
