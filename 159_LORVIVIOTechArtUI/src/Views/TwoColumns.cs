@@ -131,7 +131,7 @@ namespace LORVIVIO.TechArt.UI.Views
                 calculatedWidth = System.Math.Max(calculatedWidth, column1.DesiredSize.Width + (column2?.DesiredSize.Width ?? 0));
             }
 
-            return new Size(unit, totalHeight);
+            return new Size(double.IsInfinity(constraint.Width) ? calculatedWidth : constraint.Width, totalHeight);
         }
 
         /// <summary>
