@@ -62,7 +62,20 @@ namespace LORVIVIO.Telemetry.Channels
 
         public void Dispose()
         {
-            _timer.Dispose();
+            lock (_timerLock)
+            {
+                _disposed = true;
+                _timer.Stop();
+            }
+
+            try
+            {
+                Flush();
+            }
+            finally
+            {
+                _timer.Dispose();
+            }
         }
 
         public void Flush()
@@ -102,11 +115,27 @@ namespace LORVIVIO.Telemetry.Channels
 
         private async void Timer_Elapsed(object sender, ElapsedEventArgs e)
         {
-            // The timer is stopped during a send so dispatches never overlap; if the send throws,
-            // the timer is not started again.
+            // The timer is stopped during a send so dispatches never overlap; it is started again
+            // afterwards unless the channel has been disposed.
             _timer.Stop();
-            await DequeueAndSendAsync().ConfigureAwait(false);
-            _timer.Start();
+            try
+            {
+                await DequeueAndSendAsync().ConfigureAwait(false);
+            }
+            catch (Exception)
+            {
+                // An exception must not escape this async void handler; the batch is dropped.
+            }
+            finally
+            {
+                lock (_timerLock)
+                {
+                    if (!_disposed)
+                    {
+                        _timer.Start();
+                    }
+                }
+            }
         }
 
         private const int DefaultTimerIntervalInMilliseconds = 30000;
@@ -114,5 +143,7 @@ namespace LORVIVIO.Telemetry.Channels
         private readonly ITelemetryDispatcher _dispatcher;
         private readonly MessageSource _messageSource;
         private readonly Timer _timer;
+        private readonly object _timerLock = new object();
+        private bool _disposed;
     }
 }
