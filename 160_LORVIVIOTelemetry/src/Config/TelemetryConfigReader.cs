@@ -153,7 +153,7 @@ namespace LORVIVIO.Telemetry.Config
                     Type propertyType = property.PropertyType;
                     // ChangeType cannot produce a Uri or an enum, so such properties throw rather
                     // than being set.
-                    object convertedValue = Convert.ChangeType(value, propertyType);
+                    object convertedValue = Convert.ChangeType(value, propertyType, System.Globalization.CultureInfo.InvariantCulture);
 
                     property.SetValue(obj, convertedValue);
                 }
