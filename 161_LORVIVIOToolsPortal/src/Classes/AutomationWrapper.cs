@@ -131,9 +131,13 @@ namespace LORVIVIO.ToolsPortal.Classes
                         // FilterKey must name a public property of the job's runtime type, and
                         // that property must hold a string. The comparison is plain string
                         // equality, so a null property value matches only a null FilterValue. Jobs
-                        // kept through this branch do not get the empty-host substitution below.
+                        // kept through this branch get the same empty-host substitution as below.
                         if ((string)job.GetType().GetProperty(this.AutomationServiceView.FilterKey).GetValue(job, null) == this.AutomationServiceView.FilterValue)
                         {
+                            if (job.ProcessingHost == null || job.ProcessingHost == string.Empty)
+                            {
+                                job.ProcessingHost = ConfigurationManager.AppSettings["EmptyProcessingHostString"];
+                            }
                             jobs.Add(job);
                         }
                     }
