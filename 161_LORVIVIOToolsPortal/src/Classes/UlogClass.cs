@@ -104,7 +104,7 @@ namespace LORVIVIO.ToolsPortal.Classes
             {
                 // can't get far without a valid job, so add an exception to the exceptions dictionary and return a null.
                 Exception ex = new Exception(String.Format("No Job Object for jobID='{0}' returned from the Automation Monitor '{1}'", jobID, awrapper.MonitorAdminServerHost));
-                Exceptions.Add(ex.GetType().ToString(), ex);
+                Exceptions[ex.GetType().ToString()] = ex;
             }
 
             return job;
