@@ -47,15 +47,16 @@ namespace LORVIVIO.ToolsPortal.Classes
             // projects XML are not seen until the application restarts.
             if (null == Projects)
             {
-                Projects = new List<IPortalConfig>();
+                List<IPortalConfig> projects = new List<IPortalConfig>();
                 // ProjectsXML is a path relative to the application's physical root.
                 foreach (PseudoProjectConfig proj in PseudoProjectConfig.Load(System.IO.Path.Combine(HostingEnvironment.ApplicationPhysicalPath, ConfigurationManager.AppSettings["ProjectsXML"])))
                 {
                     // Every portal config is created against the same Config.Project. Only the
                     // path differs per project.
                     IPortalConfig pconfig = ConfigFactory.CreatePortalConfig(LogFactory.ApplicationLog, Config.Project, proj.Path);
-                    Projects.Add(pconfig);
+                    projects.Add(pconfig);
                 }
+                Projects = projects;
             }
             return Projects;
         }
