@@ -126,6 +126,7 @@ namespace Search_Engine
 		{
 			// Acts on the selected item, not the clicked row, so a right-click on an unselected
 			// row targets whatever is selected.
+			if (vm.FilesFound_idx < 0) return;
 			var F_f = vm.FilesFound[vm.FilesFound_idx];
 			string searchFolder = F_f.FilePath;
 			String folder = "";
@@ -134,7 +135,7 @@ namespace Search_Engine
 				int dotPos = searchFolder.LastIndexOf('.') + 1;
 				folder = searchFolder.Remove(dotPos);
 				int pointPos = searchFolder.LastIndexOf('.');
-				folder = searchFolder.Remove(pointPos);
+				folder = pointPos >= 0 ? searchFolder.Remove(pointPos) : searchFolder;
 				// Only this last Remove counts: it keeps everything up to and including the final
 				// backslash, e.g. C:\a\b.txt becomes C:\a\.
 				int filePos = searchFolder.LastIndexOf('\\') + 1;
@@ -146,6 +147,7 @@ namespace Search_Engine
 		}
 		private void mi_Click5(object sender, System.Windows.RoutedEventArgs e)
 		{
+			if (vm.FilesFound_idx < 0) return;
 			var _file = vm.FilesFound[vm.FilesFound_idx];
 			// Sync runs before edit so the file is opened for edit at its latest revision.
 			p4_CMD("sync", _file.FilePath);
@@ -155,6 +157,7 @@ namespace Search_Engine
 
 		private void mi_Click4(object sender, System.Windows.RoutedEventArgs e)
 		{
+			if (vm.FilesFound_idx < 0) return;
 			var F_f = vm.FilesFound[vm.FilesFound_idx];
 			System.Diagnostics.Process.Start("p4.exe", "p4 edit" + F_f.FilePath);
 
@@ -163,6 +166,7 @@ namespace Search_Engine
 		private void mi_Click(object sender, System.Windows.RoutedEventArgs e)
 		{
 
+			if (vm.FilesFound_idx < 0) return;
 			var F_f = vm.FilesFound[vm.FilesFound_idx];
 			System.Diagnostics.Process.Start(F_f.FilePath);
 
@@ -170,6 +174,7 @@ namespace Search_Engine
 
 		private void mi_Click2(object sender, System.Windows.RoutedEventArgs e)
 		{
+			if (vm.FilesFound_idx < 0) return;
 			var F_f = vm.FilesFound[vm.FilesFound_idx];
 			// The path is passed unquoted, so a path with spaces is split by the shell.
 			System.Diagnostics.Process.Start("rundll32.exe", "shell32.dll, OpenAs_RunDLL " + F_f.FilePath);
