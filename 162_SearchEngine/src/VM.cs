@@ -157,7 +157,7 @@ namespace Search_Engine
 				if (Directory.Exists(SearchFolder))
 				{
 					AllPathFilesFound.Clear();
-					List<String> LocDir = Directory.GetFiles(SearchFolder, "*.*", SearchOption.AllDirectories).ToList();
+					List<String> LocDir = FN_GetFilesSkippingDenied(SearchFolder);
 					// The comparison is exact and case-sensitive and includes the dot, so FileExt
 					// must look like ".cs".
 					foreach (String single in LocDir.Where(x => Path.GetExtension(x) ==  FileExt))
@@ -196,6 +196,23 @@ namespace Search_Engine
 		}
 
 		
+
+		private static List<String> FN_GetFilesSkippingDenied(String folder)
+		{
+			List<String> result = new List<String>();
+			try
+			{
+				result.AddRange(Directory.GetFiles(folder, "*.*"));
+				foreach (String sub in Directory.GetDirectories(folder))
+				{
+					result.AddRange(FN_GetFilesSkippingDenied(sub));
+				}
+			}
+			catch (UnauthorizedAccessException)
+			{
+			}
+			return result;
+		}
 
 		internal void FN_SaveHistory()
 		{
@@ -260,7 +277,19 @@ namespace Search_Engine
 				lineNumber = 0;
 				var curDoc = new SearchResultClass();
 				curDoc.FilePath = single;
-				String[] lines = System.IO.File.ReadAllLines(single);
+				String[] lines;
+				try
+				{
+					lines = System.IO.File.ReadAllLines(single);
+				}
+				catch (IOException)
+				{
+					continue;
+				}
+				catch (UnauthorizedAccessException)
+				{
+					continue;
+				}
 				foreach (string line in lines)
 				{
 					if (line.ToUpper().Contains(SearchText.ToUpper()))
