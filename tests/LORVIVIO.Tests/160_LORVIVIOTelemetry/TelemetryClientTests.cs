@@ -122,5 +122,16 @@ namespace LORVIVIO.Tests.Part160
             Assert.Equal(3, logger.Messages.Single().MessageId);
             Assert.Empty(Search("_all", "{\"query\":{\"match_all\":{}}}"));
         }
+
+        [Fact]
+        public void EventStillBufferedIsSentWhenTheChannelIsDisposed()
+        {
+            var config = new TelemetryConfig { CompartmentKey = "tools", ServiceAddress = _node.Address };
+            new TelemetryClient(config).TrackEvent("ExportFinished");
+            config.Channel.Dispose();
+
+            JArray hits = Search("telemetry_tools_incoming", "{\"query\":{\"match_all\":{}}}");
+            Assert.Equal("ExportFinished", (string)hits.Single()["_source"]["name"]);
+        }
     }
 }
