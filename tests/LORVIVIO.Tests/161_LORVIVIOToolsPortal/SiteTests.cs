@@ -61,6 +61,19 @@ namespace LORVIVIO.Tests.ToolsPortal
                     Assert.True(jobId.Length > 0, output);
                 }
 
+                // The worker has served its one job and left, so a second job stays pending with no processing host; a
+                // view filtered on the branch lists it under web.config's name for no host in the statistics per host.
+                Assert.True(worker.WaitForExit(60000));
+                using (Process pending = Start(root, bin, Path.Combine(bin, "AutomationWorkerHost.exe"), "submit //depot/sample/assets/maps/testbed.xml", false))
+                {
+                    while (!pending.StandardOutput.ReadLine().StartsWith("Submitted job")) { }
+                    pending.Kill();
+                }
+                string services = Path.Combine(root, "etc", "automation", "AutomationServices.meta");
+                File.WriteAllText(services, File.ReadAllText(services).Replace("</Views>",
+                    "<Item><Name>Dev</Name><WebAlias>assetbuilderdev</WebAlias><AllowAnonymous>true</AllowAnonymous>" +
+                    "<FilterKey>BranchName</FilterKey><FilterValue>dev</FilterValue></Item></Views>"));
+
                 // The site's nginx configuration on free ports, from the scratch folder (nginx keeps its pid there).
                 string portal = Path.Combine(repository, "161_LORVIVIOToolsPortal");
                 int port = FreePort();
@@ -104,6 +117,8 @@ namespace LORVIVIO.Tests.ToolsPortal
                 Assert.Equal("{}", Get(url + item.Groups[1].Value));
                 Assert.Equal(String.Format("Invoked shortcut menu item '{0}' ({1})", item.Groups[3].Value, item.Groups[2].Value),
                     shortcutMenu.StandardOutput.ReadLine());
+
+                Assert.Contains("\"HostName\":\"(none)\"", Get(url + "sample/AutomationStatisticsPerHost/assetbuilderdev"));
 
                 page = Get(url + "ulog/Index?serverHost=127.0.0.1");
                 Assert.Contains("Both ServerHost &amp; JobId parameters must be provided", page);
