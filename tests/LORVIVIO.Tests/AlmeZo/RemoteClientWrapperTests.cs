@@ -6,10 +6,10 @@ using System.Reflection;
 using System.Reflection.Emit;
 using System.Runtime.InteropServices;
 using AlmeZo;
-using LORVIVIO.Tests.Part118;
+using LORVIVIO.Tests.RagClients;
 using Xunit;
 
-namespace LORVIVIO.Tests.Part065b
+namespace LORVIVIO.Tests.RemoteClient
 {
     /// <summary>
     /// The wrapper against the game and RAG proxy stand-in on 127.0.0.2. Under Mono,

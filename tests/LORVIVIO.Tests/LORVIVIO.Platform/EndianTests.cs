@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using Xunit;
 
-namespace LORVIVIO.Tests.Part117
+namespace LORVIVIO.Tests.PlatformFiles
 {
     using LORVIVIO.Platform;
     using LORVIVIO.Platform.Conversion;

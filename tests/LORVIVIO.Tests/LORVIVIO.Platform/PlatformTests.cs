@@ -1,6 +1,6 @@
 using Xunit;
 
-namespace LORVIVIO.Tests.Part117
+namespace LORVIVIO.Tests.PlatformFiles
 {
     using LORVIVIO.Platform;
     using LORVIVIO.Platform.Attributes;

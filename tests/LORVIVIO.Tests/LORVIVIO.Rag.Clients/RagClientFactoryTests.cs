@@ -4,7 +4,7 @@ using LORVIVIO.Rag.Clients;
 using LORVIVIO.Rag.Contracts.Data;
 using Xunit;
 
-namespace LORVIVIO.Tests.Part118
+namespace LORVIVIO.Tests.RagClients
 {
     [Collection("RagProxy")]
     public class RagClientFactoryTests

@@ -4,7 +4,7 @@ using System.Net.Sockets;
 using RagProxy;
 using Xunit;
 
-namespace LORVIVIO.Tests.Part118
+namespace LORVIVIO.Tests.RagClients
 {
     /// <summary>
     /// One game and RAG proxy stand-in for the tests that talk to the game. It listens on

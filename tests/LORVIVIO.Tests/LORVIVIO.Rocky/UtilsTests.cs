@@ -2,10 +2,10 @@ using System.Diagnostics;
 using System.Globalization;
 using System.Threading;
 using LORVIVIO.Rocky;
-using LORVIVIO.Tests.Part118;
+using LORVIVIO.Tests.RagClients;
 using Xunit;
 
-namespace LORVIVIO.Tests.Part121
+namespace LORVIVIO.Tests.RockyUtils
 {
     [Collection("RagProxy")]
     public class UtilsTests

@@ -6,7 +6,7 @@ using System.Net;
 using System.Net.Sockets;
 using Xunit;
 
-namespace LORVIVIO.Tests.Part122
+namespace LORVIVIO.Tests.TellavoServices
 {
     using LORVIVIO.Configuration;
     using LORVIVIO.Configuration.TELLAVO;

@@ -7,7 +7,7 @@ using System.Net.Sockets;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
-namespace LORVIVIO.Tests.Part160
+namespace LORVIVIO.Tests.Telemetry
 {
     using ElasticsearchServer;
     using LORVIVIO.Telemetry;

@@ -8,7 +8,7 @@ using ragCore;
 using ragWidgets;
 using Xunit;
 
-namespace LORVIVIO.Tests.Part009
+namespace LORVIVIO.Tests.RagWidgets
 {
     /// <summary>
     /// A bank built from the packets the game sends, saved and restored through the widgets' own
