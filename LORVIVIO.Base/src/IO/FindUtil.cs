@@ -41,7 +41,7 @@ namespace LORVIVIO.Base.IO
                 files = System.IO.Directory.GetFiles(wildpath);
                 for (int i = 0; i < files.Length; ++i)
                 {
-                    file = (String)files[i];
+                    file = files[i];
                     // The match is tested against the full path returned by GetFiles, not just
                     // the file name.
                     if (!w.IsMatch(file))
@@ -63,7 +63,7 @@ namespace LORVIVIO.Base.IO
                 files = Directory.GetFiles(wildpath);
                 for (int i = 0; i < files.Length; ++i)
                 {
-                    file = (String)files[i];
+                    file = files[i];
                     if (!w.IsMatch(file))
                         continue;
 

@@ -187,9 +187,9 @@ namespace LORVIVIO.Base.Plugins
             List<IPlugin> list = new List<IPlugin>();
             foreach (Type plugin in this.Plugins)
             {
-                // The instance is cast to IPlugin through object, so a plugin that implements
+                // The instance is cast to IPlugin, so a plugin that implements
                 // INTERFACE but not IPlugin makes this throw InvalidCastException.
-                list.Add((IPlugin)((object)this.CreatePluginInstance(plugin)));
+                list.Add((IPlugin)this.CreatePluginInstance(plugin));
             }
             return (list);
         }

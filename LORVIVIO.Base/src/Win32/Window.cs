@@ -62,7 +62,7 @@ namespace LORVIVIO.Base.Win32
         public void Add(IntPtr hWnd)
         {
             EnumWindowsItem enumWindowsItem=new EnumWindowsItem(hWnd);
-            InnerList.Add((object)enumWindowsItem);
+            InnerList.Add(enumWindowsItem);
         }
 
         public EnumWindowsItem this[int index]
