@@ -43,9 +43,8 @@ namespace LORVIVIO.Base.Extensions
         {
             Type type = value.GetType();
             MemberInfo[] memInfo = type.GetMember(value.ToString());
-            T[] attributes = (T[])memInfo[0].GetCustomAttributes(typeof(T), false);
             // Returns an empty array, never null, when the field has no attribute of type T.
-            return attributes;
+            return (T[])memInfo[0].GetCustomAttributes(typeof(T), false);
         }
 
         public static Regex GetRegexValue(this Enum value)

@@ -281,8 +281,7 @@ namespace LORVIVIO.Base.Net
 
         public string ReadStringWidget(string widgetName)
         {
-            string result = SendWidgetCommand(widgetName, "");
-            return result;
+            return SendWidgetCommand(widgetName, "");
         }
 
         public Vector2f ReadVector2Widget(string widgetName)

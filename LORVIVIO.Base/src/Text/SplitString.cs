@@ -167,15 +167,13 @@ namespace LORVIVIO.Base.Text
                 if (delimiter == true)
                 {
                     // Example: characters "_", number 2 give "[_]{2}".
-                    string characterString = string.Format("[{0}]{{{1}}}", characterBuilder, number);
-                    return characterString;
+                    return string.Format("[{0}]{{{1}}}", characterBuilder, number);
                 }
                 else
                 {
                     // Negative lookahead, so a value does not match where a delimiter run of this
                     // length begins.
-                    string characterString = string.Format("(?![{0}]{{{1}}})", characterBuilder, number);
-                    return characterString;
+                    return string.Format("(?![{0}]{{{1}}})", characterBuilder, number);
                 }
             }
 

@@ -47,9 +47,7 @@ namespace LORVIVIO.Base.Win32
                     StringBuilder lpData = new StringBuilder(1024);
                     API.RegQueryValueEx(hkey, inPropertyName, 0, ref lpType, lpData, ref lpcbData);
 
-                    string regValue = lpData.ToString();
-
-                    return regValue;
+                    return lpData.ToString();
                 }
             finally {
                 if (0 != hkey) { API.RegCloseKey(hkey); }

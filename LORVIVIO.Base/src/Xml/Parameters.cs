@@ -243,8 +243,7 @@ namespace LORVIVIO.Base.Xml
             }
 
             Object value = ParseParameterValue(xmlParameter, type);
-            KeyValuePair<String, Object> parameter = new KeyValuePair<String, Object>(key, value);
-            return (parameter);
+            return (new KeyValuePair<String, Object>(key, value));
         }
 
         /// <summary>

@@ -26,9 +26,7 @@ namespace LORVIVIO.Base.Logging.Universal
             }
 
             // make this tool session's log file.
-            string toolID = Path.Combine(logFileBaseDirectory, logBaseFilename + "_unilog.xml");
-
-            return toolID;
+            return Path.Combine(logFileBaseDirectory, logBaseFilename + "_unilog.xml");
         }
 
     }
