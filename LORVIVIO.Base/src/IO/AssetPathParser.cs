@@ -224,8 +224,8 @@ namespace LORVIVIO.Base.IO
             if (path == null)
                 throw new ArgumentNullException(nameof(path));
 
-            var obj = new AssetPathParser(path);
-            return obj.Project;
+            var parser = new AssetPathParser(path);
+            return parser.Project;
         }
 
         [Obsolete("Please use instance methods of AssetPathParser instead.")]
@@ -234,8 +234,8 @@ namespace LORVIVIO.Base.IO
             if (path == null)
                 throw new ArgumentNullException(nameof(path));
 
-            var obj = new AssetPathParser(path);
-            return obj.Branch;
+            var parser = new AssetPathParser(path);
+            return parser.Branch;
         }
 
         [Obsolete("Please use instance methods of AssetPathParser instead.")]
@@ -244,8 +244,8 @@ namespace LORVIVIO.Base.IO
             if (path == null)
                 throw new ArgumentNullException(nameof(path));
 
-            var obj = new AssetPathParser(path);
-            return obj.Level;
+            var parser = new AssetPathParser(path);
+            return parser.Level;
         }
         #endregion // Static Methods
 

@@ -22,13 +22,13 @@ namespace LORVIVIO.Base.IO
         /// files below the passed wildcard as pathname + filename.</returns>
         public static string[] Find(string wildcard, bool recurse)
         {
-            List<String> l = new List<String>();
+            List<String> foundFiles = new List<String>();
             String wildpath = System.IO.Path.GetDirectoryName(wildcard);
             // wildext and wildfile hold the same value; wildext is what gets passed down to the
             // recursive calls.
             String wildext = System.IO.Path.GetFileName(wildcard);
             String wildfile = System.IO.Path.GetFileName(wildcard);
-            Wildcard w = new Wildcard(wildfile);
+            Wildcard fileWildcard = new Wildcard(wildfile);
 
             String directory;
             String[] dirs;
@@ -44,10 +44,10 @@ namespace LORVIVIO.Base.IO
                     file = files[i];
                     // The match is tested against the full path returned by GetFiles, not just
                     // the file name.
-                    if (!w.IsMatch(file))
+                    if (!fileWildcard.IsMatch(file))
                         continue;
 
-                    l.Add(file);
+                    foundFiles.Add(file);
                 }
                 dirs = Directory.GetDirectories(wildpath);
                 for (int n = 0; n < dirs.Length; ++n)
@@ -55,7 +55,7 @@ namespace LORVIVIO.Base.IO
                     directory = dirs[n];
                     // Recursion scans each subdirectory's own files and then its subdirectories,
                     // so every directory below the root is visited once.
-                    l.AddRange(new List<String>(Find(System.IO.Path.Combine(directory, wildext), recurse)));
+                    foundFiles.AddRange(new List<String>(Find(System.IO.Path.Combine(directory, wildext), recurse)));
                 }
             }
             else
@@ -64,14 +64,14 @@ namespace LORVIVIO.Base.IO
                 for (int i = 0; i < files.Length; ++i)
                 {
                     file = files[i];
-                    if (!w.IsMatch(file))
+                    if (!fileWildcard.IsMatch(file))
                         continue;
 
-                    l.Add(file);
+                    foundFiles.Add(file);
                 }
             }
 
-            return (l.ToArray());
+            return (foundFiles.ToArray());
         }
 
         /// <summary>

@@ -251,32 +251,32 @@ namespace LORVIVIO.Base.Net
 
         public float ReadFloatWidget(string widgetName)
         {
-            string temp = SendWidgetCommand(widgetName, "");
-            return Convert.ToSingle(temp);
+            string reply = SendWidgetCommand(widgetName, "");
+            return Convert.ToSingle(reply);
         }
 
         public float ReadFloatWidgetMinimum(string widgetName)
         {
-            string temp = SendWidgetCommand(widgetName, "-min");
-            return Convert.ToSingle(temp);
+            string reply = SendWidgetCommand(widgetName, "-min");
+            return Convert.ToSingle(reply);
         }
 
         public float ReadFloatWidgetMaximum(string widgetName)
         {
-            string temp = SendWidgetCommand(widgetName, "-max");
-            return Convert.ToSingle(temp);
+            string reply = SendWidgetCommand(widgetName, "-max");
+            return Convert.ToSingle(reply);
         }
 
         public int ReadIntWidget(string widgetName)
         {
-            string temp = SendWidgetCommand(widgetName, "");
-            return Convert.ToInt32(temp);
+            string reply = SendWidgetCommand(widgetName, "");
+            return Convert.ToInt32(reply);
         }
 
         public bool ReadBoolWidget(string widgetName)
         {
-            string temp = SendWidgetCommand(widgetName, "");
-            return Convert.ToBoolean(temp);
+            string reply = SendWidgetCommand(widgetName, "");
+            return Convert.ToBoolean(reply);
         }
 
         public string ReadStringWidget(string widgetName)
@@ -286,11 +286,11 @@ namespace LORVIVIO.Base.Net
 
         public Vector2f ReadVector2Widget(string widgetName)
         {
-            string temp = SendWidgetCommand(widgetName, "");
+            string reply = SendWidgetCommand(widgetName, "");
             Vector2f vecResult = new Vector2f();
             // A null separator splits on any whitespace, and empty entries are dropped, so runs of
             // spaces between numbers are allowed.
-            string[] args = temp.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+            string[] args = reply.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
             Debug.Assert(2 == args.Length);
             vecResult.X = Convert.ToSingle(args[0]);
             vecResult.Y = Convert.ToSingle(args[1]);
@@ -299,9 +299,9 @@ namespace LORVIVIO.Base.Net
 
         public Vector3f ReadVector3Widget(string widgetName)
         {
-            string temp = SendWidgetCommand(widgetName, "");
+            string reply = SendWidgetCommand(widgetName, "");
             Vector3f vecResult = new Vector3f();
-            string[] args = temp.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+            string[] args = reply.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
             Debug.Assert(3 == args.Length);
             vecResult.X = Convert.ToSingle(args[0]);
             vecResult.Y = Convert.ToSingle(args[1]);
@@ -311,9 +311,9 @@ namespace LORVIVIO.Base.Net
 
         public Vector4f ReadVector4Widget(string widgetName)
         {
-            string temp = SendWidgetCommand(widgetName, "");
+            string reply = SendWidgetCommand(widgetName, "");
             Vector4f vecResult = new Vector4f();
-            string[] args = temp.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+            string[] args = reply.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
             // Three values are accepted here, in which case W is set to 1.
             Debug.Assert((4 == args.Length) || (3 == args.Length));
             vecResult.X = Convert.ToSingle(args[0]);
@@ -332,9 +332,9 @@ namespace LORVIVIO.Base.Net
 
         public Matrix33f ReadMatrix33Widget(string widgetName)
         {
-            string temp = SendWidgetCommand(widgetName, "");
+            string reply = SendWidgetCommand(widgetName, "");
             Matrix33f mtxResult = new Matrix33f();
-            string[] args = temp.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+            string[] args = reply.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
             Debug.Assert(9 == args.Length);
             // The nine values are read row by row: A, then B, then C.
             mtxResult.A.X = Convert.ToSingle(args[0]);
@@ -351,9 +351,9 @@ namespace LORVIVIO.Base.Net
 
         public Matrix34f ReadMatrix34Widget(string widgetName)
         {
-            string temp = SendWidgetCommand(widgetName, "");
+            string reply = SendWidgetCommand(widgetName, "");
             Matrix34f mtxResult = new Matrix34f();
-            string[] args = temp.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+            string[] args = reply.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
             Debug.Assert(12 == args.Length);
             // The twelve values fill rows A, B, C and D in order, three each.
             mtxResult.A.X = Convert.ToSingle(args[0]);
@@ -456,8 +456,8 @@ namespace LORVIVIO.Base.Net
         {
             if ((m_Client != null) && (m_Client.Connected))
             {
-                string temp = string.Format("getupdates \"{0}\" on", bankName);
-                string result = SendCommand(temp);
+                string command = string.Format("getupdates \"{0}\" on", bankName);
+                string result = SendCommand(command);
                 return (null != result);
             }
             else
@@ -473,8 +473,8 @@ namespace LORVIVIO.Base.Net
         {
             if ((m_Client != null) && (m_Client.Connected))
             {
-                string temp = string.Format("getupdates \"{0}\" off", bankName);
-                string result = SendCommand(temp);
+                string command = string.Format("getupdates \"{0}\" off", bankName);
+                string result = SendCommand(command);
                 return (null != result);
             }
             else
@@ -485,8 +485,8 @@ namespace LORVIVIO.Base.Net
 
         public bool WidgetExists(string widgetName)
         {
-            string temp = string.Format("widget_exists \"{0}\"", widgetName);
-            string result = SendCommand(temp);
+            string command = string.Format("widget_exists \"{0}\"", widgetName);
+            string result = SendCommand(command);
             // The reply is compared case-insensitively, so "TRUE" also counts; a null reply gives
             // false.
             if (0 == String.Compare(result, "true", true))

@@ -667,7 +667,7 @@ namespace LORVIVIO.Base.Xml
             String type = xmlTypeAttr.Value;
 
             XElement xmlValueElem = xmlParamElem.Element("Value");
-            Object obj;
+            Object parameterValue;
             if (null == xmlValueElem)
             {
                 // A BooleanParameter with no Value element reads as false. Every other type
@@ -675,7 +675,7 @@ namespace LORVIVIO.Base.Xml
                 if (type.Equals("BooleanParameter"))
                 {
                     // This is acceptible (BooleanParameter, for some reason).
-                    obj = false;
+                    parameterValue = false;
                 }
                 else
                 {
@@ -696,9 +696,9 @@ namespace LORVIVIO.Base.Xml
                 {
                     value = xmlValueElem.Value;
                 }
-                obj = ParseStronglyTypedValue(type, value);
+                parameterValue = ParseStronglyTypedValue(type, value);
             }
-            return (new KeyValuePair<String, Object>(key, obj));
+            return (new KeyValuePair<String, Object>(key, parameterValue));
         }
         #endregion // Private Methods
     }
