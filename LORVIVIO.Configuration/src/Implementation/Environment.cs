@@ -335,9 +335,9 @@ namespace LORVIVIO.Configuration.Implementation
                             continue; // Skip; we'll match with something else.
                         }
 
-                        // #1110106: need to do some fixup to ensure String.Replace picks the correct variable when 
-                        //           there are equivalent replacements available.  We do this by walking the dictionary
-                        //           ahead, taking the first/last key names if they have the correct prefixes.
+                        // Need to do some fixup to ensure String.Replace picks the correct variable when 
+                        // there are equivalent replacements available.  We do this by walking the dictionary
+                        // ahead, taking the first/last key names if they have the correct prefixes.
                         string replacementKey = key_value.Key;
                         // When a key such as "$(core_art)" starts with a fixup prefix, the
                         // following entries with the same path are scanned for "$(art)", which is

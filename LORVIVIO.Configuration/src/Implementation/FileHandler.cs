@@ -55,7 +55,7 @@ namespace LORVIVIO.Configuration.Implementation
             this.Application = application;
             Description = xElement.GetSubElementValue("Description", string.Empty);
 
-            // Handler key, stripping out invalid tuneable characters (see B* 3590199 and 3308520).
+            // Handler key, stripping out invalid tuneable characters.
             string key = xElement.Attribute("key") != null
                 ? xElement.GetAttributeValue("key", string.Empty)
                 : string.Empty;
