@@ -503,10 +503,10 @@ namespace LORVIVIO.Configuration
         private static IEnumerable<String> ConfigurationExceptionFormatter(Exception ex)
         {
             ICollection<String> message = new List<String>();
-            ConfigurationException ex2 = (ex as ConfigurationException);
+            ConfigurationException configurationException = (ex as ConfigurationException);
             // Each formatter is registered for one exception type, so a mismatch here means it was
             // registered under the wrong type.
-            if (null == ex2)
+            if (null == configurationException)
             {
                 System.Diagnostics.Debug.Fail("Invalid ConfigurationException.");
                 throw new ArgumentException("ex");
@@ -514,9 +514,9 @@ namespace LORVIVIO.Configuration
 
             // An empty or null filename adds no line, so the formatter can return an empty
             // collection.
-            if (!String.IsNullOrEmpty(ex2.Filename))
+            if (!String.IsNullOrEmpty(configurationException.Filename))
             {
-                message.Add(String.Format("Filename: '{0}'.", ex2.Filename));
+                message.Add(String.Format("Filename: '{0}'.", configurationException.Filename));
             }
 
             return (message);
@@ -530,21 +530,21 @@ namespace LORVIVIO.Configuration
         private static IEnumerable<String> ConfigurationVersionExceptionFormatter(Exception ex)
         {
             ICollection<String> message = new List<String>();
-            ConfigurationVersionException ex2 = (ex as ConfigurationVersionException);
-            if (null == ex2)
+            ConfigurationVersionException versionException = (ex as ConfigurationVersionException);
+            if (null == versionException)
             {
                 System.Diagnostics.Debug.Fail("Invalid ConfigurationVersionException.");
                 throw new ArgumentException("ex");
             }
 
-            if (!String.IsNullOrEmpty(ex2.Filename))
+            if (!String.IsNullOrEmpty(versionException.Filename))
             {
-                message.Add(String.Format("Filename: '{0}'.", ex2.Filename));
+                message.Add(String.Format("Filename: '{0}'.", versionException.Filename));
             }
             // Both versions are always written, even when there is no filename, so an outdated
             // file is logged as, for example, Expected 3 and Actual 2.
-            message.Add(String.Format("ExpectedVersion: '{0}'.", ex2.ExpectedVersion));
-            message.Add(String.Format("ActualVersion: '{0}'.", ex2.ActualVersion));
+            message.Add(String.Format("ExpectedVersion: '{0}'.", versionException.ExpectedVersion));
+            message.Add(String.Format("ActualVersion: '{0}'.", versionException.ActualVersion));
 
             return (message);
         }

@@ -907,138 +907,138 @@ namespace LORVIVIO.Configuration.Implementation
                 // Every "$(" reference inside the value gets the same prefix, so a prefixed set
                 // refers only to its own members. Example with prefix "core_": "$(assets)\art"
                 // becomes "$(core_assets)\art". With an empty prefix the value is unchanged.
-                String d = _artDirectory.Replace("$(", String.Format("$({0}", prefix));
-                environment.Add(prefix + "art", d);
+                String prefixedPath = _artDirectory.Replace("$(", String.Format("$({0}", prefix));
+                environment.Add(prefix + "art", prefixedPath);
             }
 
             if (!String.IsNullOrEmpty(_animationDirectory))
             {
-                String d = _animationDirectory.Replace("$(", String.Format("$({0}", prefix));
-                environment.Add(prefix + "anim", d);
+                String prefixedPath = _animationDirectory.Replace("$(", String.Format("$({0}", prefix));
+                environment.Add(prefix + "anim", prefixedPath);
             }
 
             if (!String.IsNullOrEmpty(_assetsDirectory))
             {
-                String d = _assetsDirectory.Replace("$(", String.Format("$({0}", prefix));
-                environment.Add(prefix + "assets", d);
+                String prefixedPath = _assetsDirectory.Replace("$(", String.Format("$({0}", prefix));
+                environment.Add(prefix + "assets", prefixedPath);
                 // The same value is also published under RS_ASSETS with square brackets. Only its
                 // "$(" references were prefixed, so any square-bracket references inside it are
                 // left as they were.
-                environment.Add(prefix + "RS_ASSETS", d, EnvironmentBracketType.Square);
+                environment.Add(prefix + "RS_ASSETS", prefixedPath, EnvironmentBracketType.Square);
             }
 
             if (!String.IsNullOrEmpty(_automationArtefactsDirectory))
             {
-                String d = _automationArtefactsDirectory.Replace("$(", String.Format("$({0}", prefix));
-                environment.Add(prefix + "automationArtefacts", d);
+                String prefixedPath = _automationArtefactsDirectory.Replace("$(", String.Format("$({0}", prefix));
+                environment.Add(prefix + "automationArtefacts", prefixedPath);
             }
 
             if (!String.IsNullOrEmpty(_exportDirectory))
             {
-                String d = _exportDirectory.Replace("$(", String.Format("$({0}", prefix));
-                environment.Add(prefix + "export", d);
+                String prefixedPath = _exportDirectory.Replace("$(", String.Format("$({0}", prefix));
+                environment.Add(prefix + "export", prefixedPath);
             }
 
             if (!String.IsNullOrEmpty(_sourceDirectory))
             {
-                String d = _sourceDirectory.Replace("$(", String.Format("$({0}", prefix));
-                environment.Add(prefix + "source", d);
+                String prefixedPath = _sourceDirectory.Replace("$(", String.Format("$({0}", prefix));
+                environment.Add(prefix + "source", prefixedPath);
             }
 
             if (!String.IsNullOrEmpty(_processedDirectory))
             {
-                String d = _processedDirectory.Replace("$(", String.Format("$({0}", prefix));
-                environment.Add(prefix + "processed", d);
+                String prefixedPath = _processedDirectory.Replace("$(", String.Format("$({0}", prefix));
+                environment.Add(prefix + "processed", prefixedPath);
             }
 
             if (!String.IsNullOrEmpty(_metadataDirectory))
             {
-                String d = _metadataDirectory.Replace("$(", String.Format("$({0}", prefix));
-                environment.Add(prefix + "metadata", d);
+                String prefixedPath = _metadataDirectory.Replace("$(", String.Format("$({0}", prefix));
+                environment.Add(prefix + "metadata", prefixedPath);
             }
 
             if (!String.IsNullOrEmpty(_metadataDefinitionsDirectory))
             {
-                String d = _metadataDefinitionsDirectory.Replace("$(", String.Format("$({0}", prefix));
-                environment.Add(prefix + "definitions", d);
+                String prefixedPath = _metadataDefinitionsDirectory.Replace("$(", String.Format("$({0}", prefix));
+                environment.Add(prefix + "definitions", prefixedPath);
             }
 
             if (!String.IsNullOrEmpty(_audioDirectory))
             {
-                String d = _audioDirectory.Replace("$(", String.Format("$({0}", prefix));
-                environment.Add(prefix + "audio", d);
+                String prefixedPath = _audioDirectory.Replace("$(", String.Format("$({0}", prefix));
+                environment.Add(prefix + "audio", prefixedPath);
             }
 
             if (!String.IsNullOrEmpty(_buildDirectory))
             {
-                String d = _buildDirectory.Replace("$(", String.Format("$({0}", prefix));
-                environment.Add(prefix + "build", d);
+                String prefixedPath = _buildDirectory.Replace("$(", String.Format("$({0}", prefix));
+                environment.Add(prefix + "build", prefixedPath);
             }
 
             if (!String.IsNullOrEmpty(_commonDirectory))
             {
-                String d = _commonDirectory.Replace("$(", String.Format("$({0}", prefix));
-                environment.Add(prefix + "common", d);
+                String prefixedPath = _commonDirectory.Replace("$(", String.Format("$({0}", prefix));
+                environment.Add(prefix + "common", prefixedPath);
             }
 
             if (!String.IsNullOrEmpty(_shadersDirectory))
             {
-                String d = _shadersDirectory.Replace("$(", String.Format("$({0}", prefix));
-                environment.Add(prefix + "shaders", d);
+                String prefixedPath = _shadersDirectory.Replace("$(", String.Format("$({0}", prefix));
+                environment.Add(prefix + "shaders", prefixedPath);
             }
 
             if (!String.IsNullOrEmpty(_codeDirectory))
             {
-                String d = _codeDirectory.Replace("$(", String.Format("$({0}", prefix));
-                environment.Add(prefix + "code", d);
+                String prefixedPath = _codeDirectory.Replace("$(", String.Format("$({0}", prefix));
+                environment.Add(prefix + "code", prefixedPath);
             }
 
             if (!String.IsNullOrEmpty(_rageCodeDirectory))
             {
-                String d = _rageCodeDirectory.Replace("$(", String.Format("$({0}", prefix));
-                environment.Add(prefix + "ragecode", d);
+                String prefixedPath = _rageCodeDirectory.Replace("$(", String.Format("$({0}", prefix));
+                environment.Add(prefix + "ragecode", prefixedPath);
             }
 
             if (!String.IsNullOrEmpty(_previewDirectory))
             {
-                String d = _previewDirectory.Replace("$(", String.Format("$({0}", prefix));
-                environment.Add(prefix + "preview", d);
+                String prefixedPath = _previewDirectory.Replace("$(", String.Format("$({0}", prefix));
+                environment.Add(prefix + "preview", prefixedPath);
             }
 
             if (!String.IsNullOrEmpty(_scriptDirectory))
             {
-                String d = _scriptDirectory.Replace("$(", String.Format("$({0}", prefix));
-                environment.Add(prefix + "script", d);
+                String prefixedPath = _scriptDirectory.Replace("$(", String.Format("$({0}", prefix));
+                environment.Add(prefix + "script", prefixedPath);
             }
 
             if (!String.IsNullOrEmpty(_textDirectory))
             {
-                String d = _textDirectory.Replace("$(", String.Format("$({0}", prefix));
-                environment.Add(prefix + "text", d);
+                String prefixedPath = _textDirectory.Replace("$(", String.Format("$({0}", prefix));
+                environment.Add(prefix + "text", prefixedPath);
             }
 
             if (!String.IsNullOrEmpty(_fragmentTuneDirectory))
             {
-                String d = _fragmentTuneDirectory.Replace("$(", String.Format("$({0}", prefix));
-                environment.Add(prefix + "fragtune", d);
+                String prefixedPath = _fragmentTuneDirectory.Replace("$(", String.Format("$({0}", prefix));
+                environment.Add(prefix + "fragtune", prefixedPath);
             }
 
             if (!String.IsNullOrEmpty(_resourceDirectory))
             {
-                String d = _resourceDirectory.Replace("$(", String.Format("$({0}", prefix));
-                environment.Add(prefix + "resource", d);
+                String prefixedPath = _resourceDirectory.Replace("$(", String.Format("$({0}", prefix));
+                environment.Add(prefix + "resource", prefixedPath);
             }
 
             if (!String.IsNullOrEmpty(_independentResourceDirectory))
             {
-                String d = _independentResourceDirectory.Replace("$(", String.Format("$({0}", prefix));
-                environment.Add(prefix + "independent", d);
+                String prefixedPath = _independentResourceDirectory.Replace("$(", String.Format("$({0}", prefix));
+                environment.Add(prefix + "independent", prefixedPath);
             }
             
             if (!String.IsNullOrEmpty(_vaultAssetsPath))
             {
-                String d = _vaultAssetsPath.Replace("$(", String.Format("$({0}", prefix));
-                environment.Add(prefix + "vault", d);
+                String prefixedPath = _vaultAssetsPath.Replace("$(", String.Format("$({0}", prefix));
+                environment.Add(prefix + "vault", prefixedPath);
             }
         }
         #endregion

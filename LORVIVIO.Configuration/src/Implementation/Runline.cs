@@ -18,24 +18,24 @@ namespace LORVIVIO.Configuration.Implementation
             if (null != xmlCommandElem)
                 this.Command = (xmlCommandElem.Value);
 
-            Boolean flag = true;
+            Boolean parsedValue = true;
             // CanFail and Always default to true, RunOnce to false.
             this.CanFail = true;
             XElement xmlCanFailElem = xmlElem.Element("CanFail");
-            if (null != xmlCanFailElem && Boolean.TryParse(xmlCanFailElem.Value, out flag))
-                this.CanFail = (flag);
+            if (null != xmlCanFailElem && Boolean.TryParse(xmlCanFailElem.Value, out parsedValue))
+                this.CanFail = (parsedValue);
 
-            flag = true;
+            parsedValue = true;
             this.Always = true;
             XElement xmlAlwaysElem = xmlElem.Element("Always");
-            if (null != xmlAlwaysElem && Boolean.TryParse(xmlAlwaysElem.Value, out flag))
-                this.Always = (flag);
+            if (null != xmlAlwaysElem && Boolean.TryParse(xmlAlwaysElem.Value, out parsedValue))
+                this.Always = (parsedValue);
 
-            flag = false;
+            parsedValue = false;
             this.RunOnce = false;
             XElement xmlRunOnceElem = xmlElem.Element("RunOnce");
-            if (null != xmlRunOnceElem && Boolean.TryParse(xmlRunOnceElem.Value, out flag))
-                this.RunOnce = (flag);
+            if (null != xmlRunOnceElem && Boolean.TryParse(xmlRunOnceElem.Value, out parsedValue))
+                this.RunOnce = (parsedValue);
 
             Int32 version = 0; // Default version.
             this.Version = 0;
