@@ -74,15 +74,13 @@ namespace LORVIVIO.Bounds
         internal float ReadFloatTokenValue(String tokenName)
         {
             String value = VerifyNextTokenName(tokenName);
-            float floatValue = float.Parse(value);
-            return floatValue;
+            return float.Parse(value);
         }
 
         internal int ReadIntTokenValue(String tokenName)
         {
             String value = VerifyNextTokenName(tokenName);
-            int intValue = int.Parse(value);
-            return intValue;
+            return int.Parse(value);
         }
 
         internal Matrix34f ReadMatrix34fTokenValue(String tokenName)
@@ -106,8 +104,7 @@ namespace LORVIVIO.Bounds
 
         internal String ReadStringTokenValue(String tokenName)
         {
-            String value = VerifyNextTokenName(tokenName);
-            return value;
+            return VerifyNextTokenName(tokenName);
         }
 
         internal Vector3f ReadVector3fTokenValue(String tokenName)
@@ -164,8 +161,7 @@ namespace LORVIVIO.Bounds
         internal uint ReadUIntTokenValue(String tokenName)
         {
             String value = VerifyNextTokenName(tokenName);
-            uint uintValue = uint.Parse(value);
-            return uintValue;
+            return uint.Parse(value);
         }
 
         /// <summary>
