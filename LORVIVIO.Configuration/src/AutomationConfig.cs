@@ -113,8 +113,7 @@ namespace LORVIVIO.Configuration
         /// returns a collection of automation configs for a given project
         public static IEnumerable<IAutomationConfig> GetAutomationConfigs(IProject project)
         {
-            IEnumerable<IAutomationConfig> automationConfigs = ConfigFactory.CreateAutomationConfigs(LogFactory.ApplicationLog, project);
-            return automationConfigs;
+            return ConfigFactory.CreateAutomationConfigs(LogFactory.ApplicationLog, project);
         }
 
         /// <summary>

@@ -105,8 +105,7 @@ namespace LORVIVIO.Configuration
                 // Only the tools root is known here, so the tools config is built from it directly
                 // instead of searching upward for a .tools file.
                 IToolsConfig toolsConfig = new ToolsRootToolsConfig(toolsRoot);
-                Installer.IWritableConfig config = new Config(log, toolsConfig, true);
-                return (config);
+                return (new Config(log, toolsConfig, true));
             }
         }
 

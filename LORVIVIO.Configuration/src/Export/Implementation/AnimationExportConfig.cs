@@ -37,8 +37,7 @@ namespace LORVIVIO.Configuration.Export.Implementation
             // A missing Parameters element gives null, and the base class then leaves the
             // parameter set empty.
             XElement xmlParamElem = xmlDoc.XPathSelectElement("/export/Animation/Parameters");
-            IAnimationExportConfig config = new AnimationExportConfig(log, xmlParamElem);
-            return (config);
+            return (new AnimationExportConfig(log, xmlParamElem));
         }
         #endregion // Static Controller Methods
     }

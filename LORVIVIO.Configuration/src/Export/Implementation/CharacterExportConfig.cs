@@ -37,8 +37,7 @@ namespace LORVIVIO.Configuration.Export.Implementation
             // Only the first /export/Character/Parameters element is used; if there is none, the
             // config has no parameters.
             XElement xmlParamElem = xmlDoc.XPathSelectElement("/export/Character/Parameters");
-            ICharacterExportConfig config = new CharacterExportConfig(log, xmlParamElem);
-            return (config);
+            return (new CharacterExportConfig(log, xmlParamElem));
         }
         #endregion // Static Controller Methods
     }

@@ -37,8 +37,7 @@ namespace LORVIVIO.Configuration.Export.Implementation
             // Only the first /export/Cutscene/Parameters element is used; if it is missing, the
             // config has no parameters.
             XElement xmlParamElem = xmlDoc.XPathSelectElement("/export/Cutscene/Parameters");
-            ICutsceneExportConfig config = new CutsceneExportConfig(log, xmlParamElem);
-            return (config);
+            return (new CutsceneExportConfig(log, xmlParamElem));
         }
         #endregion // Static Controller Methods
     }

@@ -37,8 +37,7 @@ namespace LORVIVIO.Configuration.Export.Implementation
             // Only the first /export/Vehicle/Parameters element is used; if it is missing, the
             // config has no parameters.
             XElement xmlParamElem = xmlDoc.XPathSelectElement("/export/Vehicle/Parameters");
-            IVehicleExportConfig config = new VehicleExportConfig(log, xmlParamElem);
-            return (config);
+            return (new VehicleExportConfig(log, xmlParamElem));
         }
         #endregion // Static Controller Methods
     }

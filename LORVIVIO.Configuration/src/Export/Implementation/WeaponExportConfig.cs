@@ -37,8 +37,7 @@ namespace LORVIVIO.Configuration.Export.Implementation
             // Only the first /export/Weapon/Parameters element is used; if it is missing, the
             // config has no parameters.
             XElement xmlParamElem = xmlDoc.XPathSelectElement("/export/Weapon/Parameters");
-            IWeaponExportConfig config = new WeaponExportConfig(log, xmlParamElem);
-            return (config);
+            return (new WeaponExportConfig(log, xmlParamElem));
         }
         #endregion // Static Controller Methods
     }
