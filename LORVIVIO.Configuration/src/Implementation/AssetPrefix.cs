@@ -68,7 +68,7 @@ namespace LORVIVIO.Configuration.Implementation
 		/// Initialises a new instance of the <see cref="AssetPrefix"/> class.
 		/// </summary>
 		public AssetPrefix(IProjectCore project, XElement xmlElem)
-			: this((IProject)project)
+			: this(project)
 		{
 			XElement mapPrefixElem = xmlElem.Element("MapPrefix");
 			// Without a MapPrefix element, the prefix stays null and MapPrefix uses the fallback.

@@ -106,7 +106,7 @@ namespace LORVIVIO.Configuration.Implementation
             // The project must implement ICanImportEnvironment, because this cast throws
             // otherwise. The branch environment is built on top of the project's, so branch
             // variables can refer to project variables.
-            this.Environment = new Implementation.Environment((ICanImportEnvironment)this.Project);
+            this.Environment = new Implementation.Environment(this.Project);
             this.Targets = new Dictionary<Platform.Platform, ITarget>();
             this.PlatformConversionTools = new Dictionary<Platform.Platform, IPlatformConversionTool>();
 

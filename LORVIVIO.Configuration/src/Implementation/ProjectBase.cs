@@ -261,14 +261,14 @@ namespace LORVIVIO.Configuration.Implementation
                 if (null != xmlFlagsElem)
                     this.ForceFlags = new ForceFlags(this, xmlFlagsElem);
                 else
-                    this.ForceFlags = new ForceFlags((IProject)this);
+                    this.ForceFlags = new ForceFlags(this);
 
                 // Asset Prefix.
                 XElement xmlAssetPrefixElem = xmlDoc.XPathSelectElement("/project/AssetPrefix");
                 if (null != xmlAssetPrefixElem)
                     this.AssetPrefix = new AssetPrefix(this, xmlAssetPrefixElem.Value);
                 else
-                    this.AssetPrefix = new AssetPrefix((IProject)this);
+                    this.AssetPrefix = new AssetPrefix(this);
 
                 // Tools Emails
                 List<MailAddress> toolsEmailList = new List<MailAddress>();
