@@ -152,7 +152,7 @@ namespace LORVIVIO.Base.Command
             // Stack enumeration starts from the top, so the most recently undone command is listed
             // first.
             IEnumerator enumerator =
-                (IEnumerator)CommandManager.UndoneStack.GetEnumerator();
+                CommandManager.UndoneStack.GetEnumerator();
             int i = 0;
             while (enumerator.MoveNext())
             {

@@ -173,7 +173,7 @@ namespace LORVIVIO.Base.Command
             this.DropDownItems.Clear();
 
             IEnumerator enumerator = 
-                (IEnumerator)this.CommandManager.DoneStack.GetEnumerator();
+                this.CommandManager.DoneStack.GetEnumerator();
             int count = 0;
             // This walks the done stack from the top, so the newest command comes first, and it
             // stops after ShowItems entries. The entries have no click handler.
