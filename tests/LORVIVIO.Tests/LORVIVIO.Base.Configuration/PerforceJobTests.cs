@@ -10,8 +10,9 @@ using Xunit;
 namespace LORVIVIO.Tests.BaseConfiguration
 {
     /// <summary>
-    /// 043's Perforce jobs against a stand-in depot: the auto updater noticing a newer revision of the
-    /// executable it watches, and the tools label state against the configured version.
+    /// LORVIVIO.Base.Configuration's Perforce jobs against a stand-in depot: the auto updater noticing
+    /// a newer revision of the executable it watches, and the tools label state against the configured
+    /// version.
     /// </summary>
     [Collection("Perforce depot")]
     public class PerforceJobTests
