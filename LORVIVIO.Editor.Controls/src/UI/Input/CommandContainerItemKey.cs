@@ -1,112 +1,147 @@
 using System;
 using System.Windows.Input;
+using LORVIVIO.Base.Logging;
 
 namespace LORVIVIO.Editor.UI.Input
 {
     /// <summary>
-    /// Represents a key which can be used to extract a container item from the factory.
+    /// The key that represents a <see cref="CommandContainerItem"/> class instance.
     /// </summary>
-    public class CommandContainerItemKey
+    public readonly struct CommandContainerItemKey
     {
-        #region Constructors
         /// <summary>
         /// Initializes a new instance of the <see cref="CommandContainerItemKey"/> class.
         /// </summary>
-        private CommandContainerItemKey()
+        /// <param name="containerType">
+        /// The command container item type that the key should represent.
+        /// </param>
+        /// <param name="text">
+        /// The text associated with the key.
+        /// </param>
+        private CommandContainerItemKey(Type containerType, string text)
         {
+            // Text keys carry no command and ignore parameters; only sub menu and tool bar
+            // matching reads Text.
+            Command = null;
+            ContainerType = containerType;
+            IgnoreCommandParameter = true;
+            Parameter = null;
+            Text = text;
         }
-        #endregion // Constructors
 
-        #region Properties
         /// <summary>
-        /// Gets the command object associated with this key.
+        /// Initializes a new instance of the <see cref="CommandContainerItemKey"/> class.
         /// </summary>
-        public ICommand Command
+        /// <param name="containerType">
+        /// The command container item type that the key should represent.
+        /// </param>
+        /// <param name="command">
+        /// The command that the key should represent.
+        /// </param>
+        private CommandContainerItemKey(Type containerType, ICommand command)
         {
-            get;
-            private set;
+            // Command keys carry no text; with the parameter ignored they match every item for the
+            // command.
+            Command = command;
+            ContainerType = containerType;
+            IgnoreCommandParameter = true;
+            Parameter = null;
+            Text = null;
         }
 
         /// <summary>
-        /// Gets the type of container item that should be used for this key.
+        /// Initializes a new instance of the <see cref="CommandContainerItemKey"/> class.
         /// </summary>
-        public Type ContainerType
+        /// <param name="containerType">
+        /// The command container item type that the key should represent.
+        /// </param>
+        /// <param name="command">
+        /// The command that the key should represent.
+        /// </param>
+        /// <param name="commandParameter">
+        /// The command parameter that the key should represent.
+        /// </param>
+        private CommandContainerItemKey(Type containerType, ICommand command, object commandParameter)
         {
-            get;
-            private set;
+            Command = command;
+            ContainerType = containerType;
+            // Here the parameter is compared with Object.Equals, so a null parameter matches only
+            // items whose parameter is null.
+            IgnoreCommandParameter = false;
+            Parameter = commandParameter;
+            Text = null;
         }
 
         /// <summary>
-        /// Gets a value indicating whether the command parameter of the execute identifier
-        /// should be ignored.
+        /// Gets the command associated with this key.
         /// </summary>
-        public bool IgnoreCommandParameter
-        {
-            get;
-            private set;
-        }
+        public ICommand Command { get; }
 
         /// <summary>
-        /// Gets the parameter that is passed to the command when it is executed.
+        /// Gets the command container item type that this key represents.
         /// </summary>
-        public object Parameter
-        {
-            get;
-            private set;
-        }
+        public Type ContainerType { get; }
 
         /// <summary>
-        /// Gets the text to display for the associated command.
+        /// Gets a value indicating whether to ignore the command parameter when identifying the
+        /// executable item.
         /// </summary>
-        public string Text
-        {
-            get;
-            private set;
-        }
-        #endregion // Properties
+        public bool IgnoreCommandParameter { get; }
 
-        #region Methods
         /// <summary>
-        /// Creates a command container item key for a sub menu item.
+        /// Gets the command parameter associated with the command.
+        /// </summary>
+        public object Parameter { get; }
+
+        /// <summary>
+        /// Gets the text associated with this key.
+        /// </summary>
+        public string Text { get; }
+
+        /// <summary>
+        /// Creates a new instance of the <see cref="CommandContainerItemKey"/> struct that
+        /// represents the specified identifier.
         /// </summary>
         /// <param name="id">
-        /// The identifier to create the key from.
+        /// The identifier to create the key for.
         /// </param>
         /// <returns>
-        /// A command container item key for the specified identifier.
-        /// </returns>
-        public static CommandContainerItemKey Create(MenuItemIdentifier id)
-        {
-            return new CommandContainerItemKey()
-            {
-                Command = null,
-                Parameter = null,
-                IgnoreCommandParameter = false,
-                Text = id.DisplayText,
-                ContainerType = typeof(ContainerSubMenu)
-            };
-        }
-
-        /// <summary>
-        /// Creates a command container item key for an executable item.
-        /// </summary>
-        /// <param name="id">
-        /// The identifier to create the key from.
-        /// </param>
-        /// <returns>
-        /// A command container item key for the specified identifier.
+        /// The created key instance.
         /// </returns>
         public static CommandContainerItemKey Create(ExecutableItemIdentifier id)
         {
-            return new CommandContainerItemKey()
+            if (id.Command == null)
             {
-                Command = id.Command,
-                Parameter = id.CommandParameter,
-                IgnoreCommandParameter = id.IgnoreCommandParameter,
-                Text = null,
-                ContainerType = typeof(ContainerExecutableItem)
-            };
+                // A null command is only logged; the key is still built and, since commands
+                // compare by reference, matches executable items that have no command.
+                LogFactory.ApplicationLog.Warning("Attempting to create an executable item without a valid command instance");
+            }
+
+            // default(ExecutableItemIdentifier) has this flag false, so it takes the path that
+            // also compares the parameter.
+            if (id.IgnoreCommandParameter)
+            {
+                return new CommandContainerItemKey(typeof(ContainerExecutableItem), id.Command);
+            }
+
+            return new CommandContainerItemKey(typeof(ContainerExecutableItem), id.Command, id.CommandParameter);
         }
-        #endregion // Methods
-    } // LORVIVIO.Editor.UI.Input.CommandContainerItemKey {Class}
-} // LORVIVIO.Editor.UI.Input {Namespace}
+
+        /// <summary>
+        /// Creates a new instance of the <see cref="CommandContainerItemKey"/> struct that
+        /// represents the specified identifier.
+        /// </summary>
+        /// <param name="id">
+        /// The identifier to create the key for.
+        /// </param>
+        /// <returns>
+        /// The created key instance.
+        /// </returns>
+        public static CommandContainerItemKey Create(MenuItemIdentifier id)
+        {
+            // The exact type ContainerSubMenu keeps text keys from matching tool bars or
+            // executable items with the same text.
+            return new CommandContainerItemKey(typeof(ContainerSubMenu), id.DisplayText);
+        }
+    }
+}
