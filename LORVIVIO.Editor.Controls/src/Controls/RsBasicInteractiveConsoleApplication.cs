@@ -263,14 +263,14 @@ namespace LORVIVIO.Editor.Controls
                 Console.WriteLine(header);
                 try
                 {
-                    foreach (T obj in objects)
+                    foreach (T row in objects)
                     {
                         // Rows alternate colours. Row 0 is dark gray on gray and row 1 is gray on
                         // dark gray. The count afterwards is the number of rows the formatter
                         // completed.
                         Console.ForegroundColor = (count % 2 == 0 ? ConsoleColor.DarkGray : ConsoleColor.Gray);
                         Console.BackgroundColor = (count % 2 == 0 ? ConsoleColor.Gray : ConsoleColor.DarkGray);
-                        formatter(obj);
+                        formatter(row);
                         count++;
                     }
                 }

@@ -207,14 +207,14 @@ namespace LORVIVIO.Editor.Controls
                             // with a trail of 5 and index 1, positions 4, 3 and 2 go and 2 remain.
                             for (int i = count; i > index + 1; i--)
                             {
-                                RsBreadcrumbTrailItem item2 =
+                                RsBreadcrumbTrailItem trailItem =
                                     trail.ItemContainerGenerator.ContainerFromIndex(i - 1) as RsBreadcrumbTrailItem;
                                 // Clearing a removed crumb's selection raises selection again; the
                                 // flag makes that re-entrant HandleSelection call return at once.
                                 _skipSelectionHandling = true;
-                                if (item2 != null)
+                                if (trailItem != null)
                                 {
-                                    item2.SetCurrentValue(RsBreadcrumbTrailItem.SelectedItemProperty, null);
+                                    trailItem.SetCurrentValue(RsBreadcrumbTrailItem.SelectedItemProperty, null);
                                 }
                                 _skipSelectionHandling = false;
                                 _currentTrail.RemoveAt(i - 1);

@@ -403,7 +403,7 @@ namespace LORVIVIO.Editor.Controls
         private static void OnMouseButtonDown(object sender, MouseButtonEventArgs e)
         {
             RsBreadcrumbTrailItem breadcrumbTrail = (RsBreadcrumbTrailItem)sender;
-            DependencyObject obj = e.OriginalSource as DependencyObject;
+            DependencyObject originalSource = e.OriginalSource as DependencyObject;
 
             // Focus is not taken while a context menu is open, which would otherwise close it.
             if (!breadcrumbTrail.IsContextMenuOpen && !breadcrumbTrail.IsKeyboardFocusWithin)
@@ -425,7 +425,7 @@ namespace LORVIVIO.Editor.Controls
                 }
                 else
                 {
-                    RsBreadcrumbTrailItem ancestor = obj.GetVisualAncestor<RsBreadcrumbTrailItem>();
+                    RsBreadcrumbTrailItem ancestor = originalSource.GetVisualAncestor<RsBreadcrumbTrailItem>();
                     if (ancestor != null)
                     {
                         // A click inside the drop-down clears the selection first; clearing it
@@ -448,7 +448,7 @@ namespace LORVIVIO.Editor.Controls
                 // inside the items border "bd" stops the search without selecting anything.
                 Border headerBorder = breadcrumbTrail.GetTemplateChild( "PART_HeaderBorder" ) as Border;
                 Border itemsBorder = breadcrumbTrail.GetTemplateChild( "bd" ) as Border;
-                foreach (Border item in obj.GetVisualAncestors<Border>(true))
+                foreach (Border item in originalSource.GetVisualAncestors<Border>(true))
                 {
                     if (item == headerBorder)
                     {

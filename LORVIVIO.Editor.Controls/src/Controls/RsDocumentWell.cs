@@ -344,8 +344,8 @@ namespace LORVIVIO.Editor.Controls
             // The sender is always an RsDocumentWell here, since the binding is registered only
             // for this class. The command is disabled until a template has supplied the tab panel,
             // and then only while tabs are hidden before the first visible one.
-            RsDocumentWell obj = (RsDocumentWell)s;
-            if (obj._panel == null || !obj._panel.HasHiddenItemsAtStart)
+            RsDocumentWell documentWell = (RsDocumentWell)s;
+            if (documentWell._panel == null || !documentWell._panel.HasHiddenItemsAtStart)
             {
                 args.CanExecute = false;
             }
@@ -368,8 +368,8 @@ namespace LORVIVIO.Editor.Controls
         {
             // Mirrors CanShiftLeft for hidden tabs after the last visible one. With no panel, or
             // nothing hidden at the end, the command stays disabled.
-            RsDocumentWell obj = (RsDocumentWell)s;
-            if (obj._panel == null || !obj._panel.HasHiddenItemsAtEnd)
+            RsDocumentWell documentWell = (RsDocumentWell)s;
+            if (documentWell._panel == null || !documentWell._panel.HasHiddenItemsAtEnd)
             {
                 args.CanExecute = false;
             }
@@ -390,10 +390,10 @@ namespace LORVIVIO.Editor.Controls
         /// </param>
         private static void OnShiftLeft(object s, ExecutedRoutedEventArgs args)
         {
-            RsDocumentWell obj = (RsDocumentWell)s;
+            RsDocumentWell documentWell = (RsDocumentWell)s;
             // The same check as CanShiftLeft is repeated because a command can be executed without
             // a prior can-execute query.
-            if (obj._panel == null || !obj._panel.HasHiddenItemsAtStart)
+            if (documentWell._panel == null || !documentWell._panel.HasHiddenItemsAtStart)
             {
                 return;
             }
@@ -402,9 +402,9 @@ namespace LORVIVIO.Editor.Controls
             // one, so the index is not decremented below the start by this path. The timer is
             // started before the new layout is requested, and the measure pass then lays the strip
             // out from the new first tab.
-            obj._panel.FirstVisibleTab--;
-            obj._panel.StartPreventerTimer();
-            obj._panel.InvalidateMeasure();
+            documentWell._panel.FirstVisibleTab--;
+            documentWell._panel.StartPreventerTimer();
+            documentWell._panel.InvalidateMeasure();
         }
 
         /// <summary>
@@ -418,9 +418,9 @@ namespace LORVIVIO.Editor.Controls
         /// </param>
         private static void OnShiftRight(object s, ExecutedRoutedEventArgs args)
         {
-            RsDocumentWell obj = (RsDocumentWell)s;
+            RsDocumentWell documentWell = (RsDocumentWell)s;
             // The same check as CanShiftRight is repeated for the same reason.
-            if (obj._panel == null || !obj._panel.HasHiddenItemsAtEnd)
+            if (documentWell._panel == null || !documentWell._panel.HasHiddenItemsAtEnd)
             {
                 return;
             }
@@ -428,9 +428,9 @@ namespace LORVIVIO.Editor.Controls
             // Advances one tab only when the panel reports hidden tabs past the end. As with
             // shifting left, the panel is told to start its timer and then re-measure, because
             // changing the first visible tab alone does not trigger a new layout here.
-            obj._panel.FirstVisibleTab++;
-            obj._panel.StartPreventerTimer();
-            obj._panel.InvalidateMeasure();
+            documentWell._panel.FirstVisibleTab++;
+            documentWell._panel.StartPreventerTimer();
+            documentWell._panel.InvalidateMeasure();
         }
         #endregion Methods
     }

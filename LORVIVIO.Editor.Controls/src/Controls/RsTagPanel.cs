@@ -329,8 +329,8 @@ namespace LORVIVIO.Editor.Controls
 			// zero.
 			const double Eps = 2.2204460492503131E-16;
 			double eps = (Math.Abs(value1) + Math.Abs(value2) + 10.0) * Eps;
-			double num = value1 - value2;
-			return (-eps < num) && (eps > num);
+			double delta = value1 - value2;
+			return (-eps < delta) && (eps > delta);
 		}
 
 		#endregion Methods

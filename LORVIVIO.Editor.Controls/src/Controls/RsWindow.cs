@@ -1783,12 +1783,12 @@ namespace LORVIVIO.Editor.Controls
                 return;
             }
 
-            Uri uri2 = new Uri(themeUri, UriKind.RelativeOrAbsolute);
-            ResourceDictionary resourceDictionary2 = new ResourceDictionary();
+            Uri chosenThemeUri = new Uri(themeUri, UriKind.RelativeOrAbsolute);
+            ResourceDictionary themeDictionary = new ResourceDictionary();
 
             try
             {
-                resourceDictionary2.Source = uri2;
+                themeDictionary.Source = chosenThemeUri;
             }
             catch (Exception)
             {
@@ -1797,7 +1797,7 @@ namespace LORVIVIO.Editor.Controls
 
             // The chosen theme is merged after the standard dictionary, so its keys take
             // precedence.
-            mergedResources.Add(resourceDictionary2);
+            mergedResources.Add(themeDictionary);
         }
 
         /// <summary>

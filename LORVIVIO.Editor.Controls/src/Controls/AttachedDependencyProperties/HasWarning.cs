@@ -207,24 +207,24 @@ namespace LORVIVIO.Editor.Controls.AttachedDependencyProperties
             DependencyObject s,
             DependencyPropertyChangedEventArgs e)
         {
-            Visual obj = s as Visual;
-            if (obj == null)
+            Visual visual = s as Visual;
+            if (visual == null)
             {
                 return;
             }
 
-            TemplateAdorner adorner = GetCurrentAdorner(obj);
+            TemplateAdorner adorner = GetCurrentAdorner(visual);
             if (adorner == null)
             {
                 return;
             }
 
             // Update Template
-            HideTemplateAdorner(obj);
-            ShowTemplateAdorner(obj);
+            HideTemplateAdorner(visual);
+            ShowTemplateAdorner(visual);
             if (e.NewValue != null)
             {
-                FrameworkElement frameworkElement = obj as FrameworkElement;
+                FrameworkElement frameworkElement = visual as FrameworkElement;
                 if (frameworkElement != null)
                 {
                     // This handler is added again on every non-null template change while an
@@ -234,7 +234,7 @@ namespace LORVIVIO.Editor.Controls.AttachedDependencyProperties
             }
             else
             {
-                FrameworkElement frameworkElement = obj as FrameworkElement;
+                FrameworkElement frameworkElement = visual as FrameworkElement;
                 if (frameworkElement != null)
                 {
                     frameworkElement.Loaded -= OnElementLoaded;
@@ -248,21 +248,21 @@ namespace LORVIVIO.Editor.Controls.AttachedDependencyProperties
         /// </summary>
         private static void OnElementLoaded(object s, RoutedEventArgs e)
         {
-            Visual obj = s as Visual;
-            if (obj == null)
+            Visual visual = s as Visual;
+            if (visual == null)
             {
                 return;
             }
 
-            TemplateAdorner adorner = GetCurrentAdorner(obj);
+            TemplateAdorner adorner = GetCurrentAdorner(visual);
             if (adorner == null)
             {
                 return;
             }
 
             // Force Refresh
-            HideTemplateAdorner(obj);
-            ShowTemplateAdorner(obj);
+            HideTemplateAdorner(visual);
+            ShowTemplateAdorner(visual);
         }
 
         /// <summary>
@@ -288,17 +288,17 @@ namespace LORVIVIO.Editor.Controls.AttachedDependencyProperties
             DependencyObject s,
             DependencyPropertyChangedEventArgs e)
         {
-            Visual obj = s as Visual;
-            if (obj == null || !(e.NewValue is bool))
+            Visual visual = s as Visual;
+            if (visual == null || !(e.NewValue is bool))
             {
                 return;
             }
 
             if ((bool)e.NewValue)
             {
-                ShowTemplateAdorner(obj);
-                FrameworkElement frameworkElement = obj as FrameworkElement;
-                if (frameworkElement != null && GetCurrentAdorner(obj) == null)
+                ShowTemplateAdorner(visual);
+                FrameworkElement frameworkElement = visual as FrameworkElement;
+                if (frameworkElement != null && GetCurrentAdorner(visual) == null)
                 {
                     frameworkElement.Loaded -= OnWarningElementLoaded;
                     frameworkElement.Loaded += OnWarningElementLoaded;
@@ -306,7 +306,7 @@ namespace LORVIVIO.Editor.Controls.AttachedDependencyProperties
             }
             else
             {
-                HideTemplateAdorner(obj);
+                HideTemplateAdorner(visual);
             }
         }
         #endregion

@@ -68,9 +68,9 @@ namespace LORVIVIO.Editor.Controls.Converters
             // TSource, so these casts do not fail. No numeric widening happens: a boxed int given
             // to a double converter is rejected during validation.
             List<TSource> options = new List<TSource>();
-            foreach (object obj in values)
+            foreach (object element in values)
             {
-                options.Add((TSource)obj);
+                options.Add((TSource)element);
             }
 
             return Convert(options.ToArray(), parameter, culture);

@@ -262,9 +262,9 @@ namespace LORVIVIO.Editor.UI.Controls
             InputGestureCollection inputGestures = command.InputGestures;
             if (inputGestures != null && inputGestures.Count > 0)
             {
-                foreach (object obj in inputGestures)
+                foreach (object gesture in inputGestures)
                 {
-                    KeyGesture keyGesture = obj as KeyGesture;
+                    KeyGesture keyGesture = gesture as KeyGesture;
                     if (keyGesture != null)
                     {
                         return GetGestureDisplayText(keyGesture);

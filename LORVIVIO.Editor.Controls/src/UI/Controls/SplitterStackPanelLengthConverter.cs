@@ -117,27 +117,27 @@ namespace LORVIVIO.Editor.UI.Controls
 		{
 			// A bare number gives a Stretch length and a trailing star gives Fill; for example
 			// "2.5" is 2.5 Stretch, "3*" is 3 Fill and "*" is 1 Fill.
-			string str = s.Trim();
-			double d = 1.0;
-			SplitterStackPanelLengthUnitType u = SplitterStackPanelLengthUnitType.Stretch;
+			string trimmed = s.Trim();
+			double value = 1.0;
+			SplitterStackPanelLengthUnitType unitType = SplitterStackPanelLengthUnitType.Stretch;
 
-			if (str.EndsWith("*"))
+			if (trimmed.EndsWith("*"))
 			{
-				u = SplitterStackPanelLengthUnitType.Fill;
+				unitType = SplitterStackPanelLengthUnitType.Fill;
 				// A lone "*" has nothing to parse, so it keeps the default value of 1.0.
-				if (str.Length != 1)
+				if (trimmed.Length != 1)
 				{
 					// Only the number before the star is parsed; text that is empty or not a
 					// number makes Convert throw a FormatException.
-					d = Convert.ToDouble(str.Substring(0, str.Length - 1), cultureInfo);
+					value = Convert.ToDouble(trimmed.Substring(0, trimmed.Length - 1), cultureInfo);
 				}
 			}
 			else
 			{
-				d = Convert.ToDouble(str, cultureInfo);
+				value = Convert.ToDouble(trimmed, cultureInfo);
 			}
 
-			return new SplitterStackPanelLength(d, u);
+			return new SplitterStackPanelLength(value, unitType);
 		}
 
 		private static InstanceDescriptor ToInstanceDescriptor(SplitterStackPanelLength length)

@@ -128,8 +128,8 @@ namespace LORVIVIO.Editor.UI.Data
         /// </returns>
         private static IEnumerable<DependencyProperty> EnumerateDependencyProperties(DependencyObject subject)
         {
-            MarkupObject obj = MarkupWriter.GetMarkupObjectFor(subject);
-            foreach(MarkupProperty prop in obj.Properties)
+            MarkupObject markupObject = MarkupWriter.GetMarkupObjectFor(subject);
+            foreach(MarkupProperty prop in markupObject.Properties)
             {
                 if (prop.DependencyProperty != null)
                 {

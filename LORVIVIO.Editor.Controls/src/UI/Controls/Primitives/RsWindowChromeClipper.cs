@@ -397,14 +397,11 @@ namespace LORVIVIO.Editor.UI.Controls.Primitives
 
             // The first RECT of NCCALCSIZE_PARAMS is read before and after DefWindowProc runs: the
             // old top edge is kept, and the default result gives the other edges.
-            object p = Marshal.PtrToStructure(lParam, typeof(RECT));
-            var oldScreenClientRectAreas = (RECT)p;
+            var oldScreenClientRectAreas = (RECT)Marshal.PtrToStructure(lParam, typeof(RECT));
 
             NativeMethods.DefWindowProc(hWnd, (uint)HandledWindowMessage.WM_NCCALCSIZE, wParam, lParam);
 
-            object p2 = Marshal.PtrToStructure(lParam, typeof(RECT));
-
-            RECT newScreenClientRectAreas = (RECT)p2;
+            RECT newScreenClientRectAreas = (RECT)Marshal.PtrToStructure(lParam, typeof(RECT));
             MONITORINFO monitorInfo =
                 NativeMethods.GetMonitorInfo(NativeMethods.GetMonitorFromWindow(hWnd));
 
@@ -850,47 +847,47 @@ namespace LORVIVIO.Editor.UI.Controls.Primitives
 
                 PositionResolved = true;
                 RECT rect = ResolvedPosition;
-                RECT rect2 = FindMonitorFromPoint(cursorPosition);
+                RECT workArea = FindMonitorFromPoint(cursorPosition);
                 // The window is first shrunk to fit the work area and then moved, so the later
                 // edge checks work with the clamped size.
-                if (rect.Width > rect2.Width)
+                if (rect.Width > workArea.Width)
                 {
-                    rect.Width = rect2.Width;
+                    rect.Width = workArea.Width;
                 }
 
-                if (rect.Height > rect2.Height)
+                if (rect.Height > workArea.Height)
                 {
-                    rect.Height = rect2.Height;
+                    rect.Height = workArea.Height;
                 }
 
                 // A window past the right edge is brought back until its right edge lines up with
                 // the work area's right edge. For example, with Right 1920 and width 800, Left
                 // becomes 1120.
-                if (rect.Left > rect2.Right)
+                if (rect.Left > workArea.Right)
                 {
-                    rect.Left = rect2.Right - rect.Width;
+                    rect.Left = workArea.Right - rect.Width;
                 }
 
                 // The offset moves both edges together, keeping the width. For example, Left -900
                 // on a work area starting at 0 moves right by 900.
-                if (rect2.Left > rect.Left)
+                if (workArea.Left > rect.Left)
                 {
-                    int num = rect2.Left - rect.Left;
-                    rect.Offset(num, 0);
+                    int offset = workArea.Left - rect.Left;
+                    rect.Offset(offset, 0);
                 }
 
                 // Setting Top assumes RECT keeps the height; a window starting at or below the
                 // bottom is placed flush with the work area's bottom.
-                if (rect.Top >= rect2.Bottom)
+                if (rect.Top >= workArea.Bottom)
                 {
-                    rect.Top = rect2.Bottom - rect.Height;
+                    rect.Top = workArea.Bottom - rect.Height;
                 }
 
                 // A window entirely above the work area is moved so its top lines up with the work
                 // area's top.
-                if (rect2.Top > rect.Bottom)
+                if (workArea.Top > rect.Bottom)
                 {
-                    rect.Top = rect2.Top;
+                    rect.Top = workArea.Top;
                 }
 
                 ResolvedPosition = rect;

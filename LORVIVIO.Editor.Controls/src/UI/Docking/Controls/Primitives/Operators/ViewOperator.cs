@@ -96,11 +96,11 @@ namespace LORVIVIO.Editor.UI.Docking.Controls.Primitives.Operators
             // groups are torn down too.
             foreach (RsViewGroupControl group in VisualTree.GetGroups(manager))
             {
-                foreach (object obj in group.Items)
+                foreach (object groupItem in group.Items)
                 {
                     // Only real view items are detached; bookmarks in the same collection are
                     // simply dropped by the Clear below.
-                    if (obj is RsViewGroupItemControl item)
+                    if (groupItem is RsViewGroupItemControl item)
                     {
                         // The view is detached from its item before the item leaves the group, so
                         // no item keeps a reference to a view after teardown.
@@ -153,12 +153,12 @@ namespace LORVIVIO.Editor.UI.Docking.Controls.Primitives.Operators
             IBookmarkLocation result = null;
             foreach (RsViewGroupControl group in VisualTree.GetGroups(manager))
             {
-                foreach (object obj in group.Items)
+                foreach (object groupItem in group.Items)
                 {
                     RsViewGroupItemBookmark bookmark;
                     // dockedOnly is compared with equality, so false selects only undocked
                     // bookmarks rather than meaning "any".
-                    if ((bookmark = obj as RsViewGroupItemBookmark) != null &&
+                    if ((bookmark = groupItem as RsViewGroupItemBookmark) != null &&
                         bookmark.View == view &&
                         DockingProperties.GetIsDocked(bookmark) == dockedOnly)
                     {
@@ -197,10 +197,10 @@ namespace LORVIVIO.Editor.UI.Docking.Controls.Primitives.Operators
             int result = 0;
             foreach (RsViewGroupControl group in VisualTree.GetGroups(manager))
             {
-                foreach (object obj in group.Items)
+                foreach (object groupItem in group.Items)
                 {
                     RsViewGroupItemBookmark bookmark;
-                    if ((bookmark = obj as RsViewGroupItemBookmark) != null &&
+                    if ((bookmark = groupItem as RsViewGroupItemBookmark) != null &&
                         bookmark.View == view)
                     {
                         // One above the highest existing priority, e.g. bookmarks at 0 and 3 give
@@ -548,9 +548,9 @@ namespace LORVIVIO.Editor.UI.Docking.Controls.Primitives.Operators
                 // floating windows.
                 foreach (RsViewGroupControl group in GetGroups(manager))
                 {
-                    foreach (object obj in group.Items)
+                    foreach (object groupItem in group.Items)
                     {
-                        RsViewGroupItemControl item = obj as RsViewGroupItemControl;
+                        RsViewGroupItemControl item = groupItem as RsViewGroupItemControl;
                         // A null view would match any non-view entry such as a bookmark, because
                         // item is then null and item?.View is null.
                         if (item?.View == view)
@@ -585,9 +585,9 @@ namespace LORVIVIO.Editor.UI.Docking.Controls.Primitives.Operators
 
                 foreach (RsViewGroupControl group in GetGroups(manager))
                 {
-                    foreach (object obj in group.Items)
+                    foreach (object groupItem in group.Items)
                     {
-                        RsViewGroupItemControl item = obj as RsViewGroupItemControl;
+                        RsViewGroupItemControl item = groupItem as RsViewGroupItemControl;
                         // Equals is called on id, so entries without a view or layout id simply
                         // fail to match instead of throwing.
                         if (id.Equals(item?.View?.LayoutId))
@@ -613,10 +613,10 @@ namespace LORVIVIO.Editor.UI.Docking.Controls.Primitives.Operators
                 List<IBookmarkLocation> locations = new List<IBookmarkLocation>();
                 foreach (RsViewGroupControl group in GetGroups(manager))
                 {
-                    foreach (object obj in group.Items)
+                    foreach (object groupItem in group.Items)
                     {
                         RsViewGroupItemBookmark bookmark;
-                        if ((bookmark = obj as RsViewGroupItemBookmark) != null)
+                        if ((bookmark = groupItem as RsViewGroupItemBookmark) != null)
                         {
                             locations.Add(new BookmarkLocation(group, bookmark));
                         }
@@ -727,9 +727,9 @@ namespace LORVIVIO.Editor.UI.Docking.Controls.Primitives.Operators
             {
                 // The cast assumes each group item is a FrameworkElement; one visible item is
                 // enough to keep the group visible.
-                foreach (object obj in group.Items)
+                foreach (object groupItem in group.Items)
                 {
-                    if (((FrameworkElement)obj).Visibility == Visibility.Visible)
+                    if (((FrameworkElement)groupItem).Visibility == Visibility.Visible)
                     {
                         group.Visibility = Visibility.Visible;
                         // The parent is resolved as well because it may have been collapsed while
@@ -990,9 +990,9 @@ namespace LORVIVIO.Editor.UI.Docking.Controls.Primitives.Operators
                     return;
                 }
 
-                foreach (object obj in group.Items)
+                foreach (object groupItem in group.Items)
                 {
-                    if (((FrameworkElement)obj).Visibility == Visibility.Visible)
+                    if (((FrameworkElement)groupItem).Visibility == Visibility.Visible)
                     {
                         group.Visibility = Visibility.Visible;
                         return;
