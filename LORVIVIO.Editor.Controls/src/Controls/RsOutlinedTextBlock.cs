@@ -34,12 +34,12 @@ namespace LORVIVIO.Editor.Controls
         /// </summary>
         private Pen _Pen;
 
-        public static readonly DependencyProperty FillProperty = DependencyProperty.Register("Fill", typeof(Brush), typeof(RsOutlinedTextBlock), new FrameworkPropertyMetadata((object)Brushes.Black, FrameworkPropertyMetadataOptions.AffectsRender, null, null));
+        public static readonly DependencyProperty FillProperty = DependencyProperty.Register("Fill", typeof(Brush), typeof(RsOutlinedTextBlock), new FrameworkPropertyMetadata(Brushes.Black, FrameworkPropertyMetadataOptions.AffectsRender, null, null));
 
         /// <summary>
         /// Stroke and StrokeThickness feed the cached pen, so changing either rebuilds it.
         /// </summary>
-        public static readonly DependencyProperty StrokeProperty = DependencyProperty.Register("Stroke", typeof(Brush), typeof(RsOutlinedTextBlock), new FrameworkPropertyMetadata((object)Brushes.Black, FrameworkPropertyMetadataOptions.AffectsRender, StrokePropertyChangedCallback, null));
+        public static readonly DependencyProperty StrokeProperty = DependencyProperty.Register("Stroke", typeof(Brush), typeof(RsOutlinedTextBlock), new FrameworkPropertyMetadata(Brushes.Black, FrameworkPropertyMetadataOptions.AffectsRender, StrokePropertyChangedCallback, null));
 
         public static readonly DependencyProperty StrokeThicknessProperty = DependencyProperty.Register("StrokeThickness", typeof(double), typeof(RsOutlinedTextBlock), new FrameworkPropertyMetadata(1.0, FrameworkPropertyMetadataOptions.AffectsRender, StrokePropertyChangedCallback, null));
 

@@ -196,7 +196,7 @@ namespace LORVIVIO.Editor.Controls
         /// </summary>
         public object ExpansionColumnHeader
         {
-            get { return (object)GetValue(ExpansionColumnHeaderProperty); }
+            get { return GetValue(ExpansionColumnHeaderProperty); }
             set { SetValue(ExpansionColumnHeaderProperty, value); }
         }
 

@@ -201,7 +201,7 @@ namespace LORVIVIO.Editor.Controls.Presenters
         /// </summary>
         public object DisplayItem
         {
-            get { return (object)this.GetValue(DisplayItemProperty); }
+            get { return this.GetValue(DisplayItemProperty); }
             set { this.SetValue(DisplayItemProperty, value); }
         }
 
@@ -255,7 +255,7 @@ namespace LORVIVIO.Editor.Controls.Presenters
         /// </summary>
         public object ToolTipContent
         {
-            get { return (object)this.GetValue(ToolTipContentProperty); }
+            get { return this.GetValue(ToolTipContentProperty); }
             set { this.SetValue(ToolTipContentProperty, value); }
         }
 

@@ -92,7 +92,7 @@ namespace LORVIVIO.Editor.UI.Controls
             DependencyPropertyInitialiseExtensions.Initialise<RsBusyIndicator, System.TimeSpan>(
                 ref _animationDuration,
                 nameof(AnimationDuration),
-                (object)System.TimeSpan.FromMilliseconds(650));
+                System.TimeSpan.FromMilliseconds(650));
             AnimationDurationProperty = _animationDuration.Property;
 
             // DotCircle is the default type, and it is also what AnimationRenderer.Create falls
@@ -100,7 +100,7 @@ namespace LORVIVIO.Editor.UI.Controls
             DependencyPropertyInitialiseExtensions.Initialise<RsBusyIndicator, BusyAnimationType>(
                 ref _animationType,
                 nameof(AnimationType),
-                (object)BusyAnimationType.DotCircle);
+                BusyAnimationType.DotCircle);
             AnimationTypeProperty = _animationType.Property;
 
             // IsBusy starts false, so nothing animates until a caller sets it.
@@ -136,7 +136,7 @@ namespace LORVIVIO.Editor.UI.Controls
         public System.TimeSpan AnimationDuration
         {
             get { return _animationDuration.GetValue(this); }
-            set { _animationDuration.SetValue(this, (object)value); }
+            set { _animationDuration.SetValue(this, value); }
         }
 
         /// <summary>
@@ -145,7 +145,7 @@ namespace LORVIVIO.Editor.UI.Controls
         public BusyAnimationType AnimationType
         {
             get { return _animationType.GetValue(this); }
-            set { _animationType.SetValue(this, (object)value); }
+            set { _animationType.SetValue(this, value); }
         }
 
         /// <summary>
@@ -173,7 +173,7 @@ namespace LORVIVIO.Editor.UI.Controls
         public double ProgressValue
         {
             get { return _progressValue.GetValue(this); }
-            set { _progressValue.SetValue(this, (object)value); }
+            set { _progressValue.SetValue(this, value); }
         }
         #endregion Properties
 
@@ -933,7 +933,7 @@ namespace LORVIVIO.Editor.UI.Controls
             public System.TimeSpan AnimationDuration
             {
                 get { return _animationDuration.GetValue(this); }
-                set { _animationDuration.SetValue(this, (object)value); }
+                set { _animationDuration.SetValue(this, value); }
             }
 
             /// <summary>
@@ -961,7 +961,7 @@ namespace LORVIVIO.Editor.UI.Controls
             public double ProgressValue
             {
                 get { return _progressValue.GetValue(this); }
-                set { _progressValue.SetValue(this, (object)value); }
+                set { _progressValue.SetValue(this, value); }
             }
 
             /// <summary>
@@ -970,7 +970,7 @@ namespace LORVIVIO.Editor.UI.Controls
             private int AnimationIndex
             {
                 get { return _animationIndex.GetValue(this); }
-                set { _animationIndex.SetValue(this, (object)value); }
+                set { _animationIndex.SetValue(this, value); }
             }
             #endregion Properties
 

@@ -164,7 +164,7 @@ namespace LORVIVIO.Editor.UI.Controls
 				}
 				else
 				{
-					s = string.Format(cultureInfo, "{0}*", (object)length.Value);
+					s = string.Format(cultureInfo, "{0}*", length.Value);
 				}
 			}
 			else

@@ -149,14 +149,14 @@ namespace LORVIVIO.Editor.UI.Shell
 			Data.DependencyPropertyInitialiseExtensions.Initialise(
 				ref _isCommandIntegrated,
 				"IsCommandIntegrated",
-				(object)true,
+				true,
 				PropertyOptions.Attached);
 			// Defaults to false; SetupAsMainWindowType overrides the metadata for one window type
 			// so its instances report true.
 			Data.DependencyPropertyInitialiseExtensions.Initialise(
 				ref _isMainWindowType,
 				"IsMainWindowType",
-				(object)false,
+				false,
 				PropertyOptions.Attached);
 			Data.DependencyPropertyInitialiseExtensions.Initialise(
 				ref _mainMenu,

@@ -69,7 +69,7 @@ namespace LORVIVIO.Editor.UI.Controls.Primitives
             DependencyPropertyInitialiseExtensions.Initialise<RsWindowTitleCard, String>(
                 ref _truncatedEllipses,
                 nameof(TruncatedEllipses),
-                (object)"...",
+                "...",
                 new PropertyChangedDelegate<String>(OnTextPropertyChanged));
             TruncatedEllipsesProperty = _truncatedEllipses.Property;
             DependencyPropertyOverrideExtensions.OverrideDefaultValue<RsWindowTitleCard>(
