@@ -305,7 +305,7 @@ namespace LORVIVIO.Editor
             // parameter was resolved from a key gesture rather than passed in.
             if (e.Parameter == null && gesture != null)
             {
-                SolvitraCommandBindingUtil.HandleExection(definition, gesture, parameter);
+                SolvitraCommandBindingUtil.HandleExecution(definition, gesture, parameter);
             }
         }
         #endregion

@@ -65,7 +65,7 @@ namespace LORVIVIO.Editor
         /// toggle takes the new toggle state, a multi command selects or toggles the item bound
         /// to the gesture.
         /// </summary>
-        internal static void HandleExection(CommandDefinition definition, KeyGesture gesture, object parameter)
+        internal static void HandleExecution(CommandDefinition definition, KeyGesture gesture, object parameter)
         {
             if (definition == null || gesture == null)
             {
