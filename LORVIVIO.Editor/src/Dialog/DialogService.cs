@@ -150,8 +150,7 @@ namespace LORVIVIO.Editor.Dialog
                 };
             window.Show();
             // The method completes on the Closed event, not on return from Show.
-            bool result = await windowClosedTaskCompletionSource.Task;
-            return result;
+            return await windowClosedTaskCompletionSource.Task;
         }
         #endregion
 

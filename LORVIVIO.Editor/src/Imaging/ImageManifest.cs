@@ -153,8 +153,7 @@ namespace LORVIVIO.Editor.Imaging
 
             // Appends the text after the last token; for example "$(A)x" with A = 1 gives "1x".
             sb.Append(input, previousIndex, input.Length - previousIndex);
-            String output = sb.ToString();
-            return output;
+            return sb.ToString();
         }
         #endregion
     } // LORVIVIO.Editor.Imaging.ImageManifest

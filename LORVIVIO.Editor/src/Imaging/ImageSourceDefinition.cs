@@ -131,8 +131,7 @@ namespace LORVIVIO.Editor.Imaging
                 }
             }
 
-            BitmapSource source = image as BitmapSource;
-            return source;
+            return image as BitmapSource;
         }
 
         /// <summary>

@@ -57,14 +57,12 @@ namespace LORVIVIO.Editor.Model
             // The whole key/value pair is reported as the added item, not just the value.
             addedItems.Add(_newItem);
 
-            UndoEngineDictionaryChangedEventArgs args =
-                new UndoEngineDictionaryChangedEventArgs(
+            return new UndoEngineDictionaryChangedEventArgs(
                 source,
                 _dictionary,
                 NotifyCollectionChangedAction.Add,
                 _newItem.Key,
                 addedItems);
-            return args;
         }
 
         public override void Redo()

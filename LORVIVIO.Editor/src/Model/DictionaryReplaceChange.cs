@@ -63,14 +63,12 @@ namespace LORVIVIO.Editor.Model
             // key is missing.
             oldItems.Add(_dictionary[_key]);
 
-            UndoEngineDictionaryChangedEventArgs args =
-                new UndoEngineDictionaryChangedEventArgs(
+            return new UndoEngineDictionaryChangedEventArgs(
                 source,
                 _dictionary,
                 NotifyCollectionChangedAction.Replace,
                 _key,
                 oldItems);
-            return args;
         }
 
         public override void Redo()

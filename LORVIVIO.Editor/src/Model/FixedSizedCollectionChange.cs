@@ -110,13 +110,12 @@ namespace LORVIVIO.Editor.Model
                     break;
             }
 
-            UndoEngineCollectionChangedEventArgs args = new UndoEngineCollectionChangedEventArgs(
+            return new UndoEngineCollectionChangedEventArgs(
                 source,
                 _collection,
                 _action,
                 index,
                 items);
-            return args;
         }
 
         public override void Redo()

@@ -272,8 +272,7 @@ namespace LORVIVIO.Editor.Model
 			}
 
 			// Wraps the same BitArray instance and has no undo provider.
-			ModelBitArray value = new ModelBitArray(bitArray);
-			return value;
+			return new ModelBitArray(bitArray);
 		}
 
 		/// <summary>
@@ -290,8 +289,7 @@ namespace LORVIVIO.Editor.Model
 
 			// Returns the wrapped instance itself. Changes made through it skip notifications and
 			// undo.
-			BitArray value = modelBitArray._bitArray;
-			return value;
+			return modelBitArray._bitArray;
 		}
 		#endregion
 
