@@ -569,8 +569,7 @@ namespace LORVIVIO.Editor.Controls
         {
             // Packs X into the low word and Y into the high word, as mouse lParams do. Example: X
             // = -5 and Y = 10 give 0x000AFFFB. Masking X stops its sign bits from overwriting Y.
-            IntPtr lParam = new IntPtr((point.X & 0xFFFF) | (point.Y << 0x10));
-            return lParam;
+            return new IntPtr((point.X & 0xFFFF) | (point.Y << 0x10));
         }
 
         /// <summary>

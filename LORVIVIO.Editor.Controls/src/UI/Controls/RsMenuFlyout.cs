@@ -162,8 +162,7 @@ namespace LORVIVIO.Editor.UI.Controls
             // Child flyouts get a presenter that is not a flyout root, so the constructor never
             // gives them the menu bar shadow.
             RsMenuFlyoutPresenter presenter = RsMenuFlyoutPresenter.CreateChildFlyoutPresenter();
-            RsMenuFlyout flyout = new RsMenuFlyout(presenter);
-            return flyout;
+            return new RsMenuFlyout(presenter);
         }
 
         /// <summary>
@@ -172,8 +171,7 @@ namespace LORVIVIO.Editor.UI.Controls
         internal static RsMenuFlyout CreateRootFlyout(bool isRootMenu)
         {
             RsMenuFlyoutPresenter presenter = RsMenuFlyoutPresenter.CreateRootFlyoutPresenter(isRootMenu);
-            RsMenuFlyout flyout = new RsMenuFlyout(presenter);
-            return flyout;
+            return new RsMenuFlyout(presenter);
         }
 
         /// <summary>

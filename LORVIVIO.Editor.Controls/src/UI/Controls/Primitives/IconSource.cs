@@ -235,12 +235,10 @@ namespace LORVIVIO.Editor.UI.Controls.Primitives
                         return CachedBitmapFrame.Empty;
                     }
 
-                    CachedBitmapFrame optimal =
-                        _frames.GetOptimalForSize(
+                    return _frames.GetOptimalForSize(
                             size,
                             (f) => Math.Max(f.Width, f.Height),
                             (f) => false);
-                    return optimal;
                 }
 
                 #endregion // Methods

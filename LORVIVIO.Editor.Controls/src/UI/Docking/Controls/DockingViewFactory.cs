@@ -35,8 +35,7 @@ namespace LORVIVIO.Editor.UI.Docking.Controls
 
 		public RsViewGroupItemBookmark CreateBookmarkControl()
 		{
-			RsViewGroupItemBookmark control = new RsViewGroupItemBookmark();
-			return control;
+			return new RsViewGroupItemBookmark();
 		}
 
 		public RsViewGroupControl CreateDefaultGroupControlForView(
@@ -81,18 +80,16 @@ namespace LORVIVIO.Editor.UI.Docking.Controls
 
 		public RsDocumentGroupControl CreateDocumentGroupControl()
 		{
-			RsDocumentGroupControl control = new RsDocumentGroupControl()
+			return new RsDocumentGroupControl()
 			{
 				HorizontalAlignment = HorizontalAlignment.Stretch,
 				VerticalAlignment = VerticalAlignment.Stretch,
 			};
-			return control;
 		}
 
 		public RsDocumentGroupItemControl CreateDocumentGroupItemControl()
 		{
-			RsDocumentGroupItemControl control = new RsDocumentGroupItemControl();
-			return control;
+			return new RsDocumentGroupItemControl();
 		}
 
 		/// <summary>
@@ -112,8 +109,7 @@ namespace LORVIVIO.Editor.UI.Docking.Controls
 
 		public RsToolWindowGroupItemControl CreateToolWindowGroupItemControl()
 		{
-			RsToolWindowGroupItemControl control = new RsToolWindowGroupItemControl();
-			return control;
+			return new RsToolWindowGroupItemControl();
 		}
 		#endregion // Factory Methonds
 	} // LORVIVIO.Editor.UI.Docking.Controls.DockingViewFactory {Class}

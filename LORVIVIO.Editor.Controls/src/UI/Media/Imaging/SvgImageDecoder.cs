@@ -156,8 +156,7 @@ namespace LORVIVIO.Editor.UI.Media.Imaging
                 }
 
                 bitmap.Render(visual);
-                CachedBitmapFrame frame = new CachedBitmapFrame(bitmap);
-                return frame;
+                return new CachedBitmapFrame(bitmap);
             }
         }
 

@@ -463,9 +463,7 @@ namespace LORVIVIO.Editor.UI.Docking.Controls.Primitives
             {
                 if (this.VisualChild != null)
                 {
-                    FixedSingleLogicalChildEnumerator children =
-                        new FixedSingleLogicalChildEnumerator(VisualChild);
-                    return children;
+                    return new FixedSingleLogicalChildEnumerator(VisualChild);
                 }
 
                 return EmptyLogicalEnumerator.Instance;
