@@ -59,8 +59,7 @@ namespace LORVIVIO.Editor.Controls.MapViewport.Annotations
         {
             // The caller names the outer element; children are written as Annotation, the name the
             // XML constructor reads back.
-            XElement collectionElement = new XElement(name, this.Select(item => item.ToXElement("Annotation")));
-            return collectionElement;
+            return new XElement(name, this.Select(item => item.ToXElement("Annotation")));
         }
         #endregion // Methods
     } // LORVIVIO.Editor.Controls.MapViewport.Annotations.AnnotationCollection {Class}

@@ -277,13 +277,11 @@ namespace LORVIVIO.Editor.Controls.MapViewport.Annotations
                 modifiedTicks = this._modifiedTimestamp.Value.Ticks;
             }
 
-            XElement elem =
-                new XElement(name,
+            return new XElement(name,
                     new XElement("CreatedTimestamp", this._createdTimestamp.Ticks),
                     new XElement("Message", this._originalMessage),
                     new XElement("ModifiedTimestamp", modifiedTicks),
                     new XElement("Username", this._username));
-            return elem;
         }
 
         private bool CanAcceptEdit(object commandParameter)
