@@ -569,8 +569,7 @@ namespace LORVIVIO.Editor.Controls
         {
             // Packs X into the low word and Y into the high word, as mouse lParams do. Example: X
             // = -5 and Y = 10 give 0x000AFFFB. Masking X stops its sign bits from overwriting Y.
-            IntPtr lParam = new IntPtr((point.X & 0xFFFF) | (point.Y << 0x10));
-            return lParam;
+            return new IntPtr((point.X & 0xFFFF) | (point.Y << 0x10));
         }
 
         /// <summary>
@@ -1783,12 +1782,12 @@ namespace LORVIVIO.Editor.Controls
                 return;
             }
 
-            Uri uri2 = new Uri(themeUri, UriKind.RelativeOrAbsolute);
-            ResourceDictionary resourceDictionary2 = new ResourceDictionary();
+            Uri chosenThemeUri = new Uri(themeUri, UriKind.RelativeOrAbsolute);
+            ResourceDictionary themeDictionary = new ResourceDictionary();
 
             try
             {
-                resourceDictionary2.Source = uri2;
+                themeDictionary.Source = chosenThemeUri;
             }
             catch (Exception)
             {
@@ -1797,7 +1796,7 @@ namespace LORVIVIO.Editor.Controls
 
             // The chosen theme is merged after the standard dictionary, so its keys take
             // precedence.
-            mergedResources.Add(resourceDictionary2);
+            mergedResources.Add(themeDictionary);
         }
 
         /// <summary>
