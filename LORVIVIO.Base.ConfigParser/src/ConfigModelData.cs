@@ -207,9 +207,9 @@ namespace LORVIVIO.Base.ConfigParser
             private ConfigModelData inst;
             private int currentIndex = -1;
 
-            public enumerator(ConfigModelData m)
+            public enumerator(ConfigModelData data)
             {
-                inst = m;
+                inst = data;
             }
 
             public virtual unsafe bool MoveNext()

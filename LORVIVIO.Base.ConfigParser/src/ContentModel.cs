@@ -33,14 +33,14 @@ namespace LORVIVIO.Base.ConfigParser
             }
         }
 
-        protected void raise_Changed(ContentModel value0)
+        protected void raise_Changed(ContentModel model)
         {
             // The delegate is copied to a local first, so a handler removed on another thread
             // after the null check cannot cause a null call.
             ModelChangedHandler changedHandler = m_event_Changed;
             if (changedHandler != null)
             {
-                changedHandler(value0);
+                changedHandler(model);
             }
         }
 

@@ -104,33 +104,33 @@ namespace LORVIVIO.Base.ConfigParser
         public unsafe ContentNode FindFirst(string name, string type)
         {
             sbyte* nodeName = Module1.ContentNode_GetName((configParser.ContentNode*)this.CastPtr());
-            string str1 = new string((sbyte*)nodeName);
-            sbyte* typePointer2 = Module1.GetExceptionTypeName();
-            string str2 = new string((sbyte*)typePointer2);
+            string groupName = new string((sbyte*)nodeName);
+            sbyte* exceptionTypeName = Module1.GetExceptionTypeName();
+            string groupType = new string((sbyte*)exceptionTypeName);
 
             // For this group, a non-empty type is compared against the native name from
             // GetExceptionTypeName, not this node's XmlType.
-            if (name.Equals(str1, StringComparison.OrdinalIgnoreCase) && type.Equals(""))
+            if (name.Equals(groupName, StringComparison.OrdinalIgnoreCase) && type.Equals(""))
                 return (ContentNode)this;
-            if (name.Equals(str1, StringComparison.OrdinalIgnoreCase) && type.Equals(str2))
+            if (name.Equals(groupName, StringComparison.OrdinalIgnoreCase) && type.Equals(groupType))
                 return (ContentNode)this;
-            ContentNode[] array = this.m_aChildren.ToArray();
-            foreach (ContentNode contentNode in array)
+            ContentNode[] children = this.m_aChildren.ToArray();
+            foreach (ContentNode contentNode in children)
             {
                 if (contentNode is ContentNodeGroup)
                 {
                     // A match deeper in a child group's subtree wins over a later sibling. It is
                     // returned before the child itself is checked by name.
-                    ContentNode contentNode2 = (contentNode as ContentNodeGroup).FindFirst(name, type);
-                    if (null != contentNode2)
-                        return contentNode2;
+                    ContentNode found = (contentNode as ContentNodeGroup).FindFirst(name, type);
+                    if (null != found)
+                        return found;
                 }
 
-                sbyte* name1 = Module1.ContentNode_GetXmlSourceType(contentNode.GetPtr());
-                string str3 = new string((sbyte*)name1);
+                sbyte* sourceTypeName = Module1.ContentNode_GetXmlSourceType(contentNode.GetPtr());
+                string sourceType = new string((sbyte*)sourceTypeName);
                 if (name.Equals(contentNode.Name, StringComparison.OrdinalIgnoreCase) && type.Equals(""))
                     return contentNode;
-                if (name.Equals(contentNode.Name, StringComparison.OrdinalIgnoreCase) && type.Equals(str3))
+                if (name.Equals(contentNode.Name, StringComparison.OrdinalIgnoreCase) && type.Equals(sourceType))
                     return contentNode;
             }
             return (ContentNode)null;
@@ -144,17 +144,17 @@ namespace LORVIVIO.Base.ConfigParser
         public unsafe ContentNode FindFirst(string name)
         {
             sbyte* nodeName = Module1.ContentNode_GetName((configParser.ContentNode*)this.CastPtr());
-            string str1 = new string((sbyte*)nodeName);
-            if (name.Equals(str1, StringComparison.OrdinalIgnoreCase))
+            string groupName = new string((sbyte*)nodeName);
+            if (name.Equals(groupName, StringComparison.OrdinalIgnoreCase))
                 return (ContentNode)this;
-            ContentNode[] array = this.m_aChildren.ToArray();
-            foreach (ContentNode contentNode in array)
+            ContentNode[] children = this.m_aChildren.ToArray();
+            foreach (ContentNode contentNode in children)
             {
                 if (contentNode is ContentNodeGroup)
                 {
-                    ContentNode contentNode2 = (contentNode as ContentNodeGroup).FindFirst(name);
-                    if (null != contentNode2)
-                        return contentNode2;
+                    ContentNode found = (contentNode as ContentNodeGroup).FindFirst(name);
+                    if (null != found)
+                        return found;
                 }
                 if (name.Equals(contentNode.Name, StringComparison.OrdinalIgnoreCase))
                     return contentNode;
@@ -170,20 +170,20 @@ namespace LORVIVIO.Base.ConfigParser
         /// <param name="type">Node type</param>
         public List<ContentNode> FindAll(string name, string type)
         {
-            List<ContentNode> list = new List<ContentNode>();
-            ContentNode[] array = this.m_aChildren.ToArray();
-            foreach (ContentNode contentNode in array)
+            List<ContentNode> matches = new List<ContentNode>();
+            ContentNode[] children = this.m_aChildren.ToArray();
+            foreach (ContentNode contentNode in children)
             {
                 if (contentNode is ContentNodeGroup)
                 {
                     ContentNodeGroup contentNodeGroup = contentNode as ContentNodeGroup;
-                    list.AddRange((IEnumerable<ContentNode>)contentNodeGroup.FindAll(name, type));
+                    matches.AddRange((IEnumerable<ContentNode>)contentNodeGroup.FindAll(name, type));
                 }
 
                 if (type.Equals(contentNode.XmlType, StringComparison.OrdinalIgnoreCase) && name.Equals(contentNode.Name, StringComparison.OrdinalIgnoreCase))
-                    list.Add(contentNode);
+                    matches.Add(contentNode);
             }
-            return list;
+            return matches;
         }
 
 
@@ -193,20 +193,20 @@ namespace LORVIVIO.Base.ConfigParser
         /// <param name="type">Node type</param>
         public List<ContentNode> FindAll(string type)
         {
-            List<ContentNode> list = new List<ContentNode>();
-            ContentNode[] array = this.m_aChildren.ToArray();
-            foreach (ContentNode contentNode in array)
+            List<ContentNode> matches = new List<ContentNode>();
+            ContentNode[] children = this.m_aChildren.ToArray();
+            foreach (ContentNode contentNode in children)
             {
                 if (contentNode is ContentNodeGroup)
                 {
                     ContentNodeGroup contentNodeGroup = contentNode as ContentNodeGroup;
-                    list.AddRange((IEnumerable<ContentNode>)contentNodeGroup.FindAll(type));
+                    matches.AddRange((IEnumerable<ContentNode>)contentNodeGroup.FindAll(type));
                 }
 
                 if (type.Equals(contentNode.XmlType, StringComparison.OrdinalIgnoreCase))
-                    list.Add(contentNode);
+                    matches.Add(contentNode);
             }
-            return list;
+            return matches;
         }
 
 
