@@ -43,7 +43,7 @@ namespace LORVIVIO.Base.ConfigParser
         /// </summary>
         public unsafe ConfigCoreView()
         {
-            m_pView = (configParser.ConfigCoreView*)null;
+            m_pView = null;
             m_ownedPtr = true;
 
             configParser.ConfigCoreView* configCoreViewPointer = (configParser.ConfigCoreView*)Module1.AllocateMemory(5960ul);
@@ -57,7 +57,7 @@ namespace LORVIVIO.Base.ConfigParser
                 }
                 else
                 {
-                    view = (configParser.ConfigCoreView*)null;
+                    view = null;
                 }
                 constructed = true;
             }
@@ -65,7 +65,7 @@ namespace LORVIVIO.Base.ConfigParser
             {
                 if (!constructed)
                 {
-                    Module1.FreeMemory((void*)configCoreViewPointer);
+                    Module1.FreeMemory(configCoreViewPointer);
                 }
             }
             m_pView = view;
@@ -82,12 +82,11 @@ namespace LORVIVIO.Base.ConfigParser
                     configParser.ConfigCoreView* ptr = m_pView;
                     if (ptr != null)
                     {
-                        configParser.ConfigCoreView* native_pView = ptr;
                         // Native teardown must run before the memory is freed. The pointer is
                         // nulled afterwards.
-                        Module1.DisposeConfigCoreView(native_pView);
-                        Module1.FreeMemory((void*)native_pView);
-                        m_pView = (configParser.ConfigCoreView*)null;
+                        Module1.DisposeConfigCoreView(ptr);
+                        Module1.FreeMemory(ptr);
+                        m_pView = null;
                     }
                 }
             }
@@ -97,7 +96,7 @@ namespace LORVIVIO.Base.ConfigParser
         public void Dispose()
         {
             Dispose(true);
-            System.GC.SuppressFinalize((object)this);
+            System.GC.SuppressFinalize(this);
         }
     }
 }

@@ -13,7 +13,7 @@ namespace LORVIVIO.Base.ConfigParser
 
         public unsafe ConfigExportView()
         {
-            m_pView = (configParser.ConfigExportView*)null;
+            m_pView = null;
 
             configParser.ConfigExportView* configExportViewPointer = (configParser.ConfigExportView*)Module1.AllocateMemory(7368ul);
             // Set only after construction returns, so a throw frees the raw block in finally
@@ -28,7 +28,7 @@ namespace LORVIVIO.Base.ConfigParser
               }
               else
               {
-                view = (configParser.ConfigExportView*)null;
+                view = null;
               }
               constructed = true;
             }
@@ -36,7 +36,7 @@ namespace LORVIVIO.Base.ConfigParser
             {
               if (!constructed)
               {
-                Module1.FreeMemory((void*)configExportViewPointer);
+                Module1.FreeMemory(configExportViewPointer);
               }
             }
             m_pView = view;
@@ -54,10 +54,9 @@ namespace LORVIVIO.Base.ConfigParser
             configParser.ConfigExportView* ptr = m_pView;
             if (ptr != null)
             {
-              configParser.ConfigExportView* native_pView = ptr;
-              Module1.DisposeExportView(native_pView);
-              Module1.FreeMemory((void*)native_pView);
-              m_pView = (configParser.ConfigExportView*)null;
+              Module1.DisposeExportView(ptr);
+              Module1.FreeMemory(ptr);
+              m_pView = null;
             }
           }
         }
@@ -66,7 +65,7 @@ namespace LORVIVIO.Base.ConfigParser
         public void Dispose()
         {
           Dispose(true);
-          System.GC.SuppressFinalize((object)this);
+          System.GC.SuppressFinalize(this);
         }
     }
 }

@@ -35,14 +35,14 @@ namespace LORVIVIO.Base.ConfigParser
                 // succeeds, ownership passes to m_pView.
                 if (!constructed)
                 {
-                    Module1.delete((void*)pMemory);
+                    Module1.delete(pMemory);
                 }
             }
 
             m_pView = pView;
             // Dereferences m_pView, so a failed allocation ends here with a null access.
-            m_Model = new ContentModel((configParser.ContentModel*)m_pView->GetContentTree());
-            m_CoreView = new ConfigCoreView((configParser.ConfigCoreView*)m_pView->GetCoreView());
+            m_Model = new ContentModel(m_pView->GetContentTree());
+            m_CoreView = new ConfigCoreView(m_pView->GetCoreView());
         }
 
         #region Functions
@@ -169,7 +169,7 @@ namespace LORVIVIO.Base.ConfigParser
 
             get
             {
-                return ( (UInt32)(m_pView->GetMaxVariant( )) );
+                return ( m_pView->GetMaxVariant( ) );
             } 
 
             set
@@ -197,7 +197,7 @@ namespace LORVIVIO.Base.ConfigParser
         {
             get
             {
-                return ( (int)(m_pView->GetLogLevel()) );
+                return ( m_pView->GetLogLevel() );
             }
             set
             {
@@ -290,7 +290,7 @@ namespace LORVIVIO.Base.ConfigParser
                 if (pView != null)
                 {
                     Module1.DisposeGameView(pView);
-                    Module1.delete((void*)pView);
+                    Module1.delete(pView);
                     m_pView = null;
                 }
             }

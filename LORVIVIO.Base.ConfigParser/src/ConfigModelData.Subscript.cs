@@ -17,7 +17,7 @@ namespace LORVIVIO.Base.ConfigParser
             finally
             {
                 Module1.DisposeModelData(child);
-                Module1.FreeMemory((void*)child);
+                Module1.FreeMemory(child);
             }
         }
     }

@@ -33,7 +33,7 @@ namespace LORVIVIO.Base.ConfigParser
         /// </summary>
         public unsafe ConfigModelData(configParser.ConfigModelData* native_data)
         {
-            m_pData = (configParser.ConfigModelData*)null;
+            m_pData = null;
 
             configParser.ConfigModelData* ptr = (configParser.ConfigModelData*)Module1.AllocateMemory(48ul);
             // Set only after construction returns, so the finally block can tell whether
@@ -48,7 +48,7 @@ namespace LORVIVIO.Base.ConfigParser
                 }
                 else
                 {
-                    data = (configParser.ConfigModelData*)null;
+                    data = null;
                 }
                 constructed = true;
             }
@@ -58,7 +58,7 @@ namespace LORVIVIO.Base.ConfigParser
                 // success ownership passes to m_pData.
                 if (!constructed)
                 {
-                    Module1.FreeMemory((void*)ptr);
+                    Module1.FreeMemory(ptr);
                 }
             }
             m_pData = data;
@@ -71,7 +71,7 @@ namespace LORVIVIO.Base.ConfigParser
         /// </summary>
         public unsafe ConfigModelData()
         {
-            m_pData = (configParser.ConfigModelData*)null;
+            m_pData = null;
 
             configParser.ConfigModelData* ptr = (configParser.ConfigModelData*)Module1.AllocateMemory(48ul);
             bool constructed = false;
@@ -84,7 +84,7 @@ namespace LORVIVIO.Base.ConfigParser
                 }
                 else
                 {
-                    data = (configParser.ConfigModelData*)null;
+                    data = null;
                 }
                 constructed = true;
             }
@@ -92,7 +92,7 @@ namespace LORVIVIO.Base.ConfigParser
             {
                 if (!constructed)
                 {
-                    Module1.FreeMemory((void*)ptr);
+                    Module1.FreeMemory(ptr);
                 }
             }
             m_pData = data;
@@ -109,11 +109,10 @@ namespace LORVIVIO.Base.ConfigParser
             configParser.ConfigModelData* ptr = m_pData;
             if (ptr != null)
             {
-                configParser.ConfigModelData* configModelDataPointer = ptr;
-                Module1.DisposeModelData(configModelDataPointer);
-                Module1.FreeMemory((void*)configModelDataPointer);
+                Module1.DisposeModelData(ptr);
+                Module1.FreeMemory(ptr);
             }
-            m_pData = (configParser.ConfigModelData*)null;
+            m_pData = null;
         }
 
         /// <summary>
@@ -123,20 +122,19 @@ namespace LORVIVIO.Base.ConfigParser
         public unsafe ConfigModelData.DataType GetDataType()
         {
             configParser.ConfigModelData.etDataType dataType = Module1.GetModelDataType(m_pData);
-            configParser.ConfigModelData.etDataType dataType2 = dataType;
-            if (dataType2 == configParser.ConfigModelData.etDataType.Boolean)
+            if (dataType == configParser.ConfigModelData.etDataType.Boolean)
             {
                 return global::LORVIVIO.Base.ConfigParser.ConfigModelData.DataType.Boolean;
             }
-            if (dataType2 == configParser.ConfigModelData.etDataType.String)
+            if (dataType == configParser.ConfigModelData.etDataType.String)
             {
                 return global::LORVIVIO.Base.ConfigParser.ConfigModelData.DataType.String;
             }
-            if (dataType2 == configParser.ConfigModelData.etDataType.Integer)
+            if (dataType == configParser.ConfigModelData.etDataType.Integer)
             {
                 return global::LORVIVIO.Base.ConfigParser.ConfigModelData.DataType.Integer;
             }
-            if (dataType2 == configParser.ConfigModelData.etDataType.Double)
+            if (dataType == configParser.ConfigModelData.etDataType.Double)
             {
                 return global::LORVIVIO.Base.ConfigParser.ConfigModelData.DataType.Double;
             }
@@ -151,22 +149,19 @@ namespace LORVIVIO.Base.ConfigParser
         public unsafe bool IsEmpty()
         {
             configParser.ConfigModelData.etDataType dataType = Module1.GetModelDataType(m_pData);
-            bool isEmpty = dataType != configParser.ConfigModelData.etDataType.Boolean && dataType != configParser.ConfigModelData.etDataType.String && dataType != configParser.ConfigModelData.etDataType.Integer && dataType != configParser.ConfigModelData.etDataType.Double;
-            return isEmpty;
+            return dataType != configParser.ConfigModelData.etDataType.Boolean && dataType != configParser.ConfigModelData.etDataType.String && dataType != configParser.ConfigModelData.etDataType.Integer && dataType != configParser.ConfigModelData.etDataType.Double;
         }
 
 
         public unsafe bool HasChildren()
         {
-            bool hasChildren = !Module1.IsModelDataEmpty(m_pData);
-            return hasChildren;
+            return !Module1.IsModelDataEmpty(m_pData);
         }
 
 
         public unsafe ulong ChildCount()
         {
-            ulong num = Module1.GetModelDataCount(m_pData);
-            return num;
+            return Module1.GetModelDataCount(m_pData);
         }
 
         /// <summary>
@@ -175,7 +170,7 @@ namespace LORVIVIO.Base.ConfigParser
         /// </summary>
         public virtual IEnumerator GetEnumerator()
         {
-            return (IEnumerator)new ConfigModelData.enumerator(this);
+            return new ConfigModelData.enumerator(this);
         }
 
 
@@ -195,7 +190,7 @@ namespace LORVIVIO.Base.ConfigParser
         public void Dispose()
         {
             Dispose(true);
-            System.GC.SuppressFinalize((object)this);
+            System.GC.SuppressFinalize(this);
         }
 
         /// <summary>
@@ -219,8 +214,7 @@ namespace LORVIVIO.Base.ConfigParser
                 currentIndex = currentIndex + 1;
                 // The count is narrowed to int, so counts above int.MaxValue do not compare as
                 // expected.
-                bool currentIndexLessThanChildCount = currentIndex < (int)inst.ChildCount();
-                return currentIndexLessThanChildCount;
+                return currentIndex < (int)inst.ChildCount();
             }
 
             public virtual unsafe object Current
@@ -246,7 +240,7 @@ namespace LORVIVIO.Base.ConfigParser
             public void Dispose()
             {
                 Dispose(true);
-                System.GC.SuppressFinalize((object)this);
+                System.GC.SuppressFinalize(this);
             }
         }
     }

@@ -23,13 +23,13 @@ namespace LORVIVIO.Base.ConfigParser
             [MethodImpl(MethodImplOptions.Synchronized)]
             add
             {
-                m_event_Changed = (ModelChangedHandler)global::System.Delegate.Combine((global::System.Delegate)m_event_Changed, (global::System.Delegate)value);
+                m_event_Changed = (ModelChangedHandler)global::System.Delegate.Combine(m_event_Changed, value);
             }
 
             [MethodImpl(MethodImplOptions.Synchronized)]
             remove
             {
-                m_event_Changed = (ModelChangedHandler)global::System.Delegate.Remove((global::System.Delegate)m_event_Changed, (global::System.Delegate)value);
+                m_event_Changed = (ModelChangedHandler)global::System.Delegate.Remove(m_event_Changed, value);
             }
         }
 
@@ -63,8 +63,7 @@ namespace LORVIVIO.Base.ConfigParser
             m_pData = model;
             // The root has no parent and holds this model, so changes anywhere in the tree raise
             // this model's Changed event.
-            ContentNodeGroup r = new ContentNodeGroup(Module1.ContentModel_GetRootNode(m_pData), (ContentNode)null, this);
-            m_Root = r;
+            m_Root = new ContentNodeGroup(Module1.ContentModel_GetRootNode(m_pData), null, this);
             // Input links are resolved once for the whole tree at construction time.
             this.m_Root.ResolveInputNodes();
         }
@@ -75,8 +74,7 @@ namespace LORVIVIO.Base.ConfigParser
         public unsafe bool SaveXml()
         {
             // Returns the native result. False means the save did not succeed.
-            bool saved = Module1.ContentModel_SaveXml(m_pData);
-            return saved;
+            return Module1.ContentModel_SaveXml(m_pData);
         }
 
 
@@ -87,7 +85,7 @@ namespace LORVIVIO.Base.ConfigParser
         {
             ModelChangedHandler changedHandler = this.m_event_Changed;
             if (changedHandler != null)
-                changedHandler((ContentModel)this);
+                changedHandler(this);
         }
 
 
@@ -104,7 +102,7 @@ namespace LORVIVIO.Base.ConfigParser
             if (disposing)
             {
                 // The native model is not freed here. Its owner remains responsible for it.
-                m_pData = (configParser.ContentModel*)null;
+                m_pData = null;
             }
         }
 
@@ -112,7 +110,7 @@ namespace LORVIVIO.Base.ConfigParser
         public void Dispose()
         {
             Dispose(true);
-            System.GC.SuppressFinalize((object)this);
+            System.GC.SuppressFinalize(this);
         }
     }
 }

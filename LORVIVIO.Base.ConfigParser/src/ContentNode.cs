@@ -48,9 +48,7 @@ namespace LORVIVIO.Base.ConfigParser
                 // The native string is copied into a managed string, so the result stays valid
                 // after the native buffer changes.
                 sbyte* name = Module1.ContentNode_GetName(m_pNode);
-                string str = new string((sbyte*)name);
-
-                return str;
+                return new string(name);
             }
         }
 
@@ -105,9 +103,7 @@ namespace LORVIVIO.Base.ConfigParser
             get
             {
                 sbyte* filename = Module1.ContentNode_GetXmlSourceFilename(m_pNode);
-                string str = new string((sbyte*)filename);
-
-                return str;
+                return new string(filename);
             }
         }
 
@@ -134,9 +130,7 @@ namespace LORVIVIO.Base.ConfigParser
             get
             {
                 sbyte* type = Module1.ContentNode_GetXmlSourceType(m_pNode);
-                string str = new string((sbyte*)type);
-
-                return str;
+                return new string(type);
             }
         }
 
@@ -150,11 +144,9 @@ namespace LORVIVIO.Base.ConfigParser
             m_pNode = node.m_pNode;
             m_Model = node.m_Model;
             m_aInputs = new List<ContentNode>();
-            ContentNode[] aInputs = node.m_aInputs.ToArray();
-            m_aInputs.AddRange((IEnumerable<ContentNode>)aInputs);
+            m_aInputs.AddRange(node.m_aInputs.ToArray());
             m_aOutputs = new List<ContentNode>();
-            ContentNode[] aOutputs = node.m_aOutputs.ToArray();
-            m_aOutputs.AddRange((IEnumerable<ContentNode>)aOutputs);
+            m_aOutputs.AddRange(node.m_aOutputs.ToArray());
         }
 
 
@@ -181,7 +173,7 @@ namespace LORVIVIO.Base.ConfigParser
         {
             // Only drops the reference. The native node belongs to the model, so it is not freed
             // here.
-            m_pNode = (configParser.ContentNode*)null;
+            m_pNode = null;
         }
 
         /// <summary>
@@ -201,7 +193,7 @@ namespace LORVIVIO.Base.ConfigParser
             // Matches by reference, not by name. Returns -1 when the node is absent.
             for (int index = 0; index < m_aInputs.Count; ++index)
             {
-                if ((object)node == (object)m_aInputs[index])
+                if (node == m_aInputs[index])
                     return index;
             }
             return -1;
@@ -237,7 +229,7 @@ namespace LORVIVIO.Base.ConfigParser
             // Reference match, as in InputIndexOf.
             for (int index = 0; index < m_aOutputs.Count; ++index)
             {
-                if ((object)node == (object)m_aOutputs[index])
+                if (node == m_aOutputs[index])
                     return index;
             }
             return -1;
@@ -287,7 +279,7 @@ namespace LORVIVIO.Base.ConfigParser
         public void Dispose()
         {
             Dispose(true);
-            System.GC.SuppressFinalize((object)this);
+            System.GC.SuppressFinalize(this);
         }
     }
 }

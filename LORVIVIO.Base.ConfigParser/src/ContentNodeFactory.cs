@@ -21,7 +21,7 @@ namespace LORVIVIO.Base.ConfigParser
         public void Dispose()
         {
             Dispose(true);
-            System.GC.SuppressFinalize((object)this);
+            System.GC.SuppressFinalize(this);
         }
     }
 }

@@ -30,9 +30,7 @@ namespace LORVIVIO.Base.ConfigParser
                 // Reads the directory through the group-typed native pointer from CastPtr, not
                 // through the base node pointer.
                 sbyte* dir = Module1.ContentNodeGroup_GetRawRelativeDirectory(this.CastPtr());
-                string str = new string((sbyte*)dir);
-
-                return str;
+                return new string(dir);
             }
         }
 
@@ -56,14 +54,13 @@ namespace LORVIVIO.Base.ConfigParser
         /// but keep separate child lists.
         /// </summary>
         public ContentNodeGroup(ContentNodeGroup group)
-          : base((ContentNode)group)
+          : base(group)
         {
             bool success = false;
             try
             {
                 this.m_aChildren = new List<ContentNode>();
-                ContentNode[] aChildren = group.m_aChildren.ToArray();
-                this.m_aChildren.AddRange((IEnumerable<ContentNode>)aChildren);
+                this.m_aChildren.AddRange(group.m_aChildren.ToArray());
                 success = true;
             }
             finally
@@ -104,16 +101,16 @@ namespace LORVIVIO.Base.ConfigParser
         public unsafe ContentNode FindFirst(string name, string type)
         {
             sbyte* nodeName = Module1.ContentNode_GetName((configParser.ContentNode*)this.CastPtr());
-            string groupName = new string((sbyte*)nodeName);
+            string groupName = new string(nodeName);
             sbyte* exceptionTypeName = Module1.GetExceptionTypeName();
-            string groupType = new string((sbyte*)exceptionTypeName);
+            string groupType = new string(exceptionTypeName);
 
             // For this group, a non-empty type is compared against the native name from
             // GetExceptionTypeName, not this node's XmlType.
             if (name.Equals(groupName, StringComparison.OrdinalIgnoreCase) && type.Equals(""))
-                return (ContentNode)this;
+                return this;
             if (name.Equals(groupName, StringComparison.OrdinalIgnoreCase) && type.Equals(groupType))
-                return (ContentNode)this;
+                return this;
             ContentNode[] children = this.m_aChildren.ToArray();
             foreach (ContentNode contentNode in children)
             {
@@ -127,13 +124,13 @@ namespace LORVIVIO.Base.ConfigParser
                 }
 
                 sbyte* sourceTypeName = Module1.ContentNode_GetXmlSourceType(contentNode.GetPtr());
-                string sourceType = new string((sbyte*)sourceTypeName);
+                string sourceType = new string(sourceTypeName);
                 if (name.Equals(contentNode.Name, StringComparison.OrdinalIgnoreCase) && type.Equals(""))
                     return contentNode;
                 if (name.Equals(contentNode.Name, StringComparison.OrdinalIgnoreCase) && type.Equals(sourceType))
                     return contentNode;
             }
-            return (ContentNode)null;
+            return null;
         }
 
 
@@ -144,9 +141,9 @@ namespace LORVIVIO.Base.ConfigParser
         public unsafe ContentNode FindFirst(string name)
         {
             sbyte* nodeName = Module1.ContentNode_GetName((configParser.ContentNode*)this.CastPtr());
-            string groupName = new string((sbyte*)nodeName);
+            string groupName = new string(nodeName);
             if (name.Equals(groupName, StringComparison.OrdinalIgnoreCase))
-                return (ContentNode)this;
+                return this;
             ContentNode[] children = this.m_aChildren.ToArray();
             foreach (ContentNode contentNode in children)
             {
@@ -159,7 +156,7 @@ namespace LORVIVIO.Base.ConfigParser
                 if (name.Equals(contentNode.Name, StringComparison.OrdinalIgnoreCase))
                     return contentNode;
             }
-            return (ContentNode)null;
+            return null;
         }
 
 
@@ -177,7 +174,7 @@ namespace LORVIVIO.Base.ConfigParser
                 if (contentNode is ContentNodeGroup)
                 {
                     ContentNodeGroup contentNodeGroup = contentNode as ContentNodeGroup;
-                    matches.AddRange((IEnumerable<ContentNode>)contentNodeGroup.FindAll(name, type));
+                    matches.AddRange(contentNodeGroup.FindAll(name, type));
                 }
 
                 if (type.Equals(contentNode.XmlType, StringComparison.OrdinalIgnoreCase) && name.Equals(contentNode.Name, StringComparison.OrdinalIgnoreCase))
@@ -200,7 +197,7 @@ namespace LORVIVIO.Base.ConfigParser
                 if (contentNode is ContentNodeGroup)
                 {
                     ContentNodeGroup contentNodeGroup = contentNode as ContentNodeGroup;
-                    matches.AddRange((IEnumerable<ContentNode>)contentNodeGroup.FindAll(type));
+                    matches.AddRange(contentNodeGroup.FindAll(type));
                 }
 
                 if (type.Equals(contentNode.XmlType, StringComparison.OrdinalIgnoreCase))
@@ -218,7 +215,7 @@ namespace LORVIVIO.Base.ConfigParser
             // Reference match. Returns -1 if the node is not a direct child.
             for (int index = 0; index < this.m_aChildren.Count; ++index)
             {
-                if ((object)node == (object)this.m_aChildren[index])
+                if (node == this.m_aChildren[index])
                     return index;
             }
             return -1;

@@ -71,7 +71,7 @@ namespace LORVIVIO.Base.ConfigParser
         #region Constructor
         public ContentNodeFile(ContentNodeFile file)
             :
-            base((ContentNode)file)
+            base(file)
         {
         }
 
@@ -226,7 +226,7 @@ namespace LORVIVIO.Base.ConfigParser
     {
         #region Constructor
         public ContentNodeLevel(ContentNodeLevel group)
-            : base((ContentNodeGroup)group)
+            : base(group)
         {
         }
 
@@ -268,7 +268,7 @@ namespace LORVIVIO.Base.ConfigParser
     {
         #region Constructor
         public ContentNodeLevelImage(ContentNodeLevelImage image)
-            : base((ContentNode)image)
+            : base(image)
         {
         }
 
@@ -310,7 +310,7 @@ namespace LORVIVIO.Base.ConfigParser
     {
         #region Constructor
         public ContentNodeMap(ContentNodeMap map)
-            : base((ContentNode)map)
+            : base(map)
         {
         }
 
@@ -768,7 +768,7 @@ namespace LORVIVIO.Base.ConfigParser
     {
         #region Constructor
         public ContentNodeTemplateFileEach(ContentNodeTemplateFileEach group)
-            : base((ContentNodeGroup)group)
+            : base(group)
         {
         }
 
