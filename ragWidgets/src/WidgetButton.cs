@@ -52,9 +52,9 @@ namespace ragWidgets
                 ragCore.Widget anyParent;
                 if (packet.BankPipe.RemoteToLocal<ragCore.Widget>(parent, out anyParent, out errorMessage))
                 {
-                    WidgetButton obj = new WidgetButton(packet.BankPipe, packet.Id, title, memo, fillColor, readOnly);
-                    packet.BankPipe.Associate(packet.Id, obj);
-                    anyParent.AddChild(obj);
+                    WidgetButton widget = new WidgetButton(packet.BankPipe, packet.Id, title, memo, fillColor, readOnly);
+                    packet.BankPipe.Associate(packet.Id, widget);
+                    anyParent.AddChild(widget);
                     return true;
                 }
                 return false;

@@ -65,11 +65,11 @@ namespace ragWidgets
                 // the message from the lookup comes back and nothing is added.
                 if (packet.BankPipe.RemoteToLocal<ragCore.Widget>(parent, out anyParent, out errorMessage))
                 {
-                    WidgetSeparator obj = new WidgetSeparator(packet.BankPipe, packet.Id, title, memo, fillColor, readOnly);
+                    WidgetSeparator widget = new WidgetSeparator(packet.BankPipe, packet.Id, title, memo, fillColor, readOnly);
                     // Registered before it is added to the parent, so later packets for this id
                     // find the widget.
-                    packet.BankPipe.Associate(packet.Id, obj);
-                    anyParent.AddChild(obj);
+                    packet.BankPipe.Associate(packet.Id, widget);
+                    anyParent.AddChild(widget);
                     success = true;
                 }
             }

@@ -135,9 +135,9 @@ namespace ragWidgets
                 ragCore.Widget anyParent;
                 if (packet.BankPipe.RemoteToLocal<ragCore.Widget>(parent, out anyParent, out errorMessage))
                 {
-                    WidgetTitle obj = new WidgetTitle(packet.BankPipe, packet.Id, title, memo, fillColor, readOnly);
-                    packet.BankPipe.Associate(packet.Id, obj);
-                    anyParent.AddChild(obj);
+                    WidgetTitle widget = new WidgetTitle(packet.BankPipe, packet.Id, title, memo, fillColor, readOnly);
+                    packet.BankPipe.Associate(packet.Id, widget);
+                    anyParent.AddChild(widget);
                     success = true;
                 }
             }
@@ -424,17 +424,17 @@ namespace ragWidgets
                 ragCore.Widget anyParent;
                 if (packet.BankPipe.RemoteToLocal<ragCore.Widget>(parent, out anyParent, out errorMessage))
                 {
-                    WidgetSliderFloat obj = new WidgetSliderFloat(packet.BankPipe, packet.Id, title, memo, val, mini, maxi, step, fillColor, readOnly, exponential);
-                    packet.BankPipe.Associate(packet.Id, obj);
-                    anyParent.AddChild(obj);
+                    WidgetSliderFloat widget = new WidgetSliderFloat(packet.BankPipe, packet.Id, title, memo, val, mini, maxi, step, fillColor, readOnly, exponential);
+                    packet.BankPipe.Associate(packet.Id, widget);
+                    anyParent.AddChild(widget);
                     success = true;
                 }
             }
             else if (packet.BankCommand == ragCore.BankRemotePacket.EnumPacketType.SET_DATA)
             {
                 packet.Begin();
-                WidgetSliderFloat obj;
-                if (packet.BankPipe.RemoteToLocal<WidgetSliderFloat>(packet.Id, out obj, out errorMessage))
+                WidgetSliderFloat widget;
+                if (packet.BankPipe.RemoteToLocal<WidgetSliderFloat>(packet.Id, out widget, out errorMessage))
                 {
                     float val = packet.Read_float();
                     // NaN is skipped. End() and OnValueChanged run only for a real value, yet the
@@ -443,9 +443,9 @@ namespace ragWidgets
                     {
                         // The fields are written directly rather than through Value, so the change
                         // is not sent back.
-                        obj.m_Value = obj.m_PrevValue = val;
+                        widget.m_Value = widget.m_PrevValue = val;
                         packet.End();
-                        obj.OnValueChanged();
+                        widget.OnValueChanged();
                     }
                     success = true;
                 }
@@ -453,24 +453,24 @@ namespace ragWidgets
             else if (packet.BankCommand == ragCore.BankRemotePacket.EnumPacketType.UPDATE_INFO)
             {
                 packet.Begin();
-                WidgetSliderFloat obj;
-                if (packet.BankPipe.RemoteToLocal<WidgetSliderFloat>(packet.Id, out obj, out errorMessage))
+                WidgetSliderFloat widget;
+                if (packet.BankPipe.RemoteToLocal<WidgetSliderFloat>(packet.Id, out widget, out errorMessage))
                 {
                     // Only the limits are updated; the current value is not clamped to them.
-                    obj.m_Mini = packet.Read_float();
-                    obj.m_Maxi = packet.Read_float();
-                    obj.OnSliderInfoChanged();
+                    widget.m_Mini = packet.Read_float();
+                    widget.m_Maxi = packet.Read_float();
+                    widget.OnSliderInfoChanged();
                     success = true;
                 }
             }
             else if (packet.BankCommand == ragCore.BankRemotePacket.EnumPacketType.UPDATE_INCREMENT)
             {
                 packet.Begin();
-                WidgetSliderFloat obj;
-                if (packet.BankPipe.RemoteToLocal<WidgetSliderFloat>(packet.Id, out obj, out errorMessage))
+                WidgetSliderFloat widget;
+                if (packet.BankPipe.RemoteToLocal<WidgetSliderFloat>(packet.Id, out widget, out errorMessage))
                 {
-                    obj.m_Step = packet.Read_float();
-                    obj.OnSliderInfoChanged();
+                    widget.m_Step = packet.Read_float();
+                    widget.OnSliderInfoChanged();
                     success = true;
                 }
             }
