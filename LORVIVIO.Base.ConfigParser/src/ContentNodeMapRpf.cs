@@ -45,11 +45,11 @@ namespace LORVIVIO.Base.ConfigParser
         /// <summary>
         /// Clean up Cpp data (IDisposable implementation).
         /// </summary>
-        /// <param name="b">True when called from Dispose, false when called from the finalizer.</param>
+        /// <param name="disposing">True when called from Dispose, false when called from the finalizer.</param>
         [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
-        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool b)
+        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
-            if (b)
+            if (disposing)
             {
                 try
                 {
