@@ -143,8 +143,7 @@ namespace LORVIVIO.SourceControl.Perforce
                 changelistNumbers.AddRange(numbers);
             }
 
-            Changelist[] changelists = Create(p4, changelistNumbers.ToArray());
-            return (changelists);
+            return (Create(p4, changelistNumbers.ToArray()));
         }
         #endregion // Static Controller Methods
 

@@ -195,8 +195,7 @@ namespace LORVIVIO.SourceControl.Perforce
                 // Minor is a single digit (0–9) so it fits in the low 4 bits. Example:
                 // "prefix12.3" gives 12 << 4 | 3 = 195, above "prefix12" (192) and below
                 // "prefix13" (208). Names that fail to parse score 0 and sort last.
-                uint value = ((majorVersion << 4) | minorVersion);
-                return (value);
+                return ((majorVersion << 4) | minorVersion);
             });
 
             // Iterate over each label; with a maximum number of attempts,  for

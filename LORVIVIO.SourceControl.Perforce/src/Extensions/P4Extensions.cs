@@ -133,8 +133,7 @@ namespace LORVIVIO.SourceControl.Perforce.Extensions
                 {
                     // With no submitted changelist on the server there is no bound to check, so
                     // the query runs from the counter and the cache is left unchanged.
-                    P4RecordSet changelistQuery = p4.Run("interchanges", "-b", branchSpecName, string.Format("//...@{0},#head", lastInterchangeChecked));
-                    return changelistQuery;
+                    return p4.Run("interchanges", "-b", branchSpecName, string.Format("//...@{0},#head", lastInterchangeChecked));
                 }
 
                 /**
