@@ -1040,8 +1040,7 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.CutsceneConcatenation
             {
                 tempName = TempFileNamePrefix + UniqueFileIdentifier.ToString("D5");
             }
-            string strTempFile = Path.GetTempPath() + Path.GetFileNameWithoutExtension(tempName) + ".anim";
-            return strTempFile;
+            return Path.GetTempPath() + Path.GetFileNameWithoutExtension(tempName) + ".anim";
         }
 
         /// <summary>
@@ -1054,8 +1053,7 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.CutsceneConcatenation
             {
                 tempName = TempFileNamePrefix + UniqueFileIdentifier.ToString("D5");
             }
-            string strTempFile = Path.GetTempPath() + Path.GetFileNameWithoutExtension(tempName) + ".clip";
-            return strTempFile;
+            return Path.GetTempPath() + Path.GetFileNameWithoutExtension(tempName) + ".clip";
         }
 
         /// <summary>
