@@ -93,9 +93,7 @@ namespace LORVIVIO.Pipeline.Processor.Animation.InGame
         {
             bool errorsParsed;
             XGEUtil.ParseCutsceneProcessorToolOutput(param.Log, taskLogData, LOG_CTX, out errorsParsed);
-            bool success = (!errorsParsed);
-
-            return (success);
+            return (!errorsParsed);
         }
     }
 } // LORVIVIO.Pipeline.Processor.Animation.InGame namespace

@@ -90,9 +90,7 @@ namespace LORVIVIO.Pipeline.Processor.Animation.InGame
         {
             bool errorsParsed;
             XGEUtil.ParseCutsceneProcessorToolOutput(param.Log, taskLogData, LOG_CTX, out errorsParsed);
-            bool success = (!errorsParsed);
-
-            return (success);
+            return (!errorsParsed);
         }
     }
 } // LORVIVIO.Pipeline.Processor.Animation.InGame namespace
