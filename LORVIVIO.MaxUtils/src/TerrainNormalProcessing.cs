@@ -257,8 +257,7 @@ namespace LORVIVIO.MaxUtils
                     return;
                 }
             }
-            VertexInfo info2 = new VertexInfo(index, vertex);
-            m_Vertices.Add(info2);
+            m_Vertices.Add(new VertexInfo(index, vertex));
         }
 
         public void Sort()
