@@ -526,8 +526,6 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.Section
 
             try
             {
-                String[] args2 = args;
-
                 LongOption[] opts = new LongOption[] {
                     new LongOption(OPTION_INPUTDIR, LongOption.ArgType.Required,
                         "Input directory."),
@@ -542,7 +540,7 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.Section
                     new LongOption(OPTION_MULTITHREADED, LongOption.ArgType.Required, ""),
                     new LongOption(OPTION_USEOLDMINTIME, LongOption.ArgType.None, "If specified, will section the animations using the old minimum time (that shipped assets were built with)")
                 };
-                Getopt g = new Getopt(args2, opts, true);
+                Getopt g = new Getopt(args, opts, true);
 
                 String inputDir = g[OPTION_INPUTDIR] as String;
                 String inputFaceDir = g[OPTION_INPUTFACEDIR] as String;
