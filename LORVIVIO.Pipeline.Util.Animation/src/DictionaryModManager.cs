@@ -229,8 +229,8 @@ namespace LORVIVIO.Pipeline.Util.Animation
         /// </summary>
         public override Boolean Equals(Object obj)
         {
-            DictionaryUnit ref2 = obj as DictionaryUnit;
-            if (ref2 == null)
+            DictionaryUnit other = obj as DictionaryUnit;
+            if (other == null)
             {
                 return (false);
             }
@@ -242,7 +242,7 @@ namespace LORVIVIO.Pipeline.Util.Animation
 
             // Rootname and path are ignored, so units from different roots with the same file name
             // are equal.
-            if (DictionaryName == ref2.DictionaryName)
+            if (DictionaryName == other.DictionaryName)
             {
                 return (true);
             }
@@ -288,8 +288,8 @@ namespace LORVIVIO.Pipeline.Util.Animation
 
         public override Boolean Equals(Object obj)
         {
-            DictionaryItem ref2 = obj as DictionaryItem;
-            if (ref2 == null)
+            DictionaryItem other = obj as DictionaryItem;
+            if (other == null)
             {
                 return (false);
             }
@@ -300,7 +300,7 @@ namespace LORVIVIO.Pipeline.Util.Animation
             }
             // Plain string equality, so it is case-sensitive, and null and empty override names
             // differ.
-            if ((Path == ref2.Path) && (Basename == ref2.Basename) && (OverrideName == ref2.OverrideName))
+            if ((Path == other.Path) && (Basename == other.Basename) && (OverrideName == other.OverrideName))
             {
                 return (true);
             }
