@@ -26,13 +26,13 @@ namespace LORVIVIO.Statistics.Client.Common
             // Enum values travel as their enum dto, named after the member.
             cfg.CreateMap<LORVIVIO.Platform.Platform, PlatformDto>()
                 .ForMember(dest => dest.Value, opt => opt.MapFrom(src => src))
-                .ForMember(dest => dest.Name, gt);
+                .ForMember(dest => dest.Name, MapPlatformName);
             cfg.CreateMap<LORVIVIO.Platform.FileType, FileTypeDto>()
                 .ForMember(dest => dest.Value, opt => opt.MapFrom(src => src))
-                .ForMember(dest => dest.Name, go);
+                .ForMember(dest => dest.Name, MapFileTypeName);
             cfg.CreateMap<KeyValuePair<CollisionType, UInt32>, CollisionPolyStatDto>()
-                .ForMember(dest => dest.PolygonCount, ge)
-                .ForMember(dest => dest.CollisionFlags, gf)
+                .ForMember(dest => dest.PolygonCount, MapCollisionPolygonCount)
+                .ForMember(dest => dest.CollisionFlags, MapCollisionFlags)
                 .ForMember(dest => dest.PrimitiveType, opt => opt.Ignore());
             cfg.CreateMap<KeyValuePair<String, UInt32>, TxdExportStatDto>()
                 .ForMember(dest => dest.Name, opt => opt.MapFrom(src => src.Key))
@@ -50,35 +50,35 @@ namespace LORVIVIO.Statistics.Client.Common
 
             // The map hierarchy: areas hold their child nodes, which the sync adds itself.
             cfg.CreateMap<IMapNode, BasicMapNodeStatBaseDto>()
-                .ForMember(dest => dest.Identifier, fy)
+                .ForMember(dest => dest.Identifier, MapNodeHash)
                 .ForMember(dest => dest.IdentifierString, opt => opt.Ignore())
                 .ForMember(dest => dest.Id, opt => opt.Ignore())
                 .ForMember(dest => dest.ParentId, opt => opt.Ignore())
                 .Include<IMapArea, BasicMapAreaStatDto>()
                 .Include<IMapSection, BasicMapSectionStatDto>();
             cfg.CreateMap<IMapArea, BasicMapAreaStatDto>()
-                .ForMember(dest => dest.ChildNodes, fz)
-                .ForMember(dest => dest.Identifier, ga);
+                .ForMember(dest => dest.ChildNodes, IgnoreAreaChildNodes)
+                .ForMember(dest => dest.Identifier, MapAreaHash);
             cfg.CreateMap<IMapSection, BasicMapSectionStatDto>()
                 .ForMember(dest => dest.Type, opt => opt.MapFrom(src => src.Type.ToString()))
-                .ForMember(dest => dest.VectorMapPoints, gb)
-                .ForMember(dest => dest.Identifier, gc);
+                .ForMember(dest => dest.VectorMapPoints, MapSectionVectorMapPoints)
+                .ForMember(dest => dest.Identifier, MapSectionHash);
 
             // Map area and map section stats.
             cfg.CreateMap<IMapArea, MapAreaStatBundleDto>()
                 .ForMember(dest => dest.ExportDataPath, opt => opt.Ignore())
                 .ForMember(dest => dest.ProcessedDataPath, opt => opt.Ignore());
             cfg.CreateMap<KeyValuePair<String, Object>, MapSectionAttributeStatDto>()
-                .ForMember(dest => dest.Value, gl)
-                .ForMember(dest => dest.Type, gm)
-                .ForMember(dest => dest.Name, gn);
+                .ForMember(dest => dest.Value, MapAttributeValueText)
+                .ForMember(dest => dest.Type, MapAttributeTypeName)
+                .ForMember(dest => dest.Name, MapAttributeName);
             cfg.CreateMap<IMemoryStat, MemoryStatDto>();
             cfg.CreateMap<KeyValuePair<LORVIVIO.Platform.FileType, IMemoryStat>, MapSectionMemoryStatDto>()
-                .ForMember(dest => dest.MemorySat, gi)
-                .ForMember(dest => dest.FileType, gj);
+                .ForMember(dest => dest.MemorySat, MapFileTypeMemoryStat)
+                .ForMember(dest => dest.FileType, MapFileTypeKey);
             cfg.CreateMap<KeyValuePair<LORVIVIO.Platform.Platform, IMapSectionPlatformStat>, MapSectionPlatformStatDto>()
-                .ForMember(dest => dest.FileTypeSizes, gg)
-                .ForMember(dest => dest.Platform, gh);
+                .ForMember(dest => dest.FileTypeSizes, MapPlatformFileTypeSizes)
+                .ForMember(dest => dest.Platform, MapPlatformKey);
             cfg.CreateMap<StatKey, MapSectionAggregateStatDto>()
                 .ForMember(dest => dest.CollisionTypePolygonCounts, opt => opt.Ignore());
             cfg.CreateMap<IMapSectionStatistic, MapSectionAggregateStatDto>()
@@ -88,8 +88,8 @@ namespace LORVIVIO.Statistics.Client.Common
                 .ForMember(dest => dest.IncludesPropGroup, opt => opt.Ignore());
             cfg.CreateMap<IMapSection, MapSectionStatBundleDto>()
                 .ForMember(dest => dest.CollisionTypePolygonCounts, opt => opt.MapFrom(src => src.CollisionPolygonCountBreakdown))
-                .ForMember(dest => dest.Attributes, gd)
-                .ForMember(dest => dest.AggregatedStats, opt => opt.MapFrom(src => src.AggregatedStats.Select(item => gk(item)).ToList()));
+                .ForMember(dest => dest.Attributes, MapSectionContainerAttributes)
+                .ForMember(dest => dest.AggregatedStats, opt => opt.MapFrom(src => src.AggregatedStats.Select(item => MapAggregateStat(item)).ToList()));
 
             // Archetypes, each as the bundle of its kind.
             cfg.CreateMap<IMapArchetype, ArchetypeStatBundle>()
@@ -110,11 +110,11 @@ namespace LORVIVIO.Statistics.Client.Common
 
             // Entities.
             cfg.CreateMap<IEntity, EntityStatBundle>()
-                .ForMember(dest => dest.ParentType, ff)
-                .ForMember(dest => dest.ParentIdentifier, fg)
-                .ForMember(dest => dest.ArchetypeType, fh)
-                .ForMember(dest => dest.ArchetypeIdentifier, fi)
-                .ForMember(dest => dest.EntityIdentifier, fj)
+                .ForMember(dest => dest.ParentType, MapParentTypeName)
+                .ForMember(dest => dest.ParentIdentifier, MapParentHash)
+                .ForMember(dest => dest.ArchetypeType, MapArchetypeTypeName)
+                .ForMember(dest => dest.ArchetypeIdentifier, MapArchetypeHash)
+                .ForMember(dest => dest.EntityIdentifier, MapEntityHash)
                 .ForMember(dest => dest.LodParentEntityIdentifier, opt => opt.MapFrom(src => src.LodParent != null ? src.LodParent.Hash.ToString() : null));
 
             // Characters, vehicles and weapons, with a stat per platform.
@@ -128,15 +128,15 @@ namespace LORVIVIO.Statistics.Client.Common
             cfg.CreateMap<IVehiclePlatformStat, VehiclePlatformStatBundleDto>();
             cfg.CreateMap<IVehicle, VehicleStatBundleDto>()
                 .ForMember(dest => dest.VehiclePlatformStats, opt => opt.MapFrom(src => src.PlatformStats.Values))
-                .ForMember(dest => dest.Shaders, fq)
-                .ForMember(dest => dest.Textures, fr)
+                .ForMember(dest => dest.Shaders, IgnoreVehicleShaders)
+                .ForMember(dest => dest.Textures, IgnoreVehicleTextures)
                 .ForMember(dest => dest.ShaderStats, opt => opt.Ignore())
                 .AfterMap((src, dest) => AddShadersAndTextures(src.Shaders, src.Textures, dest));
             cfg.CreateMap<IWeaponPlatformStat, WeaponPlatformStatBundleDto>();
             cfg.CreateMap<IWeapon, WeaponStatBundleDto>()
                 .ForMember(dest => dest.WeaponPlatformStats, opt => opt.MapFrom(src => src.PlatformStats.Values))
-                .ForMember(dest => dest.Shaders, fu)
-                .ForMember(dest => dest.Textures, fv)
+                .ForMember(dest => dest.Shaders, IgnoreWeaponShaders)
+                .ForMember(dest => dest.Textures, IgnoreWeaponTextures)
                 .ForMember(dest => dest.ShaderStats, opt => opt.Ignore())
                 .AfterMap((src, dest) => AddShadersAndTextures(src.Shaders, src.Textures, dest));
         }

@@ -20,50 +20,50 @@ namespace LORVIVIO.Statistics.Client.Common
         /// Records the parent's runtime type name rather than the declared interface, so different
         /// parent kinds stay distinguishable in the output.
         /// </summary>
-        private static void ff<TDestination, TMember>(IMemberConfigurationExpression<LORVIVIO.Model.Common.Map.IEntity, TDestination, TMember> opt) { opt.MapFrom<String>(src => src.Parent.GetType().Name); }
+        private static void MapParentTypeName<TDestination, TMember>(IMemberConfigurationExpression<LORVIVIO.Model.Common.Map.IEntity, TDestination, TMember> opt) { opt.MapFrom<String>(src => src.Parent.GetType().Name); }
         /// <summary>
         /// Parent is dereferenced without a null check, so an entity mapped with a null Parent
         /// throws here and in the mapping above.
         /// </summary>
-        private static void fg<TDestination, TMember>(IMemberConfigurationExpression<LORVIVIO.Model.Common.Map.IEntity, TDestination, TMember> opt) { opt.MapFrom<String>(src => (src.Parent as IAsset).Hash.ToString()); }
+        private static void MapParentHash<TDestination, TMember>(IMemberConfigurationExpression<LORVIVIO.Model.Common.Map.IEntity, TDestination, TMember> opt) { opt.MapFrom<String>(src => (src.Parent as IAsset).Hash.ToString()); }
         /// <summary>
         /// Maps to null when there is no referenced archetype, so entities without one still map
         /// instead of throwing on the null check.
         /// </summary>
-        private static void fh<TDestination, TMember>(IMemberConfigurationExpression<LORVIVIO.Model.Common.Map.IEntity, TDestination, TMember> opt) { opt.MapFrom<String>(src => (src.ReferencedArchetype != null) ? src.ReferencedArchetype.GetType().Name : null); }
-        private static void fi<TDestination, TMember>(IMemberConfigurationExpression<LORVIVIO.Model.Common.Map.IEntity, TDestination, TMember> opt) { opt.MapFrom<String>(src => (src.ReferencedArchetype != null) ? src.ReferencedArchetype.Hash.ToString() : null); }
-        private static void fj<TDestination, TMember>(IMemberConfigurationExpression<LORVIVIO.Model.Common.Map.IEntity, TDestination, TMember> opt) { opt.MapFrom<String>(src => src.Hash.ToString()); }
-        private static void fk<TDestination, TMember>(IMemberConfigurationExpression<LORVIVIO.Model.Common.Map.LodLevel, TDestination, TMember> opt) { opt.MapFrom<String>(src => src.ToString()); }
-        private static void fl<TDestination, TMember>(IMemberConfigurationExpression<LORVIVIO.Model.Common.Map.IRoom, TDestination, TMember> opt) { opt.MapFrom<String>(src => src.Hash.ToString()); }
-        private static void fm<TDestination, TMember>(IMemberConfigurationExpression<LORVIVIO.Model.Common.Map.SpawnPointAvailableModes, TDestination, TMember> opt) { opt.MapFrom<String>(src => src.ToString()); }
-        private static void fn<TDestination, TMember>(IMemberConfigurationExpression<LORVIVIO.Model.Common.IVehicle, TDestination, TMember> opt) { opt.MapFrom<String>(src => src.Category.ToString()); }
-        private static void fo<TDestination, TMember>(IMemberConfigurationExpression<LORVIVIO.Model.Common.IVehicle, TDestination, TMember> opt) { opt.MapFrom<String>(src => src.Hash.ToString()); }
-        private static void fq<TDestination, TMember>(IMemberConfigurationExpression<LORVIVIO.Model.Common.IVehicle, TDestination, TMember> opt) { opt.Ignore(); }
-        private static void fr<TDestination, TMember>(IMemberConfigurationExpression<LORVIVIO.Model.Common.IVehicle, TDestination, TMember> opt) { opt.Ignore(); }
-        private static void fs<TDestination, TMember>(IMemberConfigurationExpression<LORVIVIO.Model.Common.IWeapon, TDestination, TMember> opt) { opt.MapFrom<String>(src => src.Hash.ToString()); }
-        private static void fu<TDestination, TMember>(IMemberConfigurationExpression<IWeapon, TDestination, TMember> opt) { opt.Ignore(); }
-        private static void fv<TDestination, TMember>(IMemberConfigurationExpression<IWeapon, TDestination, TMember> opt) { opt.Ignore(); }
-        private static void fw<TDestination, TMember>(IMemberConfigurationExpression<LORVIVIO.Model.Common.Map.IMapArea, TDestination, TMember> opt) { opt.MapFrom<String>(src => src.Hash.ToString()); }
-        private static void fx<TDestination, TMember>(IMemberConfigurationExpression<IMapSection, TDestination, TMember> opt) { opt.MapFrom<String>(src => src.Hash.ToString()); }
-        private static void fy<TDestination, TMember>(IMemberConfigurationExpression<IMapNode, TDestination, TMember> opt) { opt.MapFrom<UInt32>(src => src.Hash); }
-        private static void fz<TDestination, TMember>(IMemberConfigurationExpression<IMapArea, TDestination, TMember> opt) { opt.Ignore(); }
-        private static void ga<TDestination, TMember>(IMemberConfigurationExpression<IMapArea, TDestination, TMember> opt) { opt.MapFrom<UInt32>(src => src.Hash); }
-        private static void gb<TDestination, TMember>(IMemberConfigurationExpression<IMapSection, TDestination, TMember> opt) { opt.MapFrom<IList<LORVIVIO.Base.Math.Vector2f>>(src => src.VectorMapPoints); }
-        private static void gc<TDestination, TMember>(IMemberConfigurationExpression<IMapSection, TDestination, TMember> opt) { opt.MapFrom<UInt32>(src => src.Hash); }
-        private static void gd<TDestination, TMember>(IMemberConfigurationExpression<IMapSection, TDestination, TMember> opt) { opt.MapFrom<IDictionary<String, Object>>(src => src.ContainerAttributes); }
+        private static void MapArchetypeTypeName<TDestination, TMember>(IMemberConfigurationExpression<LORVIVIO.Model.Common.Map.IEntity, TDestination, TMember> opt) { opt.MapFrom<String>(src => (src.ReferencedArchetype != null) ? src.ReferencedArchetype.GetType().Name : null); }
+        private static void MapArchetypeHash<TDestination, TMember>(IMemberConfigurationExpression<LORVIVIO.Model.Common.Map.IEntity, TDestination, TMember> opt) { opt.MapFrom<String>(src => (src.ReferencedArchetype != null) ? src.ReferencedArchetype.Hash.ToString() : null); }
+        private static void MapEntityHash<TDestination, TMember>(IMemberConfigurationExpression<LORVIVIO.Model.Common.Map.IEntity, TDestination, TMember> opt) { opt.MapFrom<String>(src => src.Hash.ToString()); }
+        private static void MapLodLevelName<TDestination, TMember>(IMemberConfigurationExpression<LORVIVIO.Model.Common.Map.LodLevel, TDestination, TMember> opt) { opt.MapFrom<String>(src => src.ToString()); }
+        private static void MapRoomHash<TDestination, TMember>(IMemberConfigurationExpression<LORVIVIO.Model.Common.Map.IRoom, TDestination, TMember> opt) { opt.MapFrom<String>(src => src.Hash.ToString()); }
+        private static void MapAvailableModesName<TDestination, TMember>(IMemberConfigurationExpression<LORVIVIO.Model.Common.Map.SpawnPointAvailableModes, TDestination, TMember> opt) { opt.MapFrom<String>(src => src.ToString()); }
+        private static void MapVehicleCategoryName<TDestination, TMember>(IMemberConfigurationExpression<LORVIVIO.Model.Common.IVehicle, TDestination, TMember> opt) { opt.MapFrom<String>(src => src.Category.ToString()); }
+        private static void MapVehicleHash<TDestination, TMember>(IMemberConfigurationExpression<LORVIVIO.Model.Common.IVehicle, TDestination, TMember> opt) { opt.MapFrom<String>(src => src.Hash.ToString()); }
+        private static void IgnoreVehicleShaders<TDestination, TMember>(IMemberConfigurationExpression<LORVIVIO.Model.Common.IVehicle, TDestination, TMember> opt) { opt.Ignore(); }
+        private static void IgnoreVehicleTextures<TDestination, TMember>(IMemberConfigurationExpression<LORVIVIO.Model.Common.IVehicle, TDestination, TMember> opt) { opt.Ignore(); }
+        private static void MapWeaponHash<TDestination, TMember>(IMemberConfigurationExpression<LORVIVIO.Model.Common.IWeapon, TDestination, TMember> opt) { opt.MapFrom<String>(src => src.Hash.ToString()); }
+        private static void IgnoreWeaponShaders<TDestination, TMember>(IMemberConfigurationExpression<IWeapon, TDestination, TMember> opt) { opt.Ignore(); }
+        private static void IgnoreWeaponTextures<TDestination, TMember>(IMemberConfigurationExpression<IWeapon, TDestination, TMember> opt) { opt.Ignore(); }
+        private static void MapAreaHashText<TDestination, TMember>(IMemberConfigurationExpression<LORVIVIO.Model.Common.Map.IMapArea, TDestination, TMember> opt) { opt.MapFrom<String>(src => src.Hash.ToString()); }
+        private static void MapSectionHashText<TDestination, TMember>(IMemberConfigurationExpression<IMapSection, TDestination, TMember> opt) { opt.MapFrom<String>(src => src.Hash.ToString()); }
+        private static void MapNodeHash<TDestination, TMember>(IMemberConfigurationExpression<IMapNode, TDestination, TMember> opt) { opt.MapFrom<UInt32>(src => src.Hash); }
+        private static void IgnoreAreaChildNodes<TDestination, TMember>(IMemberConfigurationExpression<IMapArea, TDestination, TMember> opt) { opt.Ignore(); }
+        private static void MapAreaHash<TDestination, TMember>(IMemberConfigurationExpression<IMapArea, TDestination, TMember> opt) { opt.MapFrom<UInt32>(src => src.Hash); }
+        private static void MapSectionVectorMapPoints<TDestination, TMember>(IMemberConfigurationExpression<IMapSection, TDestination, TMember> opt) { opt.MapFrom<IList<LORVIVIO.Base.Math.Vector2f>>(src => src.VectorMapPoints); }
+        private static void MapSectionHash<TDestination, TMember>(IMemberConfigurationExpression<IMapSection, TDestination, TMember> opt) { opt.MapFrom<UInt32>(src => src.Hash); }
+        private static void MapSectionContainerAttributes<TDestination, TMember>(IMemberConfigurationExpression<IMapSection, TDestination, TMember> opt) { opt.MapFrom<IDictionary<String, Object>>(src => src.ContainerAttributes); }
         /// <summary>
         /// Takes the count stored against each collision type as the destination value.
         /// </summary>
-        private static void ge<TDestination, TMember>(IMemberConfigurationExpression<KeyValuePair<CollisionType, UInt32>, TDestination, TMember> opt) { opt.MapFrom<UInt32>(src => src.Value); }
+        private static void MapCollisionPolygonCount<TDestination, TMember>(IMemberConfigurationExpression<KeyValuePair<CollisionType, UInt32>, TDestination, TMember> opt) { opt.MapFrom<UInt32>(src => src.Value); }
         /// <summary>
         /// Stores the collision type as its underlying number, not its name, so the value follows
         /// the enum's numeric values.
         /// </summary>
-        private static void gf<TDestination, TMember>(IMemberConfigurationExpression<KeyValuePair<CollisionType, UInt32>, TDestination, TMember> opt) { opt.MapFrom<UInt32>(src => (UInt32)src.Key); }
-        private static void gg<TDestination, TMember>(IMemberConfigurationExpression<KeyValuePair<LORVIVIO.Platform.Platform, IMapSectionPlatformStat>, TDestination, TMember> opt) { opt.MapFrom<IDictionary<LORVIVIO.Platform.FileType, IMemoryStat>>(src => src.Value.FileTypeSizes); }
-        private static void gh<TDestination, TMember>(IMemberConfigurationExpression<KeyValuePair<LORVIVIO.Platform.Platform, IMapSectionPlatformStat>, TDestination, TMember> opt) { opt.MapFrom<LORVIVIO.Platform.Platform>(src => src.Key); }
-        private static void gi<TDestination, TMember>(IMemberConfigurationExpression<KeyValuePair<LORVIVIO.Platform.FileType, IMemoryStat>, TDestination, TMember> opt) { opt.MapFrom<IMemoryStat>(src => src.Value); }
-        private static void gj<TDestination, TMember>(IMemberConfigurationExpression<KeyValuePair<LORVIVIO.Platform.FileType, IMemoryStat>, TDestination, TMember> opt) { opt.MapFrom<LORVIVIO.Platform.FileType>(src => src.Key); }
+        private static void MapCollisionFlags<TDestination, TMember>(IMemberConfigurationExpression<KeyValuePair<CollisionType, UInt32>, TDestination, TMember> opt) { opt.MapFrom<UInt32>(src => (UInt32)src.Key); }
+        private static void MapPlatformFileTypeSizes<TDestination, TMember>(IMemberConfigurationExpression<KeyValuePair<LORVIVIO.Platform.Platform, IMapSectionPlatformStat>, TDestination, TMember> opt) { opt.MapFrom<IDictionary<LORVIVIO.Platform.FileType, IMemoryStat>>(src => src.Value.FileTypeSizes); }
+        private static void MapPlatformKey<TDestination, TMember>(IMemberConfigurationExpression<KeyValuePair<LORVIVIO.Platform.Platform, IMapSectionPlatformStat>, TDestination, TMember> opt) { opt.MapFrom<LORVIVIO.Platform.Platform>(src => src.Key); }
+        private static void MapFileTypeMemoryStat<TDestination, TMember>(IMemberConfigurationExpression<KeyValuePair<LORVIVIO.Platform.FileType, IMemoryStat>, TDestination, TMember> opt) { opt.MapFrom<IMemoryStat>(src => src.Value); }
+        private static void MapFileTypeKey<TDestination, TMember>(IMemberConfigurationExpression<KeyValuePair<LORVIVIO.Platform.FileType, IMemoryStat>, TDestination, TMember> opt) { opt.MapFrom<LORVIVIO.Platform.FileType>(src => src.Key); }
 
 
         /// <summary>
@@ -71,7 +71,7 @@ namespace LORVIVIO.Statistics.Client.Common
         /// statistic is mapped onto that same instance. Both maps must be configured, and where
         /// they set the same member the statistic's value wins because it is applied second.
         /// </summary>
-        private static MapSectionAggregateStatDto gk(KeyValuePair<StatKey, IMapSectionStatistic> item)
+        private static MapSectionAggregateStatDto MapAggregateStat(KeyValuePair<StatKey, IMapSectionStatistic> item)
         {
             MapSectionAggregateStatDto itemDto = AutoMapper.Mapper.Map<StatKey, MapSectionAggregateStatDto>(item.Key);
             AutoMapper.Mapper.Map(item.Value, itemDto);
@@ -82,17 +82,17 @@ namespace LORVIVIO.Statistics.Client.Common
         /// Value is dereferenced with no null check, so a container attribute with a null value
         /// throws here and in the type-name mapping below.
         /// </summary>
-        private static void gl<TDestination, TMember>(IMemberConfigurationExpression<KeyValuePair<String, Object>, TDestination, TMember> opt) { opt.MapFrom<String>(src => src.Value.ToString()); }
+        private static void MapAttributeValueText<TDestination, TMember>(IMemberConfigurationExpression<KeyValuePair<String, Object>, TDestination, TMember> opt) { opt.MapFrom<String>(src => src.Value.ToString()); }
         /// <summary>
         /// Keeps the value's runtime type name next to its text form so the receiver can tell how
         /// to read the string.
         /// </summary>
-        private static void gm<TDestination, TMember>(IMemberConfigurationExpression<KeyValuePair<String, Object>, TDestination, TMember> opt) { opt.MapFrom<String>(src => src.Value.GetType().Name); }
-        private static void gn<TDestination, TMember>(IMemberConfigurationExpression<KeyValuePair<String, Object>, TDestination, TMember> opt) { opt.MapFrom<String>(src => src.Key); }
-        private static void go<TDestination, TMember>(IMemberConfigurationExpression<LORVIVIO.Platform.FileType, TDestination, TMember> opt) { opt.MapFrom<String>(src => src.ToString()); }
-        private static void gr<TDestination, TMember>(IMemberConfigurationExpression<IShader, TDestination, TMember> opt) { opt.Ignore(); }
-        private static void gt<TDestination, TMember>(IMemberConfigurationExpression<LORVIVIO.Platform.Platform, TDestination, TMember> opt) { opt.MapFrom<string>(src => src.ToString()); }
-        private static void gu<TDestination, TMember>(IMemberConfigurationExpression<GameType, TDestination, TMember> opt) { opt.MapFrom<string>(src => src.ToString()); }
+        private static void MapAttributeTypeName<TDestination, TMember>(IMemberConfigurationExpression<KeyValuePair<String, Object>, TDestination, TMember> opt) { opt.MapFrom<String>(src => src.Value.GetType().Name); }
+        private static void MapAttributeName<TDestination, TMember>(IMemberConfigurationExpression<KeyValuePair<String, Object>, TDestination, TMember> opt) { opt.MapFrom<String>(src => src.Key); }
+        private static void MapFileTypeName<TDestination, TMember>(IMemberConfigurationExpression<LORVIVIO.Platform.FileType, TDestination, TMember> opt) { opt.MapFrom<String>(src => src.ToString()); }
+        private static void IgnoreShader<TDestination, TMember>(IMemberConfigurationExpression<IShader, TDestination, TMember> opt) { opt.Ignore(); }
+        private static void MapPlatformName<TDestination, TMember>(IMemberConfigurationExpression<LORVIVIO.Platform.Platform, TDestination, TMember> opt) { opt.MapFrom<string>(src => src.ToString()); }
+        private static void MapGameTypeName<TDestination, TMember>(IMemberConfigurationExpression<GameType, TDestination, TMember> opt) { opt.MapFrom<string>(src => src.ToString()); }
 
         /// <summary>
         /// Runs lazily: the file is checked and read only when the result is enumerated, and again
