@@ -1420,7 +1420,7 @@ namespace LORVIVIO.SceneXml
                 if (mapNode.Parameters.ContainsKey(Constants.ParamMap_Seed))
                     seed = (uint)(int)mapNode.Parameters[Constants.ParamMap_Seed];
 
-                // Attribute Guid is CA5 "corrected" (bug #222479 for details).
+                // Attribute Guid is CA5 "corrected".
                 String identifier = this.Objects[0].AttributeGuid.ToString();
                 this.Hash32 = StringHashUtil.atStringHash(identifier, seed);
                 // Hash16 is always the low 16 bits of Hash32; for example a Hash32 of 0x12345678
@@ -1449,7 +1449,7 @@ namespace LORVIVIO.SceneXml
             if (null != mapNode && this.Objects.Length > 0 &&
                 this.Objects[0].IsContainer() && Guid.Empty != this.Objects[0].AttributeGuid)
             {
-                // Attribute Guid is CA5 "corrected" (bug #222479 for details).
+                // Attribute Guid is CA5 "corrected".
                 String identifier = this.Objects[0].AttributeGuid.ToString();
                 this.Hash32 = StringHashUtil.atStringHash(identifier, mapNode.Seed);
                 this.Hash16 = (UInt16)(this.Hash32 & 0xFFFF);
