@@ -183,7 +183,7 @@ namespace LORVIVIO.SceneXml.MapExport
                     String[] components = line.Split( separators, 3, StringSplitOptions.RemoveEmptyEntries );
                     if ( components.Length > 1 )
                     {
-                        // B* 2078339: Some PTFX interface names are duplicated but use different cases; ignore said interfaces.
+                        // Some PTFX interface names are duplicated but use different cases; ignore said interfaces.
                         string sANSIEffect = components[0].ToUpper();
                         // The first entry wins. A later line whose name differs only in case is
                         // logged and dropped.

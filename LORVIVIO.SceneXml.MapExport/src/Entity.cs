@@ -270,7 +270,7 @@ namespace LORVIVIO.SceneXml.MapExport
             // to (110,100,100).
             if (this.Object.HasLODParent())
             {
-                // a dirty fix to get around the high priory B*1899364 with out having to modify the LOD Parent call 
+                // a dirty fix to get around a high priority bug without having to modify the LOD Parent call 
                 // The issue is that it is returning referenced slod2's instead of the actually def so insted of having a wirte heacy function
                 // i have just added in a bit of code to check if it's a inter container slod2 ref and if so then just gets the actual def instead
                 TargetObjectDef parentLod = this.Object.LOD.Parent;

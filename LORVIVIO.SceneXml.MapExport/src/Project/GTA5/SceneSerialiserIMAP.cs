@@ -1151,7 +1151,7 @@ namespace LORVIVIO.SceneXml.MapExport.Project.GTA5
             // should override any custom defined shadow map texture name.
             if ((shadowMapName == AttrDefaults.TWODFX_LIGHTPHOTO_SHADOW_NAME) && (texPath != null))
             {
-                // Don't use the custom ProjectionMapName if the path is now defined; B*1148214
+                // Don't use the custom ProjectionMapName if the path is now defined.
                 shadowMapName = texPath;
             }
             else if (texPath != null)
@@ -1438,7 +1438,7 @@ namespace LORVIVIO.SceneXml.MapExport.Project.GTA5
             if (!st.Equals(str, StringComparison.OrdinalIgnoreCase))
                 XmlUtil.CreateElementWithText(spNode, "ScenarioType", str);
 
-            // Group name. Must not ignore local changes. Only an override if group is not empty - 1335575
+            // Group name. Must not ignore local changes. Only an override if group is not empty.
             string gt = extension.Object.RefObject.GetParameter(ParamNames.TWODFX_SPAWNPOINT_GROUPTYPE, ParamDefaults.TWODFX_SPAWNPOINT_GROUPTYPE);
             string gtr = extension.Object.GetParameter(ParamNames.TWODFX_SPAWNPOINT_GROUPTYPE, gt);
 
@@ -1524,7 +1524,7 @@ namespace LORVIVIO.SceneXml.MapExport.Project.GTA5
             // Audio hash name, e.g. D_C_OFFHIGHLITE01_CON
             string audioHashStr = String.Format("{0}{1}", EXTENSION_DEF_DOOR_PREFIX, extension.Parent.GetObjectName());
             
-            // Translate angle to radians (B*1572218)
+            // Translate angle to radians
             float PIOver180 = (float)System.Math.PI / 180f;
 
             XmlUtil.CreateElementWithValueAttribute<bool>(doorNode, "enableLimitAngle", enableLimitAngle);
@@ -1931,7 +1931,6 @@ namespace LORVIVIO.SceneXml.MapExport.Project.GTA5
                     switch (lod)
                     {
                         case ObjectDef.LodLevel.SLOD1:
-                            // Bugstar #5454
                             this.SetChildEntities(entity, grpContainers.Static, grpContainers.Streamed);
                             this.SetParentEntityFromContainer(entity, grpContainers.StaticSLOD);
                             break;
@@ -1974,13 +1973,13 @@ namespace LORVIVIO.SceneXml.MapExport.Project.GTA5
             // containers.
             if (IsExcluded(o))
             {
-                // B* 1221663 skip excluded objects.
+                // Skip excluded objects.
                 return;
             }
             if (o.DontExport() || o.DontExportIPL() ||
                 SceneOverrideIntegrator.Instance.IsObjectMarkedForDeletion(o))
             {
-                // B*56225 skip beneath embedded-scenes.
+                // Skip beneath embedded-scenes.
                 return;
             }
 

@@ -115,7 +115,6 @@ namespace LORVIVIO.SceneXml.MapExport.Project.GTA5_NG
             {
                 flags |= CBaseArchetype_Flags.F_IS_TYPE_OBJECT;
             }
-            // B* 1239021
             // Reverse does not provide ai cover for the player.
             bool reverseCoverState = 
                 archetype.Object.GetAttribute<bool>(AttrNames.OBJ_REVERSE_COVER_FOR_PLAYER, 

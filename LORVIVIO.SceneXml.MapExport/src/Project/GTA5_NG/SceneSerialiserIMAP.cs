@@ -962,7 +962,7 @@ namespace LORVIVIO.SceneXml.MapExport.Project.GTA5_NG
         {
             // Can't just take MLO-archetype from object, since we need it in
             // the same format as is output by SceneSerialiserITYP.cs for
-            // consistency, see B*781077.
+            // consistency.
 
             Archetype archetype = null;
             int groupId = AttrDefaults.MILOTRI_GROUPID;
@@ -1089,7 +1089,6 @@ namespace LORVIVIO.SceneXml.MapExport.Project.GTA5_NG
             String popGroup = cargen.Object.GetAttribute<String>(
                 AttrNames.CARGEN_MODEL_SET, AttrDefaults.CARGEN_MODEL_SET);
 
-            // Bugstar: 116567, TP #1190072
             // Removes the height value from the cargens.
             Matrix34f transform = cargen.Object.NodeTransform.Inverse();
             transform.Translation = new Vector3f();
@@ -2293,7 +2292,7 @@ namespace LORVIVIO.SceneXml.MapExport.Project.GTA5_NG
                 {
                     bool isNewDLCObject = Branch.Project.ForceFlags.AllNewContent || o.IsNewDLCObject();
 
-                    // B*3903744 Make sure to append the map postfix on the IPL group for milos
+                    // Make sure to append the map postfix on the IPL group for milos
                     if (IsDLC)
                     {
                         if (isNewDLCObject)
@@ -2580,7 +2579,7 @@ namespace LORVIVIO.SceneXml.MapExport.Project.GTA5_NG
                 {
                     case ObjectDef.LodLevel.SLOD2:
                     case ObjectDef.LodLevel.SLOD3:
-                    case ObjectDef.LodLevel.ORPHANHD: // B*778275: Add ORPHANHD to SLOD exports.
+                    case ObjectDef.LodLevel.ORPHANHD: // Add ORPHANHD to SLOD exports.
                         if (iplGroupAssigned)
                             iplGroup.StaticSLOD.AddEntity(entity);
                         else

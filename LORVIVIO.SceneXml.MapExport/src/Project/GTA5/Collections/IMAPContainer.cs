@@ -31,7 +31,7 @@ namespace LORVIVIO.SceneXml.MapExport.Project.GTA5.Collections
         protected List<CarGen> m_CarGens;
 
         /// <summary>
-        /// TimeCycle Modifier Boxes. (B* 2039104)
+        /// TimeCycle Modifier Boxes.
         /// </summary>
         protected List<TargetObjectDef> m_TimeCycleModifierBoxes;
 
