@@ -2719,8 +2719,8 @@ namespace LORVIVIO.SceneXml.MapExport.Project.GTA5
                 XElement timecycleModifierElement = new XElement("Item");
                 timecycleModifierElement.Add(new XAttribute("type", "CMloTimeCycleModifier"));
                 String name = timecycleSphereDef.GetAttribute<String>(AttrNames.TWODFX_TCYC_SPHERE_NAME, AttrDefaults.TWODFX_TCYC_SPHERE_NAME);
-                float range = (float)timecycleSphereDef.GetAttribute<float>(AttrNames.TWODFX_TCYC_SPHERE_RANGE, AttrDefaults.TWODFX_TCYC_SPHERE_RANGE);
-                float percentage = (float)timecycleSphereDef.GetAttribute<float>(AttrNames.TWODFX_TCYC_SPHERE_PERCENTAGE, AttrDefaults.TWODFX_TCYC_SPHERE_PERCENTAGE);
+                float range = timecycleSphereDef.GetAttribute<float>(AttrNames.TWODFX_TCYC_SPHERE_RANGE, AttrDefaults.TWODFX_TCYC_SPHERE_RANGE);
+                float percentage = timecycleSphereDef.GetAttribute<float>(AttrNames.TWODFX_TCYC_SPHERE_PERCENTAGE, AttrDefaults.TWODFX_TCYC_SPHERE_PERCENTAGE);
                 int startHour = timecycleSphereDef.GetAttribute<int>(AttrNames.TWODFX_TCYC_SPHERE_START_HOUR, AttrDefaults.TWODFX_TCYC_SPHERE_START_HOUR);
                 int endHour = timecycleSphereDef.GetAttribute<int>(AttrNames.TWODFX_TCYC_SPHERE_END_HOUR, AttrDefaults.TWODFX_TCYC_SPHERE_END_HOUR);
 

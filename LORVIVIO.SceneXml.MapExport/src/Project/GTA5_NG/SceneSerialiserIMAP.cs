@@ -1129,7 +1129,7 @@ namespace LORVIVIO.SceneXml.MapExport.Project.GTA5_NG
         {
             // Pull in our attribute data; we load this upfront so we have a
             // consistent XML-element format.
-            float percentage = (float)obj.GetAttribute<float>(
+            float percentage = obj.GetAttribute<float>(
                 AttrNames.TWODFX_TCYC_BOX_PERCENTAGE, AttrDefaults.TWODFX_TCYC_BOX_PERCENTAGE);
             int startHour= obj.GetAttribute<int>(
                 AttrNames.TWODFX_TCYC_BOX_START_HOUR, AttrDefaults.TWODFX_TCYC_BOX_START_HOUR);
@@ -1137,7 +1137,7 @@ namespace LORVIVIO.SceneXml.MapExport.Project.GTA5_NG
                 AttrNames.TWODFX_TCYC_BOX_END_HOUR, AttrDefaults.TWODFX_TCYC_BOX_END_HOUR);
             String type = obj.GetAttribute<String>(
                 AttrNames.TWODFX_TCYC_BOX_IDSTRING, AttrDefaults.TWODFX_TCYC_BOX_IDSTRING);
-            float range = (float)obj.GetAttribute<float>(
+            float range = obj.GetAttribute<float>(
                 AttrNames.TWODFX_TCYC_BOX_RANGE, AttrDefaults.TWODFX_TCYC_BOX_RANGE);
 
             Vector3f boundingBoxMin = obj.WorldBoundingBox.Min;
@@ -1495,7 +1495,7 @@ namespace LORVIVIO.SceneXml.MapExport.Project.GTA5_NG
 
             Xml.CreateElementWithValueAttribute(xExtDef, "groupId", 0);
 
-            Xml.CreateElementWithValueAttribute(xExtDef, "timeFlags", (int)timeFlags);
+            Xml.CreateElementWithValueAttribute(xExtDef, "timeFlags", timeFlags);
 
             xIgnored = new XElement("cullingPlane");
             Xml.CreateElementWithValueAttribute(xIgnored, "x", cullingPlane.X);

@@ -2246,14 +2246,14 @@ namespace LORVIVIO.SceneXml.MapExport.Project.GTA5_NG
             bool trigger = obj.GetAttribute<bool>(AttrNames.TWODFX_PARTICLE_IS_TRIGGERED, AttrDefaults.TWODFX_PARTICLE_IS_TRIGGERED);
             int attachment = obj.GetAttribute<int>(AttrNames.TWODFX_PARTICLE_ATTACH, AttrDefaults.TWODFX_PARTICLE_ATTACH);
             float prob = (float)obj.GetAttribute<int>(AttrNames.TWODFX_PARTICLE_PROBABILITY, AttrDefaults.TWODFX_PARTICLE_PROBABILITY);
-            float scale = (float)obj.GetAttribute<float>(AttrNames.TWODFX_PARTICLE_SCALE, AttrDefaults.TWODFX_PARTICLE_SCALE);
+            float scale = obj.GetAttribute<float>(AttrNames.TWODFX_PARTICLE_SCALE, AttrDefaults.TWODFX_PARTICLE_SCALE);
             uint flags = Flags.GetParticleFlags(obj);
             int tint_r = obj.GetAttribute<int>(AttrNames.TWODFX_PARTICLE_COLOUR_R, AttrDefaults.TWODFX_PARTICLE_COLOUR_R);
             int tint_g = obj.GetAttribute<int>(AttrNames.TWODFX_PARTICLE_COLOUR_G, AttrDefaults.TWODFX_PARTICLE_COLOUR_G);
             int tint_b = obj.GetAttribute<int>(AttrNames.TWODFX_PARTICLE_COLOUR_B, AttrDefaults.TWODFX_PARTICLE_COLOUR_B);
-            float size_x = (float)obj.GetAttribute<float>(AttrNames.TWODFX_PARTICLE_SIZE_X, AttrDefaults.TWODFX_PARTICLE_SIZE_X);
-            float size_y = (float)obj.GetAttribute<float>(AttrNames.TWODFX_PARTICLE_SIZE_Y, AttrDefaults.TWODFX_PARTICLE_SIZE_Y);
-            float size_z = (float)obj.GetAttribute<float>(AttrNames.TWODFX_PARTICLE_SIZE_Z, AttrDefaults.TWODFX_PARTICLE_SIZE_Z);
+            float size_x = obj.GetAttribute<float>(AttrNames.TWODFX_PARTICLE_SIZE_X, AttrDefaults.TWODFX_PARTICLE_SIZE_X);
+            float size_y = obj.GetAttribute<float>(AttrNames.TWODFX_PARTICLE_SIZE_Y, AttrDefaults.TWODFX_PARTICLE_SIZE_Y);
+            float size_z = obj.GetAttribute<float>(AttrNames.TWODFX_PARTICLE_SIZE_Z, AttrDefaults.TWODFX_PARTICLE_SIZE_Z);
             bool has_tint = (tint_r != AttrDefaults.TWODFX_PARTICLE_COLOUR_R ||
                 tint_g != AttrDefaults.TWODFX_PARTICLE_COLOUR_G ||
                 tint_b != AttrDefaults.TWODFX_PARTICLE_COLOUR_B);
