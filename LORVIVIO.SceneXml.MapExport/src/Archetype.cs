@@ -50,8 +50,7 @@ namespace LORVIVIO.SceneXml.MapExport
                 IProject project = ((Branch.Project.IsDLC && overrideNewDLCChecks) ? 
                     Branch.Project : Branch.Project.Config.CoreProject);
 
-                string name = MapAsset.AppendMapPrefixIfRequired(project, Object.GetObjectName());
-                return (name);
+                return (MapAsset.AppendMapPrefixIfRequired(project, Object.GetObjectName()));
             }
         }
 
@@ -179,8 +178,7 @@ namespace LORVIVIO.SceneXml.MapExport
                 IProject project = ((Branch.Project.IsDLC && overrideNewDLCChecks) ?
                     Branch.Project : Branch.Project.Config.CoreProject);
 
-                string dictionary = MapAsset.AppendMapPrefixIfRequired(project, txdDictionary);
-                return (dictionary);
+                return (MapAsset.AppendMapPrefixIfRequired(project, txdDictionary));
             }
         }
         
@@ -369,8 +367,7 @@ namespace LORVIVIO.SceneXml.MapExport
                         String.Compare(customCollSetName, AttrDefaults.OBJ_COLLISION_GROUP, true) != 0)
                         return customCollSetName;
                     // For example, a scene file "area_01.xml" gives the dictionary "area_01".
-                    string sceneName = System.IO.Path.GetFileNameWithoutExtension(objectDef.MyScene.Filename);
-                    return sceneName;
+                    return System.IO.Path.GetFileNameWithoutExtension(objectDef.MyScene.Filename);
                 }
             }
             else if (SceneType.EnvironmentInterior == objectDef.MyScene.SceneType)
@@ -404,8 +401,7 @@ namespace LORVIVIO.SceneXml.MapExport
                     if (!String.IsNullOrWhiteSpace(customCollSetName) && 
                         String.Compare(customCollSetName, AttrDefaults.OBJ_COLLISION_GROUP, true) != 0)
                         return customCollSetName;
-                    string sceneName = System.IO.Path.GetFileNameWithoutExtension(objectDef.MyScene.Filename);
-                    return sceneName;
+                    return System.IO.Path.GetFileNameWithoutExtension(objectDef.MyScene.Filename);
                 }
             }
 

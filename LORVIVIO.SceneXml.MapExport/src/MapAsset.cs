@@ -20,8 +20,7 @@ namespace LORVIVIO.SceneXml.MapExport
             if (null == project)
                 throw (new ArgumentNullException("project", "Project reference is null.  Internal error."));
 
-            String prefix = project.AssetPrefix.MapPrefix;
-            return (prefix);
+            return (project.AssetPrefix.MapPrefix);
         }
 
         /// <summary>

@@ -189,9 +189,7 @@ namespace LORVIVIO.SceneXml.MapExport.AssetCombine
             bool isNewTxd;
             if (!Boolean.TryParse(xmlElem.GetAttribute("is_new_txd"), out isNewTxd))
                 isNewTxd = false;
-            AssetInput input = new AssetInput(name, cacheDir, zipPathname, type, isNewDLC, isNewTxd);
-
-            return (input);
+            return (new AssetInput(name, cacheDir, zipPathname, type, isNewDLC, isNewTxd));
         }
         #endregion // Static Methods
     } // AssetInput

@@ -191,8 +191,7 @@ namespace LORVIVIO.SceneXml.MapExport.Framework
         {
             // The flags are written as a decimal number, not as names. For example, two flags with
             // bit values 1 and 4 give value="5".
-            XmlElement flagsNode = Xml.CreateElementWithValueAttribute<string>(doc, null, "flags", flags.ToString("d"));
-            return (flagsNode);
+            return (Xml.CreateElementWithValueAttribute<string>(doc, null, "flags", flags.ToString("d")));
         }
     }
 }

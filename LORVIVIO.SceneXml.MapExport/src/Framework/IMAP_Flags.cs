@@ -62,8 +62,7 @@ namespace LORVIVIO.SceneXml.MapExport.Framework
             // Unlike the entity flags, these are written by name through Flags formatting. For
             // example, AdoptMe | ComputePerVertexTints gives "AdoptMe, ComputePerVertexTints", and
             // zero gives "Unknown".
-            XmlElement flagsNode = Xml.CreateElementWithValueAttribute<string>(doc, null, "flags", flags.ToString());
-            return (flagsNode);
+            return (Xml.CreateElementWithValueAttribute<string>(doc, null, "flags", flags.ToString()));
         }
     }
 
@@ -80,8 +79,7 @@ namespace LORVIVIO.SceneXml.MapExport.Framework
         internal static XmlElement AsXml(this IMAP_eContentFlags flags, XmlDocument doc)
         {
             // Written by name. Zero gives "None", and both bits give "Streamable, HighPriority".
-            XmlElement flagsNode = Xml.CreateElementWithValueAttribute<string>(doc, null, "contentFlags", flags.ToString());
-            return (flagsNode);
+            return (Xml.CreateElementWithValueAttribute<string>(doc, null, "contentFlags", flags.ToString()));
         }
     }
 

@@ -234,8 +234,7 @@ namespace LORVIVIO.SceneXml.MapExport.Util
             ContentTreeHelper contentTreeHelper = new ContentTreeHelper(contentTree);
             IContentNode outputNode = contentTree.CreateFile(Path.ChangeExtension(firstInputScene.Filename, ".zip"));
             contentTreeHelper.GetAllOutputsFromNode(outputNode);
-            String retval = "";
-            return retval;
+            return "";
         }
 
         /// <summary>

@@ -1117,8 +1117,7 @@ namespace LORVIVIO.SceneXml.MapExport.Project.GTA5
                 return null;
             }
             
-            XElement elem = new XElement("Item");
-            return elem;
+            return new XElement("Item");
         }
 
         /// <summary>

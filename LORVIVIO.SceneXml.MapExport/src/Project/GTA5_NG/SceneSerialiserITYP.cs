@@ -842,9 +842,7 @@ namespace LORVIVIO.SceneXml.MapExport.Project.GTA5_NG
             if (extension.Object.GetAttribute(AttrNames.TWODFX_PARTICLE_DONTEXPORT, AttrDefaults.TWODFX_PARTICLE_DONTEXPORT))
                 return null;
 
-            XElement parent = new XElement("Item");
-
-            return parent;
+            return new XElement("Item");
         }
 
         /// <summary>
