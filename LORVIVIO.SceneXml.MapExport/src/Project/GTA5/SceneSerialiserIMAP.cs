@@ -1429,68 +1429,68 @@ namespace LORVIVIO.SceneXml.MapExport.Project.GTA5
             spNode.SetAttributeValue("type", "CExtensionDefSpawnPointOverride");
 
             // Scenario Type. Must not ignore local changes      
-            string st = extension.Object.RefObject.GetParameter(ParamNames.TWODFX_SPAWNPOINT_SPAWNTYPE, ParamDefaults.TWODFX_SPAWNPOINT_SPAWNTYPE);
-            string str = extension.Object.GetParameter(ParamNames.TWODFX_SPAWNPOINT_SPAWNTYPE, st);
+            string refScenarioType = extension.Object.RefObject.GetParameter(ParamNames.TWODFX_SPAWNPOINT_SPAWNTYPE, ParamDefaults.TWODFX_SPAWNPOINT_SPAWNTYPE);
+            string instScenarioType = extension.Object.GetParameter(ParamNames.TWODFX_SPAWNPOINT_SPAWNTYPE, refScenarioType);
 
             // Each spawn-point field is compared with the referenced object's value, and only
             // fields that differ are written. The reference value is also the default for the
             // instance lookup, so an unset local value never counts as a change.
-            if (!st.Equals(str, StringComparison.OrdinalIgnoreCase))
-                XmlUtil.CreateElementWithText(spNode, "ScenarioType", str);
+            if (!refScenarioType.Equals(instScenarioType, StringComparison.OrdinalIgnoreCase))
+                XmlUtil.CreateElementWithText(spNode, "ScenarioType", instScenarioType);
 
             // Group name. Must not ignore local changes. Only an override if group is not empty.
-            string gt = extension.Object.RefObject.GetParameter(ParamNames.TWODFX_SPAWNPOINT_GROUPTYPE, ParamDefaults.TWODFX_SPAWNPOINT_GROUPTYPE);
-            string gtr = extension.Object.GetParameter(ParamNames.TWODFX_SPAWNPOINT_GROUPTYPE, gt);
+            string refGroup = extension.Object.RefObject.GetParameter(ParamNames.TWODFX_SPAWNPOINT_GROUPTYPE, ParamDefaults.TWODFX_SPAWNPOINT_GROUPTYPE);
+            string instGroup = extension.Object.GetParameter(ParamNames.TWODFX_SPAWNPOINT_GROUPTYPE, refGroup);
 
-            if (!gt.Equals(gtr, StringComparison.OrdinalIgnoreCase))
-                XmlUtil.CreateElementWithText(spNode, "Group", gtr);
+            if (!refGroup.Equals(instGroup, StringComparison.OrdinalIgnoreCase))
+                XmlUtil.CreateElementWithText(spNode, "Group", instGroup);
 
             // Must not ignore local changes.
-            int st1 = extension.Object.RefObject.GetAttribute(AttrNames.TWODFX_SPAWNPOINT_START_TIME, AttrDefaults.TWODFX_SPAWNPOINT_START_TIME);
-            int str1 = extension.Object.GetAttribute(AttrNames.TWODFX_SPAWNPOINT_START_TIME, st1);
+            int refStartTime = extension.Object.RefObject.GetAttribute(AttrNames.TWODFX_SPAWNPOINT_START_TIME, AttrDefaults.TWODFX_SPAWNPOINT_START_TIME);
+            int instStartTime = extension.Object.GetAttribute(AttrNames.TWODFX_SPAWNPOINT_START_TIME, refStartTime);
 
-            if (st1 != str1)
-                XmlUtil.CreateElementWithValueAttribute<int>(spNode, "iTimeStartOverride", str1);
+            if (refStartTime != instStartTime)
+                XmlUtil.CreateElementWithValueAttribute<int>(spNode, "iTimeStartOverride", instStartTime);
 
-            int et1 = extension.Object.RefObject.GetAttribute(AttrNames.TWODFX_SPAWNPOINT_END_TIME, AttrDefaults.TWODFX_SPAWNPOINT_END_TIME);
-            int etr1 = extension.Object.GetAttribute(AttrNames.TWODFX_SPAWNPOINT_END_TIME, et1);
+            int refEndTime = extension.Object.RefObject.GetAttribute(AttrNames.TWODFX_SPAWNPOINT_END_TIME, AttrDefaults.TWODFX_SPAWNPOINT_END_TIME);
+            int instEndTime = extension.Object.GetAttribute(AttrNames.TWODFX_SPAWNPOINT_END_TIME, refEndTime);
 
-            if (et1 != etr1)
-                XmlUtil.CreateElementWithValueAttribute<int>(spNode, "iTimeEndOverride", etr1);
+            if (refEndTime != instEndTime)
+                XmlUtil.CreateElementWithValueAttribute<int>(spNode, "iTimeEndOverride", instEndTime);
             // Model set, must not ignore local changes
-            string pst = extension.Object.RefObject.GetAttribute(AttrNames.TWODFX_SPAWNPOINT_MODEL_SET, AttrDefaults.TWODFX_SPAWNPOINT_MODEL_SET);
-            string pstr = extension.Object.GetAttribute(AttrNames.TWODFX_SPAWNPOINT_MODEL_SET, pst);
+            string refModelSet = extension.Object.RefObject.GetAttribute(AttrNames.TWODFX_SPAWNPOINT_MODEL_SET, AttrDefaults.TWODFX_SPAWNPOINT_MODEL_SET);
+            string instModelSet = extension.Object.GetAttribute(AttrNames.TWODFX_SPAWNPOINT_MODEL_SET, refModelSet);
 
-            if (!pst.Equals(pstr, StringComparison.OrdinalIgnoreCase))
-                XmlUtil.CreateElementWithText(spNode, "ModelSet", pstr);
+            if (!refModelSet.Equals(instModelSet, StringComparison.OrdinalIgnoreCase))
+                XmlUtil.CreateElementWithText(spNode, "ModelSet", instModelSet);
 
-            int at = extension.Object.RefObject.GetAttribute(AttrNames.TWODFX_SPAWNPOINT_AVAILABILITY, AttrDefaults.TWODFX_SPAWNPOINT_AVAILABILITY);
-            int atr = extension.Object.GetAttribute(AttrNames.TWODFX_SPAWNPOINT_AVAILABILITY, at);
+            int refAvailabilityInMpSp = extension.Object.RefObject.GetAttribute(AttrNames.TWODFX_SPAWNPOINT_AVAILABILITY, AttrDefaults.TWODFX_SPAWNPOINT_AVAILABILITY);
+            int instAvailabilityInMpSp = extension.Object.GetAttribute(AttrNames.TWODFX_SPAWNPOINT_AVAILABILITY, refAvailabilityInMpSp);
 
-            if (at != atr)
+            if (refAvailabilityInMpSp != instAvailabilityInMpSp)
             {
-                SpawnPointAvailability spa = (SpawnPointAvailability)atr;
-                XmlUtil.CreateElementWithText(spNode, "AvailabilityInMpSp", spa.ToString());
+                SpawnPointAvailability instPointAvailability = (SpawnPointAvailability)instAvailabilityInMpSp;
+                XmlUtil.CreateElementWithText(spNode, "AvailabilityInMpSp", instPointAvailability.ToString());
             }
 
-            float ttplt = extension.Object.RefObject.GetAttribute(AttrNames.TWODFX_SPAWNPOINT_TIME_TILL_PED_LEAVES, AttrDefaults.TWODFX_SPAWNPOINT_TIME_TILL_PED_LEAVES);
-            float ttpltr = extension.Object.GetAttribute(AttrNames.TWODFX_SPAWNPOINT_TIME_TILL_PED_LEAVES, ttplt);
+            float refTimeTillPedLeaves = extension.Object.RefObject.GetAttribute(AttrNames.TWODFX_SPAWNPOINT_TIME_TILL_PED_LEAVES, AttrDefaults.TWODFX_SPAWNPOINT_TIME_TILL_PED_LEAVES);
+            float instTimeTillPedLeaves = extension.Object.GetAttribute(AttrNames.TWODFX_SPAWNPOINT_TIME_TILL_PED_LEAVES, refTimeTillPedLeaves);
 
             // Float overrides are written only when they differ from the referenced object's value
             // by more than Single.Epsilon, so an equal value is treated as not overridden.
-            if (Math.Abs(ttplt - ttpltr) > Single.Epsilon)
-                XmlUtil.CreateElementWithValueAttribute<float>(spNode, "TimeTillPedLeaves", ttpltr);
+            if (Math.Abs(refTimeTillPedLeaves - instTimeTillPedLeaves) > Single.Epsilon)
+                XmlUtil.CreateElementWithValueAttribute<float>(spNode, "TimeTillPedLeaves", instTimeTillPedLeaves);
 
-            float rad = extension.Object.RefObject.GetAttribute(AttrNames.TWODFX_SPAWNPOINT_RADIUS, AttrDefaults.TWODFX_SPAWNPOINT_RADIUS);
-            float radr = extension.Object.GetAttribute(AttrNames.TWODFX_SPAWNPOINT_RADIUS, rad);
+            float refRadius = extension.Object.RefObject.GetAttribute(AttrNames.TWODFX_SPAWNPOINT_RADIUS, AttrDefaults.TWODFX_SPAWNPOINT_RADIUS);
+            float instRadius = extension.Object.GetAttribute(AttrNames.TWODFX_SPAWNPOINT_RADIUS, refRadius);
 
-            if (Math.Abs(rad - radr) > Single.Epsilon)
-                XmlUtil.CreateElementWithValueAttribute<float>(spNode, "Radius", radr);
+            if (Math.Abs(refRadius - instRadius) > Single.Epsilon)
+                XmlUtil.CreateElementWithValueAttribute<float>(spNode, "Radius", instRadius);
 
-            CScenarioPointFlags flagf = SpawnPointFlags.Get(extension.Object.RefObject);
-            CScenarioPointFlags flgr = SpawnPointFlags.Get(extension.Object);
+            CScenarioPointFlags refScenarioPointFlags = SpawnPointFlags.Get(extension.Object.RefObject);
+            CScenarioPointFlags instScenarioPointFlags = SpawnPointFlags.Get(extension.Object);
 
-            if (flagf != flgr)
+            if (refScenarioPointFlags != instScenarioPointFlags)
                 XmlUtil.CreateElementWithText(spNode, "Flags", SpawnPointFlags.GetEnumString(extension.Object));
 
             // Only the element from AsFwExtensionDef is taken to be present when no field differs
