@@ -343,13 +343,13 @@ namespace LORVIVIO.SceneXml.Material
         /// <returns>Attribute value or default value.</returns>
         private String GetAttribute(String name, XmlTextReader reader, String defaultValue)
         {
-            String gs = reader.GetAttribute(name);
+            String value = reader.GetAttribute(name);
             // Missing, empty and whitespace-only values all fall back to the default.
-            if (String.IsNullOrWhiteSpace(gs) || String.IsNullOrEmpty(gs))
+            if (String.IsNullOrWhiteSpace(value) || String.IsNullOrEmpty(value))
             {
-                gs = defaultValue;
+                value = defaultValue;
             }
-            return (gs);
+            return (value);
         }
 
         /// <summary>
@@ -361,15 +361,15 @@ namespace LORVIVIO.SceneXml.Material
         /// <returns>Guid instance for the specified Guid string.</returns>
         private Guid GetAttributeAsGuid(String name, XmlTextReader reader, Guid defaultValue)
         {
-            Guid _Guid = defaultValue;
-            String gs = reader.GetAttribute(name);
+            Guid guid = defaultValue;
+            String value = reader.GetAttribute(name);
             // Blank values give the default; a malformed guid makes new Guid throw
             // FormatException.
-            if (!String.IsNullOrWhiteSpace(gs) && !String.IsNullOrEmpty(gs))
+            if (!String.IsNullOrWhiteSpace(value) && !String.IsNullOrEmpty(value))
             {
-                _Guid = new Guid(gs);
+                guid = new Guid(value);
             }
-            return (_Guid);
+            return (guid);
         }
 
         /// <summary>

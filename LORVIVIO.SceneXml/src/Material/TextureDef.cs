@@ -163,13 +163,13 @@ namespace LORVIVIO.SceneXml.Material
         /// <returns>Attribute value or default value.</returns>
         private String GetAttribute(String name, XmlTextReader reader, String defaultValue)
         {
-            String gs = reader.GetAttribute(name);
+            String value = reader.GetAttribute(name);
             // Missing, empty and whitespace-only values all fall back to the default.
-            if (String.IsNullOrWhiteSpace(gs) || String.IsNullOrEmpty(gs))
+            if (String.IsNullOrWhiteSpace(value) || String.IsNullOrEmpty(value))
             {
-                gs = defaultValue;
+                value = defaultValue;
             }
-            return (gs);
+            return (value);
         }
 
         /// <summary>
@@ -182,12 +182,12 @@ namespace LORVIVIO.SceneXml.Material
         private int GetAttributeAsInt(String name, XmlTextReader reader, int defaultValue)
         {
             int i = defaultValue;
-            String gs = reader.GetAttribute(name);
+            String value = reader.GetAttribute(name);
             // Blank values give the default; non-numeric or out-of-range values make Int32.Parse
             // throw.
-            if (!String.IsNullOrWhiteSpace(gs) && !String.IsNullOrEmpty(gs))
+            if (!String.IsNullOrWhiteSpace(value) && !String.IsNullOrEmpty(value))
             {   
-                i = Int32.Parse(gs);
+                i = Int32.Parse(value);
             }
             return (i);
         }
