@@ -85,8 +85,8 @@ namespace LORVIVIO.SceneXml.MapExport
                 // Anything else is prefixed with the DLC project's prefix only when the object
                 // counts as new DLC content, and otherwise with the core project's prefix.
                 IProject project = ((Branch.Project.IsDLC) && (newDlcObject == true) ? Branch.Project : Branch.Project.Config.CoreProject);
-                string tmp = MapAsset.GetMapProjectPrefix(project);
-                return (String.Format("{0}{1}", tmp, Object.GetObjectName()));
+                string projectPrefix = MapAsset.GetMapProjectPrefix(project);
+                return (String.Format("{0}{1}", projectPrefix, Object.GetObjectName()));
             }
         }
 

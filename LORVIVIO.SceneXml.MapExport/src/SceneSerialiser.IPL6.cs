@@ -142,7 +142,7 @@ namespace LORVIVIO.SceneXml.MapExport
                 // The counter carries on from the normal streamed files into the big ones, so file
                 // names never collide. For example, three normal files give _0 to _2 and the first
                 // big file is _3.
-                int num = 0;
+                int streamedFileIndex = 0;
                 foreach (StreamedIPL6Container container in this.StreamedIPLs)
                 {
                     // Streamed files always go to the streamed folder, named after the main file's
@@ -150,17 +150,17 @@ namespace LORVIVIO.SceneXml.MapExport
                     // file itself.
                     String streamedfname =
                         Path.Combine(this.IPLStreamDir, Path.GetFileNameWithoutExtension(filename)) +
-                            String.Format("_{0}.ipl", num);
+                            String.Format("_{0}.ipl", streamedFileIndex);
                     WriteStreamedIPL(streamedfname, container);
-                    num++;
+                    streamedFileIndex++;
                 }
                 foreach (StreamedIPL6Container container in this.StreamedBigIPLs)
                 {
                     String streamedfname =
                         Path.Combine(this.IPLStreamDir, Path.GetFileNameWithoutExtension(filename)) +
-                            String.Format("_{0}.ipl", num);
+                            String.Format("_{0}.ipl", streamedFileIndex);
                     WriteStreamedIPL(streamedfname, container);
-                    num++;
+                    streamedFileIndex++;
                 }
                 foreach (KeyValuePair<string, GroupIPL6Container> iplgroup in this.IPLGroups)
                 {

@@ -545,10 +545,10 @@ namespace LORVIVIO.SceneXml.MapExport.Project.GTA5
 
                 // The locations are written one per line, with a newline before and after the
                 // list. For example, locations 0, 3 and portal 1 give "\n0\n3\n-2147483647\n".
-                String __temp2 = String.Join("\n", _indexes);
-                __temp2 = "\n" + __temp2 + "\n";
+                String locationsText = String.Join("\n", _indexes);
+                locationsText = "\n" + locationsText + "\n";
 
-                XElement _locations = Xml.CreateElementWithText(Item, "locations", __temp2);
+                XElement _locations = Xml.CreateElementWithText(Item, "locations", locationsText);
                 XAttribute _innerAttrib = new XAttribute("content", "int_array");
                 _locations.Add(_innerAttrib);
 
