@@ -302,11 +302,11 @@ namespace LORVIVIO.Rage
                 }
                 else
                 {
-                    string tmp = String.Empty;
+                    string token = String.Empty;
                     // In text mode the string is read as a single token of at most 128 characters.
                     // Whether the quotes added on write are removed is decided by the tokenizer.
-                    this.Tokenizer.GetToken(ref tmp, 128);
-                    value = tmp;
+                    this.Tokenizer.GetToken(ref token, 128);
+                    value = token;
                 }
             }
         }

@@ -132,8 +132,8 @@ namespace LORVIVIO.Rage.Entity
                 // writes them back. The loop only ends when a closing bracket follows a token.
                 do
                 {
-                    string num = string.Empty;
-                    tokenizer.GetToken(ref num, TypeFileParser.MAX_NAMELEN);
+                    string token = string.Empty;
+                    tokenizer.GetToken(ref token, TypeFileParser.MAX_NAMELEN);
 
                     if (tokenizer.CheckIToken(",", false))
                         tokenizer.CheckIToken(",");

@@ -72,7 +72,7 @@ namespace LORVIVIO.Rage.Entity
             // read.
             if ((lodMask & level) == level)
             {
-                String s = String.Empty;
+                String token = String.Empty;
                 // The level token is required, so the four levels have to appear in high, med,
                 // low, vlow order.
                 tokenizer.MatchToken(match);
@@ -80,22 +80,22 @@ namespace LORVIVIO.Rage.Entity
                 // with no models.
                 this.Lods[level] = new ClothLod(level, LodGroup.LodLevelToName(level), 0);
                 // This token is either "none" or the mesh count for the level.
-                tokenizer.GetToken(ref s, TypeFileParser.MAX_NAMELEN);
+                tokenizer.GetToken(ref token, TypeFileParser.MAX_NAMELEN);
 
                 // The keyword "none" skips the model name and shader count but still reads both
                 // switch distances.
-                if (s != "none")
+                if (token != "none")
                 {
                     // Any count other than 1 is rejected, and a token that is not a number makes
                     // Int32.Parse throw FormatException.
-                    if (1 != System.Int32.Parse(s))
+                    if (1 != System.Int32.Parse(token))
                         throw new System.IO.FileLoadException("Only one cloth mesh allowed per LOD level.", tokenizer.Filename());
 
                     // Skip to the model name.
-                    tokenizer.GetToken(ref s, TypeFileParser.MAX_NAMELEN);
+                    tokenizer.GetToken(ref token, TypeFileParser.MAX_NAMELEN);
 
                     // Create a new model.
-                    ((List<IModel>)this.Lods[level].Models).Add(new Model(s, 0, 0));
+                    ((List<IModel>)this.Lods[level].Models).Add(new Model(token, 0, 0));
 
                     // Also add the LOD shader usage count (0 or 1).
                     tokenizer.GetInt(true);

@@ -141,7 +141,7 @@ namespace LORVIVIO.Rage.Entity
 
             if ((lodMask & level) == level)
             {
-                string str = String.Empty;
+                string token = String.Empty;
 
                 // Check and see if we are processing the correct lod
                 tokenizer.MatchToken(match);
@@ -154,14 +154,14 @@ namespace LORVIVIO.Rage.Entity
                 if (!tokenizer.CheckToken("none", true))
                 {
                     // Otherwise get the number of models in the lod
-                    tokenizer.GetToken(ref str, TypeFileParser.MAX_NAMELEN);
+                    tokenizer.GetToken(ref token, TypeFileParser.MAX_NAMELEN);
 
                     int modelCount;
-                    modelCount = modelCount = Convert.ToInt32(str);
+                    modelCount = Convert.ToInt32(token);
                     for (int j = 0; j < modelCount; ++j)
                     {
                         // For each model get its name
-                        tokenizer.GetToken(ref str, TypeFileParser.MAX_NAMELEN);
+                        tokenizer.GetToken(ref token, TypeFileParser.MAX_NAMELEN);
 
                         // Get the bone index for the model
                         int bondidx = tokenizer.GetInt(true);
@@ -177,7 +177,7 @@ namespace LORVIVIO.Rage.Entity
                             boneMask = byte.Parse(maskStr, System.Globalization.NumberStyles.HexNumber);
                         }
 
-                        Model submodel = new Model(str, bondidx, boneMask);
+                        Model submodel = new Model(token, bondidx, boneMask);
                         (lod.Models as List<IModel>).Add(submodel);
                     }
                 }
