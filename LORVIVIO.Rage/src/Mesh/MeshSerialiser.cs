@@ -319,7 +319,7 @@ namespace LORVIVIO.Rage.Mesh
             // Shifting left 22 then arithmetic right 22 copies bit 9 across the upper bits; 0x300
             // becomes -256, or -1.0.
             i = i << 22 >> 22; // extend sign
-            return (float)i / (float)(256.0f);
+            return (float)i / 256.0f;
         }
 
         /// <summary>
