@@ -905,12 +905,12 @@ namespace LORVIVIO.SceneXml.Statistics
             {
                 return String.Format("{0} byte(s)", bytes);
             }
-            if (bytes < (int)(1 << 20))
+            if (bytes < (1 << 20))
             {
                 return String.Format("{0} Kbyte(s)", (bytes >> 10));
             }
             int whole = bytes >> 20;
-            int divisor = (int)(1 << 20);
+            int divisor = (1 << 20);
             int fraction = bytes - whole * divisor;
             // The one-decimal form is used only when there is a remainder, so 3145728 prints as "3
             // Mbyte(s)" rather than "3.0".
