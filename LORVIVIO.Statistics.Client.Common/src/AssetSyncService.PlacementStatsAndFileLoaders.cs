@@ -520,9 +520,9 @@ namespace LORVIVIO.Statistics.Client.Common
         /// <returns></returns>
         public static byte[] SerialiseSectionVectorMap(IList<Vector2f> vectorMapPoints)
         {
-            using (Stream str = new MemoryStream())
+            using (Stream stream = new MemoryStream())
             {
-                XmlWriter writer = XmlWriter.Create(str);
+                XmlWriter writer = XmlWriter.Create(stream);
                 writer.WriteStartElement("vectormap");
 
                 // A null list still produces an empty vectormap element rather than failing.
@@ -547,10 +547,10 @@ namespace LORVIVIO.Statistics.Client.Common
 
                 // The stream is rewound so that ReadBytes returns the whole document from the
                 // start.
-                str.Position = 0;
-                using (BinaryReader reader = new BinaryReader(str))
+                stream.Position = 0;
+                using (BinaryReader reader = new BinaryReader(stream))
                 {
-                    return (reader.ReadBytes((int)str.Length));
+                    return (reader.ReadBytes((int)stream.Length));
                 }
             }
         }
