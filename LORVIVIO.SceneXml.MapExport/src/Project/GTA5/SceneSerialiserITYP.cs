@@ -545,10 +545,10 @@ namespace LORVIVIO.SceneXml.MapExport.Project.GTA5
 
                 // The locations are written one per line, with a newline before and after the
                 // list. For example, locations 0, 3 and portal 1 give "\n0\n3\n-2147483647\n".
-                String __temp2 = String.Join("\n", _indexes);
-                __temp2 = "\n" + __temp2 + "\n";
+                String locationsText = String.Join("\n", _indexes);
+                locationsText = "\n" + locationsText + "\n";
 
-                XElement _locations = Xml.CreateElementWithText(Item, "locations", __temp2);
+                XElement _locations = Xml.CreateElementWithText(Item, "locations", locationsText);
                 XAttribute _innerAttrib = new XAttribute("content", "int_array");
                 _locations.Add(_innerAttrib);
 
@@ -1117,8 +1117,7 @@ namespace LORVIVIO.SceneXml.MapExport.Project.GTA5
                 return null;
             }
             
-            XElement elem = new XElement("Item");
-            return elem;
+            return new XElement("Item");
         }
 
         /// <summary>
@@ -2719,8 +2718,8 @@ namespace LORVIVIO.SceneXml.MapExport.Project.GTA5
                 XElement timecycleModifierElement = new XElement("Item");
                 timecycleModifierElement.Add(new XAttribute("type", "CMloTimeCycleModifier"));
                 String name = timecycleSphereDef.GetAttribute<String>(AttrNames.TWODFX_TCYC_SPHERE_NAME, AttrDefaults.TWODFX_TCYC_SPHERE_NAME);
-                float range = (float)timecycleSphereDef.GetAttribute<float>(AttrNames.TWODFX_TCYC_SPHERE_RANGE, AttrDefaults.TWODFX_TCYC_SPHERE_RANGE);
-                float percentage = (float)timecycleSphereDef.GetAttribute<float>(AttrNames.TWODFX_TCYC_SPHERE_PERCENTAGE, AttrDefaults.TWODFX_TCYC_SPHERE_PERCENTAGE);
+                float range = timecycleSphereDef.GetAttribute<float>(AttrNames.TWODFX_TCYC_SPHERE_RANGE, AttrDefaults.TWODFX_TCYC_SPHERE_RANGE);
+                float percentage = timecycleSphereDef.GetAttribute<float>(AttrNames.TWODFX_TCYC_SPHERE_PERCENTAGE, AttrDefaults.TWODFX_TCYC_SPHERE_PERCENTAGE);
                 int startHour = timecycleSphereDef.GetAttribute<int>(AttrNames.TWODFX_TCYC_SPHERE_START_HOUR, AttrDefaults.TWODFX_TCYC_SPHERE_START_HOUR);
                 int endHour = timecycleSphereDef.GetAttribute<int>(AttrNames.TWODFX_TCYC_SPHERE_END_HOUR, AttrDefaults.TWODFX_TCYC_SPHERE_END_HOUR);
 

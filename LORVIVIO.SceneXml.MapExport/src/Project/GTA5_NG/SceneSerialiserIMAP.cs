@@ -962,7 +962,7 @@ namespace LORVIVIO.SceneXml.MapExport.Project.GTA5_NG
         {
             // Can't just take MLO-archetype from object, since we need it in
             // the same format as is output by SceneSerialiserITYP.cs for
-            // consistency, see B*781077.
+            // consistency.
 
             Archetype archetype = null;
             int groupId = AttrDefaults.MILOTRI_GROUPID;
@@ -1089,7 +1089,6 @@ namespace LORVIVIO.SceneXml.MapExport.Project.GTA5_NG
             String popGroup = cargen.Object.GetAttribute<String>(
                 AttrNames.CARGEN_MODEL_SET, AttrDefaults.CARGEN_MODEL_SET);
 
-            // Bugstar: 116567, TP #1190072
             // Removes the height value from the cargens.
             Matrix34f transform = cargen.Object.NodeTransform.Inverse();
             transform.Translation = new Vector3f();
@@ -1130,7 +1129,7 @@ namespace LORVIVIO.SceneXml.MapExport.Project.GTA5_NG
         {
             // Pull in our attribute data; we load this upfront so we have a
             // consistent XML-element format.
-            float percentage = (float)obj.GetAttribute<float>(
+            float percentage = obj.GetAttribute<float>(
                 AttrNames.TWODFX_TCYC_BOX_PERCENTAGE, AttrDefaults.TWODFX_TCYC_BOX_PERCENTAGE);
             int startHour= obj.GetAttribute<int>(
                 AttrNames.TWODFX_TCYC_BOX_START_HOUR, AttrDefaults.TWODFX_TCYC_BOX_START_HOUR);
@@ -1138,7 +1137,7 @@ namespace LORVIVIO.SceneXml.MapExport.Project.GTA5_NG
                 AttrNames.TWODFX_TCYC_BOX_END_HOUR, AttrDefaults.TWODFX_TCYC_BOX_END_HOUR);
             String type = obj.GetAttribute<String>(
                 AttrNames.TWODFX_TCYC_BOX_IDSTRING, AttrDefaults.TWODFX_TCYC_BOX_IDSTRING);
-            float range = (float)obj.GetAttribute<float>(
+            float range = obj.GetAttribute<float>(
                 AttrNames.TWODFX_TCYC_BOX_RANGE, AttrDefaults.TWODFX_TCYC_BOX_RANGE);
 
             Vector3f boundingBoxMin = obj.WorldBoundingBox.Min;
@@ -1496,7 +1495,7 @@ namespace LORVIVIO.SceneXml.MapExport.Project.GTA5_NG
 
             Xml.CreateElementWithValueAttribute(xExtDef, "groupId", 0);
 
-            Xml.CreateElementWithValueAttribute(xExtDef, "timeFlags", (int)timeFlags);
+            Xml.CreateElementWithValueAttribute(xExtDef, "timeFlags", timeFlags);
 
             xIgnored = new XElement("cullingPlane");
             Xml.CreateElementWithValueAttribute(xIgnored, "x", cullingPlane.X);
@@ -2293,7 +2292,7 @@ namespace LORVIVIO.SceneXml.MapExport.Project.GTA5_NG
                 {
                     bool isNewDLCObject = Branch.Project.ForceFlags.AllNewContent || o.IsNewDLCObject();
 
-                    // B*3903744 Make sure to append the map postfix on the IPL group for milos
+                    // Make sure to append the map postfix on the IPL group for milos
                     if (IsDLC)
                     {
                         if (isNewDLCObject)
@@ -2580,7 +2579,7 @@ namespace LORVIVIO.SceneXml.MapExport.Project.GTA5_NG
                 {
                     case ObjectDef.LodLevel.SLOD2:
                     case ObjectDef.LodLevel.SLOD3:
-                    case ObjectDef.LodLevel.ORPHANHD: // B*778275: Add ORPHANHD to SLOD exports.
+                    case ObjectDef.LodLevel.ORPHANHD: // Add ORPHANHD to SLOD exports.
                         if (iplGroupAssigned)
                             iplGroup.StaticSLOD.AddEntity(entity);
                         else
