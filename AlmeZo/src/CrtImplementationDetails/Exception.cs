@@ -6,7 +6,7 @@ using System.Runtime.ConstrainedExecution;
 using System.Security;
 using System.Threading;
 
-namespace b
+namespace CrtImplementationDetails
 {
     #region ModuleUninitializer
     ///------------------------------------------------------------------------------
