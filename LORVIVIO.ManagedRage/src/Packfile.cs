@@ -61,9 +61,9 @@ namespace LORVIVIO.ManagedRage
         public unsafe bool Load(String filename)
         {
             Close();
-            sbyte* __from = (sbyte*)(void*)(IntPtr)Marshal.StringToHGlobalAnsi(filename);
-            m_UnmanagedPackfile = packfile_load(__from);
-            Marshal.FreeHGlobal((IntPtr)(void*)__from);
+            sbyte* ansiFilename = (sbyte*)(void*)(IntPtr)Marshal.StringToHGlobalAnsi(filename);
+            m_UnmanagedPackfile = packfile_load(ansiFilename);
+            Marshal.FreeHGlobal((IntPtr)(void*)ansiFilename);
             if (m_UnmanagedPackfile == null)
                 return false;
 
@@ -108,22 +108,22 @@ namespace LORVIVIO.ManagedRage
         {
             if (m_UnmanagedPackfile == null)
                 return null;
-            sbyte* __from = (sbyte*)(void*)(IntPtr)Marshal.StringToHGlobalAnsi(entryPath);
+            sbyte* ansiEntryPath = (sbyte*)(void*)(IntPtr)Marshal.StringToHGlobalAnsi(entryPath);
             try
             {
-                long size = packfile_extract(m_UnmanagedPackfile, __from, null, 0);
+                long size = packfile_extract(m_UnmanagedPackfile, ansiEntryPath, null, 0);
                 if (size < 0)
                     return null;
                 byte[] data = new byte[size];
                 fixed (byte* buffer = data)
                 {
-                    packfile_extract(m_UnmanagedPackfile, __from, buffer, size);
+                    packfile_extract(m_UnmanagedPackfile, ansiEntryPath, buffer, size);
                 }
                 return data;
             }
             finally
             {
-                Marshal.FreeHGlobal((IntPtr)(void*)__from);
+                Marshal.FreeHGlobal((IntPtr)(void*)ansiEntryPath);
             }
         }
 

@@ -21,9 +21,9 @@ namespace LORVIVIO.ManagedRage
         /// </summary>
         public static unsafe UInt32 atStringHash(String str, UInt32 seed)
         {
-            sbyte* __from = (sbyte*)(void*)(IntPtr)Marshal.StringToHGlobalAnsi(str);
-            UInt32 hash = rage.Globals.atStringHash(__from, seed);
-            Marshal.FreeHGlobal((IntPtr)(void*)__from);
+            sbyte* ansiText = (sbyte*)(void*)(IntPtr)Marshal.StringToHGlobalAnsi(str);
+            UInt32 hash = rage.Globals.atStringHash(ansiText, seed);
+            Marshal.FreeHGlobal((IntPtr)(void*)ansiText);
             return hash;
         }
     }

@@ -66,12 +66,12 @@ namespace LORVIVIO.ManagedRage.ClipAnimation
                 // Convert the input filename.
                 unsafe
                 {
-                    sbyte* __from = (sbyte*)(void*)(IntPtr)Marshal.StringToHGlobalAnsi(filename);
-                    if (load_clip(m_UnmanagedExtractor, __from))
+                    sbyte* ansiFilename = (sbyte*)(void*)(IntPtr)Marshal.StringToHGlobalAnsi(filename);
+                    if (load_clip(m_UnmanagedExtractor, ansiFilename))
                     {
                         // The ANSI copy of the filename is needed only for the load call, so both
                         // branches free it straight after.
-                        Marshal.FreeHGlobal((IntPtr)(void*)__from);
+                        Marshal.FreeHGlobal((IntPtr)(void*)ansiFilename);
                         PopulatePropertiesAndTags();
 
                         m_HasLoaded = true;
@@ -87,7 +87,7 @@ namespace LORVIVIO.ManagedRage.ClipAnimation
                     }
                     else
                     {
-                        Marshal.FreeHGlobal((IntPtr)(void*)__from);
+                        Marshal.FreeHGlobal((IntPtr)(void*)ansiFilename);
                         m_HasLoaded = false;
                     }
                 }
@@ -97,16 +97,16 @@ namespace LORVIVIO.ManagedRage.ClipAnimation
                 // The XML path neither flushes native lists first nor raises OnLoad.
                 unsafe
                 {
-                    sbyte* __from = (sbyte*)(void*)(IntPtr)Marshal.StringToHGlobalAnsi(filename);
-                    if (load_clip_xml(m_ClipObject, __from))
+                    sbyte* ansiFilename = (sbyte*)(void*)(IntPtr)Marshal.StringToHGlobalAnsi(filename);
+                    if (load_clip_xml(m_ClipObject, ansiFilename))
                     {
-                        Marshal.FreeHGlobal((System.IntPtr)(void*)__from);
+                        Marshal.FreeHGlobal((System.IntPtr)(void*)ansiFilename);
                         PopulatePropertiesAndTags();
                         m_HasLoaded = true;
                     }
                     else
                     {
-                        Marshal.FreeHGlobal((System.IntPtr)(void*)__from);
+                        Marshal.FreeHGlobal((System.IntPtr)(void*)ansiFilename);
                         m_HasLoaded = false;
                     }
                 }
@@ -134,7 +134,7 @@ namespace LORVIVIO.ManagedRage.ClipAnimation
         {
             unsafe
             {
-                sbyte* __from = (sbyte*)(void*)(IntPtr)Marshal.StringToHGlobalAnsi(m_Filename);
+                sbyte* ansiFilename = (sbyte*)(void*)(IntPtr)Marshal.StringToHGlobalAnsi(m_Filename);
                 bool saved = false;
 
                 // The managed lists are treated as the source of truth. Edits made through AddTag,
@@ -143,14 +143,14 @@ namespace LORVIVIO.ManagedRage.ClipAnimation
 
                 if (m_ClipType == ClipType.Normal)
                 {
-                    saved = save_clip(m_UnmanagedExtractor, __from);
+                    saved = save_clip(m_UnmanagedExtractor, ansiFilename);
                 }
                 else if (m_ClipType == ClipType.XML)
                 {
-                    saved = save_clip_xml(m_ClipObject, __from);
+                    saved = save_clip_xml(m_ClipObject, ansiFilename);
                 }
 
-                Marshal.FreeHGlobal((System.IntPtr)(void*)__from);
+                Marshal.FreeHGlobal((System.IntPtr)(void*)ansiFilename);
                 return saved;
             }
         }

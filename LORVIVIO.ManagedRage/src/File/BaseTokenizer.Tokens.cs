@@ -44,9 +44,9 @@ namespace LORVIVIO.ManagedRage.File
         /// </summary>
         unsafe public virtual void Put(String src, int flags)
         {
-            sbyte* __from = (sbyte*)(void*)(IntPtr)Marshal.StringToHGlobalAnsi(src);
-            baseTokenizer_Put(m_BaseTokenizer, __from);
-            Marshal.FreeHGlobal((IntPtr)(void*)__from);
+            sbyte* ansiText = (sbyte*)(void*)(IntPtr)Marshal.StringToHGlobalAnsi(src);
+            baseTokenizer_Put(m_BaseTokenizer, ansiText);
+            Marshal.FreeHGlobal((IntPtr)(void*)ansiText);
         }
 
         /// <summary>

@@ -54,9 +54,9 @@ namespace LORVIVIO.ManagedRage.File
         unsafe public virtual void MatchToken(String match)
         {
             // The ANSI copy lives only for the native call and is freed right after it.
-            sbyte* __from = (sbyte*)(void*)(IntPtr)Marshal.StringToHGlobalAnsi(match);
-            baseTokenizer_MatchToken(m_BaseTokenizer, __from);
-            Marshal.FreeHGlobal((IntPtr)(void*)__from);
+            sbyte* ansiMatch = (sbyte*)(void*)(IntPtr)Marshal.StringToHGlobalAnsi(match);
+            baseTokenizer_MatchToken(m_BaseTokenizer, ansiMatch);
+            Marshal.FreeHGlobal((IntPtr)(void*)ansiMatch);
         }
 
         /// <summary>
@@ -65,17 +65,17 @@ namespace LORVIVIO.ManagedRage.File
         /// </summary>
         unsafe public virtual bool CheckToken(String check, ValueType consume)
         {
-            sbyte* __from = (sbyte*)(void*)(IntPtr)Marshal.StringToHGlobalAnsi(check);
-            bool match = baseTokenizer_CheckToken(m_BaseTokenizer, __from, (bool)consume);
-            Marshal.FreeHGlobal((System.IntPtr)(void*)__from);
+            sbyte* ansiCheck = (sbyte*)(void*)(IntPtr)Marshal.StringToHGlobalAnsi(check);
+            bool match = baseTokenizer_CheckToken(m_BaseTokenizer, ansiCheck, (bool)consume);
+            Marshal.FreeHGlobal((System.IntPtr)(void*)ansiCheck);
             return match;
         }
 
         unsafe public virtual bool CheckIToken(String check, ValueType consume)
         {
-            sbyte* __from = (sbyte*)(void*)(IntPtr)Marshal.StringToHGlobalAnsi(check);
-            bool match = baseTokenizer_CheckIToken(m_BaseTokenizer, __from, (bool)consume);
-            Marshal.FreeHGlobal((System.IntPtr)(void*)__from);
+            sbyte* ansiCheck = (sbyte*)(void*)(IntPtr)Marshal.StringToHGlobalAnsi(check);
+            bool match = baseTokenizer_CheckIToken(m_BaseTokenizer, ansiCheck, (bool)consume);
+            Marshal.FreeHGlobal((System.IntPtr)(void*)ansiCheck);
             return match;
         }
 
@@ -84,8 +84,8 @@ namespace LORVIVIO.ManagedRage.File
         /// </summary>
         public virtual void IgnoreToken()
         {
-            String __temp = "";
-            GetToken(ref __temp, 1);
+            String token = "";
+            GetToken(ref token, 1);
         }
         #endregion
 
