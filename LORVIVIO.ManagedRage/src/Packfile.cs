@@ -61,9 +61,9 @@ namespace LORVIVIO.ManagedRage
         public unsafe bool Load(String filename)
         {
             Close();
-            sbyte* ansiFilename = (sbyte*)(void*)(IntPtr)Marshal.StringToHGlobalAnsi(filename);
+            sbyte* ansiFilename = (sbyte*)Marshal.StringToHGlobalAnsi(filename);
             m_UnmanagedPackfile = packfile_load(ansiFilename);
-            Marshal.FreeHGlobal((IntPtr)(void*)ansiFilename);
+            Marshal.FreeHGlobal((IntPtr)ansiFilename);
             if (m_UnmanagedPackfile == null)
                 return false;
 
@@ -108,7 +108,7 @@ namespace LORVIVIO.ManagedRage
         {
             if (m_UnmanagedPackfile == null)
                 return null;
-            sbyte* ansiEntryPath = (sbyte*)(void*)(IntPtr)Marshal.StringToHGlobalAnsi(entryPath);
+            sbyte* ansiEntryPath = (sbyte*)Marshal.StringToHGlobalAnsi(entryPath);
             try
             {
                 long size = packfile_extract(m_UnmanagedPackfile, ansiEntryPath, null, 0);
@@ -123,7 +123,7 @@ namespace LORVIVIO.ManagedRage
             }
             finally
             {
-                Marshal.FreeHGlobal((IntPtr)(void*)ansiEntryPath);
+                Marshal.FreeHGlobal((IntPtr)ansiEntryPath);
             }
         }
 

@@ -21,9 +21,9 @@ namespace LORVIVIO.ManagedRage
         /// </summary>
         public static unsafe UInt32 atStringHash(String str, UInt32 seed)
         {
-            sbyte* ansiText = (sbyte*)(void*)(IntPtr)Marshal.StringToHGlobalAnsi(str);
+            sbyte* ansiText = (sbyte*)Marshal.StringToHGlobalAnsi(str);
             UInt32 hash = rage.Globals.atStringHash(ansiText, seed);
-            Marshal.FreeHGlobal((IntPtr)(void*)ansiText);
+            Marshal.FreeHGlobal((IntPtr)ansiText);
             return hash;
         }
     }

@@ -66,12 +66,12 @@ namespace LORVIVIO.ManagedRage.ClipAnimation
                 // Convert the input filename.
                 unsafe
                 {
-                    sbyte* ansiFilename = (sbyte*)(void*)(IntPtr)Marshal.StringToHGlobalAnsi(filename);
+                    sbyte* ansiFilename = (sbyte*)Marshal.StringToHGlobalAnsi(filename);
                     if (load_clip(m_UnmanagedExtractor, ansiFilename))
                     {
                         // The ANSI copy of the filename is needed only for the load call, so both
                         // branches free it straight after.
-                        Marshal.FreeHGlobal((IntPtr)(void*)ansiFilename);
+                        Marshal.FreeHGlobal((IntPtr)ansiFilename);
                         PopulatePropertiesAndTags();
 
                         m_HasLoaded = true;
@@ -87,7 +87,7 @@ namespace LORVIVIO.ManagedRage.ClipAnimation
                     }
                     else
                     {
-                        Marshal.FreeHGlobal((IntPtr)(void*)ansiFilename);
+                        Marshal.FreeHGlobal((IntPtr)ansiFilename);
                         m_HasLoaded = false;
                     }
                 }
@@ -97,16 +97,16 @@ namespace LORVIVIO.ManagedRage.ClipAnimation
                 // The XML path neither flushes native lists first nor raises OnLoad.
                 unsafe
                 {
-                    sbyte* ansiFilename = (sbyte*)(void*)(IntPtr)Marshal.StringToHGlobalAnsi(filename);
+                    sbyte* ansiFilename = (sbyte*)Marshal.StringToHGlobalAnsi(filename);
                     if (load_clip_xml(m_ClipObject, ansiFilename))
                     {
-                        Marshal.FreeHGlobal((System.IntPtr)(void*)ansiFilename);
+                        Marshal.FreeHGlobal((IntPtr)ansiFilename);
                         PopulatePropertiesAndTags();
                         m_HasLoaded = true;
                     }
                     else
                     {
-                        Marshal.FreeHGlobal((System.IntPtr)(void*)ansiFilename);
+                        Marshal.FreeHGlobal((IntPtr)ansiFilename);
                         m_HasLoaded = false;
                     }
                 }
@@ -134,7 +134,7 @@ namespace LORVIVIO.ManagedRage.ClipAnimation
         {
             unsafe
             {
-                sbyte* ansiFilename = (sbyte*)(void*)(IntPtr)Marshal.StringToHGlobalAnsi(m_Filename);
+                sbyte* ansiFilename = (sbyte*)Marshal.StringToHGlobalAnsi(m_Filename);
                 bool saved = false;
 
                 // The managed lists are treated as the source of truth. Edits made through AddTag,
@@ -150,7 +150,7 @@ namespace LORVIVIO.ManagedRage.ClipAnimation
                     saved = save_clip_xml(m_ClipObject, ansiFilename);
                 }
 
-                Marshal.FreeHGlobal((System.IntPtr)(void*)ansiFilename);
+                Marshal.FreeHGlobal((IntPtr)ansiFilename);
                 return saved;
             }
         }

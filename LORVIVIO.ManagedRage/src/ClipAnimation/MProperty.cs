@@ -30,11 +30,11 @@ namespace LORVIVIO.ManagedRage.ClipAnimation
         {
             rage.crProperty* crProperty = dcast_crProperty((rage.crProperty*)
                     cnew_size_t(64U));
-            sbyte* ansiName = (sbyte*)(void*)(IntPtr)
+            sbyte* ansiName = (sbyte*)
                     Marshal.StringToHGlobalAnsi(m_Name);
 
             set_name(crProperty, ansiName);
-            Marshal.FreeHGlobal((System.IntPtr)(void*)ansiName);
+            Marshal.FreeHGlobal((IntPtr)ansiName);
 
             for (int i = 0; i < m_Attributes.Count; i++)
             {
@@ -58,11 +58,11 @@ namespace LORVIVIO.ManagedRage.ClipAnimation
         {
             rage.PropertyXML* property = dcast_prop_xml((rage.PropertyXML*)
                     cnew_size_t(40U));
-            sbyte* ansiName = (sbyte*)(void*)(IntPtr)
+            sbyte* ansiName = (sbyte*)
                     Marshal.StringToHGlobalAnsi(m_Name);
 
             set_name_prop_xml(property, ansiName);
-            Marshal.FreeHGlobal((System.IntPtr)(void*)ansiName);
+            Marshal.FreeHGlobal((IntPtr)ansiName);
 
             for (int i = 0; i < m_Attributes.Count; i++)
             {

@@ -96,11 +96,11 @@ namespace LORVIVIO.ManagedRage.ClipAnimation
 
         unsafe public override rage.crPropertyAttribute* GenerateUnmanagedAttribute()
         {
-            sbyte* name = (sbyte*)(void*)Marshal.StringToHGlobalAnsi(m_Name);
-            sbyte* value = (sbyte*)(void*)Marshal.StringToHGlobalAnsi(m_String);
+            sbyte* name = (sbyte*)Marshal.StringToHGlobalAnsi(m_Name);
+            sbyte* value = (sbyte*)Marshal.StringToHGlobalAnsi(m_String);
             rage.crPropertyAttribute* attribute = new_attribute_string(name, value);
-            Marshal.FreeHGlobal((IntPtr)(void*)name);
-            Marshal.FreeHGlobal((IntPtr)(void*)value);
+            Marshal.FreeHGlobal((IntPtr)name);
+            Marshal.FreeHGlobal((IntPtr)value);
             return attribute;
         }
     }

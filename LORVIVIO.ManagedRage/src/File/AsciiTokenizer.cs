@@ -16,14 +16,14 @@ namespace LORVIVIO.ManagedRage.File
         {
             Init();
             m_Filename = filename;
-            sbyte* ansiFilename = (sbyte*)(void*)(IntPtr)Marshal.StringToHGlobalAnsi(filename);
+            sbyte* ansiFilename = (sbyte*)Marshal.StringToHGlobalAnsi(filename);
             try
             {
                 m_BaseTokenizer = (rage.fiBaseTokenizer*)new_ascii_tokenizer(ansiFilename, create);
             }
             finally
             {
-                Marshal.FreeHGlobal((IntPtr)(void*)ansiFilename);
+                Marshal.FreeHGlobal((IntPtr)ansiFilename);
             }
         }
 

@@ -12,10 +12,10 @@ namespace LORVIVIO.ManagedRage.File
         /// </summary>
         unsafe public virtual int GetToken(ref String dest, int maxLen)
         {
-            sbyte* buffer = (sbyte*)(void*)Marshal.AllocHGlobal(System.Math.Max(maxLen, 1));
+            sbyte* buffer = (sbyte*)Marshal.AllocHGlobal(System.Math.Max(maxLen, 1));
             int length = baseTokenizer_GetToken(m_BaseTokenizer, buffer, maxLen);
             dest = new String(buffer, 0, length);
-            Marshal.FreeHGlobal((IntPtr)(void*)buffer);
+            Marshal.FreeHGlobal((IntPtr)buffer);
             return length;
         }
 
@@ -44,9 +44,9 @@ namespace LORVIVIO.ManagedRage.File
         /// </summary>
         unsafe public virtual void Put(String src, int flags)
         {
-            sbyte* ansiText = (sbyte*)(void*)(IntPtr)Marshal.StringToHGlobalAnsi(src);
+            sbyte* ansiText = (sbyte*)Marshal.StringToHGlobalAnsi(src);
             baseTokenizer_Put(m_BaseTokenizer, ansiText);
-            Marshal.FreeHGlobal((IntPtr)(void*)ansiText);
+            Marshal.FreeHGlobal((IntPtr)ansiText);
         }
 
         /// <summary>

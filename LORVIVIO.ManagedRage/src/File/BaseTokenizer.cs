@@ -54,9 +54,9 @@ namespace LORVIVIO.ManagedRage.File
         unsafe public virtual void MatchToken(String match)
         {
             // The ANSI copy lives only for the native call and is freed right after it.
-            sbyte* ansiMatch = (sbyte*)(void*)(IntPtr)Marshal.StringToHGlobalAnsi(match);
+            sbyte* ansiMatch = (sbyte*)Marshal.StringToHGlobalAnsi(match);
             baseTokenizer_MatchToken(m_BaseTokenizer, ansiMatch);
-            Marshal.FreeHGlobal((IntPtr)(void*)ansiMatch);
+            Marshal.FreeHGlobal((IntPtr)ansiMatch);
         }
 
         /// <summary>
@@ -65,17 +65,17 @@ namespace LORVIVIO.ManagedRage.File
         /// </summary>
         unsafe public virtual bool CheckToken(String check, ValueType consume)
         {
-            sbyte* ansiCheck = (sbyte*)(void*)(IntPtr)Marshal.StringToHGlobalAnsi(check);
+            sbyte* ansiCheck = (sbyte*)Marshal.StringToHGlobalAnsi(check);
             bool match = baseTokenizer_CheckToken(m_BaseTokenizer, ansiCheck, (bool)consume);
-            Marshal.FreeHGlobal((System.IntPtr)(void*)ansiCheck);
+            Marshal.FreeHGlobal((IntPtr)ansiCheck);
             return match;
         }
 
         unsafe public virtual bool CheckIToken(String check, ValueType consume)
         {
-            sbyte* ansiCheck = (sbyte*)(void*)(IntPtr)Marshal.StringToHGlobalAnsi(check);
+            sbyte* ansiCheck = (sbyte*)Marshal.StringToHGlobalAnsi(check);
             bool match = baseTokenizer_CheckIToken(m_BaseTokenizer, ansiCheck, (bool)consume);
-            Marshal.FreeHGlobal((System.IntPtr)(void*)ansiCheck);
+            Marshal.FreeHGlobal((IntPtr)ansiCheck);
             return match;
         }
 
