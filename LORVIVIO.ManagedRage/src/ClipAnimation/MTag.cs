@@ -35,9 +35,7 @@ namespace LORVIVIO.ManagedRage.ClipAnimation
             set_start_and_end(crtag, 
                 System.Convert.ToSingle(m_Start), 
                 System.Convert.ToSingle(m_End));
-            rage.crProperty* prop;
-            prop = m_Property.GenerateUnmanagedProperty();
-            set_property(crtag, prop);
+            set_property(crtag, m_Property.GenerateUnmanagedProperty());
             return crtag;
         }
 
