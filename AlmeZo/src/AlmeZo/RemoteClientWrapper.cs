@@ -435,7 +435,7 @@ namespace AlmeZo
                     IntPtr pv = new IntPtr(value);
                     byte[] data = new byte[length];
                     Marshal.Copy(pv, data, 0, length);
-                    client.WriteDataWidget(widgetId, (byte[])data);
+                    client.WriteDataWidget(widgetId, data);
                 }
                 catch (Exception e)
                 {
@@ -457,7 +457,7 @@ namespace AlmeZo
                     IntPtr pv = new IntPtr(value);
                     byte[] data = new byte[length];
                     Marshal.Copy(pv, data, 0, length);
-                    client.WriteDataWidget(new String(widgetPath), (byte[])data);
+                    client.WriteDataWidget(new String(widgetPath), data);
                 }
                 catch (Exception e)
                 {
