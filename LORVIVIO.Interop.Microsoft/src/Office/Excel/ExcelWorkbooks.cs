@@ -44,7 +44,7 @@ namespace LORVIVIO.Interop.Microsoft.Office.Excel
             {
                 // The index is boxed as a long for the COM Variant. Excel collections are 1-based,
                 // so 1 is the first workbook.
-                object wdIndex = (object)(long)index;
+                object wdIndex = (long)index;
 
                 return new ExcelWorkbook(this._workbooks.Item(wdIndex));
             }

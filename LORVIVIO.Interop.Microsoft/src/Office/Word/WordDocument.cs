@@ -366,7 +366,7 @@ namespace LORVIVIO.Interop.Microsoft.Office.Word
         /// <returns></returns>
         public Range Range(int start)
         {
-            object wdStart = (object)start;
+            object wdStart = start;
             // Missing.Value leaves the optional End argument unspecified for the COM call.
             object wdEnd = Missing.Value;
 
@@ -381,8 +381,8 @@ namespace LORVIVIO.Interop.Microsoft.Office.Word
         /// <returns></returns>
         public Range Range(int start, int end)
         {
-            object wdStart = (object)start;
-            object wdEnd = (object)end;
+            object wdStart = start;
+            object wdEnd = end;
 
             return new Range(this._document.Range(wdStart, wdEnd));
         }

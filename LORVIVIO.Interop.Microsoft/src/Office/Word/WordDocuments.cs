@@ -38,7 +38,7 @@ namespace LORVIVIO.Interop.Microsoft.Office.Word
             get
             {
                 // The index is boxed as a long because the COM Item method takes a Variant.
-                object wdIndex = (object)(long)index;
+                object wdIndex = (long)index;
 
                 return new WordDocument(this._documents.Item(wdIndex));
             }
@@ -64,7 +64,7 @@ namespace LORVIVIO.Interop.Microsoft.Office.Word
             object wdMissing = Missing.Value;
             // The flag is inverted before being passed. The parameter means "invisible", but
             // Word's Add argument means "visible", so true here opens the document hidden.
-            object wdInvisible = (object)!(invisible);
+            object wdInvisible = !invisible;
 
             // Missing.Value fills the template, new-template and document-type arguments so that
             // Word uses its defaults.
@@ -79,10 +79,10 @@ namespace LORVIVIO.Interop.Microsoft.Office.Word
         public WordDocument Add(NewDocumentType documentType, bool invisible)
         {
             object wdMissing = Missing.Value;
-            object wdInvisible = (object)!(invisible);
+            object wdInvisible = !invisible;
             // The enum is boxed as its integer value so that Word receives the numeric document
             // type.
-            object wdDocumentType = (object)((int)documentType);
+            object wdDocumentType = (int)documentType;
 
             return new WordDocument(this._documents.Add(wdMissing, wdMissing, wdDocumentType, wdInvisible));
         }
