@@ -22,7 +22,7 @@ namespace LORVIVIO.Interop.Perforce.Extensions
         public static IList<FileSpec> OpenedFiles(
             this Client client, Connection connection, GetOpenedFilesOptions options, params FileSpec[] files)
         {
-            return runFileListCmd(client, connection, "opened", options, (FileSpec[])files);
+            return runFileListCmd(client, connection, "opened", options, files);
         }
 
         public static IList<FileSpec> OpenedFiles(
@@ -42,7 +42,7 @@ namespace LORVIVIO.Interop.Perforce.Extensions
         public static IList<FileSpec> ReconcileFiles(
             this Client client, Connection connection, ReconcileCmdOptions options, params FileSpec[] files)
         {
-            return runFileListCmd(client, connection, "reconcile", options, (FileSpec[])files);
+            return runFileListCmd(client, connection, "reconcile", options, files);
         }
 
         public static IList<FileSpec> ReconcileFiles(
