@@ -538,7 +538,7 @@ namespace LORVIVIO.Math
 
 		public override string ToString()
 		{
-			return string.Format((IFormatProvider)CultureInfo.CurrentCulture, "Row1: [{0},{1},{2}] Row2: [{3},{4},{5}], Row3: [{6},{7},{8}] Row4: [{9},{10},{11}]", M11, M12, M13, M21, M22, M23, M31, M32, M33, M41, M42, M43);
+			return string.Format(CultureInfo.CurrentCulture, "Row1: [{0},{1},{2}] Row2: [{3},{4},{5}], Row3: [{6},{7},{8}] Row4: [{9},{10},{11}]", M11, M12, M13, M21, M22, M23, M31, M32, M33, M41, M42, M43);
 		}
 
 		/// <summary>
@@ -550,7 +550,7 @@ namespace LORVIVIO.Math
 			{
 				return ToString();
 			}
-			return string.Format((IFormatProvider)CultureInfo.CurrentCulture, "Row1: [{0},{1},{2}] Row2: [{3},{4},{5}], Row3: [{6},{7},{8}] Row4: [{9},{10},{11}]", M11, M12, M13, M21, M22, M23, M31, M32, M33, M41, M42, M43);
+			return string.Format(CultureInfo.CurrentCulture, "Row1: [{0},{1},{2}] Row2: [{3},{4},{5}], Row3: [{6},{7},{8}] Row4: [{9},{10},{11}]", M11, M12, M13, M21, M22, M23, M31, M32, M33, M41, M42, M43);
 		}
 
 		public string ToString(IFormatProvider formatProvider)

@@ -164,7 +164,7 @@ namespace LORVIVIO.Math
 
 		public override string ToString()
 		{
-			return string.Format((IFormatProvider)CultureInfo.CurrentCulture, "Center:{0} Extents:{1} Rotation:{2}", Center.ToString(), Extents.ToString(), Rotation.ToString());
+			return string.Format(CultureInfo.CurrentCulture, "Center:{0} Extents:{1} Rotation:{2}", Center.ToString(), Extents.ToString(), Rotation.ToString());
 		}
 
 		public string ToString(string format)
@@ -173,7 +173,7 @@ namespace LORVIVIO.Math
 			{
 				return ToString();
 			}
-			return string.Format((IFormatProvider)CultureInfo.CurrentCulture, "Center:{0} Extents:{1} Rotation:{2}", Center.ToString(format, (IFormatProvider)CultureInfo.CurrentCulture), Extents.ToString(format, (IFormatProvider)CultureInfo.CurrentCulture), Rotation.ToString(format, (IFormatProvider)CultureInfo.CurrentCulture));
+			return string.Format(CultureInfo.CurrentCulture, "Center:{0} Extents:{1} Rotation:{2}", Center.ToString(format, CultureInfo.CurrentCulture), Extents.ToString(format, CultureInfo.CurrentCulture), Rotation.ToString(format, CultureInfo.CurrentCulture));
 		}
 
 		public string ToString(IFormatProvider formatProvider)

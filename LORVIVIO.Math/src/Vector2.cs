@@ -63,7 +63,7 @@ namespace LORVIVIO.Math
 
 		public override string ToString()
 		{
-			return string.Format((IFormatProvider)CultureInfo.CurrentCulture, "X:{0} Y:{1}", X, Y);
+			return string.Format(CultureInfo.CurrentCulture, "X:{0} Y:{1}", X, Y);
 		}
 
 		/// <summary>
