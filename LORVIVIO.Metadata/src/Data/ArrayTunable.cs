@@ -191,7 +191,7 @@ namespace LORVIVIO.Metadata.Data
         /// </summary>
         public ITunable this[int index]
         {
-            get { return this.m_Items[index] as ITunable; }
+            get { return this.m_Items[index]; }
             set { this.m_Items[index] = value; }
         }
 
@@ -457,9 +457,8 @@ namespace LORVIVIO.Metadata.Data
 			{
 				if (aMemberDef.ElementType is StringMember)
 				{
-					foreach (var item in this.m_Items)
+					foreach (ITunable tunable in this.m_Items)
 					{
-						ITunable tunable = item as ITunable;
 						Debug.Assert(tunable is ITunableSerialisable);
 						// In release builds, items that cannot be serialised are left out of the
 						// output instead of stopping the write.
@@ -494,9 +493,8 @@ namespace LORVIVIO.Metadata.Data
 				}
 				else
 				{
-                    foreach (var item in this.m_Items)
+                    foreach (ITunable tunable in this.m_Items)
 					{
-						ITunable tunable = item as ITunable;
 						Debug.Assert(tunable is ITunableSerialisable);
 						if (!(tunable is ITunableSerialisable))
 							continue;
@@ -655,7 +653,7 @@ namespace LORVIVIO.Metadata.Data
         {
             // The item is read before removal so that the event can carry it. An out-of-range
             // index throws before any event is raised.
-            ITunable item = m_Items[index] as ITunable;
+            ITunable item = m_Items[index];
             m_Items.RemoveAt(index);
 
             // Event triggering.
