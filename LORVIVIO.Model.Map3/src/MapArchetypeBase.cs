@@ -516,7 +516,7 @@ namespace LORVIVIO.Model.Map3
         /// </summary>
         private CollisionType GetCollisionFlagsForObject(TargetObjectDef sceneObject)
         {
-            CollisionType types = (CollisionType)0;
+            CollisionType types = CollisionType.None;
 
             foreach (CollisionType type in Enum.GetValues(typeof(CollisionType)))
             {
