@@ -88,7 +88,7 @@ namespace LORVIVIO.Model.Map3
         public override void RequestStatistics(
             IEnumerable<StreamableStat> statsToLoad, bool async)
         {
-            ((IMapNode)ParentSection).MapHierarchy.RequestStatisticsForFragment(this, statsToLoad, async);
+            ParentSection.MapHierarchy.RequestStatisticsForFragment(this, statsToLoad, async);
         }
 
         /// <summary>
@@ -102,7 +102,7 @@ namespace LORVIVIO.Model.Map3
             // as loaded.
             FragmentCount = 0;
             // Falls back to the default when the object has no cloth attribute.
-            IsCloth = (bool)sceneObject.GetAttribute(
+            IsCloth = sceneObject.GetAttribute(
                 AttrNames.OBJ_IS_CLOTH, AttrDefaults.OBJ_IS_CLOTH);
         }
         #endregion Methods

@@ -184,7 +184,7 @@ namespace LORVIVIO.Model.Map3
         /// </summary>
         public override void RequestStatistics(IEnumerable<StreamableStat> statsToLoad, bool async)
         {
-            ((IMapNode)ParentSection).MapHierarchy.RequestStatisticsForInterior(this, statsToLoad, async);
+            ParentSection.MapHierarchy.RequestStatisticsForInterior(this, statsToLoad, async);
         }
 
         /// <summary>
@@ -436,15 +436,15 @@ namespace LORVIVIO.Model.Map3
 
             // The lookup is locked so it cannot change between the ContainsKey check and the read;
             // other code must lock the same object for this to hold.
-            lock (((IMapNode)ParentSection).MapHierarchy.ArchetypeLookup)
+            lock (ParentSection.MapHierarchy.ArchetypeLookup)
             {
                 foreach (BasicEntityStatDto dto in entityDtos)
                 {
                     // Archetype names are lowercased before lookup, so the lookup only matches
                     // lowercase keys.
-                    if (((IMapNode)ParentSection).MapHierarchy.ArchetypeLookup.ContainsKey(dto.ArchetypeName.ToLower()))
+                    if (ParentSection.MapHierarchy.ArchetypeLookup.ContainsKey(dto.ArchetypeName.ToLower()))
                     {
-                        IArchetype archetype = ((IMapNode)ParentSection).MapHierarchy.ArchetypeLookup[dto.ArchetypeName.ToLower()] as IArchetype;
+                        IArchetype archetype = ParentSection.MapHierarchy.ArchetypeLookup[dto.ArchetypeName.ToLower()];
                         Entity entity = new Entity(dto.Name, archetype, this);
                     }
                     else

@@ -226,7 +226,7 @@ namespace LORVIVIO.Model.Map3.Util
                             refObjectName, entityDef.RefFile, entityDef.Name);
                         if (parent != null)
                         {
-                            warningString += String.Format(" to be used in the container {0}", (parent as IAsset).Name);
+                            warningString += String.Format(" to be used in the container {0}", parent.Name);
                         }
                         Log.Log__Warning(warningString);
                     }
@@ -240,7 +240,7 @@ namespace LORVIVIO.Model.Map3.Util
                 String warningString = String.Format("Ref Object is null for object {0}", entityDef.Name);
                 if (parent != null)
                 {
-                    warningString += String.Format(" in container {0}", (parent as IAsset).Name);
+                    warningString += String.Format(" in container {0}", parent.Name);
                 }
                 Log.Log__Warning(warningString);
             }
