@@ -111,9 +111,8 @@ namespace LORVIVIO.Model.Vehicle
             this.PlatformStats = new Dictionary<LORVIVIO.Platform.Platform, IVehiclePlatformStat>();
             foreach (VehiclePlatformStatBundleDto platformStat in bundle.VehiclePlatformStats)
             {
-                // The platform value is cast straight to the Platform enum; a null value throws
-                // here.
-                LORVIVIO.Platform.Platform platform = (LORVIVIO.Platform.Platform)platformStat.Platform.Value;
+                // The platform is read straight from the DTO; a null one throws here.
+                LORVIVIO.Platform.Platform platform = platformStat.Platform.Value;
                 IVehiclePlatformStat vehiclePlatformStat = new VehiclePlatformStat(platform, platformStat.PhysicalSize, platformStat.VirtualSize, platformStat.HiPhysicalSize, platformStat.HiVirtualSize);
                 // A platform that appears twice in the bundle makes Add throw, and the load stops
                 // part way through.
