@@ -75,8 +75,7 @@ namespace LORVIVIO.Interop.Autodesk3dsmax
             }
 
             // May be null when the key exists without an Installdir value.
-            String path = (String)subKey.GetValue("Installdir");
-            return (path);
+            return (String)subKey.GetValue("Installdir");
         }
 
         /// <returns>Path.Combine(installPath, MAX_EXE).</returns>
