@@ -70,8 +70,7 @@ namespace LORVIVIO.Interop.Bugstar
             {
                 // Attempt to retrieve user data from Bugstar.
                 System.Xml.Linq.XDocument xmlDoc = project.Connection.RunQueryWithXmlResult(query);
-                User user = new User(project, xmlDoc);
-                return user;
+                return new User(project, xmlDoc);
             }
             catch(Exception)
             {
@@ -97,8 +96,7 @@ namespace LORVIVIO.Interop.Bugstar
             {
                 // Attempt to retrieve team data from Bugstar.
                 System.Xml.Linq.XDocument xmlDoc = project.Connection.RunQueryWithXmlResult(query);
-                Team team = new Team(project, xmlDoc);
-                return team;
+                return new Team(project, xmlDoc);
             }
             catch(Exception)
             {

@@ -92,8 +92,7 @@ namespace LORVIVIO.Interop.Bugstar
             // The server's reply describes the new attachment; its id comes from "id" or, failing
             // that, "attachmentId".
             XDocument xmlAttachmentDoc = connection.RunQueryWithXmlResult(query);
-            Attachment attachment = new Attachment(connection, xmlAttachmentDoc);
-            return (attachment);
+            return (new Attachment(connection, xmlAttachmentDoc));
         }
         #endregion // Controller Methods
     }

@@ -79,8 +79,7 @@ namespace LORVIVIO.Interop.Bugstar
             // "/" gives "//"; a null RelativeQuery with no parameters yields the base plus a
             // trailing "/".
             Uri baseQuery = new Uri(String.Format("{0}/{1}", this.BaseQuery, relativeQuery));
-            AttachmentQuery query = new AttachmentQuery(this.Config, baseQuery, this.Method, this.Data);
-            return (query);
+            return (new AttachmentQuery(this.Config, baseQuery, this.Method, this.Data));
         }
         #endregion // Public Methods
     }

@@ -679,8 +679,7 @@ namespace LORVIVIO.Interop.Bugstar
             try
             {
                 XDocument xmlBugDocument = project.Connection.RunQueryWithXmlResult(query);
-                Bug bug = new Bug(project, xmlBugDocument);
-                return bug;
+                return new Bug(project, xmlBugDocument);
             }
             catch (Exception ex)
             {
@@ -705,8 +704,7 @@ namespace LORVIVIO.Interop.Bugstar
                 // No ConfigureAwait here, so the Bug is built back on the captured context, for
                 // example the WPF dispatcher thread.
                 XDocument xmlBugDocument = await project.Connection.RunQueryWithXmlResultAsync(query);
-                Bug bug = new Bug(project, xmlBugDocument);
-                return bug;
+                return new Bug(project, xmlBugDocument);
             }
             catch (Exception ex)
             {

@@ -23,8 +23,7 @@ namespace LORVIVIO.Interop.Bugstar
         public static String ToBugstarString(this BugCategory category)
         {
             // Produces the service's text form, the inverse of FromBugstarString for known values.
-            String data = category.GetBugstarData();
-            return (data);
+            return (category.GetBugstarData());
         }
     } // BugCategory
 }

@@ -28,8 +28,7 @@ namespace LORVIVIO.Interop.Bugstar
         /// </summary>
         public static String ToBugstarString( this BugPriority priority )
         {
-            String bugstarData = priority.GetBugstarData();
-            return bugstarData;
+            return priority.GetBugstarData();
         }
     }
 

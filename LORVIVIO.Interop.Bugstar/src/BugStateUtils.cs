@@ -37,8 +37,7 @@ namespace LORVIVIO.Interop.Bugstar
         {
             // The returned string comes from the enum value's Bugstar data, so it mirrors what
             // FromBugstarString accepts.
-            String data = state.GetBugstarData();
-            return (data);
+            return (state.GetBugstarData());
         }
         #endregion // Public Static Methods
     } // BugStateUtils

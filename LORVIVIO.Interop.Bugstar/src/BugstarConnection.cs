@@ -535,8 +535,7 @@ namespace LORVIVIO.Interop.Bugstar
                             totalRead += read;
                         }
                         xmlMemoryStream.Seek(0, SeekOrigin.Begin);
-                        XDocument xmlDoc = XDocument.Load(xmlMemoryStream);
-                        return (xmlDoc);
+                        return (XDocument.Load(xmlMemoryStream));
                     }
                 }
             }
@@ -554,8 +553,7 @@ namespace LORVIVIO.Interop.Bugstar
             {
                 using (Stream stream = await this.RunQueryAsync(query).ConfigureAwait(false))
                 {
-                    XDocument xmlDoc = XDocument.Load(stream);
-                    return (xmlDoc);
+                    return (XDocument.Load(stream));
                 }
             }
             catch (Exception ex) when (!(ex is BugstarException))

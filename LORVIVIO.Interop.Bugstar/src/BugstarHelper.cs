@@ -717,8 +717,7 @@ namespace LORVIVIO.Interop.Bugstar
                 // GameAssert element under the document.
                 XElement assertElement = connection.RunQueryWithXmlResult(query).Root;
 
-                var gameAssert = new GameAssert(project, assertElement);
-                return gameAssert;
+                return new GameAssert(project, assertElement);
             }
             catch (BugstarException)
             {

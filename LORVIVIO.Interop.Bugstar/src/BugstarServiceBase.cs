@@ -231,8 +231,7 @@ namespace LORVIVIO.Interop.Bugstar
 				project = this.GetProjectById(projectId);
 			}
 
-			Bug bug = new Bug(project, xmlBugDocument);
-			return bug;
+			return new Bug(project, xmlBugDocument);
 		}
 
 		/// <summary>
@@ -283,8 +282,7 @@ namespace LORVIVIO.Interop.Bugstar
 				project = await this.GetProjectByIdAsync(projectId);
 			}
 
-			Bug bug = new Bug(project, xmlBugDocument);
-			return bug;
+			return new Bug(project, xmlBugDocument);
 		}
 
 		/// <summary>

@@ -1384,8 +1384,7 @@ namespace LORVIVIO.Interop.Bugstar.Organisation
             BugstarQuery query = new BugstarQuery(restUri);
             XDocument doc = Connection.RunQueryWithXmlResult(query);
             // The Bug is built from the whole response document.
-            Bug bug = new Bug(this, doc);
-            return (bug);
+            return (new Bug(this, doc));
         }
 
         /// <summary>
@@ -1581,8 +1580,7 @@ namespace LORVIVIO.Interop.Bugstar.Organisation
             // GetTeamsList and GetTeamsListAsync share this query and ProcessGetTeamsListXml, so
             // both read the same path and elements.
             queryBuilder.RelativeQuery = "TeamsV2";
-            BugstarQuery query = queryBuilder.ToQuery();
-            return (query);
+            return (queryBuilder.ToQuery());
         }
 
         /// <summary>
@@ -1606,8 +1604,7 @@ namespace LORVIVIO.Interop.Bugstar.Organisation
         {
             BugstarQueryBuilder queryBuilder = new BugstarQueryBuilder(Query);
             queryBuilder.RelativeQuery = "Defaults";
-            BugstarQuery query = queryBuilder.ToQuery();
-            return (query);
+            return (queryBuilder.ToQuery());
         }
         #endregion // Private Methods
 
