@@ -395,8 +395,7 @@ namespace LORVIVIO.Metadata.Model
         private ITunable GetTunableFromFile(MetaFile file, ITunable sourceTunable)
         {
             String sourceTunablePath = GetTunablePath(sourceTunable);
-            ITunable foundTunable = GetTunableFromFile(file, sourceTunablePath);
-            return foundTunable;
+            return GetTunableFromFile(file, sourceTunablePath);
         }
 
         /// <summary>
