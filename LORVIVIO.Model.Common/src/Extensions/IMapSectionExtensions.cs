@@ -21,8 +21,7 @@ namespace LORVIVIO.Model.Common.Extensions
         {
             // Unlike the level lookup, "as" returns null rather than throwing when the matched
             // node is not a ContentNodeMap.
-            ContentNodeMap mapNode = (gv.Content.Root.FindAll(section.Name, "map").FirstOrDefault() as ContentNodeMap);
-            return (mapNode);
+            return (gv.Content.Root.FindAll(section.Name, "map").FirstOrDefault() as ContentNodeMap);
         }
         #endregion // Configuration Extension Methods
     }
