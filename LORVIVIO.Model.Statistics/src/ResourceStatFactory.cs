@@ -113,8 +113,7 @@ static public class ResourceStatFactory
     {
         if ((null != xmlBucketElem) && ResourceBucketStat.CanBeConstructed(xmlBucketElem))
         {
-            ResourceBucketStat resourceBucketStat = new ResourceBucketStat(xmlBucketElem);
-            return (resourceBucketStat);
+            return (new ResourceBucketStat(xmlBucketElem));
         }
         return (null);
     }

@@ -252,8 +252,7 @@ namespace LORVIVIO.Model.Statistics.Platform
             // Example: size 3000, capacity 4000 gives wasted 1000 and loss 0.25. A capacity of 0
             // divides by zero in float, giving NaN or infinity rather than an exception.
             long wasted = capacity - size;
-            float loss = (float)wasted / (float)capacity;
-            return (loss);
+            return ((float)wasted / (float)capacity);
         }
         #endregion // Calculation Methods
         #endregion // Private Methods
