@@ -46,9 +46,9 @@ namespace LORVIVIO.ManagedRage.File
         /// <summary>
         /// A delimiter is read by matching it as an ordinary token.
         /// </summary>
-        public virtual void GetDelimiter(String de)
+        public virtual void GetDelimiter(String delimiter)
         {
-            MatchToken(de);
+            MatchToken(delimiter);
         }
 
         unsafe public virtual void MatchToken(String match)
