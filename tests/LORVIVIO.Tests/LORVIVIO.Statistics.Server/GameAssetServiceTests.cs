@@ -4,6 +4,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.ServiceModel;
 using System.ServiceModel.Description;
+using System.Transactions;
 using MySql.Data.MySqlClient;
 using LORVIVIO.Statistics.Client.ServiceClients;
 using LORVIVIO.Statistics.Common.Config;
@@ -31,6 +32,9 @@ namespace LORVIVIO.Tests.StatsServer
         {
             Assert.NotNull(ToolsRoot.Config);
             IServer server = new StatisticsConfig().Servers["iis"];
+            // Under Mono a net.tcp listener leaves its completed transaction scope on the thread that opened it, which
+            // the connection would trip over: the server's own calls suppress it the same way.
+            using (new TransactionScope(TransactionScopeOption.Suppress))
             using (MySqlConnection connection = new MySqlConnection(String.Format(
                 "Server={0};Uid={1};Pwd={2};SslMode=None;AutoEnlist=false", server.DatabaseLocation, server.DatabaseUsername, server.DatabasePassword)))
             using (MySqlCommand command = new MySqlCommand("CREATE DATABASE IF NOT EXISTS " + server.DatabaseName, connection))
