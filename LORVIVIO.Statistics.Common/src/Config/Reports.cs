@@ -63,7 +63,7 @@ namespace LORVIVIO.Statistics.Common.Config
         /// </summary>
         private void ParseConfigAttributes(XElement xmlElem)
         {
-            IConfig wrapper = ConfigFactory.CreateConfig();
+            IConfig config = ConfigFactory.CreateConfig();
 
             foreach (XAttribute attr in xmlElem.Attributes())
             {
@@ -72,13 +72,13 @@ namespace LORVIVIO.Statistics.Common.Config
                     String value = attr.Value.Trim();
                     // Path.GetFullPath resolves a relative result against the process's current
                     // working directory.
-                    this.StylesheetsDirectory = Path.GetFullPath(wrapper.Project.DefaultBranch.Environment.Subst(value));
+                    this.StylesheetsDirectory = Path.GetFullPath(config.Project.DefaultBranch.Environment.Subst(value));
                     continue;
                 }
                 else if (0 == String.Compare(ATTR_CACHE_DIR, attr.Name.LocalName))
                 {
                     String value = attr.Value.Trim();
-                    this.CacheDirectory = Path.GetFullPath(wrapper.Project.DefaultBranch.Environment.Subst(value));
+                    this.CacheDirectory = Path.GetFullPath(config.Project.DefaultBranch.Environment.Subst(value));
                     continue;
                 }
                 else

@@ -96,10 +96,10 @@ namespace LORVIVIO.Statistics.Common.Dto.GameAssets.Bundles
 
             // Textures must not be null here. Every listed hash must exist in textureBundles,
             // otherwise the indexer throws KeyNotFoundException.
-            foreach (Int64 textureBugstarId in this.Textures)
+            foreach (Int64 textureHash in this.Textures)
             {
                 TextureStatBundleDto textureStatBundle = new TextureStatBundleDto();
-                textureStatBundle.Texture = textureDictionary[textureBugstarId];
+                textureStatBundle.Texture = textureDictionary[textureHash];
                 this.TextureStats.Add(textureStatBundle);
             }
         }
