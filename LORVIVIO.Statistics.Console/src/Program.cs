@@ -241,8 +241,7 @@ namespace LORVIVIO.Statistics.Console
                 Array.Copy(commandTokens, 1, arguments, 0, (commandTokens.Length - 1));
             }
 
-            CommandResult cmdResult = ParseCommand(options, base_command, arguments);
-            return (cmdResult);
+            return (ParseCommand(options, base_command, arguments));
         }
 
         private static void Shutdown()
