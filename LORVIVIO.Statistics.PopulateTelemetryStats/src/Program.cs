@@ -95,7 +95,7 @@ namespace LORVIVIO.Statistics.PopulateTelemetryStats
                    });
 
             // Get options.
-            uint maxHours = (uint)(options.HasOption(OPTION_MAX_HOURS) ?
+            uint maxHours = (options.HasOption(OPTION_MAX_HOURS) ?
                 uint.Parse(options.Options[OPTION_MAX_HOURS] as string) : c_defaultMaxHours);
             // Reference data is refreshed by default; --nosync skips it and goes straight to the
             // telemetry import.
