@@ -80,8 +80,7 @@ namespace LORVIVIO.Statistics.PopulateTelemetryStats
             int exitCode = Program.EXIT_SUCCESS;
             m_log = LogFactory.CreateUniversalLog("Statistics_PopulateTelemetryStats");
             LogFactory.CreateApplicationConsoleLogTarget();
-            LORVIVIO.Base.Logging.Universal.UniversalLogFile univLog =
-                LogFactory.CreateUniversalLogFile(m_log) as LORVIVIO.Base.Logging.Universal.UniversalLogFile;
+            LogFactory.CreateUniversalLogFile(m_log);
 
             LORVIVIO.Base.OS.Getopt options = new LORVIVIO.Base.OS.Getopt(args,
                 new LORVIVIO.Base.OS.LongOption[] {
