@@ -174,8 +174,8 @@ namespace LORVIVIO.TechArt.Interop.MongoDB
             }
             // Last throws if the item has no summaries, and First throws if the record was
             // deleted.
-            ObjectId id1 = versionedItem.EditRecordSummaries.Last<VersionedItemEditRecordSummary>().Id;
-            VersionedItemEditRecord<T> versionedItemEditRecord = this._versionedItemEditRecords.FindSync<VersionedItemEditRecord<T>>(VersionedCollection<T>.VersionedItemEditRecordFilter.Eq<ObjectId>((VersionedItemEditRecord<T> x) => x.Id, id1), null, cancellationToken).First<VersionedItemEditRecord<T>>();
+            ObjectId lastEditRecordId = versionedItem.EditRecordSummaries.Last<VersionedItemEditRecordSummary>().Id;
+            VersionedItemEditRecord<T> versionedItemEditRecord = this._versionedItemEditRecords.FindSync<VersionedItemEditRecord<T>>(VersionedCollection<T>.VersionedItemEditRecordFilter.Eq<ObjectId>((VersionedItemEditRecord<T> x) => x.Id, lastEditRecordId), null, cancellationToken).First<VersionedItemEditRecord<T>>();
             UpdateDefinition<VersionedItem<T>> updateDefinition = VersionedCollection<T>.VersionedItemUpdate.CurrentDate((VersionedItem<T> x) => x.LastEditTime, null).Set<VersionedItem<T>, T>((VersionedItem<T> x) => x.Item, versionedItemEditRecord.Item);
             return this._versionedItems.FindOneAndUpdate<VersionedItem<T>>(VersionedCollection<T>.VersionedItemFilter.Eq<Guid>((VersionedItem<T> x) => x.Id, id), updateDefinition, VersionedCollection<T>._findOneAndUpdateOptions, cancellationToken);
         }

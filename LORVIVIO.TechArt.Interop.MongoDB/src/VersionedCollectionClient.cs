@@ -54,12 +54,11 @@ namespace LORVIVIO.TechArt.Interop.MongoDB
 		{
 			// Expects four parts. A host or user name containing " | " would shift the fields, and
 			// a missing part throws. RemoveEmptyEntries also drops blank parts.
-			string[] strArrays = clientKey.Split(new string[] { " | " }, StringSplitOptions.RemoveEmptyEntries);
-			string[] strArrays1 = strArrays;
-			this.HostName = strArrays1[0];
-			this.UserName = strArrays1[1];
-			this.ProcessName = strArrays1[2];
-			this.ProcessId = int.Parse(strArrays1[3]);
+			string[] parts = clientKey.Split(new string[] { " | " }, StringSplitOptions.RemoveEmptyEntries);
+			this.HostName = parts[0];
+			this.UserName = parts[1];
+			this.ProcessName = parts[2];
+			this.ProcessId = int.Parse(parts[3]);
 		}
 
 		/// <summary>

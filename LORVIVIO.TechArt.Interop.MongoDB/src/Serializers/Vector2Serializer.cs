@@ -14,10 +14,10 @@ namespace LORVIVIO.TechArt.Interop.MongoDB.Serializers
         public override Vector2 Deserialize(BsonDeserializationContext context, BsonDeserializationArgs args)
         {
             context.Reader.ReadStartDocument();
-            float num = (float)context.Reader.ReadDouble("X");
-            float num1 = (float)context.Reader.ReadDouble("Y");
+            float x = (float)context.Reader.ReadDouble("X");
+            float y = (float)context.Reader.ReadDouble("Y");
             context.Reader.ReadEndDocument();
-            return new Vector2(num, num1);
+            return new Vector2(x, y);
         }
 
         public override void Serialize(BsonSerializationContext context, BsonSerializationArgs args, Vector2 value)

@@ -15,11 +15,11 @@ namespace LORVIVIO.TechArt.Interop.MongoDB.Serializers
         public override Vector3 Deserialize(BsonDeserializationContext context, BsonDeserializationArgs args)
         {
             context.Reader.ReadStartDocument();
-            float num = (float)context.Reader.ReadDouble("X");
-            float num1 = (float)context.Reader.ReadDouble("Y");
-            float num2 = (float)context.Reader.ReadDouble("Z");
+            float x = (float)context.Reader.ReadDouble("X");
+            float y = (float)context.Reader.ReadDouble("Y");
+            float z = (float)context.Reader.ReadDouble("Z");
             context.Reader.ReadEndDocument();
-            return new Vector3(num, num1, num2);
+            return new Vector3(x, y, z);
         }
 
         public override void Serialize(BsonSerializationContext context, BsonSerializationArgs args, Vector3 value)

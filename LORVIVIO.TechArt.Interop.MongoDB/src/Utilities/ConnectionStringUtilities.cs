@@ -11,13 +11,13 @@ namespace LORVIVIO.TechArt.Interop.MongoDB.Utilities
         /// </summary>
         public static string CreateConnectionString(string serverName, string userName, string password)
         {
-            MongoUrlBuilder str = new MongoUrlBuilder()
+            MongoUrlBuilder urlBuilder = new MongoUrlBuilder()
             {
                 Username = userName,
                 Password = password,
                 Server = MongoServerAddress.Parse(serverName)
             };
-            return str.ToMongoUrl().ToString();
+            return urlBuilder.ToMongoUrl().ToString();
         }
     }
 }
