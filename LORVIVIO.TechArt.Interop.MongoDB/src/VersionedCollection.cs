@@ -35,8 +35,7 @@ namespace LORVIVIO.TechArt.Interop.MongoDB
         {
             get
             {
-                FilterDefinitionBuilder<VersionedItem<T>> obj = Builders<VersionedItem<T>>.Filter;
-                return obj;
+                return Builders<VersionedItem<T>>.Filter;
             }
         }
 
@@ -44,8 +43,7 @@ namespace LORVIVIO.TechArt.Interop.MongoDB
         {
             get
             {
-                UpdateDefinitionBuilder<VersionedItem<T>> obj = Builders<VersionedItem<T>>.Update;
-                return obj;
+                return Builders<VersionedItem<T>>.Update;
             }
         }
 
@@ -54,12 +52,11 @@ namespace LORVIVIO.TechArt.Interop.MongoDB
             // Shared by every find-and-update: no upsert, so a filter that matches nothing returns
             // null instead of creating a document, and the returned document is the state after
             // the update.
-            FindOneAndUpdateOptions<VersionedItem<T>> next = new FindOneAndUpdateOptions<VersionedItem<T>>()
+            VersionedCollection<T>._findOneAndUpdateOptions = new FindOneAndUpdateOptions<VersionedItem<T>>()
             {
                 IsUpsert = false,
                 ReturnDocument = ReturnDocument.After
             };
-            VersionedCollection<T>._findOneAndUpdateOptions = next;
         }
 
         public VersionedCollection(IMongoDatabase mongoDatabase, string name = null)
