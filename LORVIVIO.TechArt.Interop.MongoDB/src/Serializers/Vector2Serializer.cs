@@ -23,8 +23,8 @@ namespace LORVIVIO.TechArt.Interop.MongoDB.Serializers
         public override void Serialize(BsonSerializationContext context, BsonSerializationArgs args, Vector2 value)
         {
             context.Writer.WriteStartDocument();
-            context.Writer.WriteDouble("X", (double)value.X);
-            context.Writer.WriteDouble("Y", (double)value.Y);
+            context.Writer.WriteDouble("X", value.X);
+            context.Writer.WriteDouble("Y", value.Y);
             context.Writer.WriteEndDocument();
         }
     }

@@ -25,9 +25,9 @@ namespace LORVIVIO.TechArt.Interop.MongoDB.Serializers
         public override void Serialize(BsonSerializationContext context, BsonSerializationArgs args, Vector3 value)
         {
             context.Writer.WriteStartDocument();
-            context.Writer.WriteDouble("X", (double)value.X);
-            context.Writer.WriteDouble("Y", (double)value.Y);
-            context.Writer.WriteDouble("Z", (double)value.Z);
+            context.Writer.WriteDouble("X", value.X);
+            context.Writer.WriteDouble("Y", value.Y);
+            context.Writer.WriteDouble("Z", value.Z);
             context.Writer.WriteEndDocument();
         }
     }
