@@ -14,7 +14,7 @@ namespace LORVIVIO.TechArt.Interop.MongoDB
 	{
 		private static readonly Dictionary<string, VersionedCollectionClient> _parsedClients;
 
-		private const string CLIENT_KEY_SEPERATOR = " | ";
+		private const string CLIENT_KEY_SEPARATOR = " | ";
 
 		internal static string Key
 		{
@@ -47,14 +47,14 @@ namespace LORVIVIO.TechArt.Interop.MongoDB
 			Process currentProcess = Process.GetCurrentProcess();
 			// The key is computed once per process, so every VersionedCollection in this process
 			// shares one lock identity.
-			Key = string.Join(" | ", new object[] { Dns.GetHostName(), Environment.UserName, currentProcess.ProcessName, currentProcess.Id });
+			Key = string.Join(CLIENT_KEY_SEPARATOR, new object[] { Dns.GetHostName(), Environment.UserName, currentProcess.ProcessName, currentProcess.Id });
 		}
 
 		private VersionedCollectionClient(string clientKey)
 		{
 			// Expects four parts. A host or user name containing " | " would shift the fields, and
 			// a missing part throws. RemoveEmptyEntries also drops blank parts.
-			string[] parts = clientKey.Split(new string[] { " | " }, StringSplitOptions.RemoveEmptyEntries);
+			string[] parts = clientKey.Split(new string[] { CLIENT_KEY_SEPARATOR }, StringSplitOptions.RemoveEmptyEntries);
 			this.HostName = parts[0];
 			this.UserName = parts[1];
 			this.ProcessName = parts[2];
