@@ -1779,15 +1779,15 @@ namespace LORVIVIO.TechArt.Interop.Perforce
             List<String> directoryList = new List<String>();
             foreach (String directoryPath in directoryPaths)
             {
-                String temp = directoryPath.Replace("\\", "/");
-                if (temp.EndsWith("/"))
+                String normalisedPath = directoryPath.Replace("\\", "/");
+                if (normalisedPath.EndsWith("/"))
                 {
-                    temp = temp.TrimEnd('/');
+                    normalisedPath = normalisedPath.TrimEnd('/');
                 }
-                directoryList.Add(temp);
-                Int32 temp2 = temp.LastIndexOf('/');
-                String temp3 = temp.Substring(0, temp2);
-                fileSpecArgsList.Add(temp3 + "/*");
+                directoryList.Add(normalisedPath);
+                Int32 lastSlashIndex = normalisedPath.LastIndexOf('/');
+                String parentPath = normalisedPath.Substring(0, lastSlashIndex);
+                fileSpecArgsList.Add(parentPath + "/*");
                 
             }
             FileSpec[] fileSpecs = this.ConvertToFileSpecs(directoryList);
@@ -2122,14 +2122,14 @@ namespace LORVIVIO.TechArt.Interop.Perforce
         {
             var args = this.CreateCommandArgs("-e");
             args.AddFileSpecsVersionStripped(fileSpecArgs);
-            var output1 = this.ProcessCommand(LORVIVIO.Interop.Perforce.P4CommandOp.Files, args, cancellationToken);
+            var filesResult = this.ProcessCommand(LORVIVIO.Interop.Perforce.P4CommandOp.Files, args, cancellationToken);
 
             var commandArgs = this.CreateCommandArgs();
             commandArgs.AddFileSpecsVersionStripped(fileSpecArgs);
-            P4CommandResult output2 = this.ProcessCommand(LORVIVIO.Interop.Perforce.P4CommandOp.Opened, commandArgs, cancellationToken);
+            P4CommandResult openedResult = this.ProcessCommand(LORVIVIO.Interop.Perforce.P4CommandOp.Opened, commandArgs, cancellationToken);
             // The files opened for edit are compared with the opened files by count only. Fewer
             // opened records than edit-flagged files gives false.
-            if ((output1.TaggedOutput?.Count ?? 0) > (output2.TaggedOutput?.Count ?? 0))
+            if ((filesResult.TaggedOutput?.Count ?? 0) > (openedResult.TaggedOutput?.Count ?? 0))
             {
                 return false;
             }
@@ -2572,10 +2572,10 @@ namespace LORVIVIO.TechArt.Interop.Perforce
             }
 
             FileSpec[] fileSpecs = this.ConvertToFileSpecs(fileSpecArgs);
-            CommandArgs files_CL_SpecArgs = this.CreateCommandArgsFromFileSpecs(fileSpecArgs);
+            CommandArgs fstatCommandArgs = this.CreateCommandArgsFromFileSpecs(fileSpecArgs);
 
             P4CommandResult p4CommandResult =
-                this.ProcessCommand(LORVIVIO.Interop.Perforce.P4CommandOp.Fstat, files_CL_SpecArgs, cancellationToken);
+                this.ProcessCommand(LORVIVIO.Interop.Perforce.P4CommandOp.Fstat, fstatCommandArgs, cancellationToken);
 
             TaggedObjectList filesToSync = new TaggedObjectList();
             List<FileSpec> filesToAdd = new List<FileSpec>();
