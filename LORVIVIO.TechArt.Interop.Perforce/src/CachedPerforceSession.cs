@@ -126,7 +126,7 @@ namespace LORVIVIO.TechArt.Interop.Perforce
             }
             // Passing -1 for both arguments stops the timer without disposing it, so switching
             // refresh back on later restarts this same timer.
-            _refreshCachedPathsTimer?.Change(-1, -1);
+            _refreshCachedPathsTimer?.Change(Timeout.Infinite, Timeout.Infinite);
         }
     }
 }
