@@ -100,9 +100,9 @@ namespace LORVIVIO.TechArt
         /// </summary>
         public static CountdownTimer Start(TimeSpan timeSpan)
         {
-            CountdownTimer ct = new CountdownTimer(timeSpan);
-            ct.Start();
-            return (ct);
+            CountdownTimer countdownTimer = new CountdownTimer(timeSpan);
+            countdownTimer.Start();
+            return (countdownTimer);
         }
 
         /// <summary>

@@ -13,8 +13,8 @@ namespace LORVIVIO.TechArt
         {
             try
             {
-                MailAddress Address = new MailAddress(EmailAddress);
-                return (Address.Address == EmailAddress);
+                MailAddress mailAddress = new MailAddress(EmailAddress);
+                return (mailAddress.Address == EmailAddress);
             }
             catch
             {

@@ -405,14 +405,14 @@ namespace LORVIVIO.TechArt
                         continue;
                     }
 
-                    System.String str = prop.GetValue(target) as System.String;
-                    if (String.IsNullOrEmpty(str))
+                    System.String propertyText = prop.GetValue(target) as System.String;
+                    if (String.IsNullOrEmpty(propertyText))
                     {
                         continue;
                     }
 
-                    str = Detokenize(str, allowExcessTokens);
-                    prop.SetValue(target, str);
+                    propertyText = Detokenize(propertyText, allowExcessTokens);
+                    prop.SetValue(target, propertyText);
                 }
                 else if (prop.PropertyType.GetInterfaces().Contains(typeof(IList<System.String>)))
                 {
@@ -437,11 +437,11 @@ namespace LORVIVIO.TechArt
 
                     // Each element is walked for its own properties; string elements are left
                     // unchanged.
-                    foreach (Object obj in tokenableList)
+                    foreach (Object element in tokenableList)
                     {
-                        if (obj != null)
+                        if (element != null)
                         {
-                            ProcessProperties(obj, allowExcessTokens);
+                            ProcessProperties(element, allowExcessTokens);
                         }
                     }
                 }
@@ -472,12 +472,12 @@ namespace LORVIVIO.TechArt
                 }
                 else
                 {
-                    Object o = prop.GetValue(target);
-                    if (o == null)
+                    Object propertyValue = prop.GetValue(target);
+                    if (propertyValue == null)
                     {
                         continue;
                     }
-                    ProcessProperties(o, allowExcessTokens);
+                    ProcessProperties(propertyValue, allowExcessTokens);
                 }
             } // foreach (PropertyInfo prop in ..)
         }
