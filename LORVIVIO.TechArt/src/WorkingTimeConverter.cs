@@ -69,9 +69,7 @@ namespace LORVIVIO.TechArt
                 minutes -= _numberOfMinutesInAWorkingHour;
             }
 
-            (int minutes, int hours, int days, int weeks) timeSet = ((int)minutes, hours, days, weeks);
-
-            return timeSet;
+            return ((int)minutes, hours, days, weeks);
         }
 
         /// <summary>

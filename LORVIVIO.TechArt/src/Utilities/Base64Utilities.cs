@@ -39,8 +39,7 @@ namespace LORVIVIO.TechArt.Utilities
                 }
             }
 
-            string responseString = Encoding.Unicode.GetString(outputByteArray.ToArray());
-            return responseString;
+            return Encoding.Unicode.GetString(outputByteArray.ToArray());
         }
 
         public static string Encode(string stringToCompress)
