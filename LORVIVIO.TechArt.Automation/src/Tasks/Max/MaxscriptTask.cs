@@ -88,24 +88,24 @@ namespace LORVIVIO.TechArt.Automation.Tasks.Max
             _ListenerOutputFilePath = Path.Combine(_CachePath, "listener.output");
 
             // Create managed process
-            ManagedProcess p = _CreateManagedProcess(@"3DSMax");
-            p.FilePath = @"C:\Program Files\Autodesk\3ds Max 2015\3dsmax.exe";
-            p.ResponseTimeOut = TimeSpan.FromMinutes(TimeoutInMinutes);
+            ManagedProcess MaxProcess = _CreateManagedProcess(@"3DSMax");
+            MaxProcess.FilePath = @"C:\Program Files\Autodesk\3ds Max 2015\3dsmax.exe";
+            MaxProcess.ResponseTimeOut = TimeSpan.FromMinutes(TimeoutInMinutes);
             // The run counts as finished only when the script emits a completion token, not just
             // on process exit.
-            p.RequireCompletionToken = true;
+            MaxProcess.RequireCompletionToken = true;
 
             // Launch the task run script
-            p.Arguments = String.Format(@"-U MAXScript ""{0}\wildwest\script\3dsMax\Automation\AutomationTask.ms""", _Config.ToolsRootDirectory);
-            p.ConsumeLog = true;
+            MaxProcess.Arguments = String.Format(@"-U MAXScript ""{0}\wildwest\script\3dsMax\Automation\AutomationTask.ms""", _Config.ToolsRootDirectory);
+            MaxProcess.ConsumeLog = true;
 
             // Setup the environment variables for the tasks script and arguments by iterating over the parameters collection.
-            p.EnvironmentVariables[String.Format("TASK_SCRIPT_FILE_PATH")] = FilePath;
+            MaxProcess.EnvironmentVariables[String.Format("TASK_SCRIPT_FILE_PATH")] = FilePath;
             foreach (MaxscriptTaskArgument Argument in ArgumentList)
-                p.EnvironmentVariables[String.Format("TASK_SCRIPT_ARGUMENT_{0}", Argument.Name.ToUpper())] = Argument.Value;
+                MaxProcess.EnvironmentVariables[String.Format("TASK_SCRIPT_ARGUMENT_{0}", Argument.Name.ToUpper())] = Argument.Value;
 
             // Run process.
-            p.Run();
+            MaxProcess.Run();
         }
     }
 
