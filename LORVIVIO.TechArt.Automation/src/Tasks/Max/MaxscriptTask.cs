@@ -100,7 +100,7 @@ namespace LORVIVIO.TechArt.Automation.Tasks.Max
             MaxProcess.ConsumeLog = true;
 
             // Setup the environment variables for the tasks script and arguments by iterating over the parameters collection.
-            MaxProcess.EnvironmentVariables[String.Format("TASK_SCRIPT_FILE_PATH")] = FilePath;
+            MaxProcess.EnvironmentVariables["TASK_SCRIPT_FILE_PATH"] = FilePath;
             foreach (MaxscriptTaskArgument Argument in ArgumentList)
                 MaxProcess.EnvironmentVariables[String.Format("TASK_SCRIPT_ARGUMENT_{0}", Argument.Name.ToUpper())] = Argument.Value;
 
