@@ -90,7 +90,7 @@ namespace LORVIVIO.TechArt.Cutscene.Grading
         /// Starts with an empty handler so raising it never hits a null delegate, even before
         /// anyone subscribes or during construction.
         /// </summary>
-        public event EventHandler<EventArgs> ScalerRetuned = (e, f) => { return; };
+        public event EventHandler<EventArgs> ScalerRetuned = (sender, args) => { return; };
         #endregion // Events
         #region Constructor(s)
         /// <summary>

@@ -11,10 +11,10 @@ namespace LORVIVIO.TechArt.Cutscene.Grading.Analysis
         {
             float GradeValue = 0;
 
-            foreach (EntityPart Iter in TargetEntity.EntityPartDictionary.Values)
+            foreach (EntityPart CurrentEntityPart in TargetEntity.EntityPartDictionary.Values)
             {
                 // Each part contributes the sum of its per-frame grade values.
-                GradeValue += Iter.GetGradeValue();
+                GradeValue += CurrentEntityPart.GetGradeValue();
             }
 
             return GradeValue;

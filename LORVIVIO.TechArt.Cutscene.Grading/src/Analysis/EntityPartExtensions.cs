@@ -22,9 +22,9 @@ namespace LORVIVIO.TechArt.Cutscene.Grading.Analysis
         {
             float GradeValue = 0;
 
-            foreach (EntityPartData Iter in TargetEntityPart.EntityPartDataList)
+            foreach (EntityPartData CurrentEntityPartData in TargetEntityPart.EntityPartDataList)
             {
-                GradeValue += Iter.GradeValue;
+                GradeValue += CurrentEntityPartData.GradeValue;
             }
 
             return GradeValue;

@@ -39,9 +39,9 @@ namespace LORVIVIO.TechArt.Cutscene.Grading.Analysis
         {
             float GradeValue = 0;
 
-            foreach (EntityData Iter in TargetFrameData.EntityDataList)
+            foreach (EntityData CurrentEntityData in TargetFrameData.EntityDataList)
             {
-                GradeValue += Iter.GetGradeValue();
+                GradeValue += CurrentEntityData.GetGradeValue();
             }
 
             return GradeValue;
@@ -54,9 +54,9 @@ namespace LORVIVIO.TechArt.Cutscene.Grading.Analysis
         {
             float GradeValue = 0;
 
-            foreach (EntityData Iter in TargetFrameData.EntityDataList)
+            foreach (EntityData CurrentEntityData in TargetFrameData.EntityDataList)
             {
-                GradeValue += Iter.GetGradeValue(QueryPartTypeList);
+                GradeValue += CurrentEntityData.GetGradeValue(QueryPartTypeList);
             }
 
             return GradeValue;

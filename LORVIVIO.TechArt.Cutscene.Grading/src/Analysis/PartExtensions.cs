@@ -16,9 +16,9 @@ namespace LORVIVIO.TechArt.Cutscene.Grading.Analysis
         {
             float GradeValue = 0;
 
-            foreach (ShotData Iter in TargetPart.ShotDataList)
+            foreach (ShotData CurrentShotData in TargetPart.ShotDataList)
             {
-                GradeValue += Iter.GetGradeValue();
+                GradeValue += CurrentShotData.GetGradeValue();
             }
 
             return GradeValue;
@@ -28,9 +28,9 @@ namespace LORVIVIO.TechArt.Cutscene.Grading.Analysis
         {
             float GradeValue = 0;
 
-            foreach (ShotData Iter in TargetPart.ShotDataList)
+            foreach (ShotData CurrentShotData in TargetPart.ShotDataList)
             {
-                GradeValue += Iter.GetGradeValue(QueryPartTypeList);
+                GradeValue += CurrentShotData.GetGradeValue(QueryPartTypeList);
             }
 
             // The scaler is applied once to the summed total. A total of 10 with a scaler of 1.5

@@ -34,9 +34,9 @@ namespace LORVIVIO.TechArt.Cutscene.Grading.Analysis
         {
             float GradeValue = 0;
 
-            foreach (FrameData Iter in TargetShotData.FrameDataList)
+            foreach (FrameData CurrentFrameData in TargetShotData.FrameDataList)
             {
-                GradeValue += Iter.GetGradeValue();
+                GradeValue += CurrentFrameData.GetGradeValue();
             }
 
             return GradeValue;
@@ -49,9 +49,9 @@ namespace LORVIVIO.TechArt.Cutscene.Grading.Analysis
         {
             float GradeValue = 0;
 
-            foreach (FrameData Iter in TargetShotData.FrameDataList)
+            foreach (FrameData CurrentFrameData in TargetShotData.FrameDataList)
             {
-                GradeValue += Iter.GetGradeValue(QueryPartTypeList);
+                GradeValue += CurrentFrameData.GetGradeValue(QueryPartTypeList);
             }
 
             return GradeValue;
