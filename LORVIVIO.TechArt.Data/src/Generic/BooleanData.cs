@@ -143,7 +143,7 @@ public class BooleanData :
         // only if it already holds false.
         if ((!this.ValueInDefaultState()) || serializeDefaultValues)
         {
-            XElement valueElement = ValueController.MetaSerialize((object)this.Value, serializeDefaultValues, indentation + 1);
+            XElement valueElement = ValueController.MetaSerialize(this.Value, serializeDefaultValues, indentation + 1);
 
             // If the controller gives null, no Value child is added.
             if (valueElement != null)
@@ -176,7 +176,7 @@ public class BooleanData :
         // Base fields are fed to the stream before the value. Swapping the order changes every
         // hash.
         base.Hash(hashStream);
-        ValueController.Hash((object)this.Value, hashStream);
+        ValueController.Hash(this.Value, hashStream);
     }
 
     public new static BooleanData Create(string filePath, LORVIVIO.TechArt.Data.FileFormat fileFormat)

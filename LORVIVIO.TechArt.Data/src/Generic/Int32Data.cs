@@ -140,7 +140,7 @@ public class Int32Data : LORVIVIO.TechArt.Data.Data,
         // always written.
         if ((!this.ValueInDefaultState()) || serializeDefaultValues)
         {
-            XElement valueElement = ValueController.MetaSerialize((object)this.Value, serializeDefaultValues, indentation + 1);
+            XElement valueElement = ValueController.MetaSerialize(this.Value, serializeDefaultValues, indentation + 1);
 
             // If the controller gives null, no Value child is added.
             if (valueElement != null)
@@ -172,7 +172,7 @@ public class Int32Data : LORVIVIO.TechArt.Data.Data,
     {
         // Base fields are hashed before the value. Swapping the order changes every hash.
         base.Hash(hashStream);
-        ValueController.Hash((object)this.Value, hashStream);
+        ValueController.Hash(this.Value, hashStream);
     }
 
     public new static Int32Data Create(string filePath, LORVIVIO.TechArt.Data.FileFormat fileFormat)
