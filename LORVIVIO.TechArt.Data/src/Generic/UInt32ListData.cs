@@ -136,12 +136,12 @@ namespace LORVIVIO.TechArt.Data.Generic
         protected override void ShallowCopyFromInternal(DataObject other)
         {
             base.ShallowCopyFromInternal(other);
-            var c = other as UInt32ListData;
-            if (c != null)
+            var otherTyped = other as UInt32ListData;
+            if (otherTyped != null)
             {
                 // Both objects end up sharing one list instance, so element edits through either
                 // one show in both.
-                Value = c.Value;
+                Value = otherTyped.Value;
             }
         }
 
@@ -152,9 +152,9 @@ namespace LORVIVIO.TechArt.Data.Generic
 
         protected override DataObject ShallowCopyInternal()
         {
-            var c = new UInt32ListData();
-            c.ShallowCopyFrom(this);
-            return c;
+            var copy = new UInt32ListData();
+            copy.ShallowCopyFrom(this);
+            return copy;
         }
         
         public UInt32ListData ShallowCopy()
@@ -168,12 +168,12 @@ namespace LORVIVIO.TechArt.Data.Generic
         protected override void DeepCopyFromInternal(DataObject other)
         {
             base.DeepCopyFromInternal(other);
-            var c = other as UInt32ListData;
-            if (c != null)
+            var otherTyped = other as UInt32ListData;
+            if (otherTyped != null)
             {
                 // The controller copy gives this object its own list, so later edits do not reach
                 // the source.
-                Value = ValueController.DeepCopy(c.Value);
+                Value = ValueController.DeepCopy(otherTyped.Value);
             }
         }
 
@@ -184,9 +184,9 @@ namespace LORVIVIO.TechArt.Data.Generic
 
         protected override DataObject DeepCopyInternal()
         {
-            var c = new UInt32ListData();
-            c.DeepCopyFrom(this);
-            return c;
+            var copy = new UInt32ListData();
+            copy.DeepCopyFrom(this);
+            return copy;
         }
 
         public UInt32ListData DeepCopy()

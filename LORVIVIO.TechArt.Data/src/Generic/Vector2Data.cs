@@ -98,11 +98,11 @@ namespace LORVIVIO.TechArt.Data.Generic
         protected override void ShallowCopyFromInternal(DataObject other)
         {
             base.ShallowCopyFromInternal(other);
-            var c = other as Vector2Data;
-            if (c != null)
+            var otherTyped = other as Vector2Data;
+            if (otherTyped != null)
             {
                 // Primitives and immutable objects are just referenced. Mutable objects are shallow cloned.
-                Value = c.Value;
+                Value = otherTyped.Value;
             }
         }
 
@@ -113,9 +113,9 @@ namespace LORVIVIO.TechArt.Data.Generic
 
         protected override DataObject ShallowCopyInternal()
         {
-            var c = new Vector2Data();
-            c.ShallowCopyFrom(this);
-            return c;
+            var copy = new Vector2Data();
+            copy.ShallowCopyFrom(this);
+            return copy;
         }
         
         public Vector2Data ShallowCopy()
@@ -129,12 +129,12 @@ namespace LORVIVIO.TechArt.Data.Generic
         protected override void DeepCopyFromInternal(DataObject other)
         {
             base.DeepCopyFromInternal(other);
-            var c = other as Vector2Data;
-            if (c != null)
+            var otherTyped = other as Vector2Data;
+            if (otherTyped != null)
             {
                 // The copy goes through the controller so it stays uniform with the other value
                 // types.
-                Value = ValueController.DeepCopy(c.Value);
+                Value = ValueController.DeepCopy(otherTyped.Value);
             }
         }
 
@@ -145,9 +145,9 @@ namespace LORVIVIO.TechArt.Data.Generic
 
         protected override DataObject DeepCopyInternal()
         {
-            var c = new Vector2Data();
-            c.DeepCopyFrom(this);
-            return c;
+            var copy = new Vector2Data();
+            copy.DeepCopyFrom(this);
+            return copy;
         }
 
         public Vector2Data DeepCopy()

@@ -96,11 +96,11 @@ namespace LORVIVIO.TechArt.Data.Generic
         protected override void ShallowCopyFromInternal(DataObject other)
         {
             base.ShallowCopyFromInternal(other);
-            var c = other as Vector3Data;
-            if (c != null)
+            var otherTyped = other as Vector3Data;
+            if (otherTyped != null)
             {
                 // Primitives and immutable objects are just referenced. Mutable objects are shallow cloned.
-                Value = c.Value;
+                Value = otherTyped.Value;
             }
         }
 
@@ -111,9 +111,9 @@ namespace LORVIVIO.TechArt.Data.Generic
 
         protected override DataObject ShallowCopyInternal()
         {
-            var c = new Vector3Data();
-            c.ShallowCopyFrom(this);
-            return c;
+            var copy = new Vector3Data();
+            copy.ShallowCopyFrom(this);
+            return copy;
         }
         
         public Vector3Data ShallowCopy()
@@ -127,12 +127,12 @@ namespace LORVIVIO.TechArt.Data.Generic
         protected override void DeepCopyFromInternal(DataObject other)
         {
             base.DeepCopyFromInternal(other);
-            var c = other as Vector3Data;
-            if (c != null)
+            var otherTyped = other as Vector3Data;
+            if (otherTyped != null)
             {
                 // The copy goes through the controller so it stays uniform with the other value
                 // types.
-                Value = ValueController.DeepCopy(c.Value);
+                Value = ValueController.DeepCopy(otherTyped.Value);
             }
         }
 
@@ -143,9 +143,9 @@ namespace LORVIVIO.TechArt.Data.Generic
 
         protected override DataObject DeepCopyInternal()
         {
-            var c = new Vector3Data();
-            c.DeepCopyFrom(this);
-            return c;
+            var copy = new Vector3Data();
+            copy.DeepCopyFrom(this);
+            return copy;
         }
 
         public Vector3Data DeepCopy()

@@ -127,11 +127,11 @@ namespace LORVIVIO.TechArt.Data.Generic
         protected override void ShallowCopyFromInternal(DataObject other)
         {
             base.ShallowCopyFromInternal(other);
-            var c = other as Vector4ListData;
-            if (c != null)
+            var otherTyped = other as Vector4ListData;
+            if (otherTyped != null)
             {
                 // The list instance is shared between both objects, so element edits show in both.
-                Value = c.Value;
+                Value = otherTyped.Value;
             }
         }
 
@@ -142,9 +142,9 @@ namespace LORVIVIO.TechArt.Data.Generic
 
         protected override DataObject ShallowCopyInternal()
         {
-            var c = new Vector4ListData();
-            c.ShallowCopyFrom(this);
-            return c;
+            var copy = new Vector4ListData();
+            copy.ShallowCopyFrom(this);
+            return copy;
         }
         
         public Vector4ListData ShallowCopy()
@@ -158,11 +158,11 @@ namespace LORVIVIO.TechArt.Data.Generic
         protected override void DeepCopyFromInternal(DataObject other)
         {
             base.DeepCopyFromInternal(other);
-            var c = other as Vector4ListData;
-            if (c != null)
+            var otherTyped = other as Vector4ListData;
+            if (otherTyped != null)
             {
                 // The controller copy gives this object its own list.
-                Value = ValueController.DeepCopy(c.Value);
+                Value = ValueController.DeepCopy(otherTyped.Value);
             }
         }
 
@@ -173,9 +173,9 @@ namespace LORVIVIO.TechArt.Data.Generic
 
         protected override DataObject DeepCopyInternal()
         {
-            var c = new Vector4ListData();
-            c.DeepCopyFrom(this);
-            return c;
+            var copy = new Vector4ListData();
+            copy.DeepCopyFrom(this);
+            return copy;
         }
 
         public Vector4ListData DeepCopy()
