@@ -15,7 +15,7 @@ namespace LORVIVIO.TechArt.Data
     public class DataControllerObject<TObject, TObjectReadOnly> : DataController<TObject, TObjectReadOnly>
         where TObject : DataObject, TObjectReadOnly, IDeepCopyable<TObject>
     {
-        private static string BaseTypeDescriminator { get; }
+        private static string BaseTypeDiscriminator { get; }
         private static Dictionary<string, Func<TObject>> KnownTypeActivatorDictionary { get; }
 
         static DataControllerObject()
@@ -23,7 +23,7 @@ namespace LORVIVIO.TechArt.Data
             // The discriminator is the full type name with "." replaced by "__", for example A.B.C
             // becomes A__B__C.
             Type baseType = typeof(TObject);
-            BaseTypeDescriminator = baseType.FullName.Replace(".", "__");
+            BaseTypeDiscriminator = baseType.FullName.Replace(".", "__");
 
             HashSet<Type> knownTypes = new HashSet<Type> { baseType };
             // Scans every assembly loaded at the moment this static constructor runs. Subclasses
@@ -75,7 +75,7 @@ namespace LORVIVIO.TechArt.Data
         public override TObject MetaDeserialize(XElement unparsed)
         {
             // A missing "type" attribute falls back to the base type itself.
-            unparsed.TryGetAttributeValue("type", out string typeDiscriminator, BaseTypeDescriminator);
+            unparsed.TryGetAttributeValue("type", out string typeDiscriminator, BaseTypeDiscriminator);
 
             if(!KnownTypeActivatorDictionary.ContainsKey(typeDiscriminator))
             {
