@@ -1795,23 +1795,23 @@ namespace LORVIVIO.TechArt.Interop.Perforce
             List<FileSpec> foundFileSpecs = new List<FileSpec>();
             CommandArgs commandArgs = this.CreateCommandArgsFromFileSpecsVersionStripped(fileSpecArgsList);
             P4CommandResult p4CommandResult = this.ProcessCommand(LORVIVIO.Interop.Perforce.P4CommandOp.Dirs, commandArgs, cancellationToken);
-            foreach (FileSpec fs in fileSpecs)
+            foreach (FileSpec fileSpec in fileSpecs)
             {
                 Boolean isFound = false;
                 if (p4CommandResult.TaggedOutput != null)
                 {
-                    foreach (TaggedObject obj in p4CommandResult.TaggedOutput)
+                    foreach (TaggedObject taggedObject in p4CommandResult.TaggedOutput)
                     {
-                        foreach(KeyValuePair<String, String> result in obj)
+                        foreach(KeyValuePair<String, String> taggedField in taggedObject)
                         {
-                            if(result.Key == "dir")
+                            if(taggedField.Key == "dir")
                             {
                                 // The "dir" value is compared case-insensitively against both the
                                 // local and depot forms of the directory, so either way of naming
                                 // it matches.
-                                if(result.Value.ToLower() == fs.LocalPath.ToString().ToLower().TrimEnd('*') || result.Value.ToLower() == fs.DepotPath.ToString().ToLower().TrimEnd('*'))
+                                if(taggedField.Value.ToLower() == fileSpec.LocalPath.ToString().ToLower().TrimEnd('*') || taggedField.Value.ToLower() == fileSpec.DepotPath.ToString().ToLower().TrimEnd('*'))
                                 {
-                                    foundFileSpecs.Add(fs);
+                                    foundFileSpecs.Add(fileSpec);
                                     isFound = true;
                                     break;
                                 }
