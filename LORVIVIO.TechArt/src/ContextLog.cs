@@ -84,10 +84,10 @@ namespace LORVIVIO.TechArt
             // Each message is rebuilt with every other field copied as it was.
             IEnumerable<LogMessage> finalMessages = messages
                 .Select(message => new { message, processedContext = String.IsNullOrEmpty(message.Context) ? Context : String.Join(CONTEXT_SPLIT_STRING, Context, message.Context) })
-                .Select(a =>
-                    new LogMessage(a.message.Level, a.processedContext, a.message.Message, a.message.MessageCode,
-                        a.message.Timestamp, a.message.SystemContext, a.message.Thread, a.message.TaskId,
-                        a.message.ProfileId));
+                .Select(entry =>
+                    new LogMessage(entry.message.Level, entry.processedContext, entry.message.Message, entry.message.MessageCode,
+                        entry.message.Timestamp, entry.message.SystemContext, entry.message.Thread, entry.message.TaskId,
+                        entry.message.ProfileId));
             Log.MergeMessages(finalMessages);
         }
 

@@ -491,7 +491,7 @@ namespace LORVIVIO.TechArt
         public String Tokenize(String input)
         {
             String output = input;
-            foreach (KeyValuePair<String, String> dictionaryEntry in _tokens.Where(token => !String.IsNullOrEmpty(token.Value)).OrderByDescending(key => key.Value.Length))
+            foreach (KeyValuePair<String, String> dictionaryEntry in _tokens.Where(token => !String.IsNullOrEmpty(token.Value)).OrderByDescending(token => token.Value.Length))
             {
                 var plainTokenForm = ($"$({dictionaryEntry.Key})");
                 output = output.ReplaceIgnoreCase(dictionaryEntry.Value, plainTokenForm);
