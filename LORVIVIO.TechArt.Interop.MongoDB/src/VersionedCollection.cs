@@ -35,8 +35,7 @@ namespace LORVIVIO.TechArt.Interop.MongoDB
         {
             get
             {
-                FilterDefinitionBuilder<VersionedItem<T>> obj = Builders<VersionedItem<T>>.Filter;
-                return obj;
+                return Builders<VersionedItem<T>>.Filter;
             }
         }
 
@@ -44,8 +43,7 @@ namespace LORVIVIO.TechArt.Interop.MongoDB
         {
             get
             {
-                UpdateDefinitionBuilder<VersionedItem<T>> obj = Builders<VersionedItem<T>>.Update;
-                return obj;
+                return Builders<VersionedItem<T>>.Update;
             }
         }
 
@@ -54,12 +52,11 @@ namespace LORVIVIO.TechArt.Interop.MongoDB
             // Shared by every find-and-update: no upsert, so a filter that matches nothing returns
             // null instead of creating a document, and the returned document is the state after
             // the update.
-            FindOneAndUpdateOptions<VersionedItem<T>> next = new FindOneAndUpdateOptions<VersionedItem<T>>()
+            VersionedCollection<T>._findOneAndUpdateOptions = new FindOneAndUpdateOptions<VersionedItem<T>>()
             {
                 IsUpsert = false,
                 ReturnDocument = ReturnDocument.After
             };
-            VersionedCollection<T>._findOneAndUpdateOptions = next;
         }
 
         public VersionedCollection(IMongoDatabase mongoDatabase, string name = null)
@@ -174,8 +171,8 @@ namespace LORVIVIO.TechArt.Interop.MongoDB
             }
             // Last throws if the item has no summaries, and First throws if the record was
             // deleted.
-            ObjectId id1 = versionedItem.EditRecordSummaries.Last<VersionedItemEditRecordSummary>().Id;
-            VersionedItemEditRecord<T> versionedItemEditRecord = this._versionedItemEditRecords.FindSync<VersionedItemEditRecord<T>>(VersionedCollection<T>.VersionedItemEditRecordFilter.Eq<ObjectId>((VersionedItemEditRecord<T> x) => x.Id, id1), null, cancellationToken).First<VersionedItemEditRecord<T>>();
+            ObjectId lastEditRecordId = versionedItem.EditRecordSummaries.Last<VersionedItemEditRecordSummary>().Id;
+            VersionedItemEditRecord<T> versionedItemEditRecord = this._versionedItemEditRecords.FindSync<VersionedItemEditRecord<T>>(VersionedCollection<T>.VersionedItemEditRecordFilter.Eq<ObjectId>((VersionedItemEditRecord<T> x) => x.Id, lastEditRecordId), null, cancellationToken).First<VersionedItemEditRecord<T>>();
             UpdateDefinition<VersionedItem<T>> updateDefinition = VersionedCollection<T>.VersionedItemUpdate.CurrentDate((VersionedItem<T> x) => x.LastEditTime, null).Set<VersionedItem<T>, T>((VersionedItem<T> x) => x.Item, versionedItemEditRecord.Item);
             return this._versionedItems.FindOneAndUpdate<VersionedItem<T>>(VersionedCollection<T>.VersionedItemFilter.Eq<Guid>((VersionedItem<T> x) => x.Id, id), updateDefinition, VersionedCollection<T>._findOneAndUpdateOptions, cancellationToken);
         }

@@ -14,17 +14,17 @@ namespace LORVIVIO.TechArt.Interop.MongoDB.Serializers
         public override Vector2 Deserialize(BsonDeserializationContext context, BsonDeserializationArgs args)
         {
             context.Reader.ReadStartDocument();
-            float num = (float)context.Reader.ReadDouble("X");
-            float num1 = (float)context.Reader.ReadDouble("Y");
+            float x = (float)context.Reader.ReadDouble("X");
+            float y = (float)context.Reader.ReadDouble("Y");
             context.Reader.ReadEndDocument();
-            return new Vector2(num, num1);
+            return new Vector2(x, y);
         }
 
         public override void Serialize(BsonSerializationContext context, BsonSerializationArgs args, Vector2 value)
         {
             context.Writer.WriteStartDocument();
-            context.Writer.WriteDouble("X", (double)value.X);
-            context.Writer.WriteDouble("Y", (double)value.Y);
+            context.Writer.WriteDouble("X", value.X);
+            context.Writer.WriteDouble("Y", value.Y);
             context.Writer.WriteEndDocument();
         }
     }

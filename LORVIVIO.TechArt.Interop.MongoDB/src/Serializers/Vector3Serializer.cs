@@ -15,19 +15,19 @@ namespace LORVIVIO.TechArt.Interop.MongoDB.Serializers
         public override Vector3 Deserialize(BsonDeserializationContext context, BsonDeserializationArgs args)
         {
             context.Reader.ReadStartDocument();
-            float num = (float)context.Reader.ReadDouble("X");
-            float num1 = (float)context.Reader.ReadDouble("Y");
-            float num2 = (float)context.Reader.ReadDouble("Z");
+            float x = (float)context.Reader.ReadDouble("X");
+            float y = (float)context.Reader.ReadDouble("Y");
+            float z = (float)context.Reader.ReadDouble("Z");
             context.Reader.ReadEndDocument();
-            return new Vector3(num, num1, num2);
+            return new Vector3(x, y, z);
         }
 
         public override void Serialize(BsonSerializationContext context, BsonSerializationArgs args, Vector3 value)
         {
             context.Writer.WriteStartDocument();
-            context.Writer.WriteDouble("X", (double)value.X);
-            context.Writer.WriteDouble("Y", (double)value.Y);
-            context.Writer.WriteDouble("Z", (double)value.Z);
+            context.Writer.WriteDouble("X", value.X);
+            context.Writer.WriteDouble("Y", value.Y);
+            context.Writer.WriteDouble("Z", value.Z);
             context.Writer.WriteEndDocument();
         }
     }
