@@ -98,7 +98,7 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.Performance
                 stat.MinEntityCount = (Double)dr.GetInt32(i++);
                 // AVG returns a fractional value even over integer counts, so only this column is
                 // read as a float.
-                stat.AvgEntityCount = (Single)dr.GetFloat(i++);
+                stat.AvgEntityCount = dr.GetFloat(i++);
                 stat.MaxEntityCount = (Double)dr.GetInt32(i++);
                 results.Add(stat);
             }

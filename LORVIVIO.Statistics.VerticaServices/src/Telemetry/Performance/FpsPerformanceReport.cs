@@ -113,42 +113,42 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.Performance
                 i = 0;
                 // The reads follow the SELECT column order one for one, so adding or moving a
                 // column means changing both lists together.
-                stat.X = (Single)dr.GetFloat(i++);
-                stat.Y = (Single)dr.GetFloat(i++);
+                stat.X = dr.GetFloat(i++);
+                stat.Y = dr.GetFloat(i++);
                 stat.SampleSize = dr.GetInt32(i++);
-                stat.MinFps = (Single)dr.GetFloat(i++);
-                stat.AvgFps = (Single)dr.GetFloat(i++);
-                stat.MaxFps = (Single)dr.GetFloat(i++);
-                stat.MinUpdateTime = (Single)dr.GetFloat(i++);
-                stat.AvgUpdateTime = (Single)dr.GetFloat(i++);
-                stat.MaxUpdateTime = (Single)dr.GetFloat(i++);
-                stat.MinDrawTime = (Single)dr.GetFloat(i++);
-                stat.AvgDrawTime = (Single)dr.GetFloat(i++);
-                stat.MaxDrawTime = (Single)dr.GetFloat(i++);
-                stat.MinGpuTime = (Single)dr.GetFloat(i++);
-                stat.AvgGpuTime = (Single)dr.GetFloat(i++);
-                stat.MaxGpuTime = (Single)dr.GetFloat(i++);
-                stat.MinIndexCount = (Single)dr.GetFloat(i++);
-                stat.AvgIndexCount = (Single)dr.GetFloat(i++);
-                stat.MaxIndexCount = (Single)dr.GetFloat(i++);
-                stat.MinGBufferIndexCount = (Single)dr.GetFloat(i++);
-                stat.AvgGBufferIndexCount = (Single)dr.GetFloat(i++);
-                stat.MaxGBufferIndexCount = (Single)dr.GetFloat(i++);
+                stat.MinFps = dr.GetFloat(i++);
+                stat.AvgFps = dr.GetFloat(i++);
+                stat.MaxFps = dr.GetFloat(i++);
+                stat.MinUpdateTime = dr.GetFloat(i++);
+                stat.AvgUpdateTime = dr.GetFloat(i++);
+                stat.MaxUpdateTime = dr.GetFloat(i++);
+                stat.MinDrawTime = dr.GetFloat(i++);
+                stat.AvgDrawTime = dr.GetFloat(i++);
+                stat.MaxDrawTime = dr.GetFloat(i++);
+                stat.MinGpuTime = dr.GetFloat(i++);
+                stat.AvgGpuTime = dr.GetFloat(i++);
+                stat.MaxGpuTime = dr.GetFloat(i++);
+                stat.MinIndexCount = dr.GetFloat(i++);
+                stat.AvgIndexCount = dr.GetFloat(i++);
+                stat.MaxIndexCount = dr.GetFloat(i++);
+                stat.MinGBufferIndexCount = dr.GetFloat(i++);
+                stat.AvgGBufferIndexCount = dr.GetFloat(i++);
+                stat.MaxGBufferIndexCount = dr.GetFloat(i++);
                 // The object and draw-call aggregates can be NULL when a cell has no such values.
                 // Those fields keep their defaults, and i is moved forward before each test
                 // instead of by i++ inside it.
                 if (dr[i] != DBNull.Value)
-                    stat.MinObjectCount = (Single)dr.GetFloat(i);
+                    stat.MinObjectCount = dr.GetFloat(i);
                 if (dr[++i] != DBNull.Value)
-                    stat.AvgObjectCount = (Single)dr.GetFloat(i);
+                    stat.AvgObjectCount = dr.GetFloat(i);
                 if (dr[++i] != DBNull.Value)
-                    stat.MaxObjectCount = (Single)dr.GetFloat(i);
+                    stat.MaxObjectCount = dr.GetFloat(i);
                 if (dr[++i] != DBNull.Value)
-                    stat.MinDrawcallCount = (Single)dr.GetFloat(i);
+                    stat.MinDrawcallCount = dr.GetFloat(i);
                 if (dr[++i] != DBNull.Value)
-                    stat.AvgDrawcallCount = (Single)dr.GetFloat(i);
+                    stat.AvgDrawcallCount = dr.GetFloat(i);
                 if (dr[++i] != DBNull.Value)
-                    stat.MaxDrawcallCount = (Single)dr.GetFloat(i);
+                    stat.MaxDrawcallCount = dr.GetFloat(i);
 
                 results.Add(stat);
             }

@@ -75,8 +75,8 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.Performance
                 MemoryShortfallStat stat = new MemoryShortfallStat();
                 // Reads the columns in SELECT order. The shortfall aggregates are read as doubles,
                 // so a NULL value in them would throw.
-                stat.X = ((Single)dr.GetFloat(i++));
-                stat.Y = ((Single)dr.GetFloat(i++));
+                stat.X = dr.GetFloat(i++);
+                stat.Y = dr.GetFloat(i++);
                 stat.SampleSize = dr.GetInt32(i++);
                 stat.MinPhysicalShortfall = dr.GetDouble(i++);
                 stat.AvgPhysicalShortfall = dr.GetDouble(i++);

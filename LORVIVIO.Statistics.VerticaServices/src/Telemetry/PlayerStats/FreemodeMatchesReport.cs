@@ -107,12 +107,12 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
                 // null, and a null time leaves the property at its default.
                 if (dr[1] != DBNull.Value)
                 {
-                    stat.TimeSpentPlaying = (UInt64)dr.GetUInt64(1);
+                    stat.TimeSpentPlaying = dr.GetUInt64(1);
                 }
 
-                stat.TimesPlayed = (UInt64)dr.GetUInt64(2);
-                stat.UniqueGamers = (UInt64)dr.GetUInt64(3);
-                stat.TotalGamers = (UInt64)dr.GetUInt64(4);
+                stat.TimesPlayed = dr.GetUInt64(2);
+                stat.UniqueGamers = dr.GetUInt64(3);
+                stat.TotalGamers = dr.GetUInt64(4);
                 stat.TotalXP = dr.GetDecimal(5);
                 results.Add(stat);
             }
@@ -349,18 +349,18 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
 
                 if (dr[2] != DBNull.Value)
                 {
-                    statBase.TimeSpentPlaying = (UInt64)dr.GetUInt64(2);
+                    statBase.TimeSpentPlaying = dr.GetUInt64(2);
                 }
 
                 if (dr[3] != DBNull.Value)
                 {
-                    statBase.TimeSpentPlayingToCompletion = (UInt64)dr.GetUInt64(3);
+                    statBase.TimeSpentPlayingToCompletion = dr.GetUInt64(3);
                 }
 
-                statBase.TimesPlayed = (UInt64)dr.GetUInt64(4);
-                statBase.TimesPlayedToCompletion = (UInt64)dr.GetUInt64(5);
-                statBase.UniqueGamers = (UInt64)dr.GetUInt64(6);
-                statBase.TotalGamers = (UInt64)dr.GetUInt64(7);
+                statBase.TimesPlayed = dr.GetUInt64(4);
+                statBase.TimesPlayedToCompletion = dr.GetUInt64(5);
+                statBase.UniqueGamers = dr.GetUInt64(6);
+                statBase.TotalGamers = dr.GetUInt64(7);
                 // TotalXP sits at 21, after the rating at 20.
                 statBase.TotalXP = dr.GetDecimal(21);
 
@@ -698,16 +698,16 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
             while (dr.Read())
             {
                 FreemodeMatchTypeBreakdownItem stat = new FreemodeMatchTypeBreakdownItem();
-                stat.Name = enumConversionFunc((int)dr.GetInt32(0));
+                stat.Name = enumConversionFunc(dr.GetInt32(0));
 
                 if (dr[1] != DBNull.Value)
                 {
-                    stat.TimeSpentPlaying = (UInt64)dr.GetUInt64(1);
+                    stat.TimeSpentPlaying = dr.GetUInt64(1);
                 }
 
-                stat.TimesPlayed = (UInt64)dr.GetUInt64(2);
-                stat.UniqueGamers = (UInt64)dr.GetUInt64(3);
-                stat.TotalGamers = (UInt64)dr.GetUInt64(4);
+                stat.TimesPlayed = dr.GetUInt64(2);
+                stat.UniqueGamers = dr.GetUInt64(3);
+                stat.TotalGamers = dr.GetUInt64(4);
                 yield return stat;
             }
 
@@ -833,16 +833,16 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
             while (dr.Read())
             {
                 FreemodeMatchTypeBreakdownItem stat = new FreemodeMatchTypeBreakdownItem();
-                stat.Name = Conversion.ConvertToDeathmatchSubType((int)dr.GetInt32(0));
+                stat.Name = Conversion.ConvertToDeathmatchSubType(dr.GetInt32(0));
 
                 if (dr[1] != DBNull.Value)
                 {
-                    stat.TimeSpentPlaying = (UInt64)dr.GetUInt64(1);
+                    stat.TimeSpentPlaying = dr.GetUInt64(1);
                 }
 
-                stat.TimesPlayed = (UInt64)dr.GetUInt64(2);
-                stat.UniqueGamers = (UInt64)dr.GetUInt64(3);
-                stat.TotalGamers = (UInt64)dr.GetUInt64(4);
+                stat.TimesPlayed = dr.GetUInt64(2);
+                stat.UniqueGamers = dr.GetUInt64(3);
+                stat.TotalGamers = dr.GetUInt64(4);
                 yield return stat;
             }
 
@@ -1032,7 +1032,7 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
             {
                 FreemodeMatchTypeBreakdownItem stat = new FreemodeMatchTypeBreakdownItem();
                 // Race modes not defined in RaceType map to RaceType.Unknown.
-                RaceType raceType = ConvertToRaceType((int)dr.GetInt32(0));
+                RaceType raceType = ConvertToRaceType(dr.GetInt32(0));
                 bool teamDM = dr.GetBoolean(1);
                 // The name is the RaceType enum name, prefixed with "Rally " when
                 // Data_Rule_TeamDeathmatch is true.
@@ -1040,12 +1040,12 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
 
                 if (dr[2] != DBNull.Value)
                 {
-                    stat.TimeSpentPlaying = (UInt64)dr.GetUInt64(2);
+                    stat.TimeSpentPlaying = dr.GetUInt64(2);
                 }
 
-                stat.TimesPlayed = (UInt64)dr.GetUInt64(3);
-                stat.UniqueGamers = (UInt64)dr.GetUInt64(4);
-                stat.TotalGamers = (UInt64)dr.GetUInt64(5);
+                stat.TimesPlayed = dr.GetUInt64(3);
+                stat.UniqueGamers = dr.GetUInt64(4);
+                stat.TotalGamers = dr.GetUInt64(5);
                 yield return stat;
             }
 
@@ -1213,16 +1213,16 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
                 FreemodeMatchTypeBreakdownItem stat = new FreemodeMatchTypeBreakdownItem();
                 // The raw model value goes through DeathmatchVehicleTypeUtils and is shown by its
                 // friendly name.
-                stat.Name = ((DeathmatchVehicleType)DeathmatchVehicleTypeUtils.ConvertToDeathmatchVehicleType((int)dr.GetInt32(0))).GetFriendlyNameValue();
+                stat.Name = ((DeathmatchVehicleType)DeathmatchVehicleTypeUtils.ConvertToDeathmatchVehicleType(dr.GetInt32(0))).GetFriendlyNameValue();
 
                 if (dr[1] != DBNull.Value)
                 {
-                    stat.TimeSpentPlaying = (UInt64)dr.GetUInt64(1);
+                    stat.TimeSpentPlaying = dr.GetUInt64(1);
                 }
 
-                stat.TimesPlayed = (UInt64)dr.GetUInt64(2);
-                stat.UniqueGamers = (UInt64)dr.GetUInt64(3);
-                stat.TotalGamers = (UInt64)dr.GetUInt64(4);
+                stat.TimesPlayed = dr.GetUInt64(2);
+                stat.UniqueGamers = dr.GetUInt64(3);
+                stat.TotalGamers = dr.GetUInt64(4);
                 yield return stat;
             }
 
@@ -1373,8 +1373,8 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
                 // recorded.
                 stat.Name = string.Format("Wave {0}", waveNumber);
 
-                stat.TimesReached = (UInt64)dr.GetUInt64(1);
-                stat.UniqueGamers = (UInt64)dr.GetUInt64(2);
+                stat.TimesReached = dr.GetUInt64(1);
+                stat.UniqueGamers = dr.GetUInt64(2);
                 yield return stat;
             }
 

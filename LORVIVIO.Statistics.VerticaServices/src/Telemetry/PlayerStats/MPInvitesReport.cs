@@ -48,12 +48,12 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
                 // A null count leaves the stat's default value in place.
                 if (reader[1] != DBNull.Value)
                 {
-                    stat.InvitesReceived = (UInt64)reader.GetUInt64(1);
+                    stat.InvitesReceived = reader.GetUInt64(1);
                 }
 
                 if (reader[2] != DBNull.Value)
                 {
-                    stat.GamerCount = (UInt64)reader.GetUInt64(2);
+                    stat.GamerCount = reader.GetUInt64(2);
                 }
 
                 // Each time group appears once per query, so adding a new key here does not
@@ -84,7 +84,7 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
 
                 if (reader[1] != DBNull.Value)
                 {
-                    stat.NPCInvitesReceived = (UInt64)reader.GetUInt64(1);
+                    stat.NPCInvitesReceived = reader.GetUInt64(1);
                 }
 
                 if (reader[2] != DBNull.Value)

@@ -43,9 +43,9 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
                 // The database stores the platform as an integer id, which is mapped back to the
                 // platform enum here.
                 gamer.Platform = LORVIVIO.TELLAVO.TELLAVOPlatformUtils.TELLAVOPlatformFromId(reader.GetInt32(1));
-                gamer.CharacterSlot = (uint)reader.GetUInt32(2);
-                gamer.CharacterId = (uint)reader.GetUInt32(3);
-                gamer.XP = (UInt64)reader.GetUInt64(4);
+                gamer.CharacterSlot = reader.GetUInt32(2);
+                gamer.CharacterId = reader.GetUInt32(3);
+                gamer.XP = reader.GetUInt64(4);
                 games.Add(gamer);
             }
 

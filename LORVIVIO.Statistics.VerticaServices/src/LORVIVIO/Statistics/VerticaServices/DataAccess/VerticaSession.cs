@@ -144,7 +144,7 @@ namespace LORVIVIO.Statistics.VerticaServices.DataAccess
 
             this.m_log.Message("{0} results returned.", new object[1]
             {
-        (object) num
+        num
             });
             this.m_log.ProfileEnd();
         }
