@@ -79,7 +79,7 @@ namespace LORVIVIO.Statistics.VerticaServices.DataAccess
             // ProfileEnd is reached only if the caller enumerates to the end.
             this.m_log.Profile("RetrieveAll", new object[0]);
             this.m_log.Debug(query.GetQueryString(), new object[0]);
-            ulong num = 0;
+            ulong rowCount = 0;
             VerticaCommand verticaCommand = this.m_connection.CreateCommand();
             verticaCommand.CommandText = query.GetQueryString();
             // The command and reader are disposed when the enumeration ends or is disposed early.
@@ -118,7 +118,7 @@ namespace LORVIVIO.Statistics.VerticaServices.DataAccess
                         object value = GetValueOfType(reader, idx, info.PropertyType);
                         info.SetValue(result, value, null);
                     }
-                    num++;
+                    rowCount++;
                     yield return result;
                 }
             }
@@ -128,7 +128,7 @@ namespace LORVIVIO.Statistics.VerticaServices.DataAccess
                 {
                     // Lets not bother looking up property names - just get a value
                     // back as the right type.
-                    ++num;
+                    ++rowCount;
                     // For value types, only column 0 is read; any extra columns are ignored and
                     // not validated.
                     yield return (T)this.GetValueOfType(reader, 0, returnType);
@@ -144,7 +144,7 @@ namespace LORVIVIO.Statistics.VerticaServices.DataAccess
 
             this.m_log.Message("{0} results returned.", new object[1]
             {
-        num
+        rowCount
             });
             this.m_log.ProfileEnd();
         }
@@ -219,17 +219,17 @@ namespace LORVIVIO.Statistics.VerticaServices.DataAccess
             this.m_log.Debug(query.GetQueryString(), new object[0]);
             VerticaCommand verticaCommand = this.m_connection.CreateCommand();
             verticaCommand.CommandText = query.GetQueryString();
-            object obj = verticaCommand.ExecuteScalar();
+            object scalar = verticaCommand.ExecuteScalar();
             // ExecuteScalar can give null or DBNull for an empty or NULL result; both come back
             // as default(T).
-            if (obj == null || obj is DBNull)
+            if (scalar == null || scalar is DBNull)
             {
                 this.m_log.ProfileEnd();
                 return default(T);
             }
-            Type type = obj.GetType();
+            Type type = scalar.GetType();
             this.m_log.ProfileEnd();
-            return (T)obj;
+            return (T)scalar;
         }
         #endregion ISession Functions
 

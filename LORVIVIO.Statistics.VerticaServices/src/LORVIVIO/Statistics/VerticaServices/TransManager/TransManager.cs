@@ -95,9 +95,9 @@ namespace LORVIVIO.Statistics.VerticaServices.TransManager
             try
             {
                 this.BeginTransaction();
-                T obj = command(this.Session);
+                T result = command(this.Session);
                 this.CommitTransaction();
-                return obj;
+                return result;
             }
             catch (WebFaultException<String> ex)
             {
@@ -126,11 +126,11 @@ namespace LORVIVIO.Statistics.VerticaServices.TransManager
                 {
                     // Execute the command
                     this.BeginTransaction();
-                    T obj = command(this.Session, asyncResults);
+                    T result = command(this.Session, asyncResults);
                     this.CommitTransaction();
                     // Result is set only after the commit, so a caller that sees it knows the work
                     // was committed.
-                    asyncResults.Result = obj;
+                    asyncResults.Result = result;
                 }
                 catch (WebFaultException<String> ex)
                 {
