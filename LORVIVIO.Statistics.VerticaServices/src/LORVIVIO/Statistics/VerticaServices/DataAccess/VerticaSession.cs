@@ -227,7 +227,6 @@ namespace LORVIVIO.Statistics.VerticaServices.DataAccess
                 this.m_log.ProfileEnd();
                 return default(T);
             }
-            Type type = scalar.GetType();
             this.m_log.ProfileEnd();
             return (T)scalar;
         }
