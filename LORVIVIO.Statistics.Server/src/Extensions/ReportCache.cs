@@ -141,8 +141,7 @@ namespace LORVIVIO.Statistics.Server.Extensions
                     // argument makes an unknown type throw instead of returning null.
                     Type type = Type.GetType(reader.ReadString(), true);
                     DataContractSerializer serializer = new DataContractSerializer(type);
-                    Object entry = serializer.ReadObject(fs);
-                    return entry;
+                    return serializer.ReadObject(fs);
                 }
             }
             catch (Exception ex)

@@ -375,8 +375,7 @@ namespace LORVIVIO.Statistics.Server.Services
                 .SetProjection(Projections.ProjectionList().Add(Projections.Distinct(Projections.Property("ChangelistNumber"))))
                 .AddOrder(Order.Desc("ChangelistNumber"));
 
-            IEnumerable<uint> matched = locator.FindAll<CaptureSession, uint>(criteria);
-            return matched;
+            return locator.FindAll<CaptureSession, uint>(criteria);
         }
 
         private IEnumerable<string> RetrievePerfstatBuildsCommand(IRepositoryLocator locator)
@@ -390,8 +389,7 @@ namespace LORVIVIO.Statistics.Server.Services
                 .Add(Restrictions.Eq("PerfStats", true))
                 .AddOrder(Order.Desc("b.Identifier"));
 
-            IEnumerable<string> matched = locator.FindAll<CaptureSession, string>(criteria);
-            return matched;
+            return locator.FindAll<CaptureSession, string>(criteria);
         }
 
         private uint RetrieveLatestChangelistNumberCommand(IRepositoryLocator locator)
