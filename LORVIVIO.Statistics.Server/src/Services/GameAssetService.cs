@@ -665,9 +665,9 @@ namespace LORVIVIO.Statistics.Server.Services
                 if (asset == null)
                 {
                     asset = new T();
-                    asset.Identifier = ((uint)kvp.Key).ToString();
+                    asset.Identifier = kvp.Key.ToString();
                 }
-                asset.Name = (String)kvp.Value;
+                asset.Name = kvp.Value;
 
                 repository.SaveOrUpdate(asset);
             }
