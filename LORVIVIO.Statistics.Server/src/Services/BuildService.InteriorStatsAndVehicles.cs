@@ -170,25 +170,25 @@ namespace LORVIVIO.Statistics.Server.Services
             {
                 if (dtoLookup.ContainsKey(archetype.ReferencedStatId))
                 {
-                    StatedAnimArchetypeStatDto interior = dtoLookup[archetype.ReferencedStatId];
+                    StatedAnimArchetypeStatDto statedAnim = dtoLookup[archetype.ReferencedStatId];
                     // The single character read from the archetype class column picks the DTO
                     // type: 'd' drawable, 'f' fragment, 'i' interior, 'a' stated anim. A row with
                     // any other value is dropped with no entry and no error.
                     if (archetype.Type == 'd')
                     {
-                        interior.ComponentArchetypeStats.Add(new BasicDrawableArchetypeStatDto(archetype.Name));
+                        statedAnim.ComponentArchetypeStats.Add(new BasicDrawableArchetypeStatDto(archetype.Name));
                     }
                     else if (archetype.Type == 'f')
                     {
-                        interior.ComponentArchetypeStats.Add(new BasicFragmentArchetypeStatDto(archetype.Name));
+                        statedAnim.ComponentArchetypeStats.Add(new BasicFragmentArchetypeStatDto(archetype.Name));
                     }
                     else if (archetype.Type == 'i')
                     {
-                        interior.ComponentArchetypeStats.Add(new BasicInteriorArchetypeStatDto(archetype.Name));
+                        statedAnim.ComponentArchetypeStats.Add(new BasicInteriorArchetypeStatDto(archetype.Name));
                     }
                     else if (archetype.Type == 'a')
                     {
-                        interior.ComponentArchetypeStats.Add(new BasicStatedAnimArchetypeStatDto(archetype.Name));
+                        statedAnim.ComponentArchetypeStats.Add(new BasicStatedAnimArchetypeStatDto(archetype.Name));
                     }
                 }
             }
