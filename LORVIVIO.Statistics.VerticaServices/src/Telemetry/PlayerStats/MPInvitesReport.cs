@@ -113,11 +113,11 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
         private string CreateQueryForPacket(HistoricalTelemetryParams parameters, string packet)
         {
             StringBuilder queryBuilder = new StringBuilder();
-            queryBuilder.AppendFormat("SELECT ", new object[0]);
+            queryBuilder.AppendFormat("SELECT ");
             queryBuilder.AppendFormat("{0} AS DateVal, ", this.CreateDateTimeGroupQuery(parameters.GroupMode, "DateTime"));
-            queryBuilder.AppendFormat("COUNT(SubmissionId) AS Invites, ", new object[0]);
-            queryBuilder.AppendFormat("COUNT(DISTINCT(AccountId)) AS GamerCount ", new object[0]);
-            queryBuilder.AppendFormat("FROM ( ", new object[0]);  
+            queryBuilder.AppendFormat("COUNT(SubmissionId) AS Invites, ");
+            queryBuilder.AppendFormat("COUNT(DISTINCT(AccountId)) AS GamerCount ");
+            queryBuilder.AppendFormat("FROM ( ");  
             // UNION ALL is written only between platform SELECTs, never before the first one.
             bool first = true;
             foreach (LORVIVIO.TELLAVO.TELLAVOPlatform platform in parameters.Platforms.Where(item => this.ShouldQueryPlatform(item, parameters.GamerHandlePlatformPairs)))
@@ -132,7 +132,7 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
                 }
 
                 string schema = Conversion.PlatformToSchema(platform);
-                queryBuilder.AppendFormat("SELECT inv.DateTime, inv.SubmissionId, h.AccountId ", new object[0]);
+                queryBuilder.AppendFormat("SELECT inv.DateTime, inv.SubmissionId, h.AccountId ");
                 queryBuilder.AppendFormat("FROM {0}.Telemetry_Gta5Debug_{1} inv ", schema, packet);
                 queryBuilder.AppendFormat("INNER JOIN {0}.Telemetry_Gta5_header h ON h.SubmissionId=inv.SubmissionId ", schema);
                 // Restrictions are applied against the inv alias, so the date and gamer filters
@@ -140,10 +140,10 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
                 this.AddRestrictions(queryBuilder, platform, parameters, "inv");
             }
 
-            queryBuilder.AppendFormat(") AS AllStats ", new object[0]);
+            queryBuilder.AppendFormat(") AS AllStats ");
             // Grouping happens after the union, so a period spanning several platforms yields one
             // row.
-            queryBuilder.AppendFormat("GROUP BY DateVal;", new object[0]);
+            queryBuilder.AppendFormat("GROUP BY DateVal;");
             return queryBuilder.ToString();
         }
     }

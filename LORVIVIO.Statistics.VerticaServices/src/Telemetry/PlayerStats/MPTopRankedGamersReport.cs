@@ -55,13 +55,13 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
         private string CreateQueryString(MPTopRankedGamerParams parameters)
         {
             StringBuilder queryBuilder = new StringBuilder();
-            queryBuilder.AppendFormat("SELECT ", new object[0]);
-            queryBuilder.AppendFormat("UserName, ", new object[0]);
-            queryBuilder.AppendFormat("PlatformId, ", new object[0]);
-            queryBuilder.AppendFormat("cid AS CharSlot, ", new object[0]);
-            queryBuilder.AppendFormat("mp AS CharId, ", new object[0]);
-            queryBuilder.AppendFormat("xp ", new object[0]);
-            queryBuilder.AppendFormat("FROM (", new object[0]);
+            queryBuilder.AppendFormat("SELECT ");
+            queryBuilder.AppendFormat("UserName, ");
+            queryBuilder.AppendFormat("PlatformId, ");
+            queryBuilder.AppendFormat("cid AS CharSlot, ");
+            queryBuilder.AppendFormat("mp AS CharId, ");
+            queryBuilder.AppendFormat("xp ");
+            queryBuilder.AppendFormat("FROM (");
             bool first = true;
             foreach (LORVIVIO.TELLAVO.TELLAVOPlatform platform in parameters.Platforms.Where(item => this.ShouldQueryPlatform(item, parameters.GamerHandlePlatformPairs)))
             {
@@ -75,31 +75,30 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
                 }
 
                 string schema = Conversion.PlatformToSchema(platform);
-                queryBuilder.AppendFormat("SELECT ", new object[0]);
-                queryBuilder.AppendFormat("pa.UserName, pa.PlatformId, MaxXp.* ", new object[0]);
-                queryBuilder.AppendFormat("FROM ( ", new object[0]);
+                queryBuilder.AppendFormat("SELECT ");
+                queryBuilder.AppendFormat("pa.UserName, pa.PlatformId, MaxXp.* ");
+                queryBuilder.AppendFormat("FROM ( ");
                 // ActiveChars limits the result to characters that have header rows matching the
                 // report restrictions.
-                queryBuilder.AppendFormat("SELECT h.AccountId, h.cid, h.mp ", new object[0]);
+                queryBuilder.AppendFormat("SELECT h.AccountId, h.cid, h.mp ");
                 queryBuilder.AppendFormat("FROM {0}.Telemetry_Gta5_header h ", schema);
                 this.AddRestrictions(queryBuilder, platform, parameters);
-                queryBuilder.AppendFormat("GROUP BY h.AccountId, h.cid, h.mp ", new object[0]);
-                queryBuilder.AppendFormat(") AS ActiveChars ", new object[0]);
-                queryBuilder.AppendFormat("INNER JOIN ( ", new object[0]);
+                queryBuilder.AppendFormat("GROUP BY h.AccountId, h.cid, h.mp ");
+                queryBuilder.AppendFormat(") AS ActiveChars ");
+                queryBuilder.AppendFormat("INNER JOIN ( ");
                 // XP is summed over all of a character's award rows. Only mp 0 is filtered out
                 // here; the report restrictions are not applied, so the total is not limited to
                 // the report period.
-                queryBuilder.AppendFormat("SELECT h.AccountId, h.cid, h.mp, SUM(mp.Amount) AS xp ", new object[0]);
+                queryBuilder.AppendFormat("SELECT h.AccountId, h.cid, h.mp, SUM(mp.Amount) AS xp ");
                 queryBuilder.AppendFormat("FROM {0}.Telemetry_Gta5Online_AWARD_XP mp ", schema);
                 queryBuilder.AppendFormat(
                     "INNER JOIN {0}.Telemetry_Gta5_header h ON h.SubmissionId=mp.SubmissionId ",
                     schema);
-                queryBuilder.AppendFormat("WHERE h.mp != 0 ", new object[0]);
-                queryBuilder.AppendFormat("GROUP BY h.AccountId, h.cid, h.mp ", new object[0]);
-                queryBuilder.AppendFormat(") AS MaxXp ", new object[0]);
+                queryBuilder.AppendFormat("WHERE h.mp != 0 ");
+                queryBuilder.AppendFormat("GROUP BY h.AccountId, h.cid, h.mp ");
+                queryBuilder.AppendFormat(") AS MaxXp ");
                 queryBuilder.AppendFormat(
-                    "ON MaxXp.AccountId=ActiveChars.AccountId AND MaxXp.cid=ActiveChars.cid AND MaxXp.mp=ActiveChars.mp ",
-                    new object[0]);
+                    "ON MaxXp.AccountId=ActiveChars.AccountId AND MaxXp.cid=ActiveChars.cid AND MaxXp.mp=ActiveChars.mp ");
                 // Joins the player account so the user name and platform id can be returned.
                 this.AddPlayerAccountJoin(queryBuilder, platform, "MaxXp.AccountId");
                 // Characters whose total is at or above UpperXPLimit are excluded. Because the
@@ -108,10 +107,10 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
                 queryBuilder.AppendFormat("WHERE MaxXp.xp < {0} ", parameters.UpperXPLimit);
             }
 
-            queryBuilder.AppendFormat(") AS AllStats ", new object[0]);
+            queryBuilder.AppendFormat(") AS AllStats ");
             // Ordering and paging run after the union, so Offset and Count page through all
             // platforms together. Example: Offset 50 with Count 25 returns ranks 51 to 75.
-            queryBuilder.AppendFormat("ORDER BY xp DESC ", new object[0]);
+            queryBuilder.AppendFormat("ORDER BY xp DESC ");
             queryBuilder.AppendFormat("OFFSET {0} LIMIT {1};", parameters.Offset, parameters.Count);
             return queryBuilder.ToString();
         }

@@ -77,8 +77,8 @@ namespace LORVIVIO.Statistics.VerticaServices.DataAccess
         {
             // This is an iterator, so nothing here runs until the caller starts enumerating.
             // ProfileEnd is reached only if the caller enumerates to the end.
-            this.m_log.Profile("RetrieveAll", new object[0]);
-            this.m_log.Debug(query.GetQueryString(), new object[0]);
+            this.m_log.Profile("RetrieveAll");
+            this.m_log.Debug(query.GetQueryString());
             ulong rowCount = 0;
             VerticaCommand verticaCommand = this.m_connection.CreateCommand();
             verticaCommand.CommandText = query.GetQueryString();
@@ -142,10 +142,7 @@ namespace LORVIVIO.Statistics.VerticaServices.DataAccess
             }
             }
 
-            this.m_log.Message("{0} results returned.", new object[1]
-            {
-        rowCount
-            });
+            this.m_log.Message("{0} results returned.", rowCount);
             this.m_log.ProfileEnd();
         }
 
@@ -161,8 +158,8 @@ namespace LORVIVIO.Statistics.VerticaServices.DataAccess
         public T RetrieveSingleRow<T>(IQuery query)
             where T : new()
         {
-            this.m_log.Profile("RetrieveSingleRow", new object[0]);
-            this.m_log.Debug(query.GetQueryString(), new object[0]);
+            this.m_log.Profile("RetrieveSingleRow");
+            this.m_log.Debug(query.GetQueryString());
             VerticaCommand verticaCommand = this.m_connection.CreateCommand();
             verticaCommand.CommandText = query.GetQueryString();
             using (verticaCommand)
@@ -215,8 +212,8 @@ namespace LORVIVIO.Statistics.VerticaServices.DataAccess
         /// <returns>Scalar value of type T from the query result.</returns>
         public T RetrieveScalar<T>(IQuery query)
         {
-            this.m_log.Profile("RetrieveScalar", new object[0]);
-            this.m_log.Debug(query.GetQueryString(), new object[0]);
+            this.m_log.Profile("RetrieveScalar");
+            this.m_log.Debug(query.GetQueryString());
             VerticaCommand verticaCommand = this.m_connection.CreateCommand();
             verticaCommand.CommandText = query.GetQueryString();
             object scalar = verticaCommand.ExecuteScalar();
