@@ -68,44 +68,44 @@ namespace LORVIVIO.Statistics.VerticaServices.Service
         /// Execute a command.
         /// </summary>
         internal void 
-            ExecuteCommand(Action<ISession> session, bool readOnly = false)
+            ExecuteCommand(Action<ISession> command, bool readOnly = false)
         {
             using (ITransManager trans = TransManagerFactory.Instance.CreateManager(
                 this.Server, readOnly))
             {
-                trans.ExecuteCommand(session);
+                trans.ExecuteCommand(command);
             }
         }
 
         internal void 
-            ExecuteReadOnlyCommand(Action<ISession> session)
+            ExecuteReadOnlyCommand(Action<ISession> command)
         {
-            this.ExecuteCommand(session, true);
+            this.ExecuteCommand(command, true);
         }
 
         internal T 
-            ExecuteCommand<T>(Func<ISession, T> session, bool readOnly = false)
+            ExecuteCommand<T>(Func<ISession, T> command, bool readOnly = false)
         {
             using (ITransManager trans = TransManagerFactory.Instance.CreateManager(
                 this.Server, readOnly))
             {
-                return (trans.ExecuteCommand<T>(session));
+                return (trans.ExecuteCommand<T>(command));
             }
         }
 
         internal T 
-            ExecuteReadOnlyCommand<T>(Func<ISession, T> session)
+            ExecuteReadOnlyCommand<T>(Func<ISession, T> command)
         {
-            return (this.ExecuteCommand<T>(session, true));
+            return (this.ExecuteCommand<T>(command, true));
         }
 
         internal IAsyncCommandResult 
-            ExecuteAsyncCommand<T>(Func<ISession, IAsyncCommandResult, T> session, 
+            ExecuteAsyncCommand<T>(Func<ISession, IAsyncCommandResult, T> command, 
                 bool readOnly = false)
         {
             ITransManager trans = 
                 TransManagerFactory.Instance.CreateManager(this.Server, readOnly);
-            IAsyncCommandResult result = trans.ExecuteAsyncCommand<T>(session);
+            IAsyncCommandResult result = trans.ExecuteAsyncCommand<T>(command);
             this.AsyncOperations[result.TaskIdentifier] = trans;
             return (result);
         }
