@@ -29,7 +29,7 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
         /// </summary>
         protected override List<TopRankedGamer> Generate(Vertica.Data.VerticaClient.VerticaConnection conn, MPTopRankedGamerParams parameters)
         {
-            List<TopRankedGamer> games = new List<TopRankedGamer>();
+            List<TopRankedGamer> gamers = new List<TopRankedGamer>();
 
             Vertica.Data.VerticaClient.VerticaCommand command = conn.CreateCommand();
             command.CommandText = this.CreateQueryString(parameters);
@@ -46,10 +46,10 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
                 gamer.CharacterSlot = reader.GetUInt32(2);
                 gamer.CharacterId = reader.GetUInt32(3);
                 gamer.XP = reader.GetUInt64(4);
-                games.Add(gamer);
+                gamers.Add(gamer);
             }
 
-            return games;
+            return gamers;
         }
 
         private string CreateQueryString(MPTopRankedGamerParams parameters)
