@@ -251,10 +251,10 @@ namespace LORVIVIO.Statistics.Server.Services
             sectionsCrit.SetFetchMode("MapSection", FetchMode.Eager);
             sectionsCrit.Add(Restrictions.Eq("Build", build));
             sectionsCrit.Add(Restrictions.Eq("Level", level));
-            IList<MapSectionStat> list = locator.FindAll<MapSectionStat>(sectionsCrit);
+            IList<MapSectionStat> mapSectionStats = locator.FindAll<MapSectionStat>(sectionsCrit);
             IList<BasicMapSectionStatDto> mapSectionDtos =
                 new List<BasicMapSectionStatDto>();
-            foreach (MapSectionStat item in list)
+            foreach (MapSectionStat item in mapSectionStats)
             {
                 BasicMapSectionStatDto dto = 
                     Mapper.Map<MapSectionStat, BasicMapSectionStatDto>(item);
@@ -353,15 +353,15 @@ namespace LORVIVIO.Statistics.Server.Services
 
             // The projection holds only the requested simple stats; the identifier and Id aliases
             // are added afterwards because every DTO needs them to be matched up later.
-            ProjectionList list = CreateProjectionListFromRequestedStats(
+            ProjectionList projections = CreateProjectionListFromRequestedStats(
                 typeof(MapSectionStat), typeof(MapSectionStatDto), fetchDto.RequestedStats);
-            list = list
+            projections = projections
                 .Add(Projections.Property("section.Identifier"), "IdentifierString")
                 .Add(Projections.Property("Id"), "Id");
 
             DetachedCriteria crit = DetachedCriteria.For<MapSectionStat>();
             crit.CreateAlias("MapSection", "section");
-            crit.SetProjection(list);
+            crit.SetProjection(projections);
             crit.Add(Restrictions.Eq("Build", build));
             crit.Add(Restrictions.Eq("Level", level));
             // Only sections whose identifiers are listed are returned, and identifiers with no

@@ -599,15 +599,15 @@ namespace LORVIVIO.Statistics.Server.Services
         {
             IDictionary<StreamableStat, PropertyInfo> entityInfos = StreamableStatUtils.GetPropertyInfoLookup(entityType);
             IDictionary<StreamableStat, PropertyInfo> dtoInfos = StreamableStatUtils.GetPropertyInfoLookup(dtoType);
-            ProjectionList list = Projections.ProjectionList();
+            ProjectionList projections = Projections.ProjectionList();
             foreach (StreamableStat stat in requestedStats)
             {
                 if (!stat.DbToDtoRequiresProcessing && entityInfos.ContainsKey(stat) && dtoInfos.ContainsKey(stat))
                 {
-                    list.Add(Projections.Property(entityInfos[stat].Name), dtoInfos[stat].Name);
+                    projections.Add(Projections.Property(entityInfos[stat].Name), dtoInfos[stat].Name);
                 }
             }
-            return list;
+            return projections;
         }
 
         /// <summary>
