@@ -294,9 +294,7 @@ namespace LORVIVIO.Statistics.Server.Extensions
                         strings.Add(String.Format("{0}:{1}", item.Key.Name, item.Value));
                     }
                 }
-                string hash = GetMd5Hash(md5Hash, String.Join(";", strings));
-
-                return hash;
+                return GetMd5Hash(md5Hash, String.Join(";", strings));
             }
         }
 
