@@ -34,7 +34,7 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.Performance
             uint buildconfig = StringHashUtil.atStringHash(parameters.BuildConfig.ToString(), 0);
             // The platform picks the schema that holds the telemetry tables; every table below is
             // read from it.
-            string tbl =  Conversion.PlatformToSchema(parameters.Platform);
+            string schema =  Conversion.PlatformToSchema(parameters.Platform);
 
             StringBuilder sb = new StringBuilder();
             sb.Append("SELECT ");
@@ -43,11 +43,11 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.Performance
             sb.Append("     MIN(mss.peak) AS MinPeak, AVG(mss.peak) AS AvgPeak, MAX(mss.peak) AS MaxPeak, ");
             sb.Append("     MIN(mss.used) AS MinUsed, AVG(mss.used) AS AvgUsed, MAX(mss.used) AS MaxUsed, ");
             sb.Append("     MIN(mss.free) AS MinFree, AVG(mss.free) AS AvgFree, MAX(mss.free) AS MaxFree ");
-            sb.Append(String.Format("FROM {0}.Telemetry_Gta5Debug_MEMORY_STORE_STORE mss ", tbl));
+            sb.Append(String.Format("FROM {0}.Telemetry_Gta5Debug_MEMORY_STORE_STORE mss ", schema));
             // Store rows are joined to their parent on both TupleId and SubmissionId, since
             // TupleId alone can repeat across submissions.
-            sb.Append(String.Format("INNER JOIN {0}.Telemetry_Gta5Debug_MEMORY_STORE ms on ms.TupleId=mss.ParentId AND ms.SubmissionId=mss.SubmissionId ", tbl));
-            sb.Append(String.Format("INNER JOIN {0}.Telemetry_Gta5_header h on h.SubmissionId=ms.SubmissionId ", tbl));
+            sb.Append(String.Format("INNER JOIN {0}.Telemetry_Gta5Debug_MEMORY_STORE ms on ms.TupleId=mss.ParentId AND ms.SubmissionId=mss.SubmissionId ", schema));
+            sb.Append(String.Format("INNER JOIN {0}.Telemetry_Gta5_header h on h.SubmissionId=ms.SubmissionId ", schema));
             // A store name of 0 is left out. The build hash is a computed uint, so it is formatted
             // into the text, while the version goes in as the @ver parameter.
             sb.Append(String.Format("WHERE mss.name != 0 AND h.ver=@ver AND ms.build={0} ", buildconfig));

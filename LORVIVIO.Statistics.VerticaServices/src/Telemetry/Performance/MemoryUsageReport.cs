@@ -29,7 +29,7 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.Performance
             // The build configuration is compared against its string hash, so the same hash and
             // seed 0 must be used as when it was stored.
             uint buildconfig = StringHashUtil.atStringHash(parameters.BuildConfig.ToString(), 0);
-            string tbl = Conversion.PlatformToSchema(parameters.Platform);            
+            string schema = Conversion.PlatformToSchema(parameters.Platform);            
             
             StringBuilder sb = new StringBuilder();
             sb.Append("SELECT ");
@@ -41,11 +41,11 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.Performance
             sb.Append("     MIN(muu.used) AS MinUsed, AVG(muu.used) AS AvgUsed, MAX(muu.used) AS MaxUsed, ");
             sb.Append("     MIN(muu.free) AS MinFree, AVG(muu.free) AS AvgFree, MAX(muu.free) AS MaxFree, ");
             sb.Append("     MIN(muu.peak) AS MinPeak, AVG(muu.peak) AS AvgPeak, MAX(muu.peak) AS MaxPeak ");
-            sb.Append(String.Format("FROM {0}.Telemetry_Gta5Debug_MEMORY_USAGE_USAGE muu ", tbl));
+            sb.Append(String.Format("FROM {0}.Telemetry_Gta5Debug_MEMORY_USAGE_USAGE muu ", schema));
             // Usage rows are joined to their parent on TupleId plus SubmissionId, because TupleId
             // is only unique within one submission.
-            sb.Append(String.Format("INNER JOIN {0}.Telemetry_Gta5Debug_MEMORY_USAGE mu ON mu.TupleId=muu.ParentId AND mu.SubmissionId=muu.SubmissionId ", tbl));
-            sb.Append(String.Format("INNER JOIN {0}.Telemetry_Gta5_header h ON h.SubmissionId=mu.SubmissionId ", tbl));
+            sb.Append(String.Format("INNER JOIN {0}.Telemetry_Gta5Debug_MEMORY_USAGE mu ON mu.TupleId=muu.ParentId AND mu.SubmissionId=muu.SubmissionId ", schema));
+            sb.Append(String.Format("INNER JOIN {0}.Telemetry_Gta5_header h ON h.SubmissionId=mu.SubmissionId ", schema));
             // Rows with a zero resource or mission hash are dropped, so unnamed entries never form
             // a group.
             sb.Append(String.Format("WHERE muu.name != 0 AND mu.m != 0 AND h.ver=@ver AND mu.build={0} ", buildconfig));

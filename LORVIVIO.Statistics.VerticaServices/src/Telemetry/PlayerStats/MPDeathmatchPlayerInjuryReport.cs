@@ -51,16 +51,16 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
             VerticaCommand cmd = conn.CreateCommand();
             cmd.CommandText = this.CreateSqlQueryString(parameters);
             cmd.Connection = conn;
-            VerticaDataReader r = cmd.ExecuteReader();
+            VerticaDataReader reader = cmd.ExecuteReader();
 
             List<PlayerInjuryData> stats = new List<PlayerInjuryData>();
-            while (r.Read())
+            while (reader.Read())
             {
                 PlayerInjuryData stat = new PlayerInjuryData()
                 {
-                    Occurrences = r.GetUInt64(0),
-                    X = r.GetDouble(1),
-                    Y = r.GetDouble(2)
+                    Occurrences = reader.GetUInt64(0),
+                    X = reader.GetDouble(1),
+                    Y = reader.GetDouble(2)
                 };
 
                 stats.Add(stat);

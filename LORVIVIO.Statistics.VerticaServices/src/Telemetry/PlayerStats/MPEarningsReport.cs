@@ -45,43 +45,43 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
 
             VerticaCommand cmd = conn.CreateCommand();
             cmd.CommandText = this.CreateEarnQuery(parameters);
-            VerticaDataReader r = cmd.ExecuteReader();
-            while (r.Read())
+            VerticaDataReader reader = cmd.ExecuteReader();
+            while (reader.Read())
             {
                 // The raw action string is the stat's name and is looked up again for its display
                 // name; the JOB breakdown below depends on this name being exactly "JOB".
-                TransactionStat s = new TransactionStat(r.GetString(0), ConvertActionToFriendlyName(r.GetString(0)));
-                s.Amount = r.GetDecimal(1);
-                s.Count = r.GetUInt64(2);
-                s.UniqueGamers = r.GetUInt64(3);
-                stats.Add(s);
+                TransactionStat stat = new TransactionStat(reader.GetString(0), ConvertActionToFriendlyName(reader.GetString(0)));
+                stat.Amount = reader.GetDecimal(1);
+                stat.Count = reader.GetUInt64(2);
+                stat.UniqueGamers = reader.GetUInt64(3);
+                stats.Add(stat);
             }
 
             cmd = conn.CreateCommand();
             cmd.CommandText = this.CreateGiveReceivedQuery(parameters, "GIVE");
-            r = cmd.ExecuteReader();
+            reader = cmd.ExecuteReader();
             // The gifted queries aggregate without GROUP BY, so they return a single row even when
             // nothing matches; only the amount is wrapped in IFNULL, so the other columns may come
             // back null.
-            if (r.Read())
+            if (reader.Read())
             {
-                TransactionStat s = new TransactionStat("GIVE", "Gifted Cash");
-                s.Amount = r.GetDecimal(0);
-                s.Count = r.GetUInt64(1);
-                s.UniqueGamers = r.GetUInt64(2);
-                stats.Add(s);
+                TransactionStat stat = new TransactionStat("GIVE", "Gifted Cash");
+                stat.Amount = reader.GetDecimal(0);
+                stat.Count = reader.GetUInt64(1);
+                stat.UniqueGamers = reader.GetUInt64(2);
+                stats.Add(stat);
             }
 
             cmd = conn.CreateCommand();
             cmd.CommandText = this.CreateGiveReceivedQuery(parameters, "GIVE_JOB");
-            r = cmd.ExecuteReader();
-            if (r.Read())
+            reader = cmd.ExecuteReader();
+            if (reader.Read())
             {
-                TransactionStat s = new TransactionStat("GIVE_JOB", "Gifted Cash (from Jobs)");
-                s.Amount = r.GetDecimal(0);
-                s.Count = r.GetUInt64(1);
-                s.UniqueGamers = r.GetUInt64(2);
-                stats.Add(s);
+                TransactionStat stat = new TransactionStat("GIVE_JOB", "Gifted Cash (from Jobs)");
+                stat.Amount = reader.GetDecimal(0);
+                stat.Count = reader.GetUInt64(1);
+                stat.UniqueGamers = reader.GetUInt64(2);
+                stats.Add(stat);
             }
 
             // The per-match-type breakdown runs only when the earnings query returned a JOB
@@ -91,20 +91,20 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
             {
                 cmd = conn.CreateCommand();
                 cmd.CommandText = this.CreatePerMatchTypeJobQuery(parameters);
-                r = cmd.ExecuteReader();
-                while (r.Read())
+                reader = cmd.ExecuteReader();
+                while (reader.Read())
                 {
                     // Columns are read by position, so their order must follow the SELECT in
                     // CreatePerMatchTypeJobQuery.
-                    int matchType = r.GetInt32(0);
-                    int subTypeVal = r.GetInt32(1);
+                    int matchType = reader.GetInt32(0);
+                    int subTypeVal = reader.GetInt32(1);
 
                     TransactionStat subStat = new TransactionStat(
                         this.ConvertMatchTypesToString((MatchType)matchType, subTypeVal),
                         this.ConvertMatchTypesToFriendlyString((MatchType)matchType, subTypeVal));
-                    subStat.Amount = r.GetDecimal(2);
-                    subStat.Count = r.GetUInt64(3);
-                    subStat.UniqueGamers = r.GetUInt64(4);
+                    subStat.Amount = reader.GetDecimal(2);
+                    subStat.Count = reader.GetUInt64(3);
+                    subStat.UniqueGamers = reader.GetUInt64(4);
                     jobStat.SubStats.Add(subStat);
                 }
             }
