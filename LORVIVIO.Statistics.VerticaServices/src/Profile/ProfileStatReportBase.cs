@@ -436,18 +436,17 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Profile
 
             foreach (double value in values)
             {
-                double val = value;
                 // The index is the distance from start in whole buckets; for example, with start 0
                 // and size 10, the value 47 goes to index 4. The sorted dictionary returns buckets
                 // in ascending order.
-                int index = (int) ((Math.Abs(start - val)) / bucketSize);
+                int index = (int) ((Math.Abs(start - value)) / bucketSize);
 
                 if (!result.ContainsKey(index))
                 {
                     result[index] = new ProfileStatDto(start + (index * bucketSize), bucketSize);
                 }
 
-                result[index].AddDoubleValue(val);
+                result[index].AddDoubleValue(value);
             }
 
             return result.Values.ToList();
@@ -496,15 +495,14 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Profile
 
             foreach (int value in values)
             {
-                long val = value;
-                int index = (int) ((Math.Abs(start - val)) / bucketSize);
+                int index = (int) ((Math.Abs(start - value)) / bucketSize);
 
                 if (!result.ContainsKey(index))
                 {
                     result[index] = new ProfileStatDto(start + (index * bucketSize), bucketSize);
                 }
 
-                result[index].AddLongValue(val);
+                result[index].AddLongValue(value);
             }
 
             return result.Values.ToList();
