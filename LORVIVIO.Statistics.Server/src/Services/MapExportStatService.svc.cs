@@ -976,11 +976,11 @@ namespace LORVIVIO.Statistics.Server.Services
                 ) AS temp
                 GROUP BY Username, SectionName";
 
-            NHibernate.ISQLQuery q = locator.CreateUnmanagedSQLQuery(sql);
+            NHibernate.ISQLQuery query = locator.CreateUnmanagedSQLQuery(sql);
             // AliasToBean matches result columns to properties by alias, so every alias in the SQL
             // must match a ComparativeUserSectionStat property name.
-            q.SetResultTransformer(Transformers.AliasToBean(typeof(ComparativeUserSectionStat)));
-            IList<ComparativeUserSectionStat> result = q.List<ComparativeUserSectionStat>();
+            query.SetResultTransformer(Transformers.AliasToBean(typeof(ComparativeUserSectionStat)));
+            IList<ComparativeUserSectionStat> result = query.List<ComparativeUserSectionStat>();
 
             ComparativeExportStatDtos dtos = new ComparativeExportStatDtos();
             foreach (ComparativeUserSectionStat item in result)
@@ -1023,11 +1023,11 @@ namespace LORVIVIO.Statistics.Server.Services
                 GROUP BY WEEK(e.`Start`, 1), s.MapSectionId
                 ORDER BY StartOfWeek DESC, SectionName ASC";
 
-            NHibernate.ISQLQuery q = locator.CreateUnmanagedSQLQuery(sql);
+            NHibernate.ISQLQuery query = locator.CreateUnmanagedSQLQuery(sql);
             // The aliases SectionName, AverageExportTime and StartOfWeek must match the
             // WeeklySectionStat properties, including their types.
-            q.SetResultTransformer(Transformers.AliasToBean(typeof(WeeklySectionStat)));
-            IList<WeeklySectionStat> result = q.List<WeeklySectionStat>();
+            query.SetResultTransformer(Transformers.AliasToBean(typeof(WeeklySectionStat)));
+            IList<WeeklySectionStat> result = query.List<WeeklySectionStat>();
 
             WeeklyExportStatDtos dtos = new WeeklyExportStatDtos();
             // Rows arrive newest week first, so each week's dto is added to Items the first time
