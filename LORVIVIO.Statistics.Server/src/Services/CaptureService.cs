@@ -205,25 +205,25 @@ namespace LORVIVIO.Statistics.Server.Services
             }
             
             // Create the new database capture session
-            CaptureSession dbSesion = new CaptureSession();
-            dbSesion.Build = build;
-            dbSesion.Platform = platform;
-            dbSesion.Level = level;
-            dbSesion.BuildConfig = buildConfig;
-            dbSesion.Timestamp = session.Timestamp;
-            dbSesion.ChangelistNumber = changelistNumber;
+            CaptureSession dbSession = new CaptureSession();
+            dbSession.Build = build;
+            dbSession.Platform = platform;
+            dbSession.Level = level;
+            dbSession.BuildConfig = buildConfig;
+            dbSession.Timestamp = session.Timestamp;
+            dbSession.ChangelistNumber = changelistNumber;
             
             // Initialise all of the stat collections
-            dbSesion.CpuResults = new List<CaptureCpuResult>();
-            dbSesion.DrawListResults = new List<CaptureDrawListResult>();
-            dbSesion.FpsResults = new List<CaptureFpsResult>();
-            dbSesion.FrametimeResults = new List<CaptureFrametimeResult>();
-            dbSesion.GpuResults = new List<CaptureGpuResult>();
-            dbSesion.MemoryResults = new List<CaptureMemoryResult>();
-            dbSesion.PedAndVehicleResults = new List<CapturePedAndVehicleResult>();
-            dbSesion.ScriptMemoryResults = new List<CaptureScriptMemoryResult>();
-            dbSesion.StreamingMemoryResults = new List<CaptureStreamingMemoryResult>();
-            dbSesion.ThreadResults = new List<CaptureThreadResult>();
+            dbSession.CpuResults = new List<CaptureCpuResult>();
+            dbSession.DrawListResults = new List<CaptureDrawListResult>();
+            dbSession.FpsResults = new List<CaptureFpsResult>();
+            dbSession.FrametimeResults = new List<CaptureFrametimeResult>();
+            dbSession.GpuResults = new List<CaptureGpuResult>();
+            dbSession.MemoryResults = new List<CaptureMemoryResult>();
+            dbSession.PedAndVehicleResults = new List<CapturePedAndVehicleResult>();
+            dbSession.ScriptMemoryResults = new List<CaptureScriptMemoryResult>();
+            dbSession.StreamingMemoryResults = new List<CaptureStreamingMemoryResult>();
+            dbSession.ThreadResults = new List<CaptureThreadResult>();
             
             // Each TestResults entry is one zone; Fps, Frametime, ped/vehicle and script memory
             // give one row per zone, the other kinds give zero or more.
@@ -233,38 +233,38 @@ namespace LORVIVIO.Statistics.Server.Services
                 CaptureZone zone = this.GetOrCreateNameHash<CaptureZone>(locator, results.Name);
                 
                 // Cpu Stats
-                dbSesion.CpuResults.AddRange(ProcessCpuResults(locator, dbSesion, zone, results.CpuResults));
+                dbSession.CpuResults.AddRange(ProcessCpuResults(locator, dbSession, zone, results.CpuResults));
 
                 // Draw List Stats
-                dbSesion.DrawListResults.AddRange(ProcessDrawListResults(locator, dbSesion, zone, results.DrawListResults));
+                dbSession.DrawListResults.AddRange(ProcessDrawListResults(locator, dbSession, zone, results.DrawListResults));
                 
                 // Fps Stats
-                dbSesion.FpsResults.Add(ProcessFpsResult(locator, dbSesion, zone, results.FpsResult));
+                dbSession.FpsResults.Add(ProcessFpsResult(locator, dbSession, zone, results.FpsResult));
 
                 // Frametime Stats
-                dbSesion.FrametimeResults.Add(ProcessFrametimeResult(locator, dbSesion, zone, results.FrametimeResult));
+                dbSession.FrametimeResults.Add(ProcessFrametimeResult(locator, dbSession, zone, results.FrametimeResult));
 
                 // Gpu Stats
-                dbSesion.GpuResults.AddRange(ProcessGpuResults(locator, dbSesion, zone, results.GpuResults));
+                dbSession.GpuResults.AddRange(ProcessGpuResults(locator, dbSession, zone, results.GpuResults));
 
                 // Memory Stats
-                dbSesion.MemoryResults.AddRange(ProcessMemoryResults(locator, dbSesion, zone, results.MemoryResults));
+                dbSession.MemoryResults.AddRange(ProcessMemoryResults(locator, dbSession, zone, results.MemoryResults));
 
                 // Ped and Vehicle Stats
-                dbSesion.PedAndVehicleResults.Add(ProcessPedAndVehicleResults(locator, dbSesion, zone, results.PedAndVehicleResult));
+                dbSession.PedAndVehicleResults.Add(ProcessPedAndVehicleResults(locator, dbSession, zone, results.PedAndVehicleResult));
 
                 // Script Memory Stats
-                dbSesion.ScriptMemoryResults.Add(ProcessScriptMemoryResult(locator, dbSesion, zone, results.ScriptMemResult));
+                dbSession.ScriptMemoryResults.Add(ProcessScriptMemoryResult(locator, dbSession, zone, results.ScriptMemResult));
 
                 // Streaming Memory Stats
-                dbSesion.StreamingMemoryResults.AddRange(ProcessStreamingMemoryResults(locator, dbSesion, zone, results.StreamingMemoryResults));
+                dbSession.StreamingMemoryResults.AddRange(ProcessStreamingMemoryResults(locator, dbSession, zone, results.StreamingMemoryResults));
 
                 // Thread stats
-                dbSesion.ThreadResults.AddRange(ProcessThreadResults(locator, dbSesion, zone, results.ThreadResults));
+                dbSession.ThreadResults.AddRange(ProcessThreadResults(locator, dbSession, zone, results.ThreadResults));
             }
             
             // Save the database session to the database.
-            locator.Save<CaptureSession>(dbSesion);
+            locator.Save<CaptureSession>(dbSession);
         }
 
         /// <summary>
@@ -306,63 +306,63 @@ namespace LORVIVIO.Statistics.Server.Services
             }
 
             // Create the new database capture session
-            CaptureSession dbSesion = new CaptureSession();
-            dbSesion.PerfStats = true;
-            dbSesion.Build = build;
-            dbSesion.Platform = platform;
-            dbSesion.Level = level;
-            dbSesion.BuildConfig = buildConfig;
-            dbSesion.Timestamp = session.Timestamp;
+            CaptureSession dbSession = new CaptureSession();
+            dbSession.PerfStats = true;
+            dbSession.Build = build;
+            dbSession.Platform = platform;
+            dbSession.Level = level;
+            dbSession.BuildConfig = buildConfig;
+            dbSession.Timestamp = session.Timestamp;
 
             // Initialise all of the stat collections
-            dbSesion.CpuResults = new List<CaptureCpuResult>();
-            dbSesion.DrawListResults = new List<CaptureDrawListResult>();
-            dbSesion.FpsResults = new List<CaptureFpsResult>();
-            dbSesion.FrametimeResults = new List<CaptureFrametimeResult>();
-            dbSesion.GpuResults = new List<CaptureGpuResult>();
-            dbSesion.MemoryResults = new List<CaptureMemoryResult>();
-            dbSesion.PedAndVehicleResults = new List<CapturePedAndVehicleResult>();
-            dbSesion.ScriptMemoryResults = new List<CaptureScriptMemoryResult>();
-            dbSesion.StreamingMemoryResults = new List<CaptureStreamingMemoryResult>();
-            dbSesion.ThreadResults = new List<CaptureThreadResult>();
+            dbSession.CpuResults = new List<CaptureCpuResult>();
+            dbSession.DrawListResults = new List<CaptureDrawListResult>();
+            dbSession.FpsResults = new List<CaptureFpsResult>();
+            dbSession.FrametimeResults = new List<CaptureFrametimeResult>();
+            dbSession.GpuResults = new List<CaptureGpuResult>();
+            dbSession.MemoryResults = new List<CaptureMemoryResult>();
+            dbSession.PedAndVehicleResults = new List<CapturePedAndVehicleResult>();
+            dbSession.ScriptMemoryResults = new List<CaptureScriptMemoryResult>();
+            dbSession.StreamingMemoryResults = new List<CaptureStreamingMemoryResult>();
+            dbSession.ThreadResults = new List<CaptureThreadResult>();
 
             foreach (TestResults results in session.TestResults)
             {
                 CaptureZone zone = this.GetOrCreateNameHash<CaptureZone>(locator, results.Name);
 
                 // Cpu Stats
-                dbSesion.CpuResults.AddRange(ProcessCpuResults(locator, dbSesion, zone, results.CpuResults));
+                dbSession.CpuResults.AddRange(ProcessCpuResults(locator, dbSession, zone, results.CpuResults));
 
                 // Draw List Stats
-                dbSesion.DrawListResults.AddRange(ProcessDrawListResults(locator, dbSesion, zone, results.DrawListResults));
+                dbSession.DrawListResults.AddRange(ProcessDrawListResults(locator, dbSession, zone, results.DrawListResults));
                 
                 // Fps Stats
-                dbSesion.FpsResults.Add(ProcessFpsResult(locator, dbSesion, zone, results.FpsResult));
+                dbSession.FpsResults.Add(ProcessFpsResult(locator, dbSession, zone, results.FpsResult));
 
                 // Frametime Stats
-                dbSesion.FrametimeResults.Add(ProcessFrametimeResult(locator, dbSesion, zone, results.FrametimeResult));
+                dbSession.FrametimeResults.Add(ProcessFrametimeResult(locator, dbSession, zone, results.FrametimeResult));
 
                 // Gpu Stats
-                dbSesion.GpuResults.AddRange(ProcessGpuResults(locator, dbSesion, zone, results.GpuResults));
+                dbSession.GpuResults.AddRange(ProcessGpuResults(locator, dbSession, zone, results.GpuResults));
 
                 // Memory Stats
-                dbSesion.MemoryResults.AddRange(ProcessMemoryResults(locator, dbSesion, zone, results.MemoryResults));
+                dbSession.MemoryResults.AddRange(ProcessMemoryResults(locator, dbSession, zone, results.MemoryResults));
 
                 // Ped and Vehicle Stats
-                dbSesion.PedAndVehicleResults.Add(ProcessPedAndVehicleResults(locator, dbSesion, zone, results.PedAndVehicleResult));
+                dbSession.PedAndVehicleResults.Add(ProcessPedAndVehicleResults(locator, dbSession, zone, results.PedAndVehicleResult));
 
                 // Script Memory Stats
-                dbSesion.ScriptMemoryResults.Add(ProcessScriptMemoryResult(locator, dbSesion, zone, results.ScriptMemResult));
+                dbSession.ScriptMemoryResults.Add(ProcessScriptMemoryResult(locator, dbSession, zone, results.ScriptMemResult));
 
                 // Streaming Memory Stats
-                dbSesion.StreamingMemoryResults.AddRange(ProcessStreamingMemoryResults(locator, dbSesion, zone, results.StreamingMemoryResults));
+                dbSession.StreamingMemoryResults.AddRange(ProcessStreamingMemoryResults(locator, dbSession, zone, results.StreamingMemoryResults));
 
                 // Thread stats
-                dbSesion.ThreadResults.AddRange(ProcessThreadResults(locator, dbSesion, zone, results.ThreadResults));
+                dbSession.ThreadResults.AddRange(ProcessThreadResults(locator, dbSession, zone, results.ThreadResults));
             }
 
             // Save the database session to the database.
-            locator.Save(dbSesion);
+            locator.Save(dbSession);
         }
 
         private IEnumerable<uint> RetrieveChangelistsCommand(IRepositoryLocator locator)
