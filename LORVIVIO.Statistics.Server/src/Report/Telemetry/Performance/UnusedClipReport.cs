@@ -105,8 +105,8 @@ namespace LORVIVIO.Statistics.Server.Report.Telemetry.Performance
             IClipDictionaryStatRepository clipDictionaryStatRepository = ((IClipDictionaryStatRepository)locator.GetRepository<ClipDictionaryStat>());
             // The source build is looked up by its identifier. The clip dictionaries from that
             // build make up the full set the usage data is compared against.
-            Build b = locator.GetAssetByIdentifier<Build>(this.SourceBuildIdentifier, true);
-            IEnumerable<ClipDictionaryStat> clipDictionaries = clipDictionaryStatRepository.GetStatsForBuild(b, true, false);
+            Build sourceBuild = locator.GetAssetByIdentifier<Build>(this.SourceBuildIdentifier, true);
+            IEnumerable<ClipDictionaryStat> clipDictionaries = clipDictionaryStatRepository.GetStatsForBuild(sourceBuild, true, false);
 
             List<ClipUsageStat> results = new List<ClipUsageStat>();
             Console.WriteLine("Clip Dictionaries: {0}", clipDictionaries.Count());
