@@ -85,13 +85,13 @@ namespace LORVIVIO.Statistics.Server.Report.Capture
         /// </summary>
         private void UpdateCpuNames(HistoricalCpuResults results, IRepositoryLocator locator, ILog log)
         {
-            DetachedCriteria setCritera = DetachedCriteria.For<CaptureCpuSet>();
-            IList<CaptureCpuSet> cpuSets = locator.FindAll<CaptureCpuSet>(setCritera);
+            DetachedCriteria setCriteria = DetachedCriteria.For<CaptureCpuSet>();
+            IList<CaptureCpuSet> cpuSets = locator.FindAll<CaptureCpuSet>(setCriteria);
             IDictionary<String, String> setDict =
                 cpuSets.ToDictionary(item => item.Hash.ToString(), item => (String)item.Name);
 
-            DetachedCriteria metricCritera = DetachedCriteria.For<CaptureCpuMetric>();
-            IList<CaptureCpuMetric> cpuMetrics = locator.FindAll<CaptureCpuMetric>(metricCritera);
+            DetachedCriteria metricCriteria = DetachedCriteria.For<CaptureCpuMetric>();
+            IList<CaptureCpuMetric> cpuMetrics = locator.FindAll<CaptureCpuMetric>(metricCriteria);
             IDictionary<String, String> metricDict =
                 cpuMetrics.ToDictionary(item => item.Hash.ToString(), item => (String)item.Name);
 
@@ -163,10 +163,10 @@ namespace LORVIVIO.Statistics.Server.Report.Capture
 
         private void UpdateThreadNames(HistoricalThreadResults results, IRepositoryLocator locator, ILog log)
         {
-            DetachedCriteria threadCritera = DetachedCriteria.For<CaptureThreadName>();
-            IList<CaptureThreadName> cpuSets = locator.FindAll<CaptureThreadName>(threadCritera);
+            DetachedCriteria threadCriteria = DetachedCriteria.For<CaptureThreadName>();
+            IList<CaptureThreadName> threadNames = locator.FindAll<CaptureThreadName>(threadCriteria);
             IDictionary<String, String> nameDict =
-                cpuSets.ToDictionary(item => item.Hash.ToString(), item => (String)item.Name);
+                threadNames.ToDictionary(item => item.Hash.ToString(), item => (String)item.Name);
 
             List<KeyValuePair<String, String>> replacements = new List<KeyValuePair<String, String>>();
             foreach (String key in results.Results.Keys)

@@ -170,10 +170,10 @@ namespace LORVIVIO.Statistics.Server.Report.ResourceStats
             // This condition must mirror the one that appended :resourceNameIds.
             if (ResourceNames.Any())
             {
-                IGameAssetRepository<ResourceName> resouceNameRepo = (IGameAssetRepository<ResourceName>)locator.GetRepository<ResourceName>();
+                IGameAssetRepository<ResourceName> resourceNameRepo = (IGameAssetRepository<ResourceName>)locator.GetRepository<ResourceName>();
                 // GetByName may give null for an unknown name, and reading its Id would then
                 // throw.
-                List<ResourceName> resourceNames = ResourceNames.Select(item => resouceNameRepo.GetByName(item)).ToList();
+                List<ResourceName> resourceNames = ResourceNames.Select(item => resourceNameRepo.GetByName(item)).ToList();
                 query.SetParameterList("resourceNameIds", resourceNames.Select(item => item.Id).ToList());
             }
 
