@@ -141,8 +141,7 @@ namespace LORVIVIO.Statistics.Server.Extensions
                     // argument makes an unknown type throw instead of returning null.
                     Type type = Type.GetType(reader.ReadString(), true);
                     DataContractSerializer serializer = new DataContractSerializer(type);
-                    Object entry = serializer.ReadObject(fs);
-                    return entry;
+                    return serializer.ReadObject(fs);
                 }
             }
             catch (Exception ex)
@@ -295,9 +294,7 @@ namespace LORVIVIO.Statistics.Server.Extensions
                         strings.Add(String.Format("{0}:{1}", item.Key.Name, item.Value));
                     }
                 }
-                string hash = GetMd5Hash(md5Hash, String.Join(";", strings));
-
-                return hash;
+                return GetMd5Hash(md5Hash, String.Join(";", strings));
             }
         }
 

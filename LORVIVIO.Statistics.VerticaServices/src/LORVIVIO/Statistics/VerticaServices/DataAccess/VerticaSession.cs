@@ -77,9 +77,9 @@ namespace LORVIVIO.Statistics.VerticaServices.DataAccess
         {
             // This is an iterator, so nothing here runs until the caller starts enumerating.
             // ProfileEnd is reached only if the caller enumerates to the end.
-            this.m_log.Profile("RetrieveAll", new object[0]);
-            this.m_log.Debug(query.GetQueryString(), new object[0]);
-            ulong num = 0;
+            this.m_log.Profile("RetrieveAll");
+            this.m_log.Debug(query.GetQueryString());
+            ulong rowCount = 0;
             VerticaCommand verticaCommand = this.m_connection.CreateCommand();
             verticaCommand.CommandText = query.GetQueryString();
             // The command and reader are disposed when the enumeration ends or is disposed early.
@@ -118,7 +118,7 @@ namespace LORVIVIO.Statistics.VerticaServices.DataAccess
                         object value = GetValueOfType(reader, idx, info.PropertyType);
                         info.SetValue(result, value, null);
                     }
-                    num++;
+                    rowCount++;
                     yield return result;
                 }
             }
@@ -128,7 +128,7 @@ namespace LORVIVIO.Statistics.VerticaServices.DataAccess
                 {
                     // Lets not bother looking up property names - just get a value
                     // back as the right type.
-                    ++num;
+                    ++rowCount;
                     // For value types, only column 0 is read; any extra columns are ignored and
                     // not validated.
                     yield return (T)this.GetValueOfType(reader, 0, returnType);
@@ -142,10 +142,7 @@ namespace LORVIVIO.Statistics.VerticaServices.DataAccess
             }
             }
 
-            this.m_log.Message("{0} results returned.", new object[1]
-            {
-        (object) num
-            });
+            this.m_log.Message("{0} results returned.", rowCount);
             this.m_log.ProfileEnd();
         }
 
@@ -161,8 +158,8 @@ namespace LORVIVIO.Statistics.VerticaServices.DataAccess
         public T RetrieveSingleRow<T>(IQuery query)
             where T : new()
         {
-            this.m_log.Profile("RetrieveSingleRow", new object[0]);
-            this.m_log.Debug(query.GetQueryString(), new object[0]);
+            this.m_log.Profile("RetrieveSingleRow");
+            this.m_log.Debug(query.GetQueryString());
             VerticaCommand verticaCommand = this.m_connection.CreateCommand();
             verticaCommand.CommandText = query.GetQueryString();
             using (verticaCommand)
@@ -215,21 +212,20 @@ namespace LORVIVIO.Statistics.VerticaServices.DataAccess
         /// <returns>Scalar value of type T from the query result.</returns>
         public T RetrieveScalar<T>(IQuery query)
         {
-            this.m_log.Profile("RetrieveScalar", new object[0]);
-            this.m_log.Debug(query.GetQueryString(), new object[0]);
+            this.m_log.Profile("RetrieveScalar");
+            this.m_log.Debug(query.GetQueryString());
             VerticaCommand verticaCommand = this.m_connection.CreateCommand();
             verticaCommand.CommandText = query.GetQueryString();
-            object obj = verticaCommand.ExecuteScalar();
+            object scalar = verticaCommand.ExecuteScalar();
             // ExecuteScalar can give null or DBNull for an empty or NULL result; both come back
             // as default(T).
-            if (obj == null || obj is DBNull)
+            if (scalar == null || scalar is DBNull)
             {
                 this.m_log.ProfileEnd();
                 return default(T);
             }
-            Type type = obj.GetType();
             this.m_log.ProfileEnd();
-            return (T)obj;
+            return (T)scalar;
         }
         #endregion ISession Functions
 
