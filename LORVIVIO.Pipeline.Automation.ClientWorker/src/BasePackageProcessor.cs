@@ -512,7 +512,7 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
 
                     using (ZipFile zipFile = new ZipFile())
                     {
-                        // CL #570399  -  Ensure pack file is uploaded from export folder
+                        // Ensure pack file is uploaded from export folder
                         String tempDir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
                         Directory.CreateDirectory(tempDir);
                         String exportDir = null;

@@ -345,7 +345,7 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
                                 memoryBuckets.Add(memoryBucket);
                                 memoryBucketIndex++;
 
-                                //Redmine 961313.  The pools aren't added until a little later in the game.
+                                //The pools aren't added until a little later in the game.
                                 //So break early to avoid parsing errors.
                                 if (memoryBucketIndex == MemBucketNames.Count())
                                     break;
