@@ -242,7 +242,7 @@ namespace LORVIVIO.Pipeline.Automation.ServerHost.Tasks
                 String monitoringPath = locationElem.Attribute("path").Value;
 
                 // Context: we can monitor core or dlc branches via the monitoring file.  Branches need to also be represented
-                // per-project so we support environment depedency resolution here via these configuration objects (see url:bugstar:1271359).
+                // per-project so we support environment depedency resolution here via these configuration objects.
 
                 if (logMonitoringPaths)
                 {
