@@ -991,7 +991,7 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
             string description = string.Format("Processed at: {0}\nThis is an automated submission [Asset Pipeline 3.0].", CurrentAssetBuilderJob.ProcessedAt);
             IEnumerable<uint> changelistNumbers = CurrentAssetBuilderJob.Trigger.ChangelistNumbers();
             IEnumerable<String> descriptions = CurrentAssetBuilderJob.Trigger.Descriptions();
-            IEnumerable<String> triggeringFiles = ((LORVIVIO.Pipeline.Automation.Common.Jobs.Job)CurrentAssetBuilderJob).Trigger.TriggeringFiles();
+            IEnumerable<String> triggeringFiles = CurrentAssetBuilderJob.Trigger.TriggeringFiles();
             IEnumerable<String> usernames = CurrentAssetBuilderJob.Trigger.Usernames();
             if (changelistNumbers.Any())
             {

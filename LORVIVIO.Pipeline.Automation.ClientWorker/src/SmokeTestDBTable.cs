@@ -179,7 +179,7 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
             SqlCommand checkDBCommand = new SqlCommand(strCheckDB, sqlConnection);
             // A null TableName is sent as an empty string, because AddWithValue with null gives a
             // parameter with no value set.
-            checkDBCommand.Parameters.AddWithValue("@TableName", (object)this.TableName ?? String.Empty);
+            checkDBCommand.Parameters.AddWithValue("@TableName", this.TableName ?? String.Empty);
             SmokeTestDBTable.LogSQL(log, checkDBCommand);
             SqlDataReader result = checkDBCommand.ExecuteReader();
 
