@@ -115,7 +115,7 @@ namespace LORVIVIO.Pipeline.Automation.Common.Triggers
         public ChangelistTrigger(Changelist change, IEnumerable<String> files, IEnumerable<String> monitoredPaths, Guid triggerId)
             : base(files ?? change.Files, triggerId, change.Time)
         {
-            this.Changelist = (uint)change.Number;
+            this.Changelist = change.Number;
             this.Username = change.Username;
             this.Description = change.Description;
             this.MonitoredPaths = (monitoredPaths ?? Enumerable.Empty<String>()).ToList();
