@@ -863,8 +863,7 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
             this.Log.MessageCtx(LOG_CTX, "<*******************************> ");
 
             this.Log.ProfileCtx(LOG_CTX, "Prebuild");
-            bool result = this.ExecutePrebuild(job, ref bIsClean);
-            return result;
+            return this.ExecutePrebuild(job, ref bIsClean);
         }
 
         protected bool Postbuild(IJob job)
@@ -881,8 +880,7 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
             this.Log.MessageCtx(LOG_CTX, "<*******************************> ");
 
             this.Log.ProfileCtx(LOG_CTX, "Postbuild");
-            bool result = this.ExecutePostbuild(job);
-            return result;
+            return this.ExecutePostbuild(job);
         }
 
         protected bool ExecutePrebuild(IJob job, ref bool bIsClean)

@@ -435,16 +435,12 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
 
         private Int32 TotalErrors()
         {
-            int totalErrors = this.NumErrors.Sum();
-
-            return totalErrors;
+            return this.NumErrors.Sum();
         }
 
         private Int32 TotalWarnings()
         {
-            int totalWarnings = this.NumWarnings.Sum();
-
-            return totalWarnings;
+            return this.NumWarnings.Sum();
         }
 
         private void InitialiseBuildEnvironment(IUniversalLog log)
@@ -1020,9 +1016,7 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
                     return null;
             }
 
-            ProcessStartInfo startInfo = CreateProcess(log, job, BuildEnvironment, exe, arguments);
-
-            return startInfo;
+            return CreateProcess(log, job, BuildEnvironment, exe, arguments);
         }
 
         private void ParseLine(IUniversalLog log, String line)

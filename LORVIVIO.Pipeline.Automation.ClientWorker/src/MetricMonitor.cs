@@ -170,8 +170,7 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
         }
         protected override String AppendMailSubject(int locationIndex)
         {
-            String retVal = String.Format(" v{0} CL{1}", LocationPerfMetrics[locationIndex].BuildVersion, LocationPerfMetrics[locationIndex].CL);
-            return retVal;
+            return String.Format(" v{0} CL{1}", LocationPerfMetrics[locationIndex].BuildVersion, LocationPerfMetrics[locationIndex].CL);
         }
         /// <summary>
         /// Return the first test that crashed (so we can grab it's log and create a report).

@@ -322,8 +322,7 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
         private int TotalErrors()
         {
             // Sum across all stages, including Finalise, which never receives counts.
-            int total = NumErrors.Sum();
-            return total;
+            return NumErrors.Sum();
         }
 
         /// <summary>
@@ -332,8 +331,7 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
         /// <returns></returns>
         private int TotalWarnings()
         {
-            int total = NumWarnings.Sum();
-            return total;
+            return NumWarnings.Sum();
         }
 
         /// <summary>
@@ -649,9 +647,7 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
                     return null;
             }
 
-            ProcessStartInfo info = base.CreateProcess(log, job, BuildEnvironment, toolPath, startArgs);
-
-            return info;
+            return base.CreateProcess(log, job, BuildEnvironment, toolPath, startArgs);
         }
 
         /// <summary>
