@@ -23,8 +23,7 @@ namespace LORVIVIO.Pipeline.Automation.Common.JobFactories
         /// </summary>
         public static CodeBuilder2Job CreateJob(IBranch branch, XElement xelement)
         {
-            CodeBuilder2Job job = CreateUsingActivator(branch, xelement);
-            return job;
+            return CreateUsingActivator(branch, xelement);
         }
 
 
@@ -195,8 +194,7 @@ namespace LORVIVIO.Pipeline.Automation.Common.JobFactories
             Guid id = Guid.NewGuid();
             // Creation time is recorded in UTC.
             var now = DateTime.Now.ToUniversalTime();
-            var autoConvert = CreateNonPublicUsingActivator(new object[] { triggers, solutionItem, branch, id, now });
-            return autoConvert;
+            return CreateNonPublicUsingActivator(new object[] { triggers, solutionItem, branch, id, now });
         }
         private static CodeBuilder2Job CreateUsingActivator(Changelist change,
                                                             IEnumerable<string> pathnamesToProcess,
@@ -222,8 +220,7 @@ namespace LORVIVIO.Pipeline.Automation.Common.JobFactories
 
         private static CodeBuilder2Job CreateUsingActivator(IBranch branch, XElement xelement)
         {
-            CodeBuilder2Job autoConvert = CreateNonPublicUsingActivator(new object[] { branch, xelement });
-            return autoConvert;
+            return CreateNonPublicUsingActivator(new object[] { branch, xelement });
         }
 
         /// <summary>

@@ -93,9 +93,7 @@ namespace LORVIVIO.Pipeline.Automation.Common.Jobs
                 }
             }
 
-            string friendlyString = String.Format("{0} CL:{1}", base.ToString(), changeListString);
-
-            return friendlyString;
+            return String.Format("{0} CL:{1}", base.ToString(), changeListString);
         }
         #endregion // Overrides
 

@@ -1228,8 +1228,7 @@ namespace LORVIVIO.Pipeline.Automation.Common.Tasks
                 IBugNotification bugNotification =
                     new BugNotification(Log, job, jobResults, workerUri, workerGuid, logFilename, this.Options, bugClient, bugstarConfig);
 
-                IEnumerable<UInt32> bugIds = bugNotification.Create(BugRecipients);
-                return bugIds;
+                return bugNotification.Create(BugRecipients);
             }
             catch (Exception ex)
             {
