@@ -211,8 +211,7 @@ namespace LORVIVIO.Pipeline.Automation.Consumers
                 {
                     try
                     {
-                        bool result = client.EnqueueJob(job);
-                        return (result);
+                        return client.EnqueueJob(job);
                     }
                     catch(Exception ex)
                     {

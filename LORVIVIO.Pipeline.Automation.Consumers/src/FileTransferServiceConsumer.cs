@@ -367,8 +367,7 @@ namespace LORVIVIO.Pipeline.Automation.Consumers
                     {
                         // The whole job object goes to the service, not only its ID as in the
                         // other calls.
-                        String directory = proxy.GetClientFileDirectory(job);
-                        return (directory);
+                        return proxy.GetClientFileDirectory(job);
                     }
                     catch (Exception ex)
                     {
