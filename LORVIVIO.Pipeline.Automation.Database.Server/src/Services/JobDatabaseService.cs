@@ -174,8 +174,7 @@ namespace LORVIVIO.Pipeline.Automation.Database.Server.Services
         {
             DetachedCriteria criteria = DetachedCriteria.For<JobModel>();
             criteria = BuildLimit(criteria, server, limit, offset, from, to);
-            IList<JobModel> jobs = locator.FindAll<JobModel>(criteria).ToList<JobModel>();
-            return jobs;
+            return locator.FindAll<JobModel>(criteria).ToList<JobModel>();
         }
         private IList<JobModel> GetAllJobsByTypeCommand(IRepositoryLocator locator, Type type, string server, int limit, int offset, DateTime from, DateTime to)
         {
@@ -183,8 +182,7 @@ namespace LORVIVIO.Pipeline.Automation.Database.Server.Services
             // results are still read back as JobModel.
             DetachedCriteria criteria = DetachedCriteria.For(type);
             criteria = BuildLimit(criteria, server, limit, offset, from, to);
-            IList<JobModel> jobs = locator.FindAll<JobModel>(criteria).ToList<JobModel>();
-            return jobs;
+            return locator.FindAll<JobModel>(criteria).ToList<JobModel>();
         }
         private IList<JobModel> GetAllJobsForProcessingHostCommand(IRepositoryLocator locator, String host, int limit, int offset, DateTime from, DateTime to)
         {
@@ -194,8 +192,7 @@ namespace LORVIVIO.Pipeline.Automation.Database.Server.Services
             // also disabled because default dates are passed in.
             criteria = BuildLimit(criteria, String.Empty, limit, offset, from, to);
 
-            IList<JobModel> jobs = locator.FindAll<JobModel>(criteria).ToList<JobModel>();
-            return jobs;
+            return locator.FindAll<JobModel>(criteria).ToList<JobModel>();
         }
         private JobModel GetJobCommand(IRepositoryLocator locator, String id)
         {
@@ -203,15 +200,13 @@ namespace LORVIVIO.Pipeline.Automation.Database.Server.Services
             // new Guid throws FormatException for an id that is not a valid GUID string, and
             // ArgumentNullException for null.
             criteria.Add(Restrictions.Eq("ID", new Guid(id)));
-            JobModel job = locator.FindOne<JobModel>(criteria);
-            return job;
+            return locator.FindOne<JobModel>(criteria);
         }
         private JobResultModel GetJobResultCommand(IRepositoryLocator locator, string id)
         {
             DetachedCriteria criteria = DetachedCriteria.For(typeof(JobResultModel));
             criteria.Add(Restrictions.Eq("JobId", new Guid(id)));
-            JobResultModel job = locator.FindOne<JobResultModel>(criteria);
-            return job;
+            return locator.FindOne<JobResultModel>(criteria);
         }
         private void CreateJobCommand(IRepositoryLocator locator, JobModel job)
         {
