@@ -368,8 +368,7 @@ namespace LORVIVIO.Pipeline.Automation.ServerHost.Tasks
             // Returns null when no dispatch scheme file is configured.
             if (this.Parameters.ContainsKey(PARAM_DISPATCH_SCHEME_FILE))
             {
-                String jobManagementFilename = this.Config.Environment.Subst((String)this.Parameters[PARAM_DISPATCH_SCHEME_FILE]);
-                return jobManagementFilename;
+                return this.Config.Environment.Subst((String)this.Parameters[PARAM_DISPATCH_SCHEME_FILE]);
             }
             return null;
         }

@@ -461,8 +461,7 @@ namespace LORVIVIO.Pipeline.Automation.ServerHost.Tasks
 
         public string GetJobManagementFile()
         {
-            String dispatcherScheme = Config.Environment.Subst((String)Parameters[PARAM_DISPATCH_SCHEME_FILE]);
-            return dispatcherScheme;
+            return Config.Environment.Subst((String)Parameters[PARAM_DISPATCH_SCHEME_FILE]);
         }
 
         public override void JobCompleted(IJob job, IEnumerable<IJobResult> jobResults)

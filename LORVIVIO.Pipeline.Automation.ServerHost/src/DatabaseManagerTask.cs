@@ -97,8 +97,7 @@ namespace LORVIVIO.Pipeline.Automation.ServerHost.Tasks
         /// <returns></returns>
         public override TaskStatus Status()
         {
-            TaskStatus status = new TaskStatus(this);
-            return status;
+            return new TaskStatus(this);
         }
 
         /// <summary>

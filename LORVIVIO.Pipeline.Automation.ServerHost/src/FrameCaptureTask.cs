@@ -218,8 +218,7 @@ namespace LORVIVIO.Pipeline.Automation.ServerHost.Tasks
             // the first pending job is handed to any caller.
             lock (Jobs)
             {
-                IJob job = PendingJobs.FirstOrDefault();
-                return (job);
+                return PendingJobs.FirstOrDefault();
             }
         }
         #endregion // IMonitoringTask Methods
