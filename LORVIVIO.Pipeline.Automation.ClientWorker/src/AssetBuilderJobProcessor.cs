@@ -1488,9 +1488,9 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
                         {
                             // For example, "//depot/assets/textures" becomes
                             // "//depot/assets/textures/...".
-                            String dird = String.Format("{0}/...", d);
-                            log.MessageCtx(LOG_CTX, "\tSyncing directory {0}", dird);
-                            ddeps.Add(dird);
+                            String recursivePath = String.Format("{0}/...", d);
+                            log.MessageCtx(LOG_CTX, "\tSyncing directory {0}", recursivePath);
+                            ddeps.Add(recursivePath);
                         }
                     }
 

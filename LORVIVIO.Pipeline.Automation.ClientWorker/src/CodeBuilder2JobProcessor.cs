@@ -683,17 +683,17 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
                         string codeSync = Options.Branch.Environment.Subst("$(code)/");
                         string rageCodeSync = Options.Branch.Environment.Subst("$(ragecode)/");
 
-                        var flogsRes = p4.Run("changes", new string[] { "-s", "submitted","-m", "1",
+                        var changesResult = p4.Run("changes", new string[] { "-s", "submitted","-m", "1",
                             String.Concat(codeSync, "..."), String.Concat(rageCodeSync, "...") });
 
                         // The sync to the newest submitted changelist happens only when the
                         // changes query returns more than one record. Both roots are then synced
                         // to the higher of the first two changelist numbers, so code and rage code
                         // come from the same point.
-                        if(flogsRes.Records.Length > 1)
+                        if(changesResult.Records.Length > 1)
                         {
-                            int cl0 = int.Parse(flogsRes.Records[0]["change"]);
-                            int cl1 = int.Parse(flogsRes.Records[1]["change"]);
+                            int cl0 = int.Parse(changesResult.Records[0]["change"]);
+                            int cl1 = int.Parse(changesResult.Records[1]["change"]);
 
                             int currentHighestCLCode = Math.Max(cl0, cl1);
 

@@ -593,13 +593,13 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
             {
                 log.ErrorCtx(LOG_CTX, "Error Cutscene RPF Builder job processor was not able to determine which branch ALL files belong to ( files for creating batch now follow )");
 
-                int num = 0;
+                int mappingIndex = 0;
                 int numFileMappings = fileMappings.Count();
                 foreach (FileMapping mapping in fileMappings)
                 {
                     log.ErrorCtx(LOG_CTX, "({0}/{1}) File could not be batched: Mapped?: '{2}' Depot: '{3}' Client: '{4}' Local: '{5}'",
-                                              num, numFileMappings, mapping.Mapped, mapping.DepotFilename, mapping.ClientFilename, mapping.LocalFilename);
-                    ++num;
+                                              mappingIndex, numFileMappings, mapping.Mapped, mapping.DepotFilename, mapping.ClientFilename, mapping.LocalFilename);
+                    ++mappingIndex;
                 }
 
                 result = false;

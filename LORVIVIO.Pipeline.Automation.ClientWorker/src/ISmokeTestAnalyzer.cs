@@ -280,23 +280,23 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
                     {
                         Log.MessageCtx(LOG_CTX, "LaunchListedTools {0}", unesc_lower);
 
-                        StringBuilder argsbuil = new StringBuilder();
+                        StringBuilder argsBuilder = new StringBuilder();
                         for (int i = 1; i < elements.Count(); i++)
                         {
-                            if (argsbuil.Length > 0)
-                                argsbuil.Append(' ');
-                            argsbuil.Append(elements[i]);
+                            if (argsBuilder.Length > 0)
+                                argsBuilder.Append(' ');
+                            argsBuilder.Append(elements[i]);
                         }
 
                         try
                         {
                             // A start failure is logged and the loop moves on to the next tool, so
                             // one bad entry never stops the others from launching.
-                            Process.Start(elements[0], argsbuil.ToString());
+                            Process.Start(elements[0], argsBuilder.ToString());
                         }
                         catch (System.Exception ex)
                         {
-                            Log.MessageCtx(LOG_CTX, "LaunchListedTools exception process.start {0} {1}", argsbuil.ToString(), ex.ToString());
+                            Log.MessageCtx(LOG_CTX, "LaunchListedTools exception process.start {0} {1}", argsBuilder.ToString(), ex.ToString());
                         }
                     }
                 }
