@@ -130,13 +130,13 @@ namespace LORVIVIO.Pipeline.Automation.Common.JobFactories
 
                 // Prebuild and postbuild commands, labels and priority come only from the first
                 // job; values on the other jobs are not checked and are dropped.
-                var not1st = jobsToConsume.First();
-                var prebuildCommands = not1st.PrebuildCommands;
-                var postbuildCommands = not1st.PostbuildCommands;
-                var labels = not1st.Labels;
+                var firstJob = jobsToConsume.First();
+                var prebuildCommands = firstJob.PrebuildCommands;
+                var postbuildCommands = firstJob.PostbuildCommands;
+                var labels = firstJob.Labels;
                 // The merged job's priority is flipped from the first job: Normal becomes High,
                 // and any other value becomes Normal.
-                Priority priority = (not1st.Priority == JobPriority.Normal) ? Priority.High : Priority.Normal;
+                Priority priority = (firstJob.Priority == JobPriority.Normal) ? Priority.High : Priority.Normal;
                 // Every consumed job's trigger is carried into the merged job, so one job stands
                 // for all the triggers it replaces.
                 IEnumerable<ITrigger> triggers = jobsToConsume.Select(j => j.Trigger);
