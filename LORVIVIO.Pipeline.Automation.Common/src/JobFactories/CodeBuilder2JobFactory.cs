@@ -77,7 +77,7 @@ namespace LORVIVIO.Pipeline.Automation.Common.JobFactories
                     SolutionItem solution = (SolutionItem)item;
                     Log.MessageCtx(LOG_CTX, "Creating CodeBuilder2Job ({0}/{1}) for {2} from changelist {3} : ({4,12}|{5,-12}) : \t{6}", jobIndex + 1, countOfJobsToCreate, dispatchGroup.MachineName, changelist.Number, solution.Platform, solution.BuildConfig, solution.SolutionFilename);
 
-                    CodeBuilder2Job autoConvert = CreateUsingActivator( changelist,
+                    CodeBuilder2Job job = CreateUsingActivator( changelist,
                                                                         filenames,
                                                                         solution, 
                                                                         branch, 
@@ -86,7 +86,7 @@ namespace LORVIVIO.Pipeline.Automation.Common.JobFactories
                                                                         item.PostbuildCommands,
                                                                         item.Labels,
                                                                         triggerId);
-                    result.Add(autoConvert);                                                                                                      
+                    result.Add(job);                                                                                                      
                     ++jobIndex;
 
                 }
@@ -168,11 +168,11 @@ namespace LORVIVIO.Pipeline.Automation.Common.JobFactories
                     return null;
                 }
 
-                CodeBuilder2Job autoConvert = CreateUsingActivator(triggers, si, jobbranch);
+                CodeBuilder2Job consumingJob = CreateUsingActivator(triggers, si, jobbranch);
                 // jobsConsumed is set only on success, so a caller should remove queued jobs only
                 // when a non-null job is returned.
                 jobsConsumed = jobsToConsume;
-                return autoConvert;
+                return consumingJob;
             }
             catch (System.InvalidOperationException e)
             {

@@ -309,14 +309,14 @@ namespace LORVIVIO.Pipeline.Automation.Common.JobManagement
                         Boolean.Parse(itemElement.Attribute("monitor_paths").Value) : true;
                     labels = (itemElement.Attribute("labels") != null) ?
                         itemElement.Attribute("labels").Value : String.Empty;
-                    IEnumerable<String> parsedLabels2 = labels.Split(',').Select(p => p.Trim());
-                    IEnumerable<String> parsedConfigs2 = configurations.Split(',').Select(p => p.Trim());
+                    IEnumerable<String> scriptParsedLabels = labels.Split(',').Select(p => p.Trim());
+                    IEnumerable<String> scriptParsedConfigs = configurations.Split(',').Select(p => p.Trim());
                     // One ScriptProjectItem is built for each non-empty configuration. An absent
                     // alias is passed as null, and monitor_paths defaults to true.
-                    foreach (String config in parsedConfigs2.Where(bc => !String.IsNullOrEmpty(bc)))
+                    foreach (String config in scriptParsedConfigs.Where(bc => !String.IsNullOrEmpty(bc)))
                     {
                         item = new ScriptProjectItem(scriptProjectFilename, priority, config, tool, rebuild,
-                            preBuildCommands, postBuildCommands, parsedLabels2, skipConsume, postJobNotify, monitor,
+                            preBuildCommands, postBuildCommands, scriptParsedLabels, skipConsume, postJobNotify, monitor,
                             alias);
                         items.Add(item);
                     }
@@ -359,22 +359,22 @@ namespace LORVIVIO.Pipeline.Automation.Common.JobManagement
                     // DLC projects below.
                     string expandedPath = LORVIVIO.SourceControl.Perforce.Util.AsciiExpansion.Expand(regExFilename);
                     string expandedParsedPath = this.CommandOptions.Branch.Environment.Subst(expandedPath).Replace("/", "\\");
-                    ICollection<String> paths2 = new List<string>(new String[] { expandedParsedPath });
+                    ICollection<String> regexPaths = new List<string>(new String[] { expandedParsedPath });
 
-                    string currentBranchName2 = this.CommandOptions.Branch.Name;
+                    string branchNameForRegex = this.CommandOptions.Branch.Name;
                     foreach (KeyValuePair<string, IProject> projInfo in this.Config.DLCProjects)
                     {
                         IProject proj = projInfo.Value;
-                        if (proj.Branches.ContainsKey(currentBranchName2))
+                        if (proj.Branches.ContainsKey(branchNameForRegex))
                         {
-                            string filename = proj.Branches[currentBranchName2].Environment.Subst(expandedPath).Replace("/", "\\");
-                            paths2.Add(filename);
+                            string filename = proj.Branches[branchNameForRegex].Environment.Subst(expandedPath).Replace("/", "\\");
+                            regexPaths.Add(filename);
                         }
                     }
 
-                    if (paths2.Any())
+                    if (regexPaths.Any())
                     {
-                        IEnumerable<FileMapping> mappings = FileMapping.Create(p4, paths2.ToArray()).ToList();
+                        IEnumerable<FileMapping> mappings = FileMapping.Create(p4, regexPaths.ToArray()).ToList();
                         foreach (FileMapping mapping in mappings)
                         {
                             item = new PathRegexItem(mapping.LocalFilename, priority);

@@ -1041,9 +1041,9 @@ namespace LORVIVIO.Pipeline.Automation.Common.Tasks
                             // string.
                             locationRule = recipientRule;
                         }
-                        NotificationRule rule1;
-                        rule1 = NotificationRecipient.NotifyStringToRule(locationRule);
-                        MonitoringLocation notifiyLocation = new MonitoringLocation(path, rule1);
+                        NotificationRule notificationRule;
+                        notificationRule = NotificationRecipient.NotifyStringToRule(locationRule);
+                        MonitoringLocation notifiyLocation = new MonitoringLocation(path, notificationRule);
                         ((List<MonitoringLocation>)(NotificationRecipientRecipient.MonitoringLocations)).Add(notifiyLocation);
                     }
                     ((List<IEmailRecipient>)m_EmailRecipients).Add(NotificationRecipientRecipient);
