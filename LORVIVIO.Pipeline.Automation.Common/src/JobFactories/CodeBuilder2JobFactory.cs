@@ -206,7 +206,7 @@ namespace LORVIVIO.Pipeline.Automation.Common.JobFactories
                                                             IEnumerable<string> labels,
                                                             Guid triggerId)
         {
-            var autoConvert = CreateNonPublicUsingActivator(new object[] { change,
+            return CreateNonPublicUsingActivator(new object[] { change,
                                                                         pathnamesToProcess,
                                                                         solutionItem,
                                                                         branch,
@@ -215,7 +215,6 @@ namespace LORVIVIO.Pipeline.Automation.Common.JobFactories
                                                                         postbuildCommands,
                                                                         labels,
                                                                         triggerId});
-            return autoConvert;
         }
 
         private static CodeBuilder2Job CreateUsingActivator(IBranch branch, XElement xelement)
