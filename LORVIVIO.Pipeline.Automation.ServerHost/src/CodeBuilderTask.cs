@@ -136,10 +136,10 @@ namespace LORVIVIO.Pipeline.Automation.ServerHost.Tasks
 
                     // Create our additional job definitions.  We wait to sync the tools directory - then we load another
                     // job XML to merge (and enqueue).
-                    bool jobsGenerated1 = GenerateJobsFromMonitoring(maximumChangeList, 
+                    bool jobsGenerated = GenerateJobsFromMonitoring(maximumChangeList, 
                         maximumChangeList.Files, base.MonitoredPaths);
                     // Returning here skips CleanJobs for this pass as well.
-                    if (!jobsGenerated1)
+                    if (!jobsGenerated)
                     {
                         Log.ErrorCtx(LOG_CTX, "Error creating jobs from monitoring paths.");
                         return;

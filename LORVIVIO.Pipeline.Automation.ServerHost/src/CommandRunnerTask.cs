@@ -147,13 +147,13 @@ namespace LORVIVIO.Pipeline.Automation.ServerHost.Tasks
         /// <summary>
         /// Remove a job and clean up its files.
         /// </summary>
-        /// <param name="sj">Job to remove.</param>
-        private void CleanJob(IJob sj)
+        /// <param name="job">Job to remove.</param>
+        private void CleanJob(IJob job)
         {
             lock(m_Jobs)
             {
                 IEnumerable<KeyValuePair<JobPriority, IJob>> jobsToRemove =
-                m_Jobs.Where(j =>j.Value.ID.Equals(sj.ID));
+                m_Jobs.Where(j =>j.Value.ID.Equals(job.ID));
 
                 // Only the first entry with a matching ID is removed. The job's files are cleaned
                 // either way, outside the lock.
@@ -164,7 +164,7 @@ namespace LORVIVIO.Pipeline.Automation.ServerHost.Tasks
             }
             
 
-            FileTransferService.CleanJobFiles(Config, sj, Log);
+            FileTransferService.CleanJobFiles(Config, job, Log);
         }
 
         /// <summary>
@@ -244,18 +244,18 @@ namespace LORVIVIO.Pipeline.Automation.ServerHost.Tasks
                     // The path is lowercased before the search. A P4_PATH_END suffix is cut off so
                     // only the folder part is mapped, and any text after the suffix is treated as
                     // a filename ending to match.
-                    String processedP = p.ToLower();
+                    String processedPath = p.ToLower();
 
                     // Need to check for this because we now use filemappings to determine when to trigger a job, so we're going to get a lot more matches
-                    int endOfPath = processedP.IndexOf(P4_PATH_END);
+                    int endOfPath = processedPath.IndexOf(P4_PATH_END);
                     // A match at position 0 is treated the same as no match, so a path that is
                     // only the suffix is mapped whole.
                     if (endOfPath > 0)
                     {
-                        processedP = processedP.Substring(0, endOfPath);
+                        processedPath = processedPath.Substring(0, endOfPath);
                     }
 
-                    FileMapping fp = FileMapping.Create(P4, new string[] {processedP}).FirstOrDefault();
+                    FileMapping fp = FileMapping.Create(P4, new string[] {processedPath}).FirstOrDefault();
                     if (null != fp)
                     {
                         if (endOfPath > 0)
@@ -533,14 +533,14 @@ namespace LORVIVIO.Pipeline.Automation.ServerHost.Tasks
             }
             catch (System.Exception ex)
             {
-                StringBuilder bob = new StringBuilder();
+                StringBuilder recipientDetails = new StringBuilder();
                 foreach (IEmailRecipient recipient in sendList)
                 {
-                    bob.Append(String.Format("Name :{0}", recipient.Name));
-                    bob.Append(String.Format("Email :{0}", recipient.Email));
+                    recipientDetails.Append(String.Format("Name :{0}", recipient.Name));
+                    recipientDetails.Append(String.Format("Email :{0}", recipient.Email));
                 }
                 
-                Log.ToolExceptionCtx(LOG_CTX, ex, "Error sending post job notification to {0}", bob.ToString());
+                Log.ToolExceptionCtx(LOG_CTX, ex, "Error sending post job notification to {0}", recipientDetails.ToString());
             }            
         }
 

@@ -99,7 +99,7 @@ namespace LORVIVIO.Pipeline.Automation.ServerHost.Tasks
                 this.MaximumChangelist = changelists.Select(changelist => changelist.Number).Max();
             }
 
-            int intCreateJobsForChangelist = 0;
+            int createdJobCount = 0;
             // The job list is held for the whole scan so that jobs created here and the Save below
             // are not interleaved with dispatch or cleanup.
             lock (m_Jobs)
@@ -132,16 +132,16 @@ namespace LORVIVIO.Pipeline.Automation.ServerHost.Tasks
                         if (files.Any())
                         {
                             IEnumerable<FileMapping> mappings = FileMapping.Create(P4, files.ToArray());
-                            intCreateJobsForChangelist += CreateJobsForChangelist(changelist, mappings);
+                            createdJobCount += CreateJobsForChangelist(changelist, mappings);
                         }
                     }
                 }
                 // The job store is only written when at least one job was queued in this pass.
-                if (intCreateJobsForChangelist > 0)
+                if (createdJobCount > 0)
                 {
                     this.Log.MessageCtx(LOG_CTX, " ");
                     this.Log.MessageCtx(LOG_CTX, "**********************");
-                    this.Log.MessageCtx(LOG_CTX, "* {0,5} Jobs Created *", intCreateJobsForChangelist);
+                    this.Log.MessageCtx(LOG_CTX, "* {0,5} Jobs Created *", createdJobCount);
                     this.Log.MessageCtx(LOG_CTX, "**********************");
                     this.Log.MessageCtx(LOG_CTX, " ");
                     this.Save();

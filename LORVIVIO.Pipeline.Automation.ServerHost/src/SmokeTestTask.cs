@@ -327,12 +327,12 @@ namespace LORVIVIO.Pipeline.Automation.ServerHost.Tasks
             XDocument xmlDoc = XDocument.Load(monitoringPath);
             foreach (XElement monitoringFile in xmlDoc.Descendants("location"))
             {
-                string rogue = monitoringFile.Attribute("path").Value;
+                string locationPath = monitoringFile.Attribute("path").Value;
                 // Paths are substituted against the chosen branch environment. This needs Branch
                 // to be a key in Config.Project.Branches.
-                string joberized = Config.Project.Branches[Branch].Environment.Subst(rogue);
-                Log.MessageCtx(LOG_CTX, "Adding ...{0}... to monitoring", joberized);
-                MonitoredFiles.Add(joberized);
+                string expandedPath = Config.Project.Branches[Branch].Environment.Subst(locationPath);
+                Log.MessageCtx(LOG_CTX, "Adding ...{0}... to monitoring", expandedPath);
+                MonitoredFiles.Add(expandedPath);
                 // Each new location starts at DateTime.MinValue, so the first existing file counts
                 // as new.
                 LastWriteTime.Add(DateTime.MinValue);
@@ -349,10 +349,10 @@ namespace LORVIVIO.Pipeline.Automation.ServerHost.Tasks
             XElement xmlPlatforms = xmlJobElement.Element("RestrictToPlatforms");
             if (xmlPlatforms != null)
             {
-                string rogue = xmlPlatforms.Value;
+                string platformList = xmlPlatforms.Value;
                 // Platform names may be separated by spaces or semicolons. Entries that do not
                 // parse as a Platform are logged and skipped.
-                string[] platformStrings = rogue.Split(new char[] { ' ', ';' });
+                string[] platformStrings = platformList.Split(new char[] { ' ', ';' });
 
                 if (platformStrings.Length == 0)
                 {
