@@ -693,7 +693,7 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
                                     inputNode, potentiallyDeletableOutputNode);
                             });
 
-                    ICollection<String> inputFilenames2 = new HashSet<String>();
+                    ICollection<String> leafInputFilenames = new HashSet<String>();
                     foreach (IContentNode inputNode in potentiallyDeletableInputs)
                     {
                         if (inputNode is IFilesystemNode)
@@ -702,7 +702,7 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
                             // Paths are normalised so that the same file reached through different
                             // spellings is stored only once in the set.
                             String normalisedInputFilename = Path.GetFullPath(inputFilename);
-                            inputFilenames2.Add(normalisedInputFilename);
+                            leafInputFilenames.Add(normalisedInputFilename);
                         }
                         else
                         {
@@ -714,7 +714,7 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
                         }
                     }
 
-                    if (!inputFilenames2.Any())
+                    if (!leafInputFilenames.Any())
                     {
                         log.ToolErrorCtx(LOG_CTX, "no input filenames");
                         continue;
@@ -722,17 +722,17 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
 
                     // The leaf inputs are inspected at the same revision spec as the triggering
                     // files, so both checks describe the same point in depot history.
-                    IEnumerable<String> inputFilenames3 = inputFilenames2.Select(inputFilename => string.Format("{0}{1}", inputFilename, revisionSpec));
+                    IEnumerable<String> specifiedLeafInputFiles = leafInputFilenames.Select(inputFilename => string.Format("{0}{1}", inputFilename, revisionSpec));
 
-                    FileState[] inputFileStates2 = FileState.Create(p4, inputFilenames3.ToArray());
-                    IEnumerable<FileState> deletedInputFileStates = inputFileStates2.Where(fs => (fs.HeadAction == FileAction.Delete) || (fs.HeadAction == FileAction.MoveDelete)).ToList();
-                    IEnumerable<FileState> notDeletedInputFileStates = inputFileStates2.Except(deletedInputFileStates);
+                    FileState[] leafInputFileStates = FileState.Create(p4, specifiedLeafInputFiles.ToArray());
+                    IEnumerable<FileState> deletedInputFileStates = leafInputFileStates.Where(fs => (fs.HeadAction == FileAction.Delete) || (fs.HeadAction == FileAction.MoveDelete)).ToList();
+                    IEnumerable<FileState> notDeletedInputFileStates = leafInputFileStates.Except(deletedInputFileStates);
                     // An output is deleted only when none of its leaf inputs is still live. One
                     // surviving input keeps the output.
                     if (!notDeletedInputFileStates.Any()) // all files are deleted
                     {
                         String potentiallyDeletableOutputFilename = ((IFilesystemNode)potentiallyDeletableOutputNode).AbsolutePath;
-                        String potentiallyDeletableOutputFilename2 = Path.GetFullPath(potentiallyDeletableOutputFilename);
+                        String normalisedOutputFilename = Path.GetFullPath(potentiallyDeletableOutputFilename);
 
                         // An empty fstat result also leaves the live set empty. That case is
                         // caught here and aborts all deletes rather than deleting an output with
@@ -742,11 +742,11 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
                             log.ErrorCtx(
                                 LOG_CTX,
                                 "Unexpected condition encountered : we were about to delete {0} but we didn't find any deletes in the input files?!",
-                                potentiallyDeletableOutputFilename2);
+                                normalisedOutputFilename);
 
                             return new List<String>();
                         }
-                        actualDeletes.Add(potentiallyDeletableOutputFilename2);
+                        actualDeletes.Add(normalisedOutputFilename);
                     }
                 }
 

@@ -363,7 +363,7 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
                 outPerf.VirtualSlosh = memoryBuckets[16].ResVirt.Value;
                 outPerf.PhysicalSlosh = memoryBuckets[16].ResPhys.Value;
 
-                bool skipped2 = false;
+                bool heapSkipped = false;
                 var memoryHeaps = doc.XPathSelectElements("/debugLocationMetricsList/results/Item/memoryHeapResults");
                 int memoryHeapIndex = 0;
                 IList<MemoryHeap> memoryHeapStats = new List<MemoryHeap>();
@@ -374,7 +374,7 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
                     {
                         foreach (XElement child in element.Nodes())
                         {
-                            if (skipped2 == false)
+                            if (heapSkipped == false)
                             {
                                 // A heap is taken only when its idx equals the number of heaps
                                 // read so far. Entries with other idx values are skipped until one
@@ -384,7 +384,7 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
                                     int i = GetNodeValueInt(child);
                                     if (i == memoryHeapIndex)
                                     {
-                                        skipped2 = true;
+                                        heapSkipped = true;
                                         memoryHeap.Idx = memoryHeapIndex;
                                     }
                                 }
@@ -421,7 +421,7 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
                                 memoryHeapStats.Add(memoryHeap);
                                 memoryHeapIndex++;
                                 memoryHeap = new MemoryHeap();
-                                skipped2 = false;
+                                heapSkipped = false;
                                 continue;
                             }
                         }
@@ -429,7 +429,7 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
                 }
                 outPerf.MemoryHeaps = memoryHeapStats;
 
-                bool skipped3 = false;
+                bool moduleSkipped = false;
                 var streamingModuleResults = doc.XPathSelectElements("/debugLocationMetricsList/results/Item/streamingModuleResults");
                 int streamingModuleIndex = 0;
                 IList<StreamingModule> streamingModules = new List<StreamingModule>();
@@ -440,7 +440,7 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
                     {
                         foreach (XElement child in element.Nodes())
                         {
-                            if (skipped3 == false)
+                            if (moduleSkipped == false)
                             {
                                 // Same sequential matching as the heaps: moduleId must equal the
                                 // running module count, and requiredMemPhys closes the module.
@@ -449,7 +449,7 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
                                     int i = GetNodeValueInt(child);
                                     if (i == streamingModuleIndex)
                                     {
-                                        skipped3 = true;
+                                        moduleSkipped = true;
                                         streamingModule.ID = streamingModuleIndex;
                                     }
                                 }
@@ -481,7 +481,7 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
                                 streamingModules.Add(streamingModule);
                                 streamingModuleIndex++;
                                 streamingModule = new StreamingModule();
-                                skipped3 = false;
+                                moduleSkipped = false;
                                 continue;
                             }
                         }
@@ -489,7 +489,7 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
                 }
                 outPerf.StreamingModules = streamingModules;
 
-                bool skipped4 = false;
+                bool cpuSkipped = false;
                 var cpuResults = doc.XPathSelectElements("/debugLocationMetricsList/results/Item/cpuResults");
                 int cpuIndex = 0;
                 IList<TimeBar> timeBars = new List<TimeBar>();
@@ -500,7 +500,7 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
                     {
                         foreach (XElement child in element.Nodes())
                         {
-                            if (skipped4 == false)
+                            if (cpuSkipped == false)
                             {
                                 // Time bars use the same idx matching, and std closes each bar.
                                 // The idx itself is not stored on the TimeBar.
@@ -509,7 +509,7 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
                                     int i = GetNodeValueInt(child);
                                     if (i == cpuIndex)
                                     {
-                                        skipped4 = true;
+                                        cpuSkipped = true;
                                     }
                                 }
                                 continue;
@@ -558,7 +558,7 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
                                 timeBars.Add(timeBar);
                                 cpuIndex++;
                                 timeBar = new TimeBar();
-                                skipped4 = false;
+                                cpuSkipped = false;
                                 continue;
                             }
                         }

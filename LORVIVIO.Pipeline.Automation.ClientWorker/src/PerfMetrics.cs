@@ -419,9 +419,9 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
             {
                 bucket.Dump(log);
             }
-            foreach (StreamingModule s2 in StreamingModules)
+            foreach (StreamingModule module in StreamingModules)
             {
-                s2.Dump(log);
+                module.Dump(log);
             }
             foreach (TimeBar bar in TimeBars)
             {

@@ -283,23 +283,23 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
         /// </summary>
         protected void SendFailMail(MetricMonitor metrics)
         {
-            StringBuilder output1 = new StringBuilder();
+            StringBuilder attemptsOutput = new StringBuilder();
             StringBuilder crashOutput = new StringBuilder();
             int numCrashes = 0;
             string lastMsgToSubject = "";
-            output1.AppendFormat("Failed Attempts To Run CL {0} (codebuilder CL {1}):\n", CurrentJob.Changelist.ToString(), CurrentJob.CodeBuilderChangelist.ToString());
-            output1.AppendFormat("1. Data sync to CL {0}.\n", CurrentJob.Changelist.ToString());
-            output1.AppendFormat("2. Additional run to cover data cache.\n");
-            output1.AppendFormat("3. Data sync to CL {0}. (latest)\n", DataCL);
-            output1.AppendFormat("4. Src sync to CL {0} and rebuilt shaders.\n", CurrentJob.Changelist.ToString());
+            attemptsOutput.AppendFormat("Failed Attempts To Run CL {0} (codebuilder CL {1}):\n", CurrentJob.Changelist.ToString(), CurrentJob.CodeBuilderChangelist.ToString());
+            attemptsOutput.AppendFormat("1. Data sync to CL {0}.\n", CurrentJob.Changelist.ToString());
+            attemptsOutput.AppendFormat("2. Additional run to cover data cache.\n");
+            attemptsOutput.AppendFormat("3. Data sync to CL {0}. (latest)\n", DataCL);
+            attemptsOutput.AppendFormat("4. Src sync to CL {0} and rebuilt shaders.\n", CurrentJob.Changelist.ToString());
 
             // Log file attachment: For some reason, if we attach the remote log file x:\... gets appended to the
             //  main body of the e-mail.  x:\ is returned as a unicode character not a valid drive.
             string crashLog = String.Format("x:\\Smoketest\\InProgress\\{0}_0_smoketest.log", Targets[0].IpAddress);
-            output1.AppendFormat("\nAttached log {0}.\n", crashLog);
+            attemptsOutput.AppendFormat("\nAttached log {0}.\n", crashLog);
 
             // Do we have threatening memory conditions?            
-            string numMemoryLimits = metrics.FailMailFirstCrash(output1);
+            string numMemoryLimits = metrics.FailMailFirstCrash(attemptsOutput);
 
             // Package any critical game crashes for the abstract email and cleanup logging
             foreach (SmoketestTargetObserver observer in TargetObservers)
@@ -332,11 +332,11 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
             }
 
             // Add crash info.
-            StringBuilder output2 = new StringBuilder(crashOutput.ToString().Trim());
+            StringBuilder trimmedCrashOutput = new StringBuilder(crashOutput.ToString().Trim());
             // Control characters in the game output are turned into spaces, keeping line feeds, so
             // the mail body stays readable.
-            RemoveEscapeCharacters(output2);
-            output2.ToString().Trim();
+            RemoveEscapeCharacters(trimmedCrashOutput);
+            trimmedCrashOutput.ToString().Trim();
             CleanupObservers();
             ShutdownTheGame();
             if (numCrashes == 0)
@@ -346,8 +346,8 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
                 numCrashes = 1;
             }
 
-            StringBuilder output3 = new StringBuilder();
-            metrics.FailMailRemainders(output3); 
+            StringBuilder remaindersOutput = new StringBuilder();
+            metrics.FailMailRemainders(remaindersOutput); 
 
             string[] attachedLogs = {crashLog};
             string platform = PlatformUtils.PlatformToRagebuilderPlatform(Platform);
@@ -363,11 +363,11 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
             // example, "[tag] text..." of 120 characters becomes " text..." truncated to 80.
             if (lastMsgToSubject.Length > 80)
             {
-                int ndx1 = lastMsgToSubject.IndexOf('[');
-                int ndx2 = lastMsgToSubject.IndexOf(']');
-                if (ndx1 >= 0 && ndx2 > ndx1)
+                int openIndex = lastMsgToSubject.IndexOf('[');
+                int closeIndex = lastMsgToSubject.IndexOf(']');
+                if (openIndex >= 0 && closeIndex > openIndex)
                 {
-                    string msgPart = lastMsgToSubject.Replace(lastMsgToSubject.Substring(ndx1, (ndx2 - ndx1 + 1)), "");
+                    string msgPart = lastMsgToSubject.Replace(lastMsgToSubject.Substring(openIndex, (closeIndex - openIndex + 1)), "");
                     trimmedMsg = msgPart.Substring(0, Math.Min(80, msgPart.Length));
                 }
                 else
@@ -378,7 +378,7 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
             string mailSubject = String.Format("{0} {1} CL{2} Failure: {3} crashes: {4} {5}.",
                                                Branch.Project.Name, platform,
                                                CurrentJob.Changelist, numCrashes, numMemoryLimits, trimmedMsg);
-            string allOutput = String.Format("{0}\n{1}\n{2}", output1.ToString(), output2.ToString().Trim(), output3.ToString());
+            string allOutput = String.Format("{0}\n{1}\n{2}", attemptsOutput.ToString(), trimmedCrashOutput.ToString().Trim(), remaindersOutput.ToString());
             Email.SendEmail(Branch.Project.Config, MailRecipients.ToArray(), mailSubject, allOutput, attachedLogs);
             Log.MessageCtx(LOG_CTX, "Mailing failure results...");
          }
