@@ -261,16 +261,16 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
         {
             foreach (String tool in this.ToolsToLaunch)
             {
-                String unexpanded = Environment.ExpandEnvironmentVariables(tool);
+                String expanded = Environment.ExpandEnvironmentVariables(tool);
                 // Doubled backslashes are collapsed so escaped paths in the config resolve.
                 // Everything is lowercased before the whitespace split, including the arguments.
-                String unescape = unexpanded.Replace(@"\\", @"\");
-                String unesc_lower = unescape.ToLower();
+                String unescaped = expanded.Replace(@"\\", @"\");
+                String lowerCased = unescaped.ToLower();
 
                 // Split() with no arguments splits on any whitespace. The first token is the
                 // executable and the rest are rejoined with single spaces as the arguments, so
                 // quoted arguments that contain spaces are not preserved.
-                String[] elements = unesc_lower.Split();
+                String[] elements = lowerCased.Split();
                 if (elements.Count() > 0)
                 {
                     String executable = Path.GetFileNameWithoutExtension(elements[0]);
@@ -278,7 +278,7 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
                     // running, so repeated runs do not stack duplicate instances.
                     if (Process.GetProcessesByName(executable).Length == 0)
                     {
-                        Log.MessageCtx(LOG_CTX, "LaunchListedTools {0}", unesc_lower);
+                        Log.MessageCtx(LOG_CTX, "LaunchListedTools {0}", lowerCased);
 
                         StringBuilder argsBuilder = new StringBuilder();
                         for (int i = 1; i < elements.Count(); i++)
@@ -302,7 +302,7 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
                 }
                 else
                 {
-                    Log.WarningCtx(LOG_CTX, "LaunchListedTools: bad tool to launch {0}.  skipping...", unesc_lower);
+                    Log.WarningCtx(LOG_CTX, "LaunchListedTools: bad tool to launch {0}.  skipping...", lowerCased);
                 }
             }
             {

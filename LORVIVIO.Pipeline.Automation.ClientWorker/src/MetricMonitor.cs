@@ -368,9 +368,9 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
                 int memoryHeapIndex = 0;
                 IList<MemoryHeap> memoryHeapStats = new List<MemoryHeap>();
                 MemoryHeap memoryHeap = new MemoryHeap();
-                foreach (XElement memoryHeap_ in memoryHeaps)
+                foreach (XElement memoryHeapResult in memoryHeaps)
                 {
-                    foreach (XElement element in memoryHeap_.Nodes())
+                    foreach (XElement element in memoryHeapResult.Nodes())
                     {
                         foreach (XElement child in element.Nodes())
                         {

@@ -158,12 +158,12 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
                 {
                     sqlConnection.Open();
 
-                    string str_Platform = CreatePlatformLookupTable(sqlConnection, target);
+                    string platformName = CreatePlatformLookupTable(sqlConnection, target);
                     CreateLocationLookupTable(sqlConnection, locationNames);
                     CreateDBTable(sqlConnection);
 
                     int runID = 0;                    
-                    int platformID = DBPlatformLookup.LookUpValue(str_Platform, Log);
+                    int platformID = DBPlatformLookup.LookUpValue(platformName, Log);
                     int locationID = DBLocationLookup.LookUpValue(locationName, Log);
                     IList<SqlParameter> sqlparas = new List<SqlParameter>();
                     sqlparas.Add(new SqlParameter("@Platform_ID", platformID));
@@ -175,7 +175,7 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
                     sqlparas.Add(new SqlParameter("@BuildVersion", BuildVersion));
                     sqlparas.Add(new SqlParameter("@Date", DateTime.UtcNow));
                     runID = DBTable.DumpToDB(sqlConnection, sqlparas, Log);
-                    dbResult = String.Format("Inserted row {0} to {1}.{2}.{3} for {4}", runID, DBServerName, DBName, DBTable.TableName, str_Platform);
+                    dbResult = String.Format("Inserted row {0} to {1}.{2}.{3} for {4}", runID, DBServerName, DBName, DBTable.TableName, platformName);
                     Log.MessageCtx(LOG_CTX, dbResult);
 
                     CreateAndDumpPerformanceTable(sqlConnection, runID, locationID);
@@ -337,7 +337,7 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
                 }
             }
 
-            string Str_Plat = LORVIVIO.Platform.PlatformUtils.PlatformToRagebuilderPlatform(Platform);
+            string platformName = LORVIVIO.Platform.PlatformUtils.PlatformToRagebuilderPlatform(Platform);
             if (target is SmoketestTargetx64)
             {
                 SmoketestTargetx64 x64Target = target as SmoketestTargetx64;
@@ -361,15 +361,15 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
                 // producing names such as "<x64 name>_A". This only stays readable while IDs
                 // remain small.
                 int hashIndex = DBPlatformPCLookup.LookUpValue(x64TargetPlatform[0], Log) + 64;
-                string str_platform = String.Format("{0}_{1}", LORVIVIO.Platform.PlatformUtils.PlatformToRagebuilderPlatform(LORVIVIO.Platform.Platform.Win64), (Char)hashIndex);
-                allPlatforms[index] = str_platform;
-                Str_Plat = str_platform;
+                string pcPlatformName = String.Format("{0}_{1}", LORVIVIO.Platform.PlatformUtils.PlatformToRagebuilderPlatform(LORVIVIO.Platform.Platform.Win64), (Char)hashIndex);
+                allPlatforms[index] = pcPlatformName;
+                platformName = pcPlatformName;
             }
 
             // The platform table is filled only after the PC entry, so the per-machine name can be
             // looked up in DumpToDB.
             DBPlatformLookup.CreateAndCacheDBColumnHeaders(sqlConnection, Log, allPlatforms);
-            return Str_Plat;
+            return platformName;
         }
 
         protected void CreateLocationLookupTable(SqlConnection sqlConnection, IEnumerable<string> locationNames)
