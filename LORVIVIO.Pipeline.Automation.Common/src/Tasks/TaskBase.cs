@@ -993,7 +993,7 @@ namespace LORVIVIO.Pipeline.Automation.Common.Tasks
                 ((List<IEmailRecipient>)m_EmailRecipients).Clear();
 
                 // emailrecipients
-                IEnumerable<XElement> notificationRecipeitntElements =
+                IEnumerable<XElement> notificationRecipientElements =
                     SettingsXml.GetElements(Options.Branch, Log,
                     xdoc, "recipients", "emailrecipients/emailrecipient");
 
@@ -1018,7 +1018,7 @@ namespace LORVIVIO.Pipeline.Automation.Common.Tasks
                 }
 
                 // recipients
-                foreach (XElement notificationRecipientElement in notificationRecipeitntElements)
+                foreach (XElement notificationRecipientElement in notificationRecipientElements)
                 {
                     String recipientName = notificationRecipientElement.Attribute("name").Value;
                     String recipientEmail = notificationRecipientElement.Attribute("email").Value;
@@ -1026,7 +1026,7 @@ namespace LORVIVIO.Pipeline.Automation.Common.Tasks
                     NotificationRule rule;
                     rule = NotificationRecipient.NotifyStringToRule(recipientRule);
 
-                    NotificationRecipient NotificationRecipientRecipient = new NotificationRecipient(recipientName, recipientEmail, rule);
+                    NotificationRecipient recipient = new NotificationRecipient(recipientName, recipientEmail, rule);
                     foreach (XElement locationElement in notificationRecipientElement.Descendants("location"))
                     {
                         String path = locationElement.Attribute("path").Value;
@@ -1043,10 +1043,10 @@ namespace LORVIVIO.Pipeline.Automation.Common.Tasks
                         }
                         NotificationRule notificationRule;
                         notificationRule = NotificationRecipient.NotifyStringToRule(locationRule);
-                        MonitoringLocation notifiyLocation = new MonitoringLocation(path, notificationRule);
-                        ((List<MonitoringLocation>)(NotificationRecipientRecipient.MonitoringLocations)).Add(notifiyLocation);
+                        MonitoringLocation monitoringLocation = new MonitoringLocation(path, notificationRule);
+                        ((List<MonitoringLocation>)(recipient.MonitoringLocations)).Add(monitoringLocation);
                     }
-                    ((List<IEmailRecipient>)m_EmailRecipients).Add(NotificationRecipientRecipient);
+                    ((List<IEmailRecipient>)m_EmailRecipients).Add(recipient);
                 }
             }
         }
