@@ -824,18 +824,18 @@ namespace LORVIVIO.Pipeline.Automation.ServerHost.Tasks
             // Prebuild, postbuild, labels and commands come from the first job only. Associated
             // already requires matching pre- and postbuild lists, so for those the choice of job
             // makes no difference.
-            CommandRunnerJob tempFirstJob = jobsToConsume.First();            
-            IEnumerable<String> prebuildCommands = tempFirstJob.PrebuildCommands;
-            IEnumerable<String> postbuildCommands = tempFirstJob.PostbuildCommands;
-            IEnumerable<String> labels = tempFirstJob.Labels;
-            IEnumerable<CommandRunnerJobInfo> commands = tempFirstJob.Commands;
+            CommandRunnerJob firstJob = jobsToConsume.First();            
+            IEnumerable<String> prebuildCommands = firstJob.PrebuildCommands;
+            IEnumerable<String> postbuildCommands = firstJob.PostbuildCommands;
+            IEnumerable<String> labels = firstJob.Labels;
+            IEnumerable<CommandRunnerJobInfo> commands = firstJob.Commands;
 
             // Derive project and branch.
             IProject project;
             IBranch branch;
             // On failure jobsConsumed is null and nothing is enqueued. The caller checks for a
             // null consuming job before it reads jobsConsumed.
-            if (!tempFirstJob.GetProjectAndBranch(Options, Log, out project, out branch))
+            if (!firstJob.GetProjectAndBranch(Options, Log, out project, out branch))
             {
                 Log.ErrorCtx(LOG_CTX, "Job binding: Couldn't derive project and branch for codebuilder job");
                 jobsConsumed = null;

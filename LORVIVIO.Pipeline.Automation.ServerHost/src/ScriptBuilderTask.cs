@@ -147,14 +147,14 @@ namespace LORVIVIO.Pipeline.Automation.ServerHost.Tasks
                     }
                     else
                     {
-                        List<String> lowerMonitoeredPathList = new List<string>();
+                        List<String> monitoredChangelistFiles = new List<string>();
                         foreach (String monitoredPath in MonitoredPaths)
                         {
                             // Prefix match ignoring case; a monitored path without a trailing
                             // slash also matches sibling folders that begin with the same text.
-                            lowerMonitoeredPathList.AddRange(changelist.Files.Where(f => f.ToLower().StartsWith(monitoredPath.ToLower())));
+                            monitoredChangelistFiles.AddRange(changelist.Files.Where(f => f.ToLower().StartsWith(monitoredPath.ToLower())));
                         }
-                        IEnumerable<FileMapping> changeListFileMappings = FileMapping.Create(P4, lowerMonitoeredPathList.ToArray());
+                        IEnumerable<FileMapping> changeListFileMappings = FileMapping.Create(P4, monitoredChangelistFiles.ToArray());
                         jobsCreatedCount += CreateJobsForChangelist(changelist, changeListFileMappings);
                     }
                 }

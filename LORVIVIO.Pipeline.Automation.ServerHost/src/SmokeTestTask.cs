@@ -278,10 +278,10 @@ namespace LORVIVIO.Pipeline.Automation.ServerHost.Tasks
                 string[] to = new string[] { "smoketest-admin@studio.example" };
 
                 string header = String.Format("SmokeTestServer {0} ex:{1}", Environment.MachineName, subject);
-                string[] warningMesages = new string[] { };
+                string[] attachments = new string[] { };
                 string message = String.Format("{0}. Do we need to log in to p4?", header);
 
-                Email.SendEmail(Options.Config, to, header, message, warningMesages);
+                Email.SendEmail(Options.Config, to, header, message, attachments);
                 Log.MessageCtx(LOG_CTX, "Mailing exception to {0}", String.Join(", ", to));
             }
         }
