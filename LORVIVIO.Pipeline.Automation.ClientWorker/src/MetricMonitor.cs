@@ -170,8 +170,7 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
         }
         protected override String AppendMailSubject(int locationIndex)
         {
-            String retVal = String.Format(" v{0} CL{1}", LocationPerfMetrics[locationIndex].BuildVersion, LocationPerfMetrics[locationIndex].CL);
-            return retVal;
+            return String.Format(" v{0} CL{1}", LocationPerfMetrics[locationIndex].BuildVersion, LocationPerfMetrics[locationIndex].CL);
         }
         /// <summary>
         /// Return the first test that crashed (so we can grab it's log and create a report).
@@ -345,7 +344,7 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
                                 memoryBuckets.Add(memoryBucket);
                                 memoryBucketIndex++;
 
-                                //Redmine 961313.  The pools aren't added until a little later in the game.
+                                //The pools aren't added until a little later in the game.
                                 //So break early to avoid parsing errors.
                                 if (memoryBucketIndex == MemBucketNames.Count())
                                     break;
@@ -364,18 +363,18 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
                 outPerf.VirtualSlosh = memoryBuckets[16].ResVirt.Value;
                 outPerf.PhysicalSlosh = memoryBuckets[16].ResPhys.Value;
 
-                bool skipped2 = false;
+                bool heapSkipped = false;
                 var memoryHeaps = doc.XPathSelectElements("/debugLocationMetricsList/results/Item/memoryHeapResults");
                 int memoryHeapIndex = 0;
                 IList<MemoryHeap> memoryHeapStats = new List<MemoryHeap>();
                 MemoryHeap memoryHeap = new MemoryHeap();
-                foreach (XElement memoryHeap_ in memoryHeaps)
+                foreach (XElement memoryHeapResult in memoryHeaps)
                 {
-                    foreach (XElement element in memoryHeap_.Nodes())
+                    foreach (XElement element in memoryHeapResult.Nodes())
                     {
                         foreach (XElement child in element.Nodes())
                         {
-                            if (skipped2 == false)
+                            if (heapSkipped == false)
                             {
                                 // A heap is taken only when its idx equals the number of heaps
                                 // read so far. Entries with other idx values are skipped until one
@@ -385,7 +384,7 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
                                     int i = GetNodeValueInt(child);
                                     if (i == memoryHeapIndex)
                                     {
-                                        skipped2 = true;
+                                        heapSkipped = true;
                                         memoryHeap.Idx = memoryHeapIndex;
                                     }
                                 }
@@ -422,7 +421,7 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
                                 memoryHeapStats.Add(memoryHeap);
                                 memoryHeapIndex++;
                                 memoryHeap = new MemoryHeap();
-                                skipped2 = false;
+                                heapSkipped = false;
                                 continue;
                             }
                         }
@@ -430,7 +429,7 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
                 }
                 outPerf.MemoryHeaps = memoryHeapStats;
 
-                bool skipped3 = false;
+                bool moduleSkipped = false;
                 var streamingModuleResults = doc.XPathSelectElements("/debugLocationMetricsList/results/Item/streamingModuleResults");
                 int streamingModuleIndex = 0;
                 IList<StreamingModule> streamingModules = new List<StreamingModule>();
@@ -441,7 +440,7 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
                     {
                         foreach (XElement child in element.Nodes())
                         {
-                            if (skipped3 == false)
+                            if (moduleSkipped == false)
                             {
                                 // Same sequential matching as the heaps: moduleId must equal the
                                 // running module count, and requiredMemPhys closes the module.
@@ -450,7 +449,7 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
                                     int i = GetNodeValueInt(child);
                                     if (i == streamingModuleIndex)
                                     {
-                                        skipped3 = true;
+                                        moduleSkipped = true;
                                         streamingModule.ID = streamingModuleIndex;
                                     }
                                 }
@@ -482,7 +481,7 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
                                 streamingModules.Add(streamingModule);
                                 streamingModuleIndex++;
                                 streamingModule = new StreamingModule();
-                                skipped3 = false;
+                                moduleSkipped = false;
                                 continue;
                             }
                         }
@@ -490,7 +489,7 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
                 }
                 outPerf.StreamingModules = streamingModules;
 
-                bool skipped4 = false;
+                bool cpuSkipped = false;
                 var cpuResults = doc.XPathSelectElements("/debugLocationMetricsList/results/Item/cpuResults");
                 int cpuIndex = 0;
                 IList<TimeBar> timeBars = new List<TimeBar>();
@@ -501,7 +500,7 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
                     {
                         foreach (XElement child in element.Nodes())
                         {
-                            if (skipped4 == false)
+                            if (cpuSkipped == false)
                             {
                                 // Time bars use the same idx matching, and std closes each bar.
                                 // The idx itself is not stored on the TimeBar.
@@ -510,7 +509,7 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
                                     int i = GetNodeValueInt(child);
                                     if (i == cpuIndex)
                                     {
-                                        skipped4 = true;
+                                        cpuSkipped = true;
                                     }
                                 }
                                 continue;
@@ -559,7 +558,7 @@ namespace LORVIVIO.Pipeline.Automation.ClientWorker.Jobs
                                 timeBars.Add(timeBar);
                                 cpuIndex++;
                                 timeBar = new TimeBar();
-                                skipped4 = false;
+                                cpuSkipped = false;
                                 continue;
                             }
                         }

@@ -23,8 +23,7 @@ namespace LORVIVIO.Pipeline.Automation.Common.JobFactories
         /// </summary>
         public static CodeBuilder2Job CreateJob(IBranch branch, XElement xelement)
         {
-            CodeBuilder2Job job = CreateUsingActivator(branch, xelement);
-            return job;
+            return CreateUsingActivator(branch, xelement);
         }
 
 
@@ -78,7 +77,7 @@ namespace LORVIVIO.Pipeline.Automation.Common.JobFactories
                     SolutionItem solution = (SolutionItem)item;
                     Log.MessageCtx(LOG_CTX, "Creating CodeBuilder2Job ({0}/{1}) for {2} from changelist {3} : ({4,12}|{5,-12}) : \t{6}", jobIndex + 1, countOfJobsToCreate, dispatchGroup.MachineName, changelist.Number, solution.Platform, solution.BuildConfig, solution.SolutionFilename);
 
-                    CodeBuilder2Job autoConvert = CreateUsingActivator( changelist,
+                    CodeBuilder2Job job = CreateUsingActivator( changelist,
                                                                         filenames,
                                                                         solution, 
                                                                         branch, 
@@ -87,7 +86,7 @@ namespace LORVIVIO.Pipeline.Automation.Common.JobFactories
                                                                         item.PostbuildCommands,
                                                                         item.Labels,
                                                                         triggerId);
-                    result.Add(autoConvert);                                                                                                      
+                    result.Add(job);                                                                                                      
                     ++jobIndex;
 
                 }
@@ -131,13 +130,13 @@ namespace LORVIVIO.Pipeline.Automation.Common.JobFactories
 
                 // Prebuild and postbuild commands, labels and priority come only from the first
                 // job; values on the other jobs are not checked and are dropped.
-                var not1st = jobsToConsume.First();
-                var prebuildCommands = not1st.PrebuildCommands;
-                var postbuildCommands = not1st.PostbuildCommands;
-                var labels = not1st.Labels;
+                var firstJob = jobsToConsume.First();
+                var prebuildCommands = firstJob.PrebuildCommands;
+                var postbuildCommands = firstJob.PostbuildCommands;
+                var labels = firstJob.Labels;
                 // The merged job's priority is flipped from the first job: Normal becomes High,
                 // and any other value becomes Normal.
-                Priority priority = (not1st.Priority == JobPriority.Normal) ? Priority.High : Priority.Normal;
+                Priority priority = (firstJob.Priority == JobPriority.Normal) ? Priority.High : Priority.Normal;
                 // Every consumed job's trigger is carried into the merged job, so one job stands
                 // for all the triggers it replaces.
                 IEnumerable<ITrigger> triggers = jobsToConsume.Select(j => j.Trigger);
@@ -169,11 +168,11 @@ namespace LORVIVIO.Pipeline.Automation.Common.JobFactories
                     return null;
                 }
 
-                CodeBuilder2Job autoConvert = CreateUsingActivator(triggers, si, jobbranch);
+                CodeBuilder2Job consumingJob = CreateUsingActivator(triggers, si, jobbranch);
                 // jobsConsumed is set only on success, so a caller should remove queued jobs only
                 // when a non-null job is returned.
                 jobsConsumed = jobsToConsume;
-                return autoConvert;
+                return consumingJob;
             }
             catch (System.InvalidOperationException e)
             {
@@ -195,8 +194,7 @@ namespace LORVIVIO.Pipeline.Automation.Common.JobFactories
             Guid id = Guid.NewGuid();
             // Creation time is recorded in UTC.
             var now = DateTime.Now.ToUniversalTime();
-            var autoConvert = CreateNonPublicUsingActivator(new object[] { triggers, solutionItem, branch, id, now });
-            return autoConvert;
+            return CreateNonPublicUsingActivator(new object[] { triggers, solutionItem, branch, id, now });
         }
         private static CodeBuilder2Job CreateUsingActivator(Changelist change,
                                                             IEnumerable<string> pathnamesToProcess,
@@ -208,7 +206,7 @@ namespace LORVIVIO.Pipeline.Automation.Common.JobFactories
                                                             IEnumerable<string> labels,
                                                             Guid triggerId)
         {
-            var autoConvert = CreateNonPublicUsingActivator(new object[] { change,
+            return CreateNonPublicUsingActivator(new object[] { change,
                                                                         pathnamesToProcess,
                                                                         solutionItem,
                                                                         branch,
@@ -217,13 +215,11 @@ namespace LORVIVIO.Pipeline.Automation.Common.JobFactories
                                                                         postbuildCommands,
                                                                         labels,
                                                                         triggerId});
-            return autoConvert;
         }
 
         private static CodeBuilder2Job CreateUsingActivator(IBranch branch, XElement xelement)
         {
-            CodeBuilder2Job autoConvert = CreateNonPublicUsingActivator(new object[] { branch, xelement });
-            return autoConvert;
+            return CreateNonPublicUsingActivator(new object[] { branch, xelement });
         }
 
         /// <summary>

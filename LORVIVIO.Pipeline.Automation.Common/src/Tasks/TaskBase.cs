@@ -993,7 +993,7 @@ namespace LORVIVIO.Pipeline.Automation.Common.Tasks
                 ((List<IEmailRecipient>)m_EmailRecipients).Clear();
 
                 // emailrecipients
-                IEnumerable<XElement> notificationRecipeitntElements =
+                IEnumerable<XElement> notificationRecipientElements =
                     SettingsXml.GetElements(Options.Branch, Log,
                     xdoc, "recipients", "emailrecipients/emailrecipient");
 
@@ -1018,7 +1018,7 @@ namespace LORVIVIO.Pipeline.Automation.Common.Tasks
                 }
 
                 // recipients
-                foreach (XElement notificationRecipientElement in notificationRecipeitntElements)
+                foreach (XElement notificationRecipientElement in notificationRecipientElements)
                 {
                     String recipientName = notificationRecipientElement.Attribute("name").Value;
                     String recipientEmail = notificationRecipientElement.Attribute("email").Value;
@@ -1026,7 +1026,7 @@ namespace LORVIVIO.Pipeline.Automation.Common.Tasks
                     NotificationRule rule;
                     rule = NotificationRecipient.NotifyStringToRule(recipientRule);
 
-                    NotificationRecipient NotificationRecipientRecipient = new NotificationRecipient(recipientName, recipientEmail, rule);
+                    NotificationRecipient recipient = new NotificationRecipient(recipientName, recipientEmail, rule);
                     foreach (XElement locationElement in notificationRecipientElement.Descendants("location"))
                     {
                         String path = locationElement.Attribute("path").Value;
@@ -1041,12 +1041,12 @@ namespace LORVIVIO.Pipeline.Automation.Common.Tasks
                             // string.
                             locationRule = recipientRule;
                         }
-                        NotificationRule rule1;
-                        rule1 = NotificationRecipient.NotifyStringToRule(locationRule);
-                        MonitoringLocation notifiyLocation = new MonitoringLocation(path, rule1);
-                        ((List<MonitoringLocation>)(NotificationRecipientRecipient.MonitoringLocations)).Add(notifiyLocation);
+                        NotificationRule notificationRule;
+                        notificationRule = NotificationRecipient.NotifyStringToRule(locationRule);
+                        MonitoringLocation monitoringLocation = new MonitoringLocation(path, notificationRule);
+                        ((List<MonitoringLocation>)(recipient.MonitoringLocations)).Add(monitoringLocation);
                     }
-                    ((List<IEmailRecipient>)m_EmailRecipients).Add(NotificationRecipientRecipient);
+                    ((List<IEmailRecipient>)m_EmailRecipients).Add(recipient);
                 }
             }
         }
@@ -1228,8 +1228,7 @@ namespace LORVIVIO.Pipeline.Automation.Common.Tasks
                 IBugNotification bugNotification =
                     new BugNotification(Log, job, jobResults, workerUri, workerGuid, logFilename, this.Options, bugClient, bugstarConfig);
 
-                IEnumerable<UInt32> bugIds = bugNotification.Create(BugRecipients);
-                return bugIds;
+                return bugNotification.Create(BugRecipients);
             }
             catch (Exception ex)
             {
