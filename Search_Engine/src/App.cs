@@ -54,10 +54,10 @@ namespace Search_Engine
 			base.HandleWindowsClosing(windows, e);
 			// The base handler runs first; each window's DataContext is cast to MainVM with no
 			// null check, so every window in the set must carry one.
-			foreach (Window single in windows)
+			foreach (Window window in windows)
 			{
-				var x = single.DataContext as MainVM;
-				x.FN_SaveHistory();
+				var viewModel = window.DataContext as MainVM;
+				viewModel.FN_SaveHistory();
 			}
 		}
 

@@ -38,9 +38,9 @@ namespace Search_Engine
 			// FilesFound, so the details list is refilled only for a real selection.
 			if (vm.FilesFound_idx >= 0)
 			{
-				var x = vm.FilesFound[vm.FilesFound_idx];
+				var selectedResult = vm.FilesFound[vm.FilesFound_idx];
 				vm.FilesFoundDetails.Clear();
-				foreach (var item in x.MatchingLineList)
+				foreach (var item in selectedResult.MatchingLineList)
 				{
 					vm.FilesFoundDetails.Add(item);
 				}
@@ -66,25 +66,25 @@ namespace Search_Engine
 		{
 			if (e.Key.Equals(Key.Return))
 			{
-				MainVM x = this.DataContext as MainVM;
-				x.Search();
+				MainVM viewModel = this.DataContext as MainVM;
+				viewModel.Search();
 			}
 		}
 
-		private static void p4_CMD(String cmd, String arg)
+		private static void RunPerforceCommand(String cmd, String arg)
 		{
-			System.Diagnostics.Process p = new System.Diagnostics.Process();
-			p.StartInfo.FileName = "p4";
+			System.Diagnostics.Process process = new System.Diagnostics.Process();
+			process.StartInfo.FileName = "p4";
 			// Quotes are stripped from the path so the argument stays a single quoted token on the
 			// p4 command line.
-			p.StartInfo.Arguments = cmd + " \"" + arg.Replace("\"", "") + "\"";
-			p.StartInfo.UseShellExecute = false;
-			p.StartInfo.CreateNoWindow = true;
-			p.Start();
+			process.StartInfo.Arguments = cmd + " \"" + arg.Replace("\"", "") + "\"";
+			process.StartInfo.UseShellExecute = false;
+			process.StartInfo.CreateNoWindow = true;
+			process.Start();
 			// Waits for each call to end, so sync finishes before edit starts; the UI thread
 			// blocks meanwhile.
-			p.WaitForExit();
-			p.Close();
+			process.WaitForExit();
+			process.Close();
 		}
 
 		private void ListBoxMenu(object sender, System.Windows.Input.MouseButtonEventArgs e)
@@ -94,41 +94,41 @@ namespace Search_Engine
 			// treating the click further.
 			if (e.RightButton == System.Windows.Input.MouseButtonState.Pressed)
 			{
-				RsContextMenu cm = new RsContextMenu();
+				RsContextMenu contextMenu = new RsContextMenu();
 
-				RsMenuItem mi = new RsMenuItem();
-				mi.Header = "Open";
-				mi.Click += new RoutedEventHandler(mi_Click);
-				cm.Items.Add(mi);
+				RsMenuItem menuItem = new RsMenuItem();
+				menuItem.Header = "Open";
+				menuItem.Click += new RoutedEventHandler(OpenClicked);
+				contextMenu.Items.Add(menuItem);
 
-				mi = new RsMenuItem();
-				mi.Header = "Open With...";
-				mi.Click += new RoutedEventHandler(mi_Click2);
-				cm.Items.Add(mi);
+				menuItem = new RsMenuItem();
+				menuItem.Header = "Open With...";
+				menuItem.Click += new RoutedEventHandler(OpenWithClicked);
+				contextMenu.Items.Add(menuItem);
 
-				mi = new RsMenuItem();
-				mi.Header = "Show in Explorer";
-				mi.Click += new RoutedEventHandler(mi_Click3);
-				cm.Items.Add(mi);
+				menuItem = new RsMenuItem();
+				menuItem.Header = "Show in Explorer";
+				menuItem.Click += new RoutedEventHandler(ShowInExplorerClicked);
+				contextMenu.Items.Add(menuItem);
 
-				mi = new RsMenuItem();
-				mi.Header = "Perforce CheckOut";
-				mi.Click += new RoutedEventHandler(mi_Click5);
-				cm.Items.Add(mi);
+				menuItem = new RsMenuItem();
+				menuItem.Header = "Perforce CheckOut";
+				menuItem.Click += new RoutedEventHandler(PerforceCheckOutClicked);
+				contextMenu.Items.Add(menuItem);
 
-				cm.IsOpen = true;
+				contextMenu.IsOpen = true;
 				e.Handled = true;
 			}
 
 		}
 
-		private void mi_Click3(object sender, System.Windows.RoutedEventArgs e)
+		private void ShowInExplorerClicked(object sender, System.Windows.RoutedEventArgs e)
 		{
 			// Acts on the selected item, not the clicked row, so a right-click on an unselected
 			// row targets whatever is selected.
 			if (vm.FilesFound_idx < 0) return;
-			var F_f = vm.FilesFound[vm.FilesFound_idx];
-			string searchFolder = F_f.FilePath;
+			var selectedResult = vm.FilesFound[vm.FilesFound_idx];
+			string searchFolder = selectedResult.FilePath;
 			String folder = "";
 			if (searchFolder.Length > 0)
 			{
@@ -145,39 +145,39 @@ namespace Search_Engine
 			}
 
 		}
-		private void mi_Click5(object sender, System.Windows.RoutedEventArgs e)
+		private void PerforceCheckOutClicked(object sender, System.Windows.RoutedEventArgs e)
 		{
 			if (vm.FilesFound_idx < 0) return;
-			var _file = vm.FilesFound[vm.FilesFound_idx];
+			var selectedResult = vm.FilesFound[vm.FilesFound_idx];
 			// Sync runs before edit so the file is opened for edit at its latest revision.
-			p4_CMD("sync", _file.FilePath);
-			p4_CMD("edit", _file.FilePath);
+			RunPerforceCommand("sync", selectedResult.FilePath);
+			RunPerforceCommand("edit", selectedResult.FilePath);
 			Console.WriteLine("called");
 		}
 
-		private void mi_Click4(object sender, System.Windows.RoutedEventArgs e)
+		private void PerforceEditClicked(object sender, System.Windows.RoutedEventArgs e)
 		{
 			if (vm.FilesFound_idx < 0) return;
-			var F_f = vm.FilesFound[vm.FilesFound_idx];
-			System.Diagnostics.Process.Start("p4.exe", "p4 edit" + F_f.FilePath);
+			var selectedResult = vm.FilesFound[vm.FilesFound_idx];
+			System.Diagnostics.Process.Start("p4.exe", "p4 edit" + selectedResult.FilePath);
 
 		}
 
-		private void mi_Click(object sender, System.Windows.RoutedEventArgs e)
+		private void OpenClicked(object sender, System.Windows.RoutedEventArgs e)
 		{
 
 			if (vm.FilesFound_idx < 0) return;
-			var F_f = vm.FilesFound[vm.FilesFound_idx];
-			System.Diagnostics.Process.Start(F_f.FilePath);
+			var selectedResult = vm.FilesFound[vm.FilesFound_idx];
+			System.Diagnostics.Process.Start(selectedResult.FilePath);
 
 		}
 
-		private void mi_Click2(object sender, System.Windows.RoutedEventArgs e)
+		private void OpenWithClicked(object sender, System.Windows.RoutedEventArgs e)
 		{
 			if (vm.FilesFound_idx < 0) return;
-			var F_f = vm.FilesFound[vm.FilesFound_idx];
+			var selectedResult = vm.FilesFound[vm.FilesFound_idx];
 			// The path is passed unquoted, so a path with spaces is split by the shell.
-			System.Diagnostics.Process.Start("rundll32.exe", "shell32.dll, OpenAs_RunDLL " + F_f.FilePath);
+			System.Diagnostics.Process.Start("rundll32.exe", "shell32.dll, OpenAs_RunDLL " + selectedResult.FilePath);
 		}
 
 		private void OpenItem(object sender, System.Windows.RoutedEventArgs e)

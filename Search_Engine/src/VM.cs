@@ -27,10 +27,10 @@ namespace Search_Engine
 		public string LineText { get; set; }
 		public int LineNumber { get; set; }
 
-		public MatchingLineClass(int n, string l)
+		public MatchingLineClass(int lineNumber, string lineText)
 		{
-			LineNumber = n;
-			LineText = l;
+			LineNumber = lineNumber;
+			LineText = lineText;
 		}
 
 	}
@@ -157,12 +157,12 @@ namespace Search_Engine
 				if (Directory.Exists(SearchFolder))
 				{
 					AllPathFilesFound.Clear();
-					List<String> LocDir = FN_GetFilesSkippingDenied(SearchFolder);
+					List<String> folderFiles = FN_GetFilesSkippingDenied(SearchFolder);
 					// The comparison is exact and case-sensitive and includes the dot, so FileExt
 					// must look like ".cs".
-					foreach (String single in LocDir.Where(x => Path.GetExtension(x) ==  FileExt))
+					foreach (String filePath in folderFiles.Where(x => Path.GetExtension(x) ==  FileExt))
 					{
-						AllPathFilesFound.Add(single);
+						AllPathFilesFound.Add(filePath);
 					}
 					FN_Filefound();
 				}
@@ -249,15 +249,15 @@ namespace Search_Engine
 				XDocument xDoc = XDocument.Load(HistoryPath);
 				foreach (XElement xElement in xDoc.Root.Element("FolderHistory").Elements("Item"))
 				{
-					System.Windows.Controls.ComboBoxItem c = new System.Windows.Controls.ComboBoxItem();
-					c.Content = xElement.Attribute("path").Value;
-					FolderHistory.Add(c);
+					System.Windows.Controls.ComboBoxItem historyItem = new System.Windows.Controls.ComboBoxItem();
+					historyItem.Content = xElement.Attribute("path").Value;
+					FolderHistory.Add(historyItem);
 				}
 				foreach (XElement xElement in xDoc.Root.Element("SearchHistory").Elements("Item"))
 				{
-					System.Windows.Controls.ComboBoxItem c = new System.Windows.Controls.ComboBoxItem();
-					c.Content = xElement.Attribute("path").Value;
-					SearchHistory.Add(c);
+					System.Windows.Controls.ComboBoxItem historyItem = new System.Windows.Controls.ComboBoxItem();
+					historyItem.Content = xElement.Attribute("path").Value;
+					SearchHistory.Add(historyItem);
 				}
 			}
 		}
@@ -271,16 +271,16 @@ namespace Search_Engine
 			int totalMatchCount = 0;
 			int lineNumber;
 			
-			foreach (string single in AllPathFilesFound)
+			foreach (string filePath in AllPathFilesFound)
 			{
 				// Line numbers start at 0, so the first line of a file is reported as 0.
 				lineNumber = 0;
-				var curDoc = new SearchResultClass();
-				curDoc.FilePath = single;
+				var fileResult = new SearchResultClass();
+				fileResult.FilePath = filePath;
 				String[] lines;
 				try
 				{
-					lines = System.IO.File.ReadAllLines(single);
+					lines = System.IO.File.ReadAllLines(filePath);
 				}
 				catch (IOException)
 				{
@@ -297,26 +297,26 @@ namespace Search_Engine
 						totalMatchCount += 1;
 						// Counts matching lines, not occurrences: a line holding the keyword twice
 						// adds 1.
-						curDoc.MatchingLineList.Add(new MatchingLineClass(lineNumber, line.Trim()));
+						fileResult.MatchingLineList.Add(new MatchingLineClass(lineNumber, line.Trim()));
 					}
 					lineNumber = lineNumber + 1;
 				}
-				curDoc.Count = curDoc.MatchingLineList.Count;
+				fileResult.Count = fileResult.MatchingLineList.Count;
 				// Files without any match are left out of FilesFound but were still read.
-				if (curDoc.MatchingLineList.Count > 0)
+				if (fileResult.MatchingLineList.Count > 0)
 				{
-					FilesFound.Add(curDoc);
+					FilesFound.Add(fileResult);
 				}
 			}
 			GlobalStats = FilesFound.Count + " Files found  including  " + totalMatchCount + " Key Word in total.";
 
-			foreach (var f_file in FilesFound)
+			foreach (var fileResult in FilesFound)
 			{
 				// Lines use "\n"; FN_SaveTextBox turns them into Environment.NewLine when writing.
-				TxtBoxResults = TxtBoxResults + f_file.FilePath + "\n";
-				foreach (var l_line in f_file.MatchingLineList)
+				TxtBoxResults = TxtBoxResults + fileResult.FilePath + "\n";
+				foreach (var matchingLine in fileResult.MatchingLineList)
 				{
-					TxtBoxResults += "\t" + l_line.LineNumber + " | " + l_line.LineText + "\n";
+					TxtBoxResults += "\t" + matchingLine.LineNumber + " | " + matchingLine.LineText + "\n";
 				}
 				TxtBoxResults += "\n";
 			}
