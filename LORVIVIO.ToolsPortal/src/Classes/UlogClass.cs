@@ -86,10 +86,10 @@ namespace LORVIVIO.ToolsPortal.Classes
         {
             Job job = null;
 
-            AutomationWrapper awrapper = new AutomationWrapper(ServerHostUri);
+            AutomationWrapper automationWrapper = new AutomationWrapper(ServerHostUri);
             try
             {
-                job = awrapper.GetJobFromMonitor(jobID);
+                job = automationWrapper.GetJobFromMonitor(jobID);
             }
             catch (Exception ex)
             {
@@ -103,7 +103,7 @@ namespace LORVIVIO.ToolsPortal.Classes
             if (null == job)
             {
                 // can't get far without a valid job, so add an exception to the exceptions dictionary and return a null.
-                Exception ex = new Exception(String.Format("No Job Object for jobID='{0}' returned from the Automation Monitor '{1}'", jobID, awrapper.MonitorAdminServerHost));
+                Exception ex = new Exception(String.Format("No Job Object for jobID='{0}' returned from the Automation Monitor '{1}'", jobID, automationWrapper.MonitorAdminServerHost));
                 Exceptions[ex.GetType().ToString()] = ex;
             }
 
@@ -127,7 +127,7 @@ namespace LORVIVIO.ToolsPortal.Classes
                 return ulogContent;
             }
 
-            Stopwatch sw = Stopwatch.StartNew();
+            Stopwatch stopwatch = Stopwatch.StartNew();
 
             // confirm in filetransferrer's returned list of filenames that the uLog is present, then grab it.
             string ulogRemoteFullFilepath = CheckFileAvailability(job, ulogFilename);
@@ -140,12 +140,12 @@ namespace LORVIVIO.ToolsPortal.Classes
             {
                 // Reset zeroes the elapsed time, so a lookup where the log file is missing is
                 // logged as 0 seconds rather than the time spent listing files.
-                sw.Reset();
+                stopwatch.Reset();
                 Exception ex = new FileNotFoundException(String.Format("No '{0}' found for '{1}' on '{2}'", ulogFilename, job.ID, FileTransferServerHost));
                 Exceptions.Add(ex.GetType().ToString(),ex);
             }
 
-            sw.Stop();
+            stopwatch.Stop();
 
             // write time profiling entry.
             StringBuilder headers = new StringBuilder();
@@ -160,7 +160,7 @@ namespace LORVIVIO.ToolsPortal.Classes
             entry.Append(DateTime.UtcNow.ToString("u")); entry.Append(',');
             entry.Append(this.ServerHostUri);            entry.Append(',');
             entry.Append(job.ID);                        entry.Append(',');
-            entry.Append(sw.Elapsed.TotalSeconds);
+            entry.Append(stopwatch.Elapsed.TotalSeconds);
 
             // The configured path is appended to the site root, so it must be relative and have no
             // leading separator. This needs a live HttpContext, so it only works within a request.
@@ -174,9 +174,9 @@ namespace LORVIVIO.ToolsPortal.Classes
                 // append one row per lookup.
                 if (!File.Exists(profilingFile))
                 {
-                    using (StreamWriter sw2 = File.CreateText(profilingFile)) { sw2.WriteLine(headers.ToString()); }
+                    using (StreamWriter writer = File.CreateText(profilingFile)) { writer.WriteLine(headers.ToString()); }
                 }
-                using (StreamWriter sw2 = File.AppendText(profilingFile)) { sw2.WriteLine(entry.ToString()); }
+                using (StreamWriter writer = File.AppendText(profilingFile)) { writer.WriteLine(entry.ToString()); }
             }
             catch (Exception e)
             {
@@ -316,16 +316,16 @@ namespace LORVIVIO.ToolsPortal.Classes
             {
                 // Only direct children of each context element are examined. Deeper-nested entries
                 // are not inspected.
-                foreach (XElement xe1 in xdoc.Descendants("context"))
+                foreach (XElement contextElement in xdoc.Descendants("context"))
                 {
-                    foreach (XElement xe2 in xe1.Elements())
+                    foreach (XElement entryElement in contextElement.Elements())
                     {
                         // The log level is decided by the element's name, not its attributes. Only
                         // Error and Exception entries are kept, each as its text value.
-                        LogLevel errorLevel = LogLevelUtils.GetLogLevelFromXmlElementName(xe2.Name.ToString());
+                        LogLevel errorLevel = LogLevelUtils.GetLogLevelFromXmlElementName(entryElement.Name.ToString());
                         if (LogLevel.ToolException == errorLevel || LogLevel.Error == errorLevel)
                         {
-                            output.Add(xe2.Value);
+                            output.Add(entryElement.Value);
                         }
                     }
                 }

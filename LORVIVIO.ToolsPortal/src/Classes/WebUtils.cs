@@ -49,12 +49,12 @@ namespace LORVIVIO.ToolsPortal.Classes
             {
                 List<IPortalConfig> projects = new List<IPortalConfig>();
                 // ProjectsXML is a path relative to the application's physical root.
-                foreach (PseudoProjectConfig proj in PseudoProjectConfig.Load(System.IO.Path.Combine(HostingEnvironment.ApplicationPhysicalPath, ConfigurationManager.AppSettings["ProjectsXML"])))
+                foreach (PseudoProjectConfig projectConfig in PseudoProjectConfig.Load(System.IO.Path.Combine(HostingEnvironment.ApplicationPhysicalPath, ConfigurationManager.AppSettings["ProjectsXML"])))
                 {
                     // Every portal config is created against the same Config.Project. Only the
                     // path differs per project.
-                    IPortalConfig pconfig = ConfigFactory.CreatePortalConfig(LogFactory.ApplicationLog, Config.Project, proj.Path);
-                    projects.Add(pconfig);
+                    IPortalConfig portalConfig = ConfigFactory.CreatePortalConfig(LogFactory.ApplicationLog, Config.Project, projectConfig.Path);
+                    projects.Add(portalConfig);
                 }
                 Projects = projects;
             }
