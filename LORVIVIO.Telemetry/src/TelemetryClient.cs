@@ -246,16 +246,16 @@ namespace LORVIVIO.Telemetry
         /// <summary>
         /// Merges the global properties into the supplied telemetry property object.
         /// </summary>
-        /// <param name="obj">The telemetry object who's properties will be merged will the global properties.</param>
-        private void MergeGlobalProperties(ISupportsProperties obj)
+        /// <param name="telemetry">The telemetry object who's properties will be merged will the global properties.</param>
+        private void MergeGlobalProperties(ISupportsProperties telemetry)
         {
             // Values already on the item win. A global property whose key is already present is
             // skipped, not overwritten.
             foreach (KeyValuePair<string, string> pair in Properties)
             {
-                if (!obj.Properties.ContainsKey(pair.Key))
+                if (!telemetry.Properties.ContainsKey(pair.Key))
                 {
-                    obj.Properties.Add(pair);
+                    telemetry.Properties.Add(pair);
                 }
             }
         }

@@ -88,21 +88,21 @@ namespace LORVIVIO.Telemetry.Config
 
         private void ParseCompartmentKey(System.Xml.Linq.XElement telemetryElement, TelemetryConfig config)
         {
-            var cKeyElem = telemetryElement.Element("CompartmentKey");
-            if (cKeyElem != null)
+            var compartmentKeyElem = telemetryElement.Element("CompartmentKey");
+            if (compartmentKeyElem != null)
             {
                 // An empty element yields an empty string, not null, so the config fallback in the
                 // client will not replace it.
-                config.CompartmentKey = (string) cKeyElem;
+                config.CompartmentKey = (string) compartmentKeyElem;
             }
         }
 
         private void ParseServerAddress(System.Xml.Linq.XElement telemetryElement, TelemetryConfig config)
         {
-            var securityKeyElem = telemetryElement.Element("ServiceAddress");
+            var serviceAddressElem = telemetryElement.Element("ServiceAddress");
             Uri result;
             // A missing or non-absolute address is silently ignored, leaving ServiceAddress null.
-            if (securityKeyElem != null && Uri.TryCreate((string) securityKeyElem, UriKind.Absolute, out result))
+            if (serviceAddressElem != null && Uri.TryCreate((string) serviceAddressElem, UriKind.Absolute, out result))
             {
                 config.ServiceAddress = result;
             }
@@ -137,9 +137,9 @@ namespace LORVIVIO.Telemetry.Config
             return factory.CreateInitialiser(type);
         }
 
-        private void ParseProperties<T>(System.Xml.Linq.XElement element, T obj)
+        private void ParseProperties<T>(System.Xml.Linq.XElement element, T target)
         {
-            Type type = obj.GetType();
+            Type type = target.GetType();
             // Unknown element names are skipped. A value that will not convert, such as "abc" for
             // an int, throws FormatException.
             foreach (var propertyElem in element.Elements())
@@ -155,7 +155,7 @@ namespace LORVIVIO.Telemetry.Config
                     // than being set.
                     object convertedValue = Convert.ChangeType(value, propertyType, System.Globalization.CultureInfo.InvariantCulture);
 
-                    property.SetValue(obj, convertedValue);
+                    property.SetValue(target, convertedValue);
                 }
             }
         }

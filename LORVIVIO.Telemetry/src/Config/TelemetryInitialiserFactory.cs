@@ -25,20 +25,20 @@ namespace LORVIVIO.Telemetry.Config
 
             // Needs an assembly-qualified name for types outside this assembly, or the result is
             // null.
-            Type typ = Type.GetType(initialiserType);
-            if (typ == null)
+            Type type = Type.GetType(initialiserType);
+            if (type == null)
             {
                 throw new ArgumentException("Unable to resolve the supplied type: " + initialiserType + ".", "initialiserType");
             }
 
-            if (!typeof(ITelemetryInitialiser).IsAssignableFrom(typ))
+            if (!typeof(ITelemetryInitialiser).IsAssignableFrom(type))
             {
                 throw new ArgumentException(
                     "The supplied type doesn't implement the " + nameof(ITelemetryInitialiser) + " interface.", nameof(initialiserType));
             }
 
             // The type needs a public parameterless constructor, or Activator throws.
-            var initialiser = Activator.CreateInstance(typ) as ITelemetryInitialiser;
+            var initialiser = Activator.CreateInstance(type) as ITelemetryInitialiser;
             return initialiser;
         }
     }

@@ -24,20 +24,20 @@ namespace LORVIVIO.Telemetry.Config
 
             // Type.GetType needs an assembly-qualified name unless the type is in the calling
             // assembly or mscorlib.
-            Type typ = Type.GetType(moduleType);
-            if (typ == null)
+            Type type = Type.GetType(moduleType);
+            if (type == null)
             {
                 throw new ArgumentException("Unable to resolve the supplied type: " + moduleType + ".", "moduleType");
             }
 
-            if (!typeof(ITelemetryModule).IsAssignableFrom(typ))
+            if (!typeof(ITelemetryModule).IsAssignableFrom(type))
             {
                 throw new ArgumentException(
                     "The supplied type doesn't implement the " + nameof(ITelemetryModule) + " interface.", nameof(moduleType));
             }
 
             // Needs a public parameterless constructor, or Activator throws.
-            var module = Activator.CreateInstance(typ) as ITelemetryModule;
+            var module = Activator.CreateInstance(type) as ITelemetryModule;
             return module;
         }
     }

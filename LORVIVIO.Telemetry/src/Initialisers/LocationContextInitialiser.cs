@@ -57,16 +57,16 @@ namespace LORVIVIO.Telemetry.Initialisers
             IPAddress ipAddr = null;
             // Prefers IPv4 addresses on interfaces with a DNS suffix, and takes the first one in
             // enumeration order.
-            List<IPAddress> val = NetworkInterface
+            List<IPAddress> ipAddresses = NetworkInterface
                 .GetAllNetworkInterfaces()
                 .Where(i => !String.IsNullOrEmpty(i.GetIPProperties().DnsSuffix))
                 .SelectMany(i => i.GetIPProperties().UnicastAddresses)
                 .Where(a => a.Address.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork)
                 .Select(a => a.Address).ToList();
 
-            if (val.Any())
+            if (ipAddresses.Any())
             {
-                ipAddr = val.First();
+                ipAddr = ipAddresses.First();
             }
             else // Fallback to primitive way
             {
