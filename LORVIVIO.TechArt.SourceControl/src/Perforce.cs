@@ -114,10 +114,10 @@ namespace LORVIVIO.TechArt.SourceControl
             {
                 // The -f flag resyncs even files the client already has at head. Without it,
                 // locally damaged copies stay as they are.
-                List<String> temp = new List<string>();
-                temp.Add("-f");
-                temp.AddRange(FileArgs);
-                _p4.Run(SyncCommand, temp.ToArray());
+                List<String> args = new List<string>();
+                args.Add("-f");
+                args.AddRange(FileArgs);
+                _p4.Run(SyncCommand, args.ToArray());
             }
             else
             {
@@ -151,13 +151,13 @@ namespace LORVIVIO.TechArt.SourceControl
         /// <param name="FileArgs"></param>
         public static void Add(int ChangelistNumber, params String[] FileArgs)
         {
-            List<String> temp = new List<string>();
-            temp.Add("-c");
+            List<String> args = new List<string>();
+            args.Add("-c");
             // The changelist number is sent as text after -c. For example, 1234 becomes "-c",
             // "1234".
-            temp.Add(ChangelistNumber.ToString());
-            temp.AddRange(FileArgs);
-            _p4.Run(AddCommand, temp.ToArray());
+            args.Add(ChangelistNumber.ToString());
+            args.AddRange(FileArgs);
+            _p4.Run(AddCommand, args.ToArray());
         }
 
         /// <summary>
@@ -168,15 +168,15 @@ namespace LORVIVIO.TechArt.SourceControl
         /// <param name="FileArgs"></param>
         public static void Add(int ChangelistNumber, FileCoreType FileType, params String[] FileArgs)
         {
-            List<String> temp = new List<string>();
-            temp.Add("-c");
-            temp.Add(ChangelistNumber.ToString());
-            temp.Add("-t");
+            List<String> args = new List<string>();
+            args.Add("-c");
+            args.Add(ChangelistNumber.ToString());
+            args.Add("-t");
             // The enum member name, lowercased, becomes the type name. For example, a member named
             // Binary is sent as "binary".
-            temp.Add(FileType.ToString().ToLower());
-            temp.AddRange(FileArgs);
-            _p4.Run(AddCommand, temp.ToArray());
+            args.Add(FileType.ToString().ToLower());
+            args.AddRange(FileArgs);
+            _p4.Run(AddCommand, args.ToArray());
         }
 
         /// <summary>
@@ -195,13 +195,13 @@ namespace LORVIVIO.TechArt.SourceControl
         /// <param name="FileArgs">Passed in, ignored</param>
         public static void RevertUnchanged(int ChangelistNumber, params String[] FileArgs)
         {
-            List<String> temp = new List<string>();
+            List<String> args = new List<string>();
             // The -a flag reverts only files whose content is unchanged. No file arguments are
             // passed, so it applies to every file open in the changelist.
-            temp.Add("-a");
-            temp.Add("-c");
-            temp.Add(ChangelistNumber.ToString());
-            _p4.Run(RevertCommand, temp.ToArray());
+            args.Add("-a");
+            args.Add("-c");
+            args.Add(ChangelistNumber.ToString());
+            _p4.Run(RevertCommand, args.ToArray());
         }
 
         /// <summary>
@@ -219,11 +219,11 @@ namespace LORVIVIO.TechArt.SourceControl
         /// <param name="FileArgs"></param>
         public static void Edit(int ChangelistNumber, params String[] FileArgs)
         {
-            List<String> temp = new List<string>();
-            temp.Add("-c");
-            temp.Add(ChangelistNumber.ToString());
-            temp.AddRange(FileArgs);
-            _p4.Run(EditCommand, temp.ToArray());
+            List<String> args = new List<string>();
+            args.Add("-c");
+            args.Add(ChangelistNumber.ToString());
+            args.AddRange(FileArgs);
+            _p4.Run(EditCommand, args.ToArray());
         }
 
         public static int CreatePendingChangelist(String Description)
@@ -238,11 +238,11 @@ namespace LORVIVIO.TechArt.SourceControl
 
         public static void Submit(int ChangelistNumber)
         {
-            List<String> temp = new List<string>();
-            temp.Add("-c");
-            temp.Add(ChangelistNumber.ToString());
+            List<String> args = new List<string>();
+            args.Add("-c");
+            args.Add(ChangelistNumber.ToString());
             // Submits the whole changelist given after -c.
-            _p4.Run(SubmitCommand, temp.ToArray());
+            _p4.Run(SubmitCommand, args.ToArray());
         }
 
         /// <summary>
