@@ -38,8 +38,7 @@ namespace Search_Engine
 		/// </summary>
 		protected override Window CreateMainWindow()
 		{
-			Window window = new MainWindow();
-			return window;
+			return new MainWindow();
 		}
 
 		public override bool CanCloseWithoutInteraction(ISet<Window> windows)
