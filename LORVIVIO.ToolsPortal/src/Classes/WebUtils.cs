@@ -70,8 +70,7 @@ namespace LORVIVIO.ToolsPortal.Classes
 
             // The route name match is case-insensitive. The result is null when no project has
             // that route name.
-            IPortalConfig projectPortalConfig = (GetPortalProjects().Where(pc => pc.RouteName.Equals(projectRouteName, StringComparison.OrdinalIgnoreCase))).FirstOrDefault();
-            return projectPortalConfig;
+            return (GetPortalProjects().Where(pc => pc.RouteName.Equals(projectRouteName, StringComparison.OrdinalIgnoreCase))).FirstOrDefault();
         }
 
         public static IAutomationServicesConfig GetProjectAutomationServices(IPortalConfig projectPortalConfig)
@@ -102,8 +101,7 @@ namespace LORVIVIO.ToolsPortal.Classes
         {
             // A new connection is created per call from the configured REST and attachment service
             // addresses. Nothing is cached here.
-            BugstarConnection conn = new BugstarConnection(BugstarConfig.RESTService, BugstarConfig.AttachmentService);
-            return conn;
+            return new BugstarConnection(BugstarConfig.RESTService, BugstarConfig.AttachmentService);
         }
     }
 }
