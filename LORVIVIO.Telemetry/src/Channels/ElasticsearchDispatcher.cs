@@ -98,9 +98,7 @@ namespace LORVIVIO.Telemetry.Channels
         private IElasticClient CreateElasticClient(Uri serviceAddress)
         {
             ConnectionSettings settings = new ConnectionSettings(serviceAddress);
-            IElasticClient result = new ElasticClient(settings);
-
-            return result;
+            return new ElasticClient(settings);
         }
 
         /// <summary>

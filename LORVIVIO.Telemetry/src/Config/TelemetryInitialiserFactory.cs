@@ -38,8 +38,7 @@ namespace LORVIVIO.Telemetry.Config
             }
 
             // The type needs a public parameterless constructor, or Activator throws.
-            var initialiser = Activator.CreateInstance(type) as ITelemetryInitialiser;
-            return initialiser;
+            return Activator.CreateInstance(type) as ITelemetryInitialiser;
         }
     }
 }

@@ -37,8 +37,7 @@ namespace LORVIVIO.Telemetry.Config
             }
 
             // Needs a public parameterless constructor, or Activator throws.
-            var module = Activator.CreateInstance(type) as ITelemetryModule;
-            return module;
+            return Activator.CreateInstance(type) as ITelemetryModule;
         }
     }
 }
