@@ -328,11 +328,11 @@ namespace LORVIVIO.TechArt.Launcher.Autodesk
         /// </summary>
         public override XElement MetaSerialize(bool serializeDefaultValues = false, uint indentation = 0)
         {
-            XElement unparsed = base.MetaSerialize(serializeDefaultValues, indentation);
+            XElement serialized = base.MetaSerialize(serializeDefaultValues, indentation);
             // The element name and type attribute are overwritten after the base call, so this
             // class's name wins over the base one.
-            unparsed.Name = "LORVIVIO__TechArt__Launcher__Autodesk__AutodeskConfigurationProfile";
-            unparsed.SetAttributeValue("type", "LORVIVIO__TechArt__Launcher__Autodesk__AutodeskConfigurationProfile");
+            serialized.Name = "LORVIVIO__TechArt__Launcher__Autodesk__AutodeskConfigurationProfile";
+            serialized.SetAttributeValue("type", "LORVIVIO__TechArt__Launcher__Autodesk__AutodeskConfigurationProfile");
             if (!ProjectStartupScriptFilePathInDefaultState() || serializeDefaultValues)
             {
                 XElement projectStartupScriptFilePath = ProjectStartupScriptFilePathController.MetaSerialize(
@@ -341,7 +341,7 @@ namespace LORVIVIO.TechArt.Launcher.Autodesk
                 if (projectStartupScriptFilePath != null)
                 {
                     projectStartupScriptFilePath.Name = nameof(ProjectStartupScriptFilePath);
-                    unparsed.Add(projectStartupScriptFilePath);
+                    serialized.Add(projectStartupScriptFilePath);
                 }
             }
 
@@ -352,7 +352,7 @@ namespace LORVIVIO.TechArt.Launcher.Autodesk
                 if (techArtStartupScriptFilePath != null)
                 {
                     techArtStartupScriptFilePath.Name = nameof(TechArtStartupScriptFilePath);
-                    unparsed.Add(techArtStartupScriptFilePath);
+                    serialized.Add(techArtStartupScriptFilePath);
                 }
             }
 
@@ -363,7 +363,7 @@ namespace LORVIVIO.TechArt.Launcher.Autodesk
                 if (assemblyPath != null)
                 {
                     assemblyPath.Name = nameof(AssemblyPath);
-                    unparsed.Add(assemblyPath);
+                    serialized.Add(assemblyPath);
                 }
             }
 
@@ -374,7 +374,7 @@ namespace LORVIVIO.TechArt.Launcher.Autodesk
                 if (userConfigurationPath != null)
                 {
                     userConfigurationPath.Name = nameof(UserConfigurationPath);
-                    unparsed.Add(userConfigurationPath);
+                    serialized.Add(userConfigurationPath);
                 }
             }
 
@@ -385,7 +385,7 @@ namespace LORVIVIO.TechArt.Launcher.Autodesk
                 if (propertyOverrideList != null)
                 {
                     propertyOverrideList.Name = nameof(PropertyOverrideList);
-                    unparsed.Add(propertyOverrideList);
+                    serialized.Add(propertyOverrideList);
                 }
             }
 
@@ -396,11 +396,11 @@ namespace LORVIVIO.TechArt.Launcher.Autodesk
                 if (pluginPathList != null)
                 {
                     pluginPathList.Name = nameof(PluginPathList);
-                    unparsed.Add(pluginPathList);
+                    serialized.Add(pluginPathList);
                 }
             }
 
-            return unparsed;
+            return serialized;
         }
 
         /// <summary>
