@@ -24,7 +24,7 @@ namespace LORVIVIO.TechArt.Launcher.Autodesk
         private static readonly DataControllerString AdlmAppDataDirectoryPathController = new DataControllerString(null);
         #endregion
 
-        #region IAutodeskConfigurationBload Properties
+        #region IAutodeskConfigurationBuild Properties
 
         /// <summary>
         /// Gets or sets the value for the <see cref="AdlmSettingsFilePath" /> property.
@@ -120,7 +120,7 @@ namespace LORVIVIO.TechArt.Launcher.Autodesk
             get { return (this._adlmAppDataDirectoryPath); }
         }
         private string _adlmAppDataDirectoryPath;
-        #endregion // IAutodeskConfigurationBload Properties
+        #endregion // IAutodeskConfigurationBuild Properties
 
         #region IAutodeskConfigurationBuild - Reset Methods
 
