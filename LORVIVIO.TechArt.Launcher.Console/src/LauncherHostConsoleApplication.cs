@@ -158,14 +158,14 @@ namespace LORVIVIO.TechArt.Launcher.Console
             get
             {
                 BuildValidationMode value = BuildValidationMode.None;
-                BuildValidationMode tmp;
+                BuildValidationMode parsedMode;
                 // An unknown name or a number outside the defined values leaves the mode at None.
                 // IsDefined is needed because TryParse accepts any numeric string, such as "7".
                 if (CommandLineArgumentProvider.ContainsOption(OPTION_BUILD_VALIDATION)
-                   && Enum.TryParse<BuildValidationMode>(CommandLineArgumentProvider[OPTION_BUILD_VALIDATION].ToString(), true, out tmp)
-                   && Enum.IsDefined(typeof(BuildValidationMode), tmp))
+                   && Enum.TryParse<BuildValidationMode>(CommandLineArgumentProvider[OPTION_BUILD_VALIDATION].ToString(), true, out parsedMode)
+                   && Enum.IsDefined(typeof(BuildValidationMode), parsedMode))
                 {
-                    value = tmp;
+                    value = parsedMode;
                 }
                 return value;
             }
