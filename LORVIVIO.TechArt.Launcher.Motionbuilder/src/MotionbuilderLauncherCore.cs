@@ -120,11 +120,11 @@ namespace LORVIVIO.TechArt.Launcher.Motionbuilder
         {
             // Only the first *.log in the parent of the user configuration folder is read; with
             // none found the base implementation is used.
-            string currentLocaLogPath = Directory.GetFiles(Directory.GetParent(ActiveProfile.ResolveUserConfigurationPath()).FullName, "*.log").FirstOrDefault();
+            string currentLocalLogPath = Directory.GetFiles(Directory.GetParent(ActiveProfile.ResolveUserConfigurationPath()).FullName, "*.log").FirstOrDefault();
 
-            if (!string.IsNullOrEmpty(currentLocaLogPath))
+            if (!string.IsNullOrEmpty(currentLocalLogPath))
             {
-                return File.ReadAllText(currentLocaLogPath);
+                return File.ReadAllText(currentLocalLogPath);
             }
 
             return base.GetCrashCallStack();
@@ -299,9 +299,9 @@ namespace LORVIVIO.TechArt.Launcher.Motionbuilder
                     .FirstOrDefault();
                 try
                 {
-                    ConfigurationFile cf = new ConfigurationFile();
-                    cf.Load(configFile);
-                    userConfigFilesBySuffix[suffix] = cf;
+                    ConfigurationFile configurationFile = new ConfigurationFile();
+                    configurationFile.Load(configFile);
+                    userConfigFilesBySuffix[suffix] = configurationFile;
                 }
                 catch
                 {
