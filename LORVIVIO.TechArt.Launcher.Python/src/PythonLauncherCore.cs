@@ -37,9 +37,9 @@ namespace LORVIVIO.TechArt.Launcher.Python
             {
                 try
                 {
-                    using (P4 p = LauncherBase.P4Connect(PerforceRootDir, Log))
+                    using (P4 p4 = LauncherBase.P4Connect(PerforceRootDir, Log))
                     {
-                        var localPaths = p.Run("where", "//applications/...", "//wildwest/...", "//techart/...");
+                        var localPaths = p4.Run("where", "//applications/...", "//wildwest/...", "//techart/...");
                         char[] trimmedCharacters = { '.', Path.DirectorySeparatorChar };
 
                         // "where" returns one record per argument, in the order given, so indexes
