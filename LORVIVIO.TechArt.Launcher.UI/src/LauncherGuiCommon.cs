@@ -103,18 +103,18 @@ namespace LORVIVIO.TechArt.Launcher.UI
             var foundNativeArgCommand = new Regex(@"^(--|-|/)native_args$", RegexOptions.Compiled);
             var launcherArgs = new List<string>();
             string nativeArgs = null;
-            for (int iA = 0; iA < inputArgs.Length; ++iA)
+            for (int argIndex = 0; argIndex < inputArgs.Length; ++argIndex)
             {
-                string arg = inputArgs[iA];
+                string arg = inputArgs[argIndex];
                 // A trailing native_args switch with no value after it is kept as a launcher
                 // argument and nativeArgs stays null.
-                if (foundNativeArgCommand.IsMatch(arg) && iA < (inputArgs.Length - 1))
+                if (foundNativeArgCommand.IsMatch(arg) && argIndex < (inputArgs.Length - 1))
                 {
                     // Only the single following token is taken, so several native arguments must
                     // be passed as one quoted string; a repeated switch keeps the last value.
-                    nativeArgs = inputArgs[iA + 1];
+                    nativeArgs = inputArgs[argIndex + 1];
                     // Skips the consumed value so it is not also parsed as a launcher argument.
-                    ++iA;
+                    ++argIndex;
                 }
                 else
                 {
