@@ -519,7 +519,7 @@ namespace LORVIVIO.TechArt.Launcher.UI
                 LogFactory.FlushApplicationLog();
                 String logPath = LogFactory.ApplicationLogFilename;
 
-                // B*2225040: We need to convert output log files to UniversalLogFile format
+                // We need to convert output log files to UniversalLogFile format
                 // before passing to UniversalLogViewer
                 if (ConfigProvider.Config.Project?.Name == "gta5")
                 {
