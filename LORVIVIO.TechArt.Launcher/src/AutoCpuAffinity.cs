@@ -109,17 +109,17 @@ namespace LORVIVIO.TechArt.Launcher
             // Example: 7 cores and 3 copies gives 2 each with a remainder of 1. The oldest copy
             // takes 3 cores and the other two take 2.
             int cpusPerProcess = availableProcessorCount / instanceCount;
-            int cpureminder = availableProcessorCount % instanceCount;
+            int cpuRemainder = availableProcessorCount % instanceCount;
 
             int cpuCount = cpusPerProcess;
 
-            if (olderInstances < cpureminder)
+            if (olderInstances < cpuRemainder)
                 cpuCount++;
 
-            // Older copies each took cpusPerProcess cores, and the first cpureminder of them took
+            // Older copies each took cpusPerProcess cores, and the first cpuRemainder of them took
             // one extra. Continuing that example with core 0 kept free, the second copy (one
             // older) starts at 1 + 2 + 1 = 4 and spans cores 4 to 5.
-            int cpuIndexMin = keepFreeCpuIndexMin + cpusPerProcess * olderInstances + System.Math.Min(olderInstances, cpureminder);
+            int cpuIndexMin = keepFreeCpuIndexMin + cpusPerProcess * olderInstances + System.Math.Min(olderInstances, cpuRemainder);
             int cpuIndexMax = cpuIndexMin + cpuCount - 1;
 
             this.Log.MessageCtx(AutoCpuAffinity.LOG_CONTEXT, $"Setting {processName} processor affinity to CPU range: {cpuIndexMin} - {cpuIndexMax}.");

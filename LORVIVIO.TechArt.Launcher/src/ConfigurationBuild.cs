@@ -369,25 +369,25 @@ namespace LORVIVIO.TechArt.Launcher
             base.MetaDeserialize(unparsed);
             // Each member is read only when its element is present, so a partial file overrides
             // just the paths it names and leaves the rest as they were.
-            XElement element0 = unparsed.Element("RootDirectoryPath");
-            if (element0 != null)
+            XElement rootDirectoryPathElement = unparsed.Element("RootDirectoryPath");
+            if (rootDirectoryPathElement != null)
             {
-                RootDirectoryPath = RootDirectoryPathController.MetaDeserialize(element0);
+                RootDirectoryPath = RootDirectoryPathController.MetaDeserialize(rootDirectoryPathElement);
             }
-            XElement element1 = unparsed.Element("WorkingDirectoryPath");
-            if (element1 != null)
+            XElement workingDirectoryPathElement = unparsed.Element("WorkingDirectoryPath");
+            if (workingDirectoryPathElement != null)
             {
-                WorkingDirectoryPath = WorkingDirectoryPathController.MetaDeserialize(element1);
+                WorkingDirectoryPath = WorkingDirectoryPathController.MetaDeserialize(workingDirectoryPathElement);
             }
-            XElement element2 = unparsed.Element("ExecutableFilePath");
-            if (element2 != null)
+            XElement executableFilePathElement = unparsed.Element("ExecutableFilePath");
+            if (executableFilePathElement != null)
             {
-                ExecutableFilePath = ExecutableFilePathController.MetaDeserialize(element2);
+                ExecutableFilePath = ExecutableFilePathController.MetaDeserialize(executableFilePathElement);
             }
-            XElement element3 = unparsed.Element("AppDataLocalDirectoryPath");
-            if (element3 != null)
+            XElement appDataLocalDirectoryPathElement = unparsed.Element("AppDataLocalDirectoryPath");
+            if (appDataLocalDirectoryPathElement != null)
             {
-                AppDataLocalDirectoryPath = AppDataLocalDirectoryPathController.MetaDeserialize(element3);
+                AppDataLocalDirectoryPath = AppDataLocalDirectoryPathController.MetaDeserialize(appDataLocalDirectoryPathElement);
             }
         }
 
@@ -409,40 +409,40 @@ namespace LORVIVIO.TechArt.Launcher
             if ((!RootDirectoryPathInDefaultState() || serializeDefaultValues))
             {
                 // Children are written one indentation level deeper than this element.
-                XElement element0 = RootDirectoryPathController.MetaSerialize(RootDirectoryPath, serializeDefaultValues, indentation + 1);
+                XElement rootDirectoryPathSerialisedElem = RootDirectoryPathController.MetaSerialize(RootDirectoryPath, serializeDefaultValues, indentation + 1);
                 // The controller may return no element, in which case the member is simply not
                 // written.
-                if (element0 != null)
+                if (rootDirectoryPathSerialisedElem != null)
                 {
-                    element0.Name = "RootDirectoryPath";
-                    element.Add(element0);
+                    rootDirectoryPathSerialisedElem.Name = "RootDirectoryPath";
+                    element.Add(rootDirectoryPathSerialisedElem);
                 }
             }
             if ((!WorkingDirectoryPathInDefaultState() || serializeDefaultValues))
             {
-                XElement element1 = WorkingDirectoryPathController.MetaSerialize(WorkingDirectoryPath, serializeDefaultValues, indentation + 1);
-                if (element1 != null)
+                XElement workingDirectoryPathSerialisedElem = WorkingDirectoryPathController.MetaSerialize(WorkingDirectoryPath, serializeDefaultValues, indentation + 1);
+                if (workingDirectoryPathSerialisedElem != null)
                 {
-                    element1.Name = "WorkingDirectoryPath";
-                    element.Add(element1);
+                    workingDirectoryPathSerialisedElem.Name = "WorkingDirectoryPath";
+                    element.Add(workingDirectoryPathSerialisedElem);
                 }
             }
             if ((!ExecutableFilePathInDefaultState() || serializeDefaultValues))
             {
-                XElement element2 = ExecutableFilePathController.MetaSerialize(ExecutableFilePath, serializeDefaultValues, indentation + 1);
-                if (element2 != null)
+                XElement executableFilePathSerialisedElem = ExecutableFilePathController.MetaSerialize(ExecutableFilePath, serializeDefaultValues, indentation + 1);
+                if (executableFilePathSerialisedElem != null)
                 {
-                    element2.Name = "ExecutableFilePath";
-                    element.Add(element2);
+                    executableFilePathSerialisedElem.Name = "ExecutableFilePath";
+                    element.Add(executableFilePathSerialisedElem);
                 }
             }
             if ((!AppDataLocalDirectoryPathInDefaultState() || serializeDefaultValues))
             {
-                XElement element3 = AppDataLocalDirectoryPathController.MetaSerialize(AppDataLocalDirectoryPath, serializeDefaultValues, indentation + 1);
-                if (element3 != null)
+                XElement appDataLocalDirectoryPathSerialisedElem = AppDataLocalDirectoryPathController.MetaSerialize(AppDataLocalDirectoryPath, serializeDefaultValues, indentation + 1);
+                if (appDataLocalDirectoryPathSerialisedElem != null)
                 {
-                    element3.Name = "AppDataLocalDirectoryPath";
-                    element.Add(element3);
+                    appDataLocalDirectoryPathSerialisedElem.Name = "AppDataLocalDirectoryPath";
+                    element.Add(appDataLocalDirectoryPathSerialisedElem);
                 }
             }
             return element;

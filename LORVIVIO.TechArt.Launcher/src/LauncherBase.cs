@@ -1947,17 +1947,17 @@ public abstract class LauncherBase : ILauncher
         String args = "";
         foreach (RegistrySetting setting in registrySettings)
         {
-            String strHive = "";
+            String hive = "";
             // A root key other than the current user or the local machine leaves the hive empty,
             // so the command gets no hive prefix.
             if (ReferenceEquals(setting.RootKey, Registry.CurrentUser))
             {
-                strHive = "HKCU";
+                hive = "HKCU";
             }
 
             if (ReferenceEquals(setting.RootKey, Registry.LocalMachine))
             {
-                strHive = "HKLM";
+                hive = "HKLM";
             }
 
             // The commands are chained into one cmd line starting with "/C" and joined by " & ".
@@ -1972,11 +1972,11 @@ public abstract class LauncherBase : ILauncher
                 args += "/C ";
             }
 
-            args += "Reg delete \"" + strHive + "\\" + setting.KeyName + "\" /v \"" + setting.ValueName + "\" /f";
+            args += "Reg delete \"" + hive + "\\" + setting.KeyName + "\" /v \"" + setting.ValueName + "\" /f";
             // On restore with no saved previous value, the value is only deleted, not recreated.
             if (!restore || !String.IsNullOrEmpty(setting.PreviousValue))
             {
-                args += " & Reg add \"" + strHive + "\\" + setting.KeyName + "\" /v \"" + setting.ValueName +
+                args += " & Reg add \"" + hive + "\\" + setting.KeyName + "\" /v \"" + setting.ValueName +
                         "\" /t " + setting.Type + " /d ";
                 args += restore ? "\"" + StripQuotes(setting.PreviousValue) + "\"" : "\"" + StripQuotes(setting.Value) + "\"";
             }
@@ -2679,11 +2679,11 @@ public abstract class LauncherBase : ILauncher
                 if (requireSave)
                 {
                     workspace.ArrayFields["View"] = clientViews.ToArray();
-                    P4UnParsedRecordSet recs = p4.Save_Form(workspace);
+                    P4UnParsedRecordSet saveResult = p4.Save_Form(workspace);
                     
-                    if (recs.HasErrors())
+                    if (saveResult.HasErrors())
                     {
-                        throw new Exception(recs.ErrorMessage);
+                        throw new Exception(saveResult.ErrorMessage);
                     }
                 }
             }

@@ -38,15 +38,15 @@ namespace LORVIVIO.TechArt.Launcher.MinimalConfig
         /// <returns></returns>
         protected string ReadAttribute(XElement elem, String attr)
         {
-            XAttribute a = elem.Attribute(attr);
-            if (a == null)
+            XAttribute attribute = elem.Attribute(attr);
+            if (attribute == null)
             {
                 // A missing attribute is a hard configuration error rather than an empty value, so
                 // the old format needs every one of its attributes present.
                 throw new ConfigurationException(String.Format(
                     "Unable to read the '{0}' attribute under the '{1}' element.", attr, elem.Name));
             }
-            return (a.Value);
+            return (attribute.Value);
         }
 
         /// <summary>

@@ -327,11 +327,11 @@ namespace LORVIVIO.TechArt.Launcher.MinimalConfig
             {
                 // Work out the IP for this machine on the domain so can use it later
                 List<System.Net.IPAddress> addresses =
-                    (from il in System.Net.NetworkInformation.NetworkInterface.GetAllNetworkInterfaces()
-                     where !String.IsNullOrEmpty(il.GetIPProperties().DnsSuffix)
-                     from adr in il.GetIPProperties().UnicastAddresses
-                     where adr.Address.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork
-                     select adr.Address).ToList();
+                    (from networkInterface in System.Net.NetworkInformation.NetworkInterface.GetAllNetworkInterfaces()
+                     where !String.IsNullOrEmpty(networkInterface.GetIPProperties().DnsSuffix)
+                     from address in networkInterface.GetIPProperties().UnicastAddresses
+                     where address.Address.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork
+                     select address.Address).ToList();
 
                 if (addresses.Count == 1)
                 {
