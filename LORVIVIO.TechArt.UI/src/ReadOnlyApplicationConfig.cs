@@ -13,7 +13,7 @@ namespace LORVIVIO.TechArt.UI
     /// </summary>
     public class ReadOnlyApplicationConfig : ReadOnlyDataObject, IApplicationConfig, IHashable128Bit
     {
-        #region Proeprties
+        #region Properties
         /// <summary>
         /// The application configuration this object is encapsulating.
         /// </summary>
