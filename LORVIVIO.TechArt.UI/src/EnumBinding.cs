@@ -88,9 +88,9 @@ namespace LORVIVIO.TechArt.UI
             // For a nullable enum the array is one longer and starts with an empty slot; for three
             // members the result has length 4 and values at indexes 1 to 3. That first slot holds
             // null, because the array's element type is object.
-            Array tempArray = Array.CreateInstance(typeof(object), enumValues.Length + 1);
-            enumValues.CopyTo(tempArray, 1);
-            return tempArray;
+            Array valuesWithNull = Array.CreateInstance(typeof(object), enumValues.Length + 1);
+            enumValues.CopyTo(valuesWithNull, 1);
+            return valuesWithNull;
         }
         #endregion
     } // EnumBinding

@@ -122,10 +122,10 @@ namespace LORVIVIO.TechArt.UI.Utilities
                 // The message's runtime type is registered as known on every operation so the
                 // serializer can send a derived IData. Otherwise the call fails.
                 channelFactory.Endpoint.Contract.Operations.ForEach(x => x.KnownTypes.Add(message.GetType()));
-                IApplicationService c = channelFactory.CreateChannel();
+                IApplicationService channel = channelFactory.CreateChannel();
                 // If the call is one-way, success only means the message was handed to the pipe,
                 // not that it was processed.
-                c.ReceiveMessage(action, message);
+                channel.ReceiveMessage(action, message);
                 channelFactory.Close();
                 return true;
             }

@@ -126,12 +126,12 @@ namespace LORVIVIO.TechArt.UI.Utilities
 
             // Spaces and commas each split, so "1, 2, 3" gives an empty element, and byte.Parse
             // throws on it. Values over 255 also throw.
-            byte[] c = Array.ConvertAll(s.Split(' ', ','), byte.Parse);
+            byte[] components = Array.ConvertAll(s.Split(' ', ','), byte.Parse);
             // Any count other than three, including a fourth alpha value, gives the default
             // transparent black.
-            if (c.Length == 3)
+            if (components.Length == 3)
             {
-                return Color.FromRgb(c[0], c[1], c[2]);
+                return Color.FromRgb(components[0], components[1], components[2]);
             }
 
             return new Color();

@@ -153,14 +153,14 @@ namespace LORVIVIO.TechArt.UI.Views
         /// <summary>
         /// Values below 1, and NaN, are rejected, which keeps the weight total away from zero.
         /// </summary>
-        private static bool ValidateLeft(Object o)
+        private static bool ValidateLeft(Object value)
         {
-            return ((double)o >= 1.0);
+            return ((double)value >= 1.0);
         }
 
-        private static bool ValidateRight(Object o)
+        private static bool ValidateRight(Object value)
         {
-            return ((double)o >= 1.0);
+            return ((double)value >= 1.0);
         }
     } // LORVIVIO.TechArt.UI.Views.TwoColumns
 } // LORVIVIO.TechArt.UI.Views
