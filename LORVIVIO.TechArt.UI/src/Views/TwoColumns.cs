@@ -67,12 +67,12 @@ namespace LORVIVIO.TechArt.UI.Views
             // Both weights are at least 1, so the total is at least 2 and never zero. For a width
             // of 300 with Left 1 and Right 2, the unit is 100 and the columns are 100 and 200
             // wide.
-            double totalRelative = (double)Left + (double)Right;
+            double totalRelative = Left + Right;
 
             // the 'unit' size for relative
             double unit = arrangeSize.Width / totalRelative;
-            double width1 = unit * (double)Left;
-            double width2 = unit * (double)Right;
+            double width1 = unit * Left;
+            double width2 = unit * Right;
 
             double yPos = 0;
             // With UseFullHeight, every row gets an equal share of the height. With no children
@@ -107,10 +107,10 @@ namespace LORVIVIO.TechArt.UI.Views
         {
             this.UpdateRowCount();
 
-            double totalRelative = (double)this.Left + (double)this.Right;
+            double totalRelative = this.Left + this.Right;
             double unit = constraint.Width / totalRelative;
-            double width1 = unit * (double)this.Left;
-            double width2 = unit * (double)this.Right;
+            double width1 = unit * this.Left;
+            double width2 = unit * this.Right;
 
             double totalHeight = 0.0;
             double calculatedWidth = 0;
