@@ -254,9 +254,9 @@ namespace LORVIVIO.TechArt.Launcher.MinimalConfig
 
                     // This is the Name of the Studio - we do not keep the actual Studio object; we lookup against
                     // the Studios collection.
-                    _userStudioKey = (String)xmlUserNode.GetSubElementValue<String>("Studio", null);
+                    _userStudioKey = xmlUserNode.GetSubElementValue<String>("Studio", null);
 
-                    this.IsAutomationMachine = (bool)xmlUserNode.GetSubElementValue<bool>("IsAutomationMachine", false);
+                    this.IsAutomationMachine = xmlUserNode.GetSubElementValue<bool>("IsAutomationMachine", false);
                 }
             }
         }
