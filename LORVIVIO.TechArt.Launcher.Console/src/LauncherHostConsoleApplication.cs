@@ -517,8 +517,7 @@ namespace LORVIVIO.TechArt.Launcher.Console
 
             // Produce minimal config from commandline arguments
             Getopt getopt = new Getopt(_commandArgs, Options.ToArray(), true);
-            IConfigProvider configProviderMinimal = MinimalConfigUtilities.GetMinimalConfigProvider(Log, toolsConfig, getopt);
-            return configProviderMinimal;
+            return MinimalConfigUtilities.GetMinimalConfigProvider(Log, toolsConfig, getopt);
         }
 
         private Boolean OnConsoleOnCtrlEvent(CtrlType ctrlType)
