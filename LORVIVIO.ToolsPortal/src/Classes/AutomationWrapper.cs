@@ -768,9 +768,8 @@ namespace LORVIVIO.ToolsPortal.Classes
             // The file is parsed immediately, but each Project element is converted only when the
             // result is enumerated. A missing Path element therefore throws at enumeration time,
             // not here.
-            IEnumerable<PseudoProjectConfig> projects = System.Xml.Linq.XDocument.Load(filename).Root.
+            return System.Xml.Linq.XDocument.Load(filename).Root.
                 Elements("Project").Select(xmlElem => Load(xmlElem));
-            return (projects);
 
         }
 
@@ -781,12 +780,10 @@ namespace LORVIVIO.ToolsPortal.Classes
         /// <returns></returns>
         public static PseudoProjectConfig Load(System.Xml.Linq.XElement xmlElem)
         {
-            PseudoProjectConfig pseudoProjectConfig = new PseudoProjectConfig
+            return new PseudoProjectConfig
             {
                 Path = xmlElem.Element("Path").Value
             };
-
-            return (pseudoProjectConfig);
         }
         #endregion
     }
