@@ -757,10 +757,10 @@ namespace LORVIVIO.TechArt.UI
 		private void WatchForSourceUpdates()
 		{
 			Tokenizer tokenizer = new Tokenizer(base.CommandOptions);
-			List<String> filePath = new(UpdateDependencyDirectoryPaths);
-			filePath.AddRange(UpdateDependencyFilePaths);
+			List<String> watchedPaths = new(UpdateDependencyDirectoryPaths);
+			watchedPaths.AddRange(UpdateDependencyFilePaths);
 			List<FileSystemWatcher> sourceFileWatchers =
-				filePath.Select(path => tokenizer.Detokenize(path)).Select(detokenizedPath =>
+				watchedPaths.Select(path => tokenizer.Detokenize(path)).Select(detokenizedPath =>
 				{
 					FileSystemWatcher sourceFileWatcher;
 					if (File.Exists(detokenizedPath))
