@@ -319,7 +319,7 @@ namespace LORVIVIO.ToolsPortal.Classes
             Job returnedJob = null;            
             // The Guid constructor throws on a null or badly formatted id, before any monitor
             // call.
-            Guid SearchId = new Guid(jobId);
+            Guid searchId = new Guid(jobId);
 
             IEnumerable<TaskStatus> monitor = AutomationConsumer.Monitor();
 
@@ -329,7 +329,7 @@ namespace LORVIVIO.ToolsPortal.Classes
                 {
                     // The break leaves only the inner loop, and the check below ends the outer
                     // one.
-                    if (job.ID == SearchId)
+                    if (job.ID == searchId)
                     {
                         returnedJob = job;
                         break;
