@@ -56,7 +56,7 @@ namespace Search_Engine
 			foreach (Window window in windows)
 			{
 				var viewModel = window.DataContext as MainVM;
-				viewModel.FN_SaveHistory();
+				viewModel.SaveHistory();
 			}
 		}
 

@@ -49,12 +49,12 @@ namespace Search_Engine
 
 		private void btn_print_click(object sender, RoutedEventArgs e)
 		{
-			vm.FN_SaveTextBox();
+			vm.SaveResults();
 		}
 
 		private void WindowOpen(object sender, RoutedEventArgs e)
 		{
-			vm.FN_LoadHistory();
+			vm.LoadHistory();
 		}
 
 		private void WindowClose(object sender, EventArgs e)

@@ -157,14 +157,14 @@ namespace Search_Engine
 				if (Directory.Exists(SearchFolder))
 				{
 					AllPathFilesFound.Clear();
-					List<String> folderFiles = FN_GetFilesSkippingDenied(SearchFolder);
+					List<String> folderFiles = GetFilesSkippingDenied(SearchFolder);
 					// The comparison is exact and case-sensitive and includes the dot, so FileExt
 					// must look like ".cs".
 					foreach (String filePath in folderFiles.Where(x => Path.GetExtension(x) ==  FileExt))
 					{
 						AllPathFilesFound.Add(filePath);
 					}
-					FN_Filefound();
+					FindMatchingLines();
 				}
 
 				// SingleOrDefault expects no duplicates, which the add-only-if-absent check keeps
@@ -197,7 +197,7 @@ namespace Search_Engine
 
 		
 
-		private static List<String> FN_GetFilesSkippingDenied(String folder)
+		private static List<String> GetFilesSkippingDenied(String folder)
 		{
 			List<String> result = new List<String>();
 			try
@@ -205,7 +205,7 @@ namespace Search_Engine
 				result.AddRange(Directory.GetFiles(folder, "*.*"));
 				foreach (String sub in Directory.GetDirectories(folder))
 				{
-					result.AddRange(FN_GetFilesSkippingDenied(sub));
+					result.AddRange(GetFilesSkippingDenied(sub));
 				}
 			}
 			catch (UnauthorizedAccessException)
@@ -214,7 +214,7 @@ namespace Search_Engine
 			return result;
 		}
 
-		internal void FN_SaveHistory()
+		internal void SaveHistory()
 		{
 			// Written next to the executable, so the folder must be writable.
 			String HistoryPath = AppDomain.CurrentDomain.BaseDirectory + "History.xml";
@@ -239,7 +239,7 @@ namespace Search_Engine
 			xDoc.Save(HistoryPath);
 		}
 
-		internal void FN_LoadHistory()
+		internal void LoadHistory()
 		{
 			String HistoryPath = AppDomain.CurrentDomain.BaseDirectory + "History.xml";
 			// A missing file just means an empty history; a file missing either section element
@@ -266,7 +266,7 @@ namespace Search_Engine
 		/// Reads each listed file whole and matches lines ignoring case by comparing upper-cased
 		/// copies.
 		/// </summary>
-		internal void FN_Filefound()
+		internal void FindMatchingLines()
 		{
 			int totalMatchCount = 0;
 			int lineNumber;
@@ -312,7 +312,7 @@ namespace Search_Engine
 
 			foreach (var fileResult in FilesFound)
 			{
-				// Lines use "\n"; FN_SaveTextBox turns them into Environment.NewLine when writing.
+				// Lines use "\n"; SaveResults turns them into Environment.NewLine when writing.
 				TxtBoxResults = TxtBoxResults + fileResult.FilePath + "\n";
 				foreach (var matchingLine in fileResult.MatchingLineList)
 				{
@@ -322,7 +322,7 @@ namespace Search_Engine
 			}
 		}
 
-		internal void FN_SaveTextBox()
+		internal void SaveResults()
 		{
 			SaveFileDialog save = new SaveFileDialog();
 
