@@ -154,10 +154,10 @@ namespace LORVIVIO.TechArt.UI.Utilities
             watchedFile?.OnFileChanged(e);
         }
 
-        private string SafeString(string s)
+        private string SafeString(string path)
         {
             // For example, "C:\\Art\\A.png" becomes "c:/art/a.png".
-            return s.ToLower().Replace('\\', '/');
+            return path.ToLower().Replace('\\', '/');
         }
         #endregion Methods
 
