@@ -137,8 +137,8 @@ namespace LORVIVIO.TechArt.Launcher
             {
                 // The shift count of a long is masked to six bits, so an index of 64 or more wraps
                 // to a lower bit.
-                long x = 1L << i;
-                mask |= x;
+                long cpuBit = 1L << i;
+                mask |= cpuBit;
             }
 
             // In a 32-bit process the mask is cut to its low 32 bits, because IntPtr cannot hold a
