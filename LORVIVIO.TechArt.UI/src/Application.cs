@@ -540,7 +540,7 @@ namespace LORVIVIO.TechArt.UI
 			Process.Start(startInfo);
 
 			// This process will be shutdown, but the restarted one will know to wait for it to finish before it actually starts up.
-			this.Shutdown(1073741824);
+			this.Shutdown(LORVIVIO.Base.OS.ExitCode.Restart);
 		}
 
 		private static string JoinCommandLineArguments(IEnumerable<string> arguments)
@@ -713,7 +713,7 @@ namespace LORVIVIO.TechArt.UI
 				if (!createdNewFlag)
 				{
 					exclusiveWaitHandle.Set();
-					Environment.Exit(unchecked((int)0x20000000));
+					Environment.Exit(LORVIVIO.Base.OS.ExitCode.SingleInstanceRunning);
 					return;
 				}
 
