@@ -335,7 +335,7 @@ namespace LORVIVIO.TechArt.Launcher.UI
 
             // Starts as Failed so any exception before or inside Run leaves a failed result, which
             // opens the log and sets exit code 1.
-            LaunchResult exitCode = LaunchResult.Failure;
+            LaunchResult launchResult = LaunchResult.Failure;
             try
             {
                 // Create configuration - which can change based on the launcher
@@ -358,7 +358,7 @@ namespace LORVIVIO.TechArt.Launcher.UI
                 {
                     try
                     {
-                        exitCode = this.Launcher.Run(launcherParameters);
+                        launchResult = this.Launcher.Run(launcherParameters);
                         retryLaunch = -1;
                     }
                     catch (LaunchOptionsRequestedException)
@@ -394,21 +394,21 @@ namespace LORVIVIO.TechArt.Launcher.UI
 
             // Process exit code: 0 unless the launch result is Failed, then 1. In automation mode
             // the log viewer is not opened, so nothing blocks on a window.
-            Int32 result = 0;
+            Int32 exitCode = 0;
             // If a log was produced task user to log file automatically if not in automation mode
-            if (exitCode == LaunchResult.Failure)
+            if (launchResult == LaunchResult.Failure)
             {
                 if (!CommandOptionAutomationMode)
                 {
                     OnShowLauncherLog();
                 }
-                result = 1;
+                exitCode = 1;
             }
 
             // The tray icon is disposed before ForceExit, so the notification area entry is
             // removed on exit.
             TrayIcon?.Dispatcher.Invoke(() => TrayIcon.Dispose());
-            Environment.ExitCode = result;
+            Environment.ExitCode = exitCode;
             Dispatcher.Invoke(ForceExit);
         }
 
