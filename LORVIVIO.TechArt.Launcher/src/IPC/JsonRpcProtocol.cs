@@ -41,8 +41,7 @@ namespace LORVIVIO.TechArt.Launcher.IPC
                 if (errorProperty != null)
                 {
                     // Keeps every property except "result"; the error property itself stays.
-                    var resultProperty = properties.Where(p => p.PropertyName != "result").ToList();
-                    return resultProperty;
+                    return properties.Where(p => p.PropertyName != "result").ToList();
                 }
                 else
                 {
