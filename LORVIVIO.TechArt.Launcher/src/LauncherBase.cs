@@ -1278,7 +1278,7 @@ public abstract class LauncherBase : ILauncher
 
         #region Email Report
 
-        String crashEmailSubject = null;
+        String crashEmailBody = null;
         List<String> crashEmailAttachmentFilePaths = null;
         Boolean sendCrashEmail = true;
 
@@ -1290,9 +1290,9 @@ public abstract class LauncherBase : ILauncher
             String message = $"We detected that {this.AppFriendlyName} crashed. We have gathered up some files to send onto the Tools and TechArt team. Please add any additional information and click to send on the report.";
             IEmailReportInfo reportInfo = this.UiService.ShowEmailReportDialog(title: title, subtitle: applicationInformation, message: message, crashFiles);
 
-            // This text becomes the e-mail body, despite the variable name. The subject is built
-            // separately as messageSubject.
-            crashEmailSubject = reportInfo.EmailBody;
+            // This text becomes the e-mail body. The subject is built separately as
+            // messageSubject.
+            crashEmailBody = reportInfo.EmailBody;
             sendCrashEmail = reportInfo.SendReport;
             crashEmailAttachmentFilePaths = reportInfo.AttachmentFilePaths.ToList();
         }
@@ -1300,7 +1300,7 @@ public abstract class LauncherBase : ILauncher
         {
             // Without a UI this reads DbSessionInfo.System.Name. System is null when gathering
             // system information failed.
-            crashEmailSubject = "Crash:\n\n"
+            crashEmailBody = "Crash:\n\n"
                                 + "Machine name: " + this.DbSessionInfo.System.Name
                                 + "\nCommand line: " + this.DbSessionInfo.LauncherCommandLine
                                 + "\n";
@@ -1332,11 +1332,11 @@ public abstract class LauncherBase : ILauncher
 
         String rawCrashData = this.GetCrashCallStack();
         if (!String.IsNullOrEmpty(rawCrashData)) {
-            crashEmailSubject += $"\n\n\n ==== CALL STACK:\n\n{rawCrashData}";
+            crashEmailBody += $"\n\n\n ==== CALL STACK:\n\n{rawCrashData}";
         }
         else if (eventLogRecord != null)
         {
-            crashEmailSubject += $"\n\n\n ==== EVENT LOG ERROR:\n\n{eventLogRecord.FormatDescription()}";
+            crashEmailBody += $"\n\n\n ==== EVENT LOG ERROR:\n\n{eventLogRecord.FormatDescription()}";
         }
 
         String messageSubject = $"Crash Data - {this.AppFriendlyName} - {Environment.UserName} - {DateTime.Now}";
@@ -1355,7 +1355,7 @@ public abstract class LauncherBase : ILauncher
             PathUtilities.MakeValidFileName(messageSubject.ToUpper() + ".zip", '_'));
         
         ZipUtilities.CreateZipFileFromFilePaths(crashZipFilePath, true, crashEmailAttachmentFilePaths.ToArray());
-        SendMail(crashEmailSubject, messageSubject, crashZipFilePath.ToEnumerable());
+        SendMail(crashEmailBody, messageSubject, crashZipFilePath.ToEnumerable());
 
         if (!this.Parameters.AutomationMode)
         {
