@@ -360,7 +360,7 @@ namespace LORVIVIO.TechArt.Launcher.MinimalConfig
             // attribute, then for the project file the /project attribute, then each
             // Directories/CacheDirectory element.
             ParseProjectAttributes(xmlDoc, local);
-            String xmlRoot = (local ? XML_ELEM_LOCAL : XML_ELEM_PROJECT);
+            String rootElementName = (local ? XML_ELEM_LOCAL : XML_ELEM_PROJECT);
 
             // Only get the cache directory from the project level core branch. Everything else uses that.
             if (!local)
@@ -373,7 +373,7 @@ namespace LORVIVIO.TechArt.Launcher.MinimalConfig
                     this.CacheDirectory = xmlAttrCacheDirectory.Value;
             }
 
-            IEnumerable<XElement> xmlDirs = xmlDoc.XPathSelectElements(String.Format("{0}/Directories", xmlRoot));
+            IEnumerable<XElement> xmlDirs = xmlDoc.XPathSelectElements(String.Format("{0}/Directories", rootElementName));
             foreach (XElement xmlDir in xmlDirs)
             {
                 XElement xmlCacheDir = xmlDir.Element(XML_ELEM_CACHE_DIRECTORY);
@@ -381,7 +381,7 @@ namespace LORVIVIO.TechArt.Launcher.MinimalConfig
                     this.CacheDirectory = xmlCacheDir.Value;
             }
 
-            IEnumerable<XElement> xmlBranches = xmlDoc.XPathSelectElements(String.Format("{0}/branches/branch", xmlRoot));
+            IEnumerable<XElement> xmlBranches = xmlDoc.XPathSelectElements(String.Format("{0}/branches/branch", rootElementName));
             foreach (XElement xmlBranch in xmlBranches)
                 ParseBranch(log, xmlBranch, local);
 
