@@ -84,11 +84,11 @@ namespace LORVIVIO.ToolsPortal.Classes
 
             AutomationConsumer = new AutomationAdminConsumer(MonitorAdminServerHost);
             // Building a wrapper always makes one live monitor call.
-            IEnumerable<TaskStatus> taskStatus = AutomationConsumer.Monitor();
+            IEnumerable<TaskStatus> taskStatuses = AutomationConsumer.Monitor();
 
             // The service counts as up only when the monitor returns at least one task status. A
             // null or empty reply marks it down.
-            if (taskStatus == null || taskStatus.Count() == 0)
+            if (taskStatuses == null || taskStatuses.Count() == 0)
             {
                 this.ServiceIsUp = false;
             }
