@@ -109,11 +109,11 @@ namespace LORVIVIO.TechArt.Launcher.MinimalConfig
             while (RequiresSubst(result))
             {
                 String previous = result;
-                Dictionary<String, String> data = _variables.Peek();
+                Dictionary<String, String> variables = _variables.Peek();
                 // Values may themselves contain markers, so passes repeat until no "$(" remains or
                 // a pass changes nothing. With a = "$(b)\bin" and b = "C:", "$(a)" becomes
                 // "C:\bin" within two passes; unknown markers stay as they are.
-                foreach (KeyValuePair<String, String> kvp in data)
+                foreach (KeyValuePair<String, String> kvp in variables)
                     result = result.Replace(kvp.Key, kvp.Value);
 
                 // No change?
