@@ -128,18 +128,18 @@ namespace Search_Engine
 			// row targets whatever is selected.
 			if (vm.FilesFound_idx < 0) return;
 			var selectedResult = vm.FilesFound[vm.FilesFound_idx];
-			string searchFolder = selectedResult.FilePath;
+			string filePath = selectedResult.FilePath;
 			String folder = "";
-			if (searchFolder.Length > 0)
+			if (filePath.Length > 0)
 			{
-				int dotPos = searchFolder.LastIndexOf('.') + 1;
-				folder = searchFolder.Remove(dotPos);
-				int pointPos = searchFolder.LastIndexOf('.');
-				folder = pointPos >= 0 ? searchFolder.Remove(pointPos) : searchFolder;
+				int dotPos = filePath.LastIndexOf('.') + 1;
+				folder = filePath.Remove(dotPos);
+				int pointPos = filePath.LastIndexOf('.');
+				folder = pointPos >= 0 ? filePath.Remove(pointPos) : filePath;
 				// Only this last Remove counts: it keeps everything up to and including the final
 				// backslash, e.g. C:\a\b.txt becomes C:\a\.
-				int filePos = searchFolder.LastIndexOf('\\') + 1;
-				folder = searchFolder.Remove(filePos);
+				int filePos = filePath.LastIndexOf('\\') + 1;
+				folder = filePath.Remove(filePos);
 				Console.WriteLine(folder);
 				System.Diagnostics.Process.Start("explorer.exe", folder);
 			}
