@@ -1278,7 +1278,7 @@ public abstract class LauncherBase : ILauncher
 
         #region Email Report
 
-        String crashEmailSubject = null;
+        String crashEmailBody = null;
         List<String> crashEmailAttachmentFilePaths = null;
         Boolean sendCrashEmail = true;
 
@@ -1290,9 +1290,9 @@ public abstract class LauncherBase : ILauncher
             String message = $"We detected that {this.AppFriendlyName} crashed. We have gathered up some files to send onto the Tools and TechArt team. Please add any additional information and click to send on the report.";
             IEmailReportInfo reportInfo = this.UiService.ShowEmailReportDialog(title: title, subtitle: applicationInformation, message: message, crashFiles);
 
-            // This text becomes the e-mail body, despite the variable name. The subject is built
-            // separately as messageSubject.
-            crashEmailSubject = reportInfo.EmailBody;
+            // This text becomes the e-mail body. The subject is built separately as
+            // messageSubject.
+            crashEmailBody = reportInfo.EmailBody;
             sendCrashEmail = reportInfo.SendReport;
             crashEmailAttachmentFilePaths = reportInfo.AttachmentFilePaths.ToList();
         }
@@ -1300,7 +1300,7 @@ public abstract class LauncherBase : ILauncher
         {
             // Without a UI this reads DbSessionInfo.System.Name. System is null when gathering
             // system information failed.
-            crashEmailSubject = "Crash:\n\n"
+            crashEmailBody = "Crash:\n\n"
                                 + "Machine name: " + this.DbSessionInfo.System.Name
                                 + "\nCommand line: " + this.DbSessionInfo.LauncherCommandLine
                                 + "\n";
@@ -1332,11 +1332,11 @@ public abstract class LauncherBase : ILauncher
 
         String rawCrashData = this.GetCrashCallStack();
         if (!String.IsNullOrEmpty(rawCrashData)) {
-            crashEmailSubject += $"\n\n\n ==== CALL STACK:\n\n{rawCrashData}";
+            crashEmailBody += $"\n\n\n ==== CALL STACK:\n\n{rawCrashData}";
         }
         else if (eventLogRecord != null)
         {
-            crashEmailSubject += $"\n\n\n ==== EVENT LOG ERROR:\n\n{eventLogRecord.FormatDescription()}";
+            crashEmailBody += $"\n\n\n ==== EVENT LOG ERROR:\n\n{eventLogRecord.FormatDescription()}";
         }
 
         String messageSubject = $"Crash Data - {this.AppFriendlyName} - {Environment.UserName} - {DateTime.Now}";
@@ -1355,7 +1355,7 @@ public abstract class LauncherBase : ILauncher
             PathUtilities.MakeValidFileName(messageSubject.ToUpper() + ".zip", '_'));
         
         ZipUtilities.CreateZipFileFromFilePaths(crashZipFilePath, true, crashEmailAttachmentFilePaths.ToArray());
-        SendMail(crashEmailSubject, messageSubject, crashZipFilePath.ToEnumerable());
+        SendMail(crashEmailBody, messageSubject, crashZipFilePath.ToEnumerable());
 
         if (!this.Parameters.AutomationMode)
         {
@@ -1947,17 +1947,17 @@ public abstract class LauncherBase : ILauncher
         String args = "";
         foreach (RegistrySetting setting in registrySettings)
         {
-            String strHive = "";
+            String hive = "";
             // A root key other than the current user or the local machine leaves the hive empty,
             // so the command gets no hive prefix.
             if (ReferenceEquals(setting.RootKey, Registry.CurrentUser))
             {
-                strHive = "HKCU";
+                hive = "HKCU";
             }
 
             if (ReferenceEquals(setting.RootKey, Registry.LocalMachine))
             {
-                strHive = "HKLM";
+                hive = "HKLM";
             }
 
             // The commands are chained into one cmd line starting with "/C" and joined by " & ".
@@ -1972,11 +1972,11 @@ public abstract class LauncherBase : ILauncher
                 args += "/C ";
             }
 
-            args += "Reg delete \"" + strHive + "\\" + setting.KeyName + "\" /v \"" + setting.ValueName + "\" /f";
+            args += "Reg delete \"" + hive + "\\" + setting.KeyName + "\" /v \"" + setting.ValueName + "\" /f";
             // On restore with no saved previous value, the value is only deleted, not recreated.
             if (!restore || !String.IsNullOrEmpty(setting.PreviousValue))
             {
-                args += " & Reg add \"" + strHive + "\\" + setting.KeyName + "\" /v \"" + setting.ValueName +
+                args += " & Reg add \"" + hive + "\\" + setting.KeyName + "\" /v \"" + setting.ValueName +
                         "\" /t " + setting.Type + " /d ";
                 args += restore ? "\"" + StripQuotes(setting.PreviousValue) + "\"" : "\"" + StripQuotes(setting.Value) + "\"";
             }
@@ -2679,11 +2679,11 @@ public abstract class LauncherBase : ILauncher
                 if (requireSave)
                 {
                     workspace.ArrayFields["View"] = clientViews.ToArray();
-                    P4UnParsedRecordSet recs = p4.Save_Form(workspace);
+                    P4UnParsedRecordSet saveResult = p4.Save_Form(workspace);
                     
-                    if (recs.HasErrors())
+                    if (saveResult.HasErrors())
                     {
-                        throw new Exception(recs.ErrorMessage);
+                        throw new Exception(saveResult.ErrorMessage);
                     }
                 }
             }

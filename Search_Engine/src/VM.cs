@@ -27,10 +27,10 @@ namespace Search_Engine
 		public string LineText { get; set; }
 		public int LineNumber { get; set; }
 
-		public MatchingLineClass(int n, string l)
+		public MatchingLineClass(int lineNumber, string lineText)
 		{
-			LineNumber = n;
-			LineText = l;
+			LineNumber = lineNumber;
+			LineText = lineText;
 		}
 
 	}
@@ -157,14 +157,14 @@ namespace Search_Engine
 				if (Directory.Exists(SearchFolder))
 				{
 					AllPathFilesFound.Clear();
-					List<String> LocDir = FN_GetFilesSkippingDenied(SearchFolder);
+					List<String> folderFiles = GetFilesSkippingDenied(SearchFolder);
 					// The comparison is exact and case-sensitive and includes the dot, so FileExt
 					// must look like ".cs".
-					foreach (String single in LocDir.Where(x => Path.GetExtension(x) ==  FileExt))
+					foreach (String filePath in folderFiles.Where(x => Path.GetExtension(x) ==  FileExt))
 					{
-						AllPathFilesFound.Add(single);
+						AllPathFilesFound.Add(filePath);
 					}
-					FN_Filefound();
+					FindMatchingLines();
 				}
 
 				// SingleOrDefault expects no duplicates, which the add-only-if-absent check keeps
@@ -197,7 +197,7 @@ namespace Search_Engine
 
 		
 
-		private static List<String> FN_GetFilesSkippingDenied(String folder)
+		private static List<String> GetFilesSkippingDenied(String folder)
 		{
 			List<String> result = new List<String>();
 			try
@@ -205,7 +205,7 @@ namespace Search_Engine
 				result.AddRange(Directory.GetFiles(folder, "*.*"));
 				foreach (String sub in Directory.GetDirectories(folder))
 				{
-					result.AddRange(FN_GetFilesSkippingDenied(sub));
+					result.AddRange(GetFilesSkippingDenied(sub));
 				}
 			}
 			catch (UnauthorizedAccessException)
@@ -214,7 +214,7 @@ namespace Search_Engine
 			return result;
 		}
 
-		internal void FN_SaveHistory()
+		internal void SaveHistory()
 		{
 			// Written next to the executable, so the folder must be writable.
 			String HistoryPath = AppDomain.CurrentDomain.BaseDirectory + "History.xml";
@@ -239,7 +239,7 @@ namespace Search_Engine
 			xDoc.Save(HistoryPath);
 		}
 
-		internal void FN_LoadHistory()
+		internal void LoadHistory()
 		{
 			String HistoryPath = AppDomain.CurrentDomain.BaseDirectory + "History.xml";
 			// A missing file just means an empty history; a file missing either section element
@@ -249,15 +249,15 @@ namespace Search_Engine
 				XDocument xDoc = XDocument.Load(HistoryPath);
 				foreach (XElement xElement in xDoc.Root.Element("FolderHistory").Elements("Item"))
 				{
-					System.Windows.Controls.ComboBoxItem c = new System.Windows.Controls.ComboBoxItem();
-					c.Content = xElement.Attribute("path").Value;
-					FolderHistory.Add(c);
+					System.Windows.Controls.ComboBoxItem historyItem = new System.Windows.Controls.ComboBoxItem();
+					historyItem.Content = xElement.Attribute("path").Value;
+					FolderHistory.Add(historyItem);
 				}
 				foreach (XElement xElement in xDoc.Root.Element("SearchHistory").Elements("Item"))
 				{
-					System.Windows.Controls.ComboBoxItem c = new System.Windows.Controls.ComboBoxItem();
-					c.Content = xElement.Attribute("path").Value;
-					SearchHistory.Add(c);
+					System.Windows.Controls.ComboBoxItem historyItem = new System.Windows.Controls.ComboBoxItem();
+					historyItem.Content = xElement.Attribute("path").Value;
+					SearchHistory.Add(historyItem);
 				}
 			}
 		}
@@ -266,21 +266,21 @@ namespace Search_Engine
 		/// Reads each listed file whole and matches lines ignoring case by comparing upper-cased
 		/// copies.
 		/// </summary>
-		internal void FN_Filefound()
+		internal void FindMatchingLines()
 		{
 			int totalMatchCount = 0;
 			int lineNumber;
 			
-			foreach (string single in AllPathFilesFound)
+			foreach (string filePath in AllPathFilesFound)
 			{
 				// Line numbers start at 0, so the first line of a file is reported as 0.
 				lineNumber = 0;
-				var curDoc = new SearchResultClass();
-				curDoc.FilePath = single;
+				var fileResult = new SearchResultClass();
+				fileResult.FilePath = filePath;
 				String[] lines;
 				try
 				{
-					lines = System.IO.File.ReadAllLines(single);
+					lines = System.IO.File.ReadAllLines(filePath);
 				}
 				catch (IOException)
 				{
@@ -297,32 +297,32 @@ namespace Search_Engine
 						totalMatchCount += 1;
 						// Counts matching lines, not occurrences: a line holding the keyword twice
 						// adds 1.
-						curDoc.MatchingLineList.Add(new MatchingLineClass(lineNumber, line.Trim()));
+						fileResult.MatchingLineList.Add(new MatchingLineClass(lineNumber, line.Trim()));
 					}
 					lineNumber = lineNumber + 1;
 				}
-				curDoc.Count = curDoc.MatchingLineList.Count;
+				fileResult.Count = fileResult.MatchingLineList.Count;
 				// Files without any match are left out of FilesFound but were still read.
-				if (curDoc.MatchingLineList.Count > 0)
+				if (fileResult.MatchingLineList.Count > 0)
 				{
-					FilesFound.Add(curDoc);
+					FilesFound.Add(fileResult);
 				}
 			}
 			GlobalStats = FilesFound.Count + " Files found  including  " + totalMatchCount + " Key Word in total.";
 
-			foreach (var f_file in FilesFound)
+			foreach (var fileResult in FilesFound)
 			{
-				// Lines use "\n"; FN_SaveTextBox turns them into Environment.NewLine when writing.
-				TxtBoxResults = TxtBoxResults + f_file.FilePath + "\n";
-				foreach (var l_line in f_file.MatchingLineList)
+				// Lines use "\n"; SaveResults turns them into Environment.NewLine when writing.
+				TxtBoxResults = TxtBoxResults + fileResult.FilePath + "\n";
+				foreach (var matchingLine in fileResult.MatchingLineList)
 				{
-					TxtBoxResults += "\t" + l_line.LineNumber + " | " + l_line.LineText + "\n";
+					TxtBoxResults += "\t" + matchingLine.LineNumber + " | " + matchingLine.LineText + "\n";
 				}
 				TxtBoxResults += "\n";
 			}
 		}
 
-		internal void FN_SaveTextBox()
+		internal void SaveResults()
 		{
 			SaveFileDialog save = new SaveFileDialog();
 

@@ -254,9 +254,9 @@ namespace LORVIVIO.TechArt.Launcher.MinimalConfig
 
                     // This is the Name of the Studio - we do not keep the actual Studio object; we lookup against
                     // the Studios collection.
-                    _userStudioKey = (String)xmlUserNode.GetSubElementValue<String>("Studio", null);
+                    _userStudioKey = xmlUserNode.GetSubElementValue<String>("Studio", null);
 
-                    this.IsAutomationMachine = (bool)xmlUserNode.GetSubElementValue<bool>("IsAutomationMachine", false);
+                    this.IsAutomationMachine = xmlUserNode.GetSubElementValue<bool>("IsAutomationMachine", false);
                 }
             }
         }
@@ -327,11 +327,11 @@ namespace LORVIVIO.TechArt.Launcher.MinimalConfig
             {
                 // Work out the IP for this machine on the domain so can use it later
                 List<System.Net.IPAddress> addresses =
-                    (from il in System.Net.NetworkInformation.NetworkInterface.GetAllNetworkInterfaces()
-                     where !String.IsNullOrEmpty(il.GetIPProperties().DnsSuffix)
-                     from adr in il.GetIPProperties().UnicastAddresses
-                     where adr.Address.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork
-                     select adr.Address).ToList();
+                    (from networkInterface in System.Net.NetworkInformation.NetworkInterface.GetAllNetworkInterfaces()
+                     where !String.IsNullOrEmpty(networkInterface.GetIPProperties().DnsSuffix)
+                     from address in networkInterface.GetIPProperties().UnicastAddresses
+                     where address.Address.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork
+                     select address.Address).ToList();
 
                 if (addresses.Count == 1)
                 {

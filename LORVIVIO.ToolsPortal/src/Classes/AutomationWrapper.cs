@@ -84,11 +84,11 @@ namespace LORVIVIO.ToolsPortal.Classes
 
             AutomationConsumer = new AutomationAdminConsumer(MonitorAdminServerHost);
             // Building a wrapper always makes one live monitor call.
-            IEnumerable<TaskStatus> taskStatus = AutomationConsumer.Monitor();
+            IEnumerable<TaskStatus> taskStatuses = AutomationConsumer.Monitor();
 
             // The service counts as up only when the monitor returns at least one task status. A
             // null or empty reply marks it down.
-            if (taskStatus == null || taskStatus.Count() == 0)
+            if (taskStatuses == null || taskStatuses.Count() == 0)
             {
                 this.ServiceIsUp = false;
             }
@@ -319,7 +319,7 @@ namespace LORVIVIO.ToolsPortal.Classes
             Job returnedJob = null;            
             // The Guid constructor throws on a null or badly formatted id, before any monitor
             // call.
-            Guid SearchId = new Guid(jobId);
+            Guid searchId = new Guid(jobId);
 
             IEnumerable<TaskStatus> monitor = AutomationConsumer.Monitor();
 
@@ -329,7 +329,7 @@ namespace LORVIVIO.ToolsPortal.Classes
                 {
                     // The break leaves only the inner loop, and the check below ends the outer
                     // one.
-                    if (job.ID == SearchId)
+                    if (job.ID == searchId)
                     {
                         returnedJob = job;
                         break;
@@ -768,9 +768,8 @@ namespace LORVIVIO.ToolsPortal.Classes
             // The file is parsed immediately, but each Project element is converted only when the
             // result is enumerated. A missing Path element therefore throws at enumeration time,
             // not here.
-            IEnumerable<PseudoProjectConfig> projects = System.Xml.Linq.XDocument.Load(filename).Root.
+            return System.Xml.Linq.XDocument.Load(filename).Root.
                 Elements("Project").Select(xmlElem => Load(xmlElem));
-            return (projects);
 
         }
 
@@ -781,12 +780,10 @@ namespace LORVIVIO.ToolsPortal.Classes
         /// <returns></returns>
         public static PseudoProjectConfig Load(System.Xml.Linq.XElement xmlElem)
         {
-            PseudoProjectConfig pseudoProjectConfig = new PseudoProjectConfig
+            return new PseudoProjectConfig
             {
                 Path = xmlElem.Element("Path").Value
             };
-
-            return (pseudoProjectConfig);
         }
         #endregion
     }

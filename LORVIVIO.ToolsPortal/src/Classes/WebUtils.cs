@@ -49,12 +49,12 @@ namespace LORVIVIO.ToolsPortal.Classes
             {
                 List<IPortalConfig> projects = new List<IPortalConfig>();
                 // ProjectsXML is a path relative to the application's physical root.
-                foreach (PseudoProjectConfig proj in PseudoProjectConfig.Load(System.IO.Path.Combine(HostingEnvironment.ApplicationPhysicalPath, ConfigurationManager.AppSettings["ProjectsXML"])))
+                foreach (PseudoProjectConfig projectConfig in PseudoProjectConfig.Load(System.IO.Path.Combine(HostingEnvironment.ApplicationPhysicalPath, ConfigurationManager.AppSettings["ProjectsXML"])))
                 {
                     // Every portal config is created against the same Config.Project. Only the
                     // path differs per project.
-                    IPortalConfig pconfig = ConfigFactory.CreatePortalConfig(LogFactory.ApplicationLog, Config.Project, proj.Path);
-                    projects.Add(pconfig);
+                    IPortalConfig portalConfig = ConfigFactory.CreatePortalConfig(LogFactory.ApplicationLog, Config.Project, projectConfig.Path);
+                    projects.Add(portalConfig);
                 }
                 Projects = projects;
             }
@@ -70,8 +70,7 @@ namespace LORVIVIO.ToolsPortal.Classes
 
             // The route name match is case-insensitive. The result is null when no project has
             // that route name.
-            IPortalConfig projectPortalConfig = (GetPortalProjects().Where(pc => pc.RouteName.Equals(projectRouteName, StringComparison.OrdinalIgnoreCase))).FirstOrDefault();
-            return projectPortalConfig;
+            return (GetPortalProjects().Where(pc => pc.RouteName.Equals(projectRouteName, StringComparison.OrdinalIgnoreCase))).FirstOrDefault();
         }
 
         public static IAutomationServicesConfig GetProjectAutomationServices(IPortalConfig projectPortalConfig)
@@ -102,8 +101,7 @@ namespace LORVIVIO.ToolsPortal.Classes
         {
             // A new connection is created per call from the configured REST and attachment service
             // addresses. Nothing is cached here.
-            BugstarConnection conn = new BugstarConnection(BugstarConfig.RESTService, BugstarConfig.AttachmentService);
-            return conn;
+            return new BugstarConnection(BugstarConfig.RESTService, BugstarConfig.AttachmentService);
         }
     }
 }
