@@ -73,7 +73,7 @@ namespace LORVIVIO.Pipeline.Content
             IEnumerable<IContentNode> outputNodes = this.GetAllOutputsFromNode(maxFileNode);
             // Only Asset outputs are considered, and the first one whose type is Zip is returned.
             // The result is null when there is none.
-            IContentNode zipNode = outputNodes.OfType<Asset>().FirstOrDefault(n => ((Asset)n).AssetType.Equals(FileType.ZipArchive));
+            IContentNode zipNode = outputNodes.OfType<Asset>().FirstOrDefault(n => n.AssetType.Equals(FileType.ZipArchive));
             return zipNode;
         }
 
@@ -695,7 +695,7 @@ namespace LORVIVIO.Pipeline.Content
                 IContentNode mapDefinition = maxExportProcess.Inputs.First();
                 // A missing type parameter reads as an empty string, so such exports match no
                 // named container type.
-                String sceneType = ((IHasParameters)mapDefinition).GetParameter<String>(Constants.ParamMap_3dsmaxType, "");
+                String sceneType = mapDefinition.GetParameter<String>(Constants.ParamMap_3dsmaxType, "");
                 if (sceneType == type)
                 {
                     // A matching export process must have a Zip asset output, or First throws
