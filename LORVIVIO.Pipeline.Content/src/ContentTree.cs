@@ -618,8 +618,7 @@ namespace LORVIVIO.Pipeline.Content
                 return (null);
             }
                         
-            IProcess p2 = this.CreateProcess(derived.First(), inputs, outputs, additionalDependentContent, allowRemote, rebuild);
-            return p2;
+            return this.CreateProcess(derived.First(), inputs, outputs, additionalDependentContent, allowRemote, rebuild);
         }
 
         public IProcess CreateProcess(String processorClassName, IEnumerable<IContentNode> inputs, IEnumerable<IContentNode> outputs, IEnumerable<IContentNode> additionalDependentContent=null, AllowRemoteType allowRemote=AllowRemoteType.YES, RebuildType rebuild=RebuildType.IF_OUT_OF_DATE)

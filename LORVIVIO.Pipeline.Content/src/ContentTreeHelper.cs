@@ -73,8 +73,7 @@ namespace LORVIVIO.Pipeline.Content
             IEnumerable<IContentNode> outputNodes = this.GetAllOutputsFromNode(maxFileNode);
             // Only Asset outputs are considered, and the first one whose type is Zip is returned.
             // The result is null when there is none.
-            IContentNode zipNode = outputNodes.OfType<Asset>().FirstOrDefault(n => n.AssetType.Equals(FileType.ZipArchive));
-            return zipNode;
+            return outputNodes.OfType<Asset>().FirstOrDefault(n => n.AssetType.Equals(FileType.ZipArchive));
         }
 
         public IContentNode GetExportZipNodeFromUnprocessedCollisionNode(IFilesystemNode unprocessedCollisionNode)
@@ -141,8 +140,7 @@ namespace LORVIVIO.Pipeline.Content
             // example a/b/x.zip gives a/b/x.xml. Only the path is derived; nothing here checks
             // that the file exists.
             string sceneXmlNodePathname = Path.ChangeExtension(exportZipNodePathname, "xml");
-            IContentNode sceneXmlNode = ContentTree.CreateFile(sceneXmlNodePathname);
-            return sceneXmlNode;
+            return ContentTree.CreateFile(sceneXmlNodePathname);
         }
 
         public IContentNode GetExportZipNodeFromSceneXmlNode(IContentNode sceneXmlNode)
@@ -150,8 +148,7 @@ namespace LORVIVIO.Pipeline.Content
             // The node must be a File, or the cast throws InvalidCastException. The zip path is
             // derived from the xml path in the same way.
             string exportZipNodePathname = Path.ChangeExtension(((File)sceneXmlNode).AbsolutePath, "zip");
-            IContentNode exportZipNode = ContentTree.CreateFile(exportZipNodePathname);
-            return exportZipNode;
+            return ContentTree.CreateFile(exportZipNodePathname);
         }
 
         public IContentNode GetProcessedZipNodeFromExportZipNode(IContentNode exportZipNode)
@@ -333,8 +330,7 @@ namespace LORVIVIO.Pipeline.Content
         public IContentNode[] GetAllVehiclesExportNodes()
         {
             IEnumerable<IProcess> vehiclePreProcess = this.ContentTree.Processes.Where(p => p.ProcessorClassName.Equals(Processor_VehiclePreProcess));
-            IContentNode[] vehicleNodes = vehiclePreProcess.SelectMany(p => p.Inputs).ToArray();
-            return vehicleNodes;
+            return vehiclePreProcess.SelectMany(p => p.Inputs).ToArray();
         }
 
         public IProcess[] GetAllMapExportProcesses()
@@ -366,8 +362,7 @@ namespace LORVIVIO.Pipeline.Content
 
             // Every export output, not just zips, is mapped to a .xml path. Each output must be a
             // File.
-            IContentNode[] sceneXmlNodes = exportNodes.Select(exportNode => GetSceneXmlNodeFromExportZipNode(exportNode)).Where(sceneXmlNode => sceneXmlNode != null).ToArray();
-            return (sceneXmlNodes);
+            return (exportNodes.Select(exportNode => GetSceneXmlNodeFromExportZipNode(exportNode)).Where(sceneXmlNode => sceneXmlNode != null).ToArray());
         }
 
         public IContentNode[] GetAllPropSceneXmlNodes()
@@ -734,8 +729,7 @@ namespace LORVIVIO.Pipeline.Content
         {
             IContentNode[] exportNodes = GetAllExportNodesOfType(type);
             // Each export zip is turned into its sibling .xml node by path.
-            IContentNode[] sceneXmlNodes = exportNodes.Where(sceneXmlNode => sceneXmlNode != null).Select(GetSceneXmlNodeFromExportZipNode).ToArray();
-            return (sceneXmlNodes);
+            return (exportNodes.Where(sceneXmlNode => sceneXmlNode != null).Select(GetSceneXmlNodeFromExportZipNode).ToArray());
         }
     }
 }

@@ -215,8 +215,7 @@ namespace LORVIVIO.Pipeline.Content
                 // query.
                 IEnumerable<FileInfo> fileInfos = from f in files.AsParallel()
                                                   select new FileInfo(f);
-                long totalBytes = fileInfos.Sum(fi => fi.Length);
-                return (totalBytes);
+                return (fileInfos.Sum(fi => fi.Length));
             }
             return (size);
         }

@@ -212,8 +212,7 @@ namespace LORVIVIO.Pipeline.Content
         /// </summary>
         public override int GetHashCode()
         {
-            int hashCode = this.AbsolutePath.GetHashCode();
-            return (hashCode);
+            return (this.AbsolutePath.GetHashCode());
         }
 
         public override String ToString()

@@ -93,8 +93,7 @@ namespace LORVIVIO.Pipeline.Content.Algorithm
             IEnumerable<IProcess> asOutput = FindProcessesWithOutput(tree, node);
             // A process that has the node as both an input and an output appears twice in the
             // result.
-            IEnumerable<IProcess> results = asInput.Concat(asOutput);
-            return (results);
+            return (asInput.Concat(asOutput));
         }
 
         /// <summary>
