@@ -437,10 +437,10 @@ namespace LORVIVIO.Pipeline.Content
             IContentNode sceneXmlNode = GetSceneXmlNodeFromExportZipNode(outputNode);
             HashSet<IContentNode> dependencies = new HashSet<IContentNode>();
 
-            IEnumerable<IProcess> outputProcesses = ContentTree.FindProcessesWithInput(outputNode);
+            IEnumerable<IProcess> exportZipProcesses = ContentTree.FindProcessesWithInput(outputNode);
             // Unlike the other lookups, this takes the first matching process even if there are
             // several.
-            IProcess combineDummyProcess = outputProcesses.FirstOrDefault(p => p.ProcessorClassName.Equals(Processor_MapDummyCombine));
+            IProcess combineDummyProcess = exportZipProcesses.FirstOrDefault(p => p.ProcessorClassName.Equals(Processor_MapDummyCombine));
             if (null != combineDummyProcess)
             {
                 dependencies.AddRange(combineDummyProcess.Inputs);
@@ -448,14 +448,14 @@ namespace LORVIVIO.Pipeline.Content
 
             // The combine step is keyed on the export zip, while the metadata merge and preprocess
             // steps are keyed on the scene xml. That is why a second lookup is done.
-            IEnumerable<IProcess> outputProcesses2 = ContentTree.FindProcessesWithInput(sceneXmlNode);
-            IProcess metadataDummyProcess = outputProcesses2.FirstOrDefault(p => p.ProcessorClassName.Equals(Processor_MapDummyMetadataMerge));
+            IEnumerable<IProcess> sceneXmlProcesses = ContentTree.FindProcessesWithInput(sceneXmlNode);
+            IProcess metadataDummyProcess = sceneXmlProcesses.FirstOrDefault(p => p.ProcessorClassName.Equals(Processor_MapDummyMetadataMerge));
             if (null != metadataDummyProcess)
             {
                 dependencies.AddRange(metadataDummyProcess.Inputs);
             }
             
-            IProcess preprocessProcess = outputProcesses2.FirstOrDefault(p => p.ProcessorClassName.Equals(Processor_MapPreProcess));
+            IProcess preprocessProcess = sceneXmlProcesses.FirstOrDefault(p => p.ProcessorClassName.Equals(Processor_MapPreProcess));
             if (null != preprocessProcess)
             {
                 dependencies.AddRange(preprocessProcess.Inputs);
