@@ -91,10 +91,9 @@ namespace LORVIVIO.Pipeline.Engine.Caching
             IEnumerable<IFilesystemNode> fsNodes = nodes.OfType<IFilesystemNode>();
             foreach (IFilesystemNode node in fsNodes)
             {
-                // The cast always succeeds only if the filesystem node type also implements
-                // IContentNode; OfType guarantees IFilesystemNode, not IContentNode, so a node
-                // that is only IFilesystemNode would throw InvalidCastException here.
-                IContentNode contentNode = (IContentNode)node;
+                // Every IFilesystemNode is an IContentNode, so the node serves as the cache key
+                // as it is.
+                IContentNode contentNode = node;
                 // Without force, an existing timestamp is kept, so the filesystem is touched once
                 // per node until the entry is forced or cleared.
                 if (!force && m_NodeModifiedCacheTable.ContainsKey(contentNode))
