@@ -1115,8 +1115,7 @@ namespace LORVIVIO.Pipeline.Engine
             }
             input.RawProcesses.AddRange(processes);
 
-            bool result = Build(ref input, out outputs, out build_time);
-            return (result);
+            return (Build(ref input, out outputs, out build_time));
         }
 
         /// <summary>
