@@ -613,11 +613,11 @@ namespace LORVIVIO.Pipeline.Engine
 
                         // Diagnostic: verify what has been output is is extected by the
                         // processor type.
-                        bool ret = VerifyPrebuildResultantProcesses(param, processor, designerProcesses, processorResultantProcesses);
+                        bool verified = VerifyPrebuildResultantProcesses(param, processor, designerProcesses, processorResultantProcesses);
                         // A verification failure returns at once. Dependencies collected this
                         // round are then not synced, and the results are discarded.
-                        result &= ret;
-                        if (!ret)
+                        result &= verified;
+                        if (!verified)
                         {
                             // Verification failure; so stop the build all together now.
                             resultantProcesses = Enumerable.Empty<IProcess>();
@@ -1889,9 +1889,9 @@ namespace LORVIVIO.Pipeline.Engine
 
             // Only check for processes without inputs when none of the processes
             // are flagged to be created even if empty.
-            IEnumerable<IProcess> prb = resultantProcesses.Where(
+            IEnumerable<IProcess> forcedProcesses = resultantProcesses.Where(
                 p => p.HasParameter(Constants.Force_Create_If_Empty));
-            if (!prb.Any())
+            if (!forcedProcesses.Any())
             {
                 IEnumerable<IProcess> noInputs = resultantProcesses.Where(
                     p => !p.Inputs.Any());
