@@ -786,12 +786,12 @@ namespace LORVIVIO.Pipeline.Engine
             // Get rid of any Process Outputs that might be in the way
             // of being generated for this build.
             param.Log.ProfileCtx(LOG_CTX, "Cleaning process output.");
-            // list is a lazy query over processesByProcessor. It is re-evaluated on each use,
-            // including the Any and Count calls and the foreach loops below.
-            IEnumerable<IProcess> list = processesByProcessor.SelectMany(kvp => kvp.Value);
+            // buildProcesses is a lazy query over processesByProcessor. It is re-evaluated on each
+            // use, including the Any and Count calls and the foreach loops below.
+            IEnumerable<IProcess> buildProcesses = processesByProcessor.SelectMany(kvp => kvp.Value);
             if (param.Flags.HasFlag(EngineFlags.DeleteBuiltFiles))
             {
-                Clean(param, list);
+                Clean(param, buildProcesses);
             }
             param.Log.ProfileEnd();
 
@@ -861,7 +861,7 @@ namespace LORVIVIO.Pipeline.Engine
             }
             // This check comes after Prepare, so processors have been prepared even when nothing
             // needs building. An empty build counts as success.
-            if (!list.Any())
+            if (!buildProcesses.Any())
             {
                 param.Log.MessageCtx(LOG_CTX, " ");
                 param.Log.MessageCtx(LOG_CTX, "*** Nothing to build. ***");
@@ -872,12 +872,12 @@ namespace LORVIVIO.Pipeline.Engine
                 failedProcesses = new List<IProcess>();
                 return (true);
             }
-            param.Log.MessageCtx(LOG_CTX, "Building {0} processes.", list.Count());
+            param.Log.MessageCtx(LOG_CTX, "Building {0} processes.", buildProcesses.Count());
 
             param.Log.Profile("XGE dependency injection.");
             // Task dependencies must be set before the tasks are handed to XGE, or XGE could run
             // dependents before their inputs exist.
-            SetupXGETaskDependencies(param, list, tasks, recursiveDependencies);
+            SetupXGETaskDependencies(param, buildProcesses, tasks, recursiveDependencies);
             param.Log.ProfileEnd();
             string caption = String.Format("{0} [{1}]: Asset Build Pipeline (Started: {2}, Iteration: {3})",
                 this.Branch.Project.FriendlyName, this.Branch.Name, DateTime.Now, iteration);
@@ -905,7 +905,7 @@ namespace LORVIVIO.Pipeline.Engine
 
             // Every process in the list is marked Built whatever XGE reported. The outer iteration
             // loop relies on state changes to end.
-            foreach (IProcess process in list)
+            foreach (IProcess process in buildProcesses)
                 process.State = ProcessState.Built;
 
             // Core Statistics.
@@ -914,15 +914,15 @@ namespace LORVIVIO.Pipeline.Engine
                 using (ProfileContext ctx = new ProfileContext(param.Log, LOG_CTX, "Pipeline Statistics Calculations"))
                 {
                     List<IContentNode> allInputs = 
-                        list.SelectMany(p => p.Inputs).Distinct(i => i.ID).ToList();
+                        buildProcesses.SelectMany(p => p.Inputs).Distinct(i => i.ID).ToList();
                     CalculateAndPrintTotalFilesize(param, allInputs, "Total Input Data Size: ");
 
                     List<IContentNode> allAdditonalInputs = 
-                        list.SelectMany(p => p.AdditionalDependentContent).Distinct(i => i.ID).ToList();
+                        buildProcesses.SelectMany(p => p.AdditionalDependentContent).Distinct(i => i.ID).ToList();
                     CalculateAndPrintTotalFilesize(param, allAdditonalInputs, "Total Additional Dependent Input Data Size: ");
                     
                     List<IContentNode> allOutputs = 
-                        list.SelectMany(p => p.Outputs).Distinct(i => i.ID).ToList();
+                        buildProcesses.SelectMany(p => p.Outputs).Distinct(i => i.ID).ToList();
                     CalculateAndPrintTotalFilesize(param, allOutputs, "Total Output Data Size: ");
                 }
             }
