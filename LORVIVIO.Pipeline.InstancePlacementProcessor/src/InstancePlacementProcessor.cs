@@ -696,41 +696,41 @@ namespace LORVIVIO.Pipeline.InstancePlacementProcessor
 					// Start by building our boundss.
 					Dictionary<BoundingBox3f, InstancedEntityList> boundsDictionary = new Dictionary<BoundingBox3f, InstancedEntityList>();
 					BoundingBox3f initialBounds = entityList.GetBoundingBox(new BoundingBox3f(Vector3f.Zero, Vector3f.Zero));
-					float xMedian = (float)initialBounds.Min.X + (initialBounds.Max.X - initialBounds.Min.X) / 2.0f;
-					float yMedian = (float)initialBounds.Min.Y + (initialBounds.Max.Y - initialBounds.Min.Y) / 2.0f;
+					float xMedian = initialBounds.Min.X + (initialBounds.Max.X - initialBounds.Min.X) / 2.0f;
+					float yMedian = initialBounds.Min.Y + (initialBounds.Max.Y - initialBounds.Min.Y) / 2.0f;
 
 					BoundingBox3f firstBounds = new BoundingBox3f();
-					firstBounds.Min.X = (float)initialBounds.Min.X;
-					firstBounds.Min.Y = (float)initialBounds.Min.Y;
-					firstBounds.Max.X = (float)xMedian;
-					firstBounds.Max.Y = (float)yMedian;
+					firstBounds.Min.X = initialBounds.Min.X;
+					firstBounds.Min.Y = initialBounds.Min.Y;
+					firstBounds.Max.X = xMedian;
+					firstBounds.Max.Y = yMedian;
 					firstBounds.Min.Z = initialBounds.Min.Z;
 					firstBounds.Max.Z = initialBounds.Max.Z;
 					boundsDictionary.Add(firstBounds, new InstancedEntityList());
 
 					BoundingBox3f secondBounds = new BoundingBox3f();
-					secondBounds.Min.X = (float)xMedian;
-					secondBounds.Min.Y = (float)initialBounds.Min.Y;
-					secondBounds.Max.X = (float)initialBounds.Max.X;
-					secondBounds.Max.Y = (float)yMedian;
+					secondBounds.Min.X = xMedian;
+					secondBounds.Min.Y = initialBounds.Min.Y;
+					secondBounds.Max.X = initialBounds.Max.X;
+					secondBounds.Max.Y = yMedian;
 					secondBounds.Min.Z = initialBounds.Min.Z;
 					secondBounds.Max.Z = initialBounds.Max.Z;
 					boundsDictionary.Add(secondBounds, new InstancedEntityList());
 
 					BoundingBox3f thirdBounds = new BoundingBox3f();
-					thirdBounds.Min.X = (float)initialBounds.Min.X;
-					thirdBounds.Min.Y = (float)yMedian;
-					thirdBounds.Max.X = (float)xMedian;
-					thirdBounds.Max.Y = (float)initialBounds.Max.Y;
+					thirdBounds.Min.X = initialBounds.Min.X;
+					thirdBounds.Min.Y = yMedian;
+					thirdBounds.Max.X = xMedian;
+					thirdBounds.Max.Y = initialBounds.Max.Y;
 					thirdBounds.Min.Z = initialBounds.Min.Z;
 					thirdBounds.Max.Z = initialBounds.Max.Z;
 					boundsDictionary.Add(thirdBounds, new InstancedEntityList());
 
 					BoundingBox3f fourthBounds = new BoundingBox3f();
-					fourthBounds.Min.X = (float)xMedian;
-					fourthBounds.Min.Y = (float)yMedian;
-					fourthBounds.Max.X = (float)initialBounds.Max.X;
-					fourthBounds.Max.Y = (float)initialBounds.Max.Y;
+					fourthBounds.Min.X = xMedian;
+					fourthBounds.Min.Y = yMedian;
+					fourthBounds.Max.X = initialBounds.Max.X;
+					fourthBounds.Max.Y = initialBounds.Max.Y;
 					fourthBounds.Min.Z = initialBounds.Min.Z;
 					fourthBounds.Max.Z = initialBounds.Max.Z;
 					boundsDictionary.Add(fourthBounds, new InstancedEntityList());
