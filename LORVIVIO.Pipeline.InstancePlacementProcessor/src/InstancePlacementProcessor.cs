@@ -601,8 +601,7 @@ namespace LORVIVIO.Pipeline.InstancePlacementProcessor
 		{
 			KDTree tree = new KDTree(2, batchLists, options);
 			tree.ProcessBatches();
-			List<List<InstancedEntityList>> optimisedEntityLists = tree.GetBatchLeaves();
-			return optimisedEntityLists;
+			return tree.GetBatchLeaves();
 		}
 
 		/// <summary>
