@@ -131,18 +131,18 @@ namespace LORVIVIO.Pipeline.InstancePlacementProcessor
 
             // Cycles the split axis with depth: X, Y, Z, then X again for three dimensions. A
             // dimension count above three leaves the sort null and throws below.
-            int num = depth % this.NumDimensions;
+            int axis = depth % this.NumDimensions;
             IEnumerable<InstancedEntity> sortedEntities = null;
             // Sort the entities by their position on a specific axis.
-            if (0 == num)
+            if (0 == axis)
             {
                 sortedEntities = entities.OrderBy(instanceEntity => instanceEntity.Position.X);
             }
-            else if (1 == num)
+            else if (1 == axis)
             {
                 sortedEntities = entities.OrderBy(instanceEntity => instanceEntity.Position.Y);
             }
-            else if (2 == num)
+            else if (2 == axis)
             {
                 sortedEntities = entities.OrderBy(instanceEntity => instanceEntity.Position.Z);
             }
@@ -213,18 +213,18 @@ namespace LORVIVIO.Pipeline.InstancePlacementProcessor
             }
 
             // Same axis cycling as for entities; only three dimensions are handled.
-            int num = depth % this.NumDimensions;
+            int axis = depth % this.NumDimensions;
             IEnumerable<InstancedEntityList> sortedBatches = null;
             // Sort the batches by their position on a specific axis.
-            if (0 == num)
+            if (0 == axis)
             {
                 sortedBatches = batches.OrderBy(batch => batch.BoundingBox.Centre().X);
             }
-            else if (1 == num)
+            else if (1 == axis)
             {
                 sortedBatches = batches.OrderBy(batch => batch.BoundingBox.Centre().Y);
             }
-            else if (2 == num)
+            else if (2 == axis)
             {
                 sortedBatches = batches.OrderBy(batch => batch.BoundingBox.Centre().Z);
             }
