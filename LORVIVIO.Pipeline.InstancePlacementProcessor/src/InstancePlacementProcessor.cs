@@ -551,9 +551,9 @@ namespace LORVIVIO.Pipeline.InstancePlacementProcessor
 				Vector3f lengths = entityList.BoundingBox.Max - entityList.BoundingBox.Min;
 				foreach (InstancedEntity entity in entityList)
 				{
-					Vector3f compressedNoral = new Vector3f((float)entity.CompressedX, (float)entity.CompressedY, (float)entity.CompressedZ);
-					compressedNoral /= 65535.0f;
-					Vector3f position = new Vector3f(compressedNoral.X * lengths.X, compressedNoral.Y * lengths.Y, compressedNoral.Z * lengths.Z);
+					Vector3f compressedNormal = new Vector3f((float)entity.CompressedX, (float)entity.CompressedY, (float)entity.CompressedZ);
+					compressedNormal /= 65535.0f;
+					Vector3f position = new Vector3f(compressedNormal.X * lengths.X, compressedNormal.Y * lengths.Y, compressedNormal.Z * lengths.Z);
 					position += entityList.BoundingBox.Min;
 
 					OptimisedPrimitive primitive = null;
