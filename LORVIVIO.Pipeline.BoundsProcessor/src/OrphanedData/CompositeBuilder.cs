@@ -106,7 +106,7 @@ namespace LORVIVIO.Pipeline.BoundsProcessor.OrphanedData
                 BVH bvh = bvhBuildup.Item2.ToBVH();
 
                 // Transform for the children ---  Don't care about ORPH Material Colour, 2nd surface prims or per vertex attribs I think.
-                CompositeChild child = new CompositeChild(bvhBuildup.Item1, (BoundObject)bvh, Matrix34f.Identity);
+                CompositeChild child = new CompositeChild(bvhBuildup.Item1, bvh, Matrix34f.Identity);
 
                 compositeChildren.Add(child);
             }

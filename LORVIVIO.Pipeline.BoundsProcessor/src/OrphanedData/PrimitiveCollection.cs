@@ -519,7 +519,7 @@ namespace LORVIVIO.Pipeline.BoundsProcessor.OrphanedData
                 if (bvhBuilder.EstimatedSize >= maxBVHDataSize)
                 {
                     BVH bvh = bvhBuilder.ToBVH();
-                    CompositeChild compositeChild = new CompositeChild(primitive.CollisionType, (BoundObject)bvh, LORVIVIO.Base.Math.Matrix34f.Identity);
+                    CompositeChild compositeChild = new CompositeChild(primitive.CollisionType, bvh, LORVIVIO.Base.Math.Matrix34f.Identity);
                     compositeChildren.Add(compositeChild);
                     bvhBuilders.Remove(geometryType);
                 }
@@ -530,7 +530,7 @@ namespace LORVIVIO.Pipeline.BoundsProcessor.OrphanedData
             foreach (KeyValuePair<BVHGeometryType, BVHBuilder.BVHBuilder> kvPair in bvhBuilders)
             {
                 BVH bvh = kvPair.Value.ToBVH();
-                CompositeChild compositeChild = new CompositeChild(kvPair.Key.CollisionType, (BoundObject)bvh, LORVIVIO.Base.Math.Matrix34f.Identity);
+                CompositeChild compositeChild = new CompositeChild(kvPair.Key.CollisionType, bvh, LORVIVIO.Base.Math.Matrix34f.Identity);
                 compositeChildren.Add(compositeChild);
             }
             bvhBuilders.Clear();
