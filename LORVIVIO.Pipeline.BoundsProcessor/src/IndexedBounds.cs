@@ -165,8 +165,7 @@ namespace LORVIVIO.Pipeline.BoundsProcessor
             primitiveCol.SplitOnPrimitiveCountLimitRecursive(maxCompositeSize);
             primitiveCol.MergeSmallSectionsWithLargerNeighbours();
 
-            Pipeline.BoundsProcessor.OrphanedData.PrimitiveCollection[] result = primitiveCol.GetAllLeafNodes();
-            return result;
+            return primitiveCol.GetAllLeafNodes();
         }
 
         #endregion

@@ -722,8 +722,7 @@ namespace LORVIVIO.Pipeline.BoundsProcessor.OrphanedData
             {
                 // The estimate is the sum of each primitive's own estimate, taken before any
                 // packing into a composite.
-                int size = this.primitives_.Sum(prim => prim.EstimatedSize);
-                return (size);
+                return (this.primitives_.Sum(prim => prim.EstimatedSize));
             }
 
             int sizeTotal = 0;
