@@ -50,7 +50,7 @@ namespace LORVIVIO.Pipeline.InteriorProxyGenerator
 
             log.MessageCtx(LoggingContext, "Retrieving metadata");
             IContentTree tree = LORVIVIO.Pipeline.Content.Factory.CreateTree(Options.Branch);
-            ContentTreeHelper contentTree = new ContentTreeHelper(tree);
+            ContentTreeHelper contentHelper = new ContentTreeHelper(tree);
 
             string contentXml = Path.Combine(Options.Branch.Build, "content.xml");
             using (P4 p4 = Options.Branch.Project.SCMConnect())
@@ -89,23 +89,23 @@ namespace LORVIVIO.Pipeline.InteriorProxyGenerator
                 validMapProcessed = null;
             }
 
-            IEnumerable<IContentNode> metadataNodes = contentTree.GetMetadataNodes();
+            IEnumerable<IContentNode> metadataNodes = contentHelper.GetMetadataNodes();
 
             log.MessageCtx(LoggingContext, "Filtering metadata.");
             // Only metadata nodes under the branch's processed folder are kept, which is the same
             // folder P4AltSync queries.
-            List<LORVIVIO.Pipeline.Content.File> textureNodes = metadataNodes.
+            List<LORVIVIO.Pipeline.Content.File> processedMetadataFiles = metadataNodes.
                 OfType<LORVIVIO.Pipeline.Content.File>().
                 Where(node => node.AbsolutePath.StartsWith(Options.Branch.Processed, StringComparison.OrdinalIgnoreCase)).
                 ToList();
 
             // filter depending on filter list
-            for (int i = textureNodes.Count - 1; i >= 0; i--)
+            for (int i = processedMetadataFiles.Count - 1; i >= 0; i--)
             {
-                string filename = textureNodes[i].Basename;
+                string filename = processedMetadataFiles[i].Basename;
                 if (validMapProcessed != null && !validMapProcessed.Contains(filename))
                 {
-                    textureNodes.RemoveAt(i);
+                    processedMetadataFiles.RemoveAt(i);
                 }
             }
 
@@ -114,7 +114,7 @@ namespace LORVIVIO.Pipeline.InteriorProxyGenerator
             {
                 log.Message("Building sync list of required Metadata.");
 
-                List<String> filenames = textureNodes.Select(n => n.AbsolutePath).ToList();
+                List<String> filenames = processedMetadataFiles.Select(n => n.AbsolutePath).ToList();
                 syncFilenames = P4AltSync(Options.Branch, p4, filenames);
                 // The case-insensitive ordinal sort fixes the parse order. Distinct keeps
                 // first-seen order, so this also sets the order of the output lines.
@@ -130,7 +130,7 @@ namespace LORVIVIO.Pipeline.InteriorProxyGenerator
             }
 
             log.Message("Parsing files...");
-            List<String> archetypeName = new List<String>();
+            List<String> interiorImapNames = new List<String>();
             foreach (String depFilename in syncFilenames)
             {
                 using (Stream stream = System.IO.File.OpenRead(depFilename))
@@ -145,7 +145,7 @@ namespace LORVIVIO.Pipeline.InteriorProxyGenerator
                         // or without imapName, throws.
                         IEnumerable<String> hdList = dependencies.Where(d => d.Attribute("isInterior").Value == "True").
                             Select(d => d.Attribute("imapName").Value);
-                        archetypeName.AddRange(hdList);
+                        interiorImapNames.AddRange(hdList);
                     }
                 }
             }
@@ -156,7 +156,7 @@ namespace LORVIVIO.Pipeline.InteriorProxyGenerator
             using (StreamWriter writer = new StreamWriter(stream))
             {
                 // The same section can appear in several archives. Distinct writes it once.
-                foreach (String hdname in archetypeName.Distinct())
+                foreach (String hdname in interiorImapNames.Distinct())
                 {
                     writer.WriteLine("\t<Item>" + hdname + "</Item>");
                 }
@@ -170,7 +170,7 @@ namespace LORVIVIO.Pipeline.InteriorProxyGenerator
         /// </summary>
         static List<string> P4AltSync(IBranch branch, P4 p4, IEnumerable<String> clientFilenames)
         {
-            List<string> path = new List<string>();
+            List<string> metadataFilenames = new List<string>();
 
             // A single query over the whole processed tree at head. Each candidate is then matched
             // against it by client path, ignoring case.
@@ -185,12 +185,12 @@ namespace LORVIVIO.Pipeline.InteriorProxyGenerator
                         // The check is case-sensitive, unlike the path match above.
                         if (fn != null && fn.EndsWith("_metadata"))
                         {
-                            path.Add(filename);
+                            metadataFilenames.Add(filename);
                         }
                     }
                 }
             }
-            return path;
+            return metadataFilenames;
         }
     }
 } // LORVIVIO.Pipeline.InteriorProxyGenerator namespace
