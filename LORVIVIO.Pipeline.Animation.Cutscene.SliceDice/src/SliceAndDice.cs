@@ -273,11 +273,11 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.SliceDice
                     if(!Directory.Exists(Path.Combine(outputDir, shotName, Path.GetFileNameWithoutExtension(entry).ToLower())))
                         Directory.CreateDirectory(Path.Combine(outputDir, shotName, Path.GetFileNameWithoutExtension(entry).ToLower()));
 
-                    String cargument = String.Format("-clips=\"{0}\" -out=\"{1}\" -clipanimation={2},{3},,\"{1}\"", entry, 
+                    String editArgument = String.Format("-clips=\"{0}\" -out=\"{1}\" -clipanimation={2},{3},,\"{1}\"", entry, 
                                                      (Path.Combine(outputDir, shotName, Path.GetFileNameWithoutExtension(entry).ToLower(), Path.GetFileNameWithoutExtension(entry).ToLower()) + String.Format(";{0}", index)), 
                                                      range.Key, range.Value);
 
-                    if (RunProcess(clipEditExe, cargument, log) != 0)
+                    if (RunProcess(clipEditExe, editArgument, log) != 0)
                         return false;
                 }
 
@@ -372,10 +372,10 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.SliceDice
 
                 // The RS_TOOLSROOT environment variable must be set. If it is not, the script path
                 // and the interpreter path begin with "/lib" and "/bin" and the launch fails.
-                String argument2 = String.Format(@"{0}/lib/util/motionbuilder/cutscene.rb --build --inputDir=""{1}"" --sectionMethod=0 --sceneName={2} --saveStreamOnly",
+                String scriptArgument = String.Format(@"{0}/lib/util/motionbuilder/cutscene.rb --build --inputDir=""{1}"" --sectionMethod=0 --sceneName={2} --saveStreamOnly",
                                      Environment.GetEnvironmentVariable("RS_TOOLSROOT"), Path.Combine(outputDir, shot), sceneName);
 
-                if (RunProcess(Environment.GetEnvironmentVariable("RS_TOOLSROOT") + "/bin/ruby/bin/ruby.exe", argument2, log) != 0)
+                if (RunProcess(Environment.GetEnvironmentVariable("RS_TOOLSROOT") + "/bin/ruby/bin/ruby.exe", scriptArgument, log) != 0)
                     return false;
             }
 
@@ -389,9 +389,9 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.SliceDice
             
             cutListWriter.Close();
 
-            String argument3 = String.Format("-cutlistFile=\"{0}\" -outputDir=\"{1}\" -audioFile=\"{2}\" -hidealloc -internal", tempFile, outputDir, audio);
+            String concatArgument = String.Format("-cutlistFile=\"{0}\" -outputDir=\"{1}\" -audioFile=\"{2}\" -hidealloc -internal", tempFile, outputDir, audio);
 
-            if (RunProcess(cutfConcatExe, argument3, log) != 0)
+            if (RunProcess(cutfConcatExe, concatArgument, log) != 0)
                 return false;
 
             return true;
