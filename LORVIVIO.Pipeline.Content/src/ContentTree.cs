@@ -452,18 +452,18 @@ namespace LORVIVIO.Pipeline.Content
             // Inputs and Outputs are swapped in place, so the "as HashSet" casts require processes
             // to keep them as HashSet instances.
             IContentNode staticDirectory = new StaticDirectory(directory as Directory);
-            foreach (IProcess processor in this.Processes)
+            foreach (IProcess process in this.Processes)
             {
-                if (processor.Inputs.Contains(directory))
+                if (process.Inputs.Contains(directory))
                 {
-                    HashSet<IContentNode> inputs = processor.Inputs as HashSet<IContentNode>;
+                    HashSet<IContentNode> inputs = process.Inputs as HashSet<IContentNode>;
                     inputs.Remove(directory);
                     inputs.Add(staticDirectory);
                 }
 
-                if (processor.Outputs.Contains(directory))
+                if (process.Outputs.Contains(directory))
                 {
-                    HashSet<IContentNode> outputs = processor.Outputs as HashSet<IContentNode>;
+                    HashSet<IContentNode> outputs = process.Outputs as HashSet<IContentNode>;
                     outputs.Remove(directory);
                     outputs.Add(staticDirectory);
                 }
@@ -558,9 +558,9 @@ namespace LORVIVIO.Pipeline.Content
         {
             // Several paths are joined with the combined separator into one key, so the same
             // sequence in the same order always maps to the same archive node.
-            String oldPath = String.Join(ArchiveFilesystemNodeBase.COMBINED_PATH_SEPARATOR_STR, paths);
+            String combinedPath = String.Join(ArchiveFilesystemNodeBase.COMBINED_PATH_SEPARATOR_STR, paths);
 
-            return this.CreateArchiveFile(oldPath);
+            return this.CreateArchiveFile(combinedPath);
         }
 
         /// <summary>
@@ -591,9 +591,9 @@ namespace LORVIVIO.Pipeline.Content
         /// <returns></returns>
         public IContentNode CreateArchiveDirectory(IEnumerable<String> paths)
         {
-            String oldPath = String.Join(ArchiveFilesystemNodeBase.COMBINED_PATH_SEPARATOR_STR, paths);
+            String combinedPath = String.Join(ArchiveFilesystemNodeBase.COMBINED_PATH_SEPARATOR_STR, paths);
 
-            return this.CreateArchiveDirectory(oldPath);
+            return this.CreateArchiveDirectory(combinedPath);
         }
 
         /// <summary>
