@@ -494,10 +494,10 @@ namespace LORVIVIO.Pipeline.Content
                 // Everything before "$(" is dropped. Resolving against the current directory
                 // prefixes relative hrefs, so the environment token must start the path before
                 // Subst expands it.
-                int swatchIndex = uri.IndexOf("$(", StringComparison.Ordinal);
-                if (swatchIndex != -1)
+                int tokenIndex = uri.IndexOf("$(", StringComparison.Ordinal);
+                if (tokenIndex != -1)
                 {
-                    uri = uri.Substring(swatchIndex);
+                    uri = uri.Substring(tokenIndex);
                     if (this._branch != null)
                     {
                         uri = this._branch.Environment.Subst(uri);
