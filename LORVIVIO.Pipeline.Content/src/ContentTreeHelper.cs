@@ -78,11 +78,11 @@ namespace LORVIVIO.Pipeline.Content
 
         public IContentNode GetExportZipNodeFromUnprocessedCollisionNode(IFilesystemNode unprocessedCollisionNode)
         {
-            string glassFilename = Path.GetFileNameWithoutExtension(unprocessedCollisionNode.AbsolutePath);
+            string collisionFilename = Path.GetFileNameWithoutExtension(unprocessedCollisionNode.AbsolutePath);
             // Every occurrence of "_collision" is removed, not only a suffix. The result is
             // compared case-insensitively against export output names without extensions, and the
             // first match in process order wins.
-            string parsedGlassFilename = glassFilename.Replace("_collision", "");
+            string parsedCollisionFilename = collisionFilename.Replace("_collision", "");
 
             IEnumerable<IProcess> maxExportProcesses = this.ContentTree.Processes.Where(proc => proc.ProcessorClassName.Equals(Processor_3dsmaxExport));
             foreach (IProcess maxExportProcess in maxExportProcesses)
@@ -91,7 +91,7 @@ namespace LORVIVIO.Pipeline.Content
                 foreach (IFilesystemNode outputFs in outputFilesystems)
                 {
                     string exportFilename = Path.GetFileNameWithoutExtension(outputFs.AbsolutePath);
-                    if (!String.Equals(exportFilename, parsedGlassFilename, StringComparison.OrdinalIgnoreCase))
+                    if (!String.Equals(exportFilename, parsedCollisionFilename, StringComparison.OrdinalIgnoreCase))
                     {
                         continue;
                     }
@@ -306,12 +306,12 @@ namespace LORVIVIO.Pipeline.Content
             foreach (IContentNode inputNode in combineInputNodes)
             {
                 IEnumerable<IProcess> inputProcesses = this.ContentTree.FindProcessesWithInput(inputNode);
-                IEnumerable<IProcess> processorsToAdd = inputProcesses.Where(pro => pro.ProcessorClassName.Equals(Processor_MapPreProcess));
+                IEnumerable<IProcess> processesToAdd = inputProcesses.Where(pro => pro.ProcessorClassName.Equals(Processor_MapPreProcess));
                 // An input counts only if exactly one map preprocess consumes it. The HashSet
                 // keeps a preprocess from being listed twice.
-                if (processorsToAdd.Count() == 1)
+                if (processesToAdd.Count() == 1)
                 {
-                    combineInputs.Add(processorsToAdd.First());
+                    combineInputs.Add(processesToAdd.First());
                 }
             }
             
@@ -392,7 +392,7 @@ namespace LORVIVIO.Pipeline.Content
             }
 
             string dir = Path.GetDirectoryName(contentFile.AbsolutePath);
-            List<IContentNode> neightbourNodeList = new List<IContentNode>();
+            List<IContentNode> neighbourNodeList = new List<IContentNode>();
 
             foreach (IContentNode lodNode in lodNodeList)
             {
@@ -402,11 +402,11 @@ namespace LORVIVIO.Pipeline.Content
                 // subdirectories, and in sibling directories whose names start with the same text.
                 if (lodFile != null && lodFile.AbsolutePath.StartsWith(dir, StringComparison.OrdinalIgnoreCase))
                 {
-                    neightbourNodeList.Add(lodFile);
+                    neighbourNodeList.Add(lodFile);
                 }
             }
 
-            return neightbourNodeList.ToArray();
+            return neighbourNodeList.ToArray();
         }
 
         public IContentNode[] GetFilteredDependencies(IBranch branch, IContentNode maxFile)
@@ -628,9 +628,9 @@ namespace LORVIVIO.Pipeline.Content
         {
             List<IContentNode> notExportNodes = new List<IContentNode>();
 
-            foreach (IContentNode outputNodes in fromOutputs)
+            foreach (IContentNode outputNode in fromOutputs)
             {
-                IEnumerable<IProcess> nonExportProcesses = this.ContentTree.FindProcessesWithOutput(outputNodes).Where(p => p.ProcessorClassName != Processor_3dsmaxExport);
+                IEnumerable<IProcess> nonExportProcesses = this.ContentTree.FindProcessesWithOutput(outputNode).Where(p => p.ProcessorClassName != Processor_3dsmaxExport);
                 
                 if (nonExportProcesses.Any())
                 {
@@ -665,7 +665,7 @@ namespace LORVIVIO.Pipeline.Content
         {
             // These are the outputs of every metadata merge process in the tree, flattened into
             // one sequence.
-            return (this.ContentTree.FindProcessesOfType(Processor_MapDummyMetadataMerge).SelectMany(output => output.Outputs));
+            return (this.ContentTree.FindProcessesOfType(Processor_MapDummyMetadataMerge).SelectMany(process => process.Outputs));
         }
 
         private bool ExportNodeHas3dsMaxType(IContentNode exportNode, String type)
