@@ -285,7 +285,7 @@ namespace LORVIVIO.Pipeline.Content.Algorithm
         {
             // A process listed under several of this process's inputs is added once per input, so
             // the result may hold duplicates.
-            List<IProcess> dependantPs = new List<IProcess>();
+            List<IProcess> dependsOn = new List<IProcess>();
             foreach (IContentNode node in thisProcess.Inputs)
             {
                 if (outputProcessMap.ContainsKey(node))
@@ -295,7 +295,7 @@ namespace LORVIVIO.Pipeline.Content.Algorithm
                         // Self-references are dropped, so a process that reads its own output is
                         // not reported as depending on itself.
                         if (!ReferenceEquals(thisProcess, process))
-                            dependantPs.Add(process);
+                            dependsOn.Add(process);
                     }
                 }
             }
@@ -308,11 +308,11 @@ namespace LORVIVIO.Pipeline.Content.Algorithm
                     foreach (IProcess process in outputProcessMap[node])
                     {
                         if (!ReferenceEquals(thisProcess, process))
-                            dependantPs.Add(process);
+                            dependsOn.Add(process);
                     }
                 }
             }
-            return (dependantPs);
+            return (dependsOn);
         }
         #endregion // Private Methods
     }
