@@ -159,18 +159,18 @@ namespace LORVIVIO.Pipeline.Content
 
                     // Ok, this is also an archive; so get the entry and extract
                     // it into memory and open that as a zip file.
-                    ZipEntry b = zf[nextPath];
+                    ZipEntry archiveEntry = zf[nextPath];
                     // A nested archive is extracted fully into memory. The int cast limits the
                     // capacity to 2 GB, and a larger size wraps to an invalid value.
-                    MemoryStream ms = new MemoryStream((int)b.UncompressedSize);
+                    MemoryStream ms = new MemoryStream((int)archiveEntry.UncompressedSize);
                     {
-                        b.Extract(ms);
+                        archiveEntry.Extract(ms);
                         ms.Position = 0;
-                        ZipFile nzf = ZipFile.Read(ms);
+                        ZipFile nestedZip = ZipFile.Read(ms);
                         {
-                            // The returned ZipEntry belongs to nzf and ms, which are left open so
-                            // that its data stays readable.
-                            return (GetZipEntryRecursive(nzf, nextPaths));
+                            // The returned ZipEntry belongs to nestedZip and ms, which are left open
+                            // so that its data stays readable.
+                            return (GetZipEntryRecursive(nestedZip, nextPaths));
                         }
                     }
                 }
@@ -223,18 +223,18 @@ namespace LORVIVIO.Pipeline.Content
 
                     // Ok, this is also an archive; so get the entry and extract
                     // it into memory and open that as a zip file.
-                    ZipEntry b = zf[nextPath];
+                    ZipEntry archiveEntry = zf[nextPath];
                     // As above, the nested archive is fully buffered, and the int cast limits its
                     // size.
-                    MemoryStream ms = new MemoryStream((int)b.UncompressedSize);
+                    MemoryStream ms = new MemoryStream((int)archiveEntry.UncompressedSize);
                     {
-                        b.Extract(ms);
+                        archiveEntry.Extract(ms);
                         ms.Position = 0;
-                        ZipFile nzf = ZipFile.Read(ms);
+                        ZipFile nestedZip = ZipFile.Read(ms);
                         {
                             // The query below is deferred, so the nested ZipFile and its stream
                             // are left open for the result to be enumerated later.
-                            return (GetZipEntriesRecursive(nzf, nextPaths, wildcard, recursive));
+                            return (GetZipEntriesRecursive(nestedZip, nextPaths, wildcard, recursive));
                         }
                     }
                 }
