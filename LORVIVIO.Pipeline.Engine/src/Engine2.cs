@@ -420,8 +420,8 @@ namespace LORVIVIO.Pipeline.Engine
             Stopwatch timer = Stopwatch.StartNew();
             // A missing target platform is logged as an error but does not stop the build here.
             // Build still returns false because of the logged error.
-            bool targets = PlatformProcessBuilder.GetEnabledTargets(param).Any();
-            if (!targets)
+            bool hasTargets = PlatformProcessBuilder.GetEnabledTargets(param).Any();
+            if (!hasTargets)
             {
                 param.Log.Error("No target platforms enabled in tools configuration.");
             }
@@ -1308,9 +1308,9 @@ namespace LORVIVIO.Pipeline.Engine
                     // The count logged here is for the current output's inputs only, while the
                     // list that follows holds every stale node gathered so far.
                     param.Log.DebugCtx(LOG_CTX, "{0} process inputs are more recent:", inputFiles.Count());
-                    foreach (IFilesystemNode date in nodes)
+                    foreach (IFilesystemNode node in nodes)
                     {
-                        param.Log.DebugCtx(LOG_CTX, "\tFile: {0}.", date.AbsolutePath);
+                        param.Log.DebugCtx(LOG_CTX, "\tFile: {0}.", node.AbsolutePath);
                     }
                 }
             }
@@ -1342,8 +1342,8 @@ namespace LORVIVIO.Pipeline.Engine
             {
                 if (!ContentObjectCacheManager.HasProcessBuildEntry(p))
                 {
-                    bool target = BuildRequired(param, p, recursiveDependencies);
-                    ContentObjectCacheManager.ModifyProcessBuildEntry(p, target);
+                    bool required = BuildRequired(param, p, recursiveDependencies);
+                    ContentObjectCacheManager.ModifyProcessBuildEntry(p, required);
                 }
 
                 if (this.ContentObjectCacheManager.ReadProcessBuildEntry(p))
