@@ -258,7 +258,7 @@ namespace LORVIVIO.Pipeline.BoundsProcessor.BVHBuilder
         private void WeldVertices(float tolerance)
         {
             // We need this stage to be aware of the second surface displacements otherwise
-            // the associated vertex weighting will be lost (BS#1977415)
+            // the associated vertex weighting will be lost
             if (secondSurfaceDisplacements_.Count == 0)
             {
                 this.WeldVerticesIgnoreSecondSurface(tolerance);
@@ -325,7 +325,7 @@ namespace LORVIVIO.Pipeline.BoundsProcessor.BVHBuilder
                         // Remove the duplicate vertex
                         verts_.RemoveAt(innerIdx);
 
-                        // BS#1977415 - Remove the second surface displacement as well, this prevents BVHCache from resizing it's 
+                        // Remove the second surface displacement as well, this prevents BVHCache from resizing it's 
                         //  -- array for second surface buffer only which would be shorter than the main vertex buffer.
                         //  -- This in-turn causes rageCompiler to choke later on.
                         secondSurfaceDisplacements_.RemoveAt(innerIdx);

@@ -221,7 +221,7 @@ namespace LORVIVIO.Pipeline.BoundsProcessor.SceneXml
                         }
                         // The object counts as new DLC if either it or its parent is.
                         isNewDLCObject |= objectDef.Parent.IsNewDLCObject();
-                        // B* 1658232 much of the code assumes matrix normalization, which is why we're transposing 
+                        // Much of the code assumes matrix normalization, which is why we're transposing 
                         // the nodeMatrixes.
                         objectDef.NodeTransform.Transpose();
                         Matrix34f myMatrix = objectDef.Parent.NodeTransform.Transpose();
@@ -231,7 +231,7 @@ namespace LORVIVIO.Pipeline.BoundsProcessor.SceneXml
                     }
                 }
 
-                // B* 1658232, we append the parent name
+                // We append the parent name
                 string parentMiloName = GetMiloParentName(objectDef);
 
                 CollisionObject collisionObj = new CollisionObject(objName, sceneFilename, collisionFlags,
