@@ -63,10 +63,10 @@ namespace LORVIVIO.Pipeline.BoundsProcessor.OrphanedData
                 return false;
             }
             bool triangle0AboveRay = this.Triangle0.IsAboveAxiallyAlignedRay(axis, position);
-            bool triangle1Aboveray = this.Triangle1.IsAboveAxiallyAlignedRay(axis, position);
+            bool triangle1AboveRay = this.Triangle1.IsAboveAxiallyAlignedRay(axis, position);
 
             // True when exactly one of the two triangles lies above the ray.
-            return triangle0AboveRay != triangle1Aboveray;
+            return triangle0AboveRay != triangle1AboveRay;
         }
 
         /// <summary>

@@ -86,11 +86,11 @@ namespace LORVIVIO.Pipeline.BoundsProcessor.SceneXml
             // Grab a reference to the metadata file
             IContentNode refSceneFile = contentTreeHelper.CreateFile(targetDef.MyScene.Filename);
             IContentNode refSceneExportZip = contentTreeHelper.GetExportZipNodeFromSceneXmlNode(refSceneFile);
-            IContentNode prcoessedZip = contentTreeHelper.GetProcessedZipNodeFromExportZipNode(refSceneExportZip);
+            IContentNode processedZip = contentTreeHelper.GetProcessedZipNodeFromExportZipNode(refSceneExportZip);
 
             // The cast yields null if the node is not a File, and AbsolutePath then throws.
             string exportZipPathname = (refSceneExportZip as LORVIVIO.Pipeline.Content.File).AbsolutePath;
-            String prcoessedZipPathname = (prcoessedZip as LORVIVIO.Pipeline.Content.File).AbsolutePath;
+            String processedZipPathname = (processedZip as LORVIVIO.Pipeline.Content.File).AbsolutePath;
 
             // IPL group names are lower-cased. Only non-empty names get the project map prefix.
             string iplGroupName = targetDef.GetAttribute<String>(LORVIVIO.SceneXml.AttrNames.OBJ_IPL_GROUP, "").ToLower();
@@ -108,7 +108,7 @@ namespace LORVIVIO.Pipeline.BoundsProcessor.SceneXml
             bool isNewDLCObject = targetDef.IsNewDLCObject();
 
             rsRefObjectsToBake.Add(new RefObject(objectName, targetDef.Name, isDynamic,
-                exportZipPathname, prcoessedZipPathname, entity.ScaleOverride, entity.WorldTransformOverride, isLodWithParent,
+                exportZipPathname, processedZipPathname, entity.ScaleOverride, entity.WorldTransformOverride, isLodWithParent,
                 replacementCollisionGroup, iplGroupName, parentMiloName, isNewDLCObject));
         }
 
@@ -155,10 +155,10 @@ namespace LORVIVIO.Pipeline.BoundsProcessor.SceneXml
                     // Grab a reference to the metadata file
                     IContentNode refSceneFile = contentTreeHelper.CreateFile(objectDef.RefObject.MyScene.Filename);
                     IContentNode refSceneExportZip = contentTreeHelper.GetExportZipNodeFromSceneXmlNode(refSceneFile);
-                    IContentNode prcoessedZip = contentTreeHelper.GetProcessedZipNodeFromExportZipNode(refSceneExportZip);
+                    IContentNode processedZip = contentTreeHelper.GetProcessedZipNodeFromExportZipNode(refSceneExportZip);
 
                     string exportZipPathname = (refSceneExportZip as LORVIVIO.Pipeline.Content.File).AbsolutePath;
-                    String prcoessedZipPathname = (prcoessedZip as LORVIVIO.Pipeline.Content.File).AbsolutePath;
+                    String processedZipPathname = (processedZip as LORVIVIO.Pipeline.Content.File).AbsolutePath;
 
                     string iplGroupName = objectDef.GetAttribute<String>(LORVIVIO.SceneXml.AttrNames.OBJ_IPL_GROUP, "").ToLower();
                     if (!String.IsNullOrEmpty(iplGroupName))
@@ -177,7 +177,7 @@ namespace LORVIVIO.Pipeline.BoundsProcessor.SceneXml
                     bool isNewDLCObject = objectDef.IsNewDLCObject();
 
                     RefObject refObject = new RefObject(objName, objectDef.RefName, isDynamic,
-                        exportZipPathname, prcoessedZipPathname, objectDef.NodeScale, objectDef.NodeTransform, 
+                        exportZipPathname, processedZipPathname, objectDef.NodeScale, objectDef.NodeTransform, 
                         lodWithParent, replacementCollisionGroup, iplGroupName, parentMiloName, isNewDLCObject);
                     rsRefObjectsToBake.Add(refObject);
                 }
