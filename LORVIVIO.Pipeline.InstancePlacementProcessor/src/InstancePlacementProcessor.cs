@@ -846,7 +846,7 @@ namespace LORVIVIO.Pipeline.InstancePlacementProcessor
 				refScenes.Add(scene);
 			}
 
-			List<string> fileinated = new List<string>();
+			List<string> referencedSceneNames = new List<string>();
 			// Find all the archetypes used.
 			foreach (KeyValuePair<InstanceDefinition, InstancedEntityList> entityListPair in grassEntityListDictionary)
 			{
@@ -857,15 +857,15 @@ namespace LORVIVIO.Pipeline.InstancePlacementProcessor
 					if (foundArchetype != null)
 					{
 						lodArchetype = foundArchetype;
-						if (!fileinated.Contains(Path.GetFileNameWithoutExtension(refScene.Filename)))
+						if (!referencedSceneNames.Contains(Path.GetFileNameWithoutExtension(refScene.Filename)))
 						{
 							if (Branch.Project.IsDLC && refScene.Filename.StartsWith(Branch.Project.Root))
 							{
-								fileinated.Add(MapAsset.AppendMapPrefixIfRequired(Branch.Project, Path.GetFileNameWithoutExtension(refScene.Filename)));
+								referencedSceneNames.Add(MapAsset.AppendMapPrefixIfRequired(Branch.Project, Path.GetFileNameWithoutExtension(refScene.Filename)));
 							}
 							else
 							{
-								fileinated.Add(Path.GetFileNameWithoutExtension(refScene.Filename));
+								referencedSceneNames.Add(Path.GetFileNameWithoutExtension(refScene.Filename));
 							}
 						}
 					}
@@ -947,7 +947,7 @@ namespace LORVIVIO.Pipeline.InstancePlacementProcessor
 
 					if (SerialiseManifestData)
 					{
-						ManifestDependency mainIMAPDependency = new ManifestDependency(imapFilename, fileinated.ToArray(), false);
+						ManifestDependency mainIMAPDependency = new ManifestDependency(imapFilename, referencedSceneNames.ToArray(), false);
 						ManifestDependencies.Add(mainIMAPDependency);
 					}
 
