@@ -492,16 +492,16 @@ namespace LORVIVIO.Pipeline.InstancePlacementProcessor
 									newPosition.X += Convert.ToSingle(random.NextDouble()) * TextureMetadata.Bounds.PixelResolution - TextureMetadata.MaxPositionOffset;
 									newPosition.Y += Convert.ToSingle(random.NextDouble()) * TextureMetadata.Bounds.PixelResolution - TextureMetadata.MaxPositionOffset;
 
-									OptimisedPrimitive primitive1 = null;
-									if (partition.TestCollision(newPosition, out primitive1) &&
-										!TextureMetadata.CheckForExclusion(definition.ExclusionType, primitive1.MaterialName))
+									OptimisedPrimitive newPrimitive = null;
+									if (partition.TestCollision(newPosition, out newPrimitive) &&
+										!TextureMetadata.CheckForExclusion(definition.ExclusionType, newPrimitive.MaterialName))
 									{
-										if (partition.TestForRejection(definition.MaxSlope, primitive1))
+										if (partition.TestForRejection(definition.MaxSlope, newPrimitive))
 										{
 											// Find the hit and apply the appropriate height compensation
 											newPosition.Z -= definition.HeightCompensation;
 
-											InstanceObject placementObject = TextureMetadata.CreateInstance(definition, newPosition, primitive1.Plane, primitive1.Color, data, tint, false);
+											InstanceObject placementObject = TextureMetadata.CreateInstance(definition, newPosition, newPrimitive.Plane, newPrimitive.Color, data, tint, false);
 											results.Push(placementObject);
 										}
 										else
