@@ -1198,9 +1198,9 @@ namespace LORVIVIO.Pipeline.InstancePlacementProcessor
 									Log.WarningCtx(LOG_CTX, String.Format("Archetype \"{0}\" could not be found.", entity.ArchetypeName));
 									continue;
 								}
-								Entity e = new Entity(archetype);
-								e.LODDistance = entityList.LODDistance;
-								e.IsInstancedObject = true;
+								Entity newEntity = new Entity(archetype);
+								newEntity.LODDistance = entityList.LODDistance;
+								newEntity.IsInstancedObject = true;
 
 								// Randomise the z rotation. This is given so that two trees are not perfectly linedup if you rotated the tree along its z plane.
 								float zRot = (float)random.NextDouble() * maxZRot;
@@ -1227,13 +1227,13 @@ namespace LORVIVIO.Pipeline.InstancePlacementProcessor
 								Quaternionf orientFinal = Quaternionf.FromMatrix34(orient);
 								orientFinal.Normalise();
 
-								e.WorldTransformOverride = new Matrix34f(orientFinal);
-								e.WorldTransformOverride.Translation = entity.Position;
-								e.Object.WorldBoundingBox = new BoundingBox3f(archetype.LocalBoundingBox);
-								e.Object.WorldBoundingBox.Transform(e.WorldTransformOverride);
-								e.ScaleOverride = new Vector3f(entity.ScaleXY, entity.ScaleXY, entity.ScaleZ);
+								newEntity.WorldTransformOverride = new Matrix34f(orientFinal);
+								newEntity.WorldTransformOverride.Translation = entity.Position;
+								newEntity.Object.WorldBoundingBox = new BoundingBox3f(archetype.LocalBoundingBox);
+								newEntity.Object.WorldBoundingBox.Transform(newEntity.WorldTransformOverride);
+								newEntity.ScaleOverride = new Vector3f(entity.ScaleXY, entity.ScaleXY, entity.ScaleZ);
 
-								container.AddEntity(e);
+								container.AddEntity(newEntity);
 							}
 						}
 					}
@@ -1425,7 +1425,7 @@ namespace LORVIVIO.Pipeline.InstancePlacementProcessor
 					foreach (InstancedPropEntity entity in entityList)
 					{
 						string archKey = entity.ArchetypeName.ToLower() + ":" + entity.HighDetailArchetypeName.ToLower();
-						string archKey2 = entity.ArchetypeName.ToLower() + ":" + entity.ArchetypeName.ToLower();
+						string fallbackArchKey = entity.ArchetypeName.ToLower() + ":" + entity.ArchetypeName.ToLower();
 						Entity newEntity = null;
 						TargetObjectDef archetype = null;
 						if (archetypes.ContainsKey(archKey))
@@ -1433,9 +1433,9 @@ namespace LORVIVIO.Pipeline.InstancePlacementProcessor
 							archetype = archetypes[archKey];
 							newEntity = new Entity(archetype);
 						}
-						else if (archetypes.ContainsKey(archKey2))
+						else if (archetypes.ContainsKey(fallbackArchKey))
 						{
-							archetype = archetypes[archKey2];
+							archetype = archetypes[fallbackArchKey];
 							newEntity = new Entity(archetype);
 						}
 						else continue;
