@@ -40,7 +40,7 @@ namespace LORVIVIO.Pipeline.CollisionProcessor
         static int Main(string[] args)
         {
             // Set up command-line options and parse the arguments.
-            LongOption[] los = new LongOption[] {
+            LongOption[] lopts = new LongOption[] {
                 new LongOption(OPTION_CONFIG, 
                     LongOption.ArgType.Required, "Processor configuration file."),
                 new LongOption(OPTION_TASKNAME, 
@@ -53,7 +53,7 @@ namespace LORVIVIO.Pipeline.CollisionProcessor
             LogFactory.CreateApplicationConsoleLogTarget();
             IUniversalLog log = LogFactory.CreateUniversalLog(LOG_CTX);
 
-            CommandOptions options = new CommandOptions(args, los);
+            CommandOptions options = new CommandOptions(args, lopts);
             int exitCode = Constants.Exit_Success;
 
             if (options.ContainsOption(OPTION_TASKNAME))

@@ -173,10 +173,10 @@ namespace LORVIVIO.Pipeline.CollisionProcessor.AmbientScanner
             {
                 DataContractSerializer serializer = new DataContractSerializer(typeof(Grid));
                 // Passing true makes ReadObject check that the root element name matches Grid.
-                Grid g = (Grid)serializer.ReadObject(reader, true);
+                Grid grid = (Grid)serializer.ReadObject(reader, true);
                 // Needed because GridCells is not a data member and is null after reading.
-                g.ReloadCellGrid();
-                return g;
+                grid.ReloadCellGrid();
+                return grid;
             }
         }
 
