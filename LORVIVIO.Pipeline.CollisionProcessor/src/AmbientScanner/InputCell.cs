@@ -142,8 +142,7 @@ namespace LORVIVIO.Pipeline.CollisionProcessor.AmbientScanner
                 DataContractSerializer xreader = new DataContractSerializer(typeof(IEnumerable<InputCell>));
                 // Passing true makes the serializer check that the root element is the expected
                 // one before reading.
-                IEnumerable<InputCell> cells = (IEnumerable<InputCell>)xreader.ReadObject(reader, true);
-                return (cells);
+                return ((IEnumerable<InputCell>)xreader.ReadObject(reader, true));
             }
         }
 
