@@ -139,10 +139,10 @@ namespace LORVIVIO.Pipeline.CollisionProcessor.AmbientScanner
             using (XmlDictionaryReader reader = XmlDictionaryReader.CreateTextReader(stream, new XmlDictionaryReaderQuotas()))
             {
                 // The type must match the one used in Save so the root element names agree.
-                DataContractSerializer xreader = new DataContractSerializer(typeof(IEnumerable<InputCell>));
+                DataContractSerializer serializer = new DataContractSerializer(typeof(IEnumerable<InputCell>));
                 // Passing true makes the serializer check that the root element is the expected
                 // one before reading.
-                return ((IEnumerable<InputCell>)xreader.ReadObject(reader, true));
+                return ((IEnumerable<InputCell>)serializer.ReadObject(reader, true));
             }
         }
 
