@@ -134,9 +134,9 @@ namespace LORVIVIO.Pipeline.CollisionProcessor.AmbientScanner
             // The cache key hashes only the joined input file names, in order. A different order
             // gives a different cache file, and editing the config (grid size) does not change the
             // key.
-            uint inputFileHashs = OneAtATime.ComputeHash(String.Join(",", inputFilesArray));
+            uint inputFilesHash = OneAtATime.ComputeHash(String.Join(",", inputFilesArray));
             String cache = Path.Combine("$(cache)", "maps", "$(branch)", "ambient_scanner", 
-                String.Format("{0}.xml", inputFileHashs));
+                String.Format("{0}.xml", inputFilesHash));
             cache = Path.GetFullPath(branch.Environment.Subst(cache));
             DateTime inputLatestModTime = GetFilesLatestModTime(inputFilesArray);
             // Reading the cache time is expected to return an early time when the cache is
