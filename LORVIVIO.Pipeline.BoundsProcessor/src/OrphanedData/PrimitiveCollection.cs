@@ -132,7 +132,7 @@ namespace LORVIVIO.Pipeline.BoundsProcessor.OrphanedData
             }
 
             BoundingBox2f boundsXY = MeasureBoundsXY();
-            Vector2i divisionsRequired = CalcualteDivisionsRequired(boundsXY, maxSizeXYPerSection);
+            Vector2i divisionsRequired = CalculateDivisionsRequired(boundsXY, maxSizeXYPerSection);
 
             // A grid of divisionsX by divisionsY cells of this size starts exactly at the bounds
             // minimum.
@@ -269,7 +269,7 @@ namespace LORVIVIO.Pipeline.BoundsProcessor.OrphanedData
             }
         }
 
-        private static Vector2i CalcualteDivisionsRequired(BoundingBox2f boundsXY, float maxSizeXYPerSection)
+        private static Vector2i CalculateDivisionsRequired(BoundingBox2f boundsXY, float maxSizeXYPerSection)
         {
             float fullSizeX = boundsXY.Max.X - boundsXY.Min.X;
             float fullSizeY = boundsXY.Max.Y - boundsXY.Min.Y;
