@@ -126,12 +126,12 @@ namespace LORVIVIO.Pipeline.BoundsProcessor.BVHBuilder
             }
             else if (orphanedPrimitive is OrphanedData.Cylinder)
             {
-                OrphanedData.Cylinder orphanedCyliner = (OrphanedData.Cylinder)orphanedPrimitive;
+                OrphanedData.Cylinder orphanedCylinder = (OrphanedData.Cylinder)orphanedPrimitive;
                 int baseIndex = verts_.Count;
-                verts_.Add(orphanedCyliner.Vert0);
-                verts_.Add(orphanedCyliner.Vert1);
+                verts_.Add(orphanedCylinder.Vert0);
+                verts_.Add(orphanedCylinder.Vert1);
 
-                primitives_.Add(new BVHCylinder(baseIndex, baseIndex + 1, orphanedCyliner.Radius, (int)newMaterialID));
+                primitives_.Add(new BVHCylinder(baseIndex, baseIndex + 1, orphanedCylinder.Radius, (int)newMaterialID));
             }
             else if (orphanedPrimitive is OrphanedData.Quad)
             {
