@@ -517,7 +517,7 @@ namespace LORVIVIO.Pipeline.CollisionProcessor.AmbientScanner
             {
                 // Primitives of any type are filtered by their box against the cell before their
                 // material is taken.
-                if (!this.IsBVHPrmitiveInCellBoundry(primitive, bvh))
+                if (!this.IsBVHPrimitiveInCellBoundary(primitive, bvh))
                 {
                     continue; // Skip primitives not in the boundry.
                 }
@@ -578,7 +578,7 @@ namespace LORVIVIO.Pipeline.CollisionProcessor.AmbientScanner
         /// <summary>
         /// Rebuilds the vertex position array on every call.
         /// </summary>
-        private bool IsBVHPrmitiveInCellBoundry(BVHPrimitive prim, BVH bvh)
+        private bool IsBVHPrimitiveInCellBoundary(BVHPrimitive prim, BVH bvh)
         {
             BoundingBox3f boundingBox = prim.GetBoundingBox(bvh.Verts.Select(v => v.Position).ToArray());
             return (this.BoundingBox.Intersects(boundingBox));
