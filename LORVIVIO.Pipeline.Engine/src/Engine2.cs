@@ -917,9 +917,9 @@ namespace LORVIVIO.Pipeline.Engine
                         buildProcesses.SelectMany(p => p.Inputs).Distinct(i => i.ID).ToList();
                     CalculateAndPrintTotalFilesize(param, allInputs, "Total Input Data Size: ");
 
-                    List<IContentNode> allAdditonalInputs = 
+                    List<IContentNode> allAdditionalInputs = 
                         buildProcesses.SelectMany(p => p.AdditionalDependentContent).Distinct(i => i.ID).ToList();
-                    CalculateAndPrintTotalFilesize(param, allAdditonalInputs, "Total Additional Dependent Input Data Size: ");
+                    CalculateAndPrintTotalFilesize(param, allAdditionalInputs, "Total Additional Dependent Input Data Size: ");
                     
                     List<IContentNode> allOutputs = 
                         buildProcesses.SelectMany(p => p.Outputs).Distinct(i => i.ID).ToList();
