@@ -284,7 +284,7 @@ namespace LORVIVIO.Pipeline.BoundsProcessor.OrphanedData
                 // larger than the limit.
                 minDivisionRequired = (int)((minSize / maxSizeXYPerSection) + 0.5f);
             }
-            float minSecionSize = minSize / minDivisionRequired;
+            float minSectionSize = minSize / minDivisionRequired;
 
             float maxSize = Math.Max(fullSizeX, fullSizeY);
             int maxDivisionRequired = 1;
@@ -294,7 +294,7 @@ namespace LORVIVIO.Pipeline.BoundsProcessor.OrphanedData
                 // which keeps the sections close to square. For example, sides of 300 and 250 with
                 // a limit of 100 give 3 short divisions of about 83.3, then 300 / 83.3 = 3.6,
                 // rounded to 4 long divisions.
-                maxDivisionRequired = (int)((maxSize / minSecionSize) + 0.5f);
+                maxDivisionRequired = (int)((maxSize / minSectionSize) + 0.5f);
             }
 
             // The larger division count always goes on the longer axis. When the sides are equal,
