@@ -54,10 +54,8 @@ namespace LORVIVIO.Pipeline.BoundsProcessor.SceneXml
             IEnumerable<CollisionObject> orderedCollisionObjects = collisionObjects.OrderBy(
                 collisionObject => collisionObject.CompositeOrder);
 
-            CollisionData collisionData = new CollisionData(orderedCollisionObjects,
+            return new CollisionData(orderedCollisionObjects,
                 rsRefObjectsToBake, miloObjects);
-
-            return collisionData;
         }
 
         /// <summary>
