@@ -373,11 +373,9 @@ namespace LORVIVIO.Pipeline.CollisionProcessor.AmbientScanner
 
             // Holds one CellData element per output cell, in the order OutputCells enumerates
             // them.
-            XElement ioCellListXml = new XElement("TaskList",
+            return new XElement("TaskList",
                 from cell in this.OutputCells
                 select cell.ToXElement("CellData"));
-
-            return ioCellListXml;
         }
 
         /// <summary>

@@ -56,9 +56,7 @@ namespace LORVIVIO.Pipeline.CollisionProcessor.AmbientScanner.EventSearches
             }
 
             // Result is true only when no valid neighbour has any of the listed materials.
-            bool excluded = !includesMaterial;
-
-            return excluded;
+            return !includesMaterial;
         }
     }
 }
