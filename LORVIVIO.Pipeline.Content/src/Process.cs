@@ -191,10 +191,9 @@ namespace LORVIVIO.Pipeline.Content
         {
             // The clone shares the same content node instances and owner; only the collections and
             // parameter dictionary are new. State is reset to Initialised rather than copied.
-            Process clone = new Process(this.Owner, this.ProcessorClassName,
+            return (new Process(this.Owner, this.ProcessorClassName,
                 this.Inputs, this.Outputs, this.AllowRemote, this.Rebuild, 
-                this.Parameters, this.AdditionalDependentContent);
-            return (clone);
+                this.Parameters, this.AdditionalDependentContent));
         }
         #endregion // Object Overridden Methods
 
