@@ -1792,9 +1792,7 @@ namespace LORVIVIO.Pipeline.InstancePlacementProcessor
 				InstancePlacementSerialiserTask task = new InstancePlacementSerialiserTask(containerName, inputs, intersectionInputs, inputTextures, outputs, dependencies, type);
 				tasks.Add(task);
 			}
-			InstancePlacementSerialiserConfig config = new InstancePlacementSerialiserConfig(options, tasks);
-			
-			return config;
+			return new InstancePlacementSerialiserConfig(options, tasks);
 		}
 		#endregion // Test Code
 	}
