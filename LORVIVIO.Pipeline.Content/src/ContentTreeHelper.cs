@@ -73,17 +73,16 @@ namespace LORVIVIO.Pipeline.Content
             IEnumerable<IContentNode> outputNodes = this.GetAllOutputsFromNode(maxFileNode);
             // Only Asset outputs are considered, and the first one whose type is Zip is returned.
             // The result is null when there is none.
-            IContentNode zipNode = outputNodes.OfType<Asset>().FirstOrDefault(n => ((Asset)n).AssetType.Equals(FileType.ZipArchive));
-            return zipNode;
+            return outputNodes.OfType<Asset>().FirstOrDefault(n => n.AssetType.Equals(FileType.ZipArchive));
         }
 
         public IContentNode GetExportZipNodeFromUnprocessedCollisionNode(IFilesystemNode unprocessedCollisionNode)
         {
-            string glassFilename = Path.GetFileNameWithoutExtension(unprocessedCollisionNode.AbsolutePath);
+            string collisionFilename = Path.GetFileNameWithoutExtension(unprocessedCollisionNode.AbsolutePath);
             // Every occurrence of "_collision" is removed, not only a suffix. The result is
             // compared case-insensitively against export output names without extensions, and the
             // first match in process order wins.
-            string parsedGlassFilename = glassFilename.Replace("_collision", "");
+            string parsedCollisionFilename = collisionFilename.Replace("_collision", "");
 
             IEnumerable<IProcess> maxExportProcesses = this.ContentTree.Processes.Where(proc => proc.ProcessorClassName.Equals(Processor_3dsmaxExport));
             foreach (IProcess maxExportProcess in maxExportProcesses)
@@ -92,7 +91,7 @@ namespace LORVIVIO.Pipeline.Content
                 foreach (IFilesystemNode outputFs in outputFilesystems)
                 {
                     string exportFilename = Path.GetFileNameWithoutExtension(outputFs.AbsolutePath);
-                    if (!String.Equals(exportFilename, parsedGlassFilename, StringComparison.OrdinalIgnoreCase))
+                    if (!String.Equals(exportFilename, parsedCollisionFilename, StringComparison.OrdinalIgnoreCase))
                     {
                         continue;
                     }
@@ -141,8 +140,7 @@ namespace LORVIVIO.Pipeline.Content
             // example a/b/x.zip gives a/b/x.xml. Only the path is derived; nothing here checks
             // that the file exists.
             string sceneXmlNodePathname = Path.ChangeExtension(exportZipNodePathname, "xml");
-            IContentNode sceneXmlNode = ContentTree.CreateFile(sceneXmlNodePathname);
-            return sceneXmlNode;
+            return ContentTree.CreateFile(sceneXmlNodePathname);
         }
 
         public IContentNode GetExportZipNodeFromSceneXmlNode(IContentNode sceneXmlNode)
@@ -150,8 +148,7 @@ namespace LORVIVIO.Pipeline.Content
             // The node must be a File, or the cast throws InvalidCastException. The zip path is
             // derived from the xml path in the same way.
             string exportZipNodePathname = Path.ChangeExtension(((File)sceneXmlNode).AbsolutePath, "zip");
-            IContentNode exportZipNode = ContentTree.CreateFile(exportZipNodePathname);
-            return exportZipNode;
+            return ContentTree.CreateFile(exportZipNodePathname);
         }
 
         public IContentNode GetProcessedZipNodeFromExportZipNode(IContentNode exportZipNode)
@@ -309,12 +306,12 @@ namespace LORVIVIO.Pipeline.Content
             foreach (IContentNode inputNode in combineInputNodes)
             {
                 IEnumerable<IProcess> inputProcesses = this.ContentTree.FindProcessesWithInput(inputNode);
-                IEnumerable<IProcess> processorsToAdd = inputProcesses.Where(pro => pro.ProcessorClassName.Equals(Processor_MapPreProcess));
+                IEnumerable<IProcess> processesToAdd = inputProcesses.Where(pro => pro.ProcessorClassName.Equals(Processor_MapPreProcess));
                 // An input counts only if exactly one map preprocess consumes it. The HashSet
                 // keeps a preprocess from being listed twice.
-                if (processorsToAdd.Count() == 1)
+                if (processesToAdd.Count() == 1)
                 {
-                    combineInputs.Add(processorsToAdd.First());
+                    combineInputs.Add(processesToAdd.First());
                 }
             }
             
@@ -333,8 +330,7 @@ namespace LORVIVIO.Pipeline.Content
         public IContentNode[] GetAllVehiclesExportNodes()
         {
             IEnumerable<IProcess> vehiclePreProcess = this.ContentTree.Processes.Where(p => p.ProcessorClassName.Equals(Processor_VehiclePreProcess));
-            IContentNode[] vehicleNodes = vehiclePreProcess.SelectMany(p => p.Inputs).ToArray();
-            return vehicleNodes;
+            return vehiclePreProcess.SelectMany(p => p.Inputs).ToArray();
         }
 
         public IProcess[] GetAllMapExportProcesses()
@@ -366,8 +362,7 @@ namespace LORVIVIO.Pipeline.Content
 
             // Every export output, not just zips, is mapped to a .xml path. Each output must be a
             // File.
-            IContentNode[] sceneXmlNodes = exportNodes.Select(exportNode => GetSceneXmlNodeFromExportZipNode(exportNode)).Where(sceneXmlNode => sceneXmlNode != null).ToArray();
-            return (sceneXmlNodes);
+            return (exportNodes.Select(exportNode => GetSceneXmlNodeFromExportZipNode(exportNode)).Where(sceneXmlNode => sceneXmlNode != null).ToArray());
         }
 
         public IContentNode[] GetAllPropSceneXmlNodes()
@@ -397,7 +392,7 @@ namespace LORVIVIO.Pipeline.Content
             }
 
             string dir = Path.GetDirectoryName(contentFile.AbsolutePath);
-            List<IContentNode> neightbourNodeList = new List<IContentNode>();
+            List<IContentNode> neighbourNodeList = new List<IContentNode>();
 
             foreach (IContentNode lodNode in lodNodeList)
             {
@@ -407,11 +402,11 @@ namespace LORVIVIO.Pipeline.Content
                 // subdirectories, and in sibling directories whose names start with the same text.
                 if (lodFile != null && lodFile.AbsolutePath.StartsWith(dir, StringComparison.OrdinalIgnoreCase))
                 {
-                    neightbourNodeList.Add(lodFile);
+                    neighbourNodeList.Add(lodFile);
                 }
             }
 
-            return neightbourNodeList.ToArray();
+            return neighbourNodeList.ToArray();
         }
 
         public IContentNode[] GetFilteredDependencies(IBranch branch, IContentNode maxFile)
@@ -442,10 +437,10 @@ namespace LORVIVIO.Pipeline.Content
             IContentNode sceneXmlNode = GetSceneXmlNodeFromExportZipNode(outputNode);
             HashSet<IContentNode> dependencies = new HashSet<IContentNode>();
 
-            IEnumerable<IProcess> outputProcesses = ContentTree.FindProcessesWithInput(outputNode);
+            IEnumerable<IProcess> exportZipProcesses = ContentTree.FindProcessesWithInput(outputNode);
             // Unlike the other lookups, this takes the first matching process even if there are
             // several.
-            IProcess combineDummyProcess = outputProcesses.FirstOrDefault(p => p.ProcessorClassName.Equals(Processor_MapDummyCombine));
+            IProcess combineDummyProcess = exportZipProcesses.FirstOrDefault(p => p.ProcessorClassName.Equals(Processor_MapDummyCombine));
             if (null != combineDummyProcess)
             {
                 dependencies.AddRange(combineDummyProcess.Inputs);
@@ -453,14 +448,14 @@ namespace LORVIVIO.Pipeline.Content
 
             // The combine step is keyed on the export zip, while the metadata merge and preprocess
             // steps are keyed on the scene xml. That is why a second lookup is done.
-            IEnumerable<IProcess> outputProcesses2 = ContentTree.FindProcessesWithInput(sceneXmlNode);
-            IProcess metadataDummyProcess = outputProcesses2.FirstOrDefault(p => p.ProcessorClassName.Equals(Processor_MapDummyMetadataMerge));
+            IEnumerable<IProcess> sceneXmlProcesses = ContentTree.FindProcessesWithInput(sceneXmlNode);
+            IProcess metadataDummyProcess = sceneXmlProcesses.FirstOrDefault(p => p.ProcessorClassName.Equals(Processor_MapDummyMetadataMerge));
             if (null != metadataDummyProcess)
             {
                 dependencies.AddRange(metadataDummyProcess.Inputs);
             }
             
-            IProcess preprocessProcess = outputProcesses2.FirstOrDefault(p => p.ProcessorClassName.Equals(Processor_MapPreProcess));
+            IProcess preprocessProcess = sceneXmlProcesses.FirstOrDefault(p => p.ProcessorClassName.Equals(Processor_MapPreProcess));
             if (null != preprocessProcess)
             {
                 dependencies.AddRange(preprocessProcess.Inputs);
@@ -633,9 +628,9 @@ namespace LORVIVIO.Pipeline.Content
         {
             List<IContentNode> notExportNodes = new List<IContentNode>();
 
-            foreach (IContentNode outputNodes in fromOutputs)
+            foreach (IContentNode outputNode in fromOutputs)
             {
-                IEnumerable<IProcess> nonExportProcesses = this.ContentTree.FindProcessesWithOutput(outputNodes).Where(p => p.ProcessorClassName != Processor_3dsmaxExport);
+                IEnumerable<IProcess> nonExportProcesses = this.ContentTree.FindProcessesWithOutput(outputNode).Where(p => p.ProcessorClassName != Processor_3dsmaxExport);
                 
                 if (nonExportProcesses.Any())
                 {
@@ -670,7 +665,7 @@ namespace LORVIVIO.Pipeline.Content
         {
             // These are the outputs of every metadata merge process in the tree, flattened into
             // one sequence.
-            return (this.ContentTree.FindProcessesOfType(Processor_MapDummyMetadataMerge).SelectMany(output => output.Outputs));
+            return (this.ContentTree.FindProcessesOfType(Processor_MapDummyMetadataMerge).SelectMany(process => process.Outputs));
         }
 
         private bool ExportNodeHas3dsMaxType(IContentNode exportNode, String type)
@@ -695,7 +690,7 @@ namespace LORVIVIO.Pipeline.Content
                 IContentNode mapDefinition = maxExportProcess.Inputs.First();
                 // A missing type parameter reads as an empty string, so such exports match no
                 // named container type.
-                String sceneType = ((IHasParameters)mapDefinition).GetParameter<String>(Constants.ParamMap_3dsmaxType, "");
+                String sceneType = mapDefinition.GetParameter<String>(Constants.ParamMap_3dsmaxType, "");
                 if (sceneType == type)
                 {
                     // A matching export process must have a Zip asset output, or First throws
@@ -734,8 +729,7 @@ namespace LORVIVIO.Pipeline.Content
         {
             IContentNode[] exportNodes = GetAllExportNodesOfType(type);
             // Each export zip is turned into its sibling .xml node by path.
-            IContentNode[] sceneXmlNodes = exportNodes.Where(sceneXmlNode => sceneXmlNode != null).Select(GetSceneXmlNodeFromExportZipNode).ToArray();
-            return (sceneXmlNodes);
+            return (exportNodes.Where(sceneXmlNode => sceneXmlNode != null).Select(GetSceneXmlNodeFromExportZipNode).ToArray());
         }
     }
 }

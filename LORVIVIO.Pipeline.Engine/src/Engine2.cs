@@ -420,8 +420,8 @@ namespace LORVIVIO.Pipeline.Engine
             Stopwatch timer = Stopwatch.StartNew();
             // A missing target platform is logged as an error but does not stop the build here.
             // Build still returns false because of the logged error.
-            bool targets = PlatformProcessBuilder.GetEnabledTargets(param).Any();
-            if (!targets)
+            bool hasTargets = PlatformProcessBuilder.GetEnabledTargets(param).Any();
+            if (!hasTargets)
             {
                 param.Log.Error("No target platforms enabled in tools configuration.");
             }
@@ -613,11 +613,11 @@ namespace LORVIVIO.Pipeline.Engine
 
                         // Diagnostic: verify what has been output is is extected by the
                         // processor type.
-                        bool ret = VerifyPrebuildResultantProcesses(param, processor, designerProcesses, processorResultantProcesses);
+                        bool verified = VerifyPrebuildResultantProcesses(param, processor, designerProcesses, processorResultantProcesses);
                         // A verification failure returns at once. Dependencies collected this
                         // round are then not synced, and the results are discarded.
-                        result &= ret;
-                        if (!ret)
+                        result &= verified;
+                        if (!verified)
                         {
                             // Verification failure; so stop the build all together now.
                             resultantProcesses = Enumerable.Empty<IProcess>();
@@ -786,12 +786,12 @@ namespace LORVIVIO.Pipeline.Engine
             // Get rid of any Process Outputs that might be in the way
             // of being generated for this build.
             param.Log.ProfileCtx(LOG_CTX, "Cleaning process output.");
-            // list is a lazy query over processesByProcessor. It is re-evaluated on each use,
-            // including the Any and Count calls and the foreach loops below.
-            IEnumerable<IProcess> list = processesByProcessor.SelectMany(kvp => kvp.Value);
+            // buildProcesses is a lazy query over processesByProcessor. It is re-evaluated on each
+            // use, including the Any and Count calls and the foreach loops below.
+            IEnumerable<IProcess> buildProcesses = processesByProcessor.SelectMany(kvp => kvp.Value);
             if (param.Flags.HasFlag(EngineFlags.DeleteBuiltFiles))
             {
-                Clean(param, list);
+                Clean(param, buildProcesses);
             }
             param.Log.ProfileEnd();
 
@@ -861,7 +861,7 @@ namespace LORVIVIO.Pipeline.Engine
             }
             // This check comes after Prepare, so processors have been prepared even when nothing
             // needs building. An empty build counts as success.
-            if (!list.Any())
+            if (!buildProcesses.Any())
             {
                 param.Log.MessageCtx(LOG_CTX, " ");
                 param.Log.MessageCtx(LOG_CTX, "*** Nothing to build. ***");
@@ -872,12 +872,12 @@ namespace LORVIVIO.Pipeline.Engine
                 failedProcesses = new List<IProcess>();
                 return (true);
             }
-            param.Log.MessageCtx(LOG_CTX, "Building {0} processes.", list.Count());
+            param.Log.MessageCtx(LOG_CTX, "Building {0} processes.", buildProcesses.Count());
 
             param.Log.Profile("XGE dependency injection.");
             // Task dependencies must be set before the tasks are handed to XGE, or XGE could run
             // dependents before their inputs exist.
-            SetupXGETaskDependencies(param, list, tasks, recursiveDependencies);
+            SetupXGETaskDependencies(param, buildProcesses, tasks, recursiveDependencies);
             param.Log.ProfileEnd();
             string caption = String.Format("{0} [{1}]: Asset Build Pipeline (Started: {2}, Iteration: {3})",
                 this.Branch.Project.FriendlyName, this.Branch.Name, DateTime.Now, iteration);
@@ -905,7 +905,7 @@ namespace LORVIVIO.Pipeline.Engine
 
             // Every process in the list is marked Built whatever XGE reported. The outer iteration
             // loop relies on state changes to end.
-            foreach (IProcess process in list)
+            foreach (IProcess process in buildProcesses)
                 process.State = ProcessState.Built;
 
             // Core Statistics.
@@ -914,15 +914,15 @@ namespace LORVIVIO.Pipeline.Engine
                 using (ProfileContext ctx = new ProfileContext(param.Log, LOG_CTX, "Pipeline Statistics Calculations"))
                 {
                     List<IContentNode> allInputs = 
-                        list.SelectMany(p => p.Inputs).Distinct(i => i.ID).ToList();
+                        buildProcesses.SelectMany(p => p.Inputs).Distinct(i => i.ID).ToList();
                     CalculateAndPrintTotalFilesize(param, allInputs, "Total Input Data Size: ");
 
-                    List<IContentNode> allAdditonalInputs = 
-                        list.SelectMany(p => p.AdditionalDependentContent).Distinct(i => i.ID).ToList();
-                    CalculateAndPrintTotalFilesize(param, allAdditonalInputs, "Total Additional Dependent Input Data Size: ");
+                    List<IContentNode> allAdditionalInputs = 
+                        buildProcesses.SelectMany(p => p.AdditionalDependentContent).Distinct(i => i.ID).ToList();
+                    CalculateAndPrintTotalFilesize(param, allAdditionalInputs, "Total Additional Dependent Input Data Size: ");
                     
                     List<IContentNode> allOutputs = 
-                        list.SelectMany(p => p.Outputs).Distinct(i => i.ID).ToList();
+                        buildProcesses.SelectMany(p => p.Outputs).Distinct(i => i.ID).ToList();
                     CalculateAndPrintTotalFilesize(param, allOutputs, "Total Output Data Size: ");
                 }
             }
@@ -1115,8 +1115,7 @@ namespace LORVIVIO.Pipeline.Engine
             }
             input.RawProcesses.AddRange(processes);
 
-            bool result = Build(ref input, out outputs, out build_time);
-            return (result);
+            return (Build(ref input, out outputs, out build_time));
         }
 
         /// <summary>
@@ -1309,9 +1308,9 @@ namespace LORVIVIO.Pipeline.Engine
                     // The count logged here is for the current output's inputs only, while the
                     // list that follows holds every stale node gathered so far.
                     param.Log.DebugCtx(LOG_CTX, "{0} process inputs are more recent:", inputFiles.Count());
-                    foreach (IFilesystemNode date in nodes)
+                    foreach (IFilesystemNode node in nodes)
                     {
-                        param.Log.DebugCtx(LOG_CTX, "\tFile: {0}.", date.AbsolutePath);
+                        param.Log.DebugCtx(LOG_CTX, "\tFile: {0}.", node.AbsolutePath);
                     }
                 }
             }
@@ -1343,8 +1342,8 @@ namespace LORVIVIO.Pipeline.Engine
             {
                 if (!ContentObjectCacheManager.HasProcessBuildEntry(p))
                 {
-                    bool target = BuildRequired(param, p, recursiveDependencies);
-                    ContentObjectCacheManager.ModifyProcessBuildEntry(p, target);
+                    bool required = BuildRequired(param, p, recursiveDependencies);
+                    ContentObjectCacheManager.ModifyProcessBuildEntry(p, required);
                 }
 
                 if (this.ContentObjectCacheManager.ReadProcessBuildEntry(p))
@@ -1890,9 +1889,9 @@ namespace LORVIVIO.Pipeline.Engine
 
             // Only check for processes without inputs when none of the processes
             // are flagged to be created even if empty.
-            IEnumerable<IProcess> prb = resultantProcesses.Where(
+            IEnumerable<IProcess> forcedProcesses = resultantProcesses.Where(
                 p => p.HasParameter(Constants.Force_Create_If_Empty));
-            if (!prb.Any())
+            if (!forcedProcesses.Any())
             {
                 IEnumerable<IProcess> noInputs = resultantProcesses.Where(
                     p => !p.Inputs.Any());

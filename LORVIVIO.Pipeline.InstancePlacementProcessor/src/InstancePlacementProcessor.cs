@@ -492,16 +492,16 @@ namespace LORVIVIO.Pipeline.InstancePlacementProcessor
 									newPosition.X += Convert.ToSingle(random.NextDouble()) * TextureMetadata.Bounds.PixelResolution - TextureMetadata.MaxPositionOffset;
 									newPosition.Y += Convert.ToSingle(random.NextDouble()) * TextureMetadata.Bounds.PixelResolution - TextureMetadata.MaxPositionOffset;
 
-									OptimisedPrimitive primitive1 = null;
-									if (partition.TestCollision(newPosition, out primitive1) &&
-										!TextureMetadata.CheckForExclusion(definition.ExclusionType, primitive1.MaterialName))
+									OptimisedPrimitive newPrimitive = null;
+									if (partition.TestCollision(newPosition, out newPrimitive) &&
+										!TextureMetadata.CheckForExclusion(definition.ExclusionType, newPrimitive.MaterialName))
 									{
-										if (partition.TestForRejection(definition.MaxSlope, primitive1))
+										if (partition.TestForRejection(definition.MaxSlope, newPrimitive))
 										{
 											// Find the hit and apply the appropriate height compensation
 											newPosition.Z -= definition.HeightCompensation;
 
-											InstanceObject placementObject = TextureMetadata.CreateInstance(definition, newPosition, primitive1.Plane, primitive1.Color, data, tint, false);
+											InstanceObject placementObject = TextureMetadata.CreateInstance(definition, newPosition, newPrimitive.Plane, newPrimitive.Color, data, tint, false);
 											results.Push(placementObject);
 										}
 										else
@@ -551,9 +551,9 @@ namespace LORVIVIO.Pipeline.InstancePlacementProcessor
 				Vector3f lengths = entityList.BoundingBox.Max - entityList.BoundingBox.Min;
 				foreach (InstancedEntity entity in entityList)
 				{
-					Vector3f compressedNoral = new Vector3f((float)entity.CompressedX, (float)entity.CompressedY, (float)entity.CompressedZ);
-					compressedNoral /= 65535.0f;
-					Vector3f position = new Vector3f(compressedNoral.X * lengths.X, compressedNoral.Y * lengths.Y, compressedNoral.Z * lengths.Z);
+					Vector3f compressedNormal = new Vector3f((float)entity.CompressedX, (float)entity.CompressedY, (float)entity.CompressedZ);
+					compressedNormal /= 65535.0f;
+					Vector3f position = new Vector3f(compressedNormal.X * lengths.X, compressedNormal.Y * lengths.Y, compressedNormal.Z * lengths.Z);
 					position += entityList.BoundingBox.Min;
 
 					OptimisedPrimitive primitive = null;
@@ -601,8 +601,7 @@ namespace LORVIVIO.Pipeline.InstancePlacementProcessor
 		{
 			KDTree tree = new KDTree(2, batchLists, options);
 			tree.ProcessBatches();
-			List<List<InstancedEntityList>> optimisedEntityLists = tree.GetBatchLeaves();
-			return optimisedEntityLists;
+			return tree.GetBatchLeaves();
 		}
 
 		/// <summary>
@@ -696,41 +695,41 @@ namespace LORVIVIO.Pipeline.InstancePlacementProcessor
 					// Start by building our boundss.
 					Dictionary<BoundingBox3f, InstancedEntityList> boundsDictionary = new Dictionary<BoundingBox3f, InstancedEntityList>();
 					BoundingBox3f initialBounds = entityList.GetBoundingBox(new BoundingBox3f(Vector3f.Zero, Vector3f.Zero));
-					float xMedian = (float)initialBounds.Min.X + (initialBounds.Max.X - initialBounds.Min.X) / 2.0f;
-					float yMedian = (float)initialBounds.Min.Y + (initialBounds.Max.Y - initialBounds.Min.Y) / 2.0f;
+					float xMedian = initialBounds.Min.X + (initialBounds.Max.X - initialBounds.Min.X) / 2.0f;
+					float yMedian = initialBounds.Min.Y + (initialBounds.Max.Y - initialBounds.Min.Y) / 2.0f;
 
 					BoundingBox3f firstBounds = new BoundingBox3f();
-					firstBounds.Min.X = (float)initialBounds.Min.X;
-					firstBounds.Min.Y = (float)initialBounds.Min.Y;
-					firstBounds.Max.X = (float)xMedian;
-					firstBounds.Max.Y = (float)yMedian;
+					firstBounds.Min.X = initialBounds.Min.X;
+					firstBounds.Min.Y = initialBounds.Min.Y;
+					firstBounds.Max.X = xMedian;
+					firstBounds.Max.Y = yMedian;
 					firstBounds.Min.Z = initialBounds.Min.Z;
 					firstBounds.Max.Z = initialBounds.Max.Z;
 					boundsDictionary.Add(firstBounds, new InstancedEntityList());
 
 					BoundingBox3f secondBounds = new BoundingBox3f();
-					secondBounds.Min.X = (float)xMedian;
-					secondBounds.Min.Y = (float)initialBounds.Min.Y;
-					secondBounds.Max.X = (float)initialBounds.Max.X;
-					secondBounds.Max.Y = (float)yMedian;
+					secondBounds.Min.X = xMedian;
+					secondBounds.Min.Y = initialBounds.Min.Y;
+					secondBounds.Max.X = initialBounds.Max.X;
+					secondBounds.Max.Y = yMedian;
 					secondBounds.Min.Z = initialBounds.Min.Z;
 					secondBounds.Max.Z = initialBounds.Max.Z;
 					boundsDictionary.Add(secondBounds, new InstancedEntityList());
 
 					BoundingBox3f thirdBounds = new BoundingBox3f();
-					thirdBounds.Min.X = (float)initialBounds.Min.X;
-					thirdBounds.Min.Y = (float)yMedian;
-					thirdBounds.Max.X = (float)xMedian;
-					thirdBounds.Max.Y = (float)initialBounds.Max.Y;
+					thirdBounds.Min.X = initialBounds.Min.X;
+					thirdBounds.Min.Y = yMedian;
+					thirdBounds.Max.X = xMedian;
+					thirdBounds.Max.Y = initialBounds.Max.Y;
 					thirdBounds.Min.Z = initialBounds.Min.Z;
 					thirdBounds.Max.Z = initialBounds.Max.Z;
 					boundsDictionary.Add(thirdBounds, new InstancedEntityList());
 
 					BoundingBox3f fourthBounds = new BoundingBox3f();
-					fourthBounds.Min.X = (float)xMedian;
-					fourthBounds.Min.Y = (float)yMedian;
-					fourthBounds.Max.X = (float)initialBounds.Max.X;
-					fourthBounds.Max.Y = (float)initialBounds.Max.Y;
+					fourthBounds.Min.X = xMedian;
+					fourthBounds.Min.Y = yMedian;
+					fourthBounds.Max.X = initialBounds.Max.X;
+					fourthBounds.Max.Y = initialBounds.Max.Y;
 					fourthBounds.Min.Z = initialBounds.Min.Z;
 					fourthBounds.Max.Z = initialBounds.Max.Z;
 					boundsDictionary.Add(fourthBounds, new InstancedEntityList());
@@ -847,7 +846,7 @@ namespace LORVIVIO.Pipeline.InstancePlacementProcessor
 				refScenes.Add(scene);
 			}
 
-			List<string> fileinated = new List<string>();
+			List<string> referencedSceneNames = new List<string>();
 			// Find all the archetypes used.
 			foreach (KeyValuePair<InstanceDefinition, InstancedEntityList> entityListPair in grassEntityListDictionary)
 			{
@@ -858,15 +857,15 @@ namespace LORVIVIO.Pipeline.InstancePlacementProcessor
 					if (foundArchetype != null)
 					{
 						lodArchetype = foundArchetype;
-						if (!fileinated.Contains(Path.GetFileNameWithoutExtension(refScene.Filename)))
+						if (!referencedSceneNames.Contains(Path.GetFileNameWithoutExtension(refScene.Filename)))
 						{
 							if (Branch.Project.IsDLC && refScene.Filename.StartsWith(Branch.Project.Root))
 							{
-								fileinated.Add(MapAsset.AppendMapPrefixIfRequired(Branch.Project, Path.GetFileNameWithoutExtension(refScene.Filename)));
+								referencedSceneNames.Add(MapAsset.AppendMapPrefixIfRequired(Branch.Project, Path.GetFileNameWithoutExtension(refScene.Filename)));
 							}
 							else
 							{
-								fileinated.Add(Path.GetFileNameWithoutExtension(refScene.Filename));
+								referencedSceneNames.Add(Path.GetFileNameWithoutExtension(refScene.Filename));
 							}
 						}
 					}
@@ -948,7 +947,7 @@ namespace LORVIVIO.Pipeline.InstancePlacementProcessor
 
 					if (SerialiseManifestData)
 					{
-						ManifestDependency mainIMAPDependency = new ManifestDependency(imapFilename, fileinated.ToArray(), false);
+						ManifestDependency mainIMAPDependency = new ManifestDependency(imapFilename, referencedSceneNames.ToArray(), false);
 						ManifestDependencies.Add(mainIMAPDependency);
 					}
 
@@ -1199,9 +1198,9 @@ namespace LORVIVIO.Pipeline.InstancePlacementProcessor
 									Log.WarningCtx(LOG_CTX, String.Format("Archetype \"{0}\" could not be found.", entity.ArchetypeName));
 									continue;
 								}
-								Entity e = new Entity(archetype);
-								e.LODDistance = entityList.LODDistance;
-								e.IsInstancedObject = true;
+								Entity newEntity = new Entity(archetype);
+								newEntity.LODDistance = entityList.LODDistance;
+								newEntity.IsInstancedObject = true;
 
 								// Randomise the z rotation. This is given so that two trees are not perfectly linedup if you rotated the tree along its z plane.
 								float zRot = (float)random.NextDouble() * maxZRot;
@@ -1228,13 +1227,13 @@ namespace LORVIVIO.Pipeline.InstancePlacementProcessor
 								Quaternionf orientFinal = Quaternionf.FromMatrix34(orient);
 								orientFinal.Normalise();
 
-								e.WorldTransformOverride = new Matrix34f(orientFinal);
-								e.WorldTransformOverride.Translation = entity.Position;
-								e.Object.WorldBoundingBox = new BoundingBox3f(archetype.LocalBoundingBox);
-								e.Object.WorldBoundingBox.Transform(e.WorldTransformOverride);
-								e.ScaleOverride = new Vector3f(entity.ScaleXY, entity.ScaleXY, entity.ScaleZ);
+								newEntity.WorldTransformOverride = new Matrix34f(orientFinal);
+								newEntity.WorldTransformOverride.Translation = entity.Position;
+								newEntity.Object.WorldBoundingBox = new BoundingBox3f(archetype.LocalBoundingBox);
+								newEntity.Object.WorldBoundingBox.Transform(newEntity.WorldTransformOverride);
+								newEntity.ScaleOverride = new Vector3f(entity.ScaleXY, entity.ScaleXY, entity.ScaleZ);
 
-								container.AddEntity(e);
+								container.AddEntity(newEntity);
 							}
 						}
 					}
@@ -1426,7 +1425,7 @@ namespace LORVIVIO.Pipeline.InstancePlacementProcessor
 					foreach (InstancedPropEntity entity in entityList)
 					{
 						string archKey = entity.ArchetypeName.ToLower() + ":" + entity.HighDetailArchetypeName.ToLower();
-						string archKey2 = entity.ArchetypeName.ToLower() + ":" + entity.ArchetypeName.ToLower();
+						string fallbackArchKey = entity.ArchetypeName.ToLower() + ":" + entity.ArchetypeName.ToLower();
 						Entity newEntity = null;
 						TargetObjectDef archetype = null;
 						if (archetypes.ContainsKey(archKey))
@@ -1434,9 +1433,9 @@ namespace LORVIVIO.Pipeline.InstancePlacementProcessor
 							archetype = archetypes[archKey];
 							newEntity = new Entity(archetype);
 						}
-						else if (archetypes.ContainsKey(archKey2))
+						else if (archetypes.ContainsKey(fallbackArchKey))
 						{
-							archetype = archetypes[archKey2];
+							archetype = archetypes[fallbackArchKey];
 							newEntity = new Entity(archetype);
 						}
 						else continue;
@@ -1793,9 +1792,7 @@ namespace LORVIVIO.Pipeline.InstancePlacementProcessor
 				InstancePlacementSerialiserTask task = new InstancePlacementSerialiserTask(containerName, inputs, intersectionInputs, inputTextures, outputs, dependencies, type);
 				tasks.Add(task);
 			}
-			InstancePlacementSerialiserConfig config = new InstancePlacementSerialiserConfig(options, tasks);
-			
-			return config;
+			return new InstancePlacementSerialiserConfig(options, tasks);
 		}
 		#endregion // Test Code
 	}

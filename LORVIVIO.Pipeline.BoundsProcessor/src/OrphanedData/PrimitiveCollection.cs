@@ -132,7 +132,7 @@ namespace LORVIVIO.Pipeline.BoundsProcessor.OrphanedData
             }
 
             BoundingBox2f boundsXY = MeasureBoundsXY();
-            Vector2i divisionsRequired = CalcualteDivisionsRequired(boundsXY, maxSizeXYPerSection);
+            Vector2i divisionsRequired = CalculateDivisionsRequired(boundsXY, maxSizeXYPerSection);
 
             // A grid of divisionsX by divisionsY cells of this size starts exactly at the bounds
             // minimum.
@@ -269,7 +269,7 @@ namespace LORVIVIO.Pipeline.BoundsProcessor.OrphanedData
             }
         }
 
-        private static Vector2i CalcualteDivisionsRequired(BoundingBox2f boundsXY, float maxSizeXYPerSection)
+        private static Vector2i CalculateDivisionsRequired(BoundingBox2f boundsXY, float maxSizeXYPerSection)
         {
             float fullSizeX = boundsXY.Max.X - boundsXY.Min.X;
             float fullSizeY = boundsXY.Max.Y - boundsXY.Min.Y;
@@ -284,7 +284,7 @@ namespace LORVIVIO.Pipeline.BoundsProcessor.OrphanedData
                 // larger than the limit.
                 minDivisionRequired = (int)((minSize / maxSizeXYPerSection) + 0.5f);
             }
-            float minSecionSize = minSize / minDivisionRequired;
+            float minSectionSize = minSize / minDivisionRequired;
 
             float maxSize = Math.Max(fullSizeX, fullSizeY);
             int maxDivisionRequired = 1;
@@ -294,7 +294,7 @@ namespace LORVIVIO.Pipeline.BoundsProcessor.OrphanedData
                 // which keeps the sections close to square. For example, sides of 300 and 250 with
                 // a limit of 100 give 3 short divisions of about 83.3, then 300 / 83.3 = 3.6,
                 // rounded to 4 long divisions.
-                maxDivisionRequired = (int)((maxSize / minSecionSize) + 0.5f);
+                maxDivisionRequired = (int)((maxSize / minSectionSize) + 0.5f);
             }
 
             // The larger division count always goes on the longer axis. When the sides are equal,
@@ -519,7 +519,7 @@ namespace LORVIVIO.Pipeline.BoundsProcessor.OrphanedData
                 if (bvhBuilder.EstimatedSize >= maxBVHDataSize)
                 {
                     BVH bvh = bvhBuilder.ToBVH();
-                    CompositeChild compositeChild = new CompositeChild(primitive.CollisionType, (BoundObject)bvh, LORVIVIO.Base.Math.Matrix34f.Identity);
+                    CompositeChild compositeChild = new CompositeChild(primitive.CollisionType, bvh, LORVIVIO.Base.Math.Matrix34f.Identity);
                     compositeChildren.Add(compositeChild);
                     bvhBuilders.Remove(geometryType);
                 }
@@ -530,7 +530,7 @@ namespace LORVIVIO.Pipeline.BoundsProcessor.OrphanedData
             foreach (KeyValuePair<BVHGeometryType, BVHBuilder.BVHBuilder> kvPair in bvhBuilders)
             {
                 BVH bvh = kvPair.Value.ToBVH();
-                CompositeChild compositeChild = new CompositeChild(kvPair.Key.CollisionType, (BoundObject)bvh, LORVIVIO.Base.Math.Matrix34f.Identity);
+                CompositeChild compositeChild = new CompositeChild(kvPair.Key.CollisionType, bvh, LORVIVIO.Base.Math.Matrix34f.Identity);
                 compositeChildren.Add(compositeChild);
             }
             bvhBuilders.Clear();
@@ -722,8 +722,7 @@ namespace LORVIVIO.Pipeline.BoundsProcessor.OrphanedData
             {
                 // The estimate is the sum of each primitive's own estimate, taken before any
                 // packing into a composite.
-                int size = this.primitives_.Sum(prim => prim.EstimatedSize);
-                return (size);
+                return (this.primitives_.Sum(prim => prim.EstimatedSize));
             }
 
             int sizeTotal = 0;

@@ -173,10 +173,10 @@ namespace LORVIVIO.Pipeline.CollisionProcessor.AmbientScanner
             {
                 DataContractSerializer serializer = new DataContractSerializer(typeof(Grid));
                 // Passing true makes ReadObject check that the root element name matches Grid.
-                Grid g = (Grid)serializer.ReadObject(reader, true);
+                Grid grid = (Grid)serializer.ReadObject(reader, true);
                 // Needed because GridCells is not a data member and is null after reading.
-                g.ReloadCellGrid();
-                return g;
+                grid.ReloadCellGrid();
+                return grid;
             }
         }
 
@@ -373,11 +373,9 @@ namespace LORVIVIO.Pipeline.CollisionProcessor.AmbientScanner
 
             // Holds one CellData element per output cell, in the order OutputCells enumerates
             // them.
-            XElement ioCellListXml = new XElement("TaskList",
+            return new XElement("TaskList",
                 from cell in this.OutputCells
                 select cell.ToXElement("CellData"));
-
-            return ioCellListXml;
         }
 
         /// <summary>

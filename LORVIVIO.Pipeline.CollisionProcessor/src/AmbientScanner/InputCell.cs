@@ -139,11 +139,10 @@ namespace LORVIVIO.Pipeline.CollisionProcessor.AmbientScanner
             using (XmlDictionaryReader reader = XmlDictionaryReader.CreateTextReader(stream, new XmlDictionaryReaderQuotas()))
             {
                 // The type must match the one used in Save so the root element names agree.
-                DataContractSerializer xreader = new DataContractSerializer(typeof(IEnumerable<InputCell>));
+                DataContractSerializer serializer = new DataContractSerializer(typeof(IEnumerable<InputCell>));
                 // Passing true makes the serializer check that the root element is the expected
                 // one before reading.
-                IEnumerable<InputCell> cells = (IEnumerable<InputCell>)xreader.ReadObject(reader, true);
-                return (cells);
+                return ((IEnumerable<InputCell>)serializer.ReadObject(reader, true));
             }
         }
 
@@ -518,7 +517,7 @@ namespace LORVIVIO.Pipeline.CollisionProcessor.AmbientScanner
             {
                 // Primitives of any type are filtered by their box against the cell before their
                 // material is taken.
-                if (!this.IsBVHPrmitiveInCellBoundry(primitive, bvh))
+                if (!this.IsBVHPrimitiveInCellBoundary(primitive, bvh))
                 {
                     continue; // Skip primitives not in the boundry.
                 }
@@ -579,7 +578,7 @@ namespace LORVIVIO.Pipeline.CollisionProcessor.AmbientScanner
         /// <summary>
         /// Rebuilds the vertex position array on every call.
         /// </summary>
-        private bool IsBVHPrmitiveInCellBoundry(BVHPrimitive prim, BVH bvh)
+        private bool IsBVHPrimitiveInCellBoundary(BVHPrimitive prim, BVH bvh)
         {
             BoundingBox3f boundingBox = prim.GetBoundingBox(bvh.Verts.Select(v => v.Position).ToArray());
             return (this.BoundingBox.Intersects(boundingBox));
