@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Transactions;
 using System.Xml.Linq;
 using LORVIVIO.Statistics.Common.Config;
 using LORVIVIO.Tests.Configuration;
@@ -106,6 +107,8 @@ namespace LORVIVIO.Tests.StatisticsConsole
         public long Count(string table, string condition = null)
         {
             IServer server = GameAssetServiceTests.Server();
+            // As in GameAssetServiceTests.Server: out of any completed scope a net.tcp listener left on the thread.
+            using (new TransactionScope(TransactionScopeOption.Suppress))
             using (MySqlConnection connection = new MySqlConnection(String.Format(
                 "Server={0};Database={1};Uid={2};Pwd={3};SslMode=None;AutoEnlist=false", server.DatabaseLocation, this.m_database, server.DatabaseUsername, server.DatabasePassword)))
             using (MySqlCommand command = new MySqlCommand("SELECT COUNT(*) FROM `" + table + "`" + (condition != null ? " WHERE " + condition : ""), connection))
@@ -157,6 +160,7 @@ namespace LORVIVIO.Tests.StatisticsConsole
 
         private static void Execute(IServer server, string sql)
         {
+            using (new TransactionScope(TransactionScopeOption.Suppress))
             using (MySqlConnection connection = new MySqlConnection(String.Format(
                 "Server={0};Uid={1};Pwd={2};SslMode=None;AutoEnlist=false", server.DatabaseLocation, server.DatabaseUsername, server.DatabasePassword)))
             using (MySqlCommand command = new MySqlCommand(sql, connection))
