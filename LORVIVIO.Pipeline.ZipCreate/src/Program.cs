@@ -162,7 +162,7 @@ namespace LORVIVIO.Pipeline.ZipCreate
                                         {
                                             // Files matched by a two-field wildcard take just
                                             // their file name as Second.
-                                            Pair<string, string> filepair = new Pair<string, string>(file, Path.GetFileName((String)file));
+                                            Pair<string, string> filepair = new Pair<string, string>(file, Path.GetFileName(file));
                                             (files as List<Pair<string, string>>).Add(filepair);
                                         }
                                     }
