@@ -66,8 +66,7 @@ namespace LORVIVIO.Pipeline.ZipCreate
             // Removes every occurrence of the lowered root from the lowered directory, not just a
             // leading one, and the result is lower-cased without a leading separator. For root
             // "C:\Src" and file "C:\Src\A\b.txt" this gives "a".
-            string relative = Path.GetDirectoryName(labsolute).Replace(lroot, String.Empty).TrimStart(Path.DirectorySeparatorChar);
-            return relative;
+            return Path.GetDirectoryName(labsolute).Replace(lroot, String.Empty).TrimStart(Path.DirectorySeparatorChar);
         }
 
         #endregion // Static Methods
