@@ -210,9 +210,8 @@ namespace LORVIVIO.Pipeline.RpfManifest
             // an error.
             IEnumerable<XElement> assetBindings = xmlDoc.Root.XPathSelectElements(
                 "/HDTxdAssetBindings/Item");
-            IEnumerable<HDTXDAssetBinding> result = assetBindings.Select(xmlItem =>
-                new HDTXDAssetBinding(xmlItem));
-            return (result);
+            return (assetBindings.Select(xmlItem =>
+                new HDTXDAssetBinding(xmlItem)));
         }
     }
 
