@@ -37,18 +37,18 @@ namespace LORVIVIO.Pipeline.MapAssetCombine
             // Logging is set up before the option check so usage text reaches the log and the
             // console.
             LogFactory.Initialize(null, true);
-            IUniversalLog Log = LogFactory.CreateUniversalLog("Map Asset Combine");
-            LogFactory.CreateUniversalLogFile(Log);
+            IUniversalLog log = LogFactory.CreateUniversalLog("Map Asset Combine");
+            LogFactory.CreateUniversalLogFile(log);
             LogFactory.CreateApplicationConsoleLogTarget();
             
             // The config option is required, and asking for help also ends with a failure code.
             if (options.ShowHelp || !options.ContainsOption(OPT_CONFIG))
             {
-                Log.MessageCtx(LOG_CTX, options.GetUsage());
+                log.MessageCtx(LOG_CTX, options.GetUsage());
                 return (Constants.Exit_Failure);
             }
 
-            using (ProfileContext ctx = new ProfileContext(Log, "LORVIVIO.Pipeline.MapAssetCombine Main"))
+            using (ProfileContext ctx = new ProfileContext(log, "LORVIVIO.Pipeline.MapAssetCombine Main"))
             {
                 String configPath = (String)options[OPT_CONFIG];
 
@@ -130,7 +130,7 @@ namespace LORVIVIO.Pipeline.MapAssetCombine
                         CheckOutputDirectory(task.Output.Pathname);
 
                         MapAssetCollection[] combinedMapAssets;
-                        if (!AssetCombineProcessor.Process(options.Branch, Log, assetCombineInputs.ToArray(),
+                        if (!AssetCombineProcessor.Process(options.Branch, log, assetCombineInputs.ToArray(),
                             task.Output.CacheDirectory, task.Name, out combinedMapAssets))
                         {
                             status = Constants.Exit_Failure;
@@ -149,7 +149,7 @@ namespace LORVIVIO.Pipeline.MapAssetCombine
                 }
                 catch (Exception ex)
                 {
-                    Log.ToolExceptionCtx(LOG_CTX, ex, "Unhandled exception during Asset Combine Processing.");
+                    log.ToolExceptionCtx(LOG_CTX, ex, "Unhandled exception during Asset Combine Processing.");
                     status = Constants.Exit_Failure;
                 }
             } // ProfileContext
