@@ -401,8 +401,7 @@ namespace LORVIVIO.Pipeline.MapExportMetadata.MergeSplit_GTA5_NG
             ITYPContainer container = new ITYPContainer(containerName);
             String pathname = System.IO.Path.Combine(this.outputDirectory_, containerName + ".ityp");
 
-            ITYPContainerNode containerNode = new ITYPContainerNode(container, pathname);
-            return (containerNode);
+            return (new ITYPContainerNode(container, pathname));
         }
 
         private ITYPContainerNode NewStreamedContainerNode()
@@ -413,8 +412,7 @@ namespace LORVIVIO.Pipeline.MapExportMetadata.MergeSplit_GTA5_NG
             ITYPContainer container = new ITYPContainer(containerName);
             String pathname = System.IO.Path.Combine(this.outputDirectory_, containerName + ".ityp");
 
-            ITYPContainerNode containerNode = new ITYPContainerNode(container, pathname);
-            return (containerNode);
+            return (new ITYPContainerNode(container, pathname));
         }
 
         private ITYPContainerNode NewPermanentContainerNode()
@@ -425,8 +423,7 @@ namespace LORVIVIO.Pipeline.MapExportMetadata.MergeSplit_GTA5_NG
             ITYPContainer container = new ITYPContainer(containerName);
             String pathname = System.IO.Path.Combine(this.outputDirectory_, containerName + ".ityp");
 
-            ITYPContainerNode containerNode = new ITYPContainerNode(container, pathname);
-            return (containerNode);
+            return (new ITYPContainerNode(container, pathname));
         }
         #endregion // Private Methods
     }
