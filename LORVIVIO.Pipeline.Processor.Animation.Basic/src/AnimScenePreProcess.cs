@@ -99,31 +99,31 @@ namespace LORVIVIO.Pipeline.Processor.Animation.Basic
                 System.IO.File.SetAttributes(Path.Combine(flattenDir, outName), FileAttributes.Normal);
             }
 
-            ProcessBuilder rageProcess = new ProcessBuilder("LORVIVIO.Pipeline.Processor.Platform.RagePreprocessor", processors, owner);
+            ProcessBuilder rageProcessBuilder = new ProcessBuilder("LORVIVIO.Pipeline.Processor.Platform.RagePreprocessor", processors, owner);
             if (System.IO.Directory.Exists(flattenDir))
             {
                 // All files in the flatten folder are packed; it is cleared before this build's
                 // copies are made.
                 foreach (string inFile in System.IO.Directory.GetFiles(flattenDir))
                 {
-                    rageProcess.Inputs.Add(owner.CreateFile(inFile));
+                    rageProcessBuilder.Inputs.Add(owner.CreateFile(inFile));
                 }
             }
             // Only the first declared output is passed on; First throws when the process has no
             // outputs.
-            rageProcess.Outputs.Add(process.Outputs.First());
+            rageProcessBuilder.Outputs.Add(process.Outputs.First());
 
-            IProcess RageProcess = rageProcess.ToProcess();
+            IProcess rageProcess = rageProcessBuilder.ToProcess();
 
             // An empty input set is reported as an error, but the process is still returned and
             // this process still ignored.
-            if (0 == RageProcess.Inputs.Count())
+            if (0 == rageProcess.Inputs.Count())
             {
                 param.Log.ErrorCtx(LOG_CTX, "No inputs for rage process...");
                 hasSucceeded = false;
             }
 
-            processesToReturn.Add(RageProcess);            
+            processesToReturn.Add(rageProcess);            
 
             // Marks this process Ignored so the engine runs only the returned preprocessor
             // process.
@@ -153,11 +153,11 @@ namespace LORVIVIO.Pipeline.Processor.Animation.Basic
                         continue;
 
                     List<String> contentSetNames = new List<String>();
-                    foreach (IContentNode CN in contentSet)
+                    foreach (IContentNode contentNode in contentSet)
                     {
                         // Assumes every evaluated node is a File; any other kind makes the cast
                         // null and this line throws.
-                        contentSetNames.Add((CN as LORVIVIO.Pipeline.Content.File).AbsolutePath.ToLower());
+                        contentSetNames.Add((contentNode as LORVIVIO.Pipeline.Content.File).AbsolutePath.ToLower());
                     }
 
                     (realInputs as List<IContentNode>).AddRange(contentSet);
