@@ -168,8 +168,8 @@ namespace LORVIVIO.Pipeline.Processor.Animation.Networks
             if (inputCount == 1)
                 return (true);
 
-            String log = String.Format(StringTable.InvalidInputCount, inputCount);
-            param.Log.ErrorCtx(LOG_CTX, log);
+            String message = String.Format(StringTable.InvalidInputCount, inputCount);
+            param.Log.ErrorCtx(LOG_CTX, message);
             return (false);
         }
 
@@ -186,8 +186,8 @@ namespace LORVIVIO.Pipeline.Processor.Animation.Networks
             if (null != inputFile)
                 return (true);
 
-            String log = String.Format(StringTable.InvalidInputType, input.GetType().Name);
-            param.Log.ErrorCtx(LOG_CTX, log);
+            String message = String.Format(StringTable.InvalidInputType, input.GetType().Name);
+            param.Log.ErrorCtx(LOG_CTX, message);
             return (false);
         }
 
@@ -203,8 +203,8 @@ namespace LORVIVIO.Pipeline.Processor.Animation.Networks
             if (outputCount == 1)
                 return (true);
 
-            String log = String.Format(StringTable.InvalidOutputCount, outputCount);
-            param.Log.ErrorCtx(LOG_CTX, log);
+            String message = String.Format(StringTable.InvalidOutputCount, outputCount);
+            param.Log.ErrorCtx(LOG_CTX, message);
             return (false);
         }
 
@@ -220,8 +220,8 @@ namespace LORVIVIO.Pipeline.Processor.Animation.Networks
             if (null != outputFile)
                 return (true);
 
-            String log = String.Format(StringTable.InvalidOutputType, output.GetType().Name);
-            param.Log.ErrorCtx(LOG_CTX, log);
+            String message = String.Format(StringTable.InvalidOutputType, output.GetType().Name);
+            param.Log.ErrorCtx(LOG_CTX, message);
             return (false);
         }
 

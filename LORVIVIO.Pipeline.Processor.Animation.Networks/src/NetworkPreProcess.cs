@@ -80,10 +80,10 @@ namespace LORVIVIO.Pipeline.Processor.Animation.Networks
             ICollection<IProcess> outputProcesses = new List<IProcess>();
 
             // We need a list of files to depend on to build the RPF.
-            IProcessor mnProc = processors.FirstOrDefault(p => p is MakeNetworkProccessor);
+            IProcessor makeNetworkProcessor = processors.FirstOrDefault(p => p is MakeNetworkProccessor);
             // Every per-file process is built on the MakeNetworkProccessor from the collection.
             // Without it, no file can be compiled, so Prebuild fails with no processes.
-            if (null == mnProc)
+            if (null == makeNetworkProcessor)
             {
                 param.Log.ErrorCtx(LOG_CTX, StringTable.MissingProcessExport);
                 syncDependencies = new List<IContentNode>();
@@ -140,7 +140,7 @@ namespace LORVIVIO.Pipeline.Processor.Animation.Networks
                     IContentNode processorToolContent = owner.CreateFile(param.Branch.Environment.Subst(exe));
 
                     // Construct our process for the tool.
-                    ProcessBuilder builder = new ProcessBuilder(mnProc, owner);
+                    ProcessBuilder builder = new ProcessBuilder(makeNetworkProcessor, owner);
                     // Each generated process has exactly one File input and one File output, which
                     // matches what MakeNetworkProccessor validates.
                     builder.Inputs.AddRange(inputs);
@@ -184,8 +184,8 @@ namespace LORVIVIO.Pipeline.Processor.Animation.Networks
             if (inputCount == 1)
                 return (true);
 
-            String log = String.Format(StringTable.InvalidInputCount, inputCount);
-            param.Log.ErrorCtx(LOG_CTX, log);
+            String message = String.Format(StringTable.InvalidInputCount, inputCount);
+            param.Log.ErrorCtx(LOG_CTX, message);
             return (false);
         }
 
@@ -203,8 +203,8 @@ namespace LORVIVIO.Pipeline.Processor.Animation.Networks
             if (null != inputDir)
                 return (true);
 
-            String log = String.Format(StringTable.InvalidInputType, input.GetType().Name);
-            param.Log.ErrorCtx(LOG_CTX, log);
+            String message = String.Format(StringTable.InvalidInputType, input.GetType().Name);
+            param.Log.ErrorCtx(LOG_CTX, message);
             return (false);
         }
 
@@ -219,8 +219,8 @@ namespace LORVIVIO.Pipeline.Processor.Animation.Networks
             if (outputCount == 1)
                 return (true);
 
-            String log = String.Format(StringTable.InvalidOutputCount, outputCount);
-            param.Log.ErrorCtx(LOG_CTX, log);
+            String message = String.Format(StringTable.InvalidOutputCount, outputCount);
+            param.Log.ErrorCtx(LOG_CTX, message);
             return (false);
         }
 
@@ -237,8 +237,8 @@ namespace LORVIVIO.Pipeline.Processor.Animation.Networks
             if (null != outputFile)
                 return (true);
 
-            String log = String.Format(StringTable.InvalidOutputType, output.GetType().Name);
-            param.Log.ErrorCtx(LOG_CTX, log);
+            String message = String.Format(StringTable.InvalidOutputType, output.GetType().Name);
+            param.Log.ErrorCtx(LOG_CTX, message);
             return (false);
         }
 
