@@ -304,8 +304,7 @@ namespace LORVIVIO.Pipeline.Processor.Common
                     materialPresetProcesses.ForEach(materialProcess => processes.Add(materialProcess.ToProcess()));
                 }
 
-                IProcess character_process = rageProcessor.ToProcess();
-                processes.Add(character_process);
+                processes.Add(rageProcessor.ToProcess());
             }
 
             resultantProcesses = processes;
