@@ -1790,7 +1790,7 @@ namespace LORVIVIO.Pipeline.Processor.Map
             {
                 if (param.Branch.Project.IsDLC && !param.Branch.Project.ForceFlags.AllNewContent)
                 {
-                    IFilesystemNode fs = (IFilesystemNode)(object)input;
+                    IFilesystemNode fs = (IFilesystemNode)input;
                     if (System.IO.File.Exists(fs.AbsolutePath))
                     {
                         // Exists
