@@ -2179,8 +2179,7 @@ namespace LORVIVIO.Pipeline.Processor.Map
                 throw new NotSupportedException("Default skeleton pathname not found in parameters!  Internal error.");
             }
 
-            String defaultSkeletonPathname = (String)Parameters[Consts.MapProcess_DefaultSkeletonParameterName];
-            return (defaultSkeletonPathname);
+            return ((String)Parameters[Consts.MapProcess_DefaultSkeletonParameterName]);
         }
 
         /// <summary>
