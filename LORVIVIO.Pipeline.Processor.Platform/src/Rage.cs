@@ -953,8 +953,7 @@ namespace LORVIVIO.Pipeline.Processor.Platform
             String subPath = directory.AbsolutePath.Replace(param.Branch.Export, "", StringComparison.OrdinalIgnoreCase)
                 .Replace(param.Branch.Processed, "", StringComparison.OrdinalIgnoreCase);
 
-            string cacheDir = Path.Combine(resourceCache, subPath);
-            return cacheDir;
+            return Path.Combine(resourceCache, subPath);
         }
 
         /// <summary>
