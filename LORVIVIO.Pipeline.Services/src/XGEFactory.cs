@@ -349,8 +349,7 @@ namespace LORVIVIO.Pipeline.Services
             LORVIVIO.Configuration.IProject project = branch.Project;
             // For example, cache "X:\cache" and branch "dev" give "X:\cache\dev\xge". Start writes
             // here and ClearTempDirectory deletes it.
-            String xgeDir = Path.Combine(project.CacheDirectory, branch.Name, "xge");
-            return (xgeDir);
+            return (Path.Combine(project.CacheDirectory, branch.Name, "xge"));
         }
 
         /// <summary>

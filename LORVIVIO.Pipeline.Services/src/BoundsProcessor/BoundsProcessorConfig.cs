@@ -30,8 +30,7 @@ namespace LORVIVIO.Pipeline.Services.BoundsProcessor
         /// </summary>
         public static BoundsProcessorConfig Load(String pathname)
         {
-            BoundsProcessorConfig bpConfig = new BoundsProcessorConfig(pathname);
-            return (bpConfig);
+            return (new BoundsProcessorConfig(pathname));
         }
         #endregion // Static Functions
 

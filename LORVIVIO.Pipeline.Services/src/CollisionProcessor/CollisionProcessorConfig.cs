@@ -53,8 +53,7 @@ namespace LORVIVIO.Pipeline.Services.CollisionProcessor
         #region Static Controller Methods
         public static CollisionProcessorConfig Load(IBranch branch, String filename)
         {
-            CollisionProcessorConfig poConfig = new CollisionProcessorConfig(branch, filename);
-            return (poConfig);
+            return (new CollisionProcessorConfig(branch, filename));
         }
         #endregion // Static Controller Methods
 

@@ -196,8 +196,7 @@ namespace LORVIVIO.Pipeline.Services.Platform
             // The conversion step is given no target dir; the remap step then places the name
             // under the target's resource path.
             String platform_filename = ConvertFilenameToPlatform(target, filename, false);
-            platform_filename = RemapFilenameToPlatform(target, platform_filename, false);
-            return (platform_filename);
+            return (RemapFilenameToPlatform(target, platform_filename, false));
         }
 
         /// <summary>

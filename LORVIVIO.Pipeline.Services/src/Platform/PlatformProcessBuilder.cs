@@ -374,8 +374,7 @@ namespace LORVIVIO.Pipeline.Services.Platform
             String value = (String)Parameters[LORVIVIO.Pipeline.Core.Constants.RageProcess_ResourceCache];
             // Environment tokens are expanded with the branch environment, then the path is made
             // absolute.
-            String res = Path.GetFullPath(param.Branch.Environment.Subst(value));
-            return (res);
+            return (Path.GetFullPath(param.Branch.Environment.Subst(value)));
         }
         #endregion // Utility Methods
 
