@@ -137,8 +137,8 @@ namespace LORVIVIO.Pipeline.Processor.Map.InstancePlacement
                 foreach (IContentNode dependentProjectContentNode in dependentProjectContent)
                 {
                     String filepath = (dependentProjectContentNode as File).AbsolutePath;
-                    var swap2 = new InstancePlacementSerialiserInput("", filepath);
-                    inputs.Add(swap2);
+                    var serialiserInput = new InstancePlacementSerialiserInput("", filepath);
+                    inputs.Add(serialiserInput);
                     myXGETask.InputFiles.Add(filepath);
                 }
 
@@ -146,16 +146,16 @@ namespace LORVIVIO.Pipeline.Processor.Map.InstancePlacement
                 // so it turns out that we only ever declare 1 output per process
                 // for this particular process, we'll map the one and only output as the target of this option set
 
-                var first = process.Outputs.First() as File;
+                var outputFile = process.Outputs.First() as File;
                 // First() throws on a process with no outputs. Any outputs after the first are
                 // ignored and are not declared to XGE.
-                String absOutput = first.AbsolutePath;
-                var swap12 = new InstancePlacementSerialiserOutput(System.IO.Path.GetDirectoryName(absOutput), absOutput, "", "", "");
-                outputs.Add(swap12);
+                String absOutput = outputFile.AbsolutePath;
+                var serialiserOutput = new InstancePlacementSerialiserOutput(System.IO.Path.GetDirectoryName(absOutput), absOutput, "", "", "");
+                outputs.Add(serialiserOutput);
                 myXGETask.OutputFiles.Add(absOutput);
 
 
-                var embedded_imaps = new List<InstancePlacementIntersectionInput>();
+                var embeddedImaps = new List<InstancePlacementIntersectionInput>();
                 var textures = new List<InstancePlacementSerialiserInputTexture>();
                 var removals = new List<string>();
 
@@ -164,7 +164,7 @@ namespace LORVIVIO.Pipeline.Processor.Map.InstancePlacement
                 // The bounds task uses no embedded imaps, textures or removals. These lists stay
                 // empty but are still required by the task constructor.
                 var type = new InstancePlacementType();
-                var task = new InstancePlacementSerialiserTask("BoundsManifest", inputs, embedded_imaps, textures, outputs, removals, type);
+                var task = new InstancePlacementSerialiserTask("BoundsManifest", inputs, embeddedImaps, textures, outputs, removals, type);
 
 
                 List<InstancePlacementSerialiserTask> instancePlacementTasks = new List<InstancePlacementSerialiserTask>();

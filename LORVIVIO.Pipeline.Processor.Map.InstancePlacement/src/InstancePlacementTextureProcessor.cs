@@ -57,7 +57,7 @@ namespace LORVIVIO.Pipeline.Processor.Map.InstancePlacement
             
             // This cast throws if any input is not a File. The query is lazy, so it only runs when
             // AddRange below walks it.
-            var obj_files = process.Inputs.Where(input => (input as File).Extension!=".xml");
+            var nonXmlInputs = process.Inputs.Where(input => (input as File).Extension!=".xml");
  
 
             // Resolved here and read in Prepare, so Prebuild must run before Prepare. It is also
@@ -73,7 +73,7 @@ namespace LORVIVIO.Pipeline.Processor.Map.InstancePlacement
             syncDependencies = new List<IContentNode>();
             (syncDependencies as List<IContentNode>).Add(owner.CreateFile(this.TextureMetadataPath));
 
-            (syncDependencies as List<IContentNode>).AddRange(obj_files);
+            (syncDependencies as List<IContentNode>).AddRange(nonXmlInputs);
             
             resultantProcesses = new List<IProcess>();
             (resultantProcesses as List<IProcess>).Add(process);
@@ -141,31 +141,30 @@ namespace LORVIVIO.Pipeline.Processor.Map.InstancePlacement
                 foreach (IContentNode dependentProjectContentNode in process.Outputs)
                 {
 
-                    String v = "";
+                    String processedCollision = "";
                     // Outputs without a collision parameter get an empty string rather than being
                     // skipped, so every output still gets a texture entry.
                     if (dependentProjectContentNode.Parameters.ContainsKey(LORVIVIO.Pipeline.Processor.Map.InstancePlacement.Consts.InstancePlacement_ProcessedCollision))
                     {
-                        v = (string)dependentProjectContentNode.Parameters[LORVIVIO.Pipeline.Processor.Map.InstancePlacement.Consts.InstancePlacement_ProcessedCollision];
+                        processedCollision = (string)dependentProjectContentNode.Parameters[LORVIVIO.Pipeline.Processor.Map.InstancePlacement.Consts.InstancePlacement_ProcessedCollision];
                     }
-                    string s1 = v;
 
-                    var rr = dependentProjectContentNode as File;
-                    String absPath = rr.AbsolutePath;
+                    var outputFile = dependentProjectContentNode as File;
+                    String absPath = outputFile.AbsolutePath;
                     // Every output is declared to XGE, unlike the bounds processor, which only
                     // declares the first.
                     myXGETask.OutputFiles.Add(absPath);
 
-                    var swap4 = new InstancePlacementTextureSerialiserOutput(absPath, s1);
-                    outputs.Add(swap4);
+                    var serialiserOutput = new InstancePlacementTextureSerialiserOutput(absPath, processedCollision);
+                    outputs.Add(serialiserOutput);
                 }
 
 
                 // The task label doubles as the serialiser task name, so it is unique within this
                 // run.
-                var swap1 = new InstancePlacementTextureSerialiserTask(label, cburst_source_path, input, outputs);
+                var serialiserTask = new InstancePlacementTextureSerialiserTask(label, cburst_source_path, input, outputs);
                 List<InstancePlacementTextureSerialiserTask> instancePlacementTasks = new List<InstancePlacementTextureSerialiserTask>();
-                instancePlacementTasks.Add(swap1);
+                instancePlacementTasks.Add(serialiserTask);
 
 
                 InstancePlacementTextureSerialiserConfig serialiserConfig = new InstancePlacementTextureSerialiserConfig(instancePlacementTasks);
