@@ -129,13 +129,13 @@ namespace LORVIVIO.Pipeline.Processor.Map.InstancePlacement
         public override bool Prepare(IEngineParameters param, IEnumerable<IProcess> processes,
             out IEnumerable<ITool> tools, out IEnumerable<ITask> tasks)
         {
-            bool result = false;
+            bool allowRemote = false;
 
             ITaskJobGroup jobGroup = new TaskGroup(DESCRIPTION);
              
             // Create a tool to run the instance placement processor executable.
             ITool instancePlacementTool = XGEFactory.GetMapProcessorTool(param.Log, param.Branch.Project.Config,
-                XGEFactory.MapToolType.InstancePlacementProcessor, DESCRIPTION, result);
+                XGEFactory.MapToolType.InstancePlacementProcessor, DESCRIPTION, allowRemote);
             // One tool serves every job in the group.
             ICollection<ITool> xgeTools = new List<ITool>();
             xgeTools.Add(instancePlacementTool);
@@ -260,9 +260,9 @@ namespace LORVIVIO.Pipeline.Processor.Map.InstancePlacement
                             if (textureType == InstancePlacementTextureType.GLOBAL_DATA ||
                                 textureType == InstancePlacementTextureType.GLOBAL_TINT)
                             {
-                                foreach (var listeners in placementTypeList)
+                                foreach (var enabledPlacementType in placementTypeList)
                                 {
-                                    texturesPerPlacementType[listeners].Add(texture);
+                                    texturesPerPlacementType[enabledPlacementType].Add(texture);
                                 }
                             }
                             // if it's not a global texture, we require a placement type, if it's not set, we log an error.
@@ -424,10 +424,10 @@ namespace LORVIVIO.Pipeline.Processor.Map.InstancePlacement
         {
             List<InstancePlacementType> placementTypeList = new List<InstancePlacementType>();
 
-            foreach (object obj in enabledPlacementTypes)
+            foreach (object enabledPlacementType in enabledPlacementTypes)
             {
                 // Each entry must be a string; any other type throws on the cast.
-                string placementType = (string)obj;
+                string placementType = (string)enabledPlacementType;
                 InstancePlacementType result = InstancePlacementType.INVALID;
 
                 // Parsing is case-sensitive; names that fail are logged and left out, so a typo
