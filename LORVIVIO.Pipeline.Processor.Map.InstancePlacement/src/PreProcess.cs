@@ -227,15 +227,15 @@ namespace LORVIVIO.Pipeline.Processor.Map.InstancePlacement
             String XMLFilename = String.Empty;
 
             XMLFilename = param.Branch.Environment.Subst(InstancePlacementXmlFilename);
-            TextureMetadata groupDataDict = TextureMetadata.Load(XMLFilename, param.Branch, param.Log);
+            TextureMetadata textureMetadata = TextureMetadata.Load(XMLFilename, param.Branch, param.Log);
 
             IProcessor instancePlacementTextureProcessor = processors.FirstOrDefault(p => "LORVIVIO.Pipeline.Processor.Map.InstancePlacement.InstancePlacementTextureProcessor".Equals(p.Name));
 
             bool processGlobalData = false;
             bool processGlobalTint = false;
 
-            String globalDataTexturePath = groupDataDict.GlobalDataTexture;
-            String globalTintTexturePath = groupDataDict.GlobalTintTexture;
+            String globalDataTexturePath = textureMetadata.GlobalDataTexture;
+            String globalTintTexturePath = textureMetadata.GlobalTintTexture;
 
             if (!String.IsNullOrEmpty(globalDataTexturePath))
             {
@@ -315,13 +315,13 @@ namespace LORVIVIO.Pipeline.Processor.Map.InstancePlacement
                         ProcessBuilder dataTintProcessBuilder = null;
 
                         // Set up textures list. Most textures won't change between map sections but taming textures may
-                        ProcessBuilder dataProcessBuilders = null;
+                        ProcessBuilder dataProcessBuilder = null;
                         if (!globalTexturesProcessed)
                         {
                             if (processGlobalData)
                             {
-                                dataProcessBuilders = new ProcessBuilder(instancePlacementTextureProcessor, owner);
-                                instancePlacementTextureProcessBuilders.Add(dataProcessBuilders);
+                                dataProcessBuilder = new ProcessBuilder(instancePlacementTextureProcessor, owner);
+                                instancePlacementTextureProcessBuilders.Add(dataProcessBuilder);
 
                                 IContentNode globalDataTextureNode = owner.CreateFile(globalDataTexturePath);
 
@@ -332,15 +332,15 @@ namespace LORVIVIO.Pipeline.Processor.Map.InstancePlacement
                                     globalDataTextureNode.Parameters.Add(Consts.InstancePlacement_GlobalDataTexture, true);
                                 }
 
-                                dataProcessBuilders.Inputs.Add(globalDataTextureNode);
+                                dataProcessBuilder.Inputs.Add(globalDataTextureNode);
 
                                 // Add the cache directory to each processor so that it can create its own out directory. This key-value pair is set in the content node
-                                if (!dataProcessBuilders.Parameters.ContainsKey(Consts.InstancePlacement_ProcessedMapCacheDirectory))
+                                if (!dataProcessBuilder.Parameters.ContainsKey(Consts.InstancePlacement_ProcessedMapCacheDirectory))
                                 {
-                                    dataProcessBuilders.Parameters.Add(Consts.InstancePlacement_ProcessedMapCacheDirectory, cacheDirectory);
+                                    dataProcessBuilder.Parameters.Add(Consts.InstancePlacement_ProcessedMapCacheDirectory, cacheDirectory);
                                 }
 
-                                dataProcessBuilders.Inputs.Add(owner.CreateFile(boundsManifestFile));
+                                dataProcessBuilder.Inputs.Add(owner.CreateFile(boundsManifestFile));
                             }
 
                             if (processGlobalTint)
@@ -394,8 +394,8 @@ namespace LORVIVIO.Pipeline.Processor.Map.InstancePlacement
                                 globalDataOutputNode.SetParameter(Consts.InstancePlacement_ProcessedCollision, processedCollisionFilename);
                                 globalDataOutputNode.SetParameter(Consts.InstancePlacement_PlacementType, InstancePlacementType.SCENECOLLIDER);
 
-                                dataProcessBuilders.Inputs.Add(owner.CreateFile(processedCollisionFilename));
-                                dataProcessBuilders.Outputs.Add(globalDataOutputNode);
+                                dataProcessBuilder.Inputs.Add(owner.CreateFile(processedCollisionFilename));
+                                dataProcessBuilder.Outputs.Add(globalDataOutputNode);
 
                                 processedNodes[ipl].Add(globalDataOutputNode);
                             }
@@ -516,7 +516,7 @@ namespace LORVIVIO.Pipeline.Processor.Map.InstancePlacement
             String XMLFilename = String.Empty;
 
             XMLFilename = param.Branch.Environment.Subst(InstancePlacementXmlFilename);
-            TextureMetadata groupDataDict = TextureMetadata.Load(XMLFilename, param.Branch, param.Log);
+            TextureMetadata textureMetadata = TextureMetadata.Load(XMLFilename, param.Branch, param.Log);
 
             bool isGlobalTexture = GetParameter(Consts.InstancePlacement_GlobalTextureParameter, false);
 
@@ -916,14 +916,14 @@ namespace LORVIVIO.Pipeline.Processor.Map.InstancePlacement
             return Path.Combine(assetPath, asset.Name);
         }
 
-        private static string GenerateProcessedCollisionFilename(P4 p4, IBranch branch, ContentTreeHelper cth, File inputContentNode)
+        private static string GenerateProcessedCollisionFilename(P4 p4, IBranch branch, ContentTreeHelper contentTreeHelper, File inputContentNode)
         {
             string localSceneXml = InferSceneXmlPath(inputContentNode);
             // The section's scene XML is matched to the content tree case-insensitively.
-            var proccessCollisionSceneXml = cth.GetAllMapSceneXmlNodes().OfType<File>().FirstOrDefault(x => localSceneXml.Equals(x.AbsolutePath, StringComparison.OrdinalIgnoreCase));
+            var proccessCollisionSceneXml = contentTreeHelper.GetAllMapSceneXmlNodes().OfType<File>().FirstOrDefault(x => localSceneXml.Equals(x.AbsolutePath, StringComparison.OrdinalIgnoreCase));
 
-            var exportZip = cth.GetExportZipNodeFromSceneXmlNode(proccessCollisionSceneXml);
-            var processedColissionZip = cth.GetProcessedZipNodeFromExportZipNode(exportZip) as File;
+            var exportZip = contentTreeHelper.GetExportZipNodeFromSceneXmlNode(proccessCollisionSceneXml);
+            var processedColissionZip = contentTreeHelper.GetProcessedZipNodeFromExportZipNode(exportZip) as File;
 
             string dir = Path.GetDirectoryName(processedColissionZip.AbsolutePath);
             string name = Path.GetFileNameWithoutExtension(processedColissionZip.AbsolutePath);
@@ -945,8 +945,8 @@ namespace LORVIVIO.Pipeline.Processor.Map.InstancePlacement
                 else
                 {
                     // Local collision map zip does not exists, check P4 to see if it's been deleted
-                    var result = FileState.Create(p4, generatedProcessedCollisionFilename + "#head");
-                    var fileState = result.FirstOrDefault();
+                    var fileStates = FileState.Create(p4, generatedProcessedCollisionFilename + "#head");
+                    var fileState = fileStates.FirstOrDefault();
                     if (fileState != null)
                     {
                         if (fileState.HeadAction != FileAction.MoveDelete && fileState.HeadAction != FileAction.Delete
@@ -957,7 +957,7 @@ namespace LORVIVIO.Pipeline.Processor.Map.InstancePlacement
                     }
 
                     // Use Core version after doing the check
-                    processedColissionZip = cth.GetCoreBranchEquivalent(branch, processedColissionZip) as File;
+                    processedColissionZip = contentTreeHelper.GetCoreBranchEquivalent(branch, processedColissionZip) as File;
                     dir = processedColissionZip.AbsolutePath;
                     name = Path.GetFileNameWithoutExtension(dir);
                     // The core path gets "_collision" inserted after each case-insensitive
@@ -985,8 +985,8 @@ namespace LORVIVIO.Pipeline.Processor.Map.InstancePlacement
                 else
                 {
                     // Check P4 to see if file has been deleted
-                    var result = FileState.Create(p4, inferedPath + "#head");
-                    var fileState = result.FirstOrDefault();
+                    var fileStates = FileState.Create(p4, inferedPath + "#head");
+                    var fileState = fileStates.FirstOrDefault();
                     if (fileState != null)
                     {
                         if (fileState.HeadAction != FileAction.MoveDelete && fileState.HeadAction != FileAction.Delete
