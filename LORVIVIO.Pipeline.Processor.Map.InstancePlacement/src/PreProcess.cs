@@ -1016,9 +1016,7 @@ namespace LORVIVIO.Pipeline.Processor.Map.InstancePlacement
 
             String localSceneXmlDirectory = Path.GetDirectoryName(parentDirectoryName);
             String localSceneXmlFilename = Path.ChangeExtension(Path.GetFileName(contentNode.AbsolutePath), "xml");
-            String localSceneXml = Path.Combine(localSceneXmlDirectory, localSceneXmlFilename);
-
-            return (localSceneXml);
+            return (Path.Combine(localSceneXmlDirectory, localSceneXmlFilename));
         }
         #endregion // Private Methods
     }
