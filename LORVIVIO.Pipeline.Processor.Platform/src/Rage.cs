@@ -147,7 +147,7 @@ namespace LORVIVIO.Pipeline.Processor.Platform
                 }
                 
                 // The is-check above guarantees the cast succeeds, so asset is never null here.
-                Asset asset = (Asset)outputNode as Asset;
+                Asset asset = (Asset)outputNode;
                 switch (asset.AssetType)
                 {
                     case FileType.RagePackFile:
