@@ -934,9 +934,7 @@ namespace LORVIVIO.Pipeline.Processor.Platform
             String filenameWithoutExtension = Path.GetFileNameWithoutExtension(asset.AbsolutePath)
                 .Replace(param.Branch.Export, "", StringComparison.OrdinalIgnoreCase)
                 .Replace(param.Branch.Processed, "", StringComparison.OrdinalIgnoreCase);
-            String extractDirectory = Path.Combine(cacheResolved, filenameWithoutExtension);
-
-            return (extractDirectory);
+            return (Path.Combine(cacheResolved, filenameWithoutExtension));
         }
 
         /// <summary>
