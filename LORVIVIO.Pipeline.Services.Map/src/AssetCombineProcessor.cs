@@ -74,9 +74,7 @@ namespace LORVIVIO.Pipeline.Services.Map.AssetCombine
         /// <returns>A new input instance.</returns>
         public static AssetCombineInput Create(AssetCombineConfigInput combineInput, Scene scene)
         {
-            AssetCombineInput acInput = new AssetCombineInput(combineInput, scene);
-
-            return (acInput);
+            return (new AssetCombineInput(combineInput, scene));
         }
 
         /// <summary>
