@@ -142,7 +142,7 @@ namespace LORVIVIO.Pipeline.Services.Map.AssetCombine
             
             // The collection and the output filename built above are not passed to the algorithm;
             // the algorithm produces the document through its out parameter.
-            MapAssetCollection asset_dictionary = new MapAssetCollection(outputName, outputFilename);
+            MapAssetCollection assetCollection = new MapAssetCollection(outputName, outputFilename);
 
             AssetCombineDocument document = null;
             // On failure the error is logged and whatever the algorithm placed in document,
@@ -220,16 +220,16 @@ namespace LORVIVIO.Pipeline.Services.Map.AssetCombine
 
             String outputFilename = Path.GetFullPath(Path.Combine(cacheDir, outputName));
 
-            MapAssetCollection asset_dictionary = new MapAssetCollection(outputName, outputFilename);
+            MapAssetCollection assetCollection = new MapAssetCollection(outputName, outputFilename);
 
             // Algorithms run in the order GetTypes returns them, each passing the same collection
             // by ref, so later algorithms see and can replace earlier results. If any of them
             // returns false, null is returned.
             bool algsSucceeded = true;
             foreach (IAssetCombineAlgorithm alg in algs)
-                algsSucceeded &= alg.ProcessArea(branch, log, ref asset_dictionary, inputs);
+                algsSucceeded &= alg.ProcessArea(branch, log, ref assetCollection, inputs);
 
-            return (algsSucceeded ? asset_dictionary : null);
+            return (algsSucceeded ? assetCollection : null);
         }
 
         /// <summary>
