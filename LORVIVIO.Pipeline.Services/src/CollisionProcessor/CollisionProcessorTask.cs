@@ -69,11 +69,10 @@ namespace LORVIVIO.Pipeline.Services.CollisionProcessor
         {
             // A null ConfigFilename gives an empty element, which loads back as an empty string
             // rather than null.
-            XElement xmlTasks = new XElement(name,
+            return (new XElement(name,
                 new XElement(CONFIG_OP, this.Operation),
                 new XElement(CONFIG_FILENAME, this.ConfigFilename),
-                new XElement(CONFIG_OUTPUT, this.OutputAsset));
-            return (xmlTasks);
+                new XElement(CONFIG_OUTPUT, this.OutputAsset)));
         }
         #endregion // Controller Methods
     }

@@ -665,11 +665,9 @@ namespace LORVIVIO.Pipeline.Services.Platform
         private static IEnumerable<IFilesystemNode> GetValidFilesystemInputs(IEnumerable<IProcess> processes)
         {
             // The selection flattens the per-process inputs into one sequence, in process order.
-            var inputs =
-                from p in processes
+            return (from p in processes
                 from i in GetValidFilesystemInputs(p)
-                select i;
-            return (inputs);
+                select i);
         }
 
         /// <summary>
@@ -680,10 +678,8 @@ namespace LORVIVIO.Pipeline.Services.Platform
         /// <returns></returns>
         private static IEnumerable<IFilesystemNode> GetValidFilesystemInputs(IProcess process)
         {
-            var inputs =
-                from i in process.Inputs.OfType<IFilesystemNode>()
-                select i;
-            return (inputs);
+            return (from i in process.Inputs.OfType<IFilesystemNode>()
+                select i);
         }
         #endregion // Static Controller Methods
     }
