@@ -75,9 +75,8 @@ namespace LORVIVIO.Pipeline.Services.AssetProcessor
         /// </summary>
         public XElement ToXElement()
         {
-            XElement xmlOperation = new XElement(CONFIG_OP, new XAttribute(OperationNameAttribute, Operation.ToString()),
-                new XElement("Elements", Elements.Select(e => new XElement("Element", e.ToString()))));
-            return xmlOperation;
+            return (new XElement(CONFIG_OP, new XAttribute(OperationNameAttribute, Operation.ToString()),
+                new XElement("Elements", Elements.Select(e => new XElement("Element", e.ToString())))));
         }
 
         public override string ToString()

@@ -31,11 +31,10 @@ namespace LORVIVIO.Pipeline.Services.BoundsProcessor
         /// </summary>
         public XElement ToXElement()
         {
-            XElement xmlOutput = new XElement("Output",
+            return (new XElement("Output",
                 new XAttribute("name", this.Name),
                 new XAttribute("directory", this.Directory),
-                new XAttribute("manifest_additions", this.ManifestAdditionsPathname));
-            return (xmlOutput);
+                new XAttribute("manifest_additions", this.ManifestAdditionsPathname)));
         }
         #endregion // Controller Methods
     }
