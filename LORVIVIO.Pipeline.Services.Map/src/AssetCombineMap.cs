@@ -113,15 +113,14 @@ namespace LORVIVIO.Pipeline.Services.Map.AssetCombine
         {
             // Element names must match those read by the XElement constructor; each dictionary is
             // written as "Item", which is the name the constructor selects.
-            XElement result = new XElement(elementName,
+            return (new XElement(elementName,
                         new XElement(_xmlElemName, Name),
                         new XElement(_xmlElemCacheDirectory, CacheDirectory),
                         new XElement(_xmlElemDrawableDictionaries,
                             this.DrawableDictionaries.Select((DrawableDictionary dd) => { return (dd.ToXElement("Item")); })),
                         new XElement(_xmlElemTextureDictionaries,
                             this.TextureDictionaries.Select((TextureDictionary td) => { return (td.ToXElement("Item")); }))
-                    );
-            return (result);
+                    ));
         }
         #endregion
 

@@ -63,12 +63,10 @@ namespace LORVIVIO.Pipeline.Services.Map.AssetCombine
         {
             // Emits the Name and IsNewDLC children the XElement constructor reads back; derived
             // classes append their own children and a type attribute to this element.
-            XElement result = new XElement(xmlElemName,
+            return (new XElement(xmlElemName,
                     new XElement(_xmlElemName, Name),
                     new XElement(_xmlElemIsNewDLC, IsNewDLC)
-                );
-
-            return (result);
+                ));
         }
         #endregion // Public Methods
 

@@ -82,14 +82,12 @@ namespace LORVIVIO.Pipeline.Services.Map.AssetCombine
         {
             // Writes Name, CacheDirectory, SourceZipFilename and IsNewDLC only; subclasses add the type
             // attribute and their own children.
-            XElement result = new XElement(xmlElemName,
+            return (new XElement(xmlElemName,
                 new XElement(_xmlElemName, Name),
                 new XElement(_xmlElemCacheDirectory, CacheDirectory),
                 new XElement(_xmlElemSourceZipFilename, SourceZipFilename),
                 new XElement(_xmlElemIsNewDLC, IsNewDLC)
-            );
-
-            return (result);
+            ));
         }
         #endregion // Public Methods
 
