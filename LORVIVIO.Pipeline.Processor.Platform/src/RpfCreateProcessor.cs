@@ -255,9 +255,9 @@ namespace LORVIVIO.Pipeline.Processor.Platform
             if (inputProcess.Parameters.ContainsKey(Constants.RpfProcess_MetadataDirectory) &&
                 !outputProcess.Parameters.ContainsKey(Constants.RpfProcess_MetadataDirectory))
             {
-                string temp = (String)inputProcess.Parameters[Constants.RpfProcess_MetadataDirectory];
-                outputProcess.Parameters.Add(Constants.RpfProcess_MetadataDirectory, temp);
-                outputProcess.AdditionalDependentContent.Add(tree.CreateDirectory(temp));
+                string metadataDirectory = (String)inputProcess.Parameters[Constants.RpfProcess_MetadataDirectory];
+                outputProcess.Parameters.Add(Constants.RpfProcess_MetadataDirectory, metadataDirectory);
+                outputProcess.AdditionalDependentContent.Add(tree.CreateDirectory(metadataDirectory));
             }
         }
 
