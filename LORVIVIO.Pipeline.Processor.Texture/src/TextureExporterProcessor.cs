@@ -210,11 +210,11 @@ namespace LORVIVIO.Pipeline.Processor.Texture
         {
             bool success = true;
             // All processes share one texture tool instance, and it is the only tool returned.
-            ITool mapExportTool = XGEFactory.GetTextureTool(param.Log, 
+            ITool textureExportTool = XGEFactory.GetTextureTool(param.Log, 
                 param.Branch.Project.Config, "Texture Export", 
                 XGEFactory.TextureToolType.TextureExport, true);
             ICollection<ITool> toolsCollection = new List<ITool>();
-            toolsCollection.Add(mapExportTool);
+            toolsCollection.Add(textureExportTool);
             int taskIndex = 0;
             ICollection<ITask> xgeTasks = new List<ITask>();
 
@@ -253,7 +253,7 @@ namespace LORVIVIO.Pipeline.Processor.Texture
                 task.SourceFile = inputString;
                 task.OutputFiles.Add(outputString);
                 task.Caption = caption;
-                task.Tool = mapExportTool;
+                task.Tool = textureExportTool;
                 xgeTasks.Add(task);
 
                 // The task and its name are stored on the process so later stages can find its XGE
