@@ -79,15 +79,15 @@ namespace LORVIVIO.Pipeline.Processor.Vehicle
                 synchronous.Add(owner.CreateDirectory(mpNewRawZipDataFolder));
 
                 // Add texture folders to the process.
-                string remappedRawAnimExportPath0 = param.Branch.Environment.Subst(@"$(assets)/vehicles/textures");
-                string remappedRawAnimExportPath1 = param.Branch.Environment.Subst(@"$(assets)/textures/vehicles");
-                string remappedRawAnimExportPath2 = param.Branch.Environment.Subst(@"$(assets)/metadata/textures/vehicles");
-                IContentNode folderRawExportTextures0 = owner.CreateDirectory(remappedRawAnimExportPath0);
-                IContentNode folderRawExportTextures1 = owner.CreateDirectory(remappedRawAnimExportPath1);
-                IContentNode folderRawExportTextures2 = owner.CreateDirectory(remappedRawAnimExportPath2);
-                synchronous.Add(folderRawExportTextures0);
-                synchronous.Add(folderRawExportTextures1);
-                synchronous.Add(folderRawExportTextures2);
+                string vehiclesTexturesPath = param.Branch.Environment.Subst(@"$(assets)/vehicles/textures");
+                string texturesVehiclesPath = param.Branch.Environment.Subst(@"$(assets)/textures/vehicles");
+                string metadataTexturesVehiclesPath = param.Branch.Environment.Subst(@"$(assets)/metadata/textures/vehicles");
+                IContentNode vehiclesTexturesFolder = owner.CreateDirectory(vehiclesTexturesPath);
+                IContentNode texturesVehiclesFolder = owner.CreateDirectory(texturesVehiclesPath);
+                IContentNode metadataTexturesVehiclesFolder = owner.CreateDirectory(metadataTexturesVehiclesPath);
+                synchronous.Add(vehiclesTexturesFolder);
+                synchronous.Add(texturesVehiclesFolder);
+                synchronous.Add(metadataTexturesVehiclesFolder);
 
                 // Add anim input folder.
                 string animFolder = param.Branch.Environment.Subst(@"$(assets)/vehicles/anims");
@@ -108,21 +108,21 @@ namespace LORVIVIO.Pipeline.Processor.Vehicle
             }
 
             // Derive the output directory instead of using the one passed into the processor parameters
-            Content.Directory outputDir = process.Inputs.First() as Content.Directory;
-            string outputDirectoryPath = RemapFilenameToProcessedCache(param.Branch, outputDir.AbsolutePath);
+            Content.Directory inputDir = process.Inputs.First() as Content.Directory;
+            string outputDirectoryPath = RemapFilenameToProcessedCache(param.Branch, inputDir.AbsolutePath);
 
             // Split up the inputs into new and old-style vehicle content
             // We find any .veh.zip files, then any inputs sharing their basename, and consider everything else old-style.
-            IEnumerable<IContentNode> newVehicleInputs = outputDir.EvaluateInputs().Where(x => (x as LORVIVIO.Pipeline.Content.File).AbsolutePath.EndsWith(".veh.zip"));
+            IEnumerable<IContentNode> newVehicleInputs = inputDir.EvaluateInputs().Where(x => (x as LORVIVIO.Pipeline.Content.File).AbsolutePath.EndsWith(".veh.zip"));
             // Any input whose basename matches a .veh.zip input counts as new-style, the .veh.zip
             // itself included, so side files of a new-style vehicle are kept out of the old-style
             // extraction.
-            IEnumerable<IContentNode> newVehicleZipDataInputs = outputDir.EvaluateInputs().Where(x => newVehicleInputs.Select(nv => (nv as LORVIVIO.Pipeline.Content.File).Basename).Contains((x as LORVIVIO.Pipeline.Content.File).Basename));
+            IEnumerable<IContentNode> newVehicleZipDataInputs = inputDir.EvaluateInputs().Where(x => newVehicleInputs.Select(nv => (nv as LORVIVIO.Pipeline.Content.File).Basename).Contains((x as LORVIVIO.Pipeline.Content.File).Basename));
 
             // Everything left over is old-style. EvaluateInputs is called again for each of these
             // queries, and the queries are lazy, so each enumeration walks the directory inputs
             // afresh.
-            IEnumerable<IContentNode> oldVehiclezipDataInputs = outputDir.EvaluateInputs().Except(newVehicleZipDataInputs);
+            IEnumerable<IContentNode> oldVehiclezipDataInputs = inputDir.EvaluateInputs().Except(newVehicleZipDataInputs);
 
             // Create a process for each Ragebuilder invocation
             ProcessBuilder spVehicleZipDataProcess = new ProcessBuilder("LORVIVIO.Pipeline.Processor.Platform.RagePreprocessor", processors, owner);
@@ -150,11 +150,11 @@ namespace LORVIVIO.Pipeline.Processor.Vehicle
                     // With bonus content selected, only files listed in the directory's
                     // Convert_Filenames parameter are extracted; everything else is skipped. An
                     // empty list skips every file.
-                    if (param.Flags.HasFlag(EngineFlags.BonusContentSpecified) && outputDir.HasParameter(Constants.Convert_Filenames))
+                    if (param.Flags.HasFlag(EngineFlags.BonusContentSpecified) && inputDir.HasParameter(Constants.Convert_Filenames))
                     {
                         LORVIVIO.Pipeline.Content.File file = (LORVIVIO.Pipeline.Content.File)input;
-                        List<String> BonusContentFilenames = outputDir.GetParameter<List<string>>(Constants.Convert_Filenames, new List<string>());
-                        if (!BonusContentFilenames.Contains(file.AbsolutePath))
+                        List<String> bonusContentFilenames = inputDir.GetParameter<List<string>>(Constants.Convert_Filenames, new List<string>());
+                        if (!bonusContentFilenames.Contains(file.AbsolutePath))
                             continue; // Skip this iteration
                     }
 
@@ -219,11 +219,11 @@ namespace LORVIVIO.Pipeline.Processor.Vehicle
                 Dictionary<Tuple<string, Platform, Mode>, List<IContentNode>> processedNodes = new Dictionary<Tuple<string, Platform, Mode>, List<IContentNode>>();
                 foreach (IContentNode input in newVehicleInputs)
                 {
-                    if (param.Flags.HasFlag(EngineFlags.BonusContentSpecified) && outputDir.HasParameter(Constants.Convert_Filenames))
+                    if (param.Flags.HasFlag(EngineFlags.BonusContentSpecified) && inputDir.HasParameter(Constants.Convert_Filenames))
                     {
                         LORVIVIO.Pipeline.Content.File file = (LORVIVIO.Pipeline.Content.File)input;
-                        List<String> BonusContentFilenames = outputDir.GetParameter<List<string>>(Constants.Convert_Filenames, new List<string>());
-                        if (!BonusContentFilenames.Contains(file.AbsolutePath))
+                        List<String> bonusContentFilenames = inputDir.GetParameter<List<string>>(Constants.Convert_Filenames, new List<string>());
+                        if (!bonusContentFilenames.Contains(file.AbsolutePath))
                             continue; // Skip this iteration
                     }
 
