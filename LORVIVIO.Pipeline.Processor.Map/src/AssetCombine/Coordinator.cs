@@ -287,7 +287,7 @@ namespace LORVIVIO.Pipeline.Processor.Map.AssetCombine
                 assetCombineConfigInputs.Add(new AssetCombineConfigInput(coreSceneXmlFile, coreAbsolutePath, coreSceneType, false));
             }
 
-            using (AssetCombineSyncer exchanger = new AssetCombineSyncer(engineParameters))
+            using (AssetCombineSyncer syncer = new AssetCombineSyncer(engineParameters))
             {
                 if (engineParameters.Branch.Project.IsDLC)
                 {
@@ -295,14 +295,14 @@ namespace LORVIVIO.Pipeline.Processor.Map.AssetCombine
                     IEnumerable<String> dependencyFiles = assetCombineConfigInputs.Select(input => input.SceneXmlPathname).Distinct().ToList();
                     if (dependencyFiles.Any())
                     {
-                        exchanger.SyncDependencies(engineParameters, dependencyFiles);
+                        syncer.SyncDependencies(engineParameters, dependencyFiles);
                     }
 
                     // Export Zip files
                     dependencyFiles = assetCombineConfigInputs.Select(input => input.ZipPathname).Distinct().ToList();
                     if (dependencyFiles.Any())
                     {
-                        exchanger.SyncDependencies(engineParameters, dependencyFiles);
+                        syncer.SyncDependencies(engineParameters, dependencyFiles);
                     }
                 }
             }
@@ -315,8 +315,8 @@ namespace LORVIVIO.Pipeline.Processor.Map.AssetCombine
             AssetCombineConfig config = new AssetCombineConfig(new[] { assetCombineConfigTask });
             config.Save(assetCombineConfigFilepath);
 
-            ITool assetCombineProcessor = XGEFactory.GetMapProcessorTool(engineParameters.Log, engineParameters.Branch.Project.Config, XGEFactory.MapToolType.AssetCombineProcessor, "Asset Combine", true);
-            String assetCombineExecutable = assetCombineProcessor.Path;
+            ITool assetCombineTool = XGEFactory.GetMapProcessorTool(engineParameters.Log, engineParameters.Branch.Project.Config, XGEFactory.MapToolType.AssetCombineProcessor, "Asset Combine", true);
+            String assetCombineExecutable = assetCombineTool.Path;
 
             // Dependency Cache Generation
             StringBuilder createCacheCommand = new StringBuilder();
