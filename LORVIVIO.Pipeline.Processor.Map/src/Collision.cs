@@ -90,13 +90,13 @@ namespace LORVIVIO.Pipeline.Processor.Map
             out IEnumerable<IContentNode> syncDependencies, 
             out IEnumerable<IProcess> resultantProcesses)
         {
-            ICollection<IProcess> resultantProcesses2 = new List<IProcess>();
+            ICollection<IProcess> processes = new List<IProcess>();
             // This stage adds no new processes; the incoming process is marked Ready and passed
             // through unchanged, with no sync dependencies.
             process.State = ProcessState.Ready;
-            resultantProcesses2.Add(process);
+            processes.Add(process);
             syncDependencies = new List<IContentNode>();
-            resultantProcesses = resultantProcesses2;
+            resultantProcesses = processes;
             return (true);
         }
 

@@ -183,11 +183,11 @@ namespace LORVIVIO.Pipeline.Processor.Map
                     // Generate manifest dependency outputs (if any exist)
                     foreach (IContentNode manifestNode in inputToProcessParameter)
                     {
-                        File f = manifestNode as File;
-                        xmlFileTask.InputFiles.Add(f.AbsolutePath);
+                        File manifestFile = manifestNode as File;
+                        xmlFileTask.InputFiles.Add(manifestFile.AbsolutePath);
                         // Every manifest input is paired with this process's own collision file,
                         // the one found from its source cache directory.
-                        InstancePlacementSerialiserInput serialiserInput = new InstancePlacementSerialiserInput(f.AbsolutePath, collidableTextureInputPathname);
+                        InstancePlacementSerialiserInput serialiserInput = new InstancePlacementSerialiserInput(manifestFile.AbsolutePath, collidableTextureInputPathname);
                         tasksInputs.Add(serialiserInput);
                     }
 
@@ -281,8 +281,8 @@ namespace LORVIVIO.Pipeline.Processor.Map
                 xmlFileTasks.Add(xmlFileTask);
             }
 
-            foreach (ITaskJob job2 in xmlFileTasks)
-                job.Tasks.Add(job2);
+            foreach (ITaskJob xmlFileTaskJob in xmlFileTasks)
+                job.Tasks.Add(xmlFileTaskJob);
 
             tools = outTools;
             tasks = new List<LORVIVIO.Interop.Incredibuild.XGE.ITask> { job };
