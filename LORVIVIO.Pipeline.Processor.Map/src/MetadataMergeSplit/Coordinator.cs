@@ -154,8 +154,8 @@ namespace LORVIVIO.Pipeline.Processor.Map.MetadataMergeSplit
                 AssetPackZipArchive archive = builder.AddZipArchive(metadataMergeSplitNode.AbsolutePath, DuplicateBehaviour.Append);
                 archive.AddDirectory(metadataOutputDirectoryNode.AbsolutePath, null, null, false);
                 archive.AddFile(mergeSplitDetails.MapExportAdditionsPathname, null);
-                foreach (MapMetadataSerialiserManifestDependency d in additionalManifestDependencies)
-                    archive.AddFile(d.IMAPPath, null);
+                foreach (MapMetadataSerialiserManifestDependency dependency in additionalManifestDependencies)
+                    archive.AddFile(dependency.IMAPPath, null);
                 string assetPackScheduleFile = Path.Combine(mapCacheDirectory, mergeSplitDetails.MetadataMergeSplitNode.Name + "_asset_pack_schedule.xml");
                 builder.Save(assetPackScheduleFile);
 
@@ -171,18 +171,18 @@ namespace LORVIVIO.Pipeline.Processor.Map.MetadataMergeSplit
 
             // 3. Move the newly merged zip file through the RAG converter
 
-            ProcessBuilder ragProcessBuilder;
+            ProcessBuilder rageProcessBuilder;
             // Throws on the next line if the Rage processor is not registered, because the builder
             // is then null.
-            CreateRAGEProcessBuilder(processors, sourceOwner, targetOwner, metadataMergeSplitNode, out ragProcessBuilder);
-            ragProcessBuilder.Inputs.Add(metadataOutputDirectoryNode);
-            foreach (MapMetadataSerialiserManifestDependency d in additionalManifestDependencies)
-                ragProcessBuilder.Inputs.Add(targetOwner.CreateFile(d.IMAPPath));
+            CreateRAGEProcessBuilder(processors, sourceOwner, targetOwner, metadataMergeSplitNode, out rageProcessBuilder);
+            rageProcessBuilder.Inputs.Add(metadataOutputDirectoryNode);
+            foreach (MapMetadataSerialiserManifestDependency dependency in additionalManifestDependencies)
+                rageProcessBuilder.Inputs.Add(targetOwner.CreateFile(dependency.IMAPPath));
             // The metadata output directory is an input whose contents are evaluated later, which
             // is why delayed directory evaluation is passed here.
-            ragProcessBuilder.Parameters.Add(LORVIVIO.Pipeline.Core.Constants.RageProcess_DelayedDirectoryEvaluationParameterName, true);
-            ragProcessBuilder.Parameters.Add(LORVIVIO.Pipeline.Core.Constants.ManifestProcess_MapExportAdditions, mergeSplitDetails.MapExportAdditionsPathname);
-            processes.Add(ragProcessBuilder.ToProcess());
+            rageProcessBuilder.Parameters.Add(LORVIVIO.Pipeline.Core.Constants.RageProcess_DelayedDirectoryEvaluationParameterName, true);
+            rageProcessBuilder.Parameters.Add(LORVIVIO.Pipeline.Core.Constants.ManifestProcess_MapExportAdditions, mergeSplitDetails.MapExportAdditionsPathname);
+            processes.Add(rageProcessBuilder.ToProcess());
 
             return (processes.ToArray());
         }
