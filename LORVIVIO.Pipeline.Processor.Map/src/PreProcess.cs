@@ -459,7 +459,7 @@ namespace LORVIVIO.Pipeline.Processor.Map
             syncDependencies = invalidationDependenceies;
 
             timer.Stop();
-            String inputBasename = Path.GetFileNameWithoutExtension((mapProcessZipAsset as Asset).AbsolutePath);
+            String inputBasename = Path.GetFileNameWithoutExtension(mapProcessZipAsset.AbsolutePath);
             param.Log.MessageCtx(LOG_CTX, "Prebuild for '{0}' took {1} ms", inputBasename, timer.ElapsedMilliseconds);
 
             return (true);
@@ -500,7 +500,7 @@ namespace LORVIVIO.Pipeline.Processor.Map
                 return false;
 
             // The per-branch list is separated by ';', for example "dev;release".
-            ISet<String> branches = pipelinedEnabledBranches.Split((char)';').ToSet();
+            ISet<String> branches = pipelinedEnabledBranches.Split(';').ToSet();
             if (!branches.Contains(branch.Name))
                 return false;
 
@@ -520,7 +520,7 @@ namespace LORVIVIO.Pipeline.Processor.Map
             if (String.IsNullOrWhiteSpace(pipelineEnabledProjects))
                 return true;
 
-            ISet<String> projects = pipelineEnabledProjects.Split((char)';').ToSet();
+            ISet<String> projects = pipelineEnabledProjects.Split(';').ToSet();
             if (projects.Contains(project.Name))
                 return true;
 
