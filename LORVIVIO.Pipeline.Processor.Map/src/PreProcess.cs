@@ -1283,7 +1283,7 @@ namespace LORVIVIO.Pipeline.Processor.Map
             IProcessor processor = processors.Where(p => 0 == string.Compare("LORVIVIO.Pipeline.Processor.Map.InstancePlacementProcessor", p.Name)).FirstOrDefault();
 
             // Build the zip extraction directory into which the post-bound, combined zips will be extracted
-            String zipArchiveAssetCacheDir = GetProcessedZipAssetCacheDir(param, (outputProcessedZip as Asset));
+            String zipArchiveAssetCacheDir = GetProcessedZipAssetCacheDir(param, outputProcessedZip);
 
             // Construct the input and output directories for the instance placement process
             String instanceMemoryMapIpoDir = Path.Combine(zipArchiveAssetCacheDir, INSTANCE_PLACEMENT_DIR_NAME);
@@ -1389,7 +1389,7 @@ namespace LORVIVIO.Pipeline.Processor.Map
 
             String unprocessedCollisionPathname;
             IEnumerable<String> zipEntries = null;
-            Services.Zip.GetFileList((inputExportZip as File).AbsolutePath, out zipEntries);
+            Services.Zip.GetFileList(inputExportZip.AbsolutePath, out zipEntries);
             // Without an unprocessed collision entry in the first input's export zip, no instance
             // placement is built.
             if (!Collision.GetUnprocessedCollisionPathname(zipEntries, out unprocessedCollisionPathname))
@@ -1631,7 +1631,7 @@ namespace LORVIVIO.Pipeline.Processor.Map
             Asset outputZipArchive = (Asset)process.Outputs.First();
             String zipArchiveAssetCacheDir = GetProcessedZipAssetCacheDir(param, outputZipArchive);
             String metadataDirectory = Path.Combine(zipArchiveAssetCacheDir, METADATA_DIR_NAME);
-            String mapName = (outputZipArchive as File).Basename;
+            String mapName = outputZipArchive.Basename;
             String itypOutputFilename = Path.Combine(metadataDirectory, mapName + ".ityp");
             String imapOutputFilename = Path.Combine(metadataDirectory, mapName + ".imap");
 
@@ -1685,7 +1685,7 @@ namespace LORVIVIO.Pipeline.Processor.Map
                 {
                     // NOTE: we rely on the core content only to lookup the reference but we
                     // do not actually require the core processed container zip.
-                    String filename = (outputZipArchive as Asset).AbsolutePath;
+                    String filename = outputZipArchive.AbsolutePath;
                     // The core path replaces this branch's processed root with the core branch's,
                     // ignoring case. For example, "<branch processed>/maps/a.zip" becomes "<core
                     // processed>/maps/a.zip".
@@ -1772,7 +1772,7 @@ namespace LORVIVIO.Pipeline.Processor.Map
             {
                 // NOTE: we rely on the core content only to lookup the reference but we
                 // do not actually require the core processed container zip.
-                String filename = (outputNode as Asset).AbsolutePath;
+                String filename = outputNode.AbsolutePath;
                 String coreFilename = filename.Replace(param.Branch.Processed, param.CoreBranch.Processed,
                                                        StringComparison.OrdinalIgnoreCase);
                 metadataProcessBuilder.SetParameter<String>(Constants.ParamMap_CoreMetadataZip, coreFilename);
