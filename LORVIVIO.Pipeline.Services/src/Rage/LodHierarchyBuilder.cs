@@ -196,7 +196,7 @@ namespace LORVIVIO.Pipeline.Services.Rage
                 // Fabricate only stops when the high level fails.
                 if ( frag.LoadFromFile(entityFile, "type") )
                 {
-                    this.Fragment.SetLodFromFragType((frag as FragmentType), lodLevel, lodDir);
+                    this.Fragment.SetLodFromFragType(frag, lodLevel, lodDir);
 
                     result = true;
                 }
