@@ -44,9 +44,9 @@ namespace LORVIVIO.Pipeline.Services.Rage
         {
             bool result = true;
 
-            FragmentType hiFragType = new FragmentType(this.Log);
-            FragmentType medFragType = new FragmentType(this.Log);
+            FragmentType mediumFragType = new FragmentType(this.Log);
             FragmentType lowFragType = new FragmentType(this.Log);
+            FragmentType veryLowFragType = new FragmentType(this.Log);
 
             // All three maps are keyed by bare file name, so the first level to supply a name wins
             // and later levels cannot replace it.
@@ -59,14 +59,14 @@ namespace LORVIVIO.Pipeline.Services.Rage
                 Directory.CreateDirectory(this.DestinationDirectory);
 
             // Create target texture directory if it does not exist
-            String TextureTarget = Path.Combine(this.DestinationDirectory, "textures");
-            if (!Directory.Exists(TextureTarget))
-                Directory.CreateDirectory(TextureTarget);
+            String textureTarget = Path.Combine(this.DestinationDirectory, "textures");
+            if (!Directory.Exists(textureTarget))
+                Directory.CreateDirectory(textureTarget);
 
             // Create target animation directory if it does not exist
-            String AnimTarget = Path.Combine(this.DestinationDirectory, @"anim");
-            if (!Directory.Exists(AnimTarget))
-                Directory.CreateDirectory(AnimTarget);
+            String animTarget = Path.Combine(this.DestinationDirectory, @"anim");
+            if (!Directory.Exists(animTarget))
+                Directory.CreateDirectory(animTarget);
 
 
             // High detail type & assets / textures
@@ -77,13 +77,13 @@ namespace LORVIVIO.Pipeline.Services.Rage
             }
 
             // Medium detail type & assets / textures
-            CollectAndMergeData(LodLevel.Medium, hiFragType, ref fileList, ref tcsList, ref animList);
+            CollectAndMergeData(LodLevel.Medium, mediumFragType, ref fileList, ref tcsList, ref animList);
 
             // Lo detail type & assets / textures
-            CollectAndMergeData(LodLevel.Low, medFragType, ref fileList, ref tcsList, ref animList);
+            CollectAndMergeData(LodLevel.Low, lowFragType, ref fileList, ref tcsList, ref animList);
             
             // Very Low detail type & assets / texture
-            CollectAndMergeData(LodLevel.VeryLow, lowFragType, ref fileList, ref tcsList, ref animList);
+            CollectAndMergeData(LodLevel.VeryLow, veryLowFragType, ref fileList, ref tcsList, ref animList);
 
 
 
@@ -117,13 +117,13 @@ namespace LORVIVIO.Pipeline.Services.Rage
             // files.
             foreach (KeyValuePair<String, String> kvp in tcsList)
             {
-                String filename = Path.Combine(TextureTarget, kvp.Key);
+                String filename = Path.Combine(textureTarget, kvp.Key);
                 System.IO.File.Copy(kvp.Value, filename, true);
             }
 
             foreach (KeyValuePair<String, String> kvp in animList)
             {
-                String filename = Path.Combine(AnimTarget, kvp.Key);
+                String filename = Path.Combine(animTarget, kvp.Key);
                 System.IO.File.Copy(kvp.Value, filename, true);
             }
 
@@ -148,8 +148,8 @@ namespace LORVIVIO.Pipeline.Services.Rage
             {
                 String lodDir = Path.Combine(this.SourceDirectory, lodLevels[lodLevel]);
                 String lodtexdir = Path.Combine(lodDir, "textures");
-                String TextureSourceDir = Path.Combine(this.SourceDirectory, "textures");
-                String AnimSourceDir = Path.Combine(this.SourceDirectory, "anim");
+                String textureSourceDir = Path.Combine(this.SourceDirectory, "textures");
+                String animSourceDir = Path.Combine(this.SourceDirectory, "anim");
                 String entityFile = Path.Combine(lodDir, "entity");
 
 
@@ -174,18 +174,18 @@ namespace LORVIVIO.Pipeline.Services.Rage
                     }
                 }
 
-                if (Directory.Exists(TextureSourceDir))
+                if (Directory.Exists(textureSourceDir))
                 {
-                    foreach (String texture in Directory.GetFiles(TextureSourceDir))
+                    foreach (String texture in Directory.GetFiles(textureSourceDir))
                     {
                         if (!tcsList.ContainsKey(Path.GetFileName(texture)))
                             tcsList.Add(Path.GetFileName(texture), texture);
                     }
                 }
 
-                if (Directory.Exists(AnimSourceDir))
+                if (Directory.Exists(animSourceDir))
                 {
-                    foreach (String anim in Directory.GetFiles(AnimSourceDir))
+                    foreach (String anim in Directory.GetFiles(animSourceDir))
                     {
                         if (!animList.ContainsKey(Path.GetFileName(anim)))
                             animList.Add(Path.GetFileName(anim), anim);
