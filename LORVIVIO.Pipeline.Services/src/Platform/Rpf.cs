@@ -77,14 +77,14 @@ namespace LORVIVIO.Pipeline.Services.Platform
             {
                 using (FileStream fs = new FileStream(filename, FileMode.Open, FileAccess.Read))
                 {
-                    byte[] tmp = new byte[4];
-                    fs.Read(tmp, 0, 4);
+                    byte[] header = new byte[4];
+                    fs.Read(header, 0, 4);
                     // Only the first three bytes are compared. The fourth byte is read but
                     // ignored, so any "RPF" header version is accepted. A file shorter than three
                     // bytes leaves zeros in the buffer and gives false.
-                    if ('R' == tmp[0] &&
-                        'P' == tmp[1] &&
-                        'F' == tmp[2])
+                    if ('R' == header[0] &&
+                        'P' == header[1] &&
+                        'F' == header[2])
                         result = true;
                 }
             }
@@ -451,14 +451,14 @@ namespace LORVIVIO.Pipeline.Services.Platform
             DriveInfo[] allDrives = DriveInfo.GetDrives();
 
             // Match drives with output, and save their avaiable free space
-            foreach (DriveInfo d in allDrives)
+            foreach (DriveInfo drive in allDrives)
             {
                 // The match is on the first character only. That fits drive-letter paths, but a
                 // relative or UNC path matches no drive, or the wrong one. An empty output string
                 // throws.
-                if (d.Name[0] == output[0])
+                if (drive.Name[0] == output[0])
                 {
-                    free = d.AvailableFreeSpace;
+                    free = drive.AvailableFreeSpace;
                     break;
                 }
             }
