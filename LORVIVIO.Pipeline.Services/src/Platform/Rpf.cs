@@ -367,8 +367,7 @@ namespace LORVIVIO.Pipeline.Services.Platform
                 return (false);
             }
 
-            List<String> list = rpf.Entries.Select(entry => Path.Combine(entry.Path, entry.Name)).ToList();
-            filelist = list;
+            filelist = rpf.Entries.Select(entry => Path.Combine(entry.Path, entry.Name)).ToList();
             return (true);
         }
 
