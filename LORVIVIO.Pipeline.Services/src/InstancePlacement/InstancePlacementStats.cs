@@ -433,7 +433,7 @@ namespace LORVIVIO.Pipeline.Services.InstancePlacement
                 String texExtension = Path.GetExtension(basetex);
 
                 String dataFilepath = Path.Combine(texturePath, (texFilename + DATA_TEXTURE_PREFIX + texExtension));
-                String TintFilepath = Path.Combine(texturePath, (texFilename + TINT_TEXTURE_PREFIX + texExtension));
+                String tintFilepath = Path.Combine(texturePath, (texFilename + TINT_TEXTURE_PREFIX + texExtension));
 
                 InstanceTextureEntry texEntry = null;
                 bool dataFound = false;
@@ -446,7 +446,7 @@ namespace LORVIVIO.Pipeline.Services.InstancePlacement
                 {
                     dataFound = true;
                 }
-                if (tintTextures.Contains(TintFilepath))
+                if (tintTextures.Contains(tintFilepath))
                 {
                     tintFound = true;
                 }
@@ -455,7 +455,7 @@ namespace LORVIVIO.Pipeline.Services.InstancePlacement
                 // found.
                 if (dataFound && tintFound != false)
                 {
-                    texEntry = new InstanceTextureEntry(basetex, dataFilepath, TintFilepath);
+                    texEntry = new InstanceTextureEntry(basetex, dataFilepath, tintFilepath);
                 }
                 else if (dataFound)
                 {
@@ -463,7 +463,7 @@ namespace LORVIVIO.Pipeline.Services.InstancePlacement
                 }
                 else if (tintFound)
                 {
-                    texEntry = new InstanceTextureEntry(basetex, null, TintFilepath);
+                    texEntry = new InstanceTextureEntry(basetex, null, tintFilepath);
                 }
                 else
                 {
