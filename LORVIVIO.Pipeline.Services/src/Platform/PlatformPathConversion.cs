@@ -112,7 +112,7 @@ namespace LORVIVIO.Pipeline.Services.Platform
                 {
                     // The target subfolder is named after the platform enum value, so renaming an
                     // enum member moves output folders.
-                    String targetdir = ((LORVIVIO.Platform.Platform)target.Platform).ToString();
+                    String targetdir = target.Platform.ToString();
                     converted = Path.Combine(dirname, targetdir, String.Format("{0}{1}", basename, fileext));
                 }
                 else
@@ -151,7 +151,7 @@ namespace LORVIVIO.Pipeline.Services.Platform
                         String fileext = ConvertExtensionToPlatform(target, exts[1]);
                         if (include_target_dir)
                         {
-                            String targetdir = ((LORVIVIO.Platform.Platform)target.Platform).ToString();
+                            String targetdir = target.Platform.ToString();
                             converted_filename = Path.Combine(dirname, targetdir, String.Format("{0}{1}", basename, fileext));
                         }
                         else
@@ -170,7 +170,7 @@ namespace LORVIVIO.Pipeline.Services.Platform
                         // We always have the standard ".pso" extension, so we just call it statically here.
                         if (include_target_dir)
                         {
-                            String targetdir = ((LORVIVIO.Platform.Platform)target.Platform).ToString();
+                            String targetdir = target.Platform.ToString();
                             converted_filename = Path.Combine(dirname, targetdir, String.Format("{0}.pso", basename));
                         }
                         else
