@@ -190,7 +190,7 @@ namespace LORVIVIO.Pipeline.Processor.Platform
             {
                 // Sets the basename token for this input only; it is discarded by the Pop so it
                 // cannot leak into the next asset.
-                env.Add("basename", (inputAsset as File).Basename);
+                env.Add("basename", inputAsset.Basename);
 
                 List<IContentNode> newDependencies = new List<IContentNode>();
                 foreach (String path in dependentPaths)
@@ -283,9 +283,9 @@ namespace LORVIVIO.Pipeline.Processor.Platform
                 {
                     // Inputs are zip archives; a missing file is silently skipped, so no texture
                     // dependencies are added for it.
-                    if (System.IO.File.Exists(((File)inputAsset).AbsolutePath))
+                    if (System.IO.File.Exists(inputAsset.AbsolutePath))
                     {
-                        using (ZipFile zip = ZipFile.Read((inputAsset as File).AbsolutePath))
+                        using (ZipFile zip = ZipFile.Read(inputAsset.AbsolutePath))
                         {
                             foreach (ZipEntry entry in zip.Entries)
                             {
@@ -324,7 +324,7 @@ namespace LORVIVIO.Pipeline.Processor.Platform
                                         if (spec.SkipProcessing && spec.ResourceTextures.Any(tex => tex.AbsolutePath.IndexOf(".tif") > -1))
                                         {
                                             param.Log.Error("Mis-configured texture specification '{0}:{1}': skipProcessing set with tiff input texture!",
-                                                (inputAsset as File).AbsolutePath, entry.FileName);
+                                                inputAsset.AbsolutePath, entry.FileName);
                                         }
 
                                         // An HD split cannot happen when processing is skipped, so
@@ -333,7 +333,7 @@ namespace LORVIVIO.Pipeline.Processor.Platform
                                         if (spec.ImageSplitHD && spec.SkipProcessing)
                                         {
                                             param.Log.Warning("Mis-configured texture specification '{0}:{1}': imageSplitHD and skipProcessing set!",
-                                                (inputAsset as File).AbsolutePath, entry.FileName);
+                                                inputAsset.AbsolutePath, entry.FileName);
                                         }
                                         else if (spec.ImageSplitHD && !spec.SkipProcessing)
                                         {
@@ -341,11 +341,11 @@ namespace LORVIVIO.Pipeline.Processor.Platform
                                             // per-type suffix; for example "props/chair.idr"
                                             // becomes "props/chair+hidr.idr" before its extension
                                             // is replaced below.
-                                            String ext = Path.GetExtension((outputAsset as File).AbsolutePath);
+                                            String ext = Path.GetExtension(outputAsset.AbsolutePath);
                                             StringBuilder hdTxdOutputPathStr = new StringBuilder();
                                             hdTxdOutputPathStr.Append(Path.Combine(
-                                                Path.GetDirectoryName((outputAsset as File).AbsolutePath),
-                                                Path.GetFileNameWithoutExtension((outputAsset as File).AbsolutePath)));
+                                                Path.GetDirectoryName(outputAsset.AbsolutePath),
+                                                Path.GetFileNameWithoutExtension(outputAsset.AbsolutePath)));
                                             // WaterFile has no suffix case, so its HD path keeps
                                             // the plain output basename.
                                             switch (inputAsset.AssetType)
@@ -389,7 +389,7 @@ namespace LORVIVIO.Pipeline.Processor.Platform
                                 catch (Exception ex)
                                 {
                                     param.Log.Error("Error loading texture specification {0}:{1}.",
-                                        (inputAsset as File).AbsolutePath, entry.FileName);
+                                        inputAsset.AbsolutePath, entry.FileName);
                                     param.Log.Exception(ex, "Exception loading texture specification.");
                                 }
                             }
@@ -400,13 +400,13 @@ namespace LORVIVIO.Pipeline.Processor.Platform
                 {
                     param.Log.ToolException(ex, "Ionic.Zip read exception during texture dependency fetch.");
                     param.Log.Error("Error reading Zip file: {0}.",
-                        (inputAsset as File).AbsolutePath);
+                        inputAsset.AbsolutePath);
                 }
                 catch (Exception ex)
                 {
                     param.Log.ToolException(ex, "Unhandled exception during texture dependency fetch.");
                     param.Log.Error("Error reading Zip file: {0}.",
-                        (inputAsset as File).AbsolutePath);
+                        inputAsset.AbsolutePath);
                 }
                 break;
 
@@ -439,7 +439,7 @@ namespace LORVIVIO.Pipeline.Processor.Platform
 
             // A missing input gives no BVH output; like the texture scan, it depends on the file
             // existing at prebuild time.
-            if (!System.IO.File.Exists(((File)inputAsset).AbsolutePath))
+            if (!System.IO.File.Exists(inputAsset.AbsolutePath))
                 return;
 
             ITarget outputTarget = param.Branch.Targets[outputAsset.Platform];
@@ -462,8 +462,8 @@ namespace LORVIVIO.Pipeline.Processor.Platform
                                 FileTypeUtils.GetExportExtension(FileType.BoundsDictionary);
             string platformExt = PlatformPathConversion.ConvertExtensionToPlatform(outputTarget, geomExt);
             StringBuilder filenameStr = new StringBuilder();
-            filenameStr.Append(Path.Combine(Path.GetDirectoryName((outputAsset as File).AbsolutePath),
-                Path.GetFileNameWithoutExtension((outputAsset as File).AbsolutePath)));
+            filenameStr.Append(Path.Combine(Path.GetDirectoryName(outputAsset.AbsolutePath),
+                Path.GetFileNameWithoutExtension(outputAsset.AbsolutePath)));
             // The platform extension replaces the original one; for example "a/b.idr" becomes
             // "a/b.<platform bound ext>".
             filenameStr.AppendFormat(".{0}", platformExt);
