@@ -135,10 +135,10 @@ namespace LORVIVIO.Pipeline.Processor.Map
                 // The Asset inputs are cast to File; an Asset that is not a File would throw here
                 // when enumerated.
                 IEnumerable<String> cmdArgsDrawableInputs =
-                    process.Inputs.OfType<Asset>().Select(inputDrawable => ((File)inputDrawable).AbsolutePath);
+                    process.Inputs.OfType<Asset>().Select(inputDrawable => inputDrawable.AbsolutePath);
 
                 IEnumerable<String> cmdArgsOutputs =
-                    process.Outputs.OfType<Asset>().Select(outputDrawable => ((File)outputDrawable).AbsolutePath);
+                    process.Outputs.OfType<Asset>().Select(outputDrawable => outputDrawable.AbsolutePath);
 
                 String taskName = String.Format("Bounds Processor {0} [{1}]", taskCounter++, processID);
                 ITaskJob xgeBoundsTask = new TaskJob(taskName);
@@ -194,7 +194,7 @@ namespace LORVIVIO.Pipeline.Processor.Map
                 Asset asset = (input as Asset);
                 if (null != asset && FileType.IntermediateMap == asset.AssetType)
                 {
-                    additionalImaps.Add(((File)asset).AbsolutePath);
+                    additionalImaps.Add(asset.AbsolutePath);
                 }
             });
             #endregion // Bounds Inputs

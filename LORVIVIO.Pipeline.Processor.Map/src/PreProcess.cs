@@ -1020,7 +1020,7 @@ namespace LORVIVIO.Pipeline.Processor.Map
                                     TargetObjectDef containerNode = exportZipScene.FindObject(nodeName);
                                     if (containerNode != null && !containerNode.GetAttribute(AttrNames.OBJ_IS_CLOTH, false))
                                     {
-                                        ((IHasParameters)extractedFileNode).SetParameter(Constants.ParamMap_NeedsTuning, true);
+                                        extractedFileNode.SetParameter(Constants.ParamMap_NeedsTuning, true);
                                     }
                                     outputFiles.Add(extractedFileNode);
                                 }
