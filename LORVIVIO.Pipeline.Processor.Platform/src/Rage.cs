@@ -555,11 +555,11 @@ namespace LORVIVIO.Pipeline.Processor.Platform
                                 // The cache directory is worked out before the existence check, so
                                 // a missing resource cache parameter throws even for a missing
                                 // zip.
-                                String extractPath = GetZipAssetCacheDir(param, (asset as File));
+                                String extractPath = GetZipAssetCacheDir(param, asset);
 
-                                if (!(asset as File).Exists())
+                                if (!asset.Exists())
                                 {
-                                    param.Log.ErrorCtx(LOG_CTX, "Cannot extract '{0}', as the file does not exist.", (asset as File).AbsolutePath);
+                                    param.Log.ErrorCtx(LOG_CTX, "Cannot extract '{0}', as the file does not exist.", asset.AbsolutePath);
                                     // A missing zip is logged but result stays true, so the pack
                                     // goes on without its contents.
                                     break;
@@ -568,7 +568,7 @@ namespace LORVIVIO.Pipeline.Processor.Platform
                                 // If the XML has been modified since the last time its generated
                                 // content was rebuilt, then its probable we should remove the cache 
                                 // first to ensure old entries are no longer around.
-                                RemoveDeletedEntriesFromCache((asset as File).AbsolutePath, extractPath);
+                                RemoveDeletedEntriesFromCache(asset.AbsolutePath, extractPath);
 
                                 // Extract the zip file to its designated cache directory only if the zip 
                                 // file is more recent than the current cache directory contents
@@ -579,11 +579,11 @@ namespace LORVIVIO.Pipeline.Processor.Platform
                                 // otherwise only entries newer than the cache are extracted.
                                 if (process.Rebuild == RebuildType.Clean || param.Flags.HasFlag(EngineFlags.Rebuild))
                                 {
-                                    extractSuccess = Services.Zip.ExtractAll((asset as File).AbsolutePath, extractPath, true, null, out extractedFilenames);
+                                    extractSuccess = Services.Zip.ExtractAll(asset.AbsolutePath, extractPath, true, null, out extractedFilenames);
                                 }
                                 else
                                 {
-                                    extractSuccess = Services.Zip.ExtractNewer((asset as File).AbsolutePath, extractPath, null, out extractedFilenames);
+                                    extractSuccess = Services.Zip.ExtractNewer(asset.AbsolutePath, extractPath, null, out extractedFilenames);
                                 }
 
                                 if (extractSuccess)
@@ -610,7 +610,7 @@ namespace LORVIVIO.Pipeline.Processor.Platform
                                 else
                                 {
                                     // Extraction failure is logged without clearing result.
-                                    param.Log.ErrorCtx(LOG_CTX, "Extracting '{0}' to '{1}' failed.", (asset as File).AbsolutePath, extractPath);
+                                    param.Log.ErrorCtx(LOG_CTX, "Extracting '{0}' to '{1}' failed.", asset.AbsolutePath, extractPath);
                                 }
                                 break;
                             }
