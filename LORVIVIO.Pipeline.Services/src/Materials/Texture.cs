@@ -106,60 +106,60 @@ namespace LORVIVIO.Pipeline.Services.Materials
 
                     if (sourceTextures.ContainsKey(TextureTypes.Diffuse) && sourceTextures.ContainsKey(TextureTypes.Alpha))
                     {
-                        TextureDef sd = sourceTextures[TextureTypes.Diffuse];
-                        TextureDef sa = sourceTextures[TextureTypes.Alpha];
+                        TextureDef diffuseTexture = sourceTextures[TextureTypes.Diffuse];
+                        TextureDef alphaTexture = sourceTextures[TextureTypes.Alpha];
                         // The export name joins both base names with no separator. For example,
                         // "rock.tga" and "rock_a.tga" with ".dds" and "out" give
                         // "out\rockrock_a.dds".
-                        String f = String.Format("{0}{1}",
-                            Path.GetFileNameWithoutExtension(sd.FilePath),
-                            Path.GetFileNameWithoutExtension(sa.FilePath));
-                        String et = Path.Combine(
-                            outputDirectory, f + exportFormatExt);
-                        IEnumerable<String> sts = new String[] { sd.FilePath, sa.FilePath };
+                        String exportBasename = String.Format("{0}{1}",
+                            Path.GetFileNameWithoutExtension(diffuseTexture.FilePath),
+                            Path.GetFileNameWithoutExtension(alphaTexture.FilePath));
+                        String exportTexture = Path.Combine(
+                            outputDirectory, exportBasename + exportFormatExt);
+                        IEnumerable<String> sourceFiles = new String[] { diffuseTexture.FilePath, alphaTexture.FilePath };
                         // The export source is both full paths joined by '+', for example
                         // "rock.tga+rock_a.tga". Whatever reads ExportSourceData must split on
                         // that character.
-                        String est = String.Format("{0}+{1}", sd.FilePath, sa.FilePath);
-                        Texture t = new Texture(sts, et, est);
+                        String exportSourceData = String.Format("{0}+{1}", diffuseTexture.FilePath, alphaTexture.FilePath);
+                        Texture texture = new Texture(sourceFiles, exportTexture, exportSourceData);
 
-                        textures.Add(t);
+                        textures.Add(texture);
                     }
                     else if (sourceTextures.ContainsKey(TextureTypes.Diffuse))
                     {
-                        TextureDef sd = sourceTextures[TextureTypes.Diffuse];
-                        Texture t = Texture.Create(sd, outputDirectory, exportFormatExt);
-                        textures.Add(t);
+                        TextureDef diffuseTexture = sourceTextures[TextureTypes.Diffuse];
+                        Texture texture = Texture.Create(diffuseTexture, outputDirectory, exportFormatExt);
+                        textures.Add(texture);
                     }
                     else if (sourceTextures.ContainsKey(TextureTypes.Alpha))
                     {
-                        TextureDef sa = sourceTextures[TextureTypes.Alpha];
-                        Texture t = Texture.Create(sa, outputDirectory, exportFormatExt);
-                        textures.Add(t);
+                        TextureDef alphaTexture = sourceTextures[TextureTypes.Alpha];
+                        Texture texture = Texture.Create(alphaTexture, outputDirectory, exportFormatExt);
+                        textures.Add(texture);
                     }
 
                     // Non-diffuse and non-alpha textures are exported one per entry. Duplicate
                     // entries of one type each produce a Texture, so the result may repeat an
                     // export path.
-                    foreach (TextureDef st in material.Textures)
+                    foreach (TextureDef sourceTexture in material.Textures)
                     {
                         // Export anything that isnt a diffuse or alpha texture.
-                        if (!(TextureTypes.Diffuse == st.Type ||
-                            TextureTypes.Alpha == st.Type))
+                        if (!(TextureTypes.Diffuse == sourceTexture.Type ||
+                            TextureTypes.Alpha == sourceTexture.Type))
                         { 
-                            Texture t = Texture.Create(st, outputDirectory, exportFormatExt);
-                            textures.Add(t);
+                            Texture texture = Texture.Create(sourceTexture, outputDirectory, exportFormatExt);
+                            textures.Add(texture);
                         }
                     }
                 }
                 else
                 {
                     // Perform a normal texture export.
-                    foreach (TextureDef st in material.Textures)
+                    foreach (TextureDef sourceTexture in material.Textures)
                     {
-                        Texture t = Texture.Create(st, outputDirectory, exportFormatExt);
-                        if (null != t)
-                            textures.Add(t);
+                        Texture texture = Texture.Create(sourceTexture, outputDirectory, exportFormatExt);
+                        if (null != texture)
+                            textures.Add(texture);
                     }
                 }
             }
