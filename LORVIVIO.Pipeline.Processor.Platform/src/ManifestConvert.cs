@@ -72,7 +72,7 @@ namespace LORVIVIO.Pipeline.Processor.Platform
             IDictionary<ITarget, ITool> xgeTools = new Dictionary<ITarget, ITool>();
             // One XGE task group and one tool are created for each enabled target; packets from
             // every target share a single list and are routed back to their group by target.
-            IDictionary<ITarget, ITaskJobGroup> xgeTask = new Dictionary<ITarget, ITaskJobGroup>();
+            IDictionary<ITarget, ITaskJobGroup> xgeTaskGroups = new Dictionary<ITarget, ITaskJobGroup>();
             ICollection<RagePacket> xgePackets = new List<RagePacket>();
             foreach (ITarget target in targets)
             {
@@ -118,7 +118,7 @@ namespace LORVIVIO.Pipeline.Processor.Platform
                 xgeTools.Add(target, xgeTool);
                 // Groups are keyed by target, so every packet target must be one of the enabled
                 // targets or the lookups below throw.
-                xgeTask.Add(target, new TaskGroup(xgeTaskName, null, null, null, null));
+                xgeTaskGroups.Add(target, new TaskGroup(xgeTaskName, null, null, null, null));
             }
 
             // Create tasks depending on the objects in each mini bath we created above 
@@ -128,14 +128,14 @@ namespace LORVIVIO.Pipeline.Processor.Platform
             // task in that target's group.
             foreach (RagePacket xgePacket in xgePackets)
             {
-                ITask xgeTsk = Ragebuilder.GetXgeConvertTask(param.Log, xgePacket.Target, xgePacket.Processes,
+                ITask xgeTask = Ragebuilder.GetXgeConvertTask(param.Log, xgePacket.Target, xgePacket.Processes,
                     xgeTools[xgePacket.Target]);
-                xgeTask[xgePacket.Target].Tasks.Add(xgeTsk);
+                xgeTaskGroups[xgePacket.Target].Tasks.Add(xgeTask);
             }
 
             tools = xgeTools.Values;
             // Targets with no matching processes still return an empty task group and their tool.
-            tasks = xgeTask.Values;
+            tasks = xgeTaskGroups.Values;
             return (success);
         }
         #endregion // IProcessor Interface Methods
