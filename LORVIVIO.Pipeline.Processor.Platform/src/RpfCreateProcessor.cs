@@ -336,13 +336,13 @@ namespace LORVIVIO.Pipeline.Processor.Platform
                 // disk (that the RPF create process generates so that they can then be
                 // built into the best package file for disk locations.
 
-                var assetPacksDir = Rpf.GetRpfCreateTempDir(param.Branch);
-                if (System.IO.Directory.Exists(assetPacksDir))
+                var rpfCreateTempDir = Rpf.GetRpfCreateTempDir(param.Branch);
+                if (System.IO.Directory.Exists(rpfCreateTempDir))
                 {
                     // Files are deleted first because Directory.Delete without recursion fails on
                     // any directory that is not empty. A failure on one file is logged, and
                     // deletion continues with the rest.
-                    string[] files = System.IO.Directory.GetFiles(assetPacksDir, "*.*", SearchOption.AllDirectories);
+                    string[] files = System.IO.Directory.GetFiles(rpfCreateTempDir, "*.*", SearchOption.AllDirectories);
                     foreach (string file in files)
                     {
                         try
@@ -355,7 +355,7 @@ namespace LORVIVIO.Pipeline.Processor.Platform
                         }
                     }
 
-                    string[] directories = System.IO.Directory.GetDirectories(assetPacksDir, "*.*", SearchOption.AllDirectories);
+                    string[] directories = System.IO.Directory.GetDirectories(rpfCreateTempDir, "*.*", SearchOption.AllDirectories);
                     // Sorting by descending path length deletes the deepest directories before
                     // their parents. Any directory that still holds an undeletable file fails and
                     // is logged, and its ancestors then fail in turn.
@@ -381,7 +381,7 @@ namespace LORVIVIO.Pipeline.Processor.Platform
         private ICollection<Pair<String, String>> GetRpfProcessFileMapping(IEngineParameters param,
             IProcess process)
         {
-            ICollection<Pair<String, String>> ragePacks = new List<Pair<String, String>>();
+            ICollection<Pair<String, String>> fileMapping = new List<Pair<String, String>>();
 
             // Inputs flagged DoNotPack with a value of true are excluded. An input without the
             // flag, or with false, is packed.
@@ -407,7 +407,7 @@ namespace LORVIVIO.Pipeline.Processor.Platform
                         // an RPF path as they like in the root of the pack file.
                         to = Path.GetFileName(file.AbsolutePath);
                     }
-                    ragePacks.Add(new Pair<String, String>(from, to));
+                    fileMapping.Add(new Pair<String, String>(from, to));
                 }
                 else if (input is LORVIVIO.Pipeline.Content.Directory)
                 {
@@ -417,7 +417,7 @@ namespace LORVIVIO.Pipeline.Processor.Platform
                     // "*.*" gives "C:\dir\*.*".
                     String from = String.Format(@"{0}\{1}", directory.AbsolutePath, directory.Wildcard);
                     String to = "*";
-                    ragePacks.Add(new Pair<String, String>(from, to));
+                    fileMapping.Add(new Pair<String, String>(from, to));
                 }
                 else
                 {
@@ -425,7 +425,7 @@ namespace LORVIVIO.Pipeline.Processor.Platform
                 }
             }
 
-            return ragePacks;
+            return fileMapping;
         }
         #endregion // Private Methods
 
