@@ -1534,10 +1534,10 @@ namespace LORVIVIO.Pipeline.Processor.Map
                         pb.Parameters.Add(Consts.InstancePlacement_InputTextures, inputNodes);
                     }
 
-                    String tuningIntermediateDirectory = (String)Parameters[Consts.MapProcess_ProcessedMapCacheDirectory];
+                    String processedMapCacheDirectory = (String)Parameters[Consts.MapProcess_ProcessedMapCacheDirectory];
                     if (!pb.Parameters.ContainsKey(Consts.MapProcess_ProcessedMapCacheDirectory))
                     {
-                        pb.Parameters.Add(Consts.MapProcess_ProcessedMapCacheDirectory, tuningIntermediateDirectory);
+                        pb.Parameters.Add(Consts.MapProcess_ProcessedMapCacheDirectory, processedMapCacheDirectory);
                     }
 
                     String mapCacheDirectory = (String)Parameters[Consts.MapProcess_SourceMapCacheDirectory];
@@ -1591,10 +1591,10 @@ namespace LORVIVIO.Pipeline.Processor.Map
                     String outputFilename = Path.Combine(Path.GetDirectoryName(inputFile.AbsolutePath), TRANSFORMED_DRAWABLES_DIR_NAME, inputFilename);
                     pb.Outputs.Add(owner.CreateFile(outputFilename));
 
-                    String tuningIntermediateDirectory = (String)Parameters[Consts.MapProcess_ProcessedMapCacheDirectory];
+                    String processedMapCacheDirectory = (String)Parameters[Consts.MapProcess_ProcessedMapCacheDirectory];
                     if (!pb.Parameters.ContainsKey(Consts.MapProcess_ProcessedMapCacheDirectory))
                     {
-                        pb.Parameters.Add(Consts.MapProcess_ProcessedMapCacheDirectory, tuningIntermediateDirectory);
+                        pb.Parameters.Add(Consts.MapProcess_ProcessedMapCacheDirectory, processedMapCacheDirectory);
                     }
 
                     String mapCacheDirectory = (String)Parameters[Consts.MapProcess_SourceMapCacheDirectory];
