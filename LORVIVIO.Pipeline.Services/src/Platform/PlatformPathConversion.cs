@@ -28,7 +28,7 @@ namespace LORVIVIO.Pipeline.Services.Platform
         {
             // Every character substitution below uses this target's platform letter, so the same
             // input extension gives a different result for each target.
-            char pf_letter = PlatformUtils.PlatformRagebuilderCharacter(target.Platform);
+            char platformLetter = PlatformUtils.PlatformRagebuilderCharacter(target.Platform);
             LORVIVIO.Platform.FileType filetype = FileTypeUtils.ConvertExtensionToFileType(extension);
             switch (filetype)
             {
@@ -38,10 +38,10 @@ namespace LORVIVIO.Pipeline.Services.Platform
                     {
                         // XMLPtxHeader should be setup as an Alternative so that it doesn't get run for non-pc attempts, so we should always
                         // get PC files
-                        char pc_letter = PlatformUtils.PlatformRagebuilderCharacter(LORVIVIO.Platform.Platform.Independent);
+                        char independentLetter = PlatformUtils.PlatformRagebuilderCharacter(LORVIVIO.Platform.Platform.Independent);
 
                         // Be compatible with old *<char> style.
-                        return (extension.Replace(pc_letter, pf_letter));
+                        return (extension.Replace(independentLetter, platformLetter));
                     }
 
                 default:
