@@ -233,11 +233,11 @@ namespace LORVIVIO.Pipeline.Processor.Animation.Common
 
         private static void Add<T>(Dictionary<String, List<T>> map, String key, T entry)
         {
-            List<T> list;
-            if (!map.TryGetValue(key, out list))
-                map.Add(key, list = new List<T>());
-            if (!list.Contains(entry))
-                list.Add(entry);
+            List<T> entries;
+            if (!map.TryGetValue(key, out entries))
+                map.Add(key, entries = new List<T>());
+            if (!entries.Contains(entry))
+                entries.Add(entry);
         }
         #endregion // Private Methods
     }
