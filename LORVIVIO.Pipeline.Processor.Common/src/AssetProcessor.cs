@@ -119,7 +119,7 @@ namespace LORVIVIO.Pipeline.Processor.Common
 
             var xgeTasks = new List<ITask>();
             var packetSize = GetParameter<long>("XGE Packet Size", DefaultPacketSize);
-            var cMaxFilesCount = GetParameter<int>("XGE File Limit", DefaultNumberInputs);
+            var maxFilesCount = GetParameter<int>("XGE File Limit", DefaultNumberInputs);
             // A missing parameter falls back to an empty string, and an empty path after
             // substitution aborts Prepare before any config file is written.
             var directory = param.Branch.Environment.Subst(GetParameter<String>(ConfigCacheDirectory, ""));
@@ -158,7 +158,7 @@ namespace LORVIVIO.Pipeline.Processor.Common
                 // after it has already gone past a limit. With the defaults a batch can hold 21 or
                 // more input files, or more than 10 MB, and a single huge process still gets a
                 // batch of its own.
-                if ((currentPacketSize > packetSize) || (fileCount > cMaxFilesCount))
+                if ((currentPacketSize > packetSize) || (fileCount > maxFilesCount))
                 {
                     String xmlFilename = String.Format("{0}_{1}.xml", AssetProcessorConfigPrefix, taskNumber.ToString("D" + padWidth));
                     String xmlConfigFilepath = Path.Combine(directory, xmlFilename);
@@ -233,7 +233,7 @@ namespace LORVIVIO.Pipeline.Processor.Common
         {
             // Duplicate keys cannot occur, because the source is already a dictionary keyed by
             // Operation.
-            var dict = new Dictionary<Operation, IEnumerable<Uri>>(source.Count);
+            var translatedOperations = new Dictionary<Operation, IEnumerable<Uri>>(source.Count);
             foreach (var keyValuePair in source)
             {
                 var key = keyValuePair.Key;
@@ -242,9 +242,9 @@ namespace LORVIVIO.Pipeline.Processor.Common
                 // Each operand is cast straight to File, so any other node type throws an
                 // InvalidCastException. The paths may be relative or absolute.
                 var constructedOperands =  paramOperands.Select(node => new Uri(((File)node).AbsolutePath, UriKind.RelativeOrAbsolute)).ToList();
-                dict.Add(key, constructedOperands);
+                translatedOperations.Add(key, constructedOperands);
             }
-            return dict;
+            return translatedOperations;
         }
 
         #endregion // Private Methods
