@@ -459,7 +459,7 @@ namespace LORVIVIO.Pipeline.Processor.Map
             syncDependencies = invalidationDependenceies;
 
             timer.Stop();
-            String inputBasename = Path.GetFileNameWithoutExtension((mapProcessZipAsset as Asset).AbsolutePath);
+            String inputBasename = Path.GetFileNameWithoutExtension(mapProcessZipAsset.AbsolutePath);
             param.Log.MessageCtx(LOG_CTX, "Prebuild for '{0}' took {1} ms", inputBasename, timer.ElapsedMilliseconds);
 
             return (true);
@@ -500,7 +500,7 @@ namespace LORVIVIO.Pipeline.Processor.Map
                 return false;
 
             // The per-branch list is separated by ';', for example "dev;release".
-            ISet<String> branches = pipelinedEnabledBranches.Split((char)';').ToSet();
+            ISet<String> branches = pipelinedEnabledBranches.Split(';').ToSet();
             if (!branches.Contains(branch.Name))
                 return false;
 
@@ -520,7 +520,7 @@ namespace LORVIVIO.Pipeline.Processor.Map
             if (String.IsNullOrWhiteSpace(pipelineEnabledProjects))
                 return true;
 
-            ISet<String> projects = pipelineEnabledProjects.Split((char)';').ToSet();
+            ISet<String> projects = pipelineEnabledProjects.Split(';').ToSet();
             if (projects.Contains(project.Name))
                 return true;
 
@@ -1020,7 +1020,7 @@ namespace LORVIVIO.Pipeline.Processor.Map
                                     TargetObjectDef containerNode = exportZipScene.FindObject(nodeName);
                                     if (containerNode != null && !containerNode.GetAttribute(AttrNames.OBJ_IS_CLOTH, false))
                                     {
-                                        ((IHasParameters)extractedFileNode).SetParameter(Constants.ParamMap_NeedsTuning, true);
+                                        extractedFileNode.SetParameter(Constants.ParamMap_NeedsTuning, true);
                                     }
                                     outputFiles.Add(extractedFileNode);
                                 }
@@ -1283,7 +1283,7 @@ namespace LORVIVIO.Pipeline.Processor.Map
             IProcessor processor = processors.Where(p => 0 == string.Compare("LORVIVIO.Pipeline.Processor.Map.InstancePlacementProcessor", p.Name)).FirstOrDefault();
 
             // Build the zip extraction directory into which the post-bound, combined zips will be extracted
-            String zipArchiveAssetCacheDir = GetProcessedZipAssetCacheDir(param, (outputProcessedZip as Asset));
+            String zipArchiveAssetCacheDir = GetProcessedZipAssetCacheDir(param, outputProcessedZip);
 
             // Construct the input and output directories for the instance placement process
             String instanceMemoryMapIpoDir = Path.Combine(zipArchiveAssetCacheDir, INSTANCE_PLACEMENT_DIR_NAME);
@@ -1389,7 +1389,7 @@ namespace LORVIVIO.Pipeline.Processor.Map
 
             String unprocessedCollisionPathname;
             IEnumerable<String> zipEntries = null;
-            Services.Zip.GetFileList((inputExportZip as File).AbsolutePath, out zipEntries);
+            Services.Zip.GetFileList(inputExportZip.AbsolutePath, out zipEntries);
             // Without an unprocessed collision entry in the first input's export zip, no instance
             // placement is built.
             if (!Collision.GetUnprocessedCollisionPathname(zipEntries, out unprocessedCollisionPathname))
@@ -1534,10 +1534,10 @@ namespace LORVIVIO.Pipeline.Processor.Map
                         pb.Parameters.Add(Consts.InstancePlacement_InputTextures, inputNodes);
                     }
 
-                    String tuningIntermediateDirectory = (String)Parameters[Consts.MapProcess_ProcessedMapCacheDirectory];
+                    String processedMapCacheDirectory = (String)Parameters[Consts.MapProcess_ProcessedMapCacheDirectory];
                     if (!pb.Parameters.ContainsKey(Consts.MapProcess_ProcessedMapCacheDirectory))
                     {
-                        pb.Parameters.Add(Consts.MapProcess_ProcessedMapCacheDirectory, tuningIntermediateDirectory);
+                        pb.Parameters.Add(Consts.MapProcess_ProcessedMapCacheDirectory, processedMapCacheDirectory);
                     }
 
                     String mapCacheDirectory = (String)Parameters[Consts.MapProcess_SourceMapCacheDirectory];
@@ -1591,10 +1591,10 @@ namespace LORVIVIO.Pipeline.Processor.Map
                     String outputFilename = Path.Combine(Path.GetDirectoryName(inputFile.AbsolutePath), TRANSFORMED_DRAWABLES_DIR_NAME, inputFilename);
                     pb.Outputs.Add(owner.CreateFile(outputFilename));
 
-                    String tuningIntermediateDirectory = (String)Parameters[Consts.MapProcess_ProcessedMapCacheDirectory];
+                    String processedMapCacheDirectory = (String)Parameters[Consts.MapProcess_ProcessedMapCacheDirectory];
                     if (!pb.Parameters.ContainsKey(Consts.MapProcess_ProcessedMapCacheDirectory))
                     {
-                        pb.Parameters.Add(Consts.MapProcess_ProcessedMapCacheDirectory, tuningIntermediateDirectory);
+                        pb.Parameters.Add(Consts.MapProcess_ProcessedMapCacheDirectory, processedMapCacheDirectory);
                     }
 
                     String mapCacheDirectory = (String)Parameters[Consts.MapProcess_SourceMapCacheDirectory];
@@ -1631,7 +1631,7 @@ namespace LORVIVIO.Pipeline.Processor.Map
             Asset outputZipArchive = (Asset)process.Outputs.First();
             String zipArchiveAssetCacheDir = GetProcessedZipAssetCacheDir(param, outputZipArchive);
             String metadataDirectory = Path.Combine(zipArchiveAssetCacheDir, METADATA_DIR_NAME);
-            String mapName = (outputZipArchive as File).Basename;
+            String mapName = outputZipArchive.Basename;
             String itypOutputFilename = Path.Combine(metadataDirectory, mapName + ".ityp");
             String imapOutputFilename = Path.Combine(metadataDirectory, mapName + ".imap");
 
@@ -1685,7 +1685,7 @@ namespace LORVIVIO.Pipeline.Processor.Map
                 {
                     // NOTE: we rely on the core content only to lookup the reference but we
                     // do not actually require the core processed container zip.
-                    String filename = (outputZipArchive as Asset).AbsolutePath;
+                    String filename = outputZipArchive.AbsolutePath;
                     // The core path replaces this branch's processed root with the core branch's,
                     // ignoring case. For example, "<branch processed>/maps/a.zip" becomes "<core
                     // processed>/maps/a.zip".
@@ -1772,7 +1772,7 @@ namespace LORVIVIO.Pipeline.Processor.Map
             {
                 // NOTE: we rely on the core content only to lookup the reference but we
                 // do not actually require the core processed container zip.
-                String filename = (outputNode as Asset).AbsolutePath;
+                String filename = outputNode.AbsolutePath;
                 String coreFilename = filename.Replace(param.Branch.Processed, param.CoreBranch.Processed,
                                                        StringComparison.OrdinalIgnoreCase);
                 metadataProcessBuilder.SetParameter<String>(Constants.ParamMap_CoreMetadataZip, coreFilename);
@@ -1790,7 +1790,7 @@ namespace LORVIVIO.Pipeline.Processor.Map
             {
                 if (param.Branch.Project.IsDLC && !param.Branch.Project.ForceFlags.AllNewContent)
                 {
-                    IFilesystemNode fs = (IFilesystemNode)(object)input;
+                    IFilesystemNode fs = (IFilesystemNode)input;
                     if (System.IO.File.Exists(fs.AbsolutePath))
                     {
                         // Exists
@@ -2179,8 +2179,7 @@ namespace LORVIVIO.Pipeline.Processor.Map
                 throw new NotSupportedException("Default skeleton pathname not found in parameters!  Internal error.");
             }
 
-            String defaultSkeletonPathname = (String)Parameters[Consts.MapProcess_DefaultSkeletonParameterName];
-            return (defaultSkeletonPathname);
+            return ((String)Parameters[Consts.MapProcess_DefaultSkeletonParameterName]);
         }
 
         /// <summary>

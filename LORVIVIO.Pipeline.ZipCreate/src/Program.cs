@@ -66,8 +66,7 @@ namespace LORVIVIO.Pipeline.ZipCreate
             // Removes every occurrence of the lowered root from the lowered directory, not just a
             // leading one, and the result is lower-cased without a leading separator. For root
             // "C:\Src" and file "C:\Src\A\b.txt" this gives "a".
-            string relative = Path.GetDirectoryName(labsolute).Replace(lroot, String.Empty).TrimStart(Path.DirectorySeparatorChar);
-            return relative;
+            return Path.GetDirectoryName(labsolute).Replace(lroot, String.Empty).TrimStart(Path.DirectorySeparatorChar);
         }
 
         #endregion // Static Methods
@@ -162,7 +161,7 @@ namespace LORVIVIO.Pipeline.ZipCreate
                                         {
                                             // Files matched by a two-field wildcard take just
                                             // their file name as Second.
-                                            Pair<string, string> filepair = new Pair<string, string>(file, Path.GetFileName((String)file));
+                                            Pair<string, string> filepair = new Pair<string, string>(file, Path.GetFileName(file));
                                             (files as List<Pair<string, string>>).Add(filepair);
                                         }
                                     }

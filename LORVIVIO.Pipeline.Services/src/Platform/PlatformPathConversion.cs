@@ -28,7 +28,7 @@ namespace LORVIVIO.Pipeline.Services.Platform
         {
             // Every character substitution below uses this target's platform letter, so the same
             // input extension gives a different result for each target.
-            char pf_letter = PlatformUtils.PlatformRagebuilderCharacter(target.Platform);
+            char platformLetter = PlatformUtils.PlatformRagebuilderCharacter(target.Platform);
             LORVIVIO.Platform.FileType filetype = FileTypeUtils.ConvertExtensionToFileType(extension);
             switch (filetype)
             {
@@ -38,10 +38,10 @@ namespace LORVIVIO.Pipeline.Services.Platform
                     {
                         // XMLPtxHeader should be setup as an Alternative so that it doesn't get run for non-pc attempts, so we should always
                         // get PC files
-                        char pc_letter = PlatformUtils.PlatformRagebuilderCharacter(LORVIVIO.Platform.Platform.Independent);
+                        char independentLetter = PlatformUtils.PlatformRagebuilderCharacter(LORVIVIO.Platform.Platform.Independent);
 
                         // Be compatible with old *<char> style.
-                        return (extension.Replace(pc_letter, pf_letter));
+                        return (extension.Replace(independentLetter, platformLetter));
                     }
 
                 default:
@@ -112,7 +112,7 @@ namespace LORVIVIO.Pipeline.Services.Platform
                 {
                     // The target subfolder is named after the platform enum value, so renaming an
                     // enum member moves output folders.
-                    String targetdir = ((LORVIVIO.Platform.Platform)target.Platform).ToString();
+                    String targetdir = target.Platform.ToString();
                     converted = Path.Combine(dirname, targetdir, String.Format("{0}{1}", basename, fileext));
                 }
                 else
@@ -151,7 +151,7 @@ namespace LORVIVIO.Pipeline.Services.Platform
                         String fileext = ConvertExtensionToPlatform(target, exts[1]);
                         if (include_target_dir)
                         {
-                            String targetdir = ((LORVIVIO.Platform.Platform)target.Platform).ToString();
+                            String targetdir = target.Platform.ToString();
                             converted_filename = Path.Combine(dirname, targetdir, String.Format("{0}{1}", basename, fileext));
                         }
                         else
@@ -170,7 +170,7 @@ namespace LORVIVIO.Pipeline.Services.Platform
                         // We always have the standard ".pso" extension, so we just call it statically here.
                         if (include_target_dir)
                         {
-                            String targetdir = ((LORVIVIO.Platform.Platform)target.Platform).ToString();
+                            String targetdir = target.Platform.ToString();
                             converted_filename = Path.Combine(dirname, targetdir, String.Format("{0}.pso", basename));
                         }
                         else
@@ -196,8 +196,7 @@ namespace LORVIVIO.Pipeline.Services.Platform
             // The conversion step is given no target dir; the remap step then places the name
             // under the target's resource path.
             String platform_filename = ConvertFilenameToPlatform(target, filename, false);
-            platform_filename = RemapFilenameToPlatform(target, platform_filename, false);
-            return (platform_filename);
+            return (RemapFilenameToPlatform(target, platform_filename, false));
         }
 
         /// <summary>
