@@ -342,7 +342,7 @@ namespace LORVIVIO.Model.GlobalTXD
             {
                 // Every texture value is cast to GlobalTexture, so the clone assumes Textures
                 // holds only that type.
-                Textures.Add(texture.StreamName, new GlobalTexture(texture, this) as ITextureChild);
+                Textures.Add(texture.StreamName, new GlobalTexture(texture, this));
             }
         }
         #endregion
@@ -684,7 +684,7 @@ namespace LORVIVIO.Model.GlobalTXD
             IDictionaryContainer newParent = Parent.Parent;
             if (newParent == null)
             {
-                newParent = Root as IDictionaryContainer;
+                newParent = Root;
             }
             IDictionaryContainer oldParent = Parent;
 
@@ -712,12 +712,12 @@ namespace LORVIVIO.Model.GlobalTXD
             IDictionaryContainer newParent = Parent;
             if (newParent == null)
             {
-                newParent = Root as IDictionaryContainer;
+                newParent = Root;
             }
 
             newParent.GlobalTextureDictionaries.Remove(Name);
 
-            GlobalTextureDictionary myOldParent = this as GlobalTextureDictionary;
+            GlobalTextureDictionary myOldParent = this;
             foreach (GlobalTextureDictionary dictionary in myOldParent.GlobalTextureDictionaries.Values)
             {                
                 dictionary.Parent = newParent;
@@ -834,7 +834,7 @@ namespace LORVIVIO.Model.GlobalTXD
                 return false;
             }
 
-            Textures.Add(texture.StreamName, new GlobalTexture(texture, this) as ITextureChild);
+            Textures.Add(texture.StreamName, new GlobalTexture(texture, this));
 
             // Post process
             GlobalRoot.CheckTexturesPromotionState(this);
@@ -856,7 +856,7 @@ namespace LORVIVIO.Model.GlobalTXD
                 return false;
             }
 
-            Textures.Add(texture.StreamName, texture as ITextureChild);
+            Textures.Add(texture.StreamName, texture);
             GlobalRoot.TexturePromotionPostProcess(texture.StreamName, this);
             SetCurrentSize();
             GlobalRoot.SetTextureInstanceCount(texture.StreamName, Parent);
@@ -906,7 +906,7 @@ namespace LORVIVIO.Model.GlobalTXD
             // its new place.
             texture.Parent = this;
             texture.Root = Root;            
-            Textures.Add(texture.StreamName, texture as ITextureChild);
+            Textures.Add(texture.StreamName, texture);
 
             GlobalRoot.CheckSingleGlobalTexture(this, texture.StreamName, ValidationDirection.Both);
 
@@ -1230,7 +1230,7 @@ namespace LORVIVIO.Model.GlobalTXD
                     String.Compare(reader.Name, "globalTexture") == 0)
                 {
                     GlobalTexture texture = new GlobalTexture(reader, this);
-                    Textures.Add(texture.StreamName, texture as ITextureChild);
+                    Textures.Add(texture.StreamName, texture);
                 }
                 else
                 {
