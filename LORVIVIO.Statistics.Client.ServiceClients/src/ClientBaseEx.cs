@@ -68,8 +68,7 @@ namespace LORVIVIO.Statistics.Client.ServiceClients
             {
                 // An operation without a data contract serializer behaviour, such as one using
                 // another serializer, is skipped and keeps its default limit.
-                DataContractSerializerOperationBehavior contract = operation.Behaviors.Find<DataContractSerializerOperationBehavior>() 
-                    as DataContractSerializerOperationBehavior;
+                DataContractSerializerOperationBehavior contract = operation.Behaviors.Find<DataContractSerializerOperationBehavior>();
                 if (contract != null)
                 {
                     contract.MaxItemsInObjectGraph = Int32.MaxValue;
