@@ -237,10 +237,10 @@ namespace LORVIVIO.Services.Configuration
             // Build our server instances
             foreach (XElement serverElement in serversElement.Elements("Server"))
             {
-                IServer config = CreateServerInstance(serverElement, servicesElement);
+                T config = CreateServerInstance(serverElement, servicesElement);
                 // Server names are unique, case-sensitive dictionary keys. A duplicate Name throws
                 // ArgumentException.
-                this._servers.Add(config.Name, (T)config);
+                this._servers.Add(config.Name, config);
             }
 
             // Get our defaultserver attribute on our servers element
