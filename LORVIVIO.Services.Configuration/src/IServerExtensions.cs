@@ -30,15 +30,15 @@ namespace LORVIVIO.Services.Configuration
             {
                 // Try to environment substitute our default expanded uri
                 // value.
-                String UriScheme = server.Environment.Subst(DefaultUriSchemeEnvironmentKey);
+                String uriScheme = server.Environment.Subst(DefaultUriSchemeEnvironmentKey);
 
                 // If the substitution call failed it will return us our
                 // input key.
-                if (DefaultUriSchemeEnvironmentKey == UriScheme)
+                if (DefaultUriSchemeEnvironmentKey == uriScheme)
                     return (null);
 
                 // At this point the key was substituted, so this is the configured scheme.
-                return (UriScheme);
+                return (uriScheme);
             }
             catch (ConfigurationException)
             {
