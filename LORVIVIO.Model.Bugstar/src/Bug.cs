@@ -328,8 +328,7 @@ namespace LORVIVIO.Model.Bugstar
             try
             {
                 XDocument xmlBug = project.Connection.RunQueryWithXmlResult(query);
-                Bug bug = new Bug(project, xmlBug);
-                return (bug);
+                return (new Bug(project, xmlBug));
             }
             catch (Exception ex)
             {
@@ -480,7 +479,7 @@ namespace LORVIVIO.Model.Bugstar
         {
             // Ids are written as raw numbers, 0 for unassigned, and the CC list is written from
             // ids, so it round-trips without resolving actors.
-            XDocument xmlDoc = new XDocument(new XDeclaration("1.0", "utf-8", "yes"),
+            return new XDocument(new XDeclaration("1.0", "utf-8", "yes"),
                 new XElement("bug",
                     new XElement("summary", Summary),
                     new XElement("description", Description),
@@ -505,7 +504,6 @@ namespace LORVIVIO.Model.Bugstar
                     new XElement("attachmentList", this.AttachmentList.Select(id => new XElement("attachment", id)))
                 )
             );
-            return xmlDoc;
         }
 
         /// <summary>

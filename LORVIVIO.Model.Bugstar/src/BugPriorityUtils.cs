@@ -15,14 +15,12 @@ namespace LORVIVIO.Model.Bugstar
         public static BugPriority FromBugstarString(String data)
         {
             // Unrecognised text maps to P3, which is also the builder's default priority.
-            BugPriority priority = data.GetBugstarEnumFromString<BugPriority>(BugPriority.P3);
-            return (priority);
+            return (data.GetBugstarEnumFromString<BugPriority>(BugPriority.P3));
         }
 
         public static String ToBugstarString(this BugPriority priority)
         {
-            String data = priority.GetBugstarData();
-            return (data);
+            return (priority.GetBugstarData());
         }
     } // BugPriority
 }

@@ -119,8 +119,7 @@ namespace LORVIVIO.Model.Bugstar
                     ms.Seek(0, SeekOrigin.Begin);
 
                     // Load the XML document from our memory stream.
-                    XDocument xmlDoc = XDocument.Load(ms);
-                    return (xmlDoc);
+                    return (XDocument.Load(ms));
                 }
             }
         }
