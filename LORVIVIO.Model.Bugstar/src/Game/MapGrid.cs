@@ -171,9 +171,9 @@ namespace LORVIVIO.Model.Bugstar.Game
                     {
                         // Bugs are attached to the map's project, because a grid has no project of
                         // its own.
-                        Bug b = new Bug(this.Map.Project);
-                        b.Deserialise(bugNode);
-                        bugs.Add(b);
+                        Bug bug = new Bug(this.Map.Project);
+                        bug.Deserialise(bugNode);
+                        bugs.Add(bug);
                     }
                 }
             }

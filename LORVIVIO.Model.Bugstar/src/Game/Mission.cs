@@ -388,17 +388,17 @@ namespace LORVIVIO.Model.Bugstar.Game
             // Existing checkpoints in the target are replaced, not merged.
             mission.Checkpoints.Clear();
 
-            foreach (MissionCheckpoint sc in this.Checkpoints)
+            foreach (MissionCheckpoint checkpoint in this.Checkpoints)
             {
-                IMissionCheckpoint c = new ModelMissionCheckpoint(sc.Name);
-                c.ProjectedAttempts = sc.ProjectedAttempts;
-                c.ProjectedAttemptsMin = sc.ProjectedAttemptsMin;
-                c.ProjectedAttemptsMax = sc.ProjectedAttemptsMax;
-                c.InBugstar = true;
+                IMissionCheckpoint modelCheckpoint = new ModelMissionCheckpoint(checkpoint.Name);
+                modelCheckpoint.ProjectedAttempts = checkpoint.ProjectedAttempts;
+                modelCheckpoint.ProjectedAttemptsMin = checkpoint.ProjectedAttemptsMin;
+                modelCheckpoint.ProjectedAttemptsMax = checkpoint.ProjectedAttemptsMax;
+                modelCheckpoint.InBugstar = true;
                 // Index takes the checkpoint ordering, which Deserialise has checked to be 0..n-1
                 // and sorted.
-                c.Index = sc.Ordering;
-                mission.Checkpoints.Add(c);
+                modelCheckpoint.Index = checkpoint.Ordering;
+                mission.Checkpoints.Add(modelCheckpoint);
             }
         }
         #endregion // Controller Methods

@@ -325,10 +325,10 @@ namespace LORVIVIO.Model.Bugstar.Organisation
                     if (null != s)
                     {
                         // Deserialise the Stream into an XmlDocument.
-                        XmlDocument projectsDoc = new XmlDocument();
-                        projectsDoc.Load(s);
+                        XmlDocument teamsDoc = new XmlDocument();
+                        teamsDoc.Load(s);
 
-                        XmlNodeList nodes = projectsDoc.SelectNodes("/teams/team");
+                        XmlNodeList nodes = teamsDoc.SelectNodes("/teams/team");
                         foreach (XmlNode node in nodes)
                         {
                             Team team = new Team(this);
@@ -367,10 +367,10 @@ namespace LORVIVIO.Model.Bugstar.Organisation
                     if (null != s)
                     {
                         // Deserialise the Stream into an XmlDocument.
-                        XmlDocument projectsDoc = new XmlDocument();
-                        projectsDoc.Load(s);
+                        XmlDocument usersDoc = new XmlDocument();
+                        usersDoc.Load(s);
 
-                        XmlNodeList userNodes = projectsDoc.SelectNodes("/users/user");
+                        XmlNodeList userNodes = usersDoc.SelectNodes("/users/user");
                         foreach (XmlNode userNode in userNodes)
                         {
                             User user = new User(this);
@@ -410,15 +410,15 @@ namespace LORVIVIO.Model.Bugstar.Organisation
                     if (null != s)
                     {
                         // Deserialise the Stream into an XmlDocument.
-                        XmlDocument projectsDoc = new XmlDocument();
-                        projectsDoc.Load(s);
+                        XmlDocument mapsDoc = new XmlDocument();
+                        mapsDoc.Load(s);
 
                         // The variable names say user, but these nodes are map elements.
-                        XmlNodeList userNodes = projectsDoc.SelectNodes("/maps/map");
-                        foreach (XmlNode userNode in userNodes)
+                        XmlNodeList mapNodes = mapsDoc.SelectNodes("/maps/map");
+                        foreach (XmlNode mapNode in mapNodes)
                         {
                             Game.Map map = new Game.Map(this);
-                            map.Deserialise(userNode);
+                            map.Deserialise(mapNode);
                             results.Add(map);
                         }
                     }
@@ -531,10 +531,10 @@ namespace LORVIVIO.Model.Bugstar.Organisation
                     if (null != s)
                     {
                         // Deserialise the Stream into an XmlDocument.
-                        XmlDocument missionsDoc = new XmlDocument();
-                        missionsDoc.Load(s);
+                        XmlDocument componentsDoc = new XmlDocument();
+                        componentsDoc.Load(s);
 
-                        XmlNodeList componentNodes = missionsDoc.SelectNodes("/components/component");
+                        XmlNodeList componentNodes = componentsDoc.SelectNodes("/components/component");
                         foreach (XmlNode componentNode in componentNodes)
                         {
                             Component component = new Component(this);
@@ -573,8 +573,8 @@ namespace LORVIVIO.Model.Bugstar.Organisation
                         // The XmlSerializer reads the whole list in one step, so a single bad item
                         // fails the whole list and leaves it empty.
                         XmlSerializer serialiser = new XmlSerializer(typeof(EnumObjectList<Common.Category>));
-                        EnumObjectList<Category> list = (EnumObjectList<Category>)serialiser.Deserialize(s);
-                        results.AddRange(list.Items);
+                        EnumObjectList<Category> categories = (EnumObjectList<Category>)serialiser.Deserialize(s);
+                        results.AddRange(categories.Items);
                     }
                 }
             }
@@ -604,8 +604,8 @@ namespace LORVIVIO.Model.Bugstar.Organisation
                         XmlSerializer serialiser = new XmlSerializer(typeof(EnumObjectList<Common.Priority>));
                         // Any deserialisation failure is caught below, so callers get an empty
                         // list rather than a partial one.
-                        EnumObjectList<Common.Priority> list = (EnumObjectList<Common.Priority>)serialiser.Deserialize(s);
-                        results.AddRange(list.Items);
+                        EnumObjectList<Common.Priority> priorities = (EnumObjectList<Common.Priority>)serialiser.Deserialize(s);
+                        results.AddRange(priorities.Items);
                     }
                 }
             }
