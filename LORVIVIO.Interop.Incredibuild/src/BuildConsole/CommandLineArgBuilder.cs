@@ -151,11 +151,11 @@ namespace LORVIVIO.Interop.Incredibuild.BuildConsole
                 StringBuilder sbConfig = new StringBuilder();
                 var platforms = Platform.Split(new char[] { ';', ',' });
                 var configs = BuildConfig.Split(new char[] { ';', ',' });
-                foreach (var p in platforms)
+                foreach (var platform in platforms)
                 {
-                    foreach (var b in configs)
+                    foreach (var config in configs)
                     {
-                        sbConfig.Append(b + "|" + p + ",");
+                        sbConfig.Append(config + "|" + platform + ",");
                     }
                 }
 
