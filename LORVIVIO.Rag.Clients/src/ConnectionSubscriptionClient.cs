@@ -32,7 +32,7 @@ namespace LORVIVIO.Rag.Clients
         /// </summary>
         public void Subscribe()
         {
-            ((ISubscriptionService)this.Channel).Subscribe();
+            this.Channel.Subscribe();
         }
 
         /// <summary>
@@ -40,7 +40,7 @@ namespace LORVIVIO.Rag.Clients
         /// </summary>
         public void Unsubscribe()
         {
-            ((ISubscriptionService)this.Channel).Unsubscribe();
+            this.Channel.Unsubscribe();
         }
 
         #endregion // ISubscriptionService Interface Methods

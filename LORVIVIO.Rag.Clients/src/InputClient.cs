@@ -33,7 +33,7 @@ namespace LORVIVIO.Rag.Clients
         /// <param name="key"></param>
         public void QueueKeyboardEvent(KeyboardEvent evt, Key key)
         {
-            ((IInputService)Channel).QueueKeyboardEvent(evt, key);
+            Channel.QueueKeyboardEvent(evt, key);
         }
 
         /// <summary>
@@ -47,7 +47,7 @@ namespace LORVIVIO.Rag.Clients
         /// <param name="height">The monitors height.</param>
         public void QueueMouseEvent(MouseEvent evt, double x, double y, int wheelDelta, double width, double height)
         {
-            ((IInputService)Channel).QueueMouseEvent(evt, x, y, wheelDelta, width, height);
+            Channel.QueueMouseEvent(evt, x, y, wheelDelta, width, height);
         }
 
         /// <summary>
@@ -59,8 +59,8 @@ namespace LORVIVIO.Rag.Clients
         public Task QueueKeyboardEventAsync(KeyboardEvent evt, Key key)
         {
             // Channel is typed as IInputClient, which carries these Task-returning calls. The
-            // synchronous methods above reach IInputService by casting the same channel, so the
-            // channel has to implement both contracts.
+            // synchronous methods above call the IInputService members it inherits on the same
+            // channel, so the channel has to implement both contracts.
             return (Channel.QueueKeyboardEventAsync(evt, key));
         }
 
