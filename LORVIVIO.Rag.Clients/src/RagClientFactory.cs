@@ -153,7 +153,7 @@ namespace LORVIVIO.Rag.Clients
         {
             // Game services sit on the connection's own ServicesPort at its RagProxyIP, not on the
             // proxy's fixed port.
-            EndpointAddress endpointAddress = CreateRagServiceEndpointAddress(connection.RagProxyIP, connection.ServicesPort, "WidgetService"); ;
+            EndpointAddress endpointAddress = CreateRagServiceEndpointAddress(connection.RagProxyIP, connection.ServicesPort, "WidgetService");
             return (new WidgetClient(CreateDefaultBinding(connection.RagProxyIP), endpointAddress));
         }
         #endregion // WidgetService
@@ -167,7 +167,7 @@ namespace LORVIVIO.Rag.Clients
         /// <returns>A new console client binded to the specified game connection.</returns>
         public static ConsoleClient CreateConsoleClient(GameConnection connection)
         {
-            EndpointAddress endpointAddress = CreateRagServiceEndpointAddress(connection.RagProxyIP, connection.ServicesPort, "ConsoleService"); ;
+            EndpointAddress endpointAddress = CreateRagServiceEndpointAddress(connection.RagProxyIP, connection.ServicesPort, "ConsoleService");
             return (new ConsoleClient(CreateDefaultBinding(connection.RagProxyIP), endpointAddress));
         }
         #endregion // ConsoleService
@@ -181,7 +181,7 @@ namespace LORVIVIO.Rag.Clients
         /// <returns>A new input client binded to the specified game connection.</returns>
         public static InputClient CreateInputClient(GameConnection connection)
         {
-            EndpointAddress endpointAddress = CreateRagServiceEndpointAddress(connection.RagProxyIP, connection.ServicesPort, "InputService"); ;
+            EndpointAddress endpointAddress = CreateRagServiceEndpointAddress(connection.RagProxyIP, connection.ServicesPort, "InputService");
             return (new InputClient(CreateDefaultBinding(connection.RagProxyIP), endpointAddress));
         }
         #endregion // InputService
