@@ -122,7 +122,7 @@ namespace LORVIVIO.GraphML
         /// <param name="reader">XML reader</param>
         private void ParseNodeAttributes(XmlReader reader)
         {
-            SetID(reader.GetAttribute("id"));
+            SetID(reader.GetAttribute(Xml.ATTR_ELEMENT_ID));
         }
         #endregion // XmlReader Methods
     }
