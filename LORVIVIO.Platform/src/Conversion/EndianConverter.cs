@@ -114,7 +114,7 @@ namespace LORVIVIO.Platform.Conversion
         public static ulong SwapUInt64(ulong v)
         {
             // Example: 0x0102030405060708 becomes 0x0807060504030201.
-            return (ulong)(((SwapUInt32((uint)v) & 0xFFFFFFFFUL) << 32) | ((SwapUInt32((uint)(v >> 32)) & 0xFFFFFFFFUL)));
+            return ((SwapUInt32((uint)v) & 0xFFFFFFFFUL) << 32) | (SwapUInt32((uint)(v >> 32)) & 0xFFFFFFFFUL);
         }
     }
 }
