@@ -168,11 +168,11 @@ namespace LORVIVIO.Editor.Controls.Dock.Document
             base.OnContentChanged(oldContent, newContent);
             // Copy to a local so the handler list cannot change between the null check and the
             // call.
-            EventHandler<SpinnerValueChangedEventArgs<object>> clone =
+            EventHandler<SpinnerValueChangedEventArgs<object>> handler =
                 ContentChanged;
-            if (clone != null)
+            if (handler != null)
             {
-                clone(this, new SpinnerValueChangedEventArgs<object>(oldContent, newContent));
+                handler(this, new SpinnerValueChangedEventArgs<object>(oldContent, newContent));
             }
         }
 
@@ -394,13 +394,13 @@ namespace LORVIVIO.Editor.Controls.Dock.Document
                     return;
                 }
 
-                int totalTabs = panel.VisibleTabs;
-                int visibleindex = panel.FirstVisibleTab;
+                int visibleTabs = panel.VisibleTabs;
+                int firstVisibleTab = panel.FirstVisibleTab;
                 int index = parent.ItemContainerGenerator.IndexFromContainer(this);
                 // index + 1 equal to FirstVisibleTab + VisibleTabs means this is the last visible
                 // tab. With first 2 and 4 visible, indices 2 to 5 show, and index 5 gives 6 == 6,
                 // so the tab is not moved.
-                if (index + 1 != visibleindex + totalTabs && DockingCommands.MoveItemRight.CanExecute(null, this))
+                if (index + 1 != firstVisibleTab + visibleTabs && DockingCommands.MoveItemRight.CanExecute(null, this))
                 {
                     DockingCommands.MoveItemRight.Execute(null, this);
                     _changedPositionWhileDragging = true;
@@ -425,12 +425,12 @@ namespace LORVIVIO.Editor.Controls.Dock.Document
             // opposite side stays disarmed until it comes back inside.
             if (!_previouslyDraggingWithin && _changedPositionWhileDragging)
             {
-                bool dragginForward = position.X > _dragBoundary.ActualWidth;
-                if (dragginForward && _previouslyDraggingForward)
+                bool draggingForward = position.X > _dragBoundary.ActualWidth;
+                if (draggingForward && _previouslyDraggingForward)
                 {
                     _previouslyDraggingWithin = true;
                 }
-                else if (!dragginForward && !_previouslyDraggingForward)
+                else if (!draggingForward && !_previouslyDraggingForward)
                 {
                     _previouslyDraggingWithin = true;
                 }

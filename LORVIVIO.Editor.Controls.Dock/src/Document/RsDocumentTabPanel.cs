@@ -244,7 +244,7 @@ namespace LORVIVIO.Editor.Controls.Dock.Document
         [SuppressMessage("Microsoft.Maintainability", "CA1502:AvoidExcessiveComplexity", Justification = "The code in reality isn't to complex it is just poorly documented.")]
         protected override Size ArrangeOverride(Size finalSize)
         {
-            int id = 0;
+            int selectedIndex = 0;
             bool selectedBeforeFirst = false;
             bool selectedAfterLast = false;
             bool selectedVisible = false;
@@ -268,11 +268,11 @@ namespace LORVIVIO.Editor.Controls.Dock.Document
                     }
                     else if (visible)
                     {
-                        double test = xOffset + itemWidth;
+                        double itemEnd = xOffset + itemWidth;
                         // xOffset includes tabs that are already hidden, so once one tab
                         // overflows, every later tab does too. The tolerance keeps a tab that ends
                         // at 300.000004 in a 300-wide panel visible.
-                        visible = !IsSignificantlyGreater(finalSize.Width, test);
+                        visible = !IsSignificantlyGreater(finalSize.Width, itemEnd);
                     }
                 }
 
@@ -295,7 +295,7 @@ namespace LORVIVIO.Editor.Controls.Dock.Document
                 if (tabTarget != null && tabTarget.IsSelected)
                 {
                     selectedVisible = true;
-                    id = i;
+                    selectedIndex = i;
                     selectedAfterLast = !visible;
                     selectedBeforeFirst = i < FirstVisibleTab;
                 }
@@ -320,7 +320,7 @@ namespace LORVIVIO.Editor.Controls.Dock.Document
                     {
                         // The selected tab lies before the visible range, so it becomes the first
                         // visible tab.
-                        FirstVisibleTab = id;
+                        FirstVisibleTab = selectedIndex;
                         InvalidateMeasure();
                     }
 
@@ -335,7 +335,7 @@ namespace LORVIVIO.Editor.Controls.Dock.Document
                         // fit. For example, with a width of 300 and tabs 4, 3 and 2 at widths 120,
                         // 100 and 90, the space left goes 180, 80, then -10 at tab 2. So
                         // FirstVisibleTab becomes 3. If all tabs fit, it stays 0.
-                        for (int i = id; i >= 0; i--)
+                        for (int i = selectedIndex; i >= 0; i--)
                         {
                             UIElement item = children[i];
                             space -= item.DesiredSize.Width;
