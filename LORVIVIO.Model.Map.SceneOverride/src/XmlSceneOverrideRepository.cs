@@ -173,17 +173,17 @@ namespace LORVIVIO.Model.Map.SceneOverride
             Dictionary<EntityKey, LODOverrideRecord> records = LoadLODOverrideRecords();
             // The key is derived from the record, so the record's ContentId, Guid and Hash decide
             // which entry is created or replaced.
-            EntityKey edk = new EntityKey(record.ContentId, record.Guid, record.Hash);
-            if (records.ContainsKey(edk))
+            EntityKey entityKey = new EntityKey(record.ContentId, record.Guid, record.Hash);
+            if (records.ContainsKey(entityKey))
             {
-                records[edk] = record;
+                records[entityKey] = record;
             }
             else
             {
-                records.Add(edk, record);
+                records.Add(entityKey, record);
             }
             SaveLODOverrideRecords(records);
-            return (edk);
+            return (entityKey);
         }
 
         /// <summary>
@@ -195,19 +195,19 @@ namespace LORVIVIO.Model.Map.SceneOverride
             IEnumerable<LODOverrideRecord> recordsToUpdate)
         {
             Dictionary<EntityKey, LODOverrideRecord> records = LoadLODOverrideRecords();
-            List<EntityKey> edks = new List<EntityKey>();
-            EntityKey edk;
+            List<EntityKey> entityKeys = new List<EntityKey>();
+            EntityKey entityKey;
             // The file is read once before the loop and written once after it, so a batch costs
             // one load and one save however many records it holds. An empty batch still rewrites
             // the file.
             foreach (LODOverrideRecord record in recordsToUpdate)
             {
-                edk = new EntityKey(record.ContentId, record.Guid, record.Hash);
+                entityKey = new EntityKey(record.ContentId, record.Guid, record.Hash);
                 // The batch keeps an existing record object and edits it, while the single-record
                 // CreateOrUpdateLODOverride replaces it outright. If the same key appears twice in
                 // one batch and the first was new, the second edits the caller's first record
                 // object, since that object is now the stored value.
-                if (records.ContainsKey(edk))
+                if (records.ContainsKey(entityKey))
                 {
                     // A Distance or ChildDistance of -1.0 means "leave the stored value as it is",
                     // so a batch can change one distance without touching the other. Only these
@@ -215,20 +215,20 @@ namespace LORVIVIO.Model.Map.SceneOverride
                     // and submit time from the incoming record are ignored. A new record is added
                     // whole, including any -1.0 values it carries.
                     if (record.Distance != -1.0f)
-                        records[edk].Distance = record.Distance;
+                        records[entityKey].Distance = record.Distance;
                     if (record.ChildDistance != -1.0f)
-                        records[edk].ChildDistance = record.ChildDistance;
+                        records[entityKey].ChildDistance = record.ChildDistance;
                 }
                 else
                 {
-                    records.Add(edk, record);
+                    records.Add(entityKey, record);
                 }
                 // The returned list has one key per input record in input order, so a key given
                 // twice in the batch is returned twice.
-                edks.Add(edk);
+                entityKeys.Add(entityKey);
             }
             SaveLODOverrideRecords(records);
-            return (edks);
+            return (entityKeys);
         }
 
         /// <summary>
@@ -241,17 +241,17 @@ namespace LORVIVIO.Model.Map.SceneOverride
             // An existing delete record with the same key is replaced whole; there is no field
             // merge.
             Dictionary<EntityKey, EntityDeleteRecord> records = LoadEntityDeleteRecords();
-            EntityKey edk = new EntityKey(record.ContentId, record.Guid, record.Hash);
-            if (records.ContainsKey(edk))
+            EntityKey entityKey = new EntityKey(record.ContentId, record.Guid, record.Hash);
+            if (records.ContainsKey(entityKey))
             {
-                records[edk] = record;
+                records[entityKey] = record;
             }
             else
             {
-                records.Add(edk, record);
+                records.Add(entityKey, record);
             }
             SaveEntityDeleteRecords(records);
-            return (edk);
+            return (entityKey);
         }
 
         /// <summary>
@@ -263,25 +263,25 @@ namespace LORVIVIO.Model.Map.SceneOverride
             IEnumerable<EntityDeleteRecord> recordsToUpdate)
         {
             Dictionary<EntityKey, EntityDeleteRecord> records = LoadEntityDeleteRecords();
-            List<EntityKey> edks = new List<EntityKey>();
-            EntityKey edk;
+            List<EntityKey> entityKeys = new List<EntityKey>();
+            EntityKey entityKey;
             foreach (EntityDeleteRecord record in recordsToUpdate)
             {
-                edk = new EntityKey(record.ContentId, record.Guid, record.Hash);
+                entityKey = new EntityKey(record.ContentId, record.Guid, record.Hash);
                 // Within a batch, a key given more than once is kept with its last record, and the
                 // returned list repeats that key.
-                if (records.ContainsKey(edk))
+                if (records.ContainsKey(entityKey))
                 {
-                    records[edk] = record;
+                    records[entityKey] = record;
                 }
                 else
                 {
-                    records.Add(edk, record);
+                    records.Add(entityKey, record);
                 }
-                edks.Add(edk);
+                entityKeys.Add(entityKey);
             }
             SaveEntityDeleteRecords(records);
-            return (edks);
+            return (entityKeys);
         }
 
         /// <summary>
@@ -292,17 +292,17 @@ namespace LORVIVIO.Model.Map.SceneOverride
         public EntityKey CreateOrUpdateAttributeOverride(AttributeOverrideRecord record)
         {
             Dictionary<EntityKey, AttributeOverrideRecord> records = LoadAttributeOverrideRecords();
-            EntityKey edk = new EntityKey(record.ContentId, record.Guid, record.Hash);
-            if (records.ContainsKey(edk))
+            EntityKey entityKey = new EntityKey(record.ContentId, record.Guid, record.Hash);
+            if (records.ContainsKey(entityKey))
             {
-                records[edk] = record;
+                records[entityKey] = record;
             }
             else
             {
-                records.Add(edk, record);
+                records.Add(entityKey, record);
             }
             SaveAttributeOverrideRecords(records);
-            return (edk);
+            return (entityKey);
         }
 
         /// <summary>
@@ -314,23 +314,23 @@ namespace LORVIVIO.Model.Map.SceneOverride
             IEnumerable<AttributeOverrideRecord> recordsToUpdate)
         {
             Dictionary<EntityKey, AttributeOverrideRecord> records = LoadAttributeOverrideRecords();
-            List<EntityKey> edks = new List<EntityKey>();
-            EntityKey edk;
+            List<EntityKey> entityKeys = new List<EntityKey>();
+            EntityKey entityKey;
             foreach (AttributeOverrideRecord record in recordsToUpdate)
             {
-                edk = new EntityKey(record.ContentId, record.Guid, record.Hash);
-                if (records.ContainsKey(edk))
+                entityKey = new EntityKey(record.ContentId, record.Guid, record.Hash);
+                if (records.ContainsKey(entityKey))
                 {
-                    records[edk] = record;
+                    records[entityKey] = record;
                 }
                 else
                 {
-                    records.Add(edk, record);
+                    records.Add(entityKey, record);
                 }
-                edks.Add(edk);
+                entityKeys.Add(entityKey);
             }
             SaveAttributeOverrideRecords(records);
-            return (edks);
+            return (entityKeys);
         }
 
         /// <summary>
