@@ -229,13 +229,13 @@ namespace LORVIVIO.Automation.ViewModel
             RefreshServicesAsync();
             // Unlike _bugstarUsers, _bugstarConfig might be set to a default value when using automated logging tasks, so
             // the default constructor of BugstarConnection can't be used.
-            BugstarConnection bc = new BugstarConnection(bugstarConfig.RESTService, bugstarConfig.AttachmentService);
+            BugstarConnection connection = new BugstarConnection(bugstarConfig.RESTService, bugstarConfig.AttachmentService);
             // The project users are loaded synchronously during construction, so the data context
             // is not created until the login and user lookup have returned; a failure there throws
             // out of the constructor.
-            bc.Login(_bugstarConfig.ReadOnlyUsername, _bugstarConfig.ReadOnlyPassword, String.Empty);
-            Project p = Project.GetProjectById(bc, _bugstarConfig.ProjectId);
-            _bugstarUsers = p.Users;
+            connection.Login(_bugstarConfig.ReadOnlyUsername, _bugstarConfig.ReadOnlyPassword, String.Empty);
+            Project project = Project.GetProjectById(connection, _bugstarConfig.ProjectId);
+            _bugstarUsers = project.Users;
         }
         #endregion // Constructor(s)
 

@@ -140,17 +140,17 @@ namespace LORVIVIO.Automation.ViewModel
             // Get the changelist uri if this is a changelist trigger
             if (_job.Trigger is ChangelistTrigger)
             {
-                ChangelistTrigger x = (ChangelistTrigger)Trigger;
+                ChangelistTrigger changelistTrigger = (ChangelistTrigger)Trigger;
                 Uri uri = new Uri(String.Format("http://{0}", _config.CurrentStudio.PerforceSwarmServer));
                 // The changelist number is appended straight after the server address built from
                 // the Uri, with the query "?ac=10" added.
-                this.ChangelistUri = String.Format("{0}{1}?ac=10", uri, x.Changelist);
-                trigger_username = x.Username;
+                this.ChangelistUri = String.Format("{0}{1}?ac=10", uri, changelistTrigger.Changelist);
+                trigger_username = changelistTrigger.Username;
             }
             else if (_job.Trigger is UserRequestTrigger)
             {
-                UserRequestTrigger x = (UserRequestTrigger)Trigger;
-                trigger_username = x.Username;
+                UserRequestTrigger userRequestTrigger = (UserRequestTrigger)Trigger;
+                trigger_username = userRequestTrigger.Username;
             }
 
             // Case-sensitive comparison with the Windows user name.
