@@ -297,7 +297,6 @@ namespace LORVIVIO.Automation.ViewModel
             IEnumerable<TaskStatus> taskStatus = null;
             // successful, clientStatus and taskStatus are written inside the background task and
             // read only after the await below, so the await orders the writes before the reads.
-            Task allCompleteTask;
 
             // Step 1: Spawn a task that pulls the required data from the automation service.
             Task queryTask =
@@ -337,8 +336,7 @@ namespace LORVIVIO.Automation.ViewModel
                 );
             // WhenAll over a single task is equivalent to awaiting queryTask directly; the wrapper
             // is kept so further query tasks can be added to the array.
-            allCompleteTask = Task.WhenAll(new[] { queryTask });
-            await allCompleteTask;
+            await Task.WhenAll(new[] { queryTask });
 
             // Set after the query task has finished, so the flag always reflects the outcome of
             // this refresh; when the query threw, the exception was swallowed and successful stays
@@ -377,8 +375,7 @@ namespace LORVIVIO.Automation.ViewModel
                 Task.Factory.StartNew<IEnumerable<ClientViewModel>>(
                     RebuildClientViewModels, clientStatus
                 );
-            Task allCompleteTask = Task.WhenAll(new Task[] { jobTask, clientTask });
-            await allCompleteTask;
+            await Task.WhenAll(new Task[] { jobTask, clientTask });
 
             // Both collections are replaced as whole new instances rather than edited in place, so
             // the setters fire property change notifications and recompute HasJobs and HasClients.

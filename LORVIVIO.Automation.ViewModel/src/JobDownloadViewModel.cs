@@ -209,8 +209,7 @@ namespace LORVIVIO.Automation.ViewModel
                 });
 
             // Waiting on a single task; the bool result is not passed back to the caller.
-            Task<bool[]> awaitable = Task.WhenAll(pending_task);
-            await awaitable;
+            await Task.WhenAll(pending_task);
         }
 
         public void OpenLogInViewer()
@@ -263,8 +262,7 @@ namespace LORVIVIO.Automation.ViewModel
                     return ret;
                 });
 
-                Task<bool[]> awaitable = Task.WhenAll(pending_task);
-                await awaitable;
+                await Task.WhenAll(pending_task);
             }
             else if (!job.Role.HasFlag(CapabilityType.CutsceneConvert) && !job.Role.HasFlag(CapabilityType.MetadataConvert))
             {
