@@ -64,11 +64,11 @@ namespace LORVIVIO.Services.Persistence
             // TransactionalService looks up.
             foreach (ChannelDispatcher dispatcher in serviceHostBase.ChannelDispatchers)
             {
-                foreach (EndpointDispatcher instance in dispatcher.Endpoints)
+                foreach (EndpointDispatcher endpoint in dispatcher.Endpoints)
                 {
                     // A separate initializer is added per endpoint, but they all wrap the same
                     // _factory.
-                    instance.DispatchRuntime.InstanceContextInitializers.Add(new TransactionalServiceContextInitializer(_factory));
+                    endpoint.DispatchRuntime.InstanceContextInitializers.Add(new TransactionalServiceContextInitializer(_factory));
                 }
             }
         }
