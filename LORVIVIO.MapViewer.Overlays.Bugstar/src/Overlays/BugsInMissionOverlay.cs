@@ -115,18 +115,18 @@ namespace LORVIVIO.MapViewer.Overlays.Bugstar.Overlays
             UpdateMissions();
 
             // A missing element fails the whole load. An unknown name only logs a warning.
-            XElement searchElement = settingsElement.Element("Mission");
-            if (searchElement == null)
+            XElement missionElement = settingsElement.Element("Mission");
+            if (missionElement == null)
             {
                 throw new OverlayTemplateFormatException("Mission");
             }
 
             // Names must match exactly, and the first wins on repeats. The field is set directly,
             // so loading records no undo step.
-            _selectedMission = _missions.FirstOrDefault(item => item.Name == searchElement.Value);
+            _selectedMission = _missions.FirstOrDefault(item => item.Name == missionElement.Value);
             if (_selectedMission == null)
             {
-                log.Warning("The '{0}' mission can't be found in the list returned from bugstar.  Clearing the selected mission and continuing load.", searchElement.Value);
+                log.Warning("The '{0}' mission can't be found in the list returned from bugstar.  Clearing the selected mission and continuing load.", missionElement.Value);
             }
 
             // Runs even when nothing matched, which leaves the overlay empty.
