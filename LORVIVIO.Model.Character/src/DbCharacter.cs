@@ -100,10 +100,10 @@ namespace LORVIVIO.Model.Character
                 // Value throws when the bundle's platform is null, which aborts the rest of the
                 // load.
                 LORVIVIO.Platform.Platform platform = platformBundle.Platform.Value;
-                CharacterPlatformStat platFormStat = new CharacterPlatformStat(platform, platformBundle.PhysicalSize, platformBundle.VirtualSize);
+                CharacterPlatformStat platformStat = new CharacterPlatformStat(platform, platformBundle.PhysicalSize, platformBundle.VirtualSize);
                 // Add throws on a second bundle for the same platform, leaving the dictionary
                 // partly filled.
-                this.PlatformStats.Add(platform, platFormStat);
+                this.PlatformStats.Add(platform, platformStat);
             }
             #endregion
         }

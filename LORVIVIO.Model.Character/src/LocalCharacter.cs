@@ -173,8 +173,8 @@ namespace LORVIVIO.Model.Character
                     if (physicalSize != 0 && virtualSize != 0)
                     {
                         // Create the platform stat and add it to the asset
-                        CharacterPlatformStat platFormStat = new CharacterPlatformStat(packfilePair.Key, physicalSize, virtualSize);
-                        this.PlatformStats.Add(packfilePair.Key, platFormStat);
+                        CharacterPlatformStat platformStat = new CharacterPlatformStat(packfilePair.Key, physicalSize, virtualSize);
+                        this.PlatformStats.Add(packfilePair.Key, platformStat);
                     }
                 }
             }
@@ -210,8 +210,8 @@ namespace LORVIVIO.Model.Character
                     if (physicalSize != 0 && virtualSize != 0)
                     {
                         // Create the platform stat and add it to the asset
-                        CharacterPlatformStat platFormStat = new CharacterPlatformStat(packfilePair.Key, physicalSize, virtualSize);
-                        this.PlatformStats.Add(packfilePair.Key, platFormStat);
+                        CharacterPlatformStat platformStat = new CharacterPlatformStat(packfilePair.Key, physicalSize, virtualSize);
+                        this.PlatformStats.Add(packfilePair.Key, platformStat);
                     }
                 }
             }
@@ -326,7 +326,7 @@ namespace LORVIVIO.Model.Character
             {
                 // The first root whose subtree holds the skeleton root is used, searched
                 // depth-first.
-                TargetObjectDef skeleton = this.FindSkeletion(child);
+                TargetObjectDef skeleton = this.FindSkeleton(child);
                 if (skeleton != null)
                 {
                     skeletonObject = skeleton;
@@ -352,7 +352,7 @@ namespace LORVIVIO.Model.Character
         /// <summary>
         /// Depth-first search for the object named SKEL_ROOT; returns null when none exists.
         /// </summary>
-        private TargetObjectDef FindSkeletion(TargetObjectDef root)
+        private TargetObjectDef FindSkeleton(TargetObjectDef root)
         {
             if (root.Name == SkeletonName)
             {
@@ -361,7 +361,7 @@ namespace LORVIVIO.Model.Character
 
             foreach (TargetObjectDef child in root.Children)
             {
-                TargetObjectDef skeleton = FindSkeletion(child);
+                TargetObjectDef skeleton = FindSkeleton(child);
                 if (skeleton != null)
                 {
                     return skeleton;

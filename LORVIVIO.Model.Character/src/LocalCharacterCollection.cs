@@ -16,7 +16,7 @@ namespace LORVIVIO.Model.Character
     public class LocalCharacterCollection : CharacterCollectionBase
     {
         #region Private member data
-        private ConfigGameView m_gv;
+        private ConfigGameView m_gameView;
         private IConfig m_config;
         #endregion
 
@@ -28,11 +28,11 @@ namespace LORVIVIO.Model.Character
         {
             get
             {
-                if (m_gv == null)
+                if (m_gameView == null)
                 {
-                    m_gv = new ConfigGameView();
+                    m_gameView = new ConfigGameView();
                 }
-                return m_gv;
+                return m_gameView;
             }
         }
 
@@ -169,9 +169,9 @@ namespace LORVIVIO.Model.Character
         {
             base.Dispose();
             // The config created lazily above is not disposed here, only the game view.
-            if (m_gv != null)
+            if (m_gameView != null)
             {
-                m_gv.Dispose();
+                m_gameView.Dispose();
             }
         }
         #endregion

@@ -86,10 +86,10 @@ namespace LORVIVIO.Model.Character.Game
                 List<StructureTunable> pedTunables = new List<StructureTunable>();
                 foreach (StructureTunable tunable in metadata.AllMembers.OfType<StructureTunable>())
                 {
-                    StructMember sm = tunable.Definition as StructMember;
+                    StructMember member = tunable.Definition as StructMember;
                     // Only members whose definition derives from the ped init structure count as
                     // characters; other tunables in the file are ignored.
-                    if ((sm != null) && (sm.Definition != null) && (sm.Definition.IsA(pedData)))
+                    if ((member != null) && (member.Definition != null) && (member.Definition.IsA(pedData)))
                     {
                         pedTunables.Add(tunable);
                     }
