@@ -158,12 +158,12 @@ namespace LORVIVIO.Services.Statistics.Implementations
         {
             // SingleOrDefault throws if more than one row shares the GUID, so each application
             // session is assumed to have a unique one.
-            Entities.ApplicationSession app = session
+            Entities.ApplicationSession applicationSession = session
                 .QueryOver<Entities.ApplicationSession>()
                 .Where(a => a.SessionGuid == guid)
                 .SingleOrDefault();
 
-            if (app == null)
+            if (applicationSession == null)
             {
                 // The GUID goes in Data rather than the message so callers can read it without
                 // parsing text.
@@ -173,7 +173,7 @@ namespace LORVIVIO.Services.Statistics.Implementations
                 };
             }
 
-            return app;
+            return applicationSession;
         }
 
         /// <summary>
