@@ -28,7 +28,7 @@ namespace LORVIVIO.Automation.Commands
         /// The bitmap image for the <see cref="AutomationMonitorCommands.DownloadJobLog"/>
         /// command if it has already been created (otherwise null).
         /// </summary>
-        private static BitmapSource _downloadJobJog;
+        private static BitmapSource _downloadJobLog;
 
         #endregion // Static Member Data
 
@@ -68,18 +68,18 @@ namespace LORVIVIO.Automation.Commands
             // Same double-checked pattern as DownloadJobOutput, backed by a separate field.
             get
             {
-                if (_downloadJobJog == null)
+                if (_downloadJobLog == null)
                 {
                     lock (_syncRoot)
                     {
-                        if (_downloadJobJog == null)
+                        if (_downloadJobLog == null)
                         {
-                            _downloadJobJog = EnsureLoaded("UniversalLog.png");
+                            _downloadJobLog = EnsureLoaded("UniversalLog.png");
                         }
                     }
                 }
 
-                return _downloadJobJog;
+                return _downloadJobLog;
             }
         }
 
@@ -92,12 +92,12 @@ namespace LORVIVIO.Automation.Commands
         {
             // Uses this assembly's own name, so the URI keeps working if the assembly is loaded by
             // another application.
-            String assemlbyName = typeof(AutomationMonitorCommandIcons).Assembly.GetName().Name;
+            String assemblyName = typeof(AutomationMonitorCommandIcons).Assembly.GetName().Name;
             string rawUri =
                 String.Format(
                     CultureInfo.InvariantCulture,
                     "pack://application:,,,/{0};component/Resources/{1}",
-                    assemlbyName,
+                    assemblyName,
                     resourceName);
             Uri uri = new Uri(rawUri, UriKind.RelativeOrAbsolute);
             // A missing resource does not surface here, because the image is only decoded once

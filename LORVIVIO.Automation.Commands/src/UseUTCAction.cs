@@ -16,9 +16,9 @@ namespace LORVIVIO.Automation.Commands
             // The data context and every existing job view model are updated together, so their
             // UTC settings cannot differ.
             dc.UseUTC = base.IsToggled;
-            foreach (JobViewModel jvm in dc.Jobs)
+            foreach (JobViewModel jobViewModel in dc.Jobs)
             {
-                jvm.UseUTC = base.IsToggled;
+                jobViewModel.UseUTC = base.IsToggled;
             }
             // Refreshes so that jobs fetched afterwards also pick up the new setting.
             dc.RefreshAsync();
