@@ -457,20 +457,20 @@ namespace LORVIVIO.Automation.ViewModel
             // shows all queued items straight away. No duplicate check is done here;
             // CheckIfJobFilesHaveBeenDownloaded is the separate check for a job and type already
             // in the list.
-            foreach (JobViewModel j in this.SelectedJobs)
+            foreach (JobViewModel job in this.SelectedJobs)
             {
-                JobDownloadViewModel newItem = new JobDownloadViewModel(config, JobDownloadType.Log, j);
+                JobDownloadViewModel newItem = new JobDownloadViewModel(config, JobDownloadType.Log, job);
                 this.DownloadJobs.Add(newItem);
                 jobsToDownload.Add(newItem);
             }
 
             // Now we process the download jobs list.
-            foreach (JobDownloadViewModel j in jobsToDownload)
+            foreach (JobDownloadViewModel download in jobsToDownload)
             {
                 // A new task list is made per item and awaited before the next one, so downloads
                 // run one at a time in selection order rather than in parallel.
                 var tasks = new List<Task>();
-                tasks.Add(j.DownloadJobLogAsync());
+                tasks.Add(download.DownloadJobLogAsync());
                 await Task.WhenAll(tasks);
             }
         }
@@ -507,20 +507,20 @@ namespace LORVIVIO.Automation.ViewModel
             IConfig config = ConfigFactory.CreateConfig();
             // Let's populate our jobsToDownload list.
             List<JobDownloadViewModel> jobsToDownload = new List<JobDownloadViewModel>();
-            foreach (JobViewModel j in this.SelectedJobs)
+            foreach (JobViewModel job in this.SelectedJobs)
             {
-                JobDownloadViewModel newItem = new JobDownloadViewModel(config, JobDownloadType.Output, j);
+                JobDownloadViewModel newItem = new JobDownloadViewModel(config, JobDownloadType.Output, job);
                 this.DownloadJobs.Add(newItem);
                 jobsToDownload.Add(newItem);
             }
 
             // Now we process the download jobs list.
-            foreach (JobDownloadViewModel j in jobsToDownload)
+            foreach (JobDownloadViewModel download in jobsToDownload)
             {
                 // Output downloads are likewise run one at a time: each item's download completes
                 // before the next one starts.
                 var tasks = new List<Task>();
-                tasks.Add(j.DownloadOutputFilesAsync());
+                tasks.Add(download.DownloadOutputFilesAsync());
                 await Task.WhenAll(tasks);
             }
         }
@@ -554,13 +554,13 @@ namespace LORVIVIO.Automation.ViewModel
         /// <returns></returns>
         async public Task OnSkipJobs()
         {
-            foreach (JobViewModel j in this.SelectedJobs)
+            foreach (JobViewModel job in this.SelectedJobs)
             {
                 // A consumer is built per job from the job's own admin service address, so jobs
                 // from different services in one selection are each sent to the right server.
                 // SkipJob is called synchronously, one job after another.
-                AutomationAdminConsumer consumer = new AutomationAdminConsumer(j.AutomationAdminService);
-                consumer.SkipJob(j.Id);
+                AutomationAdminConsumer consumer = new AutomationAdminConsumer(job.AutomationAdminService);
+                consumer.SkipJob(job.Id);
             }
         }
 
