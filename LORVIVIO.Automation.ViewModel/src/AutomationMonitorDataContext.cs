@@ -229,13 +229,13 @@ namespace LORVIVIO.Automation.ViewModel
             RefreshServicesAsync();
             // Unlike _bugstarUsers, _bugstarConfig might be set to a default value when using automated logging tasks, so
             // the default constructor of BugstarConnection can't be used.
-            BugstarConnection bc = new BugstarConnection(bugstarConfig.RESTService, bugstarConfig.AttachmentService);
+            BugstarConnection connection = new BugstarConnection(bugstarConfig.RESTService, bugstarConfig.AttachmentService);
             // The project users are loaded synchronously during construction, so the data context
             // is not created until the login and user lookup have returned; a failure there throws
             // out of the constructor.
-            bc.Login(_bugstarConfig.ReadOnlyUsername, _bugstarConfig.ReadOnlyPassword, String.Empty);
-            Project p = Project.GetProjectById(bc, _bugstarConfig.ProjectId);
-            _bugstarUsers = p.Users;
+            connection.Login(_bugstarConfig.ReadOnlyUsername, _bugstarConfig.ReadOnlyPassword, String.Empty);
+            Project project = Project.GetProjectById(connection, _bugstarConfig.ProjectId);
+            _bugstarUsers = project.Users;
         }
         #endregion // Constructor(s)
 
@@ -297,7 +297,6 @@ namespace LORVIVIO.Automation.ViewModel
             IEnumerable<TaskStatus> taskStatus = null;
             // successful, clientStatus and taskStatus are written inside the background task and
             // read only after the await below, so the await orders the writes before the reads.
-            Task allCompleteTask;
 
             // Step 1: Spawn a task that pulls the required data from the automation service.
             Task queryTask =
@@ -337,8 +336,7 @@ namespace LORVIVIO.Automation.ViewModel
                 );
             // WhenAll over a single task is equivalent to awaiting queryTask directly; the wrapper
             // is kept so further query tasks can be added to the array.
-            allCompleteTask = Task.WhenAll(new[] { queryTask });
-            await allCompleteTask;
+            await Task.WhenAll(new[] { queryTask });
 
             // Set after the query task has finished, so the flag always reflects the outcome of
             // this refresh; when the query threw, the exception was swallowed and successful stays
@@ -377,8 +375,7 @@ namespace LORVIVIO.Automation.ViewModel
                 Task.Factory.StartNew<IEnumerable<ClientViewModel>>(
                     RebuildClientViewModels, clientStatus
                 );
-            Task allCompleteTask = Task.WhenAll(new Task[] { jobTask, clientTask });
-            await allCompleteTask;
+            await Task.WhenAll(new Task[] { jobTask, clientTask });
 
             // Both collections are replaced as whole new instances rather than edited in place, so
             // the setters fire property change notifications and recompute HasJobs and HasClients.
@@ -460,20 +457,20 @@ namespace LORVIVIO.Automation.ViewModel
             // shows all queued items straight away. No duplicate check is done here;
             // CheckIfJobFilesHaveBeenDownloaded is the separate check for a job and type already
             // in the list.
-            foreach (JobViewModel j in this.SelectedJobs)
+            foreach (JobViewModel job in this.SelectedJobs)
             {
-                JobDownloadViewModel newItem = new JobDownloadViewModel(config, JobDownloadType.Log, j);
+                JobDownloadViewModel newItem = new JobDownloadViewModel(config, JobDownloadType.Log, job);
                 this.DownloadJobs.Add(newItem);
                 jobsToDownload.Add(newItem);
             }
 
             // Now we process the download jobs list.
-            foreach (JobDownloadViewModel j in jobsToDownload)
+            foreach (JobDownloadViewModel download in jobsToDownload)
             {
                 // A new task list is made per item and awaited before the next one, so downloads
                 // run one at a time in selection order rather than in parallel.
                 var tasks = new List<Task>();
-                tasks.Add(j.DownloadJobLogAsync());
+                tasks.Add(download.DownloadJobLogAsync());
                 await Task.WhenAll(tasks);
             }
         }
@@ -510,20 +507,20 @@ namespace LORVIVIO.Automation.ViewModel
             IConfig config = ConfigFactory.CreateConfig();
             // Let's populate our jobsToDownload list.
             List<JobDownloadViewModel> jobsToDownload = new List<JobDownloadViewModel>();
-            foreach (JobViewModel j in this.SelectedJobs)
+            foreach (JobViewModel job in this.SelectedJobs)
             {
-                JobDownloadViewModel newItem = new JobDownloadViewModel(config, JobDownloadType.Output, j);
+                JobDownloadViewModel newItem = new JobDownloadViewModel(config, JobDownloadType.Output, job);
                 this.DownloadJobs.Add(newItem);
                 jobsToDownload.Add(newItem);
             }
 
             // Now we process the download jobs list.
-            foreach (JobDownloadViewModel j in jobsToDownload)
+            foreach (JobDownloadViewModel download in jobsToDownload)
             {
                 // Output downloads are likewise run one at a time: each item's download completes
                 // before the next one starts.
                 var tasks = new List<Task>();
-                tasks.Add(j.DownloadOutputFilesAsync());
+                tasks.Add(download.DownloadOutputFilesAsync());
                 await Task.WhenAll(tasks);
             }
         }
@@ -557,13 +554,13 @@ namespace LORVIVIO.Automation.ViewModel
         /// <returns></returns>
         async public Task OnSkipJobs()
         {
-            foreach (JobViewModel j in this.SelectedJobs)
+            foreach (JobViewModel job in this.SelectedJobs)
             {
                 // A consumer is built per job from the job's own admin service address, so jobs
                 // from different services in one selection are each sent to the right server.
                 // SkipJob is called synchronously, one job after another.
-                AutomationAdminConsumer consumer = new AutomationAdminConsumer(j.AutomationAdminService);
-                consumer.SkipJob(j.Id);
+                AutomationAdminConsumer consumer = new AutomationAdminConsumer(job.AutomationAdminService);
+                consumer.SkipJob(job.Id);
             }
         }
 
