@@ -289,7 +289,7 @@ namespace LORVIVIO.Pipeline.Processor.Animation.Cutscene
                     IContentNode extractionDirNode = owner.CreateDirectory(extractionDirPath, "*.*");
 
                     ProcessBuilder extractProcessBuilder = new ProcessBuilder(@"LORVIVIO.Pipeline.Processor.Animation.Common.ClipDictionaryProcessor", processors, owner);
-                    extractProcessBuilder.Inputs.Add(animScene as ContentTree.File);
+                    extractProcessBuilder.Inputs.Add(animScene);
                     extractProcessBuilder.Outputs.Add(extractionDirNode);
                     #endregion
 
@@ -306,7 +306,7 @@ namespace LORVIVIO.Pipeline.Processor.Animation.Cutscene
 
                         rebuildProcessBuilder = new ProcessBuilder(@"LORVIVIO.Pipeline.Processor.Animation.Cutscene.SliceDice", processors, owner);
                         rebuildProcessBuilder.Inputs.Add(extractionDirNode);
-                        rebuildProcessBuilder.Inputs.Add(animScene as ContentTree.File);
+                        rebuildProcessBuilder.Inputs.Add(animScene);
                         rebuildProcessBuilder.Outputs.Add(rebuildDirNode);
 
                         // If this is a concatenation add in the output of the concat processes as additional data.
@@ -349,7 +349,7 @@ namespace LORVIVIO.Pipeline.Processor.Animation.Cutscene
                     IContentNode externalMergeDirNode = owner.CreateDirectory(externalMergeDirPath, "*.*");
                     ProcessBuilder externalMergeProcessBuilder = new ProcessBuilder(@"LORVIVIO.Pipeline.Processor.Animation.Cutscene.MergeExternal", processors, owner);
                     externalMergeProcessBuilder.Inputs.Add(rebuildDirNode);
-                    externalMergeProcessBuilder.Inputs.Add(animScene as ContentTree.File);
+                    externalMergeProcessBuilder.Inputs.Add(animScene);
                     externalMergeProcessBuilder.Outputs.Add(externalMergeDirNode);
                     #endregion
 
@@ -357,7 +357,7 @@ namespace LORVIVIO.Pipeline.Processor.Animation.Cutscene
                     IContentNode subtitleDirNode = owner.CreateDirectory(subtitleDirPath, "*.*");
                     ProcessBuilder subtitleProcessBuilder = new ProcessBuilder(@"LORVIVIO.Pipeline.Processor.Animation.Cutscene.MergeSubtitles", processors, owner);
                     subtitleProcessBuilder.Inputs.Add(externalMergeDirNode);
-                    subtitleProcessBuilder.Inputs.Add(animScene as ContentTree.File);
+                    subtitleProcessBuilder.Inputs.Add(animScene);
                     subtitleProcessBuilder.Outputs.Add(subtitleDirNode);
                     #endregion
                     #region (Optional) Light Merging
@@ -422,7 +422,7 @@ namespace LORVIVIO.Pipeline.Processor.Animation.Cutscene
                     IContentNode finaliseDirNode = owner.CreateDirectory(finaliseDirPath, "*.*");
                     ProcessBuilder finaliseProcessBuilder = new ProcessBuilder(@"LORVIVIO.Pipeline.Processor.Animation.Cutscene.Finalise", processors, owner);
                     finaliseProcessBuilder.Inputs.Add(sectionDirNode);
-                    finaliseProcessBuilder.Inputs.Add(animScene as ContentTree.File);
+                    finaliseProcessBuilder.Inputs.Add(animScene);
                     finaliseProcessBuilder.Inputs.Add(rebuildDirNode);
                     finaliseProcessBuilder.Outputs.Add(finaliseDirNode);
                     #endregion

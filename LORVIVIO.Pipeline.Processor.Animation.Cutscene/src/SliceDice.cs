@@ -72,9 +72,7 @@ namespace LORVIVIO.Pipeline.Processor.Animation.Cutscene
 
             foreach (IProcess p in processes)
             {
-                // The branch is cast to IHasEnvironment directly, so a branch without it throws
-                // InvalidCastException instead of returning false.
-                XGE.ITask task = XGEUtil.GetCutsceneSliceTask(param.Log, ((IHasEnvironment)param.Branch).Environment, p, xgTool);
+                XGE.ITask task = XGEUtil.GetCutsceneSliceTask(param.Log, param.Branch.Environment, p, xgTool);
                 xgTasks.Add(task);
             }
 
