@@ -539,20 +539,20 @@ namespace LORVIVIO.Model.Weapon.Game
             // Find the WeaponAnimations map tunables.
             IEnumerable<MapTunable> tunables =
                 weaponAnimationsMeta.AllMembers.OfType<MapTunable>();
-            List<MapTunable> list = new List<MapTunable>();
+            List<MapTunable> weaponAnimationMaps = new List<MapTunable>();
             foreach (MapTunable t in tunables)
             {
                 // Only map members named exactly "WeaponAnimations" are read; each map entry
                 // becomes one animation set keyed by the map key.
                 if (String.CompareOrdinal(t.Name, "WeaponAnimations") == 0)
                 {
-                    list.Add(t);
+                    weaponAnimationMaps.Add(t);
                 }
             }
 
             // Create the weapon animation set containers
-            this._weaponAnimations = new List<GameWeaponAnimationSet>(list.Count);
-            foreach (MapTunable animsTunable in list)
+            this._weaponAnimations = new List<GameWeaponAnimationSet>(weaponAnimationMaps.Count);
+            foreach (MapTunable animsTunable in weaponAnimationMaps)
             {
                 foreach (MapItemTunable item in animsTunable.Items)
                 {
