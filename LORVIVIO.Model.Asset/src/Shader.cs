@@ -83,10 +83,10 @@ namespace LORVIVIO.Model.Asset
             // order and the number of repeats are ignored.
             if (this.Hash == other.Hash)
             {
-                bool thisContainsAllOthers = this.Textures.Except(other.Textures).Any();
-                bool otherContainsAllThis = other.Textures.Except(this.Textures).Any();
+                bool thisHasTexturesOtherLacks = this.Textures.Except(other.Textures).Any();
+                bool otherHasTexturesThisLacks = other.Textures.Except(this.Textures).Any();
 
-                if (thisContainsAllOthers || otherContainsAllThis)
+                if (thisHasTexturesOtherLacks || otherHasTexturesThisLacks)
                 {
                     return false;
                 }
