@@ -261,7 +261,7 @@ namespace LORVIVIO.Model.Asset.Level
                 FileStream imageCacheStream = new FileStream(this.GetCachedImageFilePath(cacheDir), FileMode.Create);
                 JpegBitmapEncoder encoder = new JpegBitmapEncoder();
                 encoder.QualityLevel = 100;
-                encoder.Frames.Add(BitmapFrame.Create((BitmapSource)this.Image));
+                encoder.Frames.Add(BitmapFrame.Create(this.Image));
                 encoder.Save(imageCacheStream);
                 imageCacheStream.Close();
             }
