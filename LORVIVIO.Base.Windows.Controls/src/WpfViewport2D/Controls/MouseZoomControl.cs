@@ -89,9 +89,9 @@ namespace LORVIVIO.Base.Windows.Controls.WpfViewport2D.Controls
                 // whatever value results.
                 if (e.Delta > 0)
                 {
-                    // Delta is cast to float before division so partial steps keep their fraction,
+                    // Delta is divided by the float MouseDelta, so partial steps keep their fraction,
                     // e.g. 60 / 120 * 1.0 = 0.5.
-                    float factor = (e.Delta / (float)MouseDelta) * ZoomFactorIncrease;
+                    float factor = (e.Delta / MouseDelta) * ZoomFactorIncrease;
                     float newZoom = viewport.ZoomFactor - factor;
                     viewport.ZoomFactor = newZoom;
                 }
