@@ -455,7 +455,7 @@ namespace LORVIVIO.Editor.Controls.Perforce
                         continue;
                     }
                     // This change list shows as being pending but it really isn't just yet
-                    // delete it but only if its actually empty (stops B* 1841618).
+                    // delete it but only if its actually empty.
                     if (cl.Files.Count > 0 || cl.Shelved)
                     {
                         continue;
@@ -1130,7 +1130,7 @@ namespace LORVIVIO.Editor.Controls.Perforce
                 }
 
                 // This change list shows as being pending but it really isn't just yet
-                // delete it but only if its actually empty (stops B* 1841618).
+                // delete it but only if its actually empty.
                 if (changelist.Files.Count > 0 || changelist.Shelved)
                 {
                     return;
