@@ -731,8 +731,6 @@ namespace LORVIVIO.Editor.Controls.Perforce
             var ErrorList = new List<string>();
             var InformationalList = new List<string>();
 
-            CLAndErrorReportObject ReturnObject;
-
             
             using (P4 perforce = new P4(PasswordLogin, this.CommandTimeout))
             {
@@ -816,8 +814,7 @@ namespace LORVIVIO.Editor.Controls.Perforce
                 if (!InformationalList.Contains(Error.Info))
                     InformationalList.Add(Error.Info);
             }
-            ReturnObject = new CLAndErrorReportObject(ErrorList, InformationalList, ReturnInt);
-            return ReturnObject;
+            return new CLAndErrorReportObject(ErrorList, InformationalList, ReturnInt);
         }
 
         /// <summary>
