@@ -188,14 +188,14 @@ namespace LORVIVIO.Editor.Controls.Perforce
                 {
         
 
-                    var userResponse = RsMessageBox.Show(
+                    RsMessageBox.Show(
                       e.Message.ToString(), "P4Error", MessageBoxButton.OK, MessageBoxImage.Warning);
                     System.Console.WriteLine(e.Message.ToString());
 
                 }
                 catch (Exception e)
                 {
-                    var userResponse = RsMessageBox.Show(
+                    RsMessageBox.Show(
                       e.Message.ToString(), "P4Error", MessageBoxButton.OK, MessageBoxImage.Warning);
                     System.Console.WriteLine(e.Message.ToString());
                 }
