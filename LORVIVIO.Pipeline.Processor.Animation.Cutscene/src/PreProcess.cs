@@ -1172,7 +1172,7 @@ namespace LORVIVIO.Pipeline.Processor.Animation.Cutscene
 
                                     string clipDictionaryPath = Path.Combine(concatDir, "concat_clipdictionary", filter);
                                     ProcessBuilder clipDictionaryBuilder = null;
-                                    if ((bool)useClipXml)
+                                    if (useClipXml)
                                     {
                                         IContentNode clipDictionaryDirNode = owner.CreateDirectory(clipDictionaryPath, "*.*");
 
@@ -1187,7 +1187,7 @@ namespace LORVIVIO.Pipeline.Processor.Animation.Cutscene
                                     IContentNode extractDirNode = owner.CreateDirectory(extractDir, "*.*");
 
                                     ProcessBuilder dictionaryBuilder = new ProcessBuilder(@"LORVIVIO.Pipeline.Processor.Animation.Common.ClipDictionaryProcessor", processors, owner);
-                                    if ((bool)useClipXml)
+                                    if (useClipXml)
                                     {
                                         dictionaryBuilder.Inputs.Add(owner.CreateFile(Path.Combine(clipDictionaryPath, filter + ".icd.zip")));
                                     }
@@ -1242,7 +1242,7 @@ namespace LORVIVIO.Pipeline.Processor.Animation.Cutscene
                                     // extracted for several shots is scheduled only once.
                                     if (!extracted.Contains((bool)rebuildScene ? (rebuildDirNode as IFilesystemNode).AbsolutePath : (extractDirNode as IFilesystemNode).AbsolutePath))
                                     {
-                                        if ((bool)useClipXml)
+                                        if (useClipXml)
                                         {
                                             IProcess clipDictionaryProcess = clipDictionaryBuilder.ToProcess();
                                             processes.Add(clipDictionaryProcess);
