@@ -62,9 +62,9 @@ namespace LORVIVIO.Pipeline.Processor.Animation.Cutscene
             List<ITask> newTasks = new List<ITask>();
 
             // Create the tool for the processing
-            ITool cuttscentConcatenateTool = XGEFactory.GetAnimationProcessorTool(param.Log, param.Branch.Project.Config,
+            ITool cutsceneConcatenateTool = XGEFactory.GetAnimationProcessorTool(param.Log, param.Branch.Project.Config,
                 XGEFactory.AnimationToolType.CutsceneConcatenation, "Cutscene Concatenation", true);
-            newTools.Add(cuttscentConcatenateTool);
+            newTools.Add(cutsceneConcatenateTool);
 
             foreach (IProcess process in processes)
             {
@@ -72,9 +72,9 @@ namespace LORVIVIO.Pipeline.Processor.Animation.Cutscene
                 // tool writes its output there.
                 XGEUtil.CreateCacheOutputDirectory(process);
 
-                ITask cuttsceneConcatenateTask = XGEUtil.GetCutsceneConcatenationTask(
-                    param.Log, param.Branch.Environment, process, cuttscentConcatenateTool);
-                newTasks.Add(cuttsceneConcatenateTask);
+                ITask cutsceneConcatenateTask = XGEUtil.GetCutsceneConcatenationTask(
+                    param.Log, param.Branch.Environment, process, cutsceneConcatenateTool);
+                newTasks.Add(cutsceneConcatenateTask);
             }
 
             tools = newTools;
