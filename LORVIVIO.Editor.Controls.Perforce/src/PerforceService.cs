@@ -188,14 +188,14 @@ namespace LORVIVIO.Editor.Controls.Perforce
                 {
         
 
-                    var userResponse = RsMessageBox.Show(
+                    RsMessageBox.Show(
                       e.Message.ToString(), "P4Error", MessageBoxButton.OK, MessageBoxImage.Warning);
                     System.Console.WriteLine(e.Message.ToString());
 
                 }
                 catch (Exception e)
                 {
-                    var userResponse = RsMessageBox.Show(
+                    RsMessageBox.Show(
                       e.Message.ToString(), "P4Error", MessageBoxButton.OK, MessageBoxImage.Warning);
                     System.Console.WriteLine(e.Message.ToString());
                 }
@@ -455,7 +455,7 @@ namespace LORVIVIO.Editor.Controls.Perforce
                         continue;
                     }
                     // This change list shows as being pending but it really isn't just yet
-                    // delete it but only if its actually empty (stops B* 1841618).
+                    // delete it but only if its actually empty.
                     if (cl.Files.Count > 0 || cl.Shelved)
                     {
                         continue;
@@ -731,8 +731,6 @@ namespace LORVIVIO.Editor.Controls.Perforce
             var ErrorList = new List<string>();
             var InformationalList = new List<string>();
 
-            CLAndErrorReportObject ReturnObject;
-
             
             using (P4 perforce = new P4(PasswordLogin, this.CommandTimeout))
             {
@@ -816,8 +814,7 @@ namespace LORVIVIO.Editor.Controls.Perforce
                 if (!InformationalList.Contains(Error.Info))
                     InformationalList.Add(Error.Info);
             }
-            ReturnObject = new CLAndErrorReportObject(ErrorList, InformationalList, ReturnInt);
-            return ReturnObject;
+            return new CLAndErrorReportObject(ErrorList, InformationalList, ReturnInt);
         }
 
         /// <summary>
@@ -1130,7 +1127,7 @@ namespace LORVIVIO.Editor.Controls.Perforce
                 }
 
                 // This change list shows as being pending but it really isn't just yet
-                // delete it but only if its actually empty (stops B* 1841618).
+                // delete it but only if its actually empty.
                 if (changelist.Files.Count > 0 || changelist.Shelved)
                 {
                     return;
