@@ -178,43 +178,43 @@ namespace LORVIVIO.UniversalLog.Controls
 						// Split drops repeated spaces, so words are rejoined with single spaces
 						// and the gap between inlines is restored by prefixing one space.
 						string[] items = component.Message.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-						StringBuilder culm = new StringBuilder(component.Message.Length);
+						StringBuilder pendingText = new StringBuilder(component.Message.Length);
 						bool piecing = false;
 						
 						// Counts the inlines written after the leader. Above zero, the next inline
 						// gets a leading space.
-						int little = 0;
+						int inlineCount = 0;
 
-						int inCheck = 0;
+						int wordIndex = 0;
 						foreach (string s in items)
 						{
 							if ((s.StartsWith("http://")) || (s.StartsWith("\"http://")))
 							{
-								if (culm.Length > 0)
+								if (pendingText.Length > 0)
 								{
 									Run run = new Run();
-									if (little > 0)
+									if (inlineCount > 0)
 									{
-										run.Text = String.Format(" {0}", culm.ToString());
+										run.Text = String.Format(" {0}", pendingText.ToString());
 									}
 									else
 									{
-										run.Text = String.Format("{0}", culm.ToString());
+										run.Text = String.Format("{0}", pendingText.ToString());
 									}
 									run.Foreground = dataBrush;
 									paragraph.Inlines.Add(run);
-									little += 1;
-									culm.Clear();
+									inlineCount += 1;
+									pendingText.Clear();
 								}
 								if (s[0] == '"')
 								{
 									piecing = true;
-									culm.Append(s);
+									pendingText.Append(s);
 								}
 								else
 								{
 									Hyperlink hyperlink = new Hyperlink();
-									if (little > 0)
+									if (inlineCount > 0)
 									{
 										paragraph.Inlines.Add(new Run(" "));
 									}
@@ -236,7 +236,7 @@ namespace LORVIVIO.UniversalLog.Controls
 										// A token that is not a valid absolute URI is shown as
 										// plain coloured text.
 										Run run = new Run();
-										if (little > 0)
+										if (inlineCount > 0)
 										{
 											run.Text = String.Format(" {0}", s);
 										}
@@ -247,46 +247,46 @@ namespace LORVIVIO.UniversalLog.Controls
 										run.Foreground = dataBrush;
 										paragraph.Inlines.Add(run);
 									}
-									little += 1;
+									inlineCount += 1;
 								}
 							}
 							else
 							{
-								if (culm.Length == 0)
+								if (pendingText.Length == 0)
 								{
-									culm.Append(s);
+									pendingText.Append(s);
 								}
 								else
 								{
-									culm.Append(" " + s);
+									pendingText.Append(" " + s);
 								}
 								// Plain words are buffered and flushed as one Run only at a link
 								// or at the last word.
-								if (inCheck == (items.Length - 1))
+								if (wordIndex == (items.Length - 1))
 								{
 									Run run = new Run();
-									if (little > 0)
+									if (inlineCount > 0)
 									{
-										run.Text = String.Format(" {0}", culm.ToString());
+										run.Text = String.Format(" {0}", pendingText.ToString());
 									}
 									else
 									{
-										run.Text = String.Format("{0}", culm.ToString());
+										run.Text = String.Format("{0}", pendingText.ToString());
 									}
 									run.Foreground = dataBrush;
 									paragraph.Inlines.Add(run);
-									little += 1;
-									culm.Clear();
+									inlineCount += 1;
+									pendingText.Clear();
 								}
 							}
-							if ((piecing && s.EndsWith("\"")) || (piecing && inCheck == (items.Length - 1)))
+							if ((piecing && s.EndsWith("\"")) || (piecing && wordIndex == (items.Length - 1)))
 							{
 								piecing = false;
 								Hyperlink hyperlink = new Hyperlink();
-								hyperlink.Inlines.Add(new Run(culm.ToString().Replace("\"", string.Empty).Replace(" ", "%20")));
+								hyperlink.Inlines.Add(new Run(pendingText.ToString().Replace("\"", string.Empty).Replace(" ", "%20")));
 								try
 								{
-									string uriString = culm.ToString().Replace("\"", string.Empty).Replace(" ", "%20");
+									string uriString = pendingText.ToString().Replace("\"", string.Empty).Replace(" ", "%20");
 									hyperlink.NavigateUri = new Uri(uriString);
 
 									hyperlink.RequestNavigate += ((object z, RequestNavigateEventArgs e) => 
@@ -295,7 +295,7 @@ namespace LORVIVIO.UniversalLog.Controls
 										e.Handled = true;
 									} );
 
-									if (little > 0)
+									if (inlineCount > 0)
 									{
 										paragraph.Inlines.Add(new Run(" "));
 									}
@@ -304,21 +304,21 @@ namespace LORVIVIO.UniversalLog.Controls
 								catch (UriFormatException)
 								{
 									Run run = new Run();
-									if (little > 0)
+									if (inlineCount > 0)
 									{
-										run.Text = String.Format(" {0}", culm.ToString());
+										run.Text = String.Format(" {0}", pendingText.ToString());
 									}
 									else
 									{
-										run.Text = String.Format("{0}", culm.ToString());
+										run.Text = String.Format("{0}", pendingText.ToString());
 									}
 									run.Foreground = dataBrush;
 									paragraph.Inlines.Add(run);
 								}
-								little += 1;
-								culm.Clear();
+								inlineCount += 1;
+								pendingText.Clear();
 							}
-							inCheck += 1;
+							wordIndex += 1;
 						}
 						// Each component ends with a LineBreak so messages stay on separate lines.
 						paragraph.Inlines.Add(new LineBreak());

@@ -101,14 +101,14 @@ namespace LORVIVIO.UniversalLog.DefaultViewer
                 return;
             }
 
-            UniversalLogListener refresh;
-            refresh = new UniversalLogListener(this.Filenames);
+            UniversalLogListener listener;
+            listener = new UniversalLogListener(this.Filenames);
             // Replaces the current entries with a fresh read of the same files. Listener errors
             // are added afterwards, so they are not wiped by that clear.
-            CreateComponents(refresh.Logs, true);
-            if (refresh.HasErrors)
+            CreateComponents(listener.Logs, true);
+            if (listener.HasErrors)
             {
-                CreateComponents(refresh.LoggedErrors, false);
+                CreateComponents(listener.LoggedErrors, false);
             }
         }
 
@@ -173,10 +173,10 @@ namespace LORVIVIO.UniversalLog.DefaultViewer
             {
                 window.WindowStartupLocation = WindowStartupLocation.CenterScreen;
             }
-            bool? result2 = window.ShowDialog();
+            bool? dialogResult = window.ShowDialog();
 
             // Only false returns here. A null dialog result would go on and send.
-            if (result2 == false)
+            if (dialogResult == false)
             {
                 return;
             }
