@@ -493,7 +493,7 @@ namespace LORVIVIO.UniversalLog.DefaultViewer
                 if (timer != null)
                 {
                     timer.Stop();
-                    timer.Tick -= OnTimerElasped;
+                    timer.Tick -= OnTimerElapsed;
                     timer = null;
                 }
                 // This needs OwnerControl to be set first, or the Dispatcher lookup throws
@@ -501,7 +501,7 @@ namespace LORVIVIO.UniversalLog.DefaultViewer
                 timer = new DispatcherTimer(DispatcherPriority.Normal, ownerControl.Dispatcher);
                 timer.Interval = TimeSpan.FromMilliseconds(500);
                 timer.IsEnabled = true;
-                timer.Tick += OnTimerElasped;
+                timer.Tick += OnTimerElapsed;
                 timer.Start();
             }
         }
@@ -687,7 +687,7 @@ namespace LORVIVIO.UniversalLog.DefaultViewer
         /// <summary>
         /// Resort the collection of components
         /// </summary>
-        private void OnTimerElasped(object sender, EventArgs e)
+        private void OnTimerElapsed(object sender, EventArgs e)
         {
             // Stopping the timer makes it fire only once for each pause in typing.
             this.timer.Stop();
