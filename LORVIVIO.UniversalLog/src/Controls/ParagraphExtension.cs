@@ -150,8 +150,6 @@ namespace LORVIVIO.UniversalLog.Controls
 					// Don't display Profiling Messages
 					if (component.ComponentType != UniversalLogComponentTypes.Profiling)
 					{
-						new Paragraph();
-
 						// Types without a case stay black.
 						SolidColorBrush dataBrush = Brushes.Black;
 						switch (component.ComponentType)
