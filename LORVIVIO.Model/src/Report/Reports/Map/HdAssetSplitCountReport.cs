@@ -123,7 +123,7 @@ namespace LORVIVIO.Model.Report.Reports.Map
                 {
                     String progressMsg = String.Format("Processing {0}", 
                         data.Key.Name);
-                    progress.Report(new TaskProgress((float)percentStep, true, progressMsg));
+                    progress.Report(new TaskProgress(percentStep, true, progressMsg));
 
                     IMapArea parent = data.Key.ParentArea;
                     IMapArea grandParent = (parent != null ? parent.ParentArea : null);

@@ -174,7 +174,7 @@ namespace LORVIVIO.Model.Report.Reports.Map
                                 for (int i = 0; i < workingList.Count; i++)
                                 {
                                     IEntity currentEntity = workingList[i];
-                                    float r1 = (float)currentEntity.LodDistance + r;
+                                    float r1 = currentEntity.LodDistance + r;
                                     Vector3f point1 = currentEntity.Position;
                                     if (!checkedEntities.Contains(currentEntity))
                                     {
@@ -184,7 +184,7 @@ namespace LORVIVIO.Model.Report.Reports.Map
                                             IEntity otherEntity = workingList[j];
 
                                             //Get the distance from this entity to the other entity
-                                            float r2 = (float)otherEntity.LodDistance + r;
+                                            float r2 = otherEntity.LodDistance + r;
                                             Vector3f point2 = otherEntity.Position;
 
                                             //get difference vectors
@@ -356,7 +356,7 @@ namespace LORVIVIO.Model.Report.Reports.Map
                             {
                                 if (room.ParentArchetype != null)
                                 {
-                                    mapSection = room.ParentArchetype.ParentSection as IMapSection;
+                                    mapSection = room.ParentArchetype.ParentSection;
                                 }
                             }
                         }

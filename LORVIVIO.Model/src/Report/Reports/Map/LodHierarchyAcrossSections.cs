@@ -24,7 +24,7 @@ namespace LORVIVIO.Model.Report.Reports.Map
             // Slod2 to Slod1
             foreach (LodBranch slod2Branch in hierarchy.SLOD2Branches)
             {
-                float slod2Distance = (float)slod2Branch.RootEntity.LodDistance;
+                float slod2Distance = slod2Branch.RootEntity.LodDistance;
                 foreach (IEntity slod1Entity in slod2Branch.ChildEntities)
                 {
                     // A child distance equal to its parent's passes. Only a strictly larger child

@@ -220,7 +220,7 @@ namespace LORVIVIO.Model.Report.Reports.Map
 
             foreach (IMapSection section in this.GetSortedList(this.m_entityNoArchetype.Keys))
             {
-                this.WriteHeader(writer, HtmlTextWriterTag.H3, (section as IAsset).Name);
+                this.WriteHeader(writer, HtmlTextWriterTag.H3, section.Name);
                 List<IEntity> ents = new List<IEntity>(m_entityNoArchetype[section]);
                 // Sorted with the default comparer for IEntity, on a copy so the stored list keeps
                 // its order.
@@ -326,7 +326,7 @@ namespace LORVIVIO.Model.Report.Reports.Map
 
         private void ParseSection(IMapSection section)
         {
-            (section as IStreamableObject).LoadAllStats();
+            section.LoadAllStats();
             // Stats are loaded first, since the child entities are read only after loading.
             if (section.ChildEntities == null || section.ChildEntities.Count == 0)
             {

@@ -170,8 +170,8 @@ namespace LORVIVIO.Model.Report.Reports.Map
 
             // Assumes the parent is a section. The casts would throw if it were not.
             IMapSection parent = entity.Parent as IMapSection;
-            IMapArea parentArea = ((IMapNode)parent).ParentArea;
-            IMapArea grandparentArea = (parentArea != null) ? ((IMapNode)parentArea).ParentArea : null;
+            IMapArea parentArea = parent.ParentArea;
+            IMapArea grandparentArea = (parentArea != null) ? parentArea.ParentArea : null;
             IMapArchetype archetype = entity.ReferencedArchetype as IMapArchetype;
 
             float triDensity = 0f;

@@ -255,7 +255,7 @@ namespace LORVIVIO.Model.Report.Reports.Map
                     // Explicit cast: a null parent stays null, but a parent that is not an
                     // IMapArea throws InvalidCastException. Missing parent or grandparent is
                     // written as "n/a".
-                    IMapArea parentArea = (IMapArea)section.ParentArea;
+                    IMapArea parentArea = section.ParentArea;
                     IMapArea grandparentArea = (parentArea != null ? parentArea.ParentArea : null);
 
                     uint drawableEntCount = 0;

@@ -351,7 +351,7 @@ namespace LORVIVIO.Model.Report2.Reports.Map
                 return null;
             }
 
-            string curPath = ((LORVIVIO.Base.ConfigParser.ContentNodeFile)(procTreeNode)).Filename;
+            string curPath = procTreeNode.Filename;
             if (curPath == null)
             {
                 return null;

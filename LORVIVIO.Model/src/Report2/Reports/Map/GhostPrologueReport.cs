@@ -119,7 +119,7 @@ namespace LORVIVIO.Model.Report2.Reports.Map
                 }
 
                 string progressMsg = String.Format(progressFormat, section.Name);
-                progress.Report(new TaskProgress((float)percentStep, true, progressMsg));
+                progress.Report(new TaskProgress(percentStep, true, progressMsg));
                 section.LoadStats(new List<StreamableStat> { StreamableMapSectionStat.Archetypes, StreamableMapSectionStat.Entities });
             }
         }
