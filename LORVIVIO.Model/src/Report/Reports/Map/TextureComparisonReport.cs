@@ -52,7 +52,7 @@ namespace LORVIVIO.Model.Report.Reports.Map
         private void EnsureDataLoaded(DynamicSectionReportContext context, IProgress<TaskProgress> progress)
         {
             // The share reported per section; it divides by zero when no sections are chosen.
-            float percentPerLevel = 1.0f / (float)context.Sections.Count();
+            float percentPerLevel = 1.0f / context.Sections.Count();
             String message;
             foreach (IMapSection item in context.Sections)
             {

@@ -66,7 +66,7 @@ namespace LORVIVIO.Model.Report.Reports.Map
             {
                 // The share reported per section; it divides by zero when the hierarchy has no
                 // sections.
-                float percentPerLevel = 1.0f / (float)hierarchy.AllSections.Count();
+                float percentPerLevel = 1.0f / hierarchy.AllSections.Count();
                 String message;
                 foreach (IMapSection item in hierarchy.AllSections)
                 {

@@ -83,7 +83,7 @@ namespace LORVIVIO.Model.Report2.Reports.Map
 
             List<IMapSection> sections = hierarchy.AllSections.ToList();
             // With zero sections this is infinity, but the loop body then never runs.
-            float increment = 1.0f / (float)sections.Count;
+            float increment = 1.0f / sections.Count;
 
             string formatString = "Loading {0}";
             foreach (IMapSection section in sections)
@@ -120,7 +120,7 @@ namespace LORVIVIO.Model.Report2.Reports.Map
 
             // Work out the increment value
             List<IMapSection> sections = hierarchy.AllSections.ToList();
-            float increment = 1.0f / (float)sections.Count;
+            float increment = 1.0f / sections.Count;
 
             string formatString = "Processing {0}";
             foreach (IMapSection section in sections)

@@ -121,8 +121,8 @@ namespace LORVIVIO.Model.Report.Reports.GameStatsReports.Tests
             // charts.
             Chart chart = new Chart();
             chart.BeginInit();
-            chart.Width = (Double)c_lineGraphWidth;
-            chart.Height = (Double)c_lineGraphHeight;
+            chart.Width = c_lineGraphWidth;
+            chart.Height = c_lineGraphHeight;
             // The start and end dates appear only in the title; the data is not filtered by them.
             chart.Title = String.Format("Average Fps ({0} - {1})", start, end);
             chart.LegendTitle = "Individual Tests";
