@@ -274,13 +274,12 @@ namespace LORVIVIO.Model.Report.Reports.Map
                     log, false, true, true))
                 {
                     #region Finish Report
-                    string filename = this.Filename;
                     // sin(45°) * 2 is about 1.414, the square root of two, so a 0.1 step becomes
                     // about 0.1414 for the image pass.
                     float step = m_stepValue * (float)(Math.Sin(FORTY_FIVE_DEGREES) * 2);
                     // Uses the same outDir the XGE tasks wrote to, so the image is built from
                     // every section's output.
-                    RunProcess(binVar, string.Format("--makeimage \"{0}\" --outdir \"{1}\" --step {2}", filename,outDir,step));
+                    RunProcess(binVar, string.Format("--makeimage \"{0}\" --outdir \"{1}\" --step {2}", this.Filename,outDir,step));
                     #endregion // Finish Report
                 }
                 #endregion // DoWork

@@ -385,10 +385,9 @@ namespace LORVIVIO.Model.Report.Reports.Map
                             if (!String.IsNullOrEmpty(output))
                             {
                                 String[] filenames = output.Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
-                                foreach (String filename in filenames)
+                                foreach (String proceduralFilename in filenames)
                                 {
                                     HashSet<IMapSection> sections;
-                                    String proceduralFilename = filename;
 
                                     if (!procTypes.TryGetValue(proceduralFilename, out sections))
                                     {

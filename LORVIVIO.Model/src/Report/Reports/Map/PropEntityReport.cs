@@ -227,11 +227,9 @@ namespace LORVIVIO.Model.Report.Reports.Map
             line += String.Format("{0}",
                                   entity.LodDistance);
 
-            CollisionType collisionFlag;
             uint collisionPolyCount;
-            foreach (CollisionType t in collisionFlags)
+            foreach (CollisionType collisionFlag in collisionFlags)
             {
-                collisionFlag = t;
                 collisionPolyCount = 0;
 
                 // A collision type this archetype lacks is written as 0, which keeps the row's

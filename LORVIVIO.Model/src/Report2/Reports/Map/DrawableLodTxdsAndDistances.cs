@@ -296,10 +296,9 @@ namespace LORVIVIO.Model.Report2.Reports.Map
                             IMapSection parentSection = entity.Parent as IMapSection;
                             if (parentSection == null)
                             {
-                                IRoom opWithTransform = entity.Parent as IRoom;
-                                if (opWithTransform != null)
+                                IRoom room = entity.Parent as IRoom;
+                                if (room != null)
                                 {
-                                    IRoom room = opWithTransform;
                                     IArchetype entityArch = room.ParentArchetype;
                                     if (entityArch != null)
                                     {
