@@ -86,20 +86,20 @@ namespace LORVIVIO.Model.Report.Reports.Map
         {
             // A level without a map hierarchy loads nothing, and the later steps then find no
             // props, giving the congratulations summary.
-            LORVIVIO.Model.Common.Map.IMapHierarchy h = context.Level.MapHierarchy;
+            LORVIVIO.Model.Common.Map.IMapHierarchy hierarchy = context.Level.MapHierarchy;
 
             // only do this if we have a level.
-            if (h != null)
+            if (hierarchy != null)
             {
                 // Each section reports an equal share of progress, for example 4 sections give
                 // 0.25 each. With zero sections this divides by zero, which for floats yields
                 // infinity rather than throwing.
-                float p = 1.0f / h.AllSections.Count();
-                foreach (LORVIVIO.Model.Common.Map.IMapSection section in h.AllSections)
+                float step = 1.0f / hierarchy.AllSections.Count();
+                foreach (LORVIVIO.Model.Common.Map.IMapSection section in hierarchy.AllSections)
                 {
                     context.Token.ThrowIfCancellationRequested();
                     string msg = String.Format("Loading {0}", section.Name);
-                    progress.Report(new TaskProgress(p, true, msg));
+                    progress.Report(new TaskProgress(step, true, msg));
                     section.RequestAllStatistics(false);
                 }
             }
@@ -128,10 +128,10 @@ namespace LORVIVIO.Model.Report.Reports.Map
                         // Only the text before the first colon is the prop name; lines with no
                         // colon are skipped. For example "prop_bin_01:prop_bin_02" adds
                         // "prop_bin_01".
-                        int p = line.IndexOf(':');
-                        if (p != -1)
+                        int colonIndex = line.IndexOf(':');
+                        if (colonIndex != -1)
                         {
-                            string propName = line.Substring(0, p);
+                            string propName = line.Substring(0, colonIndex);
                             this.PropNames.Add(propName);
                         }
                     }
@@ -147,15 +147,15 @@ namespace LORVIVIO.Model.Report.Reports.Map
             // Cleared so that a second run against another level does not report props found in
             // the first.
             this.PropsEncountered.Clear();
-            LORVIVIO.Model.Common.Map.IMapHierarchy h = context.Level.MapHierarchy;
-            if (h != null)
+            LORVIVIO.Model.Common.Map.IMapHierarchy hierarchy = context.Level.MapHierarchy;
+            if (hierarchy != null)
             {
-                float p = 1.0f / h.AllSections.Count();
-                foreach (LORVIVIO.Model.Common.Map.IMapSection section in h.AllSections)
+                float step = 1.0f / hierarchy.AllSections.Count();
+                foreach (LORVIVIO.Model.Common.Map.IMapSection section in hierarchy.AllSections)
                 {
                     context.Token.ThrowIfCancellationRequested();
                     string msg = String.Format("Processing {0}", section.Name);
-                    progress.Report(new TaskProgress(p, true, msg));
+                    progress.Report(new TaskProgress(step, true, msg));
                     foreach (LORVIVIO.Model.Common.Map.IMapArchetype arch in section.Archetypes)
                     {
                         // A listed prop only counts when at least one entity still places it, so

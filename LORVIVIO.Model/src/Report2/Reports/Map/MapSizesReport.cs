@@ -219,8 +219,8 @@ namespace LORVIVIO.Model.Report2.Reports.Map
                             }
                             else
                             {
-                                int not = -Int32.Parse(secondPair.Value);
-                                delta[pair.Key].Add(secondPair.Key, not.ToString());
+                                int negatedCount = -Int32.Parse(secondPair.Value);
+                                delta[pair.Key].Add(secondPair.Key, negatedCount.ToString());
                             }
                         }
                     }

@@ -120,14 +120,14 @@ namespace LORVIVIO.Model.Report2.Reports.Map
             // Each section advances progress by an equal share, for example 0.01 each for 100
             // sections; an empty list never enters the loop.
             float progressDiff = 1.0f / allSections.Count;
-            String taskMessage1 = "Loading {0}";
-            String taskMessage2 = "";
+            String progressFormat = "Loading {0}";
+            String progressMessage = "";
 
             foreach (IMapSection section in allSections)
             {
                 context.Token.ThrowIfCancellationRequested();
-                taskMessage2 = String.Format(taskMessage1, section.Name);
-                progress.Report(new TaskProgress(progressDiff, true, taskMessage2));
+                progressMessage = String.Format(progressFormat, section.Name);
+                progress.Report(new TaskProgress(progressDiff, true, progressMessage));
                 // Only archetypes and entities are loaded, which is what the analysis step reads
                 // from each section.
                 section.LoadStats(new List<StreamableStat>() { StreamableMapSectionStat.Archetypes, StreamableMapSectionStat.Entities });
@@ -162,14 +162,14 @@ namespace LORVIVIO.Model.Report2.Reports.Map
                 #region Data Analysis
                 List<IMapSection> allSections = hierarchy.AllSections.ToList();
                 float progressDiff = 1.0f / allSections.Count;
-                String taskMessage1 = "Processing {0}";
-                String taskMessage2 = "";
+                String progressFormat = "Processing {0}";
+                String progressMessage = "";
 
                 foreach (IMapSection section in allSections)
                 {
                     context.Token.ThrowIfCancellationRequested();
-                    taskMessage2 = String.Format(taskMessage1, section.Name);
-                    progress.Report(new TaskProgress(progressDiff, true, taskMessage2));
+                    progressMessage = String.Format(progressFormat, section.Name);
+                    progress.Report(new TaskProgress(progressDiff, true, progressMessage));
 
                     if (section == null || section.Archetypes == null)
                     {

@@ -190,12 +190,12 @@ namespace LORVIVIO.Model.Report2.Reports.Map
             string artBranch = config.Project.DefaultBranch.Art;
             // Each "..." pattern matches .maxc containers anywhere below that art area in the
             // depot.
-            string containerPath1 = System.IO.Path.Combine(artBranch, "Models", "_CityE", "...", "*.maxc");
-            string containerPath2 = System.IO.Path.Combine(artBranch, "Models", "_CityW", "...", "*.maxc");
-            string containerPath3 = System.IO.Path.Combine(artBranch, "Models", "_Hills", "...", "*.maxc");
-            string containerPath4 = System.IO.Path.Combine(artBranch, "Models", "_prologue", "...", "*.maxc");
+            string cityEContainerPath = System.IO.Path.Combine(artBranch, "Models", "_CityE", "...", "*.maxc");
+            string cityWContainerPath = System.IO.Path.Combine(artBranch, "Models", "_CityW", "...", "*.maxc");
+            string hillsContainerPath = System.IO.Path.Combine(artBranch, "Models", "_Hills", "...", "*.maxc");
+            string prologueContainerPath = System.IO.Path.Combine(artBranch, "Models", "_prologue", "...", "*.maxc");
 
-            foreach (FileState state in FileState.Create(p4, containerPath1))
+            foreach (FileState state in FileState.Create(p4, cityEContainerPath))
             {
                 // Deleted or move-deleted files, and any under WIP or Old_Max_Files, are skipped
                 // so only live containers are matched.
@@ -209,7 +209,7 @@ namespace LORVIVIO.Model.Report2.Reports.Map
                 }
             }
 
-            foreach (FileState state in FileState.Create(p4, containerPath2))
+            foreach (FileState state in FileState.Create(p4, cityWContainerPath))
             {
                 if (state.HeadAction != FileAction.Delete && state.HeadAction != FileAction.MoveDelete
                     && !state.ClientFilename.Contains("WIP") && !state.ClientFilename.Contains("Old_Max_Files"))
@@ -219,7 +219,7 @@ namespace LORVIVIO.Model.Report2.Reports.Map
                 }
             }
 
-            foreach (FileState state in FileState.Create(p4, containerPath3))
+            foreach (FileState state in FileState.Create(p4, hillsContainerPath))
             {
                 if (state.HeadAction != FileAction.Delete && state.HeadAction != FileAction.MoveDelete
                     && !state.ClientFilename.Contains("WIP") && !state.ClientFilename.Contains("Old_Max_Files"))
@@ -229,7 +229,7 @@ namespace LORVIVIO.Model.Report2.Reports.Map
                 }
             }
 
-            foreach (FileState state in FileState.Create(p4, containerPath4))
+            foreach (FileState state in FileState.Create(p4, prologueContainerPath))
             {
                 if (state.HeadAction != FileAction.Delete && state.HeadAction != FileAction.MoveDelete
                     && !state.ClientFilename.Contains("WIP") && !state.ClientFilename.Contains("Old_Max_Files"))

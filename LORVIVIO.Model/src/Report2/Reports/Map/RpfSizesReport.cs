@@ -100,11 +100,11 @@ namespace LORVIVIO.Model.Report2.Reports.Map
                 }
             }
 
-            String dummy1, extension;
+            String exportExtension, extension;
             Dictionary<String, String> extensionMap = new Dictionary<string, string>();
             foreach (FileType type in Enum.GetValues(typeof(FileType)))
             {
-                FileTypeUtils.GetExtensions(type, out dummy1, out extension);
+                FileTypeUtils.GetExtensions(type, out exportExtension, out extension);
                 if (null == extension)
                     continue;
                     
