@@ -282,14 +282,14 @@ namespace LORVIVIO.Model.Report.Reports.Map
             foreach (KeyValuePair<IMapSection, List<IMapArchetype>> item in sectionMap)
             {
                 String sectionName = item.Key.Name;
-                String procedRpfFilename = GetProcesedRpfPath(gv, sectionName);
+                String processedRpfFilename = GetProcessedRpfPath(gv, sectionName);
 
                 // When a section has no built packfile, its archetypes get no entry here and are
                 // written with all sizes zero.
-                if (procedRpfFilename != null && System.IO.File.Exists(procedRpfFilename))
+                if (processedRpfFilename != null && System.IO.File.Exists(processedRpfFilename))
                 {
                     LORVIVIO.ManagedRage.Packfile pf = new LORVIVIO.ManagedRage.Packfile();
-                    pf.Load(procedRpfFilename);
+                    pf.Load(processedRpfFilename);
 
                     // Iterate over the archetypes to find the sizes of the assets they include
                     foreach (IMapArchetype archetype in item.Value)
@@ -382,7 +382,7 @@ namespace LORVIVIO.Model.Report.Reports.Map
             }
         }
 
-        private String GetProcesedRpfPath(ConfigGameView gv, String name)
+        private String GetProcessedRpfPath(ConfigGameView gv, String name)
         {
             // Follows the content tree map → zip → processed zip. Returns null as soon as any link
             // in that chain is missing.

@@ -268,7 +268,7 @@ namespace LORVIVIO.Model.Report.Reports.Map
                 writer.WriteLine(line);
             }
         }
-        private String GetProcesedRpfPath(ConfigGameView gv, string name)
+        private String GetProcessedRpfPath(ConfigGameView gv, string name)
         {
             ContentNodeMap node = (ContentNodeMap)gv.Content.Root.FindAll(name, "map").FirstOrDefault();
 

@@ -81,7 +81,7 @@ namespace LORVIVIO.Model.Report.Reports.Map
                 header += String.Join(",", context.Sections.Select(item => item.Name));
                 writer.WriteLine(header);
                 
-                IDictionary<String, IList<int>> referanceToSectionCountTable = new Dictionary<String, IList<int>>();
+                IDictionary<String, IList<int>> referenceToSectionCountTable = new Dictionary<String, IList<int>>();
                 // The index of the current section in the column order; it must step once per
                 // section so counts land in the right column.
                 int i = 0;
@@ -93,18 +93,18 @@ namespace LORVIVIO.Model.Report.Reports.Map
                         {
                             // Reference names are lower-cased, so names differing only by case
                             // share a row.
-                            if (!referanceToSectionCountTable.ContainsKey(entity.Name.ToLower()))
+                            if (!referenceToSectionCountTable.ContainsKey(entity.Name.ToLower()))
                             {
                                 // Each new row starts with one zero per section, so every row has
                                 // as many values as the header has section columns.
-                                referanceToSectionCountTable.Add(entity.Name.ToLower(), new List<int>(context.Sections.Count));
+                                referenceToSectionCountTable.Add(entity.Name.ToLower(), new List<int>(context.Sections.Count));
                                 for (int j = 0; j < context.Sections.Count; j++)
                                 {
-                                    referanceToSectionCountTable[entity.Name.ToLower()].Add(0);
+                                    referenceToSectionCountTable[entity.Name.ToLower()].Add(0);
                                 }
                             }
 
-                            referanceToSectionCountTable[entity.Name.ToLower()][i]++;                            
+                            referenceToSectionCountTable[entity.Name.ToLower()][i]++;                            
                         }
                     }
 
@@ -112,7 +112,7 @@ namespace LORVIVIO.Model.Report.Reports.Map
                 }
 
                 // Rows come out in dictionary order, which is not sorted by name.
-                foreach (KeyValuePair<String, IList<int>> kvpPair in referanceToSectionCountTable)
+                foreach (KeyValuePair<String, IList<int>> kvpPair in referenceToSectionCountTable)
                 {
                     String lineOfData = String.Format("{0},", kvpPair.Key);
                     lineOfData += String.Join(",", kvpPair.Value);

@@ -68,9 +68,9 @@ namespace LORVIVIO.Model.Report2.Reports.GameAssetUsage
 
         private class VehicleRpfEntries
         {
-            public RpfEntries ModEntires { get; set; }
+            public RpfEntries ModEntries { get; set; }
 
-            public RpfEntries VehicleEntires { get; set; }
+            public RpfEntries VehicleEntries { get; set; }
         }
 
         #region Member Data
@@ -211,11 +211,11 @@ namespace LORVIVIO.Model.Report2.Reports.GameAssetUsage
                     html.Write(heading, platformFriendlyName, notReferenced.Count);
                     html.RenderEndTag();
 
-                    foreach (String ass in notReferenced)
+                    foreach (String asset in notReferenced)
                     {
                         // Entry names are written without HTML encoding, and each is followed by a
                         // literal line break.
-                        html.Write(ass);
+                        html.Write(asset);
                         html.Write("<br />");
                     }
                 }
@@ -243,9 +243,9 @@ namespace LORVIVIO.Model.Report2.Reports.GameAssetUsage
                     html.Write(heading, platformFriendlyName, notFound.Count);
                     html.RenderEndTag();
 
-                    foreach (String ass in notFound)
+                    foreach (String asset in notFound)
                     {
-                        html.Write(ass);
+                        html.Write(asset);
                         html.Write("<br />");
                     }
                 }
@@ -338,12 +338,12 @@ namespace LORVIVIO.Model.Report2.Reports.GameAssetUsage
 
             // Add the vehicles.rpf entries
             VehicleRpfEntries entries = new VehicleRpfEntries();
-            entries.VehicleEntires = new RpfEntries();
-            AddEntries(levelDirectory, filename, entries.VehicleEntires);
+            entries.VehicleEntries = new RpfEntries();
+            AddEntries(levelDirectory, filename, entries.VehicleEntries);
 
             // Add the mod entries
-            entries.ModEntires = new RpfEntries();
-            AddEntriesWithPattern(modDirectory, searchPattern, entries.ModEntires);
+            entries.ModEntries = new RpfEntries();
+            AddEntriesWithPattern(modDirectory, searchPattern, entries.ModEntries);
 
             return entries;
         }
@@ -417,28 +417,28 @@ namespace LORVIVIO.Model.Report2.Reports.GameAssetUsage
 
         private List<String> UnreferencedVariations(GameVehicles vehicles)
         {
-            List<String> variatons = new List<string>();
+            List<String> variations = new List<string>();
             foreach (GameVehicleVariation v in vehicles.VehicleVariations)
             {
                 if (v.ReferenceCount == 0)
                 {
-                    variatons.Add(v.ModelName);
+                    variations.Add(v.ModelName);
                 }
             }
-            return variatons;
+            return variations;
         }
 
         private List<String> UnreferencedModKits(GameVehicles vehicles)
         {
-            List<String> variatons = new List<string>();
+            List<String> kitNames = new List<string>();
             foreach (GameVehicleKit k in vehicles.VehicleKits)
             {
                 if (k.ReferenceCount == 0)
                 {
-                    variatons.Add(k.Name);
+                    kitNames.Add(k.Name);
                 }
             }
-            return variatons;
+            return kitNames;
         }
 
         private List<String> NotReferenced(
@@ -446,7 +446,7 @@ namespace LORVIVIO.Model.Report2.Reports.GameAssetUsage
         {
             String textureDictionaryExtension =
                 GetExtension(LORVIVIO.Platform.FileType.TextureDictionary, platform);
-            String wheelExtenion = GetExtension(LORVIVIO.Platform.FileType.Drawable, platform);
+            String wheelExtension = GetExtension(LORVIVIO.Platform.FileType.Drawable, platform);
             String wheelDrawableExtension = GetExtension(LORVIVIO.Platform.FileType.DrawableDictionary, platform);
             String modExtension = GetExtension(LORVIVIO.Platform.FileType.Fragment, platform);
             String roofDictionaryExtension = GetExtension(LORVIVIO.Platform.FileType.ClipDictionary, platform);
@@ -461,7 +461,7 @@ namespace LORVIVIO.Model.Report2.Reports.GameAssetUsage
             {
                 // Wheels may be packed either as a drawable or as a drawable dictionary, so both
                 // forms count as referenced.
-                referenced.Add(wheel + wheelExtenion);
+                referenced.Add(wheel + wheelExtension);
                 referenced.Add(wheel + wheelDrawableExtension);
             }
 
@@ -510,14 +510,14 @@ namespace LORVIVIO.Model.Report2.Reports.GameAssetUsage
 
             // The mod and vehicle archives are checked against the same set, so a name referenced
             // for one location also hides an unused copy in the other.
-            foreach (String file in entries.ModEntires.AllEntries())
+            foreach (String file in entries.ModEntries.AllEntries())
             {
                 if (!referenced.Contains(file))
                 {
                     notReference.Add(file);
                 }
             }
-            foreach (String file in entries.VehicleEntires.AllEntries())
+            foreach (String file in entries.VehicleEntries.AllEntries())
             {
                 if (!referenced.Contains(file))
                 {
@@ -539,8 +539,8 @@ namespace LORVIVIO.Model.Report2.Reports.GameAssetUsage
             String modExtension = GetExtension(LORVIVIO.Platform.FileType.Fragment, platform);
             String roofDictionaryExtension = GetExtension(LORVIVIO.Platform.FileType.ClipDictionary, platform);
 
-            HashSet<String> modEntries = new HashSet<String>(entries.ModEntires.AllEntries());
-            HashSet<String> vehicleEntries = new HashSet<String>(entries.VehicleEntires.AllEntries());
+            HashSet<String> modEntries = new HashSet<String>(entries.ModEntries.AllEntries());
+            HashSet<String> vehicleEntries = new HashSet<String>(entries.VehicleEntries.AllEntries());
 
             List<String> notFound = new List<string>();
             foreach (GameVehicleKit mod in vehicles.VehicleKits)

@@ -230,7 +230,7 @@ namespace LORVIVIO.Model.Report2.Reports.Map
                 foreach (KeyValuePair<IMapSection, List<IMapArchetype>> section in groups)
                 {
                     string sectionName = section.Key.Name;
-                    string rpfFile = GetProcesedRpfPath(gv, sectionName);
+                    string rpfFile = GetProcessedRpfPath(gv, sectionName);
                     // Sections with no processed packfile on disk get no sizes, so their rows show
                     // zeros.
                     if (rpfFile != null && File.Exists(rpfFile) == true)
@@ -328,7 +328,7 @@ namespace LORVIVIO.Model.Report2.Reports.Map
             }
         }
 
-        private string GetProcesedRpfPath(LORVIVIO.Base.ConfigParser.ConfigGameView gv, string name)
+        private string GetProcessedRpfPath(LORVIVIO.Base.ConfigParser.ConfigGameView gv, string name)
         {
             // Follows the content tree map node -> map zip -> processed zip, taking the first
             // output at each step; any missing link gives null.

@@ -340,7 +340,7 @@ namespace LORVIVIO.Model.Report2.Reports.Map
         /// <param name="gv"></param>
         /// <param name="name"></param>
         /// <returns></returns>
-        private string GetProcesedRpfPath(ConfigGameView gv, String name)
+        private string GetProcessedRpfPath(ConfigGameView gv, String name)
         {
             // Each step follows the first output of the previous node: map node, then its zip
             // output, then the processed zip; any missing link gives null.

@@ -228,7 +228,7 @@ namespace LORVIVIO.Model.Report2.Reports.Map
             foreach (KeyValuePair<IMapSection, List<IMapArchetype>> sec in sectionArchetypes)
             {
                 string sectionName = sec.Key.Name;
-                string processedRpfPath = this.GetProcesedRpfPath(gv, sectionName);
+                string processedRpfPath = this.GetProcessedRpfPath(gv, sectionName);
 
                 // Sections with no content node, no processed zip output, or no archive on disk
                 // are skipped, and their archetypes are written with zero sizes.
@@ -347,7 +347,7 @@ namespace LORVIVIO.Model.Report2.Reports.Map
             }
         }
 
-        private string GetProcesedRpfPath(ConfigGameView gv, string name)
+        private string GetProcessedRpfPath(ConfigGameView gv, string name)
         {
             // This cast throws InvalidCastException if the first matching "map" node is not a
             // ContentNodeMap.
