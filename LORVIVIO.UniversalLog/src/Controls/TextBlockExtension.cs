@@ -47,7 +47,7 @@ namespace LORVIVIO.UniversalLog.Controls
             StringBuilder builder = new StringBuilder(messageText.Length);
             // Set while a quoted link may span several space-separated words; those words stay in
             // the builder until a closing quote or the last word.
-            bool bHasStage2Quote = false;
+            bool inQuotedLink = false;
             int index = 0;
             int count = 0;
             foreach (string component in components)
@@ -63,17 +63,17 @@ namespace LORVIVIO.UniversalLog.Controls
                     // append to the last inline if possible.
                     if (builder.Length > 0)
                     {
-                        Run url = new Run();
+                        Run run = new Run();
                         if (count > 0)
                         {
-                            url.Text = String.Format(" {0}", builder.ToString());
+                            run.Text = String.Format(" {0}", builder.ToString());
                         }
                         else
                         {
-                            url.Text = String.Format("{0}", builder.ToString());
+                            run.Text = String.Format("{0}", builder.ToString());
                         }
-                        url.Foreground = brush;
-                        textBlock.Inlines.Add(url);
+                        run.Foreground = brush;
+                        textBlock.Inlines.Add(run);
                         count++;
                         builder.Clear();
                     }
@@ -81,7 +81,7 @@ namespace LORVIVIO.UniversalLog.Controls
                     // it can join the same link.
                     if (component[0] == '"')
                     {
-                        bHasStage2Quote = true;
+                        inQuotedLink = true;
                         builder.Append(component);
                     }
                     else
@@ -107,10 +107,10 @@ namespace LORVIVIO.UniversalLog.Controls
                         }
                         catch (UriFormatException)
                         {
-                            Run url = new Run();
-                            url.Text = String.Format("{0}", component);
-                            url.Foreground = brush;
-                            textBlock.Inlines.Add(url);
+                            Run run = new Run();
+                            run.Text = String.Format("{0}", component);
+                            run.Foreground = brush;
+                            textBlock.Inlines.Add(run);
                         }
                         count++;
                     }
@@ -134,17 +134,17 @@ namespace LORVIVIO.UniversalLog.Controls
                     // only happens when a link is met.
                     if (index == components.Length - 1)
                     {
-                        Run url = new Run();
+                        Run run = new Run();
                         if (count > 0)
                         {
-                            url.Text = String.Format(" {0}", builder.ToString());
+                            run.Text = String.Format(" {0}", builder.ToString());
                         }
                         else
                         {
-                            url.Text = String.Format("{0}", builder.ToString());
+                            run.Text = String.Format("{0}", builder.ToString());
                         }
-                        url.Foreground = brush;
-                        textBlock.Inlines.Add(url);
+                        run.Foreground = brush;
+                        textBlock.Inlines.Add(run);
                         count++;
                         builder.Clear();
                     }
@@ -152,18 +152,18 @@ namespace LORVIVIO.UniversalLog.Controls
 
                 // Closes a quoted link at its closing quote or at the final word, even when no
                 // closing quote was found.
-                if ((bHasStage2Quote && component.EndsWith("\"")) || (bHasStage2Quote && index == components.Length - 1))
+                if ((inQuotedLink && component.EndsWith("\"")) || (inQuotedLink && index == components.Length - 1))
                 {
-                    bHasStage2Quote = false;
+                    inQuotedLink = false;
 
-                    Hyperlink h = new Hyperlink();
-                    h.Inlines.Add(new Run(builder.ToString().Replace("\"", String.Empty).Replace(" ", "%20")));
+                    Hyperlink hyperlink = new Hyperlink();
+                    hyperlink.Inlines.Add(new Run(builder.ToString().Replace("\"", String.Empty).Replace(" ", "%20")));
 
                     try
                     {
                         string uri = builder.ToString().Replace("\"", String.Empty).Replace(" ", "%20");
-                        h.NavigateUri = new Uri(uri);
-                        h.RequestNavigate += (s, e) =>
+                        hyperlink.NavigateUri = new Uri(uri);
+                        hyperlink.RequestNavigate += (s, e) =>
                         {
                             Process.Start(new ProcessStartInfo(e.Uri.AbsoluteUri));
                             e.Handled = true;
@@ -171,22 +171,22 @@ namespace LORVIVIO.UniversalLog.Controls
                         if (count > 0)
                             textBlock.Inlines.Add(new Run(" "));
 
-                        textBlock.Inlines.Add(h);
+                        textBlock.Inlines.Add(hyperlink);
                     }
                     catch (UriFormatException)
                     {
                         // On a parse failure the buffered text is shown with its quotes kept.
-                        Run url = new Run();
+                        Run run = new Run();
                         if (count > 0)
                         {
-                            url.Text = String.Format(" {0}", builder.ToString());
+                            run.Text = String.Format(" {0}", builder.ToString());
                         }
                         else
                         {
-                            url.Text = String.Format("{0}", builder.ToString());
+                            run.Text = String.Format("{0}", builder.ToString());
                         }
-                        url.Foreground = brush;
-                        textBlock.Inlines.Add(url);
+                        run.Foreground = brush;
+                        textBlock.Inlines.Add(run);
                     }
 
                     // count is raised on both paths, so the next inline gets a leading space
