@@ -158,7 +158,7 @@ namespace LORVIVIO.Model.Report.Reports.GameStatsReports.Tests
             this.HistoricalStats = GatherHistoricalStats(testSessions);
 
             //Group all the smaller stats to other groups
-            this.GroupedLatestBuildStats = GroupLatestsStats();
+            this.GroupedLatestBuildStats = GroupLatestStats();
             this.GroupedHistoricalStats = GroupHistoricalStats(testSessions);
 
             // Go through the historical gpus and find if any are faster or slower then the
@@ -282,12 +282,12 @@ namespace LORVIVIO.Model.Report.Reports.GameStatsReports.Tests
             return stats;
         }
 
-        private IDictionary<String, IList<GpuInfo>> GroupLatestsStats()
+        private IDictionary<String, IList<GpuInfo>> GroupLatestStats()
         {
             // A copy is made so replacing lists does not touch LatestBuildStats. Replacements go
-            // through temp because changing a dictionary while enumerating it throws.
+            // through trimmedStats because changing a dictionary while enumerating it throws.
             IDictionary<String, IList<GpuInfo>> groupedStats = new Dictionary<String, IList<GpuInfo>>(this.LatestBuildStats);
-		    IDictionary<String, List<GpuInfo>> temp = new Dictionary<String, List<GpuInfo>>();
+		    IDictionary<String, List<GpuInfo>> trimmedStats = new Dictionary<String, List<GpuInfo>>();
 
             foreach (KeyValuePair<String, IList<GpuInfo>> pair in groupedStats)
             {
@@ -307,12 +307,12 @@ namespace LORVIVIO.Model.Report.Reports.GameStatsReports.Tests
                         topNineEntries.Add(new GpuInfo(new GpuResult("Other", otherTime), DateTime.Now));
                     }
                         
-                    temp.Add(pair.Key, topNineEntries);                    
+                    trimmedStats.Add(pair.Key, topNineEntries);                    
                 }
             }
 
             //Foreach that has been added to dictionary update its value to be the new list
-            foreach (KeyValuePair<String, List<GpuInfo>> pair in temp)
+            foreach (KeyValuePair<String, List<GpuInfo>> pair in trimmedStats)
             {
                 groupedStats[pair.Key] = pair.Value;
             }
@@ -359,7 +359,7 @@ namespace LORVIVIO.Model.Report.Reports.GameStatsReports.Tests
 
         /// <summary>
         /// Builds the history the line charts use, matching the grouping applied to the latest
-        /// build. It must run after GroupLatestsStats.
+        /// build. It must run after GroupLatestStats.
         /// </summary>
         private IDictionary<GpuMetricKey, IList<GpuInfo>> GroupHistoricalStats(IList<TestSession> testSessions)
         {
