@@ -417,16 +417,16 @@ namespace LORVIVIO.Model.Report.Reports.Map
         {
             // SortedList rejects duplicate keys and needs T to be comparable; callers pass
             // dictionary keys or lists already kept free of duplicates.
-            SortedList<T, object> stringList = new SortedList<T, object>();
+            SortedList<T, object> sortedItems = new SortedList<T, object>();
 
-            foreach (T s in originalList)
+            foreach (T item in originalList)
             {
-                stringList.Add(s, null);
+                sortedItems.Add(item, null);
             }
 
-            foreach (T sortedString in stringList.Keys)
+            foreach (T sortedItem in sortedItems.Keys)
             {
-                yield return sortedString;
+                yield return sortedItem;
             }
         }
 

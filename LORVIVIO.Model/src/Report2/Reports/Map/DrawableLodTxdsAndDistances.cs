@@ -206,26 +206,26 @@ namespace LORVIVIO.Model.Report2.Reports.Map
             // Archetypes are grouped by parent section so each section's packfile is opened and
             // loaded only once.
             Dictionary<IMapSection, List<IMapArchetype>> groups = new Dictionary<IMapSection, List<IMapArchetype>>();
-            foreach (KeyValuePair<IMapArchetype, List<IEntity>> entity in validEntities)
+            foreach (KeyValuePair<IMapArchetype, List<IEntity>> archetypeEntities in validEntities)
             {
-                List<IMapArchetype> found = null;
-                if (groups.TryGetValue(entity.Key.ParentSection, out found) == false)
+                List<IMapArchetype> sectionArchetypes = null;
+                if (groups.TryGetValue(archetypeEntities.Key.ParentSection, out sectionArchetypes) == false)
                 {
-                    found = new List<IMapArchetype>();
-                    groups.Add(entity.Key.ParentSection, found);
+                    sectionArchetypes = new List<IMapArchetype>();
+                    groups.Add(archetypeEntities.Key.ParentSection, sectionArchetypes);
                 }
-                found.Add(entity.Key);
+                sectionArchetypes.Add(archetypeEntities.Key);
             }
 
-            Dictionary<string, ArchetypeSizes> dictionary = new Dictionary<string, ArchetypeSizes>();
+            Dictionary<string, ArchetypeSizes> archetypeSizesByName = new Dictionary<string, ArchetypeSizes>();
             {
                 // Extensions are built for the PS3 build character by replacing '?' in the
                 // platform extension template, matching the ps3 build folder the packfiles are
                 // read from.
-                char buildConfig = PlatformUtils.PlatformRagebuilderCharacter(LORVIVIO.Platform.Platform.PS3);
-                string drawableExt = FileTypeUtils.GetPlatformExtension(FileType.Drawable).Replace('?', buildConfig);
-                string fragmentExt = FileTypeUtils.GetPlatformExtension(FileType.Fragment).Replace('?', buildConfig);
-                string textureExt = FileTypeUtils.GetPlatformExtension(FileType.TextureDictionary).Replace('?', buildConfig);
+                char platformCharacter = PlatformUtils.PlatformRagebuilderCharacter(LORVIVIO.Platform.Platform.PS3);
+                string drawableExt = FileTypeUtils.GetPlatformExtension(FileType.Drawable).Replace('?', platformCharacter);
+                string fragmentExt = FileTypeUtils.GetPlatformExtension(FileType.Fragment).Replace('?', platformCharacter);
+                string textureExt = FileTypeUtils.GetPlatformExtension(FileType.TextureDictionary).Replace('?', platformCharacter);
                 
                 foreach (KeyValuePair<IMapSection, List<IMapArchetype>> section in groups)
                 {
@@ -276,7 +276,7 @@ namespace LORVIVIO.Model.Report2.Reports.Map
                             }
                             // Keyed by name; a second archetype with the same name would make Add
                             // throw.
-                            dictionary.Add(archetype.Name,archetypeSizes);
+                            archetypeSizesByName.Add(archetype.Name,archetypeSizes);
                         }
                     }
                 }
@@ -288,7 +288,7 @@ namespace LORVIVIO.Model.Report2.Reports.Map
                         ArchetypeSizes entryData;
                         // When no sizes were found, entryData stays at its default, so every size
                         // column reads zero.
-                        dictionary.TryGetValue(entry.Key.Name, out entryData);
+                        archetypeSizesByName.TryGetValue(entry.Key.Name, out entryData);
                         foreach (IEntity entity in entry.Value)
                         {
                             // An entity inside a room has no direct section, so the section is

@@ -104,13 +104,13 @@ namespace LORVIVIO.Model.Report2.Reports.Map
         {
             // Any other context type makes loading do nothing, and the report step does the same
             // check.
-            DynamicLevelReportContext _context = context as DynamicLevelReportContext;
-            if (_context == null)
+            DynamicLevelReportContext levelContext = context as DynamicLevelReportContext;
+            if (levelContext == null)
             {
                 return;
             }
 
-            IMapHierarchy hierarchy = _context.Level.MapHierarchy;
+            IMapHierarchy hierarchy = levelContext.Level.MapHierarchy;
             if (hierarchy == null || hierarchy.AllSections == null)
             {
                 return;
@@ -141,13 +141,13 @@ namespace LORVIVIO.Model.Report2.Reports.Map
         /// <param name="progress"></param>
         private void GenerateReport(ITaskContext context, IProgress<TaskProgress> progress)
         {
-            DynamicLevelReportContext _context = context as DynamicLevelReportContext;
-            if (_context == null)
+            DynamicLevelReportContext levelContext = context as DynamicLevelReportContext;
+            if (levelContext == null)
             {
                 return;
             }
 
-            IMapHierarchy hierarchy = _context.Level.MapHierarchy;
+            IMapHierarchy hierarchy = levelContext.Level.MapHierarchy;
             if (hierarchy == null || hierarchy.AllSections == null)
             {
                 return;
@@ -241,7 +241,7 @@ namespace LORVIVIO.Model.Report2.Reports.Map
                 throw;
             }
 
-            WriteCsvFile(offsetEntities, _context.GameView, _context.Level.Name);
+            WriteCsvFile(offsetEntities, levelContext.GameView, levelContext.Level.Name);
         }
 
 

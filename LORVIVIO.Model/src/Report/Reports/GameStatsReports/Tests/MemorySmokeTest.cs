@@ -51,10 +51,10 @@ namespace LORVIVIO.Model.Report.Reports.GameStatsReports.Tests
             IList<GraphImage> graphs = new List<GraphImage>();
             // RunTest must run before this, or LatestStats is still null and the loop throws. Each
             // test name yields exactly one image.
-            foreach (KeyValuePair<String, IList<MemoryResult>> kvo in this.LatestStats)
+            foreach (KeyValuePair<String, IList<MemoryResult>> kvp in this.LatestStats)
             {
-                String name = kvo.Key;
-                Stream stream = GenerateColumnGraph(name, kvo.Value);
+                String name = kvp.Key;
+                Stream stream = GenerateColumnGraph(name, kvp.Value);
                 // The cache name drops parentheses and spaces from the test name. For example,
                 // "Intro (Night)" becomes "memory_column_IntroNight".
                 String cacheName = String.Format("memory_column_{0}", name.Replace("(", "").Replace(")", "").Replace(" ", ""));
