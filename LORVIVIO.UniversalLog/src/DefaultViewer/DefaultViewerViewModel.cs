@@ -101,14 +101,14 @@ namespace LORVIVIO.UniversalLog.DefaultViewer
                 return;
             }
 
-            UniversalLogListener refresh;
-            refresh = new UniversalLogListener(this.Filenames);
+            UniversalLogListener listener;
+            listener = new UniversalLogListener(this.Filenames);
             // Replaces the current entries with a fresh read of the same files. Listener errors
             // are added afterwards, so they are not wiped by that clear.
-            CreateComponents(refresh.Logs, true);
-            if (refresh.HasErrors)
+            CreateComponents(listener.Logs, true);
+            if (listener.HasErrors)
             {
-                CreateComponents(refresh.LoggedErrors, false);
+                CreateComponents(listener.LoggedErrors, false);
             }
         }
 
@@ -173,10 +173,10 @@ namespace LORVIVIO.UniversalLog.DefaultViewer
             {
                 window.WindowStartupLocation = WindowStartupLocation.CenterScreen;
             }
-            bool? result2 = window.ShowDialog();
+            bool? dialogResult = window.ShowDialog();
 
             // Only false returns here. A null dialog result would go on and send.
-            if (result2 == false)
+            if (dialogResult == false)
             {
                 return;
             }
@@ -493,7 +493,7 @@ namespace LORVIVIO.UniversalLog.DefaultViewer
                 if (timer != null)
                 {
                     timer.Stop();
-                    timer.Tick -= OnTimerElasped;
+                    timer.Tick -= OnTimerElapsed;
                     timer = null;
                 }
                 // This needs OwnerControl to be set first, or the Dispatcher lookup throws
@@ -501,7 +501,7 @@ namespace LORVIVIO.UniversalLog.DefaultViewer
                 timer = new DispatcherTimer(DispatcherPriority.Normal, ownerControl.Dispatcher);
                 timer.Interval = TimeSpan.FromMilliseconds(500);
                 timer.IsEnabled = true;
-                timer.Tick += OnTimerElasped;
+                timer.Tick += OnTimerElapsed;
                 timer.Start();
             }
         }
@@ -687,7 +687,7 @@ namespace LORVIVIO.UniversalLog.DefaultViewer
         /// <summary>
         /// Resort the collection of components
         /// </summary>
-        private void OnTimerElasped(object sender, EventArgs e)
+        private void OnTimerElapsed(object sender, EventArgs e)
         {
             // Stopping the timer makes it fire only once for each pause in typing.
             this.timer.Stop();

@@ -170,8 +170,8 @@ namespace LORVIVIO.Model.Report.Reports.Map
 
             // Assumes the parent is a section. The casts would throw if it were not.
             IMapSection parent = entity.Parent as IMapSection;
-            IMapArea parentArea = ((IMapNode)parent).ParentArea;
-            IMapArea grandparentArea = (parentArea != null) ? ((IMapNode)parentArea).ParentArea : null;
+            IMapArea parentArea = parent.ParentArea;
+            IMapArea grandparentArea = (parentArea != null) ? parentArea.ParentArea : null;
             IMapArchetype archetype = entity.ReferencedArchetype as IMapArchetype;
 
             float triDensity = 0f;
@@ -227,11 +227,9 @@ namespace LORVIVIO.Model.Report.Reports.Map
             line += String.Format("{0}",
                                   entity.LodDistance);
 
-            CollisionType collisionFlag;
             uint collisionPolyCount;
-            foreach (CollisionType t in collisionFlags)
+            foreach (CollisionType collisionFlag in collisionFlags)
             {
-                collisionFlag = t;
                 collisionPolyCount = 0;
 
                 // A collision type this archetype lacks is written as 0, which keeps the row's

@@ -104,13 +104,13 @@ namespace LORVIVIO.Model.Report2.Reports.Map
         {
             // Any other context type makes loading do nothing, and the report step does the same
             // check.
-            DynamicLevelReportContext _context = context as DynamicLevelReportContext;
-            if (_context == null)
+            DynamicLevelReportContext levelContext = context as DynamicLevelReportContext;
+            if (levelContext == null)
             {
                 return;
             }
 
-            IMapHierarchy hierarchy = _context.Level.MapHierarchy;
+            IMapHierarchy hierarchy = levelContext.Level.MapHierarchy;
             if (hierarchy == null || hierarchy.AllSections == null)
             {
                 return;
@@ -120,14 +120,14 @@ namespace LORVIVIO.Model.Report2.Reports.Map
             // Each section advances progress by an equal share, for example 0.01 each for 100
             // sections; an empty list never enters the loop.
             float progressDiff = 1.0f / allSections.Count;
-            String taskMessage1 = "Loading {0}";
-            String taskMessage2 = "";
+            String progressFormat = "Loading {0}";
+            String progressMessage = "";
 
             foreach (IMapSection section in allSections)
             {
                 context.Token.ThrowIfCancellationRequested();
-                taskMessage2 = String.Format(taskMessage1, section.Name);
-                progress.Report(new TaskProgress(progressDiff, true, taskMessage2));
+                progressMessage = String.Format(progressFormat, section.Name);
+                progress.Report(new TaskProgress(progressDiff, true, progressMessage));
                 // Only archetypes and entities are loaded, which is what the analysis step reads
                 // from each section.
                 section.LoadStats(new List<StreamableStat>() { StreamableMapSectionStat.Archetypes, StreamableMapSectionStat.Entities });
@@ -141,13 +141,13 @@ namespace LORVIVIO.Model.Report2.Reports.Map
         /// <param name="progress"></param>
         private void GenerateReport(ITaskContext context, IProgress<TaskProgress> progress)
         {
-            DynamicLevelReportContext _context = context as DynamicLevelReportContext;
-            if (_context == null)
+            DynamicLevelReportContext levelContext = context as DynamicLevelReportContext;
+            if (levelContext == null)
             {
                 return;
             }
 
-            IMapHierarchy hierarchy = _context.Level.MapHierarchy;
+            IMapHierarchy hierarchy = levelContext.Level.MapHierarchy;
             if (hierarchy == null || hierarchy.AllSections == null)
             {
                 return;
@@ -162,14 +162,14 @@ namespace LORVIVIO.Model.Report2.Reports.Map
                 #region Data Analysis
                 List<IMapSection> allSections = hierarchy.AllSections.ToList();
                 float progressDiff = 1.0f / allSections.Count;
-                String taskMessage1 = "Processing {0}";
-                String taskMessage2 = "";
+                String progressFormat = "Processing {0}";
+                String progressMessage = "";
 
                 foreach (IMapSection section in allSections)
                 {
                     context.Token.ThrowIfCancellationRequested();
-                    taskMessage2 = String.Format(taskMessage1, section.Name);
-                    progress.Report(new TaskProgress(progressDiff, true, taskMessage2));
+                    progressMessage = String.Format(progressFormat, section.Name);
+                    progress.Report(new TaskProgress(progressDiff, true, progressMessage));
 
                     if (section == null || section.Archetypes == null)
                     {
@@ -241,7 +241,7 @@ namespace LORVIVIO.Model.Report2.Reports.Map
                 throw;
             }
 
-            WriteCsvFile(offsetEntities, _context.GameView, _context.Level.Name);
+            WriteCsvFile(offsetEntities, levelContext.GameView, levelContext.Level.Name);
         }
 
 
@@ -340,7 +340,7 @@ namespace LORVIVIO.Model.Report2.Reports.Map
         /// <param name="gv"></param>
         /// <param name="name"></param>
         /// <returns></returns>
-        private string GetProcesedRpfPath(ConfigGameView gv, String name)
+        private string GetProcessedRpfPath(ConfigGameView gv, String name)
         {
             // Each step follows the first output of the previous node: map node, then its zip
             // output, then the processed zip; any missing link gives null.
