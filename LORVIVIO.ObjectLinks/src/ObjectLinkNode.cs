@@ -94,8 +94,7 @@ namespace LORVIVIO.ObjectLinks
             if (m_MetaDefinition == null) 
 			{
 				Structure metaDefStruct = linkMgr.GetPscRootStruct();
-                StructMember metaDef = new StructMember(metaDefStruct, metaDefStruct);
-                m_MetaDefinition = metaDef;
+                m_MetaDefinition = new StructMember(metaDefStruct, metaDefStruct);
             }
             return (m_MetaDefinition);
         }
