@@ -500,8 +500,8 @@ namespace LORVIVIO.Model.MaterialPresets
         {
             foreach (ITunable texMap in this.TextureMaps)
             {
-                ITunableStructure structTuanble = (ITunableStructure)texMap;
-                StringTunable name = (StringTunable)structTuanble[m_NameTunable];
+                ITunableStructure structTunable = (ITunableStructure)texMap;
+                StringTunable name = (StringTunable)structTunable[m_NameTunable];
                 // Lookups match Name ignoring case and return the first hit. A null search value
                 // throws.
                 if (value.Equals(name.Value, StringComparison.OrdinalIgnoreCase))
@@ -516,13 +516,13 @@ namespace LORVIVIO.Model.MaterialPresets
         {
             foreach (ITunable texMap in this.TextureMaps)
             {
-                ITunableStructure structTuanble = (ITunableStructure)texMap;
-                StringTunable name = (StringTunable)structTuanble[m_NameTunable];
+                ITunableStructure structTunable = (ITunableStructure)texMap;
+                StringTunable name = (StringTunable)structTunable[m_NameTunable];
                 if (value.Equals(name.Value, StringComparison.OrdinalIgnoreCase))
                 {
                     // Returns straight after removing, so the array is not enumerated after it
                     // changes. Only the first match is removed.
-                    this.TextureMaps.Remove((structTuanble));
+                    this.TextureMaps.Remove((structTunable));
                     return (true);
                 }
             }
@@ -533,8 +533,8 @@ namespace LORVIVIO.Model.MaterialPresets
         {
             foreach (ITunable fl in this.Floats)
             {
-                ITunableStructure structTuanble = (ITunableStructure)fl;
-                StringTunable name = (StringTunable)structTuanble[m_NameTunable];
+                ITunableStructure structTunable = (ITunableStructure)fl;
+                StringTunable name = (StringTunable)structTunable[m_NameTunable];
                 if (value.Equals(name.Value, StringComparison.OrdinalIgnoreCase))
                 {
                     return (fl);
@@ -547,8 +547,8 @@ namespace LORVIVIO.Model.MaterialPresets
         {
             foreach (ITunable fl in this.Floats)
             {
-                ITunableStructure structTuanble = (ITunableStructure)fl;
-                StringTunable name = (StringTunable)structTuanble[m_NameTunable];
+                ITunableStructure structTunable = (ITunableStructure)fl;
+                StringTunable name = (StringTunable)structTunable[m_NameTunable];
                 if (value.Equals(name.Value, StringComparison.OrdinalIgnoreCase))
                 {
                     this.Floats.Remove(fl);
@@ -562,8 +562,8 @@ namespace LORVIVIO.Model.MaterialPresets
         {
             foreach (ITunable integer in this.Ints)
             {
-                ITunableStructure structTuanble = (ITunableStructure)integer;
-                StringTunable name = (StringTunable)structTuanble[m_NameTunable];
+                ITunableStructure structTunable = (ITunableStructure)integer;
+                StringTunable name = (StringTunable)structTunable[m_NameTunable];
                 if (value.Equals(name.Value, StringComparison.OrdinalIgnoreCase))
                 {
                     return (integer);
@@ -576,8 +576,8 @@ namespace LORVIVIO.Model.MaterialPresets
         {
             foreach (ITunable integer in this.Ints)
             {
-                ITunableStructure structTuanble = (ITunableStructure)integer;
-                StringTunable name = (StringTunable)structTuanble[m_NameTunable];
+                ITunableStructure structTunable = (ITunableStructure)integer;
+                StringTunable name = (StringTunable)structTunable[m_NameTunable];
                 if (value.Equals(name.Value, StringComparison.OrdinalIgnoreCase))
                 {
                     this.Ints.Remove(integer);
@@ -591,8 +591,8 @@ namespace LORVIVIO.Model.MaterialPresets
         {
             foreach (ITunable vec in this.Vec2s)
             {
-                ITunableStructure structTuanble = (ITunableStructure)vec;
-                StringTunable name = (StringTunable)structTuanble[m_NameTunable];
+                ITunableStructure structTunable = (ITunableStructure)vec;
+                StringTunable name = (StringTunable)structTunable[m_NameTunable];
                 if (value.Equals(name.Value, StringComparison.OrdinalIgnoreCase))
                 {
                     return (vec);
@@ -605,8 +605,8 @@ namespace LORVIVIO.Model.MaterialPresets
         {
             foreach (ITunable vec in this.Vec2s)
             {
-                ITunableStructure structTuanble = (ITunableStructure)vec;
-                StringTunable name = (StringTunable)structTuanble[m_NameTunable];
+                ITunableStructure structTunable = (ITunableStructure)vec;
+                StringTunable name = (StringTunable)structTunable[m_NameTunable];
                 if (value.Equals(name.Value, StringComparison.OrdinalIgnoreCase))
                 {
                     this.Vec2s.Remove(vec);
@@ -620,8 +620,8 @@ namespace LORVIVIO.Model.MaterialPresets
         {
             foreach (ITunable vec in this.Vec3s)
             {
-                ITunableStructure structTuanble = (ITunableStructure)vec;
-                StringTunable name = (StringTunable)structTuanble[m_NameTunable];
+                ITunableStructure structTunable = (ITunableStructure)vec;
+                StringTunable name = (StringTunable)structTunable[m_NameTunable];
                 if (value.Equals(name.Value, StringComparison.OrdinalIgnoreCase))
                 {
                     return (vec);
@@ -634,8 +634,8 @@ namespace LORVIVIO.Model.MaterialPresets
         {
             foreach (ITunable vec in this.Vec3s)
             {
-                ITunableStructure structTuanble = (ITunableStructure)vec;
-                StringTunable name = (StringTunable)structTuanble[m_NameTunable];
+                ITunableStructure structTunable = (ITunableStructure)vec;
+                StringTunable name = (StringTunable)structTunable[m_NameTunable];
                 if (value.Equals(name.Value, StringComparison.OrdinalIgnoreCase))
                 {
                     this.Vec3s.Remove(vec);
@@ -649,8 +649,8 @@ namespace LORVIVIO.Model.MaterialPresets
         {
             foreach (ITunable vec in this.Vec4s)
             {
-                ITunableStructure structTuanble = (ITunableStructure)vec;
-                StringTunable name = (StringTunable)structTuanble[m_NameTunable];
+                ITunableStructure structTunable = (ITunableStructure)vec;
+                StringTunable name = (StringTunable)structTunable[m_NameTunable];
                 if (value.Equals(name.Value, StringComparison.OrdinalIgnoreCase))
                 {
                     return (vec);
@@ -663,8 +663,8 @@ namespace LORVIVIO.Model.MaterialPresets
         {
             foreach (ITunable vec in this.Vec4s)
             {
-                ITunableStructure structTuanble = (ITunableStructure)vec;
-                StringTunable name = (StringTunable)structTuanble[m_NameTunable];
+                ITunableStructure structTunable = (ITunableStructure)vec;
+                StringTunable name = (StringTunable)structTunable[m_NameTunable];
                 if (value.Equals(name.Value, StringComparison.OrdinalIgnoreCase))
                 {
                     this.Vec4s.Remove(vec);
