@@ -216,7 +216,6 @@ namespace LORVIVIO.Model.MaterialPresets
         {
             // We grab all the parent preset files that we can find and store them in a list. **Note the order these are added is from oldest to newlest.
             List<MaterialPreset> parentalPreset = new List<MaterialPreset>();
-            ITunableStructure root = this.m_Root;
             MaterialPreset parent = this.GetParentPreset();
             // GetParentPreset returns the direct parent. The list therefore starts with the direct
             // parent, and each later entry is one step further up the chain. The chain must end in
