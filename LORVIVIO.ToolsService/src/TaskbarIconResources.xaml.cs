@@ -50,9 +50,9 @@ namespace LORVIVIO.ToolsService
             {
                 // The path depends on the RS_TOOLSROOT environment variable. If that variable is
                 // unset, the literal text is left unexpanded.
-                String boostrapper = Environment.ExpandEnvironmentVariables("%RS_TOOLSROOT%\\bin\\ToolsService.bat");
+                String bootstrapper = Environment.ExpandEnvironmentVariables("%RS_TOOLSROOT%\\bin\\ToolsService.bat");
                 RsMessageBox.Show( 
-                    String.Format(ToolsService.Resources.StringTable.ApplicationRestartNoBootstrapper, Path.GetFullPath(boostrapper)), 
+                    String.Format(ToolsService.Resources.StringTable.ApplicationRestartNoBootstrapper, Path.GetFullPath(bootstrapper)), 
                     ToolsService.Resources.StringTable.ApplicationCaption);
             }
 

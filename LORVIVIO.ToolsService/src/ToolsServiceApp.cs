@@ -198,16 +198,16 @@ namespace LORVIVIO.ToolsService
         {
             // A failed lookup or pack load returns silently, leaving the icon resource
             // unavailable.
-            Collection<ResourceDictionary> dictionary = base.Resources.MergedDictionaries;
-            if (dictionary == null)
+            Collection<ResourceDictionary> mergedDictionaries = base.Resources.MergedDictionaries;
+            if (mergedDictionaries == null)
             {
                 return;
             }
 
             // The pack URI names this assembly. Renaming the assembly or moving the XAML file
             // breaks the lookup.
-            String s = @"pack://application:,,,/LORVIVIO.ToolsService;component/TaskbarIconResources.xaml";
-            Uri uri = new Uri(s, UriKind.RelativeOrAbsolute);
+            String resourcePath = @"pack://application:,,,/LORVIVIO.ToolsService;component/TaskbarIconResources.xaml";
+            Uri uri = new Uri(resourcePath, UriKind.RelativeOrAbsolute);
             ResourceDictionary resource = new ResourceDictionary();
             try
             {
@@ -217,7 +217,7 @@ namespace LORVIVIO.ToolsService
             {
                 return;
             }
-            dictionary.Add(resource);
+            mergedDictionaries.Add(resource);
         }
 
         /// <summary>
