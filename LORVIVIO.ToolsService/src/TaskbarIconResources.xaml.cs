@@ -4,6 +4,7 @@ using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 using LORVIVIO.Base.Extensions;
+using LORVIVIO.Base.OS;
 using LORVIVIO.Editor.Controls;
 
 
@@ -59,7 +60,7 @@ namespace LORVIVIO.ToolsService
             RsApplication app = (RsApplication)RsApplication.Current;
             // This exit code differs from the plain Exit item's Shutdown(). It is passed on as the
             // process exit code for whatever launched the process.
-            app.Shutdown(0x40000000);
+            app.Shutdown(ExitCode.Restart);
         }
 
         /// <summary>
