@@ -98,13 +98,13 @@ namespace BootStrapper
 
                     }
                 }
-                while (exitCode == 0x40000000); // 0x40000000 (1073741824)
+                while (exitCode == ExitCode.Restart); // 0x40000000 (1073741824)
             }
             catch (Exception ex)
             {
                 // Errors from setup, the copy or the launch all end with exit code 1 and a dialog.
                 // Nothing is written to the console.
-                exitCode = 1;
+                exitCode = ExitCode.Failure;
                 ExceptionFormatter formatter = new ExceptionFormatter(ex);
                 String heading = formatter.FormatHeading();
                 String message = String.Format("{0}\n\n{1}", ex.Message, String.Join(Environment.NewLine, formatter.Format()));
