@@ -51,13 +51,13 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.CutsceneConcatenationLighting
                                       String cutLightMergeExe,
                                       String animConcatExe,
                                       String clipConcatExe,
-                                      LORVIVIO.Base.Logging.Universal.IUniversalLog l)
+                                      LORVIVIO.Base.Logging.Universal.IUniversalLog universalLog)
         {
             strCutXMLConcatPath = cutConcatExe;
             strLightMergePath = cutLightMergeExe;
             strAnimConcatPath = animConcatExe;
             strClipConcatPath = clipConcatExe;
-            log = l;
+            log = universalLog;
         }
 
         /// <summary>
