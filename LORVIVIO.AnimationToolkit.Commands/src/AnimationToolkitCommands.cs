@@ -53,11 +53,7 @@ namespace LORVIVIO.AnimationToolkit.Commands
             // handlers share one command object.
             get
             {
-                SolvitraRoutedCommand cmd =
-                    EnsureCommandExists(
-                        CommandId.OpenZipFolder);
-
-                return cmd;
+                return EnsureCommandExists(CommandId.OpenZipFolder);
             }
         }
 
@@ -68,11 +64,7 @@ namespace LORVIVIO.AnimationToolkit.Commands
         {
             get
             {
-                SolvitraRoutedCommand cmd =
-                    EnsureCommandExists(
-                        CommandId.OpenClipFiles);
-
-                return cmd;
+                return EnsureCommandExists(CommandId.OpenClipFiles);
             }
         }
 
@@ -83,11 +75,7 @@ namespace LORVIVIO.AnimationToolkit.Commands
         {
             get
             {
-                SolvitraRoutedCommand cmd =
-                    EnsureCommandExists(
-                        CommandId.OpenPresetFile);
-
-                return cmd;
+                return EnsureCommandExists(CommandId.OpenPresetFile);
             }
         }
 
@@ -98,11 +86,7 @@ namespace LORVIVIO.AnimationToolkit.Commands
         {
             get
             {
-                SolvitraRoutedCommand cmd =
-                    EnsureCommandExists(
-                        CommandId.SavePresetFile);
-
-                return cmd;
+                return EnsureCommandExists(CommandId.SavePresetFile);
             }
         }
 
@@ -113,11 +97,7 @@ namespace LORVIVIO.AnimationToolkit.Commands
         {
             get
             {
-                SolvitraRoutedCommand cmd =
-                    EnsureCommandExists(
-                        CommandId.SelectAll);
-
-                return cmd;
+                return EnsureCommandExists(CommandId.SelectAll);
             }
         }
 
@@ -128,11 +108,7 @@ namespace LORVIVIO.AnimationToolkit.Commands
         {
             get
             {
-                SolvitraRoutedCommand cmd =
-                    EnsureCommandExists(
-                        CommandId.DeSelectAll);
-
-                return cmd;
+                return EnsureCommandExists(CommandId.DeSelectAll);
             }
         }
 
@@ -143,11 +119,7 @@ namespace LORVIVIO.AnimationToolkit.Commands
         {
             get
             {
-                SolvitraRoutedCommand cmd =
-                    EnsureCommandExists(
-                        CommandId.OpenSourceFolderAppend);
-
-                return cmd;
+                return EnsureCommandExists(CommandId.OpenSourceFolderAppend);
             }
         }
 
@@ -158,11 +130,7 @@ namespace LORVIVIO.AnimationToolkit.Commands
         {
             get
             {
-                SolvitraRoutedCommand cmd =
-                    EnsureCommandExists(
-                        CommandId.OpenZipFolderAppend);
-
-                return cmd;
+                return EnsureCommandExists(CommandId.OpenZipFolderAppend);
             }
         }
 
@@ -173,11 +141,7 @@ namespace LORVIVIO.AnimationToolkit.Commands
         {
             get
             {
-                SolvitraRoutedCommand cmd =
-                    EnsureCommandExists(
-                        CommandId.OpenConcatListFile);
-
-                return cmd;
+                return EnsureCommandExists(CommandId.OpenConcatListFile);
             }
         }
 
@@ -188,11 +152,7 @@ namespace LORVIVIO.AnimationToolkit.Commands
         {
             get
             {
-                SolvitraRoutedCommand cmd =
-                    EnsureCommandExists(
-                        CommandId.OpenConcatListFileAppend);
-
-                return cmd;
+                return EnsureCommandExists(CommandId.OpenConcatListFileAppend);
             }
         }
         #endregion // Properties
