@@ -84,10 +84,10 @@ namespace CAT
 
                 // Runs even when the user declines the sync or the sync fails, so a missing cuts
                 // folder makes GetDirectories throw.
-                var diectories = Directory.GetDirectories(path);
-                foreach (var file in diectories)
+                var directories = Directory.GetDirectories(path);
+                foreach (var directory in directories)
                 {
-                    var key = Path.GetFileNameWithoutExtension(file);
+                    var key = Path.GetFileNameWithoutExtension(directory);
                     // Folders starting with "!!" are skipped, which keeps the "!!Cutlists" folder
                     // out of the list.
                     if (!key.StartsWith("!!"))
@@ -99,7 +99,7 @@ namespace CAT
             }
         }
 
-        private void UpdateListView(filter mfilter)
+        private void UpdateListView(filter shownFilter)
         {
             _ListBox.Items.Clear();
             foreach (KeyValuePair<string, CutDef> keyvalue in cutList)
@@ -137,24 +137,24 @@ namespace CAT
                 // Tag holds the cutList key so the selection handler can find the CutDef; only
                 // rows with a Tag are toggled.
                 item.Tag = keyvalue.Key;
-                if ((mfilter == filter.showApproved) && keyvalue.Value.isApproved)
+                if ((shownFilter == filter.showApproved) && keyvalue.Value.isApproved)
                 {
-                    if (setTextFilter(keyvalue.Key))
+                    if (PassesTextFilter(keyvalue.Key))
                     {
                         _ListBox.Items.Add(item);
                     }
                 }
-                else if ((mfilter == filter.showUnapproved) && !keyvalue.Value.isApproved)
+                else if ((shownFilter == filter.showUnapproved) && !keyvalue.Value.isApproved)
                 {
-                    if (setTextFilter(keyvalue.Key))
+                    if (PassesTextFilter(keyvalue.Key))
                     {
                         _ListBox.Items.Add(item);
                     }
 
                 }
-                else if (mfilter == filter.showAll)
+                else if (shownFilter == filter.showAll)
                 {
-                    if (setTextFilter(keyvalue.Key))
+                    if (PassesTextFilter(keyvalue.Key))
                     {
                         _ListBox.Items.Add(item);
                     }
@@ -162,12 +162,12 @@ namespace CAT
             }
         }
 
-        private bool setTextFilter(string Name)
+        private bool PassesTextFilter(string cutName)
         {
             bool retval = false;
             // An empty filter already matches, as every name starts with ""; the matching is
             // case-insensitive by lower-casing both sides.
-            if (Name.ToLower().StartsWith(textBox2.Text.ToLower()))
+            if (cutName.ToLower().StartsWith(textBox2.Text.ToLower()))
             {
                 retval = true;
             }
