@@ -73,10 +73,10 @@ namespace LORVIVIO.Pipeline.Animation.Coalesce
         {
             // The compression rules are passed inline as one argument. That is why the rules file
             // is read with every line trimmed and joined together with no separator.
-            string str = "-anim=\"{0}\" -skel=\"{1}\" -out=\"{2}\" -maxblocksize={3} -compressionrotation={4} -compressiontranslation={5} -compressionscale={6} -compressiondefault={7} -compressioncost={8} -decompressioncost={9} -compressionrules=\"{10}\" -nopopups";
-            string s = String.Format(str, inFile, skelFilePath, outFile, maxBlockSize, COMPRESS_SETTING_ROTATION, COMPRESS_SETTING_TRANSLATION, COMPRESS_SETTING_SCALE, COMPRESS_SETTING_DEFAULT, COMPRESS_SETTING_COMPRESS_COST, COMPRESS_SETTING_DECOMPRESS_COST, compressionRules);
+            string argumentsFormat = "-anim=\"{0}\" -skel=\"{1}\" -out=\"{2}\" -maxblocksize={3} -compressionrotation={4} -compressiontranslation={5} -compressionscale={6} -compressiondefault={7} -compressioncost={8} -decompressioncost={9} -compressionrules=\"{10}\" -nopopups";
+            string arguments = String.Format(argumentsFormat, inFile, skelFilePath, outFile, maxBlockSize, COMPRESS_SETTING_ROTATION, COMPRESS_SETTING_TRANSLATION, COMPRESS_SETTING_SCALE, COMPRESS_SETTING_DEFAULT, COMPRESS_SETTING_COMPRESS_COST, COMPRESS_SETTING_DECOMPRESS_COST, compressionRules);
             ProcessStartInfo procStartInfo = new ProcessStartInfo();
-            procStartInfo.Arguments = s;
+            procStartInfo.Arguments = arguments;
             procStartInfo.FileName = compressExe;
             procStartInfo.WindowStyle = ProcessWindowStyle.Hidden;
             procStartInfo.CreateNoWindow = true;
@@ -96,7 +96,7 @@ namespace LORVIVIO.Pipeline.Animation.Coalesce
 
             // The full command line is logged after the tool's own output, so each run's output
             // comes before the command that made it.
-            log.MessageCtx(LOG_CTX, "{0} {1}", compressExe, s);
+            log.MessageCtx(LOG_CTX, "{0} {1}", compressExe, arguments);
             return p.ExitCode;
         }
 
