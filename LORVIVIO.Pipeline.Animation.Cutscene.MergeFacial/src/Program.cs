@@ -66,17 +66,17 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.MergeFacial
         /// <summary>
         /// Expands the $(...) path tokens in place in every entry of the list.
         /// </summary>
-        private static void SubstEnv(List<string> alArray, string inputDir, string outputDir)
+        private static void SubstEnv(List<string> values, string inputDir, string outputDir)
         {
-            for (Int32 i = 0; i < alArray.Count; i++)
+            for (Int32 i = 0; i < values.Count; i++)
             {
                 // $(inputFaceDir) is replaced before $(inputDir). Otherwise any text after the
                 // $(inputDir) token would stay in the string.
-                alArray[i] = alArray[i].Replace("$(inputFaceDir)", Path.Combine(inputDir, "faces"));
-                alArray[i] = alArray[i].Replace("$(inputDir)", inputDir);
+                values[i] = values[i].Replace("$(inputFaceDir)", Path.Combine(inputDir, "faces"));
+                values[i] = values[i].Replace("$(inputDir)", inputDir);
                 // Intermediate and output folders are the same directory in this step.
-                alArray[i] = alArray[i].Replace("$(intermediateDir)", outputDir);
-                alArray[i] = alArray[i].Replace("$(outputDir)", outputDir);
+                values[i] = values[i].Replace("$(intermediateDir)", outputDir);
+                values[i] = values[i].Replace("$(outputDir)", outputDir);
             }
         }
 
@@ -158,16 +158,16 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.MergeFacial
                         // Empty entries are dropped, so "a;;b;" counts as two tracks. A value that
                         // is only semicolons leaves zero entries and goes to the single-pass
                         // branch with an empty -op list.
-                        string[] removeTracksArrayLen = removeTracksArray[i].Split(new Char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
-                        if (removeTracksArrayLen.Length > 1)
+                        string[] tracksToRemove = removeTracksArray[i].Split(new Char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
+                        if (tracksToRemove.Length > 1)
                         {
-                            string[] removeTracksArrayOnlyBody = removeTracksArrayLen.ToArray().Take(removeTracksArrayLen.Length / 2).ToArray();
+                            string[] removeTracksArrayOnlyBody = tracksToRemove.ToArray().Take(tracksToRemove.Length / 2).ToArray();
                             // Splits the semicolon-separated track list in half by count: the
                             // first half is applied to the body pass and the rest to the face
                             // pass. With 5 entries, 5/2 = 2 go to the body and 3 to the face. The
                             // list order in the manifest therefore decides which tracks land in
                             // which pass.
-                            string[] removeTracksArrayOnlyFace = removeTracksArrayLen.Skip(removeTracksArrayLen.Length / 2).ToArray();
+                            string[] removeTracksArrayOnlyFace = tracksToRemove.Skip(tracksToRemove.Length / 2).ToArray();
 
                             strArgs = String.Format("-anim \"{0}\" -out \"{1}\" -op {2} -nopopups", animationInputArray[i], animationOutputArray[i], String.Join(";", removeTracksArrayOnlyBody));
                             if (RunProcess(animEditExe, strArgs) != 0)
@@ -186,7 +186,7 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.MergeFacial
                         }
                         else
                         {
-                            strArgs = String.Format("-anim \"{0}\" -out \"{1}\" -op {2} -nopopups", animationInputArray[i], animationOutputArray[i], String.Join(";", removeTracksArrayLen));
+                            strArgs = String.Format("-anim \"{0}\" -out \"{1}\" -op {2} -nopopups", animationInputArray[i], animationOutputArray[i], String.Join(";", tracksToRemove));
                             if (RunProcess(animEditExe, strArgs) != 0)
                             {
                                 return false;
@@ -215,8 +215,8 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.MergeFacial
                 xdManifest.Load(Path.Combine(outputDir, "anim_combine.targets"));
 
                 List<string> animationInputArray = new List<string>();
-                List<string> cutsceneFileArray = new List<string>();
                 List<string> outputClipFileArray = new List<string>();
+                List<string> outputAnimFileArray = new List<string>();
                 List<string> faceAnimFileArray = new List<string>();
                 List<string> clipFileArray = new List<string>();
 
@@ -244,24 +244,24 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.MergeFacial
                     faceAnimFileArray.Add(xn.InnerText);
                 }
 
-                // outputAnimFile values go into outputClipFileArray and outputClipFile values go
-                // into cutsceneFileArray. The later calls use them in that mapping: the first as
+                // outputAnimFile values go into outputAnimFileArray and outputClipFile values go
+                // into outputClipFileArray. The later calls use them in that mapping: the first as
                 // the merged anim name under outputDir, the second as the clip output path.
                 foreach (XmlNode xn in xnlOutputAnimFileArray)
                 {
-                    outputClipFileArray.Add(xn.InnerText);
+                    outputAnimFileArray.Add(xn.InnerText);
                 }
 
                 foreach (XmlNode xn in xnlOutputClipFileArray)
                 {
-                    cutsceneFileArray.Add(xn.InnerText);
+                    outputClipFileArray.Add(xn.InnerText);
                 }
 
-                // outputClipFileArray is not substituted. Its values are combined with outputDir
+                // outputAnimFileArray is not substituted. Its values are combined with outputDir
                 // below and passed as a bare name to -clipanimation, so they are expected to be
                 // plain file names with no $(...) tokens.
                 SubstEnv(animationInputArray, inputDir, outputDir);
-                SubstEnv(cutsceneFileArray, inputDir, outputDir);
+                SubstEnv(outputClipFileArray, inputDir, outputDir);
                 SubstEnv(faceAnimFileArray, inputDir, outputDir);
                 SubstEnv(clipFileArray, inputDir, outputDir);
 
@@ -269,12 +269,12 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.MergeFacial
                 // overwrites files of the same name. This happens after RemoveTracks, so an output
                 // from that step that shares a name with an input file is replaced by the input.
                 string[] animFileArray = System.IO.Directory.GetFiles(inputDir, "*.anim");
-                string[] clipFileArray2 = System.IO.Directory.GetFiles(inputDir, "*.clip");
+                string[] inputClipFileArray = System.IO.Directory.GetFiles(inputDir, "*.clip");
                 foreach (string file in animFileArray)
                 {
                     System.IO.File.Copy(file, Path.Combine(outputDir, Path.GetFileName(file)), true);
                 }
-                foreach (string file in clipFileArray2)
+                foreach (string file in inputClipFileArray)
                 {
                     System.IO.File.Copy(file, Path.Combine(outputDir, Path.GetFileName(file)), true);
                 }
@@ -295,7 +295,7 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.MergeFacial
                     // Body and face animation are paired by index, so the CombineAnimsItem
                     // children must line up one-to-one, as in RemoveTracks.
                     string strArgs = String.Format("-anims \"{0},{1}\" -out \"{2}\" -merge -sync -nocompression -nopopups",
-                            animationInputArray[i], faceAnimFileArray[i], Path.Combine(outputDir, outputClipFileArray[i]));
+                            animationInputArray[i], faceAnimFileArray[i], Path.Combine(outputDir, outputAnimFileArray[i]));
 
                     if (RunProcess(animCombineExe, strArgs) != 0)
                     {
@@ -306,7 +306,7 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.MergeFacial
                 for (int i = 0; i < animationInputArray.Count; i++)
                 {
                     string strArgs = String.Format("-clip \"{0}\" -out \"{1}\" -clipanimation \",,,{2}\" -path \"{3}\" -nopopups",
-                        clipFileArray[i], cutsceneFileArray[i], outputClipFileArray[i], outputDir);
+                        clipFileArray[i], outputClipFileArray[i], outputAnimFileArray[i], outputDir);
 
                     if (RunProcess(clipEditExe, strArgs) != 0)
                     {
