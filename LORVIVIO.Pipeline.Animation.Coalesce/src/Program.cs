@@ -206,12 +206,12 @@ namespace LORVIVIO.Pipeline.Animation.Coalesce
                 // reads the same in-memory tree.
                 IEnumerable<String> skels = xdoc.Descendants("Item").Select(el => el.Value);
 
-                for (int cliplists = 0; cliplists < animList.Count; cliplists++)
+                for (int listIndex = 0; listIndex < animList.Count; listIndex++)
                 {
                     // The four lists are indexed in parallel by position, so each List must carry
                     // Compression, Skeleton, Additive and Clips; a missing element shifts or
                     // overruns the others and throws inside the outer try.
-                    String strOutSubDir = String.Format("{0}@{1}@{2}", compressionList[cliplists], Path.GetFileNameWithoutExtension(skeletonList[cliplists]), (Convert.ToBoolean(additiveList[cliplists]) ? "1" : "0"));
+                    String strOutSubDir = String.Format("{0}@{1}@{2}", compressionList[listIndex], Path.GetFileNameWithoutExtension(skeletonList[listIndex]), (Convert.ToBoolean(additiveList[listIndex]) ? "1" : "0"));
                     Log.MessageCtx(LOG_CTX, strOutSubDir);
 
                     // An exception while preparing one group is logged with that group's folder
@@ -219,10 +219,10 @@ namespace LORVIVIO.Pipeline.Animation.Coalesce
                     try
                     {
                         Log.MessageCtx(LOG_CTX, "Applying animation modifications");
-                        String strCurrentEntireSkeletonName = skeletonList[cliplists];
+                        String strCurrentEntireSkeletonName = skeletonList[listIndex];
                         // Convert.ToBoolean accepts only "True" or "False" in any case, after
                         // trimming; other text throws FormatException.
-                        bool additiveCurrent = Convert.ToBoolean(additiveList[cliplists]);
+                        bool additiveCurrent = Convert.ToBoolean(additiveList[listIndex]);
 
                         // test if skeleton is a valid dof injection skel
                         bool bDOFInject = false;
@@ -237,7 +237,7 @@ namespace LORVIVIO.Pipeline.Animation.Coalesce
                             }
                         }
 
-                        foreach (String animFilenameAll in animList[cliplists])
+                        foreach (String animFilenameAll in animList[listIndex])
                         {
                             // we might have passed in an .extradof.anim file to apply these below string command modifications to
                             String animFilename = Path.Combine(Path.GetDirectoryName(animFilenameAll), Path.GetFileName(animFilenameAll).Split('.')[0] + ".anim");
@@ -356,7 +356,7 @@ namespace LORVIVIO.Pipeline.Animation.Coalesce
                     {
                         // Lines are written as listed in the input, including any .extradof.anim
                         // names, not the base .anim names that were edited.
-                        foreach (String clipListLine in animList[cliplists].ToArray())
+                        foreach (String clipListLine in animList[listIndex].ToArray())
                             sw.WriteLine(clipListLine);
                     }
 
