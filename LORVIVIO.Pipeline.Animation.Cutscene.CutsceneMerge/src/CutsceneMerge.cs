@@ -33,10 +33,10 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.CutsceneMerge
         /// </summary>
         /// <param name="mergeExe"></param>
         /// <param name="l"></param>
-        public CutsceneMerge(string mergeExe, IUniversalLog l)
+        public CutsceneMerge(string mergeExe, IUniversalLog universalLog)
         {
             strCutXMLMergePath = mergeExe;
-            log = l;
+            log = universalLog;
         }
 
         /// <summary>
@@ -123,8 +123,8 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.CutsceneMerge
         /// </summary>
         private bool MergeCutFiles(string[] folderList, string outputDir, string sub, string file)
         {
-            string list = Path.GetTempFileName();
-            TextWriter tw = new StreamWriter(list);
+            string listFile = Path.GetTempFileName();
+            TextWriter tw = new StreamWriter(listFile);
             foreach (String s in folderList)
             {
                 // With an empty sub, Path.Combine gives folder\file, so the same call serves root
@@ -134,7 +134,7 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.CutsceneMerge
             tw.Close();
 
             string strOutput = string.Empty;
-            return RunProcess(strCutXMLMergePath, string.Format("-cutlistFile \"{0}\" -outputFile \"{1}\" -nopopups", list, Path.Combine(outputDir, sub, file)), out strOutput, true);
+            return RunProcess(strCutXMLMergePath, string.Format("-cutlistFile \"{0}\" -outputFile \"{1}\" -nopopups", listFile, Path.Combine(outputDir, sub, file)), out strOutput, true);
         }
 
         /// <summary>
