@@ -63,9 +63,9 @@ namespace LORVIVIO.Pipeline.Animation.ClipDictionary
 
         /// <summary>
         /// Collects (source path, archive path) pairs for every file under folder, depth first,
-        /// appending to lst so the same list can be passed to Zip.Create.
+        /// appending to fileList so the same list can be passed to Zip.Create.
         /// </summary>
-        private static void RecurseFolder(String folder, String parentFolder, List<Pair<String, String>> lst)
+        private static void RecurseFolder(String folder, String parentFolder, List<Pair<String, String>> fileList)
         {
             String[] files = Directory.GetFiles(folder);
 
@@ -75,7 +75,7 @@ namespace LORVIVIO.Pipeline.Animation.ClipDictionary
                 // empty parent, the top-level file "x.clip" becomes "/x.clip" and a file in sub
                 // folder "a" becomes "/a/x.clip".
                 String destFile = String.Format("{0}/{1}", parentFolder, Path.GetFileName(f));
-                lst.Add(new Pair<String, String>(f, destFile));
+                fileList.Add(new Pair<String, String>(f, destFile));
             }
 
             String[] folders = Directory.GetDirectories(folder);
@@ -83,7 +83,7 @@ namespace LORVIVIO.Pipeline.Animation.ClipDictionary
             foreach (String f in folders)
             {
                 String childFolder = parentFolder + "/" + Path.GetFileName(f);
-                RecurseFolder(f, childFolder, lst);
+                RecurseFolder(f, childFolder, fileList);
             }
         }
 
@@ -230,11 +230,11 @@ namespace LORVIVIO.Pipeline.Animation.ClipDictionary
 
                     // Every .clipxml under the output folder is gathered, including ones produced
                     // by grouping, and all are passed to the tool as one comma-separated list.
-                    String[] folders = Directory.GetFiles(outputDirectory, "*.clipxml", SearchOption.AllDirectories);
+                    String[] clipXmlFiles = Directory.GetFiles(outputDirectory, "*.clipxml", SearchOption.AllDirectories);
                     // For two files a.clipxml and b.clipxml this gives "-toclip
                     // -clips=a.clipxml,b.clipxml"; paths are not quoted, so a path with a space
                     // splits into separate arguments.
-                    String arguments = String.Format("-toclip -clips={0}", String.Join(",", folders));
+                    String arguments = String.Format("-toclip -clips={0}", String.Join(",", clipXmlFiles));
                     int exitCode = Program.RunProcess(clipXmlEditExe, arguments, log);
                     // Any nonzero exit from the tool removes the whole output folder, so a failed
                     // run leaves no partial results behind.
@@ -252,9 +252,9 @@ namespace LORVIVIO.Pipeline.Animation.ClipDictionary
                         log.MessageCtx(LOG_CTX, "Deleting '*.clipxml' files");
                         // The XML sources are deleted only after the tool succeeds, so the output
                         // folder and output zip hold only the converted clips.
-                        for (int i = 0; i < folders.Length; i++)
+                        for (int i = 0; i < clipXmlFiles.Length; i++)
                         {
-                            File.Delete(folders[i]);
+                            File.Delete(clipXmlFiles[i]);
                         }
                         // An output zip is made only when one was requested; otherwise the
                         // converted files stay only in the output folder.
