@@ -74,13 +74,13 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.MergeExternal
                             // inside a longer part filename also counts as a hit.
                             if (subPartSceneNode.InnerText.ToLower().Contains(name.ToLower()))
                             {
-                                XmlNode conctatSceneNameNode = doc.SelectSingleNode("/RexRageCutscenePartFile/path");
+                                XmlNode concatSceneNameNode = doc.SelectSingleNode("/RexRageCutscenePartFile/path");
 
-                                if (conctatSceneNameNode != null)
+                                if (concatSceneNameNode != null)
                                 {
                                     // Only the lowercased file name of the concat path is kept,
                                     // without its directory.
-                                    concatName = Path.GetFileName(conctatSceneNameNode.InnerText.ToLower());
+                                    concatName = Path.GetFileName(concatSceneNameNode.InnerText.ToLower());
                                     return true;
                                 }
                             }
@@ -119,10 +119,10 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.MergeExternal
                         XmlDocument doc = new XmlDocument();
                         doc.Load(file);
 
-                        XmlNode conctatSceneNameNode = doc.SelectSingleNode("/RexRageCutscenePartFile/path");
-                        if (conctatSceneNameNode != null)
+                        XmlNode concatSceneNameNode = doc.SelectSingleNode("/RexRageCutscenePartFile/path");
+                        if (concatSceneNameNode != null)
                         {
-                            if (Path.GetFileName(conctatSceneNameNode.InnerText.ToLower()).ToLower() == name.ToLower())
+                            if (Path.GetFileName(concatSceneNameNode.InnerText.ToLower()).ToLower() == name.ToLower())
                             {
                                 return true;
                             }
@@ -169,7 +169,7 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.MergeExternal
 				string assetsDir = (options[OPTION_ASSETS_DIR] as string);
 				// A missing task name becomes empty, which suppresses the TASK line below.
 				string taskName = (options[OPTION_TASK_NAME] == null ? String.Empty : options[OPTION_TASK_NAME] as string);
-				bool _shadowFlag = false;
+				bool noShadows = false;
 
                 if (String.Empty != taskName)
                 {
@@ -205,7 +205,7 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.MergeExternal
 						if (!File.Exists(gameFile))
 						{
 							gameFile = String.Format("{0}/cuts/!!game_data//{1}.cutxml", assetsDir, scenename);
-							_shadowFlag = true;
+							noShadows = true;
 						}
 
 						// The replay fallback is independent of the game data fallback and does
@@ -258,7 +258,7 @@ namespace LORVIVIO.Pipeline.Animation.Cutscene.MergeExternal
 						mergeArgs += " -errorCheck";
 					}
 
-					if (_shadowFlag)
+					if (noShadows)
 					{
 						mergeArgs += " -noShadows";
 					}
