@@ -38,8 +38,7 @@ namespace LORVIVIO.Statistics.Client.Vertica.Client
             foreach (OperationDescription operation in this.Endpoint.Contract.Operations)
             {
                 DataContractSerializerOperationBehavior dataContractBehavior =
-                    operation.Behaviors.Find<DataContractSerializerOperationBehavior>()
-                    as DataContractSerializerOperationBehavior;
+                    operation.Behaviors.Find<DataContractSerializerOperationBehavior>();
                 // Operations that use a different serializer carry no such behavior and are left
                 // unchanged.
                 if (dataContractBehavior != null)
