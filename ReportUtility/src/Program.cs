@@ -54,7 +54,7 @@ namespace ReportUtility
             }
 
             string[] files = options.TrailingOptions;
-            List<string> files_ = new List<string>();
+            List<string> resolvedFiles = new List<string>();
             for (int n = 0; n < files.Length; ++n)
             {
                 if (Directory.Exists(files[n]))
@@ -65,23 +65,23 @@ namespace ReportUtility
                         // Backslashes become forward slashes so that command-line paths compare
                         // against texture filenames in the same form.
                         string fileUnixFormat = targetFile.Replace("\\", "/");
-                        files_.Add(fileUnixFormat);
+                        resolvedFiles.Add(fileUnixFormat);
                     }
                 }
                 else
                 {
                     files[n] = files[n].Replace("\\", "/");
-                    files_.Add(files[n]);
+                    resolvedFiles.Add(files[n]);
                 }
             }
 
-            if (files_.Count() == 1)
+            if (resolvedFiles.Count() == 1)
             {
-                Console.WriteLine(String.Format("Searching for references to {0}.", files_[0]));
+                Console.WriteLine(String.Format("Searching for references to {0}.", resolvedFiles[0]));
             }
             else
             {
-                Console.WriteLine(String.Format("Searching for references for {0} files.", files_.Count()));
+                Console.WriteLine(String.Format("Searching for references for {0} files.", resolvedFiles.Count()));
             }
 
             string tempPath = Path.GetTempFileName();
@@ -91,7 +91,7 @@ namespace ReportUtility
             if (writeReferences)
             {
                 Dictionary<String, List<IMapArchetype>> referencedArchetypes = new Dictionary<String, List<IMapArchetype>>();
-                foreach (string file in files_)
+                foreach (string file in resolvedFiles)
                 {
                     // Each file gets an empty list up front so the parallel scan only indexes
                     // existing keys and files with no references still report a count of zero. A
@@ -113,7 +113,7 @@ namespace ReportUtility
                         {
                             foreach (ITexture texture in archetype.Textures)
                             {
-                                foreach (string file in files_)
+                                foreach (string file in resolvedFiles)
                                 {
                                     // Comparison ignores case, so a texture path differing from
                                     // the argument only in letter case still counts as a match,
@@ -142,8 +142,8 @@ namespace ReportUtility
 
                 // Sorting happens after the parallel scan, and the order is case-insensitive to
                 // match how files were compared.
-                files_.Sort((x, y) => { return String.Compare(x, y, true); });
-                foreach (string file in files_)
+                resolvedFiles.Sort((x, y) => { return String.Compare(x, y, true); });
+                foreach (string file in resolvedFiles)
                 {
                     tempFileStream.WriteLine(String.Format("{0} is referenced by {1} object definition(s).",
                         file, referencedArchetypes[file].Count()));
