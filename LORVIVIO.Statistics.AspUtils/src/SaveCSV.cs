@@ -69,29 +69,29 @@ namespace LORVIVIO.Statistics.AspUtils
         {
             Session["_bExportCSVCalled"] = "true";
 
-            string _sCSVFilename;
+            string csvFilename;
             if (sFilename != null)
-                _sCSVFilename = sFilename.ToString();
+                csvFilename = sFilename.ToString();
             else
-                _sCSVFilename = "Data.csv";
+                csvFilename = "Data.csv";
             Context.Response.Clear();
             Context.Response.BufferOutput = true;
             Context.Response.ContentType = "text/csv";
-            Context.Response.AddHeader("Content-Disposition", "attachment; filename=" + _sCSVFilename);
+            Context.Response.AddHeader("Content-Disposition", "attachment; filename=" + csvFilename);
 
             var serializer = new JavaScriptSerializer();
-            TableData oCSV = serializer.Deserialize<TableData>(sData);
+            TableData tableData = serializer.Deserialize<TableData>(sData);
 
-            int upper_bound = oCSV.Columns.Length;
+            int upper_bound = tableData.Columns.Length;
             for (int j = 0; j < upper_bound; j++)
             {
-                    Context.Response.Write(oCSV.Columns[j].ColumnNames);
+                    Context.Response.Write(tableData.Columns[j].ColumnNames);
                     Context.Response.Write(Environment.NewLine);
             }
-            upper_bound = oCSV.Rows.Length;
+            upper_bound = tableData.Rows.Length;
             for (int i = 0; i < upper_bound; i++)
             {
-                    Context.Response.Write(oCSV.Rows[i].row);
+                    Context.Response.Write(tableData.Rows[i].row);
                     Context.Response.Write(Environment.NewLine);          
             }
             Context.ApplicationInstance.CompleteRequest();
@@ -101,8 +101,8 @@ namespace LORVIVIO.Statistics.AspUtils
         #region Overrides
         protected override void Render(HtmlTextWriter writer)
         {
-            bool _bExportCSV = Convert.ToBoolean(Session["_bExportCSVCalled"]);
-            if (!_bExportCSV)
+            bool exportCsvCalled = Convert.ToBoolean(Session["_bExportCSVCalled"]);
+            if (!exportCsvCalled)
             {
                 base.Render(writer);
             }
