@@ -4,6 +4,7 @@ using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 using LORVIVIO.Base.Extensions;
+using LORVIVIO.Base.OS;
 using LORVIVIO.Editor.Controls;
 
 
@@ -50,16 +51,16 @@ namespace LORVIVIO.ToolsService
             {
                 // The path depends on the RS_TOOLSROOT environment variable. If that variable is
                 // unset, the literal text is left unexpanded.
-                String boostrapper = Environment.ExpandEnvironmentVariables("%RS_TOOLSROOT%\\bin\\ToolsService.bat");
+                String bootstrapper = Environment.ExpandEnvironmentVariables("%RS_TOOLSROOT%\\bin\\ToolsService.bat");
                 RsMessageBox.Show( 
-                    String.Format(ToolsService.Resources.StringTable.ApplicationRestartNoBootstrapper, Path.GetFullPath(boostrapper)), 
+                    String.Format(ToolsService.Resources.StringTable.ApplicationRestartNoBootstrapper, Path.GetFullPath(bootstrapper)), 
                     ToolsService.Resources.StringTable.ApplicationCaption);
             }
 
             RsApplication app = (RsApplication)RsApplication.Current;
             // This exit code differs from the plain Exit item's Shutdown(). It is passed on as the
             // process exit code for whatever launched the process.
-            app.Shutdown(0x40000000);
+            app.Shutdown(ExitCode.Restart);
         }
 
         /// <summary>
