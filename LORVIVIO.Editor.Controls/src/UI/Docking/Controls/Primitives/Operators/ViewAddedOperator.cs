@@ -51,7 +51,7 @@ namespace LORVIVIO.Editor.UI.Docking.Controls.Primitives.Operators
                     Activator.Activate(Manager, location.Group);
                 }
             }
-            else if (Manager.IsLoaded && _view.CanHide == false)
+            else if (Manager.IsLoaded && !(_view is RsToolWindow toolWindow && toolWindow.IsHidden))
             {
                 AddView();
             }
