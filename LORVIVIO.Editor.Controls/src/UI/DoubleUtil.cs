@@ -8,6 +8,11 @@ namespace LORVIVIO.Editor.UI
     public static class DoubleUtil
     {
         /// <summary>
+        /// The gap between 1.0 and the next larger double.
+        /// </summary>
+        private const double MachineEpsilon = 2.2204460492503131e-016;
+
+        /// <summary>
         /// If min &gt; max, values below min return min and others may return max. The bounds are
         /// not validated.
         /// </summary>
@@ -34,10 +39,11 @@ namespace LORVIVIO.Editor.UI
                 return true;
             }
 
-            // For example, 1.0 and 1.0 + 1e-15 give a nonzero difference, so they are not reported
-            // as close.
+            // The tolerance grows with the size of the values, so rounding error left by
+            // arithmetic is ignored. For example, 100.1 * 3 and 300.3 are reported as close.
+            double tolerance = (Math.Abs(a) + Math.Abs(b) + 10.0) * MachineEpsilon;
             double difference = a - b;
-            return IsZero(difference);
+            return -tolerance < difference && difference < tolerance;
         }
 
         public static bool IsFinite(this in double value)
@@ -74,9 +80,9 @@ namespace LORVIVIO.Editor.UI
 
         public static bool IsZero(this in double value)
         {
-            // double.Epsilon is the smallest positive subnormal, so only an exact zero (including
-            // -0) passes this test. NaN fails it.
-            return Math.Abs(value) < double.Epsilon;
+            // Values within a few rounding steps of zero pass this test, so 0.1 + 0.2 - 0.3 counts
+            // as zero. NaN fails it.
+            return Math.Abs(value) < 10.0 * MachineEpsilon;
         }
     }
 }
