@@ -292,8 +292,8 @@ namespace LORVIVIO.Editor.UI.Media.Imaging
             }
             else
             {
-                // Svg's fall back to a default fill which seems to be black with 1 for opacity
-                return Brushes.Transparent;
+                // SVG's default fill is black, with the opacity above still applied
+                return new SolidColorBrush(Color.FromArgb((byte)(255 * opacity), 0, 0, 0));
             }
         }
 
