@@ -56,8 +56,10 @@ namespace LORVIVIO.Configuration.Implementation
             for (int n = (_pathsCache.Count - 1); n >= 0; --n)
             {
                 string key = _pathsCache.Keys[n];
-                // This is a plain string prefix test, so "x:\tools" also matches "x:\toolsets\a".
-                if (fullPath.StartsWith(key, StringComparison.OrdinalIgnoreCase))
+                // The prefix matches the folder itself or a path under it, so "x:\tools" does not
+                // match the sibling "x:\toolsets\a".
+                if (fullPath.StartsWith(key, StringComparison.OrdinalIgnoreCase) &&
+                    (fullPath.Length == key.Length || IsSeparator(key[key.Length - 1]) || IsSeparator(fullPath[key.Length])))
                 {
                     prefix = key;
                     return (true);
@@ -65,6 +67,14 @@ namespace LORVIVIO.Configuration.Implementation
             }
             prefix = String.Empty;
             return (false);
+        }
+
+        /// <summary>
+        /// True for a directory separator.
+        /// </summary>
+        private static bool IsSeparator(char c)
+        {
+            return (c == Path.DirectorySeparatorChar || c == Path.AltDirectorySeparatorChar);
         }
 
         /// <summary>

@@ -60,6 +60,17 @@ namespace LORVIVIO.Tests.Configuration
         }
 
         [Fact]
+        public void DetermineBranchForFilenamesLeavesOutASiblingFolderNamedLikeABranchFolder()
+        {
+            // The branch's assets folder is project/assets; project/assets_old is another folder.
+            string sibling = ToolsRoot.FullPath("project", "assets_old", "a.xml");
+
+            string prefix;
+            Assert.False(ToolsRoot.Config.Projects.Single().Branches["dev"].IsRootedPath(sibling, out prefix));
+            Assert.Null(ToolsRoot.Config.DetermineBranchForFilenames(new[] { sibling })[sibling]);
+        }
+
+        [Fact]
         public void MissingConfigurationFileIsAConfigurationError()
         {
             string empty = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
