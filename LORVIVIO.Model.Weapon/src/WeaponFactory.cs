@@ -101,12 +101,10 @@ namespace LORVIVIO.Model.Weapon
             }
             else if (Common.DataSource.Database == source)
             {
-                // This checks branch, not buildIdentifier, so a database collection needs a
-                // non-null branch even though it is not used. A null buildIdentifier means the
-                // latest build.
-                if (branch == null)
+                // The branch is not used here; the build identifier is.
+                if (buildIdentifier == null)
                 {
-                    throw new ArgumentNullException("buildIdentifier", "Build identifier must be supplied when creating a weapon collection from SceneXml.");
+                    throw new ArgumentNullException("buildIdentifier", "Build identifier must be supplied when creating a weapon collection from the database.");
                 }
                 using (new Base.Logging.ProfileContext(_log, "WeaponFactory:CreateCollection:Database"))
                 {

@@ -28,5 +28,12 @@ namespace LORVIVIO.Tests.ModelWeapon
                 Assert.Equal(new[] { "w_pi_testpistol_d", "w_pi_testpistol_n" }, weapon.Textures.Select(t => t.Name).ToArray());
             }
         }
+
+        [Fact]
+        public void ADatabaseCollectionIsAskedForWithABuildAndNoBranch()
+        {
+            // The branch is for export data only; with no statistics server here the collection is null.
+            Assert.Null(Record.Exception(() => WeaponFactory.CreateCollection(DataSource.Database, null, "1")));
+        }
     }
 }
