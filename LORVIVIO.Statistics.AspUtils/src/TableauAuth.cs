@@ -41,8 +41,15 @@ namespace LORVIVIO.Statistics.AspUtils
 
             try
             {
+                // Only the Tableau server that the site's TableauServer setting names is asked
+                Uri tableauUri = new Uri(url);
+                if (!String.Equals(tableauUri.Host, WebConfigurationManager.AppSettings["TableauServer"], StringComparison.OrdinalIgnoreCase))
+                {
+                    throw new Exception("Not the configured Tableau server");
+                }
+
                 // Create the web request
-                WebRequest request = WebRequest.Create(url);
+                WebRequest request = WebRequest.Create(tableauUri);
                 request.ContentType = "application/x-www-form-urlencoded";
                 request.Method = "POST";
 
