@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Web.Mvc;
 using System.Web.Security;
+using System.Web.UI;
 using LORVIVIO.Configuration.Portal;
 using LORVIVIO.ToolsPortal.Classes;
 using LORVIVIO.ToolsPortal.ViewModels;
@@ -201,7 +202,7 @@ namespace LORVIVIO.ToolsPortal.Controllers
         }
 
         [HttpGet]
-        [OutputCache(CacheProfile = "Cache90Secs" )]
+        [OutputCache(CacheProfile = "Cache90Secs", Location = OutputCacheLocation.Client)]
         [AllowAnonymous]
         public ActionResult AutomationMonitorGroupedJobs(string projectRouteName, string id)
         {
@@ -229,7 +230,7 @@ namespace LORVIVIO.ToolsPortal.Controllers
 
 
         [HttpGet]
-        [OutputCache(CacheProfile = "Cache1Min")]
+        [OutputCache(CacheProfile = "Cache1Min", Location = OutputCacheLocation.Client)]
         [AllowAnonymous]
         public ActionResult AutomationMonitorGroupedJobsStatic(string projectRouteName, string id)
         {
