@@ -597,8 +597,8 @@ namespace LORVIVIO.Interop.Bugstar
 
             this.Project = project;
             this.Category = category;
-            // New bugs always start in the Dev state with the location at the origin, whatever the
-            // caller passes.
+            // New bugs start in the Dev state with the location at the origin; BugBuilder.ToBug then
+            // sets the state and location it was given.
             this.State = BugState.Dev;
             this.Priority = priority;
             this.Summary = summary;
@@ -859,6 +859,8 @@ namespace LORVIVIO.Interop.Bugstar
                 new XElement("foundIn", FoundIn),
                 new XElement("map", MapId),
                 new XElement("grid", Grid),
+                // No due date (DateTime.MinValue, as Deserialise leaves it) writes no element.
+                (DueDate == DateTime.MinValue) ? null : new XElement("dueDate", DueDate),
                 new XElement("platformList", PlatformIds.Select(platform => new XElement("platform", platform))),
                 new XElement("p4ChangeLists", P4Changelists.Select(platform => new XElement("p4ChangeList", platform))),
                 new XElement("reproductionRate", ReproductionRate),

@@ -66,6 +66,10 @@ namespace LORVIVIO.Interop.Bugstar
                 Bug bug = new Bug(Project, Category, Summary, Description,
                     DeveloperId, TesterId, ReviewerId,
                     ComponentId, MissionId, Priority, this.Tags, this.CCList, this.Attachments, this.Comments);
+                bug.State = State;
+                bug.Location = Location;
+                bug.DueDate = DueDate;
+                bug.Grid = Grid;
 
                 // The query is built from the project's own query; the connection argument only
                 // runs it.

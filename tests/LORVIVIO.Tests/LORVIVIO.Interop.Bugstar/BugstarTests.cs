@@ -129,6 +129,28 @@ namespace LORVIVIO.Tests.Bugstar
         }
 
         [Fact]
+        public void CreatedBugKeepsTheBuildersStateLocationDueDateAndGrid()
+        {
+            BugstarConnection connection = _fixture.Connect();
+            Project project = Project.GetProjectById(connection, _fixture.Config.ProjectId);
+            BugBuilder builder = new BugBuilder(project)
+            {
+                Summary = "Door stuck at the warehouse",
+                State = BugState.Planned,
+                Location = new Vector3f(12.5f, -3f, 7f),
+                DueDate = new DateTime(2026, 3, 4),
+                Grid = 7,
+            };
+
+            Bug read = project.GetBugById(builder.ToBug(connection).Id);
+
+            Assert.Equal(BugState.Planned, read.State);
+            Assert.Equal(new[] { 12.5f, -3f, 7f }, new[] { read.Location.X, read.Location.Y, read.Location.Z });
+            Assert.Equal(new DateTime(2026, 3, 4), read.DueDate);
+            Assert.Equal(7u, read.Grid);
+        }
+
+        [Fact]
         public void CommentAndAttachmentAreAddedToABug()
         {
             BugstarConnection connection = _fixture.Connect();
