@@ -99,11 +99,11 @@ namespace LORVIVIO.Base.Extensions
         /// </summary>
         /// <param name="path">A pathname</param>
         /// <returns></returns>
-        public static String Normalize(this String path)
+        public static String NormalizePath(this String path)
         {
-            // Only the platform separator is swapped, so on Windows "a\b" becomes "a/b"; where
-            // both separators are '/', the string comes back unchanged.
-            return (path.Replace(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar));
+            // Each '\' becomes '/' whatever the platform's separators are; under Mono with path
+            // mapping '/' is the separator and '\' the alternative one.
+            return (path.Replace('\\', '/'));
         }
 
         /// <summary>
