@@ -53,6 +53,7 @@ namespace LORVIVIO.Base.IO
                 // MakeAbsolute returns a DirectoryPath, which is stored here through its implicit
                 // conversion to string.
                 _absolutePath = MakeAbsolute(directoryPath);
+                this.RelativePath = directoryPath;
             }
         }
 
@@ -124,9 +125,9 @@ namespace LORVIVIO.Base.IO
                 throw new ArgumentNullException("path");
             }
 
-            // The argument goes through the implicit string conversion, so its absolute path is
-            // combined with this one.
-            return new DirectoryPath(FileSystem.Combine(this.AbsolutePath, path), this.FileSystem);
+            // A path made absolute against the process working directory is combined in its relative
+            // form, so it nests beneath this one; any other goes in as its absolute path.
+            return new DirectoryPath(FileSystem.Combine(this.AbsolutePath, path.RelativePath ?? path), this.FileSystem);
         }
 
         /// <summary>
@@ -142,7 +143,7 @@ namespace LORVIVIO.Base.IO
                 throw new ArgumentNullException("path");
             }
 
-            return new FilePath(FileSystem.Combine(this.AbsolutePath, path), this.FileSystem);
+            return new FilePath(FileSystem.Combine(this.AbsolutePath, path.RelativePath ?? path), this.FileSystem);
         }
 
         /// <summary>

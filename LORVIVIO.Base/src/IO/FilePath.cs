@@ -39,6 +39,7 @@ namespace LORVIVIO.Base.IO
             else
             {
                 _absolutePath = MakeAbsolute(filePath);
+                this.RelativePath = filePath;
             }
         }
 

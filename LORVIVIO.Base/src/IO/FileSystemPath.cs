@@ -27,6 +27,16 @@ namespace LORVIVIO.Base.IO
         {
             get;
         }
+
+        /// <summary>
+        /// The relative path as given, when it was made absolute against the process working
+        /// directory; otherwise null. Combine nests such a path beneath its directory.
+        /// </summary>
+        internal string RelativePath
+        {
+            get;
+            set;
+        }
         #endregion // Properties
 
         #region Constructor(s)

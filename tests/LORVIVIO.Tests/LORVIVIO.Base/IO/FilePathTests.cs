@@ -36,6 +36,17 @@ namespace LORVIVIO.Tests.Base.IO
         }
 
         [Fact]
+        public void CombineNestsARelativePathBeneathTheDirectory()
+        {
+            IFileSystem fileSystem = new TestFileSystem('/');
+            DirectoryPath data = new DirectoryPath("/data", fileSystem);
+
+            Assert.Equal("/data/maps/a", data.Combine(new DirectoryPath("maps/a", fileSystem)).AbsolutePath);
+            Assert.Equal("/data/maps/a.txt", data.Combine(new FilePath("maps/a.txt", fileSystem)).AbsolutePath);
+            Assert.Equal("/other", data.Combine(new DirectoryPath("/other", fileSystem)).AbsolutePath);
+        }
+
+        [Fact]
         public void InvalidPathsAreRejected()
         {
             Assert.Throws<ArgumentNullException>(() => new FilePath(null, FileSystem));
