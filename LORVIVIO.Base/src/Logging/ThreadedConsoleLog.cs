@@ -74,12 +74,21 @@ namespace LORVIVIO.Base.Logging
 
         private void MessageQueueProcessor()
         {
-            // This blocks until a message arrives or adding is complete. An exception thrown here
-            // ends the loop, and Wait in Shutdown rethrows it.
+            // This blocks until a message arrives or adding is complete. A message whose processing
+            // throws is dropped, and the loop goes on with the next one.
             foreach (LogMessageEventArgs args in this._messageQueue.GetConsumingEnumerable())
             {
-                this.ThreadedProcessMessageCore(args);
-                Interlocked.Decrement(ref this._unwritten);
+                try
+                {
+                    this.ThreadedProcessMessageCore(args);
+                }
+                catch (Exception)
+                {
+                }
+                finally
+                {
+                    Interlocked.Decrement(ref this._unwritten);
+                }
             }
         }
         #endregion // Controller Methods

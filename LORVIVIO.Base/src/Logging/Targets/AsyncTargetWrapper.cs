@@ -71,10 +71,17 @@ namespace LORVIVIO.Base.Logging.Targets
         private void MessageQueueProcessor()
         {
             // Blocks while the queue is empty, and finishes only after CompleteAdding has been
-            // called and the queue has been drained.
+            // called and the queue has been drained. A message the wrapped target throws on is
+            // dropped, and the loop goes on with the next one.
             foreach (LogMessageEventArgs eventArgs in this._messageQueue.GetConsumingEnumerable())
             {
-                this._wrappedTarget.ProcessMessages(new LogMessage(eventArgs, null));
+                try
+                {
+                    this._wrappedTarget.ProcessMessages(new LogMessage(eventArgs, null));
+                }
+                catch (Exception)
+                {
+                }
             }
         }
 

@@ -133,6 +133,28 @@ namespace LORVIVIO.Tests.Base.Logging
         }
 
         [Fact]
+        public void ConsoleTargetGoesOnAfterAMessageItCannotWrite()
+        {
+            TextWriter oldOut = Console.Out;
+            StringWriter output = new StringWriter();
+            Console.SetOut(output);
+            try
+            {
+                IUniversalLog log = LogFactory.CreateUniversalLog("console");
+                LogFactory.CreateApplicationConsoleLogTarget();
+                log.ProfileEnd();
+                log.Message("After the unmatched end");
+                LogFactory.ApplicationShutdown();
+            }
+            finally
+            {
+                Console.SetOut(oldOut);
+            }
+
+            Assert.Contains("[info] After the unmatched end", output.ToString());
+        }
+
+        [Fact]
         public void FirstCommitNUnitFixture()
         {
             LORVIVIO.Base.Test.LoggingTest fixture = new LORVIVIO.Base.Test.LoggingTest();

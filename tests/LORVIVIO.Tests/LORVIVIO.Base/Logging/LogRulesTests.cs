@@ -1,9 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Base.Logging.Model;
 using LORVIVIO.Base.Logging.Targets;
+using LORVIVIO.Services.Statistics.Clients;
+using LORVIVIO.Services.Statistics.Contracts.DataContracts;
 using Xunit;
 using LogFile = LORVIVIO.Base.Logging.Model.LogFile;
 
@@ -89,6 +93,26 @@ namespace LORVIVIO.Tests.Base.Logging
             Assert.Equal("Missing 'a.xml'.", coded.Message);
             Assert.Equal("TST0007", coded.MessageCode.ToString());
             Assert.True(log.HasWarnings);
+        }
+
+        [Fact]
+        public void AsyncWrapperGoesOnAfterAMessageItsTargetCannotTake()
+        {
+            // The statistics client's profile session target, the wrapper's user, pops a sample
+            // for each profile end.
+            ProfileSession session = new ProfileSession { Samples = new List<ProfileSample>() };
+            Type targetType = typeof(ProfileSessionContext<>).Assembly.GetType("LORVIVIO.Services.Statistics.Clients.ProfileSessionTarget");
+            ILogTarget target = (ILogTarget)Activator.CreateInstance(targetType, BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { session }, null);
+            AsyncTargetWrapper wrapper = new AsyncTargetWrapper(target) { LogLevelOverride = LogLevel.Profile };
+            Log log = new Log("profile");
+            log.AttachTarget(wrapper);
+
+            log.ProfileEnd();
+            log.Profile("Export.");
+            log.ProfileEnd();
+            wrapper.Shutdown();
+
+            Assert.Equal("Export.", session.Samples.Single().Metric);
         }
 
         [Theory]
