@@ -271,17 +271,10 @@ namespace LORVIVIO.Base.Actions
                 act.MouseMove(this, e);
         }
 
-        /// <summary>
-        /// The active primary action receives the wheel event twice: once in the loop and once
-        /// below.
-        /// </summary>
         public void OnMouseWheel(Object sender, MouseEventArgs e)
         {
             // Iterate through all of the actions and pass the event straight through
             // to any we have ticked.
-            foreach (uiToggleAction act in PrimaryToggleActions)
-                act.MouseWheel(this, e);
-
             if (ActivePrimaryToggleAction != null)
                 ActivePrimaryToggleAction.MouseWheel(this, e);
 
