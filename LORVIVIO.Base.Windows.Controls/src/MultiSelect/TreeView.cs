@@ -444,6 +444,14 @@ namespace LORVIVIO.Base.Windows.Controls.MultiSelect
         /// </summary>
         public void ClearSelection()
         {
+            // Single mode keeps its selection in SelectedItem and TreeViewSelectedItems only, so
+            // its tracked container is deselected directly.
+            if (SelectionMode == SelectionMode.Single)
+            {
+                ClearSelectionApartFrom(null, true);
+                return;
+            }
+
             // Nothing is cleared unless both collections are non-empty and hold the same number of
             // entries.
             if (SelectedItems.Count == 0 || TreeViewSelectedItems.Count == 0)
