@@ -116,17 +116,16 @@ namespace LORVIVIO.Editor
         public override void SerialiseState(XmlWriter writer, IFormatProvider provider)
         {
             Color currentColor = this.Color;
-            // Writes the channels in R, G, B, A order, while ColorConverter reads an 8-digit "#"
-            // string as A, R, G, B, so a colour does not read back unchanged unless all four bytes
-            // are equal.
+            // Writes the channels in A, R, G, B order, as ColorConverter reads an 8-digit "#"
+            // string in DeserialiseState.
             writer.WriteAttributeString(
                 "color",
                 String.Format(
                 "#{0:X2}{1:X2}{2:X2}{3:X2}",
+                currentColor.A,
                 currentColor.R,
                 currentColor.G,
-                currentColor.B,
-                currentColor.A).ToString(provider));
+                currentColor.B).ToString(provider));
         }
 
         /// <summary>
