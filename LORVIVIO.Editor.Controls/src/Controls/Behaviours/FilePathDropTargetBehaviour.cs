@@ -25,12 +25,11 @@ namespace LORVIVIO.Editor.Controls.Behaviours
         /// The dependency object to get the property from.
         /// </param>
         /// <returns>
-        /// The flag value as a string.
+        /// The flag value.
         /// </returns>
-        public static string GetSupportsFilePathDrop(DependencyObject element)
+        public static bool GetSupportsFilePathDrop(DependencyObject element)
         {
-            // Because of ToString, this gives "True" or "False" rather than a bool.
-            return element.GetValue(SupportsFilePathDropProperty).ToString();
+            return (bool)element.GetValue(SupportsFilePathDropProperty);
         }
 
         /// <summary>
