@@ -69,8 +69,13 @@ namespace LORVIVIO.Editor.Controls.Commands
         /// </returns>
         public int CompareTo(object value)
         {
-            // The object is handed to the ID comparison unchanged, so what happens with a boxed
-            // location or another type depends on Guid's comparison rather than on this struct.
+            // A boxed location is compared by its ID; anything else is handed to the ID comparison
+            // unchanged, so null and other types behave as they do for a Guid.
+            if (value is ContainerLocation other)
+            {
+                return Id.CompareTo(other.Id);
+            }
+
             return Id.CompareTo(value);
         }
 
