@@ -1144,6 +1144,16 @@ namespace LORVIVIO.Editor.UI.Controls
         {
             ((Popup)source).Closed -= OnPopupClosed;
 
+            // A popup can close on its own, through StaysOpen being false, the window being
+            // destroyed or the fade ending, while IsOpen is still true. Setting IsOpen to false
+            // here keeps the property in step and runs OnClosing, before the popup and root visual
+            // it works on are dropped. When IsOpen is already false, the property change callback
+            // has already run OnClosing and is not run again.
+            if (IsOpen)
+            {
+                _isOpen.SetValue(this, false);
+            }
+
             // The content is taken out of the Border before the popup is dropped. This lets the
             // same root visual be placed in a new popup on the next open.
             ClearVisualRoot();
@@ -1151,15 +1161,6 @@ namespace LORVIVIO.Editor.UI.Controls
             _popup = null;
             _rootVisual = null;
             _presenter?.OnFlyoutClosed();
-
-            // A popup can close on its own, through StaysOpen being false, the window being
-            // destroyed or the fade ending, while IsOpen is still true. Setting IsOpen to false
-            // here keeps the property in step and runs OnClosing. When IsOpen is already false,
-            // the property change callback has already run OnClosing and is not run again.
-            if (IsOpen)
-            {
-                _isOpen.SetValue(this, false);
-            }
 
             // OnClosed runs after IsOpen has been cleared, so handlers of Closed see the flyout as
             // closed.
