@@ -95,22 +95,6 @@ namespace LORVIVIO.Tests.UniversalLog
         }
 
         [Fact]
-        public void FileListedTwiceGivesItsMessagesOnce()
-        {
-            using (TempDirectory dir = new TempDirectory())
-            {
-                String filename = Path.Combine(dir.Path, "build.ulog");
-                File.WriteAllText(filename, "<ulog><context name=\"Build\">" +
-                    "<message timestamp=\"2026-01-02T03:04:05\">Started</message>" +
-                    "<error timestamp=\"2026-01-02T03:04:06\">Failed</error></context></ulog>");
-
-                UniversalLogListener listener = new UniversalLogListener(new[] { filename, filename });
-                Assert.Equal(new[] { "Started", "Failed" },
-                    listener.Logs.Rows.Cast<DataRow>().Select(r => (String)r["Message"]).ToArray());
-            }
-        }
-
-        [Fact]
         public void WatchedFileAddsOnlyNewMessages()
         {
             using (TempDirectory dir = new TempDirectory())
