@@ -32,7 +32,7 @@ namespace LORVIVIO.Tests.ModelWeapon
         [Fact]
         public void ADatabaseCollectionIsAskedForWithABuildAndNoBranch()
         {
-            // The branch is for export data only; with no statistics server here the collection is null.
+            // The branch is for export data only; the database source needs just the build.
             Assert.Null(Record.Exception(() => WeaponFactory.CreateCollection(DataSource.Database, null, "1")));
         }
     }
