@@ -59,11 +59,10 @@ namespace LORVIVIO.SceneXml.MapExport
             }
 
             // Load in the ptfx list - first try the title update data, then fall back to the common data.
-            string titleUpdatePath = Path.Combine( branch.Project.Config.CoreProject.Branches[branch.Name].Project.RootDirectory, 
+            string titleUpdatePath = Path.Combine( branch.Project.Config.CoreProject.RootDirectory, 
                 "titleupdate", branch.Name, "common", "data", "effects", "entityfx.dat" );
             // Falls back to the branch's common data only when the title-update file is missing
-            // and the core project has this branch. The first Combine already indexes that branch,
-            // though, so the ContainsKey check comes after that lookup.
+            // and the core project has this branch.
             if ( !File.Exists( titleUpdatePath ) && branch.Project.Config.CoreProject.Branches.ContainsKey( branch.Name ) )
             {
                 titleUpdatePath = Path.Combine( branch.Project.Config.CoreProject.Branches[branch.Name].Common, "data", "effects", "entityfx.dat" );

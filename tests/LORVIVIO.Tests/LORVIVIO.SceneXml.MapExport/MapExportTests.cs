@@ -315,5 +315,41 @@ namespace LORVIVIO.Tests.SceneXml.MapExport
                 SceneOverrideIntegrator.Instance.Initialise(m_branch, null, Path.Combine(m_dir, "none"));
             }
         }
+
+        [Fact]
+        public void EffectsOfABranchTheCoreProjectLacksAreReadFromItsTitleUpdateData()
+        {
+            // A copy of toolsroot/ with a second project whose only branch, "release", is not a branch of the
+            // core project; the title-update effect list of that branch lies under the core project.
+            String root = Path.Combine(m_dir, "toolsroot");
+            String saved = Environment.GetEnvironmentVariable("RS_TOOLSROOT");
+            try
+            {
+                ToolsRoot.CopyTo(root);
+                String meta = Path.Combine(root, "Configuration.meta");
+                File.WriteAllText(meta, File.ReadAllText(meta).Replace("</Projects>",
+                    "  <Item><Key>second</Key><FriendlyName>Second</FriendlyName>" +
+                    "<RootDirectory>$(toolsroot)/second</RootDirectory>" +
+                    "<ConfigurationFilename>$(root)/project.xml</ConfigurationFilename></Item>\n  </Projects>"));
+                Directory.CreateDirectory(Path.Combine(root, "second"));
+                File.WriteAllText(Path.Combine(root, "second", "project.xml"),
+                    File.ReadAllText(Path.Combine(root, "project", "project.xml"))
+                        .Replace("<branches default=\"dev\">", "<branches default=\"release\">")
+                        .Replace("<Name>dev</Name>", "<Name>release</Name>"));
+                String effects = Path.Combine(root, "project", "titleupdate", "release", "common", "data", "effects");
+                Directory.CreateDirectory(effects);
+                File.WriteAllText(Path.Combine(effects, "entityfx.dat"), "# effect asset\nAMB_BARREL_FIRE fire_bin_a\n");
+
+                Environment.SetEnvironmentVariable("RS_TOOLSROOT", root);
+                IConfig config = ConfigFactory.CreateConfig(LORVIVIO.Base.Logging.NullLog.Default);
+                EffectCollection collection = new EffectCollection(config.Projects.Single(p => p.Name == "second").Branches["release"]);
+
+                Assert.Equal("fire_bin_a", collection.GetAssetNameForEffect("amb_barrel_fire"));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("RS_TOOLSROOT", saved);
+            }
+        }
     }
 }
