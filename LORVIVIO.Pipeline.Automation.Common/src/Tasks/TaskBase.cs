@@ -837,13 +837,11 @@ namespace LORVIVIO.Pipeline.Automation.Common.Tasks
         /// <returns>IJob for dequeued job, or null if no jobs are available.</returns>
         protected IJob DequeueJob()
         {
-            // Count is read outside the lock, so another thread can empty the queue between this
-            // check and the dequeue below.
-            if (m_Jobs.Count == 0)
-                return null;
-
             lock (m_Jobs)
             {
+                if (m_Jobs.Count == 0)
+                    return null;
+
                 return m_Jobs.DequeueValue();
             }
         }
