@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Threading;
@@ -140,6 +141,31 @@ namespace LORVIVIO.Tests.TechArtData
             Int32ListData editable = view.ToEditable();
             editable.Value.Add(3);
             Assert.Equal(3, editable.Count);
+        }
+
+        /// <summary>
+        /// Data objects holding two items, each with the count of items its interface Value shows.
+        /// </summary>
+        public static IEnumerable<object[]> TwoItemsAndTheirInterfaceCount()
+        {
+            yield return new object[] { new Int32ListData(2), (Func<Data, int>)(data => ((IInt32ListData)data).Value.Count) };
+        }
+
+        [Theory]
+        [MemberData(nameof(TwoItemsAndTheirInterfaceCount))]
+        public void ValueChangeHandlerReadsTheNewValueThroughTheInterface(Data data, Func<Data, int> interfaceCount)
+        {
+            int seen = -1;
+            data.PropertyChanged += (sender, e) =>
+            {
+                if (e.PropertyName == "Value")
+                    seen = interfaceCount(data);
+            };
+
+            // Reset gives a new, empty value.
+            data.Reset();
+
+            Assert.Equal(0, seen);
         }
 
         [Fact]
