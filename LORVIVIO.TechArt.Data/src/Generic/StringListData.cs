@@ -42,14 +42,14 @@ namespace LORVIVIO.TechArt.Data.Generic
                 {
                     this._value = value;
 
+                    // Rebuilt before the notification, so an event handler sees the new list
+                    // through the interface.
+                    this._valueReadOnlyProxy = ValueController.AsReadOnly(this.Value);
+
                     if (this.RaisingPropertyChangedEvent)
                     {
                         this.RaisePropertyChanged("Value");
                     }
-
-                    // Rebuilt after the notification, so an event handler still sees the previous
-                    // proxy through the interface.
-                    this._valueReadOnlyProxy = ValueController.AsReadOnly(this.Value);
                 }
             }
         }

@@ -149,6 +149,7 @@ namespace LORVIVIO.Tests.TechArtData
         public static IEnumerable<object[]> TwoItemsAndTheirInterfaceCount()
         {
             yield return new object[] { new Int32ListData(2), (Func<Data, int>)(data => ((IInt32ListData)data).Value.Count) };
+            yield return new object[] { new StringListData(new[] { "a", "b" }), (Func<Data, int>)(data => ((IStringListData)data).Value.Count) };
         }
 
         [Theory]
