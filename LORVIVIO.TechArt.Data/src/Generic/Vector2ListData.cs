@@ -72,12 +72,12 @@ namespace LORVIVIO.TechArt.Data.Generic
                 if (_value != value)
                 {
                     _value = value;
+                    // Built after the assignment so the proxy wraps the new list.
+                    _valueReadOnlyProxy = ValueController.AsReadOnly(Value);
                     if (RaisingPropertyChangedEvent == true)
                     {
                         RaisePropertyChanged("Value");
                     }
-                    // Built after the assignment so the proxy wraps the new list.
-                    _valueReadOnlyProxy = ValueController.AsReadOnly(Value);
                 }
             }
         }
