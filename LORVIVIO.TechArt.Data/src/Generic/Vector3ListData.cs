@@ -90,12 +90,12 @@ namespace LORVIVIO.TechArt.Data.Generic
                 if (_value != value)
                 {
                     _value = value;
+                    // Wraps the newly assigned list.
+                    _valueReadOnlyProxy = ValueController.AsReadOnly(Value);
                     if (RaisingPropertyChangedEvent == true)
                     {
                         RaisePropertyChanged("Value");
                     }
-                    // Wraps the newly assigned list.
-                    _valueReadOnlyProxy = ValueController.AsReadOnly(Value);
                 }
             }
         }
