@@ -47,12 +47,12 @@ namespace LORVIVIO.TechArt.Data.Generic
                 {
                     _value = value;
 
+                    // This runs before the change event, so handlers that read the interface Value
+                    // during the event see the new list.
+                    _valueReadOnlyProxy = ValueController.AsReadOnly(Value);
+
                     if (RaisingPropertyChangedEvent)
                         RaisePropertyChanged(nameof(Value));
-
-                    // This runs after the change event, so handlers that read the interface Value
-                    // during the event still see the previous proxy.
-                    _valueReadOnlyProxy = ValueController.AsReadOnly(Value);
                 }
             }
         }

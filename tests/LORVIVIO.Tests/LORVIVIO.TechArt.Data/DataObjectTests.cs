@@ -153,6 +153,7 @@ namespace LORVIVIO.Tests.TechArtData
             yield return new object[] { new Vector2ListData { Value = { new Vector2(1f, 2f), new Vector2(3f, 4f) } },
                 (Func<Data, int>)(data => ((IVector2ListData)data).Value.Count) };
             yield return new object[] { new Vector3ListData(2), (Func<Data, int>)(data => ((IVector3ListData)data).Value.Count) };
+            yield return new object[] { new Vector4ListData(2), (Func<Data, int>)(data => ((IVector4ListData)data).Value.Count) };
         }
 
         [Theory]
