@@ -99,14 +99,14 @@ namespace LORVIVIO.TechArt.Data.Generic
                 if (_value != value)
                 {
                     _value = value;
+                    // The proxy must follow every replacement of the list, or IByteListData.Value
+                    // would still show the old list.
+                    _valueReadOnlyProxy = ValueController.AsReadOnly(Value);
+
                     if (RaisingPropertyChangedEvent)
                     {
                         RaisePropertyChanged(nameof(Value));
                     }
-
-                    // The proxy must follow every replacement of the list, or IByteListData.Value
-                    // would still show the old list.
-                    _valueReadOnlyProxy = ValueController.AsReadOnly(Value);
                 }
             }
         }
