@@ -155,6 +155,7 @@ namespace LORVIVIO.Tests.TechArtData
             yield return new object[] { new Vector3ListData(2), (Func<Data, int>)(data => ((IVector3ListData)data).Value.Count) };
             yield return new object[] { new Vector4ListData(2), (Func<Data, int>)(data => ((IVector4ListData)data).Value.Count) };
             yield return new object[] { new ByteListData(2), (Func<Data, int>)(data => ((IByteListData)data).Value.Count) };
+            yield return new object[] { new ColorListData(2), (Func<Data, int>)(data => ((IColorListData)data).Value.Count) };
         }
 
         [Theory]
