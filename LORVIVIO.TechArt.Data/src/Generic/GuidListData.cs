@@ -49,14 +49,14 @@ namespace LORVIVIO.TechArt.Data.Generic
                 {
                     this._value = value;
 
+                    // The proxy is rebuilt before the notification, so a handler reading the
+                    // interface Value during the event sees the new list.
+                    this._valueReadOnlyProxy = ValueController.AsReadOnly(this.Value);
+
                     if (this.RaisingPropertyChangedEvent)
                     {
                         this.RaisePropertyChanged("Value");
                     }
-
-                    // The proxy is rebuilt after the notification, so a handler reading the
-                    // interface Value during the event still sees the previous list.
-                    this._valueReadOnlyProxy = ValueController.AsReadOnly(this.Value);
                 }
             }
         }

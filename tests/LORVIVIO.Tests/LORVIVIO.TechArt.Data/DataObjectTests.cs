@@ -156,6 +156,7 @@ namespace LORVIVIO.Tests.TechArtData
             yield return new object[] { new Vector4ListData(2), (Func<Data, int>)(data => ((IVector4ListData)data).Value.Count) };
             yield return new object[] { new ByteListData(2), (Func<Data, int>)(data => ((IByteListData)data).Value.Count) };
             yield return new object[] { new ColorListData(2), (Func<Data, int>)(data => ((IColorListData)data).Value.Count) };
+            yield return new object[] { new GuidListData(2), (Func<Data, int>)(data => ((IGuidListData)data).Value.Count) };
         }
 
         [Theory]
