@@ -56,15 +56,15 @@ namespace LORVIVIO.TechArt.Data.Generic
                 if (this._value != value)
                 {
                     this._value = value;
-                    if (this.RaisingPropertyChangedEvent)
-                    {
-                        this.RaisePropertyChanged("Value");
-                    }
-
                     // The read-only proxy is rebuilt on each change, so the interface's Value
                     // always wraps the list currently held. If it were not rebuilt, it would keep
                     // exposing the previous list.
                     this._valueReadOnlyProxy = ValueController.AsReadOnly(this.Value);
+
+                    if (this.RaisingPropertyChangedEvent)
+                    {
+                        this.RaisePropertyChanged("Value");
+                    }
                 }
             }
         }

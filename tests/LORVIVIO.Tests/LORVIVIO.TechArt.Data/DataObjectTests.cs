@@ -157,6 +157,7 @@ namespace LORVIVIO.Tests.TechArtData
             yield return new object[] { new ByteListData(2), (Func<Data, int>)(data => ((IByteListData)data).Value.Count) };
             yield return new object[] { new ColorListData(2), (Func<Data, int>)(data => ((IColorListData)data).Value.Count) };
             yield return new object[] { new GuidListData(2), (Func<Data, int>)(data => ((IGuidListData)data).Value.Count) };
+            yield return new object[] { new SingleListData(2), (Func<Data, int>)(data => ((ISingleListData)data).Value.Count) };
         }
 
         [Theory]
