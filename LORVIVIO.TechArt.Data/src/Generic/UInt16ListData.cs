@@ -81,12 +81,12 @@ namespace LORVIVIO.TechArt.Data.Generic
                 if (_value != value)
                 {
                     _value = value;
+                    // Uses the new Value, so the proxy follows the assignment.
+                    _valueReadOnlyProxy = ValueController.AsReadOnly(Value);
                     if (RaisingPropertyChangedEvent == true)
                     {
                         RaisePropertyChanged("Value");
                     }
-                    // Uses the new Value, so the proxy follows the assignment.
-                    _valueReadOnlyProxy = ValueController.AsReadOnly(Value);
                 }
             }
         }
