@@ -57,12 +57,12 @@ namespace LORVIVIO.TechArt.Data.Generic
                 {
                     _value = value;
 
+                    // This runs before the change event, so a handler that reads the interface
+                    // Value during the event gets the proxy of the new list.
+                    _valueReadOnlyProxy = ValueController.AsReadOnly(Value);
+
                     if (RaisingPropertyChangedEvent)
                         RaisePropertyChanged(nameof(Value));
-
-                    // This runs after the change event, so a handler that reads the interface
-                    // Value during the event still gets the proxy of the previous list.
-                    _valueReadOnlyProxy = ValueController.AsReadOnly(Value);
                 }
             }
         }

@@ -159,6 +159,7 @@ namespace LORVIVIO.Tests.TechArtData
             yield return new object[] { new GuidListData(2), (Func<Data, int>)(data => ((IGuidListData)data).Value.Count) };
             yield return new object[] { new SingleListData(2), (Func<Data, int>)(data => ((ISingleListData)data).Value.Count) };
             yield return new object[] { new UInt16ListData(2), (Func<Data, int>)(data => ((IUInt16ListData)data).Value.Count) };
+            yield return new object[] { new UInt32ListData(2), (Func<Data, int>)(data => ((IUInt32ListData)data).Value.Count) };
         }
 
         [Theory]
