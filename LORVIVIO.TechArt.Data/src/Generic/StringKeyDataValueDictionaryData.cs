@@ -56,14 +56,14 @@ namespace LORVIVIO.TechArt.Data.Generic
                 if (this._value != value)
                 {
                     this._value = value;
+                    // The proxy is rebuilt on every change, so the interface's Value always
+                    // exposes the dictionary currently held, typed as IData.
+                    this._valueReadOnlyProxy = ValueController.AsReadOnly(this.Value);
+
                     if (this.RaisingPropertyChangedEvent)
                     {
                         this.RaisePropertyChanged("Value");
                     }
-
-                    // The proxy is rebuilt on every change, so the interface's Value always
-                    // exposes the dictionary currently held, typed as IData.
-                    this._valueReadOnlyProxy = ValueController.AsReadOnly(this.Value);
                 }
             }
         }
