@@ -69,12 +69,12 @@ namespace LORVIVIO.TechArt.Data.Generic
                 if (_value != value)
                 {
                     _value = value;
+                    // Reads Value after the assignment, so the proxy wraps the new dictionary.
+                    _valueReadOnlyProxy = ValueController.AsReadOnly(Value);
                     if (RaisingPropertyChangedEvent == true)
                     {
                         RaisePropertyChanged("Value");
                     }
-                    // Reads Value after the assignment, so the proxy wraps the new dictionary.
-                    _valueReadOnlyProxy = ValueController.AsReadOnly(Value);
                 }
             }
         }

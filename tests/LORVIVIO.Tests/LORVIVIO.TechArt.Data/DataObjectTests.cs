@@ -162,6 +162,8 @@ namespace LORVIVIO.Tests.TechArtData
             yield return new object[] { new UInt32ListData(2), (Func<Data, int>)(data => ((IUInt32ListData)data).Value.Count) };
             yield return new object[] { new StringKeyDataValueDictionaryData { Value = { { "a", new Int32Data(1) }, { "b", new Int32Data(2) } } },
                 (Func<Data, int>)(data => ((IStringKeyDataValueDictionaryData)data).Value.Count) };
+            yield return new object[] { new StringKeyStringValueDictionaryData { Value = { { "a", "1" }, { "b", "2" } } },
+                (Func<Data, int>)(data => ((IStringKeyStringValueDictionaryData)data).Value.Count) };
         }
 
         [Theory]
