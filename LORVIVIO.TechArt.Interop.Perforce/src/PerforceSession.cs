@@ -961,7 +961,14 @@ namespace LORVIVIO.TechArt.Interop.Perforce
                     // The command runs on a worker task so that the wait below can be interrupted
                     // by the cancellation token.
                     task = Task.Run(() => command.Run());
-                    task.Wait(cancellationToken);
+                    try
+                    {
+                        task.Wait(cancellationToken);
+                    }
+                    catch (OperationCanceledException)
+                    {
+                        // Cancelled: the command is cancelled on the server and waited for below.
+                    }
 
                     if (cancellationToken.IsCancellationRequested)
                     {

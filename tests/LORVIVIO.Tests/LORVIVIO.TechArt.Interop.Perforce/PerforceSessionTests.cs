@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.TechArt.Interop.Perforce;
 using LORVIVIO.Tests.Configuration;
@@ -16,12 +18,42 @@ namespace LORVIVIO.Tests.TechArtInteropPerforce
     [Collection("Perforce depot")]
     public class PerforceSessionTests
     {
-        private static PerforceSession OpenSession(StandInDepot depot, String client)
+        private static PerforceSession OpenSession(StandInDepot depot, String client, ILog log = null)
         {
             depot.SetToolsEnvironment();
             Environment.SetEnvironmentVariable("P4CLIENT", client);
             PerforceClient perforceClient = new PerforceClient(ToolsRoot.Config, "LORVIVIO.Tests");
-            return perforceClient.CreateSession(NullLog.Default);
+            return perforceClient.CreateSession(log ?? NullLog.Default);
+        }
+
+        /// <summary>
+        /// When the session starts the given command, another process takes the depot (its lock file) and the caller
+        /// cancels; the depot is free again half a second later.
+        /// </summary>
+        private sealed class DepotBusyWhenCommandStarts : LogTargetBase
+        {
+            private readonly String _start;
+            private readonly String _port;
+            private readonly CancellationTokenSource _cancellation;
+            private Task _release;
+
+            public DepotBusyWhenCommandStarts(String start, String port, CancellationTokenSource cancellation)
+                : base(true, false, false)
+            {
+                _start = start;
+                _port = port;
+                _cancellation = cancellation;
+            }
+
+            protected override void ProcessMessageCore(LogMessageEventArgs args)
+            {
+                if (null != _release || !args.Message.StartsWith(_start))
+                    return;
+                FileStream held = new FileStream(Path.Combine(_port, "server.lock"), FileMode.CreateNew, FileAccess.Write,
+                    FileShare.None, 1, FileOptions.DeleteOnClose);
+                _cancellation.Cancel();
+                _release = Task.Delay(500).ContinueWith(delay => held.Dispose());
+            }
         }
 
         [Fact]
@@ -39,6 +71,31 @@ namespace LORVIVIO.Tests.TechArtInteropPerforce
 
                 Assert.Equal("<config />", File.ReadAllText(Path.Combine(root, "config.xml")));
                 Assert.True(session.OnLatest("//depot/config.xml"));
+            }
+        }
+
+        [Fact]
+        public void Sync_CancelledWhileTheDepotIsBusy_ReturnsOnlyOnceItsCommandIsOver()
+        {
+            using (StandInDepot depot = new StandInDepot())
+            using (CancellationTokenSource cancellation = new CancellationTokenSource())
+            {
+                String root = depot.CreateWorkspace("other_ws");
+                Log log = new Log("session");
+                log.AttachTarget(new DepotBusyWhenCommandStarts("Starting command [SYNC]", depot.Port, cancellation));
+                PerforceSession session = OpenSession(depot, "other_ws", log);
+
+                try
+                {
+                    session.Sync("//depot/config.xml", cancellationToken: cancellation.Token);
+                }
+                catch (AggregateException)
+                {
+                    // A command that the server cancels fails; the stand-in server runs it to its end.
+                }
+
+                // The sync command ran once the depot was free, before the call returned.
+                Assert.Equal("<config />", File.ReadAllText(Path.Combine(root, "config.xml")));
             }
         }
 
