@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Threading;
@@ -140,6 +141,46 @@ namespace LORVIVIO.Tests.TechArtData
             Int32ListData editable = view.ToEditable();
             editable.Value.Add(3);
             Assert.Equal(3, editable.Count);
+        }
+
+        /// <summary>
+        /// Data objects holding two items, each with the count of items its interface Value shows.
+        /// </summary>
+        public static IEnumerable<object[]> TwoItemsAndTheirInterfaceCount()
+        {
+            yield return new object[] { new Int32ListData(2), (Func<Data, int>)(data => ((IInt32ListData)data).Value.Count) };
+            yield return new object[] { new StringListData(new[] { "a", "b" }), (Func<Data, int>)(data => ((IStringListData)data).Value.Count) };
+            yield return new object[] { new Vector2ListData { Value = { new Vector2(1f, 2f), new Vector2(3f, 4f) } },
+                (Func<Data, int>)(data => ((IVector2ListData)data).Value.Count) };
+            yield return new object[] { new Vector3ListData(2), (Func<Data, int>)(data => ((IVector3ListData)data).Value.Count) };
+            yield return new object[] { new Vector4ListData(2), (Func<Data, int>)(data => ((IVector4ListData)data).Value.Count) };
+            yield return new object[] { new ByteListData(2), (Func<Data, int>)(data => ((IByteListData)data).Value.Count) };
+            yield return new object[] { new ColorListData(2), (Func<Data, int>)(data => ((IColorListData)data).Value.Count) };
+            yield return new object[] { new GuidListData(2), (Func<Data, int>)(data => ((IGuidListData)data).Value.Count) };
+            yield return new object[] { new SingleListData(2), (Func<Data, int>)(data => ((ISingleListData)data).Value.Count) };
+            yield return new object[] { new UInt16ListData(2), (Func<Data, int>)(data => ((IUInt16ListData)data).Value.Count) };
+            yield return new object[] { new UInt32ListData(2), (Func<Data, int>)(data => ((IUInt32ListData)data).Value.Count) };
+            yield return new object[] { new StringKeyDataValueDictionaryData { Value = { { "a", new Int32Data(1) }, { "b", new Int32Data(2) } } },
+                (Func<Data, int>)(data => ((IStringKeyDataValueDictionaryData)data).Value.Count) };
+            yield return new object[] { new StringKeyStringValueDictionaryData { Value = { { "a", "1" }, { "b", "2" } } },
+                (Func<Data, int>)(data => ((IStringKeyStringValueDictionaryData)data).Value.Count) };
+        }
+
+        [Theory]
+        [MemberData(nameof(TwoItemsAndTheirInterfaceCount))]
+        public void ValueChangeHandlerReadsTheNewValueThroughTheInterface(Data data, Func<Data, int> interfaceCount)
+        {
+            int seen = -1;
+            data.PropertyChanged += (sender, e) =>
+            {
+                if (e.PropertyName == "Value")
+                    seen = interfaceCount(data);
+            };
+
+            // Reset gives a new, empty value.
+            data.Reset();
+
+            Assert.Equal(0, seen);
         }
 
         [Fact]
