@@ -51,9 +51,6 @@ namespace LORVIVIO.Telemetry.Initialisers
 
         private IPAddress GetIpAddress()
         {
-            // Called before the interface query, so a DNS failure throws even when an interface
-            // address would have been found.
-            IPHostEntry hostEntry = Dns.GetHostEntry(Dns.GetHostName());
             IPAddress ipAddr = null;
             // Prefers IPv4 addresses on interfaces with a DNS suffix, and takes the first one in
             // enumeration order.
@@ -72,7 +69,7 @@ namespace LORVIVIO.Telemetry.Initialisers
             {
                 // Falls back to the first IPv4 address of the host name. Returns null if there is
                 // none.
-                ipAddr = hostEntry.AddressList.FirstOrDefault(
+                ipAddr = Dns.GetHostEntry(Dns.GetHostName()).AddressList.FirstOrDefault(
                     ip => ip.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork);
             }
 
