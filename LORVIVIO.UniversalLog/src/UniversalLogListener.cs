@@ -127,7 +127,9 @@ namespace LORVIVIO.UniversalLog
             // The flush comes before the read so entries still buffered in the log file are in the
             // initial load; entries logged afterwards arrive through MessageLogged.
             logFile.Flush();
-            this.m_logs.Merge(DeserialiseUniversalLog(logFile.Filename));
+            DataTable logs = DeserialiseUniversalLog(logFile.Filename);
+            if (logs != null)
+                this.m_logs.Merge(logs);
             // This is hooked up only after the initial load, so a message logged between the two
             // steps can be missed.
             logFile.MessageLogged += MessageLogged;
@@ -158,7 +160,9 @@ namespace LORVIVIO.UniversalLog
             {
                 // If one file fails to open, the exception ends the constructor; the files after
                 // it are not loaded.
-                this.m_logs.Merge(DeserialiseUniversalLog(filename));
+                DataTable logs = DeserialiseUniversalLog(filename);
+                if (logs != null)
+                    this.m_logs.Merge(logs);
             }
         }
 
@@ -242,7 +246,9 @@ namespace LORVIVIO.UniversalLog
                 String[] filenames = Directory.GetFiles(directory, filePattern);
                 foreach (String filename in filenames)
                 {
-                    this.m_logs.Merge(DeserialiseUniversalLog(filename));
+                    DataTable logs = DeserialiseUniversalLog(filename);
+                    if (logs != null)
+                        this.m_logs.Merge(logs);
                     m_watchedFiles[filename] = new FileInfo(filename).LastWriteTime;
                 }
             }
@@ -421,8 +427,7 @@ namespace LORVIVIO.UniversalLog
             {
                 if (stream.Length == 0)
                 {
-                    // Null means the file is empty; callers either skip a null result or pass it
-                    // to Merge.
+                    // Null means the file is empty; callers skip a null result.
                     return null;
                 }
                 return DeserialiseUniversalLog(filename, stream);

@@ -95,6 +95,23 @@ namespace LORVIVIO.Tests.UniversalLog
         }
 
         [Fact]
+        public void EmptyFileIsSkippedAndTheFilesAfterItAreLoaded()
+        {
+            using (TempDirectory dir = new TempDirectory())
+            {
+                String empty = Path.Combine(dir.Path, "empty.ulog");
+                File.WriteAllText(empty, String.Empty);
+                String filename = Path.Combine(dir.Path, "build.ulog");
+                File.WriteAllText(filename, "<ulog><context name=\"Build\">" +
+                    "<error timestamp=\"2026-01-02T03:04:05\">Failed</error></context></ulog>");
+
+                UniversalLogListener listener = new UniversalLogListener(new[] { empty, filename });
+                Assert.False(listener.HasErrors);
+                Assert.Equal("Failed", listener.Logs.Rows.Cast<DataRow>().Single()["Message"]);
+            }
+        }
+
+        [Fact]
         public void WatchedFileAddsOnlyNewMessages()
         {
             using (TempDirectory dir = new TempDirectory())
