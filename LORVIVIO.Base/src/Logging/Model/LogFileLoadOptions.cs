@@ -15,8 +15,8 @@ namespace LORVIVIO.Base.Logging.Model
         /// </summary>
         public uint MaxMessageCount
         {
-            // Loading compares this against the count of messages read after each one is added. A
-            // value of 0 therefore still loads one matching message.
+            // Xml loading compares this against the count of messages read after each one is
+            // added. A value of 0 therefore still loads one matching message there.
             get { return _maxMessageCount; }
             set { _maxMessageCount = value; }
         }

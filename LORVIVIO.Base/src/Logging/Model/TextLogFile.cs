@@ -171,9 +171,10 @@ namespace LORVIVIO.Base.Logging.Model
             LogMessage logMessage = new LogMessage(level, messageContext, message, code, timestampParsed, systemContext, threadInfo, taskId, profileId);
 
             // The level filter is applied after parsing, so filtered messages are still fully
-            // parsed.
-            if (loadOptions.RestrictToLevels == null ||
-                Enumerable.Contains(loadOptions.RestrictToLevels, logMessage.Level))
+            // parsed. Messages past MaxMessageCount are not added.
+            if (this.Messages.Count < loadOptions.MaxMessageCount &&
+                (loadOptions.RestrictToLevels == null ||
+                Enumerable.Contains(loadOptions.RestrictToLevels, logMessage.Level)))
             {
                 this.Messages.Add(logMessage);
             }

@@ -143,5 +143,25 @@ namespace LORVIVIO.Tests.Base.Logging
             Assert.Equal(time, first.Timestamp);
             Assert.Equal(12, read.Messages.Single(m => m.Level == LogLevel.Info).TaskId);
         }
+
+        [Fact]
+        public void TextLogLoadsNoMoreThanTheMaximumMessageCount()
+        {
+            DateTime time = new DateTime(2020, 1, 2, 3, 4, 5);
+            LogFile file = new LogFile();
+            file.Messages.Add(new LogMessage(LogLevel.Error, null, "First.", null, time, null, null, null, null));
+            file.Messages.Add(new LogMessage(LogLevel.Error, null, "Second.", null, time, null, null, null, null));
+            file.Messages.Add(new LogMessage(LogLevel.Error, null, "Third.", null, time, null, null, null, null));
+
+            LogFile read;
+            using (MemoryStream stream = new MemoryStream())
+            {
+                file.Save(stream, LogFileFormat.Text);
+                stream.Position = 0;
+                read = LogFile.Load(stream, new LogFileLoadOptions { Format = LogFileFormat.Text, MaxMessageCount = 2 });
+            }
+
+            Assert.Equal(new[] { "First.", "Second." }, read.Messages.Select(m => m.Message).ToArray());
+        }
     }
 }
