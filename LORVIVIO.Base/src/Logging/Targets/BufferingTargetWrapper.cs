@@ -38,6 +38,7 @@ namespace LORVIVIO.Base.Logging.Targets
         private readonly SynchronizationContext _syncContext;
 
         private uint _bufferMessageLimit;
+        private TimeSpan _flushTimeout;
         private bool _isShutdown;
         #endregion
 
@@ -107,16 +108,17 @@ namespace LORVIVIO.Base.Logging.Targets
         {
             get
             {
-                return TimeSpan.FromMilliseconds(this._flushTimer.Interval);
+                return this._flushTimeout;
             }
 
             set
             {
-                if (this._flushTimer.Interval != value.TotalMilliseconds)
+                if (this._flushTimeout != value)
                 {
-                    this._flushTimer.Interval = value.TotalMilliseconds;
+                    this._flushTimeout = value;
                     if (value != TimeSpan.Zero)
                     {
+                        this._flushTimer.Interval = value.TotalMilliseconds;
                         if (!this._flushTimer.Enabled)
                         {
                             this._flushTimer.Start();
@@ -164,7 +166,7 @@ namespace LORVIVIO.Base.Logging.Targets
 
             // The timer is restarted only when an interval is set. If the wrapped target throws,
             // the restart is skipped and the timer stays stopped.
-            if (this._flushTimer.Interval != 0)
+            if (this._flushTimeout != TimeSpan.Zero)
             {
                 this._flushTimer.Start();
             }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Base.Logging.Model;
 using LORVIVIO.Base.Logging.Targets;
@@ -162,6 +163,27 @@ namespace LORVIVIO.Tests.Base.Logging
             }
 
             Assert.Equal(new[] { "First.", "Second." }, read.Messages.Select(m => m.Message).ToArray());
+        }
+
+        [Fact]
+        public void BufferingWrapperStopsTimedFlushingAtAZeroTimeout()
+        {
+            DateTime time = new DateTime(2020, 1, 2, 3, 4, 5);
+            MemoryTarget target = new MemoryTarget();
+            BufferingTargetWrapper wrapper = new BufferingTargetWrapper(target);
+            wrapper.FlushOnMessageLevels.Add(LogLevel.Error);
+            wrapper.FlushTimeout = TimeSpan.FromMilliseconds(20);
+            wrapper.FlushTimeout = TimeSpan.Zero;
+            Assert.Equal(TimeSpan.Zero, wrapper.FlushTimeout);
+
+            // The error flushes at once; the message after it waits for the next flush.
+            wrapper.ProcessMessages(new LogMessage(LogLevel.Error, null, "Failed.", null, time, null, null, null, null));
+            wrapper.ProcessMessages(new LogMessage(LogLevel.Info, null, "Waiting.", null, time, null, null, null, null));
+            Thread.Sleep(300);
+            Assert.Equal(new[] { "Failed." }, target.Messages.Select(m => m.Message).ToArray());
+
+            wrapper.Shutdown();
+            Assert.Equal(new[] { "Failed.", "Waiting." }, target.Messages.Select(m => m.Message).ToArray());
         }
     }
 }
