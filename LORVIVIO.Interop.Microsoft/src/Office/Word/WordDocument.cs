@@ -282,12 +282,11 @@ namespace LORVIVIO.Interop.Microsoft.Office.Word
             // no end given.
             Range range = this.Range(end);
             range.Text = text;
-            // The size is set before the style is reset to Normal, and that later style assignment
-            // may override it.
-            range.Font.Size= size;
 
             // Set the style for the newly added text.
             range.Style = BuiltInStyle.Normal;
+
+            range.Font.Size = size;
         }
 
         /// <summary>
