@@ -309,7 +309,7 @@ namespace LORVIVIO.Model.Asset.Level
         /// <summary>
         /// Gets or sets the characters for this level.
         /// </summary>
-        [StreamableStat("0F54C347-7A82-4D58-BC68-527B293724B8")]
+        [StreamableStat("32E6A0F2-FC57-4FF1-8373-FC8457968D62")]
         public ICharacterCollection Characters
         {
             get { return this.m_characters; }
