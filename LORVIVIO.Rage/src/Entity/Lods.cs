@@ -76,7 +76,7 @@ namespace LORVIVIO.Rage.Entity
         /// <param name="modelName"></param>
         public void SetModel(string modelName)
         {
-            (Models as List<string>).Add(modelName);
+            (Models as List<IModel>).Add(new Model(modelName, 0, 255));
         }
     }
     #region Lod Cloth Values

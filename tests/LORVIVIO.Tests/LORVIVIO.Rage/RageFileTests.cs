@@ -157,6 +157,17 @@ namespace LORVIVIO.Tests.Rage
         }
 
         [Fact]
+        public void ModelSetOnALodIsAddedToItsModels()
+        {
+            Lod lod = new Lod(LodLevel.Medium, "med", 3);
+            lod.SetModel("body_med.mesh");
+
+            IModel model = lod.Models.Single();
+            Assert.Equal("body_med.mesh", model.Name);
+            Assert.Equal(0, model.BondIdx);
+        }
+
+        [Fact]
         public void TypeFileSavedIsLoadedAgain()
         {
             string source = Path.Combine(m_Dir, "source.type");
