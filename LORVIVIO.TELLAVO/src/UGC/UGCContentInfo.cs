@@ -96,8 +96,8 @@ namespace LORVIVIO.TELLAVO.UGC
                 throw new ArgumentNullException("Metadata element is missing the PlatformId sub-element.");
             }
 
-            // Platform is mapped from the raw id text: "1" gives Xbox360, "2" gives PS3 and "3"
-            // gives Win. Any other value leaves Platform at its default, Unknown.
+            // Platform is mapped from the raw id text: "1" gives Xbox360, "2" gives PS3, "3" gives
+            // SocialClub and "8" gives Win. Any other value leaves Platform at its default, Unknown.
             if (platformIdElem.Value == "1")
             {
                 this.Platform = TELLAVOPlatform.Xbox360;
@@ -107,6 +107,10 @@ namespace LORVIVIO.TELLAVO.UGC
                 this.Platform = TELLAVOPlatform.PS3;
             }
             else if (platformIdElem.Value == "3")
+            {
+                this.Platform = TELLAVOPlatform.SocialClub;
+            }
+            else if (platformIdElem.Value == "8")
             {
                 this.Platform = TELLAVOPlatform.Win;
             }

@@ -97,6 +97,21 @@ namespace LORVIVIO.Tests.TellavoServices
         }
 
         [Fact]
+        public void ContentIsLabelledWithThePlatformItsIdNames()
+        {
+            Content socialClub = Content("m1", "1001");
+            socialClub.PlatformId = 3;
+            Content windows = Content("m2", "1001");
+            windows.PlatformId = 8;
+            _server.Store.AddContent(socialClub);
+            _server.Store.AddContent(windows);
+
+            IList<UGCContentInfo> result = new UGCService().QueryContent(Login(ConfigFactory.CreateTELLAVOConfig()), UGCContentType.Gta5Mission, new[] { "m1", "m2" });
+
+            Assert.Equal(new[] { TELLAVOPlatform.SocialClub, TELLAVOPlatform.Win }, result.Select(c => c.Platform).ToArray());
+        }
+
+        [Fact]
         public void LongQueriesAreSentInChunksAndBadContentIsDropped()
         {
             string[] ids = Enumerable.Range(0, 260).Select(i => "m" + i).ToArray();
