@@ -103,12 +103,8 @@ namespace LORVIVIO.Statistics.Common.Dto.Telemetry.Raw
     {
         #region Properties
         
-        /// <summary>
-        /// The JSON key and the property name differ here. Which value lands in which property is
-        /// decided by the attribute key, not by the property name.
-        /// </summary>
         [DataMember]
-        [JsonValueProperty("physMem")]
+        [JsonValueProperty("virtMem")]
         public TelemetryCaptureCountStatDto VirtualMemory { get; set; }
 
         /// <summary>
@@ -116,7 +112,7 @@ namespace LORVIVIO.Statistics.Common.Dto.Telemetry.Raw
         /// attribute.
         /// </summary>
         [DataMember]
-        [JsonValueProperty("virtMem")]
+        [JsonValueProperty("physMem")]
         public TelemetryCaptureCountStatDto PhysicalMemory { get; set; }
         #endregion
     }
