@@ -1008,10 +1008,10 @@ namespace LORVIVIO.Statistics.Server.Services
         private WeeklyExportStatDtos GetWeeklyExportStatsCommand(IRepositoryLocator locator)
         {
             // StartOfWeek moves each start back to its Monday. WEEKDAY counts Monday as 0, so a
-            // Thursday start (WEEKDAY 3) goes back three days. WEEK mode 1 also starts weeks on
-            // Monday, so both group exports into the same weeks. The average is of the whole
-            // export time from e.Start to e.End, not of the section's own time. Exports still
-            // running (End NULL) are left out.
+            // Thursday start (WEEKDAY 3) goes back three days. YEARWEEK mode 1 also starts weeks on
+            // Monday and numbers them with their year, so both group exports into the same weeks.
+            // The average is of the whole export time from e.Start to e.End, not of the section's
+            // own time. Exports still running (End NULL) are left out.
             String sql = @"SELECT
                     sect.Name AS SectionName,
                     AVG(TIMESTAMPDIFF(SECOND, e.`Start`, e.`End`)) AS AverageExportTime,
@@ -1020,7 +1020,7 @@ namespace LORVIVIO.Statistics.Server.Services
                 INNER JOIN mapexportsectionexportstat s on e.Id=s.MapExportStatId
                 INNER JOIN mapsection sect on s.MapSectionId = sect.Id
                 WHERE e.`End` IS NOT NULL
-                GROUP BY WEEK(e.`Start`, 1), s.MapSectionId
+                GROUP BY YEARWEEK(e.`Start`, 1), s.MapSectionId
                 ORDER BY StartOfWeek DESC, SectionName ASC";
 
             NHibernate.ISQLQuery query = locator.CreateUnmanagedSQLQuery(sql);
