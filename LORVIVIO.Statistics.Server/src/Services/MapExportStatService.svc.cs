@@ -958,8 +958,8 @@ namespace LORVIVIO.Statistics.Server.Services
             // Only successful exports of type 'Everything' are counted. The inner joins drop any
             // export that lacks a section export stat, an image build stat or a known section. An
             // export with several section stats and several build stats gives one row per pair.
-            // The inner query puts each user's newest export first, and the outer GROUP BY then
-            // reduces this to one row per user and section. All three times are whole seconds
+            // The inner query keeps each user's newest export of each section, and the outer GROUP BY
+            // then reduces this to one row per user and section. All three times are whole seconds
             // taken from TIMESTAMPDIFF, and a time is NULL when its End is NULL.
             String sql = @"SELECT * FROM
                 (
@@ -972,6 +972,10 @@ namespace LORVIVIO.Statistics.Server.Services
 		                INNER JOIN MapExportImageBuildstat b ON e.Id=b.MapExportStatId
 		                INNER JOIN MapSection as s ON se.MapSectionId=s.Id
 		                WHERE e.Success=true AND e.ExportType='Everything'
+		                AND e.`Start`=(SELECT MAX(n.`Start`) FROM MapExportStat n
+				                INNER JOIN MapExportSectionExportStat nse ON n.Id=nse.MapExportStatId
+				                INNER JOIN MapExportImageBuildstat nb ON n.Id=nb.MapExportStatId
+				                WHERE n.Success=true AND n.ExportType='Everything' AND n.Username=e.Username AND nse.MapSectionId=se.MapSectionId)
 		                ORDER BY e.Username, e.`Start` DESC
                 ) AS temp
                 GROUP BY Username, SectionName";

@@ -81,6 +81,26 @@ namespace LORVIVIO.Tests.StatsServer
             });
         }
 
+        [Fact]
+        public void ComparativeStatsShowEachUsersNewestExportOfASection()
+        {
+            OwnThread.Run(() =>
+            {
+                MapExportStatService exports = new MapExportStatService(GameAssetServiceTests.Server());
+                string section = NewSection("compared");
+                string user = "exporter" + Guid.NewGuid().ToString("N");
+                Export(exports, user, new DateTime(2002, 3, 4, 10, 0, 0), 600, section, true);
+                Export(exports, user, new DateTime(2002, 3, 5, 10, 0, 0), 1200, section, true);
+
+                ComparativeExportStatDto stat = Assert.Single(exports.GetComparitiveExportStats().Items, item => item.Username == user);
+                Assert.Equal(section, stat.SectionName);
+                Assert.Equal(new DateTime(2002, 3, 5, 10, 0, 0), stat.ExportDate);
+                Assert.Equal(TimeSpan.FromSeconds(1200), stat.TotalTime);
+                Assert.Equal(TimeSpan.FromSeconds(600), stat.ExportTime);
+                Assert.Equal(TimeSpan.FromSeconds(300), stat.BuildTime);
+            });
+        }
+
         /// <summary>
         /// Stores a map section of a new name and returns its name, which is also its identifier.
         /// </summary>
