@@ -39,17 +39,7 @@ namespace LORVIVIO.Tests.Configuration
             string saved = Environment.GetEnvironmentVariable("RS_TOOLSROOT");
             try
             {
-                ToolsRoot.CopyTo(root);
-                string meta = Path.Combine(root, "Configuration.meta");
-                File.WriteAllText(meta, File.ReadAllText(meta).Replace("</Projects>",
-                    "  <Item><Key>second</Key><FriendlyName>Second</FriendlyName>" +
-                    "<RootDirectory>$(toolsroot)/second</RootDirectory>" +
-                    "<ConfigurationFilename>$(root)/project.xml</ConfigurationFilename></Item>\n  </Projects>"));
-                Directory.CreateDirectory(Path.Combine(root, "second"));
-                File.WriteAllText(Path.Combine(root, "second", "project.xml"),
-                    File.ReadAllText(Path.Combine(root, "project", "project.xml"))
-                        .Replace("<branches default=\"dev\">", "<branches default=\"release\">")
-                        .Replace("<Name>dev</Name>", "<Name>release</Name>"));
+                ToolsRoot.CopyWithSecondProject(root);
 
                 Environment.SetEnvironmentVariable("RS_TOOLSROOT", root);
                 IConfig config = ConfigFactory.CreateConfig(NullLog.Default);

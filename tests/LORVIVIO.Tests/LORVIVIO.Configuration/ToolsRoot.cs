@@ -54,6 +54,25 @@ namespace LORVIVIO.Tests.Configuration
         }
 
         /// <summary>
+        /// Copies toolsroot/ into the folder, as CopyTo does, and adds a second project, "second", whose only
+        /// (default) branch is "release".
+        /// </summary>
+        public static void CopyWithSecondProject(string root)
+        {
+            CopyTo(root);
+            string meta = Path.Combine(root, "Configuration.meta");
+            File.WriteAllText(meta, File.ReadAllText(meta).Replace("</Projects>",
+                "  <Item><Key>second</Key><FriendlyName>Second</FriendlyName>" +
+                "<RootDirectory>$(toolsroot)/second</RootDirectory>" +
+                "<ConfigurationFilename>$(root)/project.xml</ConfigurationFilename></Item>\n  </Projects>"));
+            System.IO.Directory.CreateDirectory(Path.Combine(root, "second"));
+            File.WriteAllText(Path.Combine(root, "second", "project.xml"),
+                File.ReadAllText(Path.Combine(root, "project", "project.xml"))
+                    .Replace("<branches default=\"dev\">", "<branches default=\"release\">")
+                    .Replace("<Name>dev</Name>", "<Name>release</Name>"));
+        }
+
+        /// <summary>
         /// A path under toolsroot/, in this platform's full form.
         /// </summary>
         public static string FullPath(params string[] parts)

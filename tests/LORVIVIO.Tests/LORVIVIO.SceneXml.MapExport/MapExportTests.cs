@@ -325,17 +325,7 @@ namespace LORVIVIO.Tests.SceneXml.MapExport
             String saved = Environment.GetEnvironmentVariable("RS_TOOLSROOT");
             try
             {
-                ToolsRoot.CopyTo(root);
-                String meta = Path.Combine(root, "Configuration.meta");
-                File.WriteAllText(meta, File.ReadAllText(meta).Replace("</Projects>",
-                    "  <Item><Key>second</Key><FriendlyName>Second</FriendlyName>" +
-                    "<RootDirectory>$(toolsroot)/second</RootDirectory>" +
-                    "<ConfigurationFilename>$(root)/project.xml</ConfigurationFilename></Item>\n  </Projects>"));
-                Directory.CreateDirectory(Path.Combine(root, "second"));
-                File.WriteAllText(Path.Combine(root, "second", "project.xml"),
-                    File.ReadAllText(Path.Combine(root, "project", "project.xml"))
-                        .Replace("<branches default=\"dev\">", "<branches default=\"release\">")
-                        .Replace("<Name>dev</Name>", "<Name>release</Name>"));
+                ToolsRoot.CopyWithSecondProject(root);
                 String effects = Path.Combine(root, "project", "titleupdate", "release", "common", "data", "effects");
                 Directory.CreateDirectory(effects);
                 File.WriteAllText(Path.Combine(effects, "entityfx.dat"), "# effect asset\nAMB_BARREL_FIRE fire_bin_a\n");
