@@ -55,14 +55,11 @@ namespace LORVIVIO.Tests.StatsServer
         }
 
         /// <summary>
-        /// Stores a map export of the user that starts at the given time, lets the caller add to it, and runs the
-        /// daily summary of its day.
+        /// Stores an unfinished export of type 'Everything' of the user that starts at the given time.
         /// </summary>
-        private static DailySummary ExportAndSummarise(string user, DateTime start, Action<MapExportStatService, MapExportStatDto> add)
+        internal static MapExportStatDto NewExport(MapExportStatService exports, string user, DateTime start)
         {
-            IServer server = GameAssetServiceTests.Server();
-            MapExportStatService exports = new MapExportStatService(server);
-            MapExportStatDto export = exports.CreateMapExportStat(new MapExportStatDto
+            return exports.CreateMapExportStat(new MapExportStatDto
             {
                 Start = start,
                 Username = user,
@@ -71,6 +68,17 @@ namespace LORVIVIO.Tests.StatsServer
                 Platforms = new List<LORVIVIO.Platform.Platform>(),
                 SectionNames = new List<string>(),
             });
+        }
+
+        /// <summary>
+        /// Stores a map export of the user that starts at the given time, lets the caller add to it, and runs the
+        /// daily summary of its day.
+        /// </summary>
+        private static DailySummary ExportAndSummarise(string user, DateTime start, Action<MapExportStatService, MapExportStatDto> add)
+        {
+            IServer server = GameAssetServiceTests.Server();
+            MapExportStatService exports = new MapExportStatService(server);
+            MapExportStatDto export = NewExport(exports, user, start);
             add(exports, export);
 
             // The report service hosted as the web server hosts it, asked by a client over the wire.

@@ -117,15 +117,7 @@ namespace LORVIVIO.Tests.StatsServer
         /// </summary>
         private static void Export(MapExportStatService exports, string user, DateTime start, int seconds, string section, bool imageBuild)
         {
-            MapExportStatDto export = exports.CreateMapExportStat(new MapExportStatDto
-            {
-                Start = start,
-                Username = user,
-                MachineName = "builder",
-                ExportType = "Everything",
-                Platforms = new List<LORVIVIO.Platform.Platform>(),
-                SectionNames = new List<string>(),
-            });
+            MapExportStatDto export = MapExportReportTests.NewExport(exports, user, start);
             exports.CreateSectionExportStat(export.Id.ToString(), new SectionExportStatDto { MapSectionIdentifier = section, Start = start, End = start.AddSeconds(seconds / 2), Success = true });
             if (imageBuild)
             {
