@@ -349,12 +349,14 @@ namespace LORVIVIO.Base.Windows.Controls.MultiSelect
             {
                 BeginUpdate();
 
-                // Check if any items we removed were contained in our selected items collection
+                // Check if any items we removed were contained in our selected items collection,
+                // and drop their containers too, so both collections stay in step
                 foreach (object item in e.OldItems)
                 {
                     if (SelectedItems.Contains(item))
                     {
                         SelectedItems.Remove(item);
+                        TreeViewSelectedItems.Remove(item);
                     }
                 }
 
