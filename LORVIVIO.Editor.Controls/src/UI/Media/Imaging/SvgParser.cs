@@ -13,7 +13,7 @@ namespace LORVIVIO.Editor.UI.Media.Imaging
 {
     /// <summary>
     /// Turns a small subset of SVG into WPF shapes on a canvas inside a viewbox. Only path, rect,
-    /// circle and ellipse inside groups, and hex fills, are handled.
+    /// circle and ellipse inside groups, and hex fills or none, are handled.
     /// </summary>
     public static class SvgParser
     {
@@ -283,10 +283,15 @@ namespace LORVIVIO.Editor.UI.Media.Imaging
                     result.A = (byte)(255 * opacity);
                     return new SolidColorBrush(result);
                 }
+                else if (fillColor == "none")
+                {
+                    // No paint: the shape is left unfilled.
+                    return null;
+                }
                 else
                 {
-                    // Any fill not starting with '#' throws, so named and rgb colours stop the
-                    // parse.
+                    // Any other fill not starting with '#' throws, so named and rgb colours stop
+                    // the parse.
                     throw new NotImplementedException();
                 }
             }
@@ -397,8 +402,9 @@ namespace LORVIVIO.Editor.UI.Media.Imaging
                 {
                     Match match = matches[i];
                     string name = match.Groups["name"].Value;
-                    string value = match.Groups["value"].Value;
-                    // A name that occurs more than once keeps its last value.
+                    string value = match.Groups["value"].Value.Trim();
+                    // The space allowed around a value ("fill: #fff") is trimmed. A name that
+                    // occurs more than once keeps its last value.
                     this._styles[name] = value;
                 }
             }
