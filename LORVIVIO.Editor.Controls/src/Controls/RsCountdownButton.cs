@@ -249,14 +249,18 @@ namespace LORVIVIO.Editor.Controls
                 // Timer hit, so we propagate a countdown spin
                 _elapsedDuration += TickFrequency;
                 UpdateCountdownLabel();
-                // The click fires on every tick once the elapsed total reaches Duration, because
-                // nothing resets _elapsedDuration or stops the timer here; a handler must call
-                // Reset or clear Active to get a single click. With Duration 10000 and
+                // The click fires once the elapsed total reaches Duration. With Duration 10000 and
                 // TickFrequency 1000, the tenth tick clicks.
                 if (_elapsedDuration >= Duration)
                 {
                     //Trigger the button to act like it was clicked.
                     OnClick();
+                    // Unless the click handler called Reset to count again, the countdown ends
+                    // here, so it clicks once and the label stops counting.
+                    if (_elapsedDuration >= Duration)
+                    {
+                        SetCurrentValue(RsCountdownButton.ActiveProperty, false);
+                    }
                 }
             }
 
