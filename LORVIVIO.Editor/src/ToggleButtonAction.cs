@@ -52,10 +52,11 @@ namespace LORVIVIO.Editor
         /// </returns>
         protected override CommandDefinition CreateDefinition(SolvitraRoutedCommand command)
         {
-            // Toggle actions get the same plain button definition as other buttons, so the command
-            // parameter it exposes is null. The constructors take either a service provider or an
-            // explicit resolver that turns command data into T.
-            return new ButtonCommand(command);
+            // Toggle actions get a toggle definition, untoggled at first, which the toolbars and
+            // menus show as a toggle button and which keeps the toggled state. The constructors
+            // take either a service provider or an explicit resolver that turns command data into
+            // T.
+            return new ToggleButtonCommand(command, false);
         }
         #endregion
     } // LORVIVIO.Editor.ToggleButtonAction{T, TSecondary} {Class}
