@@ -542,7 +542,12 @@ namespace LORVIVIO.Editor.UI.Controls
         {
             // The marker on the placement target is cleared when the popup closes and set when it
             // opens. Styles can use it to keep the owner looking active while its flyout is shown.
-            _attachedFlyoutOpen.ClearValue(_placementTarget);
+            // A flyout shown at a screen position without a target has no marker.
+            if (_placementTarget != null)
+            {
+                _attachedFlyoutOpen.ClearValue(_placementTarget);
+            }
+
             if (Closed != null)
             {
                 Closed(this, EventArgs.Empty);
@@ -556,7 +561,11 @@ namespace LORVIVIO.Editor.UI.Controls
         {
             // This runs from the popup's Opened event, so the marker is set only once the popup is
             // actually shown.
-            _attachedFlyoutOpen.SetValue(_placementTarget, true);
+            if (_placementTarget != null)
+            {
+                _attachedFlyoutOpen.SetValue(_placementTarget, true);
+            }
+
             if (Opened != null)
             {
                 Opened(this, EventArgs.Empty);
@@ -763,8 +772,8 @@ namespace LORVIVIO.Editor.UI.Controls
         {
             // The parent is read from the placement target's inherited ParentFlyout value. A
             // target inside another flyout's content therefore becomes that flyout's child and is
-            // closed along with it.
-            RsFlyoutBase parentFlyout = _parentFlyout.GetValue(_placementTarget);
+            // closed along with it. A flyout without a target has no parent.
+            RsFlyoutBase parentFlyout = _placementTarget == null ? null : _parentFlyout.GetValue(_placementTarget);
             if (parentFlyout != null)
             {
                 parentFlyout._children.Add(this);
@@ -819,7 +828,11 @@ namespace LORVIVIO.Editor.UI.Controls
             AddToParentFlyout();
             // Hiding or showing the placement target closes the flyout. The handler is removed
             // again in OnClosing.
-            _placementTarget.IsVisibleChanged += OnPlacementTargetIsVisibleChanged;
+            if (_placementTarget != null)
+            {
+                _placementTarget.IsVisibleChanged += OnPlacementTargetIsVisibleChanged;
+            }
+
             _presenter = _rootVisual as IFlyoutPresenter;
             OnOpening();
 
@@ -875,8 +888,12 @@ namespace LORVIVIO.Editor.UI.Controls
 
             // The shadow colours come from the placement target's actual theme, so the shadow is
             // rebuilt whenever that theme changes. The callback is removed when the popup window
-            // is destroyed.
-            UIEnvironment.AddActualThemeChangedCallback(_placementTarget, OnActualThemeChanged);
+            // is destroyed. Without a target the shadow keeps the default colours.
+            if (_placementTarget != null)
+            {
+                UIEnvironment.AddActualThemeChangedCallback(_placementTarget, OnActualThemeChanged);
+            }
+
             ShowDropShadow();
         }
 
@@ -1027,9 +1044,13 @@ namespace LORVIVIO.Editor.UI.Controls
             HideChildren();
             if (_popupSource != null)
             {
-                UIEnvironment.RemoveActualThemeChangedCallback(
-                    _placementTarget,
-                    OnActualThemeChanged);
+                if (_placementTarget != null)
+                {
+                    UIEnvironment.RemoveActualThemeChangedCallback(
+                        _placementTarget,
+                        OnActualThemeChanged);
+                }
+
                 RsFlyoutDropShadow.Detach(_popupSource.Handle);
                 _popupSource.RemoveHook(FilterMessage);
                 _popupSource = null;
@@ -1091,7 +1112,10 @@ namespace LORVIVIO.Editor.UI.Controls
             _presenter?.OnFlyoutClosing();
             RemoveFromParentFlyout();
             _showOptions = null;
-            _placementTarget.IsVisibleChanged -= OnPlacementTargetIsVisibleChanged;
+            if (_placementTarget != null)
+            {
+                _placementTarget.IsVisibleChanged -= OnPlacementTargetIsVisibleChanged;
+            }
 
             if (_popup != null)
             {
@@ -1215,7 +1239,7 @@ namespace LORVIVIO.Editor.UI.Controls
         {
             // The parent is read the same way as when the flyout was added, so it is found as long
             // as the target has not moved to another flyout.
-            RsFlyoutBase parentFlyout = _parentFlyout.GetValue(_placementTarget);
+            RsFlyoutBase parentFlyout = _placementTarget == null ? null : _parentFlyout.GetValue(_placementTarget);
             if (parentFlyout != null)
             {
                 parentFlyout._children.Remove(this);
@@ -1243,12 +1267,12 @@ namespace LORVIVIO.Editor.UI.Controls
         /// </summary>
         private void ShowDropShadow()
         {
-            Theme actualTheme = UIEnvironment.GetActualTheme(_placementTarget);
+            Theme actualTheme = _placementTarget == null ? null : UIEnvironment.GetActualTheme(_placementTarget);
             DropShadowSettings settings = new DropShadowSettings()
             {
                 Background = GetBackgroundColour(_rootVisual, actualTheme),
                 Border = GetBorderColour(_rootVisual, actualTheme),
-                PlacementTargetSize = _placementTarget.RenderSize,
+                PlacementTargetSize = _placementTarget == null ? new Size() : _placementTarget.RenderSize,
                 Type = DropShadowType
             };
 
@@ -1682,8 +1706,9 @@ namespace LORVIVIO.Editor.UI.Controls
                     // The popup needs a position relative to the target, so the requested screen
                     // point is turned into the distance from the target's top-left corner on
                     // screen. Example: target at screen (300,200), point (350,260) gives (50,60).
-                    // Offsets are not applied.
-                    Point position = target.PointToScreen(new Point(0, 0));
+                    // Offsets are not applied. Without a target the popup is placed against the
+                    // screen's top-left corner, so the point is used as it is.
+                    Point position = target == null ? new Point() : target.PointToScreen(new Point(0, 0));
                     double x = _point.X - position.X;
                     double y = _point.Y - position.Y;
                     return new CustomPopupPlacement[]
