@@ -1,5 +1,7 @@
 using System;
+using System.Globalization;
 using System.Reflection;
+using System.Threading;
 using System.Xml.Linq;
 using LORVIVIO.Editor.UI.Media.Imaging;
 using Xunit;
@@ -25,6 +27,27 @@ namespace LORVIVIO.Tests.EditorControls
 
             Assert.True((bool)styleType.GetMethod("GetStyleValue").Invoke(style, arguments));
             Assert.Equal("#ff0000", (string)arguments[1]);
+        }
+
+        [Fact]
+        public void OpacityIsReadWithADotUnderACultureWithDecimalCommas()
+        {
+            // SVG writes its numbers with a dot, whatever the culture of the machine showing it.
+            Type styleType = typeof(SvgParser).GetNestedType("Style", BindingFlags.NonPublic);
+            object style = Activator.CreateInstance(
+                styleType,
+                new object[] { new XElement("path", new XAttribute("style", "fill:#ff0000;opacity:0.5")) });
+            MethodInfo getOpacity = typeof(SvgParser).GetMethod("GetOpacity", BindingFlags.NonPublic | BindingFlags.Static);
+            CultureInfo previous = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal(0.5, (double)getOpacity.Invoke(null, new object[] { style }));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = previous;
+            }
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
@@ -49,11 +50,11 @@ namespace LORVIVIO.Editor.UI.Media.Imaging
         private static Ellipse CreateCirle(XElement element)
         {
             // Create the ellipse geometry based on the render information
-            double r = double.Parse(element.Attribute("r")?.Value ?? string.Empty);
-            // Attributes are parsed with the current culture; a missing attribute parses an empty
-            // string, which throws.
-            double cx = double.Parse(element.Attribute("cx")?.Value ?? string.Empty);
-            double cy = double.Parse(element.Attribute("cy")?.Value ?? string.Empty);
+            double r = double.Parse(element.Attribute("r")?.Value ?? string.Empty, CultureInfo.InvariantCulture);
+            // Attributes are read with a dot for decimals, as SVG writes them, whatever the
+            // culture; a missing attribute parses an empty string, which throws.
+            double cx = double.Parse(element.Attribute("cx")?.Value ?? string.Empty, CultureInfo.InvariantCulture);
+            double cy = double.Parse(element.Attribute("cy")?.Value ?? string.Empty, CultureInfo.InvariantCulture);
 
             // Parse the style information
             SvgParser.Style style = new SvgParser.Style(element);
@@ -87,10 +88,10 @@ namespace LORVIVIO.Editor.UI.Media.Imaging
         private static Ellipse CreateEllipse(XElement element)
         {
             // Create the ellipse geometry based on the render information
-            double rx = double.Parse(element.Attribute("rx")?.Value ?? string.Empty);
-            double ry = double.Parse(element.Attribute("ry")?.Value ?? string.Empty);
-            double cx = double.Parse(element.Attribute("cx")?.Value ?? string.Empty);
-            double cy = double.Parse(element.Attribute("cy")?.Value ?? string.Empty);
+            double rx = double.Parse(element.Attribute("rx")?.Value ?? string.Empty, CultureInfo.InvariantCulture);
+            double ry = double.Parse(element.Attribute("ry")?.Value ?? string.Empty, CultureInfo.InvariantCulture);
+            double cx = double.Parse(element.Attribute("cx")?.Value ?? string.Empty, CultureInfo.InvariantCulture);
+            double cy = double.Parse(element.Attribute("cy")?.Value ?? string.Empty, CultureInfo.InvariantCulture);
 
             // Parse the style information
             SvgParser.Style style = new SvgParser.Style(element);
@@ -200,11 +201,11 @@ namespace LORVIVIO.Editor.UI.Media.Imaging
         private static Rectangle CreateRectangle(XElement element)
         {
             // Create the rectangle geometry based on the render information
-            double x = double.Parse(element.Attribute("x")?.Value ?? string.Empty);
+            double x = double.Parse(element.Attribute("x")?.Value ?? string.Empty, CultureInfo.InvariantCulture);
             // The rectangle is placed by its top-left corner on the canvas, as in SVG.
-            double y = double.Parse(element.Attribute("y")?.Value ?? string.Empty);
-            double w = double.Parse(element.Attribute("width")?.Value ?? string.Empty);
-            double h = double.Parse(element.Attribute("height")?.Value ?? string.Empty);
+            double y = double.Parse(element.Attribute("y")?.Value ?? string.Empty, CultureInfo.InvariantCulture);
+            double w = double.Parse(element.Attribute("width")?.Value ?? string.Empty, CultureInfo.InvariantCulture);
+            double h = double.Parse(element.Attribute("height")?.Value ?? string.Empty, CultureInfo.InvariantCulture);
 
             // Parse the style information
             SvgParser.Style style = new SvgParser.Style(element);
@@ -238,7 +239,7 @@ namespace LORVIVIO.Editor.UI.Media.Imaging
             // The four viewBox numbers are read as a thickness (left, top, right, bottom). Only
             // the last two, the width and height, are used. For example, "0 0 24 24" gives a 24 by
             // 24 viewbox.
-            var thickness = (Thickness) new ThicknessConverter().ConvertFrom(viewBox);
+            var thickness = (Thickness) new ThicknessConverter().ConvertFromInvariantString(viewBox);
             return new Viewbox
             {
                 Width = thickness.Right,
@@ -319,14 +320,14 @@ namespace LORVIVIO.Editor.UI.Media.Imaging
             string opacityString;
             if (style.GetStyleValue("fill-opacity", out opacityString))
             {
-                // The value is parsed with the current culture and is expected to lie from 0 to 1;
-                // outside that range the alpha cast loses its meaning.
-                opacity *= double.Parse(opacityString);
+                // The value is read with a dot for decimals, whatever the culture, and is expected
+                // to lie from 0 to 1; outside that range the alpha cast loses its meaning.
+                opacity *= double.Parse(opacityString, CultureInfo.InvariantCulture);
             }
 
             if (style.GetStyleValue("opacity", out opacityString))
             {
-                opacity *= double.Parse(opacityString);
+                opacity *= double.Parse(opacityString, CultureInfo.InvariantCulture);
             }
 
             return opacity;
