@@ -366,10 +366,11 @@ namespace LORVIVIO.Base.Windows.Controls.MultiSelect
                     if (SelectionMode == SelectionMode.Single)
                     {
                         // In single mode the first root container is always selected after a
-                        // removal, even if a surviving item was already selected. The cast assumes
-                        // container 0 has been generated.
+                        // removal, even if a surviving item was already selected. While container 0
+                        // has not been generated (the tree not shown yet), nothing is selected.
                         TreeViewItem first = (TreeViewItem)ItemContainerGenerator.ContainerFromIndex(0);
-                        first.IsSelected = true;
+                        if (first != null)
+                            first.IsSelected = true;
                     }
                     else
                     {
@@ -389,7 +390,8 @@ namespace LORVIVIO.Base.Windows.Controls.MultiSelect
                         if (bSelect)
                         {
                             TreeViewItem first = (TreeViewItem)ItemContainerGenerator.ContainerFromIndex(0);
-                            first.IsSelected = true;
+                            if (first != null)
+                                first.IsSelected = true;
                         }
                     }
                 }
