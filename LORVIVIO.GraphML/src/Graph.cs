@@ -568,9 +568,13 @@ namespace LORVIVIO.GraphML
                     Util.Xml.ParseSkip(reader);
                     continue;
                 }
+                if (String.Compare(reader.Name, Util.Xml.ELEMENT_NODE_DATA) == 0)
+                {
+                    this.m_Data.Add(new Data(this, reader));
+                    continue;
+                }
                     
-                // Any other child, such as data or desc, is skipped without warning, so
-                // graph-level data is not stored.
+                // Any other child, such as desc, is skipped without warning.
                 Util.Xml.ParseSkip(reader);
             }
 

@@ -172,6 +172,22 @@ namespace LORVIVIO.Tests.GraphML
         }
 
         [Fact]
+        public void GraphLevelDataIsKept()
+        {
+            String main = Write("described.graphml",
+                "  <key id=\"title\" for=\"graph\" attr.name=\"title\" attr.type=\"string\"/>\n" +
+                "  <graph id=\"g\" edgedefault=\"directed\">\n" +
+                "    <data key=\"title\">levels</data>\n" +
+                "    <node id=\"n0\"/>\n" +
+                "  </graph>");
+
+            Graph graph = new GraphCollection(main)["g"];
+
+            Assert.Equal("levels", Assert.Single(graph.Data).Value);
+            Assert.NotNull(graph.GetNode("n0"));
+        }
+
+        [Fact]
         public void MissingIncludedFileLoadsNoGraphs()
         {
             String main = Write("broken.graphml", "  <xi:include href=\"parts/missing.graphml\"/>");
