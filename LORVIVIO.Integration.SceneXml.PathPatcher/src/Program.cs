@@ -53,9 +53,8 @@ namespace LORVIVIO.Integration.SceneXml.PathPatcher
                 }
                 else if (Options.ContainsOption(OptDirectory))
                 {
-                    // Only the directory part of the argument is used: "C:\a\b\" gives "C:\a\b",
-                    // while "C:\a\b" gives "C:\a".
-                    var optDir = Path.GetDirectoryName(Options[OptDirectory] as String);
+                    // The argument is the folder itself, with or without a trailing separator.
+                    var optDir = Options[OptDirectory] as String;
                     if (String.IsNullOrWhiteSpace(optDir))
                         return Constants.Exit_Success;
 

@@ -70,6 +70,22 @@ namespace LORVIVIO.Tests.PathPatcher
         }
 
         [Fact]
+        public void DirectoryWithoutTrailingSeparatorLeavesSiblingFoldersAlone()
+        {
+            string from = Path.Combine(_folder, "old");
+            string to = Path.Combine(_folder, "new");
+            Directory.CreateDirectory(Path.Combine(_folder, "scenes"));
+            Directory.CreateDirectory(Path.Combine(_folder, "other"));
+            string inside = Scene(Path.Combine("scenes", "a.xml"), "filename=\"" + Path.Combine(from, "a.max") + "\"", Path.Combine(from, "p.max"));
+            string sibling = Scene(Path.Combine("other", "b.xml"), "filename=\"" + Path.Combine(from, "b.max") + "\"", Path.Combine(from, "q.max"));
+
+            Assert.Equal(0, Run("--from", from, "--to", to, "--dir", Path.Combine(_folder, "scenes")));
+
+            Assert.Equal(Path.Combine(to, "a.max"), XElement.Load(inside).Attribute("filename").Value);
+            Assert.Equal(Path.Combine(from, "b.max"), XElement.Load(sibling).Attribute("filename").Value);
+        }
+
+        [Fact]
         public void SceneWithoutFilenameFailsTheRun()
         {
             string file = Scene("b.xml", "", Path.Combine(_folder, "old", "p.max"));
