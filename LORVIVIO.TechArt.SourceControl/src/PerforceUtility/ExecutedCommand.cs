@@ -35,7 +35,7 @@ namespace LORVIVIO.TechArt.SourceControl.PerforceUtility
 		/// <summary>
 		/// File size
 		/// </summary>
-		public uint Size { get; set; }
+		public ulong Size { get; set; }
 
 		/// <summary>
 		/// The submit start time

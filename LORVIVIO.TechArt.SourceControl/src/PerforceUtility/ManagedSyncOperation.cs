@@ -478,9 +478,7 @@ namespace LORVIVIO.TechArt.SourceControl.PerforceUtility
 			}
 			else if (outputLine.StartsWith("info1: fileSize "))
 			{
-				// A file of 4 GiB or more overflows uint and makes Parse throw, which ends the
-				// worker.
-				currentCommand.Size = uint.Parse(outputLine.Replace("info1: fileSize ", ""));
+				currentCommand.Size = ulong.Parse(outputLine.Replace("info1: fileSize ", ""));
 			}
 			else if (outputLine.StartsWith("error:"))
 			{

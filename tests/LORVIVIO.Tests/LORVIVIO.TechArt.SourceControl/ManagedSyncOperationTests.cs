@@ -59,5 +59,41 @@ namespace LORVIVIO.Tests.TechArtSourceControl
                 }
             }
         }
+
+        [Fact]
+        public void SyncOfAFileOf5GiBCountsItsSize()
+        {
+            // The depot stand-in keeps no file that big, so a p4 script first on PATH gives the output p4 gives
+            // for it: the estimate, then the tagged lines of the one added file.
+            String dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            String savedPath = Environment.GetEnvironmentVariable("PATH");
+            try
+            {
+                String script = Path.Combine(dir, "p4");
+                File.WriteAllText(script, "#!/bin/sh\ncase \"$*\" in\n" +
+                    "*-N*) echo 'Server network estimates: files added/updated/deleted=1/0/0, bytes added/updated=5368709120/0' ;;\n" +
+                    "*) printf 'info1: depotFile //depot/big.bin\\ninfo1: clientFile %s/big.bin\\ninfo1: rev 1\\n" +
+                    "info1: action added\\ninfo1: fileSize 5368709120\\nexit: 0\\n' \"$PWD\" ;;\nesac\n");
+                System.Diagnostics.Process.Start("chmod", "+x \"" + script + "\"").WaitForExit();
+                Environment.SetEnvironmentVariable("PATH", dir + Path.PathSeparator + savedPath);
+
+                ManagedSyncOperation sync = new ManagedSyncOperation("//depot/...", dir);
+                using (ManualResetEvent completed = new ManualResetEvent(false))
+                {
+                    sync.Completed += (sender, e) => completed.Set();
+                    sync.Start();
+                    Assert.True(completed.WaitOne(TimeSpan.FromSeconds(30)));
+                }
+
+                Assert.Equal(5368709120ul, sync.CurrentFileAddSizeInBytes);
+                Assert.Equal(ExecutedCommandStatus.Completed, sync.ExecutedCommands.Single().Status);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PATH", savedPath);
+                Directory.Delete(dir, true);
+            }
+        }
     }
 }
