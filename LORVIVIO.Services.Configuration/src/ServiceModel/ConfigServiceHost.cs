@@ -83,8 +83,11 @@ public class ConfigServiceHost : ServiceHost
     /// <param name="log">
     /// A reference to the log that these configuration objects should use.
     /// </param>
-    public ConfigServiceHost(Type serviceType, IServer server, ILog log)
-        : base(serviceType)
+    /// <param name="baseAddresses">
+    /// An array of base addresses (and URIs, if any) under which this service will run.
+    /// </param>
+    public ConfigServiceHost(Type serviceType, IServer server, ILog log, params Uri[] baseAddresses)
+        : base(serviceType, baseAddresses)
     {
         _server = server;
         _log = log;

@@ -201,7 +201,7 @@ public class ConfigServiceHostFactory<T> : ServiceHostFactory
 
         // Each host gets a log named after the full name of its service type.
         ILog serviceLog = LogFactory.CreateUniversalLog(serviceType.FullName, true);
-        ConfigServiceHost serviceHost = new ConfigServiceHost(serviceType, this.Server, serviceLog);
+        ConfigServiceHost serviceHost = new ConfigServiceHost(serviceType, this.Server, serviceLog, baseAddresses);
 
         // Both handlers unsubscribe on their first call, so each host changes the count once up
         // and once down.
