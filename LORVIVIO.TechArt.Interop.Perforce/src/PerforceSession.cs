@@ -2855,9 +2855,9 @@ namespace LORVIVIO.TechArt.Interop.Perforce
                     if (P4IdleDisconnectTask.ContainsKey(this.P4))
                     {
                         // The idle task may already have passed its cancellation check and be
-                        // waiting for this lock to disconnect. Waiting for it here lets that run
-                        // finish first, so the connection state is settled before
-                        // ValidateConnection checks it.
+                        // trying for this lock to disconnect; it then sees the cancellation and
+                        // ends without disconnecting. Waiting for it here lets it finish first, so
+                        // the connection state is settled before ValidateConnection checks it.
                         P4IdleDisconnectTask[this.P4].WaitIgnoreCancellation();
                     }
 
@@ -2960,10 +2960,23 @@ namespace LORVIVIO.TechArt.Interop.Perforce
                                                                      {
                                                                          // The same lock as ProcessCommand is taken, so the
                                                                          // disconnect waits for any command already running
-                                                                         // on this connection.
-                                                                         lock (this.P4)
+                                                                         // on this connection. It is tried in short waits that
+                                                                         // end once a command cancels the token: that command
+                                                                         // holds the lock and waits for this task.
+                                                                         while (!Monitor.TryEnter(this.P4, 10))
+                                                                         {
+                                                                             if (cancelToken.IsCancellationRequested)
+                                                                             {
+                                                                                 return;
+                                                                             }
+                                                                         }
+                                                                         try
                                                                          {
                                                                              this.P4.Disconnect();
+                                                                         }
+                                                                         finally
+                                                                         {
+                                                                             Monitor.Exit(this.P4);
                                                                          }
                                                                      }
                                                                  }, cancelToken);

@@ -56,6 +56,56 @@ namespace LORVIVIO.Tests.TechArtInteropPerforce
             }
         }
 
+        /// <summary>
+        /// When the session starts the given command, runs the given action once on the same thread, which holds the
+        /// connection.
+        /// </summary>
+        private sealed class ActionWhenCommandStarts : LogTargetBase
+        {
+            private readonly String _start;
+            private readonly Action _action;
+            private bool _done;
+
+            public ActionWhenCommandStarts(String start, Action action)
+                : base(true, false, false)
+            {
+                _start = start;
+                _action = action;
+            }
+
+            protected override void ProcessMessageCore(LogMessageEventArgs args)
+            {
+                if (_done || !args.Message.StartsWith(_start))
+                    return;
+                _done = true;
+                _action();
+            }
+        }
+
+        [Fact]
+        public void Exists_IdleTimeoutRunsOutWhileTheConnectionIsHeld_NextCommandReturns()
+        {
+            using (StandInDepot depot = new StandInDepot())
+            {
+                depot.CreateWorkspace("other_ws");
+                Log log = new Log("session");
+                PerforceSession session = OpenSession(depot, "other_ws", log);
+                session.IdleDisconnectTimeout = TimeSpan.FromMilliseconds(100);
+                log.AttachTarget(new ActionWhenCommandStarts("Starting command [FSTAT]", () =>
+                {
+                    session.Exists("//depot/config.xml");
+                    // That command's idle timeout runs out while this thread still holds the connection.
+                    Thread.Sleep(500);
+                    session.Exists("//depot/config.xml");
+                }));
+
+                Task<bool> exists = Task.Run(() => session.Exists("//depot/config.xml"));
+
+                Assert.True(exists.Wait(TimeSpan.FromSeconds(30)), "The commands did not return.");
+                Assert.True(exists.Result);
+            }
+        }
+
         [Fact]
         public void Sync_OtherWorkspace_BringsItOnLatest()
         {
