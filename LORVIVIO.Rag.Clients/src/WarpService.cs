@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.Linq;
+using System.ServiceModel;
 using LORVIVIO.Rag.Contracts.Data;
 using LORVIVIO.Rag.Contracts.Services;
 
@@ -69,10 +70,25 @@ namespace LORVIVIO.Rag.Clients
             if(connection != null)
             {
                 WidgetClient widgetClient = RagClientFactory.CreateWidgetClient(connection);
-                // The string widget is written before the button is pressed, so the press acts on
-                // this value rather than on whatever the widget held before.
-                widgetClient.WriteStringWidget("_LiveEdit_/Bugstar/Warp Player x y z h vx vy vz", warpStringGenerator());
-                widgetClient.PressButton("_LiveEdit_/Bugstar/Warp now");
+                try
+                {
+                    // The string widget is written before the button is pressed, so the press acts on
+                    // this value rather than on whatever the widget held before.
+                    widgetClient.WriteStringWidget("_LiveEdit_/Bugstar/Warp Player x y z h vx vy vz", warpStringGenerator());
+                    widgetClient.PressButton("_LiveEdit_/Bugstar/Warp now");
+                }
+                finally
+                {
+                    // Close throws on a faulted channel, so a faulted client is aborted instead.
+                    if (widgetClient.State == CommunicationState.Faulted)
+                    {
+                        widgetClient.Abort();
+                    }
+                    else
+                    {
+                        widgetClient.Close();
+                    }
+                }
             }
             else
             {
