@@ -27,6 +27,12 @@ namespace LORVIVIO.Editor.Controls.Perforce
         /// </summary>
         private int _suppressExceptionCount;
 
+        /// <summary>
+        /// The connection of the sync that is running, which CancelSync and StopSync disconnect;
+        /// null when none is running.
+        /// </summary>
+        private P4 _syncConnection;
+
         #endregion
 
         /// <summary>
@@ -83,14 +89,14 @@ namespace LORVIVIO.Editor.Controls.Perforce
         }
         public void StopSync()
         {
-           using (P4 perforce = new P4(PasswordLogin, this.CommandTimeout))
+           P4 perforce = _syncConnection;
+           if (perforce != null)
             {
                 if (!EnsureConnection(perforce))
                 {
                     return;
                 }
-                // Connects and then disconnects only this new connection, so it does not stop a
-                // sync running on another one.
+                // Disconnects the connection of the running sync, which stops it.
                 perforce.Disconnect();
 
 
@@ -704,14 +710,12 @@ namespace LORVIVIO.Editor.Controls.Perforce
 
         public void CancelSync()
         {
-            using (P4 perforce = new P4(PasswordLogin, this.CommandTimeout))
+            // Disconnects the connection of the running sync, which stops it; null when no sync
+            // is running.
+            P4 perforce = _syncConnection;
+            if (perforce != null)
             {
-                // The object is never null here; this disconnects only the fresh connection, not
-                // one that is running a sync.
-                if (perforce != null)
-                {
-                    perforce.Disconnect();
-                }
+                perforce.Disconnect();
             }
         }
 
@@ -746,6 +750,7 @@ namespace LORVIVIO.Editor.Controls.Perforce
                         // A negative timeout is set on this connection only, so a long sync is not
                         // cut off by CommandTimeout.
                         perforce.Connection.CommandTimeout = TimeSpan.FromSeconds(-1);
+                        _syncConnection = perforce;
                         SyncFilesCmdFlags flags = SyncFilesCmdFlags.None;
                         
                         
@@ -789,7 +794,7 @@ namespace LORVIVIO.Editor.Controls.Perforce
                     }
                     finally
                     {
-
+                        _syncConnection = null;
                     }
 
                 }

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using LORVIVIO.Editor.Controls.Perforce;
 using LORVIVIO.Interop.Perforce;
 using LORVIVIO.Tests.SourceControlPerforce;
@@ -31,6 +32,24 @@ namespace LORVIVIO.Tests.EditorControlsPerforce
                 File.WriteAllText(depot.ConfigFile, "<config edited=\"true\" />");
                 service.SubmitChangelist(changelistId);
                 Assert.Equal(new[] { 2, 1 }, service.GetFileMetaData(new[] { depot.ConfigFile, added }).Select(m => m.HeadRevision));
+            }
+        }
+
+        [Fact]
+        public void CancelSync_WhileTheSyncRuns_StopsIt()
+        {
+            using (StandInDepot depot = new StandInDepot())
+            {
+                depot.SetToolsEnvironment();
+                PerforceService service = new PerforceService();
+
+                Task<PerforceService.CLAndErrorReportObject> sync = Task.Run(() =>
+                    service.GetLatestWithOptionsAndReturnChangelistNumber(PerforceFileSpec.LocalSpecList(new[] { depot.ConfigFile }), true));
+                // The user cancels at some moment while it runs.
+                while (!sync.IsCompleted)
+                    service.CancelSync();
+
+                Assert.Equal(0, sync.Result.CLNumber);
             }
         }
 
