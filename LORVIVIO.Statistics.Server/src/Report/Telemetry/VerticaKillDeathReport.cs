@@ -118,10 +118,10 @@ namespace LORVIVIO.Statistics.Server.Report.Telemetry
             IDictionary<uint, Weapon> weaponLookup =
                 weapons.ToDictionary(item => uint.Parse(item.Identifier));
             Weapon weapon;
-            foreach (KillDeathStat stat in results)
+            foreach (KillDeathStat stat in (results ?? new List<KillDeathStat>()))
             {
-                // An unknown weapon hash is logged and the stat is kept without a name. Unlike the
-                // mission reports, results are not checked for null first.
+                // An unknown weapon hash is logged and the stat is kept without a name. A null
+                // result from the query is returned as it is.
                 if (weaponLookup.TryGetValue(stat.WeaponHash, out weapon))
                 {
                     stat.WeaponName = weapon.Name;
