@@ -447,7 +447,12 @@ namespace LORVIVIO.Statistics.Server.Services
                     {
                         Cache.RemoveCachedResults(report.Name, key);
                     }
-                    Cache.AddCachedResults(report.Name, key, results);
+                    // A report that answers no result (null) is not cached, as a cached null
+                    // counts as a miss anyway.
+                    if (results != null)
+                    {
+                        Cache.AddCachedResults(report.Name, key, results);
+                    }
                 }
 
                 return results;
