@@ -9,12 +9,14 @@ using LORVIVIO.Statistics.Common.Config;
 using LORVIVIO.Statistics.Common.Dto.Reports;
 using LORVIVIO.Statistics.Common.Model.Leaderboard;
 using LORVIVIO.Statistics.Common.Model.Telemetry.Performance;
+using LORVIVIO.Statistics.Common.Vertica.Report;
 using LORVIVIO.Tests.Configuration;
 using LORVIVIO.Tests.StatisticsConsole;
 using LORVIVIO.Tests.VerticaServices;
 using MySql.Data.MySqlClient;
 using Vertica.Data.VerticaClient;
 using Xunit;
+using IVerticaReportService = LORVIVIO.Statistics.Common.Vertica.ServiceContract.IReportService;
 
 namespace LORVIVIO.Tests.StatsServer
 {
@@ -106,6 +108,39 @@ namespace LORVIVIO.Tests.StatsServer
                     Assert.Empty(stats);
                 }
             });
+        }
+
+        [Fact]
+        public void KillDeathReportAnswersNullWhenTheVerticaReportDoes()
+        {
+            OwnThread.Run(() =>
+            {
+                // A Vertica report service that answers the kill/death query with no result holds the
+                // Vertica server's port before the web server stand-in starts.
+                int port = GameAssetServiceTests.FreeAddress("").Port;
+                using (ServiceHost vertica = new ServiceHost(new NullVerticaReportService()))
+                {
+                    VerticaKnownTypesBehavior.Apply(vertica.AddServiceEndpoint(typeof(IVerticaReportService),
+                        new BasicHttpBinding { MaxReceivedMessageSize = Int32.MaxValue }, "http://127.0.0.1:" + port + "/VerticaService/Reports"));
+                    vertica.Open();
+                    using (StatisticsSite site = new StatisticsSite(port))
+                    using (ReportClient service = new ReportClient(new BasicHttpBinding { MaxReceivedMessageSize = Int32.MaxValue }, new EndpointAddress(new Uri(site.Address, "Report.svc")), false))
+                    {
+                        List<ReportParameter> parameters = service.GetReportParameters("VerticaKillDeath");
+                        parameters.ForEach(item => item.Value = item.Name == "KillMode" ? "true" : null);
+                        Assert.Null(service.RunReport("VerticaKillDeath", true, parameters));
+                    }
+                }
+            });
+        }
+
+        [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single)]
+        private sealed class NullVerticaReportService : IVerticaReportService
+        {
+            public object RunReport(String reportIdentifier, Object parameters)
+            {
+                return null;
+            }
         }
 
         /// <summary>
