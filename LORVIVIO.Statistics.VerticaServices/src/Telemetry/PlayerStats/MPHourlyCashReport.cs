@@ -293,9 +293,19 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
                 queryBuilder.Append("FROM (");
                 queryBuilder.Append("SELECT s.PlayingTime, s.SubmissionId ");
                 queryBuilder.AppendFormat("FROM {0}.Telemetry_Gta5Online_SPEND s ", schema);
+                if (!parameters.IncludeDebug)
+                {
+                    // The same debug exclusion as the spend and earn queries, so no character is
+                    // counted in an hour that only debug rows reach.
+                    queryBuilder.Append("WHERE s.Action != 'DEBUG' ");
+                }
                 queryBuilder.Append("UNION ALL ");
                 queryBuilder.Append("SELECT e.PlayingTime, e.SubmissionId ");
                 queryBuilder.AppendFormat("FROM {0}.Telemetry_Gta5Online_EARN e ", schema);
+                if (!parameters.IncludeDebug)
+                {
+                    queryBuilder.Append("WHERE e.Action != 'DEBUG' ");
+                }
                 queryBuilder.Append("UNION ALL ");
                 queryBuilder.Append("SELECT xp.PlayingTime, xp.SubmissionId ");
                 queryBuilder.AppendFormat("FROM {0}.Telemetry_Gta5Online_AWARD_XP xp ", schema);
