@@ -291,7 +291,7 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
                 queryBuilder.Append(
                     "SELECT FLOOR(PlayingTime / 3600000) AS Hour, h.AccountId, h.mp, h.cid ");
                 queryBuilder.Append("FROM (");
-                queryBuilder.Append("SELECT s.PlayingTime, s.SubmissionId ");
+                queryBuilder.Append("SELECT s.PlayingTime, s.SubmissionId, s.DateTime ");
                 queryBuilder.AppendFormat("FROM {0}.Telemetry_Gta5Online_SPEND s ", schema);
                 if (!parameters.IncludeDebug)
                 {
@@ -300,22 +300,22 @@ namespace LORVIVIO.Statistics.VerticaServices.Report.Telemetry.PlayerStats
                     queryBuilder.Append("WHERE s.Action != 'DEBUG' ");
                 }
                 queryBuilder.Append("UNION ALL ");
-                queryBuilder.Append("SELECT e.PlayingTime, e.SubmissionId ");
+                queryBuilder.Append("SELECT e.PlayingTime, e.SubmissionId, e.DateTime ");
                 queryBuilder.AppendFormat("FROM {0}.Telemetry_Gta5Online_EARN e ", schema);
                 if (!parameters.IncludeDebug)
                 {
                     queryBuilder.Append("WHERE e.Action != 'DEBUG' ");
                 }
                 queryBuilder.Append("UNION ALL ");
-                queryBuilder.Append("SELECT xp.PlayingTime, xp.SubmissionId ");
+                queryBuilder.Append("SELECT xp.PlayingTime, xp.SubmissionId, xp.DateTime ");
                 queryBuilder.AppendFormat("FROM {0}.Telemetry_Gta5Online_AWARD_XP xp ", schema);
                 queryBuilder.Append(") AS RelevantStats ");
                 queryBuilder.AppendFormat(
                     "INNER JOIN {0}.Telemetry_Gta5_header h ON h.SubmissionId=RelevantStats.SubmissionId ",
                     schema);
-                // A null alias is passed because the filtered columns come from the unioned
-                // subquery, which has no alias of its own.
-                this.AddRestrictions(queryBuilder, platform, parameters, null, "PlayingTime IS NOT NULL", "h.mp != 0");
+                // The date range also applies to the rows' own times, as in the spend, earn and
+                // experience queries.
+                this.AddRestrictions(queryBuilder, platform, parameters, "RelevantStats", "PlayingTime IS NOT NULL", "h.mp != 0");
                 // Grouping by character first means COUNT(*) in the enclosing SELECT counts
                 // characters, not telemetry rows.
                 queryBuilder.Append("GROUP BY Hour, h.AccountId, h.mp, h.cid ");
