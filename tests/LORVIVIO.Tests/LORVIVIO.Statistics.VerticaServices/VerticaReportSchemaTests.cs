@@ -22,8 +22,8 @@ namespace LORVIVIO.Tests.VerticaServices
     /// <summary>
     /// The Vertica reports, run through the hosted report service, against the tables of the
     /// service's schema: every report on the empty schema (as the web server stand-in hosts the
-    /// service), and the weather, earnings, mission participant, betting and vehicle distance reports on rows
-    /// the test puts in.
+    /// service), and the weather, earnings, mission participant, betting, vehicle distance and hourly cash reports
+    /// on rows the test puts in.
     /// </summary>
     [Collection("RS_TOOLSROOT")]
     public class VerticaReportSchemaTests
@@ -169,6 +169,35 @@ namespace LORVIVIO.Tests.VerticaServices
                     Assert.Equal(VehicleCategory.Car, cars.Category);
                     Assert.Equal(5.0, cars.DistanceDriven);
                     Assert.Equal(1u, Assert.Single(cars.PerVehicleStats).Hash);
+                });
+            });
+        }
+
+        [Theory]
+        [InlineData("'DEBUG'", "@time")]
+        [InlineData("'JOB'", "'2019-12-31 23:50:00'")]
+        public void HourlyCashCountsCharactersOnlyInTheHoursOfTheCashRows(String action, String time)
+        {
+            OwnThread.Run(() =>
+            {
+                Assert.NotNull(ToolsRoot.Config);
+                IVerticaServer server = VerticaTestDatabase.OwnPort(new StatisticsConfig().DefaultServer.VerticaServer);
+                using (VerticaConnection conn = VerticaTestDatabase.Open(server))
+                {
+                    // Gamer 1 earns 100 in the first hour of play; an earning in the third hour is
+                    // left out of the cash: a debug one, or one made before the day.
+                    Submit(conn, 1, 1, 0, 0, 0, "INSERT INTO gta5_ps3.Telemetry_Gta5Online_EARN (SubmissionId, DateTime, Action, Amount, PlayingTime) VALUES (@id, @time, 'JOB', 100, 1800000)");
+                    Submit(conn, 2, 1, 0, 0, 1, "INSERT INTO gta5_ps3.Telemetry_Gta5Online_EARN (SubmissionId, DateTime, Action, Amount, PlayingTime) VALUES (@id, " + time + ", " + action + ", 5000, 9000000)");
+                }
+
+                VerticaTestDatabase.WithReportService(server, client =>
+                {
+                    MPHourlyCashParams parameters = new MPHourlyCashParams { StartDate = Day, EndDate = Day.AddDays(1) };
+                    parameters.Platforms.Add(TELLAVOPlatform.PS3);
+                    HourlyCashStat hour = Assert.Single((List<HourlyCashStat>)client.RunReport(ReportNames.MPHourlyCashReport, parameters));
+                    Assert.Equal(0u, hour.GameplayHour);
+                    Assert.Equal(100m, hour.CashEarned);
+                    Assert.Equal(1UL, hour.CharacterCount);
                 });
             });
         }
