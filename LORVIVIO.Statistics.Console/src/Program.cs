@@ -701,12 +701,12 @@ namespace LORVIVIO.Statistics.Console
             {
                 try
                 {
-                    // Any failure of the lookup, not only a missing build, is treated as "not
-                    // found" and falls through to creating the build. A network error can
-                    // therefore lead to a PutAsset for a build that already exists.
+                    // The server answers a missing build with a fault, which falls through to
+                    // creating the build; any other failure of the lookup (network, timeout) is
+                    // thrown on, so no build that may exist is put again.
                     build = client.GetByIdentifier(buildIdentifier);
                 }
-                catch (System.Exception)
+                catch (System.ServiceModel.FaultException)
                 {
                 }
 
