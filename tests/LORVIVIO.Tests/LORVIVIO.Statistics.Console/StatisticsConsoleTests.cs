@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.ServiceModel;
 using System.Xml.Linq;
 using LORVIVIO.Statistics.Client.ServiceClients;
@@ -33,6 +35,73 @@ namespace LORVIVIO.Tests.StatisticsConsole
             info.EnvironmentVariables["RS_TOOLSROOT"] = toolsroot;
             info.EnvironmentVariables["MONO_IOMAP"] = "all";
             return Process.Start(info);
+        }
+
+        [Fact]
+        public void BuildLookupTheServerFailsPutsNoBuild()
+        {
+            OwnThread.Run(() =>
+            {
+                // The "iis" statistics server's port answers every request as unavailable.
+                Uri site = GameAssetServiceTests.FreeAddress("");
+                string root = Path.Combine(Path.GetTempPath(), "137-toolsroot-" + Path.GetRandomFileName());
+                foreach (string file in Directory.GetFiles(ToolsRoot.Directory, "*", SearchOption.AllDirectories))
+                {
+                    string relative = file.Substring(ToolsRoot.Directory.Length + 1);
+                    if (relative.StartsWith("logs"))
+                        continue;
+                    string target = Path.Combine(root, relative);
+                    Directory.CreateDirectory(Path.GetDirectoryName(target));
+                    File.Copy(file, target);
+                }
+                string statisticsXml = Path.Combine(root, "etc", "statistics.xml");
+                File.WriteAllText(statisticsXml, File.ReadAllText(statisticsXml).Replace("\"8092\"", "\"" + site.Port + "\""));
+                string script = Path.Combine(root, "script.txt");
+                File.WriteAllText(script, "build-flag 4242 ASSETSTATS true\n");
+
+                List<string> actions = new List<string>();
+                using (HttpListener listener = new HttpListener())
+                {
+                    listener.Prefixes.Add(site.ToString());
+                    listener.Start();
+                    System.Threading.Tasks.Task.Run(() =>
+                    {
+                        try
+                        {
+                            while (true)
+                            {
+                                HttpListenerContext context = listener.GetContext();
+                                lock (actions)
+                                    actions.Add(context.Request.Headers["SOAPAction"]);
+                                context.Response.StatusCode = 503;
+                                context.Response.Close();
+                            }
+                        }
+                        catch (Exception) { }
+                    });
+                    try
+                    {
+                        using (Process console = Start("LORVIVIO.Statistics.Console.exe", "--server iis --script \"" + script + "\"", root))
+                        {
+                            System.Threading.Tasks.Task<string> errors = console.StandardError.ReadToEndAsync();
+                            string log = console.StandardOutput.ReadToEnd();
+                            console.WaitForExit();
+                            log += errors.Result;
+                            // The failed lookup ends the script as a failure, and no build is put in its place.
+                            Assert.True(console.ExitCode != 0, log);
+                            lock (actions)
+                            {
+                                Assert.Contains(actions, item => item.Contains("GetByIdentifier"));
+                                Assert.DoesNotContain(actions, item => item.Contains("PutAsset"));
+                            }
+                        }
+                    }
+                    finally
+                    {
+                        try { Directory.Delete(root, true); } catch (IOException) { } catch (UnauthorizedAccessException) { }
+                    }
+                }
+            });
         }
 
         [Fact]
