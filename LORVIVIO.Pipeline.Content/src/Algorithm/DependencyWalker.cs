@@ -49,19 +49,19 @@ namespace LORVIVIO.Pipeline.Content.Algorithm
             }
             else if (DependencyTrackMode.Recursive == mode)
             {
-                // Recursive mode lists each process's own dependencies after it, so a process
-                // reached along two paths appears once per path. Duplicates are kept, and a cycle
-                // in the graph never ends the recursion.
+                // Recursive mode lists each process reached once: the list is walked as it grows
+                // and only the dependencies not listed yet are added, so a process reached along
+                // two paths appears once and a cycle in the graph ends the walk.
                 IEnumerable<IProcess> immediateProcesses = DependsOnImmediate(thisProcess);
-                ICollection<IProcess> allRecursiveDependentProcesses = 
+                List<IProcess> allRecursiveDependentProcesses = 
                     new List<IProcess>();
-                allRecursiveDependentProcesses.AddRange(immediateProcesses);
+                allRecursiveDependentProcesses.AddRange(immediateProcesses.Distinct());
 
-                // Recurse for each immediate dependent process.
-                foreach (IProcess immediateProcess in immediateProcesses)
+                // Walk each listed dependent process for its own dependencies.
+                for (int i = 0; i < allRecursiveDependentProcesses.Count; ++i)
                 {
-                    IEnumerable<IProcess> recurseProcesses = DependsOn(immediateProcess, 
-                        DependencyTrackMode.Recursive);
+                    IEnumerable<IProcess> recurseProcesses = DependsOnImmediate(
+                        allRecursiveDependentProcesses[i]).Except(allRecursiveDependentProcesses).ToList();
                     allRecursiveDependentProcesses.AddRange(recurseProcesses);
                 }
 
@@ -93,18 +93,19 @@ namespace LORVIVIO.Pipeline.Content.Algorithm
             }
             else if (DependencyTrackMode.Recursive == mode)
             {
-                // The recursion passes the same map down, so every level sees the same set of
-                // producers. As in the other overload, duplicates are kept and a cycle never ends.
+                // The walk uses the same map at every level, so every level sees the same set of
+                // producers. As in the other overload, each process reached is listed once and a
+                // cycle ends the walk.
                 IEnumerable<IProcess> immediateProcesses = DependsOnImmediate(thisProcess,
                     outputProcessMap);
-                ICollection<IProcess> allRecursiveDependentProcesses = new List<IProcess>();
-                allRecursiveDependentProcesses.AddRange(immediateProcesses);
+                List<IProcess> allRecursiveDependentProcesses = new List<IProcess>();
+                allRecursiveDependentProcesses.AddRange(immediateProcesses.Distinct());
 
-                // Recurse for each immediate dependent process.
-                foreach (IProcess immediateProcess in immediateProcesses)
+                // Walk each listed dependent process for its own dependencies.
+                for (int i = 0; i < allRecursiveDependentProcesses.Count; ++i)
                 {
-                    IEnumerable<IProcess> recurseProcesses = DependsOn(immediateProcess,
-                        outputProcessMap, DependencyTrackMode.Recursive);
+                    IEnumerable<IProcess> recurseProcesses = DependsOnImmediate(allRecursiveDependentProcesses[i],
+                        outputProcessMap).Except(allRecursiveDependentProcesses).ToList();
                     allRecursiveDependentProcesses.AddRange(recurseProcesses);
                 }
 
@@ -132,20 +133,21 @@ namespace LORVIVIO.Pipeline.Content.Algorithm
         public static IEnumerable<IProcess> DependencyFor(this IProcess process,
             DependencyTrackMode mode)
         {
-            // The PLINQ query is deferred. It is run once by AddRange, and the recursive branch
-            // runs it again, so results come in no fixed order.
+            // The PLINQ query is deferred. It is run once by AddRange, so results come in no
+            // fixed order.
             IEnumerable<IProcess> immediateDependencyFor = process.Owner.Processes.AsParallel().
                 Where(p => !ReferenceEquals(p, process)).
                 Where(p => p.Inputs.Intersect(process.Outputs).Any());
-            ICollection<IProcess> depsFor = new List<IProcess>();
+            List<IProcess> depsFor = new List<IProcess>();
             depsFor.AddRange(immediateDependencyFor);
             if (DependencyTrackMode.Recursive == mode)
             {
-                // Recurse for each immediate dependent process.
-                foreach (IProcess imDependsFor in immediateDependencyFor)
+                // Walk each listed process once; a process reached along two paths is listed
+                // once and a cycle ends the walk.
+                for (int i = 0; i < depsFor.Count; ++i)
                 {
-                    IEnumerable<IProcess> dependsForRecurse = DependencyFor(imDependsFor,
-                        mode);
+                    IEnumerable<IProcess> dependsForRecurse = DependencyFor(depsFor[i],
+                        DependencyTrackMode.Immediate).Except(depsFor).ToList();
                     depsFor.AddRange(dependsForRecurse);
                 }
             }

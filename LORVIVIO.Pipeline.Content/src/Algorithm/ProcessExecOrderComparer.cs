@@ -101,9 +101,7 @@ namespace LORVIVIO.Pipeline.Content.Algorithm
             // Cyclic detection test.
             if (aDependencies.Contains(b) && bDependencies.Contains(a))
             {
-                // This only catches a cycle that passes through both a and b. Because an uncached
-                // DependsOn recurses without limit, a cycle elsewhere in the graph may overflow
-                // the stack before this point is reached.
+                // This only catches a cycle that passes through both a and b.
                 throw (new ContentException(
                     "Recursive dependency between two content nodes."));
             }

@@ -179,5 +179,21 @@ namespace LORVIVIO.Tests.PipelineContent
 
             Assert.True(order.IndexOf(producer) < order.IndexOf(consumer));
         }
+
+        [Fact]
+        public void RecursiveDependenciesOfTwoProcessesThatConsumeEachOthersOutputsListEachOnce()
+        {
+            IContentTree tree = Factory.CreateEmptyTree(Branch);
+            IContentNode a = tree.CreateFile(Path.Combine(Branch.Processed, "a.zip"));
+            IContentNode b = tree.CreateFile(Path.Combine(Branch.Processed, "b.zip"));
+            IProcess first = tree.CreateProcess("First", new[] { b }, new[] { a });
+            IProcess second = tree.CreateProcess("Second", new[] { a }, new[] { b });
+            System.Collections.Generic.IDictionary<IContentNode, System.Collections.Generic.ICollection<IProcess>> producers =
+                new System.Collections.Generic.Dictionary<IContentNode, System.Collections.Generic.ICollection<IProcess>> { { a, new[] { first } }, { b, new[] { second } } };
+
+            Assert.Equal(new[] { second, first }, first.DependsOn(DependencyTrackMode.Recursive));
+            Assert.Equal(new[] { second, first }, first.DependsOn(producers, DependencyTrackMode.Recursive));
+            Assert.Equal(new[] { second, first }, first.DependencyFor(DependencyTrackMode.Recursive));
+        }
     }
 }
