@@ -469,7 +469,9 @@ namespace LORVIVIO.Pipeline.Processor.Animation.InGame
                 }
                 else
                 {
-                    platformCompressionFile = platformCompression["default"];
+                    // Without a "default" entry (no settings file) the default compression templates are used.
+                    platformCompressionFile = platformCompression.ContainsKey("default") ? platformCompression["default"] :
+                        Path.Combine(param.Branch.Project.Config.ToolsConfig, "config", "anim", "compression_templates");
                     platformCompressionDir = Path.Combine(cache, dictionaryName, "cmp", Path.GetFileName(platformCompressionFile));
                 }
 
