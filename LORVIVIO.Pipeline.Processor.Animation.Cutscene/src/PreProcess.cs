@@ -670,7 +670,7 @@ namespace LORVIVIO.Pipeline.Processor.Animation.Cutscene
             Dictionary<string, string> platformCompression = new Dictionary<string, string>();
 
             // Without a CompressionFile parameter, or when the file does not exist, the map stays
-            // empty. Compression then fails on the missing "default" key.
+            // empty. Compression then uses the default compression templates.
             if (Parameters.ContainsKey("CompressionFile"))
             {
                 string compressionConfig = (string)Parameters["CompressionFile"];
@@ -728,13 +728,13 @@ namespace LORVIVIO.Pipeline.Processor.Animation.Cutscene
             foreach (ITarget target in platformTargets)
             {
                 string compressionTemplate = String.Empty;
-                // Targets that are not listed fall back to the "default" entry. The config
-                // therefore needs a platform named "default" whenever any enabled target is not
-                // listed.
+                // Targets that are not listed fall back to the "default" entry, and without one
+                // to the default compression templates.
                 if (!platformCompression.ContainsKey(target.Platform.ToString().ToLower()))
                 {
                     param.Log.WarningCtx(LOG_CTX, $"Platform '{target.Platform.ToString().ToLower()}' is not specified in the compression config, reverting to default.");
-                    compressionTemplate = platformCompression["default"];
+                    compressionTemplate = platformCompression.ContainsKey("default") ? platformCompression["default"] :
+                        Path.Combine(param.Branch.Project.Config.ToolsConfig, "config", "anim", "compression_templates");
                 }
                 else
                 {
