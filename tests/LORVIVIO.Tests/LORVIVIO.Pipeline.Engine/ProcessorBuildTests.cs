@@ -309,6 +309,27 @@ namespace LORVIVIO.Tests.PipelineEngine
             }
         }
 
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void AnimationIsCompressedWithTheDefaultTemplatesWhenTheCompressionSettingsFileIsMissing(bool cutscene)
+        {
+            // The in-game and cutscene preprocessors' CompressionFile names a settings file that is not there.
+            File.Delete(Path.Combine(_root, "etc", "config", "anim", "compression.xml"));
+            string folder = Path.Combine(_branch.Export, "anim", "ingame", "tb_ambient");
+            string compressed = Path.Combine(_branch.Project.Cache, "dev", "iga", "ambient_sit", "cmp", "compression_templates");
+            if (cutscene)
+            {
+                folder = Path.Combine(_branch.Export, "anim", "cutscene", "tb_shots");
+                ExportScene(Path.Combine(folder, "tb_solo.icd.zip"), "hero");
+                compressed = Path.Combine(_branch.Project.Cache, "convert", "dev", "anim", "cutscene", "tb_solo", "compression", "compression_templates");
+            }
+
+            Assert.Equal(true, Build(folder));
+
+            Assert.NotEmpty(Directory.GetFiles(compressed, "*.clip", SearchOption.AllDirectories));
+        }
+
         [Fact]
         public void MergeListOfTwoScenesIsBuiltIntoItsPackWithBothScenesFiles()
         {
