@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml;
@@ -207,9 +208,9 @@ namespace LORVIVIO.Base.Xml
                 }
 
                 parameter.SetAttributeValue("type", type);
-                // Values use the current culture's ToString, matched by the culture-sensitive
-                // Parse calls in ParseParameterValue.
-                parameter.SetAttributeValue("value", value.ToString());
+                // Values are written in the invariant culture, as floats are read in
+                // ParseParameterValue.
+                parameter.SetAttributeValue("value", Convert.ToString(value, CultureInfo.InvariantCulture));
 
                 elem.Add(parameter);
             }
@@ -263,7 +264,7 @@ namespace LORVIVIO.Base.Xml
                 case "bool": return (bool.Parse(mainValue));
                 case "int": return (int.Parse(mainValue));
                 case "long": return (long.Parse(mainValue));
-                case "float": return (float.Parse(mainValue));
+                case "float": return (float.Parse(mainValue, CultureInfo.InvariantCulture));
                 default:
                     break;
             }
