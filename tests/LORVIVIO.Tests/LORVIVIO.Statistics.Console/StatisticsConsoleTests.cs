@@ -45,15 +45,7 @@ namespace LORVIVIO.Tests.StatisticsConsole
                 // The "iis" statistics server's port answers every request as unavailable.
                 Uri site = GameAssetServiceTests.FreeAddress("");
                 string root = Path.Combine(Path.GetTempPath(), "137-toolsroot-" + Path.GetRandomFileName());
-                foreach (string file in Directory.GetFiles(ToolsRoot.Directory, "*", SearchOption.AllDirectories))
-                {
-                    string relative = file.Substring(ToolsRoot.Directory.Length + 1);
-                    if (relative.StartsWith("logs"))
-                        continue;
-                    string target = Path.Combine(root, relative);
-                    Directory.CreateDirectory(Path.GetDirectoryName(target));
-                    File.Copy(file, target);
-                }
+                ToolsRoot.CopyTo(root);
                 string statisticsXml = Path.Combine(root, "etc", "statistics.xml");
                 File.WriteAllText(statisticsXml, File.ReadAllText(statisticsXml).Replace("\"8092\"", "\"" + site.Port + "\""));
                 string script = Path.Combine(root, "script.txt");
