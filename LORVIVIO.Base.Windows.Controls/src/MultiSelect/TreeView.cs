@@ -207,11 +207,12 @@ namespace LORVIVIO.Base.Windows.Controls.MultiSelect
             if (SelectionMode == SelectionMode.Single)
             {
                 // Single mode keeps exactly one dictionary entry, keyed by the container's
-                // HeaderData, even when deselecting.
+                // HeaderData, even when deselecting; a container with null HeaderData gets none.
                 SelectedItem = (selected ? data : null);
 
                 TreeViewSelectedItems.Clear();
-                TreeViewSelectedItems.Add(item.HeaderData, item);
+                if (item.HeaderData != null)
+                    TreeViewSelectedItems.Add(item.HeaderData, item);
             }
             else
             {
@@ -241,7 +242,8 @@ namespace LORVIVIO.Base.Windows.Controls.MultiSelect
                 {
                     RemoveFromSelectedItems(data);
 
-                    if (TreeViewSelectedItems.ContainsKey(item.HeaderData))
+                    // A container with null header data was never given a dictionary entry.
+                    if (item.HeaderData != null && TreeViewSelectedItems.ContainsKey(item.HeaderData))
                         TreeViewSelectedItems.Remove(item.HeaderData);
 
                     // If we have selected items left set the first one as the main selected item
