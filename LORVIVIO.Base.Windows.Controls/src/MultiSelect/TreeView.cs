@@ -231,9 +231,10 @@ namespace LORVIVIO.Base.Windows.Controls.MultiSelect
                         if (!TreeViewSelectedItems.ContainsKey(item.HeaderData))
                             TreeViewSelectedItems.Add(item.HeaderData, item);
 
-                        // The lookup is keyed by SelectedItems[0], so it expects the first
-                        // selected data item to also be a key in TreeViewSelectedItems.
-                        SelectedTreeViewItem = TreeViewSelectedItems[SelectedItems[0]];
+                        // The lookup is keyed by SelectedItems[0]; when that first selected data
+                        // item is null or has no entry, SelectedTreeViewItem stays null.
+                        if (SelectedItems[0] != null)
+                            TreeViewSelectedItems.TryGetValue(SelectedItems[0], out SelectedTreeViewItem);
                     }
 
                     SelectedItem = SelectedItems[0];
@@ -251,9 +252,10 @@ namespace LORVIVIO.Base.Windows.Controls.MultiSelect
                         SelectedItem = SelectedItems[0];
 
                     // If every item was deselected, SelectedItem and SelectedTreeViewItem stay
-                    // null from the reset above.
-                    if (TreeViewSelectedItems.Count > 0)
-                        SelectedTreeViewItem = TreeViewSelectedItems[SelectedItems[0]];
+                    // null from the reset above; SelectedTreeViewItem also stays null when the
+                    // first selected data item is null or has no entry.
+                    if (SelectedItems.Count > 0 && SelectedItems[0] != null)
+                        TreeViewSelectedItems.TryGetValue(SelectedItems[0], out SelectedTreeViewItem);
                 }
             }
         }
