@@ -347,9 +347,21 @@ namespace LORVIVIO.Base.Windows.Controls.MultiSelect
         /// </param>
         protected override void OnItemsChanged(NotifyCollectionChangedEventArgs e)
         {
-            // Only removals are handled here. BeginUpdate and EndUpdate wrap the whole pass, so
-            // pruning the selection and picking a replacement raise a single SelectionChanged.
-            if (e.Action == NotifyCollectionChangedAction.Remove)
+            // A reset names no old items and makes every container anew, so the whole selection
+            // is dropped.
+            if (e.Action == NotifyCollectionChangedAction.Reset)
+            {
+                BeginUpdate();
+                SelectedItems.Clear();
+                TreeViewSelectedItems.Clear();
+                SelectedItem = null;
+                SelectedTreeViewItem = null;
+                EndUpdate();
+            }
+            // Otherwise only removals are handled here. BeginUpdate and EndUpdate wrap the whole
+            // pass, so pruning the selection and picking a replacement raise a single
+            // SelectionChanged.
+            else if (e.Action == NotifyCollectionChangedAction.Remove)
             {
                 BeginUpdate();
 
