@@ -130,7 +130,8 @@ namespace LORVIVIO.MaxUtils
                 {
                     IEnumerator<string> k = selectedViewRow.Properties.Keys.GetEnumerator();
                     int x = 1;
-                    // Columns named "Title" and "Analogies" are skipped and are not counted in x.
+                    // Columns named "Title" and "Analogies" are skipped and are not counted in x;
+                    // a matching cell is taken in the column being compared.
                     foreach (DataGridColumn col in MtlComparatorGrid.Columns)
                     {
                         string colName = col.Header as string;
@@ -155,7 +156,7 @@ namespace LORVIVIO.MaxUtils
                             {
                                 if (selViewVal != null)
                                 {
-                                    DataGridCellInfo cInfo = new DataGridCellInfo(current, MtlComparatorGrid.Columns[x]);
+                                    DataGridCellInfo cInfo = new DataGridCellInfo(current, col);
                                     // A null value in the selected row never matches, so an empty
                                     // property does not count as shared.
                                     if (selViewVal.Equals(OtherRowval))
