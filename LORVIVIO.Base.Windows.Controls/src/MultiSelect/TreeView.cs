@@ -207,11 +207,12 @@ namespace LORVIVIO.Base.Windows.Controls.MultiSelect
             if (SelectionMode == SelectionMode.Single)
             {
                 // Single mode keeps exactly one dictionary entry, keyed by the container's
-                // HeaderData, even when deselecting.
+                // HeaderData, even when deselecting; a container with null HeaderData gets none.
                 SelectedItem = (selected ? data : null);
 
                 TreeViewSelectedItems.Clear();
-                TreeViewSelectedItems.Add(item.HeaderData, item);
+                if (item.HeaderData != null)
+                    TreeViewSelectedItems.Add(item.HeaderData, item);
             }
             else
             {
@@ -230,9 +231,10 @@ namespace LORVIVIO.Base.Windows.Controls.MultiSelect
                         if (!TreeViewSelectedItems.ContainsKey(item.HeaderData))
                             TreeViewSelectedItems.Add(item.HeaderData, item);
 
-                        // The lookup is keyed by SelectedItems[0], so it expects the first
-                        // selected data item to also be a key in TreeViewSelectedItems.
-                        SelectedTreeViewItem = TreeViewSelectedItems[SelectedItems[0]];
+                        // The lookup is keyed by SelectedItems[0]; when that first selected data
+                        // item is null or has no entry, SelectedTreeViewItem stays null.
+                        if (SelectedItems[0] != null)
+                            TreeViewSelectedItems.TryGetValue(SelectedItems[0], out SelectedTreeViewItem);
                     }
 
                     SelectedItem = SelectedItems[0];
@@ -241,7 +243,8 @@ namespace LORVIVIO.Base.Windows.Controls.MultiSelect
                 {
                     RemoveFromSelectedItems(data);
 
-                    if (TreeViewSelectedItems.ContainsKey(item.HeaderData))
+                    // A container with null header data was never given a dictionary entry.
+                    if (item.HeaderData != null && TreeViewSelectedItems.ContainsKey(item.HeaderData))
                         TreeViewSelectedItems.Remove(item.HeaderData);
 
                     // If we have selected items left set the first one as the main selected item
@@ -249,9 +252,10 @@ namespace LORVIVIO.Base.Windows.Controls.MultiSelect
                         SelectedItem = SelectedItems[0];
 
                     // If every item was deselected, SelectedItem and SelectedTreeViewItem stay
-                    // null from the reset above.
-                    if (TreeViewSelectedItems.Count > 0)
-                        SelectedTreeViewItem = TreeViewSelectedItems[SelectedItems[0]];
+                    // null from the reset above; SelectedTreeViewItem also stays null when the
+                    // first selected data item is null or has no entry.
+                    if (SelectedItems.Count > 0 && SelectedItems[0] != null)
+                        TreeViewSelectedItems.TryGetValue(SelectedItems[0], out SelectedTreeViewItem);
                 }
             }
         }
@@ -343,9 +347,21 @@ namespace LORVIVIO.Base.Windows.Controls.MultiSelect
         /// </param>
         protected override void OnItemsChanged(NotifyCollectionChangedEventArgs e)
         {
-            // Only removals are handled here. BeginUpdate and EndUpdate wrap the whole pass, so
-            // pruning the selection and picking a replacement raise a single SelectionChanged.
-            if (e.Action == NotifyCollectionChangedAction.Remove)
+            // A reset names no old items and makes every container anew, so the whole selection
+            // is dropped.
+            if (e.Action == NotifyCollectionChangedAction.Reset)
+            {
+                BeginUpdate();
+                SelectedItems.Clear();
+                TreeViewSelectedItems.Clear();
+                SelectedItem = null;
+                SelectedTreeViewItem = null;
+                EndUpdate();
+            }
+            // Otherwise only removals are handled here. BeginUpdate and EndUpdate wrap the whole
+            // pass, so pruning the selection and picking a replacement raise a single
+            // SelectionChanged.
+            else if (e.Action == NotifyCollectionChangedAction.Remove)
             {
                 BeginUpdate();
 
