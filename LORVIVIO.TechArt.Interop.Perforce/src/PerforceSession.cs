@@ -3161,9 +3161,9 @@ namespace LORVIVIO.TechArt.Interop.Perforce
         /// <returns></returns>
         public int GetFileCount(string folderPath, CancellationToken cancellationToken = new CancellationToken())
         {
-            CommandArgs args = this.CreateCommandArgs("files", folderPath);
+            CommandArgs args = this.CreateCommandArgs(folderPath);
 
-            P4CommandResult result = this.ProcessCommand(LORVIVIO.Interop.Perforce.P4CommandOp.Opened, args, cancellationToken);
+            P4CommandResult result = this.ProcessCommand(LORVIVIO.Interop.Perforce.P4CommandOp.Files, args, cancellationToken);
             if (result.TaggedOutput == null)
             {
                 return 0;

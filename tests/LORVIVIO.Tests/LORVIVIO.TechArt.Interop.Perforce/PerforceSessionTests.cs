@@ -150,6 +150,18 @@ namespace LORVIVIO.Tests.TechArtInteropPerforce
         }
 
         [Fact]
+        public void GetFileCount_FolderWithSubmittedFilesNobodyOpened_CountsThem()
+        {
+            using (StandInDepot depot = new StandInDepot())
+            {
+                depot.CreateWorkspace("other_ws");
+                PerforceSession session = OpenSession(depot, "other_ws");
+
+                Assert.Equal(1, session.GetFileCount("//depot/..."));
+            }
+        }
+
+        [Fact]
         public void Edit_LocalPathUnderDepotFolder_OpensTheDepotFileThatIsSubmittedWithItsDescription()
         {
             using (StandInDepot depot = new StandInDepot())
