@@ -2175,7 +2175,16 @@ namespace LORVIVIO.TechArt.Interop.Perforce
         /// <param name="pendingChangelistNumber"></param>
         public bool PendingChangelistExists(int pendingChangelistNumber)
         {
-            Changelist changelist = this.GetChangelist(pendingChangelistNumber);
+            Changelist changelist;
+            try
+            {
+                changelist = this.GetChangelist(pendingChangelistNumber);
+            }
+            catch (AggregateException ex) when (ex.Flatten().InnerExceptions.All(error => error.Message.Contains("no such changelist")))
+            {
+                // The server answers a number it does not know with this error.
+                return false;
+            }
             // The changelist must both exist and still be pending.
             return (changelist != null) && changelist.Pending;
         }

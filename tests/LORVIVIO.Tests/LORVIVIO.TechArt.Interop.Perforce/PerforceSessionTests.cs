@@ -162,6 +162,18 @@ namespace LORVIVIO.Tests.TechArtInteropPerforce
         }
 
         [Fact]
+        public void PendingChangelistExists_UnknownNumber_IsFalse()
+        {
+            using (StandInDepot depot = new StandInDepot())
+            {
+                depot.CreateWorkspace("other_ws");
+                PerforceSession session = OpenSession(depot, "other_ws");
+
+                Assert.False(session.PendingChangelistExists(99));
+            }
+        }
+
+        [Fact]
         public void Edit_LocalPathUnderDepotFolder_OpensTheDepotFileThatIsSubmittedWithItsDescription()
         {
             using (StandInDepot depot = new StandInDepot())
