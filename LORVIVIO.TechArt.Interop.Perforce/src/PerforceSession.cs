@@ -2745,15 +2745,16 @@ namespace LORVIVIO.TechArt.Interop.Perforce
                     double serverDateOffset = 0;
 
                     // The server date string is read by fixed character positions: a sign at index
-                    // 20 and one digit at index 22. For example, '+' with '5' gives +5 hours. Any
-                    // other character at index 20 leaves the offset at 0, which is UTC.
+                    // 20, two hour digits at 21 and two minute digits at 23. For example, "+0530"
+                    // gives +5.5 hours. Any other character at index 20 leaves the offset at 0,
+                    // which is UTC.
                     if (dateString[20] == '-')
                     {
-                        serverDateOffset = double.Parse($"-{dateString[22]}");
+                        serverDateOffset = -(double.Parse(dateString.Substring(21, 2)) + double.Parse(dateString.Substring(23, 2)) / 60);
                     }
                     else if (dateString[20] == '+')
                     {
-                        serverDateOffset = double.Parse($"+{dateString[22]}");
+                        serverDateOffset = double.Parse(dateString.Substring(21, 2)) + double.Parse(dateString.Substring(23, 2)) / 60;
                     }
 
                     // This fixed-offset zone has no daylight rules. CreateVersionRange uses it to
