@@ -33,6 +33,12 @@ namespace LORVIVIO.Editor.Controls.Perforce
         /// </summary>
         private P4 _syncConnection;
 
+        /// <summary>
+        /// What the edit of the last EditFiles into an existing changelist gave back; CheckoutFiles
+        /// clears it before its edit and reports it.
+        /// </summary>
+        private P4CommandResult _editResults;
+
         #endregion
 
         /// <summary>
@@ -143,7 +149,7 @@ namespace LORVIVIO.Editor.Controls.Perforce
                     return Return;
                 }
 
-                
+                _editResults = null;
 
                 try
                 {
@@ -207,14 +213,14 @@ namespace LORVIVIO.Editor.Controls.Perforce
                 }
                 
                 var Errors = new List<P4ClientError>();
-                // Reports the results of the last command run on this connection, which may be the
-                // change query rather than the edit, because EditFiles and CreateChangelist open
-                // their own connections.
-                if (perforce.Connection.LastResults.ErrorList != null)
-                    Errors = perforce.Connection.LastResults.ErrorList.ToList<P4ClientError>();
+                // Reports the results of the edit, which EditFiles runs on its own connection; the
+                // change query's results on this connection when no edit ran.
+                P4CommandResult results = _editResults ?? perforce.Connection.LastResults;
+                if (results.ErrorList != null)
+                    Errors = results.ErrorList.ToList<P4ClientError>();
                 InfoList Info = null;
-                if (perforce.Connection.LastResults.InfoOutput.Count > 0)
-                    Info = perforce.Connection.LastResults.InfoOutput;
+                if (results.InfoOutput.Count > 0)
+                    Info = results.InfoOutput;
 
                 foreach (P4ClientError Error in Errors)
                 {
@@ -434,6 +440,7 @@ namespace LORVIVIO.Editor.Controls.Perforce
                 options.Add("-c", changelist.Id.ToString());
                 IList<FileSpec> fileSpecs = FileSpec.LocalSpecList(fullPaths);
                 perforce.Client.EditFiles(fileSpecs, options);
+                _editResults = perforce.Connection.LastResults;
                 perforce.Client.ReopenFiles(fileSpecs, options);
                 // Edit is called again after reopen, for files that were not yet open when the
                 // first call was made.
