@@ -2175,7 +2175,16 @@ namespace LORVIVIO.TechArt.Interop.Perforce
         /// <param name="pendingChangelistNumber"></param>
         public bool PendingChangelistExists(int pendingChangelistNumber)
         {
-            Changelist changelist = this.GetChangelist(pendingChangelistNumber);
+            Changelist changelist;
+            try
+            {
+                changelist = this.GetChangelist(pendingChangelistNumber);
+            }
+            catch (AggregateException ex) when (ex.Flatten().InnerExceptions.All(error => error.Message.Contains("no such changelist")))
+            {
+                // The server answers a number it does not know with this error.
+                return false;
+            }
             // The changelist must both exist and still be pending.
             return (changelist != null) && changelist.Pending;
         }
@@ -2736,15 +2745,16 @@ namespace LORVIVIO.TechArt.Interop.Perforce
                     double serverDateOffset = 0;
 
                     // The server date string is read by fixed character positions: a sign at index
-                    // 20 and one digit at index 22. For example, '+' with '5' gives +5 hours. Any
-                    // other character at index 20 leaves the offset at 0, which is UTC.
+                    // 20, two hour digits at 21 and two minute digits at 23. For example, "+0530"
+                    // gives +5.5 hours. Any other character at index 20 leaves the offset at 0,
+                    // which is UTC.
                     if (dateString[20] == '-')
                     {
-                        serverDateOffset = double.Parse($"-{dateString[22]}");
+                        serverDateOffset = -(double.Parse(dateString.Substring(21, 2)) + double.Parse(dateString.Substring(23, 2)) / 60);
                     }
                     else if (dateString[20] == '+')
                     {
-                        serverDateOffset = double.Parse($"+{dateString[22]}");
+                        serverDateOffset = double.Parse(dateString.Substring(21, 2)) + double.Parse(dateString.Substring(23, 2)) / 60;
                     }
 
                     // This fixed-offset zone has no daylight rules. CreateVersionRange uses it to
@@ -3161,9 +3171,9 @@ namespace LORVIVIO.TechArt.Interop.Perforce
         /// <returns></returns>
         public int GetFileCount(string folderPath, CancellationToken cancellationToken = new CancellationToken())
         {
-            CommandArgs args = this.CreateCommandArgs("files", folderPath);
+            CommandArgs args = this.CreateCommandArgs(folderPath);
 
-            P4CommandResult result = this.ProcessCommand(LORVIVIO.Interop.Perforce.P4CommandOp.Opened, args, cancellationToken);
+            P4CommandResult result = this.ProcessCommand(LORVIVIO.Interop.Perforce.P4CommandOp.Files, args, cancellationToken);
             if (result.TaggedOutput == null)
             {
                 return 0;
