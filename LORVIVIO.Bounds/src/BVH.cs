@@ -362,7 +362,7 @@ namespace LORVIVIO.Bounds
             BVHPrimitive[] primitives = new BVHPrimitive[polys];
             for (uint primitive = 0; primitive < polys; ++primitive)
             {
-                // A primitive token with no matching case leaves that array slot null.
+                // A primitive token with no matching case is rejected, as no slot may stay null.
                 String tokenName = tokenCollection.PeekTokenName();
                 switch (tokenName)
                 {
@@ -384,6 +384,9 @@ namespace LORVIVIO.Bounds
                     case "box":
                         primitives[primitive] = BVHBox.Parse(tokenCollection.ReadStringTokenValue("box"));
                         break;
+                    default:
+                        throw new InvalidDataFormatException(String.Format(
+                            "Encountered unrecognised primitive '{0}' when parsing BVH", tokenName));
                 }
             }
 

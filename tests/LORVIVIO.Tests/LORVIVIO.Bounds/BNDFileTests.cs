@@ -150,6 +150,18 @@ matrix: 1	0	0
         }
 
         [Fact]
+        public void Load_RejectsPrimitiveOfUnknownKind()
+        {
+            foreach (string type in new[] { "bvh" })
+            {
+                string text = "version: 1.10\ntype: " + type + "\nverts: 3\nmargin: 0.04\nmaterials: 1\nmaterialcolors: 0\n" +
+                    "edges: 0\npolys: 2\nreadedgenormals: 1\nsecondSurface: 0\nsecondSurfaceMaxHeight: 1\n" +
+                    "v 0 0 0\nv 1 0 0\nv 0 1 0\ndefault\ncone 0 1 2\ntri 0 1 2 0\n";
+                Assert.Throws<InvalidDataFormatException>(() => BNDFile.Load(new MemoryStream(Encoding.ASCII.GetBytes(text))));
+            }
+        }
+
+        [Fact]
         public void Load_RejectsUnknownTypeAndVersion()
         {
             Assert.Throws<InvalidDataFormatException>(() =>
