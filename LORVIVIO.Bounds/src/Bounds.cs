@@ -377,8 +377,7 @@ namespace LORVIVIO.Bounds
             for (uint i = 0; i < numPolys; i++)
             {
                 String primitiveType = tokenCollection.PeekTokenName();
-                // Any token other than "tri" or "quad" leaves that slot null and consumes nothing,
-                // so the next iteration sees the same token again.
+                // Any token other than "tri" or "quad" is rejected, as no slot may stay null.
                 if (primitiveType == "tri")
                 {
                     primitives[i] = BVHTriangle.Parse(tokenCollection.ReadStringTokenValue("tri"));
@@ -386,6 +385,10 @@ namespace LORVIVIO.Bounds
                 else if (primitiveType == "quad")
                 {
                     primitives[i] = BVHQuad.Parse(tokenCollection.ReadStringTokenValue("quad"));
+                }
+                else
+                {
+                    throw new InvalidDataFormatException(String.Format("Encountered unrecognised primitive '{0}' when parsing geometry", primitiveType));
                 }
             }
 

@@ -152,7 +152,7 @@ matrix: 1	0	0
         [Fact]
         public void Load_RejectsPrimitiveOfUnknownKind()
         {
-            foreach (string type in new[] { "bvh" })
+            foreach (string type in new[] { "bvh", "geometry" })
             {
                 string text = "version: 1.10\ntype: " + type + "\nverts: 3\nmargin: 0.04\nmaterials: 1\nmaterialcolors: 0\n" +
                     "edges: 0\npolys: 2\nreadedgenormals: 1\nsecondSurface: 0\nsecondSurfaceMaxHeight: 1\n" +
