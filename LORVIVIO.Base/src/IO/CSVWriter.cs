@@ -104,6 +104,7 @@ namespace LORVIVIO.Base.IO
             // Every item is copied into the queue up front, so the worker tasks never touch the
             // caller's sequence while they run.
             ConcurrentQueue<T> itemQueue = new ConcurrentQueue<T>(items);
+            T example = items.FirstOrDefault();
             CancellationTokenSource tokenSource = new CancellationTokenSource();
             CancellationToken token = tokenSource.Token;
 
@@ -199,7 +200,7 @@ namespace LORVIVIO.Base.IO
                             // lines are formatted one at a time.
                             lock (thisLock)
                             {
-                                lineQueue.Enqueue(this.GetCsvLine(item));
+                                lineQueue.Enqueue(this.GetCsvLine(item, example));
                                 j++;
                             }
                         }
@@ -269,9 +270,10 @@ namespace LORVIVIO.Base.IO
             // caller still reads.
             StreamWriter streamWriter = new StreamWriter(memoryStream);
 
+            T example = items.FirstOrDefault();
             if (this._params.IncludeHeader)
             {
-                OutputCsvHeader(streamWriter, items.FirstOrDefault());
+                OutputCsvHeader(streamWriter, example);
             }
 
             // Create the data lines in bulk.
@@ -279,7 +281,7 @@ namespace LORVIVIO.Base.IO
             int itemCount = items.Count();
             foreach (T item in items)
             {
-                OutputCsvLine(streamWriter, item);
+                OutputCsvLine(streamWriter, item, example);
 
                 if (log != null)
                 {
@@ -368,10 +370,10 @@ namespace LORVIVIO.Base.IO
         /// </summary>
         /// <param name="writer">StreamWriter to write to.</param>
         /// <param name="item">Item to operate on.</param>
-        private void OutputCsvLine<T>(StreamWriter writer, T item)
+        private void OutputCsvLine<T>(StreamWriter writer, T item, T example)
             where T : class
         {
-            string line = GetCsvLine(item);
+            string line = GetCsvLine(item, example);
             writer.WriteLine(line);
         }
 
@@ -379,7 +381,8 @@ namespace LORVIVIO.Base.IO
         /// Retrieve formatted string of the item to be written to the CSV.
         /// </summary>
         /// <param name="item">Item to operate on.</param>
-        private string GetCsvLine<T>(T item)
+        /// <param name="example">First item; with nulls ignored, its non-null properties give the columns.</param>
+        private string GetCsvLine<T>(T item, T example)
             where T : class
         {
             Type type = typeof(T);
@@ -398,6 +401,11 @@ namespace LORVIVIO.Base.IO
                 // Values holding a comma, quote or newline are quoted so the columns stay in place.
                 foreach (PropertyInfo property in properties)
                 {
+                    // The header leaves out the columns that are null on the first item, and so
+                    // does every line.
+                    if (this._params.IgnoreNullProperties && example != null && property.GetValue(example, null) == null)
+                        continue;
+
                     object value = property.GetValue(item, null);
                     if (value != null)
                     {
@@ -407,10 +415,9 @@ namespace LORVIVIO.Base.IO
                             builder.Append(EscapeCsvValue(value.ToString()));
                     }
 
-                    // A null value adds nothing but, unless nulls are ignored, still writes its
-                    // comma so the columns stay aligned with the header.
-                    if (!this._params.IgnoreNullProperties || value != null)
-                        builder.Append(",");
+                    // A null value adds nothing but still writes its comma so the columns stay
+                    // aligned with the header.
+                    builder.Append(",");
                 }
 
                 // Every kept column is followed by a comma, so the last one is removed to match the

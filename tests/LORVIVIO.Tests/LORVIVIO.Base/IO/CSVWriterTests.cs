@@ -39,5 +39,22 @@ namespace LORVIVIO.Tests.Base.IO
                 File.Delete(path);
             }
         }
+
+        [Fact]
+        public void IgnoredNullPropertiesKeepEveryRowInTheHeaderColumns()
+        {
+            String path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".csv");
+            try
+            {
+                CSVWriter writer = new CSVWriter(new CSVWriterParameters(path, true) { IgnoreNullProperties = true });
+
+                Assert.True(writer.CreateCsv(new List<Row> { new Row { Name = "a", Note = "x" }, new Row { Note = "y" } }));
+                Assert.Equal(new[] { "Name,Note", "a,x", ",y" }, File.ReadAllLines(path));
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
     }
 }
