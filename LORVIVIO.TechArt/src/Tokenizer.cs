@@ -392,8 +392,14 @@ namespace LORVIVIO.TechArt
             PropertyInfo[] properties = target.GetType().GetProperties();
             foreach (PropertyInfo prop in properties)
             {
+                // A property declared as a list or dictionary interface is taken by its value's
+                // type, so it is walked like one declared by its class.
+                Type declaredType = prop.PropertyType.IsGenericType ? prop.PropertyType.GetGenericTypeDefinition() : prop.PropertyType;
+                Object heldValue = declaredType == typeof(IList<>) || declaredType == typeof(IDictionary<,>) || declaredType == typeof(IList) || declaredType == typeof(IDictionary) ? prop.GetValue(target) : null;
+                Type propertyType = heldValue != null ? heldValue.GetType() : prop.PropertyType;
+
                 // Value types hold no tokens. string passes this check because it is a class.
-                if (!prop.PropertyType.IsClass)
+                if (!propertyType.IsClass)
                 {
                     continue;
                 }
@@ -414,7 +420,7 @@ namespace LORVIVIO.TechArt
                     propertyText = Detokenize(propertyText, allowExcessTokens);
                     prop.SetValue(target, propertyText);
                 }
-                else if (prop.PropertyType.GetInterfaces().Contains(typeof(IList<System.String>)))
+                else if (propertyType.GetInterfaces().Contains(typeof(IList<System.String>)))
                 {
                     IList<System.String> strList = prop.GetValue(target) as IList<System.String>;
                     if (strList == null)
@@ -427,7 +433,7 @@ namespace LORVIVIO.TechArt
                         strList[idx] = Detokenize(strList[idx], allowExcessTokens);
                     }
                 }
-                else if (prop.PropertyType.GetInterfaces().Contains(typeof(IList)))
+                else if (propertyType.GetInterfaces().Contains(typeof(IList)))
                 {
                     IList tokenableList = prop.GetValue(target) as IList;
                     if (tokenableList == null)
@@ -445,7 +451,7 @@ namespace LORVIVIO.TechArt
                         }
                     }
                 }
-                else if (prop.PropertyType.GetInterfaces().Contains(typeof(IDictionary)))
+                else if (propertyType.GetInterfaces().Contains(typeof(IDictionary)))
                 {
                     IDictionary tokenableDictionary = prop.GetValue(target) as IDictionary;
                     if (tokenableDictionary == null)

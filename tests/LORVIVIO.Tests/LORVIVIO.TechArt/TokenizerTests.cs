@@ -71,5 +71,27 @@ namespace LORVIVIO.Tests.TechArt
             Assert.Null(settings.Paths["none"]);
             Assert.Equal(@"x:\art\chars\hero.fbx", settings.Paths["hero"]);
         }
+
+        public class InterfaceSettings
+        {
+            public IList<String> Names { get; set; }
+
+            public IDictionary<String, String> Paths { get; set; }
+        }
+
+        [Fact]
+        public void ProcessPropertiesWalksListsAndDictionariesDeclaredByInterface()
+        {
+            InterfaceSettings settings = new InterfaceSettings
+            {
+                Names = new List<String> { @"$(art)\a" },
+                Paths = new Dictionary<String, String> { { "hero", @"$(chars)\hero.fbx" } },
+            };
+
+            Create().ProcessProperties(settings);
+
+            Assert.Equal(@"x:\art\a", settings.Names[0]);
+            Assert.Equal(@"x:\art\chars\hero.fbx", settings.Paths["hero"]);
+        }
     }
 }
