@@ -122,9 +122,11 @@ namespace LORVIVIO.Bounds
             streamWriter.WriteLine("type: bvh");
 
             streamWriter.WriteLine("verts: {0}", this.Verts.Length);
-            // A null CentreOfGravity, which Parse allows when "cg:" is absent, still reaches this
-            // call.
-            streamWriter.WriteLine("cg: {0}", DataConversion.VectorToString(this.CentreOfGravity));
+            // A null CentreOfGravity, which Parse allows when "cg:" is absent, writes no "cg:" line.
+            if (this.CentreOfGravity != null)
+            {
+                streamWriter.WriteLine("cg: {0}", DataConversion.VectorToString(this.CentreOfGravity));
+            }
             streamWriter.WriteLine("margin: {0}", this.Margin);
             streamWriter.WriteLine();
 

@@ -149,16 +149,28 @@ matrix: 1	0	0
             Assert.Equal(1.5f, Assert.IsType<BVHSphere>(Assert.Single(sphereBvh.Primitives)).Radius);
         }
 
+        // A triangle bound of the given type with no "cg:" line, followed by the given primitive lines.
+        private const string TriangleText = "version: 1.10\ntype: {0}\nverts: 3\nmargin: 0.04\nmaterials: 1\nmaterialcolors: 0\n" +
+            "edges: 0\npolys: {1}\nreadedgenormals: 1\nsecondSurface: 0\nsecondSurfaceMaxHeight: 1\n" +
+            "v 0 0 0\nv 1 0 0\nv 0 1 0\ndefault\n{2}";
+
         [Fact]
         public void Load_RejectsPrimitiveOfUnknownKind()
         {
             foreach (string type in new[] { "bvh", "geometry" })
             {
-                string text = "version: 1.10\ntype: " + type + "\nverts: 3\nmargin: 0.04\nmaterials: 1\nmaterialcolors: 0\n" +
-                    "edges: 0\npolys: 2\nreadedgenormals: 1\nsecondSurface: 0\nsecondSurfaceMaxHeight: 1\n" +
-                    "v 0 0 0\nv 1 0 0\nv 0 1 0\ndefault\ncone 0 1 2\ntri 0 1 2 0\n";
+                string text = String.Format(TriangleText, type, 2, "cone 0 1 2\ntri 0 1 2 0\n");
                 Assert.Throws<InvalidDataFormatException>(() => BNDFile.Load(new MemoryStream(Encoding.ASCII.GetBytes(text))));
             }
+        }
+
+        [Fact]
+        public void Save_BVHWithoutCentreOfGravityLoadsBack()
+        {
+            BVH bvh = (BVH)BNDFile.Load(Write("in.bnd", String.Format(TriangleText, "bvh", 1, "tri 0 1 2 0\n"))).BoundObject;
+            bvh.Save(Path.Combine(m_dir, "out.bnd"));
+
+            Assert.IsType<BVHTriangle>(Assert.Single(((BVH)BNDFile.Load(Path.Combine(m_dir, "out.bnd")).BoundObject).Primitives));
         }
 
         [Fact]
