@@ -122,9 +122,11 @@ namespace LORVIVIO.Bounds
             streamWriter.WriteLine("type: bvh");
 
             streamWriter.WriteLine("verts: {0}", this.Verts.Length);
-            // A null CentreOfGravity, which Parse allows when "cg:" is absent, still reaches this
-            // call.
-            streamWriter.WriteLine("cg: {0}", DataConversion.VectorToString(this.CentreOfGravity));
+            // A null CentreOfGravity, which Parse allows when "cg:" is absent, writes no "cg:" line.
+            if (this.CentreOfGravity != null)
+            {
+                streamWriter.WriteLine("cg: {0}", DataConversion.VectorToString(this.CentreOfGravity));
+            }
             streamWriter.WriteLine("margin: {0}", this.Margin);
             streamWriter.WriteLine();
 
@@ -362,7 +364,7 @@ namespace LORVIVIO.Bounds
             BVHPrimitive[] primitives = new BVHPrimitive[polys];
             for (uint primitive = 0; primitive < polys; ++primitive)
             {
-                // A primitive token with no matching case leaves that array slot null.
+                // A primitive token with no matching case is rejected, as no slot may stay null.
                 String tokenName = tokenCollection.PeekTokenName();
                 switch (tokenName)
                 {
@@ -384,6 +386,9 @@ namespace LORVIVIO.Bounds
                     case "box":
                         primitives[primitive] = BVHBox.Parse(tokenCollection.ReadStringTokenValue("box"));
                         break;
+                    default:
+                        throw new InvalidDataFormatException(String.Format(
+                            "Encountered unrecognised primitive '{0}' when parsing BVH", tokenName));
                 }
             }
 
