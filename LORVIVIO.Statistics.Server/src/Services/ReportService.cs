@@ -406,15 +406,23 @@ namespace LORVIVIO.Statistics.Server.Services
 
         private object RunReportAsyncCommand(IRepositoryLocator locator, IAsyncCommandResult results, IStatsReport report, IList<ReportParameter> suppliedParameters, bool forceRegen)
         {
-            // A new handler is added on every async run and never removed. Because the report
-            // instance is shared, earlier handlers keep firing and update earlier results objects.
-            report.ProgressChanged +=
+            // The report instance is shared, so the handler is removed once this run ends; a later
+            // run's progress does not reach this run's results object.
+            ReportProgressEventHandler handler =
                 (s, e) =>
                 {
                     results.Progress = (double)e.Progress;
                     results.Message = e.Message;
                 };
-            return RunReportCommon(locator, report, suppliedParameters, forceRegen);
+            report.ProgressChanged += handler;
+            try
+            {
+                return RunReportCommon(locator, report, suppliedParameters, forceRegen);
+            }
+            finally
+            {
+                report.ProgressChanged -= handler;
+            }
         }
 
         private object RunReportCommon(IRepositoryLocator locator, IStatsReport report, IList<ReportParameter> suppliedParameters, bool forceRegen)

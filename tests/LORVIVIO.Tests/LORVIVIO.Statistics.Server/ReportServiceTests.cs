@@ -2,14 +2,19 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.ServiceModel;
+using System.Threading;
 using System.Xml.Linq;
 using LORVIVIO.Statistics.Client.ServiceClients;
+using LORVIVIO.Statistics.Common.Async;
 using LORVIVIO.Statistics.Common.Config;
 using LORVIVIO.Statistics.Common.Dto.Reports;
 using LORVIVIO.Statistics.Common.Model.Leaderboard;
 using LORVIVIO.Statistics.Common.Model.Telemetry.Performance;
+using LORVIVIO.Statistics.Common.Report;
 using LORVIVIO.Statistics.Common.Vertica.Report;
+using LORVIVIO.Statistics.Server.Services;
 using LORVIVIO.Tests.Configuration;
 using LORVIVIO.Tests.StatisticsConsole;
 using LORVIVIO.Tests.VerticaServices;
@@ -131,6 +136,28 @@ namespace LORVIVIO.Tests.StatsServer
                         Assert.Null(service.RunReport("VerticaKillDeath", true, parameters));
                     }
                 }
+            });
+        }
+
+        [Fact]
+        public void FinishedAsyncRunKeepsItsProgressWhenTheReportRunsAgain()
+        {
+            OwnThread.Run(() =>
+            {
+                ReportService service = new ReportService(GameAssetServiceTests.Server());
+                List<ReportParameter> parameters = service.GetReportParameters("MapExportsDailySummary");
+                parameters.ForEach(item => item.Value = item.Name == "Date" ? "2001-02-05" : "0");
+                IAsyncCommandResult result = service.RunReportAsync("MapExportsDailySummary", true, parameters);
+                for (int i = 0; i < 200 && result.Progress < 1.0; ++i)
+                    Thread.Sleep(50);
+                Assert.Null(result.Exception);
+
+                // A later run of the shared report tells its progress, which is not this run's.
+                IStatsReport report = ((IDictionary<string, IStatsReport>)typeof(ReportService)
+                    .GetProperty("ReportLookup", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(service))["MapExportsDailySummary"];
+                report.GetType().GetMethod("OnProgressChanged", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(report, new object[] { 0.5f, "Later run" });
+                Assert.Equal(1.0, result.Progress);
+                Assert.Null(result.Message);
             });
         }
 
