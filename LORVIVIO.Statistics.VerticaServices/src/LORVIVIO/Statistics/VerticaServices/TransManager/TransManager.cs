@@ -149,7 +149,9 @@ namespace LORVIVIO.Statistics.VerticaServices.TransManager
                 finally
                 {
                     // Runs on success and failure alike, so Progress reaching 1.0 marks the end of
-                    // the task, not success.
+                    // the task, not success. The connection is released first, so a task that is
+                    // never polled to its end holds none.
+                    this.Dispose();
                     asyncResults.Message = null;
                     asyncResults.Progress = 1.0;
                 }
