@@ -444,10 +444,13 @@ namespace LORVIVIO.Statistics.Server.Services
 
                 if (results == null)
                 {
-                    // Parameters are written onto the shared report object just before Generate.
-                    // Concurrent runs of the same report can see each other's values.
-                    SetReportParameters(ref report, convertedParameters);
-                    results = report.Generate(new StatsDBReportContext() { Locator = locator, Log = Log, Server = Server });
+                    // Parameters are written onto the shared report object just before Generate,
+                    // so concurrent runs of the same report take turns and each sees its own values.
+                    lock (report)
+                    {
+                        SetReportParameters(ref report, convertedParameters);
+                        results = report.Generate(new StatsDBReportContext() { Locator = locator, Log = Log, Server = Server });
+                    }
 
                     // Under forceRegen the old entry is removed first, so the add below replaces
                     // it rather than colliding with it.
