@@ -406,15 +406,23 @@ namespace LORVIVIO.Statistics.Server.Services
 
         private object RunReportAsyncCommand(IRepositoryLocator locator, IAsyncCommandResult results, IStatsReport report, IList<ReportParameter> suppliedParameters, bool forceRegen)
         {
-            // A new handler is added on every async run and never removed. Because the report
-            // instance is shared, earlier handlers keep firing and update earlier results objects.
-            report.ProgressChanged +=
+            // The report instance is shared, so the handler is removed once this run ends; a later
+            // run's progress does not reach this run's results object.
+            ReportProgressEventHandler handler =
                 (s, e) =>
                 {
                     results.Progress = (double)e.Progress;
                     results.Message = e.Message;
                 };
-            return RunReportCommon(locator, report, suppliedParameters, forceRegen);
+            report.ProgressChanged += handler;
+            try
+            {
+                return RunReportCommon(locator, report, suppliedParameters, forceRegen);
+            }
+            finally
+            {
+                report.ProgressChanged -= handler;
+            }
         }
 
         private object RunReportCommon(IRepositoryLocator locator, IStatsReport report, IList<ReportParameter> suppliedParameters, bool forceRegen)
@@ -436,10 +444,13 @@ namespace LORVIVIO.Statistics.Server.Services
 
                 if (results == null)
                 {
-                    // Parameters are written onto the shared report object just before Generate.
-                    // Concurrent runs of the same report can see each other's values.
-                    SetReportParameters(ref report, convertedParameters);
-                    results = report.Generate(new StatsDBReportContext() { Locator = locator, Log = Log, Server = Server });
+                    // Parameters are written onto the shared report object just before Generate,
+                    // so concurrent runs of the same report take turns and each sees its own values.
+                    lock (report)
+                    {
+                        SetReportParameters(ref report, convertedParameters);
+                        results = report.Generate(new StatsDBReportContext() { Locator = locator, Log = Log, Server = Server });
+                    }
 
                     // Under forceRegen the old entry is removed first, so the add below replaces
                     // it rather than colliding with it.
