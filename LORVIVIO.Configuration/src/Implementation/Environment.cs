@@ -204,10 +204,12 @@ namespace LORVIVIO.Configuration.Implementation
 
             string result = value;
             bool hasReplaced = false;
+            int passes = this._variables.Peek().Count;
 
             // Repeats until a pass changes nothing, so values that contain other variables expand
-            // fully. With $(a)="$(b)\x" and $(b)="c:", "$(a)" gives "c:\x". A value that refers
-            // back to its own key, directly or through others, keeps the loop running forever.
+            // fully. With $(a)="$(b)\x" and $(b)="c:", "$(a)" gives "c:\x". One pass per variable
+            // expands the longest chain, so a value that refers back to its own key, directly or
+            // through others, stops there with that key left in the result.
             // Matching is case-sensitive and uses only the top layer.
             do
             {
@@ -226,7 +228,7 @@ namespace LORVIVIO.Configuration.Implementation
                     break;
                 }
 
-            } while (hasReplaced);
+            } while (hasReplaced && --passes > 0);
 
             return (result);
         }

@@ -1,5 +1,7 @@
+using System;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using LORVIVIO.Base;
 using LORVIVIO.Configuration;
 using Xunit;
@@ -18,6 +20,17 @@ namespace LORVIVIO.Tests.Configuration
 
             Assert.Equal("/game/art/a.png", env.Subst("$(art)/a.png"));
             Assert.Equal("$(unknown)/b", env.Subst("$(unknown)/b"));
+        }
+
+        [Fact]
+        public void SubstOfAVariableThatNamesItselfReturns()
+        {
+            IEnvironment env = ConfigFactory.CreateEnvironment();
+            env.Add("root", "$(root)/game");
+            Task<string> subst = Task.Run(() => env.Subst("$(root)/a"));
+
+            Assert.True(subst.Wait(TimeSpan.FromSeconds(10)));
+            Assert.Equal("$(root)/game/a", subst.Result);
         }
 
         [Fact]
