@@ -429,7 +429,7 @@ namespace LORVIVIO.Pipeline.Automation.Common.Jobs
                 xmlElem.Add(new XElement("PostBuildArguments", PostBuildArguments));
             }
 
-            // CheckoutDepotFilepaths is not serialised, so it does not round-trip.
+            xmlElem.Add(new XElement("CheckoutFiles", (this.CheckoutDepotFilepaths ?? Enumerable.Empty<String>()).Select(f => new XElement("CheckoutFile", f))));
             if (null != UploadFiles)
             {   
                 // Upload Files
@@ -458,6 +458,7 @@ namespace LORVIVIO.Pipeline.Automation.Common.Jobs
                 // Value on a null element throws, so SolutionPath is required here.
                 this.SolutionPath = Environment.ExpandEnvironmentVariables(xmlJobElem.XPathSelectElement("SolutionPath").Value);
                 this.Configuration = xmlJobElem.XPathSelectElement("Configuration").Value;
+                this.CheckoutDepotFilepaths = ReadList(xmlJobElem, "CheckoutFiles");
 
                 if (xmlJobElem.XPathSelectElement("BuildSystemType") != null)
                 {
