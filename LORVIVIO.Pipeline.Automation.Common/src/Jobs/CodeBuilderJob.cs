@@ -403,9 +403,8 @@ namespace LORVIVIO.Pipeline.Automation.Common.Jobs
             xmlElem.Add(new XElement("Configuration", this.Configuration));
             xmlElem.Add(new XElement("BuildCommand", this.BuildCodeCommand.ToString()));
             xmlElem.Add(new XElement("LabelToSync", this.LabelName));
-            // Written as "Changelist", but the XML-definition constructor reads
-            // "ChangelistNumToSync" and Deserialise does not read it at all, so the value does not
-            // round-trip.
+            // Written as "Changelist", which Deserialise reads back; the XML-definition constructor
+            // reads "ChangelistNumToSync" instead.
             xmlElem.Add(new XElement("Changelist", this.Changelist));
             xmlElem.Add(new XElement("BuildSystemType", this.BuildSystem.ToString()));
 
@@ -469,6 +468,11 @@ namespace LORVIVIO.Pipeline.Automation.Common.Jobs
                 if ((xmlJobElem.XPathSelectElement("LabelToSync") != null) && (!String.IsNullOrEmpty(xmlJobElem.XPathSelectElement("LabelToSync").Value)))
                 {
                     this.LabelName = xmlJobElem.XPathSelectElement("LabelToSync").Value;
+                }
+
+                if (xmlJobElem.XPathSelectElement("Changelist") != null)
+                {
+                    this.Changelist = uint.Parse(xmlJobElem.XPathSelectElement("Changelist").Value);
                 }
 
                 BuildCommand parsedBuildCommand = BuildCommand.Build;
