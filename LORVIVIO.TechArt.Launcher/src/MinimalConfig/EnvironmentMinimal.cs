@@ -106,13 +106,16 @@ namespace LORVIVIO.TechArt.Launcher.MinimalConfig
                 return (String.Empty);
 
             String result = value;
-            while (RequiresSubst(result))
+            int passes = _variables.Peek().Count;
+            while (RequiresSubst(result) && passes-- > 0)
             {
                 String previous = result;
                 Dictionary<String, String> variables = _variables.Peek();
                 // Values may themselves contain markers, so passes repeat until no "$(" remains or
                 // a pass changes nothing. With a = "$(b)\bin" and b = "C:", "$(a)" becomes
-                // "C:\bin" within two passes; unknown markers stay as they are.
+                // "C:\bin" within two passes; unknown markers stay as they are. One pass per
+                // variable expands the longest chain, so a variable that names itself, directly
+                // or through others, stops there with its marker left in.
                 foreach (KeyValuePair<String, String> kvp in variables)
                     result = result.Replace(kvp.Key, kvp.Value);
 

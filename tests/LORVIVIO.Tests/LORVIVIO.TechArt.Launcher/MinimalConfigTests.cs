@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Threading.Tasks;
+using LORVIVIO.Base;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Configuration;
 using LORVIVIO.TechArt.Launcher.MinimalConfig;
@@ -46,6 +48,16 @@ namespace LORVIVIO.Tests.TechArtLauncher
             IConfigProvider provider = MinimalConfigUtilities.GetMinimalConfigProvider(NullLog.Default, new ToolsConfig(_dir));
 
             Assert.Equal("dev", provider.Branch.Name);
+        }
+
+        [Fact]
+        public void SubstOfAVariableThatNamesItselfReturns()
+        {
+            IEnvironment env = MinimalConfigUtilities.GetMinimalConfigProvider(NullLog.Default, new ToolsConfig(_dir)).Branch.Environment;
+            env.Add("loop", "$(loop)/x");
+            Task<String> subst = Task.Run(() => env.Subst("$(loop)"));
+
+            Assert.True(subst.Wait(TimeSpan.FromSeconds(10)));
         }
     }
 }
